@@ -1,0 +1,35 @@
+using GameUI;
+using UnityEngine;
+using LitJson;
+
+namespace API
+{
+	//one of BRIDGE API
+	public class BRIDGEUserInfoAPI : APIBase<BaseAPIRequest, BaseAPIResponse>
+	{
+		public const string EndPoint = "bridge/isUser";
+		public BRIDGEUserInfoAPI ( MonoBehaviour in_mono ) : base ( in_mono )
+		{
+			SetAPIPath ( EndPoint );
+			
+			complete = OnComplete;
+			error = OnError;
+		}
+		
+		protected override byte[] GetRequestData ()
+		{
+			AES ();
+			return form.data;
+		}
+		
+		protected override void OnComplete ( byte[] in_response )
+		{
+			base.OnComplete ( in_response );
+		}
+		
+		protected override void OnError ( ErrorData in_error_data )
+		{
+			base.OnError ( in_error_data );
+		}
+	}
+}

@@ -1,0 +1,44 @@
+using UnityEngine;
+using LitJson;
+using API;
+
+namespace API
+{
+	public class ClassRankingLogAPI : APIBase<ClassRankingLogAPI.PostParam, ClassRankingLogData>
+	{
+		public const string RequestPoint = "/class/classRankingLog";
+		
+		public ClassRankingLogAPI(
+			MonoBehaviour in_mono )
+		: base(
+			in_mono )
+		{
+			SetAPIPath( RequestPoint );
+			
+			error       = OnError;
+			complete    = OnComplete;
+		}
+
+		protected override byte[] GetRequestData()
+		{
+			AES( null );
+			
+			return form.data;
+		}
+
+		protected override void OnComplete(byte[] in_response)
+		{
+			base.OnComplete(in_response);
+		}
+
+		protected override void OnError(API.ErrorData in_error_data)
+		{
+			base.OnError(in_error_data);
+		}
+
+		public class PostParam : API.BaseAPIRequest
+		{
+			public int classId;
+		};
+	}
+}

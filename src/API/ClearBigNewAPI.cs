@@ -1,0 +1,49 @@
+	using UnityEngine;
+	using LitJson;
+	using API;
+	using Live2D;
+
+namespace API
+{
+	/// <summary>
+	/// Clears the "new" marker on the arcana given by arcanaId.
+	/// </summary>
+	public class ClearBigNewAPI : APIBase<ClearBigNewAPI.PostParam, DispLockData>
+	{
+		public const string	RequestPoint = "arcana/clearBigNew";
+
+		public ClearBigNewAPI( MonoBehaviour in_mono )
+		: base( in_mono )
+		{
+			SetAPIPath( RequestPoint );
+			
+			complete    = OnComplete;			// 成功時のコールバック
+			error       = OnError;				// 失敗時のコールバック
+		}
+		
+		protected override byte[] GetRequestData()
+		{
+			AES( null );
+			
+			return form.data;
+		}
+
+		protected override void OnComplete(byte[] in_response)
+		{
+			base.OnComplete(in_response);
+		}
+
+		protected override void OnError(API.ErrorData in_error_data)
+		{
+			base.OnError(in_error_data);
+		}
+
+		public class PostParam : API.BaseAPIRequest
+		{
+			/// <summary>
+			/// The arcana whose marker is cleared.
+			/// </summary>
+			public int arcanaId;
+		};
+	}
+}

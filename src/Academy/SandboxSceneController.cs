@@ -1,0 +1,21 @@
+using UnityEngine;
+using System.IO;
+using MemoryStream = System.IO.MemoryStream;
+using Timer = System.Timers.Timer;
+using ExecuteEvents = UnityEngine.EventSystems.ExecuteEvents;
+
+using Academy;
+using Academy.HundredDaysMission;
+using Academy.ArcanaBattle;
+using Academy.GameData;
+using GameUI;
+
+namespace Academy
+{
+    /// <summary>
+    /// シーンコントローラ
+    /// </summary>
+    public class SandboxSceneController : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace AppPurchase {
+	/// <summary>
+	/// Empty component with no members.
+	/// </summary>
+	public class AppStorePurchase : MonoBehaviour { }
+	
+}

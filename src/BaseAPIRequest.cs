@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// base API request.
+/// </summary>
+public class BaseAPIRequest
+{
+	public BaseAPIRequest()
+	{
+	}
+
+}

@@ -1,0 +1,13 @@
+/// <summary>
+/// error data.
+/// </summary>
+public class ErrorData
+{
+	public int code;
+
+	public string[] messages;
+
+	public ErrorData()
+	{
+	}
+}
