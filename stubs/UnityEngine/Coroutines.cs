@@ -1,0 +1,123 @@
+// Stands in for Unity's coroutine scheduler and yield instructions: Coroutine, WaitForSeconds, WaitForEndOfFrame,
+// WaitForFixedUpdate, CustomYieldInstruction, AsyncOperation and the asset-bundle requests. A coroutine runs at once up
+// to its first yield, then is resumed by Engine.Step per what it yielded; a yielded IEnumerator runs nested.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class YieldInstruction { }
+
+	public sealed class Coroutine : YieldInstruction
+	{
+		internal readonly MonoBehaviour owner_;
+		internal readonly IEnumerator routine_;
+		internal readonly string method_name_;
+		readonly Stack<IEnumerator> stack_ = new Stack<IEnumerator>();
+		internal bool done_;
+		object wait_;
+		int wait_frame_;
+		float wait_until_;
+
+		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		{
+			owner_ = owner;
+			routine_ = routine;
+			method_name_ = methodName;
+			stack_.Push(routine);
+		}
+
+		internal void Stop() { done_ = true; stack_.Clear(); wait_ = null; }
+
+		internal bool Ready(bool endOfFrame)
+		{
+			if (wait_ is WaitForEndOfFrame) return endOfFrame;
+			if (endOfFrame) return false;
+			if (Time.frameCount <= wait_frame_ && !(wait_ is Coroutine) && !(wait_ is WWW) && !(wait_ is AsyncOperation)) return false;
+			switch (wait_)
+			{
+				case WaitForSeconds ws: return Time.time >= wait_until_;
+				case Coroutine c: return c.done_;
+				case WWW w: return w.isDone;
+				case AsyncOperation op: return op.isDone;
+				case CustomYieldInstruction cy:
+					try { return !cy.keepWaiting; }
+					catch (Exception e) { Debug.LogException(e, owner_); Stop(); return false; }
+				default: return true;
+			}
+		}
+
+		internal void Advance()
+		{
+			while (!done_)
+			{
+				if (stack_.Count == 0) { done_ = true; return; }
+				IEnumerator top = stack_.Peek();
+				bool moved;
+				try { moved = top.MoveNext(); }
+				catch (Exception e)
+				{
+					Debug.LogException(e, owner_);
+					Stop();
+					return;
+				}
+				if (done_) return;
+				if (!moved) { if (stack_.Count > 0) stack_.Pop(); continue; }
+				object y = top.Current;
+				if (y is IEnumerator nested) { stack_.Push(nested); continue; }
+				wait_ = y;
+				wait_frame_ = Time.frameCount;
+				if (y is WaitForSeconds ws) wait_until_ = Time.time + ws.seconds_;
+				return;
+			}
+		}
+	}
+
+	public sealed class WaitForSeconds : YieldInstruction
+	{
+		internal readonly float seconds_;
+		public WaitForSeconds(float seconds) { seconds_ = seconds; }
+	}
+
+	public sealed class WaitForEndOfFrame : YieldInstruction { }
+	public sealed class WaitForFixedUpdate : YieldInstruction { }
+
+	public abstract class CustomYieldInstruction : IEnumerator
+	{
+		public abstract bool keepWaiting { get; }
+		public object Current { get { return null; } }
+		public bool MoveNext() { return keepWaiting; }
+		public void Reset() { }
+	}
+
+	public class AsyncOperation : YieldInstruction
+	{
+		internal string scene_;
+		internal float progress_;
+		internal bool done_;
+		public bool isDone { get { return done_; } }
+		public float progress { get { return progress_; } }
+		public bool allowSceneActivation { get; set; } = true;
+		public int priority { get; set; }
+	}
+
+	public class AssetBundleRequest : AsyncOperation
+	{
+		internal AssetBundleRequest(Object asset) { this.asset = asset; progress_ = 1f; done_ = true; }
+		public Object asset { get; }
+		public Object[] allAssets { get { return asset != null ? new[] { asset } : new Object[0]; } }
+	}
+
+	public class AssetBundleCreateRequest : AsyncOperation
+	{
+		internal AssetBundleCreateRequest(AssetBundle bundle) { assetBundle = bundle; progress_ = 1f; done_ = true; }
+		public AssetBundle assetBundle { get; }
+	}
+
+	public class ResourceRequest : AsyncOperation
+	{
+		internal ResourceRequest(Object asset) { this.asset = asset; progress_ = 1f; done_ = true; }
+		public Object asset { get; }
+	}
+}

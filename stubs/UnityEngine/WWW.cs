@@ -1,0 +1,247 @@
+// Stands in for Unity's WWW and WWWForm over HttpClient. `file://` URLs and plain local paths read local files; a
+// request for a host named in the setting UNITY_WWW_HOSTS ("host=127.0.0.1:port;...") goes to that loopback address;
+// localhost/127.0.0.1 go as they are; any other host fails at once as on an offline device (error set, no bytes).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+	public class WWW : IDisposable
+	{
+		static readonly HttpClient client_ = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
+
+		string url_;
+		volatile bool done_;
+		string error_;
+		byte[] bytes_;
+		Task task_;
+		Dictionary<string, string> response_headers_ = new Dictionary<string, string>();
+
+		public WWW(string url) { InitWWW(url, null, null); }
+		public WWW(string url, WWWForm form) { Start(url, form?.data, form?.headers); }
+		public WWW(string url, byte[] postData) { Start(url, postData, null); }
+		public WWW(string url, byte[] postData, Dictionary<string, string> headers) { Start(url, postData, headers); }
+
+		///<summary>(Re)starts the request; headers come as name, value, name, value...</summary>
+		public void InitWWW(string url, byte[] postData, string[] iHeaders)
+		{
+			Dictionary<string, string> headers = null;
+			if (iHeaders != null)
+			{
+				headers = new Dictionary<string, string>();
+				for (int i = 0; i + 1 < iHeaders.Length; i += 2) headers[iHeaders[i]] = iHeaders[i + 1];
+			}
+			Start(url, postData, headers);
+		}
+
+		public string url { get { return url_; } }
+		public bool isDone { get { return done_; } }
+		public float progress { get { return done_ ? 1f : 0f; } }
+		public float uploadProgress { get { return done_ ? 1f : 0f; } }
+		public string error { get { return done_ ? error_ : null; } }
+		public byte[] bytes { get { return done_ ? bytes_ ?? new byte[0] : new byte[0]; } }
+		public int bytesDownloaded { get { return bytes.Length; } }
+		public string text
+		{
+			get
+			{
+				byte[] b = bytes;
+				int skip = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
+				return Encoding.UTF8.GetString(b, skip, b.Length - skip);
+			}
+		}
+		public Dictionary<string, string> responseHeaders { get { return response_headers_; } }
+		public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
+		public AssetBundle assetBundle { get { return bytes.Length > 0 ? new AssetBundle() : null; } }
+		public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(bytes); }
+
+		public void Dispose() { }
+
+		public static string EscapeURL(string s) { return EscapeURL(s, Encoding.UTF8); }
+		public static string EscapeURL(string s, Encoding e)
+		{
+			if (s == null) return null;
+			var sb = new StringBuilder();
+			foreach (byte b in e.GetBytes(s))
+			{
+				char c = (char)b;
+				if ((c >= 'a' && c <= 'z') || (c >= 'A' && c <= 'Z') || (c >= '0' && c <= '9') || c == '-' || c == '_' || c == '.' || c == '*') sb.Append(c);
+				else if (c == ' ') sb.Append('+');
+				else sb.Append('%').Append(((int)b).ToString("x2"));
+			}
+			return sb.ToString();
+		}
+		public static string UnEscapeURL(string s) { return s == null ? null : Uri.UnescapeDataString(s.Replace('+', ' ')); }
+		public static string UnEscapeURL(string s, Encoding e) { return UnEscapeURL(s); }
+
+		// --- the request ---
+
+		void Start(string url, byte[] postData, Dictionary<string, string> headers)
+		{
+			url_ = url;
+			done_ = false;
+			error_ = null;
+			bytes_ = null;
+			response_headers_ = new Dictionary<string, string>();
+			string local = LocalPath(url);
+			if (local != null)
+			{
+				try { bytes_ = File.ReadAllBytes(local); }
+				catch (Exception e) when (e is IOException || e is UnauthorizedAccessException) { error_ = "Couldn't open file " + local; }
+				done_ = true;
+				return;
+			}
+			string target = MapUrl(url);
+			if (target == null)
+			{
+				error_ = "Unable to resolve host";
+				done_ = true;
+				return;
+			}
+			var request = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, target);
+			string contentType = "application/x-www-form-urlencoded";
+			if (headers != null)
+				foreach (var h in headers)
+				{
+					if (string.Equals(h.Key, "Content-Type", StringComparison.OrdinalIgnoreCase)) contentType = h.Value;
+					else request.Headers.TryAddWithoutValidation(h.Key, h.Value);
+				}
+			if (postData != null)
+			{
+				request.Content = new ByteArrayContent(postData);
+				request.Content.Headers.TryAddWithoutValidation("Content-Type", contentType);
+			}
+			task_ = Send(request);
+			lock (Engine.requests_) Engine.requests_.Add(this);
+		}
+
+		async Task Send(HttpRequestMessage request)
+		{
+			try
+			{
+				using (HttpResponseMessage response = await client_.SendAsync(request).ConfigureAwait(false))
+				{
+					foreach (var h in response.Headers) response_headers_[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
+					foreach (var h in response.Content.Headers) response_headers_[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
+					response_headers_["STATUS"] = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
+					bytes_ = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+					if ((int)response.StatusCode >= 400) error_ = (int)response.StatusCode + " " + response.ReasonPhrase;
+				}
+			}
+			catch (Exception e) when (e is HttpRequestException || e is TaskCanceledException || e is IOException)
+			{
+				error_ = e is TaskCanceledException ? "Request timeout" : "Cannot connect to destination host";
+				bytes_ = null;
+			}
+			finally { done_ = true; }
+		}
+
+		static string LocalPath(string url)
+		{
+			if (url == null) return null;
+			if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase)) return Uri.UnescapeDataString(url.Substring(7));
+			if (url.IndexOf("://", StringComparison.Ordinal) < 0 && Path.IsPathRooted(url)) return url;
+			return null;
+		}
+
+		///<summary>The address a request really goes to, or null for a host the device cannot reach.</summary>
+		static string MapUrl(string url)
+		{
+			if (!Uri.TryCreate(url, UriKind.Absolute, out Uri uri) || (uri.Scheme != "http" && uri.Scheme != "https")) return null;
+			if (uri.Host == "localhost" || uri.Host == "127.0.0.1") return url;
+			string map = Environment.GetEnvironmentVariable("UNITY_WWW_HOSTS") ?? "";
+			foreach (string entry in map.Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				int eq = entry.IndexOf('=');
+				if (eq <= 0) continue;
+				string host = entry.Substring(0, eq).Trim();
+				if (!string.Equals(host, uri.Host, StringComparison.OrdinalIgnoreCase) && !string.Equals(host, uri.Authority, StringComparison.OrdinalIgnoreCase)) continue;
+				return "http://" + entry.Substring(eq + 1).Trim() + uri.PathAndQuery;
+			}
+			return null;
+		}
+
+		///<summary>Lets the requests in flight finish before a frame, so a frame-counted timeout sees a loopback answer.</summary>
+		internal static void WaitInFlight()
+		{
+			WWW[] pending;
+			lock (Engine.requests_)
+			{
+				Engine.requests_.RemoveAll(w => w.done_);
+				pending = Engine.requests_.ToArray();
+			}
+			foreach (WWW w in pending)
+			{
+				try { w.task_?.Wait(TimeSpan.FromSeconds(30)); } catch (AggregateException) { }
+			}
+		}
+	}
+
+	public sealed class WWWForm
+	{
+		readonly List<KeyValuePair<string, byte[]>> fields_ = new List<KeyValuePair<string, byte[]>>();
+		readonly List<string> file_names_ = new List<string>();
+		readonly List<string> types_ = new List<string>();
+		bool binary_;
+		readonly string boundary_ = "----StandInBoundary" + Guid.NewGuid().ToString("N");
+
+		public void AddField(string fieldName, string value) { AddField(fieldName, value, Encoding.UTF8); }
+		public void AddField(string fieldName, string value, Encoding e) { Add(fieldName, e.GetBytes(value ?? ""), null, null); }
+		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
+		public void AddBinaryData(string fieldName, byte[] contents) { AddBinaryData(fieldName, contents, "file.dat", "application/octet-stream"); }
+		public void AddBinaryData(string fieldName, byte[] contents, string fileName) { AddBinaryData(fieldName, contents, fileName, "application/octet-stream"); }
+		public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
+		{
+			binary_ = true;
+			Add(fieldName, contents, fileName ?? "file.dat", mimeType ?? "application/octet-stream");
+		}
+		void Add(string name, byte[] value, string fileName, string type)
+		{
+			fields_.Add(new KeyValuePair<string, byte[]>(name, value));
+			file_names_.Add(fileName);
+			types_.Add(type);
+		}
+
+		public Dictionary<string, string> headers
+		{
+			get
+			{
+				return new Dictionary<string, string> { { "Content-Type", binary_ ? "multipart/form-data; boundary=\"" + boundary_ + "\"" : "application/x-www-form-urlencoded" } };
+			}
+		}
+
+		public byte[] data
+		{
+			get
+			{
+				var ms = new MemoryStream();
+				if (!binary_)
+				{
+					for (int i = 0; i < fields_.Count; i++)
+					{
+						if (i > 0) ms.WriteByte((byte)'&');
+						Write(ms, WWW.EscapeURL(fields_[i].Key) + "=" + WWW.EscapeURL(Encoding.UTF8.GetString(fields_[i].Value)));
+					}
+					return ms.ToArray();
+				}
+				for (int i = 0; i < fields_.Count; i++)
+				{
+					Write(ms, "--" + boundary_ + "\r\nContent-Disposition: form-data; name=\"" + fields_[i].Key + "\"");
+					if (file_names_[i] != null) Write(ms, "; filename=\"" + file_names_[i] + "\"\r\nContent-Type: " + types_[i]);
+					else Write(ms, "\r\nContent-Type: text/plain; charset=\"utf-8\"");
+					Write(ms, "\r\n\r\n");
+					ms.Write(fields_[i].Value, 0, fields_[i].Value.Length);
+					Write(ms, "\r\n");
+				}
+				Write(ms, "--" + boundary_ + "--\r\n");
+				return ms.ToArray();
+			}
+		}
+
+		static void Write(Stream s, string text) { byte[] b = Encoding.UTF8.GetBytes(text); s.Write(b, 0, b.Length); }
+	}
+}
