@@ -1,5 +1,4 @@
 using System;
-using KopiLua;
 using NLua.Tools;
 using NLuaBinder;
 using ConvertTable = NLuaBinder.ConvertTable;

@@ -4,10 +4,11 @@ using NLuaBinder;
 using NLuaHelper;
 using UnityEngine;
 using Convert = NLuaHelper.UnityClasses.Convert;
-using Utility = NLuaHelper.Utility;
 
 namespace NLuaGlue.CSharp
 {
+  using Utility = NLuaHelper.Utility;
+
   /// <summary>
   /// This class binds the instance methods of NLuaHelper.CSharp.AdvLuaController for Lua. Each
   /// entry point reads its arguments from index 2 onward, clears the stack, calls the method, and

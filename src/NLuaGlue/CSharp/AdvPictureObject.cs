@@ -4,6 +4,7 @@ using UnityEngine;
 using NLuaHelper;
 	namespace NLuaGlue.CSharp
 {
+    using Utility = NLuaHelper.Utility;
     /// <summary>
     /// Exposes a picture object's methods to Lua as the library "CSharp.AdvPictureObject"; every
     /// function expects the bound table as its first argument.

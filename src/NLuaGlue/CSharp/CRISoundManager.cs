@@ -4,6 +4,7 @@ using UnityEngine;
 using NLuaHelper;
 	namespace NLuaGlue.CSharp
 {
+    using Utility = NLuaHelper.Utility;
     /// <summary>
     /// Exposes the sound manager's play, stop and pause calls to Lua as "CSharp.CRISoundManager";
     /// each function needs the bound table as argument 1.

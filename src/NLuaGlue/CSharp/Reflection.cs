@@ -4,6 +4,7 @@ using UnityEngine;
 using NLuaHelper;
 	namespace NLuaGlue.CSharp
 {
+    using Utility = NLuaHelper.Utility;
     /// <summary>
     /// Exposes reflection helpers to Lua as "CSharp.Reflection"; Get, Set and Bind are taken
     /// directly from the helper class instead of wrapped here.

@@ -5,6 +5,7 @@ using UnityEngine;
 using NLuaHelper;
 	namespace NLuaGlue.CSharp
 {
+    using Utility = NLuaHelper.Utility;
     /// <summary>
     /// Exposes "CSharp.SpecialEventLuaEngine" so Lua can hand a table of event functions to the
     /// engine.

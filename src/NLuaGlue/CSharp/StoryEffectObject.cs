@@ -4,6 +4,7 @@ using UnityEngine;
 using NLuaHelper;
 	namespace NLuaGlue.CSharp
 {
+    using Utility = NLuaHelper.Utility;
     /// <summary>
     /// Exposes story effect control to Lua as "CSharp.StoryEffectObject"; every function needs the
     /// bound table as argument 1.

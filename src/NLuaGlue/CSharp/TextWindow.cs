@@ -4,6 +4,7 @@ using UnityEngine;
 using NLuaHelper;
 	namespace NLuaGlue.CSharp
 {
+    using Utility = NLuaHelper.Utility;
     /// <summary>
     /// Exposes the dialogue text window to Lua as "CSharp.TextWindow"; every function needs the
     /// bound table as argument 1.

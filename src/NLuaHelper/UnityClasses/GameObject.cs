@@ -68,7 +68,7 @@ public class GameObject {
     }
     // The type argument is a bound Lua table, which is mapped back to a C# type name through the
     // bind map.
-    NLua.LuaTable table = lua.ToObject(2) as NLua.LuaTable;
+    object table = lua.ToObject(2);
     // This trims any extra arguments and then drops self. The bind table moves to index 1 and sits
     // at -1, where GetTypeNameFromBindTable expects to find the registry map above it.
     lua.SetTop(2);
@@ -114,7 +114,7 @@ public class GameObject {
     if (parent == null) {
       return lua.L_Error("AddComponent() is not static.");
     }
-    NLua.LuaTable table = lua.ToObject(2) as NLua.LuaTable;
+    object table = lua.ToObject(2);
     lua.SetTop(2);
     lua.Remove(1);
 
@@ -144,7 +144,7 @@ public class GameObject {
   /// <summary>
   /// マップに登録された型名を取り出す
   /// </summary>
-  private static string GetTypeNameFromBindTable(NLua.ILuaState lua, NLua.LuaTable table) {
+  private static string GetTypeNameFromBindTable(NLua.ILuaState lua, object table) {
     string ret = null;
     if (table != null) {
       lua.GetField(-1001000, "BindTable");
@@ -152,8 +152,8 @@ public class GameObject {
       // The bind map is at -2 during iteration. Next pops the key and pushes key and value until
       // the map is exhausted.
       while (lua.Next(-2)) {
-        // Equality here is C# reference equality on the objects NLua hands back. Two distinct
-        // objects for the same Lua table do not match.
+        // Equality here is C# reference equality on the objects ToObject hands back, one per Lua
+        // table.
         if (lua.ToObject(-1) == (object)table) {
           // The value is popped so that the key is on top. Breaking out leaves the key and the
           // map, which the Pop(2) below drops.

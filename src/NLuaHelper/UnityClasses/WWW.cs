@@ -96,7 +96,7 @@ namespace NLuaHelper.UnityClasses
 					name = name.Substring(name_index);
 				}
 			
-				if (lua.Load(info, name, chunk_name) == LuaStatus.OK)
+				if (lua.Load(info, name, chunk_name) == ThreadStatus.LUA_OK)
 				{
 					if (use_env)
 					{
