@@ -70,7 +70,7 @@ public static string CallFromGlobal(ILuaState lua, string path, out object[] ret
   }
 }
 
-public static void PushArguments(ILuaState lua, object[] arguments) {
+public static void PushArguments(ILuaState lua, params object[] arguments) {
   for (var i = 0; i < arguments.Length; ++i) {
     Utility.PushObject(lua, arguments[i]);
   }
