@@ -6,7 +6,6 @@ using LitJson;
 using System.Security.Cryptography;
 
 using Academy;
-using GameUI;
 
 namespace API
 {

@@ -4,7 +4,6 @@ using UnityEngine;
 using Academy;
 using Academy.GameData;
 
-using GameUI;
 
 using API;
 

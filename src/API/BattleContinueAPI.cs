@@ -3,7 +3,6 @@ using UnityEngine;
 using Academy;
 using Academy.GameData;
 
-using GameUI;
 
 
 

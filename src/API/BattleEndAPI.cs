@@ -7,7 +7,6 @@ using LitJson;
 using Academy;
 using Academy.GameData;
 
-using GameUI;
 
 using API;
 

@@ -1,6 +1,5 @@
 using API;
 using Academy;
-using Academy.Net;
 using LitJson;
 using System;
 using UnityEngine;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Academy;
-using Academy.Scene;
 using Academy.UI;
 
 namespace API

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using Academy.ResourceManager;
+using static Academy.ResourceManager;
 
 
 namespace API

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using Academy.ResourceManager;
+using static Academy.ResourceManager;
 
 
 namespace API

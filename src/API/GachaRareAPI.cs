@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using Academy;
-using Academy.ResourceManager;
+using static Academy.ResourceManager;
 
 
 namespace API

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using Academy.ResourceManager;
+using static Academy.ResourceManager;
 
 
 namespace API

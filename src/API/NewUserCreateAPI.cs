@@ -5,7 +5,6 @@ using System;
 using UnityEngine;
 using Academy;
 using Academy.CharacterAvatar;
-using Academy.AppLogic;
 
 #pragma warning disable 0414
 #pragma warning disable 0219

@@ -1,7 +1,6 @@
 using UnityEngine;
 using LitJson;
 using Academy;
-using Academy.Net;
 
 namespace API
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using LitJson;
 using Academy;
-using Academy.Net;
 
 namespace API
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using LitJson;
 using Academy.Arcana;
-using Academy.GameSystem;
+using static Academy.GameSystem;
 
 namespace API
 {

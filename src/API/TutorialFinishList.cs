@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using LitJson;
 using Academy;
-using Academy.GameSystem;
+using static Academy.GameSystem;
 using Academy.GameData;
 
 namespace API

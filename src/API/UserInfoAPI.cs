@@ -1,7 +1,7 @@
 using UnityEngine;
 using LitJson;
 using Academy;
-using Academy.GameSystem;
+using static Academy.GameSystem;
 
 
 namespace API

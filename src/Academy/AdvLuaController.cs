@@ -5,11 +5,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
-using Academy.NLuaUtility.Extensions;
-using Academy.NLuaExtension.Extensions;
 using Academy.Story.BaseClass;
 using Story = Academy.Story;
-using CommonDefinitions;
 
 namespace Academy
 {

@@ -1,5 +1,4 @@
 using Academy.GameData;
-using Academy.Master;
 using Academy.Skill;
 using Academy.UI;
 using API;

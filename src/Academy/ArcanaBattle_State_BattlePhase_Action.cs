@@ -1,8 +1,5 @@
 using UnityEngine;
 using GameData = Academy.GameData;
-using GameTextBank = Academy.GameTextBank;
-using Abacus = Academy.Abacus;
-using API = Academy.API;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Academy.Video;
 using Academy.Skill;
 using Academy.UI;
 namespace Academy

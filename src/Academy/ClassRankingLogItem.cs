@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using Academy.UI;
-using API.ClassRankingLogData;
+using static API.ClassRankingLogData;
 
 namespace Academy{
 	namespace ClassRoom{

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Academy.UI;
 using Academy.GameData;
 using Academy.Common;
-using API.ClassRankingLogData;
+using static API.ClassRankingLogData;
 
 namespace Academy{
 	namespace ClassRoom{

@@ -1,5 +1,4 @@
 using UnityEngine;
-using API.Param;
 using Academy.Arcana;
 
 namespace Academy

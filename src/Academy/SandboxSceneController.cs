@@ -5,10 +5,8 @@ using Timer = System.Timers.Timer;
 using ExecuteEvents = UnityEngine.EventSystems.ExecuteEvents;
 
 using Academy;
-using Academy.HundredDaysMission;
 using Academy.ArcanaBattle;
 using Academy.GameData;
-using GameUI;
 
 namespace Academy
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Academy.UI;
-using Colors = Academy.Colors;
 using System.Linq;
 using UnityEngine;
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Academy.Arcana;
-using Academy.Common.GameData;
+using static Academy.Common.GameData;
 using Academy.Common;
 using PathologicalGames;
 using CRI;

@@ -3,7 +3,6 @@ using UnityEngine;
 using Academy.UI;
 using Academy.Summon;
 using Academy.Tutorial;
-using Academy.EditData;
 using Academy.Arcana;
 
 namespace Academy

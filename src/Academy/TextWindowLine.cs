@@ -1,5 +1,4 @@
 using UnityEngine;
-using Academy.Utility;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Academy.UI;
-using Academy.Utility;
 using CRI;
 
 namespace Academy.Answer

@@ -6,7 +6,7 @@ using UnityEngine;
 using Academy.ArcanaBattle;
 using Academy.Battle;
 using Academy.GameData;
-using Academy.Common.GameData;
+using static Academy.Common.GameData;
 using Academy.Common;
 
 namespace Academy.Arcana

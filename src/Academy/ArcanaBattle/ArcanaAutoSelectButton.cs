@@ -5,7 +5,7 @@ using UnityEngine;
 
 using Academy;
 using Academy.Arcana;
-using Academy.ArcanaBattle.ArcanaObject;
+using static Academy.ArcanaBattle.ArcanaObject;
 using Academy.Skill;
 using Academy.UI;
 

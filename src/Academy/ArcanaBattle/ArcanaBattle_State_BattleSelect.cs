@@ -3,7 +3,6 @@ using UnityEngine;
 
 using Academy.Arcana;
 using Academy.UI;
-using GameSystem;
 
 namespace Academy.ArcanaBattle
 {

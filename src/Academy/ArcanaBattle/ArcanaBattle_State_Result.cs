@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Academy;
 using Academy.UI;
 using Academy.GameData;
-using Academy.Common.GameData;
+using static Academy.Common.GameData;
 using API;
 using StateMachine;
 

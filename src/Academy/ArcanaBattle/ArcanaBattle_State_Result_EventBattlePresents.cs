@@ -5,7 +5,7 @@ using Academy.UI;
 using Academy.ArcanaBattle;
 using Academy.GameData;
 using API;
-using Academy.Common.GameData;
+using static Academy.Common.GameData;
 using StateMachine;
 
 namespace Academy.ArcanaBattle

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Effect;
 using Academy.Arcana;
 using System.Collections;
 using System.Collections.Generic;

@@ -7,7 +7,6 @@ using API;
 using Academy.Arcana;
 using Academy.ArcanaBook;
 using Academy.ArcanaBattle;
-using Academy.Calc;
 using Academy.Common;
 using Academy.GameData;
 using Academy.Popup;

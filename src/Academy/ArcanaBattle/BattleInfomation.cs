@@ -1,15 +1,12 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Academy.SkillEffect;
 using Academy.Skill;
 using UnityEngine;
-using Academy.Arcana.Model;
 
 using System.Linq;
 
 using Academy.UI;
-using ModelCore.Extension;
 
 
 namespace Academy.ArcanaBattle

@@ -7,7 +7,6 @@ using Academy;
 using Academy.Arcana;
 using Academy.Common;
 using Academy.Skill;
-using Academy.SkillEffect;
 
 namespace Academy.ArcanaBattle
 {

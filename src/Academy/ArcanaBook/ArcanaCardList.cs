@@ -1,4 +1,3 @@
-using Academy.Common.Grid;
 using UnityEngine;
 
 namespace Academy.ArcanaBook

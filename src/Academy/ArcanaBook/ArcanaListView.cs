@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Academy.UI;
 using Academy.Arcana;
-using Academy.System;
 
 namespace Academy.ArcanaBook
 {

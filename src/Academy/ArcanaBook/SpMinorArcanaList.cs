@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Academy.UI;
 using Academy.Arcana;
-using Academy.System;
-using Academy.Management;
 using Academy.Header;
 using Academy.Launcher;
 

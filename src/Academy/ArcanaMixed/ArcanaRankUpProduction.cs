@@ -1,4 +1,3 @@
-using Academy.Application;
 using Academy.Arcana;
 using Academy.Common;
 using Academy.Summon;

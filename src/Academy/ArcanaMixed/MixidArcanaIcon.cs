@@ -1,4 +1,3 @@
-using Academy.Application;
 using UnityEngine;
 using System.Collections;
 

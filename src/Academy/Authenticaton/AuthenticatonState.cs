@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Academy.Application;
 
 namespace Academy.Authenticaton
 {

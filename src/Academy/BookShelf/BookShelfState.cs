@@ -9,7 +9,7 @@ using Academy.Header;
 using GameTextBank;
 using Academy.UI;
 using Academy.Common;
-using Academy.UI.ButtonTemplate;
+using static Academy.UI.ButtonTemplate;
 using Academy.Launcher;
 using CRI;
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using GameTextBank;
 using Academy.UI;
-using Academy.UI.ButtonTemplate;
+using static Academy.UI.ButtonTemplate;
 
 namespace Academy.BookShelf
 {

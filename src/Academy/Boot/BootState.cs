@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using GameTextBank;
 using Academy.UI;
-using Academy.UI.ButtonTemplate;
+using static Academy.UI.ButtonTemplate;
 using FSM;
 using mBaas;
 using Academy;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Academy.UI;
 using CharacterAvatar = Academy.CharacterAvatar;
-using API = root.API;
 
 namespace Academy.CharacterDetail
 {

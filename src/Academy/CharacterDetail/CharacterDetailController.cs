@@ -1,6 +1,5 @@
 using UnityEngine;
 using Academy.Common;
-using API = root.API;
 
 namespace Academy.CharacterDetail
 {

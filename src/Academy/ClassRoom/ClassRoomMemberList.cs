@@ -5,13 +5,9 @@ namespace Academy.ClassRoom
   using System.Collections.Generic;
   using Academy;
   using API;
-  using GameDataBank;
-  using GameGlobalConstant;
   using GameTextBank;
   using PathologicalGames;
   using System.Linq;
-  using FilterParameter;
-  using MemoryLabel;
   using UI;
   using UnityEngine;
 

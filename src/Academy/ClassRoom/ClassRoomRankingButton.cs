@@ -1,7 +1,6 @@
 namespace Academy.ClassRoom
 {
   using UI;
-  using UI.ExtensionUi;
   using UnityEngine;
   using Academy;
   using GameTextBank;

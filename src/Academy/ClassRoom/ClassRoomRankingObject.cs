@@ -2,10 +2,8 @@ namespace Academy.ClassRoom
 {
   using Academy;
   using Academy.GameData;
-  using GameDataBank;
   using GameTextBank;
   using UI;
-  using UI.ExtensionUi;
   using UnityEngine;
 
   [AddComponentMenu("ClassRoom/ClassRoomRankingObject")]

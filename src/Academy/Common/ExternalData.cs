@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 
        
-using Academy.Encryption;
+using Encryption;
 
 
 namespace Academy.Common

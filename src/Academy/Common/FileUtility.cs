@@ -3,7 +3,7 @@ using UnityEngine;
 
 using System.Linq;
 
-using Academy.Encryption;
+using Encryption;
 
 namespace Academy.Common
 {
@@ -115,7 +115,7 @@ namespace Academy.Common
 					string key	= Academy.GameConfig.ResourceKey.Substring( 0, 16 );
 					string iv	= Academy.GameConfig.ResourceKey.Substring( 16, 16 );
 
-					Academy.Encryption.AES	aes = new Academy.Encryption.AES();
+					Encryption.AES	aes = new Encryption.AES();
 					aes.SetAesKey( key, iv );
 
 					//	データ登録
@@ -157,7 +157,7 @@ namespace Academy.Common
 					string key	= Academy.GameConfig.ResourceKey.Substring( 0, 16 );
 					string iv	= Academy.GameConfig.ResourceKey.Substring( 16, 16 );
 
-					Academy.Encryption.AES	aes = new Academy.Encryption.AES();
+					Encryption.AES	aes = new Encryption.AES();
 					aes.SetAesKey( key, iv );
 
 					byte[] data;

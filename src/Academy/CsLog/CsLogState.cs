@@ -1,4 +1,3 @@
-using API.Common;
 using UnityEngine;
 using FSM;
 using Academy.UI;

@@ -10,7 +10,6 @@ using Academy.Launcher;
 using CRI;
 using Academy.CharacterDetail;
 using Academy.DailyPrint;
-using Arcana;
 
 namespace Academy.Friend
 {

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Academy.Common;
-using Data;
-using DataTables;
 using Academy.UI;
 
 namespace Academy.MyRecord

@@ -3,7 +3,6 @@ using System.Collections;
 using Academy.UI;
 using System.Collections.Generic;
 using Academy.Common;
-using Extensions;
 
 namespace Academy.MyRecord
 {

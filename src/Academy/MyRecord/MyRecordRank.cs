@@ -3,7 +3,6 @@ using Academy.Common;
 using Academy.UI;
 using System;
 using System.Collections.Generic;
-using Extensions;
 
 namespace Academy.MyRecord
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Academy.Common;
-using DataTables;
 using System.Collections.Generic;
 
 namespace Academy.MyRecord
@@ -76,9 +75,9 @@ namespace Academy.MyRecord
             label_.ObjectPlusLabel(record_head[2], record_num.number_list[2].ToString("#,0"), 26, 165);
             // Rates are truncated to two decimals by ToRoundDown before being formatted, so the
             // label never shows a value rounded up.
-            label_.ObjectPlusLabel(record_head[3], Extensions.Utility.ToRoundDown(record_num.number_list[3], 2).ToString("0.00"), 26, 165);
+            label_.ObjectPlusLabel(record_head[3], Utility.ToRoundDown(record_num.number_list[3], 2).ToString("0.00"), 26, 165);
             label_.ObjectPlusLabel(record_head[4], record_num.number_list[4].ToString("#,0"), 26, 165);
-            label_.ObjectPlusLabel(record_head[5], Extensions.Utility.ToRoundDown(record_num.number_list[5], 2).ToString("0.00"), 26, 165);
+            label_.ObjectPlusLabel(record_head[5], Utility.ToRoundDown(record_num.number_list[5], 2).ToString("0.00"), 26, 165);
             label_.ObjectPlusLabel(record_head[6], record_num.number_list[6].ToString("#,0"), 26, 165);
             label_.ObjectPlusLabel(record_head[7], record_num.number_list[7].ToString("#,0"), 26, 165);
             label_.ObjectPlusLabel(record_head[8], record_num.number_list[8].ToString("#,0"), 26, 165);

@@ -8,7 +8,6 @@ using Academy.Common;
 using Academy.Header;
 using Academy.Launcher;
 using Academy.Tutorial;
-using Academy.Debug;
 using API;
 using Academy.DailyDivination;
 

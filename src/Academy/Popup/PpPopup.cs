@@ -2,10 +2,6 @@ using UnityEngine;
 using Academy;
 using Academy.UI;
 using System.Collections.Generic;
-using Common;
-using Academy.Info;
-using Common.Log;
-using Academy.Scenes.User;
 using Academy.Common;
 
 namespace Academy.Popup

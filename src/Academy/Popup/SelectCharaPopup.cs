@@ -2,9 +2,6 @@ using UnityEngine;
 using Academy.UI;
 using Academy;
 using Academy.Common;
-using Academy.Info;
-using Global=Common.Global;
-using Personality;
 
 namespace Academy.Popup
 {

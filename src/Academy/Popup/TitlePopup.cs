@@ -1,8 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Common;
-using Academy.Info;
-using Common.Log;
 using Academy.Common;
 using Academy.UI;
 

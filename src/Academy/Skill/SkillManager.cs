@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 using Academy;
 using Academy.ArcanaBattle;
-using Academy.ArcanaBattle.ArcanaObject;
+using static Academy.ArcanaBattle.ArcanaObject;
 using Academy.Arcana;
 
 namespace Academy.Skill

@@ -5,7 +5,7 @@ using System.Text;
 using UnityEngine;
 using Academy;
 using Academy.Common;
-using Academy.Common.ExternalData;
+using static Academy.Common.ExternalData;
 using Academy.Launcher;
 using Academy.Story;
 using Academy.UI;

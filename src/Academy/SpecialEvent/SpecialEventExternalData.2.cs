@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Globalization;
-using Academy.Common.ExternalData;
+using static Academy.Common.ExternalData;
 
 namespace Academy.SpecialEvent
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace Academy.SpecialEvent
 {
-    using Common.ExternalData;
+    using static Common.ExternalData;
 
     [Serializable()]
     public class Data : ParamBase

@@ -1,6 +1,6 @@
 using System.IO;
 using System.Collections.Generic;
-using Academy.Common.ExternalData;
+using static Academy.Common.ExternalData;
 namespace Academy.Story
 {
     [System.Serializable]

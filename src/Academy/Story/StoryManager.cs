@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 using Academy.Common;
 using Academy.UI;
-using Academy.HttpProtocol;
 
 namespace Academy.Story
 {

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Academy.UI;
 using Academy.Common;
-using GameDataStructuresManage;
 
 namespace Academy.Summon {
 

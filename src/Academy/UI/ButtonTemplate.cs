@@ -1,6 +1,6 @@
 using UnityEngine;
 using Academy;
-using Academy.Sound.SoundNameList;
+using static Academy.Sound.SoundNameList;
 
 namespace Academy.UI{
 	/// <summary>

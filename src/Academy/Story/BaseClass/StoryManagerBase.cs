@@ -3,7 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using ResourceManager;
+using static Academy.ResourceManager;
 using Academy.Common;
 
 namespace Academy.Story.BaseClass

@@ -6,9 +6,9 @@ using LitJson;
 using Academy;
 using Academy.Common;
 using Academy.UI;
-using Academy.API;
+using API;
 using Academy.Story;
-using ResourceManager;
+using static Academy.ResourceManager;
 
 
 namespace Academy.Story.BaseClass
