@@ -4,6 +4,7 @@ namespace Academy
     using System.Collections.Generic;
 
     using LitJson;
+    using UnityEngine;
 
 
     public class EventsReplaceList

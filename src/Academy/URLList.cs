@@ -3,6 +3,7 @@ namespace Academy
     using System.Collections.Generic;
 
     using LitJson;
+    using UnityEngine;
 
 
     public class URLList

@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 using System.IO;
 using System.Collections;
 using System.Collections.Generic;

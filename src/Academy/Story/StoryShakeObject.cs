@@ -62,7 +62,7 @@ namespace Academy.Story
 			// overwritten every frame.
 			last_position_ = trans_.localPosition;
 
-			global::Debug.LogFormat("ShakeStart() name:{3}\n pow_x:{0}, pow_y:{1}, time:{2}", shake_power_.x, shake_power_.y, shake_time_, this.name);
+			Debug.LogFormat("ShakeStart() name:{3}\n pow_x:{0}, pow_y:{1}, time:{2}", shake_power_.x, shake_power_.y, shake_time_, this.name);
 
 			is_shake = true;
 		}
