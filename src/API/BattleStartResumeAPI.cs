@@ -72,7 +72,7 @@ namespace API
 			return this.form.data;
 		}
 		
-		protected override void OnError(API.ErrorData in_error_data)
+		protected override void OnError(ErrorData in_error_data)
 		{
 			base.OnError(in_error_data);
 			
@@ -101,7 +101,7 @@ namespace API
 		}
 	}
 
-	public class BattleStartResumeResponse : API.BaseAPIResponse
+	public class BattleStartResumeResponse : BaseAPIResponse
 	{
 		public string apiName;
 		public BattleStarResumetData response;

@@ -39,7 +39,7 @@ public class BuyAmethystAPI : APIBase<BuyAmethystAPI.PostData, BuyAmethyst>
 		GameSystem.header.SetData(false);
 	}
 
-	protected override void OnError(API.ErrorData in_error_data)
+	protected override void OnError(ErrorData in_error_data)
 	{
 		base.OnError(in_error_data);
 	}

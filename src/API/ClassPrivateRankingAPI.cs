@@ -34,12 +34,12 @@ namespace API
 			base.OnComplete(in_response);
 		}
 		
-		protected override void OnError(API.ErrorData in_error_data)
+		protected override void OnError(ErrorData in_error_data)
 		{
 			base.OnError(in_error_data);
 		}
 
-		public class PostParam : API.BaseAPIRequest
+		public class PostParam : BaseAPIRequest
 		{
 			/// <summary>
 			/// Start position and number of entries requested.

@@ -8,7 +8,7 @@ namespace API
 	/// Calls the same endpoint as ClassClassRankingAPI but without paging fields, parsed as
 	/// ClassRoomInformationData.
 	/// </summary>
-	public class ClassRankingAPI : APIBase<API.BaseAPIRequest, ClassRoomInformationData>
+	public class ClassRankingAPI : APIBase<BaseAPIRequest, ClassRoomInformationData>
 	{
 		public const string RequestPoint = "/class/classRanking";
 		
@@ -35,7 +35,7 @@ namespace API
 			base.OnComplete(in_response);
 		}
 
-		protected override void OnError(API.ErrorData in_error_data)
+		protected override void OnError(ErrorData in_error_data)
 		{
             base.OnError(in_error_data);
         }

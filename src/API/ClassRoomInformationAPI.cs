@@ -4,7 +4,7 @@ using API;
 
 namespace API
 {
-	public class ClassRoomInformationAPI : APIBase<API.BaseAPIRequest, ClassRoomInformationData>
+	public class ClassRoomInformationAPI : APIBase<BaseAPIRequest, ClassRoomInformationData>
 	{
 		/// <summary>
 		/// Loads the player's class room information.
@@ -34,7 +34,7 @@ namespace API
 			base.OnComplete(in_response);
 		}
 
-		protected override void OnError(API.ErrorData in_error_data)
+		protected override void OnError(ErrorData in_error_data)
 		{
 			base.OnError(in_error_data);
 		}

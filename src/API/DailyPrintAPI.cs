@@ -7,7 +7,7 @@ namespace API
 	/// <summary>
 	/// Loads today's print tasks and applies any reward totals to the header.
 	/// </summary>
-	public class DailyPrintAPI : APIBase<API.BaseAPIRequest, DailyPrintDataList>
+	public class DailyPrintAPI : APIBase<BaseAPIRequest, DailyPrintDataList>
 	{
 		public const string	RequestPoint = "/story/todayPrint";			// リクエストポイント
 		
@@ -51,7 +51,7 @@ namespace API
 		/// <summary>
 		/// This override does not call base.OnError, so the base error handling is skipped.
 		/// </summary>
-		protected override void OnError(API.ErrorData in_error_data)
+		protected override void OnError(ErrorData in_error_data)
 		{
         }
 	}

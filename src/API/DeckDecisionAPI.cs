@@ -59,7 +59,7 @@ namespace API
 			return this.form.data;
 		}
 
-		protected override void OnError (API.ErrorData in_error_data)
+		protected override void OnError (ErrorData in_error_data)
 		{
 			base.OnError(in_error_data);
 

@@ -42,7 +42,7 @@ public class DeckDecisionResumeAPI : APIBase<DeckDecisionPost, DeckDecisionResum
 		return this.form.data;
 	}
 	
-	protected override void OnError (API.ErrorData in_error_data)
+	protected override void OnError (ErrorData in_error_data)
 	{
 		base.OnError(in_error_data);
 	}

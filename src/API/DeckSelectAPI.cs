@@ -48,7 +48,7 @@ namespace API
 			return this.form.data;
 		}
 
-		protected override void OnError (API.ErrorData in_error_data)
+		protected override void OnError (ErrorData in_error_data)
 		{
 			base.OnError(in_error_data);
 		}
@@ -69,7 +69,7 @@ namespace API
 	}
 
 	[System.Serializable]
-	public class DeckSelectData : API.BaseAPIResponse
+	public class DeckSelectData : BaseAPIResponse
 	{
 		public API.Deck				deck;
 		public uint					restBeginnerCnt;

@@ -157,7 +157,7 @@ namespace API
 /// ランキング情報取得
 /// </summary>
 [Serializable]
-public class RecodeRankingData : API.BaseAPIResponse
+public class RecodeRankingData : BaseAPIResponse
 {
     /// <summary> 情報更新時間 </summary>
     public string    summaryTime;
@@ -196,7 +196,7 @@ public class RecodeRankingData : API.BaseAPIResponse
 /// 自分のランキング情報取得
 /// </summary>
 [Serializable]
-public class MyRecodeData : API.BaseAPIResponse
+public class MyRecodeData : BaseAPIResponse
 {
     /// <summary> ランキングのID </summary>
     public int      id;
@@ -342,7 +342,7 @@ public class BattleFriendData
 /// ユーザー情報取得
 /// </summary>
 [Serializable]
-public class UserInfoDataList : API.BaseAPIResponse
+public class UserInfoDataList : BaseAPIResponse
 {
     /// <summary> アクティブバッジ </summary>
     public int battleBadge;

@@ -50,7 +50,7 @@ namespace API
             base.OnError(in_error_data);
         }
 
-        public class PostParam : API.BaseAPIRequest
+        public class PostParam : BaseAPIRequest
         {
             /// <summary>
             /// Where the page starts in the ranking.

@@ -76,7 +76,7 @@ namespace API
 			// Only the daily fortune is taken from the response; it is stored only when present.
 			if (data.today_fortune != null)
 			{
-				GameData.DailyFortuneData fortune_data = new GameData.DailyFortuneData();
+				Academy.GameData.DailyFortuneData fortune_data = new Academy.GameData.DailyFortuneData();
 				// The id, position and rewardRank fields are cast to int when stored.
 				fortune_data.id = (int)data.today_fortune.id;
 				fortune_data.number = data.today_fortune.number;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Academy.GameData;
 
 namespace Academy
 {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using CRI;
+using Academy.GameData;
 
 namespace Academy
 {

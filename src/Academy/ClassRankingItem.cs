@@ -147,7 +147,7 @@ namespace Academy{
 			/// gives 2.5.
 			/// </summary>
 			private void ShowRankingWholeRate(){
-				float rate = Academy.Utility.ToRoundUp(((float)this.item_data_.dispRank / (float)this.item_data_.maxRank) * 100.0f, 2);
+				float rate = Utility.ToRoundUp(((float)this.item_data_.dispRank / (float)this.item_data_.maxRank) * 100.0f, 2);
 				// The NGUI colour tag wraps the number and [-] closes it.
 				this.whole_rate_.text = "[320000]" + rate.ToString() + "[-]";
 			}

@@ -88,7 +88,7 @@ namespace Academy{
             {
                 // The panel stays invisible (alpha 0 from OpenList) until the parchment texture is
                 // applied, and only then is the list requested.
-                yield return StartCoroutine(trxture_set_.LoadTexture(Other.TextureList.GetFileName("PARCHMENT_00"), (p)=>
+                yield return StartCoroutine(trxture_set_.LoadTexture(TextureList.GetFileName("PARCHMENT_00"), (p)=>
                 {
                     p.Apply();
                 }));

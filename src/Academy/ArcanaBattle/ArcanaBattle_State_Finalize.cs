@@ -41,7 +41,7 @@ namespace Academy.ArcanaBattle
             }
             // 更新 XPとか
 
-            Academy.API.GetUserInfoAPI api = new Academy.API.GetUserInfoAPI(controller_);
+            API.GetUserInfoAPI api = new API.GetUserInfoAPI(controller_);
             yield return controller_.StartCoroutine(api.RequestToPost());
 
             // 必要な情報を残しておく
@@ -132,8 +132,8 @@ namespace Academy.ArcanaBattle
                 {
                     for(int i = 0; i < cnt.count; i++)
                     {
-                        Academy.API.CSLogAPI api = new Academy.API.CSLogAPI(controller_);
-                        Academy.API.CSLogPostData param = new Academy.API.CSLogPostData();
+                        API.CSLogAPI api = new API.CSLogAPI(controller_);
+                        API.CSLogPostData param = new API.CSLogPostData();
                         param.csLogType = 66;
                         param.param = cnt.id;
                         api.SetPostParam(param);

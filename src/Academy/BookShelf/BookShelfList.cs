@@ -308,7 +308,7 @@ namespace Academy.BookShelf
         private void LatestReadButton(int flag)
         {
             latest_read_button_.SetDelegate(null);
-			StoryManager.SetStoryNumber(latest_chapter_num_, latest_story_num_);
+			Story.StoryManager.SetStoryNumber(latest_chapter_num_, latest_story_num_);
 			GameSystem.scene_manager.NextScene((int)SceneManager.Kind.kSTORY);
         }
 

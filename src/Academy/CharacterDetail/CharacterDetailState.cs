@@ -7,6 +7,7 @@ using FSM;
 using Academy.CharacterMakeing;
 using Academy.CharacterDetail;
 using Academy.Launcher;
+using Academy.Popup;
 
 namespace Academy.CharacterDetail{
 

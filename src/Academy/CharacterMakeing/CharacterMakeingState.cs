@@ -814,7 +814,7 @@ namespace Academy.CharacterMakeing
 				RequestStop();
 			}
 			
-			protected override void RequestSuccess (API.BaseAPIResponse in_response)
+			protected override void RequestSuccess (BaseAPIResponse in_response)
 			{
 				base.RequestSuccess (in_response);
 
@@ -842,7 +842,7 @@ namespace Academy.CharacterMakeing
 				state_machine.SetState<OptionLoadState>();
 			}
 			
-			protected override void RequestFailure (API.BaseAPIResponse in_response)
+			protected override void RequestFailure (BaseAPIResponse in_response)
 			{
 				base.RequestFailure (in_response);
 				
@@ -966,13 +966,13 @@ namespace Academy.CharacterMakeing
 			{
 			}
 			
-			protected override void RequestSuccess (API.BaseAPIResponse in_response)
+			protected override void RequestSuccess (BaseAPIResponse in_response)
 			{
 				base.RequestSuccess (in_response);
 				state_machine.SetState<CreateUserConnectionState>();
 			}
 			
-			protected override void RequestFailure (API.BaseAPIResponse in_response)
+			protected override void RequestFailure (BaseAPIResponse in_response)
 			{
 				base.RequestFailure (in_response);
 				
@@ -1006,7 +1006,7 @@ namespace Academy.CharacterMakeing
 			{
 			}
 			
-			protected override void RequestSuccess (API.BaseAPIResponse in_response)
+			protected override void RequestSuccess (BaseAPIResponse in_response)
 			{
 				base.RequestSuccess (in_response);
 				
@@ -1015,7 +1015,7 @@ namespace Academy.CharacterMakeing
 				state_machine.SetState<GatewayNativeSessionCreateConnectionState>();
 			}
 			
-			protected override void RequestFailure (API.BaseAPIResponse in_response)
+			protected override void RequestFailure (BaseAPIResponse in_response)
 			{
 				base.RequestFailure (in_response);
 				state_machine.owner.controller_.ClearStoryData(in_response.code);
@@ -1324,14 +1324,14 @@ namespace Academy.CharacterMakeing
 				RequestStop();
 			}
 			
-			protected override void RequestSuccess (API.BaseAPIResponse in_response)
+			protected override void RequestSuccess (BaseAPIResponse in_response)
 			{
 				base.RequestSuccess (in_response);
 				GameSystem.scene_manager.ActiveLoadingIcon(false);
 				state_machine.SetState<EndState>();
 			}
 			
-			protected override void RequestFailure (API.BaseAPIResponse in_response)
+			protected override void RequestFailure (BaseAPIResponse in_response)
 			{
 				// Registration failure is not fatal. The flow still moves on to EndState.
 				base.RequestFailure (in_response);
@@ -1358,7 +1358,7 @@ namespace Academy.CharacterMakeing
 				RequestStop();
 			}
 			
-			protected override void RequestSuccess (API.BaseAPIResponse in_response)
+			protected override void RequestSuccess (BaseAPIResponse in_response)
 			{
 				base.RequestSuccess (in_response);
 
@@ -1366,7 +1366,7 @@ namespace Academy.CharacterMakeing
 				state_machine.SetState<NcmbRegistConnectionState>();
 			}
 			
-			protected override void RequestFailure (API.BaseAPIResponse in_response)
+			protected override void RequestFailure (BaseAPIResponse in_response)
 			{
 				base.RequestFailure (in_response);
 				
@@ -1460,14 +1460,14 @@ namespace Academy.CharacterMakeing
 			{
 			}
 			
-			protected override void RequestSuccess (API.BaseAPIResponse in_response)
+			protected override void RequestSuccess (BaseAPIResponse in_response)
 			{
 				base.RequestSuccess (in_response);
 				GameSystem.scene_manager.ActiveLoadingIcon(false);
 				state_machine.SetState<EndState>();
 			}
 			
-			protected override void RequestFailure (API.BaseAPIResponse in_response)
+			protected override void RequestFailure (BaseAPIResponse in_response)
 			{
 				base.RequestFailure (in_response);
 				GameSystem.scene_manager.ActiveLoadingIcon(false);

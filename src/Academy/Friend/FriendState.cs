@@ -129,7 +129,7 @@ namespace Academy.Friend
 			     *  @param    API.BaseAPIResponse in_response
 			     *  @return   
 			    ***************************************************************************/
-			protected	override	void	RequestSuccess(API.BaseAPIResponse in_response)
+			protected	override	void	RequestSuccess(BaseAPIResponse in_response)
 			{
 				base.RequestSuccess(in_response);
 
@@ -191,7 +191,7 @@ namespace Academy.Friend
 			     *  @param    API.BaseAPIResponse in_response
 			     *  @return   
 			    ***************************************************************************/
-			protected	override	void	RequestFailure(API.BaseAPIResponse in_response)
+			protected	override	void	RequestFailure(BaseAPIResponse in_response)
 			{
 				base.RequestFailure(in_response);
 
@@ -306,7 +306,7 @@ namespace Academy.Friend
 			     *  @param    
 			     *  @return   
 			    ***************************************************************************/
-			protected	override	void	RequestSuccess(API.BaseAPIResponse in_response)
+			protected	override	void	RequestSuccess(BaseAPIResponse in_response)
 			{
 				base.RequestSuccess(in_response);
 
@@ -330,7 +330,7 @@ namespace Academy.Friend
 			     *  @param    API.BaseAPIResponse in_response
 			     *  @return   
 			    ***************************************************************************/
-			protected	override	void	RequestFailure(API.BaseAPIResponse in_response)
+			protected	override	void	RequestFailure(BaseAPIResponse in_response)
 			{
 				base.RequestFailure(in_response);
 
@@ -419,7 +419,7 @@ namespace Academy.Friend
 			     *  @param    
 			     *  @return   
 			    ***************************************************************************/
-			protected	override	void	RequestSuccess(API.BaseAPIResponse in_response)
+			protected	override	void	RequestSuccess(BaseAPIResponse in_response)
 			{
 				base.RequestSuccess(in_response);
 
@@ -478,7 +478,7 @@ namespace Academy.Friend
 			     *  @param    API.BaseAPIResponse in_response
 			     *  @return   
 			    ***************************************************************************/
-			protected	override	void	RequestFailure(API.BaseAPIResponse in_response)
+			protected	override	void	RequestFailure(BaseAPIResponse in_response)
 			{
 				base.RequestFailure(in_response);
 
@@ -808,7 +808,7 @@ namespace Academy.Friend
 			/// 通信が成功した時に実行する.
 			/// </summary>
 			/// <param name="in_response">API取得した時の構造体.</param>
-			protected	override	void	RequestSuccess(API.BaseAPIResponse in_response)
+			protected	override	void	RequestSuccess(BaseAPIResponse in_response)
 			{
 				base.RequestSuccess(in_response);
 
@@ -869,7 +869,7 @@ namespace Academy.Friend
 			/// 通信が失敗した時に呼ばれる.
 			/// </summary>
 			/// <param name="in_response">エラー時に取得した構造体.</param>
-			protected	override	void	RequestFailure(API.BaseAPIResponse in_response)
+			protected	override	void	RequestFailure(BaseAPIResponse in_response)
 			{
 				base.RequestFailure(in_response);
 
@@ -1040,7 +1040,7 @@ namespace Academy.Friend
 			/// 通信が成功した時に実行.
 			/// </summary>
 			/// <param name="in_response">API取得した時の構造体.</param>
-			protected	override	void	RequestSuccess(API.BaseAPIResponse in_response)
+			protected	override	void	RequestSuccess(BaseAPIResponse in_response)
 			{
 				base.RequestSuccess(in_response);
 
@@ -1075,7 +1075,7 @@ namespace Academy.Friend
 			/// 通信が失敗した時に呼ばれる.
 			/// </summary>
 			/// <param name="in_response">API取得した時の構造体.</param>
-			protected	override	void	RequestFailure(API.BaseAPIResponse in_response)
+			protected	override	void	RequestFailure(BaseAPIResponse in_response)
 			{
 				base.RequestFailure(in_response);
 
@@ -1178,7 +1178,7 @@ namespace Academy.Friend
 			     *  @param    API.BaseAPIResponse in_response
 			     *  @return   
 			    ***************************************************************************/
-			protected	override	void	RequestSuccess(API.BaseAPIResponse in_response)
+			protected	override	void	RequestSuccess(BaseAPIResponse in_response)
 			{
 				base.RequestSuccess(in_response);
 
@@ -1215,7 +1215,7 @@ namespace Academy.Friend
 			     *  @param    API.BaseAPIResponse in_response
 			     *  @return   
 			    ***************************************************************************/
-			protected	override	void	RequestFailure(API.BaseAPIResponse in_response)
+			protected	override	void	RequestFailure(BaseAPIResponse in_response)
 			{
 				base.RequestFailure(in_response);
 
@@ -1302,7 +1302,7 @@ namespace Academy.Friend
 			     *  @param    API.BaseAPIResponse in_response
 			     *  @return   
 			    ***************************************************************************/
-			protected	override	void	RequestSuccess(API.BaseAPIResponse in_response)
+			protected	override	void	RequestSuccess(BaseAPIResponse in_response)
 			{
 				base.RequestSuccess(in_response);
 
@@ -1334,7 +1334,7 @@ namespace Academy.Friend
 			     *  @param    API.BaseAPIResponse in_response
 			     *  @return   
 			    ***************************************************************************/
-			protected	override	void	RequestFailure(API.BaseAPIResponse in_response)
+			protected	override	void	RequestFailure(BaseAPIResponse in_response)
 			{
 				base.RequestFailure(in_response);
 
@@ -1708,7 +1708,7 @@ namespace Academy.Friend
 			/// 通信が成功した時に実行する.
 			/// </summary>
 			/// <param name="in_response">API取得した時の構造体.</param>
-			protected	override	void	RequestSuccess(API.BaseAPIResponse in_response)
+			protected	override	void	RequestSuccess(BaseAPIResponse in_response)
 			{
 				base.RequestSuccess(in_response);
 
@@ -1759,7 +1759,7 @@ namespace Academy.Friend
 			/// 通信が失敗した時に呼ばれる.
 			/// </summary>
 			/// <param name="in_response">API取得した時の構造体.</param>
-			protected	override	void	RequestFailure(API.BaseAPIResponse in_response)
+			protected	override	void	RequestFailure(BaseAPIResponse in_response)
 			{
 				base.RequestFailure(in_response);
 

@@ -354,7 +354,7 @@ namespace Academy.MyRoom
 				if( AppGameData.temporary.ranking_log_data != null ){
 
 					//クラスチェンジの判定
-					state_machine.owner.my_room.myroom_manager_.reward_popup_.OpenStart( Academy.MyRoom.RewardPopup.RewardType.ClassChange, AppGameData.temporary.ranking_log_data );
+					state_machine.owner.my_room.myroom_manager_.reward_popup_.OpenStart( Academy.RewardPopup.RewardType.ClassChange, AppGameData.temporary.ranking_log_data );
 					//終わるまで待つ
 					while( state_machine.owner.my_room.myroom_manager_.reward_popup_.IsOpen() == true ){
 						yield return null;
@@ -362,7 +362,7 @@ namespace Academy.MyRoom
 
 					//ランクアップ報酬の判定
 					if( AppGameData.temporary.ranking_log_data.classRankPresent > 0 || AppGameData.temporary.ranking_log_data.privateRankPresent > 0 ){
-						state_machine.owner.my_room.myroom_manager_.reward_popup_.OpenStart( Academy.MyRoom.RewardPopup.RewardType.Rank, AppGameData.temporary.ranking_log_data );
+						state_machine.owner.my_room.myroom_manager_.reward_popup_.OpenStart( Academy.RewardPopup.RewardType.Rank, AppGameData.temporary.ranking_log_data );
 						//終わるまで待つ
 						while( state_machine.owner.my_room.myroom_manager_.reward_popup_.IsOpen() == true ){
 							yield return null;

@@ -211,7 +211,7 @@ namespace Academy.RecordRanking
             /// 成功コールバック.
             /// </summary>
             /// <param name="in_response">成功情報.</param>
-            protected override void RequestSuccess( API.BaseAPIResponse in_response )
+            protected override void RequestSuccess( BaseAPIResponse in_response )
             {
                 base.RequestSuccess( in_response );
 
@@ -246,7 +246,7 @@ namespace Academy.RecordRanking
             /// 失敗コールバック.
             /// </summary>
             /// <param name="in_response">失敗情報.</param>
-            protected override void RequestFailure( API.BaseAPIResponse in_response )
+            protected override void RequestFailure( BaseAPIResponse in_response )
             {
                 base.RequestFailure( in_response );
 

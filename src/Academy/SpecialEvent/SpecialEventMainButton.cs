@@ -195,9 +195,9 @@ namespace Academy.SpecialEvent
         private void OnVoteSubButton(int f)
         {
             // 投票ボタンサブ
-            var url = API.URLList.GetUrl("OfficialEventVote");
+            var url = URLList.GetUrl("OfficialEventVote");
             // The URL's view type decides between the external browser and the in-game webview.
-            if (url.GetViewType() == API.URL.ViewType.Browser)
+            if (url.GetViewType() == URL.ViewType.Browser)
                 UnityEngine.Application.OpenURL(url.GetURL());
             else
                 controller_.CreateWebview(url.GetURL());

@@ -1352,7 +1352,7 @@ namespace Academy.SpecialEvent
                 if (error != null)
                 {
                     Debug.LogError(error);
-                    Academy.API.ErrorCodeList.ErrorCodePopup(-1, 550, null, OnCloseStore);
+                    API.ErrorCodeList.ErrorCodePopup(-1, 550, null, OnCloseStore);
                 }
             }
 

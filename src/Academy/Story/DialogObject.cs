@@ -1,6 +1,7 @@
 using UnityEngine;
 using Academy;
 using Academy.UI;
+using Academy.Popup;
 
 namespace Academy.Story
 {

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Academy.UI;
 using API;
+using Academy.Popup;
 
 namespace Academy.Story
 {

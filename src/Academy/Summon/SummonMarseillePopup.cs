@@ -378,7 +378,7 @@ namespace Academy.Summon {
 			// API通信終了まで待機させます。
 			GameSystem.button_controller.NextLayer();
 			yield return StartCoroutine(manager_.summon_arcana_data.SummonApi(
-				this, GameData.SummonType.Normal, 1, -1));
+				this, Common.GameData.SummonType.Normal, 1, -1));
 			GameSystem.button_controller.BackLayer();
 
 			API.RareGachaData summon_data = manager_.summon_arcana_data.GetApiSummonData();
@@ -395,7 +395,7 @@ namespace Academy.Summon {
 			GameSystem.user.item_data.summon_ticket = 0;
 
 			// 受け取ったデータ等を渡して　演出を行う場所に行かせるスクリプト側にはリストの結果が入る
-			manager_.summon_effect_view.SummonStart(summon_data, GameData.SummonType.Normal);
+			manager_.summon_effect_view.SummonStart(summon_data, Common.GameData.SummonType.Normal);
 
 			// スタートを押した時の処理
 			manager_.summon_type_select.TypeSelectActive(false);
@@ -408,7 +408,7 @@ namespace Academy.Summon {
 			// API通信終了まで待機させます。
 			GameSystem.button_controller.NextLayer();
 			yield return StartCoroutine(manager_.summon_arcana_data.SummonApi(
-				this, GameData.SummonType.Accounting, num, gacha_list_data_.id));
+				this, Common.GameData.SummonType.Accounting, num, gacha_list_data_.id));
 			GameSystem.button_controller.BackLayer();
 			
 			API.RareGachaData summon_data = manager_.summon_arcana_data.GetApiSummonData();
@@ -420,7 +420,7 @@ namespace Academy.Summon {
 			}
 
 			// 受け取ったデータ等を渡して　演出を行う場所に行かせるスクリプト側にはリストの結果が入る
-			manager_.summon_effect_view.SummonStart(summon_data, GameData.SummonType.Accounting);
+			manager_.summon_effect_view.SummonStart(summon_data, Common.GameData.SummonType.Accounting);
 		}
 		
 		// アルテミス召喚召喚で行うAPIの設定
@@ -431,7 +431,7 @@ namespace Academy.Summon {
 			// API通信終了まで待機させます。
 			GameSystem.button_controller.NextLayer();
 			yield return StartCoroutine(manager_.summon_arcana_data.SummonApi(
-				this, GameData.SummonType.Artemis, 1, -1));
+				this, Common.GameData.SummonType.Artemis, 1, -1));
 			GameSystem.button_controller.BackLayer();
 			
 			API.RareGachaData summon_data = manager_.summon_arcana_data.GetApiSummonData();
@@ -444,7 +444,7 @@ namespace Academy.Summon {
 			}
 			
 			// 受け取ったデータ等を渡して　演出を行う場所に行かせるスクリプト側にはリストの結果が入る
-			manager_.summon_effect_view.SummonStart(summon_data, GameData.SummonType.Artemis);
+			manager_.summon_effect_view.SummonStart(summon_data, Common.GameData.SummonType.Artemis);
 		}
 		
 		// 紫水晶が足りないときの最後のボタン

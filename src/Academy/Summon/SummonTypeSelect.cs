@@ -8,6 +8,7 @@ using System.Linq;
 using API;
 using Academy.UI;
 using Academy.Common;
+using Academy.Popup;
 
 namespace Academy.Summon
 {

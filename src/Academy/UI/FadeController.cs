@@ -75,7 +75,7 @@ public class FadeController : MonoBehaviour {
 			color = Color.black;
 		}
 
-		FunctionButtonController button_controller = GameSystem.button_controller;
+		ButtonController button_controller = GameSystem.button_controller;
 		// Locks buttons for the fade. Only a fade-in ending with button_free false releases them,
 		// and fading out never does.
 		button_controller.NextLayer();
@@ -120,7 +120,7 @@ public class FadeController : MonoBehaviour {
 			color = Color.black;
 		}
 
-		FunctionButtonController button_controller = GameSystem.button_controller;
+		ButtonController button_controller = GameSystem.button_controller;
 		button_controller.NextLayer();
 
 		fade_state_ = FadeState.fadeIn;
