@@ -356,7 +356,7 @@ namespace Academy
                     URL url = URLList.GetUrl("UseRule");
                     string url_string = url.GetURL();
 
-                    if(url.GetViewType() == URL.ViewType.WebView) {
+                    if(url.GetViewType() == URL.ViewType.Webview) {
 
                         state_machine.owner.CreateWebview(url_string, () => {
 
@@ -1230,7 +1230,7 @@ namespace Academy
                     URL url = URLList.GetUrl("BRIDGE_Registration");
                     string url_string = url.GetURL();
 
-                    if(url.GetViewType() == URL.ViewType.WebView) {
+                    if(url.GetViewType() == URL.ViewType.Webview) {
 
                         state_machine.owner.CreateWebview(url_string, () => {
                             state_machine.owner.DeleteWebview();

@@ -1423,7 +1423,7 @@ namespace Academy.ClassRoom {
 				// Rules marked for the web view open inside the app and return to the class detail
 				// on close. Any other type opens the external browser, and the state stays here
 				// with the layer pushed above.
-				if( (int)l_url.GetViewType() == ( int )URL.ViewType.WebView ) {
+				if( (int)l_url.GetViewType() == ( int )URL.ViewType.Webview ) {
 					this.state_machine.owner.CreateWebview( url, () => {
 						this.state_machine.owner.DeleteWebview();
 						GameSystem.button_controller.BackLayer();

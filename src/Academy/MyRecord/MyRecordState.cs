@@ -351,12 +351,12 @@ namespace Academy.MyRecord
 
 				string target_url = url_info.GetURL();
 
-				URLList.ViewType type = url_info.GetViewType();
+				URL.ViewType type = url_info.GetViewType();
 
 				// The URL opens either in the in-app webview or in the external browser. The
 				// button layer is released when the webview closes, or right away after handing
 				// off to the browser.
-				if ( type == URLList.ViewType.WebView )
+				if ( type == URL.ViewType.Webview )
 				{
 					state_machine.owner.CreateWebview( target_url, ()=>
 					{

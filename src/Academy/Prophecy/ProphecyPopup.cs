@@ -9,6 +9,7 @@ using Academy.Header;
 using Academy.Story;
 using Academy.Arcana;
 using Academy.Tutorial;
+using FriendAnswerData = Academy.GameData.FriendAnswerData;
 
 
 namespace Academy.Prophecy
