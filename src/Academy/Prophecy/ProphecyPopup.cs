@@ -2,14 +2,14 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Academy.GameData;
-using Academy.API;
-using Academy.Http;
+using API;
 using Academy.UI;
 using Academy.Common;
 using Academy.Header;
 using Academy.Story;
 using Academy.Arcana;
 using Academy.Tutorial;
+using FriendAnswerData = Academy.GameData.FriendAnswerData;
 
 
 namespace Academy.Prophecy
