@@ -271,7 +271,7 @@ namespace API
 
 			//メンテナンス中にメンテ画面以外に時はエラーにする
 			if( AppGameData.temporary.is_maintenance &&
-				(GameSystem.scene_manager.current_scene_id != (int)AcademyDefine.SCENE_ID.MAINTENANCE) )
+				(GameSystem.scene_manager.current_scene_id != (int)Academy.Common.SceneName.Boot) )
 			{
 				data.code = (int)AcademyDefine.ERROR_CODE.IN_MAINTENANCE;
 			}

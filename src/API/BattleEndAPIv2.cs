@@ -164,7 +164,7 @@ namespace API
                 time -= Time.deltaTime;
             }
 
-            GameSystem.scene_manager.NextScene(SceneManager.SceneType.Home);
+            GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.MyRoom);
         }
 
         IEnumerator RetryProc(int ErrCode)

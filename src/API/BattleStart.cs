@@ -183,9 +183,10 @@ namespace API
             AppGameData.temporary.arcana_battle_container.is_none_resume = true;
 
             ArcanaBattleContainer.BattleEnvironment battle_environment = new ArcanaBattleContainer.BattleEnvironment();
-            if (GameSystem.scene_manager.current_scene_id == SceneManager.SceneType.Pickup)
+            if (GameSystem.scene_manager.current_scene_id == (int)SceneName.Prophecy)
             {
-                battle_environment.return_point = SceneManager.SceneType.Pickup;
+                // ArcanaBattle_State_Finalize reads return point 3 as "back to Prophecy".
+                battle_environment.return_point = 3;
             }
 
             if (data.playerSkills != null)

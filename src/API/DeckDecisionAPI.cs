@@ -132,7 +132,7 @@ namespace API
 				
 			}
 
-			Academy.GameSystem.scene_manager.NextScene(Academy.SceneManage.SceneName.TOP);
+			Academy.GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.MyRoom);
 		}
 
 		private IEnumerator RetryProc(int ErrCode)

@@ -383,7 +383,7 @@ namespace API
 			// The scene change is delayed only while the fade has not yet reached full opacity, so
 			// a screen that is already black switches at once.
 			bool is_delay = GameSystem.fade_controller.FadeAlpha() != 1.0f;
-			GameSystem.scene_manager.NextScene(Academy.Scene.SceneParam.SceneType.kTitle, is_delay);
+			GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Title, is_delay);
 		}
 	}
 }

@@ -386,7 +386,7 @@ namespace Academy
 			//	エラーポップがホームに飛ばすようにする
 			private void ErrorPopButton(int flag)
 			{
-				GameSystem.scene_manager.NextScene( SceneController.Scenes.ROOM );
+				GameSystem.scene_manager.NextScene( (int)Academy.Common.SceneName.MyRoom );
 			}
 
 			//	セーブデータからの読み込み

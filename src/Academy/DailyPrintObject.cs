@@ -712,7 +712,7 @@ namespace Academy
 				recovery_button_.OutLayer();
 				// A (-1, -1) last-book entry is stored before switching to the bookshelf scene.
 				AppGameData.temporary.last_select_book_data_ = new TemporaryLastBookData(-1, -1);
-				GameSystem.scene_manager.NextScene(Scene.bookshelf);
+				GameSystem.scene_manager.NextScene((int)SceneName.BookShelf);
 				GameSystem.fade_controller.BackOff(FadeController.BackType.kBlack);
 			}
 

@@ -105,7 +105,7 @@ namespace Academy {
 
 		private void InitializeMascotParamsByMyRoom(MascotParams mascot) {
 			// 現在のシーンがマイルームじゃなかったら速攻で終わらせる
-			if (GameSystem.scene_manager.current_scene_id != (int)GameSystem.SceneID.MyRoom) {
+			if (GameSystem.scene_manager.current_scene_id != (int)Academy.Common.SceneName.MyRoom) {
 				return;
 			}
 

@@ -453,7 +453,7 @@ namespace Academy
 					// web view will follow.
 					GameSystem.button_controller.BackLayer();					//レイヤを戻す
 					AppGameData.temporary.current_event_banner_index_ = flag;	//現在のバナーインデックスを記憶する
-					GameSystem.scene_manager.NextScene(Definition.SceneList.kEventBanner);	//チャプターイベント画面へ遷移
+					GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.SpecialEvent);	//チャプターイベント画面へ遷移
 					return;
 				}
 

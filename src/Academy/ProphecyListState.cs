@@ -57,8 +57,8 @@ namespace Academy {
 					// A non-null prediction means there are results to show: the current scene is
 					// set to the daily print so that the next scene returns there.
 					if(AppGameData.temporary.prediction_answer_data.prediction != null) {
-						GameSystem.scene_manager.current_scene_id = Academy.Common.SceneID.kDailyPrint;
-						GameSystem.scene_manager.NextScene(Academy.Common.SceneID.kNew);
+						GameSystem.scene_manager.current_scene_id = (int)Academy.Common.SceneName.ProphecyList;
+						GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Answer);
 					} else {
 						GameSystem.fade_controller.BackOn(UI.FadeController.BackType.kBlack, 0, 299, 0.7f, 0);
 						// No prediction data: an error popup is shown and the screen falls back to

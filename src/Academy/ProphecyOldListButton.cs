@@ -74,7 +74,7 @@ namespace Academy
 			{
 				// The scene change is requested before the shared data is filled in, so the detail
 				// scene must not read it in the same call.
-				GameSystem.scene_manager.NextScene(Academy.Common.SceneID.kProphecyDetail);
+				GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Prophecy);
 				prophecy_data_.answer_list_type = 2;
 				// The detail screen reads this shared reference, not a copy, so later edits to
 				// prophecy_data_ are visible there.

@@ -92,7 +92,7 @@ namespace Academy
 
 			public override void Click()
 			{
-				GameSystem.scene_manager.NextScene(Academy.Common.SceneID.kProphecyDetail);
+				GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Prophecy);
 				// Type 1 tells the detail screen this quiz is still awaiting answers.
 				prophecy_data_.answer_list_type = 1;
 				AppGameData.temporary.select_prophecy_data = prophecy_data_;

@@ -236,7 +236,7 @@ namespace Academy
 						}
 						else//ホームに戻る
 						{
-							GameSystem.scene_manager.NextScene(SceneManager.SceneNumber.kHOME);
+							GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.MyRoom);
 						}
 						return;
 					};

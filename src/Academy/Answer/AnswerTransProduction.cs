@@ -422,7 +422,7 @@ namespace Academy.Answer
 		//----------------------------------
 		private void TransBattleStartButton()
 		{
-			GameSystem.scene_manager.NextScene (SceneID.Answer_Battle);
+			GameSystem.scene_manager.NextScene ((int)Academy.Common.SceneName.ArcanaBattle);
 		}
 		
 		//----------------------------------

@@ -42,7 +42,7 @@ namespace Academy.ArcanaBattle
 				// The scene change waits until finalization of the previous battle is done.
 				while( AppGameData.temporary.arcana_battle_container.is_finalize ){ yield return new WaitForEndOfFrame(); }
 				AppGameData.temporary.arcana_battle_container.is_restart = false;
-				GameSystem.scene_manager.NextScene( SceneId.kBattle );
+				GameSystem.scene_manager.NextScene( (int)Academy.Common.SceneName.ArcanaBattle );
 			}
 			else
 			{

@@ -42,7 +42,7 @@ namespace Academy.ArcanaBattle
 				yield return 00;
 			}
 
-			GameSystem.scene_manager.NextScene( SystemDefine.SceneType.EVENTBOSS_PREPARATION );
+			GameSystem.scene_manager.NextScene( (int)Academy.Common.SceneName.ArcanaBattle );
 		}
 
 		/// <summary>

@@ -317,7 +317,7 @@ namespace Academy.ArcanaBattle
             GameSystem.fade_controller.BackOn(FadeController.BackType.kBlack, 0, 8, 0.7f, 0);
 
 
-            GameSystem.scene_manager.NextScene(SceneName.Battle);
+            GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.ArcanaBattle);
 
             if (push_list != null)
             {

@@ -274,7 +274,7 @@ namespace Academy.BookShelf
                         int adv_id = book_data.adv_id;
                         AppGameData.temporary.last_select_book_data_ = new TemporaryLastBookData(chapter_id, adv_id);
                         StoryManager.SetStoryNumber(chapter_id, adv_id);
-                        GameSystem.scene_manager.NextScene((int)SceneManager.Kind.kSTORY);
+                        GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Story);
                     }
                 }
             }
@@ -303,7 +303,7 @@ namespace Academy.BookShelf
             AppGameData.temporary.last_select_book_data_ = new TemporaryLastBookData(chapter_id, adv_id);
             StoryManager.SetStoryNumber(chapter_id, adv_id, true);
 
-            GameSystem.scene_manager.NextScene((int)SceneManager.Kind.kSTORY);
+            GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Story);
 
             // フェードのストップ
             GameSystem.fade_controller.BackOff(Academy.UI.FadeController.BackType.kBlack);
@@ -354,7 +354,7 @@ namespace Academy.BookShelf
             AppGameData.temporary.last_select_book_data_ = new TemporaryLastBookData(chapter_id, adv_id);
             StoryManager.SetStoryNumber(chapter_id, adv_id);
 
-            GameSystem.scene_manager.NextScene((int)SceneManager.Kind.kSTORY);
+            GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Story);
 
             // フェードのストップ
             GameSystem.fade_controller.BackOff(Academy.UI.FadeController.BackType.kBlack);

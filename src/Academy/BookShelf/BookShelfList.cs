@@ -309,7 +309,7 @@ namespace Academy.BookShelf
         {
             latest_read_button_.SetDelegate(null);
 			StoryManager.SetStoryNumber(latest_chapter_num_, latest_story_num_);
-			GameSystem.scene_manager.NextScene((int)SceneManager.Kind.kSTORY);
+			GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Story);
         }
 
         // デバック

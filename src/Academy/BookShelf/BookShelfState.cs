@@ -64,8 +64,8 @@ namespace Academy.BookShelf
       base.onRelease();
       switch( GameSystem.scene_manager.next_scene_id ) 
       {
-      case (int)global::Academy.SceneManager.SceneManager.SceneType.BoardGameState:
-      case (int)global::Academy.SceneManager.SceneManager.SceneType.Formation:
+      case (int)SceneName.Story:
+      case (int)SceneName.Introduce:
         break;
       default:
         AppGameData.temporary.last_select_book_data_ = new TemporaryLastBookData( -1, -1 );
@@ -79,7 +79,7 @@ namespace Academy.BookShelf
       GameSystem.header.BackButtonAnimation(false, () => {
         GameSystem.header.ResetBackButton();
       });
-      GameSystem.scene_manager.NextScene((int)global::Academy.SceneManager.SceneManager.SceneType.HomeState);
+      GameSystem.scene_manager.NextScene((int)SceneName.MyRoom);
     }
 
     void RefreshBadge()

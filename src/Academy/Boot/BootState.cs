@@ -46,7 +46,7 @@ namespace Academy.Boot
       if (is_skip == true) return; // skip中はskipしない
       is_skip = true;
       push_man.Setup();
-      GameSystem.scene_manager.NextScene((int)Academy.SceneManager.SceneManager.SceneType.StoryState, false, false);
+      GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Title, false, false);
     }
 
     protected override void onAwake()
@@ -297,7 +297,7 @@ namespace Academy.Boot
       IEnumerator NextState()
       {
         yield return new WaitForSeconds(3f);
-        GameSystem.scene_manager.NextScene((int)Academy.SceneManager.SceneManager.SceneType.StoryState, false, false);
+        GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Title, false, false);
       }
     }
 

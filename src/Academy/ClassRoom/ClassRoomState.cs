@@ -500,7 +500,7 @@ namespace Academy.ClassRoom {
 			//---------------------------------------------------------
 			// 戻るボタン
 			private void BackButton ( int flag ) {
-				GameSystem.scene_manager.NextScene( (int)SceneManager.SceneKind.kMyroom );
+				GameSystem.scene_manager.NextScene( (int)Academy.Common.SceneName.MyRoom );
 			}
 
 			//---------------------------------------------------------
@@ -1538,7 +1538,7 @@ namespace Academy.ClassRoom {
 								break;
 							default:
 								// Scene 4 is passed as a raw number here, while other scene
-								// changes in this class use SceneManager.SceneKind.
+								// changes in this class use SceneName.
 								GameSystem.scene_manager.NextScene( 4 );
 								break;
 						}

@@ -962,7 +962,7 @@ namespace Academy.Friend
 			/// <param name="in_flag">いずれが押されたかのフラグ（ダミー用）.</param>
 			private	void	PushBackButton(int in_flag)
 			{
-				GameSystem.scene_manager.NextScene(Academy.SceneDefine.SCENE_ID.MY_ROOM);
+				GameSystem.scene_manager.NextScene((int)SceneName.MyRoom);
 				GameSystem.header.BackButtonAnimation (Header.Header.BackButtonAnim.OUT, null);
 				GameSystem.header.ResetBackButton ();
 			}
@@ -1786,7 +1786,7 @@ namespace Academy.Friend
 					state_machine.SetState<InitializeState> ();
 
 				} else {
-					GameSystem.scene_manager.NextScene ( Academy.SceneDefine.SCENE_ID.MY_ROOM );
+					GameSystem.scene_manager.NextScene ( (int)SceneName.MyRoom );
 				}
 			}
 

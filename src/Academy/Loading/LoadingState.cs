@@ -305,7 +305,7 @@ namespace Academy.Loading {
 
             private IEnumerator NextScene()
             {
-                if ( IsFirstTutorialEnd() == true ){ GameSystem.scene_manager.NextScene( 3 ); }
+                if ( IsFirstTutorialEnd() == true ){ GameSystem.scene_manager.NextScene( (int)Academy.Common.SceneName.MyRoom ); }
                 else
                 {
                     List<string> back_ground_list = ResourceManager.tutorial_background;
@@ -320,7 +320,7 @@ namespace Academy.Loading {
                     GameSystem.fade_controller.FadeOut( 0 );
                     while( GameSystem.fade_controller.IsFade() ){ yield return 0; }
 
-                    GameSystem.scene_manager.LoadScene( 4, 40000, back_num, 5 );
+                    GameSystem.scene_manager.NextScene( (int)Academy.Common.SceneName.Story, false );
                 }
             }
         }
@@ -347,7 +347,7 @@ namespace Academy.Loading {
                 GameSystem.fade_controller.FadeOut( 0 );
                 while( GameSystem.fade_controller.IsFade() ){ yield return 0; }
 
-                GameSystem.scene_manager.LoadScene( 4, 40000, back_num, 5 );
+                GameSystem.scene_manager.NextScene( (int)Academy.Common.SceneName.Story, false );
             }
 
             public override void OnProc() { }

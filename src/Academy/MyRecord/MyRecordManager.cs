@@ -247,7 +247,7 @@ namespace Academy.MyRecord
         void BackButton(int flag)
         {
             GameSystem.header.BackButtonAnimation();
-            GameSystem.scene_manager.NextScene(SceneManager.Scene.kMenu);
+            GameSystem.scene_manager.NextScene((int)SceneName.MyRoom);
         }
 
         /// <summary>

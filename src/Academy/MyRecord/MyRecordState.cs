@@ -135,7 +135,7 @@ namespace Academy.MyRecord
 			private void PushBackButton( int flag )
 			{
 				GameSystem.header.BackButtonAnimation(1);
-				GameSystem.scene_manager.NextScene(SceneList.SceneInfo.Top);
+				GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.MyRoom);
 			}
 
 			/// <summary>

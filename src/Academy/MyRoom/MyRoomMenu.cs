@@ -199,7 +199,7 @@ namespace Academy.MyRoom
 		{
 			// Opening the profile is allowed only from page 0.
 			if(current_page_ != 0)return;
-			GameSystem.scene_manager.NextScene((int)SceneManagerBase.Scene.PROFILE);
+			GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Profile);
 		}
 		
 		//　アバター表示非表示
@@ -358,7 +358,7 @@ namespace Academy.MyRoom
 		void BackTitleButton(int flag)
 		{
 			//タイトルへ戻る
-			GameSystem.scene_manager.NextScene((int)SceneManagerBase.Scene.TITLE, true, false);
+			GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Title, true, false);
 		}
 		
 		void BackTitleCancelButton(int flag)
@@ -421,7 +421,7 @@ namespace Academy.MyRoom
 		void	PresentButton(int flag)
 		{
 			AppGameData.temporary.is_present_button = true;
-			GameSystem.scene_manager.NextScene((int)SceneManagerBase.Scene.PRESENT);
+			GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Other);
 		}
 	}
 }

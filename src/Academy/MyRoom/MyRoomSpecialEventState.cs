@@ -668,7 +668,7 @@ namespace Academy.MyRoom
             public override void OnEnter()
             {
                 // ガチャシーンへ
-                GameSystem.scene_manager.NextScene(SceneProcess.SceneName.kGacha);
+                GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Gacha);
             }
             // ================================================
             /// <summary>
@@ -1418,7 +1418,7 @@ namespace Academy.MyRoom
                 ArcanaBattleResume.BattleSave(BattleResumeState.Start);
 
                 // バトルシーンへ
-                GameSystem.scene_manager.NextScene(SceneProcess.SceneName.kArcanaBattle);
+                GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.ArcanaBattle);
             }
 
             // ================================================

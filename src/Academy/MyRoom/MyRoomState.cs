@@ -221,7 +221,7 @@ namespace Academy.MyRoom
 			}
 
 			private void ErrorPopButton(int flag) {
-				GameSystem.scene_manager.NextScene(SceneManager.SceneList.TITLE, true, false);
+				GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Title, true, false);
 				GameSystem.fade_controller.BackOff(UI.FadeController.BackType.kBlack);
 			}
 

@@ -287,7 +287,7 @@ public class ProphecyController : SceneControllerBase {
 		GameSystem.button_controller.ResetButtonFlagAll();
 
         // スペシャルカテゴリーポップアップを表示
-        if (GameSystem.scene_manager.before_scene_id == (int)Academy.SceneManager.SceneId.kMyRoom
+        if (GameSystem.scene_manager.before_scene_id == (int)SceneName.MyRoom
             && ProphecyUtil.IsSpecialProphecyCategory(AppGameData.temporary.select_prophecy_data)
             && AppGameData.temporary.select_prophecy_data.answer_list_type == (int)ProphecyQuestionState.QuestionState.ANSWER_QUESTION)
         {
@@ -345,7 +345,7 @@ public class ProphecyController : SceneControllerBase {
 	/// </summary>
 	/// <param name="flag">Flag.</param>
 	void ErrorPopButton( int flag ) {
-        GameSystem.scene_manager.NextScene( (int)Academy.SceneManager.SceneId.kMyRoom );
+        GameSystem.scene_manager.NextScene( (int)SceneName.MyRoom );
 	}
 
     /// <summary>
@@ -400,7 +400,7 @@ public class ProphecyController : SceneControllerBase {
 		
 		//	ジャンの挨拶処理
 		prophecy_manager_.prophecy_question.JyanButtonMovePlay(1);
-		GameSystem.scene_manager.NextScene( (int)Academy.SceneManager.SceneId.kMyRoom );
+		GameSystem.scene_manager.NextScene( (int)SceneName.MyRoom );
 	}
 	
 	/// <summary>

@@ -124,7 +124,7 @@ namespace Academy.ProphecyList
 		
 		public override void Click()
 		{
-			GameSystem.scene_manager.NextScene( GameData.SceneType.Type.PROPHECY_VIEW );
+			GameSystem.scene_manager.NextScene( (int)Academy.Common.SceneName.Prophecy );
 			
 			// 回答オープンタイプ
 			prophecy_data_.answer_list_type = 0;

@@ -111,7 +111,7 @@ namespace Academy.ProphecyList
 		{
 			// A selection held over from another scene is dropped here. Only a return from the
 			// detail screen keeps it, so the list can scroll back to the item the player opened.
-			if (GameSystem.scene_manager.before_scene_id != (int)SceneManager.SceneId.ProphecyDetail)
+			if (GameSystem.scene_manager.before_scene_id != (int)Academy.Common.SceneName.Prophecy)
 			{
 				AppGameData.temporary.select_prophecy_data = null;
 			}

@@ -550,11 +550,11 @@ namespace Academy.SpecialEvent
             var before_scene_id = GameSystem.scene_manager.before_scene_id;
             // Coming back from the free screen or from the event story goes to the event list
             // instead of the previous scene.
-            if(before_scene_id == (int)SceneId.kFree) {
-                GameSystem.scene_manager.NextScene((int)SceneId.kEvent);
+            if(before_scene_id == (int)SceneName.ArcanaBattle) {
+                GameSystem.scene_manager.NextScene((int)SceneName.MyRoom);
             }
-            else if(before_scene_id == (int)SceneId.kStory) {
-                GameSystem.scene_manager.NextScene((int)SceneId.kEvent);
+            else if(before_scene_id == (int)SceneName.Story) {
+                GameSystem.scene_manager.NextScene((int)SceneName.MyRoom);
             }
             else {
                 GameSystem.scene_manager.NextScene(GameSystem.scene_manager.before_scene_id);
@@ -565,7 +565,7 @@ namespace Academy.SpecialEvent
         {
             GameSystem.button_controller.OutButtonFlagAll();
             StoryManager.SetSpecialEventStory(event_number_);
-            GameSystem.scene_manager.NextScene((int)SceneId.kStory);
+            GameSystem.scene_manager.NextScene((int)SceneName.Story);
         }
 
         void OnRuleButton(int flag)

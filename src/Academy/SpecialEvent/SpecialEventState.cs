@@ -1137,7 +1137,7 @@ namespace Academy.SpecialEvent
             public override void OnEnter()
             {
                 // Both 70000 and 70001 leave for the event top scene.
-                GameSystem.scene_manager.NextScene(GameSystem.SceneEnum.SpecialEvent_Top_SMore);
+                GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.SpecialEvent);
             }
 
             public override void OnProc()
@@ -1532,7 +1532,7 @@ namespace Academy.SpecialEvent
                 // Battle resume data is saved before the scene changes, so an interrupted battle
                 // can be resumed.
                 ArcanaBattleResume.BattleSave(BattleResumeState.Start);
-                GameSystem.scene_manager.NextScene(GameSystem.SceneEnum.SpecialEvent_Battle_SMore);
+                GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.ArcanaBattle);
             }
 
             public override void OnProc()

@@ -457,20 +457,20 @@ namespace Academy.Story
 			// 次のシーンへ.
 			if(StoryManager.is_battle_encounter)
 			{
-				GameSystem.scene_manager.NextScene((int)SceneID.kSceneBattlePlay, is_immediate);
+				GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.ArcanaBattle, is_immediate);
 			}
 			else if(StoryManager.is_special_story)
 			{
-				GameSystem.scene_manager.NextScene((int)SceneID.kSceneEventStoryList, is_immediate);
+				GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.SpecialEvent, is_immediate);
 			}
 			// 非ユーザなら.
 			else if(StoryManager.is_prologue && lua_controller_.is_not_user)
 			{
-				GameSystem.scene_manager.NextScene((int)SceneID.kSceneTitle, is_immediate);
+				GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Title, is_immediate);
 			}
 			else if(StoryManager.is_prologue && ! lua_controller_.is_not_user)
 			{
-				GameSystem.scene_manager.NextScene((int)SceneID.kScenePrologueSelect, is_immediate);
+				GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.MyRoom, is_immediate);
 			}
 			else if(!complete_part_ && StoryManager.return_interrupt > -1)
 			{
@@ -482,7 +482,7 @@ namespace Academy.Story
 			}
 			else
 			{
-				GameSystem.scene_manager.NextScene((int)SceneID.kSceneStoryList, is_immediate);
+				GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.BookShelf, is_immediate);
 			}
 		}
 

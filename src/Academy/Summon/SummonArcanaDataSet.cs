@@ -292,7 +292,7 @@ namespace Academy.Summon
 			// This code leaves the draw screen for the setup select scene.
 			case 20124:
 				GameSystem.fade_controller.BackOff(FadeController.BackType.kBlack);
-				GameSystem.scene_manager.NextScene(SceneController.SceneType.SetupSelect, true, false);
+				GameSystem.scene_manager.NextScene((int)SceneName.Title, true, false);
         break;
 
 			// Any other error only re-enables the normal draw buttons.

@@ -169,7 +169,7 @@ namespace Academy.Summon
       base.OnDestroy();
 
       // The back panel stays on when the scene is going to BattleEscort.
-      if (GameSystem.scene_manager.current_scene_id != SceneController.SceneType.BattleEscort)
+      if (GameSystem.scene_manager.current_scene_id != (int)SceneName.ArcanaBattle)
       {
         GameSystem.fade_controller.BackOff(FadeController.BackType.kNonePanel);
       }

@@ -1069,7 +1069,7 @@ namespace Academy.Title
         {
             public override void OnEnter()
             {
-                GameSystem.scene_manager.NextScene(SceneChangeFader.FADE_TYPE.SCREEN_CENTER);
+                GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Loading);
             }
 
             public override void OnProc()
