@@ -493,7 +493,7 @@ namespace API
 			public Request( bool isAppVerChk, bool isResVerChk )
 			{
 				sessionId = GameConfig.SessionID ?? string.Empty;
-				deviceType = (int)AcademyDefine.PLAT_FORM_KIND.Android;
+				deviceType = GameConfig.DeviceType;
 			}
 		}
 	}

@@ -238,6 +238,24 @@ namespace API
 		#endregion
 
 		/// <summary>
+		/// Codes of the special-event APIs (the event screens show their own texts for them).
+		/// </summary>
+		public enum ErrorCodeType
+		{
+			OutsidePeriodOfTime = code70000,		// イベント時間外
+			DataException = code70001,				// イベントデータ不整合
+			AlreadyAgainSpecialPrint = code70003,
+			NotYetGetSpPrint = code70004,
+			ShortageTicket = code70005,				// 参加券が不足
+			AlreadySpRewardInfo = code70006,		// 報酬受取済み
+			ShortageAmethyst = code70007,			// アメジストが不足
+			InitialVoteResultNone = code20120,		// 更新待ち状態
+			ArcanaArgumentFindException = code20041,	// イベントが終了していた
+			ArcanaEndTimer = code20111,
+			ArcanaFinish = code20112,
+		}
+
+		/// <summary>
 		/// Filled lazily by ErrorCodeMessage. It stays null until the first lookup.
 		/// </summary>
 		static Dictionary<int, string> error_msg_list = null;

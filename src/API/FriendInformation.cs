@@ -977,6 +977,18 @@ public class Episode
 
     /// <summary> ストーリをダウンロードする時のジェイソンデータ </summary>
     public int storyId;
+
+    /// <summary> status: 0 未開放, 1 開放済み(未読), 2 既読 </summary>
+    public enum OpenFlag
+    {
+        kOpen = 1,
+    }
+
+    /// <summary> 既読フラグ (status) </summary>
+    public enum KidokuFlag
+    {
+        kNotRead = 1,
+    }
 }
 
 /// <summary>

@@ -44,7 +44,7 @@ namespace API
             // UUID is read from GameConfig here; post_data.UUID is not used.
             requestJson["UUID"] = Academy.GameConfig.UUID;
             // The device type is always sent as ANDROID, whatever platform the app runs on.
-            requestJson["deviceType"] = (int)GameDefine.E_DEVICE_TYPE_CONTENTS.ANDROID;
+            requestJson["deviceType"] = Academy.GameConfig.DeviceType;
             requestJson["nativeToken"] = post_data.nativeToken;
             // An empty id omits the key entirely, which differs from sending an empty value; a
             // null id is not equal to string.Empty, so it is still written.

@@ -35,17 +35,17 @@ namespace API
 				// 150.
 				if (data.amethyst >= 0 && data.freeAmethyst >= 0)
 				{
-					GameSystem.Instance.user.header_data.user_item_.amethyst = data.amethyst + data.freeAmethyst;
+					GameSystem.user.header_data.user_item_.amethyst = data.amethyst + data.freeAmethyst;
 				}
 
 				// Gold stays as shown when the response leaves it at -1.
 				if (data.gold >= 0)
 				{
-					GameSystem.Instance.user.header_data.user_item_.money = data.gold;
+					GameSystem.user.header_data.user_item_.money = data.gold;
 				}
 
 				// Redraws the header once both values are set.
-				GameSystem.Instance.header.SetData();
+				GameSystem.header.SetData();
 			}
 		}
 

@@ -32,16 +32,16 @@ namespace API
 				// Only written when both parts are present; shown amethyst is the sum of the two.
 				if (data.amethyst >= 0 && data.freeAmethyst >= 0)
 				{
-					GameSystem.Instance.user.header_data.user_item_.amethyst = data.amethyst + data.freeAmethyst;
+					GameSystem.user.header_data.user_item_.amethyst = data.amethyst + data.freeAmethyst;
 				}
 
 				if (data.gold >= 0)
 				{
-					GameSystem.Instance.user.header_data.user_item_.money = data.gold;
+					GameSystem.user.header_data.user_item_.money = data.gold;
 				}
 
 				// Redraws the header after a success.
-				GameSystem.Instance.header.SetData();
+				GameSystem.header.SetData();
 			}
 		}
 

@@ -27,7 +27,7 @@ namespace API
 		{
 			base.OnError(in_error_data);
 			// The error code is copied after base handling so the arcana manager can react to it.
-			GameSystem.Instance.arcana_manager.error_code = error_data.code;
+			GameSystem.arcana_manager.error_code = error_data.code;
 		}
 		
 		protected override void OnComplete(byte[] in_response)
@@ -35,26 +35,26 @@ namespace API
 			base.OnComplete(in_response);
 
 			// The code is stored before branching, so every outcome is recorded.
-			GameSystem.Instance.arcana_manager.error_code = data.code;
+			GameSystem.arcana_manager.error_code = data.code;
 			// On code 30014 enemy loading stops and no battle is set up.
 			if (data.code == 30014)
 			{
-				GameSystem.Instance.arcana_manager.is_enemy_data_loading = false;
+				GameSystem.arcana_manager.is_enemy_data_loading = false;
 			}
 			else if (data.code == 0)
 			{
 				// useType 1 costs 5 tickets; with fewer than 5 the local count stays as it is, so
 				// it never goes below zero.
-				if (post_data.useType == 1 && GameSystem.Instance.user.item_data.event_battle_ticket >= 5)
+				if (post_data.useType == 1 && GameSystem.user.item_data.event_battle_ticket >= 5)
 				{
-					GameSystem.Instance.user.item_data.event_battle_ticket -= 5;
+					GameSystem.user.item_data.event_battle_ticket -= 5;
 				}
 				// useType 2 pays in amethyst; the new balance is shown only when the response
 				// included it.
 				if (post_data.useType == 2 && data.amethyst > -1)
 				{
-					GameSystem.Instance.user.header_data.user_item_.amethyst = data.amethyst;
-					GameSystem.Instance.header.SetData();
+					GameSystem.user.header_data.user_item_.amethyst = data.amethyst;
+					GameSystem.header.SetData();
 				}
 
 				// Setup runs only on success, once the costs have been applied.
@@ -67,6 +67,15 @@ namespace API
 	{
 		public uint eventFlag;
 		public uint useType;
+
+		/// <summary>
+		/// useType: 1 pays with tickets, 2 with amethyst (OnComplete).
+		/// </summary>
+		public enum EStoneType
+		{
+			ETICKET_TYPE = 1,
+			ESTONE_TYPE = 2,
+		}
 	}
 	
 	/// <summary>

@@ -47,13 +47,13 @@ namespace API
 
             switch (code)
             {
-                case ResponceCode.OK:
+                case ErrorCodeList.code0:
                     break;
                 // 20091 is logged as a warning and rewritten to OK so that later code reading
                 // data.code sees success.
                 case 20091:
                     Debug.LogWarning(data.messages);
-                    data.code = API.ResponceCode.OK;
+                    data.code = ErrorCodeList.code0;
                     break;
                 default:
                     // Any other non-OK code is routed through OnError by hand, because the base
@@ -78,7 +78,7 @@ namespace API
             // raised after 20091 was seen is also swallowed.
             if (data.code == 20091)
             {
-                data.code = API.ResponceCode.OK;
+                data.code = ErrorCodeList.code0;
                 return;
             }
             base.OnError(_error_data);

@@ -47,7 +47,7 @@ namespace API
 			
 			// On an error code, OnError runs but execution continues, so the list below is still
 			// assigned.
-			if ( data.code != ResponceCode.OK )
+			if ( data.code != ErrorCodeList.code0 )
 			{
 				OnError(new ErrorData() { 
 					code = data.code,

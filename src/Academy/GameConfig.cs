@@ -38,7 +38,7 @@ namespace Academy
 		public static string BRIDGE_Information
 		{
 			get {
-				return string.Format("http://{0}cache.platform.example/api/information?game_id={1}&type=1&device=sp&tab=on&trans=1", (ConnectReleaseServer == ConnectServer.Release ? "" : "test."), GameID);
+				return string.Format("http://{0}cache.platform.example/api/information?game_id={1}&type=1&device=sp&tab=on&trans=1", (ConnectReleaseServer == ConnectReleaseServerType.kRelease ? "" : "test."), GameID);
 			}
 		} // BRIDGE_Information()
 
@@ -87,9 +87,18 @@ namespace Academy
 		private static string _CDNServerPath = "https://cache.game.example";
 		private static bool _ConnectReleaseServer = true;
 
+		/// <summary>
+		/// 接続先サーバ (login/getUrl の release: 1 ならリリース)
+		/// </summary>
+		public enum ConnectReleaseServerType
+		{
+			kRelease = 0,
+			kDebug,
+		}
+
 		public static string APIServerPath { get { return _APIServerPath; } }
 		public static string CDNServerPath { get { return _CDNServerPath; } }
-		public static ConnectServer ConnectReleaseServer { get { return _ConnectReleaseServer ? ConnectServer.Release : ConnectServer.Debug; } }
+		public static ConnectReleaseServerType ConnectReleaseServer { get { return _ConnectReleaseServer ? ConnectReleaseServerType.kRelease : ConnectReleaseServerType.kDebug; } }
 		public static string UserID { get { return game_config_data.user_id; } }
 		public static string UUID { get { return game_config_data.uuid; } }
 		public static string ResourceKey { get { return game_config_data.resourceCode; } }

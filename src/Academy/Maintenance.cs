@@ -17,7 +17,7 @@ namespace  Academy
         }
         void CreateWebview()
         {
-            if (GameConfig.ConnectReleaseServer == true)
+            if (GameConfig.ConnectReleaseServer == GameConfig.ConnectReleaseServerType.kRelease)
                 Application.OpenURL(GameConfig.BRIDGE_Information);
             else
                 Application.OpenURL("http://official-site.example/");

@@ -42,12 +42,12 @@ namespace Academy {
 					GameSystem.button_controller.NextLayer();
 
 					API.ProphecyAnswerAPI prophecy_answer_api = new API.ProphecyAnswerAPI(state_machine);
-					state_machine.StartCoroutine(Request<API.APIInterface.BaseAPIRequest, API.PredictionAnswerList>(prophecy_answer_api));
+					state_machine.StartCoroutine(Request<BaseAPIRequest, API.PredictionAnswerList>(prophecy_answer_api));
 				}
 
 				public override void OnExit () { }
 
-				protected override void RequestSuccess(API.APIInterface.BaseAPIResponse in_response)
+				protected override void RequestSuccess(BaseAPIResponse in_response)
 				{
 					base.RequestSuccess(in_response);
 					GameSystem.scene_manager.ActiveLoadingIcon(false);
@@ -71,7 +71,7 @@ namespace Academy {
 					}
 				}
 
-				protected override void RequestFailure(API.APIInterface.BaseAPIResponse in_response)
+				protected override void RequestFailure(BaseAPIResponse in_response)
 				{
 					base.RequestFailure(in_response);
 					GameSystem.scene_manager.ActiveLoadingIcon(false);

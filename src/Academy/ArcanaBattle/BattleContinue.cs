@@ -458,7 +458,7 @@ namespace Academy.ArcanaBattle
 				}
 				else
 				{
-					API.ErrorCodeList.ErrorCodePopup( error_code, 100, PushErrorEnd, cancel_function_:null );
+					API.ErrorCodeList.ErrorCodePopup( error_code, 100, PushErrorEnd, close_delegate:null );
 				}
 			}
 			//正常に買えた

@@ -149,7 +149,7 @@ namespace Academy.MyRoom
 			else {
 				error_code = -1;
 			}
-			if(error_code == API.ErrorCodeConstants.ERROR_CODE_NO_ERROR) {
+			if(error_code == API.ErrorCodeList.code0) {
 				// On success the panel slides back and the header shows the new titles; on failure
 				// the panel stays open with the edited value still in the list.
 				ActiveSelectDegree(false);

@@ -200,7 +200,7 @@ namespace Academy.Other
         void OnApplicationPause( bool pauseStatus )
         {
             // Pause handling runs only when not connected to the release server.
-            if (GameConfig.ConnectReleaseServer == false)
+            if (GameConfig.ConnectReleaseServer != GameConfig.ConnectReleaseServerType.kRelease)
             {
                 OtherPause( pauseStatus );
             }

@@ -866,7 +866,7 @@ namespace Academy.Prophecy
 			}
 			else
 			{
-				error_code = ApiCommonData.API_STATUS_NETWORK_ERROR;
+				error_code = ErrorCodeList.codeError;
 			}
 
 			// Restores the layer pushed at the start before any error popup is shown.
@@ -874,7 +874,7 @@ namespace Academy.Prophecy
 
 			//エラーコードチェック
 			//取得完了
-			if (error_code == ApiCommonData.API_STATUS_OK)
+			if (error_code == ErrorCodeList.code0)
 			{
 				// Once saved as positive, later answers go straight to SNS_SELECT without the push
 				// box.
@@ -886,7 +886,7 @@ namespace Academy.Prophecy
 				}
 			}
 			//ネットワーク経由失敗
-			else if (error_code == ApiCommonData.API_STATUS_NETWORK_ERROR)
+			else if (error_code == ErrorCodeList.codeError)
 			{
 				ErrorCodeList.ErrorCodePopup(error_code,
 											 550,
@@ -1176,7 +1176,7 @@ namespace Academy.Prophecy
 
 			int error_code = GameSystem.arcana_manager.error_code;
 
-			if (error_code != ApiCommonData.API_STATUS_OK)
+			if (error_code != ErrorCodeList.code0)
 			{
 				GameSystem.button_controller.BackLayer();
 
@@ -1308,7 +1308,7 @@ namespace Academy.Prophecy
 			}
 			else
 			{
-				error_code = ApiCommonData.API_STATUS_NETWORK_ERROR;
+				error_code = ErrorCodeList.codeError;
 			}
 
 			GameSystem.button_controller.BackLayer();
@@ -1331,7 +1331,7 @@ namespace Academy.Prophecy
 			}
 			//エラーコードチェック
 			//ネットワーク失敗
-			else if (error_code == ApiCommonData.API_STATUS_NETWORK_ERROR)
+			else if (error_code == ErrorCodeList.codeError)
 			{
 				// A network failure offers a retry that sends the same answer again.
 				GameSystem.fade_controller.BackOn(FadeController.BackType.kBlack, 0, 299, 0.7f);
@@ -1345,7 +1345,7 @@ namespace Academy.Prophecy
 				yield break;
 			}
 			//通信失敗
-			else if (error_code != ApiCommonData.API_STATUS_OK)
+			else if (error_code != ErrorCodeList.code0)
 			{
 				// Any other server error cancels the answer and closes the popup.
 				GameSystem.fade_controller.BackOn(FadeController.BackType.kBlack, 0, 299, 0.7f);

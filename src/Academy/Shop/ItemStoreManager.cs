@@ -648,7 +648,7 @@ namespace Academy.Shop
             Debug.LogWarning("EndAPI param = " + param);
 
             //restoreで20039が帰ってきたら古い情報なので削除
-            if (error_code == (int)API.ErrorCodeList.eCode.Code20039)
+            if (error_code == API.ErrorCodeList.code20039)
             {
                 if (restore)
                 {
@@ -683,7 +683,7 @@ namespace Academy.Shop
                         PurchaseClose(0);
                     }
                     yield break;
-                case (int)API.ErrorCodeList.eCode.Code20117://決済は済んでいるが成功
+                case API.ErrorCodeList.code20117://決済は済んでいるが成功
                     product_cnt--;
                     GameConfig.game_config_data.purchase_trans_list.Remove(param);
                     GameConfig.SaveGameData();

@@ -540,7 +540,7 @@ namespace Academy.Title
                 AppGameData.temporary.daily_fortune = null;
                 // Only the online server uses the restore page; other server settings show the
                 // information page.
-                if (GameConfig.ConnectReleaseServer == ServerURLSetting.online)
+                if (GameConfig.ConnectReleaseServer == GameConfig.ConnectReleaseServerType.kRelease)
                 {
                     state_machine.owner.CreateWebview(GameConfig.BRIDGE_Inheriting, true);
                 }
@@ -588,7 +588,7 @@ namespace Academy.Title
                 GameSystem.button_controller.NextLayer();
 
                 GameSystem.fade_controller.BackOn(Academy.UI.FadeController.BackType.kBlack);
-                if(GameConfig.ConnectReleaseServer == ServerURLSetting.online)
+                if(GameConfig.ConnectReleaseServer == GameConfig.ConnectReleaseServerType.kRelease)
                 {
                     state_machine.owner.CreateWebview(GameConfig.BRIDGE_Official, true);
                 }

@@ -146,7 +146,7 @@ public class TutorialContrller : MonoBehaviour {
 
         GameSystem.scene_manager.ActiveLoadingIcon(false);
 
-        if (l_api.data != null && l_api.data.code == (int)API.ErrorCodeList.Code.SUCCESS)
+        if (l_api.data != null && l_api.data.code == API.ErrorCodeList.code0)
         {
             yield return StartCoroutine(TutorialFinishedConnection());
         }
@@ -190,7 +190,7 @@ public class TutorialContrller : MonoBehaviour {
         yield return StartCoroutine(l_api.RequestToPost());
 
         GameSystem.scene_manager.ActiveLoadingIcon(false);
-        if (l_api.data != null && l_api.data.code == (int)API.ErrorCodeList.Code.SUCCESS)
+        if (l_api.data != null && l_api.data.code == API.ErrorCodeList.code0)
         {
             retry_method_ = null;
             complete_((int)ButtonController.DecideFlag.YES);
