@@ -195,7 +195,7 @@ namespace Academy
 			/// <summary>
 			/// テーマクリアしたデータリスト.
 			/// </summary>
-			private List<DailyPrintData> clear_theme_list_ = new List<DailyPrintData>();
+			private List<API.DailyPrintData> clear_theme_list_ = new List<API.DailyPrintData>();
 
 			/// <summary>
 			/// 吹き出しTweenスケール.
@@ -306,7 +306,7 @@ namespace Academy
 			/// テーマクリア演出開始.
 			/// </summary>
 			/// <param name="clear_theme_list">テーマクリアしたデータリスト.</param>
-			public void ClearTheme(List<DailyPrintData> clear_theme_list)
+			public void ClearTheme(List<API.DailyPrintData> clear_theme_list)
 			{
 				// ボタン操作を切る.
 				GameSystem.button_controller.NextLayer();

@@ -82,7 +82,7 @@ namespace Academy
 		public List<BattleArcanaData> arcana_data;
 		
 		//スキルデータ
-		public List<SkillData> skill_data;
+		public List<Academy.Skill.SkillData> skill_data;
 		
 		//蔵書棚スクロールをここから来たら解除するか
 		public bool fix_book_shelf_scroll_;

@@ -25,7 +25,7 @@ namespace Academy.ArcanaBook
 		[SerializeField] GameObject screen_obj_;						//!< 動画を描画するレンダーテクスチャ用画面.
 		[SerializeField] ZoomObj zoom_obj_ = new ZoomObj();				//!< アルカナ画像.
 		private ArcanaBook arcana_book_;
-		private ArcanaData arcana_data_;
+		private Academy.Arcana.ArcanaData arcana_data_;
 		private ListSelect.SelectArcanaType arcana_type_;
 		private Texture2D load_texture_;
 

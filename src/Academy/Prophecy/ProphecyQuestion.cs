@@ -308,7 +308,7 @@ namespace Academy.Prophecy
 
 			if(question_data_.answer_list_type != ProphecyQuestionDataSetManager.PROPHECY_TYPE_OPEN)
 			{
-				ArcanaData arcanadata = GameSystem.arcana_manager.GetArcanaData(question_data_.hit_enemy_id);
+				Academy.Arcana.ArcanaData arcanadata = GameSystem.arcana_manager.GetArcanaData(question_data_.hit_enemy_id);
 				prophecy_arcana_data_.Initialize(arcanadata, false);
 			}
 			else if (question_data_.answer_list_type == ProphecyQuestionDataSetManager.PROPHECY_TYPE_OPEN)

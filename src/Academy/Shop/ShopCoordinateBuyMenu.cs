@@ -581,7 +581,7 @@ public class ShopCoordinateBuyMenu : MonoBehaviour
       add_data.category = 14;
       add_data.id = data.id;
       add_data.skill_id = data.skillId;
-      SkillData skill_data = SkillManager.GetSkillData(add_data.skill_id);
+      Academy.Skill.SkillData skill_data = SkillManager.GetSkillData(add_data.skill_id);
       if (skill_data == null) {
         // When the skill lookup returns null, the color is -1, so the entry still gets a color
         // value.
