@@ -118,7 +118,7 @@ namespace Academy.Prophecy
 		bool fade_check_ = false;
 
 		FriendProphecyData select_friend_data_ = new FriendProphecyData();
-		List<Academy.GameData.FriendAnswerData> friend_answer_data_ = new List<Academy.GameData.FriendAnswerData>();
+		List<FriendAnswerData> friend_answer_data_ = new List<FriendAnswerData>();
 		List<FriendProphecyData> friend_data_list_ = new List<FriendProphecyData>();
 
 		int confident_flag_ = (int)Academy.GlobalConstants.ConfidentFlagType.kConfidentNo;
@@ -349,7 +349,7 @@ namespace Academy.Prophecy
 				// Keeps only the friend's entries for this answer. DEFINITION, the predict request
 				// and AnswerDataSave read index 0, so a ticket answer needs at least one match.
 				friend_answer_data_ = select_friend_data_.friend_answer_data.FindAll(
-					(Academy.GameData.FriendAnswerData data) => { return data.friend_anser_id == (button_num_ + 1); }
+					(FriendAnswerData data) => { return data.friend_anser_id == (button_num_ + 1); }
 				);
 			}
 			free_ride_access_ = true;
