@@ -40,7 +40,7 @@ namespace API
 		/// </summary>
 		private void PushErrorEnd(int flag)
 		{
-			GameSystem.scene_manager.NextScene(SceneManager.SceneName.MAINMENU);
+			GameSystem.Instance.scene_manager.NextScene(SceneManager.SceneName.MAINMENU);
 		}
 	}
 }
