@@ -211,7 +211,7 @@ namespace API
             {
                 if (post_data.storyId >= 0)
                 {
-                    battle_environment.battle_type = (int)Academy.ArcanaBattle.ArcanaBattleController.BattleType.STORY;
+                    battle_environment.battle_type = (int)Academy.GameData.BattleType.Story;
                 }
                 else
                 {

@@ -18,6 +18,14 @@ namespace Academy
 {
 	namespace ArcanaBattle
 	{
+		// The battle plays the game-side stacks (AppGameData.temporary.arcana_battle_container),
+		// not the API response classes of the same names.
+		using BattleTurnStack = Academy.GameData.BattleTurnStack;
+		using BattleTurnActionStack = Academy.GameData.BattleTurnActionStack;
+		using BattleReactionStack = Academy.GameData.BattleReactionStack;
+		using BattleEndStack = Academy.GameData.BattleEndStack;
+		using SkillData = Academy.Skill.SkillData;
+
 		[AddComponentMenu("ArcanaBattle/ArcanaBattleController")]
 		public class ArcanaBattleController : Academy.Common.SceneControllerBase
 		{

@@ -78,7 +78,7 @@ namespace Academy
         //巻き戻し
         else if (state == 1)
         {
-          if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)ArcanaBattleController.BattleType.BigArcana)
+          if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)GameData.BattleType.Major)
           {
             var text = GameTextBank.GameTextList.GetTable("Battle", "BATTLE_TEXT_43");
             s = text.text;
@@ -110,7 +110,7 @@ namespace Academy
           return;
         }
 
-        if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)ArcanaBattleController.BattleType.BigArcana)
+        if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)GameData.BattleType.Major)
         {
           // Fades the Big Arcana enemy name while the popup is up; exit and cancel restore alpha
           // 1.
@@ -182,7 +182,7 @@ namespace Academy
       /// </summary>
       void PushCansel()
       {
-        if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)ArcanaBattleController.BattleType.BigArcana)
+        if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)GameData.BattleType.Major)
         {
           controller_.enemy_info.NameDisplayAlpha(1f);
         }
@@ -197,7 +197,7 @@ namespace Academy
         // fails and the player retries.
         ArcanaBattleResume.DeleteSave();
 
-        if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)ArcanaBattleController.BattleType.BigArcana
+        if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)GameData.BattleType.Major
           && AppGameData.temporary.arcana_battle_container.arcana_params.Count > 0)//ビッグアルカナの逃走
         {
           // Disables all buttons so the popup cannot be pressed again while the request is in

@@ -15,6 +15,18 @@ namespace Academy
 			private int player_skill_target_max;
 			private List<int> player_skill_target_list = new List<int>();
 
+			/// <summary>
+			/// resume_state の比較値: the BattleResumeState a battle was resumed from, and
+			/// out_battle (-1) once the resume has been dealt with.
+			/// </summary>
+			private static class _ResumeState
+			{
+				public const int in_battle = (int)BattleResumeState.Battle;
+				public const int in_battle_result = (int)BattleResumeState.InBattle;
+				public const int in_scenario = (int)BattleResumeState.Continue;
+				public const int out_battle = -1;
+			}
+
 			//------------------------------------------------------------------------------
 			/**
 			*	@brief  ステートに入ったときに呼ばれます
@@ -53,7 +65,7 @@ namespace Academy
 				}
 
 				// 戦闘終了
-				if( AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)BattleType.Big && AppGameData.temporary.arcana_battle_container.battle_environment.is_get_result == true){
+				if( AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)GameData.BattleType.Major && AppGameData.temporary.arcana_battle_container.battle_environment.is_get_result == true){
 					// Once a Big battle's result is already known, the same response code is
 					// stored. A later re-entry then takes the early exit above.
 					AppGameData.temporary.arcana_battle_container.ResponseCode = 30022;
@@ -62,7 +74,7 @@ namespace Academy
 					return;
 				}
 
-				if( AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)BattleType.Big){
+				if( AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)GameData.BattleType.Major){
 					StateMachine.SceneStateMachine<ArcanaBattleController>.controller_.meter.CountMeterOn();
 					StateMachine.SceneStateMachine<ArcanaBattleController>.controller_.meter.SetCaptureMeter(AppGameData.temporary.arcana_battle_container.battle_environment.bigArcanaPlayerCount);
 				}
@@ -79,14 +91,14 @@ namespace Academy
 				}
 
 				// 敵がゲージ0で開始時の謎バグの応急処置
-				if( AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)BattleType.Big
+				if( AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)GameData.BattleType.Major
 					&& AppGameData.temporary.arcana_battle_container.battle_environment.current_round <= 0 ){
 					StateMachine.SceneStateMachine<ArcanaBattleController>.controller_.enemy_arcana.parameter.SetMoveHp(AppGameData.temporary.arcana_battle_container.battle_environment.enemy_hp);
 					StateMachine.SceneStateMachine<ArcanaBattleController>.controller_.enemy_arcana.AddDamage(0);
 				}
 
 				//プロフェシーの加算。敵異常攻撃や冥王弾の被弾時でのプロフェシー加算演出を行う
-				if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)BattleType.Big) 
+				if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)GameData.BattleType.Major) 
 				{
 					if (AppGameData.temporary.arcana_battle_container.is_add_prophecyCount) 
 					{
@@ -249,7 +261,7 @@ namespace Academy
 
 				}
 				// 冥王
-				if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)BattleType.Big && AppGameData.temporary.arcana_battle_container.barrier_params != null ){
+				if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)GameData.BattleType.Major && AppGameData.temporary.arcana_battle_container.barrier_params != null ){
 					//アニメーションさせる時はswitch
 					AppGameData.temporary.arcana_battle_container.barrier_params[0].temp_hp = AppGameData.temporary.arcana_battle_container.barrier_params[0].current_hp;
 					// The barrier percentage is rounded up, so any remaining HP shows at least 1.
@@ -370,7 +382,7 @@ namespace Academy
 				//--------------------------------------------------
 				// マジカル・MP回復の特殊処理
 				//--------------------------------------------------
-				if (skill.type == SkillType.MPRecoveryShare) 
+				if (skill.type == (int)SkillType.MPRecoveryShare) 
 				{
 					// This overwrites the target field on the shared SkillData object with the
 					// party-wide value. Later reads of this skill from SkillManager may see that
@@ -614,7 +626,7 @@ namespace Academy
 			{
 				// Big battles can't use the shortcut victory, so the button always takes the
 				// Escape transition.
-				if( AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)BattleType.Big ){
+				if( AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)GameData.BattleType.Major ){
 					_animator.SetTrigger ("Escape");
 					return;
 				}

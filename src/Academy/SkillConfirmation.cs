@@ -84,7 +84,7 @@ namespace Academy
 
         // OK is shown for skills with no single target (target 0 or below, or at least PARTY_NUM).
         // For type 36 it is also shown when at least one selectable player target exists.
-        bool ok_button_flag = skill.target >= BattleParticipantNumber.PARTY_NUM || skill.target <= 0 ||
+        bool ok_button_flag = skill.target >= GameData.BattleConst.PartyCount || skill.target <= 0 ||
           (skill.type == 36 && SkillManager.GetPlayerSelectTarget(skill).Count > 0);
 
         ok_button_.gameObject.SetActive(ok_button_flag);

@@ -52,6 +52,17 @@ namespace Academy.Arcana
 	
 	public class BattleArcanaData : ArcanaData
 	{
+		/// <summary>
+		/// バトル内の番号. 0-3 are the party's cards, 4 the enemy, 5 the player (巫女), 6 the
+		/// classmate (SimulateCommon.GetTargetType and the stacks use the same numbers).
+		/// </summary>
+		public enum BattleType : int
+		{
+			enemy = 4,
+			player = 5,
+			classmate = 6,
+		}
+
 		public int eval_point = 0;
 		public int arousal_probability;
 		public int opening_arousal;

@@ -49,7 +49,7 @@ namespace Academy.ArcanaBattle
 		/// </summary>
 		public static void BattleSave(BattleResumeState battle_state)
 		{
-			if(AppGameData.temporary.arcana_battle_container != null && AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == Academy.GameData.battleType.rest)
+			if(AppGameData.temporary.arcana_battle_container != null && AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)Academy.GameData.BattleType.Rest)
 			{
 				// 休憩所では呼ばれない
 				return;
@@ -65,8 +65,8 @@ namespace Academy.ArcanaBattle
 			}
 
 			var battle_envirnment = battle_container.battle_environment;
-			if (battle_envirnment.battle_type == Academy.GameData.battleType.rest) return;
-			if (battle_envirnment.battle_type == Academy.GameData.battleType.time_attack_rest) return;
+			if (battle_envirnment.battle_type == (int)Academy.GameData.BattleType.Rest) return;
+			if (battle_envirnment.battle_type == (int)Academy.GameData.BattleType.TimeAttackRest) return;
 			// resume_state is set from a loaded file in BattleLoad, so a value of 0 or more means
 			// this battle came from a resume.
 			if( battle_container.resume_state >= 0 )
@@ -233,7 +233,7 @@ namespace Academy.ArcanaBattle
 
 			battle_container.stop_probability			= load_file.stop_probability;
 			// Support status is always reset to None on resume, whatever the snapshot held.
-			battle_container.battle_environment.support_status = (int)edataSupportStatus.None;
+			battle_container.battle_environment.support_status = (int)BattleSupportObject.ReliefStatus.Noce;
 			battle_container.SetEnemyArcana(load_file.battle_enemy);
 
 			Debug.LogWarningFormat("resume load end: {0}, state : {1}", SettingFileName, (BattleResumeState)load_file.battle_state);

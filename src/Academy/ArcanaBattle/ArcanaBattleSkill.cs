@@ -52,7 +52,7 @@ namespace Academy.ArcanaBattle
 		/// This is read once when the component is created, while PreSetSkills reads the battle
 		/// type again when it runs.
 		/// </summary>
-		private bool is_major = ( AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == ( int )Academy.GameData.ArcanaBattleConst.BattleType.Major );
+		private bool is_major = ( AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == ( int )Academy.GameData.BattleType.Major );
 
 		private float timerate = 1f;
 
@@ -84,7 +84,7 @@ namespace Academy.ArcanaBattle
 			// ファイアウォール ルール解説に使用
 			yield return StartCoroutine( SetSkillData( -5 ) );
 			// Only major battles load the class-attack script -3.
-			if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == ( int )Academy.GameData.ArcanaBattleConst.BattleType.Major){
+			if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == ( int )Academy.GameData.BattleType.Major){
 				// クラス攻撃
 				yield return StartCoroutine( SetSkillData( -3 ) );
 			}

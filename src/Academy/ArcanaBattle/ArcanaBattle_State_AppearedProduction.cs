@@ -110,7 +110,7 @@ namespace Academy.ArcanaBattle
 
 					controller_.enemy_info.Hide(Academy.ArcanaBattle.BattleObjectBase.HideStates.Display);
 
-					if(AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)ArcanaBattleType.TowerMajor) {
+					if(AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)GameData.BattleType.TowerMajor) {
 						controller_.enemy_info.major_showAnime();
 					}
 				}
@@ -123,7 +123,7 @@ namespace Academy.ArcanaBattle
 
 					controller_.enemy_info.Hide(Academy.ArcanaBattle.BattleObjectBase.HideStates.Display);
 					
-					if(AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)ArcanaBattleType.TowerMajor) {
+					if(AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)GameData.BattleType.TowerMajor) {
 						controller_.enemy_info.major_showAnime();
 					}
 
@@ -147,8 +147,8 @@ namespace Academy.ArcanaBattle
 
             // Tower battle types keep whatever _wait_time they already had, for example 0.25 after
             // an earlier skip. Every other type is reset to 3 s.
-            if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type != (int)ArcanaBattleType.Tower
-                && AppGameData.temporary.arcana_battle_container.battle_environment.battle_type != (int)ArcanaBattleType.TowerMultiside)
+            if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type != (int)GameData.BattleType.Tower
+                && AppGameData.temporary.arcana_battle_container.battle_environment.battle_type != (int)GameData.BattleType.TowerMultiside)
 			{
 				_wait_time = 3f;
 			}
@@ -237,9 +237,9 @@ namespace Academy.ArcanaBattle
 
             // Tower battle types get no capture meter. It is only shown and filled with the
             // capture value for other types.
-            if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type != (int)ArcanaBattleType.Tower
-                && AppGameData.temporary.arcana_battle_container.battle_environment.battle_type != (int)ArcanaBattleType.TowerMajor
-                && AppGameData.temporary.arcana_battle_container.battle_environment.battle_type != (int)ArcanaBattleType.TowerMultiside)
+            if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type != (int)GameData.BattleType.Tower
+                && AppGameData.temporary.arcana_battle_container.battle_environment.battle_type != (int)GameData.BattleType.TowerMajor
+                && AppGameData.temporary.arcana_battle_container.battle_environment.battle_type != (int)GameData.BattleType.TowerMultiside)
 			{
 				controller_.production_meter.SetActiveMeter(true);
 				controller_.production_meter.SetMeter(AppGameData.temporary.arcana_battle_container.battle_environment.capture);
@@ -249,9 +249,9 @@ namespace Academy.ArcanaBattle
 			//ルーレットを止めたとき
 			controller_.production_meter.RouletteEnd();
 
-            if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type != (int)ArcanaBattleType.Tower
-                && AppGameData.temporary.arcana_battle_container.battle_environment.battle_type != (int)ArcanaBattleType.TowerMajor
-                && AppGameData.temporary.arcana_battle_container.battle_environment.battle_type != (int)ArcanaBattleType.TowerMultiside)
+            if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type != (int)GameData.BattleType.Tower
+                && AppGameData.temporary.arcana_battle_container.battle_environment.battle_type != (int)GameData.BattleType.TowerMajor
+                && AppGameData.temporary.arcana_battle_container.battle_environment.battle_type != (int)GameData.BattleType.TowerMultiside)
 			{
 				// Non-tower types wait an extra half of _wait_time so the stopped roulette stays
 				// visible, 1.5 s at the default.
@@ -340,7 +340,7 @@ namespace Academy.ArcanaBattle
 			}
 
 			//このタイミングでMajor
-			if(AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)ArcanaBattleType.TowerMajor)
+			if(AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)GameData.BattleType.TowerMajor)
 			{
 				controller_.enemy_info.major_showAnime();
 			}

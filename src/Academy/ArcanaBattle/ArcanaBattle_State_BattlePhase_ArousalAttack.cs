@@ -21,7 +21,7 @@ namespace Academy.ArcanaBattle
 		{
 			base.OnStateEnter(animator, stateInfo, layerIndex);
 
-			if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)BattleTypes.arcanaEvent) 
+			if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)BattleType.Major) 
 			{
 				if (AppGameData.temporary.arcana_battle_container.startArousal > 0 && AppGameData.temporary.arcana_battle_container.battle_stack.Count > 0) 
 				{

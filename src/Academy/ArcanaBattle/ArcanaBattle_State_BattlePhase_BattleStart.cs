@@ -55,7 +55,7 @@ namespace Academy.ArcanaBattle
 			// loading starts.
 			yield return true;
 
-			if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)BattleTypes.arcanaEvent) 
+			if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)GameData.BattleType.Major) 
 			{
 				AtomAudioPlayer.PlayBGM("BGM_MAJOR_BATTLE_START", true);
 			}
@@ -130,7 +130,7 @@ namespace Academy.ArcanaBattle
 			AppGameData.temporary.arcana_battle_container.arcana_params[params_last].max_hp_ = AppGameData.temporary.arcana_battle_container.battle_environment.enemy_max_hp;
 
 			controller_.enemy_arcana.SetParameterClone(AppGameData.temporary.arcana_battle_container.arcana_params[params_last]);
-			if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)BattleTypes.arcanaEvent) 
+			if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)GameData.BattleType.Major) 
 			{
 				// Event battles carry over the enemy's current HP. AddDamage(0) is then applied
 				// with zero damage after the HP is set.
@@ -157,7 +157,7 @@ namespace Academy.ArcanaBattle
 			controller_.production_battleStart.Hide(BattleObjectBase.HideStates.Display);
 			controller_.production_battleStart.ProductionStart();
 
-			if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)BattleTypes.arcanaEvent) 
+			if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)GameData.BattleType.Major) 
 			{
 				controller_.simulater.Initialize();
 			} 
@@ -172,7 +172,7 @@ namespace Academy.ArcanaBattle
 			ArcanaBattleResume.BattleSave(BattleResumeState.Battle);
 			
 
-			if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)BattleTypes.arcanaEvent) 
+			if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)GameData.BattleType.Major) 
 			{
 				controller_.major_info.Hide(BattleObjectBase.HideStates.Display);
 				// The barrier percentage is rounded up. For example, 1 of 300 gives ceil(0.33) =

@@ -23,7 +23,7 @@ namespace Academy.ArcanaBattle
 				controller.RoundLabelSet(0);
 			}
 			
-			if( AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == ArcanaBattleController.BATTLE_TYPE_EVENT ) {
+			if( AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)GameData.BattleType.Major ) {
 				// ゲージスキル使用してバトルシミュレーターを通ってきた
 				if( AppGameData.temporary.arcana_battle_container.ResponseCode == ErrorCode.EVENT_PLAYER_SKILL_ERROR ) {
 					// クライアントでバトルを終了させるので
@@ -57,7 +57,7 @@ namespace Academy.ArcanaBattle
 			}
 
 			// Only non-event battles are saved here; event battles keep their own resume data.
-			if( AppGameData.temporary.arcana_battle_container.battle_environment.battle_type != ArcanaBattleController.BATTLE_TYPE_EVENT ) {
+			if( AppGameData.temporary.arcana_battle_container.battle_environment.battle_type != (int)GameData.BattleType.Major ) {
 				//セーブ
 				ArcanaBattleResume.BattleSave( BattleResumeState.Battle );
 			}

@@ -36,11 +36,11 @@ namespace Academy.ArcanaBattle
 
 			// After a fast skip the window is shown in its skipped form, a separate form for
 			// TowerMajor than for other types.
-			if(AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)ArcanaBattleType.TowerMajor && AppGameData.temporary.arcana_battle_container.is_fast_skip)
+			if(AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)GameData.BattleType.TowerMajor && AppGameData.temporary.arcana_battle_container.is_fast_skip)
 			{
 				controller_.battle_select.MajorFastSkip();
 			}
-            else if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type != (int)ArcanaBattleType.TowerMajor && AppGameData.temporary.arcana_battle_container.is_fast_skip)
+            else if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type != (int)GameData.BattleType.TowerMajor && AppGameData.temporary.arcana_battle_container.is_fast_skip)
             {
                 controller_.battle_select.MinorFastSkip();
             }

@@ -43,7 +43,7 @@ namespace Academy.ArcanaBattle {
 				// Resume states up to 6 have not sent the end request yet. Below 5 the win flag is
 				// recomputed from enemy slot 4's HP, and event battles are excluded.
 				if( last_resume_state <= 6 ) {
-					if( last_resume_state < 5 && AppGameData.temporary.arcana_battle_container.battle_environment.battle_type != ArcanaBattleController.BATTLE_TYPE_EVENT ) {
+					if( last_resume_state < 5 && AppGameData.temporary.arcana_battle_container.battle_environment.battle_type != (int)GameData.BattleType.Major ) {
 						AppGameData.temporary.arcana_battle_container.battle_environment.is_win = AppGameData.temporary.arcana_battle_container.arcana_params[4].current_hp <= 0;
 					}
 					// 再開中
@@ -127,7 +127,7 @@ namespace Academy.ArcanaBattle {
 				post.endFlag								= 1;
 				// Event battles report the real total damage, the token and the major-kill flag.
 				// Other types send fixed values of 99999 damage and winFlag -1.
-				if( environment.battle_type == ArcanaBattleController.BATTLE_TYPE_EVENT ) {
+				if( environment.battle_type == (int)GameData.BattleType.Major ) {
 					post.damage								= environment.total_damage;
 					post.token									= environment.token;
 					post.bigArcanaBattleId						= environment.battle_id;

@@ -20,7 +20,7 @@ namespace Academy.ArcanaBattle
 			// A level-up end during capture is treated as a skip.
 			controller_.result.push_level_up_end = PushSkip;
 			
-			if( AppGameData.temporary.arcana_battle_container.battle_environment.battle_type != ArcanaBattleController.BATTLE_TYPE_EVENT ) {
+			if( AppGameData.temporary.arcana_battle_container.battle_environment.battle_type != (int)GameData.BattleType.Major ) {
 				controller_.enemy_arcana.NameDisplay( false );
 			}
 
@@ -29,7 +29,7 @@ namespace Academy.ArcanaBattle
 				// ルーレットを始めない
 				controller_.result.CaptureEnd();
 				_animator.SetTrigger( "Skip" );
-			} else if( AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == ArcanaBattleController.BATTLE_TYPE_EVENT ) {
+			} else if( AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)GameData.BattleType.Major ) {
 				controller_.result.CaptureEnd();
 				_animator.SetTrigger( "NextState" );
 			}

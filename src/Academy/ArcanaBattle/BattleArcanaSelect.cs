@@ -300,7 +300,7 @@ public partial class BattleArcanaSelect : BattleObjectBase {
 
 			battle_.battle_support.SetSupportArcanaData();
 
-			if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == BattleType.BIG_ARCANA)
+			if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)BattleType.Major)
 			{
 				List<BattleTurnStack> battle_stack = new List<BattleTurnStack>();
 				APIresponseToStack exchange = new APIresponseToStack();
@@ -726,7 +726,7 @@ public partial class BattleArcanaSelect : BattleObjectBase {
 	/// アルカナ詳細作成
 	/// </summary>
 	//=========================================================================
-	public void CreateArcanaDetail(ArcanaData data)
+	public void CreateArcanaDetail(Arcana.ArcanaData data)
 	{
 		// Allows only one detail view at a time. CloseArcanaDetail lowers the count again.
 		if (detail_count_ > 0) 
@@ -1058,11 +1058,11 @@ public partial class BattleArcanaSelect : BattleObjectBase {
 		DeckSelectPostData post_data = new DeckSelectPostData();
 		// Deck type 3 is sent for big-arcana battles and 2 for dream battles. Any other battle
 		// type leaves the default value of the post data.
-		if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == BattleType.BIG_ARCANA) 
+		if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)BattleType.Major) 
 		{
 			post_data.type = 3;
 		}
-		else if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == BattleType.DREAM_ARCANA)	// 夢誘い
+		else if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)BattleType.Dream)	// 夢誘い
 		{
 			post_data.type = 2;
 		}
@@ -1213,7 +1213,7 @@ public partial class BattleArcanaSelect : BattleObjectBase {
 
 			// In a big-arcana battle, the text chosen above is always replaced by the turn-limit
 			// message.
-			if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == BattleType.BIG_ARCANA) 
+			if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)BattleType.Major) 
 			{
 				int max_turn = AppGameData.temporary.arcana_battle_container.battle_environment.major_turn; 
 				str = string.Format( GameTextBank.GameTextList.GetTable("Battle", "BATTLE_TEXT_68").text , max_turn);

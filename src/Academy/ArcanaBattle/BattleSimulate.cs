@@ -136,7 +136,7 @@ namespace Academy.ArcanaBattle
         {
             get{
                 bool is_legendBattle = false;
-                if(AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)ArcanaBattleController.BattleType.Major){
+                if(AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)BattleType.Major){
                     is_legendBattle = true;
                 }
                 return is_legendBattle;
@@ -600,7 +600,7 @@ namespace Academy.ArcanaBattle
 
         public void SupportStandby()
         {
-            if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)ArcanaBattleController.BattleType.Major)
+            if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)BattleType.Major)
             {
                 AppGameData.temporary.arcana_battle_container.battle_environment.is_support = true;
                 return;
@@ -1184,7 +1184,7 @@ namespace Academy.ArcanaBattle
             AppGameData.temporary.arcana_battle_container.use_player_skill = skill_id;
             table_reset_[(int)ResetFlag.PlayerSkillFlag] = true;
             
-            if(AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)ArcanaBattleController.BattleType.Major)
+            if(AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)BattleType.Major)
             {
                 AppGameData.temporary.arcana_battle_container.playerSkillId = skill_id;
                 if (skill_stack.actions[0].targets != null && skill_stack.actions[0].targets.Count > 0)
@@ -1246,7 +1246,7 @@ namespace Academy.ArcanaBattle
             ResetPlayerSkill();
             if (0<AppGameData.temporary.arcana_battle_container.player_mp_recovery) {
                 //大魔王戦は行動選択型のため
-                if(AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)ArcanaBattleController.BattleType.Major)
+                if(AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)BattleType.Major)
                 {
                     return;
                 }
@@ -1291,7 +1291,7 @@ namespace Academy.ArcanaBattle
             ResetPlayerSkill();
             
             //大魔王戦時はスキルIDのみ登録
-            if(AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)ArcanaBattleController.BattleType.Major)
+            if(AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)BattleType.Major)
             {
                 AppGameData.temporary.arcana_battle_container.SetPlayerAction(skill_id);
                 AppGameData.temporary.arcana_battle_container.playerSkillId = skill_id;
@@ -1372,7 +1372,7 @@ namespace Academy.ArcanaBattle
             table_reset_[(int)ResetFlag.PlayerSkillFlag] = false;
             
             AppGameData.temporary.arcana_battle_container.SetPlayerAction(0);
-            if(AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)ArcanaBattleController.BattleType.Major)
+            if(AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)BattleType.Major)
             {
                 AppGameData.temporary.arcana_battle_container.playerSkillId = 1;
                 AppGameData.temporary.arcana_battle_container.playerSkillTargertArcanaIds = new List<int>();
@@ -3662,15 +3662,15 @@ namespace Academy.ArcanaBattle
             int point_max_ = 0;
             switch (arcana.personality)     //  0:通常 1:短気 2:温厚
             {
-                case (int)ArcanaObject.PersonalityType.NORMAL:
+                case (int)Academy.Common.GameData.ArcanaPersonality.Normal:
                     point_min_ = skillpoint_.Damage_normal_min;
                     point_max_ = skillpoint_.Damage_normal_max;
                     break;
-                case (int)ArcanaObject.PersonalityType.SHORT_TEMPER:
+                case (int)Academy.Common.GameData.ArcanaPersonality.ShortTemper:
                     point_min_ = skillpoint_.Damage_shortTemper_min;
                     point_max_ = skillpoint_.Damage_shortTemper_max;
                     break;
-                case (int)ArcanaObject.PersonalityType.CALM:
+                case (int)Academy.Common.GameData.ArcanaPersonality.Calm:
                     point_min_ = skillpoint_.Damage_calm_min;
                     point_max_ = skillpoint_.Damage_calm_max;
                     break;
@@ -3694,15 +3694,15 @@ namespace Academy.ArcanaBattle
             int point_max_ = 0;
             switch (arcana.personality)     //  0:通常 1:短気 2:温厚
             {
-                case (int)ArcanaObject.PersonalityType.NORMAL:
+                case (int)Academy.Common.GameData.ArcanaPersonality.Normal:
                     point_min_ = skillpoint_.Guard_normal_min;
                     point_max_ = skillpoint_.Guard_normal_max;
                     break;
-                case (int)ArcanaObject.PersonalityType.SHORT_TEMPER:
+                case (int)Academy.Common.GameData.ArcanaPersonality.ShortTemper:
                     point_min_ = skillpoint_.Guard_shortTemper_min;
                     point_max_ = skillpoint_.Guard_shortTemper_max;
                     break;
-                case (int)ArcanaObject.PersonalityType.CALM:
+                case (int)Academy.Common.GameData.ArcanaPersonality.Calm:
                     point_min_ = skillpoint_.Guard_calm_min;
                     point_max_ = skillpoint_.Guard_calm_max;
                     break;
@@ -3726,15 +3726,15 @@ namespace Academy.ArcanaBattle
             int point_max_ = 0;
             switch (arcana.personality)     //  0:通常 1:短気 2:温厚
             {
-                case (int)ArcanaObject.PersonalityType.NORMAL:
+                case (int)Academy.Common.GameData.ArcanaPersonality.Normal:
                     point_min_ = skillpoint_.Guard_broken_normal_min;
                     point_max_ = skillpoint_.Guard_broken_normal_max;
                     break;
-                case (int)ArcanaObject.PersonalityType.SHORT_TEMPER:
+                case (int)Academy.Common.GameData.ArcanaPersonality.ShortTemper:
                     point_min_ = skillpoint_.Guard_broken_shortTemper_min;
                     point_max_ = skillpoint_.Guard_broken_shortTemper_max;
                     break;
-                case (int)ArcanaObject.PersonalityType.CALM:
+                case (int)Academy.Common.GameData.ArcanaPersonality.Calm:
                     point_min_ = skillpoint_.Guard_broken_calm_min;
                     point_max_ = skillpoint_.Guard_broken_calm_max;
                     break;
@@ -3757,15 +3757,15 @@ namespace Academy.ArcanaBattle
             int point_max_ = 0;
             switch (arcana.personality)     //  0:通常 1:短気 2:温厚
             {
-                case (int)ArcanaObject.PersonalityType.NORMAL:
+                case (int)Academy.Common.GameData.ArcanaPersonality.Normal:
                     point_min_ = skillpoint_.End_normal_min;
                     point_max_ = skillpoint_.End_normal_max;
                     break;
-                case (int)ArcanaObject.PersonalityType.SHORT_TEMPER:
+                case (int)Academy.Common.GameData.ArcanaPersonality.ShortTemper:
                     point_min_ = skillpoint_.End_shortTemper_min;
                     point_max_ = skillpoint_.End_shortTemper_max;
                     break;
-                case (int)ArcanaObject.PersonalityType.CALM:
+                case (int)Academy.Common.GameData.ArcanaPersonality.Calm:
                     point_min_ = skillpoint_.End_calm_min;
                     point_max_ = skillpoint_.End_calm_max;
                     break;

@@ -148,7 +148,7 @@ namespace Academy.ArcanaBattle
 		// 共通のセットアップ
 		public override void ArcanaSetup()
 		{
-			if(AppGameData.temporary.arcana_battle_container.battle_environment.battle_type== (int)ArcanaBattleType.Raid)
+			if(AppGameData.temporary.arcana_battle_container.battle_environment.battle_type== (int)GameData.BattleType.Major)
 			{
 				name_label.text = string.Format("{0} - {1}",GameSystem.arcana_manager.GetSuitData(arcana.suit).name,arcana.name);
 				float display_offset = -20.0f;                                    // アルカナ名とスプライトの距離
@@ -339,7 +339,7 @@ namespace Academy.ArcanaBattle
 			shake_param.Add("oncomplete","WaitAnimation");
 			shake_param.Add("oncompletetarget",gameObject);
 
-			if( AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)ArcanaBattleType.Raid)
+			if( AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)GameData.BattleType.Major)
 			{
 				shake_param.Add("x",0.06f);
 				shake_param.Add("y",0.09f);
@@ -1122,7 +1122,7 @@ namespace Academy.ArcanaBattle
 			}
 
 			// Raid enemies skip the defeat effect and material change here.
-			if(AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)ArcanaBattleType.Raid){
+			if(AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)GameData.BattleType.Major){
 				return;
 			}
 
@@ -1163,7 +1163,7 @@ namespace Academy.ArcanaBattle
 		private IEnumerator DieAnimation()
 		{
 			// デスボイスを出す
-			if(AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)ArcanaBattleType.Raid){
+			if(AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)GameData.BattleType.Major){
 				CRI.AtomAudioPlayer.Play("BATTLE_ENEMY_MAJOR_DIE", false, false);
 			}
 			else {
@@ -1191,7 +1191,7 @@ namespace Academy.ArcanaBattle
 		/// </summary>
 		public IEnumerator LoadTex(){
 
-			if( AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)ArcanaBattleType.Raid){
+			if( AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)GameData.BattleType.Major){
 				// Raid cards clear their texture and only get the smaller major size.
 				yield return true;
 				_arcana_body.mainTexture = null;

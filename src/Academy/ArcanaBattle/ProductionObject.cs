@@ -116,7 +116,7 @@ namespace Academy.ArcanaBattle
             ArcanaBattleContainer battle = AppGameData.temporary.arcana_battle_container;
 
             //インターミッションの場合はエネミーの召喚無し
-            if(battle.battle_environment.battle_type != ArcanaBattleEnvData.BattleType.INTERMISSION)
+            if(battle.battle_environment.battle_type != (int)BattleType.Intermission)
             {
                 //テーブルの設定に応じて演出を生成
                 start_effect_       = this.battle_.PoolObjectCreate(this.create_prefab_.enemy_illminate);
@@ -181,11 +181,11 @@ namespace Academy.ArcanaBattle
             bool value = false;
 
             //インターミッション、ツーリボーイ、プレゼントはエフェクトを表示しない
-            if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == ArcanaBattleEnvData.BattleType.INTERMISSION
+            if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)BattleType.Intermission
                 ||
-                AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == ArcanaBattleEnvData.BattleType.TURI
+                AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)BattleType.Turi
                 ||
-                AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == ArcanaBattleEnvData.BattleType.PRESENT)
+                AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)BattleType.Present)
             {
                 value = false;
             }

@@ -57,6 +57,18 @@ namespace Academy.GameData
 		/// -1 makes both IsStateEndAPI and IsStateRoulette false.
 		/// </summary>
 		public int resume_state = -1;
+
+		/// <summary>
+		/// resume_state の比較値. INIT: 0 and above is a resumed battle (BattleSave's own test);
+		/// Production1: resumed from the Start save, before the opening production; Battle: resumed
+		/// in the battle itself.
+		/// </summary>
+		public static class ResumeState
+		{
+			public const int INIT = 0;
+			public const int Production1 = (int)BattleResumeState.Start;
+			public const int Battle = (int)BattleResumeState.Battle;
+		}
 		//<summary>
 		//使用したバリアのステータス
 		//<summary>
