@@ -29,6 +29,21 @@ namespace Academy
 		[AddComponentMenu("ArcanaBattle/ArcanaBattleController")]
 		public class ArcanaBattleController : Academy.Common.SceneControllerBase
 		{
+			// アニメーターの BattleStatus (-1 lose, 0 none, 1 the battle is over, 2 escape):
+			// SUMMON leaves the simulation for the actions, RESULT goes to the result with the
+			// event result already received, END to the result of a battle resumed after its end.
+			public const int STATUS_SUMMON = 1;
+			public const int STATUS_RESULT = 3;
+			public const int STATUS_END = 4;
+
+			/// <summary>
+			/// 編成の位置: the support (friend) arcana follows the four of the party.
+			/// </summary>
+			public enum BattleMemberPositonType : int
+			{
+				BATTLE_ARCANA_FRIEND = 4,
+			}
+
 
 			public BattleSimulate simulater {
 				get {

@@ -496,6 +496,14 @@ namespace Academy.ArcanaBattle
 			SetReverseRotation();
 		}
 
+		/// <summary>
+		/// このカードのパネル.
+		/// </summary>
+		UIPanel GetUIPanel()
+		{
+			return GetComponent<UIPanel>();
+		}
+
 		public override void ActiveStatusAnimation()
 		{
 			// バトル開始時のアニメーション

@@ -369,6 +369,10 @@ namespace Academy.ArcanaBattle
         public virtual void EntryAnimation()
         {
         }
+
+        public virtual void ActiveStatusAnimation()
+        {
+        }
     
         public virtual void WaitAnimation()
         {
