@@ -1,0 +1,7 @@
+namespace Academy.Interface
+{
+	///<summary>画面に置くオブジェクトの共通インターフェース</summary>
+	public interface IObject
+	{
+	}
+}
