@@ -29,8 +29,7 @@ public abstract class UITweener : MonoBehaviour
 
 	protected void Update()
 	{
-		float delta = Time.deltaTime;
-		if (ignoreTimeScale && Time.timeScale > 0f) delta /= Time.timeScale;
+		float delta = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
 		if (!mStarted)
 		{
 			mStarted = true;
