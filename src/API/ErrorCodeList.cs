@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Academy;
-using Academy.Scene;
 using Academy.UI;
 
 namespace API
@@ -238,6 +237,24 @@ namespace API
 		#endregion
 
 		/// <summary>
+		/// Codes of the special-event APIs (the event screens show their own texts for them).
+		/// </summary>
+		public enum ErrorCodeType
+		{
+			OutsidePeriodOfTime = code70000,		// イベント時間外
+			DataException = code70001,				// イベントデータ不整合
+			AlreadyAgainSpecialPrint = code70003,
+			NotYetGetSpPrint = code70004,
+			ShortageTicket = code70005,				// 参加券が不足
+			AlreadySpRewardInfo = code70006,		// 報酬受取済み
+			ShortageAmethyst = code70007,			// アメジストが不足
+			InitialVoteResultNone = code20120,		// 更新待ち状態
+			ArcanaArgumentFindException = code20041,	// イベントが終了していた
+			ArcanaEndTimer = code20111,
+			ArcanaFinish = code20112,
+		}
+
+		/// <summary>
 		/// Filled lazily by ErrorCodeMessage. It stays null until the first lookup.
 		/// </summary>
 		static Dictionary<int, string> error_msg_list = null;
@@ -383,7 +400,7 @@ namespace API
 			// The scene change is delayed only while the fade has not yet reached full opacity, so
 			// a screen that is already black switches at once.
 			bool is_delay = GameSystem.fade_controller.FadeAlpha() != 1.0f;
-			GameSystem.scene_manager.NextScene(Academy.Scene.SceneParam.SceneType.kTitle, is_delay);
+			GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Title, is_delay);
 		}
 	}
 }

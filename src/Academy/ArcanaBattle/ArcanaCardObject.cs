@@ -1,5 +1,4 @@
 using UnityEngine;
-using Effect;
 using Academy.Arcana;
 using System.Collections;
 using System.Collections.Generic;
@@ -494,6 +493,14 @@ namespace Academy.ArcanaBattle
 			// アルカナアイコンを自分のものはそのままで、敵の場合はリバースの時反対にはりつける
 			SetReversePosition();
 			SetReverseRotation();
+		}
+
+		/// <summary>
+		/// このカードのパネル.
+		/// </summary>
+		UIPanel GetUIPanel()
+		{
+			return GetComponent<UIPanel>();
 		}
 
 		public override void ActiveStatusAnimation()

@@ -10,7 +10,6 @@ using Academy.Launcher;
 using CRI;
 using Academy.CharacterDetail;
 using Academy.DailyPrint;
-using Arcana;
 
 namespace Academy.Friend
 {
@@ -130,7 +129,7 @@ namespace Academy.Friend
 			     *  @param    API.BaseAPIResponse in_response
 			     *  @return   
 			    ***************************************************************************/
-			protected	override	void	RequestSuccess(API.BaseAPIResponse in_response)
+			protected	override	void	RequestSuccess(BaseAPIResponse in_response)
 			{
 				base.RequestSuccess(in_response);
 
@@ -192,7 +191,7 @@ namespace Academy.Friend
 			     *  @param    API.BaseAPIResponse in_response
 			     *  @return   
 			    ***************************************************************************/
-			protected	override	void	RequestFailure(API.BaseAPIResponse in_response)
+			protected	override	void	RequestFailure(BaseAPIResponse in_response)
 			{
 				base.RequestFailure(in_response);
 
@@ -307,7 +306,7 @@ namespace Academy.Friend
 			     *  @param    
 			     *  @return   
 			    ***************************************************************************/
-			protected	override	void	RequestSuccess(API.BaseAPIResponse in_response)
+			protected	override	void	RequestSuccess(BaseAPIResponse in_response)
 			{
 				base.RequestSuccess(in_response);
 
@@ -331,7 +330,7 @@ namespace Academy.Friend
 			     *  @param    API.BaseAPIResponse in_response
 			     *  @return   
 			    ***************************************************************************/
-			protected	override	void	RequestFailure(API.BaseAPIResponse in_response)
+			protected	override	void	RequestFailure(BaseAPIResponse in_response)
 			{
 				base.RequestFailure(in_response);
 
@@ -420,7 +419,7 @@ namespace Academy.Friend
 			     *  @param    
 			     *  @return   
 			    ***************************************************************************/
-			protected	override	void	RequestSuccess(API.BaseAPIResponse in_response)
+			protected	override	void	RequestSuccess(BaseAPIResponse in_response)
 			{
 				base.RequestSuccess(in_response);
 
@@ -479,7 +478,7 @@ namespace Academy.Friend
 			     *  @param    API.BaseAPIResponse in_response
 			     *  @return   
 			    ***************************************************************************/
-			protected	override	void	RequestFailure(API.BaseAPIResponse in_response)
+			protected	override	void	RequestFailure(BaseAPIResponse in_response)
 			{
 				base.RequestFailure(in_response);
 
@@ -809,7 +808,7 @@ namespace Academy.Friend
 			/// 通信が成功した時に実行する.
 			/// </summary>
 			/// <param name="in_response">API取得した時の構造体.</param>
-			protected	override	void	RequestSuccess(API.BaseAPIResponse in_response)
+			protected	override	void	RequestSuccess(BaseAPIResponse in_response)
 			{
 				base.RequestSuccess(in_response);
 
@@ -870,7 +869,7 @@ namespace Academy.Friend
 			/// 通信が失敗した時に呼ばれる.
 			/// </summary>
 			/// <param name="in_response">エラー時に取得した構造体.</param>
-			protected	override	void	RequestFailure(API.BaseAPIResponse in_response)
+			protected	override	void	RequestFailure(BaseAPIResponse in_response)
 			{
 				base.RequestFailure(in_response);
 
@@ -962,7 +961,7 @@ namespace Academy.Friend
 			/// <param name="in_flag">いずれが押されたかのフラグ（ダミー用）.</param>
 			private	void	PushBackButton(int in_flag)
 			{
-				GameSystem.scene_manager.NextScene(Academy.SceneDefine.SCENE_ID.MY_ROOM);
+				GameSystem.scene_manager.NextScene((int)SceneName.MyRoom);
 				GameSystem.header.BackButtonAnimation (Header.Header.BackButtonAnim.OUT, null);
 				GameSystem.header.ResetBackButton ();
 			}
@@ -1041,7 +1040,7 @@ namespace Academy.Friend
 			/// 通信が成功した時に実行.
 			/// </summary>
 			/// <param name="in_response">API取得した時の構造体.</param>
-			protected	override	void	RequestSuccess(API.BaseAPIResponse in_response)
+			protected	override	void	RequestSuccess(BaseAPIResponse in_response)
 			{
 				base.RequestSuccess(in_response);
 
@@ -1076,7 +1075,7 @@ namespace Academy.Friend
 			/// 通信が失敗した時に呼ばれる.
 			/// </summary>
 			/// <param name="in_response">API取得した時の構造体.</param>
-			protected	override	void	RequestFailure(API.BaseAPIResponse in_response)
+			protected	override	void	RequestFailure(BaseAPIResponse in_response)
 			{
 				base.RequestFailure(in_response);
 
@@ -1179,7 +1178,7 @@ namespace Academy.Friend
 			     *  @param    API.BaseAPIResponse in_response
 			     *  @return   
 			    ***************************************************************************/
-			protected	override	void	RequestSuccess(API.BaseAPIResponse in_response)
+			protected	override	void	RequestSuccess(BaseAPIResponse in_response)
 			{
 				base.RequestSuccess(in_response);
 
@@ -1216,7 +1215,7 @@ namespace Academy.Friend
 			     *  @param    API.BaseAPIResponse in_response
 			     *  @return   
 			    ***************************************************************************/
-			protected	override	void	RequestFailure(API.BaseAPIResponse in_response)
+			protected	override	void	RequestFailure(BaseAPIResponse in_response)
 			{
 				base.RequestFailure(in_response);
 
@@ -1303,7 +1302,7 @@ namespace Academy.Friend
 			     *  @param    API.BaseAPIResponse in_response
 			     *  @return   
 			    ***************************************************************************/
-			protected	override	void	RequestSuccess(API.BaseAPIResponse in_response)
+			protected	override	void	RequestSuccess(BaseAPIResponse in_response)
 			{
 				base.RequestSuccess(in_response);
 
@@ -1335,7 +1334,7 @@ namespace Academy.Friend
 			     *  @param    API.BaseAPIResponse in_response
 			     *  @return   
 			    ***************************************************************************/
-			protected	override	void	RequestFailure(API.BaseAPIResponse in_response)
+			protected	override	void	RequestFailure(BaseAPIResponse in_response)
 			{
 				base.RequestFailure(in_response);
 
@@ -1709,7 +1708,7 @@ namespace Academy.Friend
 			/// 通信が成功した時に実行する.
 			/// </summary>
 			/// <param name="in_response">API取得した時の構造体.</param>
-			protected	override	void	RequestSuccess(API.BaseAPIResponse in_response)
+			protected	override	void	RequestSuccess(BaseAPIResponse in_response)
 			{
 				base.RequestSuccess(in_response);
 
@@ -1760,7 +1759,7 @@ namespace Academy.Friend
 			/// 通信が失敗した時に呼ばれる.
 			/// </summary>
 			/// <param name="in_response">API取得した時の構造体.</param>
-			protected	override	void	RequestFailure(API.BaseAPIResponse in_response)
+			protected	override	void	RequestFailure(BaseAPIResponse in_response)
 			{
 				base.RequestFailure(in_response);
 
@@ -1786,7 +1785,7 @@ namespace Academy.Friend
 					state_machine.SetState<InitializeState> ();
 
 				} else {
-					GameSystem.scene_manager.NextScene ( Academy.SceneDefine.SCENE_ID.MY_ROOM );
+					GameSystem.scene_manager.NextScene ( (int)SceneName.MyRoom );
 				}
 			}
 

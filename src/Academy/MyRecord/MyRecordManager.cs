@@ -3,7 +3,6 @@ using System.Collections;
 using Academy.UI;
 using System.Collections.Generic;
 using Academy.Common;
-using Extensions;
 
 namespace Academy.MyRecord
 {
@@ -247,7 +246,7 @@ namespace Academy.MyRecord
         void BackButton(int flag)
         {
             GameSystem.header.BackButtonAnimation();
-            GameSystem.scene_manager.NextScene(SceneManager.Scene.kMenu);
+            GameSystem.scene_manager.NextScene((int)SceneName.MyRoom);
         }
 
         /// <summary>

@@ -1,11 +1,11 @@
 using System;
+using UnityEngine;
 using System.IO;
 using System.Collections;
 using System.Collections.Generic;
 
 using Academy.Common;
 using Academy.UI;
-using Academy.HttpProtocol;
 
 namespace Academy.Story
 {
