@@ -38,7 +38,8 @@ public abstract class UITweener : MonoBehaviour
 		if (mDelayLeft > 0f)
 		{
 			mDelayLeft -= delta;
-			return;
+			if (mDelayLeft > 0f) return;
+			delta = -mDelayLeft;
 		}
 		mFactor += amountPerDelta * delta;
 		if (style == Style.Loop)

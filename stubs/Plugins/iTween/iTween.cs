@@ -159,7 +159,7 @@ public class iTween : MonoBehaviour
 			if (delayLeft > 0f)
 			{
 				delayLeft -= delta;
-				return;
+				if (delayLeft > 0f) return;
 			}
 			TweenStart();
 			return;
