@@ -12,8 +12,6 @@ public class EventDelegate
 	string mMethodName;
 	Callback mCallback;
 
-	public EventDelegate() { }
-
 	public EventDelegate(Callback call)
 	{
 		mCallback = call;
@@ -43,10 +41,6 @@ public class EventDelegate
 		}
 	}
 
-	public string methodName { get { return mMethodName; } }
-
-	public bool isValid { get { return mCallback != null; } }
-
 	static Callback Bind(MonoBehaviour target, string methodName)
 	{
 		if (target == null || string.IsNullOrEmpty(methodName)) return null;
@@ -70,17 +64,6 @@ public class EventDelegate
 		{
 			if (del != null) del.Execute();
 		}
-	}
-
-	public static void Add(List<EventDelegate> list, EventDelegate del)
-	{
-		if (list == null || del == null) return;
-		if (!list.Contains(del)) list.Add(del);
-	}
-
-	public static bool Remove(List<EventDelegate> list, EventDelegate del)
-	{
-		return list != null && list.Remove(del);
 	}
 
 	public override bool Equals(object obj)

@@ -8,9 +8,6 @@ public class UIProgressBar : UIWidgetContainer
 {
 	public delegate void OnDragFinished();
 
-	/// <summary>The bar whose onChange delegates are running.</summary>
-	public static UIProgressBar current;
-
 	public Transform thumb;
 	public OnDragFinished onDragFinished;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
@@ -32,10 +29,7 @@ public class UIProgressBar : UIWidgetContainer
 			if (v == mValue) return;
 			mValue = v;
 			ForceUpdate();
-			UIProgressBar prev = current;
-			current = this;
 			EventDelegate.Execute(onChange);
-			current = prev;
 		}
 	}
 
@@ -80,9 +74,6 @@ public class UISlider : UIProgressBar { }
 
 public class UIToggle : UIWidgetContainer
 {
-	/// <summary>The toggle whose onChange delegates are running.</summary>
-	public static UIToggle current;
-
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
 	[SerializeField] bool mIsActive = false;
@@ -94,10 +85,7 @@ public class UIToggle : UIWidgetContainer
 	{
 		if (mIsActive == state) return;
 		mIsActive = state;
-		UIToggle prev = current;
-		current = this;
 		EventDelegate.Execute(onChange);
-		current = prev;
 	}
 
 	void OnClick()
@@ -110,19 +98,12 @@ public class UIButtonColor : UIWidgetContainer { }
 
 public class UIButton : UIButtonColor
 {
-	/// <summary>The button whose onClick delegates are running.</summary>
-	public static UIButton current;
-
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 
 	/// <summary>A click calls onClick while the button is enabled.</summary>
 	protected virtual void OnClick()
 	{
-		if (!enabled) return;
-		UIButton prev = current;
-		current = this;
-		EventDelegate.Execute(onClick);
-		current = prev;
+		if (enabled) EventDelegate.Execute(onClick);
 	}
 }
 

@@ -23,8 +23,8 @@ public class UIScrollView : MonoBehaviour
 	public UIPanel panel { get { if (mPanel == null) mPanel = GetComponent<UIPanel>(); return mPanel; } }
 	Transform cachedTransform { get { if (mTrans == null) mTrans = transform; return mTrans; } }
 
-	public bool canMoveHorizontally { get { return movement != Movement.Vertical; } }
-	public bool canMoveVertically { get { return movement != Movement.Horizontal; } }
+	internal bool canMoveHorizontally { get { return movement != Movement.Vertical; } }
+	internal bool canMoveVertically { get { return movement != Movement.Horizontal; } }
 
 	/// <summary>Nothing is dragged in the stand-in.</summary>
 	public bool isDragging { get { return false; } }
@@ -165,8 +165,6 @@ public class SpringPanel : MonoBehaviour
 {
 	public delegate void OnFinished();
 
-	public static SpringPanel current;
-
 	public Vector3 target = Vector3.zero;
 	public float strength = 10f;
 	public OnFinished onFinished;
@@ -201,12 +199,7 @@ public class SpringPanel : MonoBehaviour
 		UIScrollView sv = GetComponent<UIScrollView>();
 		if (sv != null) sv.UpdateScrollbars(false);
 		if (!arrived) return;
-		if (onFinished != null)
-		{
-			current = this;
-			onFinished();
-			current = null;
-		}
+		if (onFinished != null) onFinished();
 		if (sv != null && sv.onStoppedMoving != null) sv.onStoppedMoving();
 	}
 

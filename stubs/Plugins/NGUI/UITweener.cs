@@ -8,9 +8,6 @@ public abstract class UITweener : MonoBehaviour
 {
 	public enum Style { Once, Loop, PingPong }
 
-	/// <summary>The tween whose onFinished delegates are running.</summary>
-	public static UITweener current;
-
 	public Style style = Style.Once;
 	/// <summary>Shape of the tween over 0..1; none: linear.</summary>
 	public AnimationCurve animationCurve;
@@ -65,10 +62,7 @@ public abstract class UITweener : MonoBehaviour
 			mFactor = Mathf.Clamp01(mFactor);
 			Sample(mFactor, true);
 			enabled = false;
-			UITweener prev = current;
-			current = this;
 			EventDelegate.Execute(onFinished);
-			current = prev;
 		}
 		else
 		{
