@@ -1,4 +1,3 @@
-using UnityEngine;
 using System.Runtime.CompilerServices;
 
 namespace Academy
@@ -31,7 +30,8 @@ namespace Academy
 			/// </summary>
 			public void SetAtlasFromName()
 			{
-				if (string.IsNullOrEmpty(in_sprite.exAtlasName)) {
+				if (string.IsNullOrEmpty(in_sprite.exAtlasName))
+				{
 					return;
 				}
 				in_sprite.atlas = SceneAtlasManager.GetAtlas(in_sprite.exAtlasName);
