@@ -8,9 +8,6 @@ public abstract class UITweener : MonoBehaviour
 {
 	public enum Style { Once, Loop, PingPong }
 
-	/// <summary>The tween whose onFinished delegates are running.</summary>
-	public static UITweener current;
-
 	public Style style = Style.Once;
 	/// <summary>Shape of the tween over 0..1; none: linear.</summary>
 	public AnimationCurve animationCurve;
@@ -29,8 +26,7 @@ public abstract class UITweener : MonoBehaviour
 
 	protected void Update()
 	{
-		float delta = Time.deltaTime;
-		if (ignoreTimeScale && Time.timeScale > 0f) delta /= Time.timeScale;
+		float delta = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
 		if (!mStarted)
 		{
 			mStarted = true;
@@ -39,7 +35,8 @@ public abstract class UITweener : MonoBehaviour
 		if (mDelayLeft > 0f)
 		{
 			mDelayLeft -= delta;
-			return;
+			if (mDelayLeft > 0f) return;
+			delta = -mDelayLeft;
 		}
 		mFactor += amountPerDelta * delta;
 		if (style == Style.Loop)
@@ -65,10 +62,7 @@ public abstract class UITweener : MonoBehaviour
 			mFactor = Mathf.Clamp01(mFactor);
 			Sample(mFactor, true);
 			enabled = false;
-			UITweener prev = current;
-			current = this;
 			EventDelegate.Execute(onFinished);
-			current = prev;
 		}
 		else
 		{
