@@ -33,7 +33,7 @@ namespace NLua
         /// The native entry for each C# function given to Lua. Holding it here keeps the delegate,
         /// and so the pointer native Lua calls, alive.
         /// </summary>
-        private static readonly Dictionary<CSharpFunctionDelegate, LuaFunction> functions_ = new Dictionary<CSharpFunctionDelegate, LuaFunction>();
+        private static readonly Dictionary<CSharpFunctionDelegate, KeraLua.LuaFunction> functions_ = new Dictionary<CSharpFunctionDelegate, KeraLua.LuaFunction>();
 
         private static readonly IntPtr kErrorMark = (IntPtr)(-1);
         private const string kWrapperKey = "NLua.CSharpFunction";
@@ -46,13 +46,13 @@ namespace NLua
             "end\n" +
             "return function(f) return function(...) return check(f(...)) end end\n";
 
-        private readonly Lua lua_;
+        private readonly KeraLua.Lua lua_;
         /// <summary>
         /// The message of L_Error, handed back when the running C# function returns.
         /// </summary>
         private string error_ = null;
 
-        private KeraLuaState(Lua lua)
+        private KeraLuaState(KeraLua.Lua lua)
         {
             lua_ = lua;
             lua_.Encoding = Encoding.UTF8;
@@ -60,10 +60,10 @@ namespace NLua
 
         internal static KeraLuaState NewMainState()
         {
-            return Wrap(new Lua(false));
+            return Wrap(new KeraLua.Lua(false));
         }
 
-        private static KeraLuaState Wrap(Lua lua)
+        private static KeraLuaState Wrap(KeraLua.Lua lua)
         {
             if (lua == null)
             {
@@ -91,14 +91,14 @@ namespace NLua
                     return state;
                 }
             }
-            return Wrap(Lua.FromIntPtr(pointer));
+            return Wrap(KeraLua.Lua.FromIntPtr(pointer));
         }
 
-        private static LuaFunction ToNative(CSharpFunctionDelegate func)
+        private static KeraLua.LuaFunction ToNative(CSharpFunctionDelegate func)
         {
             lock (functions_)
             {
-                LuaFunction native;
+                KeraLua.LuaFunction native;
                 if (!functions_.TryGetValue(func, out native))
                 {
                     native = pointer => Invoke(func, pointer);
@@ -293,7 +293,7 @@ namespace NLua
 
         public void PushCSharpFunction(CSharpFunctionDelegate f) { PushWrapped(f, 0); }
         public void PushCSharpClosure(CSharpFunctionDelegate f, int n) { PushWrapped(f, n); }
-        public int UpvalueIndex(int i) { return Lua.UpValueIndex(i); }
+        public int UpvalueIndex(int i) { return KeraLua.Lua.UpValueIndex(i); }
         public string SetUpvalue(int funcIndex, int n) { return lua_.SetUpValue(funcIndex, n); }
 
         public void Call(int numArgs, int numResults) { lua_.Call(numArgs, numResults); }
