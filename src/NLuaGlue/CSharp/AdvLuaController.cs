@@ -346,8 +346,7 @@ namespace NLuaGlue.CSharp
       var self = GetSelf(lua);
       if (self == null) return lua.L_Error("ShakeAll() is not static.");
       // Speed is truncated to an integer while the ranges stay fractional. For example, 2.7 for
-      // speed becomes 2 only if the Lua number has an exact integer form; otherwise ToInteger
-      // returns 0.
+      // speed becomes 2.
       int _speed = lua.ToInteger(2);
       float _rangeX = (float) lua.ToNumber(3);
       float _rangeY = (float) lua.ToNumber(4);
@@ -495,7 +494,7 @@ namespace NLuaGlue.CSharp
       var self = GetSelf(lua);
       if (self == null) return lua.L_Error("ScrollToPositionX() is not static.");
       // The target position is read with ToInteger and widened to float, so a fractional position
-      // such as 12.5 arrives as 0. Any fractional offset has to go through relativePosition
+      // such as 12.5 arrives as 12. Any fractional offset has to go through relativePosition
       // instead.
       float _index = lua.ToInteger(2);
       float _time = (float) lua.ToNumber(3);
