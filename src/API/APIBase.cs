@@ -6,7 +6,6 @@ using LitJson;
 using System.Security.Cryptography;
 
 using Academy;
-using GameUI;
 
 namespace API
 {
@@ -271,7 +270,7 @@ namespace API
 
 			//メンテナンス中にメンテ画面以外に時はエラーにする
 			if( AppGameData.temporary.is_maintenance &&
-				(GameSystem.scene_manager.current_scene_id != (int)AcademyDefine.SCENE_ID.MAINTENANCE) )
+				(GameSystem.scene_manager.current_scene_id != (int)Academy.Common.SceneName.Boot) )
 			{
 				data.code = (int)AcademyDefine.ERROR_CODE.IN_MAINTENANCE;
 			}
@@ -493,7 +492,7 @@ namespace API
 			public Request( bool isAppVerChk, bool isResVerChk )
 			{
 				sessionId = GameConfig.SessionID ?? string.Empty;
-				deviceType = (int)AcademyDefine.PLAT_FORM_KIND.Android;
+				deviceType = GameConfig.DeviceType;
 			}
 		}
 	}
