@@ -40,7 +40,7 @@ namespace API
 		/// </summary>
 		private void PushErrorEnd(int flag)
 		{
-			GameSystem.Instance.scene_manager.NextScene((int)Academy.Common.SceneName.MyRoom);
+			GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.MyRoom);
 		}
 	}
 }
