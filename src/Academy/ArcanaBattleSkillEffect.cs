@@ -422,7 +422,7 @@ namespace Academy
 				SetLoadBundle("ef_battle_cutin_foretel", "ef_battle_cutin_foretel_01");
 				SetLoadBundle("ef_battle_cutin_foretel", "ef_battle_cutin_foretel_02");
 
-				if( AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == ArcanaBattleContainer.EnemyType.kBoss )
+				if( AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)GameData.BattleType.Major )
 				{	//	ボス戦のみロード
 					if(		AppGameData.temporary.arcana_battle_container.battle_environment.discovery == true	) SetLoadBundle("ef_battle_arcana_discovery", "ef_battle_arcana_discovery_moji");
 					else																						SetLoadBundle("ef_battle_arcana_appearance", "ef_battle_arcana_appearance_moji");

@@ -479,7 +479,7 @@ namespace Academy
 							player_skill_target_list.Add (battle_id_back);
 							AppGameData.temporary.arcana_battle_container.arcana_objects [battle_id_back].ActiveSelectIcon (true,false);
 							CRI.AtomAudioPlayer.Play("BATTLE_TARGET_SELECT");
-							StateMachine.SceneStateMachine<ArcanaBattleController>.controller.effect_manager.BattleEffectPlay("ef_battle_skill_selection", battle_id_back, mapping : true,timeScale : 2f ,isFront : false);
+							StateMachine.SceneStateMachine<ArcanaBattleController>.controller.effect_manager.BattleEffectPlay("ef_battle_skill_selection", battle_id_back, true, 2f, false);
 						} else {
 							player_skill_target_list.Remove (battle_id_back);
 							AppGameData.temporary.arcana_battle_container.arcana_objects [battle_id_back].ActiveSelectIcon (true,true);

@@ -283,7 +283,7 @@ public partial class BattleArcanaSelect : BattleObjectBase {
 
 				if (data.deck.friendData != null) 
 				{
-					BattleFriendData friend = new BattleFriendData();
+					GameData.BattleFriendData friend = new GameData.BattleFriendData();
 					friend.friendId = data.deck.friendData.friendId;
 					friend.name = data.deck.friendData.name;
 					friend.degree = data.deck.friendData.degree;
@@ -302,7 +302,7 @@ public partial class BattleArcanaSelect : BattleObjectBase {
 
 			if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)BattleType.Major)
 			{
-				List<BattleTurnStack> battle_stack = new List<BattleTurnStack>();
+				List<GameData.BattleTurnStack> battle_stack = new List<GameData.BattleTurnStack>();
 				APIresponseToStack exchange = new APIresponseToStack();
 				if (data.rv2 != null) 
 				{
