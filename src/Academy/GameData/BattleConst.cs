@@ -12,13 +12,14 @@ namespace Academy.GameData
 
 		/// <summary>
 		/// 受けた効果のうちスキル演出を差し替えるもの (ArcanaBattleSkill.PlaySkill): Blind plays
-		/// StatusAdmire (-1), guard the last defence (-2), FireWall stops the enemy's effect.
+		/// StatusAdmire (-1), guard the last defence (-2: the simulator marks that action with
+		/// MpDrain), FireWall (a guard up on the side) stops the effect.
 		/// </summary>
 		public enum StatusEffectValueComb : int
 		{
 			StatusEffectValue_Blind = (int)Academy.Skill.SkillType.Admire,
-			StatusEffectValue_guard = (int)Academy.Skill.SkillType.AutoSelfRecoverHp,
-			StatusEffectValue_FireWall = (int)Academy.Skill.SkillType.Barrier,
+			StatusEffectValue_guard = (int)Academy.Skill.SkillType.MpDrain,
+			StatusEffectValue_FireWall = (int)Academy.Skill.SkillType.Guard,
 		}
 	}
 
