@@ -195,7 +195,7 @@ namespace Academy
 			/// <summary>
 			/// テーマクリアしたデータリスト.
 			/// </summary>
-			private List<DailyPrintData> clear_theme_list_ = new List<DailyPrintData>();
+			private List<API.DailyPrintData> clear_theme_list_ = new List<API.DailyPrintData>();
 
 			/// <summary>
 			/// 吹き出しTweenスケール.
@@ -306,7 +306,7 @@ namespace Academy
 			/// テーマクリア演出開始.
 			/// </summary>
 			/// <param name="clear_theme_list">テーマクリアしたデータリスト.</param>
-			public void ClearTheme(List<DailyPrintData> clear_theme_list)
+			public void ClearTheme(List<API.DailyPrintData> clear_theme_list)
 			{
 				// ボタン操作を切る.
 				GameSystem.button_controller.NextLayer();
@@ -712,7 +712,7 @@ namespace Academy
 				recovery_button_.OutLayer();
 				// A (-1, -1) last-book entry is stored before switching to the bookshelf scene.
 				AppGameData.temporary.last_select_book_data_ = new TemporaryLastBookData(-1, -1);
-				GameSystem.scene_manager.NextScene(Scene.bookshelf);
+				GameSystem.scene_manager.NextScene((int)SceneName.BookShelf);
 				GameSystem.fade_controller.BackOff(FadeController.BackType.kBlack);
 			}
 

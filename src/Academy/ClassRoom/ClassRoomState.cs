@@ -500,7 +500,7 @@ namespace Academy.ClassRoom {
 			//---------------------------------------------------------
 			// 戻るボタン
 			private void BackButton ( int flag ) {
-				GameSystem.scene_manager.NextScene( (int)SceneManager.SceneKind.kMyroom );
+				GameSystem.scene_manager.NextScene( (int)Academy.Common.SceneName.MyRoom );
 			}
 
 			//---------------------------------------------------------
@@ -1423,7 +1423,7 @@ namespace Academy.ClassRoom {
 				// Rules marked for the web view open inside the app and return to the class detail
 				// on close. Any other type opens the external browser, and the state stays here
 				// with the layer pushed above.
-				if( (int)l_url.GetViewType() == ( int )URL.ViewType.WebView ) {
+				if( (int)l_url.GetViewType() == ( int )URL.ViewType.Webview ) {
 					this.state_machine.owner.CreateWebview( url, () => {
 						this.state_machine.owner.DeleteWebview();
 						GameSystem.button_controller.BackLayer();
@@ -1538,7 +1538,7 @@ namespace Academy.ClassRoom {
 								break;
 							default:
 								// Scene 4 is passed as a raw number here, while other scene
-								// changes in this class use SceneManager.SceneKind.
+								// changes in this class use SceneName.
 								GameSystem.scene_manager.NextScene( 4 );
 								break;
 						}
