@@ -157,7 +157,7 @@ namespace CRI
             return CriAtom.GetAcb(sheet_name);
         }
 
-        public static void PlayBGM(string tag_name, bool loop)
+        public static void PlayBGM(string tag_name, bool loop = true)
         {
             // Starts the track only when it differs from the current BGM cue, so asking for the
             // same tag again does not restart it. StopBGM and StopAll clear cueName so the same
@@ -185,7 +185,7 @@ namespace CRI
             mixer.Play(sound_list[sound_key_list[tag_name]], sound_key_list[tag_name], low_play);
         }
 
-        public static CriAtomExPlayback Play(string tag_name, bool loop, bool low_play = false)
+        public static CriAtomExPlayback Play(string tag_name, bool loop = false, bool low_play = false)
         {
             var mixer = GetMixer();
             if (mixer == null)
