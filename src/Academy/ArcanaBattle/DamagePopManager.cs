@@ -253,7 +253,7 @@ namespace Academy.ArcanaBattle
 				yield break;
 			}
 
-			pop.SetBattleScene(true);
+			pop.SetBattleScene(true, false);
 			pop.SetSpriteName(SpriteName);
 			// One frame is waited so the sprite name is applied before the number and size are
 			// set.
