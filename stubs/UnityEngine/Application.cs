@@ -12,8 +12,6 @@ namespace UnityEngine
 {
 	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
 
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-
 	public sealed class Application
 	{
 		static string FromSetting(string variable, string fallback)
@@ -33,13 +31,8 @@ namespace UnityEngine
 			}
 		}
 		public static string streamingAssetsPath { get { return FromSetting("UNITY_STREAMING_ASSETS_PATH", "StreamingAssets"); } }
-		public static string temporaryCachePath { get { string p = persistentDataPath + "/cache"; Directory.CreateDirectory(p); return p; } }
-		public static string dataPath { get { return Directory.GetCurrentDirectory().Replace('\\', '/'); } }
 
 		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return true; } }
-		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static int targetFrameRate { get; set; } = -1;
 		public static bool runInBackground { get; set; }
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
@@ -49,7 +42,6 @@ namespace UnityEngine
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 
 		public static AsyncOperation LoadLevelAsync(string levelName) { return Engine.LoadScene(levelName); }
-		public static void LoadLevel(string name) { Engine.LoadScene(name); }
 
 		///<summary>Sends OnApplicationQuit to every behaviour; the host decides when to stop stepping.</summary>
 		public static void Quit()
@@ -62,14 +54,7 @@ namespace UnityEngine
 	public sealed class Resources
 	{
 		public static Object Load(string path) { return Engine.FindResource(path); }
-		public static Object Load(string path, Type systemTypeInstance)
-		{
-			Object o = Engine.FindResource(path);
-			return o != null && systemTypeInstance.IsInstanceOfType(o) ? o : null;
-		}
-		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-		public static AsyncOperation UnloadUnusedAssets() { return new ResourceRequest(null); }
-		public static void UnloadAsset(Object assetToUnload) { }
+		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { progress_ = 1f, done_ = true }; }
 	}
 
 	public sealed class PlayerPrefs
@@ -109,9 +94,7 @@ namespace UnityEngine
 		public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
 		public static string GetString(string key) { return Get(key, ""); }
 		public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
-		public static bool HasKey(string key) { return Values().ContainsKey(key); }
 		public static void DeleteKey(string key) { if (Values().Remove(key)) Save(); }
-		public static void DeleteAll() { Values().Clear(); Save(); }
 
 		public static void Save()
 		{
@@ -131,9 +114,6 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-	public class SceneManager
-	{
-		public static AsyncOperation LoadSceneAsync(string sceneName) { return Engine.LoadScene(sceneName); }
-		public static void LoadScene(string sceneName) { Engine.LoadScene(sceneName); }
-	}
+	///<summary>src only names this namespace in using lines; the type gives the namespace a presence.</summary>
+	internal static class SceneManagementNamespace { }
 }

@@ -17,35 +17,17 @@ namespace UnityEngine
 		internal override string GetName() { return game_object_ != null ? game_object_.name : base.GetName(); }
 		internal override void SetName(string value) { if (game_object_ != null) game_object_.name = value; else base.SetName(value); }
 
-		public bool CompareTag(string tag) { return game_object_.tag == tag; }
-
 		public Component GetComponent(Type type) { return game_object_.GetComponent(type); }
 		public T GetComponent<T>() { return game_object_.GetComponent<T>(); }
-		public Component GetComponent(string type) { return game_object_.GetComponent(type); }
-		public Component[] GetComponents(Type type) { return game_object_.GetComponents(type); }
-		public T[] GetComponents<T>() { return game_object_.GetComponents<T>(); }
-		public void GetComponents<T>(List<T> results) { game_object_.GetComponents(results); }
-		public Component GetComponentInChildren(Type t) { return game_object_.GetComponentInChildren(t); }
-		public Component GetComponentInChildren(Type t, bool includeInactive) { return game_object_.GetComponentInChildren(t, includeInactive); }
 		public T GetComponentInChildren<T>() { return game_object_.GetComponentInChildren<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return game_object_.GetComponentInChildren<T>(includeInactive); }
-		public Component[] GetComponentsInChildren(Type t) { return game_object_.GetComponentsInChildren(t); }
-		public Component[] GetComponentsInChildren(Type t, bool includeInactive) { return game_object_.GetComponentsInChildren(t, includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return game_object_.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return game_object_.GetComponentsInChildren<T>(includeInactive); }
-		public void GetComponentsInChildren<T>(List<T> results) { game_object_.GetComponentsInChildren(results); }
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { game_object_.GetComponentsInChildren(includeInactive, result); }
-		public Component GetComponentInParent(Type t) { return game_object_.GetComponentInParent(t); }
-		public T GetComponentInParent<T>() { return game_object_.GetComponentInParent<T>(); }
 
 		public void SendMessage(string methodName) { game_object_.SendMessage(methodName); }
 		public void SendMessage(string methodName, object value) { game_object_.SendMessage(methodName, value); }
 		public void SendMessage(string methodName, SendMessageOptions options) { game_object_.SendMessage(methodName, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { game_object_.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName) { game_object_.BroadcastMessage(methodName); }
-		public void BroadcastMessage(string methodName, object parameter) { game_object_.BroadcastMessage(methodName, parameter); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { game_object_.BroadcastMessage(methodName, options); }
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { game_object_.BroadcastMessage(methodName, parameter, options); }
 	}
 
 	public class Behaviour : Component

@@ -1,5 +1,5 @@
 // Stands in for Unity's coroutine scheduler and yield instructions: Coroutine, WaitForSeconds, WaitForEndOfFrame,
-// WaitForFixedUpdate, CustomYieldInstruction, AsyncOperation and the asset-bundle requests. A coroutine runs at once up
+// AsyncOperation and the asset-bundle requests. A coroutine runs at once up
 // to its first yield, then is resumed by Engine.Step per what it yielded; a yielded IEnumerator runs nested.
 using System;
 using System.Collections;
@@ -41,9 +41,6 @@ namespace UnityEngine
 				case Coroutine c: return c.done_;
 				case WWW w: return w.isDone;
 				case AsyncOperation op: return op.isDone;
-				case CustomYieldInstruction cy:
-					try { return !cy.keepWaiting; }
-					catch (Exception e) { Debug.LogException(e, owner_); Stop(); return false; }
 				default: return true;
 			}
 		}
@@ -81,15 +78,6 @@ namespace UnityEngine
 	}
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public void Reset() { }
-	}
 
 	public class AsyncOperation : YieldInstruction
 	{
@@ -99,25 +87,17 @@ namespace UnityEngine
 		public bool isDone { get { return done_; } }
 		public float progress { get { return progress_; } }
 		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
 	}
 
 	public class AssetBundleRequest : AsyncOperation
 	{
 		internal AssetBundleRequest(Object asset) { this.asset = asset; progress_ = 1f; done_ = true; }
 		public Object asset { get; }
-		public Object[] allAssets { get { return asset != null ? new[] { asset } : new Object[0]; } }
 	}
 
 	public class AssetBundleCreateRequest : AsyncOperation
 	{
 		internal AssetBundleCreateRequest(AssetBundle bundle) { assetBundle = bundle; progress_ = 1f; done_ = true; }
 		public AssetBundle assetBundle { get; }
-	}
-
-	public class ResourceRequest : AsyncOperation
-	{
-		internal ResourceRequest(Object asset) { this.asset = asset; progress_ = 1f; done_ = true; }
-		public Object asset { get; }
 	}
 }

@@ -4,12 +4,10 @@ using System;
 
 namespace UnityEngine
 {
-	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+	enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
 
 	public sealed class Debug
 	{
-		public static bool isDebugBuild { get { return true; } }
-
 		static void Write(LogType type, string text)
 		{
 			string line = (type == LogType.Log ? "" : type + ": ") + text;
@@ -36,13 +34,8 @@ namespace UnityEngine
 		public static void LogErrorFormat(Object context, string format, params object[] args) { LogErrorFormat(format, args); }
 		public static void LogException(Exception exception) { Write(LogType.Exception, exception?.ToString() ?? "Null"); }
 		public static void LogException(Exception exception, Object context) { LogException(exception); }
-		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message?.ToString()); }
-		public static void Break() { }
 		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 	}
 }

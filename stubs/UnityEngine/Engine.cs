@@ -248,8 +248,10 @@ namespace UnityEngine
 			}
 		}
 
-		///<summary>Sends OnApplicationPause / OnApplicationQuit and the like to every live behaviour.</summary>
-		public static void SendToAll(string message, object arg = null)
+		///<summary>The device pausing or resuming the app: OnApplicationPause(paused) on every live behaviour.</summary>
+		public static void Pause(bool paused) { SendToAll("OnApplicationPause", paused); }
+
+		internal static void SendToAll(string message, object arg = null)
 		{
 			foreach (GameObject go in AllObjects())
 				if (go.activeInHierarchy)
@@ -264,7 +266,6 @@ namespace UnityEngine
 			internal MonoBehaviour owner_;
 			internal string method_;
 			internal float due_;
-			internal float repeat_;
 		}
 
 		static void RunInvokes()
@@ -273,7 +274,7 @@ namespace UnityEngine
 			{
 				if (inv.due_ > Time.time || !invokes_.Contains(inv)) continue;
 				if (Object.IsNull(inv.owner_)) { invokes_.Remove(inv); continue; }
-				if (inv.repeat_ > 0f) inv.due_ += inv.repeat_; else invokes_.Remove(inv);
+				invokes_.Remove(inv);
 				if (!Call(inv.owner_, inv.method_))
 					Debug.LogError("Trying to Invoke method: " + inv.owner_.GetType().Name + "." + inv.method_ + " couldn't be called.");
 			}
@@ -312,7 +313,6 @@ namespace UnityEngine
 				foreach (GameObject go in AllObjects())
 					if (go.transform.parent_ == null && !go.dont_destroy_on_load_) DestroyNow(go);
 				LoadedScene = op.scene_;
-				Time.LevelLoaded();
 				if (scenes_.TryGetValue(op.scene_, out Action build) && build != null)
 				{
 					try { build(); } catch (Exception e) { Debug.LogException(e); }

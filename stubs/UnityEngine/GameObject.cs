@@ -31,7 +31,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public int layer { get; set; }
 		public string tag { get; set; } = "Untagged";
-		public bool isStatic { get; set; }
 		public bool activeSelf { get { return active_self_; } }
 		public bool activeInHierarchy
 		{
@@ -43,10 +42,6 @@ namespace UnityEngine
 				return true;
 			}
 		}
-		[Obsolete] public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-
-		public bool CompareTag(string tag) { return this.tag == tag; }
-
 		public void SetActive(bool value)
 		{
 			if (active_self_ == value || destroyed_) return;
@@ -140,32 +135,14 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in components_) if (!IsNull(c) && c.GetType().Name == type) return c;
-			return null;
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			var list = new List<Component>();
-			foreach (Component c in components_) if (!IsNull(c) && type.IsInstanceOfType(c)) list.Add(c);
-			return list.ToArray();
-		}
-		public T[] GetComponents<T>()
+		internal T[] GetComponents<T>()
 		{
 			var list = new List<T>();
 			foreach (Component c in components_) if (!IsNull(c) && c is T t) list.Add(t);
 			return list.ToArray();
 		}
-		public void GetComponents<T>(List<T> results)
-		{
-			results.Clear();
-			results.AddRange(GetComponents<T>());
-		}
 
-		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
-		public Component GetComponentInChildren(Type type, bool includeInactive)
+		internal Component GetComponentInChildren(Type type, bool includeInactive)
 		{
 			if (!includeInactive && !activeInHierarchy) return null;
 			Component c = GetComponent(type);
@@ -178,17 +155,6 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T), false); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-		{
-			var tree = new List<GameObject>();
-			CollectTree(tree, !includeInactive);
-			var list = new List<Component>();
-			foreach (GameObject g in tree) list.AddRange(g.GetComponents(type));
-			return list.ToArray();
-		}
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
@@ -196,7 +162,6 @@ namespace UnityEngine
 			GetComponentsInChildren(includeInactive, list);
 			return list.ToArray();
 		}
-		public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
 		{
 			results.Clear();
@@ -204,18 +169,6 @@ namespace UnityEngine
 			CollectTree(tree, !includeInactive);
 			foreach (GameObject g in tree) results.AddRange(g.GetComponents<T>());
 		}
-
-		public Component GetComponentInParent(Type type)
-		{
-			for (Transform t = transform; !ReferenceEquals(t, null); t = t.parent_)
-			{
-				if (!t.gameObject.activeInHierarchy) continue;
-				Component c = t.gameObject.GetComponent(type);
-				if (c != null) return c;
-			}
-			return null;
-		}
-		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
 
 		// --- messages ---
 
@@ -230,21 +183,6 @@ namespace UnityEngine
 				if (c is MonoBehaviour && !IsNull(c) && Engine.Call(c, methodName, value, value != null, true)) received = true;
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			var tree = new List<GameObject>();
-			CollectTree(tree, true);
-			foreach (GameObject g in tree) g.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-		}
-
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			for (Transform t = transform; !ReferenceEquals(t, null); t = t.parent_) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
 		}
 
 		// --- finding ---
@@ -269,8 +207,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject FindGameObjectWithTag(string tag)
+		public static GameObject FindWithTag(string tag)
 		{
 			GameObject[] all = FindGameObjectsWithTag(tag);
 			return all.Length > 0 ? all[0] : null;

@@ -11,7 +11,6 @@ namespace UnityEngine
 		Alpha0 = 48, Alpha1 = 49, Alpha2 = 50, Alpha3 = 51, Alpha4 = 52, Alpha5 = 53, Alpha6 = 54, Alpha7 = 55, Alpha8 = 56, Alpha9 = 57,
 		A = 97, B = 98, C = 99, D = 100, E = 101, F = 102, G = 103, H = 104, I = 105, J = 106, K = 107, L = 108, M = 109,
 		N = 110, O = 111, P = 112, Q = 113, R = 114, S = 115, T = 116, U = 117, V = 118, W = 119, X = 120, Y = 121, Z = 122,
-		UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Menu = 319,
 		Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
 	}
 
@@ -19,18 +18,13 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
-		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
-		public int tapCount { get; set; }
 	}
 
 	public sealed class Gyroscope
 	{
 		public bool enabled { get; set; }
 		public Vector3 gravity { get { return new Vector3(0f, -1f, 0f); } }
-		public Quaternion attitude { get { return Quaternion.identity; } }
 	}
 
 	public sealed class Input
@@ -38,13 +32,8 @@ namespace UnityEngine
 		static readonly Gyroscope gyro_ = new Gyroscope();
 
 		public static Vector3 mousePosition { get { return Vector3.zero; } }
-		public static bool anyKey { get { return false; } }
-		public static bool anyKeyDown { get { return false; } }
 		public static int touchCount { get { return 0; } }
-		public static Touch[] touches { get { return new Touch[0]; } }
-		public static bool multiTouchEnabled { get; set; } = true;
 		public static Gyroscope gyro { get { return gyro_; } }
-		public static Vector3 acceleration { get { return Vector3.zero; } }
 
 		public static Touch GetTouch(int index) { throw new System.ArgumentException("Index out of bounds."); }
 		public static bool GetKey(KeyCode key) { return false; }
@@ -65,7 +54,7 @@ namespace UnityEngine
 		internal static void Reset() { gyro_.enabled = false; TouchScreenKeyboard.open_.Clear(); }
 	}
 
-	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
+	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
 
 	public sealed class SleepTimeout
 	{
@@ -77,11 +66,8 @@ namespace UnityEngine
 	{
 		public static int width { get { return 640; } }
 		public static int height { get { return 1136; } }
-		public static float dpi { get { return 326f; } }
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-		public static bool fullScreen { get; set; } = true;
-		public static void SetResolution(int width, int height, bool fullscreen) { }
 	}
 
 	public enum TouchScreenKeyboardType { Default = 0, ASCIICapable = 1, NumbersAndPunctuation = 2, URL = 3, NumberPad = 4, PhonePad = 5, NamePhonePad = 6, EmailAddress = 7 }
@@ -93,8 +79,6 @@ namespace UnityEngine
 
 		TouchScreenKeyboard(string text) { this.text = text ?? ""; }
 
-		public static TouchScreenKeyboard Open(string text) { return Open(text, TouchScreenKeyboardType.Default, true, false, false, false, ""); }
-		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType) { return Open(text, keyboardType, true, false, false, false, ""); }
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline, bool secure, bool alert, string textPlaceholder)
 		{
 			var k = new TouchScreenKeyboard(text);
@@ -103,7 +87,6 @@ namespace UnityEngine
 		}
 
 		public static bool visible { get { return open_.Exists(k => k.active_); } }
-		public static bool hideInput { get; set; }
 
 		public string text { get; set; }
 		public bool done { get; private set; }

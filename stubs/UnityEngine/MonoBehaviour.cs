@@ -11,12 +11,7 @@ namespace UnityEngine
 		internal bool awoken_;
 		internal bool started_;
 
-		public bool useGUILayout { get; set; } = true;
-
-		public static void print(object message) { Debug.Log(message); }
-
 		public Coroutine StartCoroutine(IEnumerator routine) { return Begin(routine, null); }
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return Begin(routine, null); }
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
@@ -63,15 +58,10 @@ namespace UnityEngine
 				if (ReferenceEquals(c.owner_, this)) c.Stop();
 		}
 
-		public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, 0f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
+		public void Invoke(string methodName, float time)
 		{
-			Engine.invokes_.Add(new Engine.Invocation { owner_ = this, method_ = methodName, due_ = Time.time + time, repeat_ = repeatRate });
+			Engine.invokes_.Add(new Engine.Invocation { owner_ = this, method_ = methodName, due_ = Time.time + time });
 		}
-		public void CancelInvoke() { Engine.invokes_.RemoveAll(i => ReferenceEquals(i.owner_, this)); }
-		public void CancelInvoke(string methodName) { Engine.invokes_.RemoveAll(i => ReferenceEquals(i.owner_, this) && i.method_ == methodName); }
-		public bool IsInvoking() { return Engine.invokes_.Exists(i => ReferenceEquals(i.owner_, this)); }
-		public bool IsInvoking(string methodName) { return Engine.invokes_.Exists(i => ReferenceEquals(i.owner_, this) && i.method_ == methodName); }
 	}
 
 	public class ScriptableObject : Object

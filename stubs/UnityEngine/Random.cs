@@ -7,17 +7,11 @@ namespace UnityEngine
 		static System.Random rng_ = new System.Random(seed_);
 
 		public static int seed { get { return seed_; } set { seed_ = value; rng_ = new System.Random(value); } }
-		public static void InitState(int s) { seed = s; }
 
 		///<summary>A float in [min, max] (both ends included).</summary>
 		public static float Range(float min, float max) { return min + (float)rng_.NextDouble() * (max - min); }
 		///<summary>An int in [min, max) (max excluded), or min when max &lt;= min.</summary>
 		public static int Range(int min, int max) { return max <= min ? min : rng_.Next(min, max); }
 		public static float value { get { return (float)rng_.NextDouble(); } }
-		public static Vector2 insideUnitCircle
-		{
-			get { float a = Range(0f, Mathf.PI * 2f), r = Mathf.Sqrt(value); return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r); }
-		}
-		public static Quaternion rotation { get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); } }
 	}
 }

@@ -4,19 +4,14 @@ namespace UnityEngine
 	public sealed class Time
 	{
 		const float Step = 1f / 30f;
-		static float time_, unscaled_, level_load_;
+		static float time_, unscaled_;
 		static int frame_;
 
 		public static float timeScale { get; set; } = 1f;
 		public static float deltaTime { get { return Step * timeScale; } }
 		public static float smoothDeltaTime { get { return deltaTime; } }
-		public static float unscaledDeltaTime { get { return Step; } }
 		public static float fixedDeltaTime { get; set; } = Step;
-		public static float maximumDeltaTime { get; set; } = 1f / 3f;
 		public static float time { get { return time_; } }
-		public static float unscaledTime { get { return unscaled_; } }
-		public static float fixedTime { get { return time_; } }
-		public static float timeSinceLevelLoad { get { return time_ - level_load_; } }
 		///<summary>Seconds of frames stepped so far (the stand-in's clock: frames, not the wall clock).</summary>
 		public static float realtimeSinceStartup { get { return unscaled_; } }
 		public static int frameCount { get { return frame_; } }
@@ -27,7 +22,6 @@ namespace UnityEngine
 			time_ += deltaTime;
 			unscaled_ += Step;
 		}
-		internal static void LevelLoaded() { level_load_ = time_; }
-		internal static void ResetTime() { time_ = unscaled_ = level_load_ = 0f; frame_ = 0; timeScale = 1f; fixedDeltaTime = Step; }
+		internal static void ResetTime() { time_ = unscaled_ = 0f; frame_ = 0; timeScale = 1f; fixedDeltaTime = Step; }
 	}
 }

@@ -36,14 +36,9 @@ namespace UnityEngine
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return parent_ == null ? local_scale_ : Vector3.Scale(parent_.lossyScale, local_scale_); } }
 
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-
 		public Transform parent { get { return parent_; } set { SetParent(value, true); } }
-		public Transform root { get { Transform t = this; while (t.parent_ != null) t = t.parent_; return t; } }
+		internal Transform root { get { Transform t = this; while (t.parent_ != null) t = t.parent_; return t; } }
 		public int childCount { get { return children_.Count; } }
-		public bool hasChanged { get; set; }
 
 		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
@@ -72,19 +67,13 @@ namespace UnityEngine
 			else if (was.Count == 0 && active) gameObject.Activate();
 		}
 
-		public void DetachChildren() { foreach (Transform c in children_.ToArray()) c.SetParent(null, true); }
-
 		public Transform GetChild(int index) { return children_[index]; }
-		public int GetSiblingIndex() { return parent_ != null ? parent_.children_.IndexOf(this) : 0; }
-		public void SetSiblingIndex(int index)
+		public void SetAsLastSibling()
 		{
 			if (parent_ == null) return;
 			parent_.children_.Remove(this);
-			parent_.children_.Insert(Math.Max(0, Math.Min(index, parent_.children_.Count)), this);
+			parent_.children_.Add(this);
 		}
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parent_) if (ReferenceEquals(t, p)) return true; return false; }
 
 		///<summary>A child by name, or by a path of names separated by '/' (inactive children included).</summary>
 		public Transform Find(string name)
@@ -108,7 +97,6 @@ namespace UnityEngine
 		// --- conversions ---
 
 		public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 v = Quaternion.Inverse(rotation) * (p - position);
@@ -117,7 +105,6 @@ namespace UnityEngine
 		}
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-		public Vector3 TransformVector(Vector3 v) { return rotation * Vector3.Scale(lossyScale, v); }
 
 		// --- moving ---
 
@@ -127,8 +114,11 @@ namespace UnityEngine
 			if (relativeTo == Space.World) position += translation;
 			else position += TransformDirection(translation);
 		}
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-		public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
+		public void Translate(Vector3 translation, Transform relativeTo)
+		{
+			if (relativeTo != null) position += relativeTo.TransformDirection(translation);
+			else position += translation;
+		}
 
 		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
 		public void Rotate(Vector3 eulers, Space relativeTo)
@@ -138,8 +128,6 @@ namespace UnityEngine
 			else rotation = q * rotation;
 		}
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
-		public void Rotate(float x, float y, float z, Space relativeTo) { Rotate(new Vector3(x, y, z), relativeTo); }
-		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
 		public void Rotate(Vector3 axis, float angle, Space relativeTo)
 		{
 			if (relativeTo == Space.Self) local_rotation_ = local_rotation_ * Quaternion.AngleAxis(angle, axis);
@@ -153,20 +141,11 @@ namespace UnityEngine
 			rotation = q * rotation;
 		}
 
-		public void LookAt(Transform target) { if (target != null) LookAt(target.position, Vector3.up); }
 		public void LookAt(Transform target, Vector3 worldUp) { if (target != null) LookAt(target.position, worldUp); }
-		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
 		{
 			Vector3 d = worldPosition - position;
 			if (d.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(d, worldUp);
 		}
-	}
-
-	public class RectTransform : Transform
-	{
-		public Vector2 anchoredPosition { get; set; }
-		public Vector2 sizeDelta { get; set; }
-		public Rect rect { get { return new Rect(0f, 0f, sizeDelta.x, sizeDelta.y); } }
 	}
 }

@@ -19,11 +19,8 @@ namespace UnityEngine
 		string error_;
 		byte[] bytes_;
 		Task task_;
-		Dictionary<string, string> response_headers_ = new Dictionary<string, string>();
 
 		public WWW(string url) { InitWWW(url, null, null); }
-		public WWW(string url, WWWForm form) { Start(url, form?.data, form?.headers); }
-		public WWW(string url, byte[] postData) { Start(url, postData, null); }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers) { Start(url, postData, headers); }
 
 		///<summary>(Re)starts the request; headers come as name, value, name, value...</summary>
@@ -40,11 +37,8 @@ namespace UnityEngine
 
 		public string url { get { return url_; } }
 		public bool isDone { get { return done_; } }
-		public float progress { get { return done_ ? 1f : 0f; } }
-		public float uploadProgress { get { return done_ ? 1f : 0f; } }
 		public string error { get { return done_ ? error_ : null; } }
 		public byte[] bytes { get { return done_ ? bytes_ ?? new byte[0] : new byte[0]; } }
-		public int bytesDownloaded { get { return bytes.Length; } }
 		public string text
 		{
 			get
@@ -54,10 +48,6 @@ namespace UnityEngine
 				return Encoding.UTF8.GetString(b, skip, b.Length - skip);
 			}
 		}
-		public Dictionary<string, string> responseHeaders { get { return response_headers_; } }
-		public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
-		public AssetBundle assetBundle { get { return bytes.Length > 0 ? new AssetBundle() : null; } }
-		public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(bytes); }
 
 		public void Dispose() { }
 
@@ -75,8 +65,6 @@ namespace UnityEngine
 			}
 			return sb.ToString();
 		}
-		public static string UnEscapeURL(string s) { return s == null ? null : Uri.UnescapeDataString(s.Replace('+', ' ')); }
-		public static string UnEscapeURL(string s, Encoding e) { return UnEscapeURL(s); }
 
 		// --- the request ---
 
@@ -86,7 +74,6 @@ namespace UnityEngine
 			done_ = false;
 			error_ = null;
 			bytes_ = null;
-			response_headers_ = new Dictionary<string, string>();
 			string local = LocalPath(url);
 			if (local != null)
 			{
@@ -125,9 +112,6 @@ namespace UnityEngine
 			{
 				using (HttpResponseMessage response = await client_.SendAsync(request).ConfigureAwait(false))
 				{
-					foreach (var h in response.Headers) response_headers_[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-					foreach (var h in response.Content.Headers) response_headers_[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-					response_headers_["STATUS"] = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
 					bytes_ = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
 					if ((int)response.StatusCode >= 400) error_ = (int)response.StatusCode + " " + response.ReasonPhrase;
 				}
@@ -181,67 +165,17 @@ namespace UnityEngine
 		}
 	}
 
+	///<summary>Fields sent url-encoded (application/x-www-form-urlencoded).</summary>
 	public sealed class WWWForm
 	{
-		readonly List<KeyValuePair<string, byte[]>> fields_ = new List<KeyValuePair<string, byte[]>>();
-		readonly List<string> file_names_ = new List<string>();
-		readonly List<string> types_ = new List<string>();
-		bool binary_;
-		readonly string boundary_ = "----StandInBoundary" + Guid.NewGuid().ToString("N");
+		readonly StringBuilder data_ = new StringBuilder();
 
-		public void AddField(string fieldName, string value) { AddField(fieldName, value, Encoding.UTF8); }
-		public void AddField(string fieldName, string value, Encoding e) { Add(fieldName, e.GetBytes(value ?? ""), null, null); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-		public void AddBinaryData(string fieldName, byte[] contents) { AddBinaryData(fieldName, contents, "file.dat", "application/octet-stream"); }
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName) { AddBinaryData(fieldName, contents, fileName, "application/octet-stream"); }
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
+		public void AddField(string fieldName, string value)
 		{
-			binary_ = true;
-			Add(fieldName, contents, fileName ?? "file.dat", mimeType ?? "application/octet-stream");
-		}
-		void Add(string name, byte[] value, string fileName, string type)
-		{
-			fields_.Add(new KeyValuePair<string, byte[]>(name, value));
-			file_names_.Add(fileName);
-			types_.Add(type);
+			if (data_.Length > 0) data_.Append('&');
+			data_.Append(WWW.EscapeURL(fieldName)).Append('=').Append(WWW.EscapeURL(value ?? ""));
 		}
 
-		public Dictionary<string, string> headers
-		{
-			get
-			{
-				return new Dictionary<string, string> { { "Content-Type", binary_ ? "multipart/form-data; boundary=\"" + boundary_ + "\"" : "application/x-www-form-urlencoded" } };
-			}
-		}
-
-		public byte[] data
-		{
-			get
-			{
-				var ms = new MemoryStream();
-				if (!binary_)
-				{
-					for (int i = 0; i < fields_.Count; i++)
-					{
-						if (i > 0) ms.WriteByte((byte)'&');
-						Write(ms, WWW.EscapeURL(fields_[i].Key) + "=" + WWW.EscapeURL(Encoding.UTF8.GetString(fields_[i].Value)));
-					}
-					return ms.ToArray();
-				}
-				for (int i = 0; i < fields_.Count; i++)
-				{
-					Write(ms, "--" + boundary_ + "\r\nContent-Disposition: form-data; name=\"" + fields_[i].Key + "\"");
-					if (file_names_[i] != null) Write(ms, "; filename=\"" + file_names_[i] + "\"\r\nContent-Type: " + types_[i]);
-					else Write(ms, "\r\nContent-Type: text/plain; charset=\"utf-8\"");
-					Write(ms, "\r\n\r\n");
-					ms.Write(fields_[i].Value, 0, fields_[i].Value.Length);
-					Write(ms, "\r\n");
-				}
-				Write(ms, "--" + boundary_ + "--\r\n");
-				return ms.ToArray();
-			}
-		}
-
-		static void Write(Stream s, string text) { byte[] b = Encoding.UTF8.GetBytes(text); s.Write(b, 0, b.Length); }
+		public byte[] data { get { return Encoding.UTF8.GetBytes(data_.ToString()); } }
 	}
 }
