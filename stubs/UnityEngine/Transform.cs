@@ -129,6 +129,11 @@ namespace UnityEngine
 		}
 		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
 		public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
+		public void Translate(Vector3 translation, Transform relativeTo)
+		{
+			if (relativeTo != null) position += relativeTo.TransformDirection(translation);
+			else position += translation;
+		}
 
 		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
 		public void Rotate(Vector3 eulers, Space relativeTo)
