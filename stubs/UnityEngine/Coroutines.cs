@@ -49,7 +49,14 @@ namespace UnityEngine
 		{
 			while (!done_)
 			{
-				if (stack_.Count == 0) { done_ = true; return; }
+				if (stack_.Count == 0)
+				{
+					done_ = true;
+					// whoever waits on this coroutine goes on at once, as in Unity
+					foreach (Coroutine waiting in Engine.coroutines_.ToArray())
+						if (!waiting.done_ && ReferenceEquals(waiting.wait_, this)) waiting.Advance();
+					return;
+				}
 				IEnumerator top = stack_.Peek();
 				bool moved;
 				try { moved = top.MoveNext(); }

@@ -29,7 +29,24 @@ namespace UnityEngine
 		public static string LoadedScene { get; internal set; } = "";
 
 		public static void RegisterScene(string name, Action build) { scenes_[name] = build; }
-		public static void RegisterResource(string path, Object asset) { resources_[path] = asset; }
+		///<summary>What Resources.Load(path) returns; a GameObject registered here becomes a prefab (see Prefab).</summary>
+		public static void RegisterResource(string path, Object asset)
+		{
+			if (asset is GameObject go) Prefab(go);
+			resources_[path] = asset;
+		}
+
+		///<summary>Makes a tree the host built (inactive, so that no Awake ran) into a prefab asset: it leaves the scene
+		/// (no messages, not found by Find or FindObjectsOfType, untouched by scene loads) and its root counts as active,
+		/// so that Instantiate makes active clones.</summary>
+		public static void Prefab(GameObject root)
+		{
+			if (Object.IsNull(root)) return;
+			var tree = new List<GameObject>();
+			root.CollectTree(tree, false);
+			foreach (GameObject g in tree) { g.prefab_ = true; objects_.Remove(g); }
+			root.active_self_ = true;
+		}
 		internal static Object FindResource(string path) { return path != null && resources_.TryGetValue(path, out Object o) && o != null ? o : null; }
 
 		public static void Run(int frames) { for (int i = 0; i < frames; i++) Step(); }
@@ -184,6 +201,7 @@ namespace UnityEngine
 		///<summary>Calls the message on one behaviour; an exception is logged and the frame goes on, as in Unity.</summary>
 		internal static bool Call(Component target, string name, object arg = null, bool hasArg = false, bool sent = false)
 		{
+			if (target.game_object_ != null && target.game_object_.prefab_) return false;
 			MethodInfo m = FindMessage(target.GetType(), name);
 			if (m == null) return false;
 			object[] args = null;

@@ -11,6 +11,7 @@ namespace UnityEngine
 	{
 		internal readonly List<Component> components_ = new List<Component>();
 		internal bool active_self_ = true;
+		internal bool prefab_;
 		[ThreadStatic] internal static GameObject constructing_for_;
 
 		public GameObject() : this("New Game Object") { }
