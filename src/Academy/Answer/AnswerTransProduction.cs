@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Academy.UI;
-using Academy.Utility;
 using CRI;
 
 namespace Academy.Answer
@@ -422,7 +421,7 @@ namespace Academy.Answer
 		//----------------------------------
 		private void TransBattleStartButton()
 		{
-			GameSystem.scene_manager.NextScene (SceneID.Answer_Battle);
+			GameSystem.scene_manager.NextScene ((int)Academy.Common.SceneName.ArcanaBattle);
 		}
 		
 		//----------------------------------
