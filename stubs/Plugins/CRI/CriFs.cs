@@ -229,13 +229,15 @@ public class CriFsLoadFileRequest : CriFsRequest
 /// </summary>
 public class CriFsBindRequest : CriFsRequest
 {
+	internal enum Kind { Cpk, Directory, File }
+
 	public uint bindId { get; private set; }
 
-	internal CriFsBindRequest(CriFsBinder binder, string path, int kind)
+	internal CriFsBindRequest(CriFsBinder binder, string path, Kind kind)
 	{
 		try
 		{
-			if (kind == 0)
+			if (kind == Kind.Cpk)
 			{
 				//CPK（zip）の中身の名前を覚えておく
 				var entries = new HashSet<string>();
@@ -248,9 +250,9 @@ public class CriFsBindRequest : CriFsRequest
 				}
 				bindId = CriFsBinder.Add(binder, path, false, entries);
 			}
-			else if (kind == 1 ? Directory.Exists(path) : File.Exists(path))
+			else if (kind == Kind.Directory ? Directory.Exists(path) : File.Exists(path))
 			{
-				bindId = CriFsBinder.Add(binder, path, kind == 1, null);
+				bindId = CriFsBinder.Add(binder, path, kind == Kind.Directory, null);
 			}
 			else
 			{
@@ -352,17 +354,17 @@ public static class CriFsUtility
 
 	public static CriFsBindRequest BindCpk(CriFsBinder targetBinder, string srcPath)
 	{
-		return new CriFsBindRequest(targetBinder, srcPath, 0);
+		return new CriFsBindRequest(targetBinder, srcPath, CriFsBindRequest.Kind.Cpk);
 	}
 
 	public static CriFsBindRequest BindDirectory(CriFsBinder targetBinder, string srcPath)
 	{
-		return new CriFsBindRequest(targetBinder, srcPath, 1);
+		return new CriFsBindRequest(targetBinder, srcPath, CriFsBindRequest.Kind.Directory);
 	}
 
 	public static CriFsBindRequest BindFile(CriFsBinder targetBinder, string srcPath)
 	{
-		return new CriFsBindRequest(targetBinder, srcPath, 2);
+		return new CriFsBindRequest(targetBinder, srcPath, CriFsBindRequest.Kind.File);
 	}
 
 	public static CriFsInstallRequest Install(CriFsBinder srcBinder, string srcPath, string dstPath)

@@ -17,7 +17,6 @@ public class GooglePurchase
 	public string packageName { get; set; }
 	public string orderId { get; set; }
 	public string productId { get; set; }
-	public string developerPayload { get; set; }
 	public long purchaseTime { get; set; }
 	public int purchaseState { get; set; }
 	public string purchaseToken { get; set; }
@@ -190,7 +189,6 @@ public static class GoogleIAB
 		{
 			orderId = "TEST." + order_count_,
 			productId = sku,
-			developerPayload = developerPayload,
 			purchaseTime = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(),
 			purchaseState = 0,
 			purchaseToken = Guid.NewGuid().ToString("N"),
@@ -202,7 +200,7 @@ public static class GoogleIAB
 			{ "productId", purchase.productId },
 			{ "purchaseTime", purchase.purchaseTime },
 			{ "purchaseState", purchase.purchaseState },
-			{ "developerPayload", purchase.developerPayload },
+			{ "developerPayload", developerPayload },
 			{ "purchaseToken", purchase.purchaseToken },
 		});
 		owned_.Add(purchase);
