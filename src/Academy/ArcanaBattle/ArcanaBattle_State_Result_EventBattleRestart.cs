@@ -57,7 +57,7 @@ namespace Academy.ArcanaBattle
 			if( battle_end_event_arcana != null && battle_end_event_arcana.id > -1 ) {
 				BattleStartData battle_data = new BattleStartData();
 
-				battle_data.arcana							= new EnemyArcana();
+				battle_data.arcana							= new API.EnemyArcana();
 				battle_data.arcana.id						= battle_end_event_arcana.id;
 				// Type 5 is one of the types whose capture roulette is skipped.
 				battle_data.arcana.type						= 5;

@@ -282,7 +282,7 @@ public partial class BattleArcanaSelect : BattleObjectBase {
 
 				if (data.deck.friendData != null) 
 				{
-					BattleFriendData friend = new BattleFriendData();
+					Academy.GameData.BattleFriendData friend = new Academy.GameData.BattleFriendData();
 					friend.friendId = data.deck.friendData.friendId;
 					friend.name = data.deck.friendData.name;
 					friend.degree = data.deck.friendData.degree;
@@ -301,7 +301,7 @@ public partial class BattleArcanaSelect : BattleObjectBase {
 
 			if (AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)BattleType.Major)
 			{
-				List<BattleTurnStack> battle_stack = new List<BattleTurnStack>();
+				List<Academy.GameData.BattleTurnStack> battle_stack = new List<Academy.GameData.BattleTurnStack>();
 				APIresponseToStack exchange = new APIresponseToStack();
 				if (data.rv2 != null) 
 				{
