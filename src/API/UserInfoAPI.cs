@@ -192,7 +192,7 @@ namespace API
 				
 				Encryption.AES l_aes = new Encryption.AES();
 				l_aes.SetAesKey(l_aesKey, l_iv);
-				_save_data.SetJson<MajorPopView>(active_pop);
+				_save_data.SetJson(active_pop);
 				// The same key split must be used in LoadSaveData, or the file cannot be read
 				// back.
 				_save_data.Save( file_path + "/" + file_name, l_aes, false );
