@@ -10,6 +10,7 @@ namespace UnityEngine
 		public static float timeScale { get; set; } = 1f;
 		public static float deltaTime { get { return Step * timeScale; } }
 		public static float smoothDeltaTime { get { return deltaTime; } }
+		public static float unscaledDeltaTime { get { return Step; } }
 		public static float fixedDeltaTime { get; set; } = Step;
 		public static float time { get { return time_; } }
 		///<summary>Seconds of frames stepped so far (the stand-in's clock: frames, not the wall clock).</summary>

@@ -37,6 +37,7 @@ namespace UnityEngine
 
 		public string url { get { return url_; } }
 		public bool isDone { get { return done_; } }
+		public float progress { get { return done_ ? 1f : 0f; } }
 		public string error { get { return done_ ? error_ : null; } }
 		public byte[] bytes { get { return done_ ? bytes_ ?? new byte[0] : new byte[0]; } }
 		public string text
