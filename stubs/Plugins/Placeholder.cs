@@ -1,1 +1,0 @@
-// Stand-ins for the outside plug-ins (see README.md): filled by their own issues.
