@@ -1,0 +1,24 @@
+using System;
+using System.IO;
+using Xunit;
+
+// The engine stand-in keeps its state in statics and reads its settings from the environment:
+// tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Academy.Tests {
+	/// <summary>A fresh persistentDataPath for one test, set through the engine stand-in's setting.</summary>
+	public sealed class PersistentFolder : IDisposable {
+		public readonly string path = Path.Combine(Path.GetTempPath(), "academy-test-" + Guid.NewGuid().ToString("N"));
+
+		public PersistentFolder() {
+			Directory.CreateDirectory(path);
+			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", path);
+		}
+
+		public void Dispose() {
+			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
+			try { Directory.Delete(path, true); } catch (IOException) { }
+		}
+	}
+}
