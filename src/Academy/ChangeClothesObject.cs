@@ -60,8 +60,8 @@ namespace Academy
 			{
 				// The item counts as worn only when category, id and colour all match the avatar
 				// slot; any one difference hides the check mark.
-				CharacterAvatar.AvatarCategory category = CharacterAvatar.AvatarUtil.GetAvatarCategory(change_clothe.avatar_list[current_type].avatar_category_id);
-				CharacterAvatar.AvatarCategory data_category = CharacterAvatar.AvatarUtil.GetAvatarCategory(data_.category);
+				CharacterAvatar.AvatarCategory category = (CharacterAvatar.AvatarCategory)CharacterAvatar.AvatarUtil.GetAvatarCategory(change_clothe.avatar_list[current_type].avatar_category_id);
+				CharacterAvatar.AvatarCategory data_category = (CharacterAvatar.AvatarCategory)CharacterAvatar.AvatarUtil.GetAvatarCategory(data_.category);
 				if (data_category != category ||
 					change_clothe.avatar_list[current_type].avatar_id != data_.id ||
 					change_clothe.avatar_list[current_type].avatar_color_id != data_.color)
@@ -105,8 +105,8 @@ namespace Academy
 				// item.
 				if (CharacterAvatar.AvatarUtil.IsMascotCategory(category))
 				{
-					int sub_category = (category == (int)ConstData.AVATAR_CATEGORY.kMascotFace) ?
-										(int)ConstData.AVATAR_CATEGORY.kMascotFaceSub : (int)ConstData.AVATAR_CATEGORY.kMascotFace;
+					int sub_category = (category == (int)CharacterAvatar.AvatarCategory.Mascot_a) ?
+										(int)CharacterAvatar.AvatarCategory.Mascot_b : (int)CharacterAvatar.AvatarCategory.Mascot_a;
 					EquipmentData sub_current_data = GameSystem.user.GetEquipData(sub_category);
 					// Both ids below 0 means neither slot holds an item, so the combination stays
 					// all zero.
@@ -120,10 +120,10 @@ namespace Academy
 				}
 				// Only stats above zero get a line, in the order mp, agi, prophecy, protection; an
 				// item with mp 3 and agi 2 fills the first two rows.
-				if (data_.mp > 0) list.Add(ChangeClothes.GetParameterText(current_data.mp, data_.mp, (int)ConstData.ClothesParam.mp, combination_data.mp));
-				if (data_.agi > 0) list.Add(ChangeClothes.GetParameterText(current_data.agi, data_.agi, (int)ConstData.ClothesParam.agi, combination_data.agi));
-				if (data_.propecy > 0) list.Add(ChangeClothes.GetParameterText(current_data.propecy, data_.propecy, (int)ConstData.ClothesParam.prophecy, combination_data.propecy));
-				if (data_.protection > 0) list.Add(ChangeClothes.GetParameterText(current_data.protection, data_.protection, (int)ConstData.ClothesParam.protection, combination_data.protection));
+				if (data_.mp > 0) list.Add(ChangeClothes.GetParameterText(current_data.mp, data_.mp, (int)ChangeClothes.ParameterType.MP, combination_data.mp));
+				if (data_.agi > 0) list.Add(ChangeClothes.GetParameterText(current_data.agi, data_.agi, (int)ChangeClothes.ParameterType.Agi, combination_data.agi));
+				if (data_.propecy > 0) list.Add(ChangeClothes.GetParameterText(current_data.propecy, data_.propecy, (int)ChangeClothes.ParameterType.Prophecy, combination_data.propecy));
+				if (data_.protection > 0) list.Add(ChangeClothes.GetParameterText(current_data.protection, data_.protection, (int)ChangeClothes.ParameterType.Protection, combination_data.protection));
 
 				for (int i = 0; i < params_.Count; ++i)
 				{

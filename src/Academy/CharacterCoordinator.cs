@@ -107,7 +107,7 @@ public partial class CharacterCoordinator : MonoBehaviour
   }
 
   //通常のテクスチャを取得してブラシから作る画像を取得する
-  public IEnumerator MakeTex(MakeFinish callback)
+  public IEnumerator MakeTex(MakeFinish callback = null)
   {
     foreach( AvatarData data in avatar_data_list )
     {
@@ -204,7 +204,7 @@ public partial class CharacterCoordinator : MonoBehaviour
     if( tex_pack == null )
     {
       yield return 0;
-      callback();
+      if( callback != null ) callback();
       yield break;
     }
 
@@ -236,7 +236,7 @@ public partial class CharacterCoordinator : MonoBehaviour
     uiTex.alpha = 1f;
 
     yield return 0;
-    callback();
+    if( callback != null ) callback();
   }
 
   public delegate void MakeFinish();
@@ -354,98 +354,98 @@ public partial class CharacterCoordinator : MonoBehaviour
   {
     AvatarData data;
     data = new AvatarData();
-    data.avatar_sex = (AVATAR_SEX)GameSystem.user.parameter.sex; 
+    data.avatar_sex = GameSystem.user.parameter.sex; 
     data.avatar_category_id = (int)AVATAR_CATEGORY.BASE;
     data.avatar_id = 0;
     data.avatar_color_id = 0;
     SetAvatarData( data );
 
     data = new AvatarData();
-    data.avatar_sex = (AVATAR_SEX)GameSystem.user.parameter.sex; 
+    data.avatar_sex = GameSystem.user.parameter.sex; 
     data.avatar_category_id = (int)AVATAR_CATEGORY.EYE;
     data.avatar_id = 0;
     data.avatar_color_id = 0;
     SetAvatarData( data );
 
     data = new AvatarData();
-    data.avatar_sex = (AVATAR_SEX)GameSystem.user.parameter.sex; 
+    data.avatar_sex = GameSystem.user.parameter.sex; 
     data.avatar_category_id = (int)AVATAR_CATEGORY.MOUTH;
     data.avatar_id = 0;
     data.avatar_color_id = 0;
     SetAvatarData( data );
 
     data = new AvatarData();
-    data.avatar_sex = (AVATAR_SEX)GameSystem.user.parameter.sex; 
+    data.avatar_sex = GameSystem.user.parameter.sex; 
     data.avatar_category_id = (int)AVATAR_CATEGORY.COSTUMEHOOD;
     data.avatar_id = -1;
     data.avatar_color_id = 0;
     SetAvatarData( data );
 
     data = new AvatarData();
-    data.avatar_sex = (AVATAR_SEX)GameSystem.user.parameter.sex; 
+    data.avatar_sex = GameSystem.user.parameter.sex; 
     data.avatar_category_id = (int)AVATAR_CATEGORY.COSTUME;
     data.avatar_id = -1;
     data.avatar_color_id = 0;
     SetAvatarData( data );
 
     data = new AvatarData();
-    data.avatar_sex = (AVATAR_SEX)GameSystem.user.parameter.sex; 
+    data.avatar_sex = GameSystem.user.parameter.sex; 
     data.avatar_category_id = (int)AVATAR_CATEGORY.ACCESSARY_HEAD;
     data.avatar_id = 1; 
     data.avatar_color_id = 0;
     SetAvatarData( data );
     
     data = new AvatarData();
-    data.avatar_sex = (AVATAR_SEX)GameSystem.user.parameter.sex; 
+    data.avatar_sex = GameSystem.user.parameter.sex; 
     data.avatar_category_id = (int)AVATAR_CATEGORY.ACCESSARY_NECK;
     data.avatar_id = -1; 
     data.avatar_color_id = 0;
     SetAvatarData( data );
     
     data = new AvatarData();
-    data.avatar_sex = (AVATAR_SEX)GameSystem.user.parameter.sex; 
+    data.avatar_sex = GameSystem.user.parameter.sex; 
     data.avatar_category_id = (int)AVATAR_CATEGORY.HEAD_FRONT;
     data.avatar_id = -1; 
     data.avatar_color_id = 0;
     SetAvatarData( data );
 
     data = new AvatarData();
-    data.avatar_sex = (AVATAR_SEX)GameSystem.user.parameter.sex; 
+    data.avatar_sex = GameSystem.user.parameter.sex; 
     data.avatar_category_id = (int)AVATAR_CATEGORY.HEAD;
     data.avatar_id = 0; 
     data.avatar_color_id = 0;
     SetAvatarData( data );
 
     data = new AvatarData();
-    data.avatar_sex = (AVATAR_SEX)GameSystem.user.parameter.sex;
+    data.avatar_sex = GameSystem.user.parameter.sex;
     data.avatar_category_id = (int)AVATAR_CATEGORY.HEAD_BACK;
     data.avatar_id = -1;
     data.avatar_color_id = 0;
     SetAvatarData( data );
 
     data = new AvatarData();
-    data.avatar_sex = (AVATAR_SEX)GameSystem.user.parameter.sex;
+    data.avatar_sex = GameSystem.user.parameter.sex;
     data.avatar_category_id = (int)AVATAR_CATEGORY.BROOCH;
     data.avatar_id = -1;
     data.avatar_color_id = 0;
     SetAvatarData( data );
 
     data = new AvatarData();
-    data.avatar_sex = (AVATAR_SEX)GameSystem.user.parameter.sex;
+    data.avatar_sex = GameSystem.user.parameter.sex;
     data.avatar_category_id = (int)AVATAR_CATEGORY.MANTLE;
     data.avatar_id = -1;
     data.avatar_color_id = 0;
     SetAvatarData( data );
 
     data = new AvatarData();
-    data.avatar_sex = (AVATAR_SEX)GameSystem.user.parameter.sex;
+    data.avatar_sex = GameSystem.user.parameter.sex;
     data.avatar_category_id = (int)AVATAR_CATEGORY.MASCOT_ASSIST;
     data.avatar_id = -1;
     data.avatar_color_id = 0;
     SetAvatarData( data );
     
     data = new AvatarData();
-    data.avatar_sex = (AVATAR_SEX)GameSystem.user.parameter.sex;
+    data.avatar_sex = GameSystem.user.parameter.sex;
     data.avatar_category_id = (int)AVATAR_CATEGORY.MASCOT_ROBO;
     data.avatar_id = -1;
     data.avatar_color_id = 0;
@@ -458,7 +458,7 @@ public partial class CharacterCoordinator : MonoBehaviour
     {
       AvatarData data;
       data = new AvatarData();
-      data.avatar_sex = (AVATAR_SEX)GameSystem.user.parameter.sex;
+      data.avatar_sex = GameSystem.user.parameter.sex;
       data.avatar_category_id = i;
       data.avatar_id = GameSystem.user.avatar.avatars[i].avatar_id;
       data.avatar_color_id = GameSystem.user.avatar.avatars[i].avatar_color_id;

@@ -5,7 +5,7 @@ namespace Academy
 {
 	public partial class CharacterIconBindLoad : UnityEngine.MonoBehaviour
 	{
-		public System.Collections.IEnumerator SetCRI(System.Action in_end)
+		public System.Collections.IEnumerator SetCRI(System.Action in_end = null)
 		{
 			List<string> key_name_list = new List<string>()
 			{
@@ -51,7 +51,7 @@ namespace Academy
 						));
 					}
 				} else {
-					if (is_end)
+					if (is_end && in_end != null)
 					{
 						in_end();
 					}

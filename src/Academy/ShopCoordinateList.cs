@@ -135,11 +135,11 @@ namespace Academy
                 // Hair sold-out state is not taken from the data: the hair the player currently
                 // wears counts as sold out and every other hair as buyable. This writes back into
                 // the shared EquipmentData object.
-                if(data.category == (int)CharacterAvatar.EquipCategory.hair && data.id == GameSystem.user.avatar.avatars[(int)AvatarProfileDefine.Data.kHair].avatar_id)
+                if(data.category == (int)CharacterAvatar.EquipCategory.hair && data.id == GameSystem.user.avatar.avatars[(int)CharacterAvatar.EquipCategory.hair].avatar_id)
                 {
                     data.soldout = 1;
                 }
-                else if(data.category == (int)CharacterAvatar.EquipCategory.hair && data.id != GameSystem.user.avatar.avatars[(int)AvatarProfileDefine.Data.kHair].avatar_id)
+                else if(data.category == (int)CharacterAvatar.EquipCategory.hair && data.id != GameSystem.user.avatar.avatars[(int)CharacterAvatar.EquipCategory.hair].avatar_id)
                 {
                     data.soldout = 0;
                 }

@@ -197,6 +197,26 @@ namespace CRI
 		}
 
         /// <summary>
+        /// Bind Handle (名前付き)
+        /// </summary>
+        /// <param name="in_cpk_name">このバインドで読むCPK名(installTargetPath直下)。idの初期値にもなる</param>
+		public BindModule(string in_cpk_name) : this()
+		{
+			this.cpk_name = in_cpk_name;
+			this.id = in_cpk_name;
+		}
+
+		/// <summary>
+		/// 読み込み元のCPK名
+		/// </summary>
+		public string cpk_name { get; private set; }
+
+		/// <summary>
+		/// バインドの識別名
+		/// </summary>
+		public string id { get; set; }
+
+        /// <summary>
         /// 明示的に開放
         /// </summary>
 		public void Dispose()
@@ -897,6 +917,27 @@ namespace CRI
             {
                 this.load_files_.Add( in_file_path, bytes);
             }
+        }
+
+        /// <summary>
+        /// ファイルのデータを取得(読み込み済みのもの、無ければinstallTargetPathにインストール済みのファイル)
+        /// 見つからなければnull
+        /// </summary>
+        /// <param name="in_file_path"></param>
+        public TxmData GetData(string in_file_path)
+        {
+            byte[] bytes;
+            if (!this.load_files_.TryGetValue(in_file_path, out bytes))
+            {
+                string path = System.IO.Path.Combine(installTargetPath, in_file_path);
+                if (!System.IO.File.Exists(path))
+                {
+                    Debug.LogWarning("Not found : " + in_file_path);
+                    return null;
+                }
+                bytes = System.IO.File.ReadAllBytes(path);
+            }
+            return new TxmData(bytes);
         }
 
         /// <summary>

@@ -63,6 +63,27 @@ namespace Academy.CharacterAvatar {
 			return avatar_name_list [avatar_category_id];
 		}
 
+		/// <summary>
+		/// 表面テクスチャのファイル名 (CharacterCoordinator.AvatarTexName)
+		/// </summary>
+		public string GetResourcePath() {
+			return string.Format(CharacterCoordinator.AvatarTexName, avatar_sex, avatar_category_id, avatar_id, avatar_color_id, null);
+		}
+
+		/// <summary>
+		/// 奥行きテクスチャのファイル名 (CharacterCoordinator.AvatarDepthName)
+		/// </summary>
+		public string GetResourceDepthPath() {
+			return string.Format(CharacterCoordinator.AvatarDepthName, avatar_sex, avatar_category_id, avatar_id, avatar_color_id, null);
+		}
+
+		/// <summary>
+		/// 描き込み設定
+		/// </summary>
+		public AvatarSetting GetSetting() {
+			return new AvatarSetting();
+		}
+
 		public byte[] Getbytes()
 		{
 			// Convert.ToByte throws OverflowException for values outside 0..255, including the -1

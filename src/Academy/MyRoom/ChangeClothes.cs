@@ -188,13 +188,13 @@ namespace Academy.MyRoom
 		private bool is_cloth
 		{
 			get{
-				return current_type_ == (int)AvatarUtil.Category.Zubon;
+				return current_type_ == (int)EquipCategory.cloth;
 			}
 		}
 		private bool is_hair
 		{
 			get{
-				return current_type_ == (int)AvatarUtil.Category.Hair;
+				return current_type_ == (int)EquipCategory.hair;
 			}
 		}
 
@@ -268,7 +268,7 @@ namespace Academy.MyRoom
 			// back to Body with id 0 and colour 0.
 			current_select_[(int)current_type_].avatar_id = -1;
 			if (is_cloth || is_hair) {
-				current_select_[(int)current_type_].avatar_category_id = (int)AvatarUtil.Category.Body;
+				current_select_[(int)current_type_].avatar_category_id = (int)EquipCategory.body;
 				current_select_[(int)current_type_].avatar_id = 0;
 				current_select_[(int)current_type_].avatar_color_id = 0;
 			}
@@ -318,7 +318,7 @@ namespace Academy.MyRoom
 		//反対サイドのマスコットのカテゴリを返す
 		private int OtherMascotType()
 		{
-			return current_type_ == (int)AvatarUtil.Category.MascotR ? (int)AvatarUtil.Category.MascotL : (int)AvatarUtil.Category.MascotR;
+			return current_type_ == (int)EquipCategory.MascotR ? (int)EquipCategory.MascotL : (int)EquipCategory.MascotR;
 		}
 		
 		//マスコットが相対となる物がないかをチェックする
@@ -338,13 +338,13 @@ namespace Academy.MyRoom
 		{
 			// This switches the open slot to Muffler for good. Any later per-slot call works on
 			// the muffler until ChangePage runs again.
-			current_type_ = (int)AvatarUtil.Category.Muffler;
+			current_type_ = (int)EquipCategory.muffler;
 			bool is_no_muffler = !GameSystem.user.avatar.muffler;
 			if (is_no_muffler) {
 				AvaterRemove();
 			} else {
 				current_select_[(int)current_type_].avatar_sex = GameSystem.user.parameter.sex;
-				current_select_[(int)current_type_].avatar_category_id = (int)AvatarUtil.Category.Muffler;
+				current_select_[(int)current_type_].avatar_category_id = (int)EquipCategory.muffler;
 				// The scarf's id comes from the class colour, not from an owned piece.
 				current_select_[(int)current_type_].avatar_id = GameSystem.user.avatar.class_color;
 				current_select_[(int)current_type_].avatar_color_id = 0;
@@ -373,37 +373,37 @@ namespace Academy.MyRoom
 			
 			switch((int)current_tag_) {
 			case (int)TitleNumber.Cane:
-				current_type_ = (int)AvatarUtil.Category.Hair;
+				current_type_ = (int)EquipCategory.hair;
 				break;
 			case (int)TitleNumber.Cloak:
-				current_type_ = (int)AvatarUtil.Category.Eara;
+				current_type_ = (int)EquipCategory.hat;
 				sprite_name += 0;
 				break;
 			case (int)TitleNumber.Cloth:
-				current_type_ = (int)AvatarUtil.Category.Back;
+				current_type_ = (int)EquipCategory.cloak;
 				break;
 			case (int)TitleNumber.Shoes:
-				current_type_ = (int)AvatarUtil.Category.Zubon;
+				current_type_ = (int)EquipCategory.cloth;
 				sprite_name += 2;
 				break;
 			case (int)TitleNumber.Accessory:
-				current_type_ = (int)AvatarUtil.Category.Boots;
+				current_type_ = (int)EquipCategory.Shoes;
 				sprite_name += 1;
 				break;
 			case (int)TitleNumber.MascotR:
-				current_type_ = (int)AvatarUtil.Category.Accessory;
+				current_type_ = (int)EquipCategory.accessory;
 				sprite_name += 3;
                 break;
 			case (int)TitleNumber.MascotL:
-				current_type_ = (int)AvatarUtil.Category.WeaponL;
+				current_type_ = (int)EquipCategory.cane;
 				sprite_name += 4;
 				break;
 			case 7:
-				current_type_ = (int)AvatarUtil.Category.MascotR;
+				current_type_ = (int)EquipCategory.MascotR;
 				sprite_name += 5;
 				break;
 			case 8:
-				current_type_ = (int)AvatarUtil.Category.MascotL;
+				current_type_ = (int)EquipCategory.MascotL;
 				sprite_name += 6;
 				break;
 			default:
@@ -537,7 +537,7 @@ namespace Academy.MyRoom
 				current_select_[(int)current_type_].avatar_id = -1;
 				//髪の毛とカバンの場合はデフォを削除
 				if (is_cloth || is_hair) {
-					current_select_[(int)current_type_].avatar_category_id = (int)AvatarUtil.Category.Body;
+					current_select_[(int)current_type_].avatar_category_id = (int)EquipCategory.body;
 					current_select_[(int)current_type_].avatar_id = 0;
 					current_select_[(int)current_type_].avatar_color_id = 0;
 				}
@@ -615,7 +615,7 @@ namespace Academy.MyRoom
 			// If the picked mascot is the same item already worn on the other side, its stats are
 			// passed as remove_value, so it shows no gain.
 			if (AvatarUtil.IsMascotCategory(current_type_)) {
-				other_data_type = current_type_ == (int)AvatarUtil.Category.MascotR ? (int)AvatarUtil.Category.MascotL : (int)AvatarUtil.Category.MascotR;
+				other_data_type = current_type_ == (int)EquipCategory.MascotR ? (int)EquipCategory.MascotL : (int)EquipCategory.MascotR;
 				var other_current_equip = GameSystem.user.GetEquipData(other_data_type);
 				if (select_datas.Count > 0) {
 					if (other_current_equip.id >= 0 || select_datas[0].equipment_data.id >= 0) {
@@ -780,14 +780,14 @@ namespace Academy.MyRoom
 			// The server gets the equip ids in this exact order. Hair is not sent, and 0 means
 			// nothing is worn there.
 			int[] avatar_num = new int[]{
-				(int)AvatarUtil.Category.Eara
-				, (int)AvatarUtil.Category.Back
-				, (int)AvatarUtil.Category.Zubon
-				, (int)AvatarUtil.Category.Boots
-				, (int)AvatarUtil.Category.Accessory
-				, (int)AvatarUtil.Category.WeaponL
-				, (int)AvatarUtil.Category.MascotR
-				, (int)AvatarUtil.Category.MascotL
+				(int)EquipCategory.hat
+				, (int)EquipCategory.cloak
+				, (int)EquipCategory.cloth
+				, (int)EquipCategory.Shoes
+				, (int)EquipCategory.accessory
+				, (int)EquipCategory.cane
+				, (int)EquipCategory.MascotR
+				, (int)EquipCategory.MascotL
 			};
 			
 			foreach(int i in avatar_num) {
@@ -798,7 +798,7 @@ namespace Academy.MyRoom
 				}
 				//マスコットのサイドが変わったらマスコットを除去する
 				if (AvatarUtil.IsMascotCategory(current_type_) && AvatarUtil.IsMascotCategory(i) && equip_id > 0) {
-					if (avatar_list_[(int)AvatarUtil.Category.MascotR].avatar_id == avatar_list_[(int)AvatarUtil.Category.MascotL].avatar_id && i != current_type_){
+					if (avatar_list_[(int)EquipCategory.MascotR].avatar_id == avatar_list_[(int)EquipCategory.MascotL].avatar_id && i != current_type_){
 						equip_id = 0;
 					}
 				}
@@ -917,7 +917,7 @@ namespace Academy.MyRoom
 
 		private bool IsMascotCategory(int category)
 		{
-			if (category == (int)AvatarUtil.Category.MascotR || category == (int)AvatarUtil.Category.MascotL) {
+			if (category == (int)EquipCategory.MascotR || category == (int)EquipCategory.MascotL) {
 				return true;
 			}
 			return false;

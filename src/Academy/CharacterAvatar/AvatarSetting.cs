@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Academy.CharacterAvatar {
+	/// <summary>
+	/// 部位テクスチャの描き込み設定 (AvatarData.GetSetting)。
+	/// Every part texture is laid out on the whole avatar canvas (CharacterCoordinator.TexPack's
+	/// tex_config is the canvas), so a part has one area: the canvas, measured from the top.
+	/// </summary>
+	public class AvatarSetting {
+		private List<Rect> area_list_ = new List<Rect>() {
+			new Rect(0, 0, CharacterCoordinator.TexSizeX, CharacterCoordinator.TexSizeY),
+		};
+
+		/// <summary>
+		/// 描き込む範囲のリスト
+		/// </summary>
+		public List<Rect> GetAreaList() {
+			return area_list_;
+		}
+	}
+}
