@@ -81,7 +81,7 @@ namespace Academy.CharacterAvatar {
 		/// 描き込み設定
 		/// </summary>
 		public AvatarSetting GetSetting() {
-			return new AvatarSetting();
+			return new AvatarSetting(!AvatarUtil.IsMascotCategory(avatar_category_id));
 		}
 
 		public byte[] Getbytes()
