@@ -80,7 +80,7 @@ namespace UnityEngine
 		}
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 
-		public static Object[] FindObjectsOfType(Type type)
+		internal static Object[] FindObjectsOfType(Type type)
 		{
 			var found = new List<Object>();
 			foreach (GameObject go in Engine.AllObjects())
@@ -102,12 +102,11 @@ namespace UnityEngine
 
 		// --- cloning ---
 
-		public static Object Instantiate(Object original) { return Clone(original, null, false, Vector3.zero, Quaternion.identity); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, null, true, position, rotation); }
-		public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, false, Vector3.zero, Quaternion.identity); }
+		public static Object Instantiate(Object original) { return Clone(original, false, Vector3.zero, Quaternion.identity); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, true, position, rotation); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 
-		static Object Clone(Object original, Transform parent, bool placed, Vector3 position, Quaternion rotation)
+		static Object Clone(Object original, bool placed, Vector3 position, Quaternion rotation)
 		{
 			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject source = original as GameObject ?? (original as Component)?.gameObject;
@@ -124,9 +123,8 @@ namespace UnityEngine
 			var map = new Dictionary<Object, Object>();
 			GameObject root = CloneTree(source, map);
 			root.name = source.name + "(Clone)";
-			if (parent != null) root.transform.SetParent(parent, false);
-			if (placed) { root.transform.position = position; root.transform.rotation = rotation; }
-			else if (parent == null) { root.transform.localPosition = source.transform.position; root.transform.localRotation = source.transform.rotation; }
+			if (placed) { root.transform.localPosition = position; root.transform.localRotation = rotation; }
+			else { root.transform.localPosition = source.transform.position; root.transform.localRotation = source.transform.rotation; }
 			var copier = new FieldCopier(map);
 			foreach (var pair in map)
 				if (pair.Key is Component c && !(c is Transform)) copier.CopyFields(c, (Component)pair.Value);
