@@ -18,7 +18,7 @@ namespace UnityEngine
 	public class Object
 	{
 		static int next_id_;
-		readonly int id_ = System.Threading.Interlocked.Increment(ref next_id_);
+		int id_ = System.Threading.Interlocked.Increment(ref next_id_);
 		string name_ = "";
 		internal bool destroyed_;
 		internal bool dont_destroy_on_load_;
@@ -34,6 +34,9 @@ namespace UnityEngine
 		public override string ToString() { return IsNull(this) ? "null" : name + " (" + GetType().FullName + ")"; }
 		public override bool Equals(object other) { return other is Object o ? this == o : (other == null && IsNull(this)); }
 		public override int GetHashCode() { return id_; }
+
+		///<summary>After a shallow copy: take copies of what must not be shared with the original.</summary>
+		internal virtual void OwnState() { }
 
 		internal static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed_; }
 
@@ -116,8 +119,9 @@ namespace UnityEngine
 				Object copy = (Object)original.MemberwiseClone();
 				copy.destroyed_ = false;
 				copy.dont_destroy_on_load_ = false;
-				typeof(Object).GetField("id_", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(copy, System.Threading.Interlocked.Increment(ref next_id_));
+				copy.id_ = System.Threading.Interlocked.Increment(ref next_id_);
 				copy.name = original.name + "(Clone)";
+				copy.OwnState();
 				return copy;
 			}
 			var map = new Dictionary<Object, Object>();

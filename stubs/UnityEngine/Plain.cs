@@ -54,6 +54,8 @@ namespace UnityEngine
 			return true;
 		}
 
+		internal override void OwnState() { pixels_ = (Color[])pixels_.Clone(); }
+
 		public void Apply() { }
 		public void Apply(bool updateMipmaps) { }
 		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
@@ -126,10 +128,15 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		readonly Dictionary<string, float> floats_ = new Dictionary<string, float>();
-		readonly Dictionary<string, Texture> textures_ = new Dictionary<string, Texture>();
+		Dictionary<string, float> floats_ = new Dictionary<string, float>();
+		Dictionary<string, Texture> textures_ = new Dictionary<string, Texture>();
 
 		public Material(Shader shader) { this.shader = shader; }
+		internal override void OwnState()
+		{
+			floats_ = new Dictionary<string, float>(floats_);
+			textures_ = new Dictionary<string, Texture>(textures_);
+		}
 
 		public Shader shader { get; set; }
 		public int renderQueue { get; set; } = 2000;
