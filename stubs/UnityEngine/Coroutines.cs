@@ -1,6 +1,7 @@
 // Stands in for Unity's coroutine scheduler and yield instructions: Coroutine, WaitForSeconds, WaitForEndOfFrame,
-// AsyncOperation and the asset-bundle requests. A coroutine runs at once up
-// to its first yield, then is resumed by Engine.Step per what it yielded; a yielded IEnumerator runs nested.
+// AsyncOperation and the asset-bundle requests. A coroutine runs at once up to its first yield, then is resumed by
+// Engine.Step per what it yielded (null, seconds, end of frame, a Coroutine, a WWW, an AsyncOperation); a yielded
+// IEnumerator runs nested.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -73,7 +73,7 @@ namespace UnityEngine
 			RunCoroutines(false);
 			Broadcast("LateUpdate");
 			RunCoroutines(true);
-			ApplyDestroys(false);
+			ApplyDestroys();
 			RunSceneLoads();
 		}
 
@@ -119,12 +119,12 @@ namespace UnityEngine
 			pending_destroys_.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
 		}
 
-		static void ApplyDestroys(bool all)
+		static void ApplyDestroys()
 		{
 			var due = new List<Object>();
 			for (int i = 0; i < pending_destroys_.Count; i++)
 			{
-				if (!all && pending_destroys_[i].Value > Time.time) continue;
+				if (pending_destroys_[i].Value > Time.time) continue;
 				due.Add(pending_destroys_[i].Key);
 				pending_destroys_.RemoveAt(i--);
 			}
