@@ -114,6 +114,8 @@ namespace UnityEngine
 			if (relativeTo == Space.World) position += translation;
 			else position += TransformDirection(translation);
 		}
+		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
+		public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
 		public void Translate(Vector3 translation, Transform relativeTo)
 		{
 			if (relativeTo != null) position += relativeTo.TransformDirection(translation);
