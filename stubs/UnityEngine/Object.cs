@@ -179,7 +179,8 @@ namespace UnityEngine
 					if (t == typeof(Behaviour) || t == typeof(MonoBehaviour)) continue;
 					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					{
-						if (!Serialized(f)) continue;
+						// the engine's own components (colliders, renderers...) keep all their state, as Unity's native side does
+						if (!Serialized(f) && t.Assembly != typeof(Object).Assembly) continue;
 						bool ok;
 						object v = Copy(f.GetValue(from), out ok);
 						if (ok) f.SetValue(to, v);
