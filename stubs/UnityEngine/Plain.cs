@@ -156,6 +156,8 @@ namespace UnityEngine
 		public string text { get; private set; } = "";
 	}
 
+	///<summary>No bundle format is read: a prefab asked of a bundle is a blank placeholder (an empty prefab of that
+	/// name); anything else is missing.</summary>
 	public class AssetBundle : Object
 	{
 		readonly Dictionary<string, Object> assets_ = new Dictionary<string, Object>();
@@ -163,10 +165,16 @@ namespace UnityEngine
 		public static AssetBundle CreateFromMemoryImmediate(byte[] binary) { return binary != null && binary.Length > 0 ? new AssetBundle() : null; }
 		public static AssetBundleCreateRequest CreateFromMemory(byte[] binary) { return new AssetBundleCreateRequest(CreateFromMemoryImmediate(binary)); }
 
-		public Object LoadAsset(string name) { return assets_.TryGetValue(name, out Object o) ? o : null; }
-		public Object LoadAsset(string name, Type type) { Object o = LoadAsset(name); return o != null && type.IsInstanceOfType(o) ? o : null; }
+		public Object LoadAsset(string name)
+		{
+			if (assets_.TryGetValue(name, out Object o)) return o;
+			if (!name.EndsWith(".prefab", StringComparison.OrdinalIgnoreCase)) return null;
+			var placeholder = new GameObject(name.Substring(0, name.Length - ".prefab".Length));
+			Engine.Prefab(placeholder);
+			assets_[name] = placeholder;
+			return placeholder;
+		}
 		public AssetBundleRequest LoadAssetAsync(string name) { return new AssetBundleRequest(LoadAsset(name)); }
-		public AssetBundleRequest LoadAssetAsync(string name, Type type) { return new AssetBundleRequest(LoadAsset(name, type)); }
 		public void Unload(bool unloadAllLoadedObjects) { destroyed_ = true; }
 	}
 
