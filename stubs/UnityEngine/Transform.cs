@@ -67,7 +67,11 @@ namespace UnityEngine
 			else if (was.Count == 0 && active) gameObject.Activate();
 		}
 
-		public Transform GetChild(int index) { return children_[index]; }
+		public Transform GetChild(int index)
+		{
+			if (index < 0 || index >= children_.Count) throw new UnityException("Transform child out of bounds");
+			return children_[index];
+		}
 		public void SetAsLastSibling()
 		{
 			if (parent_ == null) return;
