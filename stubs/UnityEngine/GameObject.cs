@@ -39,6 +39,7 @@ namespace UnityEngine
 				return true;
 			}
 		}
+
 		public void SetActive(bool value)
 		{
 			if (active_self_ == value || destroyed_) return;
