@@ -506,9 +506,9 @@ namespace Academy
 					CloseWebView();
 				};
 
-				webViewObject.Init (isTransparent: true);
+				webViewObject.Init (true);
 				webViewObject.LoadURL(in_url);
-				webViewObject.Draw(active: true);
+				webViewObject.Draw(true);
 
 				webViewObject.MoveButtonActive(true);
 
@@ -624,7 +624,7 @@ namespace Academy
 			private void DeleteWebview()
 			{
 				// 折りたたんでWEBビュー削除.
-				webViewObject.Draw(active: false);
+				webViewObject.Draw(false);
 				GameSystem.DeleteWebView();
 			}
 

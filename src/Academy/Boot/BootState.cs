@@ -92,9 +92,9 @@ namespace Academy.Boot
     {
       Debug.Log(url);
       webViewObject = GameSystem.CreateWebView();
-      webViewObject.Init(isShow: true);
+      webViewObject.Init(true);
       webViewObject.LoadURL(url);
-      webViewObject.Draw(is_draw: true);
+      webViewObject.Draw(true);
     }
 
     private void DeleteWebview()

@@ -449,7 +449,7 @@ namespace Academy.Shop
 		{
             GameSystem.button_controller.NextLayer();
 			//現在のストアを透明にする
-            GameSystem.fade_controller.BackOn(FadeController.BackType.kBlack,sort_order: 0, depth: 601, alpha_value: 0.7f);
+            GameSystem.fade_controller.BackOn(FadeController.BackType.kBlack, 0, 601, 0.7f, 0);
 
 			ShopAmethystBuyData buy_data = prodict_list.ToArray()[index].Value;
 
@@ -475,7 +475,7 @@ namespace Academy.Shop
             GameSystem.button_controller.NextLayer();
             Debug.Log(buy_data.product_name);
 
-            GameSystem.fade_controller.BackOn(FadeController.BackType.kBlack, sort_order: 0, depth: 1000, alpha_value: 0.7f);
+            GameSystem.fade_controller.BackOn(FadeController.BackType.kBlack, 0, 1000, 0.7f, 0);
             GameSystem.scene_manager.ActiveLoadingIcon(true);
             yield return StartCoroutine(BuyAmethystStartAPI(buy_data.product_name, (api) => 
             {

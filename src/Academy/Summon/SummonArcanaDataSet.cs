@@ -57,7 +57,7 @@ namespace Academy.Summon
         // code is read from whichever object is present.
         if ((api.data != null && api.data.code != 0) || api.error_data != null)
         {
-          GameSystem.fade_controller.FadeOn(FadeController.BackType.kBlack, 0.5f, Color.clear);
+          GameSystem.fade_controller.FadeOn((int)FadeController.BackType.kBlack, 0.5f, Color.clear);
           API.ErrorCodeList.ErrorCodePopup(api.data == null ? api.error_data.code : api.data.code, 100, null, CloseNomalErrorPopup, 100, null);
           // Raises the button layer while the error popup is up; CloseNomalErrorPopup lowers it
           // again.
@@ -88,7 +88,7 @@ namespace Academy.Summon
         yield return StartCoroutine(api.RequestToPost());
         if ((api.data != null && api.data.code != 0) || api.error_data != null)
         {
-          GameSystem.fade_controller.FadeOn(FadeController.BackType.kBlack, 0.5f, Color.clear);
+          GameSystem.fade_controller.FadeOn((int)FadeController.BackType.kBlack, 0.5f, Color.clear);
           API.ErrorCodeList.ErrorCodePopup(api.data == null ? api.error_data.code : api.data.code, 100, null, CloseNomalErrorPopup, 100, null);
           GameSystem.button_controller.NextLayer();
           yield break;
@@ -111,7 +111,7 @@ namespace Academy.Summon
         yield return StartCoroutine(api.RequestToPost());
         if ((api.data != null && api.data.code != 0) || api.error_data != null)
         {
-          GameSystem.fade_controller.FadeOn(FadeController.BackType.kBlack, 0.5f, Color.clear);
+          GameSystem.fade_controller.FadeOn((int)FadeController.BackType.kBlack, 0.5f, Color.clear);
           API.ErrorCodeList.ErrorCodePopup(api.data == null ? api.error_data.code : api.data.code, 100, null, CloseNomalErrorPopup, 100, null);
           GameSystem.button_controller.NextLayer();
           yield break;

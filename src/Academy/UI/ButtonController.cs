@@ -7,6 +7,13 @@ namespace Academy.UI{
 	/// Button controller.
 	/// </summary>
 	public class ButtonController : MonoBehaviour {
+		/// <summary>
+		/// Decide flag: the value a decision hands its delegate, as Popup's OK button hands 1.
+		/// </summary>
+		public enum DecideFlag {
+			YES = 1,
+		}
+
 		//コライダーリスト
 		private List<ButtonTemplate> button_list_ = new List<ButtonTemplate>();
 

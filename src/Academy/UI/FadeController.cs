@@ -19,6 +19,15 @@ public class FadeController : MonoBehaviour {
 		kNonePanel,
 	}
 
+	/// <summary>
+	/// Sorting orders that callers hand FadeOn and FadeOut as depth: BACK_ONLY_ALPHA lays the fade
+	/// over the screen, ALPHA_ONLY_BLACK puts it back at the order FadeIn returns it to.
+	/// </summary>
+	public static class FadeType {
+		public const int FADE_ALPHA_ONLY_BLACK = 0;
+		public const int FADE_BACK_ONLY_ALPHA = 100;
+	}
+
 	private enum FadeState {
 		neutral = 0,
 		fadeOut,
@@ -135,13 +144,13 @@ public class FadeController : MonoBehaviour {
 	//--------------------------------------------------
 	//FadeOn
 	//--------------------------------------------------
-	public void FadeOn(int depth, float alpha = 0.5f, Color color = default(Color)) {
+	public void FadeOn(int depth = 0, float standard = 0.5f, Color color = default(Color)) {
 		if(color == Color.clear) {
 			color = Color.black;
 		}
 
 		fade_panel_.sortingOrder = depth;
-		fade_panel_.alpha = alpha;
+		fade_panel_.alpha = standard;
 		fade_sprite_.color = color;
 	}
 
@@ -171,7 +180,7 @@ public class FadeController : MonoBehaviour {
 	//--------------------------------------------------
 	//BackOn
 	//--------------------------------------------------
-	public void BackOn(BackType type, int sprite_depth, int panel_depth = 0, float alpha = 0.7f, int sort_order = 0) {
+	public void BackOn(BackType type, int sprite_depth = 0, int panel_depth = 0, float alpha = 0.7f, int sort_order = 0) {
 		// kNonePanel keeps its own saved state, so both backgrounds can be saved and restored
 		// independently.
 		if(type == BackType.kNonePanel) {
@@ -208,7 +217,7 @@ public class FadeController : MonoBehaviour {
 	//--------------------------------------------------
 	//BackOff
 	//--------------------------------------------------
-	public void BackOff(BackType type) {
+	public void BackOff(BackType type = BackType.kBlack) {
 		if(type == BackType.kNonePanel) {
 			save_fade_param_non_panel_ = null;
 			panel_none_back_object_.gameObject.SetActive(false);
