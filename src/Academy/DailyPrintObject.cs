@@ -699,7 +699,7 @@ namespace Academy
 				// The popup is raised at fade depth 201, the same depth used when the sheet opens.
 				GameSystem.fade_controller.BackOn(FadeController.BackType.kBlack, 0, 201, 0.7f);
 				string pop_text = GameTextList.GetTable(TextBankSceneName, "PRINT_TEXT_04").text;
-				GameSystem.popup_manager.SetPopup(PopupData.type2, new Vector2(600.0f, 300.0f), true, true, pop_text, new ButtonTemplate.DelegateFlag(StoryReadButton), new ButtonTemplate.DelegateFlag(NotStoryReadButton));
+				GameSystem.popup_manager.SetPopup((int)Academy.Popup.PopupManager.PopupID.Default, new Vector2(600.0f, 300.0f), true, true, pop_text, new ButtonTemplate.DelegateFlag(StoryReadButton), new ButtonTemplate.DelegateFlag(NotStoryReadButton));
 
 			}
 
@@ -946,7 +946,7 @@ namespace Academy
 					string pop_text = string.Format("アメジスト {0}こで新しい\nプリントにできます。\nプリントの内容は選べません。\nおかわりしますか？", 250);
 					// The popup sits at depth 204, above the fade at 203, so it shows over the
 					// open sheet.
-					GameSystem.popup_manager.SetPopup(PopupData.type2, new Vector2(600.0f, 300.0f), true, true, pop_text, new ButtonTemplate.DelegateFlag(PrintRecoveryOkButton), new ButtonTemplate.DelegateFlag(PrintRecoveryCancelButton), null, false, 204);
+					GameSystem.popup_manager.SetPopup((int)Academy.Popup.PopupManager.PopupID.Default, new Vector2(600.0f, 300.0f), true, true, pop_text, new ButtonTemplate.DelegateFlag(PrintRecoveryOkButton), new ButtonTemplate.DelegateFlag(PrintRecoveryCancelButton), null, false, 204);
 				}
 				else
 				{
@@ -955,7 +955,7 @@ namespace Academy
 
 					// ポップアップ表示.
 					string pop_text = string.Format("アメジストが足りません。\nアメジストを購入しますか？");
-					GameSystem.popup_manager.SetPopup(PopupData.type2, new Vector2(600.0f, 300.0f), true, true, pop_text, new ButtonTemplate.DelegateFlag(AmethystBuyButton), new ButtonTemplate.DelegateFlag(PrintRecoveryCancelButton), null, false, 204);
+					GameSystem.popup_manager.SetPopup((int)Academy.Popup.PopupManager.PopupID.Default, new Vector2(600.0f, 300.0f), true, true, pop_text, new ButtonTemplate.DelegateFlag(AmethystBuyButton), new ButtonTemplate.DelegateFlag(PrintRecoveryCancelButton), null, false, 204);
 				}
 			}
 			

@@ -349,7 +349,7 @@ namespace Academy
 
 				// The fade order 499 sits just below the popup order 500.
 				GameSystem.fade_controller.BackOn(UI.FadeController.BackType.kBlack, 0, 499, 0.7f);
-				GameSystem.popup_manager.SetPopup(PopupManager.PopupType.MESSAGE, new Vector2(600f, 300f), true, false, text
+				GameSystem.popup_manager.SetPopup((int)Academy.Popup.PopupManager.PopupID.Default, new Vector2(600f, 300f), true, false, text
 										   , null, null, null, true, 500, MajorArcanaPopButton);
 			}
 

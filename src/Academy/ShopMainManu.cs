@@ -247,7 +247,7 @@ namespace Academy
                             string message = GameTextBank.GameTextList.GetTable(manager_.TextBankSceneName, "SHOP_CAITLYN_TEXT_11").text;
 
                             GameSystem.fade_controller.BackOn(FadeController.BackType.kBlack, 0, 49, 0.7f, 0);
-                            GameSystem.popup_manager.SetPopup(Popup.Template.TransYesEnd, new Vector2(600, 300), true, false, message, null, null, null, true, 50, new ButtonTemplate.DelegateFlag(CanNotBuyItemEnd));
+                            GameSystem.popup_manager.SetPopup((int)Academy.Popup.PopupManager.PopupID.Default, new Vector2(600, 300), true, false, message, null, null, null, true, 50, new ButtonTemplate.DelegateFlag(CanNotBuyItemEnd));
                         }
                         break;
                 }

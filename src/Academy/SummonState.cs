@@ -163,7 +163,7 @@ namespace Academy
 						string pop_text = string.Format(GameTextBank.GameTextList.GetTable("MyRoom", "MAJOR_POP_TEXT_01").text
 							, GameSystem.arcana_manager.GetSuitData(arcana_data.suit).name, arcana_data.degree, arcana_data.name);
 						GameSystem.fade_controller.BackOn(FadeController.BackType.kBlack, 0, 499, 0.7f, 0);
-						GameSystem.popup_manager.SetPopup(PopupWindow.IconType.kNull, new Vector2(600, 300), true, false
+						GameSystem.popup_manager.SetPopup((int)Academy.Popup.PopupManager.PopupID.Default, new Vector2(600, 300), true, false
 							, pop_text, null, null, null, true, 500, MajorArcanaPopButton, default(Color));
 					}
 

@@ -49,7 +49,7 @@ namespace Academy.ArcanaBattle
 			message							   = string.Format( message, rewardnames[ 0 ], rewardnames[ 1 ] );
 
 			CRI.AtomAudioPlayer.Play("EVENT_REWARD_POPUP");	// SE
-			GameSystem.popup_manager.SetPopup( PopUpManager.PopupType.NORMAL_TEXT_MESSAGE_POPUP ,
+			GameSystem.popup_manager.SetPopup( (int)Academy.Popup.PopupManager.PopupID.Default ,
 			                                  new Vector2( 600.0f, 350.0f ),
 			                                  true,
 			                                  false,

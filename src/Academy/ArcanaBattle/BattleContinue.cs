@@ -343,7 +343,7 @@ namespace Academy.ArcanaBattle
 				GameSystem.fade_controller.BackOn(FadeController.BackType.kBlack, 0, 20, 0.7f, 3);
 
 				string popup_message = GameTextBank.GameTextList.GetTable( "Battle", "BATTLE_TEXT_36" ).text;
-				GameSystem.popup_manager.SetPopup( Academy.UI.PopupManager.DialogType.NoFrame,
+				GameSystem.popup_manager.SetPopup( (int)Academy.Popup.PopupManager.PopupID.Default,
 				                                  				new Vector2(600,300),
 				                                  				true,
 				                                  				true,
@@ -446,7 +446,7 @@ namespace Academy.ArcanaBattle
 					GameSystem.fade_controller.BackOn(FadeController.BackType.kBlack, 0, 20, 0.7f, 3);
 					
 					string popup_message = GameTextBank.GameTextList.GetTable( "Battle", "BATTLE_TEXT_36" ).text;
-					GameSystem.popup_manager.SetPopup( Academy.UI.PopupManager.DialogType.NoFrame,
+					GameSystem.popup_manager.SetPopup( (int)Academy.Popup.PopupManager.PopupID.Default,
 					                                  				new Vector2(600,300),
 					                                  				true,
 					                                  				true,

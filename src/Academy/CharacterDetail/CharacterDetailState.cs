@@ -252,7 +252,7 @@ public class FriendRequestConnectionState : StateModule
 			base.RequestSuccess( in_response );
 			GameSystem.scene_manager.ActiveLoadingIcon( false );
 			GameSystem.fade_controller.FadeOn( standard:0.5f );
-			GameSystem.popup_manager.SetPopup( PopupManager.PopupTitle.ConfirmationMessage,
+			GameSystem.popup_manager.SetPopup( (int)Academy.Popup.PopupManager.PopupID.Default,
 											   new Vector2( 600, 300 ),
 											   true,
 											   false,
@@ -474,7 +474,7 @@ public class FriendRequestConnectionState : StateModule
 			GameSystem.button_controller.NextLayer();
 			GameSystem.fade_controller.FadeOn( standard:0.5f );
 			CharacterDetailController l_controller = state_machine.owner.controller_;
-			GameSystem.popup_manager.SetPopup( PopupManager.PopupTitle.ConfirmationMessage,
+			GameSystem.popup_manager.SetPopup( (int)Academy.Popup.PopupManager.PopupID.Default,
 											   new Vector2( 600, 300 ),
 											   true,
 											   true,
@@ -672,7 +672,7 @@ public class FriendRequestConnectionState : StateModule
 			// with 0 in the close handler.
 			GameSystem.fade_controller.BackOn( FadeController.BackType.kBlack, 0, 500, 0.7f, 5 );
 			string message = GameTextBank.GameTextList.GetTable( "CharacterMake", "CHARACTER_MAKE_TEXT_13" ).text;
-			GameSystem.popup_manager.SetPopup( PopupManager.PopupTitle.ConfirmationMessage, 
+			GameSystem.popup_manager.SetPopup( (int)Academy.Popup.PopupManager.PopupID.Default, 
 											   new Vector2( 620, 300 ), 
 											   true, 
 											   true, 
@@ -761,7 +761,7 @@ public class FriendRequestConnectionState : StateModule
 		{
 			base.RequestSuccess( in_response );
 			string message = GameTextBank.GameTextList.GetTable( "CharacterMake", "CHARACTER_MAKE_TEXT_14" ).text;
-			GameSystem.popup_manager.SetPopup( PopupManager.PopupTitle.ConfirmationMessage, 
+			GameSystem.popup_manager.SetPopup( (int)Academy.Popup.PopupManager.PopupID.Default, 
 											   new Vector2( 600, 300 ), 
 											   true, 
 											   false, 

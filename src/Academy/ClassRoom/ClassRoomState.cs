@@ -222,7 +222,7 @@ namespace Academy.ClassRoom {
 				GameSystem.fade_controller.FadeOn( 0, 0.5f );
 				// The result popup closes into ClassMenberState, which opens the same character
 				// detail again through user_id.
-				GameSystem.popup_manager.SetPopup( Popup.PopupManager.PopupType.kMessage, new Vector2( 600, 300 ), true, false, GameTextBank.GameTextList.GetTable( "Friend", "FRIEND_TEXT_15" ).text, null, null, null, false, 100, ClosePopup );
+				GameSystem.popup_manager.SetPopup( (int)Academy.Popup.PopupManager.PopupID.Default, new Vector2( 600, 300 ), true, false, GameTextBank.GameTextList.GetTable( "Friend", "FRIEND_TEXT_15" ).text, null, null, null, false, 100, ClosePopup );
 			}
 
 			//---------------------------------------------------------
@@ -597,7 +597,7 @@ namespace Academy.ClassRoom {
 
 					GameSystem.fade_controller.BackOn( FadeController.BackType.kBlack, 0, 499 );
 					GameSystem.popup_manager.SetPopup( 
-						Popup.PopupManager.PopupType.kMessage, 
+						(int)Academy.Popup.PopupManager.PopupID.Default, 
 						new Vector2( 600, 300 ),
 						true, 
 						false,

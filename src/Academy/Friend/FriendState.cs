@@ -199,7 +199,7 @@ namespace Academy.Friend
 				GameSystem.scene_manager.ActiveLoadingIcon (false);
 				GameSystem.fade_controller.FadeOn ();
 
-				API.ErrorCodeList.ErrorCodePopup (in_response.code, CommonPopupController.POPUP_ID.RETURN, 
+				API.ErrorCodeList.ErrorCodePopup (in_response.code, 100, 
                     null, PushErrorPopupClose,
 					100);
 			}
@@ -348,7 +348,7 @@ namespace Academy.Friend
 
 				// This popup gets 50 instead of 100 in the position where the other error popups
 				// in this class pass 100.
-				API.ErrorCodeList.ErrorCodePopup (in_response.code, CommonPopupController.POPUP_ID.RETURN,
+				API.ErrorCodeList.ErrorCodePopup (in_response.code, 100,
 					null, PushErrorPopupClose, 50, l_add_text);
 
 			}
@@ -486,7 +486,7 @@ namespace Academy.Friend
 				GameSystem.scene_manager.ActiveLoadingIcon (false);
 				GameSystem.fade_controller.FadeOn ();
 
-				API.ErrorCodeList.ErrorCodePopup (in_response.code, CommonPopupController.POPUP_ID.RETURN,
+				API.ErrorCodeList.ErrorCodePopup (in_response.code, 100,
 					null, PushErrorPopupClose, 100);
 			}
 
@@ -877,7 +877,7 @@ namespace Academy.Friend
 				GameSystem.scene_manager.ActiveLoadingIcon (false);
 				GameSystem.fade_controller.FadeOn ();
 
-				API.ErrorCodeList.ErrorCodePopup (in_response.code, CommonPopupController.POPUP_ID.RETURN,
+				API.ErrorCodeList.ErrorCodePopup (in_response.code, 100,
 		                                          null, PushErrorPopupClose, 100);
 			}
 
@@ -1087,7 +1087,7 @@ namespace Academy.Friend
 				GameSystem.scene_manager.ActiveLoadingIcon (false);
 				GameSystem.fade_controller.FadeOn ();
 
-				API.ErrorCodeList.ErrorCodePopup (in_response.code, CommonPopupController.POPUP_ID.RETURN,
+				API.ErrorCodeList.ErrorCodePopup (in_response.code, 100,
                     null, PushErrorPopupClose,	100);
 			}
 
@@ -1230,7 +1230,7 @@ namespace Academy.Friend
 				}
 
 
-				API.ErrorCodeList.ErrorCodePopup (in_response.code, CommonPopupController.POPUP_ID.RETURN,
+				API.ErrorCodeList.ErrorCodePopup (in_response.code, 100,
 						null, PushErrorPopupClose, 50, l_add_text );
 
 			}
@@ -1350,8 +1350,7 @@ namespace Academy.Friend
 					l_add_text = "フレンドIDを入力してください。";
 				}
 
-				// This popup uses RETRY, unlike the RETURN popups of the other connection states.
-				API.ErrorCodeList.ErrorCodePopup (in_response.code, CommonPopupController.POPUP_ID.RETRY,
+				API.ErrorCodeList.ErrorCodePopup (in_response.code, 100,
 						null, PushErrorPopupClose, 100, l_add_text);
 			}
 
@@ -1513,8 +1512,8 @@ namespace Academy.Friend
 						// close callback undoes both.
 						GameSystem.button_controller.NextLayer ();
 						GameSystem.fade_controller.FadeOn ();
-					GameSystem.popup_manager.SetPopup( CommonPopupController.POPUP_ID.ONE, new Vector2( 600f, 300f ), true, false, l_message, null, null, null, true, 
-						CommonPopupController.POPUP_ID.RETURN,
+					GameSystem.popup_manager.SetPopup( (int)Academy.Popup.PopupManager.PopupID.Default, new Vector2( 600f, 300f ), true, false, l_message, null, null, null, true, 
+						100,
 						( int in_button ) =>
 						{
 							GameSystem.fade_controller.FadeOff ();
@@ -1542,9 +1541,9 @@ namespace Academy.Friend
 				l_friend_search_object.friend_id_copy_button.Push (l_copy_str);
 
 				GameSystem.fade_controller.FadeOn ();
-				GameSystem.popup_manager.SetPopup( CommonPopupController.POPUP_ID.ONE, new Vector2( 500f, 400f ), true, false,
+				GameSystem.popup_manager.SetPopup( (int)Academy.Popup.PopupManager.PopupID.Default, new Vector2( 500f, 400f ), true, false,
 					GameTextBank.GameTextList.GetTable("Friend", "FRIEND_TEXT_06" ).text, null, null, null, true, 
-					CommonPopupController.POPUP_ID.RETURN, ClosePopup );
+					100, ClosePopup );
 			}
 
 			/// <summary>
@@ -1768,7 +1767,7 @@ namespace Academy.Friend
 				GameSystem.scene_manager.ActiveLoadingIcon (true);
 				GameSystem.fade_controller.FadeOn ();
 
-				API.ErrorCodeList.ErrorCodePopup (in_response.code, CommonPopupController.POPUP_ID.RETURN,
+				API.ErrorCodeList.ErrorCodePopup (in_response.code, 100,
 		                                          null, PushErrorPopupClose, 100);
 			}
 

@@ -286,7 +286,7 @@ namespace Academy.MyRoom
 						
 						//	ポップアップ生成
 		
-						GameSystem.popup_manager.SetPopup((int)Academy.UI.Popup.PopupType.ERROR_POPUP, new Vector2(600, 300), true, true, GameTextBank.GameTextList.GetTable("MyRoom", "BACK_TITLE_TEXT").text,
+						GameSystem.popup_manager.SetPopup((int)Academy.Popup.PopupManager.PopupID.Default, new Vector2(600, 300), true, true, GameTextBank.GameTextList.GetTable("MyRoom", "BACK_TITLE_TEXT").text,
 			              BackTitleButton, BackTitleCancelButton, null, false,
 			              700, null);
 						break;

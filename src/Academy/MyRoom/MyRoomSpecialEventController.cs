@@ -383,7 +383,7 @@ namespace Academy.MyRoom
 			// Backdrop at depth 1000, below the popup at 400.
 			GameSystem.fade_controller.BackOn(FadeController.BackType.kBlack, 0, 1000, 0.7f, (int)FadeController.ColorPattern.kColorGray);
 			
-			GameSystem.popup_manager.SetPopup((int)Popup.PopupType.ERROR_POPUP, new Vector2(600, 350), true, false, text, null, null, null, true,
+			GameSystem.popup_manager.SetPopup((int)Academy.Popup.PopupManager.PopupID.Default, new Vector2(600, 350), true, false, text, null, null, null, true,
 			                                  400, this.OnClosePopup, default(Color), default(Vector3));
 			
 			this.active_event_popup = true;

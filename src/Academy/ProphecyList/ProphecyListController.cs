@@ -704,7 +704,7 @@ namespace Academy.ProphecyList
 				GameSystem.fade_controller.BackOn(FadeController.BackType.kBlack, 0, 299, 0.7f, 0);
 				// The black back panel opened above is closed in the popup callback, together with
 				// restoring the buttons.
-				GameSystem.popup_manager.SetPopup(POPUP_TYPE.POPUP_6, new Vector2(600, 300), true, false, in_str,
+				GameSystem.popup_manager.SetPopup((int)Academy.Popup.PopupManager.PopupID.Default, new Vector2(600, 300), true, false, in_str,
 																	null,
 																	null,
 																	null,

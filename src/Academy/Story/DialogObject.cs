@@ -47,7 +47,7 @@ namespace Academy.Story
 			collider_enabled_.Save( false );
 			GameSystem.fade_controller.BackOn( FadeController.BackType.kBlack, 0, 209, 0.70f, 0 );
 
-			GameSystem.popup_manager.SetPopup( PopupManager.MessageType.kNormal, new Vector2( 600, 350 ), enabled_yes_button, enabled_no_button, text
+			GameSystem.popup_manager.SetPopup( (int)Academy.Popup.PopupManager.PopupID.Default, new Vector2( 600, 350 ), enabled_yes_button, enabled_no_button, text
 												, new ButtonTemplate.DelegateFlag( OnOk )
 												, new ButtonTemplate.DelegateFlag( OnCancel ), null, !enabled_no_button, 400 );
 		}

@@ -528,7 +528,7 @@ namespace Academy.Story
 
 			// Yes and No only set next_read_popup_result_; the scene change waits for the close
 			// callback.
-			GameSystem.popup_manager.SetPopup((int)PopupManager.PopupType.kPopupTypeTwoButton, new Vector2(500.0f, 300.0f), 
+			GameSystem.popup_manager.SetPopup((int)Academy.Popup.PopupManager.PopupID.Default, new Vector2(500.0f, 300.0f), 
 				true, true, table_text, OnCheckNextStoryOk, OnCheckNextStoryCancel, null, false, 501, OnCheckNextStoryClose);
 		}
 

@@ -293,7 +293,7 @@ namespace Academy.Summon
 					GameSystem.fade_controller.BackOn( FadeController.BackType.kBlack, 0, 299, 0.7f );
 					//消費魂が足りない。
 					GameSystem.popup_manager.SetPopup(
-						(int)PopupManager.PopupType.Info
+						(int)Academy.Popup.PopupManager.PopupID.Default
 						, new Vector2( 600.0f, 300.0f )
 						, true
 						, false

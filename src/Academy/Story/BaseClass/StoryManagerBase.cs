@@ -356,7 +356,7 @@ namespace Academy.Story.BaseClass
 						// 容量不足
 						popup_wait = true;
 						popup = GameSystem.popup_manager.SetPopup(
-							Popup.Popup.Mode.OK,
+							(int)Academy.Popup.PopupManager.PopupID.Default,
 							new Vector2(600, 300),
 							true,
 							false,
@@ -383,7 +383,7 @@ namespace Academy.Story.BaseClass
 						// second cancels through DownloadCancel(2) and leaves popup_wait set.
 						popup_wait = true;
 						popup = GameSystem.popup_manager.SetPopup(
-							Popup.Popup.Mode.OK,
+							(int)Academy.Popup.PopupManager.PopupID.Default,
 							new Vector2(600, 300),
 							true,
 							true,
@@ -431,7 +431,7 @@ namespace Academy.Story.BaseClass
 								{
 									popup_wait = true;
 									popup = GameSystem.popup_manager.SetPopup(
-										Popup.Popup.Mode.OK,
+										(int)Academy.Popup.PopupManager.PopupID.Default,
 										new Vector2(600, 300),
 										true,
 										false,
@@ -517,7 +517,7 @@ namespace Academy.Story.BaseClass
 						{
 							popup_wait = true;
 							popup = GameSystem.popup_manager.SetPopup(
-								Popup.Popup.Mode.OK,
+								(int)Academy.Popup.PopupManager.PopupID.Default,
 								new Vector2(600, 300),
 								true,
 								false,
