@@ -16,10 +16,6 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true) { }
-		public GameObject(string name, params Type[] components) : this(name, true)
-		{
-			foreach (Type t in components) AddComponent(t);
-		}
 
 		internal GameObject(string name, bool register)
 		{
@@ -43,6 +39,7 @@ namespace UnityEngine
 				return true;
 			}
 		}
+
 		public void SetActive(bool value)
 		{
 			if (active_self_ == value || destroyed_) return;

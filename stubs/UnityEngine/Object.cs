@@ -18,7 +18,7 @@ namespace UnityEngine
 	public class Object
 	{
 		static int next_id_;
-		readonly int id_ = System.Threading.Interlocked.Increment(ref next_id_);
+		int id_ = System.Threading.Interlocked.Increment(ref next_id_);
 		string name_ = "";
 		internal bool destroyed_;
 		internal bool dont_destroy_on_load_;
@@ -34,6 +34,9 @@ namespace UnityEngine
 		public override string ToString() { return IsNull(this) ? "null" : name + " (" + GetType().FullName + ")"; }
 		public override bool Equals(object other) { return other is Object o ? this == o : (other == null && IsNull(this)); }
 		public override int GetHashCode() { return id_; }
+
+		///<summary>After a shallow copy: take copies of what must not be shared with the original.</summary>
+		internal virtual void OwnState() { }
 
 		internal static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed_; }
 
@@ -80,7 +83,7 @@ namespace UnityEngine
 		}
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 
-		public static Object[] FindObjectsOfType(Type type)
+		internal static Object[] FindObjectsOfType(Type type)
 		{
 			var found = new List<Object>();
 			foreach (GameObject go in Engine.AllObjects())
@@ -102,12 +105,11 @@ namespace UnityEngine
 
 		// --- cloning ---
 
-		public static Object Instantiate(Object original) { return Clone(original, null, false, Vector3.zero, Quaternion.identity); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, null, true, position, rotation); }
-		public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, false, Vector3.zero, Quaternion.identity); }
+		public static Object Instantiate(Object original) { return Clone(original, false, Vector3.zero, Quaternion.identity); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, true, position, rotation); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 
-		static Object Clone(Object original, Transform parent, bool placed, Vector3 position, Quaternion rotation)
+		static Object Clone(Object original, bool placed, Vector3 position, Quaternion rotation)
 		{
 			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject source = original as GameObject ?? (original as Component)?.gameObject;
@@ -117,16 +119,16 @@ namespace UnityEngine
 				Object copy = (Object)original.MemberwiseClone();
 				copy.destroyed_ = false;
 				copy.dont_destroy_on_load_ = false;
-				typeof(Object).GetField("id_", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(copy, System.Threading.Interlocked.Increment(ref next_id_));
+				copy.id_ = System.Threading.Interlocked.Increment(ref next_id_);
 				copy.name = original.name + "(Clone)";
+				copy.OwnState();
 				return copy;
 			}
 			var map = new Dictionary<Object, Object>();
 			GameObject root = CloneTree(source, map);
 			root.name = source.name + "(Clone)";
-			if (parent != null) root.transform.SetParent(parent, false);
-			if (placed) { root.transform.position = position; root.transform.rotation = rotation; }
-			else if (parent == null) { root.transform.localPosition = source.transform.position; root.transform.localRotation = source.transform.rotation; }
+			if (placed) { root.transform.localPosition = position; root.transform.localRotation = rotation; }
+			else { root.transform.localPosition = source.transform.position; root.transform.localRotation = source.transform.rotation; }
 			var copier = new FieldCopier(map);
 			foreach (var pair in map)
 				if (pair.Key is Component c && !(c is Transform)) copier.CopyFields(c, (Component)pair.Value);
@@ -177,7 +179,8 @@ namespace UnityEngine
 					if (t == typeof(Behaviour) || t == typeof(MonoBehaviour)) continue;
 					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					{
-						if (!Serialized(f)) continue;
+						// the engine's own components (colliders, renderers...) keep all their state, as Unity's native side does
+						if (!Serialized(f) && t.Assembly != typeof(Object).Assembly) continue;
 						bool ok;
 						object v = Copy(f.GetValue(from), out ok);
 						if (ok) f.SetValue(to, v);
