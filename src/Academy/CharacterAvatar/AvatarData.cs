@@ -64,17 +64,17 @@ namespace Academy.CharacterAvatar {
 		}
 
 		/// <summary>
-		/// 表面テクスチャのファイル名 (CharacterCoordinator.AvatarTexName)
+		/// 表面テクスチャのファイル名 (CharacterCoordinator.AvatarTexName の形)
 		/// </summary>
 		public string GetResourcePath() {
-			return string.Format(CharacterCoordinator.AvatarTexName, avatar_sex, avatar_category_id, avatar_id, avatar_color_id, null);
+			return string.Format("avatar_{0:0}{1:00}{2:000}{3:00}{4}.png", avatar_sex, avatar_category_id, avatar_id, avatar_color_id, null);
 		}
 
 		/// <summary>
-		/// 奥行きテクスチャのファイル名 (CharacterCoordinator.AvatarDepthName)
+		/// 奥行きテクスチャのファイル名 (CharacterCoordinator.AvatarDepthName の形)
 		/// </summary>
 		public string GetResourceDepthPath() {
-			return string.Format(CharacterCoordinator.AvatarDepthName, avatar_sex, avatar_category_id, avatar_id, avatar_color_id, null);
+			return string.Format("avatar_{0:0}{1:00}{2:000}{3:00}{4}_depth.png", avatar_sex, avatar_category_id, avatar_id, avatar_color_id, null);
 		}
 
 		/// <summary>
