@@ -47,6 +47,9 @@ namespace Academy.CharacterAvatar {
 	/// - body 0, eye 1, head 4: the ids left; body is the base drawn with id 0 (ChangeClothes falls
 	///   back to body id 0, CharacterCoordinator.DefalutAvatar sets BASE 0 then EYE 1);
 	/// - max: past the last category, used as "none selected".
+	/// ChangeClothes named these slots AvatarUtil.Category (Hair, Eara, Back, Zubon, Boots, Accessory,
+	/// WeaponL, MascotR, MascotL, Muffler, Body); it now uses this enum, by meaning: Eara hat (head
+	/// wear), Back cloak, Zubon cloth (its is_cloth), Boots Shoes, WeaponL cane (the wand).
 	/// </summary>
 	public enum EquipCategory {
 		body = 0,
