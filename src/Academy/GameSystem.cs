@@ -235,6 +235,21 @@ namespace Academy
 			get { return instance.binder_; }
 		}
 
+		private CRI.BindModule.ADXGroup global_bgm_group_ = new CRI.BindModule.ADXGroup();
+		private CRI.BindModule.ADXGroup global_se_group_ = new CRI.BindModule.ADXGroup();
+
+		/// <summary>BGMのADXグループ</summary>
+		public static CRI.BindModule.ADXGroup global_bgm_group
+		{
+			get { return instance_.global_bgm_group_; }
+		}
+
+		/// <summary>SEのADXグループ</summary>
+		public static CRI.BindModule.ADXGroup global_se_group
+		{
+			get { return instance_.global_se_group_; }
+		}
+
 		///<summary>デバッグ設定</summary>
 		public static DebugCommand debug_command
 		{

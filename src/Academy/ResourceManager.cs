@@ -75,6 +75,34 @@ namespace Academy
             resource_code_list_ = new Dictionary<string, ResourceCode>(list);
         }
 
+        /// <summary>
+        /// チュートリアル用背景(story/background/story2_bg_NN.png)のリソース名
+        /// </summary>
+        public static List<string> tutorial_background
+        {
+            get
+            {
+                return resource_code_list.Keys.Where((p) => p.StartsWith("story/background/story2_bg_")).ToList();
+            }
+        }
+
+        static Dictionary<string, CacheAudioAsset> audio_asset_list_ = new Dictionary<string, CacheAudioAsset>();
+
+        /// <summary>
+        /// acbのキューの音声アセット(初めて聞かれた時に作る)
+        /// </summary>
+        public static CacheAudioAsset GetAudioAsset(string acb_name, string cue_name)
+        {
+            string key = acb_name + "/" + cue_name;
+            CacheAudioAsset asset;
+            if (!audio_asset_list_.TryGetValue(key, out asset))
+            {
+                asset = new CacheAudioAsset(acb_name, cue_name);
+                audio_asset_list_.Add(key, asset);
+            }
+            return asset;
+        }
+
         public static class BindRule
         {
             public const string Avatar  = "rule_avatar";

@@ -150,7 +150,7 @@ namespace Academy
 					// so later visits skip it.
 					if (GameSystem.user.user_info.bigArcanaHp == 0 && file_data.active_pop_ == 1)
 					{
-						GameSystem.instance.SaveMajorArcanaPop(0);
+						GameSystem.instance.SaveMajorArcanaPop(0, 1);
 
 						ArcanaData arcana_data = GameSystem.arcana_manager.GetMajorArcanaData(GameSystem.user.user_info.bigArcanaId);
 						if (arcana_data == null)

@@ -115,6 +115,8 @@ namespace Academy
 
 		public List<int> open_character_introduce_list_;
 		public List<int> open_character_introduce_temp_list_;
+		//サーバーから落としてきたテクスチャのパス
+		public List<string> download_texture_path_list_ = new List<string>();
 		//現在受けている章情報リスト
 		public List<API.Chapter> story_chapter_info_list_;
 		

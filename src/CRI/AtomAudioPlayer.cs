@@ -48,6 +48,14 @@ namespace CRI
 
         public static bool isInit { get; private set; }
 
+        /// <summary>
+        /// ADXの連番リスト(SetSoundData)が登録されているか
+        /// </summary>
+        public static bool IsUseADX()
+        {
+            return adx_file_group_list.Count > 0;
+        }
+
         public static void _registerAcf(CriFsBinder in_binder, string in_acf_file_path)
         {
             // Must be called once, before any Play, Stop or Pause call; those all dereference the
@@ -358,6 +366,16 @@ namespace CRI
         {
             public string acb;
             public string awb;
+            /// <summary>ファイルグループ名(SEで始まればSE)</summary>
+            public string file_group_name;
+            /// <summary>このグループで使うキューシート</summary>
+            public List<SheetName> used_sheet_list;
+
+            public struct SheetName
+            {
+                public string file_name;
+                public string real_name;
+            }
         }
         #endregion
     }

@@ -122,6 +122,14 @@ namespace CRI
 		public const float InstallProgressMax = 100;		//インストールプログレスバー最大数 100%
 		public const float ProgressBarUpdateSeconds = 0.3f; //プログレスバー更新サイクル 0.3秒
 
+		/// <summary>
+		/// 同時インストール数の段階(SetInstallerSizeに渡す)
+		/// </summary>
+		public enum LOADING_CHUNK_SIZE
+		{
+			LOADING_SMALL = DefaultInstallSize,
+		}
+
 		public bool isInstall
 		{
 			get;
@@ -967,6 +975,67 @@ namespace CRI
             if (bind_item_.ContainsKey(in_bind_key))
             {
                 CriFsBinder.SetPriority(bind_item_[in_bind_key].bindId, in_priority);
+            }
+        }
+
+        /// <summary>
+        /// ADXの登録データ
+        /// </summary>
+        public class ADXPostData
+        {
+            /// <summary>読み込むファイルの種類</summary>
+            public enum LoadFileType
+            {
+                CueSheet,
+            }
+
+            public int load_type;
+        }
+
+        /// <summary>
+        /// ADXファイルグループ(SE・BGM)ごとのキューシート登録
+        /// CashePushでファイルグループにキューシートを積み、file_name_listのacbをacb_directoryから読み込む
+        /// </summary>
+        public class ADXGroup
+        {
+            private Dictionary<string, List<CuesheetPostData>> cache_ = new Dictionary<string, List<CuesheetPostData>>();
+            private List<string> file_name_list_ = new List<string>();
+
+            /// <summary>acbファイルを置くディレクトリ</summary>
+            public string acb_directory { get { return installTargetPath; } }
+
+            /// <summary>積まれたキューシートのacbファイル名</summary>
+            public List<string> file_name_list { get { return file_name_list_; } }
+
+            /// <summary>積んだキューシートを全て外す</summary>
+            public void DeleteFiles()
+            {
+                cache_.Clear();
+                file_name_list_.Clear();
+            }
+
+            /// <summary>ファイルグループにキューシートを積む</summary>
+            /// <param name="in_stream">awbからストリーム再生するか(BGM)、メモリに載せるか(SE)</param>
+            public void CashePush(string in_group_name, CuesheetPostData in_cue_sheet, bool in_stream = true)
+            {
+                in_cue_sheet.is_stream = in_stream;
+                if (!cache_.ContainsKey(in_group_name))
+                {
+                    cache_.Add(in_group_name, new List<CuesheetPostData>());
+                }
+                cache_[in_group_name].Add(in_cue_sheet);
+
+                string file_name = in_cue_sheet.acb_name + ".acb";
+                if (!file_name_list_.Contains(file_name))
+                {
+                    file_name_list_.Add(file_name);
+                }
+            }
+
+            /// <summary>ファイルグループが積まれていて、そのファイルがインストール済みか</summary>
+            public bool IsExists(string in_group_name, string in_file_name)
+            {
+                return cache_.ContainsKey(in_group_name) && System.IO.File.Exists(System.IO.Path.Combine(acb_directory, in_file_name));
             }
         }
     }

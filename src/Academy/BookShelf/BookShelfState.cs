@@ -338,7 +338,7 @@ namespace Academy.BookShelf
         yield return state_machine.StartCoroutine(clear);
 
         List<API.Chapter> chapter_list = AppGameData.temporary.story_chapter_info_list_;
-        state_machine.owner.book_shelf_list.Setup(chapter_list.Where(p => p.chapterDisp != 0).ToList()); // mainstoryの場合
+        state_machine.owner.book_shelf_list.Setup(chapter_list.Where(p => p.chapterDisp != 0).ToList(), false); // mainstoryの場合
 
         state_machine.owner.RefreshBadge();
 

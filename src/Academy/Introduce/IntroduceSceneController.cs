@@ -83,7 +83,7 @@ namespace Academy.Introduce
                 // entries ahead of the active ones shift which character is centred.
                 int col_index = introduce_manager_.character_list.FindAll( p => p.gameObject.activeSelf ).Count / 2;
                 float pos_x = introduce_manager_.character_list[ col_index ].transform.localPosition.x;
-                ScrollTo( pos_x );
+                ScrollTo( pos_x, 0.0f, true, 0 );
             }
 
 			GameSystem.fade_controller.FadeIn( 0 );
@@ -110,7 +110,7 @@ namespace Academy.Introduce
 		public override void OnEndThread()
 		{
 			//紹介花壇を戻す
-			lua_controller_.ScrollToCharacter( target_character_.id, characters_distance_rate_, true );
+			lua_controller_.ScrollToCharacter( target_character_.id, characters_distance_rate_, true, 0.0f );
 			//優先度を戻す
 			target_character_.SetPriority( last_character_prioryty_ );
 
@@ -307,7 +307,7 @@ namespace Academy.Introduce
             target_character_.SetPriority( introduce_manager_.character_list.Count + 1 );
 
 		    //紹介花壇の中央に来るように調整する
-		    lua_controller_.ScrollToCharacter( target_character_.id, characters_distance_rate_ );
+		    lua_controller_.ScrollToCharacter( target_character_.id, characters_distance_rate_, true, 0.0f );
 
 			//解放キャラはSILLOUETTE状態の色に変える
 			{

@@ -401,7 +401,7 @@ namespace Academy.Loading {
                 {
                     List<string> group_name_list = new List<string>();
 
-                    foreach( AtomAudioPlayer.ADXFileGroup group in AtomAudioPlayer.GetADXFileGroupList() )
+                    foreach( AtomAudioPlayer.ADXFileGroup group in AtomAudioPlayer.ADXFileGroupList )
                     {
                         group_name_list.Add( group.file_group_name );
                     }
@@ -437,9 +437,9 @@ namespace Academy.Loading {
 
                     //読む
 
-                    foreach( AtomAudioPlayer.ADXFileGroup group in AtomAudioPlayer.GetADXFileGroupList() )
+                    foreach( AtomAudioPlayer.ADXFileGroup group in AtomAudioPlayer.ADXFileGroupList )
                     {
-                        // Reads the groups again from GetADXFileGroupList, not from
+                        // Reads the groups again from ADXFileGroupList, not from
                         // group_name_list, so the nulls set above affect only that local list.
                         if ( group.file_group_name == null ){ continue; }
 
@@ -454,11 +454,11 @@ namespace Academy.Loading {
 
                         foreach( AtomAudioPlayer.ADXFileGroup.SheetName sheet in group.used_sheet_list )
                         {
-                            CuesheetPostData cue_sheet = new CuesheetPostData( group.acb_name, null, sheet.file_name );
+                            CuesheetPostData cue_sheet = new CuesheetPostData( group.acb, null, sheet.file_name );
 
                             if ( is_se == true )
                             {
-                                CacheAudioAsset asset = ResourceManager.GetAudioAsset( group.acb_name, sheet.real_name );
+                                CacheAudioAsset asset = ResourceManager.GetAudioAsset( group.acb, sheet.real_name );
                                 asset.load_type = (int)BindModule.ADXPostData.LoadFileType.CueSheet;
 
                                 adx_group.CashePush( group.file_group_name, cue_sheet, false );
@@ -480,7 +480,7 @@ namespace Academy.Loading {
                         List<ADXPackageBase> s_list = new List<ADXPackageBase>();
                         List<ADXPackageBase> b_list = new List<ADXPackageBase>();
 
-                        foreach( AtomAudioPlayer.ADXFileGroup group in AtomAudioPlayer.GetADXFileGroupList() )
+                        foreach( AtomAudioPlayer.ADXFileGroup group in AtomAudioPlayer.ADXFileGroupList )
                         {
                             if ( group.file_group_name == null ){ continue; }
 
@@ -488,7 +488,7 @@ namespace Academy.Loading {
 
                             BindModule.ADXGroup proc_group = ( is_se == true ) ? GameSystem.global_se_group : GameSystem.global_bgm_group;
 
-                            if ( proc_group.IsExists( group.file_group_name, group.acb_name + ".acb" ) == false )
+                            if ( proc_group.IsExists( group.file_group_name, group.acb + ".acb" ) == false )
                             {
                                 continue;
                             }

@@ -2139,7 +2139,7 @@ namespace Academy.SpecialEvent
                 SpecialEventState owner = state_machine.owner;
                 if (!owner.vote_result_data_.specialBonusFlag)
                 {
-                    owner.scene_controller_.main_button.SetActiveVoteRewardButton(true);
+                    owner.scene_controller_.main_button.SetActiveVoteRewardButton(true, false);
                     owner.scene_controller_.teachers.SetMainPanelPriority(true);
                     owner.talk_data_.talkable_state_ = true;
                     owner.talk_data_.auto_close_ = false;
@@ -2257,7 +2257,7 @@ namespace Academy.SpecialEvent
                         yield return 0;
                 }
 
-                state_machine.owner.scene_controller_.main_button.SetActiveVoteRewardButton(false);
+                state_machine.owner.scene_controller_.main_button.SetActiveVoteRewardButton(false, false);
 
                 // 75 is the same log type the special bonus result uses.
                 state_machine.owner.csLogType = 75;

@@ -352,8 +352,8 @@ namespace Academy.Story
 		private IEnumerator OnReturnSceneCoroutine()
 		{
 			// Both sound stops finish before any daily mission check or scene change.
-			yield return story_manager_.sound_manager.StopBGM();
-			yield return story_manager_.sound_manager.StopME();
+			yield return story_manager_.sound_manager.StopBGM(0);
+			yield return story_manager_.sound_manager.StopME(0);
 
 			Academy.SpecialEvent.SpecialEventExternalData event_savedata = 
 				Academy.SpecialEvent.SpecialEventExternalData.Instance;

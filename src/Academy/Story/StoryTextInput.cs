@@ -208,7 +208,7 @@ namespace Academy.Story
 			{
 				question_label_.enabled = false;
 				question_texture_.ui_tex.enabled = false;
-				var load = question_texture_.LoadTexture(TextureList.GetFileName(TextureList.Label.PAPER_FOR_STORY), (p) =>
+				var load = question_texture_.LoadTexture(TextureList.GetFileName("PAPER_FOR_STORY"), (p) =>
 				{
 					p.Apply();
 				});

@@ -202,7 +202,7 @@ namespace Academy.Story.BaseClass
 		}
 
 		//	AFSのデータをバインドするコルーチン
-		public IEnumerator BindDataCoroutine(string in_path, string cpk_name, OnBindDataCallback callback)
+		public IEnumerator BindDataCoroutine(string in_path, string cpk_name, OnBindDataCallback callback = null)
 		{
 			// The path is made absolute under the install target, with forward slashes for the
 			// binder.
