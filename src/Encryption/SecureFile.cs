@@ -16,6 +16,12 @@ namespace Encryption
 
         public SecureFile() { }
 
+        // 読み込み済みのデータから作る
+        public SecureFile(byte[] in_data)
+        {
+            load_data = in_data;
+        }
+
         // エンコード指定なし (デフォルトはUnicode)
         public void SetText(string in_data)
         {
@@ -39,6 +45,11 @@ namespace Encryption
         public void SetByte(byte[] in_data)
         {
             save_data = in_data;
+        }
+
+        public byte[] GetByte()
+        {
+            return load_data;
         }
 
         // UnicodeでJsonにして保存
