@@ -396,6 +396,9 @@ namespace Academy.Loading {
 
             private IEnumerator LoadSound()
             {
+                //サウンドリスト(Cue名とシート名、タグとCue名、ADXの連番)の設定
+                AtomAudioPlayer.SetSoundData( ResourceManager.GetDecryptCodeData( "sound_list" ), ResourceManager.GetDecryptCodeData( "sound_key_list" ), ResourceManager.GetDecryptCodeData( "adx_file_group_list" ) );
+
                 //ADXの場合のみやってくれ
                 if ( AtomAudioPlayer.IsUseADX() == true )
                 {
