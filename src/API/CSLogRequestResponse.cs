@@ -27,6 +27,7 @@ namespace API
 		public static class log_id
 		{
 			public const int match_list = 72;	// 過去の予言一覧 (MoreOldProphecy)
+			public const int access_bridge = 74;	// お知らせからBridgeのページを開く (NoticeInfo)
 		}
 	}
 

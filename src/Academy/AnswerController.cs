@@ -36,7 +36,7 @@ namespace Academy
 			public GameObject prophecy_effect_object { get{ return prophecy_effect_object_; } }	//  背景のエフェクト
 
 			//  遷移フラグ
-			private AnswerState.EventFlag next_state_ = AnswerState.EventFlag.none;
+			private AnswerState.EventFlag next_state_ = AnswerState.EventFlag.WAIT;
 			public AnswerState.EventFlag next_state
 			{
 				get

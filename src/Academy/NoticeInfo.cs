@@ -485,7 +485,7 @@ namespace Academy
 					cs_log_controller_.CsLogConnectionStart( ()=>{
 						GameSystem.button_controller.BackLayer();
 						CreateWebView(url);
-					},Academy.Common.Log.LogMessage.MessageType.kAccessBridge);
+					},API.Log.log_id.access_bridge);
 
 				}else{
 					GameSystem.button_controller.BackLayer();

@@ -13,7 +13,8 @@ namespace Academy {
 			public enum EventFlag {
 				FINISH,
 				Exit,
-				LoadEnd
+				LoadEnd,
+				Default		//!< イベント無し (ProphecyListController の初期値)
 			}
 
 			protected override void onAwake() {

@@ -92,12 +92,12 @@ namespace Academy
 			{
 				title_sprite_.spriteName = in_title_sprite_name;
 				rule_text_label_.text = in_message;
-				move_animation_.StartAnimation((int)Academy.Common.MoveAnimation.ANIMATION_TYPE.SHOW, in_end);
+				move_animation_.StartAnimation((int)Academy.Common.MoveCurveAnimation.DisplayMode.show, in_end);
 			}
 
 			public void EndMessageWindow(System.Action in_end)
 			{
-				move_animation_.StartAnimation((int)Academy.Common.MoveAnimation.ANIMATION_TYPE.HIDE, in_end);
+				move_animation_.StartAnimation((int)Academy.Common.MoveCurveAnimation.DisplayMode.hide, in_end);
 			}
 
 			/// <summary>

@@ -174,7 +174,7 @@ namespace Academy.Prophecy
 			use_ride_ticket_ = false;
 
 			//今日の予言
-			if (AppGameData.temporary.select_prophecy_data.answer_list_type == ProphecyUtil.ProphecyType.kTODAY &&
+			if (AppGameData.temporary.select_prophecy_data.answer_list_type == (int)ProphecyQuestionState.QuestionState.ANSWER_QUESTION &&
 				!ProphecyUtil.IsAlreadyAnswer(answer_data_[button_num_]))
 			{
 				//選択肢がない場合
@@ -229,7 +229,7 @@ namespace Academy.Prophecy
 		private bool CanAnswer()
 		{
 			//本日の予言かどうか
-			if (AppGameData.temporary.select_prophecy_data.answer_list_type != ProphecyUtil.ProphecyType.kTODAY)
+			if (AppGameData.temporary.select_prophecy_data.answer_list_type != (int)ProphecyQuestionState.QuestionState.ANSWER_QUESTION)
 			{
 				return false;
 			}

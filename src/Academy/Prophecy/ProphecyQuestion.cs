@@ -306,12 +306,12 @@ namespace Academy.Prophecy
 				ticket_sprite_.spriteName = "prophecytest_ticket";
 			}
 
-			if(question_data_.answer_list_type != ProphecyQuestionDataSetManager.PROPHECY_TYPE_OPEN)
+			if(question_data_.answer_list_type != (int)ProphecyQuestionState.QuestionState.ANSWER_PAST)
 			{
 				Academy.Arcana.ArcanaData arcanadata = GameSystem.arcana_manager.GetArcanaData(question_data_.hit_enemy_id);
 				prophecy_arcana_data_.Initialize(arcanadata, false);
 			}
-			else if (question_data_.answer_list_type == ProphecyQuestionDataSetManager.PROPHECY_TYPE_OPEN)
+			else if (question_data_.answer_list_type == (int)ProphecyQuestionState.QuestionState.ANSWER_PAST)
 			{
 				prophecy_arcana_data_.gameObject.SetActive(false);
 			}
@@ -335,11 +335,11 @@ namespace Academy.Prophecy
 		/// </summary>
 		IEnumerator JyanTextApiStart()
 		{
-			if(question_data_.answer_list_type != ProphecyQuestionDataSetManager.PROPHECY_TYPE_OPEN)
+			if(question_data_.answer_list_type != (int)ProphecyQuestionState.QuestionState.ANSWER_PAST)
 			{
 				yield return StartCoroutine(JanTextApi(0));
 			}
-			else if(question_data_.answer_list_type == ProphecyQuestionDataSetManager.PROPHECY_TYPE_OPEN)
+			else if(question_data_.answer_list_type == (int)ProphecyQuestionState.QuestionState.ANSWER_PAST)
 			{
 				yield return StartCoroutine(JanTextApi(1));
 			}
@@ -416,7 +416,7 @@ namespace Academy.Prophecy
 		/// </summary>
 		private void Update()
 		{
-			if(question_data_.answer_list_type == ProphecyQuestionDataSetManager.PROPHECY_TYPE_NORMAL)
+			if(question_data_.answer_list_type == (int)ProphecyQuestionState.QuestionState.ANSWER_QUESTION)
 			{
 				ToggleTimeCount();
 			}
@@ -426,12 +426,12 @@ namespace Academy.Prophecy
 		{
 			switch(question_data_.answer_list_type)
 			{
-				case ProphecyQuestionDataSetManager.PROPHECY_TYPE_NORMAL:
+				case (int)ProphecyQuestionState.QuestionState.ANSWER_QUESTION:
 					limit_time_label_.text = string.Empty;
 
 					TimeLimitCount();
 					break;
-				case ProphecyQuestionDataSetManager.PROPHECY_TYPE_OLD:
+				case (int)ProphecyQuestionState.QuestionState.ANSWER_LIST:
 					GameSystem.launcher.ChangeLauncherInformation(Launcher.Launcher.InfomationPage.OldQuestionDetail, null);
 
 					limit_time_label_.text = string.Empty;
@@ -439,7 +439,7 @@ namespace Academy.Prophecy
 					time_limit_back_.SetActive(false);
 					ticket_button_.gameObject.SetActive(false);
 					break;
-				case ProphecyQuestionDataSetManager.PROPHECY_TYPE_OPEN:
+				case (int)ProphecyQuestionState.QuestionState.ANSWER_PAST:
 					GameSystem.launcher.ChangeLauncherInformation(Launcher.Launcher.InfomationPage.OldQuestionList, null);
 
 					limit_time_label_.color = Color.white;

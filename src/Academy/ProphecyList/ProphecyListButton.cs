@@ -151,9 +151,9 @@ namespace Academy.ProphecyList
 		
 		private void TimeLimitCount()
 		{
-			GameTextBank.TextTable	tmp_time_table = GameTextBank.GameTextList.GetTable( TextBankSceneName, "PROPHECYLIST_TEXT_01") as GameTextBank.TextTable;
+			GameTextBank.TextTable	tmp_time_table = GameTextBank.GameTextList.GetTable( TextBankSceneName, "PROPHECYLIST_TEXT_01");
 			string		tmp_message		= "";
-			if( tmp_time_table != null)
+			if( tmp_time_table.text != null)
 			{
 				tmp_message		= tmp_time_table.text;
 			}
@@ -166,8 +166,8 @@ namespace Academy.ProphecyList
 				time_limit_num_.color = new Color( 255.0f/255.0f, 34.5f/255.0f, 34.5f/255.0f);
 				tmp_time			= ((int)now_time_) / 60;
 				
-				GameTextBank.TextTable	tmp_downh_table = GameTextBank.GameTextList.GetTable( TextBankSceneName, "PROPHECYLIST_TEXT_02") as GameTextBank.TextTable;
-				if( tmp_downh_table != null)
+				GameTextBank.TextTable	tmp_downh_table = GameTextBank.GameTextList.GetTable( TextBankSceneName, "PROPHECYLIST_TEXT_02");
+				if( tmp_downh_table.text != null)
 				{
 					tmp_dowh	= tmp_downh_table.text;
 				}
@@ -180,8 +180,8 @@ namespace Academy.ProphecyList
 				time_limit_num_.color = new Color( 255.0f/ 255.0f, 190.0f/ 255.0f, 49.0f/ 255.0f);
 				tmp_time			= ((int)now_time_) / 60 / 60;
 				
-				GameTextBank.TextTable	tmp_downh_table = GameTextBank.GameTextList.GetTable( TextBankSceneName, "PROPHECYLIST_TEXT_03") as GameTextBank.TextTable;
-				if( tmp_downh_table != null)
+				GameTextBank.TextTable	tmp_downh_table = GameTextBank.GameTextList.GetTable( TextBankSceneName, "PROPHECYLIST_TEXT_03");
+				if( tmp_downh_table.text != null)
 				{
 					tmp_dowh	= tmp_downh_table.text;
 				}
@@ -194,8 +194,8 @@ namespace Academy.ProphecyList
 				time_limit_num_.color = Color.white;
 				tmp_time = ((int)now_time_) / 60 / 60 / 24;
 				
-				GameTextBank.TextTable	tmp_downh_table = GameTextBank.GameTextList.GetTable( TextBankSceneName, "PROPHECYLIST_TEXT_04") as GameTextBank.TextTable;
-				if( tmp_downh_table != null)
+				GameTextBank.TextTable	tmp_downh_table = GameTextBank.GameTextList.GetTable( TextBankSceneName, "PROPHECYLIST_TEXT_04");
+				if( tmp_downh_table.text != null)
 				{
 					tmp_dowh	= tmp_downh_table.text;
 				}
@@ -220,7 +220,7 @@ namespace Academy.ProphecyList
 			{
 				time = (int)odds_fixing_time_ / 60;
 
-				var table = GameTextBank.GameTextList.GetTable( TextBankSceneName, "PROPHECYLIST_TEXT_06") as GameTextBank.TextTable;
+				var table = GameTextBank.GameTextList.GetTable( TextBankSceneName, "PROPHECYLIST_TEXT_06");
 				// Unlike TimeLimitCount, a missing text table is not checked here and the Format
 				// call would throw.
 				message = string.Format(table.text,time);
@@ -228,7 +228,7 @@ namespace Academy.ProphecyList
 			else
 			{
 				time = (int)odds_fixing_time_ / 3600;
-				var table = GameTextBank.GameTextList.GetTable( TextBankSceneName, "PROPHECYLIST_TEXT_05") as GameTextBank.TextTable;
+				var table = GameTextBank.GameTextList.GetTable( TextBankSceneName, "PROPHECYLIST_TEXT_05");
 				message = string.Format(table.text,time);			
 			}
 			time_limit_num_.color = Color.white;
