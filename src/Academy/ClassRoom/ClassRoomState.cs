@@ -1166,7 +1166,7 @@ namespace Academy.ClassRoom {
 				yield return this.state_machine.StartCoroutine( l_controller.LoadBgTexture() );
 				yield return this.state_machine.StartCoroutine( l_controller.detail.ScheduleWindowTextureLoad() );
 				yield return this.state_machine.StartCoroutine( l_controller.log.LoadParchmentTexture() );
-				yield return this.state_machine.StartCoroutine( l_controller.member_list.character_icon_bind_load.SetCRI() );
+				yield return this.state_machine.StartCoroutine( l_controller.member_list.character_icon_bind_load.SetCRI( null ) );
 
 				// This name is never matched by FadeInState or FadeOutState, whose cases spell
 				// "ClassMenberListState". Later code sets next_state_name_ again before any fade
