@@ -1168,10 +1168,7 @@ namespace Academy.ClassRoom {
 				yield return this.state_machine.StartCoroutine( l_controller.log.LoadParchmentTexture() );
 				yield return this.state_machine.StartCoroutine( l_controller.member_list.character_icon_bind_load.SetCRI( null ) );
 
-				// This name is never matched by FadeInState or FadeOutState, whose cases spell
-				// "ClassMenberListState". Later code sets next_state_name_ again before any fade
-				// reads it.
-				this.state_machine.owner.next_state_name_ = "ClassMemberListState";
+				this.state_machine.owner.next_state_name_ = "ClassMenberListState";
 				// The request chain runs ClassMemberListConnectState, then TweetsDataConnection,
 				// then FadeInState, and ends in ClassMenberListState. Screen objects are shown
 				// only after the data is set on them.
