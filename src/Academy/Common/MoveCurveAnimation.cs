@@ -10,10 +10,10 @@ namespace Academy.Common {
 			kVertical = 1,
 			kHorizontal = 2,
 		}
-		///<summary>表示・非表示の移動先 (point_list_ の番号)</summary>
-		public enum DisplayMode {
-			show = 0,
-			hide = 1,
+		///<summary>表示・非表示の移動先 (point_list_ の番号、StartAnimation にそのまま渡す)</summary>
+		public static class DisplayMode {
+			public const int show = 0;
+			public const int hide = 1;
 		}
 		///<summary>予言画面の移動先 (point_list_ の番号)：戻るボタンは kUp・kDown、ジャンは kSitStateMoveA・kUpStateMoveA</summary>
 		public enum eType {
