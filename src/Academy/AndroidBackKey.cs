@@ -12,7 +12,7 @@ namespace Academy
 		{
 		}
 
-		public void SetSendMessageObject( GameObject in_send_message_object, string in_send_message = "OnClick" )
+		public void SetSendMessageObject( GameObject in_send_message_object = null, string in_send_message = "OnClick" )
 		{
 			send_message_object_ = in_send_message_object;
 			send_message_ = in_send_message;

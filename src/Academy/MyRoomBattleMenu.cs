@@ -173,8 +173,8 @@ namespace Academy
 				// The Android back key is routed to the first button, which is Back.
 				android_back_key_.SetSendMessageObject(battle_button_push_[0].gameObject, "OnClick");
 				panel_.sortingOrder = 1;
-				jack_move_.StartAnimation(Common.MoveCurveAnimation.DisplayMode.show);
-				button_list_move_.StartAnimation(Common.MoveCurveAnimation.DisplayMode.show);
+				jack_move_.StartAnimation((int)Common.MoveCurveAnimation.DisplayMode.show);
+				button_list_move_.StartAnimation((int)Common.MoveCurveAnimation.DisplayMode.show);
 			}
 
 			void UserInfoAPIErrorEnd(int flag)
@@ -287,8 +287,8 @@ namespace Academy
 					alarm_trans_.parent = gameObject.transform;
 					panel_.clipOffset = pos;
 
-					jack_move_.StartAnimation(Common.MoveCurveAnimation.DisplayMode.show);
-					button_list_move_.StartAnimation(Common.MoveCurveAnimation.DisplayMode.show);
+					jack_move_.StartAnimation((int)Common.MoveCurveAnimation.DisplayMode.show);
+					button_list_move_.StartAnimation((int)Common.MoveCurveAnimation.DisplayMode.show);
 				}
 				else
 				{
@@ -372,14 +372,14 @@ namespace Academy
 				// back to 0.
 				panel_pos.y = -200;
 				panel_.clipOffset = panel_pos;
-				jack_move_.StartAnimation(Common.MoveCurveAnimation.DisplayMode.show);
-				button_list_move_.StartAnimation(Common.MoveCurveAnimation.DisplayMode.show);
+				jack_move_.StartAnimation((int)Common.MoveCurveAnimation.DisplayMode.show);
+				button_list_move_.StartAnimation((int)Common.MoveCurveAnimation.DisplayMode.show);
 			}
 
 			void PushOkButton(int flag)
 			{
-				jack_move_.StartAnimation(Common.MoveCurveAnimation.DisplayMode.hide);
-				button_list_move_.StartAnimation(Common.MoveCurveAnimation.DisplayMode.hide, delegate () 
+				jack_move_.StartAnimation((int)Common.MoveCurveAnimation.DisplayMode.hide);
+				button_list_move_.StartAnimation((int)Common.MoveCurveAnimation.DisplayMode.hide, delegate () 
 				{
 					// The finish flags are set only after the hide animation ends, so waiting code
 					// resumes after the menu is gone.
@@ -391,8 +391,8 @@ namespace Academy
 
 			void Back()
 			{
-				button_list_move_.StartAnimation(Common.MoveCurveAnimation.DisplayMode.hide);
-				jack_move_.StartAnimation(Common.MoveCurveAnimation.DisplayMode.hide, delegate ()
+				button_list_move_.StartAnimation((int)Common.MoveCurveAnimation.DisplayMode.hide);
+				jack_move_.StartAnimation((int)Common.MoveCurveAnimation.DisplayMode.hide, delegate ()
 				{
 					GameSystem.button_controller.ResetButtonFlagAll();
 					MyRoomBattleMenuActive(false);

@@ -1138,7 +1138,8 @@ namespace Academy
                             GameSystem.header.PageTitleIdSet(Header.Header.PageTitle.Profile);
                             GameSystem.launcher.ChangeLauncherInformation (Launcher.Launcher.InfomationPage.Profile);
                         },
-                        PushBackButton
+                        PushBackButton,
+                        null
                     );
                 }
 

@@ -66,7 +66,7 @@ namespace Academy.ArcanaBook
 			// Resets the back button to its start position so the IN curve plays from the same
 			// place each time the view opens.
 			back_button_curve_.transform.localPosition = new Vector3(-390.0f, 6.0f, 0.0f);
-			back_button_curve_.StartAnimation((int)MoveCurveAnimation.AnimationId.IN, null);
+			back_button_curve_.StartAnimation((int)MoveCurveAnimation.DisplayMode.show, null);
 			GameSystem.header.BackButtonAnimation(false, null);
 
 			// When the card's own movie is not installed yet, the fixed "16_BG.usme" movie is used
@@ -333,7 +333,7 @@ namespace Academy.ArcanaBook
 			// Blocks input while the OUT animation plays. WaitBackButton then pops both this layer
 			// and the one still held from Initialize.
 			GameSystem.button_controller.NextLayer();
-			back_button_curve_.StartAnimation((int)MoveCurveAnimation.AnimationId.OUT, WaitBackButton);
+			back_button_curve_.StartAnimation((int)MoveCurveAnimation.DisplayMode.hide, WaitBackButton);
 		}
 
 		/// <summary>

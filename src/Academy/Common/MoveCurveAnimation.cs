@@ -10,6 +10,18 @@ namespace Academy.Common {
 			kVertical = 1,
 			kHorizontal = 2,
 		}
+		///<summary>表示・非表示の移動先 (point_list_ の番号)</summary>
+		public enum DisplayMode {
+			show = 0,
+			hide = 1,
+		}
+		///<summary>予言画面の移動先 (point_list_ の番号)：戻るボタンは kUp・kDown、ジャンは kSitStateMoveA・kUpStateMoveA</summary>
+		public enum eType {
+			kUp = 0,
+			kDown = 1,
+			kSitStateMoveA = 0,
+			kUpStateMoveA = 1,
+		}
 		[SerializeField]
 		private AnimationCurve animation_ = null;
 		[SerializeField]

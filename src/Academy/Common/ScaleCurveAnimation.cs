@@ -9,6 +9,15 @@ namespace Academy.Common
 	/// </summary>
 	public class ScaleCurveAnimation : MonoBehaviour
 	{
+		/// <summary>
+		/// Indices into scale_curve_data_list_: the second entry enlarges (opens), the first shrinks
+		/// (closes), as CharacterMakeingController and ClassScheduleList play them.
+		/// </summary>
+		public enum Action
+		{
+			kClose = 0,
+			kOpen = 1,
+		}
 		[Serializable]
 		public class ScaleCurveData
 		{
@@ -31,7 +40,7 @@ namespace Academy.Common
 
 		private AnimationCurve			play_animation_;
 
-		private Action					end_event_				= null;
+		private System.Action			end_event_				= null;
 		#endregion
 
 		#region properties
@@ -48,7 +57,7 @@ namespace Academy.Common
 		/// </summary>
 		/// <param name="in_index"></param>
 		/// <param name="in_end">end action</param>
-		public void PlayScaleAimation( int in_index, Action in_end = null, float in_bunshi = 0f )
+		public void PlayScaleAimation( int in_index, System.Action in_end = null, float in_bunshi = 0f )
 		{
 			start_scale_ = transform.localScale;
 			// The target scale comes from the list entry with this index; an index outside the

@@ -11,6 +11,11 @@ namespace Academy.Friend
 		// 1画面自分含み最大4人。3人分下にスクロールさせる
 		private const int scroll_friend_count_ = 3;
 
+		// 空リストの文言 (SetNoFriendText の番号; FRIEND_TEXT_01..03 をタブ順 フレンド・承認待ち・申請中 に持つ)
+		public const int DO_NOT_HAVE_A_FRIEND = 0;
+		public const int APPLICATION_PENDING = 1;
+		public const int REQUEST_NO_TEXT = 2;
+
 		public enum SortType
 		{
 			kLevel,      //レベル順

@@ -531,7 +531,7 @@ namespace Academy.MyRoom
                             {
                                 // The result is stored on the owner so the NEXT_STATE can read it
                                 // after this state is left. YES means true.
-                                state_machine.owner.talk_data_.select_result_ = (flag == (int)YesNo.IS_YES);
+                                state_machine.owner.talk_data_.select_result_ = (flag == (int)ButtonController.DecideFlag.YES);
                             });
 
 
@@ -575,7 +575,7 @@ namespace Academy.MyRoom
                             {
                                 // Only the main option counts as true. Any other pick, including
                                 // back, leaves the flow false.
-                                state_machine.owner.talk_data_.select_result_ = (flag == (int)ABSelectable.IS_SELECMAIN);
+                                state_machine.owner.talk_data_.select_result_ = (flag == (int)ButtonController.DecideFlag.YES);
                             });
 
                     // 待ち

@@ -20,6 +20,14 @@ public class FadeController : MonoBehaviour {
 	}
 
 	/// <summary>
+	/// Handed to BackOn as its sort order; gray is the plain backdrop at order 0, as the other
+	/// callers pass.
+	/// </summary>
+	public enum ColorPattern {
+		kColorGray = 0,
+	}
+
+	/// <summary>
 	/// Sorting orders that callers hand FadeOn and FadeOut as depth: BACK_ONLY_ALPHA lays the fade
 	/// over the screen, ALPHA_ONLY_BLACK puts it back at the order FadeIn returns it to.
 	/// </summary>
