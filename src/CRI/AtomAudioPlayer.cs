@@ -197,7 +197,7 @@ namespace CRI
             return mixer.Play(GetSheetName(sound_key_list[tag_name]), sound_key_list[tag_name], low_play, loop);
         }
 
-        public static CriAtomExPlayback Play(string sheet_name, string cue_name, bool low_play, bool loop)
+        public static CriAtomExPlayback Play(string sheet_name, string cue_name, bool low_play = false, bool loop = false)
         {
             var mixer = GetMixer();
             if (mixer == null)
