@@ -14,7 +14,7 @@ using System.Threading;
 
 namespace GameServer
 {
-	public class Server : IDisposable
+	public partial class Server : IDisposable
 	{
 		/// <summary>The key handed out by native/session: IV = [0,16), key = [16,32).</summary>
 		public const string SharedSecurityKey = "0123456789abcdef0123456789abcdef";
@@ -34,6 +34,17 @@ namespace GameServer
 		{
 			cdn_root = Path.Combine(AppContext.BaseDirectory, "cdn");
 			Plain("login/getUrl", q => new JsonObject { ["url"] = base_url, ["cdnUrl"] = base_url + "/cdn", ["release"] = 1 });
+			// Each job's endpoints sit in a file of their own (Routes*.cs), in a method whose name starts with "Routes".
+			foreach (var m in typeof(Server).GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
+			{
+				if (m.Name.StartsWith("Routes") && m.GetParameters().Length == 0) m.Invoke(this, null);
+			}
+		}
+
+		/// <summary>An encrypted endpoint: the handler gets the request (its data decrypted) and returns the endpoint's fields.</summary>
+		void Route(string path, Func<JsonObject, JsonObject> handler)
+		{
+			routes_[path] = handler;
 		}
 
 		/// <summary>Starts listening on 127.0.0.1 (a free port when 0) and returns the port.</summary>
