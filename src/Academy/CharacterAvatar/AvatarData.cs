@@ -63,6 +63,27 @@ namespace Academy.CharacterAvatar {
 			return avatar_name_list [avatar_category_id];
 		}
 
+		/// <summary>
+		/// 表面テクスチャのファイル名 (CharacterCoordinator.AvatarTexName の形)
+		/// </summary>
+		public string GetResourcePath() {
+			return string.Format("avatar_{0:0}{1:00}{2:000}{3:00}{4}.png", avatar_sex, avatar_category_id, avatar_id, avatar_color_id, null);
+		}
+
+		/// <summary>
+		/// 奥行きテクスチャのファイル名 (CharacterCoordinator.AvatarDepthName の形)
+		/// </summary>
+		public string GetResourceDepthPath() {
+			return string.Format("avatar_{0:0}{1:00}{2:000}{3:00}{4}_depth.png", avatar_sex, avatar_category_id, avatar_id, avatar_color_id, null);
+		}
+
+		/// <summary>
+		/// 描き込み設定
+		/// </summary>
+		public AvatarSetting GetSetting() {
+			return new AvatarSetting(!AvatarUtil.IsMascotCategory(avatar_category_id));
+		}
+
 		public byte[] Getbytes()
 		{
 			// Convert.ToByte throws OverflowException for values outside 0..255, including the -1
