@@ -106,7 +106,8 @@ namespace GameServer
 				JsonObject answer = handler(ReadRequest(ctx.Request));
 				answer["code"] ??= 0;
 				answer["maintenance"] = 0;
-				string json = answer.ToJsonString();
+				// The client deletes each bare "[]" with the field before it (APIBase.Make): empty lists go out as "[ ]".
+				string json = answer.ToJsonString().Replace("[]", "[ ]");
 				body = Encoding.UTF8.GetBytes(plain_.Contains(path) ? json : Encrypt(json));
 			}
 			else

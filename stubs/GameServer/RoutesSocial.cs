@@ -1,0 +1,252 @@
+// Stand-in for the game server's social endpoints (class room, friends, another player's detail, own profile
+// edit): a small class of other players, and per session the player's friends, the requests sent and received,
+// the introduction, sex and birthday. Answers /user/updateInfo in both of its shapes ({today_fortune} for
+// UserUpdateAPI, {user_info} for GetUserInfoAPI).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public partial class Server
+	{
+		/// <summary>A player as the social endpoints show it.</summary>
+		public class SocialPlayer
+		{
+			public int user_id;
+			public string name;
+			public string friend_id;
+			public int sex = 1;
+			public int level = 1;
+			public int contribution;
+			public string introduction = "";
+			public string birthday = "";
+		}
+
+		/// <summary>What the social endpoints keep for one session's player.</summary>
+		public class SocialState
+		{
+			public SocialPlayer me = new SocialPlayer { name = "", friend_id = "" };
+			public List<string> friends = new List<string>();
+			/// <summary>Friend ids this player asked (the client's requestList).</summary>
+			public List<string> sent = new List<string>();
+			/// <summary>Friend ids that asked this player (the client's approvalWaitList).</summary>
+			public List<string> received = new List<string>();
+		}
+
+		public const int MaxFriendCount = 50;
+		public const int ClassId = 1, ClassTotal = 10;
+
+		/// <summary>The player's classmates; the last of them has asked each new player to be friends.</summary>
+		public readonly List<SocialPlayer> classmates = Enumerable.Range(1, 5).Select(i => new SocialPlayer
+		{
+			user_id = 1000 + i, name = "Classmate " + i, friend_id = (100000 + i).ToString(), sex = 1 + i % 2,
+			level = 10 - i, contribution = 600 - 100 * i, introduction = "Hello from classmate " + i,
+		}).ToList();
+
+		readonly Dictionary<string, SocialState> social_ = new Dictionary<string, SocialState>();
+
+		/// <summary>The state of the session that asks (one per sessionId).</summary>
+		public SocialState Social(JsonObject q)
+		{
+			string session = q["sessionId"]?.GetValue<string>() ?? "";
+			lock (social_)
+			{
+				if (!social_.TryGetValue(session, out var s))
+				{
+					s = new SocialState();
+					s.received.Add(classmates[classmates.Count - 1].friend_id);
+					social_[session] = s;
+				}
+				return s;
+			}
+		}
+
+		static JsonObject Data(JsonObject q) { return q["data"] as JsonObject ?? new JsonObject(); }
+		static JsonObject Error(int code) { return new JsonObject { ["code"] = code, ["error"] = new JsonObject { ["code"] = code, ["messages"] = new JsonArray() } }; }
+
+		SocialPlayer Classmate(string friend_id) { return classmates.Find(p => p.friend_id == friend_id); }
+
+		/// <summary>Classmates and the player by contribution, highest first (ranks start at 1).</summary>
+		List<SocialPlayer> PrivateOrder(SocialState s)
+		{
+			return classmates.Concat(new[] { s.me }).OrderByDescending(p => p.contribution).ToList();
+		}
+
+		static JsonObject Equipments(int sex)
+		{
+			// Equipment ids: sex, category (2 digits), item (3), colour (2).
+			Func<int, JsonObject> part = category => new JsonObject { ["equipId"] = sex * 10000000 + category * 100000 + 100, ["equipName"] = "" };
+			return new JsonObject { ["face"] = part(3), ["hair"] = part(2), ["wear"] = part(5) };
+		}
+
+		JsonObject FriendEntry(SocialPlayer p)
+		{
+			return new JsonObject
+			{
+				["name"] = p.name, ["level"] = p.level, ["lastLoginDate"] = 0, ["friendRegistDate"] = 0, ["friendId"] = p.friend_id,
+				["friendInfo"] = new JsonObject { ["userId"] = p.user_id, ["degreeName"] = "", ["contribution"] = p.contribution, ["point"] = 0, ["hittimes"] = 0, ["totalPrediction"] = 0 },
+				["charaMakeData"] = new JsonObject { ["sex"] = p.sex, ["headId"] = 0, ["hairId"] = 1, ["hairColorId"] = 0, ["faceId"] = 1, ["eyeId"] = 0 },
+				["equipment"] = new JsonObject { ["caneId"] = 0, ["hatId"] = 0, ["clothesId"] = 0, ["cloakId"] = 0, ["shoesId"] = 0, ["accessoryId"] = 0 },
+			};
+		}
+
+		JsonArray Entries(IEnumerable<string> friend_ids)
+		{
+			return new JsonArray(friend_ids.Select(Classmate).Where(p => p != null).Select(p => (JsonNode)FriendEntry(p)).ToArray());
+		}
+
+		void RoutesSocial()
+		{
+			Route("class/info", q =>
+			{
+				SocialState s = Social(q);
+				int private_rank = PrivateOrder(s).IndexOf(s.me) + 1;
+				var users = new JsonArray(classmates.Select(p => (JsonNode)new JsonObject
+				{
+					["userId"] = p.user_id, ["sex"] = p.sex, ["iconSrc"] = "", ["userName"] = p.name, ["level"] = p.level,
+					["degreeOfContribution"] = p.contribution.ToString(), ["degreeId"] = 0, ["degreeName"] = "", ["introduction"] = p.introduction,
+					["isFriend"] = s.friends.Contains(p.friend_id),
+				}).ToArray());
+				long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+				return new JsonObject
+				{
+					["classId"] = ClassId, ["colorId"] = 1, ["classRankId"] = 1, ["rank"] = ClassId, ["privateRank"] = private_rank,
+					["dispClassRank"] = ClassId, ["dispPrivateRank"] = private_rank, ["contribution"] = s.me.contribution, ["classTotal"] = ClassTotal,
+					["bigArcanaPoint"] = classmates.Sum(p => p.contribution) + s.me.contribution, ["users"] = users, ["graduatingClass"] = 0,
+					["schedules"] = new JsonArray(new JsonObject { ["startTime"] = now, ["endTime"] = now + 7 * 86400, ["blurTime"] = now, ["nowBattle"] = false, ["nowTime"] = now, ["koUserId"] = -1, ["foundUserId"] = -1 }),
+				};
+			});
+			// Class ranking: class k has the k-th most points; the player's class is ClassId.
+			Route("class/classRanking", q =>
+			{
+				JsonObject d = Data(q);
+				int begin = Math.Max(1, d["beginRanking"]?.GetValue<int>() ?? 1), count = d["rankingCount"]?.GetValue<int>() ?? 30;
+				var ranks = new JsonArray(Enumerable.Range(begin, Math.Max(0, Math.Min(count, ClassTotal - begin + 1))).Select(k => (JsonNode)new JsonObject
+				{
+					["rank"] = k, ["classRankId"] = 1, ["classId"] = k, ["colorId"] = 1 + k % 5, ["bigArcanaPoint"] = (ClassTotal + 1 - k) * 100,
+					["isMyClass"] = k == ClassId, ["dispRank"] = k,
+				}).ToArray());
+				return new JsonObject { ["ranks"] = ranks, ["summaryTime"] = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss"), ["maxRank"] = ClassTotal };
+			});
+			Route("class/privateRanking", q =>
+			{
+				SocialState s = Social(q);
+				JsonObject d = Data(q);
+				List<SocialPlayer> order = PrivateOrder(s);
+				int begin = Math.Max(1, d["beginRanking"]?.GetValue<int>() ?? 1), count = d["rankingCount"]?.GetValue<int>() ?? 30;
+				var ranks = new JsonArray(order.Skip(begin - 1).Take(count).Select(p => (JsonNode)new JsonObject
+				{
+					["rank"] = order.IndexOf(p) + 1, ["userName"] = p.name, ["level"] = p.level, ["iconSrc"] = "", ["classId"] = ClassId, ["classRankId"] = 1,
+					["colorId"] = 1, ["contribution"] = p.contribution, ["isMySelf"] = p == s.me, ["userId"] = p.user_id,
+					["isFriend"] = s.friends.Contains(p.friend_id), ["dispRank"] = order.IndexOf(p) + 1,
+				}).ToArray());
+				return new JsonObject { ["ranks"] = ranks, ["summaryTime"] = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss"), ["maxRank"] = order.Count };
+			});
+			// No class battle is fought on the stand-in, so the log is empty.
+			Route("class/classRankingLog", q => new JsonObject { ["classRankingLogs"] = new JsonArray() });
+			Route("class/tweet", q => new JsonObject
+			{
+				["tweets"] = new JsonArray(classmates.Take(2).Select(p => (JsonNode)new JsonObject
+				{
+					["name"] = p.name, ["account"] = "classmate" + p.user_id, ["text"] = p.introduction, ["tweetDate"] = 0,
+				}).ToArray()),
+			});
+			Route("class/classmate", q =>
+			{
+				SocialState s = Social(q);
+				int user_id = Data(q)["userId"]?.GetValue<int>() ?? 0;
+				// Any id that is not a classmate's is the player's own.
+				SocialPlayer p = classmates.Find(c => c.user_id == user_id) ?? s.me;
+				if (p == s.me) s.me.user_id = user_id;
+				int private_rank = PrivateOrder(s).IndexOf(p) + 1;
+				return new JsonObject
+				{
+					["userId"] = p.user_id, ["userName"] = p.name, ["privateRank"] = private_rank, ["contribution"] = p.contribution,
+					["degreeOfContribution"] = p.contribution.ToString(), ["isFriend"] = s.friends.Contains(p.friend_id), ["friendId"] = p.friend_id,
+					["classRankId"] = 1, ["rank"] = ClassId, ["bigArcanaPoint"] = classmates.Sum(c => c.contribution) + s.me.contribution,
+					["colorId"] = 1, ["classId"] = ClassId, ["introduction"] = p.introduction,
+					["degrees"] = new JsonArray(new JsonObject { ["degreeId"] = 1, ["degreeName"] = "" }), ["equipments"] = Equipments(p.sex),
+					["mufflerFlag"] = 0, ["sex"] = p.sex, ["maxPrivateRank"] = private_rank, ["maxClassRank"] = ClassId,
+					["dispPrivateRank"] = private_rank, ["dispClassRank"] = ClassId,
+				};
+			});
+
+			Route("friend/info", q =>
+			{
+				SocialState s = Social(q);
+				return new JsonObject
+				{
+					["friendCnt"] = s.friends.Count, ["maxFriendCnt"] = MaxFriendCount,
+					["friendList"] = Entries(s.friends), ["requestList"] = Entries(s.sent), ["approvalWaitList"] = Entries(s.received),
+				};
+			});
+			Route("friend/search", q =>
+			{
+				SocialPlayer p = Classmate(Data(q)["searchFriendId"]?.GetValue<string>());
+				if (p == null) return Error(20028);
+				return new JsonObject
+				{
+					["name"] = p.name, ["level"] = p.level, ["lastLoginDate"] = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss"), ["friendId"] = p.friend_id,
+					["friendInfo"] = new JsonObject { ["userId"] = p.user_id, ["introduction"] = p.introduction, ["pp"] = 0, ["degreeName"] = "", ["hittimes"] = 0, ["totalPrediction"] = 0, ["constellationId"] = 1 },
+					["charaMakeData"] = new JsonObject { ["sex"] = p.sex, ["headId"] = 0, ["hairId"] = 1, ["hairColorId"] = 0, ["faceId"] = 1, ["eyeId"] = 0 },
+				};
+			});
+			Route("friend/request", q =>
+			{
+				SocialState s = Social(q);
+				string id = Data(q)["targetFriendId"]?.GetValue<string>();
+				if (Classmate(id) == null) return Error(20028);
+				if (s.friends.Contains(id) || s.sent.Contains(id)) return Error(20027);
+				// A request to a player who had asked already makes them friends.
+				if (s.received.Remove(id)) { if (s.friends.Count >= MaxFriendCount) { s.received.Add(id); return Error(20047); } s.friends.Add(id); }
+				else s.sent.Add(id);
+				return new JsonObject();
+			});
+			Route("friend/agree", q =>
+			{
+				SocialState s = Social(q);
+				string id = Data(q)["friendRequestId"]?.GetValue<string>();
+				if (!s.received.Contains(id)) return Error(20028);
+				if (s.friends.Count >= MaxFriendCount) return Error(20047);
+				s.received.Remove(id);
+				s.friends.Add(id);
+				return new JsonObject();
+			});
+			// Rejects a request received, withdraws one sent, or ends a friendship.
+			Route("friend/reject", q =>
+			{
+				SocialState s = Social(q);
+				string id = Data(q)["friendId"]?.GetValue<string>();
+				if (!(s.received.Remove(id) | s.sent.Remove(id) | s.friends.Remove(id))) return Error(20028);
+				return new JsonObject();
+			});
+
+			// Every social scene's print check asks for today's print; a plain day with no challenge, unless the daily
+			// print's own routes answer it.
+			if (!routes_.ContainsKey("story/todayPrint"))
+				Route("story/todayPrint", q => new JsonObject
+				{
+					["date"] = DateTime.UtcNow.ToString("yyyy-MM-dd"), ["print"] = new JsonArray(),
+					["reward"] = new JsonObject { ["totalAmethyst"] = 0, ["totalGold"] = 0 }, ["story"] = new JsonArray(),
+				});
+
+			// UserUpdateAPI sends {userSex?,userBirthday} or {name,introduction} (its name is a fixed placeholder, so
+			// the name stays as it was); GetUserInfoAPI sends {}. Both response shapes go out together.
+			Route("user/updateInfo", q =>
+			{
+				SocialState s = Social(q);
+				JsonObject d = Data(q);
+				if (d["userSex"] != null) s.me.sex = d["userSex"].GetValue<int>();
+				if (d["userBirthday"] != null) s.me.birthday = d["userBirthday"].GetValue<string>();
+				if (d["introduction"] != null) s.me.introduction = d["introduction"].GetValue<string>();
+				return new JsonObject
+				{
+					["today_fortune"] = new JsonObject { ["id"] = 1, ["number"] = "0", ["arcanaName"] = "", ["position"] = 0, ["keyword"] = "", ["detail"] = "", ["rewardRank"] = 1, ["poComment"] = "" },
+					["user_info"] = new JsonObject { ["name"] = s.me.name, ["sex"] = s.me.sex, ["level"] = s.me.level, ["pp"] = 12, ["maxPp"] = 12, ["ppRecoveryTime"] = 0, ["ppRecovery"] = 0, ["gold"] = 0, ["amethyst"] = 0 },
+				};
+			});
+		}
+	}
+}

@@ -1,0 +1,139 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Academy.Common;
+using UnityEngine;
+
+namespace Academy.Tests {
+	/// <summary>Scenes of the social jobs (class room, friends, profile), built as the engine's scene files would
+	/// hold them, on top of the start (Host.Boot) with a logged-in player.</summary>
+	static class SocialScene {
+		public const int UserId = 77;
+
+		/// <summary>Boots to the title, and sets what login leaves behind: the player and the texts
+		/// the social scenes show.</summary>
+		public static GameServer.Server Boot(string folder) {
+			GameConfig.SetConnectServer("", "", 1);	// the addresses the code starts with, whatever ran before
+			GameServer.Server server = Host.Boot(folder);
+			Engine.Run(60);
+			// First launch: the terms' yes creates the game data and leaves for the title.
+			if (!Host.Tap("button_yes") || !Engine.RunUntil(() => Engine.LoadedScene == "Title", Host.WaitFrames))
+				throw new InvalidOperationException("the start did not reach the title: " + string.Join("\n", Engine.Log.TakeLast(30)));
+			Complete(GameSystem.instance.gameObject);
+			Complete(GameSystem.header.gameObject);
+			GameSystem.user.parameter.user_id = UserId;
+			GameSystem.user.parameter.user_name = "Player";
+			GameSystem.instance.is_login = true;
+			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);
+			GameTextBank.GameTextList.Load(Texts);
+			// The avatar art the download leaves in persistentDataPath (blank placeholders): both sexes, every
+			// category, the plain items 0 and 1 in colour 0 that the stand-in's players wear.
+			foreach (int sex in new[] { 1, 2 })
+				for (int category = 0; category < 16; category++)
+					for (int id = 0; id < 2; id++)
+						System.IO.File.WriteAllBytes(System.IO.Path.Combine(folder, string.Format("avatar_{0}{1:00}{2:000}00.png", sex, category, id)), new byte[] { 0 });
+			return server;
+		}
+
+		/// <summary>Loads the scene through the SceneManager, as the launcher does, building it with build.</summary>
+		public static void Load(SceneName scene, Func<Transform, SceneControllerBase> build) {
+			Engine.RegisterScene(scene.ToString(), () => {
+				GameObject ui_root = Blank("UI Root", null);
+				Blank("headerAnchor", ui_root.transform);
+				Blank("footerAnchor", ui_root.transform);
+				Transform center = Blank("centerAnchor", ui_root.transform).transform;
+				SceneControllerBase controller = build(center);
+				Complete(controller.gameObject);
+				GameObject initializer = Blank("GameSystemInitializer", null, typeof(GameSystemInitializer));
+				Set(initializer.GetComponent<GameSystemInitializer>(), "ui_root_", ui_root.transform);
+				Set(initializer.GetComponent<GameSystemInitializer>(), "scene_controller_", controller);
+				initializer.SetActive(true);
+				controller.gameObject.SetActive(true);
+			});
+			GameSystem.scene_manager.NextScene((int)scene);
+		}
+
+		/// <summary>Taps the button (NGUI's click message) each frame until done: a button answers only once its
+		/// layer is on top and no fade runs.</summary>
+		public static bool Click(Component button, Func<bool> done) {
+			return Engine.RunUntil(() => { button.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver); return done(); }, Host.WaitFrames);
+		}
+
+		/// <summary>A CharacterDetailController prefab: its state machine and it point at each other, as the
+		/// prefab wires them.</summary>
+		public static GameObject CharacterDetailPrefab() {
+			return Prefab("CharacterDetail", go => {
+				var state = Blank("detail_state", go.transform, typeof(Academy.CharacterDetail.CharacterDetailState)).GetComponent<Academy.CharacterDetail.CharacterDetailState>();
+				Set(state, "controller_", go.GetComponent<Academy.CharacterDetail.CharacterDetailController>());
+				Set(go.GetComponent<Academy.CharacterDetail.CharacterDetailController>(), "detail_state_", state);
+				Set(go.GetComponent<Academy.CharacterDetail.CharacterDetailController>(), "user_sex_and_birthday_prefab_", Part<Academy.CharacterMakeing.UserSexAndBirthday>(go.transform, "user_sex_and_birthday",
+					p => Set(p, "birthday_text_list_", Labels(p.transform, 3))));
+			}, typeof(Academy.CharacterDetail.CharacterDetailController));
+		}
+
+		/// <summary>A child carrying T (with a UIPanel when T needs one), wired and then filled as a prefab's part.</summary>
+		public static T Part<T>(Transform parent, string name, Action<T> wire = null) where T : Component {
+			GameObject go = Blank(name, parent, typeof(UIPanel), typeof(T));
+			T part = go.GetComponent<T>();
+			wire?.Invoke(part);
+			Fill(part, go.transform);
+			return part;
+		}
+
+		public static System.Collections.Generic.List<UILabel> Labels(Transform parent, int count) {
+			return Enumerable.Range(0, count).Select(i => Blank("label" + i, parent, typeof(UILabel)).GetComponent<UILabel>()).ToList();
+		}
+
+		// The start's own scene builders (host/Host.cs): blank objects, prefabs, serialised fields.
+		public static GameObject Blank(string name, Transform parent, params Type[] components) {
+			return (GameObject)Call("Blank", new[] { typeof(string), typeof(Transform), typeof(Type[]) }, name, parent, components);
+		}
+		public static GameObject Prefab(string name, Action<GameObject> wire, params Type[] components) {
+			return Complete((GameObject)Call("Prefab", new[] { typeof(string), typeof(Action<GameObject>), typeof(Type[]) }, name, wire, components));
+		}
+
+		/// <summary>What the prefabs hold beside each part: a texture setter sits on its UITexture.</summary>
+		static GameObject Complete(GameObject root) {
+			foreach (SetBinderTexture setter in root.GetComponentsInChildren<SetBinderTexture>(true))
+				if (setter.GetComponent<UITexture>() == null) setter.gameObject.AddComponent<UITexture>();
+			// A move curve runs from 0 to 1 in a tenth of a second.
+			foreach (MoveCurveAnimation move in root.GetComponentsInChildren<MoveCurveAnimation>(true))
+				if (((AnimationCurve)Get(move, "animation_")).length == 0)
+					Set(move, "animation_", new AnimationCurve { keys = new[] { new Keyframe { time = 0, value = 0 }, new Keyframe { time = 0.1f, value = 1 } } });
+			return root;
+		}
+		public static void Set(object target, string field, object value) {
+			Call("Set", new[] { typeof(object), typeof(string), typeof(object) }, target, field, value);
+		}
+		public static void Fill(object target, Transform parent) {
+			Call("Fill", new[] { typeof(object), typeof(Transform), typeof(int), typeof(int) }, target, parent, 0, 0);
+		}
+		public static object Get(object target, string field) {
+			for (Type t = target.GetType(); t != null; t = t.BaseType) {
+				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+				if (f != null) return f.GetValue(target);
+			}
+			throw new MissingFieldException(target.GetType().Name, field);
+		}
+		static object Call(string name, Type[] types, params object[] args) {
+			MethodInfo m = typeof(Host).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static, null, types, null);
+			try { return m.Invoke(null, args); }
+			catch (TargetInvocationException e) { throw e.InnerException; }
+		}
+
+		/// <summary>The texts of the master data's message list that the social scenes show.</summary>
+		const string Texts = @"[
+			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_03"",""text"":""組""},
+			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_04"",""text"":""pt""},
+			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_05"",""text"":""位""},
+			{""scene"":""Friend"",""tag"":""FRIEND_TEXT_12"",""text"":""にフレンド申請しますか？""},
+			{""scene"":""Friend"",""tag"":""FRIEND_TEXT_15"",""text"":""フレンド申請しました""},
+			{""scene"":""Profile"",""tag"":""PROFILE_TEXT_01"",""text"":""21文字まで""},
+			{""scene"":""CharacterMake"",""tag"":""CHARACTER_MAKE_TEXT_02"",""text"":""年""},
+			{""scene"":""CharacterMake"",""tag"":""CHARACTER_MAKE_TEXT_03"",""text"":""月""},
+			{""scene"":""CharacterMake"",""tag"":""CHARACTER_MAKE_TEXT_04"",""text"":""日""},
+			{""scene"":""CharacterMake"",""tag"":""CHARACTER_MAKE_TEXT_13"",""text"":""よろしいですか？""},
+			{""scene"":""CharacterMake"",""tag"":""CHARACTER_MAKE_TEXT_14"",""text"":""登録しました""}
+		]";
+	}
+}
