@@ -21,11 +21,27 @@ namespace Academy.Tests {
 				throw new InvalidOperationException("the start did not reach the title: " + string.Join("\n", Engine.Log.TakeLast(30)));
 			Complete(GameSystem.instance.gameObject);
 			Complete(GameSystem.header.gameObject);
+			// The launcher's six buttons, as its prefab holds them.
+			var buttons = GameSystem.launcher.button_list;
+			for (int i = buttons.Count; i < (int)Academy.Launcher.Launcher.LauncherScene.MaxSize; i++) {
+				GameObject button = Blank("launcher_button" + i, GameSystem.launcher.transform, typeof(BoxCollider));
+				button.SetActive(false);
+				Fill(Blank("badge", button.transform, typeof(BadgeNum)).GetComponent<BadgeNum>(), button.transform);
+				buttons.Add(button.AddComponent<Academy.Launcher.LauncherButton>());
+				Fill(buttons[i], button.transform);
+				button.SetActive(true);
+			}
+			// The popup manager's popup prefab (its first, the plain popup).
+			((System.Collections.Generic.List<Transform>)Get(GameSystem.popup_manager, "spawn_obj_")).Add(Prefab("Popup", p => {
+				Set(p.GetComponent<Academy.Popup.Popup>(), "slider_", Blank("Slider", p.transform, typeof(UISlider)).transform);
+				Set(p.GetComponent<Academy.Popup.Popup>(), "text_panel_", Blank("TextPanel", p.transform, typeof(UIPanel), typeof(UIScrollView)).GetComponent<UIPanel>());
+			}, typeof(Academy.Popup.Popup)).transform);
 			GameSystem.user.parameter.user_id = UserId;
 			GameSystem.user.parameter.user_name = "Player";
 			GameSystem.instance.is_login = true;
 			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);
 			GameTextBank.GameTextList.Load(Texts);
+			CRI.AtomAudioPlayer.SetSoundData(@"[{""sheet_name"":""bgm_i_v1"",""cue_name"":""bgm_myroom""}]", @"[{""sheet_name"":""BGM_MYROOM"",""cue_name"":""bgm_myroom""}]", "[ ]");
 			// The avatar art the download leaves in persistentDataPath (blank placeholders): both sexes, every
 			// category, the plain items 0 and 1 in colour 0 that the stand-in's players wear.
 			foreach (int sex in new[] { 1, 2 })
@@ -47,16 +63,31 @@ namespace Academy.Tests {
 				GameObject initializer = Blank("GameSystemInitializer", null, typeof(GameSystemInitializer));
 				Set(initializer.GetComponent<GameSystemInitializer>(), "ui_root_", ui_root.transform);
 				Set(initializer.GetComponent<GameSystemInitializer>(), "scene_controller_", controller);
+				Set(initializer.GetComponent<GameSystemInitializer>(), "use_launcher_", true);
 				initializer.SetActive(true);
 				controller.gameObject.SetActive(true);
 			});
 			GameSystem.scene_manager.NextScene((int)scene);
 		}
 
+		/// <summary>The log for a failure message: its first exceptions and its last lines.</summary>
+		public static string Trace() {
+			return string.Join("\n", Engine.Log.Where(l => l.StartsWith("Exception")).Distinct().Take(3).Concat(Engine.Log.TakeLast(20)));
+		}
+
 		/// <summary>Taps the button (NGUI's click message) each frame until done: a button answers only once its
 		/// layer is on top and no fade runs.</summary>
 		public static bool Click(Component button, Func<bool> done) {
 			return Engine.RunUntil(() => { button.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver); return done(); }, Host.WaitFrames);
+		}
+
+		/// <summary>Taps the OK button of the popup shown until done.</summary>
+		public static bool ClickPopup(Func<bool> done) {
+			return Engine.RunUntil(() => {
+				foreach (Academy.Popup.Popup popup in UnityEngine.Object.FindObjectsOfType<Academy.Popup.Popup>())
+					((Component)Get(popup, "ok_button_")).SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+				return done();
+			}, Host.WaitFrames);
 		}
 
 		/// <summary>A CharacterDetailController prefab: its state machine and it point at each other, as the
@@ -68,6 +99,11 @@ namespace Academy.Tests {
 				Set(go.GetComponent<Academy.CharacterDetail.CharacterDetailController>(), "detail_state_", state);
 				Set(go.GetComponent<Academy.CharacterDetail.CharacterDetailController>(), "user_sex_and_birthday_prefab_", Part<Academy.CharacterMakeing.UserSexAndBirthday>(go.transform, "user_sex_and_birthday",
 					p => Set(p, "birthday_text_list_", Labels(p.transform, 3))));
+				Set(go.GetComponent<Academy.CharacterDetail.CharacterDetailController>(), "friend_profile_prefab_", Part<Academy.CharacterDetail.FriendProfile>(go.transform, "friend_profile", p => {
+					Set(p, "degree_label_list_", Labels(p.transform, 4));
+					Set(p, "equipment_label_list_", Labels(p.transform, 7));
+					Set(p, "goal_transform_list_", Enumerable.Range(0, 2).Select(i => Blank("goal" + i, p.transform).transform).ToList());
+				}));
 			}, typeof(Academy.CharacterDetail.CharacterDetailController));
 		}
 
@@ -96,9 +132,37 @@ namespace Academy.Tests {
 		static GameObject Complete(GameObject root) {
 			foreach (SetBinderTexture setter in root.GetComponentsInChildren<SetBinderTexture>(true))
 				if (setter.GetComponent<UITexture>() == null) setter.gameObject.AddComponent<UITexture>();
+			// A part's reference to the part above it (a list's ranking, a schedule's detail) points up the tree, where
+			// the start's filling made a blank child.
+			foreach (MonoBehaviour part in root.GetComponentsInChildren<MonoBehaviour>(true))
+				for (Type t = part.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+						if (!(f.GetValue(part) is Component blank) || blank == null || blank.transform.parent != part.transform || blank.name != f.Name.Trim('_')) continue;
+						// A button a prefab wires is one that decides (the base class does nothing on a click).
+						if (blank.GetType() == typeof(Academy.UI.ButtonTemplate)) {
+							GameObject holder = blank.gameObject;
+							UnityEngine.Object.DestroyImmediate(blank);
+							f.SetValue(part, holder.AddComponent<Academy.UI.DecisionButton>());
+							continue;
+						}
+						// The CS log is a scene object of its own that the SNS buttons find when they need it.
+						if (blank is Academy.CsLog.CsLogController) { f.SetValue(part, null); UnityEngine.Object.DestroyImmediate(blank.gameObject); continue; }
+						if (!typeof(MonoBehaviour).IsAssignableFrom(f.FieldType)) continue;
+						Component above = null;
+						for (Transform up = part.transform; up != null && above == null; up = up.parent) above = up.GetComponent(f.FieldType);
+						if (above == null || above == part) continue;
+						f.SetValue(part, above);
+						UnityEngine.Object.DestroyImmediate(blank.gameObject);
+					}
+			// The panels learn their scene controller in Preparation: a prefab holds none.
+			foreach (Academy.ClassRoom.ClassRoomObjectBase panel in root.GetComponentsInChildren<Academy.ClassRoom.ClassRoomObjectBase>(true))
+				if (panel.class_room_ != null && panel.class_room_.gameObject != root) { UnityEngine.Object.DestroyImmediate(panel.class_room_.gameObject); panel.class_room_ = null; }
+			// A time line spawns labels.
+			foreach (Academy.UI.TimeLineScroll line in root.GetComponentsInChildren<Academy.UI.TimeLineScroll>(true))
+				if (((GameObject)Get(line, "text_obj_")).GetComponent<UILabel>() == null) ((GameObject)Get(line, "text_obj_")).AddComponent<UILabel>();
 			// A move curve runs from 0 to 1 in a tenth of a second.
 			foreach (MoveCurveAnimation move in root.GetComponentsInChildren<MoveCurveAnimation>(true))
-				if (((AnimationCurve)Get(move, "animation_")).length == 0)
+				if (((Get(move, "animation_") as AnimationCurve)?.length ?? 0) == 0)
 					Set(move, "animation_", new AnimationCurve { keys = new[] { new Keyframe { time = 0, value = 0 }, new Keyframe { time = 0.1f, value = 1 } } });
 			return root;
 		}
@@ -126,6 +190,10 @@ namespace Academy.Tests {
 			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_03"",""text"":""組""},
 			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_04"",""text"":""pt""},
 			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_05"",""text"":""位""},
+			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_16"",""text"":""データがありません""},
+			{""scene"":""Twitter"",""tag"":""TW_CLASS_ROOM"",""text"":""{0}期生 {1}組""},
+			{""scene"":""Facebook"",""tag"":""FB_CLASS_ROOM"",""text"":""{0}期生 {1}組""},
+			{""scene"":""LINE"",""tag"":""LINE_CLASS_ROOM"",""text"":""{0}期生 {1}組""},
 			{""scene"":""Friend"",""tag"":""FRIEND_TEXT_12"",""text"":""にフレンド申請しますか？""},
 			{""scene"":""Friend"",""tag"":""FRIEND_TEXT_15"",""text"":""フレンド申請しました""},
 			{""scene"":""Profile"",""tag"":""PROFILE_TEXT_01"",""text"":""21文字まで""},

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Academy.CharacterDetail;
+using Academy.ClassRoom;
 using Academy.Common;
 using Academy.Profile;
 using UnityEngine;
@@ -26,23 +27,75 @@ namespace Academy.Tests {
 			return go.GetComponent<ProfileContrller>();
 		}
 
+		static ClassRoomController BuildClassRoom(Transform center) {
+			GameObject go = SocialScene.Blank("ClassRoom", null, typeof(ClassRoomController), typeof(ClassRoomState));
+			var controller = go.GetComponent<ClassRoomController>();
+			SocialScene.Set(controller, "state_", go.GetComponent<ClassRoomState>());
+			foreach (var part in new (string field, Type type)[] { ("member_list_prefab_", typeof(ClassRoomMemberList)), ("detail_prefab_", typeof(ClassDetail)),
+				("ranking_prefab_", typeof(ClassRoomRanking)), ("log_prefab_", typeof(ClassRoomLogRanking)), ("event_menu_prefab_", typeof(ClassRoomRankingButton)),
+				("open_event_prefab_", typeof(ClassRoomHoldingEvent)), ("sns_prefab_", typeof(ClassSNS)), ("ranking_rule_prefab_", typeof(RankingRule)) })
+				SocialScene.Set(controller, part.field, SocialScene.Prefab(part.type.Name, null, typeof(UIPanel), part.type).GetComponent(part.type));
+			SocialScene.Set(controller, "character_detail_controller_prefab_", SocialScene.CharacterDetailPrefab().GetComponent<CharacterDetailController>());
+			SocialScene.Fill(controller, go.transform);
+			return controller;
+		}
+
+		[Fact]
+		public void ClassRoomShowsTheClassmatesAndTheirTweets() {
+			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
+				SocialScene.Load(SceneName.ClassRoom, BuildClassRoom);
+				ClassRoomState state = null;
+				Assert.True(Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<ClassRoomState>())?.mainState is ClassRoomState.ClassMenberListState, Host.WaitFrames), state?.mainState + " " + GameSystem.fade_controller.IsFade() + SocialScene.Trace());
+				Assert.Equal(new[] { "class/info", "class/tweet" }, server.requests.Where(r => r.StartsWith("class/")));
+				var controller = (ClassRoomController)GameSystem.scene_controller;
+				Assert.Equal(server.classmates.Select(p => (uint)p.user_id), controller.member_list.character_icon_object_list.Select(i => i.member_param.userId));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		[Fact]
+		public void ClassmateDetailSendsAFriendRequest() {
+			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
+				SocialScene.Load(SceneName.ClassRoom, BuildClassRoom);
+				ClassRoomState state = null;
+				Assert.True(Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<ClassRoomState>())?.mainState is ClassRoomState.ClassMenberListState, Host.WaitFrames), state?.mainState + " " + GameSystem.fade_controller.IsFade() + SocialScene.Trace());
+				var controller = (ClassRoomController)GameSystem.scene_controller;
+				CharacterDetailController detail = controller.character_detail_controller;
+
+				// A classmate's icon opens their detail, read from the server.
+				GameServer.Server.SocialPlayer classmate = server.classmates[1];
+				CharaIconObject icon = controller.member_list.character_icon_object_list.Find(i => i.member_param.userId == classmate.user_id);
+				Assert.True(SocialScene.Click((Component)SocialScene.Get(icon, "button_"), () => state.mainState is ClassRoomState.ClassMenberState), SocialScene.Trace());
+				Assert.True(Engine.RunUntil(() => detail.GetComponentInChildren<CharacterDetailState>().mainState is CharacterDetailState.IdleState && detail.friend_profile.gameObject.activeSelf, Host.WaitFrames), SocialScene.Trace());
+				Assert.Equal(classmate.name, detail.user_name_label.text);
+				Assert.Equal(classmate.friend_id, detail.character_detail_data.friendId);
+
+				// Its friend request button asks to confirm, then sends the request.
+				Assert.True(SocialScene.Click(detail.character_detail_avater.friend_request_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
+				Assert.True(SocialScene.ClickPopup(() => server.requests.Contains("friend/request")
+					&& detail.GetComponentInChildren<CharacterDetailState>().mainState is CharacterDetailState.IdleState && !GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
+				Assert.Contains(classmate.friend_id, server.Social(new System.Text.Json.Nodes.JsonObject()).sent);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
 		[Fact]
 		public void ProfileEditSendsTheIntroductionAndShowsIt() {
 			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
 				SocialScene.Load(SceneName.Profile, BuildProfile);
 				CharacterDetailController detail = null;
 				Assert.True(Engine.RunUntil(() => (detail = UnityEngine.Object.FindObjectOfType<ProfileContrller>()?.character_detail_contrller) != null
-					&& detail.GetComponentInChildren<CharacterDetailState>().mainState is CharacterDetailState.IdleState, Host.WaitFrames), string.Join("\n", Engine.Log.TakeLast(40)));
+					&& detail.GetComponentInChildren<CharacterDetailState>().mainState is CharacterDetailState.IdleState, Host.WaitFrames), SocialScene.Trace());
 				Assert.Contains("class/classmate", server.requests);
 
 				// The own profile's edit button opens the keyboard; what is typed is sent and shown.
 				ProfileWindow window = detail.profile_window;
-				Assert.True(Engine.RunUntil(() => detail.user_profile.gameObject.activeSelf, Host.WaitFrames), string.Join("\n", Engine.Log.TakeLast(30)));
+				Assert.True(Engine.RunUntil(() => detail.user_profile.gameObject.activeSelf, Host.WaitFrames), SocialScene.Trace());
 				Assert.True(SocialScene.Click(window.edit_button, () => SocialScene.Get(SocialScene.Get(window, "input_"), "keyboard_") != null));
 				var keyboard = (TouchScreenKeyboard)SocialScene.Get(SocialScene.Get(window, "input_"), "keyboard_");
 				keyboard.text = "Tarot every morning";
 				keyboard.active = false;
-				Assert.True(Engine.RunUntil(() => detail.character_detail_data.introduction == "Tarot e\nvery mo\nrning", Host.WaitFrames), string.Join("\n", Engine.Log.TakeLast(30)));
+				Assert.True(Engine.RunUntil(() => detail.character_detail_data.introduction == "Tarot e\nvery mo\nrning", Host.WaitFrames), SocialScene.Trace());
 				Assert.Equal("Tarot every morning", server.Social(new System.Text.Json.Nodes.JsonObject()).me.introduction);
 				Assert.Equal("Tarot e\nvery mo\nrning", window.profile_label);
 				Assert.Equal(0, Engine.ExceptionCount);
