@@ -29,6 +29,8 @@ namespace GameServer
 		public string cdn_root { get; set; }
 		/// <summary>Every path asked, in order.</summary>
 		public List<string> requests { get; } = new List<string>();
+		/// <summary>CDN files the routes generate, by path under cdn/ (before the folder's files).</summary>
+		readonly Dictionary<string, byte[]> cdn_files_ = new Dictionary<string, byte[]>();
 
 		public Server()
 		{
@@ -98,8 +100,9 @@ namespace GameServer
 			if (path.StartsWith("cdn/"))
 			{
 				string file = Path.Combine(cdn_root, path.Substring(4));
-				if (!File.Exists(file)) { ctx.Response.StatusCode = 404; ctx.Response.Close(); return; }
-				body = File.ReadAllBytes(file);
+				if (cdn_files_.TryGetValue(path.Substring(4), out body)) { }
+				else if (!File.Exists(file)) { ctx.Response.StatusCode = 404; ctx.Response.Close(); return; }
+				else body = File.ReadAllBytes(file);
 			}
 			else if (routes_.TryGetValue(path, out var handler))
 			{

@@ -49,6 +49,9 @@ namespace UnityEngine
 		}
 		internal static Object FindResource(string path) { return path != null && resources_.TryGetValue(path, out Object o) && o != null ? o : null; }
 
+		///<summary>A tap anywhere on the screen: the left mouse button is released (GetMouseButtonUp(0)) in the next frame.</summary>
+		public static void TapScreen() { Input.mouse_up_frame_ = Time.frameCount + 1; }
+
 		public static void Run(int frames) { for (int i = 0; i < frames; i++) Step(); }
 
 		public static bool RunUntil(Func<bool> done, int maxFrames)

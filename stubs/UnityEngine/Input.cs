@@ -1,6 +1,7 @@
-// Stands in for Unity's device input and screen: Input (no keys, buttons or touches are ever down; the mouse rests
-// at the origin), Touch, Gyroscope, Screen (a fixed 640x1136 portrait view), TouchScreenKeyboard (opens, keeps its
-// text, and is done when whoever drives it sets active to false).
+// Stands in for Unity's device input and screen: Input (no keys, buttons or touches are ever down, but for a screen
+// tap a host asks for through Engine.TapScreen, released in the next frame; the mouse rests at the origin), Touch,
+// Gyroscope, Screen (a fixed 640x1136 portrait view), TouchScreenKeyboard (opens, keeps its text, and is done when
+// whoever drives it sets active to false).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -30,6 +31,7 @@ namespace UnityEngine
 	public sealed class Input
 	{
 		static readonly Gyroscope gyro_ = new Gyroscope();
+		internal static int mouse_up_frame_ = -1;
 
 		public static Vector3 mousePosition { get { return Vector3.zero; } }
 		public static int touchCount { get { return 0; } }
@@ -44,14 +46,14 @@ namespace UnityEngine
 		public static bool GetKeyUp(string name) { return false; }
 		public static bool GetMouseButton(int button) { return false; }
 		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetMouseButtonUp(int button) { return false; }
+		public static bool GetMouseButtonUp(int button) { return button == 0 && mouse_up_frame_ == Time.frameCount; }
 		public static float GetAxis(string axisName) { return 0f; }
 		public static float GetAxisRaw(string axisName) { return 0f; }
 		public static bool GetButton(string buttonName) { return false; }
 		public static bool GetButtonDown(string buttonName) { return false; }
 		public static bool GetButtonUp(string buttonName) { return false; }
 
-		internal static void Reset() { gyro_.enabled = false; TouchScreenKeyboard.open_.Clear(); }
+		internal static void Reset() { gyro_.enabled = false; mouse_up_frame_ = -1; TouchScreenKeyboard.open_.Clear(); }
 	}
 
 	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
