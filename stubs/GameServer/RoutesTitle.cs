@@ -42,38 +42,194 @@ namespace GameServer
 			("rule_texture", ""),
 		};
 
-		/// <summary>The tutorial's story backgrounds (blank placeholders, served plain).</summary>
-		static readonly string[] tutorial_backgrounds_ = { "story/background/story2_bg_01.png" };
+		/// <summary>Images: the tutorial's story backgrounds and the atlas textures AtlasController loads (blank
+		/// placeholders, served plain).</summary>
+		static readonly string[] images_ =
+		{
+			"story/background/story2_bg_01.png", "AMETHYST_BUY", "NUMBER", "HEADER", "DAILYPRINT", "BIRTHDAY", "ARCANA_ATTR", "ARCANA_COMMON",
+			"ARCANA_CARD", "DIVINATION", "NOTICEINFO", "BATTLE_COMMON", "BATTLE_END", "BATTLE_START",
+		};
 
 		/// <summary>Version of every resource file and of the resource list.</summary>
 		public int resource_version { get; set; } = 1;
 
+		/// <summary>A player's account as the stand-in keeps it.</summary>
+		public class Player
+		{
+			public uint user_id;
+			public string name = "", birthday = "";
+			public int sex, hair_id, face_id;
+			public string friend_id;
+			public int big_arcana_push, open_answer_push;
+			public string ncmb_id;
+			/// <summary>Tutorial ids finished (tutorial/finish).</summary>
+			public List<int> tutorials = new List<int>();
+			/// <summary>Stories read to the end, as (chapter, story).</summary>
+			public HashSet<(int, int)> stories_read = new HashSet<(int, int)>();
+		}
+
+		/// <summary>Accounts by UUID (the device's install id), and by user id.</summary>
+		public Dictionary<string, Player> players { get; } = new Dictionary<string, Player>();
+		/// <summary>The account the restore web page linked for the next /user/takeover (0: none).</summary>
+		public uint takeover_user_id { get; set; }
+
 		JsonArray resource_list_;
 		int sessions_;
+		uint next_user_id_ = 100001;
+		readonly Dictionary<string, string> token_session_ = new Dictionary<string, string>();
+		readonly Dictionary<string, string> session_uuid_ = new Dictionary<string, string>();
+
+		/// <summary>The account of the device that made the request's session (null: none yet).</summary>
+		public Player PlayerOf(JsonObject q)
+		{
+			string session = (string)q["sessionId"];
+			return session != null && session_uuid_.TryGetValue(session, out string uuid) && players.TryGetValue(uuid, out Player p) ? p : null;
+		}
+
+		/// <summary>A new account for the device (its friend code 10 digits from the user id).</summary>
+		public Player CreatePlayer(string uuid)
+		{
+			var p = new Player { user_id = next_user_id_++ };
+			p.friend_id = (3000000000u + p.user_id).ToString();
+			players[uuid] = p;
+			return p;
+		}
 
 		void RoutesTitle()
 		{
 			resource_list_ = new JsonArray();
 			foreach (var (name, json) in master_data_)
 			{
-				byte[] file = EncryptFile(json);
+				// The story key list is the story files' list in the CDN folder, when it has one.
+				string story_key = System.IO.Path.Combine(cdn_root, "story_key");
+				byte[] file = EncryptFile(name == "story_key" && System.IO.File.Exists(story_key) ? System.IO.File.ReadAllText(story_key) : json);
 				cdn_files_[name] = file;
 				resource_list_.Add(Resource(name, true, file.Length));
 			}
-			foreach (string name in tutorial_backgrounds_)
+			foreach (string name in images_)
 			{
 				cdn_files_[name] = new byte[] { 0 };
 				resource_list_.Add(Resource(name, false, 1));
 			}
 
-			Plain("login/getToken", q => new JsonObject { ["nativeToken"] = "native-token-" + ++sessions_, ["sessionId"] = "session-" + sessions_ });
-			Plain("native/session", q => new JsonObject { ["nativeSessionId"] = "native-session-" + sessions_, ["sharedSecurityKey"] = SharedSecurityKey });
+			Plain("login/getToken", q =>
+			{
+				++sessions_;
+				token_session_["native-token-" + sessions_] = "session-" + sessions_;
+				return new JsonObject { ["nativeToken"] = "native-token-" + sessions_, ["sessionId"] = "session-" + sessions_ };
+			});
+			Plain("native/session", q =>
+			{
+				if (!token_session_.TryGetValue((string)q["nativeToken"] ?? "", out string session)) return new JsonObject { ["code"] = 20001 };
+				session_uuid_[session] = (string)q["UUID"] ?? "";
+				return new JsonObject { ["nativeSessionId"] = "native-" + session, ["sharedSecurityKey"] = SharedSecurityKey };
+			});
 			Route("master/getData", q =>
 			{
 				var resource = (JsonArray)resource_list_.DeepClone();
 				foreach (JsonNode r in resource) r["version"] = resource_version;
 				return new JsonObject { ["androidResVer"] = resource_version, ["resource"] = resource };
 			});
+			Plain("user/takeover", q =>
+			{
+				JsonObject data = q["data"] as JsonObject ?? q;
+				Player linked = null;
+				foreach (Player p in players.Values) if (p.user_id == takeover_user_id) linked = p;
+				if (linked == null) return new JsonObject { ["userId"] = 0 };
+				players[(string)data["uuid"] ?? ""] = linked;
+				takeover_user_id = 0;
+				return new JsonObject { ["userId"] = linked.user_id };
+			});
+			Route("login/user", q =>
+			{
+				Player p = PlayerOf(q);
+				return p == null ? new JsonObject { ["code"] = 20007 } : LoginUserData(p, false);
+			});
+			Route("user/create", q =>
+			{
+				string session = (string)q["sessionId"] ?? "";
+				if (!session_uuid_.TryGetValue(session, out string uuid)) return new JsonObject { ["code"] = 20007 };
+				JsonObject data = (JsonObject)q["data"];
+				JsonObject chara = JsonNode.Parse((string)data["charaMakeData"] ?? "{}") as JsonObject ?? new JsonObject();
+				Player p = CreatePlayer(uuid);
+				p.name = (string)data["name"] ?? "";
+				p.sex = (int?)q["userSex"] ?? (int?)chara["sex"] ?? 1;
+				p.birthday = (string)q["userBirthday"] ?? "";
+				p.hair_id = (int?)chara["hairId"] ?? 0;
+				p.face_id = (int?)chara["faceId"] ?? 0;
+				return LoginUserData(p, true);
+			});
+			Route("user/ncmbIdRegist", q =>
+			{
+				Player p = PlayerOf(q);
+				if (p != null) p.ncmb_id = (string)q["data"]?["ncmbId"];
+				return new JsonObject();
+			});
+			Route("common/optionLoad", q =>
+			{
+				Player p = PlayerOf(q) ?? new Player();
+				return new JsonObject { ["optionLoad"] = new JsonObject { ["bigArcanaPushNoticeFlag"] = p.big_arcana_push, ["openAnswerPushNoticeFlag"] = p.open_answer_push } };
+			});
+			Route("tutorial/finished", q => new JsonObject { ["tutorialIdAry"] = List((PlayerOf(q) ?? new Player()).tutorials) });
+			Route("tutorial/finish", q =>
+			{
+				Player p = PlayerOf(q);
+				int id = (int?)q["data"]?["tutorialId"] ?? 0;
+				if (p == null) return new JsonObject { ["code"] = 20007 };
+				if (p.tutorials.Contains(id)) return new JsonObject { ["code"] = 20091 };
+				p.tutorials.Add(id);
+				return new JsonObject();
+			});
+			Route("story/info", q => StoryInfo(PlayerOf(q) ?? new Player()));
+		}
+
+		/// <summary>A JSON list of ints.</summary>
+		static JsonNode List(List<int> ids)
+		{
+			var a = new JsonArray();
+			foreach (int id in ids) a.Add(id);
+			return a;
+		}
+
+		/// <summary>The story chapters: chapter 1 (shown as 1) holds the first tutorial story, status 2 once read,
+		/// else 1 (open).</summary>
+		static JsonObject StoryInfo(Player p)
+		{
+			var storys = new JsonArray();
+			for (int id = 1; id <= 2; id++)
+				storys.Add(new JsonObject
+				{
+					["id"] = id, ["status"] = p.stories_read.Contains((1, id)) ? 2 : 1, ["battleFlag"] = 0, ["arcanaId"] = 0,
+					["tutorialFlag"] = id == 1 ? 1 : 0, ["introductionFlag"] = 0, ["eventFlag"] = 0, ["openCharacter"] = "", ["dataUrl"] = "", ["storyId"] = id,
+				});
+			return new JsonObject { ["chapters"] = new JsonArray(new JsonObject { ["id"] = 1, ["chapterDisp"] = 1, ["chapterTitle"] = "1", ["storys"] = storys }) };
+		}
+
+		/// <summary>What login/user and user/create answer (LoginUserData): the account, items 1 and 2 (print and
+		/// summon tickets), equipment with no part worn, a level-1 ranking log.</summary>
+		static JsonObject LoginUserData(Player p, bool first)
+		{
+			var items = new JsonArray();
+			for (int id = 1; id <= 2; id++) items.Add(new JsonObject { ["itemId"] = id, ["type"] = "item", ["quantity"] = 1 });
+			var user_info = new JsonObject
+			{
+				["name"] = p.name, ["introduction"] = "", ["sex"] = p.sex, ["className"] = "", ["level"] = 1, ["exp"] = 0, ["nextExp"] = 100,
+				["pp"] = 12, ["maxPp"] = 12, ["onePpRecoveryTime"] = 300, ["ppRecoveryTime"] = 0, ["gold"] = 0, ["amethyst"] = 0,
+				["userId"] = p.user_id, ["friendId"] = p.friend_id, ["mufflerFlag"] = 0,
+				["degree"] = new JsonArray(new JsonObject { ["id"] = 1, ["degreeId"] = 1, ["degreeName"] = "", ["page"] = 1, ["sort"] = 1, ["explanation"] = "" }),
+				["degreeList"] = new JsonArray(new JsonObject { ["id"] = 1, ["degreeId"] = 1, ["degreeName"] = "", ["page"] = 1, ["sort"] = 1, ["explanation"] = "" }),
+				["myItemList"] = items, ["myEquipLists"] = new JsonArray(), ["equipment"] = new JsonObject(),
+				["ppRecovery"] = 0, ["ppRecoveryRate"] = "1.05", ["hairId"] = p.hair_id, ["faceId"] = p.face_id, ["colorId"] = 1,
+			};
+			return new JsonObject
+			{
+				["sendFreeGachaTicket"] = 0, ["sendFreeRideTicket"] = 0, ["user_info"] = user_info,
+				["banner_info"] = new JsonArray(), ["personal_info"] = new JsonObject { ["sex"] = p.sex, ["birthday"] = p.birthday },
+				["user_arcana"] = new JsonArray(), ["user_big_arcana"] = new JsonArray(),
+				["user_ranking_log"] = new JsonObject { ["classId"] = 1, ["classRankId"] = 1, ["nowClassRankId"] = 1, ["classColorCodeL"] = "", ["classColorCodeR"] = "" },
+				["launcher_info"] = new JsonArray(), ["firstLoginFlag"] = first, ["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
+				["eventPrintCount"] = 0,
+			};
 		}
 
 		static JsonObject Resource(string name, bool security, long size)

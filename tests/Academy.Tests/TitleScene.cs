@@ -25,6 +25,16 @@ namespace Academy.Tests {
 			return server;
 		}
 
+		/// <summary>Takes the title's start, lets the resource download run and taps the screen: the Loading scene
+		/// loads.</summary>
+		public static void StartToLoading() {
+			if (!Host.Tap("title_button") || !Engine.RunUntil(() => GameConfig.game_config_data.resVer != 0 && GameObject.Find("touch_icon") != null, Host.WaitFrames))
+				throw new InvalidOperationException("the resource download did not end");
+			Engine.TapScreen();
+			if (!Engine.RunUntil(() => Engine.LoadedScene == "Loading", Host.WaitFrames))
+				throw new InvalidOperationException("the Loading scene did not load");
+		}
+
 		public static void Register() {
 			Engine.RegisterScene(SceneName.Title.ToString(), () => Build("Title", typeof(Title.TitleController), typeof(Title.TitleState), typeof(DownloadManager)));
 			Engine.RegisterScene(SceneName.Loading.ToString(), () => Build("Loading", typeof(Loading.LoadingController), typeof(Loading.LoadingState)));
@@ -33,7 +43,7 @@ namespace Academy.Tests {
 		/// <summary>A scene: the UI root, one object holding the controller (first type) and the rest, and the
 		/// initializer pointing at the controller.</summary>
 		static void Build(string name, params Type[] components) {
-			GameObject ui_root = Blank("UI Root", null);
+			GameObject ui_root = Blank("UI Root", null, typeof(UIPanel));
 			Blank("headerAnchor", ui_root.transform);
 			Blank("footerAnchor", ui_root.transform);
 			Transform center = Blank("centerAnchor", ui_root.transform).transform;

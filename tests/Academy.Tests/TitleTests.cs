@@ -36,5 +36,25 @@ namespace Academy.Tests {
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
+	
+		[Fact]
+		public void LoadingReadsTheMasterDataLogsInAndGoesHome() {
+			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
+				GameServer.Server.Player player = server.CreatePlayer(GameConfig.UUID);
+				player.name = "Sara";
+				player.stories_read.Add((1, 1));
+				GameConfig.SetUserID(player.user_id.ToString());
+				GameConfig.SaveGameData();
+
+				TitleScene.StartToLoading();
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", Host.WaitFrames));
+				Assert.True(GameSystem.instance.is_login);
+				Assert.Equal("Sara", GameSystem.user.parameter.user_name);
+				Assert.Equal(12, AppGameData.temporary.user_data_table[1].max_pp);
+				Assert.Equal(new[] { "login/user", "common/optionLoad", "tutorial/finished", "story/info" },
+					server.requests.FindAll(r => r is "login/user" or "common/optionLoad" or "tutorial/finished" or "story/info"));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
 	}
 }
