@@ -1,0 +1,145 @@
+// Stand-in for the game server's my-room endpoints (room info and badges, titles, presents, the daily print,
+// today's fortune and the user update): plain answers in the shapes of the client's response classes, with a
+// little state for the one user of a run (titles, presents, print challenges, amethyst and gold).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public partial class Server
+	{
+		/// <summary>A present: type 1 amethyst, 2 gold, 5 item (presentTypeId is the item id).</summary>
+		sealed class RoomPresent { public int id, type, type_id, quantity; public bool received; }
+		/// <summary>A title: id (slot order of release), page and sort are 1-based as the server sends them.</summary>
+		sealed class RoomTitle { public int id, page, sort; public string name; }
+
+		readonly List<RoomPresent> room_presents_ = new List<RoomPresent>
+		{
+			new RoomPresent { id = 1, type = 1, quantity = 50 },
+			new RoomPresent { id = 2, type = 2, quantity = 1000 },
+			new RoomPresent { id = 3, type = 5, type_id = 1, quantity = 1 },
+		};
+		readonly List<RoomTitle> room_titles_ = new List<RoomTitle>
+		{
+			new RoomTitle { id = 1, page = 1, sort = 1, name = "見習い" },
+		};
+		/// <summary>Titles released by play and not yet announced (announced once by user/releaseTitle).</summary>
+		readonly List<RoomTitle> room_new_titles_ = new List<RoomTitle>
+		{
+			new RoomTitle { id = 2, page = 1, sort = 2, name = "占い好き" },
+		};
+		/// <summary>What /user/updateTitle last received (title slots, equipment, muffler flag).</summary>
+		public JsonObject room_title_set { get; private set; }
+		/// <summary>Achieved flags of today's three print challenges (ids 1..3).</summary>
+		readonly int[] room_print_ = new int[3];
+		int room_amethyst_ = 300, room_gold_ = 500, room_tickets_ = 0;
+
+		void RoutesRoom()
+		{
+			Route("myroom/info", q => new JsonObject
+			{
+				["battleBadge"] = 0, ["friendBadge"] = 0, ["storyBadge"] = 0, ["newPredictionBadge"] = 0, ["answerWaitBadge"] = 0,
+				["presentBadge"] = room_presents_.Count(p => !p.received), ["classBadge"] = false, ["shopBadge"] = false,
+				["bannerSec"] = 5, ["BannerUrl"] = new JsonArray(),
+				["Entertainment"] = new JsonArray(), ["anime"] = new JsonArray(), ["currentEvents"] = new JsonArray(), ["hobby"] = new JsonArray(),
+				["gourmet"] = new JsonArray(), ["news"] = new JsonArray(), ["non"] = new JsonArray(), ["politics"] = new JsonArray(), ["sport"] = new JsonArray(),
+				["totalPrediction"] = 0, ["hitrate"] = 0.0, ["hittimes"] = 0, ["continuation"] = 0, ["subdualtimes"] = 0, ["successtimes"] = 0,
+				["successHitRate"] = 0.0, ["totalBattle"] = 0, ["arcanaCaptureCnt"] = 0, ["classRanking"] = 0, ["privateRanking"] = 0,
+				["classPoint"] = 0, ["privatePoint"] = 0, ["classMaxRanking"] = 0, ["maxRanking"] = 0, ["bestRecordRanking"] = 0,
+				["bestHitMagnification"] = 0.0, ["loginCnt"] = 1, ["bigArcanaFound"] = false, ["information"] = "",
+				["weekly_info"] = new JsonObject { ["startDate"] = Today(0), ["endDate"] = Today(6), ["hitrate"] = 0, ["successtimes"] = 0, ["nowRecord"] = 0 },
+				["moonFragmentArtemisGacha"] = 0, ["amethystRareGacha"] = 0, ["ticketNormalGacha"] = 0, ["rareGachaCnt"] = 0,
+			});
+			Route("user/releaseTitle", q =>
+			{
+				var released = Titles(room_new_titles_, true);
+				room_titles_.AddRange(room_new_titles_);
+				room_new_titles_.Clear();
+				return new JsonObject { ["releaseTitle"] = released, ["userTitle"] = Titles(room_titles_, false) };
+			});
+			Route("user/updateTitle", q =>
+			{
+				room_title_set = q["data"] as JsonObject ?? new JsonObject();
+				return new JsonObject();
+			});
+			Route("present/list", q => new JsonObject
+			{
+				["present_list"] = new JsonArray(room_presents_.Select(p => (JsonNode)new JsonObject
+				{
+					["presentId"] = p.id, ["presentType"] = p.type, ["presentTypeId"] = p.type_id, ["presentQuantity"] = p.quantity,
+					["presentDate"] = Today(-p.id), ["presentEndDate"] = Today(30), ["title"] = "運営より", ["message"] = "プレゼントです",
+					["received"] = p.received ? 1 : 0,
+				}).ToArray()),
+			});
+			Route("present/getPresent", q =>
+			{
+				int id = (int?)q["data"]?["presentId"] ?? 0, all = (int?)q["data"]?["allGetFlag"] ?? 0;
+				var got = room_presents_.Where(p => !p.received && (all == 1 || p.id == id)).ToList();
+				if (got.Count == 0) return new JsonObject { ["code"] = 20075 };
+				JsonArray amethyst = new JsonArray(), gold = new JsonArray(), item = new JsonArray();
+				foreach (RoomPresent p in got)
+				{
+					p.received = true;
+					if (p.type == 1) amethyst.Add(new JsonObject { ["amethyst"] = room_amethyst_ += p.quantity, ["addAmethyst"] = p.quantity });
+					else if (p.type == 2) gold.Add(new JsonObject { ["gold"] = room_gold_ += p.quantity, ["addGold"] = p.quantity });
+					else item.Add(new JsonObject { ["itemId"] = p.type_id, ["itemName"] = "チケット", ["quantity"] = p.quantity, ["addQuantity"] = p.quantity, ["totalQuantity"] = room_tickets_ += p.quantity });
+				}
+				return new JsonObject { ["get_amethyst"] = amethyst, ["get_gold"] = gold, ["get_item"] = item };
+			});
+			Route("story/todayPrint", q => new JsonObject
+			{
+				["date"] = Today(0), ["print"] = Prints(), ["reward"] = new JsonObject { ["totalAmethyst"] = 0, ["totalGold"] = 0 }, ["story"] = new JsonArray(),
+			});
+			Route("print/clear", q =>
+			{
+				int id = (int?)q["data"]?["challengeId"] ?? 0;
+				if (id < 1 || id > room_print_.Length) return new JsonObject { ["code"] = 50001 };
+				room_print_[id - 1] = 1;
+				return new JsonObject { ["printClear"] = true };
+			});
+			Route("common/printRecovery", q =>
+			{
+				// A new print costs 250 amethyst (the price DailyPrintObject shows).
+				room_amethyst_ -= 250;
+				Array.Clear(room_print_);
+				return new JsonObject { ["amethyst"] = 0, ["freeAmethyst"] = room_amethyst_, ["print_info"] = Prints() };
+			});
+			Route("user/updateInfo", q => new JsonObject
+			{
+				["today_fortune"] = new JsonObject
+				{
+					["id"] = 2 * 17 + 0 + 1, ["number"] = "XVII", ["arcanaName"] = "星", ["position"] = 0, ["keyword"] = "希望",
+					["detail"] = "希望が見える日", ["rewardRank"] = 7, ["poComment"] = "いい日になりそう",
+				},
+				["user_info"] = new JsonObject
+				{
+					["level"] = 1, ["pp"] = 12, ["maxPp"] = 12, ["amethyst"] = room_amethyst_, ["gold"] = room_gold_,
+					["ppRecoveryTime"] = 0, ["onePpRecoveryTime"] = 300, ["ppRecovery"] = 0, ["ppRecoveryRate"] = "1.05",
+				},
+			});
+		}
+
+		static string Today(int days) { return DateTime.Today.AddDays(days).ToString("yyyy-MM-dd"); }
+
+		static JsonArray Titles(List<RoomTitle> titles, bool reward)
+		{
+			return new JsonArray(titles.Select(t => (JsonNode)new JsonObject
+			{
+				["id"] = t.id, ["degreeName"] = t.name, ["degreeId"] = t.id, ["page"] = t.page, ["sort"] = t.sort,
+				["explanation"] = t.name + "の称号", ["reward"] = reward,
+			}).ToArray());
+		}
+
+		JsonArray Prints()
+		{
+			return new JsonArray(room_print_.Select((achieved, i) => (JsonNode)new JsonObject
+			{
+				["id"] = i + 1, ["challengeId"] = i + 1, ["note"] = "課題" + (i + 1), ["detail"] = "今日の課題", ["achieved"] = achieved,
+				["rewardType"] = 2, ["rewardQuantity"] = 100, ["rewardAddQuantity"] = 0, ["getRewardFlag"] = 0, ["openStoryFlag"] = 0,
+				["refillFlag"] = 0, ["type"] = 0, ["specialPrintDay"] = 0,
+			}).ToArray());
+		}
+	}
+}
