@@ -32,7 +32,9 @@ namespace GameServer
 		};
 		/// <summary>What /user/updateTitle last received (title slots, equipment, muffler flag).</summary>
 		public JsonObject room_title_set { get; private set; }
-		/// <summary>Achieved flags of today's three print challenges (ids 1..3).</summary>
+		/// <summary>Today's print: three of the client's challenge ids (6 summon, 8 arcana book, 32 prophecy) and
+		/// their achieved flags.</summary>
+		static readonly int[] RoomChallenges = { 6, 8, 32 };
 		readonly int[] room_print_ = new int[3];
 		int room_amethyst_ = 300, room_gold_ = 500, room_tickets_ = 0;
 
@@ -94,9 +96,9 @@ namespace GameServer
 			});
 			Route("print/clear", q =>
 			{
-				int id = (int?)q["data"]?["challengeId"] ?? 0;
-				if (id < 1 || id > room_print_.Length) return new JsonObject { ["code"] = 50001 };
-				room_print_[id - 1] = 1;
+				int i = Array.IndexOf(RoomChallenges, (int?)q["data"]?["challengeId"] ?? 0);
+				if (i < 0) return new JsonObject { ["code"] = 50001 };
+				room_print_[i] = 1;
 				return new JsonObject { ["printClear"] = true };
 			});
 			Route("common/printRecovery", q =>
@@ -136,7 +138,7 @@ namespace GameServer
 		{
 			return new JsonArray(room_print_.Select((achieved, i) => (JsonNode)new JsonObject
 			{
-				["id"] = i + 1, ["challengeId"] = i + 1, ["note"] = "課題" + (i + 1), ["detail"] = "今日の課題", ["achieved"] = achieved,
+				["id"] = i + 1, ["challengeId"] = RoomChallenges[i], ["note"] = "課題" + (i + 1), ["detail"] = "今日の課題", ["achieved"] = achieved,
 				["rewardType"] = 2, ["rewardQuantity"] = 100, ["rewardAddQuantity"] = 0, ["getRewardFlag"] = 0, ["openStoryFlag"] = 0,
 				["refillFlag"] = 0, ["type"] = 0, ["specialPrintDay"] = 0,
 			}).ToArray());

@@ -15,7 +15,14 @@ namespace Academy.Tests {
 			"{\"scene\":\"Present\",\"tag\":\"PRESENT_TEXT_03\",\"text\":\"受け取りました\"}," +
 			"{\"scene\":\"ItemType\",\"tag\":\"ITEMTYPE_001\",\"text\":\"紫水晶\"}," +
 			"{\"scene\":\"ItemType\",\"tag\":\"ITEMTYPE_002\",\"text\":\"ゴールド\"}," +
-			"{\"scene\":\"Popup\",\"tag\":\"DEGREE_POP_TEXT_01\",\"text\":\"報酬\"}]";
+			"{\"scene\":\"Popup\",\"tag\":\"DEGREE_POP_TEXT_01\",\"text\":\"報酬\"}," +
+			"{\"scene\":\"Print\",\"tag\":\"PRINT_DETAIL_TEXT_01\",\"text\":\"物語\"}," +
+			"{\"scene\":\"Print\",\"tag\":\"PRINT_DETAIL_TEXT_02\",\"text\":\"+{0}{1}\"}," +
+			"{\"scene\":\"Print\",\"tag\":\"PRINT_DETAIL_TEXT_03\",\"text\":\"{0}{1}\"}," +
+			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_02\",\"text\":\"{0}日\"}," +
+			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_03\",\"text\":\"特別\"}," +
+			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_04\",\"text\":\"引き直し\"}," +
+			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_05\",\"text\":\"倍\"}]";
 
 		/// <summary>Boots the start in folder and runs it until GameSystem has loaded its instance, then does what the
 		/// title and loading scenes leave behind for the room: the session key, the texts, the scene's pool.</summary>
@@ -36,14 +43,16 @@ namespace Academy.Tests {
 			return server;
 		}
 
-		/// <summary>The move curves a prefab saves (a 0.3 s ease from the start point to the end point) for every
-		/// MoveCurveAnimation under root that has none.</summary>
+		/// <summary>Prefab values the widgets under root rely on: the move curve a MoveCurveAnimation saves (a 0.3 s
+		/// ease from the start point to the end point) and the digit sprite a SpriteNumber clones.</summary>
 		public static void Curves(Component root) {
 			foreach (var move in root.GetComponentsInChildren<MoveCurveAnimation>(true)) {
 				var curve = Get<AnimationCurve>(move, "animation_");
 				if (curve == null) Set(move, "animation_", curve = new AnimationCurve());
 				if (curve.length == 0) curve.keys = new[] { new Keyframe { time = 0f, value = 0f }, new Keyframe { time = 0.3f, value = 1f } };
 			}
+			foreach (var number in root.GetComponentsInChildren<SpriteNumber>(true))
+				if (Get<Transform>(number, "sprite_obj_").GetComponent<UISprite>() == null) Set(number, "sprite_obj_", Prefab("digit", typeof(UISprite)));
 		}
 
 		/// <summary>A GameObject (inactive root) with the components, their serialised fields filled.</summary>
@@ -58,6 +67,7 @@ namespace Academy.Tests {
 		/// <summary>A prefab asset made of Make's object.</summary>
 		public static Transform Prefab(string name, params Type[] components) {
 			GameObject go = Make(name, components);
+			Curves(go.transform);
 			Engine.Prefab(go);
 			return go.transform;
 		}
@@ -72,6 +82,13 @@ namespace Academy.Tests {
 				if (f != null) return (T)f.GetValue(target);
 			}
 			throw new MissingFieldException(target.GetType().Name, field);
+		}
+
+		/// <summary>Sets a field of a struct held in target's field (a serialised struct the prefab saves).</summary>
+		public static void SetIn(object target, string field, string inner, object value) {
+			object box = Get<object>(target, field);
+			box.GetType().GetField(inner).SetValue(box, value);
+			Set(target, field, box);
 		}
 
 		public static void Set(object target, string field, object value) {

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Academy.Common;
 using Academy.Other;
 using UnityEngine;
 using Xunit;
@@ -11,8 +12,10 @@ namespace Academy.Tests {
 		readonly PersistentFolder folder_ = new PersistentFolder();
 
 		public void Dispose() {
-			System.IO.File.WriteAllLines("/tmp/room/log.txt", Engine.Log);//DEBUG
+			System.IO.File.AppendAllLines("/tmp/room/log.txt", Engine.Log.Prepend("======== TEST"));//DEBUG
 			Engine.Reset();
+			GameConfig.SetConnectServer("", "", 1);	// the addresses the code starts with
+			Environment.SetEnvironmentVariable("UNITY_WWW_HOSTS", null);
 			folder_.Dispose();
 		}
 
@@ -43,6 +46,46 @@ namespace Academy.Tests {
 				Assert.All(go.GetComponentsInChildren<PresentObject>(), p => Assert.True(p.is_received));
 				RoomScene.Click(ok);
 				Assert.True(Engine.RunUntil(() => GameSystem.user.user_info.presentBadge == 0, 300));
+			}
+		}
+	
+		/// <summary>Job 29: the daily print opens on today's sheet; a challenge is reported to the server only while
+		/// it is on today's print and not yet achieved, and the header stamps follow the server's sheet.</summary>
+		[Fact]
+		public void DailyPrintOpensAndReportsOnlyOpenChallenges() {
+			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
+				var print = GameSystem.daily_print;
+				Transform prefab = RoomScene.Prefab("DailyPrintObject", typeof(Academy.DailyPrint.DailyPrintObject));
+				var back = RoomScene.Button(prefab.GetComponent<Academy.DailyPrint.DailyPrintObject>(), "back_button_");
+				RoomScene.SetIn(prefab.GetComponent<Academy.DailyPrint.DailyPrintObject>(), "binders_", "tag_", "PRINT");
+				GameObject base_texture = RoomScene.Make("base_texture", typeof(UITexture), typeof(SetBinderTexture));
+				base_texture.transform.parent = prefab;
+				base_texture.SetActive(true);
+				RoomScene.SetIn(prefab.GetComponent<Academy.DailyPrint.DailyPrintObject>(), "binders_", "binder_", base_texture.GetComponent<SetBinderTexture>());
+				RoomScene.Set(print, "print_prefab_", prefab);
+
+				print.StartCoroutine(print.OpenPrint(true, false));
+				Academy.DailyPrint.DailyPrintObject sheet = null;
+				Assert.True(Engine.RunUntil(() => (sheet = UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>()) != null && !sheet.is_animation, 300));
+				Assert.StartsWith(DateTime.Today.ToString("yyyy/MM/dd"), RoomScene.Get<UILabel>(sheet, "print_time_label_").text);
+				RoomScene.Click(RoomScene.Get<Component>(sheet, "back_button_"));
+				Assert.True(Engine.RunUntil(() => print.is_end, 300));
+
+				print.StartCoroutine(print.PrintClearApi(19));
+				Engine.Run(10);
+				Assert.DoesNotContain("print/clear", server.requests);
+				print.StartCoroutine(print.PrintClearApi(8));
+				Assert.True(Engine.RunUntil(() => server.requests.Contains("print/clear"), 300));
+				Assert.Equal(0, print.clear_api_code);
+
+				print.StartCoroutine(print.ResetPrintAgain());
+				Assert.True(Engine.RunUntil(() => server.requests.Count(r => r == "story/todayPrint") == 2, 300));
+				Engine.Run(5);
+				Assert.Equal(new[] { 0, 1, 0 }, print.api_print_data.print.Select(p => p.achieved));
+				Assert.False(print.StampAllCrear());
+				print.StartCoroutine(print.PrintClearApi(8));
+				Engine.Run(10);
+				Assert.Single(server.requests, "print/clear");
 			}
 		}
 	}
