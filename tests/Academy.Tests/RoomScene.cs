@@ -111,6 +111,16 @@ namespace Academy.Tests {
 			return button;
 		}
 
+		/// <summary>A texture binder (with the UITexture it draws into) under owner, put in owner's field when owner has it.</summary>
+		public static SetBinderTexture Binder(Component owner, string field) {
+			var go = new GameObject(field.Trim('_'));
+			go.transform.parent = owner.transform;
+			go.AddComponent<UITexture>();
+			var binder = go.AddComponent<SetBinderTexture>();
+			if (owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) != null) Set(owner, field, binder);
+			return binder;
+		}
+
 		/// <summary>Clicks a button (NGUI's click message) and runs a frame.</summary>
 		public static void Click(Component button) {
 			button.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);

@@ -58,10 +58,8 @@ namespace Academy.Tests {
 				Transform prefab = RoomScene.Prefab("DailyPrintObject", typeof(Academy.DailyPrint.DailyPrintObject));
 				var back = RoomScene.Button(prefab.GetComponent<Academy.DailyPrint.DailyPrintObject>(), "back_button_");
 				RoomScene.SetIn(prefab.GetComponent<Academy.DailyPrint.DailyPrintObject>(), "binders_", "tag_", "PRINT");
-				GameObject base_texture = RoomScene.Make("base_texture", typeof(UITexture), typeof(SetBinderTexture));
-				base_texture.transform.parent = prefab;
-				base_texture.SetActive(true);
-				RoomScene.SetIn(prefab.GetComponent<Academy.DailyPrint.DailyPrintObject>(), "binders_", "binder_", base_texture.GetComponent<SetBinderTexture>());
+				RoomScene.SetIn(prefab.GetComponent<Academy.DailyPrint.DailyPrintObject>(), "binders_", "binder_",
+					RoomScene.Binder(prefab.GetComponent<Academy.DailyPrint.DailyPrintObject>(), "binder_"));
 				RoomScene.Set(print, "print_prefab_", prefab);
 
 				print.StartCoroutine(print.OpenPrint(true, false));
@@ -86,6 +84,40 @@ namespace Academy.Tests {
 				print.StartCoroutine(print.PrintClearApi(8));
 				Engine.Run(10);
 				Assert.Single(server.requests, "print/clear");
+			}
+		}
+	
+		/// <summary>Job 30: today's fortune, as the user update answers it, opens its card (the card number and the
+		/// upright or reversed side worked out from the fortune id and position, the bonus from the reward rank); OK
+		/// closes it.</summary>
+		[Fact]
+		public void TodaysFortuneShowsItsCardAndCloses() {
+			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
+				using (var cpk = new System.IO.Compression.ZipArchive(System.IO.File.Create(System.IO.Path.Combine(folder_.path, "tarotcard.cpk")), System.IO.Compression.ZipArchiveMode.Create)) {
+					cpk.CreateEntry("tarotcard_back.png");
+					cpk.CreateEntry("tarotcard_17.png");
+				}
+				var update = new API.UserUpdateAPI(GameSystem.scene_controller);
+				GameSystem.scene_controller.StartCoroutine(update.RequestToPost());
+				Assert.True(Engine.RunUntil(() => AppGameData.temporary.daily_fortune != null, 300));
+
+				Transform prefab = RoomScene.Prefab("DailyDivination", typeof(Academy.DailyDivination.DailyDivinationObject));
+				var card = prefab.GetComponent<Academy.DailyDivination.DailyDivinationObject>();
+				RoomScene.Binder(card, "binder_texture_");
+				RoomScene.Button(card, "ok_button_");
+				var divination = new Academy.DailyDivination.DailyDivination { create_prefab_ = prefab };
+				divination.Open();
+				Academy.DailyDivination.DailyDivinationObject shown = null;
+				Assert.True(Engine.RunUntil(() => (shown = UnityEngine.Object.FindObjectOfType<Academy.DailyDivination.DailyDivinationObject>()) != null
+					&& RoomScene.Get<Component>(shown, "ok_button_").gameObject.activeSelf, 600));
+				Assert.Equal(17, RoomScene.Get<int>(shown, "card_id_"));
+				Assert.False(RoomScene.Get<bool>(shown, "reverse_"));
+				Assert.Equal("XVII 星\n(正位置)", RoomScene.Get<UILabel>(shown, "name_").text);
+				Assert.Equal("fortune_bonus_01", RoomScene.Get<UISprite>(shown, "bonus_").spriteName);
+				Assert.False(divination.is_finish);
+
+				RoomScene.Click(RoomScene.Get<Component>(shown, "ok_button_"));
+				Assert.True(divination.is_finish);
 			}
 		}
 	}
