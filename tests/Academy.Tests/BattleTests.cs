@@ -37,11 +37,12 @@ namespace Academy.Tests {
 			controller.simulater.SimulateStart();
 			BattleTurnStack turn = controller.simulater.GetNextTurnData();
 
-			// Each ally's plain attack does power less the enemy's defence (the chunk's GetSkillDamage): 25 a hit.
+			// Each ally's plain attack does power less the enemy's defence (the chunk's GetSkillDamage), 25 a hit; a
+			// critical hit skips the defence, 30.
 			var hits = turn.action_stack.Where(a => a.id < 4).SelectMany(a => a.skills).SelectMany(s => s.actions).SelectMany(x => x.reactions).Where(r => r.id == 4).ToList();
 			Assert.Equal(2, hits.Count);
-			Assert.All(hits, r => Assert.Equal(25, r.fix_damage));
-			Assert.Equal(50, turn.param_stack[4].current_hp);
+			Assert.All(hits, r => Assert.Equal(r.is_critical ? 30 : 25, r.fix_damage));
+			Assert.Equal(100 - hits.Sum(r => r.fix_damage), turn.param_stack[4].current_hp);
 			Assert.Equal(100, controller.simulater.GetVictoryPercentage());
 		}
 	}
