@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using Academy.Arcana;
@@ -99,6 +100,27 @@ function GetSkillDamage(id, damage, def, level) local d = damage - def if d < 1 
 			container.arcana_params[4].max_hp_ = enemy.hp;
 			AppGameData.temporary.arcana_battle_container = container;
 			return container;
+		}
+
+		/// <summary>After Host.Boot: the game data made at the first launch and the key native/session hands out, so
+		/// that API calls and the battle's resume file work, and the master data of the arcanas given.</summary>
+		public static void Online(params int[][] arcanas) {
+			Engine.Run(60);
+			GameConfig.CreateGameData();
+			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);
+			Master(arcanas);
+		}
+
+		/// <summary>Runs a coroutine of the program on the GameSystem object until it ends.</summary>
+		public static void Run(IEnumerator routine) {
+			bool done = false;
+			GameSystem.instance.StartCoroutine(Wrap(routine, () => done = true));
+			if (!Engine.RunUntil(() => done, 600)) throw new TimeoutException("coroutine did not end");
+		}
+
+		static IEnumerator Wrap(IEnumerator routine, Action done) {
+			yield return GameSystem.instance.StartCoroutine(routine);
+			done();
 		}
 
 		public static void Set(object target, string field, object value) {

@@ -26,6 +26,33 @@ namespace Academy.Tests {
 		}
 
 		[Fact]
+		public void AProphecyBattleStartsFromTheServerAndIsSavedForResume() {
+			Boot();
+			BattleScene.Online(new[] { 900, 100, 10, 5, 1 });
+			server_.battle_enemy_arcana_id = 900;
+
+			// ProphecyPopup starts the battle of a prophecy this way, then loads the battle scene.
+			BattleScene.Run(GameSystem.arcana_manager.LoadEnemyData(true, -1, 7));
+
+			Assert.Equal(0, GameSystem.arcana_manager.error_code);
+			ArcanaBattleContainer container = AppGameData.temporary.arcana_battle_container;
+			Assert.Equal(900, container.battle_enemy.id);
+			Assert.Equal(7, container.battle_environment.prophecy_id);
+			Assert.Equal((int)BattleType.Minor, container.battle_environment.battle_type);
+			Assert.Equal(100, container.battle_environment.enemy_hp);
+			Assert.Equal((int)BattleResumeState.Start, ArcanaBattleResume.GetState());
+
+			// The battle scene picks the saved start up again when it was left before the battle.
+			int battle_id = container.battle_environment.battle_id;
+			AppGameData.temporary.arcana_battle_container = new ArcanaBattleContainer();
+			ArcanaBattleResume.BattleLoad();
+			Assert.Equal(battle_id, AppGameData.temporary.arcana_battle_container.battle_environment.battle_id);
+			Assert.Equal(900, AppGameData.temporary.arcana_battle_container.battle_enemy.id);
+			Assert.Equal((int)BattleResumeState.Start, AppGameData.temporary.arcana_battle_container.resume_state);
+			Assert.Equal(0, Engine.ExceptionCount);
+		}
+
+		[Fact]
 		public void SimulationPlaysTheTurnsWithTheLuaRulesUntilTheEnemyFalls() {
 			Boot();
 			ArcanaBattleController controller = BattleScene.Controller();

@@ -1,0 +1,199 @@
+// Stand-in for the game server's battle endpoints (battle/*, deck/*, savedBattle/*, arcana/*): it keeps the player's
+// battle arcanas, the battle in play and the reserved (saved) battles, and answers in the shapes of the client's
+// response classes (src/API/BattleStart.cs, DeckSelectAPI.cs, DeckDecision.cs, BattleTurn.cs, FriendInformation.cs).
+// Minor battles are fought by the client's own simulation; the server only keeps score: the deck, the enemy's HP
+// and capture rate, experience for the deck and the captured arcana at the end.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public partial class Server
+	{
+		/// <summary>A battle arcana of the player or an enemy: its master id and the stats the server sends.</summary>
+		public class BattleArcana
+		{
+			public int arcana_id, exp, evp, hp, pow, def, beauty, speed, disp_rank, is_new, is_evolve, big_new;
+		}
+
+		/// <summary>A battle started or reserved: its id, the enemy and what is left of it.</summary>
+		public class BattleInPlay
+		{
+			public int id, arcana_id, type, hp, max_hp, capture_rate, upside_down;
+			public string saved_date = "";
+		}
+
+		/// <summary>The player's battle arcanas, by arcana id (the deck's "self").</summary>
+		public readonly Dictionary<int, BattleArcana> battle_arcanas = new Dictionary<int, BattleArcana>
+		{
+			[1] = new BattleArcana { arcana_id = 1, hp = 50, pow = 30, def = 5, beauty = 10, speed = 10 },
+			[2] = new BattleArcana { arcana_id = 2, hp = 50, pow = 30, def = 5, beauty = 10, speed = 9 },
+			[3] = new BattleArcana { arcana_id = 3, hp = 50, pow = 30, def = 5, beauty = 10, speed = 8 },
+		};
+		/// <summary>The enemy battle/start sets against the player when it names no battle (an arcana of the master data).</summary>
+		public int battle_enemy_arcana_id = 900;
+		/// <summary>Amethyst the player holds for continues (100 each).</summary>
+		public int battle_amethyst = 300;
+		/// <summary>The reserved battles, in the order they were saved.</summary>
+		public readonly List<BattleInPlay> saved_battles = new List<BattleInPlay>();
+
+		BattleInPlay battle_;
+		int next_battle_id_ = 1;
+		readonly List<int> deck_ = new List<int>();
+
+		void RoutesBattle()
+		{
+			Route("battle/start", q =>
+			{
+				JsonObject d = BattleRequest(q);
+				int saved = BattleInt(d, "savedBattleId");
+				battle_ = saved > 0 ? saved_battles.FirstOrDefault(b => b.id == saved) : null;
+				if (saved > 0 && battle_ == null) return new JsonObject { ["code"] = 30002 };
+				if (battle_ == null)
+				{
+					int enemy = BattleInt(d, "battleId") > 0 ? BattleInt(d, "battleId") : battle_enemy_arcana_id;
+					battle_ = new BattleInPlay { id = next_battle_id_++, arcana_id = enemy, type = d.ContainsKey("storyId") ? 4 : 1, hp = 100, max_hp = 100, capture_rate = 30 };
+				}
+				return new JsonObject
+				{
+					["arcana"] = new JsonObject
+					{
+						["arcanaId"] = battle_.arcana_id, ["id"] = battle_.id, ["type"] = battle_.type, ["hp"] = battle_.hp, ["maxHp"] = battle_.max_hp,
+						["pow"] = 10, ["def"] = 5, ["beauty"] = 10, ["speed"] = 5, ["totalEval"] = 0, ["upsideDownFlag"] = battle_.upside_down,
+						["captureRate"] = battle_.capture_rate, ["skills"] = new JsonArray(), ["actionCount"] = "1", ["lv"] = 1, ["lvMax"] = 15, ["isMasterMode"] = false,
+					},
+					["user_info"] = new JsonObject { ["pp"] = 10, ["maxPp"] = 10, ["ppRecoveryTime"] = 0, ["onePpRecoveryTime"] = 180 },
+					["message"] = "",
+					["barrier"] = new JsonObject { ["id"] = 0, ["name"] = "", ["hp"] = 0, ["maxHp"] = 0 },
+					["majorTurn"] = 0,
+					["token"] = "",
+					["playerSkills"] = new JsonArray(),
+					["discovery"] = 0,
+					["isOverSavedBattleMaxNum"] = saved_battles.Count >= 10 ? 1 : 0,
+					["skillItem"] = new JsonArray(),
+				};
+			});
+			Route("deck/selection", q =>
+			{
+				var self = new JsonArray();
+				foreach (BattleArcana a in battle_arcanas.Values) self.Add(ArcanaJson(a));
+				return new JsonObject
+				{
+					["deck"] = new JsonObject { ["best"] = new JsonArray(), ["help"] = new JsonArray(), ["recommend"] = new JsonArray(), ["self"] = self },
+					["restBeginnerCnt"] = 0,
+				};
+			});
+			Route("deck/decide", q =>
+			{
+				deck_.Clear();
+				if (BattleRequest(q)["arcanaId"] is JsonArray ids) foreach (JsonNode id in ids) deck_.Add((int)id);
+				if (deck_.Count == 0 || deck_.Exists(id => !battle_arcanas.ContainsKey(id))) return new JsonObject { ["code"] = 30003 };
+				return new JsonObject { ["deck"] = new JsonObject(), ["battlePlayerCount"] = 1 };
+			});
+			Route("battle/end", q =>
+			{
+				JsonObject d = BattleRequest(q);
+				if (battle_ == null) return new JsonObject { ["code"] = 30002 };
+				int damage = BattleInt(d, "damage");
+				battle_.hp = Math.Max(0, battle_.hp - Math.Max(0, damage));
+				var answer = new JsonObject { ["token"] = "", ["classmate"] = "", ["classmateDamage"] = 0, ["winFlag"] = 0, ["timeBonus"] = 0, ["gold"] = 0, ["returnGold"] = 0 };
+				if (BattleInt(d, "endFlag") > 0)
+				{
+					// The battle is over: the deck gains experience, the enemy is captured at its capture rate, and a
+					// reserved copy of it is gone.
+					var result = new JsonArray();
+					foreach (int id in deck_) { battle_arcanas[id].exp += 10; result.Add(new JsonObject { ["arcanaId"] = id, ["exp"] = battle_arcanas[id].exp }); }
+					answer["battleResult"] = result;
+					bool captured = new Random(battle_.id).Next(100) < battle_.capture_rate;
+					if (captured)
+					{
+						if (!battle_arcanas.ContainsKey(battle_.arcana_id))
+							battle_arcanas[battle_.arcana_id] = new BattleArcana { arcana_id = battle_.arcana_id, hp = battle_.max_hp, pow = 10, def = 5, beauty = 10, speed = 5, is_new = 1 };
+						answer["arcana"] = ArcanaJson(battle_arcanas[battle_.arcana_id]);
+					}
+					answer["winFlag"] = captured ? 1 : 0;
+					saved_battles.RemoveAll(b => b.id == battle_.id);
+				}
+				return answer;
+			});
+			Route("battle/continue", q =>
+			{
+				if (battle_amethyst < 100) return new JsonObject { ["code"] = 30000 };
+				battle_amethyst -= 100;
+				return new JsonObject { ["battleResponse"] = new JsonObject { ["amethyst"] = battle_amethyst, ["freeAmethyst"] = 0, ["gold"] = 0 }, ["skillItem"] = new JsonArray() };
+			});
+			Route("arcana/restRecover", q =>
+			{
+				int id = BattleInt(BattleRequest(q), "arcanaId");
+				if (!battle_arcanas.ContainsKey(id)) return new JsonObject { ["code"] = 30003 };
+				return new JsonObject { ["arcanaRest"] = ArcanaJson(battle_arcanas[id]) };
+			});
+			Route("savedBattle/list", q =>
+			{
+				var list = new JsonArray();
+				foreach (BattleInPlay b in saved_battles)
+					list.Add(new JsonObject { ["arcanaId"] = b.arcana_id, ["hp"] = b.hp, ["id"] = b.id, ["number"] = 0, ["rank"] = 0, ["suit"] = 0, ["captureRate"] = b.capture_rate, ["savedDate"] = b.saved_date, ["upsideDownFlag"] = b.upside_down });
+				// No reserved battle is sent as no list at all (the client reads a missing list as none).
+				return saved_battles.Count == 0 ? new JsonObject() : new JsonObject { ["savedBattle"] = list };
+			});
+			Route("savedBattle/save", q =>
+			{
+				int id = BattleInt(BattleRequest(q), "id");
+				if (battle_ == null || battle_.id != id) return new JsonObject { ["code"] = 30002 };
+				if (saved_battles.Exists(b => b.id == id)) return new JsonObject { ["code"] = 30016 };
+				battle_.saved_date = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+				saved_battles.Add(battle_);
+				return new JsonObject { ["savedBattle"] = SmallArcanas() };
+			});
+			Route("savedBattle/delete", q =>
+			{
+				saved_battles.RemoveAll(b => b.id == BattleInt(BattleRequest(q), "id"));
+				return new JsonObject();
+			});
+			Route("savedBattle/saveAllDead", q =>
+			{
+				int id = BattleInt(BattleRequest(q), "id");
+				if (battle_ == null || battle_.id != id) return new JsonObject { ["code"] = 30002 };
+				if (battle_amethyst < 300) return new JsonObject { ["code"] = 30000 };
+				battle_amethyst -= 300;
+				if (!saved_battles.Exists(b => b.id == id)) saved_battles.Add(battle_);
+				return new JsonObject { ["savedBattle"] = SmallArcanas(), ["battleSaveAllDeadResponse"] = new JsonObject { ["amethyst"] = battle_amethyst }, ["skillItem"] = new JsonArray() };
+			});
+			Route("arcana/dispLock", q => ArcanaFlag(q, a => a.disp_rank = BattleInt(BattleRequest(q), "dispRank")));
+			Route("arcana/clearNewEvolve", q => ArcanaFlag(q, a => { a.is_new = 0; a.is_evolve = 0; }));
+			Route("arcana/clearBigNew", q => ArcanaFlag(q, a => a.big_new = 0));
+		}
+
+		JsonObject ArcanaFlag(JsonObject q, Action<BattleArcana> change)
+		{
+			int id = BattleInt(BattleRequest(q), "arcanaId");
+			if (!battle_arcanas.TryGetValue(id, out BattleArcana a)) return new JsonObject { ["code"] = 30003, ["ret"] = false };
+			change(a);
+			return new JsonObject { ["ret"] = true };
+		}
+
+		JsonObject SmallArcanas()
+		{
+			var small = new JsonArray();
+			foreach (BattleInPlay b in saved_battles) small.Add(new JsonObject { ["iconId"] = b.arcana_id, ["capturePercent"] = b.capture_rate, ["savedAt"] = 0 });
+			return new JsonObject { ["smallArcanas"] = small };
+		}
+
+		static JsonObject ArcanaJson(BattleArcana a)
+		{
+			return new JsonObject
+			{
+				["arcanaId"] = a.arcana_id, ["rank"] = 0, ["level"] = 1, ["exp"] = a.exp, ["evp"] = a.evp, ["suitId"] = 0, ["number"] = 0, ["newFlag"] = a.is_new,
+				["isNew"] = a.is_new, ["isEvolve"] = a.is_evolve, ["dispRank"] = a.disp_rank, ["allDispRank"] = "",
+				["hp"] = a.hp, ["pow"] = a.pow, ["def"] = a.def, ["beauty"] = a.beauty, ["speed"] = a.speed, ["evalPoint"] = 0, ["restTime"] = 0, ["restFlag"] = 0, ["restRecoverTime"] = 0, ["totalEval"] = 0, ["weekFlag"] = 0,
+			};
+		}
+
+		/// <summary>The request's data object (an empty one when it was sent as {}).</summary>
+		static JsonObject BattleRequest(JsonObject q) { return q["data"] as JsonObject ?? new JsonObject(); }
+
+		static int BattleInt(JsonObject d, string key) { return d[key] is JsonValue v && v.TryGetValue(out int i) ? i : 0; }
+	}
+}
