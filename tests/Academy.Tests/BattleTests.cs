@@ -21,6 +21,8 @@ namespace Academy.Tests {
 		}
 
 		void Boot() {
+			// The server addresses are static: an earlier test's login/getUrl left its own server's there.
+			GameConfig.SetConnectServer(string.Empty, string.Empty, 0);
 			server_ = Host.Boot(folder_.path);
 			Engine.Run(60);
 		}
@@ -49,6 +51,36 @@ namespace Academy.Tests {
 			Assert.Equal(battle_id, AppGameData.temporary.arcana_battle_container.battle_environment.battle_id);
 			Assert.Equal(900, AppGameData.temporary.arcana_battle_container.battle_enemy.id);
 			Assert.Equal((int)BattleResumeState.Start, AppGameData.temporary.arcana_battle_container.resume_state);
+			Assert.Equal(0, Engine.ExceptionCount);
+		}
+
+		[Fact]
+		public void AReservedBattleIsListedInMyRoomAndResumesWhereItWasLeft() {
+			Boot();
+			BattleScene.Online(new[] { 900, 100, 10, 5, 1 });
+			BattleScene.Run(GameSystem.arcana_manager.LoadEnemyData(true, -1, 7));
+			int battle_id = AppGameData.temporary.arcana_battle_container.battle_environment.battle_id;
+
+			// ArcanaBattle_State_Reserve: the battle is kept on the server and the local resume file dropped.
+			ArcanaBattleResume.DeleteSave();
+			var save = new API.SavedBattleSaveAPI(GameSystem.instance);
+			save.SetPostParam(new API.BattleSavePost { id = battle_id });
+			BattleScene.Run(save.RequestToPost());
+			Assert.Equal(0, save.data.code);
+			Assert.Equal(-1, ArcanaBattleResume.GetState());
+
+			// My room asks for the list; the reserve list resumes the battle picked.
+			var room = new GameObject("MyRoomController").AddComponent<MyRoom.MyRoomController>();
+			BattleScene.Run(room.ReserveBattleApi());
+			API.SaveArcanaData saved = Assert.Single(room.GetSavedBattleData().savedBattle);
+			Assert.Equal(battle_id, saved.id);
+			Assert.Equal(900, saved.arcanaId);
+
+			AppGameData.temporary.arcana_battle_container = new ArcanaBattleContainer();
+			BattleScene.Run(GameSystem.arcana_manager.LoadEnemyData(true, -1, -1, saved.id, true, true));
+			Assert.Equal(0, GameSystem.arcana_manager.error_code);
+			Assert.Equal(battle_id, AppGameData.temporary.arcana_battle_container.battle_environment.battle_id);
+			Assert.Equal(900, AppGameData.temporary.arcana_battle_container.battle_enemy.id);
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 
