@@ -123,6 +123,26 @@ function GetSkillDamage(id, damage, def, level) local d = damage - def if d < 1 
 			done();
 		}
 
+		/// <summary>A scene object of type T as Unity's scene loading leaves it: its empty serialised references
+		/// filled with blank widgets (the host's Fill), then woken.</summary>
+		public static T Widget<T>(string name) where T : MonoBehaviour {
+			var go = new GameObject(name);
+			go.SetActive(false);
+			T c = go.AddComponent<T>();
+			typeof(Host).GetMethod("Fill", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { c, go.transform, 0, 0 });
+			go.SetActive(true);
+			return c;
+		}
+
+		/// <summary>The scene's controller as GameSystem.LoadInstance hands it on, with the object pool its
+		/// Initialize makes.</summary>
+		public static T SceneController<T>(string pool) where T : Common.SceneControllerBase {
+			T controller = new GameObject(typeof(T).Name).AddComponent<T>();
+			controller.PoolCreate(pool, controller.gameObject, true);
+			Set(GameSystem.instance, "scene_controller_", controller);
+			return controller;
+		}
+
 		public static void Set(object target, string field, object value) {
 			for (Type t = target.GetType(); t != null; t = t.BaseType) {
 				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);

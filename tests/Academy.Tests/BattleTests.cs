@@ -85,6 +85,46 @@ namespace Academy.Tests {
 		}
 
 		[Fact]
+		public void TheDeckSelectionRefreshesThePlayersArcanasFromTheServer() {
+			Boot();
+			BattleScene.Online(new[] { 900, 100, 10, 5, 1 }, new[] { 1, 40, 20, 5, 10 }, new[] { 2, 40, 20, 5, 9 }, new[] { 3, 40, 20, 5, 8 });
+			server_.battle_arcanas[2].exp = 5;
+
+			var select = BattleScene.Widget<BattleArcanaSelect>("BattleArcanaSelect");
+			BattleScene.Run(select.UpdateUserArcanaData());
+
+			Assert.Equal(0, select.error_code);
+			BattleArcanaData owned = GameSystem.arcana_manager.GetHasArcanaData(2);
+			Assert.Equal(2, owned.id);
+			Assert.Equal(5, owned.exp);
+			Assert.Equal(50, owned.hp);
+			Assert.Null(GameSystem.arcana_manager.GetHasArcanaData(900));
+		}
+
+		[Fact]
+		public void TheArcanaBookClearsTheNewMarkAndPinsTheViewedRank() {
+			Boot();
+			BattleScene.Online(new[] { 1, 40, 20, 5, 10 });
+			GameSystem.arcana_manager.SetUserArcanaData(1, 0, 0, 1, 1);
+			int suit = GameSystem.arcana_manager.GetSuit(1);
+			BattleScene.SceneController<MyRoom.MyRoomController>("MyRoom");
+
+			// The detail view opened on the arcana (Initialize's first steps; its page widgets are prefab art) clears
+			// the visit mark, and its lock button pins the rank on view.
+			var view = BattleScene.Widget<ArcanaBook.ArcanaDetileView>("ArcanaDetileView");
+			BattleScene.Set(view, "arcana_data_", GameSystem.arcana_manager.arcana_list[suit]);
+			view.StartCoroutine("ClearNewEvolveApi");
+			Engine.RunUntil(() => GameSystem.arcana_manager.arcana_list[suit].isNew == 0, 120);
+			Assert.Equal(0, GameSystem.arcana_manager.arcana_list[suit].isNew);
+			Assert.Equal(0, GameSystem.arcana_manager.arcana_list[suit].isEvolve);
+
+			view.SendMessage("DispLockButton", 0);
+			Engine.RunUntil(() => GameSystem.arcana_manager.arcana_list[suit].dispRank != 0, 120);
+			Assert.Equal(1, GameSystem.arcana_manager.arcana_list[suit].dispRank);
+			Assert.Equal(1, server_.battle_arcanas[1].disp_rank);
+		}
+
+		[Fact]
 		public void SimulationPlaysTheTurnsWithTheLuaRulesUntilTheEnemyFalls() {
 			Boot();
 			ArcanaBattleController controller = BattleScene.Controller();
