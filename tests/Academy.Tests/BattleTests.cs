@@ -1,0 +1,148 @@
+using System;
+using System.Linq;
+using Academy.Arcana;
+using Academy.ArcanaBattle;
+using Academy.GameData;
+using UnityEngine;
+using Xunit;
+
+namespace Academy.Tests {
+	/// <summary>The Battle group's jobs: the arcana battle (simulation, server stacks, resume, start, deck,
+	/// end), reserved battles and the arcana book.</summary>
+	[Collection("Engine")]
+	public sealed class BattleTests : IDisposable {
+		readonly PersistentFolder folder_ = new PersistentFolder();
+		GameServer.Server server_;
+
+		public void Dispose() {
+			server_?.Dispose();
+			Engine.Reset();
+			folder_.Dispose();
+		}
+
+		void Boot() {
+			// The server addresses are static: an earlier test's login/getUrl left its own server's there.
+			GameConfig.SetConnectServer(string.Empty, string.Empty, 0);
+			server_ = Host.Boot(folder_.path);
+			Engine.Run(60);
+		}
+
+		[Fact]
+		public void AProphecyBattleStartsFromTheServerAndIsSavedForResume() {
+			Boot();
+			BattleScene.Online(new[] { 900, 100, 10, 5, 1 });
+			server_.battle_enemy_arcana_id = 900;
+
+			// ProphecyPopup starts the battle of a prophecy this way, then loads the battle scene.
+			BattleScene.Run(GameSystem.arcana_manager.LoadEnemyData(true, -1, 7));
+
+			Assert.Equal(0, GameSystem.arcana_manager.error_code);
+			ArcanaBattleContainer container = AppGameData.temporary.arcana_battle_container;
+			Assert.Equal(900, container.battle_enemy.id);
+			Assert.Equal(7, container.battle_environment.prophecy_id);
+			Assert.Equal((int)BattleType.Minor, container.battle_environment.battle_type);
+			Assert.Equal(100, container.battle_environment.enemy_hp);
+			Assert.Equal((int)BattleResumeState.Start, ArcanaBattleResume.GetState());
+
+			// The battle scene picks the saved start up again when it was left before the battle.
+			int battle_id = container.battle_environment.battle_id;
+			AppGameData.temporary.arcana_battle_container = new ArcanaBattleContainer();
+			ArcanaBattleResume.BattleLoad();
+			Assert.Equal(battle_id, AppGameData.temporary.arcana_battle_container.battle_environment.battle_id);
+			Assert.Equal(900, AppGameData.temporary.arcana_battle_container.battle_enemy.id);
+			Assert.Equal((int)BattleResumeState.Start, AppGameData.temporary.arcana_battle_container.resume_state);
+			Assert.Equal(0, Engine.ExceptionCount);
+		}
+
+		[Fact]
+		public void AReservedBattleIsListedInMyRoomAndResumesWhereItWasLeft() {
+			Boot();
+			BattleScene.Online(new[] { 900, 100, 10, 5, 1 });
+			BattleScene.Run(GameSystem.arcana_manager.LoadEnemyData(true, -1, 7));
+			int battle_id = AppGameData.temporary.arcana_battle_container.battle_environment.battle_id;
+
+			// ArcanaBattle_State_Reserve: the battle is kept on the server and the local resume file dropped.
+			ArcanaBattleResume.DeleteSave();
+			var save = new API.SavedBattleSaveAPI(GameSystem.instance);
+			save.SetPostParam(new API.BattleSavePost { id = battle_id });
+			BattleScene.Run(save.RequestToPost());
+			Assert.Equal(0, save.data.code);
+			Assert.Equal(-1, ArcanaBattleResume.GetState());
+
+			// My room asks for the list; the reserve list resumes the battle picked.
+			var room = new GameObject("MyRoomController").AddComponent<MyRoom.MyRoomController>();
+			BattleScene.Run(room.ReserveBattleApi());
+			API.SaveArcanaData saved = Assert.Single(room.GetSavedBattleData().savedBattle);
+			Assert.Equal(battle_id, saved.id);
+			Assert.Equal(900, saved.arcanaId);
+
+			AppGameData.temporary.arcana_battle_container = new ArcanaBattleContainer();
+			BattleScene.Run(GameSystem.arcana_manager.LoadEnemyData(true, -1, -1, saved.id, true, true));
+			Assert.Equal(0, GameSystem.arcana_manager.error_code);
+			Assert.Equal(battle_id, AppGameData.temporary.arcana_battle_container.battle_environment.battle_id);
+			Assert.Equal(900, AppGameData.temporary.arcana_battle_container.battle_enemy.id);
+			Assert.Equal(0, Engine.ExceptionCount);
+		}
+
+		[Fact]
+		public void TheDeckSelectionRefreshesThePlayersArcanasFromTheServer() {
+			Boot();
+			BattleScene.Online(new[] { 900, 100, 10, 5, 1 }, new[] { 1, 40, 20, 5, 10 }, new[] { 2, 40, 20, 5, 9 }, new[] { 3, 40, 20, 5, 8 });
+			server_.battle_arcanas[2].exp = 5;
+
+			var select = BattleScene.Widget<BattleArcanaSelect>("BattleArcanaSelect");
+			BattleScene.Run(select.UpdateUserArcanaData());
+
+			Assert.Equal(0, select.error_code);
+			BattleArcanaData owned = GameSystem.arcana_manager.GetHasArcanaData(2);
+			Assert.Equal(2, owned.id);
+			Assert.Equal(5, owned.exp);
+			Assert.Equal(50, owned.hp);
+			Assert.Null(GameSystem.arcana_manager.GetHasArcanaData(900));
+		}
+
+		[Fact]
+		public void TheArcanaBookClearsTheNewMarkAndPinsTheViewedRank() {
+			Boot();
+			BattleScene.Online(new[] { 1, 40, 20, 5, 10 });
+			GameSystem.arcana_manager.SetUserArcanaData(1, 0, 0, 1, 1);
+			int suit = GameSystem.arcana_manager.GetSuit(1);
+			BattleScene.SceneController<MyRoom.MyRoomController>("MyRoom");
+
+			// The detail view opened on the arcana (Initialize's first steps; its page widgets are prefab art) clears
+			// the visit mark, and its lock button pins the rank on view.
+			var view = BattleScene.Widget<ArcanaBook.ArcanaDetileView>("ArcanaDetileView");
+			BattleScene.Set(view, "arcana_data_", GameSystem.arcana_manager.arcana_list[suit]);
+			view.StartCoroutine("ClearNewEvolveApi");
+			Engine.RunUntil(() => GameSystem.arcana_manager.arcana_list[suit].isNew == 0, 120);
+			Assert.Equal(0, GameSystem.arcana_manager.arcana_list[suit].isNew);
+			Assert.Equal(0, GameSystem.arcana_manager.arcana_list[suit].isEvolve);
+
+			view.SendMessage("DispLockButton", 0);
+			Engine.RunUntil(() => GameSystem.arcana_manager.arcana_list[suit].dispRank != 0, 120);
+			Assert.Equal(1, GameSystem.arcana_manager.arcana_list[suit].dispRank);
+			Assert.Equal(1, server_.battle_arcanas[1].disp_rank);
+		}
+
+		[Fact]
+		public void SimulationPlaysTheTurnsWithTheLuaRulesUntilTheEnemyFalls() {
+			Boot();
+			ArcanaBattleController controller = BattleScene.Controller();
+			BattleScene.Master(new[] { 900, 100, 10, 5, 1 }, new[] { 1, 50, 30, 0, 10 }, new[] { 2, 50, 30, 0, 9 });
+			BattleScene.Container((int)BattleType.Minor, GameSystem.arcana_manager.GetEnemyArcanaData(900),
+				GameSystem.arcana_manager.CreateArcanaData(1), GameSystem.arcana_manager.CreateArcanaData(2));
+
+			controller.simulater.Initialize();
+			controller.simulater.SimulateStart();
+			BattleTurnStack turn = controller.simulater.GetNextTurnData();
+
+			// Each ally's plain attack does power less the enemy's defence (the chunk's GetSkillDamage), 25 a hit; a
+			// critical hit skips the defence, 30.
+			var hits = turn.action_stack.Where(a => a.id < 4).SelectMany(a => a.skills).SelectMany(s => s.actions).SelectMany(x => x.reactions).Where(r => r.id == 4).ToList();
+			Assert.Equal(2, hits.Count);
+			Assert.All(hits, r => Assert.Equal(r.is_critical ? 30 : 25, r.fix_damage));
+			Assert.Equal(100 - hits.Sum(r => r.fix_damage), turn.param_stack[4].current_hp);
+			Assert.Equal(100, controller.simulater.GetVictoryPercentage());
+		}
+	}
+}
