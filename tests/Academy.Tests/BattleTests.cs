@@ -125,6 +125,33 @@ namespace Academy.Tests {
 		}
 
 		[Fact]
+		public void AWonBattleEndsOnTheServerWithTheDecksExperience() {
+			Boot();
+			BattleScene.Online(new[] { 900, 100, 10, 5, 1 }, new[] { 1, 40, 20, 5, 10 }, new[] { 2, 40, 20, 5, 9 });
+			BattleScene.SceneController<ArcanaBattleController>("ArcanaBattle");
+			BattleScene.Run(GameSystem.arcana_manager.LoadEnemyData(true, -1, 7));
+
+			// BattleArcanaSelect.DeckDecision sends the picked arcanas.
+			var decide = new API.DeckDecisionAPI(GameSystem.instance);
+			decide.SetPostParam(new API.DeckDecisionPost { arcanaId = { 1, 2 } });
+			BattleScene.Run(decide.RequestToPost());
+			Assert.Equal(0, decide.data.code);
+
+			// ArcanaBattle_State_Result sends the end of a won minor battle.
+			ArcanaBattleContainer.BattleEnvironment environment = AppGameData.temporary.arcana_battle_container.battle_environment;
+			var end = new API.BattleEndAPI(GameSystem.instance);
+			end.SetPostParam(new API.BattleEndRequest { id = environment.battle_id, arcanaId = 900, type = environment.battle_type, predictId = environment.prophecy_id, endFlag = 1, damage = 99999, winFlag = -1 });
+			BattleScene.Run(end.RequestToPost());
+
+			Assert.Equal(0, end.data.code);
+			Assert.True(environment.is_get_result);
+			Assert.Equal(new[] { 1, 2 }, environment.battle_end_data_list_.Select(r => r.arcanaId));
+			Assert.All(environment.battle_end_data_list_, r => Assert.Equal(10, r.exp));
+			Assert.Equal(end.data.winFlag == 1, server_.battle_arcanas.ContainsKey(900));
+			Assert.Equal(0, Engine.ExceptionCount);
+		}
+
+		[Fact]
 		public void SimulationPlaysTheTurnsWithTheLuaRulesUntilTheEnemyFalls() {
 			Boot();
 			ArcanaBattleController controller = BattleScene.Controller();
