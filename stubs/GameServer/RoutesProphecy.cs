@@ -1,0 +1,300 @@
+// Stand-in for the game server's prophecy (prediction) part: the open prophecies, the bets a user makes on them
+// (gold, confidence, a friend's free ride), their odds (pari-mutuel over the bets placed), the results once a
+// prophecy is settled, and the records and rankings drawn from those results. State is kept per user (the
+// request's sessionId). The prophecies are the server's own few plain ones; Settle() publishes a result, as the
+// game's editors would.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public partial class Server
+	{
+		/// <summary>An open prophecy: its choices and the gold placed on each by the other players.</summary>
+		public sealed class Prophecy
+		{
+			public int id, type;
+			public string head, detail, jan, jan_answer;
+			public string[] answers;
+			public int[] pool;
+			public DateTime release, deadline;
+			/// <summary>The correct choice (1-based) once settled, else 0.</summary>
+			public int correct;
+		}
+
+		/// <summary>One bet of a user: choice (1-based), gold, confidence, the friend ridden on and the odds at the time.</summary>
+		public sealed class ProphecyBet
+		{
+			public int prediction_id, answer_id, amount, confident, friend_id;
+			public double ods;
+		}
+
+		/// <summary>What the server keeps for one user's prophecies.</summary>
+		public sealed class ProphecyUser
+		{
+			public int pp = 12, max_pp = 12, gold = 1000, exp;
+			public readonly List<ProphecyBet> bets = new List<ProphecyBet>();
+			/// <summary>Settled prophecies whose result the user has not seen (answerDone not called).</summary>
+			public readonly List<int> unseen = new List<int>();
+			/// <summary>Settled prophecies the user has seen.</summary>
+			public readonly List<int> seen = new List<int>();
+			public int hit_count, confidence_hit_count, answer_count;
+		}
+
+		public readonly List<Prophecy> prophecies = new List<Prophecy>();
+		readonly Dictionary<string, ProphecyUser> prophecy_users_ = new Dictionary<string, ProphecyUser>();
+		int prophecy_option_big_arcana_ = 1, prophecy_option_open_answer_ = 1;
+
+		public ProphecyUser ProphecyUserOf(string session_id)
+		{
+			session_id ??= "";
+			if (!prophecy_users_.TryGetValue(session_id, out ProphecyUser user)) prophecy_users_[session_id] = user = new ProphecyUser();
+			return user;
+		}
+
+		ProphecyUser ProphecyUserOf(JsonObject q) { return ProphecyUserOf((string)q["sessionId"]); }
+
+		static int DataInt(JsonObject q, string key)
+		{
+			return q["data"] is JsonObject d && d[key] is JsonValue v ? (int)v.GetValue<double>() : 0;
+		}
+
+		/// <summary>Odds of each choice: the whole pool over the gold on that choice, at least 1.0, one decimal.</summary>
+		double[] ProphecyOds(Prophecy p)
+		{
+			double total = p.pool.Sum();
+			return p.pool.Select(a => Math.Max(1.0, Math.Floor(total / Math.Max(1, a) * 10) / 10)).ToArray();
+		}
+
+		/// <summary>Publishes a prophecy's result: it leaves the open list and every user who bet on it has a result waiting.</summary>
+		public void Settle(int prediction_id, int correct_answer)
+		{
+			Prophecy p = prophecies.First(x => x.id == prediction_id);
+			p.correct = correct_answer;
+			foreach (ProphecyUser user in prophecy_users_.Values)
+				if (user.bets.Any(b => b.prediction_id == prediction_id)) user.unseen.Add(prediction_id);
+		}
+
+		/// <summary>The number of results waiting for the user (the home badge).</summary>
+		public int AnswerWaitCount(string session_id) { return ProphecyUserOf(session_id).unseen.Count; }
+
+		static long Unix(DateTime t) { return new DateTimeOffset(t).ToUnixTimeSeconds(); }
+
+		void RoutesProphecy()
+		{
+			DateTime now = DateTime.UtcNow;
+			prophecies.Add(new Prophecy { id = 1, type = 1, head = "Weather", detail = "Will it rain tomorrow?", jan = "Clouds gather.", jan_answer = "It rained.",
+				answers = new[] { "Rain", "Sun", "Snow" }, pool = new[] { 300, 600, 100 }, release = now.AddHours(-2), deadline = now.AddDays(1) });
+			prophecies.Add(new Prophecy { id = 2, type = 2, head = "Sports", detail = "Who wins the match?", jan = "Both are strong.", jan_answer = "The home side won.",
+				answers = new[] { "Home", "Away" }, pool = new[] { 500, 500 }, release = now.AddHours(-1), deadline = now.AddDays(2) });
+			prophecies.Add(new Prophecy { id = 3, type = 9, head = "Special", detail = "Which card is drawn?", jan = "One of three.", jan_answer = "The Star.",
+				answers = new[] { "The Star", "The Moon", "The Sun" }, pool = new[] { 200, 200, 200 }, release = now.AddHours(-3), deadline = now.AddHours(12) });
+
+			Route("prediction/list", q =>
+			{
+				ProphecyUser user = ProphecyUserOf(q);
+				var list = new JsonArray();
+				foreach (Prophecy p in prophecies.Where(x => x.correct == 0))
+				{
+					double[] ods = ProphecyOds(p);
+					var answers = new JsonArray();
+					for (int i = 0; i < p.answers.Length; i++)
+					{
+						ProphecyBet bet = user.bets.FirstOrDefault(b => b.prediction_id == p.id && b.answer_id == i + 1);
+						answers.Add(new JsonObject { ["id"] = i + 1, ["text"] = p.answers[i], ["amount"] = bet?.amount ?? -1,
+							["amountOds"] = bet?.ods ?? ods[i], ["confidenceFlag"] = bet?.confident ?? 0, ["freeRideTo"] = bet?.friend_id ?? 0 });
+					}
+					list.Add(new JsonObject { ["id"] = p.id, ["newFlag"] = user.bets.Any(b => b.prediction_id == p.id) ? 0 : 1,
+						["predictFlag"] = user.bets.Any(b => b.prediction_id == p.id) ? 1 : 0, ["type"] = p.type,
+						["time"] = (long)Math.Max(0, (p.deadline - DateTime.UtcNow).TotalSeconds), ["head"] = p.head, ["detail"] = p.detail, ["jan"] = p.jan,
+						["releaseDate"] = Unix(p.release), ["odsFixingTime"] = (long)Math.Max(0, (p.deadline - DateTime.UtcNow).TotalSeconds - 3600),
+						["onceAnswerFlag"] = p.type == 9 ? 1 : 0, ["answerlist"] = answers, ["friend"] = new JsonArray(),
+						["enemy"] = new JsonObject { ["suit"] = 1, ["number"] = p.id, ["rank"] = 1 }, ["predictionPossibleCnt"] = p.type == 9 ? 1 : 0,
+						["tweetId"] = p.id.ToString() });
+				}
+				return new JsonObject { ["prediction"] = list };
+			});
+
+			Route("prediction/getOds", q =>
+			{
+				Prophecy p = prophecies.First(x => x.id == DataInt(q, "predictionId"));
+				double[] ods = ProphecyOds(p);
+				var list = new JsonArray();
+				for (int i = 0; i < ods.Length; i++) list.Add(new JsonObject { ["answerId"] = i + 1, ["ods"] = ods[i], ["trend"] = "0" });
+				return new JsonObject { ["ods"] = new JsonObject { ["time"] = (long)Math.Max(0, (p.deadline - DateTime.UtcNow).TotalSeconds), ["answerList"] = list } };
+			});
+
+			Route("prediction/predict", q =>
+			{
+				ProphecyUser user = ProphecyUserOf(q);
+				Prophecy p = prophecies.FirstOrDefault(x => x.id == DataInt(q, "predictionId") && x.correct == 0);
+				int answer = DataInt(q, "answerId"), amount = DataInt(q, "investmentAmount");
+				if (p == null || answer < 1 || answer > p.answers.Length || amount < 0 || amount > user.gold) return new JsonObject { ["code"] = 20001 };
+				// A user bets on a choice once; the deck of bets per prophecy is full at the allowed count (special: one).
+				int made = user.bets.Count(b => b.prediction_id == p.id);
+				if (user.bets.Any(b => b.prediction_id == p.id && b.answer_id == answer) || (p.type == 9 && made >= 1)) return new JsonObject { ["code"] = 20017 };
+				if (user.pp <= 0) return new JsonObject { ["code"] = 20011 };
+				p.pool[answer - 1] += amount;
+				user.bets.Add(new ProphecyBet { prediction_id = p.id, answer_id = answer, amount = amount, confident = DataInt(q, "confidentFlag"),
+					friend_id = DataInt(q, "friendId"), ods = ProphecyOds(p)[answer - 1] });
+				user.gold -= amount;
+				user.pp -= 1;
+				return new JsonObject { ["pp"] = user.pp, ["maxPp"] = user.max_pp, ["ppRecoveryTime"] = 0, ["onePpRecoveryTime"] = 300, ["joinPresent"] = new JsonArray() };
+			});
+
+			Route("prediction/tweet", q => new JsonObject { ["tweets"] = new JsonArray() });
+
+			Route("prediction/jan", q =>
+			{
+				Prophecy p = prophecies.FirstOrDefault(x => x.id == DataInt(q, "predictionId"));
+				return new JsonObject { ["jan"] = p?.jan ?? "", ["janAnswer"] = p != null && p.correct != 0 ? p.jan_answer : "", ["janUrl"] = "", ["janAnswerUrl"] = "" };
+			});
+
+			Route("prediction/friendAnsNum", q =>
+			{
+				ProphecyUser user = ProphecyUserOf(q);
+				int id = DataInt(q, "predictionId");
+				var nums = new JsonArray();
+				foreach (var g in user.bets.Where(b => b.prediction_id == id && b.friend_id > 0).GroupBy(b => b.answer_id))
+					nums.Add(new JsonObject { ["answerId"] = g.Key, ["num"] = g.Count() });
+				return new JsonObject { ["tadanori"] = new JsonObject { ["frendId"] = 0, ["num"] = nums.Count, ["nums"] = nums } };
+			});
+
+			Route("prediction/answerWaitList", q =>
+			{
+				ProphecyUser user = ProphecyUserOf(q);
+				var list = new JsonArray();
+				foreach (Prophecy p in prophecies.Where(x => x.correct == 0 && user.bets.Any(b => b.prediction_id == x.id)))
+				{
+					var answers = new JsonArray();
+					for (int i = 0; i < p.answers.Length; i++)
+					{
+						ProphecyBet bet = user.bets.FirstOrDefault(b => b.prediction_id == p.id && b.answer_id == i + 1);
+						answers.Add(new JsonObject { ["id"] = i + 1, ["number"] = i + 1, ["text"] = p.answers[i], ["amount"] = bet?.amount ?? -1,
+							["amountOds"] = bet?.ods ?? 0, ["confidenceFlag"] = bet?.confident ?? 0, ["freeRideTo"] = bet?.friend_id ?? 0 });
+					}
+					list.Add(new JsonObject { ["id"] = p.id, ["type"] = p.type, ["head"] = p.head, ["detail"] = p.detail, ["jan"] = p.jan,
+						["releaseDate"] = Unix(p.release), ["endDate"] = p.deadline.ToString("yyyy/MM/dd HH:mm"), ["predictFlag"] = 1, ["arcanaId"] = 0,
+						["answerlist"] = answers, ["friend"] = new JsonArray(), ["enemy"] = new JsonObject { ["suit"] = 1, ["number"] = p.id, ["rank"] = 1 },
+						["predictionPossibleCnt"] = p.type == 9 ? 1 : 0 });
+				}
+				return new JsonObject { ["prediction"] = list };
+			});
+
+			Route("prediction/oldList", q =>
+			{
+				ProphecyUser user = ProphecyUserOf(q);
+				var list = new JsonArray();
+				foreach (Prophecy p in prophecies.Where(x => x.correct != 0))
+				{
+					var answers = new JsonArray();
+					var chosen = new JsonArray();
+					double[] ods = ProphecyOds(p);
+					for (int i = 0; i < p.answers.Length; i++)
+					{
+						ProphecyBet bet = user.bets.FirstOrDefault(b => b.prediction_id == p.id && b.answer_id == i + 1);
+						if (bet != null) chosen.Add(new JsonObject { ["id"] = i + 1 });
+						answers.Add(new JsonObject { ["id"] = i + 1, ["text"] = p.answers[i], ["ods"] = ods[i], ["amount"] = bet?.amount ?? -1,
+							["amountOds"] = bet?.ods ?? 0, ["confidenceFlag"] = bet?.confident ?? 0, ["freeRideTo"] = bet?.friend_id ?? 0 });
+					}
+					list.Add(new JsonObject { ["id"] = p.id, ["type"] = p.type, ["head"] = p.head, ["detail"] = p.detail, ["janAnswer"] = p.jan_answer,
+						["openAnswerDate"] = p.deadline.ToString("yyyy/MM/dd HH:mm"), ["releaseDate"] = Unix(p.release),
+						["userAnswerFlag"] = user.seen.Contains(p.id) ? 1 : 0, ["answerId"] = new JsonArray(new JsonObject { ["id"] = p.correct }),
+						["answerList"] = answers, ["friend"] = new JsonArray(), ["predictionPossibleCnt"] = p.type == 9 ? 1 : 0 });
+				}
+				return new JsonObject { ["prediction"] = list };
+			});
+
+			// The first result waiting for the user, with the user's bets and their payout; none: no "prediction".
+			Route("prediction/answer", q =>
+			{
+				ProphecyUser user = ProphecyUserOf(q);
+				if (user.unseen.Count == 0) return new JsonObject();
+				Prophecy p = prophecies.First(x => x.id == user.unseen[0]);
+				var answers = new JsonArray();
+				double[] ods = ProphecyOds(p);
+				for (int i = 0; i < p.answers.Length; i++)
+					answers.Add(new JsonObject { ["id"] = i + 1, ["number"] = i + 1, ["odsDefault"] = ods[i], ["predictId"] = p.id, ["text"] = p.answers[i] });
+				var user_answers = new JsonArray();
+				int payout = 0;
+				foreach (ProphecyBet bet in user.bets.Where(b => b.prediction_id == p.id))
+				{
+					user_answers.Add(new JsonObject { ["bet"] = bet.amount, ["freeRideTo"] = bet.friend_id, ["number"] = bet.answer_id, ["ods"] = bet.ods,
+						["predictId"] = p.id, ["userId"] = 1, ["confidenceFlag"] = bet.confident, ["cntFreeRidden"] = 0 });
+					if (bet.answer_id == p.correct) payout += (int)(bet.amount * bet.ods);
+				}
+				return new JsonObject { ["prediction"] = new JsonObject { ["answerList"] = answers,
+					["correctList"] = new JsonArray(new JsonObject { ["number"] = p.correct, ["predictId"] = p.id }), ["userAnsList"] = user_answers,
+					["head"] = p.head, ["detail"] = p.detail, ["type"] = p.type, ["id"] = p.id, ["janAnswer"] = p.jan_answer,
+					["user_info"] = new JsonObject { ["exp"] = payout > 0 ? 10 : 0, ["level"] = 1, ["maxPp"] = user.max_pp, ["nextExp"] = 100,
+						["onePpRecoveryTime"] = 300, ["ppRecoveryTime"] = 0, ["getAmethyst"] = 0 },
+					["giveawayAmount"] = payout, ["totalAmount"] = user.gold + payout, ["friendBonus"] = 0, ["cancelFlag"] = false } };
+			});
+
+			// The user has seen the result: the payout is credited and the record counts it.
+			Route("prediction/answerDone", q =>
+			{
+				ProphecyUser user = ProphecyUserOf(q);
+				int id = DataInt(q, "predictionId");
+				if (!user.unseen.Remove(id)) return new JsonObject();
+				Prophecy p = prophecies.First(x => x.id == id);
+				user.seen.Add(id);
+				user.answer_count++;
+				foreach (ProphecyBet bet in user.bets.Where(b => b.prediction_id == id && b.answer_id == p.correct))
+				{
+					user.gold += (int)(bet.amount * bet.ods);
+					user.hit_count++;
+					if (bet.confident == 1) user.confidence_hit_count++;
+				}
+				return new JsonObject();
+			});
+
+			Route("common/info", q =>
+			{
+				ProphecyUser user = ProphecyUserOf(q);
+				List<JsonObject> ranks = ProphecyRanking(q);
+				int index = ranks.FindIndex(r => (bool)r["isMy"]);
+				return new JsonObject { ["id"] = index, ["userId"] = 1, ["ranking"] = (int)ranks[index]["ranking"], ["rankingIndex"] = index,
+					["upperPositionPercent"] = Math.Round(100.0 * (index + 1) / ranks.Count, 1), ["hitCount"] = user.hit_count,
+					["confidenceHitCount"] = user.confidence_hit_count, ["answerCount"] = user.answer_count, ["userTotal"] = ranks.Count };
+			});
+
+			Route("common/getRecordRanking", q =>
+			{
+				List<JsonObject> ranks = ProphecyRanking(q);
+				int begin = Math.Max(0, DataInt(q, "beginRank")), count = DataInt(q, "rankingCount");
+				var list = new JsonArray();
+				foreach (JsonObject r in ranks.Skip(begin).Take(count > 0 ? count : ranks.Count)) list.Add(r);
+				return new JsonObject { ["summaryTime"] = now.ToString("yyyy/MM/dd HH:mm"), ["ranks"] = list };
+			});
+
+			Route("common/optionSave", q =>
+			{
+				prophecy_option_big_arcana_ = DataInt(q, "bigArcanaPushNoticeFlag");
+				prophecy_option_open_answer_ = DataInt(q, "openAnswerPushNoticeFlag");
+				return new JsonObject();
+			});
+		}
+
+		/// <summary>The hit ranking: the user among a few classmates, by hit rate then hits; rank 1 first.</summary>
+		List<JsonObject> ProphecyRanking(JsonObject q)
+		{
+			ProphecyUser user = ProphecyUserOf(q);
+			var rows = new List<(string name, int user_id, int hits, int confident, int answers, bool my)>
+			{
+				("Ayame", 2, 6, 2, 10, false), ("Botan", 3, 4, 1, 10, false), ("Chidori", 4, 2, 0, 8, false), ("Daria", 5, 1, 0, 5, false),
+				("You", 1, user.hit_count, user.confidence_hit_count, user.answer_count, true),
+			};
+			double Rate(int hits, int answers) { return answers == 0 ? 0 : Math.Round((double)hits / answers, 3); }
+			rows.Sort((a, b) => Rate(b.hits, b.answers) != Rate(a.hits, a.answers) ? Rate(b.hits, b.answers).CompareTo(Rate(a.hits, a.answers)) : b.hits.CompareTo(a.hits));
+			var list = new List<JsonObject>();
+			for (int i = 0; i < rows.Count; i++)
+				list.Add(new JsonObject { ["userId"] = rows[i].user_id, ["id"] = i, ["userName"] = rows[i].name, ["level"] = 1, ["ranking"] = i + 1,
+					["rankingIndex"] = i, ["hitaverage"] = Rate(rows[i].hits, rows[i].answers), ["hitCount"] = rows[i].hits,
+					["confidenceHitCount"] = rows[i].confident, ["isMy"] = rows[i].my, ["isFriend"] = false });
+			return list;
+		}
+	}
+}

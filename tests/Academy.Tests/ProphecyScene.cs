@@ -1,0 +1,123 @@
+using System;
+using System.Reflection;
+using Academy.Common;
+using UnityEngine;
+
+namespace Academy.Tests {
+	/// <summary>The prophecy group's scenes, built as Unity's scene loading would: the start (Host.Boot), the player
+	/// as login leaves it, then a scene's GameSystemInitializer, controller and state machine with their serialised
+	/// fields filled the way host/ fills a prefab's.</summary>
+	public static class ProphecyScene {
+		static readonly MethodInfo blank_ = typeof(Host).GetMethod("Blank", BindingFlags.NonPublic | BindingFlags.Static);
+		static readonly MethodInfo fill_ = typeof(Host).GetMethod("Fill", BindingFlags.NonPublic | BindingFlags.Static);
+
+		/// <summary>Boots, waits for GameSystem, and sets the user as login does.</summary>
+		public static GameServer.Server Boot(string folder) {
+			GameServer.Server server = Host.Boot(folder);
+			Engine.RunUntil(() => GameSystem.instance != null && GameSystem.scene_manager != null, 60);
+			// What the title and login scenes leave: game data, the session and its key, the user.
+			GameConfig.CreateGameData();
+			GameConfig.SessionID = "prophecy-test";
+			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);
+			GameSystem.user.user_info = new UserParameter.UserInfoData();
+			// Master data: suit 1 numbers 1 to 3 (the enemies the server's prophecies name), one rank-1 arcana each.
+			AppGameData.temporary.arcana_suit_data = new System.Collections.Generic.List<Academy.GameData.SuitData>();
+			AppGameData.temporary.arcana_data = new System.Collections.Generic.List<Academy.Arcana.BattleArcanaData>();
+			for (int n = 0; n < 3; n++) {
+				AppGameData.temporary.arcana_suit_data.Add(new Academy.GameData.SuitData { id = n + 1, suit = 0, number = n });
+				AppGameData.temporary.arcana_data.Add(new Academy.Arcana.BattleArcanaData { id = 101 + n, suit = n + 1, rank = 0 });
+			}
+			// Master data: the sound tags the scenes play, each its own cue.
+			string[] bgm = { "BGM_PROPHECY_LIST", "BGM_PROPHECY", "BGM_ANSWER", "BGM_MYROOM" };
+			CRI.AtomAudioPlayer.SetSoundData("[" + string.Join(",", Array.ConvertAll(bgm, t => "{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"" + t + "\"}")) + "]",
+				"[" + string.Join(",", Array.ConvertAll(bgm, t => "{\"sheet_name\":\"" + t + "\",\"cue_name\":\"" + t + "\"}")) + "]", "[]");
+			// The texture list as master data leaves it: each atlas a blank image file.
+			string blank = System.IO.Path.Combine(folder, "blank.png");
+			System.IO.File.WriteAllBytes(blank, new byte[] { 0 });
+			Academy.TextureList.LoadTexList("[" + string.Join(",", Array.ConvertAll(new[] { "PROPHECY_LIST", "PROPHECY", "ANSWERON", "MYRECORD" },
+				t => "{\"tag_name\":\"" + t + "\",\"file_name\":\"" + blank + "\"}")) + "]");
+			GameTextBank.GameTextList.Load("[" + string.Join(",", Array.ConvertAll(new[] {
+				"ProphecyList/PROPHECYLIST_TEXT_07", "ProphecyList/PROPHECYLIST_PREDICTION_CNT_ZERO", "ProphecyList/PROPHECYLIST_PREDICTION_CNT_MAX",
+				"ProphecyList/PROPHECYLIST_PREDICTION_CNT", "MyRoom/MAJOR_POP_TEXT_01" },
+				t => "{\"scene\":\"" + t.Split('/')[0] + "\",\"tag\":\"" + t.Split('/')[1] + "\",\"text\":\"{0} {1}\"}")) + "]");
+			return server;
+		}
+
+		public static GameObject Blank(string name, Transform parent, params Type[] components) {
+			return (GameObject)blank_.Invoke(null, new object[] { name, parent, components });
+		}
+
+		public static void Fill(object target, Transform parent) { fill_.Invoke(null, new object[] { target, parent, 0, 0 }); }
+
+		/// <summary>Registers a scene: a UI root with its anchors, one object carrying the controller and the state
+		/// machine (wire sets what the scene file holds, the rest is filled), and the GameSystemInitializer that hands the controller on.</summary>
+		public static void Register(SceneName scene, Type controller, Type state, Action<GameObject> wire = null) {
+			Engine.RegisterScene(scene.ToString(), () => {
+				GameObject ui_root = Blank("UI Root", null);
+				Blank("headerAnchor", ui_root.transform);
+				Blank("footerAnchor", ui_root.transform);
+				Blank("centerAnchor", ui_root.transform);
+				GameObject go = Blank(scene.ToString(), null, controller, state);
+				wire?.Invoke(go);
+				Fill(go.GetComponent(controller), go.transform);
+				Fill(go.GetComponent(state), go.transform);
+				Digits(go);
+				GameObject initializer = Blank("GameSystemInitializer", null, typeof(GameSystemInitializer));
+				typeof(GameSystemInitializer).GetField("ui_root_", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(initializer.GetComponent<GameSystemInitializer>(), ui_root.transform);
+				typeof(GameSystemInitializer).GetField("scene_controller_", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(initializer.GetComponent<GameSystemInitializer>(), go.GetComponent(controller));
+				initializer.SetActive(true);
+				go.SetActive(true);
+			});
+		}
+
+		/// <summary>A prefab asset carrying the components, its fields filled.</summary>
+		public static GameObject Prefab(string name, params Type[] components) {
+			GameObject go = Blank(name, null, components);
+			foreach (Type t in components) if (typeof(MonoBehaviour).IsAssignableFrom(t)) Fill(go.GetComponent(t), go.transform);
+			Digits(go);
+			Engine.Prefab(go);
+			return go;
+		}
+
+		/// <summary>The digit prefab of each sprite number in the tree carries its sprite, as in the game's prefabs.</summary>
+		static void Digits(GameObject root) {
+			FieldInfo f = typeof(Academy.Common.SpriteNumber).GetField("sprite_obj_", BindingFlags.Instance | BindingFlags.NonPublic);
+			foreach (Academy.Common.SpriteNumber n in root.GetComponentsInChildren<Academy.Common.SpriteNumber>(true)) {
+				var digit = (Transform)f.GetValue(n);
+				if (digit != null && digit.GetComponent<UISprite>() == null) digit.gameObject.AddComponent<UISprite>();
+			}
+		}
+
+		/// <summary>A page-number widget whose page icon prefab and arrows carry their sprites.</summary>
+		public static Academy.Common.PageNumList PageNumList(Transform parent) {
+			GameObject go = Blank("page_num_list", parent, typeof(Academy.Common.PageNumList));
+			Set(go.GetComponent<Academy.Common.PageNumList>(), "icon_obj_", Prefab("page_icon", typeof(UISprite)).transform);
+			Set(go.GetComponent<Academy.Common.PageNumList>(), "left_arrow_", Blank("left_arrow", go.transform, typeof(UISprite)));
+			Set(go.GetComponent<Academy.Common.PageNumList>(), "right_arrow_", Blank("right_arrow", go.transform, typeof(UISprite)));
+			Fill(go.GetComponent<Academy.Common.PageNumList>(), go.transform);
+			return go.GetComponent<Academy.Common.PageNumList>();
+		}
+
+		/// <summary>A serialised array of [Serializable] objects as Unity leaves it: n new elements, each filled.</summary>
+		public static Array Elements(object target, string field, int n, Transform parent) {
+			FieldInfo f = target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+			Array a = Array.CreateInstance(f.FieldType.GetElementType(), n);
+			for (int i = 0; i < n; i++) {
+				object e = Activator.CreateInstance(f.FieldType.GetElementType(), true);
+				Fill(e, parent);
+				a.SetValue(e, i);
+			}
+			f.SetValue(target, a);
+			return a;
+		}
+
+		/// <summary>Sets a field (private ones too) the way a scene file does.</summary>
+		public static void Set(object target, string field, object value) {
+			for (Type t = target.GetType(); t != null; t = t.BaseType) {
+				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+				if (f != null) { f.SetValue(target, value); return; }
+			}
+			throw new MissingFieldException(target.GetType().Name, field);
+		}
+	}
+}
