@@ -13,8 +13,11 @@ namespace Academy.Tests {
 
 		/// <summary>Boots, waits for GameSystem, and sets the user as login does.</summary>
 		public static GameServer.Server Boot(string folder) {
+			// The addresses the code names (a test before may have left its own server's).
+			GameConfig.SetConnectServer(string.Empty, string.Empty, 1);
 			GameServer.Server server = Host.Boot(folder);
-			Engine.RunUntil(() => GameSystem.instance != null && GameSystem.scene_manager != null, 60);
+			// The first launch has asked for the server's address and shows the terms.
+			Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Boot.BootState>()?.mainState is Academy.Boot.BootState.UseRuleState, 600);
 			// What the title and login scenes leave: game data, the session and its key, the user.
 			GameConfig.CreateGameData();
 			GameConfig.SessionID = "prophecy-test";
