@@ -1,0 +1,343 @@
+// Stand-in for the game server's summon, shop, amethyst purchase, option, campaign and CS-log endpoints
+// (the client's jobs 20, 21, 22, 27, 31). Plain: each user (by sessionId) keeps a wallet, the arcana
+// drawn, the skill items and equipment bought, the birth month, the month's charges, the push options
+// and the CS log entries it sent. buy/amethystAndroidEnd records the purchase the client reports; it
+// does not verify a store signature (it stands in for the game's server, not for a store).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public partial class Server
+	{
+		/// <summary>A card the summon can draw.</summary>
+		public class Card
+		{
+			public int arcanaId, suitId, number, rank;
+		}
+
+		/// <summary>An amethyst product of the store, with its price in yen.</summary>
+		public class Product
+		{
+			public string productId;
+			public int amethyst, bonus, yen;
+		}
+
+		/// <summary>What the server keeps for one user.</summary>
+		public class ShopUser
+		{
+			public int gold = 10000, amethyst = 0, free_amethyst = 100;
+			public string birth_year_month;
+			public int charge_this_month;
+			public int big_arcana_push = 1, open_answer_push = 1;
+			public List<Card> arcana = new List<Card>();
+			public Dictionary<int, int> skill_items = new Dictionary<int, int>();
+			public List<int> equip = new List<int>(), hair = new List<int>();
+			public Dictionary<uint, string> open_purchases = new Dictionary<uint, string>();
+			public List<JsonObject> deposits = new List<JsonObject>();
+			public List<JsonObject> cs_logs = new List<JsonObject>();
+		}
+
+		/// <summary>The cards gacha/normal and gacha/rare draw from.</summary>
+		public List<Card> summon_pool { get; } = new List<Card> { new Card { arcanaId = 1, suitId = 1, number = 1, rank = 1 } };
+		public List<Product> products { get; } = new List<Product>
+		{
+			new Product { productId = "amethyst_050", amethyst = 50, bonus = 0, yen = 120 },
+			new Product { productId = "amethyst_500", amethyst = 500, bonus = 50, yen = 980 },
+		};
+		/// <summary>Amethyst a rare summon costs per card.</summary>
+		public const int RareSummonCost = 50;
+		/// <summary>Campaign id → whether it runs.</summary>
+		public Dictionary<int, bool> campaigns { get; } = new Dictionary<int, bool> { { 1, true } };
+
+		readonly Dictionary<string, ShopUser> shop_users_ = new Dictionary<string, ShopUser>();
+		uint next_trans_id_ = 1000;
+
+		/// <summary>The user a request comes from (by its sessionId).</summary>
+		public ShopUser ShopUserOf(string session_id)
+		{
+			lock (shop_users_)
+			{
+				if (!shop_users_.TryGetValue(session_id ?? "", out var user)) shop_users_[session_id ?? ""] = user = new ShopUser();
+				return user;
+			}
+		}
+
+		ShopUser ShopUserOf(JsonObject q) { return ShopUserOf((string)q["sessionId"]); }
+
+		static JsonObject Data(JsonObject q) { return q["data"] as JsonObject ?? new JsonObject(); }
+		static int Int(JsonObject data, string key) { return data[key] == null ? 0 : (int)data[key].AsValue().GetValue<long>(); }
+		static JsonArray List(IEnumerable<JsonNode> items) { return new JsonArray(items.ToArray()); }
+
+		JsonObject Wallet(ShopUser user)
+		{
+			return new JsonObject { ["gold"] = user.gold, ["amethyst"] = user.amethyst, ["freeAmethyst"] = user.free_amethyst };
+		}
+
+		/// <summary>Takes the price from the free amethyst first, then the paid; false when it is not there.</summary>
+		static bool Pay(ShopUser user, int buy_type, int amethyst, int gold)
+		{
+			if (buy_type == 1)
+			{
+				if (user.amethyst + user.free_amethyst < amethyst) return false;
+				int from_free = Math.Min(user.free_amethyst, amethyst);
+				user.free_amethyst -= from_free;
+				user.amethyst -= amethyst - from_free;
+				return true;
+			}
+			if (user.gold < gold) return false;
+			user.gold -= gold;
+			return true;
+		}
+
+		static JsonObject ArcanaJson(Card c, bool is_new, int mixed = -1)
+		{
+			var o = new JsonObject
+			{
+				["arcanaId"] = c.arcanaId, ["rank"] = c.rank, ["level"] = 1, ["exp"] = 0, ["evp"] = 0, ["suitId"] = c.suitId,
+				["number"] = c.number, ["newFlag"] = is_new ? 1 : 0, ["isNew"] = is_new ? 1 : 0, ["isEvolve"] = 0, ["dispRank"] = c.rank,
+				["allDispRank"] = c.rank.ToString(),
+			};
+			if (mixed >= 0) { o["mixedCnt"] = mixed; o["evolutionFlag"] = 0; }
+			return o;
+		}
+
+		/// <summary>Draws cnt cards into the user's arcana: the drawn cards and the user's arcana afterwards.</summary>
+		JsonObject Draw(ShopUser user, int cnt)
+		{
+			var got = new List<JsonNode>();
+			var rnd = new Random();
+			for (int i = 0; i < Math.Max(1, cnt); i++)
+			{
+				Card c = summon_pool[rnd.Next(summon_pool.Count)];
+				bool is_new = !user.arcana.Any(a => a.arcanaId == c.arcanaId);
+				user.arcana.Add(c);
+				got.Add(ArcanaJson(c, is_new));
+			}
+			var owned = user.arcana.GroupBy(a => a.arcanaId).Select(g => (JsonNode)ArcanaJson(g.First(), false, g.Count() - 1));
+			return new JsonObject { ["get_arcana"] = List(got), ["user_arcana"] = List(owned) };
+		}
+
+		/// <summary>Monthly charge limit by age (under 16, 16 to 19; none from 20).</summary>
+		static int ChargeLimit(string birth_year_month)
+		{
+			if (string.IsNullOrEmpty(birth_year_month)) return 0;
+			var born = DateTime.ParseExact(birth_year_month, "yyyy-MM", null);
+			DateTime now = DateTime.Now;
+			int age = now.Year - born.Year - (now.Month < born.Month ? 1 : 0);
+			return age < 16 ? 5000 : age < 20 ? 20000 : int.MaxValue;
+		}
+
+		void RoutesShop()
+		{
+			// Summon (job 20)
+			Route("gacha/list", q => new JsonObject
+			{
+				["gachaList"] = new JsonArray(new JsonObject
+				{
+					["id"] = 1, ["name"] = "Summon", ["normalGacha"] = 1, ["rareGacha"] = 1, ["artemisGacha"] = 0, ["limitedGacha"] = 0,
+					["banner"] = "", ["startDate"] = "2000-01-01 00:00:00", ["endDate"] = "2099-12-31 23:59:59",
+					["gachaRate"] = List(summon_pool.GroupBy(c => c.rank).Select((g, i) => (JsonNode)new JsonObject
+					{
+						["rank"] = g.Key, ["rate"] = (100.0 * g.Count() / summon_pool.Count).ToString("0.00"), ["dispOrder"] = i + 1,
+					})),
+					["gachaRateDetail"] = List(summon_pool.Select(c => (JsonNode)new JsonObject
+					{
+						["arcanaId"] = c.arcanaId, ["rank"] = c.rank, ["suitId"] = c.suitId, ["number"] = c.number, ["name"] = "",
+						["rate"] = (100.0 / summon_pool.Count).ToString("0.00"), ["correction"] = 0, ["attributeId"] = 0,
+					})),
+				}),
+			});
+			Route("gacha/normal", q => Draw(ShopUserOf(q), Int(Data(q), "cnt")));
+			Route("gacha/rare", q =>
+			{
+				ShopUser user = ShopUserOf(q);
+				int cnt = Math.Max(1, Int(Data(q), "cnt"));
+				if (!Pay(user, 1, RareSummonCost * cnt, 0)) return new JsonObject { ["code"] = ErrorShortOfMoney };
+				JsonObject answer = Draw(user, cnt);
+				answer["amethyst"] = user.amethyst;
+				answer["freeAmethyst"] = user.free_amethyst;
+				user.skill_items.TryGetValue(3, out int moon);
+				answer["moonFragment"] = moon;
+				answer["voteTicket"] = 0;
+				return answer;
+			});
+			Route("campaign/info", q =>
+			{
+				ShopUser user = ShopUserOf(q);
+				campaigns.TryGetValue(Int(Data(q), "campaignId"), out bool ongoing);
+				const int must_entry = 3000;
+				return new JsonObject
+				{
+					["isCampaignOngoing"] = ongoing ? 1 : 0, ["mustEntryMoney"] = must_entry, ["chargeMoneyInWorld"] = user.charge_this_month,
+					["uniqueCode"] = user.charge_this_month >= must_entry ? "TAROT-" + Math.Abs(((string)q["sessionId"] ?? "").GetHashCode()) : "",
+				};
+			});
+
+			// Shop (job 21)
+			Route("shop/getItem", q =>
+			{
+				ShopUser user = ShopUserOf(q);
+				return new JsonObject
+				{
+					["equip"] = List(ShopEquips.Select(e => (JsonNode)new JsonObject
+					{
+						["agility"] = 1, ["arcanaCaptureUp"] = 0, ["barrierBreak"] = 0, ["buyAmethyst"] = e.amethyst, ["buyGold"] = e.gold,
+						["description"] = "", ["equipId"] = e.id, ["godPower"] = 1, ["growthType"] = 1, ["level"] = 1, ["mp"] = 1, ["name"] = "equip " + e.id,
+						["predictionPower"] = 1, ["rank"] = 1, ["takeOffAmount"] = 0, ["soldout"] = user.equip.Contains(e.id) ? 1 : 0, ["newFlag"] = 0,
+					})),
+					["hair"] = List(ShopHairs.Select(h => (JsonNode)new JsonObject
+					{
+						["buyAmethyst"] = h.amethyst, ["buyGold"] = h.gold, ["id"] = h.id, ["name"] = "hair " + h.id, ["newFlag"] = 0,
+						["sellTime"] = "2000-01-01 00:00:00", ["description"] = "",
+					})),
+					["skill"] = List(ShopSkills.Select(s => (JsonNode)new JsonObject
+					{
+						["buyAmethyst"] = s.amethyst, ["buyGold"] = s.gold, ["id"] = s.id, ["name"] = "item " + s.id, ["newFlag"] = 0,
+						["description"] = "", ["skillId"] = s.id,
+					})),
+					["userSkillItem"] = List(user.skill_items.Select(p => (JsonNode)new JsonObject { ["itemId"] = p.Key, ["quantity"] = p.Value })),
+				};
+			});
+			Route("shop/buy", q =>
+			{
+				ShopUser user = ShopUserOf(q);
+				JsonObject data = Data(q);
+				var e = ShopEquips.FirstOrDefault(x => x.id == Int(data, "buyItemId"));
+				if (e == null) return new JsonObject { ["code"] = ErrorNoSuchItem };
+				if (!Pay(user, Int(data, "buyType"), e.amethyst, e.gold)) return new JsonObject { ["code"] = ErrorShortOfMoney };
+				user.equip.Add(e.id);
+				JsonObject answer = Wallet(user);
+				var equip = new JsonObject
+				{
+					["agility"] = 1, ["equipId"] = e.id, ["godPower"] = 1, ["gold"] = user.gold, ["growthType"] = 1, ["level"] = 1, ["mp"] = 1,
+					["predictionPower"] = 1, ["name"] = "equip " + e.id, ["arcanaCaptureUp"] = 0, ["barrierBreak"] = 0, ["description"] = "",
+				};
+				answer["get_equip"] = equip;
+				answer["user_equip"] = equip.DeepClone();
+				answer["result"] = 1;
+				return answer;
+			});
+			Route("shop/hairBuy", q =>
+			{
+				ShopUser user = ShopUserOf(q);
+				JsonObject data = Data(q);
+				var h = ShopHairs.FirstOrDefault(x => x.id == Int(data, "buyItemId"));
+				if (h == null) return new JsonObject { ["code"] = ErrorNoSuchItem };
+				if (!Pay(user, Int(data, "buyType"), h.amethyst, h.gold)) return new JsonObject { ["code"] = ErrorShortOfMoney };
+				user.hair.Add(h.id);
+				return Wallet(user);
+			});
+			Route("shop/skillBuy", q =>
+			{
+				ShopUser user = ShopUserOf(q);
+				JsonObject data = Data(q);
+				var s = ShopSkills.FirstOrDefault(x => x.id == Int(data, "buyItemId"));
+				int count = Math.Max(1, Int(data, "value"));
+				if (s == null) return new JsonObject { ["code"] = ErrorNoSuchItem };
+				if (!Pay(user, Int(data, "buyType"), s.amethyst * count, s.gold * count)) return new JsonObject { ["code"] = ErrorShortOfMoney };
+				user.skill_items.TryGetValue(s.id, out int have);
+				user.skill_items[s.id] = have + count;
+				JsonObject answer = Wallet(user);
+				answer["value"] = have + count;
+				return answer;
+			});
+
+			// Amethyst purchase and age limits (job 22)
+			Route("product/getIdAndroid", q => new JsonObject
+			{
+				["products"] = List(products.Select(p => (JsonNode)new JsonObject { ["amethyst"] = p.amethyst, ["bonus"] = p.bonus, ["productId"] = p.productId })),
+			});
+			Route("bridge/getBirth", q =>
+			{
+				ShopUser user = ShopUserOf(q);
+				return new JsonObject { ["birthYearMonth"] = user.birth_year_month, ["chargeMoneyThisMonth"] = user.charge_this_month };
+			});
+			Route("bridge/setBirth", q =>
+			{
+				string birth = (string)Data(q)["birthYearMonth"];
+				if (!DateTime.TryParseExact(birth ?? "", "yyyy-MM", null, System.Globalization.DateTimeStyles.None, out _)) return new JsonObject { ["code"] = ErrorNoSuchItem };
+				ShopUserOf(q).birth_year_month = birth;
+				return new JsonObject();
+			});
+			Route("buy/amethystAndroidStart", q =>
+			{
+				ShopUser user = ShopUserOf(q);
+				var product = products.FirstOrDefault(p => p.productId == (string)Data(q)["productId"]);
+				if (product == null) return new JsonObject { ["code"] = ErrorNoSuchItem };
+				if (user.charge_this_month + product.yen > ChargeLimit(user.birth_year_month)) return new JsonObject { ["code"] = ErrorChargeLimit };
+				uint trans = next_trans_id_++;
+				user.open_purchases[trans] = product.productId;
+				return new JsonObject { ["bridgeTransId"] = trans };
+			});
+			Route("buy/amethystAndroidEnd", q =>
+			{
+				ShopUser user = ShopUserOf(q);
+				JsonObject data = Data(q);
+				uint trans = (uint)Int(data, "bridgeTransId");
+				if (!user.open_purchases.TryGetValue(trans, out string product_id)) return new JsonObject { ["code"] = ErrorStalePurchase };
+				// The purchase the store reported (base64 of its JSON) must be for the product this transaction opened.
+				var purchase = JsonNode.Parse(Encoding.UTF8.GetString(Convert.FromBase64String((string)data["purchaseData"] ?? "")));
+				if ((string)purchase?["productId"] != product_id) return new JsonObject { ["code"] = ErrorStalePurchase };
+				user.open_purchases.Remove(trans);
+				Product product = products.First(p => p.productId == product_id);
+				user.amethyst += product.amethyst;
+				user.free_amethyst += product.bonus;
+				user.charge_this_month += product.yen;
+				user.deposits.Add(new JsonObject { ["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), ["itemName"] = product_id, ["yen"] = product.yen });
+				return new JsonObject { ["amethyst"] = user.amethyst, ["freeAmethyst"] = user.free_amethyst };
+			});
+			Route("bridge/getAmethyst", q =>
+			{
+				ShopUser user = ShopUserOf(q);
+				return new JsonObject
+				{
+					["hasAmethyst"] = user.amethyst + user.free_amethyst, ["hasPaidAmethyst"] = user.amethyst, ["hasFreeAmethyst"] = user.free_amethyst,
+					["deposit"] = List(user.deposits.Select(d => d.DeepClone())),
+				};
+			});
+
+			// Options / other menu (job 27)
+			Route("common/optionLoad", q =>
+			{
+				ShopUser user = ShopUserOf(q);
+				return new JsonObject { ["optionLoad"] = new JsonObject { ["bigArcanaPushNoticeFlag"] = user.big_arcana_push, ["openAnswerPushNoticeFlag"] = user.open_answer_push } };
+			});
+			Route("bridge/peopleGet", q =>
+			{
+				ShopUser user = ShopUserOf(q);
+				return new JsonObject
+				{
+					["data"] = new JsonObject
+					{
+						["nativeUserId"] = Math.Abs(((string)q["sessionId"] ?? "").GetHashCode() % 10000000), ["deviceType"] = 2, ["nickName"] = "",
+						["bridgeBirthYearMonth"] = user.birth_year_month ?? "", ["chargeMoneyThisMonth"] = user.charge_this_month,
+					},
+				};
+			});
+
+			// CS log (job 31)
+			Route("cslog/set", q =>
+			{
+				ShopUser user = ShopUserOf(q);
+				lock (user.cs_logs) user.cs_logs.Add(Data(q));
+				return new JsonObject { ["CsLogResponse"] = true };
+			});
+		}
+
+		/// <summary>Error codes the client knows: 20103 the month's charge limit, 20039 a stale purchase.</summary>
+		const int ErrorChargeLimit = 20103, ErrorStalePurchase = 20039, ErrorShortOfMoney = 20032, ErrorNoSuchItem = 20016;
+
+		/// <summary>What the shop sells: id, amethyst price, gold price.</summary>
+		class Ware
+		{
+			public int id, amethyst, gold;
+		}
+		static readonly Ware[] ShopEquips = { new Ware { id = 10100002, amethyst = 30, gold = 500 } };
+		static readonly Ware[] ShopHairs = { new Ware { id = 2, amethyst = 20, gold = 300 } };
+		static readonly Ware[] ShopSkills = { new Ware { id = 6, amethyst = 10, gold = 100 } };
+	}
+}

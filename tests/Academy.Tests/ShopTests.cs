@@ -1,0 +1,61 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Academy.Shop;
+using UnityEngine;
+using Xunit;
+
+namespace Academy.Tests {
+	/// <summary>The shop group's jobs: summon, shop, amethyst purchase and age limits, options, CS log.</summary>
+	[Collection("Engine")]
+	public sealed class ShopTests : IDisposable {
+		readonly PersistentFolder folder_ = new PersistentFolder();
+
+		public void Dispose() {
+			Engine.Reset();
+			folder_.Dispose();
+		}
+
+		/// <summary>The amethyst store (GameSystem.store_manager) with the three footer buttons its prefab wires.</summary>
+		static ItemStoreManager Store() {
+			// The store spawns its rows in the scene controller's pool, which each scene's Initialize creates.
+			GameSystem.scene_controller.PoolCreate("Store", GameSystem.scene_controller.gameObject);
+			ItemStoreManager store = GameSystem.store_manager;
+			var buttons = new List<Academy.UI.DecisionButton>();
+			for (int i = 0; i < 3; i++)
+				buttons.Add(ShopScene.Object("store_button" + i, store.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
+			ShopScene.Set(store, "button", buttons);
+			// A row's buy button is a decision button in the row prefab.
+			var row = ShopScene.Get<ShopAmethystList>(store, "store_item_prefab");
+			object param = ShopScene.Get<object>(row, "param_obj_");
+			param.GetType().GetField("buy_button_").SetValue(param, ShopScene.Object("buy_button", row.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
+			return store;
+		}
+
+		static List<ShopAmethystList> Items(ItemStoreManager store) { return ShopScene.Get<List<ShopAmethystList>>(store, "item_list"); }
+
+		[Fact]
+		public void AmethystPurchasePaidByTheStoreIsRecordedByTheServerAndShownInTheHeader() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				server.ShopUserOf(ShopScene.Session).birth_year_month = "1990-04";
+				// The test's own call: the store will complete the next purchase of this product.
+				GoogleIAB.CompleteNextPurchaseForTest(new GoogleSkuInfo { productId = "amethyst_500", title = "500 Amethyst (Academy)", price = "¥980", priceCurrencyCode = "JPY" });
+				ItemStoreManager store = Store();
+				store.BirthCheckOpen();
+				Assert.True(Engine.RunUntil(() => Items(store).Count == 1, 300));
+				Assert.Contains("bridge/getBirth", server.requests);
+				Assert.Contains("product/getIdAndroid", server.requests);
+
+				object row = ShopScene.Get<object>(Items(store)[0], "param_obj_");
+				ShopScene.Click((Component)row.GetType().GetField("buy_button_").GetValue(row));
+				BuyPopObject popup = ShopScene.Get<BuyPopObject>(store, "popup");
+				ShopScene.Click(ShopScene.Get<Academy.UI.DecisionButton>(popup, "buy_ok_button"));
+				Assert.True(Engine.RunUntil(() => server.requests.Contains("buy/amethystAndroidEnd") && GameConfig.game_config_data.purchase_trans_list.Count == 0, 300));
+
+				Assert.Equal(500, server.ShopUserOf(ShopScene.Session).amethyst);
+				Assert.Equal(500 + 50 + 100, GameSystem.user.header_data.user_item_.amethyst);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+	}
+}
