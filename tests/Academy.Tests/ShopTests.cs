@@ -57,5 +57,69 @@ namespace Academy.Tests {
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
+			[Fact]
+		public void SnsShareIsLoggedToTheServerBeforeTheShareOpens() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				URLList.LoadURLList("[{\"key\":\"Twitter_Tweet\",\"url\":\"https://sns.example/share?text={0}\",\"url_review\":\"https://sns.example/share?text={0}\",\"type\":1,\"type_review\":1}]");
+				GameObject log = ShopScene.Object("CsLog", null,
+					go => ShopScene.Set(go.GetComponent<Academy.CsLog.CsLogController>(), "cs_log_state_", go.GetComponent<Academy.CsLog.CsLogState>()),
+					typeof(Academy.CsLog.CsLogController), typeof(Academy.CsLog.CsLogState));
+				log.SetActive(true);
+				var sns = ShopScene.Object("sns_button", null, go => ShopScene.Set(go.GetComponent<SNSButton>(), "cs_log_controller_", log.GetComponent<Academy.CsLog.CsLogController>()),
+					typeof(BoxCollider), typeof(SNSButton)).GetComponent<SNSButton>();
+				sns.snsType = SNSButton.SNSType.Twitter;
+				sns.SetText("my fortune");
+				sns.cs_log_param = 12;
+				sns.gameObject.SetActive(true);
+				Engine.Step();
+
+				ShopScene.Click(sns);
+				Assert.True(Engine.RunUntil(() => Engine.Log.Exists(l => l.Contains("Application.OpenURL: https://sns.example/share?text=my+fortune")), 300));
+				var sent = server.ShopUserOf(ShopScene.Session).cs_logs.Single();
+				Assert.Equal(76, (int)sent["csLogType"]);
+				Assert.Equal(12, (int)sent["param"]);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+			[Fact]
+		public void PaidSummonDrawsTheServersCardsAndTakesItsPriceFromTheShownAmethyst() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				AppGameData.SetArcanaData("[{\"id\":1,\"suit\":1,\"rank\":1}]");
+				GameSystem.arcana_manager.AddArcanaData(new Academy.Arcana.BattleArcanaData { id = 1, suit = 1, rank = 1 });
+				var set = ShopScene.Object("summon_data", null, typeof(Academy.Summon.SummonArcanaDataSet)).GetComponent<Academy.Summon.SummonArcanaDataSet>();
+				set.gameObject.SetActive(true);
+				bool done = false;
+				set.StartCoroutine(Then(set.SummonApi(null, Academy.Common.GameData.SummonType.Accounting, 1), () => done = true));
+				Assert.True(Engine.RunUntil(() => done, 300));
+
+				Assert.Equal(1, set.GetSummonData().get_summon_arcana_data.Single().arcana_id);
+				Assert.Equal(1, set.GetSummonData().user_summon_arcana_data.Single().arcana_id);
+				Assert.Equal(100 - GameServer.Server.RareSummonCost, GameSystem.user.item_data.amethyst);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		static System.Collections.IEnumerator Then(System.Collections.IEnumerator first, Action then) {
+			yield return first;
+			then();
+		}
+
+		[Fact]
+		public void TarotCampaignShowsWhatIsLeftToChargeBeforeItsCode() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				server.ShopUserOf(ShopScene.Session).charge_this_month = 980;
+				var campaign = ShopScene.Object("tarot_campaign", null, typeof(TarotCampaign)).GetComponent<TarotCampaign>();
+				campaign.gameObject.SetActive(true);
+				campaign.Init();
+				bool? open = null;
+				campaign.StartCoroutine(campaign.Request(ok => open = ok));
+				Assert.True(Engine.RunUntil(() => open != null, 300));
+
+				Assert.True(open);
+				Assert.Equal("2020 yen to go", ShopScene.Get<UILabel>(campaign, "unapprov_msg_").text);
+				Assert.False(ShopScene.Get<GameObject>(campaign, "approv_group_").activeSelf);
+				Assert.True(Campaign.campaign_status(Campaign.CampaignType.tarot));
+			}
+		}
 	}
 }
