@@ -61,9 +61,7 @@ namespace Academy.Tests {
 		public void SnsShareIsLoggedToTheServerBeforeTheShareOpens() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
 				URLList.LoadURLList("[{\"key\":\"Twitter_Tweet\",\"url\":\"https://sns.example/share?text={0}\",\"url_review\":\"https://sns.example/share?text={0}\",\"type\":1,\"type_review\":1}]");
-				GameObject log = ShopScene.Object("CsLog", null,
-					go => ShopScene.Set(go.GetComponent<Academy.CsLog.CsLogController>(), "cs_log_state_", go.GetComponent<Academy.CsLog.CsLogState>()),
-					typeof(Academy.CsLog.CsLogController), typeof(Academy.CsLog.CsLogState));
+				GameObject log = ShopScene.CsLog(null).gameObject;
 				log.SetActive(true);
 				var sns = ShopScene.Object("sns_button", null, go => ShopScene.Set(go.GetComponent<SNSButton>(), "cs_log_controller_", log.GetComponent<Academy.CsLog.CsLogController>()),
 					typeof(BoxCollider), typeof(SNSButton)).GetComponent<SNSButton>();
@@ -119,6 +117,43 @@ namespace Academy.Tests {
 				Assert.Equal("2020 yen to go", ShopScene.Get<UILabel>(campaign, "unapprov_msg_").text);
 				Assert.False(ShopScene.Get<GameObject>(campaign, "approv_group_").activeSelf);
 				Assert.True(Campaign.campaign_status(Campaign.CampaignType.tarot));
+			}
+		}
+			[Fact]
+		public void OptionsShowTheServersPushSettingsAndLeavingThemSavesThem() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				server.ShopUserOf(ShopScene.Session).big_arcana_push = 0;
+				GameSystem.user.user_info.bigArcanaHp = 1;
+				Academy.Other.OtherState state = null;
+				ShopScene.Register(Academy.Common.SceneName.Other, center => {
+					GameObject other = ShopScene.Object("Other", null, go => {
+						state = go.GetComponent<Academy.Other.OtherState>();
+						ShopScene.Set(go.GetComponent<Academy.Other.OtherController>(), "state_", state);
+						ShopScene.Set(go.GetComponent<Academy.Other.OtherController>(), "move_animation_list_",
+							new List<Academy.Common.MoveCurveAnimation> { ShopScene.Slide("list0", go.transform), ShopScene.Slide("list1", go.transform) });
+						ShopScene.Set(go.GetComponent<Academy.Other.OtherController>(), "cs_log_controller_", ShopScene.CsLog(go.transform));
+						ShopScene.Set(state, "option_button_", ShopScene.Object("option_button", go.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
+					}, typeof(Academy.Other.OtherController), typeof(Academy.Other.OtherState));
+					// The character detail prefab's birthday input carries its three labels.
+					foreach (var birthday in other.GetComponentsInChildren<Academy.CharacterMakeing.UserSexAndBirthday>(true))
+						ShopScene.Set(birthday, "birthday_text_list_", Enumerable.Range(0, 3).Select(i => ShopScene.Object("label" + i, birthday.transform, typeof(UILabel)).GetComponent<UILabel>()).ToList());
+					other.transform.parent = center;
+					return other.GetComponent<Academy.Other.OtherController>();
+				});
+				GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Other);
+				Assert.True(Engine.RunUntil(() => state != null && state.current_state == "MainState", 600));
+
+				Engine.Run(30);
+				ShopScene.Click(ShopScene.Get<Academy.UI.DecisionButton>(state, "option_button_"));
+				Assert.True(Engine.RunUntil(() => state.mainState is Academy.Other.OtherState.OptionState, 300));
+				var menu = ShopScene.Get<Academy.Other.OptionMenu>(state, "option_menu_");
+				Assert.False(menu.push_major_arcana.value);
+				Assert.True(menu.push_prodict_answer.value);
+
+				Engine.Run(30);
+				ShopScene.Click(ShopScene.Get<Academy.UI.DecisionButton>(GameSystem.header, "back_button_"));
+				Assert.True(Engine.RunUntil(() => server.requests.Contains("common/optionSave"), 300));
+				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 	}

@@ -161,11 +161,13 @@ namespace Academy.Header {
 		}
 
 		/// <summary>
-		/// 戻るボタンの処理を設定 (only BackButtonFlag.DISPLAY is used)
+		/// 戻るボタンの処理を設定 (only BackButtonFlag.DISPLAY is used): callers push a button layer first, so
+		/// the back button is put on the current layer to be pressable.
 		/// </summary>
 		public void SetBackButton(ButtonTemplate.DelegateFlag in_delegate, int in_flag = (int)BackButtonFlag.DISPLAY) {
 			is_later_reset_ = false;
 			back_button_.SetDelegate(in_delegate);
+			if (in_flag == (int)BackButtonFlag.DISPLAY) back_button_.ResetLayer();
 		}
 
 		/// <summary>
