@@ -19,7 +19,7 @@ namespace GameServer
 		/// each as UTF-16LE text.</summary>
 		static readonly (string name, string json)[] master_data_ =
 		{
-			("game_message_list", "[{\"scene\":\"Title\",\"tag\":\"TITLE_000\",\"text\":\"\"}]"),
+			("game_message_list", GameMessages()),
 			("ArcanaData", "[]"),
 			("SkillData", "[]"),
 			("UserParameter", "[{\"level\":0,\"total_exp\":0,\"exp\":0,\"max_pp\":12},{\"level\":1,\"total_exp\":0,\"exp\":100,\"max_pp\":12,\"max_bet\":10}]"),
@@ -32,7 +32,7 @@ namespace GameServer
 			("url_list", "[]"),
 			("image_url_list", "[]"),
 			("event_replace_list", "[]"),
-			("sound_list", "[]"),
+			("sound_list", "[{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm06_Academy_standard\"}]"),
 			("sound_key_list", "[]"),
 			("adx_file_group_list", "[]"),
 			("rule_avatar", ""),
@@ -41,6 +41,31 @@ namespace GameServer
 			("rule_sound", ""),
 			("rule_texture", ""),
 		};
+
+		/// <summary>The text bank (game_message_list): the texts the title group's screens look up, by scene and tag.</summary>
+		static string GameMessages()
+		{
+			var texts = new JsonArray();
+			void Add(string scene, string tag, string text) { texts.Add(new JsonObject { ["scene"] = scene, ["tag"] = tag, ["text"] = text }); }
+			Add("Title", "TITLE_DOWNLOAD_WARNING", "Download the story data?");
+			Add("Common", "FAILED_DOWNLOAD", "The download failed.");
+			Add("Common", "STORAGE_UNAVAILABLE", "Not enough storage.");
+			Add("CharacterMake", "CHARACTER_MAKE_TEXT_01", "Welcome to the academy.");
+			Add("CharacterMake", "CHARACTER_MAKE_TEXT_02", "Year");
+			Add("CharacterMake", "CHARACTER_MAKE_TEXT_03", "Month");
+			Add("CharacterMake", "CHARACTER_MAKE_TEXT_04", "Day");
+			Add("CharacterMake", "CHARACTER_MAKE_TEXT_06", "Enter your name.");
+			Add("CharacterMake", "CHARACTER_MAKE_TEXT_07", "Up to 8 characters.");
+			Add("CharacterMake", "CHARACTER_MAKE_TEXT_08", "No birthday entered. Enter it now?");
+			Add("CharacterMake", "CHARACTER_MAKE_TEXT_09", "Start with this character?");
+			Add("CharacterMake", "CHARACTER_MAKE_TEXT_10", "This name cannot be used.");
+			Add("CharacterMake", "CHARACTER_MAKE_TEXT_11", "No name entered.");
+			Add("CharacterMake", "CHARACTER_MAKE_TEXT_12", "Name");
+			Add("CharacterMake", "CHARACTER_MAKE_TEXT_15", "Male");
+			Add("CharacterMake", "CHARACTER_MAKE_TEXT_16", "Female");
+			for (int i = 1; i <= 5; i++) Add("Tutorial", string.Format("TUTORIAL_TEXT_{0:00}", i), "Play the tutorial?");
+			return texts.ToJsonString();
+		}
 
 		/// <summary>Images: the tutorial's story backgrounds and the atlas textures AtlasController loads (blank
 		/// placeholders, served plain).</summary>

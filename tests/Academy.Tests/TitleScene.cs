@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 using System.Reflection;
 using Academy.Common;
 using Academy.UI;
@@ -16,6 +19,7 @@ namespace Academy.Tests {
 		/// <summary>Boots on a fresh folder, registers the group's scenes, and takes the first-launch terms' yes so
 		/// that the Title scene loads.</summary>
 		public static GameServer.Server BootToTitle(string folder) {
+			StreamingAssets(folder);
 			GameServer.Server server = Host.Boot(folder);
 			Register();
 			Engine.Run(30);
@@ -23,6 +27,18 @@ namespace Academy.Tests {
 				&& !GameSystem.fade_controller.IsFade(), Host.WaitFrames))
 				throw new InvalidOperationException("the Title scene did not load");
 			return server;
+		}
+
+		/// <summary>The app's own sound bank (StreamingAssets/i_v1.cpk, an engine asset): the BGM and SE cue sheets,
+		/// each listing the cues the title group plays.</summary>
+		static void StreamingAssets(string folder) {
+			string path = Path.Combine(folder, "StreamingAssets");
+			Directory.CreateDirectory(path);
+			using (ZipArchive cpk = ZipFile.Open(Path.Combine(path, "i_v1.cpk"), ZipArchiveMode.Create)) {
+				using (var w = new StreamWriter(cpk.CreateEntry("bgm_i_v1.acb").Open())) w.Write("bgm00_sarah\nbgm06_Academy_standard\n");
+				using (var w = new StreamWriter(cpk.CreateEntry("se_i_v1.acb").Open())) w.Write("common_select\ncommon_decide\ncommon_cansel\n");
+			}
+			Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", path);
 		}
 
 		/// <summary>Takes the title's start, lets the resource download run and taps the screen: the Loading scene
@@ -35,9 +51,18 @@ namespace Academy.Tests {
 				throw new InvalidOperationException("the Loading scene did not load");
 		}
 
+		/// <summary>Clicks the button a component holds in a serialised field, once no fade holds the buttons.</summary>
+		public static void Click(Component owner, string field) {
+			Engine.RunUntil(() => !GameSystem.fade_controller.IsFade(), Host.WaitFrames);
+			var button = (Component)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+			button.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			Engine.Step();
+		}
+
 		public static void Register() {
 			Engine.RegisterScene(SceneName.Title.ToString(), () => Build("Title", typeof(Title.TitleController), typeof(Title.TitleState), typeof(DownloadManager)));
 			Engine.RegisterScene(SceneName.Loading.ToString(), () => Build("Loading", typeof(Loading.LoadingController), typeof(Loading.LoadingState)));
+			Engine.RegisterScene(SceneName.CharacterMakeing.ToString(), () => Build("CharacterMakeing", typeof(CharacterMakeing.CharacterMakeingController), typeof(CharacterMakeing.CharacterMakeingState)));
 		}
 
 		/// <summary>A scene: the UI root, one object holding the controller (first type) and the rest, and the
@@ -48,7 +73,12 @@ namespace Academy.Tests {
 			Blank("footerAnchor", ui_root.transform);
 			Transform center = Blank("centerAnchor", ui_root.transform).transform;
 			GameObject scene = Blank(name, null, components);
+			// A field naming another component of the scene object points at it.
+			foreach (Type t in components)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+					if (Array.IndexOf(components, f.FieldType) >= 0) f.SetValue(scene.GetComponent(t), scene.GetComponent(f.FieldType));
 			foreach (Type t in components) Fill(scene.GetComponent(t), center);
+			foreach (Common.MoveCurveAnimation m in ui_root.GetComponentsInChildren<Common.MoveCurveAnimation>(true)) Curve(m);
 			GameObject initializer = Blank("GameSystemInitializer", null, typeof(GameSystemInitializer));
 			set_.Invoke(null, new object[] { initializer.GetComponent<GameSystemInitializer>(), "ui_root_", ui_root.transform });
 			set_.Invoke(null, new object[] { initializer.GetComponent<GameSystemInitializer>(), "scene_controller_", scene.GetComponent(components[0]) });
@@ -58,13 +88,21 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>Fills the component's empty serialised fields as the host does, after giving each plain
-		/// ButtonTemplate field a DecisionButton (the kind that runs its delegate when clicked), and each TitlePopUp
-		/// field a popup with such buttons.</summary>
+		/// ButtonTemplate field a DecisionButton (the kind that runs its delegate when clicked), each TitlePopUp
+		/// field a popup with such buttons, and each prefab field (named *_prefab_) a prefab asset.</summary>
 		static void Fill(Component c, Transform parent) {
 			for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly)) {
 					if (f.FieldType == typeof(UI.ButtonTemplate) && f.GetValue(c) == null)
 						f.SetValue(c, Blank(f.Name.Trim('_'), parent, typeof(BoxCollider), typeof(DecisionButton)).GetComponent<DecisionButton>());
+					if (f.Name.EndsWith("_prefab_") && typeof(Component).IsAssignableFrom(f.FieldType) && f.GetValue(c) == null) {
+						GameObject prefab = Blank(f.Name.Trim('_'), null, f.FieldType);
+						Fill(prefab.GetComponent(f.FieldType), prefab.transform);
+						foreach (Common.MoveCurveAnimation m in prefab.GetComponentsInChildren<Common.MoveCurveAnimation>(true)) Curve(m);
+						Engine.Prefab(prefab);
+						f.SetValue(c, prefab.GetComponent(f.FieldType));
+					}
+					if (f.FieldType == typeof(TextAsset) && f.GetValue(c) == null) f.SetValue(c, new TextAsset(AvatarParts));
 					if (f.FieldType == typeof(Title.TitlePopUp) && f.GetValue(c) == null) {
 						GameObject popup = Blank(f.Name.Trim('_'), parent, typeof(Title.TitlePopUp));
 						Fill(popup.GetComponent<Title.TitlePopUp>(), popup.transform);
@@ -72,7 +110,24 @@ namespace Academy.Tests {
 					}
 				}
 			fill_.Invoke(null, new object[] { c, parent, 0, 0 });
+			// What the prefabs carry as authored data: the teacher's one question, with its texts.
+			if (c is CharacterMakeing.TeacherQuestion q)
+				q.question_list.Add(new CharacterMakeing.TeacherQuestion.QuestionData { question_text_list_ = { "", "Are you ready?" } });
+			// and the three labels of the birthday page.
+			if (c is CharacterMakeing.UserSexAndBirthday b)
+				set_.Invoke(null, new object[] { b, "birthday_text_list_", new List<UILabel> { new GameObject("year").AddComponent<UILabel>(), new GameObject("month").AddComponent<UILabel>(), new GameObject("day").AddComponent<UILabel>() } });
 		}
+
+		/// <summary>A move animation as the prefabs author it: a 0.3 s curve and a point for each position the
+		/// screens ask for (0-4).</summary>
+		static void Curve(Common.MoveCurveAnimation m) {
+			set_.Invoke(null, new object[] { m, "animation_", new AnimationCurve { keys = new[] { new Keyframe { time = 0f, value = 0f }, new Keyframe { time = 0.3f, value = 1f } } } });
+			set_.Invoke(null, new object[] { m, "point_list_", new List<Vector3> { Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero } });
+		}
+
+		/// <summary>The character-making parts list (a text asset of the prefab): one hair, one face, one eye colour,
+		/// each the default of its kind.</summary>
+		const string AvatarParts = "[{\"name\":\"hair\",\"category\":2,\"id\":10200000},{\"name\":\"face\",\"category\":3,\"id\":10300000},{\"name\":\"eye\",\"category\":4,\"id\":0}]";
 
 		static GameObject Blank(string name, Transform parent, params Type[] components) {
 			return (GameObject)blank_.Invoke(null, new object[] { name, parent, components });

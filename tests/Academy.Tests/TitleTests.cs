@@ -56,5 +56,36 @@ namespace Academy.Tests {
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
+	
+		/// <summary>Job 4: a new device (no user id) goes from Loading to the tutorial story; the character-making
+		/// scene starts on the teacher's question and, once the made character is confirmed (its end popup enters
+		/// FadeOutState), signs in again and creates the account, loads the options, registers the push id and starts
+		/// the tutorial story.</summary>
+		[Fact]
+		public void CharacterMakingCreatesTheAccountAndStartsTheTutorialStory() {
+			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
+				TitleScene.StartToLoading();
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Story", Host.WaitFrames));
+				Assert.True(Story.StoryManager.is_prologue);
+				Assert.Null(GameConfig.UserID);
+
+				GameSystem.scene_manager.NextScene((int)Common.SceneName.CharacterMakeing);
+				CharacterMakeing.CharacterMakeingState maker = null;
+				Assert.True(Engine.RunUntil(() => (maker = UnityEngine.Object.FindObjectOfType<CharacterMakeing.CharacterMakeingState>())?.mainState is CharacterMakeing.CharacterMakeingState.TeacherQuestionState, Host.WaitFrames));
+				var controller = (CharacterMakeing.CharacterMakeingController)GameSystem.scene_controller;
+				controller.character_makeing_data.user_name_ = "Sara";
+				GameConfig.ObjectId = "push-1";
+				maker.SetState<CharacterMakeing.CharacterMakeingState.FadeOutState>();
+
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Story", Host.WaitFrames));
+				GameServer.Server.Player player = server.players[GameConfig.UUID];
+				Assert.Equal(player.user_id.ToString(), GameConfig.UserID);
+				Assert.Equal(("Sara", 2, 10200000, 10300000), (player.name, player.sex, player.hair_id, player.face_id));
+				Assert.Equal("push-1", player.ncmb_id);
+				Assert.Equal("Sara", GameSystem.user.parameter.user_name);
+				Assert.True(Story.StoryManager.is_prologue);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
 	}
 }
