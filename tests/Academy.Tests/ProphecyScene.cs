@@ -23,6 +23,16 @@ namespace Academy.Tests {
 			GameConfig.SessionID = "prophecy-test";
 			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);
 			GameSystem.user.user_info = new UserParameter.UserInfoData();
+			// The launcher prefab's six scene buttons, each with its badge.
+			for (int i = 0; i < (int)Academy.Launcher.Launcher.LauncherScene.MaxSize; i++) {
+				GameObject button = Blank("launcher_button" + i, GameSystem.launcher.transform, typeof(BoxCollider), typeof(Academy.Launcher.LauncherButton));
+				Fill(button.GetComponent<Academy.Launcher.LauncherButton>(), button.transform);
+				GameObject badge = Blank("badge", button.transform, typeof(Academy.Common.BadgeNum));
+				Fill(badge.GetComponent<Academy.Common.BadgeNum>(), badge.transform);
+				// What the button's Start finds (the launcher stays hidden here).
+				Set(button.GetComponent<Academy.Launcher.LauncherButton>(), "badg_", badge.GetComponent<Academy.Common.BadgeNum>());
+				GameSystem.launcher.button_list.Add(button.GetComponent<Academy.Launcher.LauncherButton>());
+			}
 			// Master data: suit 1 numbers 1 to 3 (the enemies the server's prophecies name), one rank-1 arcana each.
 			AppGameData.temporary.arcana_suit_data = new System.Collections.Generic.List<Academy.GameData.SuitData>();
 			AppGameData.temporary.arcana_data = new System.Collections.Generic.List<Academy.Arcana.BattleArcanaData>();
@@ -30,6 +40,10 @@ namespace Academy.Tests {
 				AppGameData.temporary.arcana_suit_data.Add(new Academy.GameData.SuitData { id = n + 1, suit = 0, number = n });
 				AppGameData.temporary.arcana_data.Add(new Academy.Arcana.BattleArcanaData { id = 101 + n, suit = n + 1, rank = 0 });
 			}
+			// Master data: the rank-1 exp, growth and evolution rows those arcana need.
+			AppGameData.SetExpData("{\"tables\":[{\"table\":[{\"difference\":10,\"need\":10,\"total\":0},{\"difference\":10,\"need\":10,\"total\":10}]}]}");
+			AppGameData.SetGrowData("[{\"lebel\":1,\"growth\":[1000,1000,1000,1000,1000]}]");
+			AppGameData.SetRankData("[{\"rank\":0,\"get_evp\":1,\"need_evp\":10,\"next_need_evp\":10,\"next_total_evp\":10}]");
 			// Master data: the sound tags the scenes play, each its own cue.
 			string[] bgm = { "BGM_PROPHECY_LIST", "BGM_PROPHECY", "BGM_ANSWER", "BGM_MYROOM" };
 			CRI.AtomAudioPlayer.SetSoundData("[" + string.Join(",", Array.ConvertAll(bgm, t => "{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"" + t + "\"}")) + "]",
@@ -37,12 +51,25 @@ namespace Academy.Tests {
 			// The texture list as master data leaves it: each atlas a blank image file.
 			string blank = System.IO.Path.Combine(folder, "blank.png");
 			System.IO.File.WriteAllBytes(blank, new byte[] { 0 });
-			Academy.TextureList.LoadTexList("[" + string.Join(",", Array.ConvertAll(new[] { "PROPHECY_LIST", "PROPHECY", "ANSWERON", "MYRECORD" },
+			Academy.TextureList.LoadTexList("[" + string.Join(",", Array.ConvertAll(new[] { "PROPHECY_LIST", "PROPHECY", "ARCANA_BOOK", "MYROOM", "ANSWERON", "MYRECORD" },
 				t => "{\"tag_name\":\"" + t + "\",\"file_name\":\"" + blank + "\"}")) + "]");
-			GameTextBank.GameTextList.Load("[" + string.Join(",", Array.ConvertAll(new[] {
-				"ProphecyList/PROPHECYLIST_TEXT_07", "ProphecyList/PROPHECYLIST_PREDICTION_CNT_ZERO", "ProphecyList/PROPHECYLIST_PREDICTION_CNT_MAX",
-				"ProphecyList/PROPHECYLIST_PREDICTION_CNT", "MyRoom/MAJOR_POP_TEXT_01" },
-				t => "{\"scene\":\"" + t.Split('/')[0] + "\",\"tag\":\"" + t.Split('/')[1] + "\",\"text\":\"{0} {1}\"}")) + "]");
+			// Master data: the texts the group's scenes read, each "{0}".
+			var texts = new System.Collections.Generic.List<string>();
+			foreach (string scene in new[] { "Prophecy", "ProphecyList", "AnswerOn" })
+				foreach (string tag in ("PROPHECYLIST_TEXT_01 PROPHECYLIST_TEXT_02 PROPHECYLIST_TEXT_03 PROPHECYLIST_TEXT_04 PROPHECYLIST_TEXT_05 "
+					+ "PROPHECYLIST_TEXT_06 PROPHECYLIST_TEXT_07 PROPHECYLIST_PREDICTION_CNT PROPHECYLIST_PREDICTION_CNT_MAX PROPHECYLIST_PREDICTION_CNT_ZERO "
+					+ "PROPHECY_JAN_TEXT_01 PROPHECY_JAN_TEXT_02 PROPHECY_JAN_TEXT_03 PROPHECY_JAN_TEXT_04 PROPHECY_JAN_TEXT_05 PROPHECY_JAN_TEXT_06 "
+					+ "PROPHECY_JAN_TEXT_07 PROPHECY_JAN_TEXT_08 PROPHECY_JAN_TEXT_09 PROPHECY_JAN_TEXT_10 PROPHECY_JAN_TEXT_11 PROPHECY_POP_TEXT_01 "
+					+ "PROPHECY_POP_TEXT_02 PROPHECY_POP_TEXT_03 PROPHECY_POP_TEXT_04 PROPHECY_ANSWER_01 PROPHECY_FRIEND_01 PROPHECY_PREDICTION_POSSIBLE_CNT "
+					+ "FREE_RIDE_TEXT_01 SNS_SHARE_TEXT_01 SNS_HIT_SHARE_TEXT_01 REVIEW_TEXT_01 REVIEW_TEXT_02 ANSWERON_JAN_TEXT_01 ANSWERON_JAN_TEXT_02 "
+					+ "USER_LEVELUP_TEXT_01 USER_LEVELUP_TEXT_02").Split(' '))
+					texts.Add(scene + "/" + tag);
+			foreach (string sns in new[] { "Twitter/TW", "Facebook/FB", "LINE/LINE" })
+				foreach (string tag in new[] { "ANSWER", "ANSWER_HIT", "ANSWER_MISS", "PROPHECY" }) texts.Add(sns + "_" + tag);
+			texts.AddRange(("MyRoom/MAJOR_POP_TEXT_01 Popup/JYAN_NON_WEBVIEW_TEXT_01 MyRecord/MYRECORD_RANK_TEXT_01 MyRecord/MYRECORD_RANK_TEXT_02 "
+				+ "Ranking/RANKING_TEXT_02 Ranking/RANKING_TEXT_03 Ranking/RANKING_TEXT_04 Ranking/RANKING_TEXT_05").Split(' '));
+			for (int i = 1; i <= 10; i++) texts.Add("MyRecord/MY_RECORD_TEXT_" + i.ToString("00"));
+			GameTextBank.GameTextList.Load("[" + string.Join(",", texts.ConvertAll(t => "{\"scene\":\"" + t.Split('/')[0] + "\",\"tag\":\"" + t.Split('/')[1] + "\",\"text\":\"{0}\"}")) + "]");
 			return server;
 		}
 
@@ -64,7 +91,7 @@ namespace Academy.Tests {
 				wire?.Invoke(go);
 				Fill(go.GetComponent(controller), go.transform);
 				Fill(go.GetComponent(state), go.transform);
-				Digits(go);
+				Ready(go);
 				GameObject initializer = Blank("GameSystemInitializer", null, typeof(GameSystemInitializer));
 				typeof(GameSystemInitializer).GetField("ui_root_", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(initializer.GetComponent<GameSystemInitializer>(), ui_root.transform);
 				typeof(GameSystemInitializer).GetField("scene_controller_", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(initializer.GetComponent<GameSystemInitializer>(), go.GetComponent(controller));
@@ -77,17 +104,38 @@ namespace Academy.Tests {
 		public static GameObject Prefab(string name, params Type[] components) {
 			GameObject go = Blank(name, null, components);
 			foreach (Type t in components) if (typeof(MonoBehaviour).IsAssignableFrom(t)) Fill(go.GetComponent(t), go.transform);
-			Digits(go);
+			Ready(go);
 			Engine.Prefab(go);
 			return go;
 		}
 
-		/// <summary>The digit prefab of each sprite number in the tree carries its sprite, as in the game's prefabs.</summary>
-		static void Digits(GameObject root) {
-			FieldInfo f = typeof(Academy.Common.SpriteNumber).GetField("sprite_obj_", BindingFlags.Instance | BindingFlags.NonPublic);
-			foreach (Academy.Common.SpriteNumber n in root.GetComponentsInChildren<Academy.Common.SpriteNumber>(true)) {
-				var digit = (Transform)f.GetValue(n);
-				if (digit != null && digit.GetComponent<UISprite>() == null) digit.gameObject.AddComponent<UISprite>();
+		/// <summary>Objects the game's prefabs give a component that the code fetches with GetComponent: (owner,
+		/// field, component).</summary>
+		static readonly (Type owner, string field, Type component)[] needs_ = {
+			(typeof(Academy.Common.SpriteNumber), "sprite_obj_", typeof(UISprite)),
+			(typeof(Academy.Prophecy.AnswerButton), "ride_badge_", typeof(UISprite)),
+			(typeof(Academy.Common.UiLabelSet), "label_object_", typeof(UILabel)),
+		};
+
+		/// <summary>A CS-log controller and its state machine share one object in the game's prefabs.</summary>
+		static void CsLog(GameObject root) {
+			foreach (Academy.CsLog.CsLogState state in root.GetComponentsInChildren<Academy.CsLog.CsLogState>(true))
+				if (state.GetComponent<Academy.CsLog.CsLogController>() == null) ((Component)state).gameObject.SetActive(false);
+			foreach (Academy.CsLog.CsLogController log in root.GetComponentsInChildren<Academy.CsLog.CsLogController>(true)) {
+				Academy.CsLog.CsLogState state = log.GetComponent<Academy.CsLog.CsLogState>() ?? log.gameObject.AddComponent<Academy.CsLog.CsLogState>();
+				Set(log, "cs_log_state_", state);
+			}
+		}
+
+		public static void Ready(GameObject root) {
+			CsLog(root);
+			foreach ((Type owner, string field, Type component) in needs_) {
+				FieldInfo f = owner.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+				foreach (Component c in Array.FindAll(root.GetComponentsInChildren<Component>(true), x => owner.IsInstanceOfType(x))) {
+					object v = f.GetValue(c);
+					GameObject go = v is GameObject g ? g : (v as Component)?.gameObject;
+					if (go != null && go.GetComponent(component) == null) go.AddComponent(component);
+				}
 			}
 		}
 

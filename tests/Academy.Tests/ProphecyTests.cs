@@ -31,11 +31,39 @@ namespace Academy.Tests {
 				ProphecyScene.Elements(m, "prediction_params_", 3, manager.transform);
 				ProphecyScene.Set(m, "page_num_list_", ProphecyScene.PageNumList(manager.transform));
 				ProphecyScene.Fill(m, manager.transform);
+				ProphecyScene.Ready(manager);
 				Engine.Prefab(manager);
 				ProphecyScene.Set(go.GetComponent<ProphecyListController>(), "prophecy_list_manager_prefab_", manager.transform);
 				ProphecyScene.Set(go.GetComponent<ProphecyListController>(), "material_prophecy_list", new Material((Shader)null));
 				GameObject cs_log = ProphecyScene.Blank("CsLog", go.transform, typeof(Academy.CsLog.CsLogController), typeof(Academy.CsLog.CsLogState));
 				ProphecyScene.Set(go.GetComponent<ProphecyListController>(), "cs_log_controller_", cs_log.GetComponent<Academy.CsLog.CsLogController>());
+			});
+		}
+
+		/// <summary>The Prophecy scene: controller and state machine, the manager prefab with the prefabs it pools
+		/// (answer buttons, question panel, bet popup, time line, amethyst and special popups).</summary>
+		static void RegisterProphecy() {
+			ProphecyScene.Register(SceneName.Prophecy, typeof(Academy.Prophecy.ProphecyController), typeof(Academy.Prophecy.ProphecyState), go => {
+				GameObject manager = ProphecyScene.Blank("ProphecyManager", null, typeof(UIGrid), typeof(Academy.Prophecy.ProphecyManager));
+				var m = manager.GetComponent<Academy.Prophecy.ProphecyManager>();
+				ProphecyScene.Set(m, "answer_button_object_", ProphecyScene.Prefab("AnswerButton", typeof(Academy.Prophecy.AnswerButton)));
+				ProphecyScene.Set(m, "prophecy_panel_object_", ProphecyScene.Prefab("ProphecyQuestion", typeof(Academy.Prophecy.ProphecyQuestion)));
+				ProphecyScene.Set(m, "answer_popup_object_", ProphecyScene.Prefab("ProphecyPopup", typeof(Academy.Prophecy.ProphecyPopup)));
+				ProphecyScene.Set(m, "timeline_object_", ProphecyScene.Prefab("TimeLine", typeof(Academy.UI.TimeLineScroll)));
+				ProphecyScene.Set(m, "special_pop_trans_", ProphecyScene.Prefab("SpecialPopup", typeof(Academy.Prophecy.ProphecySpecialPopup)).transform);
+				ProphecyScene.Fill(m, manager.transform);
+				ProphecyScene.Ready(manager);
+				Engine.Prefab(manager);
+				var c = go.GetComponent<Academy.Prophecy.ProphecyController>();
+				ProphecyScene.Set(c, "prophecy_manager_object_", manager);
+				foreach (string material in new[] { "material_prophecy_list", "material_prophecy", "material_arcana_book", "material_myroom" })
+					ProphecyScene.Set(c, material, new Material((Shader)null));
+				// The answer effects come from asset bundles (art): blank prefabs, already loaded.
+				var effects = ProphecyScene.Blank("effect_manager", go.transform, typeof(Academy.Prophecy.ProphecyEffectManager)).GetComponent<Academy.Prophecy.ProphecyEffectManager>();
+				var table = (System.Collections.Hashtable)typeof(Academy.Prophecy.ProphecyEffectManager).GetField("effect_table", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(effects);
+				foreach (string effect in new[] { "ef_answer_flameflash", "ef_answer_flash", "ef_answer_prophecy_00", "ef_answer_prophecy_01" })
+					table[effect] = ProphecyScene.Prefab(effect).transform;
+				ProphecyScene.Set(c, "effect_manager_", effects);
 			});
 		}
 
@@ -67,6 +95,27 @@ namespace Academy.Tests {
 				Assert.Equal(new[] { 3, 2 }, Rows<ProphecyListButton>().Select(r => RowData(r).index).OrderByDescending(i => i));
 				Assert.Equal(new[] { 2 }, Rows<Academy.ProphecyList.ProphecyWaitListButton>().Select(r => RowData(r).index));
 				Assert.Equal(new[] { 1 }, Rows<Academy.ProphecyList.ProphecyOldListButton>().Select(r => RowData(r).index));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>Tapping an open prophecy opens it with the server's odds on its answers, one answer button
+		/// each.</summary>
+		[Fact]
+		public void MakeAProphecy() {
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
+				RegisterProphecyList();
+				RegisterProphecy();
+				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ProphecyListState>()?.mainState is ProphecyListState.ProphecyListDailyPrintState, 600));
+				ProphecyListButton row = Rows<ProphecyListButton>().First(r => RowData(r).index == 1);
+				row.SendMessage("OnClick");
+				bool ok = Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyState>()?.mainState is Academy.Prophecy.ProphecyState.ListView
+					&& Rows<Academy.Prophecy.AnswerButton>().Length == 3, 600);
+				foreach (var st in UnityEngine.Object.FindObjectsOfType<Academy.CsLog.CsLogState>()) { string path = st.name; for (Transform t = st.transform.parent; t != null; t = t.parent) path = t.name + "/" + path; Engine.Log.Add("CSLOG " + path + " " + (st.GetComponent<Academy.CsLog.CsLogController>() != null)); }
+				System.IO.File.WriteAllLines("/tmp/prophecy.log", Engine.Log);
+				Assert.True(ok);
+				Assert.Equal(new[] { 3.3, 1.6, 10.0 }, AppGameData.temporary.select_prophecy_data.detail_data.prophecy_answer_data_list.Select(a => a.odds_rate));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
