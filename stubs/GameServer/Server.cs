@@ -106,7 +106,7 @@ namespace GameServer
 				JsonObject answer = handler(ReadRequest(ctx.Request));
 				answer["code"] ??= 0;
 				answer["maintenance"] = 0;
-				string json = answer.ToJsonString();
+				string json = answer.ToJsonString().Replace("[]", "[ ]");	// the client drops a bare [] (APIBase.Make)
 				body = Encoding.UTF8.GetBytes(plain_.Contains(path) ? json : Encrypt(json));
 			}
 			else

@@ -1,0 +1,134 @@
+// Stand-in for the game server's story and event endpoints: the chapter list and what the player has read
+// (story/info, story/readEnd, story/answer) and the special event's votes, vote rewards and bonus
+// (vote/*, common/eventSpecialBonus). Plain state per server: one chapter whose parts open one after another as
+// they are read, and a vote count per arcana.
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public partial class Server
+	{
+		/// <summary>Parts of chapter 1: the story parts, then the character introductions (story id = category + 10).</summary>
+		static readonly int[] story_parts_ = { 1, 2, 3, 11, 12, 13 };
+		/// <summary>Story parts read so far, and the characters each part opens for the introductions.</summary>
+		public readonly HashSet<int> read_parts = new HashSet<int>();
+		static readonly Dictionary<int, string> open_character_ = new Dictionary<int, string> { [1] = "1,2", [2] = "3" };
+		/// <summary>Votes per arcana id, the player's own, and vote rewards already received.</summary>
+		public readonly Dictionary<int, int> votes = new Dictionary<int, int>();
+		int self_votes_;
+		readonly HashSet<int> vote_rewards_got_ = new HashSet<int>();
+		/// <summary>Vote totals that give a reward (reward id = index + 1) and the arcana each gives.</summary>
+		static readonly int[] vote_reward_steps_ = { 1, 10 };
+
+		void RoutesStory()
+		{
+			Route("story/info", q => new JsonObject { ["chapters"] = new JsonArray(Chapter()) });
+			Route("story/readEnd", q =>
+			{
+				int part = (int)q["data"]["story"];
+				bool first = read_parts.Add(part);
+				var answer = new JsonObject
+				{
+					["rewardType"] = 1, ["rewardId"] = 0, ["rewardQuantity"] = first ? 100 : 0,
+					["rewardName"] = first ? "gold" : "",
+				};
+				// A reply with "response" set means the part had been read before.
+				if (!first) answer["response"] = 1;
+				return answer;
+			});
+			// The stand-in holds no answer key: any answer given counts as right (1).
+			Route("story/answer", q => new JsonObject { ["response"] = string.IsNullOrEmpty((string)q["data"]["answer"]) ? 0 : 1 });
+
+			Route("vote/userInfo", q => new JsonObject
+			{
+				["userInfoResponse"] = new JsonObject
+				{
+					["rewardsByVoteTotal"] = VoteRewards(), ["selfVoteTotalNumber"] = self_votes_, ["isEventOpen"] = true,
+				},
+			});
+			Route("vote/info", q => new JsonObject
+			{
+				["infoResponse"] = new JsonObject
+				{
+					["votesTotal"] = Listed(votes.Select(v => (JsonNode)new JsonObject { ["arcanaId"] = v.Key, ["vote"] = v.Value })),
+				},
+			});
+			Route("vote/vote", q =>
+			{
+				var mine = new Dictionary<int, int>();
+				foreach (JsonNode entry in q["data"]["jsonUserVotes"].AsArray())
+				{
+					JsonNode vote = JsonNode.Parse((string)entry);
+					int arcana = (int)vote["arcanaId"], count = (int)vote["vote"];
+					votes[arcana] = votes.GetValueOrDefault(arcana) + count;
+					mine[arcana] = mine.GetValueOrDefault(arcana) + count;
+					self_votes_ += count;
+				}
+				return new JsonObject
+				{
+					["voteResponse"] = new JsonObject
+					{
+						["specialBonusFlag"] = false,
+						["voteSpRewardBonus"] = new JsonObject { ["presentList"] = new JsonArray(Present(2, 1, 1, "vote ticket")) },
+						["votesTotal"] = Listed(votes.Select(v => (JsonNode)new JsonObject
+						{
+							["arcanaId"] = v.Key, ["voteTotal"] = v.Value, ["thisUserVote"] = mine.GetValueOrDefault(v.Key),
+						})),
+						["rewardsByVoteTotal"] = VoteRewards(),
+					},
+				};
+			});
+			Route("vote/getReward", q =>
+			{
+				int reward = (int)q["data"]["rewardId"];
+				bool given = reward >= 1 && reward <= vote_reward_steps_.Length && self_votes_ >= vote_reward_steps_[reward - 1] && vote_rewards_got_.Add(reward);
+				return new JsonObject { ["presentList"] = given ? new JsonArray(Present(3, reward, 1, "arcana")) : new JsonArray() };
+			});
+			Route("common/eventSpecialBonus", q => new JsonObject { ["presentList"] = new JsonArray(Present(1, 0, 100, "gold")) });
+		}
+
+		/// <summary>Chapter 1 with its parts: read (2), open (1: the first, the next after a read one, and the
+		/// introductions) or locked (0).</summary>
+		JsonObject Chapter()
+		{
+			var storys = new JsonArray();
+			for (int i = 0; i < story_parts_.Length; i++)
+			{
+				int id = story_parts_[i];
+				bool open = id > 10 || i == 0 || read_parts.Contains(story_parts_[i - 1]);
+				storys.Add(new JsonObject
+				{
+					["id"] = id, ["status"] = read_parts.Contains(id) ? 2 : open ? 1 : 0, ["battleFlag"] = 0, ["arcanaId"] = 0,
+					["tutorialFlag"] = 0, ["introductionFlag"] = id > 10 ? 1 : 0, ["eventFlag"] = 0,
+					["openCharacter"] = open_character_.GetValueOrDefault(id, ""), ["dataUrl"] = "", ["storyId"] = id,
+				});
+			}
+			return new JsonObject
+			{
+				["id"] = 1, ["chapterDisp"] = 1, ["chapterTitle"] = "Chapter 1", ["rewardType"] = 1, ["rewardId"] = 0,
+				["rewardQuantity"] = 100, ["rewardName"] = "gold", ["storys"] = storys,
+			};
+		}
+
+		JsonArray VoteRewards()
+		{
+			var list = new JsonArray();
+			for (int i = 0; i < vote_reward_steps_.Length; i++)
+				list.Add(new JsonObject
+				{
+					["achievedVoteNumber"] = vote_reward_steps_[i],
+					["arcanaList"] = new JsonArray(new JsonObject { ["id"] = i + 1, ["arcanaId"] = i + 1, ["number"] = 1 }),
+				});
+			return list;
+		}
+
+		static JsonObject Present(int type, int id, int quantity, string name)
+		{
+			return new JsonObject { ["rewardType"] = type, ["rewardId"] = id, ["rewardQuantity"] = quantity, ["rewardName"] = name };
+		}
+
+		static JsonArray Listed(IEnumerable<JsonNode> items) { return new JsonArray(items.ToArray()); }
+	}
+}

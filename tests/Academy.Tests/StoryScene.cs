@@ -1,0 +1,136 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Academy.Story;
+using UnityEngine;
+
+namespace Academy.Tests {
+	/// <summary>The Story group's scene objects, built as Unity's scene loading would (the scenes are engine assets):
+	/// the host's helpers fill the serialised fields the scene leaves to its prefabs.</summary>
+	static class StoryScene {
+		static readonly Type host_ = typeof(Host);
+
+		public static GameObject Blank(string name, Transform parent, params Type[] components) {
+			return (GameObject)Call("Blank", name, parent, components);
+		}
+
+		public static void Set(object target, string field, object value) { Call("Set", target, field, value); }
+
+		/// <summary>Fills every component of the scene, those added beside others (RequireComponent) included; then
+		/// the values the code relies on that a blank object lacks.</summary>
+		public static void FillScene(Transform scene) {
+			var filled = new HashSet<Component>();
+			for (int pass = 0; pass < 3; pass++)
+				foreach (Component c in scene.GetComponentsInChildren<Component>(true))
+					if (c is MonoBehaviour && filled.Add(c)) Fill(c, c.transform, scene);
+			foreach (Component c in scene.GetComponentsInChildren<Component>(true)) {
+				if (c is Academy.Common.LoadingAnimation) Set(c, "info_wards_", new[] { "" });
+			}
+		}
+
+		/// <summary>As the host's Fill, for a whole scene: an empty reference to one of the game's own components that
+		/// the scene already holds (a manager, a controller) points at it, as scene references do; other empty
+		/// references get a blank child of their own, filled in turn.</summary>
+		public static void Fill(object target, Transform parent, Transform scene, int depth = 0, int nest = 0) {
+			for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
+					Type ft = f.FieldType;
+					if (!(bool)Call("Serialized", ft)) continue;
+					object v = f.GetValue(target);
+					bool plain = (bool)Call("Plain", ft);
+					if (v != null && !(v is UnityEngine.Object) && plain && nest < 5) Fill(v, parent, scene, depth, nest + 1);
+					if (v is UnityEngine.Object o ? o != null : v != null) continue;
+					if (ft == typeof(string)) f.SetValue(target, "");
+					else if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+					else if (ft.IsGenericType) f.SetValue(target, Activator.CreateInstance(ft));
+					else if (depth >= 8) continue;
+					else if (ft == typeof(GameObject) || ft == typeof(Transform)) {
+						GameObject child = Blank(f.Name.Trim('_'), parent);
+						f.SetValue(target, ft == typeof(GameObject) ? child : child.transform);
+					}
+					else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft != typeof(Component) && ft != typeof(Behaviour) && ft != typeof(MonoBehaviour)) {
+						Component shared = Shared(ft, scene);
+						if (shared != null) { f.SetValue(target, shared); continue; }
+						GameObject child = Blank(f.Name.Trim('_'), parent);
+						if (typeof(Academy.UI.ButtonTemplate).IsAssignableFrom(ft)) child.AddComponent<BoxCollider>();
+						Component c = child.AddComponent(ft);
+						foreach (var with in companions_) if (with.Key.IsAssignableFrom(ft)) child.AddComponent(with.Value);
+						f.SetValue(target, c);
+						Fill(c, child.transform, scene, depth + 1);
+						Call("Wire", c);
+					}
+					else if (plain && nest < 5 && ft.GetConstructor(Type.EmptyTypes) != null) {
+						object n = Activator.CreateInstance(ft);
+						f.SetValue(target, n);
+						Fill(n, parent, scene, depth, nest + 1);
+					}
+				}
+		}
+
+		/// <summary>Components the scene's prefabs carry beside another that the code reaches for with GetComponent.</summary>
+		static readonly Dictionary<Type, Type> companions_ = new Dictionary<Type, Type> {
+			[typeof(UIScrollView)] = typeof(UIPanel),
+			[typeof(Academy.CustomShader.MonoToneEffect)] = typeof(Camera),
+			[typeof(Academy.Story.StoryButtonTemplate)] = typeof(StoryObjectBase),
+		};
+
+		/// <summary>The scene's one component of a game type that is not a widget or button.</summary>
+		static Component Shared(Type t, Transform scene) {
+			if (t.Assembly != typeof(GameSystem).Assembly || t == typeof(Academy.UI.ButtonTemplate) || t == typeof(Academy.UI.DecisionButton)
+				|| t == typeof(Academy.Story.StoryButtonTemplate)) return null;
+			foreach (Component c in scene.GetComponentsInChildren<Component>(true))
+				if (t.IsInstanceOfType(c)) return c;
+			return null;
+		}
+
+		static object Call(string name, params object[] args) {
+			return host_.GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
+		}
+
+		/// <summary>A scene: the UI root with its anchors, the scene's objects, and the GameSystemInitializer that
+		/// hands the controller to GameSystem; woken initializer first.</summary>
+		public static void Build(Func<Transform, Academy.Common.SceneControllerBase> objects) {
+			GameObject ui_root = Blank("UI Root", null);
+			Blank("headerAnchor", ui_root.transform);
+			Blank("footerAnchor", ui_root.transform);
+			Blank("centerAnchor", ui_root.transform);
+			Academy.Common.SceneControllerBase controller = objects(ui_root.transform);
+			GameObject initializer = Blank("GameSystemInitializer", null, typeof(GameSystemInitializer));
+			Set(initializer.GetComponent<GameSystemInitializer>(), "ui_root_", ui_root.transform);
+			Set(initializer.GetComponent<GameSystemInitializer>(), "scene_controller_", controller);
+			initializer.SetActive(true);
+			ui_root.SetActive(true);
+		}
+
+		/// <summary>The Story scene: StoryController with its StoryManager and AdvLuaController.</summary>
+		public static void BuildStory() {
+			Build(root => {
+				GameObject story = Blank("Story", root, typeof(StoryController));
+				GameObject manager = Blank("StoryManager", story.transform, typeof(StoryManager));
+				GameObject lua = Blank("AdvLuaController", story.transform, typeof(AdvLuaController));
+				var controller = story.GetComponent<StoryController>();
+				var adv = lua.GetComponent<AdvLuaController>();
+				Set(controller, "manager_", manager.GetComponent<StoryManager>());
+				Set(controller, "lua_controller_", adv);
+				FillScene(root);
+				return controller;
+			});
+		}
+
+		/// <summary>The smallest lib/root and Adv/_adv_root the story state loads (downloaded game data, not in the
+		/// tree): the constructors the C# side calls when it pushes vectors.</summary>
+		public static void WriteLuaRoot(string persistent_path) {
+			string root = Path.Combine(persistent_path, "LuaRoot");
+			Directory.CreateDirectory(Path.Combine(root, "lib"));
+			Directory.CreateDirectory(Path.Combine(root, "Adv"));
+			File.WriteAllText(Path.Combine(root, "lib", "root.bin"),
+				"Vector2 = { New = function(x, y) return { x = x, y = y } end }\n" +
+				"Vector3 = { New = function(x, y, z) return { x = x, y = y, z = z } end }\n" +
+				"Vector4 = { New = function(x, y, z, w) return { x = x, y = y, z = z, w = w } end }\n" +
+				"Quaternion = { New = function(x, y, z, w) return { x = x, y = y, z = z, w = w } end }\n");
+			File.WriteAllText(Path.Combine(root, "Adv", "_adv_root.bin"), "Adv = CSharp.AdvLuaController\n");
+		}
+	}
+}
