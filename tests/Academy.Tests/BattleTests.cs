@@ -152,6 +152,49 @@ namespace Academy.Tests {
 		}
 
 		[Fact]
+		public void TheServersStacksBecomeTheTurnsTheBattlePlays() {
+			// A major battle's rv2 (deck/decide, battle/end), read as APIBase reads it: a party attack with a
+			// critical hit, a classmate attack, a rolled-back turn, and a turn with no actions.
+			string rv2 = @"{""all_stack"":[
+				{""action_stack"":[
+					{""id"":1,""receive_skill_type"":[{""type"":25,""turn"":2}],""is_rollback"":0,""skills"":[{""id"":1,""use_special_skill"":1,""actions"":[{""skill_id"":36,""reactions"":[
+						{""id"":9,""fix_damage"":40,""buff_only_hit"":0,""avoid"":0,""critical"":1,""r_receive_skills"":[{""type"":19,""turn"":3}]}]}]}]},
+					{""id"":6,""receive_skill_type"":[ ],""skills"":[{""id"":6,""actions"":[{""skill_id"":99,""reactions"":[
+						{""id"":4,""fix_damage"":15,""buff_only_hit"":0,""r_receive_skills"":[ ]}]}]}]}],
+				 ""end_stack"":[{""id"":7,""end_skill_point"":5,""poison_damage"":2,""poison_type"":3}],
+				 ""param_stack"":[{""battle_id"":1,""current_hp"":30,""max_hp_"":50,""current_skill_point_"":20,""t_receive_skills"":[{""type"":25,""turn"":1}]},{""battle_id"":5,""current_hp"":1}]},
+				{""action_stack"":[{""id"":4,""receive_skill_type"":[ ],""is_rollback"":1,""skills"":[ ]}]},
+				{""end_stack"":[ ]}]}";
+			var server = LitJson.JsonMapper.ToObject<API.BattleResponseV2>(rv2);
+			Boot();
+			AppGameData.temporary.arcana_battle_container = new ArcanaBattleContainer { battle_environment = new ArcanaBattleContainer.BattleEnvironment() };
+			var stacks = new APIresponseToStack().ToStack(server);
+
+			Assert.Equal(2, stacks.Count);
+			BattleTurnActionStack party = stacks[0].action_stack[0];
+			Assert.Equal(new[] { (int)Skill.SkillType.PowUp }, party.receive_skill_type);
+			BattleReactionStack hit = party.skills[0].actions[0].reactions[0];
+			Assert.Equal(4, hit.id);
+			Assert.True(hit.is_critical);
+			Assert.Equal((int)BattleSkillType.SPECIAL, party.skills[0].actions[0].skill_num);
+			Assert.Equal(new[] { (int)Skill.SkillType.PowDown }, hit.receive_skill_type);
+
+			// The classmate's attack: its skill is the classmate skill, its hits count as buff hits, and its
+			// damage waits for SetClassmateAttack, which hands it on once.
+			BattleTurnActionStack classmate = stacks[0].action_stack[1];
+			Assert.Equal(BattleConst.ClassmateSkillId, classmate.skills[0].actions[0].skill_id);
+			Assert.True(classmate.skills[0].actions[0].reactions[0].buff_only_hit);
+			Assert.Equal(15, new APIresponseToStack().SetClassmateAttack().skills[0].actions[0].reactions[0].fix_damage);
+			Assert.Equal(0, AppGameData.temporary.arcana_battle_container.battle_environment.classmate_damage);
+
+			Assert.Equal(4, stacks[0].end_stack[0].id);
+			ArcanaObject.Parameter param = Assert.Single(stacks[0].param_stack);
+			Assert.Equal(20, param.temp_skill_point_);
+			Assert.False(stacks[0].is_rollback);
+			Assert.True(stacks[1].is_rollback);
+		}
+
+		[Fact]
 		public void SimulationPlaysTheTurnsWithTheLuaRulesUntilTheEnemyFalls() {
 			Boot();
 			ArcanaBattleController controller = BattleScene.Controller();
