@@ -1,7 +1,8 @@
 // Stand-in for the game server's title and login endpoints (part of the game-server stand-in, see Server.cs):
 // the token and native-session handshake, the resource list of master/getData with the CDN files it names
 // (the small master-data tables the loading scene reads, encrypted with each file's own key as the client reads
-// them), the account takeover, login, new-user creation, push-id registration, options, tutorials and story info.
+// them), the account takeover, login, new-user creation, push-id registration and tutorials (options and story
+// info are answered by RoutesShop and RoutesStory).
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
@@ -85,12 +86,9 @@ namespace GameServer
 			public string name = "", birthday = "";
 			public int sex, hair_id, face_id;
 			public string friend_id;
-			public int big_arcana_push, open_answer_push;
 			public string ncmb_id;
 			/// <summary>Tutorial ids finished (tutorial/finish).</summary>
 			public List<int> tutorials = new List<int>();
-			/// <summary>Stories read to the end, as (chapter, story).</summary>
-			public HashSet<(int, int)> stories_read = new HashSet<(int, int)>();
 		}
 
 		/// <summary>Accounts by UUID (the device's install id), and by user id.</summary>
@@ -190,11 +188,6 @@ namespace GameServer
 				if (p != null) p.ncmb_id = (string)q["data"]?["ncmbId"];
 				return new JsonObject();
 			});
-			Route("common/optionLoad", q =>
-			{
-				Player p = PlayerOf(q) ?? new Player();
-				return new JsonObject { ["optionLoad"] = new JsonObject { ["bigArcanaPushNoticeFlag"] = p.big_arcana_push, ["openAnswerPushNoticeFlag"] = p.open_answer_push } };
-			});
 			Route("tutorial/finished", q => new JsonObject { ["tutorialIdAry"] = List((PlayerOf(q) ?? new Player()).tutorials) });
 			Route("tutorial/finish", q =>
 			{
@@ -205,7 +198,6 @@ namespace GameServer
 				p.tutorials.Add(id);
 				return new JsonObject();
 			});
-			Route("story/info", q => StoryInfo(PlayerOf(q) ?? new Player()));
 		}
 
 		/// <summary>A JSON list of ints.</summary>
@@ -214,20 +206,6 @@ namespace GameServer
 			var a = new JsonArray();
 			foreach (int id in ids) a.Add(id);
 			return a;
-		}
-
-		/// <summary>The story chapters: chapter 1 (shown as 1) holds the first tutorial story, status 2 once read,
-		/// else 1 (open).</summary>
-		static JsonObject StoryInfo(Player p)
-		{
-			var storys = new JsonArray();
-			for (int id = 1; id <= 2; id++)
-				storys.Add(new JsonObject
-				{
-					["id"] = id, ["status"] = p.stories_read.Contains((1, id)) ? 2 : 1, ["battleFlag"] = 0, ["arcanaId"] = 0,
-					["tutorialFlag"] = id == 1 ? 1 : 0, ["introductionFlag"] = 0, ["eventFlag"] = 0, ["openCharacter"] = "", ["dataUrl"] = "", ["storyId"] = id,
-				});
-			return new JsonObject { ["chapters"] = new JsonArray(new JsonObject { ["id"] = 1, ["chapterDisp"] = 1, ["chapterTitle"] = "1", ["storys"] = storys }) };
 		}
 
 		/// <summary>What login/user and user/create answer (LoginUserData): the account, items 1 and 2 (print and

@@ -42,7 +42,7 @@ namespace Academy.Tests {
 			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
 				GameServer.Server.Player player = server.CreatePlayer(GameConfig.UUID);
 				player.name = "Sara";
-				player.stories_read.Add((1, 1));
+				server.read_parts.Add(1);
 				GameConfig.SetUserID(player.user_id.ToString());
 				GameConfig.SaveGameData();
 
