@@ -51,6 +51,20 @@ namespace Academy.Tests {
 				throw new InvalidOperationException("the Loading scene did not load");
 		}
 
+		/// <summary>The launcher prefab's scene buttons (one per Launcher.LauncherScene, each with its badge), wired
+		/// as the launcher's Awake wires its list.</summary>
+		public static void LauncherButtons() {
+			var names = new List<string>();
+			for (int i = 0; i < (int)Launcher.Launcher.LauncherScene.MaxSize; i++) {
+				names.Add("launcher_" + ((Launcher.Launcher.LauncherScene)i).ToString().ToLower());
+				GameObject button = Blank(names[i], GameSystem.launcher.transform, typeof(UISprite), typeof(BoxCollider), typeof(Launcher.LauncherButton));
+				Fill(Blank("badge", button.transform, typeof(BadgeNum)).GetComponent<BadgeNum>(), button.transform);
+				GameSystem.launcher.button_list.Add(button.GetComponent<Launcher.LauncherButton>());
+			}
+			GameSystem.launcher.SetButtonList(names);
+			Engine.Step();
+		}
+
 		/// <summary>Clicks the button a component holds in a serialised field, once no fade holds the buttons.</summary>
 		public static void Click(Component owner, string field) {
 			Engine.RunUntil(() => !GameSystem.fade_controller.IsFade(), Host.WaitFrames);
@@ -62,12 +76,15 @@ namespace Academy.Tests {
 		public static void Register() {
 			Engine.RegisterScene(SceneName.Title.ToString(), () => Build("Title", typeof(Title.TitleController), typeof(Title.TitleState), typeof(DownloadManager)));
 			Engine.RegisterScene(SceneName.Loading.ToString(), () => Build("Loading", typeof(Loading.LoadingController), typeof(Loading.LoadingState)));
+			// The home scene's own objects belong to the room group; here it is the scene that shows the launcher.
+			Engine.RegisterScene(SceneName.MyRoom.ToString(), () => Build("MyRoom", true, typeof(SceneControllerBase)));
 			Engine.RegisterScene(SceneName.CharacterMakeing.ToString(), () => Build("CharacterMakeing", typeof(CharacterMakeing.CharacterMakeingController), typeof(CharacterMakeing.CharacterMakeingState)));
 		}
 
 		/// <summary>A scene: the UI root, one object holding the controller (first type) and the rest, and the
 		/// initializer pointing at the controller.</summary>
-		static void Build(string name, params Type[] components) {
+		static void Build(string name, params Type[] components) { Build(name, false, components); }
+		static void Build(string name, bool use_launcher, params Type[] components) {
 			GameObject ui_root = Blank("UI Root", null, typeof(UIPanel));
 			Blank("headerAnchor", ui_root.transform);
 			Blank("footerAnchor", ui_root.transform);
@@ -81,6 +98,7 @@ namespace Academy.Tests {
 			foreach (Common.MoveCurveAnimation m in ui_root.GetComponentsInChildren<Common.MoveCurveAnimation>(true)) Curve(m);
 			GameObject initializer = Blank("GameSystemInitializer", null, typeof(GameSystemInitializer));
 			set_.Invoke(null, new object[] { initializer.GetComponent<GameSystemInitializer>(), "ui_root_", ui_root.transform });
+			set_.Invoke(null, new object[] { initializer.GetComponent<GameSystemInitializer>(), "use_launcher_", use_launcher });
 			set_.Invoke(null, new object[] { initializer.GetComponent<GameSystemInitializer>(), "scene_controller_", scene.GetComponent(components[0]) });
 			ui_root.SetActive(true);
 			initializer.SetActive(true);

@@ -87,5 +87,35 @@ namespace Academy.Tests {
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
+	
+		/// <summary>Boots, logs in a player who has read the first tutorial, and waits at home with the launcher's
+		/// buttons taking taps (as the home scene lets them once it is ready).</summary>
+		static GameServer.Server.Player Home(GameServer.Server server) {
+			GameServer.Server.Player player = server.CreatePlayer(GameConfig.UUID);
+			server.read_parts.Add(1);
+			GameConfig.SetUserID(player.user_id.ToString());
+			GameConfig.SaveGameData();
+			TitleScene.StartToLoading();
+			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom" && GameSystem.launcher.isActiveAndEnabled && !GameSystem.fade_controller.IsFade(), Host.WaitFrames));
+			TitleScene.LauncherButtons();
+			GameSystem.launcher.ActiveButton();
+			return player;
+		}
+
+		/// <summary>Job 5: the launcher's summon button offers its tutorial once; declining records it as finished and
+		/// goes to the summon scene, and the next tap goes straight there.</summary>
+		[Fact]
+		public void DecliningALaunchersTutorialFinishesItAndOpensTheScene() {
+			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
+				GameServer.Server.Player player = Home(server);
+				Assert.True(GameSystem.tutorial_contrller.IsTutorial(Tutorial.TutorialContrller.TutorialSequence.kSummon));
+				Assert.True(Host.Tap("launcher_gacha"));
+				TitleScene.Click(UnityEngine.Object.FindObjectOfType<Popup.Popup>(), "cancel_button_");
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Gacha", Host.WaitFrames));
+				Assert.Equal(new[] { (int)Tutorial.TutorialContrller.TutorialSequence.kSummon }, player.tutorials);
+				Assert.False(GameSystem.tutorial_contrller.IsTutorial(Tutorial.TutorialContrller.TutorialSequence.kSummon));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
 	}
 }
