@@ -74,7 +74,12 @@ namespace Academy.Tests {
 		}
 
 		public static void Register() {
-			Engine.RegisterScene(SceneName.Title.ToString(), () => Build("Title", typeof(Title.TitleController), typeof(Title.TitleState), typeof(DownloadManager)));
+			Engine.RegisterScene(SceneName.Title.ToString(), () =>
+			{
+				// The download queue keeps itself across scenes (DontDestroyOnLoad), so it sits on its own object.
+				Blank("DownloadManager", null, typeof(DownloadManager)).SetActive(true);
+				Build("Title", typeof(Title.TitleController), typeof(Title.TitleState));
+			});
 			Engine.RegisterScene(SceneName.Loading.ToString(), () => Build("Loading", typeof(Loading.LoadingController), typeof(Loading.LoadingState)));
 			// The home scene's own objects belong to the room group; here it is the scene that shows the launcher.
 			Engine.RegisterScene(SceneName.MyRoom.ToString(), () => Build("MyRoom", true, typeof(SceneControllerBase)));
@@ -125,6 +130,7 @@ namespace Academy.Tests {
 						GameObject popup = Blank(f.Name.Trim('_'), parent, typeof(Title.TitlePopUp));
 						Fill(popup.GetComponent<Title.TitlePopUp>(), popup.transform);
 						f.SetValue(c, popup.GetComponent<Title.TitlePopUp>());
+						popup.SetActive(false);	// shown by its SetData
 					}
 				}
 			fill_.Invoke(null, new object[] { c, parent, 0, 0 });

@@ -88,6 +88,62 @@ namespace Academy.Tests {
 			}
 		}
 	
+		/// <summary>Job 2, data clear: from the title's data menu, the repair deletes the downloaded resources and
+		/// their list, and the next start downloads them all again.</summary>
+		[Fact]
+		public void DataClearDeletesTheResourcesAndTheNextStartDownloadsThemAgain() {
+			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
+				TitleScene.StartToLoading();
+				GameSystem.scene_manager.NextScene((int)Common.SceneName.Title);
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Title" && Title()?.mainState is TitleState.MainState && !GameSystem.fade_controller.IsFade(), Host.WaitFrames));
+				Assert.True(Host.Tap("inheriting_button"));
+				Assert.IsType<TitleState.DataState>(Title().mainState);
+				Assert.True(Host.Tap("gamedata_clear_button"));
+				TitleScene.Click(UnityEngine.Object.FindObjectOfType<Popup.Popup>(), "ok_button_");
+				Assert.IsType<TitleState.MainState>(Title().mainState);
+				Assert.False(File.Exists(Path.Combine(folder_.path, "ArcanaData")));
+				Assert.False(File.Exists(Path.Combine(folder_.path, "resource_list")));
+				Assert.Equal(0, GameConfig.game_config_data.resVer);
+
+				int downloads = server.requests.FindAll(r => r == "cdn/ArcanaData").Count;
+				TitleScene.StartToLoading();
+				Assert.Equal(downloads + 1, server.requests.FindAll(r => r == "cdn/ArcanaData").Count);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>Job 2, data transfer: after two confirmations the game data is made anew, the restore page opens
+		/// and, once closed, /user/takeover gives the account the page linked; the next start logs into it.</summary>
+		[Fact]
+		public void DataTransferTakesOverTheLinkedAccount() {
+			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
+				GameServer.Server.Player player = server.CreatePlayer("another-device");
+				player.name = "Sara";
+				server.read_parts.Add(1);
+				server.takeover_user_id = player.user_id;
+				string uuid = GameConfig.UUID;
+
+				Assert.True(Host.Tap("inheriting_button"));
+				Assert.True(Host.Tap("backup_data_load_button"));
+				TitleScene.Click(UnityEngine.Object.FindObjectOfType<Popup.Popup>(), "ok_button_");
+				TitlePopUp warning = null;
+				Assert.True(Engine.RunUntil(() => (warning = UnityEngine.Object.FindObjectOfType<TitlePopUp>()) != null, Host.WaitFrames));
+				TitleScene.Click(warning, "ok_button_");
+				WebViewController web = null;
+				Assert.True(Engine.RunUntil(() => (web = UnityEngine.Object.FindObjectOfType<WebViewController>()) != null, Host.WaitFrames));
+				Assert.IsType<TitleState.InheritingState>(Title().mainState);
+				TitleScene.Click(web, "close");
+				Assert.True(Engine.RunUntil(() => Title().mainState is TitleState.MainState, Host.WaitFrames));
+				Assert.NotEqual(uuid, GameConfig.UUID);
+				Assert.Equal(player.user_id.ToString(), GameConfig.UserID);
+
+				TitleScene.StartToLoading();
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", Host.WaitFrames));
+				Assert.Equal("Sara", GameSystem.user.parameter.user_name);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
 		/// <summary>Boots, logs in a player who has read the first tutorial, and waits at home with the launcher's
 		/// buttons taking taps (as the home scene lets them once it is ready).</summary>
 		static GameServer.Server.Player Home(GameServer.Server server) {
