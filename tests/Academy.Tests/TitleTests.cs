@@ -13,8 +13,11 @@ namespace Academy.Tests {
 
 		public void Dispose() {
 			Engine.Reset();
-			// The addresses login/getUrl gave point at this test's server: back to those the code starts with.
+			// The addresses login/getUrl gave and the sessions the sign-in gave belong to this test's server: back to
+			// what the code starts with.
 			GameConfig.SetConnectServer(string.Empty, string.Empty, 1);
+			GameConfig.SessionID = null;
+			GameConfig.NativeSessionId = null;
 			folder_.Dispose();
 		}
 
@@ -37,26 +40,47 @@ namespace Academy.Tests {
 			}
 		}
 	
-		[Fact]
-		public void LoadingReadsTheMasterDataLogsInAndGoesHome() {
+		/// <summary>Job 3: Loading reads the master data, logs in (login/user, options, finished tutorials, story
+		/// info) and goes home once the first tutorial story is read, else to that story.</summary>
+		[Theory]
+		[InlineData(true, "MyRoom")]
+		[InlineData(false, "Story")]
+		public void LoadingReadsTheMasterDataAndLogsIn(bool first_tutorial_read, string next_scene) {
 			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
 				GameServer.Server.Player player = server.CreatePlayer(GameConfig.UUID);
 				player.name = "Sara";
-				server.read_parts.Add(1);
+				if (first_tutorial_read) server.read_parts.Add(1);
 				GameConfig.SetUserID(player.user_id.ToString());
 				GameConfig.SaveGameData();
 
 				TitleScene.StartToLoading();
-				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", Host.WaitFrames));
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == next_scene, Host.WaitFrames));
 				Assert.True(GameSystem.instance.is_login);
 				Assert.Equal("Sara", GameSystem.user.parameter.user_name);
 				Assert.Equal(12, AppGameData.temporary.user_data_table[1].max_pp);
 				Assert.Equal(new[] { "login/user", "common/optionLoad", "tutorial/finished", "story/info" },
 					server.requests.FindAll(r => r is "login/user" or "common/optionLoad" or "tutorial/finished" or "story/info"));
+				if (!first_tutorial_read) Assert.True(Story.StoryManager.is_prologue);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
-	
+
+		/// <summary>Job 3: a user id the server does not know (login/user answers 20007) starts new-user creation:
+		/// the tutorial story, with no login.</summary>
+		[Fact]
+		public void LoginOfAnUnknownAccountStartsNewUserCreation() {
+			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
+				GameConfig.SetUserID("999");
+				GameConfig.SaveGameData();
+				TitleScene.StartToLoading();
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Story", Host.WaitFrames));
+				Assert.Contains("login/user", server.requests);
+				Assert.DoesNotContain("common/optionLoad", server.requests);
+				Assert.False(GameSystem.instance.is_login);
+				Assert.True(Story.StoryManager.is_prologue);
+			}
+		}
+
 		/// <summary>Job 4: a new device (no user id) goes from Loading to the tutorial story; the character-making
 		/// scene starts on the teacher's question and, once the made character is confirmed (its end popup enters
 		/// FadeOutState), signs in again and creates the account, loads the options, registers the push id and starts
@@ -156,6 +180,25 @@ namespace Academy.Tests {
 			TitleScene.LauncherButtons();
 			GameSystem.launcher.ActiveButton();
 			return player;
+		}
+
+		/// <summary>Job 5: accepting a launcher's tutorial plays its tutorial story, which returns to the scene
+		/// asked for.</summary>
+		[Fact]
+		public void AcceptingALaunchersTutorialPlaysItsStory() {
+			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
+				GameServer.Server.Player player = Home(server);
+				Assert.True(Host.Tap("launcher_shop"));
+				TitleScene.Click(UnityEngine.Object.FindObjectOfType<Popup.Popup>(), "ok_button_");
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Story", Host.WaitFrames));
+				Assert.Equal((0, (int)Tutorial.TutorialContrller.TutorialSequence.kShop), (Story.StoryManager.chapter_number, Story.StoryManager.part_number));
+				Assert.True(Story.StoryManager.is_tutorial_book);
+				Assert.Equal((int)Common.SceneName.Shop, Story.StoryManager.return_complete);
+				Assert.Equal(Tutorial.TutorialContrller.TutorialSequence.kShop, GameSystem.tutorial_contrller.previous_sequence);
+				Assert.Empty(player.tutorials);
+				// The story scene's end (not built here) would set the return scenes back to none.
+				Story.StoryManager.SetReturnScene((Common.SceneName)(-1), (Common.SceneName)(-1));
+			}
 		}
 
 		/// <summary>Job 5: the launcher's summon button offers its tutorial once; declining records it as finished and
