@@ -45,7 +45,6 @@ namespace GameServer
 
 		public readonly List<Prophecy> prophecies = new List<Prophecy>();
 		readonly Dictionary<string, ProphecyUser> prophecy_users_ = new Dictionary<string, ProphecyUser>();
-		int prophecy_option_big_arcana_ = 1, prophecy_option_open_answer_ = 1;
 
 		public ProphecyUser ProphecyUserOf(string session_id)
 		{
@@ -270,12 +269,6 @@ namespace GameServer
 				return new JsonObject { ["summaryTime"] = now.ToString("yyyy/MM/dd HH:mm"), ["ranks"] = list };
 			});
 
-			Route("common/optionSave", q =>
-			{
-				prophecy_option_big_arcana_ = DataInt(q, "bigArcanaPushNoticeFlag");
-				prophecy_option_open_answer_ = DataInt(q, "openAnswerPushNoticeFlag");
-				return new JsonObject();
-			});
 		}
 
 		/// <summary>The hit ranking: the user among a few classmates, by hit rate then hits; rank 1 first.</summary>

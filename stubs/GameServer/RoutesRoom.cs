@@ -108,19 +108,6 @@ namespace GameServer
 				Array.Clear(room_print_);
 				return new JsonObject { ["amethyst"] = 0, ["freeAmethyst"] = room_amethyst_, ["print_info"] = Prints() };
 			});
-			Route("user/updateInfo", q => new JsonObject
-			{
-				["today_fortune"] = new JsonObject
-				{
-					["id"] = 2 * 17 + 0 + 1, ["number"] = "XVII", ["arcanaName"] = "星", ["position"] = 0, ["keyword"] = "希望",
-					["detail"] = "希望が見える日", ["rewardRank"] = 7, ["poComment"] = "いい日になりそう",
-				},
-				["user_info"] = new JsonObject
-				{
-					["level"] = 1, ["pp"] = 12, ["maxPp"] = 12, ["amethyst"] = room_amethyst_, ["gold"] = room_gold_,
-					["ppRecoveryTime"] = 0, ["onePpRecoveryTime"] = 300, ["ppRecovery"] = 0, ["ppRecoveryRate"] = "1.05",
-				},
-			});
 		}
 
 		static string Today(int days) { return DateTime.Today.AddDays(days).ToString("yyyy-MM-dd"); }

@@ -68,7 +68,6 @@ namespace GameServer
 
 		ShopUser ShopUserOf(JsonObject q) { return ShopUserOf((string)q["sessionId"]); }
 
-		static JsonObject Data(JsonObject q) { return q["data"] as JsonObject ?? new JsonObject(); }
 		static int Int(JsonObject data, string key) { return data[key] == null ? 0 : (int)data[key].AsValue().GetValue<long>(); }
 		static JsonArray List(IEnumerable<JsonNode> items) { return new JsonArray(items.ToArray()); }
 
@@ -305,6 +304,13 @@ namespace GameServer
 			{
 				ShopUser user = ShopUserOf(q);
 				return new JsonObject { ["optionLoad"] = new JsonObject { ["bigArcanaPushNoticeFlag"] = user.big_arcana_push, ["openAnswerPushNoticeFlag"] = user.open_answer_push } };
+			});
+			Route("common/optionSave", q =>
+			{
+				ShopUser user = ShopUserOf(q);
+				user.big_arcana_push = Int(Data(q), "bigArcanaPushNoticeFlag");
+				user.open_answer_push = Int(Data(q), "openAnswerPushNoticeFlag");
+				return new JsonObject();
 			});
 			Route("bridge/peopleGet", q =>
 			{

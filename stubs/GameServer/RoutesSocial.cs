@@ -63,7 +63,6 @@ namespace GameServer
 			}
 		}
 
-		static JsonObject Data(JsonObject q) { return q["data"] as JsonObject ?? new JsonObject(); }
 		static JsonObject Error(int code) { return new JsonObject { ["code"] = code, ["error"] = new JsonObject { ["code"] = code, ["messages"] = new JsonArray() } }; }
 
 		SocialPlayer Classmate(string friend_id) { return classmates.Find(p => p.friend_id == friend_id); }
@@ -223,14 +222,6 @@ namespace GameServer
 				return new JsonObject();
 			});
 
-			// Every social scene's print check asks for today's print; a plain day with no challenge, unless the daily
-			// print's own routes answer it.
-			if (!routes_.ContainsKey("story/todayPrint"))
-				Route("story/todayPrint", q => new JsonObject
-				{
-					["date"] = DateTime.UtcNow.ToString("yyyy-MM-dd"), ["print"] = new JsonArray(),
-					["reward"] = new JsonObject { ["totalAmethyst"] = 0, ["totalGold"] = 0 }, ["story"] = new JsonArray(),
-				});
 
 			// UserUpdateAPI sends {userSex?,userBirthday} or {name,introduction} (its name is a fixed placeholder, so
 			// the name stays as it was); GetUserInfoAPI sends {}. Both response shapes go out together.
@@ -243,8 +234,16 @@ namespace GameServer
 				if (d["introduction"] != null) s.me.introduction = d["introduction"].GetValue<string>();
 				return new JsonObject
 				{
-					["today_fortune"] = new JsonObject { ["id"] = 1, ["number"] = "0", ["arcanaName"] = "", ["position"] = 0, ["keyword"] = "", ["detail"] = "", ["rewardRank"] = 1, ["poComment"] = "" },
-					["user_info"] = new JsonObject { ["name"] = s.me.name, ["sex"] = s.me.sex, ["level"] = s.me.level, ["pp"] = 12, ["maxPp"] = 12, ["ppRecoveryTime"] = 0, ["ppRecovery"] = 0, ["gold"] = 0, ["amethyst"] = 0 },
+					["today_fortune"] = new JsonObject
+					{
+						["id"] = 2 * 17 + 0 + 1, ["number"] = "XVII", ["arcanaName"] = "星", ["position"] = 0, ["keyword"] = "希望",
+						["detail"] = "希望が見える日", ["rewardRank"] = 7, ["poComment"] = "いい日になりそう",
+					},
+					["user_info"] = new JsonObject
+					{
+						["name"] = s.me.name, ["sex"] = s.me.sex, ["level"] = s.me.level, ["pp"] = 12, ["maxPp"] = 12, ["amethyst"] = room_amethyst_,
+						["gold"] = room_gold_, ["ppRecoveryTime"] = 0, ["onePpRecoveryTime"] = 300, ["ppRecovery"] = 0, ["ppRecoveryRate"] = "1.05",
+					},
 				};
 			});
 		}

@@ -24,7 +24,7 @@ namespace GameServer
 
 		void RoutesStory()
 		{
-			Route("story/info", q => new JsonObject { ["chapters"] = new JsonArray(Chapter()) });
+			Route("story/info", q => new JsonObject { ["chapters"] = new JsonArray(Chapter(PlayerOf(q))) });
 			Route("story/readEnd", q =>
 			{
 				int part = (int)q["data"]["story"];
@@ -91,16 +91,19 @@ namespace GameServer
 
 		/// <summary>Chapter 1 with its parts: read (2), open (1: the first, the next after a read one, and the
 		/// introductions) or locked (0).</summary>
-		JsonObject Chapter()
+		/// <summary>A part counts as read once story/readEnd reported it, or when the player's account says so.</summary>
+		bool Read(Player player, int id) { return read_parts.Contains(id) || (player != null && player.stories_read.Contains((1, id))); }
+
+		JsonObject Chapter(Player player)
 		{
 			var storys = new JsonArray();
 			for (int i = 0; i < story_parts_.Length; i++)
 			{
 				int id = story_parts_[i];
-				bool open = id > 10 || i == 0 || read_parts.Contains(story_parts_[i - 1]);
+				bool open = id > 10 || i == 0 || Read(player, story_parts_[i - 1]);
 				storys.Add(new JsonObject
 				{
-					["id"] = id, ["status"] = read_parts.Contains(id) ? 2 : open ? 1 : 0, ["battleFlag"] = 0, ["arcanaId"] = 0,
+					["id"] = id, ["status"] = Read(player, id) ? 2 : open ? 1 : 0, ["battleFlag"] = 0, ["arcanaId"] = 0,
 					["tutorialFlag"] = 0, ["introductionFlag"] = id > 10 ? 1 : 0, ["eventFlag"] = 0,
 					["openCharacter"] = open_character_.GetValueOrDefault(id, ""), ["dataUrl"] = "", ["storyId"] = id,
 				});

@@ -85,7 +85,6 @@ namespace GameServer
 			public string name = "", birthday = "";
 			public int sex, hair_id, face_id;
 			public string friend_id;
-			public int big_arcana_push, open_answer_push;
 			public string ncmb_id;
 			/// <summary>Tutorial ids finished (tutorial/finish).</summary>
 			public List<int> tutorials = new List<int>();
@@ -190,11 +189,6 @@ namespace GameServer
 				if (p != null) p.ncmb_id = (string)q["data"]?["ncmbId"];
 				return new JsonObject();
 			});
-			Route("common/optionLoad", q =>
-			{
-				Player p = PlayerOf(q) ?? new Player();
-				return new JsonObject { ["optionLoad"] = new JsonObject { ["bigArcanaPushNoticeFlag"] = p.big_arcana_push, ["openAnswerPushNoticeFlag"] = p.open_answer_push } };
-			});
 			Route("tutorial/finished", q => new JsonObject { ["tutorialIdAry"] = List((PlayerOf(q) ?? new Player()).tutorials) });
 			Route("tutorial/finish", q =>
 			{
@@ -205,7 +199,6 @@ namespace GameServer
 				p.tutorials.Add(id);
 				return new JsonObject();
 			});
-			Route("story/info", q => StoryInfo(PlayerOf(q) ?? new Player()));
 		}
 
 		/// <summary>A JSON list of ints.</summary>
@@ -214,20 +207,6 @@ namespace GameServer
 			var a = new JsonArray();
 			foreach (int id in ids) a.Add(id);
 			return a;
-		}
-
-		/// <summary>The story chapters: chapter 1 (shown as 1) holds the first tutorial story, status 2 once read,
-		/// else 1 (open).</summary>
-		static JsonObject StoryInfo(Player p)
-		{
-			var storys = new JsonArray();
-			for (int id = 1; id <= 2; id++)
-				storys.Add(new JsonObject
-				{
-					["id"] = id, ["status"] = p.stories_read.Contains((1, id)) ? 2 : 1, ["battleFlag"] = 0, ["arcanaId"] = 0,
-					["tutorialFlag"] = id == 1 ? 1 : 0, ["introductionFlag"] = 0, ["eventFlag"] = 0, ["openCharacter"] = "", ["dataUrl"] = "", ["storyId"] = id,
-				});
-			return new JsonObject { ["chapters"] = new JsonArray(new JsonObject { ["id"] = 1, ["chapterDisp"] = 1, ["chapterTitle"] = "1", ["storys"] = storys }) };
 		}
 
 		/// <summary>What login/user and user/create answer (LoginUserData): the account, items 1 and 2 (print and

@@ -43,6 +43,9 @@ namespace GameServer
 			}
 		}
 
+		/// <summary>The request's decrypted data (an empty object when it sent none).</summary>
+		static JsonObject Data(JsonObject q) { return q["data"] as JsonObject ?? new JsonObject(); }
+
 		/// <summary>An encrypted endpoint: the handler gets the request (its data decrypted) and returns the endpoint's fields.</summary>
 		void Route(string path, Func<JsonObject, JsonObject> handler)
 		{
