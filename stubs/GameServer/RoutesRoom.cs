@@ -1,5 +1,5 @@
-// Stand-in for the game server's my-room endpoints (room info and badges, titles, presents, the daily print,
-// today's fortune and the user update): plain answers in the shapes of the client's response classes, with a
+// Stand-in for the game server's my-room endpoints (room info and badges, titles, presents, the daily print):
+// plain answers in the shapes of the client's response classes, with a
 // little state for the one user of a run (titles, presents, print challenges, amethyst and gold).
 using System;
 using System.Collections.Generic;
@@ -107,19 +107,6 @@ namespace GameServer
 				room_amethyst_ -= 250;
 				Array.Clear(room_print_);
 				return new JsonObject { ["amethyst"] = 0, ["freeAmethyst"] = room_amethyst_, ["print_info"] = Prints() };
-			});
-			Route("user/updateInfo", q => new JsonObject
-			{
-				["today_fortune"] = new JsonObject
-				{
-					["id"] = 2 * 17 + 0 + 1, ["number"] = "XVII", ["arcanaName"] = "星", ["position"] = 0, ["keyword"] = "希望",
-					["detail"] = "希望が見える日", ["rewardRank"] = 7, ["poComment"] = "いい日になりそう",
-				},
-				["user_info"] = new JsonObject
-				{
-					["level"] = 1, ["pp"] = 12, ["maxPp"] = 12, ["amethyst"] = room_amethyst_, ["gold"] = room_gold_,
-					["ppRecoveryTime"] = 0, ["onePpRecoveryTime"] = 300, ["ppRecovery"] = 0, ["ppRecoveryRate"] = "1.05",
-				},
 			});
 		}
 

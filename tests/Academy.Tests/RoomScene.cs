@@ -16,6 +16,7 @@ namespace Academy.Tests {
 			"{\"scene\":\"ItemType\",\"tag\":\"ITEMTYPE_001\",\"text\":\"紫水晶\"}," +
 			"{\"scene\":\"ItemType\",\"tag\":\"ITEMTYPE_002\",\"text\":\"ゴールド\"}," +
 			"{\"scene\":\"Popup\",\"tag\":\"DEGREE_POP_TEXT_01\",\"text\":\"報酬\"}," +
+			"{\"scene\":\"MyRoom\",\"tag\":\"BACK_TITLE_TEXT\",\"text\":\"タイトルへ戻りますか\"}," +
 			"{\"scene\":\"Print\",\"tag\":\"PRINT_DETAIL_TEXT_01\",\"text\":\"物語\"}," +
 			"{\"scene\":\"Print\",\"tag\":\"PRINT_DETAIL_TEXT_02\",\"text\":\"+{0}{1}\"}," +
 			"{\"scene\":\"Print\",\"tag\":\"PRINT_DETAIL_TEXT_03\",\"text\":\"{0}{1}\"}," +
@@ -24,35 +25,88 @@ namespace Academy.Tests {
 			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_04\",\"text\":\"引き直し\"}," +
 			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_05\",\"text\":\"倍\"}]";
 
+		/// <summary>The texture list the loading scene reads: tag and file in the bound resources.</summary>
+		const string Textures = "[{\"tag_name\":\"MYROOM\",\"file_name\":\"myroom.png\"},{\"tag_name\":\"ARCANA_BOOK\",\"file_name\":\"arcana_book.png\"}," +
+			"{\"tag_name\":\"ARCANA_LIST_NUMBER\",\"file_name\":\"arcana_list_number.png\"},{\"tag_name\":\"BATTLE_COMMON\",\"file_name\":\"battle_common.png\"}]";
+
+		/// <summary>The user's master rows the loading scene sets (levels 0 and 1).</summary>
+		const string UserTable = "[{\"level\":0,\"total_exp\":0,\"exp\":0,\"max_pp\":12,\"max_mp\":3},{\"level\":1,\"total_exp\":0,\"exp\":100,\"max_pp\":12,\"max_mp\":3}]";
+
+		/// <summary>What the loading scene leaves for the room after login: the user's master rows and defaults, the
+		/// first-login flags, no term ranking result, a notice banner, the equipment cache, the sound tags, and the room atlases bound from a downloaded archive (blank
+		/// images).</summary>
+		public static void Login(string folder) {
+			AppGameData.SetUserData(UserTable);
+			GameSystem.SetUserData();
+			GameSystem.user.is_first_login = true;
+			AppGameData.temporary.login_flag = true;
+			AppGameData.temporary.equipment_data_list = new System.Collections.Generic.List<Academy.Equipment.EquipmentData>();
+			AppGameData.temporary.ranking_log_data = null;
+			GameSystem.user.banner_info = new System.Collections.Generic.List<API.BannerInformationData> {
+				new API.BannerInformationData { big = "banner/notice.png", small = "banner/notice_s.png", summon = "banner/notice_g.png", url = "" } };
+			CRI.AtomAudioPlayer.SetSoundData("[{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_myroom\"},{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_enemy\"}]",
+				"[{\"sheet_name\":\"BGM_MYROOM\",\"cue_name\":\"bgm_myroom\"},{\"sheet_name\":\"BGM_BATTLE_ENEMY_VIEW\",\"cue_name\":\"bgm_enemy\"}]", "[ ]");
+			using (var cpk = new System.IO.Compression.ZipArchive(System.IO.File.Create(System.IO.Path.Combine(folder, "room.cpk")), System.IO.Compression.ZipArchiveMode.Create))
+				foreach (string file in new[] { "myroom.png", "arcana_book.png", "arcana_list_number.png", "battle_common.png" }) cpk.CreateEntry(file);
+			GameSystem.scene_controller.StartCoroutine(GameSystem.binder.BindCpk(GameSystem.scene_controller, CRI.BindModule.installTargetPath, "room.cpk"));
+			Engine.Run(5);
+		}
+
 		/// <summary>Boots the start in folder and runs it until GameSystem has loaded its instance, then does what the
-		/// title and loading scenes leave behind for the room: the session key, the texts, the scene's pool.</summary>
+		/// title and loading scenes leave behind for the room: the session key, the texts, the scene's pool; and gives the
+		/// GameSystem prefab's header, fade and daily print the prefab values they need.</summary>
 		public static GameServer.Server Boot(string folder) {
+			GameConfig.SetConnectServer("", "", 1);	// the addresses the code starts with, whatever ran before
 			GameServer.Server server = Host.Boot(folder);
 			Engine.Run(30);
 			GameConfig.CreateGameData();
 			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);
 			GameTextBank.GameTextList.Load(Texts);
+			TextureList.LoadTexList(Textures);
 			GameSystem.scene_controller.PoolCreate("Room", GameSystem.scene_controller.gameObject);
-			Curves(GameSystem.header);
+			Wire(GameSystem.header);
 			// The fade prefab's black backdrop (BackType.kBlack is its index 0).
 			var black = new GameObject("back_black");
 			black.transform.parent = GameSystem.fade_controller.transform;
 			black.SetActive(false);
 			Set(GameSystem.fade_controller, "back_object_", new[] { black });
 			Set(GameSystem.fade_controller, "back_sprite_", new[] { black.AddComponent<UISprite>() });
+			// The daily print's sheet prefab (GameSystem's DailyPrint spawns it).
+			Transform sheet = Prefab("DailyPrintObject", typeof(Academy.DailyPrint.DailyPrintObject));
+			var print = sheet.GetComponent<Academy.DailyPrint.DailyPrintObject>();
+			Button(print, "back_button_");
+			SetIn(print, "binders_", "tag_", "PRINT");
+			SetIn(print, "binders_", "binder_", Binder(print, "binder_"));
+			Set(GameSystem.daily_print, "print_prefab_", sheet);
 			return server;
 		}
 
-		/// <summary>Prefab values the widgets under root rely on: the move curve a MoveCurveAnimation saves (a 0.3 s
-		/// ease from the start point to the end point) and the digit sprite a SpriteNumber clones.</summary>
-		public static void Curves(Component root) {
+		/// <summary>Prefab values the widgets under root rely on: the decision button behind a button field, the move curve a MoveCurveAnimation saves (a 0.3 s
+		/// ease from the start point to the end point) and the sprite a SpriteNumber or PageNumList clones.</summary>
+		public static void Wire(Component root) {
 			foreach (var move in root.GetComponentsInChildren<MoveCurveAnimation>(true)) {
 				var curve = Get<AnimationCurve>(move, "animation_");
 				if (curve == null) Set(move, "animation_", curve = new AnimationCurve());
 				if (curve.length == 0) curve.keys = new[] { new Keyframe { time = 0f, value = 0f }, new Keyframe { time = 0.3f, value = 1f } };
 			}
+			// A button field holds the concrete decision button the prefab carries, with its sprite.
+			foreach (var owner in root.GetComponentsInChildren<MonoBehaviour>(true))
+				for (Type t = owner.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						if (f.FieldType == typeof(Academy.UI.ButtonTemplate) && f.GetValue(owner) is Academy.UI.ButtonTemplate plain && plain.GetType() == typeof(Academy.UI.ButtonTemplate)) {
+							GameObject go = plain.gameObject;
+							UnityEngine.Object.DestroyImmediate(plain);
+							if (go.GetComponent<UISprite>() == null) go.AddComponent<UISprite>();
+							f.SetValue(owner, go.AddComponent<Academy.UI.DecisionButton>());
+						}
 			foreach (var number in root.GetComponentsInChildren<SpriteNumber>(true))
-				if (Get<Transform>(number, "sprite_obj_").GetComponent<UISprite>() == null) Set(number, "sprite_obj_", Prefab("digit", typeof(UISprite)));
+				if (Get<Transform>(number, "sprite_obj_")?.GetComponent<UISprite>() == null) Set(number, "sprite_obj_", Prefab("digit", typeof(UISprite)));
+			foreach (var pages in root.GetComponentsInChildren<PageNumList>(true))
+			{
+				if (Get<Transform>(pages, "icon_obj_")?.GetComponent<UISprite>() == null) Set(pages, "icon_obj_", Prefab("page_icon", typeof(UISprite)));
+				foreach (string arrow in new[] { "left_arrow_", "right_arrow_" })
+					if (Get<GameObject>(pages, arrow) is GameObject go && go.GetComponent<UISprite>() == null) go.AddComponent<UISprite>();
+			}
 		}
 
 		/// <summary>A GameObject (inactive root) with the components, their serialised fields filled.</summary>
@@ -67,7 +121,7 @@ namespace Academy.Tests {
 		/// <summary>A prefab asset made of Make's object.</summary>
 		public static Transform Prefab(string name, params Type[] components) {
 			GameObject go = Make(name, components);
-			Curves(go.transform);
+			Wire(go.transform);
 			Engine.Prefab(go);
 			return go.transform;
 		}
@@ -121,10 +175,113 @@ namespace Academy.Tests {
 			return binder;
 		}
 
+		/// <summary>Runs frames until the button is shown and takes taps (its layer current, no fade), then clicks it.</summary>
+		public static bool Tap(Func<Component> button, int frames = 600) {
+			Component b = null;
+			if (!Engine.RunUntil(() => (b = button()) != null && b.gameObject.activeInHierarchy && ((Academy.UI.ButtonTemplate)b).flag == 1
+				&& !GameSystem.fade_controller.IsFade(), frames)) return false;
+			Click(b);
+			return true;
+		}
+
 		/// <summary>Clicks a button (NGUI's click message) and runs a frame.</summary>
 		public static void Click(Component button) {
 			button.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 			Engine.Step();
+		}
+	
+		/// <summary>Puts the object of owner's field under the window object of its other field, the window hidden as
+		/// the prefab saves it (its buttons wake when the window opens).</summary>
+		public static void Under(Component owner, string field, string window) {
+			GameObject go = Get<GameObject>(owner, window);
+			Get<Component>(owner, field).transform.parent = go.transform;
+			go.SetActive(false);
+		}
+
+		/// <summary>n objects of type T under owner (buttons carry their sprite and collider), put in owner's array.</summary>
+		public static T[] Items<T>(Component owner, string field, int n) where T : Component {
+			var items = new T[n];
+			for (int i = 0; i < n; i++) {
+				var go = new GameObject(field.Trim('_') + i);
+				go.transform.parent = owner.transform;
+				if (typeof(Academy.UI.ButtonTemplate).IsAssignableFrom(typeof(T))) { go.AddComponent<UISprite>(); go.AddComponent<BoxCollider>(); }
+				items[i] = go.AddComponent<T>();
+				Fill(items[i], go.transform);
+			}
+			Set(owner, field, items);
+			return items;
+		}
+
+		/// <summary>Registers the MyRoom scene: the UI root with its anchors, the room's controller and state machine
+		/// with the prefabs their path spawns, the avatar coordinator, and the GameSystemInitializer, woken in that
+		/// order as the scene file does.</summary>
+		public static void RegisterMyRoom() {
+			Engine.RegisterScene(SceneName.MyRoom.ToString(), () => {
+				GameObject ui_root = new GameObject("UI Root");
+				ui_root.SetActive(false);
+				new GameObject("headerAnchor").transform.parent = ui_root.transform;
+				new GameObject("footerAnchor").transform.parent = ui_root.transform;
+				new GameObject("centerAnchor").transform.parent = ui_root.transform;
+
+				GameObject room = Make("MyRoom", typeof(Academy.MyRoom.MyRoomController), typeof(Academy.MyRoom.MyRoomState));
+				var controller = room.GetComponent<Academy.MyRoom.MyRoomController>();
+				Binder(controller, "binder_");
+				foreach (string material in new[] { "material_myroom", "material_arcana_book", "material_arcana_list", "material_battle" })
+					Set(controller, material, new Material((Shader)null));
+				Set(controller, "daily_divination_obj_", Prefab("DailyDivination", typeof(Academy.DailyDivination.DailyDivinationObject)));
+				Set(controller, "manager_object_", MyRoomManager().gameObject);
+
+				GameObject coordinator = Make("CharacterCoordinator", typeof(CharacterCoordinator));
+				new GameObject("avatar").AddComponent<UITexture>().transform.parent = coordinator.transform;
+
+				GameObject initializer = Make("GameSystemInitializer", typeof(GameSystemInitializer));
+				Set(initializer.GetComponent<GameSystemInitializer>(), "ui_root_", ui_root.transform);
+				Set(initializer.GetComponent<GameSystemInitializer>(), "scene_controller_", controller);
+				Set(initializer.GetComponent<GameSystemInitializer>(), "use_launcher_", true);
+				initializer.SetActive(true);
+				coordinator.SetActive(true);
+				room.SetActive(true);
+			});
+		}
+
+		static Transform MyRoomManager() {
+			Transform manager = Prefab("MyRoomManager", typeof(Academy.MyRoom.MyRoomManager));
+			var script = manager.GetComponent<Academy.MyRoom.MyRoomManager>();
+			Set(script, "myroom_button_object_", MyRoomMenu().gameObject);
+			Set(script, "reserve_battle_object_", Prefab("ReserveBattle", typeof(Academy.MyRoom.ReserveBattle)).gameObject);
+			Set(script, "avater_view_object_", Prefab("AvaterView", typeof(Academy.MyRoom.MyRoomAvaterView)).gameObject);
+			// The arcana book (another group's job) is spawned bare: the room only holds it.
+			var book = new GameObject("ArcanaBook");
+			book.SetActive(false);
+			book.AddComponent<Academy.ArcanaBook.ArcanaBook>();
+			Engine.Prefab(book);
+			Set(script, "arcana_book_object_", book.transform);
+			Set(script, "zoom_avater_trans_", Prefab("ZoomAvater", typeof(Academy.MyRoom.MyRoomZoomAvater)));
+			Transform notice = Prefab("NoticeInfo", typeof(Academy.MyRoom.NoticeInfo));
+			Transform banner = Prefab("Banner", typeof(UITexture), typeof(UISprite), typeof(BoxCollider), typeof(UIDragScrollView), typeof(Academy.UI.DecisionButton));
+			Set(notice.GetComponent<Academy.MyRoom.NoticeInfo>(), "banner_base_", banner);
+			Under(notice.GetComponent<Academy.MyRoom.NoticeInfo>(), "ok_button_", "ui_base_obj_");
+			Under(script.degree_pop, "ok_button_", "pop_obj_");
+			Set(script, "notice_info_trans_", notice);
+			Set(script, "reward_popup_object_", Prefab("RewardPopup", typeof(RewardPopup)));
+			SetIn(script, "binders_", "tag_", "DEGREE");
+			SetIn(script, "binders_", "binder_", Binder(script, "degree_binder"));
+			return manager;
+		}
+
+		static Transform MyRoomMenu() {
+			Transform menu = Prefab("MyRoomMenu", typeof(UIScrollView), typeof(UICenterOnChild), typeof(Academy.MyRoom.MyRoomMenu));
+			var script = menu.GetComponent<Academy.MyRoom.MyRoomMenu>();
+			Set(script, "scroll_count_obj_", Prefab("PageNumList", typeof(PageNumList)));
+			Set(script, "page_count_", 2);
+			Button(script, "present_button_");
+			Button(script, "profile_button_");
+			Items<BoxCollider>(script, "scroll_collider_", 2);
+			var buttons = Get<Academy.MyRoom.MyRoomButton>(script, "myroom_button_script_");
+			Items<Academy.UI.DecisionButton>(buttons, "button_push_", 6);
+			Items<BadgeNum>(buttons, "badge_list_", 6);
+			Wire(menu);
+			return menu;
 		}
 	}
 }

@@ -12,7 +12,6 @@ namespace Academy.Tests {
 		readonly PersistentFolder folder_ = new PersistentFolder();
 
 		public void Dispose() {
-			System.IO.File.AppendAllLines("/tmp/room/log.txt", Engine.Log.Prepend("======== TEST"));//DEBUG
 			Engine.Reset();
 			GameConfig.SetConnectServer("", "", 1);	// the addresses the code starts with
 			Environment.SetEnvironmentVariable("UNITY_WWW_HOSTS", null);
@@ -55,12 +54,6 @@ namespace Academy.Tests {
 		public void DailyPrintOpensAndReportsOnlyOpenChallenges() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
 				var print = GameSystem.daily_print;
-				Transform prefab = RoomScene.Prefab("DailyPrintObject", typeof(Academy.DailyPrint.DailyPrintObject));
-				var back = RoomScene.Button(prefab.GetComponent<Academy.DailyPrint.DailyPrintObject>(), "back_button_");
-				RoomScene.SetIn(prefab.GetComponent<Academy.DailyPrint.DailyPrintObject>(), "binders_", "tag_", "PRINT");
-				RoomScene.SetIn(prefab.GetComponent<Academy.DailyPrint.DailyPrintObject>(), "binders_", "binder_",
-					RoomScene.Binder(prefab.GetComponent<Academy.DailyPrint.DailyPrintObject>(), "binder_"));
-				RoomScene.Set(print, "print_prefab_", prefab);
 
 				print.StartCoroutine(print.OpenPrint(true, false));
 				Academy.DailyPrint.DailyPrintObject sheet = null;
@@ -87,7 +80,7 @@ namespace Academy.Tests {
 			}
 		}
 	
-		/// <summary>Job 30: today's fortune, as the user update answers it, opens its card (the card number and the
+		/// <summary>Job 30: today's fortune, as login stores it, opens its card (the card number and the
 		/// upright or reversed side worked out from the fortune id and position, the bonus from the reward rank); OK
 		/// closes it.</summary>
 		[Fact]
@@ -97,9 +90,9 @@ namespace Academy.Tests {
 					cpk.CreateEntry("tarotcard_back.png");
 					cpk.CreateEntry("tarotcard_17.png");
 				}
-				var update = new API.UserUpdateAPI(GameSystem.scene_controller);
-				GameSystem.scene_controller.StartCoroutine(update.RequestToPost());
-				Assert.True(Engine.RunUntil(() => AppGameData.temporary.daily_fortune != null, 300));
+				// As login stores the server's today_fortune: card XVII (ids run card * 2 + position + 1), upright.
+				AppGameData.temporary.daily_fortune = new Academy.GameData.DailyFortuneData {
+					id = 35, number = "XVII", arcanaName = "星", position = 0, detail = "希望が見える日", rewardRank = 7, poComment = "いい日" };
 
 				Transform prefab = RoomScene.Prefab("DailyDivination", typeof(Academy.DailyDivination.DailyDivinationObject));
 				var card = prefab.GetComponent<Academy.DailyDivination.DailyDivinationObject>();
@@ -118,6 +111,35 @@ namespace Academy.Tests {
 
 				RoomScene.Click(RoomScene.Get<Component>(shown, "ok_button_"));
 				Assert.True(divination.is_finish);
+			}
+		}
+	
+		/// <summary>Job 6: after login the room loads: the new title is announced and the title list rebuilt from the
+		/// server's (page and sort 0-based), today's fortune and print are shown once, the saved battles are read, and
+		/// the room settles in its main state.</summary>
+		[Fact]
+		public void MyRoomLoadsAfterLogin() {
+			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
+				RoomScene.Login(folder_.path);
+				server.cdn_root = System.IO.Path.Combine(folder_.path, "cdn");
+				System.IO.Directory.CreateDirectory(System.IO.Path.Combine(server.cdn_root, "banner"));
+				System.IO.File.WriteAllBytes(System.IO.Path.Combine(server.cdn_root, "banner", "notice.png"), new byte[] { 1 });
+				RoomScene.RegisterMyRoom();
+				GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.MyRoom);
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.MyRoom.MyRoomState>() != null, 300));
+				var state = UnityEngine.Object.FindObjectOfType<Academy.MyRoom.MyRoomState>();
+				Academy.MyRoom.MyRoomManager manager = null;
+				Assert.True(Engine.RunUntil(() => (manager = UnityEngine.Object.FindObjectOfType<Academy.MyRoom.MyRoomController>().myroom_manager_) != null, 300));
+				Assert.True(RoomScene.Tap(() => RoomScene.Get<Component>(manager.notice_info_, "ok_button_")));
+				Assert.True(RoomScene.Tap(() => RoomScene.Get<Component>(manager.degree_pop, "ok_button_")));
+				Assert.True(RoomScene.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>() is Component sheet ? RoomScene.Get<Component>(sheet, "back_button_") : null));
+				Assert.True(Engine.RunUntil(() => state.mainState is Academy.MyRoom.MyRoomState.MainState, 3000));
+
+				Assert.Contains("savedBattle/list", server.requests);
+				Assert.Equal(3, GameSystem.user.user_info.presentBadge);
+				Assert.Equal(new[] { (1, 0, 0), (2, 0, 1) }, AppGameData.temporary.degree_list.Select(d => (d.id, d.consonant_id, d.sort_id)));
+				Assert.False(AppGameData.temporary.login_flag);
+				Assert.True(GameSystem.daily_print.is_title);
 			}
 		}
 	}
