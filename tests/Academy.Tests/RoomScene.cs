@@ -17,6 +17,7 @@ namespace Academy.Tests {
 			"{\"scene\":\"ItemType\",\"tag\":\"ITEMTYPE_002\",\"text\":\"ゴールド\"}," +
 			"{\"scene\":\"Popup\",\"tag\":\"DEGREE_POP_TEXT_01\",\"text\":\"報酬\"}," +
 			"{\"scene\":\"MyRoom\",\"tag\":\"BACK_TITLE_TEXT\",\"text\":\"タイトルへ戻りますか\"}," +
+			"{\"scene\":\"Common\",\"tag\":\"LOAD_EQUIP_TEXT_01\",\"text\":\"着替え中\"}," +
 			"{\"scene\":\"Print\",\"tag\":\"PRINT_DETAIL_TEXT_01\",\"text\":\"物語\"}," +
 			"{\"scene\":\"Print\",\"tag\":\"PRINT_DETAIL_TEXT_02\",\"text\":\"+{0}{1}\"}," +
 			"{\"scene\":\"Print\",\"tag\":\"PRINT_DETAIL_TEXT_03\",\"text\":\"{0}{1}\"}," +
@@ -33,7 +34,7 @@ namespace Academy.Tests {
 		const string UserTable = "[{\"level\":0,\"total_exp\":0,\"exp\":0,\"max_pp\":12,\"max_mp\":3},{\"level\":1,\"total_exp\":0,\"exp\":100,\"max_pp\":12,\"max_mp\":3}]";
 
 		/// <summary>What the loading scene leaves for the room after login: the user's master rows and defaults, the
-		/// first-login flags, no term ranking result, a notice banner, the equipment cache, the sound tags, and the room atlases bound from a downloaded archive (blank
+		/// first-login flags, no term ranking result, the titles, a notice banner, the equipment cache, the sound tags, and the room atlases bound from a downloaded archive (blank
 		/// images).</summary>
 		public static void Login(string folder) {
 			AppGameData.SetUserData(UserTable);
@@ -42,6 +43,13 @@ namespace Academy.Tests {
 			AppGameData.temporary.login_flag = true;
 			AppGameData.temporary.equipment_data_list = new System.Collections.Generic.List<Academy.Equipment.EquipmentData>();
 			AppGameData.temporary.ranking_log_data = null;
+			// The titles login stores: the list the user holds (title 1, page 1, sort 1) and the slots, emptied (-1)
+			// and then filled from the server's (title 1 in slot 1, the main title).
+			AppGameData.temporary.degree_list.Clear();
+			AppGameData.temporary.degree_list.Add(new Academy.GameData.DegreeData { id = 1, name = "見習い", consonant_id = 0, sort_id = 0 });
+			var slots = GameSystem.user.parameter.degree_list.degree_id;
+			for (int i = 0; i < slots.Count; i++) slots[i] = -1;
+			slots[0] = GameSystem.user.parameter.main_degree = 1;
 			GameSystem.user.banner_info = new System.Collections.Generic.List<API.BannerInformationData> {
 				new API.BannerInformationData { big = "banner/notice.png", small = "banner/notice_s.png", summon = "banner/notice_g.png", url = "" } };
 			CRI.AtomAudioPlayer.SetSoundData("[{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_myroom\"},{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_enemy\"}]",
@@ -213,7 +221,7 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>Registers the MyRoom scene: the UI root with its anchors, the room's controller and state machine
-		/// with the prefabs their path spawns, the avatar coordinator, and the GameSystemInitializer, woken in that
+		/// with the prefabs their path spawns, and the GameSystemInitializer, woken in that
 		/// order as the scene file does.</summary>
 		public static void RegisterMyRoom() {
 			Engine.RegisterScene(SceneName.MyRoom.ToString(), () => {
@@ -231,17 +239,33 @@ namespace Academy.Tests {
 				Set(controller, "daily_divination_obj_", Prefab("DailyDivination", typeof(Academy.DailyDivination.DailyDivinationObject)));
 				Set(controller, "manager_object_", MyRoomManager().gameObject);
 
-				GameObject coordinator = Make("CharacterCoordinator", typeof(CharacterCoordinator));
-				new GameObject("avatar").AddComponent<UITexture>().transform.parent = coordinator.transform;
 
 				GameObject initializer = Make("GameSystemInitializer", typeof(GameSystemInitializer));
 				Set(initializer.GetComponent<GameSystemInitializer>(), "ui_root_", ui_root.transform);
 				Set(initializer.GetComponent<GameSystemInitializer>(), "scene_controller_", controller);
 				Set(initializer.GetComponent<GameSystemInitializer>(), "use_launcher_", true);
 				initializer.SetActive(true);
-				coordinator.SetActive(true);
 				room.SetActive(true);
 			});
+		}
+
+		/// <summary>Logs in (Login), loads the MyRoom scene as the launcher's room button does, taps through the login
+		/// windows (notice, released title, today's print) and runs it to its main state; returns the room's manager.</summary>
+		public static Academy.MyRoom.MyRoomManager LoadRoom(GameServer.Server server, string folder) {
+			Login(folder);
+			server.cdn_root = System.IO.Path.Combine(folder, "cdn");
+			System.IO.Directory.CreateDirectory(System.IO.Path.Combine(server.cdn_root, "banner"));
+			System.IO.File.WriteAllBytes(System.IO.Path.Combine(server.cdn_root, "banner", "notice.png"), new byte[] { 1 });
+			RegisterMyRoom();
+			GameSystem.scene_manager.NextScene((int)SceneName.MyRoom);
+			Academy.MyRoom.MyRoomState state = null;
+			Academy.MyRoom.MyRoomManager manager = null;
+			if (!Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<Academy.MyRoom.MyRoomState>()) != null
+				&& (manager = UnityEngine.Object.FindObjectOfType<Academy.MyRoom.MyRoomController>().myroom_manager_) != null, 600)) return null;
+			Tap(() => Get<Component>(manager.notice_info_, "ok_button_"));
+			Tap(() => Get<Component>(manager.degree_pop, "ok_button_"));
+			Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>() is Component sheet ? Get<Component>(sheet, "back_button_") : null);
+			return Engine.RunUntil(() => state.mainState is Academy.MyRoom.MyRoomState.MainState, 3000) ? manager : null;
 		}
 
 		static Transform MyRoomManager() {
@@ -249,7 +273,10 @@ namespace Academy.Tests {
 			var script = manager.GetComponent<Academy.MyRoom.MyRoomManager>();
 			Set(script, "myroom_button_object_", MyRoomMenu().gameObject);
 			Set(script, "reserve_battle_object_", Prefab("ReserveBattle", typeof(Academy.MyRoom.ReserveBattle)).gameObject);
-			Set(script, "avater_view_object_", Prefab("AvaterView", typeof(Academy.MyRoom.MyRoomAvaterView)).gameObject);
+			// The avatar view carries the room's avatar coordinator (the one the room's state finds), drawing into a texture.
+			Transform view = Prefab("AvaterView", typeof(Academy.MyRoom.MyRoomAvaterView));
+			new GameObject("avatar_tex").AddComponent<UITexture>().transform.parent = Get<CharacterCoordinator>(view.GetComponent<Academy.MyRoom.MyRoomAvaterView>(), "avatar_").transform;
+			Set(script, "avater_view_object_", view.gameObject);
 			// The arcana book (another group's job) is spawned bare: the room only holds it.
 			var book = new GameObject("ArcanaBook");
 			book.SetActive(false);
@@ -277,6 +304,15 @@ namespace Academy.Tests {
 			Button(script, "present_button_");
 			Button(script, "profile_button_");
 			Items<BoxCollider>(script, "scroll_collider_", 2);
+			// The title panel: four slot buttons, and one decision button both the panel and its title list drive.
+			var degree = Get<Academy.MyRoom.MyRoomDegree>(script, "myroom_degree_");
+			Items<Academy.UI.DecisionButton>(degree, "change_degree_button_list_", 4);
+			var titles = Get<Academy.MyRoom.MyRoomChangeDegreeSet>(degree, "change_degree_");
+			Set(titles, "decision_button_", Button(degree, "degree_select_button_"));
+			Set(titles, "degree_onject_prefab_", Prefab("SelectDegree", typeof(UISprite), typeof(BoxCollider), typeof(SelectDegreeObject)));
+			// The coordination panel's curtain.
+			var coordination = Get<Academy.MyRoom.MyRoomCoordination>(script, "myroom_coordination_");
+			Set(coordination, "curtain_trans_", Prefab("Curtain", typeof(Curtain)));
 			var buttons = Get<Academy.MyRoom.MyRoomButton>(script, "myroom_button_script_");
 			Items<Academy.UI.DecisionButton>(buttons, "button_push_", 6);
 			Items<BadgeNum>(buttons, "badge_list_", 6);

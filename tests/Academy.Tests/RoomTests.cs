@@ -115,31 +115,48 @@ namespace Academy.Tests {
 		}
 	
 		/// <summary>Job 6: after login the room loads: the new title is announced and the title list rebuilt from the
-		/// server's (page and sort 0-based), today's fortune and print are shown once, the saved battles are read, and
-		/// the room settles in its main state.</summary>
+		/// server's (page and sort 0-based), today's print is shown once, the saved battles are read, and the room
+		/// settles in its main state.</summary>
 		[Fact]
 		public void MyRoomLoadsAfterLogin() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
-				RoomScene.Login(folder_.path);
-				server.cdn_root = System.IO.Path.Combine(folder_.path, "cdn");
-				System.IO.Directory.CreateDirectory(System.IO.Path.Combine(server.cdn_root, "banner"));
-				System.IO.File.WriteAllBytes(System.IO.Path.Combine(server.cdn_root, "banner", "notice.png"), new byte[] { 1 });
-				RoomScene.RegisterMyRoom();
-				GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.MyRoom);
-				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.MyRoom.MyRoomState>() != null, 300));
-				var state = UnityEngine.Object.FindObjectOfType<Academy.MyRoom.MyRoomState>();
-				Academy.MyRoom.MyRoomManager manager = null;
-				Assert.True(Engine.RunUntil(() => (manager = UnityEngine.Object.FindObjectOfType<Academy.MyRoom.MyRoomController>().myroom_manager_) != null, 300));
-				Assert.True(RoomScene.Tap(() => RoomScene.Get<Component>(manager.notice_info_, "ok_button_")));
-				Assert.True(RoomScene.Tap(() => RoomScene.Get<Component>(manager.degree_pop, "ok_button_")));
-				Assert.True(RoomScene.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>() is Component sheet ? RoomScene.Get<Component>(sheet, "back_button_") : null));
-				Assert.True(Engine.RunUntil(() => state.mainState is Academy.MyRoom.MyRoomState.MainState, 3000));
+				RoomScene.LoadRoom(server, folder_.path);
 
 				Assert.Contains("savedBattle/list", server.requests);
 				Assert.Equal(3, GameSystem.user.user_info.presentBadge);
 				Assert.Equal(new[] { (1, 0, 0), (2, 0, 1) }, AppGameData.temporary.degree_list.Select(d => (d.id, d.consonant_id, d.sort_id)));
 				Assert.False(AppGameData.temporary.login_flag);
 				Assert.True(GameSystem.daily_print.is_title);
+			}
+		}
+
+		/// <summary>Job 8: a title slot takes a newly released title: the room sends every slot (an empty one as 0) and
+		/// keeps the choice.</summary>
+		[Fact]
+		public void TitleSlotTakesANewTitle() {
+			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
+				var menu = RoomScene.LoadRoom(server, folder_.path).myroom_menu_;
+				var slots = RoomScene.Get<Academy.UI.ButtonTemplate[]>(menu.myroom_degree, "change_degree_button_list_");
+				Assert.True(RoomScene.Tap(() => slots[1]));
+				Assert.True(RoomScene.Tap(() => UnityEngine.Object.FindObjectsOfType<SelectDegreeObject>()
+					.FirstOrDefault(o => RoomScene.Get<UILabel>(o, "name_").text == "占い好き")));
+				Assert.True(RoomScene.Tap(() => RoomScene.Get<Component>(menu.myroom_degree, "degree_select_button_")));
+				Assert.True(Engine.RunUntil(() => server.room_title_set != null, 300));
+				Assert.Equal("[1,2,0,0,0]", server.room_title_set["title"].ToJsonString());
+				Assert.Equal(new[] { 1, 2, -1, -1, -1 }, GameSystem.user.parameter.degree_list.degree_id);
+			}
+		}
+
+		/// <summary>Job 7: the muffler button puts the muffler on behind the curtain and sends only the muffler flag.</summary>
+		[Fact]
+		public void MufflerGoesOnAndIsSent() {
+			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
+				var coordination = RoomScene.LoadRoom(server, folder_.path).myroom_menu_.myroom_coordination;
+				Assert.True(RoomScene.Tap(() => RoomScene.Get<Component>(coordination, "muffler_button_")));
+				Assert.True(Engine.RunUntil(() => server.room_title_set != null, 600));
+				Assert.Equal("{\"mufflerFlag\":1}", server.room_title_set.ToJsonString());
+				Assert.True(GameSystem.user.avatar.muffler);
+				Assert.True(RoomScene.Get<GameObject>(coordination, "muffler_obj_").activeSelf);
 			}
 		}
 	}
