@@ -34,7 +34,7 @@ namespace Academy.Tests {
 		const string UserTable = "[{\"level\":0,\"total_exp\":0,\"exp\":0,\"max_pp\":12,\"max_mp\":3},{\"level\":1,\"total_exp\":0,\"exp\":100,\"max_pp\":12,\"max_mp\":3}]";
 
 		/// <summary>What the loading scene leaves for the room after login: the user's master rows and defaults, the
-		/// first-login flags, no term ranking result, the titles, a notice banner, the equipment cache, the sound tags, and the room atlases bound from a downloaded archive (blank
+		/// first-login flags, no term ranking result, today's fortune (and the downloaded tarot cards), the titles, a notice banner, the equipment cache, the sound tags, and the room atlases bound from a downloaded archive (blank
 		/// images).</summary>
 		public static void Login(string folder) {
 			AppGameData.SetUserData(UserTable);
@@ -43,6 +43,10 @@ namespace Academy.Tests {
 			AppGameData.temporary.login_flag = true;
 			AppGameData.temporary.equipment_data_list = new System.Collections.Generic.List<Academy.Equipment.EquipmentData>();
 			AppGameData.temporary.ranking_log_data = null;
+			// Today's fortune as login stores the server's today_fortune: card XVII upright (ids run card * 2 + position + 1).
+			AppGameData.temporary.daily_fortune = new Academy.GameData.DailyFortuneData {
+				id = 35, number = "XVII", arcanaName = "星", position = 0, detail = "希望が見える日", rewardRank = 7, poComment = "いい日" };
+			Cards(folder, 17);
 			// The titles login stores: the list the user holds (title 1, page 1, sort 1) and the slots, emptied (-1)
 			// and then filled from the server's (title 1 in slot 1, the main title).
 			AppGameData.temporary.degree_list.Clear();
@@ -58,6 +62,14 @@ namespace Academy.Tests {
 				foreach (string file in new[] { "myroom.png", "arcana_book.png", "arcana_list_number.png", "battle_common.png" }) cpk.CreateEntry(file);
 			GameSystem.scene_controller.StartCoroutine(GameSystem.binder.BindCpk(GameSystem.scene_controller, CRI.BindModule.installTargetPath, "room.cpk"));
 			Engine.Run(5);
+		}
+
+		/// <summary>The tarot card archive the title scene downloads, with the card back and the given card faces (blank images).</summary>
+		public static void Cards(string folder, params int[] cards) {
+			using (var cpk = new System.IO.Compression.ZipArchive(System.IO.File.Create(System.IO.Path.Combine(folder, "tarotcard.cpk")), System.IO.Compression.ZipArchiveMode.Create)) {
+				cpk.CreateEntry("tarotcard_back.png");
+				foreach (int card in cards) cpk.CreateEntry("tarotcard_" + card.ToString("D2") + ".png");
+			}
 		}
 
 		/// <summary>Boots the start in folder and runs it until GameSystem has loaded its instance, then does what the
@@ -236,7 +248,7 @@ namespace Academy.Tests {
 				Binder(controller, "binder_");
 				foreach (string material in new[] { "material_myroom", "material_arcana_book", "material_arcana_list", "material_battle" })
 					Set(controller, material, new Material((Shader)null));
-				Set(controller, "daily_divination_obj_", Prefab("DailyDivination", typeof(Academy.DailyDivination.DailyDivinationObject)));
+				Set(controller, "daily_divination_obj_", Divination());
 				Set(controller, "manager_object_", MyRoomManager().gameObject);
 
 
@@ -250,7 +262,7 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>Logs in (Login), loads the MyRoom scene as the launcher's room button does, taps through the login
-		/// windows (notice, released title, today's print) and runs it to its main state; returns the room's manager.</summary>
+		/// windows (today's fortune, notice, released title, today's print) and runs it to its main state; returns the room's manager.</summary>
 		public static Academy.MyRoom.MyRoomManager LoadRoom(GameServer.Server server, string folder) {
 			Login(folder);
 			server.cdn_root = System.IO.Path.Combine(folder, "cdn");
@@ -262,10 +274,31 @@ namespace Academy.Tests {
 			Academy.MyRoom.MyRoomManager manager = null;
 			if (!Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<Academy.MyRoom.MyRoomState>()) != null
 				&& (manager = UnityEngine.Object.FindObjectOfType<Academy.MyRoom.MyRoomController>().myroom_manager_) != null, 600)) return null;
+			Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyDivination.DailyDivinationObject>() is Component card ? Get<Component>(card, "ok_button_") : null);
 			Tap(() => Get<Component>(manager.notice_info_, "ok_button_"));
 			Tap(() => Get<Component>(manager.degree_pop, "ok_button_"));
 			Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>() is Component sheet ? Get<Component>(sheet, "back_button_") : null);
 			return Engine.RunUntil(() => state.mainState is Academy.MyRoom.MyRoomState.MainState, 3000) ? manager : null;
+		}
+
+		/// <summary>The present box as the Other scene spawns it: rows from the present prefab, its result window hidden
+		/// with its OK button inside.</summary>
+		public static Academy.Other.PresentBox PresentBox() {
+			GameObject go = Make("PresentBox", typeof(Academy.Other.PresentBox));
+			var box = go.GetComponent<Academy.Other.PresentBox>();
+			Set(Get<object>(box, "create_prefabs_"), "present", Prefab("PresentObject", typeof(Academy.Other.PresentObject)));
+			Get<UILabel>(box, "pop_get_item_").gameObject.AddComponent<BoxCollider>();
+			Wire(box);
+			Under(box, "pop_button_", "pop_obj_");
+			go.SetActive(true);
+			return box;
+		}
+
+		/// <summary>Today's fortune window: the card drawn through a texture binder.</summary>
+		public static Transform Divination() {
+			Transform prefab = Prefab("DailyDivination", typeof(Academy.DailyDivination.DailyDivinationObject));
+			Binder(prefab.GetComponent<Academy.DailyDivination.DailyDivinationObject>(), "binder_texture_");
+			return prefab;
 		}
 
 		static Transform MyRoomManager() {

@@ -23,16 +23,9 @@ namespace Academy.Tests {
 		[Fact]
 		public void PresentBoxListsAndTakesAll() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
-				GameObject go = RoomScene.Make("PresentBox", typeof(PresentBox));
-				var box = go.GetComponent<PresentBox>();
-				object prefabs = RoomScene.Get<object>(box, "create_prefabs_");
-				RoomScene.Set(prefabs, "present", RoomScene.Prefab("PresentObject", typeof(PresentObject)));
-				RoomScene.Get<UILabel>(box, "pop_get_item_").gameObject.AddComponent<BoxCollider>();
-				var take_all = RoomScene.Button(box, "all_get_button_");
-				GameObject pop = RoomScene.Get<GameObject>(box, "pop_obj_");
-				pop.SetActive(false);
-				var ok = RoomScene.Button(box, "pop_button_", pop);
-				go.SetActive(true);
+				PresentBox box = RoomScene.PresentBox();
+				GameObject go = box.gameObject;
+				var take_all = RoomScene.Get<Academy.UI.ButtonTemplate>(box, "all_get_button_");
 
 				box.OpenList();
 				Assert.True(Engine.RunUntil(() => server.requests.Contains("present/list") && GameSystem.user.user_info.presentBadge == 3, 300));
@@ -43,11 +36,28 @@ namespace Academy.Tests {
 				Assert.Equal(350, GameSystem.user.item_data.amethyst);
 				Assert.Equal(1, GameSystem.user.item_data.ticket);
 				Assert.All(go.GetComponentsInChildren<PresentObject>(), p => Assert.True(p.is_received));
-				RoomScene.Click(ok);
+				RoomScene.Click(RoomScene.Get<Component>(box, "pop_button_"));
 				Assert.True(Engine.RunUntil(() => GameSystem.user.user_info.presentBadge == 0, 300));
 			}
 		}
 	
+		/// <summary>Present box, one present: only the present tapped is claimed, and "take all" stays on for the rest.</summary>
+		[Fact]
+		public void PresentBoxTakesOnePresent() {
+			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
+				PresentBox box = RoomScene.PresentBox();
+				GameObject go = box.gameObject;
+				var take_all = RoomScene.Get<Academy.UI.ButtonTemplate>(box, "all_get_button_");
+				box.OpenList();
+				Assert.True(RoomScene.Tap(() => go.GetComponentsInChildren<PresentObject>().FirstOrDefault(p => p.present_data.presentType == 2) is Component gold
+					? RoomScene.Get<Component>(gold, "get_button_") : null));
+				Assert.True(Engine.RunUntil(() => GameSystem.user.item_data.money == 1500, 300));
+				Assert.Equal(0, GameSystem.user.item_data.amethyst);
+				Assert.Equal(new[] { false, true, false }, go.GetComponentsInChildren<PresentObject>().OrderBy(p => p.present_data.presentId).Select(p => p.is_received));
+				Assert.Equal("button_uketoru_00", take_all.ui_sprite.spriteName);
+			}
+		}
+
 		/// <summary>Job 29: the daily print opens on today's sheet; a challenge is reported to the server only while
 		/// it is on today's print and not yet achieved, and the header stamps follow the server's sheet.</summary>
 		[Fact]
@@ -80,42 +90,36 @@ namespace Academy.Tests {
 			}
 		}
 	
-		/// <summary>Job 30: today's fortune, as login stores it, opens its card (the card number and the
-		/// upright or reversed side worked out from the fortune id and position, the bonus from the reward rank); OK
-		/// closes it.</summary>
-		[Fact]
-		public void TodaysFortuneShowsItsCardAndCloses() {
+		/// <summary>Job 30: today's fortune, as login stores it, opens its card: the card and side worked out from the
+		/// fortune id and position (ids run card * 2 + position + 1, position 1 reversed), the bonus sprite from the reward
+		/// rank (7-11 one, 12 and up two); OK closes it.</summary>
+		[Theory]
+		[InlineData(35, 0, 7, 17, "XVII 星\n(正位置)", "fortune_bonus_01")]
+		[InlineData(36, 1, 12, 17, "XVII 星\n(逆位置)", "fortune_bonus_02")]
+		[InlineData(1, 0, 6, 0, "XVII 星\n(正位置)", "fortune_bonus_00")]
+		public void TodaysFortuneShowsItsCardAndCloses(int id, int position, int rank, int card, string name, string bonus) {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
-				using (var cpk = new System.IO.Compression.ZipArchive(System.IO.File.Create(System.IO.Path.Combine(folder_.path, "tarotcard.cpk")), System.IO.Compression.ZipArchiveMode.Create)) {
-					cpk.CreateEntry("tarotcard_back.png");
-					cpk.CreateEntry("tarotcard_17.png");
-				}
-				// As login stores the server's today_fortune: card XVII (ids run card * 2 + position + 1), upright.
+				RoomScene.Cards(folder_.path, card);
 				AppGameData.temporary.daily_fortune = new Academy.GameData.DailyFortuneData {
-					id = 35, number = "XVII", arcanaName = "星", position = 0, detail = "希望が見える日", rewardRank = 7, poComment = "いい日" };
-
-				Transform prefab = RoomScene.Prefab("DailyDivination", typeof(Academy.DailyDivination.DailyDivinationObject));
-				var card = prefab.GetComponent<Academy.DailyDivination.DailyDivinationObject>();
-				RoomScene.Binder(card, "binder_texture_");
-				RoomScene.Button(card, "ok_button_");
-				var divination = new Academy.DailyDivination.DailyDivination { create_prefab_ = prefab };
+					id = id, number = "XVII", arcanaName = "星", position = position, detail = "希望が見える日", rewardRank = rank, poComment = "いい日" };
+				var divination = new Academy.DailyDivination.DailyDivination { create_prefab_ = RoomScene.Divination() };
 				divination.Open();
 				Academy.DailyDivination.DailyDivinationObject shown = null;
 				Assert.True(Engine.RunUntil(() => (shown = UnityEngine.Object.FindObjectOfType<Academy.DailyDivination.DailyDivinationObject>()) != null
 					&& RoomScene.Get<Component>(shown, "ok_button_").gameObject.activeSelf, 600));
-				Assert.Equal(17, RoomScene.Get<int>(shown, "card_id_"));
-				Assert.False(RoomScene.Get<bool>(shown, "reverse_"));
-				Assert.Equal("XVII 星\n(正位置)", RoomScene.Get<UILabel>(shown, "name_").text);
-				Assert.Equal("fortune_bonus_01", RoomScene.Get<UISprite>(shown, "bonus_").spriteName);
+				Assert.Equal(card, RoomScene.Get<int>(shown, "card_id_"));
+				Assert.Equal(position == 1, RoomScene.Get<bool>(shown, "reverse_"));
+				Assert.Equal(name, RoomScene.Get<UILabel>(shown, "name_").text);
+				Assert.Equal(bonus, RoomScene.Get<UISprite>(shown, "bonus_").spriteName);
 				Assert.False(divination.is_finish);
 
 				RoomScene.Click(RoomScene.Get<Component>(shown, "ok_button_"));
 				Assert.True(divination.is_finish);
 			}
 		}
-	
-		/// <summary>Job 6: after login the room loads: the new title is announced and the title list rebuilt from the
-		/// server's (page and sort 0-based), today's print is shown once, the saved battles are read, and the room
+
+		/// <summary>Job 6: after login the room loads: today's fortune is shown once, the new title is announced and the
+		/// title list rebuilt from the server's (page and sort 0-based), today's print is shown once, the saved battles are read, and the room
 		/// settles in its main state.</summary>
 		[Fact]
 		public void MyRoomLoadsAfterLogin() {
@@ -127,6 +131,7 @@ namespace Academy.Tests {
 				Assert.Equal(new[] { (1, 0, 0), (2, 0, 1) }, AppGameData.temporary.degree_list.Select(d => (d.id, d.consonant_id, d.sort_id)));
 				Assert.False(AppGameData.temporary.login_flag);
 				Assert.True(GameSystem.daily_print.is_title);
+				Assert.True(AppGameData.temporary.daily_fortune.is_check);
 			}
 		}
 
