@@ -18,6 +18,22 @@ namespace Academy.Tests {
 			"{\"scene\":\"Popup\",\"tag\":\"DEGREE_POP_TEXT_01\",\"text\":\"報酬\"}," +
 			"{\"scene\":\"MyRoom\",\"tag\":\"BACK_TITLE_TEXT\",\"text\":\"タイトルへ戻りますか\"}," +
 			"{\"scene\":\"Common\",\"tag\":\"LOAD_EQUIP_TEXT_01\",\"text\":\"着替え中\"}," +
+			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_TERM_RANK_TITLE_TEXT\",\"text\":\"{0}\"}," +
+			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_TERM_RANK_TEXT\",\"text\":\"{0}\"}," +
+			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_TERM_PRESENT_TITLE_TEXT\",\"text\":\"{0}\"}," +
+			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_TERM_PRESENT_TEXT\",\"text\":\"{0}\"}," +
+			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_CLASS_TITLE_TEXT\",\"text\":\"{0}\"}," +
+			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_CLASS_NAME_TEXT\",\"text\":\"{0}\"}," +
+			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_CLASS_RANK_ID_PRESENT_TITLE_TEXT\",\"text\":\"{0}\"}," +
+			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_CLASS_RANK_ID_PRESENT_TEXT\",\"text\":\"{0}\"}," +
+			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_CLASS_RANK_TITLE_TEXT\",\"text\":\"{0}\"}," +
+			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_CLASS_RANK_TEXT\",\"text\":\"{0}\"}," +
+			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_CLASS_RANK_PRESENT_TITLE_TEXT\",\"text\":\"{0}\"}," +
+			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_CLASS_RANK_PRESENT_TEXT\",\"text\":\"{0}\"}," +
+			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_PRIVATE_RANK_TITLE_TEXT\",\"text\":\"{0}\"}," +
+			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_PRIVATE_RANK_TEXT\",\"text\":\"{0}\"}," +
+			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_PRIVATE_RANK_PRESENT_TITLE_TEXT\",\"text\":\"{0}\"}," +
+			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_PRIVATE_RANK_PRESENT_TEXT\",\"text\":\"{0}\"}," +
 			"{\"scene\":\"Print\",\"tag\":\"PRINT_DETAIL_TEXT_01\",\"text\":\"物語\"}," +
 			"{\"scene\":\"Print\",\"tag\":\"PRINT_DETAIL_TEXT_02\",\"text\":\"+{0}{1}\"}," +
 			"{\"scene\":\"Print\",\"tag\":\"PRINT_DETAIL_TEXT_03\",\"text\":\"{0}{1}\"}," +
@@ -262,9 +278,10 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>Logs in (Login), loads the MyRoom scene as the launcher's room button does, taps through the login
-		/// windows (today's fortune, notice, released title, today's print) and runs it to its main state; returns the room's manager.</summary>
-		public static Academy.MyRoom.MyRoomManager LoadRoom(GameServer.Server server, string folder) {
+		/// windows (today's fortune, notice, the term's ranking result when login brought one, released title, today's print) and runs it to its main state; returns the room's manager.</summary>
+		public static Academy.MyRoom.MyRoomManager LoadRoom(GameServer.Server server, string folder, API.UserRankingLogData ranking = null) {
 			Login(folder);
+			AppGameData.temporary.ranking_log_data = ranking;
 			server.cdn_root = System.IO.Path.Combine(folder, "cdn");
 			System.IO.Directory.CreateDirectory(System.IO.Path.Combine(server.cdn_root, "banner"));
 			System.IO.File.WriteAllBytes(System.IO.Path.Combine(server.cdn_root, "banner", "notice.png"), new byte[] { 1 });
@@ -276,6 +293,10 @@ namespace Academy.Tests {
 				&& (manager = UnityEngine.Object.FindObjectOfType<Academy.MyRoom.MyRoomController>().myroom_manager_) != null, 600)) return null;
 			Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyDivination.DailyDivinationObject>() is Component card ? Get<Component>(card, "ok_button_") : null);
 			Tap(() => Get<Component>(manager.notice_info_, "ok_button_"));
+			if (ranking != null) {
+				Tap(() => Get<Component>(manager.reward_popup_, "ok_button_"));
+				if (ranking.classRankPresent > 0 || ranking.privateRankPresent > 0) Tap(() => Get<Component>(manager.reward_popup_, "ok_button_"));
+			}
 			Tap(() => Get<Component>(manager.degree_pop, "ok_button_"));
 			Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>() is Component sheet ? Get<Component>(sheet, "back_button_") : null);
 			return Engine.RunUntil(() => state.mainState is Academy.MyRoom.MyRoomState.MainState, 3000) ? manager : null;

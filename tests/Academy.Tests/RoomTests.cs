@@ -135,6 +135,23 @@ namespace Academy.Tests {
 			}
 		}
 
+		/// <summary>Job 6, rewards: a term's ranking result from login shows the class change and then, with a rank
+		/// present, the rank reward; once shown it is cleared.</summary>
+		[Fact]
+		public void RankingResultShowsClassChangeAndRankReward() {
+			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
+				var ranking = new API.UserRankingLogData { graduatingClass = 3, termRank = 12, termRankPresent = 100, classRankIdPresent = 50,
+					nowClassRankId = 2, classRank = 4, classRankPresent = 30, privateRank = 7, privateRankPresent = 20 };
+				var popup = RoomScene.LoadRoom(server, folder_.path, ranking).reward_popup_;
+				Assert.NotNull(popup);
+				Assert.Null(AppGameData.temporary.ranking_log_data);
+				Assert.False(popup.IsOpen());
+				Assert.Equal("12", RoomScene.Get<UILabel>(RoomScene.Get<object>(popup, "reward_ui_class_change_"), "term_rank_").text);
+				Assert.Equal("classroom_rankIcon01", RoomScene.Get<UISprite>(RoomScene.Get<object>(popup, "reward_ui_class_change_"), "class_icon_").spriteName);
+				Assert.Equal("20", RoomScene.Get<UILabel>(RoomScene.Get<object>(popup, "reward_ui_rank_"), "private_rank_present_").text);
+			}
+		}
+
 		/// <summary>Job 8: a title slot takes a newly released title: the room sends every slot (an empty one as 0) and
 		/// keeps the choice.</summary>
 		[Fact]
