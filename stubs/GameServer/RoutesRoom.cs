@@ -1,5 +1,5 @@
-// Stand-in for the game server's my-room endpoints (room info and badges, titles, presents, the daily print,
-// today's fortune and the user update): plain answers in the shapes of the client's response classes, with a
+// Stand-in for the game server's my-room endpoints (room info and badges, titles, presents, the daily print):
+// plain answers in the shapes of the client's response classes, with a
 // little state for the one user of a run (titles, presents, print challenges, amethyst and gold).
 using System;
 using System.Collections.Generic;
