@@ -63,7 +63,6 @@ namespace GameServer
 			}
 		}
 
-		static JsonObject Data(JsonObject q) { return q["data"] as JsonObject ?? new JsonObject(); }
 		static JsonObject Error(int code) { return new JsonObject { ["code"] = code, ["error"] = new JsonObject { ["code"] = code, ["messages"] = new JsonArray() } }; }
 
 		SocialPlayer Classmate(string friend_id) { return classmates.Find(p => p.friend_id == friend_id); }

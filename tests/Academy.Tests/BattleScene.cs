@@ -55,7 +55,7 @@ function GetSkillDamage(id, damage, def, level) local d = damage - def if d < 1 
 			AppGameData.SetSkillData("[{\"id\":" + AttackSkill + ",\"name\":\"attack\",\"type\":1,\"normal_attack\":true,\"physics_attack\":true,\"target\":1,\"attack_count\":1,\"probability\":100}]");
 			AppGameData.SetExpData("{\"tables\":[{\"table\":[{\"difference\":0,\"need\":10,\"total\":0},{\"difference\":10,\"need\":10,\"total\":10}]},{\"table\":[{\"difference\":0,\"need\":10,\"total\":0},{\"difference\":10,\"need\":10,\"total\":10}]}]}");
 			AppGameData.SetGrowData("[{\"lebel\":1,\"growth\":[1000,1000,1000,1000,1000]}]");
-			AppGameData.SetRankData("[{\"rank\":0,\"get_evp\":1,\"need_evp\":10,\"next_need_evp\":10,\"next_total_evp\":10},{\"rank\":1,\"get_evp\":2,\"need_evp\":20,\"next_need_evp\":20,\"next_total_evp\":30}]");
+			AppGameData.SetRankData("[{\"rank\":0,\"get_evp\":1,\"need_evp\":0,\"next_need_evp\":10,\"next_total_evp\":10},{\"rank\":1,\"get_evp\":2,\"need_evp\":10,\"next_need_evp\":20,\"next_total_evp\":30}]");
 			var rows = new List<string>();
 			var suits = new List<string>();
 			foreach (int[] a in arcanas) {

@@ -194,6 +194,22 @@ namespace Academy.Tests {
 			Assert.True(stacks[1].is_rollback);
 		}
 
+		[Theory]
+		[InlineData(10, true)]
+		[InlineData(5, false)]
+		public void MixingRanksUpTheArcanaWhoseEvolveBarFills(int result_evp, bool rank_up) {
+			Boot();
+			BattleScene.Online(new[] { 1, 40, 20, 5, 10 }, new[] { 2, 40, 20, 5, 10 });
+			GameSystem.arcana_manager.SetUserArcanaData(1, 0, 0);
+
+			// ArcanaMixidProduction hands the mixed arcana, as the server now has it, to the evolve-point bar (the
+			// bar's effect object carries its depth setter in the prefab).
+			var evp_up = BattleScene.Widget<ArcanaMixed.ArcanaEvpUp>("ArcanaEvpUp");
+			((GameObject)typeof(ArcanaMixed.ArcanaEvpUp).GetField("evp_bar_eff_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(evp_up)).AddComponent<Common.EffectDepthSet>();
+			evp_up.ArcanaMixidEvpUp(1, new System.Collections.Generic.List<int> { 2 }, new Summon.UserSummonArcanaData { arcana_id = 1, evp = result_evp, rank = 0 });
+			Assert.Equal(rank_up, evp_up.ArcanaMixidRankUpFlag());
+		}
+
 		[Fact]
 		public void SimulationPlaysTheTurnsWithTheLuaRulesUntilTheEnemyFalls() {
 			Boot();
