@@ -67,21 +67,40 @@ function GetSkillDamage(id, damage, def, level) local d = damage - def if d < 1 
 			AppGameData.SetArcanaData("[" + string.Join(",", rows) + "]");
 		}
 
-		/// <summary>The battle scene's controller, unwoken, with the player command the simulator reads and its Lua
-		/// chunks loaded the way LuaPreCompileExecute hands them on.</summary>
+		/// <summary>The battle chunks' downloaded files, in the order LuaPreCompileExecute loads them.</summary>
+		public static readonly string[] LuaFiles = {
+			"ArcanaBattle/simulate/ArcanaPropertyFunction.lua", "ArcanaBattle/simulate/SkillManagerFunction.lua", "ArcanaBattle/simulate/SimulateFunction.lua",
+		};
+
+		/// <summary>The battle scene's controller with the player command the simulator reads, its Lua chunks loaded
+		/// the way LuaPreCompileExecute loads them: each downloaded file, encrypted under its resource code's key,
+		/// read through ResourceManager.GetDecryptCodeData.</summary>
 		public static ArcanaBattleController Controller() {
-			var go = new GameObject("ArcanaBattleController");
-			go.SetActive(false);
-			var controller = go.AddComponent<ArcanaBattleController>();
+			var codes = new Dictionary<string, ResourceManager.ResourceCode>();
+			for (int i = 0; i < LuaFiles.Length; i++) {
+				var code = new ResourceManager.ResourceCode(LuaFiles[i], 1, "battle-iv-" + i + "-----", "battle-key-" + i + "----", true, 2, 0);
+				var aes = new Encryption.AES();
+				aes.SetAesKey(code.init_vector, code.pass_key);
+				string path = System.IO.Path.Combine(CRI.BindModule.installTargetPath, LuaFiles[i]);
+				System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
+				System.IO.File.WriteAllBytes(path, aes.EncryptToByte(LuaChunks[i]));
+				codes[LuaFiles[i]] = code;
+			}
+			ResourceManager.SetResourceCode(codes);
+
+			var controller = new GameObject("ArcanaBattleController").AddComponent<ArcanaBattleController>();
 			Set(controller, "<player_command>k__BackingField", new GameObject("PlayerCommand").AddComponent<PlayerCommand>());
 			ArcanaProperty.Controller_ = controller;
 			SkillManager.Controller_ = controller;
 			controller.simulater.Controller_ = controller;
-			controller.LuaFileLoad(LuaChunks[0], 2);
-			ArcanaProperty.Initialize();
-			controller.LuaFileLoad(LuaChunks[1], 1);
-			controller.LuaFileLoad(LuaChunks[2], 0);
+			Run(Chunk(controller, "ArcanaPropertyLuaPreCompile"));
+			Run(Chunk(controller, "SkillManagerLuaPreCompile"));
+			Run(controller.SimulateLuaPreCompile());
 			return controller;
+		}
+
+		static IEnumerator Chunk(ArcanaBattleController controller, string loader) {
+			return (IEnumerator)typeof(ArcanaBattleController).GetMethod(loader, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(controller, null);
 		}
 
 		/// <summary>The container as ArcanaBattle_State_BattlePhase_BattleStart leaves it: the party then the enemy in
