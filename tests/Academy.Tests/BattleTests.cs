@@ -210,6 +210,24 @@ namespace Academy.Tests {
 			Assert.Equal(rank_up, evp_up.ArcanaMixidRankUpFlag());
 		}
 
+		/// <summary>The effects an arcana carries when a skill lands (SkillManager.AddResaveSkill): a cure lifts its
+		/// status (a poison cure the deadly one too), a down and its up offset, deadly poison replaces poison and
+		/// poison does not stack on it, a buff of the same type lasts the longest turn of the two.</summary>
+		[Theory]
+		[InlineData(new[] { 3, 4, 7 }, 49, new[] { 7 })]
+		[InlineData(new[] { 7, 8 }, 53, new[] { 8 })]
+		[InlineData(new[] { 25 }, 19, new int[0])]
+		[InlineData(new[] { 20 }, 26, new int[0])]
+		[InlineData(new[] { 3 }, 4, new[] { 4 })]
+		[InlineData(new[] { 4 }, 3, new[] { 4 })]
+		[InlineData(new[] { 25 }, 25, new[] { 25, 25 })]
+		public void ALandedSkillCuresOffsetsOrStacksTheEffects(int[] carried, int landed, int[] left) {
+			var effects = carried.Select(t => new Skill.SkillData { type = t, turn = 2 }).ToList();
+			effects = Skill.SkillManager.AddResaveSkill(effects, new Skill.SkillData { type = landed, turn = 4 });
+			Assert.Equal(left, effects.Select(e => e.type));
+			Assert.All(effects.Where(e => e.type == landed), e => Assert.Equal(4, e.turn));
+		}
+
 		[Fact]
 		public void SimulationPlaysTheTurnsWithTheLuaRulesUntilTheEnemyFalls() {
 			Boot();
