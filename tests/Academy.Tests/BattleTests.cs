@@ -228,16 +228,21 @@ namespace Academy.Tests {
 			Assert.All(effects.Where(e => e.type == landed), e => Assert.Equal(4, e.turn));
 		}
 
-		[Fact]
-		public void SimulationPlaysTheTurnsWithTheLuaRulesUntilTheEnemyFalls() {
-			Boot();
+		/// <summary>A minor battle set up as the battle states set it up: two allies against the enemy, simulated.</summary>
+		ArcanaBattleController Simulated() {
 			ArcanaBattleController controller = BattleScene.Controller();
 			BattleScene.Master(new[] { 900, 100, 10, 5, 1 }, new[] { 1, 50, 30, 0, 10 }, new[] { 2, 50, 30, 0, 9 });
 			BattleScene.Container((int)BattleType.Minor, GameSystem.arcana_manager.GetEnemyArcanaData(900),
 				GameSystem.arcana_manager.CreateArcanaData(1), GameSystem.arcana_manager.CreateArcanaData(2));
-
 			controller.simulater.Initialize();
 			controller.simulater.SimulateStart();
+			return controller;
+		}
+
+		[Fact]
+		public void SimulationPlaysTheTurnsWithTheLuaRulesUntilTheEnemyFalls() {
+			Boot();
+			ArcanaBattleController controller = Simulated();
 			BattleTurnStack turn = controller.simulater.GetNextTurnData();
 
 			// Each ally's plain attack does power less the enemy's defence (the chunk's GetSkillDamage), 25 a hit; a
@@ -247,6 +252,31 @@ namespace Academy.Tests {
 			Assert.All(hits, r => Assert.Equal(r.is_critical ? 30 : 25, r.fix_damage));
 			Assert.Equal(100 - hits.Sum(r => r.fix_damage), turn.param_stack[4].current_hp);
 			Assert.Equal(100, controller.simulater.GetVictoryPercentage());
+		}
+
+		[Fact]
+		public void ABattleSavedMidwayResumesWithItsSimulatedTurns() {
+			Boot();
+			BattleScene.Online();
+			ArcanaBattleController controller = Simulated();
+			BattleScene.Set(GameSystem.instance, "scene_controller_", controller);
+			int turns = controller.simulater.full_stacks.Count;
+			int enemy_hp = controller.simulater.GetNextTurnData().param_stack[4].current_hp;
+
+			// The battle states save after each simulation; the scene picks the file up when it starts again.
+			ArcanaBattleResume.BattleSave(BattleResumeState.Battle);
+			Assert.Equal((int)BattleResumeState.Battle, ArcanaBattleResume.GetState());
+			AppGameData.temporary.arcana_battle_container = new ArcanaBattleContainer();
+			controller.simulater = new BattleSimulate();
+			ArcanaBattleResume.BattleLoad();
+
+			ArcanaBattleContainer container = AppGameData.temporary.arcana_battle_container;
+			Assert.Equal((int)BattleResumeState.Battle, container.resume_state);
+			Assert.Equal(turns, controller.simulater.full_stacks.Count);
+			Assert.Equal(enemy_hp, controller.simulater.GetNextTurnData().param_stack[4].current_hp);
+			Assert.Equal(100, container.arcana_params[4].current_hp);
+			Assert.Equal(900, container.battle_enemy.id);
+			Assert.Equal(new[] { 1, 2 }, container.battle_arcana_entry_list.Where(a => a != null && a.id != 900).Select(a => a.id));
 		}
 	}
 }
