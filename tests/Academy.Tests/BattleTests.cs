@@ -12,9 +12,11 @@ namespace Academy.Tests {
 	[Collection("Engine")]
 	public sealed class BattleTests : IDisposable {
 		readonly PersistentFolder folder_ = new PersistentFolder();
+		readonly System.Collections.Generic.Dictionary<string, ResourceManager.ResourceCode> resources_ = ResourceManager.resource_code_list_;
 		GameServer.Server server_;
 
 		public void Dispose() {
+			ResourceManager.resource_code_list_ = resources_;
 			server_?.Dispose();
 			Engine.Reset();
 			folder_.Dispose();
