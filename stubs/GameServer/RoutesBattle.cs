@@ -40,6 +40,8 @@ namespace GameServer
 		public readonly List<BattleInPlay> saved_battles = new List<BattleInPlay>();
 
 		BattleInPlay battle_;
+		/// <summary>Every battle started, by id: a battle left for another (the reserve list) can still be saved.</summary>
+		readonly Dictionary<int, BattleInPlay> battles_ = new Dictionary<int, BattleInPlay>();
 		int next_battle_id_ = 1;
 		readonly List<int> deck_ = new List<int>();
 
@@ -47,7 +49,7 @@ namespace GameServer
 		{
 			Route("battle/start", q =>
 			{
-				JsonObject d = BattleRequest(q);
+				JsonObject d = Data(q);
 				int saved = BattleInt(d, "savedBattleId");
 				battle_ = saved > 0 ? saved_battles.FirstOrDefault(b => b.id == saved) : null;
 				if (saved > 0 && battle_ == null) return new JsonObject { ["code"] = 30002 };
@@ -55,6 +57,7 @@ namespace GameServer
 				{
 					int enemy = BattleInt(d, "battleId") > 0 ? BattleInt(d, "battleId") : battle_enemy_arcana_id;
 					battle_ = new BattleInPlay { id = next_battle_id_++, arcana_id = enemy, type = d.ContainsKey("storyId") ? 4 : 1, hp = 100, max_hp = 100, capture_rate = 30 };
+					battles_[battle_.id] = battle_;
 				}
 				return new JsonObject
 				{
@@ -88,13 +91,13 @@ namespace GameServer
 			Route("deck/decide", q =>
 			{
 				deck_.Clear();
-				if (BattleRequest(q)["arcanaId"] is JsonArray ids) foreach (JsonNode id in ids) deck_.Add((int)id);
+				if (Data(q)["arcanaId"] is JsonArray ids) foreach (JsonNode id in ids) deck_.Add((int)id);
 				if (deck_.Count == 0 || deck_.Exists(id => !battle_arcanas.ContainsKey(id))) return new JsonObject { ["code"] = 30003 };
 				return new JsonObject { ["deck"] = new JsonObject(), ["battlePlayerCount"] = 1 };
 			});
 			Route("battle/end", q =>
 			{
-				JsonObject d = BattleRequest(q);
+				JsonObject d = Data(q);
 				if (battle_ == null) return new JsonObject { ["code"] = 30002 };
 				int damage = BattleInt(d, "damage");
 				battle_.hp = Math.Max(0, battle_.hp - Math.Max(0, damage));
@@ -126,7 +129,7 @@ namespace GameServer
 			});
 			Route("arcana/restRecover", q =>
 			{
-				int id = BattleInt(BattleRequest(q), "arcanaId");
+				int id = BattleInt(Data(q), "arcanaId");
 				if (!battle_arcanas.ContainsKey(id)) return new JsonObject { ["code"] = 30003 };
 				return new JsonObject { ["arcanaRest"] = ArcanaJson(battle_arcanas[id]) };
 			});
@@ -140,35 +143,35 @@ namespace GameServer
 			});
 			Route("savedBattle/save", q =>
 			{
-				int id = BattleInt(BattleRequest(q), "id");
-				if (battle_ == null || battle_.id != id) return new JsonObject { ["code"] = 30002 };
+				int id = BattleInt(Data(q), "id");
+				if (!battles_.TryGetValue(id, out BattleInPlay battle)) return new JsonObject { ["code"] = 30002 };
 				if (saved_battles.Exists(b => b.id == id)) return new JsonObject { ["code"] = 30016 };
-				battle_.saved_date = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-				saved_battles.Add(battle_);
+				battle.saved_date = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+				saved_battles.Add(battle);
 				return new JsonObject { ["savedBattle"] = SmallArcanas() };
 			});
 			Route("savedBattle/delete", q =>
 			{
-				saved_battles.RemoveAll(b => b.id == BattleInt(BattleRequest(q), "id"));
+				saved_battles.RemoveAll(b => b.id == BattleInt(Data(q), "id"));
 				return new JsonObject();
 			});
 			Route("savedBattle/saveAllDead", q =>
 			{
-				int id = BattleInt(BattleRequest(q), "id");
-				if (battle_ == null || battle_.id != id) return new JsonObject { ["code"] = 30002 };
+				int id = BattleInt(Data(q), "id");
+				if (!battles_.TryGetValue(id, out BattleInPlay battle)) return new JsonObject { ["code"] = 30002 };
 				if (battle_amethyst < 300) return new JsonObject { ["code"] = 30000 };
 				battle_amethyst -= 300;
-				if (!saved_battles.Exists(b => b.id == id)) saved_battles.Add(battle_);
+				if (!saved_battles.Exists(b => b.id == id)) saved_battles.Add(battle);
 				return new JsonObject { ["savedBattle"] = SmallArcanas(), ["battleSaveAllDeadResponse"] = new JsonObject { ["amethyst"] = battle_amethyst }, ["skillItem"] = new JsonArray() };
 			});
-			Route("arcana/dispLock", q => ArcanaFlag(q, a => a.disp_rank = BattleInt(BattleRequest(q), "dispRank")));
+			Route("arcana/dispLock", q => ArcanaFlag(q, a => a.disp_rank = BattleInt(Data(q), "dispRank")));
 			Route("arcana/clearNewEvolve", q => ArcanaFlag(q, a => { a.is_new = 0; a.is_evolve = 0; }));
 			Route("arcana/clearBigNew", q => ArcanaFlag(q, a => a.big_new = 0));
 		}
 
 		JsonObject ArcanaFlag(JsonObject q, Action<BattleArcana> change)
 		{
-			int id = BattleInt(BattleRequest(q), "arcanaId");
+			int id = BattleInt(Data(q), "arcanaId");
 			if (!battle_arcanas.TryGetValue(id, out BattleArcana a)) return new JsonObject { ["code"] = 30003, ["ret"] = false };
 			change(a);
 			return new JsonObject { ["ret"] = true };
@@ -190,9 +193,6 @@ namespace GameServer
 				["hp"] = a.hp, ["pow"] = a.pow, ["def"] = a.def, ["beauty"] = a.beauty, ["speed"] = a.speed, ["evalPoint"] = 0, ["restTime"] = 0, ["restFlag"] = 0, ["restRecoverTime"] = 0, ["totalEval"] = 0, ["weekFlag"] = 0,
 			};
 		}
-
-		/// <summary>The request's data object (an empty one when it was sent as {}).</summary>
-		static JsonObject BattleRequest(JsonObject q) { return q["data"] as JsonObject ?? new JsonObject(); }
 
 		static int BattleInt(JsonObject d, string key) { return d[key] is JsonValue v && v.TryGetValue(out int i) ? i : 0; }
 	}
