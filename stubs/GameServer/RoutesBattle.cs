@@ -32,7 +32,7 @@ namespace GameServer
 			[2] = new BattleArcana { arcana_id = 2, hp = 50, pow = 30, def = 5, beauty = 10, speed = 9 },
 			[3] = new BattleArcana { arcana_id = 3, hp = 50, pow = 30, def = 5, beauty = 10, speed = 8 },
 		};
-		/// <summary>The enemy battle/start sets against the player when it names no battle (an arcana of the master data).</summary>
+		/// <summary>The enemy a new battle sets against the player (an arcana of the master data).</summary>
 		public int battle_enemy_arcana_id = 900;
 		/// <summary>Amethyst the player holds for continues (100 each).</summary>
 		public int battle_amethyst = 300;
@@ -50,13 +50,13 @@ namespace GameServer
 			Route("battle/start", q =>
 			{
 				JsonObject d = Data(q);
-				int saved = BattleInt(d, "savedBattleId");
-				battle_ = saved > 0 ? saved_battles.FirstOrDefault(b => b.id == saved) : null;
+				// A reserved battle (savedBattleId) or a battle fought again (battleId) comes back as it was left.
+				int saved = BattleInt(d, "savedBattleId"), again = BattleInt(d, "battleId");
+				battle_ = saved > 0 ? saved_battles.FirstOrDefault(b => b.id == saved) : again > 0 && battles_.ContainsKey(again) ? battles_[again] : null;
 				if (saved > 0 && battle_ == null) return new JsonObject { ["code"] = 30002 };
 				if (battle_ == null)
 				{
-					int enemy = BattleInt(d, "battleId") > 0 ? BattleInt(d, "battleId") : battle_enemy_arcana_id;
-					battle_ = new BattleInPlay { id = next_battle_id_++, arcana_id = enemy, type = d.ContainsKey("storyId") ? 4 : 1, hp = 100, max_hp = 100, capture_rate = 30 };
+					battle_ = new BattleInPlay { id = next_battle_id_++, arcana_id = battle_enemy_arcana_id, type = d.ContainsKey("storyId") ? 4 : 1, hp = 100, max_hp = 100, capture_rate = 30 };
 					battles_[battle_.id] = battle_;
 				}
 				return new JsonObject
