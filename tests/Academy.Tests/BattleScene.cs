@@ -45,14 +45,18 @@ function GetSkillShingan(id, damage, difficulty) return false, damage, false, fa
 function GetSkillDamage(id, damage, def, level) local d = damage - def if d < 1 then d = 1 end return d, 0 end",
 		};
 
-		/// <summary>The plain attack every test arcana knows: type Normal, one enemy, its power as damage.</summary>
+		/// <summary>The plain attack the test arcanas know by default: type Normal, one enemy, its power as damage.</summary>
 		public const int AttackSkill = 36;
+		/// <summary>A sure poisoning of one enemy (type Poison, effect only).</summary>
+		public const int PoisonSkill = 50;
 
 		/// <summary>The master tables the loading scene sets (AppGameData.Set*Data), in their plainest form: one
 		/// plain attack (type Normal, one enemy, its power as damage), level 1 of two per rank with a growth factor of
-		/// 1000, and the arcanas given as {id, hp, pow, def, agi} (one suit each, rank 0, the attack in all seven slots).</summary>
+		/// 1000, and the arcanas given as {id, hp, pow, def, agi[, skill]} (one suit each, rank 0, open to poison, the skill (the
+		/// attack by default) in all seven slots).</summary>
 		public static void Master(params int[][] arcanas) {
-			AppGameData.SetSkillData("[{\"id\":" + AttackSkill + ",\"name\":\"attack\",\"type\":1,\"normal_attack\":true,\"physics_attack\":true,\"target\":1,\"attack_count\":1,\"probability\":100}]");
+			AppGameData.SetSkillData("[{\"id\":" + AttackSkill + ",\"name\":\"attack\",\"type\":1,\"normal_attack\":true,\"physics_attack\":true,\"target\":1,\"attack_count\":1,\"probability\":100},"
+				+ "{\"id\":" + PoisonSkill + ",\"name\":\"poison\",\"type\":3,\"buff_only\":true,\"target\":1,\"attack_count\":1,\"probability\":100}]");
 			AppGameData.SetExpData("{\"tables\":[{\"table\":[{\"difference\":0,\"need\":10,\"total\":0},{\"difference\":10,\"need\":10,\"total\":10}]},{\"table\":[{\"difference\":0,\"need\":10,\"total\":0},{\"difference\":10,\"need\":10,\"total\":10}]}]}");
 			AppGameData.SetGrowData("[{\"lebel\":1,\"growth\":[1000,1000,1000,1000,1000]}]");
 			AppGameData.SetRankData("[{\"rank\":0,\"get_evp\":1,\"need_evp\":0,\"next_need_evp\":10,\"next_total_evp\":10},{\"rank\":1,\"get_evp\":2,\"need_evp\":10,\"next_need_evp\":20,\"next_total_evp\":30}]");
@@ -60,8 +64,8 @@ function GetSkillDamage(id, damage, def, level) local d = damage - def if d < 1 
 			var suits = new List<string>();
 			foreach (int[] a in arcanas) {
 				suits.Add(string.Format("{{\"id\":{0},\"name\":\"suit{0}\",\"suit\":{0},\"number\":0}}", suits.Count));
-				rows.Add(string.Format("{{\"id\":{0},\"suit\":{6},\"rank\":0,\"name\":\"arcana{0}\",\"hp\":{1},\"pow\":{2},\"def\":{3},\"agi\":{4},\"min_action_count\":1,\"max_action_count\":1,\"max_action_probability\":100,\"min_deathblow\":99,\"max_deathblow\":99,\"physical_attr_endure\":100,\"skill_data\":[{5},{5},{5},{5},{5},{5},{5}]}}",
-					a[0], a[1], a[2], a[3], a[4], AttackSkill, suits.Count - 1));
+				rows.Add(string.Format("{{\"id\":{0},\"suit\":{6},\"rank\":0,\"name\":\"arcana{0}\",\"hp\":{1},\"pow\":{2},\"def\":{3},\"agi\":{4},\"min_action_count\":1,\"max_action_count\":1,\"max_action_probability\":100,\"min_deathblow\":99,\"max_deathblow\":99,\"physical_attr_endure\":100,\"poison_avoid\":100,\"skill_data\":[{5},{5},{5},{5},{5},{5},{5}]}}",
+					a[0], a[1], a[2], a[3], a[4], a.Length > 5 ? a[5] : AttackSkill, suits.Count - 1));
 			}
 			AppGameData.SetSuitData("[" + string.Join(",", suits) + "]");
 			AppGameData.SetArcanaData("[" + string.Join(",", rows) + "]");

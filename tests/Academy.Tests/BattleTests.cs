@@ -257,6 +257,26 @@ namespace Academy.Tests {
 		}
 
 		[Fact]
+		public void APoisonedArcanaLosesHpAtTheTurnsEnd() {
+			Boot();
+			ArcanaBattleController controller = BattleScene.Controller();
+			BattleScene.Master(new[] { 900, 100, 10, 5, 1, BattleScene.PoisonSkill }, new[] { 1, 50, 30, 0, 10 });
+			BattleScene.Container((int)BattleType.Minor, GameSystem.arcana_manager.GetEnemyArcanaData(900), GameSystem.arcana_manager.CreateArcanaData(1));
+			controller.simulater.Initialize();
+			controller.simulater.SimulateStart();
+			BattleTurnStack turn = controller.simulater.GetNextTurnData();
+
+			// The enemy's poison lands on the ally; at the turn's end the poison (the chunk's GetPoisonDamage, 1) bites.
+			BattleReactionStack poisoned = turn.action_stack.Single(a => a.id == 4).skills[0].actions[0].reactions.Single();
+			Assert.Equal(0, poisoned.id);
+			Assert.Contains((int)Skill.SkillType.Poison, poisoned.receive_skill_type);
+			BattleEndStack end = turn.end_stack.Single(e => e.id == 0);
+			Assert.Equal(1, end.poison_damage);
+			Assert.Equal((int)Skill.SkillType.Poison, end.poison_type);
+			Assert.Equal(49, turn.param_stack[0].current_hp);
+		}
+
+		[Fact]
 		public void ABattleSavedMidwayResumesWithItsSimulatedTurns() {
 			Boot();
 			BattleScene.Online();
