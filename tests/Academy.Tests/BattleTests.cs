@@ -56,6 +56,27 @@ namespace Academy.Tests {
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 
+		/// <summary>The enemy's actions a turn come as "whole.fraction": the whole number of actions, and the
+		/// fraction's digits as the chance in percent of one more.</summary>
+		[Theory]
+		[InlineData("1", 1, 1, 100)]
+		[InlineData("1.5", 1, 2, 50)]
+		[InlineData("2.05", 2, 3, 5)]
+		public void TheEnemysActionCountReadsAsActionsAndTheChanceOfOneMore(string action_count, int min, int max, int chance) {
+			Boot();
+			BattleScene.Online(new[] { 900, 100, 10, 5, 1 });
+			var data = new API.BattleStartData {
+				arcana = new API.EnemyArcana { arcanaId = 900, id = 1, type = 1, maxHp = 100, skills = new System.Collections.Generic.List<int>(), actionCount = action_count },
+				user_info = new API.UserInfoPpData { pp = 10 },
+			};
+			API.BattleStartAPI.OnAPICompleteBattleSetting(data, null);
+
+			BattleArcanaData enemy = AppGameData.temporary.arcana_battle_container.battle_enemy;
+			Assert.Equal(min, enemy.min_action_count);
+			Assert.Equal(max, enemy.max_action_count);
+			Assert.Equal(chance, enemy.max_action_probability);
+		}
+
 		[Fact]
 		public void AReservedBattleIsListedInMyRoomAndResumesWhereItWasLeft() {
 			Boot();
