@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Academy.Tests {
 	/// <summary>The Battle group's jobs: the arcana battle (simulation, server stacks, resume, start, deck,
-	/// end), reserved battles and the arcana book.</summary>
+	/// end), reserved battles, the arcana book and mixing.</summary>
 	[Collection("Engine")]
 	public sealed class BattleTests : IDisposable {
 		readonly PersistentFolder folder_ = new PersistentFolder();
@@ -33,7 +33,6 @@ namespace Academy.Tests {
 		public void AProphecyBattleStartsFromTheServerAndIsSavedForResume() {
 			Boot();
 			BattleScene.Online(new[] { 900, 100, 10, 5, 1 });
-			server_.battle_enemy_arcana_id = 900;
 
 			// ProphecyPopup starts the battle of a prophecy this way, then loads the battle scene.
 			BattleScene.Run(GameSystem.arcana_manager.LoadEnemyData(true, -1, 7));
