@@ -23,6 +23,13 @@ namespace Academy.Tests {
 			GameConfig.SessionID = "prophecy-test";
 			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);
 			GameSystem.user.user_info = new UserParameter.UserInfoData();
+			GameSystem.user.user_info.weekly_info.startDate = "2026-12-07";
+			GameSystem.user.user_info.weekly_info.endDate = "2026-12-13";
+			UserParameter.UserInfoData info = GameSystem.user.user_info;
+			info.currentEvents = new System.Collections.Generic.List<int> { 1, 2 }; info.politics = new System.Collections.Generic.List<int> { 0, 1 };
+			info.gourmet = new System.Collections.Generic.List<int> { 0, 0 }; info.non = new System.Collections.Generic.List<int> { 0, 0 };
+			info.hobby = new System.Collections.Generic.List<int> { 0, 0 }; info.sport = new System.Collections.Generic.List<int> { 2, 3 };
+			info.Entertainment = new System.Collections.Generic.List<int> { 0, 0 }; info.anime = new System.Collections.Generic.List<int> { 0, 0 };
 			// The launcher prefab's six scene buttons, each with its badge.
 			for (int i = 0; i < (int)Academy.Launcher.Launcher.LauncherScene.MaxSize; i++) {
 				GameObject button = Blank("launcher_button" + i, GameSystem.launcher.transform, typeof(BoxCollider), typeof(Academy.Launcher.LauncherButton));
@@ -69,6 +76,7 @@ namespace Academy.Tests {
 			texts.AddRange(("MyRoom/MAJOR_POP_TEXT_01 Popup/JYAN_NON_WEBVIEW_TEXT_01 MyRecord/MYRECORD_RANK_TEXT_01 MyRecord/MYRECORD_RANK_TEXT_02 "
 				+ "Ranking/RANKING_TEXT_02 Ranking/RANKING_TEXT_03 Ranking/RANKING_TEXT_04 Ranking/RANKING_TEXT_05").Split(' '));
 			for (int i = 1; i <= 10; i++) texts.Add("MyRecord/MY_RECORD_TEXT_" + i.ToString("00"));
+			for (int i = 2; i <= 4; i++) texts.Add("CharacterMake/CHARACTER_MAKE_TEXT_0" + i);
 			GameTextBank.GameTextList.Load("[" + string.Join(",", texts.ConvertAll(t => "{\"scene\":\"" + t.Split('/')[0] + "\",\"tag\":\"" + t.Split('/')[1] + "\",\"text\":\"{0}\"}")) + "]");
 			return server;
 		}
@@ -142,6 +150,7 @@ namespace Academy.Tests {
 		/// <summary>A page-number widget whose page icon prefab and arrows carry their sprites.</summary>
 		public static Academy.Common.PageNumList PageNumList(Transform parent) {
 			GameObject go = Blank("page_num_list", parent, typeof(Academy.Common.PageNumList));
+			if (parent == null) Engine.Prefab(go);
 			Set(go.GetComponent<Academy.Common.PageNumList>(), "icon_obj_", Prefab("page_icon", typeof(UISprite)).transform);
 			Set(go.GetComponent<Academy.Common.PageNumList>(), "left_arrow_", Blank("left_arrow", go.transform, typeof(UISprite)));
 			Set(go.GetComponent<Academy.Common.PageNumList>(), "right_arrow_", Blank("right_arrow", go.transform, typeof(UISprite)));

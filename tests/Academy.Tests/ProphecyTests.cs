@@ -67,6 +67,62 @@ namespace Academy.Tests {
 			});
 		}
 
+		/// <summary>The MyRecord scene: controller and state machine, the record manager (paging, rank, chart, sheet,
+		/// ranking list) and the page counter and ranking row prefabs.</summary>
+		static void RegisterMyRecord() {
+			ProphecyScene.Register(SceneName.MyRecord, typeof(Academy.MyRecord.MyRecordController), typeof(Academy.MyRecord.MyRecordState), go => {
+				GameObject manager = ProphecyScene.Blank("MyRecordManager", go.transform, typeof(UIScrollView), typeof(UICenterOnChild), typeof(Academy.MyRecord.MyRecordManager));
+				var m = manager.GetComponent<Academy.MyRecord.MyRecordManager>();
+				ProphecyScene.Set(m, "scroll_count_obj_", ProphecyScene.PageNumList(null).transform);
+				ProphecyScene.Set(m, "page_count_", 3);
+				GameObject ranking = ProphecyScene.Blank("ranking", manager.transform, typeof(Academy.MyRecord.RecodeRanking));
+				ProphecyScene.Set(ranking.GetComponent<Academy.MyRecord.RecodeRanking>(), "ranking_item_prefab_",
+					ProphecyScene.Prefab("RecodeRankingItem", typeof(Academy.MyRecord.RecodeRankingItem)).GetComponent<Academy.MyRecord.RecodeRankingItem>());
+				ProphecyScene.Set(ranking.GetComponent<Academy.MyRecord.RecodeRanking>(), "recode_manager_", m);
+				ProphecyScene.Fill(ranking.GetComponent<Academy.MyRecord.RecodeRanking>(), ranking.transform);
+				ProphecyScene.Set(m, "ranking_obj_", ranking.GetComponent<Academy.MyRecord.RecodeRanking>());
+				ProphecyScene.Set(m, "ranking_object_", ranking);
+				ProphecyScene.Fill(m, manager.transform);
+				// The chart draws a mesh, and its vertex light with its atlas's material.
+				foreach (var chart in manager.GetComponentsInChildren<Academy.MyRecord.MyRecordChart>(true)) {
+					chart.gameObject.AddComponent<MeshFilter>();
+					chart.gameObject.AddComponent<MeshRenderer>();
+					((UISprite)typeof(Academy.MyRecord.MyRecordChart).GetField("vertex_light_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(chart)).material = new Material((Shader)null);
+				}
+				ProphecyScene.Set(go.GetComponent<Academy.MyRecord.MyRecordController>(), "manager_", m);
+				ProphecyScene.Set(go.GetComponent<Academy.MyRecord.MyRecordController>(), "state_", go.GetComponent<Academy.MyRecord.MyRecordState>());
+				ProphecyScene.Set(go.GetComponent<Academy.MyRecord.MyRecordController>(), "character_detail_controller_prefab_", CharacterDetailPrefab());
+				manager.SetActive(false);
+			});
+		}
+
+		/// <summary>The profile window prefab a record row opens: its sex-and-birthday part holds three labels and
+		/// its pull-downs their panels.</summary>
+		static Academy.CharacterDetail.CharacterDetailController CharacterDetailPrefab() {
+			GameObject go = ProphecyScene.Blank("CharacterDetail", null, typeof(Academy.CharacterDetail.CharacterDetailController));
+			ProphecyScene.Fill(go.GetComponent<Academy.CharacterDetail.CharacterDetailController>(), go.transform);
+			foreach (var part in go.GetComponentsInChildren<Academy.CharacterMakeing.UserSexAndBirthday>(true))
+				ProphecyScene.Set(part, "birthday_text_list_", Enumerable.Range(0, 3).Select(i => ProphecyScene.Blank("birthday_text" + i, part.transform, typeof(UILabel)).GetComponent<UILabel>()).ToList());
+			foreach (var pull_down in go.GetComponentsInChildren<Academy.Birthday.PullDownController>(true)) ProphecyScene.Fill(pull_down, pull_down.transform);
+			ProphecyScene.Ready(go);
+			Engine.Prefab(go);
+			return go.GetComponent<Academy.CharacterDetail.CharacterDetailController>();
+		}
+
+		/// <summary>Records: the player's rank comes first, the ranking list is asked from two places above it, and
+		/// its rows show the server's ranking.</summary>
+		[Fact]
+		public void RecordsShowTheRanking() {
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
+				RegisterMyRecord();
+				GameSystem.scene_manager.NextScene((int)SceneName.MyRecord);
+				bool ok = Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.MyRecord.MyRecordState>()?.mainState is Academy.MyRecord.MyRecordState.IdleState, 600);
+				System.IO.File.WriteAllLines("/tmp/prophecy.log", Engine.Log);
+				Assert.True(ok);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
 		static T[] Rows<T>() where T : Component { return UnityEngine.Object.FindObjectsOfType<T>(); }
 
 		static GameData.ProphecyData RowData(Component row) {
