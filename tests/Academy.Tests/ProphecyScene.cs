@@ -40,6 +40,30 @@ namespace Academy.Tests {
 				Set(button.GetComponent<Academy.Launcher.LauncherButton>(), "badg_", badge.GetComponent<Academy.Common.BadgeNum>());
 				GameSystem.launcher.button_list.Add(button.GetComponent<Academy.Launcher.LauncherButton>());
 			}
+			// The fade controller's black back (BackType.kBlack): an object with its sprite.
+			if (((GameObject[])typeof(Academy.UI.FadeController).GetField("back_object_", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameSystem.fade_controller)).Length == 0) {
+				GameObject back = Blank("back_black", GameSystem.fade_controller.transform, typeof(UISprite));
+				back.SetActive(false);
+				Set(GameSystem.fade_controller, "back_object_", new[] { back });
+				Set(GameSystem.fade_controller, "back_sprite_", new[] { back.GetComponent<UISprite>() });
+			}
+			// The popup manager's first popup (the yes/no window); its buttons close it.
+			var popups = (System.Collections.Generic.List<Transform>)typeof(Academy.Popup.PopupManager).GetField("spawn_obj_", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameSystem.popup_manager);
+			if (popups.Count == 0) {
+				GameObject popup = Blank("Popup", null, typeof(Academy.Popup.Popup));
+				Set(popup.GetComponent<Academy.Popup.Popup>(), "ok_button_", Blank("ok_button", popup.transform, typeof(BoxCollider), typeof(Academy.Popup.PopupButton)).GetComponent<Academy.Popup.PopupButton>());
+				Set(popup.GetComponent<Academy.Popup.Popup>(), "cancel_button_", Blank("cancel_button", popup.transform, typeof(BoxCollider), typeof(Academy.Popup.PopupButton)).GetComponent<Academy.Popup.PopupButton>());
+				foreach (Academy.Popup.PopupButton button in popup.GetComponentsInChildren<Academy.Popup.PopupButton>(true)) {
+					Set(button, "popup_", popup.GetComponent<Academy.Popup.Popup>());
+					Fill(button, button.transform);
+				}
+				Set(popup.GetComponent<Academy.Popup.Popup>(), "slider_", Blank("slider", popup.transform, typeof(UISlider)).transform);
+				Set(popup.GetComponent<Academy.Popup.Popup>(), "text_panel_", Blank("text_panel", popup.transform, typeof(UIPanel), typeof(UIScrollView)).GetComponent<UIPanel>());
+				Fill(popup.GetComponent<Academy.Popup.Popup>(), popup.transform);
+				Ready(popup);
+				Engine.Prefab(popup);
+				popups.Add(popup.transform);
+			}
 			// Master data: suit 1 numbers 1 to 3 (the enemies the server's prophecies name), one rank-1 arcana each.
 			AppGameData.temporary.arcana_suit_data = new System.Collections.Generic.List<Academy.GameData.SuitData>();
 			AppGameData.temporary.arcana_data = new System.Collections.Generic.List<Academy.Arcana.BattleArcanaData>();
@@ -52,13 +76,17 @@ namespace Academy.Tests {
 			AppGameData.SetGrowData("[{\"lebel\":1,\"growth\":[1000,1000,1000,1000,1000]}]");
 			AppGameData.SetRankData("[{\"rank\":0,\"get_evp\":1,\"need_evp\":10,\"next_need_evp\":10,\"next_total_evp\":10}]");
 			// Master data: the sound tags the scenes play, each its own cue.
-			string[] bgm = { "BGM_PROPHECY_LIST", "BGM_PROPHECY", "BGM_ANSWER", "BGM_MYROOM" };
+			string[] bgm = ("BGM_PROPHECY_LIST BGM_PROPHECY BGM_ANSWER BGM_MYROOM ANSWER_HIT ANSWER_HIT_BRAVO ANSWER_HIT_FLASH_CHAR ANSWER_HIT_TEXT ANSWER_MISS "
+				+ "ANSWER_MISS_TEXT ANSWER_ROULETTE ANSWER_ROULETTE_END ANSWER_START_CUTIN ANSWER_START_FLASH ANSWER_TRANS_FAILURE PROPHECY_SQUARE_END "
+				+ "ANSWER_BATTLE_LIGHT ANSWER_ENDOUNTER_TRANS_SIREN ANSWER_ODDS_BAR ANSWER_ODDS_MONEY_COUNT ANSWER_ODDS_MONEY_COUNT_END "
+				+ "ANSWER_TRANS_SEARCH_LIRHT ANSWER_TRANS_SHOW_CHAR ANSWER_TRANS_SLIDEIN_CHAR ANSWER_USER_EXP_COUNT ANSWER_USER_LEVEL_UP "
+				+ "PROPHECY_BATTLE_LIGHT PROPHECY_DRUMROLL PROPHECY_SQUARE_EFFECT").Split(' ');
 			CRI.AtomAudioPlayer.SetSoundData("[" + string.Join(",", Array.ConvertAll(bgm, t => "{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"" + t + "\"}")) + "]",
 				"[" + string.Join(",", Array.ConvertAll(bgm, t => "{\"sheet_name\":\"" + t + "\",\"cue_name\":\"" + t + "\"}")) + "]", "[]");
 			// The texture list as master data leaves it: each atlas a blank image file.
 			string blank = System.IO.Path.Combine(folder, "blank.png");
 			System.IO.File.WriteAllBytes(blank, new byte[] { 0 });
-			Academy.TextureList.LoadTexList("[" + string.Join(",", Array.ConvertAll(new[] { "PROPHECY_LIST", "PROPHECY", "ARCANA_BOOK", "MYROOM", "ANSWERON", "MYRECORD" },
+			Academy.TextureList.LoadTexList("[" + string.Join(",", Array.ConvertAll(new[] { "PROPHECY_LIST", "PROPHECY", "ARCANA_BOOK", "MYROOM", "ANSWER_ON", "MYRECORD" },
 				t => "{\"tag_name\":\"" + t + "\",\"file_name\":\"" + blank + "\"}")) + "]");
 			// Master data: the texts the group's scenes read, each "{0}".
 			var texts = new System.Collections.Generic.List<string>();
@@ -137,6 +165,9 @@ namespace Academy.Tests {
 
 		public static void Ready(GameObject root) {
 			CsLog(root);
+			// A binder draws into the texture widget beside it.
+			foreach (Academy.Common.SetBinderTexture binder in root.GetComponentsInChildren<Academy.Common.SetBinderTexture>(true))
+				if (binder.GetComponent<UITexture>() == null) binder.gameObject.AddComponent<UITexture>();
 			foreach ((Type owner, string field, Type component) in needs_) {
 				FieldInfo f = owner.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
 				foreach (Component c in Array.FindAll(root.GetComponentsInChildren<Component>(true), x => owner.IsInstanceOfType(x))) {
@@ -144,6 +175,18 @@ namespace Academy.Tests {
 					GameObject go = v is GameObject g ? g : (v as Component)?.gameObject;
 					if (go != null && go.GetComponent(component) == null) go.AddComponent(component);
 				}
+			}
+		}
+
+		/// <summary>Effects are art loaded from asset bundles: blank prefabs (a "body" child with its animator), put in
+		/// the effect manager's table as its loader leaves them.</summary>
+		public static void Effects(MonoBehaviour manager, params string[] names) {
+			var table = (System.Collections.Hashtable)manager.GetType().GetField("effect_table", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager);
+			foreach (string name in names) {
+				GameObject go = Blank(name, null);
+				Blank("body", go.transform, typeof(Animator));
+				Engine.Prefab(go);
+				table[name] = go.transform;
 			}
 		}
 
@@ -169,6 +212,27 @@ namespace Academy.Tests {
 			}
 			f.SetValue(target, a);
 			return a;
+		}
+
+		/// <summary>A serialised binder struct (tag_, binder_) as the prefab holds it: the texture tag and a binder.</summary>
+		public static void Binder(Component owner, string field, string tag) {
+			FieldInfo f = owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+			object binder = Activator.CreateInstance(f.FieldType);
+			GameObject go = Blank(field, owner.transform, typeof(UITexture), typeof(Academy.Common.SetBinderTexture));
+			Fill(go.GetComponent<Academy.Common.SetBinderTexture>(), go.transform);
+			f.FieldType.GetField("tag_").SetValue(binder, tag);
+			f.FieldType.GetField("binder_").SetValue(binder, go.GetComponent<Academy.Common.SetBinderTexture>());
+			f.SetValue(owner, binder);
+		}
+
+		/// <summary>Clicks the open popup's yes (or no) button once the popup shows.</summary>
+		public static bool TapPopup(bool yes) {
+			Academy.Popup.Popup popup = null;
+			if (!Engine.RunUntil(() => (popup = Array.Find(GameSystem.popup_manager.GetComponentsInChildren<Academy.Popup.Popup>(), p => p.gameObject.activeInHierarchy)) != null, Host.WaitFrames)) return false;
+			var button = (Component)typeof(Academy.Popup.Popup).GetField(yes ? "ok_button_" : "cancel_button_", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(popup);
+			button.SendMessage("OnClick");
+			Engine.Step();
+			return true;
 		}
 
 		/// <summary>Sets a field (private ones too) the way a scene file does.</summary>

@@ -58,11 +58,8 @@ namespace Academy.Tests {
 				ProphecyScene.Set(c, "prophecy_manager_object_", manager);
 				foreach (string material in new[] { "material_prophecy_list", "material_prophecy", "material_arcana_book", "material_myroom" })
 					ProphecyScene.Set(c, material, new Material((Shader)null));
-				// The answer effects come from asset bundles (art): blank prefabs, already loaded.
 				var effects = ProphecyScene.Blank("effect_manager", go.transform, typeof(Academy.Prophecy.ProphecyEffectManager)).GetComponent<Academy.Prophecy.ProphecyEffectManager>();
-				var table = (System.Collections.Hashtable)typeof(Academy.Prophecy.ProphecyEffectManager).GetField("effect_table", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(effects);
-				foreach (string effect in new[] { "ef_answer_flameflash", "ef_answer_flash", "ef_answer_prophecy_00", "ef_answer_prophecy_01" })
-					table[effect] = ProphecyScene.Prefab(effect).transform;
+				ProphecyScene.Effects(effects, "ef_answer_flameflash", "ef_answer_flash", "ef_answer_prophecy_00", "ef_answer_prophecy_01");
 				ProphecyScene.Set(c, "effect_manager_", effects);
 			});
 		}
@@ -119,6 +116,61 @@ namespace Academy.Tests {
 				bool ok = Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.MyRecord.MyRecordState>()?.mainState is Academy.MyRecord.MyRecordState.IdleState, 600);
 				System.IO.File.WriteAllLines("/tmp/prophecy.log", Engine.Log);
 				Assert.True(ok);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>The Answer scene: controller and state machine, the answer manager prefab with the parts it pools
+		/// (production, question panel, answer rows, odds result, player result, group change), and the effects.</summary>
+		static void RegisterAnswer() {
+			ProphecyScene.Register(SceneName.Answer, typeof(Academy.Answer.AnswerController), typeof(Academy.Answer.AnswerState), go => {
+				GameObject manager = ProphecyScene.Blank("AnswerManager", null, typeof(Academy.Answer.AnswerManager));
+				var m = manager.GetComponent<Academy.Answer.AnswerManager>();
+				ProphecyScene.Set(m, "answer_production_trans_", ProphecyScene.Prefab("AnswerProduction", typeof(Academy.Answer.AnswerProduction)).transform);
+				GameObject panel = ProphecyScene.Prefab("AnswerPanel", typeof(Academy.Answer.AnswerPanel));
+				ProphecyScene.Binder(panel.GetComponent<Academy.Answer.AnswerPanel>(), "binders_", "ANSWER_ON");
+				ProphecyScene.Set(m, "question_panel_trans_", panel.transform);
+				ProphecyScene.Set(m, "answer_list_trans_", ProphecyScene.Prefab("AnswerList", typeof(Academy.Answer.AnswerList)).transform);
+				ProphecyScene.Set(m, "odds_result_trans_", ProphecyScene.Prefab("AnswerOddsResult", typeof(Academy.Answer.AnswerOddsResult)).transform);
+				ProphecyScene.Set(m, "player_result_trans_", ProphecyScene.Prefab("AnswerPlayerResult", typeof(Academy.Answer.AnswerPlayerResult)).transform);
+				ProphecyScene.Set(m, "trans_clan_trans_", ProphecyScene.Prefab("AnswerTransProduction", typeof(Academy.Answer.AnswerTransProduction)).transform);
+				ProphecyScene.Fill(m, manager.transform);
+				ProphecyScene.Ready(manager);
+				Engine.Prefab(manager);
+				var c = go.GetComponent<Academy.Answer.AnswerController>();
+				ProphecyScene.Set(c, "answer_manager_trans_", manager.transform);
+				foreach (string material in new[] { "material_answeron", "material_prophecy_list", "material_prophecy" })
+					ProphecyScene.Set(c, material, new Material((Shader)null));
+				var effects = ProphecyScene.Blank("effect_manager", go.transform, typeof(Academy.Answer.AnswerEffectManager)).GetComponent<Academy.Answer.AnswerEffectManager>();
+				ProphecyScene.Effects(effects, "ef_answer_brackout", "ef_answer_confetti", "ef_answer_confidence", "ef_answer_congratulation", "ef_answer_failure",
+					"ef_answer_flameflash_00", "ef_answer_flameflash_correct_00", "ef_answer_gold_get", "ef_answer_just_01", "ef_answer_levelup",
+					"ef_answer_levelup_flash", "ef_answer_miss", "ef_answer_start", "ef_answer_whiteout", "ef_battle_trance_discovery_00");
+				ProphecyScene.Set(c, "effect_manager_", effects);
+			});
+		}
+
+		/// <summary>A settled prophecy the player bet on: the list offers its result, yes asks the server for it and
+		/// the Answer scene marks the player's bets and the correct answer, reads the editor's comment and starts its
+		/// show.</summary>
+		[Fact]
+		public void AnswerResultsShowTheBetsAndTheCorrectAnswer() {
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
+				GameServer.Server.ProphecyUser user = server.ProphecyUserOf(GameConfig.SessionID);
+				user.bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 1, answer_id = 2, amount = 30, ods = 1.6 });
+				server.Settle(1, 2);
+				GameSystem.user.user_info.answerWaitBadge = server.AnswerWaitCount(GameConfig.SessionID);
+				RegisterProphecyList();
+				RegisterAnswer();
+				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
+				Assert.True(ProphecyScene.TapPopup(true));
+				bool ok = Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is Academy.Answer.AnswerState.ProductionState, 600);
+				System.IO.File.WriteAllLines("/tmp/prophecy.log", Engine.Log);
+				Assert.True(ok);
+				var answer = (Academy.Answer.AnswerController)GameSystem.scene_controller;
+				Assert.Equal("-1 30 -1", string.Join(" ", answer.GetAnswerData().Select(a => a.bet_price)));
+				Assert.Equal(new[] { false, true, false }, answer.GetAnswerData().Select(a => a.answer_correct));
+				Assert.True(answer.AnswerHitCheck());
+				Assert.Equal("It rained.", answer.jan_text_data.janAnswer);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
