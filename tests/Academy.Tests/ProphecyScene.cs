@@ -18,11 +18,15 @@ namespace Academy.Tests {
 			GameServer.Server server = Host.Boot(folder);
 			// The first launch has asked for the server's address and shows the terms.
 			Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Boot.BootState>()?.mainState is Academy.Boot.BootState.UseRuleState, 600);
+			// Master data: the player's level table (read when the user is first built).
+			AppGameData.SetUserData("[{\"level\":1,\"total_exp\":0,\"exp\":100,\"max_pp\":12,\"max_mp\":10},{\"level\":2,\"total_exp\":100,\"exp\":200,\"max_pp\":13,\"max_mp\":11},"
+				+ "{\"level\":3,\"total_exp\":300,\"exp\":300,\"max_pp\":14,\"max_mp\":12}]");
 			// What the title and login scenes leave: game data, the session and its key, the user.
 			GameConfig.CreateGameData();
 			GameConfig.SessionID = "prophecy-test";
 			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);
 			GameSystem.user.user_info = new UserParameter.UserInfoData();
+			GameSystem.user.parameter.level = 1;
 			GameSystem.user.user_info.weekly_info.startDate = "2026-12-07";
 			GameSystem.user.user_info.weekly_info.endDate = "2026-12-13";
 			UserParameter.UserInfoData info = GameSystem.user.user_info;
@@ -153,6 +157,19 @@ namespace Academy.Tests {
 			(typeof(Academy.Common.UiLabelSet), "label_object_", typeof(UILabel)),
 		};
 
+		/// <summary>A button field typed ButtonTemplate holds a decision button (one that calls its delegate) in the
+		/// game's prefabs: each plain ButtonTemplate the filling made gets one, and the fields point at it.</summary>
+		static void Buttons(GameObject root) {
+			var swap = new System.Collections.Generic.Dictionary<Academy.UI.ButtonTemplate, Academy.UI.ButtonTemplate>();
+			foreach (Academy.UI.ButtonTemplate b in root.GetComponentsInChildren<Academy.UI.ButtonTemplate>(true))
+				if (b.GetType() == typeof(Academy.UI.ButtonTemplate)) swap[b] = b.gameObject.AddComponent<Academy.UI.DecisionButton>();
+			if (swap.Count == 0) return;
+			foreach (MonoBehaviour c in root.GetComponentsInChildren<MonoBehaviour>(true))
+				for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						if (f.GetValue(c) is Academy.UI.ButtonTemplate b && swap.TryGetValue(b, out var d)) f.SetValue(c, d);
+		}
+
 		/// <summary>A CS-log controller and its state machine share one object in the game's prefabs.</summary>
 		static void CsLog(GameObject root) {
 			foreach (Academy.CsLog.CsLogState state in root.GetComponentsInChildren<Academy.CsLog.CsLogState>(true))
@@ -165,6 +182,7 @@ namespace Academy.Tests {
 
 		public static void Ready(GameObject root) {
 			CsLog(root);
+			Buttons(root);
 			// A binder draws into the texture widget beside it.
 			foreach (Academy.Common.SetBinderTexture binder in root.GetComponentsInChildren<Academy.Common.SetBinderTexture>(true))
 				if (binder.GetComponent<UITexture>() == null) binder.gameObject.AddComponent<UITexture>();
@@ -180,14 +198,17 @@ namespace Academy.Tests {
 
 		/// <summary>Effects are art loaded from asset bundles: blank prefabs (a "body" child with its animator), put in
 		/// the effect manager's table as its loader leaves them.</summary>
-		public static void Effects(MonoBehaviour manager, params string[] names) {
+		public static System.Collections.Generic.Dictionary<string, GameObject> Effects(MonoBehaviour manager, params string[] names) {
 			var table = (System.Collections.Hashtable)manager.GetType().GetField("effect_table", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager);
+			var made = new System.Collections.Generic.Dictionary<string, GameObject>();
 			foreach (string name in names) {
 				GameObject go = Blank(name, null);
 				Blank("body", go.transform, typeof(Animator));
 				Engine.Prefab(go);
 				table[name] = go.transform;
+				made[name] = go;
 			}
+			return made;
 		}
 
 		/// <summary>A page-number widget whose page icon prefab and arrows carry their sprites.</summary>

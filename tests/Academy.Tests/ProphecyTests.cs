@@ -113,9 +113,7 @@ namespace Academy.Tests {
 			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
 				RegisterMyRecord();
 				GameSystem.scene_manager.NextScene((int)SceneName.MyRecord);
-				bool ok = Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.MyRecord.MyRecordState>()?.mainState is Academy.MyRecord.MyRecordState.IdleState, 600);
-				System.IO.File.WriteAllLines("/tmp/prophecy.log", Engine.Log);
-				Assert.True(ok);
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.MyRecord.MyRecordState>()?.mainState is Academy.MyRecord.MyRecordState.IdleState, 600));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
@@ -133,47 +131,72 @@ namespace Academy.Tests {
 				ProphecyScene.Set(m, "answer_list_trans_", ProphecyScene.Prefab("AnswerList", typeof(Academy.Answer.AnswerList)).transform);
 				ProphecyScene.Set(m, "odds_result_trans_", ProphecyScene.Prefab("AnswerOddsResult", typeof(Academy.Answer.AnswerOddsResult)).transform);
 				ProphecyScene.Set(m, "player_result_trans_", ProphecyScene.Prefab("AnswerPlayerResult", typeof(Academy.Answer.AnswerPlayerResult)).transform);
-				ProphecyScene.Set(m, "trans_clan_trans_", ProphecyScene.Prefab("AnswerTransProduction", typeof(Academy.Answer.AnswerTransProduction)).transform);
+				GameObject trans = ProphecyScene.Prefab("AnswerTransProduction", typeof(Academy.Answer.AnswerTransProduction));
+				// The group-change show stays hidden until it starts.
+				foreach (string hidden in new[] { "trans_effect_obj", "base_object" }) trans.transform.Find(hidden).gameObject.SetActive(false);
+				ProphecyScene.Set(m, "trans_clan_trans_", trans.transform);
+				ProphecyScene.Set(m, "web_view_point_", new System.Collections.Generic.List<Transform> { ProphecyScene.Blank("web_view_top", manager.transform).transform, ProphecyScene.Blank("web_view_bottom", manager.transform).transform });
 				ProphecyScene.Fill(m, manager.transform);
 				ProphecyScene.Ready(manager);
 				Engine.Prefab(manager);
 				var c = go.GetComponent<Academy.Answer.AnswerController>();
+				ProphecyScene.Set(c, "main_camera_", ProphecyScene.Blank("main_camera", go.transform, typeof(Camera)));
 				ProphecyScene.Set(c, "answer_manager_trans_", manager.transform);
 				foreach (string material in new[] { "material_answeron", "material_prophecy_list", "material_prophecy" })
 					ProphecyScene.Set(c, material, new Material((Shader)null));
 				var effects = ProphecyScene.Blank("effect_manager", go.transform, typeof(Academy.Answer.AnswerEffectManager)).GetComponent<Academy.Answer.AnswerEffectManager>();
-				ProphecyScene.Effects(effects, "ef_answer_brackout", "ef_answer_confetti", "ef_answer_confidence", "ef_answer_congratulation", "ef_answer_failure",
+				var art = ProphecyScene.Effects(effects, "ef_answer_brackout", "ef_answer_confetti", "ef_answer_confidence", "ef_answer_congratulation", "ef_answer_failure",
 					"ef_answer_flameflash_00", "ef_answer_flameflash_correct_00", "ef_answer_gold_get", "ef_answer_just_01", "ef_answer_levelup",
 					"ef_answer_levelup_flash", "ef_answer_miss", "ef_answer_start", "ef_answer_whiteout", "ef_battle_trance_discovery_00");
+				art["ef_answer_levelup_flash"].AddComponent<Academy.Common.EffectDepthSet>();
 				ProphecyScene.Set(c, "effect_manager_", effects);
 			});
 		}
 
-		/// <summary>A settled prophecy the player bet on: the list offers its result, yes asks the server for it and
-		/// the Answer scene marks the player's bets and the correct answer, reads the editor's comment and starts its
-		/// show.</summary>
+		/// <summary>Taps the answer scene's next, skip and comment buttons as they show, until done.</summary>
+		static bool TapThroughAnswer(Func<bool> done) {
+			int frame = 0;
+			return Engine.RunUntil(() => {
+				var m = (GameSystem.scene_controller as Academy.Answer.AnswerController)?.answer_manager;
+				if (m != null && ++frame % 10 == 0)
+					foreach (string b in new[] { "all_next_button_", "all_skip_buttin_", "jyan_pop_button_" }) {
+						var button = (Component)typeof(Academy.Answer.AnswerManager).GetField(b, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(m);
+						if (button != null && button.gameObject.activeInHierarchy) button.SendMessage("OnClick");
+					}
+				return done();
+			}, 3000);
+		}
+
+		/// <summary>A settled prophecy the player bet on (nothing, on a wrong answer): the list offers its result, yes
+		/// asks the server for it, the Answer scene marks the bet and the correct answer and reads the editor's
+		/// comment; through the show to its end the result is reported seen, and the server counts it.</summary>
 		[Fact]
-		public void AnswerResultsShowTheBetsAndTheCorrectAnswer() {
+		public void AnswerResultsShowTheBetAndReportItSeen() {
 			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
 				GameServer.Server.ProphecyUser user = server.ProphecyUserOf(GameConfig.SessionID);
-				user.bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 1, answer_id = 2, amount = 30, ods = 1.6 });
+				user.bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 1, answer_id = 1, amount = 0, ods = 3.3 });
 				server.Settle(1, 2);
 				GameSystem.user.user_info.answerWaitBadge = server.AnswerWaitCount(GameConfig.SessionID);
 				RegisterProphecyList();
 				RegisterAnswer();
 				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
 				Assert.True(ProphecyScene.TapPopup(true));
-				bool ok = Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is Academy.Answer.AnswerState.ProductionState, 600);
-				System.IO.File.WriteAllLines("/tmp/prophecy.log", Engine.Log);
-				Assert.True(ok);
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is Academy.Answer.AnswerState.ProductionState, 600));
 				var answer = (Academy.Answer.AnswerController)GameSystem.scene_controller;
-				Assert.Equal("-1 30 -1", string.Join(" ", answer.GetAnswerData().Select(a => a.bet_price)));
+				Assert.Equal(new[] { 0, -1, -1 }, answer.GetAnswerData().Select(a => a.bet_price));
 				Assert.Equal(new[] { false, true, false }, answer.GetAnswerData().Select(a => a.answer_correct));
-				Assert.True(answer.AnswerHitCheck());
+				Assert.False(answer.AnswerHitCheck());
+				Assert.False(answer.TransClanCheck());
 				Assert.Equal("It rained.", answer.jan_text_data.janAnswer);
+
+				Assert.True(TapThroughAnswer(() => server.requests.Contains("prediction/answerDone")));
+				Assert.Equal(new[] { 1 }, user.seen);
+				Assert.Equal((1, 0), (user.answer_count, user.hit_count));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
+
+		static bool Dump() { System.IO.File.WriteAllLines("/tmp/prophecy.log", Engine.Log); return false; }
 
 		static T[] Rows<T>() where T : Component { return UnityEngine.Object.FindObjectsOfType<T>(); }
 
@@ -218,11 +241,8 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ProphecyListState>()?.mainState is ProphecyListState.ProphecyListDailyPrintState, 600));
 				ProphecyListButton row = Rows<ProphecyListButton>().First(r => RowData(r).index == 1);
 				row.SendMessage("OnClick");
-				bool ok = Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyState>()?.mainState is Academy.Prophecy.ProphecyState.ListView
-					&& Rows<Academy.Prophecy.AnswerButton>().Length == 3, 600);
-				foreach (var st in UnityEngine.Object.FindObjectsOfType<Academy.CsLog.CsLogState>()) { string path = st.name; for (Transform t = st.transform.parent; t != null; t = t.parent) path = t.name + "/" + path; Engine.Log.Add("CSLOG " + path + " " + (st.GetComponent<Academy.CsLog.CsLogController>() != null)); }
-				System.IO.File.WriteAllLines("/tmp/prophecy.log", Engine.Log);
-				Assert.True(ok);
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyState>()?.mainState is Academy.Prophecy.ProphecyState.ListView
+					&& Rows<Academy.Prophecy.AnswerButton>().Length == 3, 600) || Dump());
 				Assert.Equal(new[] { 3.3, 1.6, 10.0 }, AppGameData.temporary.select_prophecy_data.detail_data.prophecy_answer_data_list.Select(a => a.odds_rate));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
