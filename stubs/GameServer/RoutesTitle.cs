@@ -1,0 +1,260 @@
+// Stand-in for the game server's title and login endpoints (part of the game-server stand-in, see Server.cs):
+// the token and native-session handshake, the resource list of master/getData with the CDN files it names
+// (the small master-data tables the loading scene reads, encrypted with each file's own key as the client reads
+// them), the account takeover, login, new-user creation, push-id registration, options, tutorials and story info.
+using System;
+using System.Collections.Generic;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public partial class Server
+	{
+		/// <summary>Per-file key of the master-data files: IV and key, 16 characters each.</summary>
+		const string MasterIV = "masterdata-iv-01", MasterKey = "masterdata-key01";
+
+		/// <summary>The master-data files (name, plain JSON text) the resource list names; the loading scene reads
+		/// each as UTF-16LE text.</summary>
+		static readonly (string name, string json)[] master_data_ =
+		{
+			("game_message_list", GameMessages()),
+			("ArcanaData", "[]"),
+			("SkillData", "[]"),
+			("UserParameter", "[{\"level\":0,\"total_exp\":0,\"exp\":0,\"max_pp\":12},{\"level\":1,\"total_exp\":0,\"exp\":100,\"max_pp\":12,\"max_bet\":10}]"),
+			("SuitData", "[]"),
+			("ArcanaExpTable", "{\"tables\":[]}"),
+			("ArcanaRankTable", "[]"),
+			("ArcanaGrowthTable", "[]"),
+			("PropertyData", "[]"),
+			("story_key", "[]"),
+			("url_list", "[]"),
+			("image_url_list", "[]"),
+			("event_replace_list", "[]"),
+			("sound_list", "[{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm06_Academy_standard\"}]"),
+			("sound_key_list", "[]"),
+			("adx_file_group_list", "[]"),
+			("rule_avatar", ""),
+			("rule_bustup", ""),
+			("rule_arcana", ""),
+			("rule_sound", ""),
+			("rule_texture", ""),
+		};
+
+		/// <summary>The text bank (game_message_list): the texts the title group's screens look up, by scene and tag.</summary>
+		static string GameMessages()
+		{
+			var texts = new JsonArray();
+			void Add(string scene, string tag, string text) { texts.Add(new JsonObject { ["scene"] = scene, ["tag"] = tag, ["text"] = text }); }
+			Add("Title", "TITLE_DOWNLOAD_WARNING", "Download the story data?");
+			Add("Common", "FAILED_DOWNLOAD", "The download failed.");
+			Add("Common", "STORAGE_UNAVAILABLE", "Not enough storage.");
+			Add("CharacterMake", "CHARACTER_MAKE_TEXT_01", "Welcome to the academy.");
+			Add("CharacterMake", "CHARACTER_MAKE_TEXT_02", "Year");
+			Add("CharacterMake", "CHARACTER_MAKE_TEXT_03", "Month");
+			Add("CharacterMake", "CHARACTER_MAKE_TEXT_04", "Day");
+			Add("CharacterMake", "CHARACTER_MAKE_TEXT_06", "Enter your name.");
+			Add("CharacterMake", "CHARACTER_MAKE_TEXT_07", "Up to 8 characters.");
+			Add("CharacterMake", "CHARACTER_MAKE_TEXT_08", "No birthday entered. Enter it now?");
+			Add("CharacterMake", "CHARACTER_MAKE_TEXT_09", "Start with this character?");
+			Add("CharacterMake", "CHARACTER_MAKE_TEXT_10", "This name cannot be used.");
+			Add("CharacterMake", "CHARACTER_MAKE_TEXT_11", "No name entered.");
+			Add("CharacterMake", "CHARACTER_MAKE_TEXT_12", "Name");
+			Add("CharacterMake", "CHARACTER_MAKE_TEXT_15", "Male");
+			Add("CharacterMake", "CHARACTER_MAKE_TEXT_16", "Female");
+			for (int i = 1; i <= 5; i++) Add("Tutorial", string.Format("TUTORIAL_TEXT_{0:00}", i), "Play the tutorial?");
+			return texts.ToJsonString();
+		}
+
+		/// <summary>Images: the tutorial's story backgrounds and the atlas textures AtlasController loads (blank
+		/// placeholders, served plain).</summary>
+		static readonly string[] images_ =
+		{
+			"story/background/story2_bg_01.png", "AMETHYST_BUY", "NUMBER", "HEADER", "DAILYPRINT", "BIRTHDAY", "ARCANA_ATTR", "ARCANA_COMMON",
+			"ARCANA_CARD", "DIVINATION", "NOTICEINFO", "BATTLE_COMMON", "BATTLE_END", "BATTLE_START",
+		};
+
+		/// <summary>Version of every resource file and of the resource list.</summary>
+		public int resource_version { get; set; } = 1;
+
+		/// <summary>A player's account as the stand-in keeps it.</summary>
+		public class Player
+		{
+			public uint user_id;
+			public string name = "", birthday = "";
+			public int sex, hair_id, face_id;
+			public string friend_id;
+			public string ncmb_id;
+			/// <summary>Tutorial ids finished (tutorial/finish).</summary>
+			public List<int> tutorials = new List<int>();
+			/// <summary>Stories read to the end, as (chapter, story).</summary>
+			public HashSet<(int, int)> stories_read = new HashSet<(int, int)>();
+		}
+
+		/// <summary>Accounts by UUID (the device's install id), and by user id.</summary>
+		public Dictionary<string, Player> players { get; } = new Dictionary<string, Player>();
+		/// <summary>The account the restore web page linked for the next /user/takeover (0: none).</summary>
+		public uint takeover_user_id { get; set; }
+
+		JsonArray resource_list_;
+		int sessions_;
+		uint next_user_id_ = 100001;
+		readonly Dictionary<string, string> token_session_ = new Dictionary<string, string>();
+		readonly Dictionary<string, string> session_uuid_ = new Dictionary<string, string>();
+
+		/// <summary>The account of the device that made the request's session (null: none yet).</summary>
+		public Player PlayerOf(JsonObject q)
+		{
+			string session = (string)q["sessionId"];
+			return session != null && session_uuid_.TryGetValue(session, out string uuid) && players.TryGetValue(uuid, out Player p) ? p : null;
+		}
+
+		/// <summary>A new account for the device (its friend code 10 digits from the user id).</summary>
+		public Player CreatePlayer(string uuid)
+		{
+			var p = new Player { user_id = next_user_id_++ };
+			p.friend_id = (3000000000u + p.user_id).ToString();
+			players[uuid] = p;
+			return p;
+		}
+
+		void RoutesTitle()
+		{
+			resource_list_ = new JsonArray();
+			foreach (var (name, json) in master_data_)
+			{
+				// The story key list is the story files' list in the CDN folder, when it has one.
+				string story_key = System.IO.Path.Combine(cdn_root, "story_key");
+				byte[] file = EncryptFile(name == "story_key" && System.IO.File.Exists(story_key) ? System.IO.File.ReadAllText(story_key) : json);
+				cdn_files_[name] = file;
+				resource_list_.Add(Resource(name, true, file.Length));
+			}
+			foreach (string name in images_)
+			{
+				cdn_files_[name] = new byte[] { 0 };
+				resource_list_.Add(Resource(name, false, 1));
+			}
+
+			Plain("login/getToken", q =>
+			{
+				++sessions_;
+				token_session_["native-token-" + sessions_] = "session-" + sessions_;
+				return new JsonObject { ["nativeToken"] = "native-token-" + sessions_, ["sessionId"] = "session-" + sessions_ };
+			});
+			Plain("native/session", q =>
+			{
+				if (!token_session_.TryGetValue((string)q["nativeToken"] ?? "", out string session)) return new JsonObject { ["code"] = 20001 };
+				session_uuid_[session] = (string)q["UUID"] ?? "";
+				return new JsonObject { ["nativeSessionId"] = "native-" + session, ["sharedSecurityKey"] = SharedSecurityKey };
+			});
+			Route("master/getData", q =>
+			{
+				var resource = (JsonArray)resource_list_.DeepClone();
+				foreach (JsonNode r in resource) r["version"] = resource_version;
+				return new JsonObject { ["androidResVer"] = resource_version, ["resource"] = resource };
+			});
+			Plain("user/takeover", q =>
+			{
+				JsonObject data = q["data"] as JsonObject ?? q;
+				Player linked = null;
+				foreach (Player p in players.Values) if (p.user_id == takeover_user_id) linked = p;
+				if (linked == null) return new JsonObject { ["userId"] = 0 };
+				players[(string)data["uuid"] ?? ""] = linked;
+				takeover_user_id = 0;
+				return new JsonObject { ["userId"] = linked.user_id };
+			});
+			Route("login/user", q =>
+			{
+				Player p = PlayerOf(q);
+				return p == null ? new JsonObject { ["code"] = 20007 } : LoginUserData(p, false);
+			});
+			Route("user/create", q =>
+			{
+				string session = (string)q["sessionId"] ?? "";
+				if (!session_uuid_.TryGetValue(session, out string uuid)) return new JsonObject { ["code"] = 20007 };
+				JsonObject data = (JsonObject)q["data"];
+				JsonObject chara = JsonNode.Parse((string)data["charaMakeData"] ?? "{}") as JsonObject ?? new JsonObject();
+				Player p = CreatePlayer(uuid);
+				p.name = (string)data["name"] ?? "";
+				p.sex = (int?)q["userSex"] ?? (int?)chara["sex"] ?? 1;
+				p.birthday = (string)q["userBirthday"] ?? "";
+				p.hair_id = (int?)chara["hairId"] ?? 0;
+				p.face_id = (int?)chara["faceId"] ?? 0;
+				return LoginUserData(p, true);
+			});
+			Route("user/ncmbIdRegist", q =>
+			{
+				Player p = PlayerOf(q);
+				if (p != null) p.ncmb_id = (string)q["data"]?["ncmbId"];
+				return new JsonObject();
+			});
+			Route("tutorial/finished", q => new JsonObject { ["tutorialIdAry"] = List((PlayerOf(q) ?? new Player()).tutorials) });
+			Route("tutorial/finish", q =>
+			{
+				Player p = PlayerOf(q);
+				int id = (int?)q["data"]?["tutorialId"] ?? 0;
+				if (p == null) return new JsonObject { ["code"] = 20007 };
+				if (p.tutorials.Contains(id)) return new JsonObject { ["code"] = 20091 };
+				p.tutorials.Add(id);
+				return new JsonObject();
+			});
+		}
+
+		/// <summary>A JSON list of ints.</summary>
+		static JsonNode List(List<int> ids)
+		{
+			var a = new JsonArray();
+			foreach (int id in ids) a.Add(id);
+			return a;
+		}
+
+		/// <summary>What login/user and user/create answer (LoginUserData): the account, items 1 and 2 (print and
+		/// summon tickets), equipment with no part worn, a level-1 ranking log.</summary>
+		static JsonObject LoginUserData(Player p, bool first)
+		{
+			var items = new JsonArray();
+			for (int id = 1; id <= 2; id++) items.Add(new JsonObject { ["itemId"] = id, ["type"] = "item", ["quantity"] = 1 });
+			var user_info = new JsonObject
+			{
+				["name"] = p.name, ["introduction"] = "", ["sex"] = p.sex, ["className"] = "", ["level"] = 1, ["exp"] = 0, ["nextExp"] = 100,
+				["pp"] = 12, ["maxPp"] = 12, ["onePpRecoveryTime"] = 300, ["ppRecoveryTime"] = 0, ["gold"] = 0, ["amethyst"] = 0,
+				["userId"] = p.user_id, ["friendId"] = p.friend_id, ["mufflerFlag"] = 0,
+				["degree"] = new JsonArray(new JsonObject { ["id"] = 1, ["degreeId"] = 1, ["degreeName"] = "", ["page"] = 1, ["sort"] = 1, ["explanation"] = "" }),
+				["degreeList"] = new JsonArray(new JsonObject { ["id"] = 1, ["degreeId"] = 1, ["degreeName"] = "", ["page"] = 1, ["sort"] = 1, ["explanation"] = "" }),
+				["myItemList"] = items, ["myEquipLists"] = new JsonArray(), ["equipment"] = new JsonObject(),
+				["ppRecovery"] = 0, ["ppRecoveryRate"] = "1.05", ["hairId"] = p.hair_id, ["faceId"] = p.face_id, ["colorId"] = 1,
+			};
+			return new JsonObject
+			{
+				["sendFreeGachaTicket"] = 0, ["sendFreeRideTicket"] = 0, ["user_info"] = user_info,
+				["banner_info"] = new JsonArray(), ["personal_info"] = new JsonObject { ["sex"] = p.sex, ["birthday"] = p.birthday },
+				["user_arcana"] = new JsonArray(), ["user_big_arcana"] = new JsonArray(),
+				["user_ranking_log"] = new JsonObject { ["classId"] = 1, ["classRankId"] = 1, ["nowClassRankId"] = 1, ["classColorCodeL"] = "", ["classColorCodeR"] = "" },
+				["launcher_info"] = new JsonArray(), ["firstLoginFlag"] = first, ["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
+				["eventPrintCount"] = 0,
+			};
+		}
+
+		static JsonObject Resource(string name, bool security, long size)
+		{
+			return new JsonObject
+			{
+				["file_name"] = name, ["version"] = 1, ["init_vector"] = security ? MasterIV : "", ["pass_key"] = security ? MasterKey : "",
+				["security"] = security, ["os"] = 0, ["size"] = size,
+			};
+		}
+
+		/// <summary>A master-data file as the client keeps it: UTF-16LE text, AES-128-CBC with PKCS7 padding.</summary>
+		static byte[] EncryptFile(string text)
+		{
+			using var aes = Aes.Create();
+			aes.Mode = CipherMode.CBC;
+			aes.Padding = PaddingMode.PKCS7;
+			aes.IV = Encoding.UTF8.GetBytes(MasterIV);
+			aes.Key = Encoding.UTF8.GetBytes(MasterKey);
+			byte[] plain = Encoding.Unicode.GetBytes(text);
+			return aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length);
+		}
+	}
+}
