@@ -49,7 +49,7 @@ namespace GameServer
 			new Product { productId = "amethyst_500", amethyst = 500, bonus = 50, yen = 980 },
 		};
 		/// <summary>Amethyst a rare summon costs per card.</summary>
-		public const int RareSummonCost = 50;
+		public const int RareSummonCost = 500;
 		/// <summary>Campaign id → whether it runs.</summary>
 		public Dictionary<int, bool> campaigns { get; } = new Dictionary<int, bool> { { 1, true } };
 

@@ -82,6 +82,7 @@ namespace Academy.Tests {
 			[Fact]
 		public void PaidSummonDrawsTheServersCardsAndTakesItsPriceFromTheShownAmethyst() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				server.ShopUserOf(ShopScene.Session).amethyst = 1000;
 				AppGameData.SetArcanaData("[{\"id\":1,\"suit\":1,\"rank\":1}]");
 				GameSystem.arcana_manager.AddArcanaData(new Academy.Arcana.BattleArcanaData { id = 1, suit = 1, rank = 1 });
 				var set = ShopScene.Object("summon_data", null, typeof(Academy.Summon.SummonArcanaDataSet)).GetComponent<Academy.Summon.SummonArcanaDataSet>();
@@ -92,7 +93,7 @@ namespace Academy.Tests {
 
 				Assert.Equal(1, set.GetSummonData().get_summon_arcana_data.Single().arcana_id);
 				Assert.Equal(1, set.GetSummonData().user_summon_arcana_data.Single().arcana_id);
-				Assert.Equal(100 - GameServer.Server.RareSummonCost, GameSystem.user.item_data.amethyst);
+				Assert.Equal(1000 + 100 - GameServer.Server.RareSummonCost, GameSystem.user.item_data.amethyst);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
@@ -153,6 +154,25 @@ namespace Academy.Tests {
 				Engine.Run(30);
 				ShopScene.Click(ShopScene.Get<Academy.UI.DecisionButton>(GameSystem.header, "back_button_"));
 				Assert.True(Engine.RunUntil(() => server.requests.Contains("common/optionSave"), 300));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+			[Fact]
+		public void ShopSceneFetchesTheServersWaresAndGreets() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				ShopScene.Art(folder_.path, "MYROOM", "SHOP", "PARCHMENT_00");
+				AppGameData.SetSkillData("[{\"id\":6,\"color\":1},{\"id\":36,\"color\":0}]");
+				GameSystem.user.user_info.bigArcanaHp = 1;
+				Academy.Shop.ShopState state = null;
+				ShopScene.Register(Academy.Common.SceneName.Shop, center => {
+					state = ShopScene.Shop(center);
+					return state.GetComponent<Academy.Shop.ShopController>();
+				});
+				GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Shop);
+				// Resources loaded, faded in and the teacher's greeting played: the daily print's stamp comes next (job 29).
+				Assert.True(Engine.RunUntil(() => state != null && state.mainState is Academy.Shop.ShopState.DailyPrintState, 900));
+				var wares = state.GetComponent<Academy.Shop.ShopController>().shop_list_api_data;
+				Assert.Equal(10100002, wares.equip.Single().equipId);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
