@@ -1,7 +1,7 @@
-// Stand-in for the game server's summon, shop, amethyst purchase, option, campaign and CS-log endpoints
+// Stand-in for the game server's summon, shop, amethyst purchase, other-menu, campaign and CS-log endpoints
 // (the client's jobs 20, 21, 22, 27, 31). Plain: each user (by sessionId) keeps a wallet, the arcana
-// drawn, the skill items and equipment bought, the birth month, the month's charges, the push options
-// and the CS log entries it sent. buy/amethystAndroidEnd records the purchase the client reports; it
+// drawn, the skill items and equipment bought, the birth month, the month's charges and the CS log
+// entries it sent (the push options are the account's: common/optionLoad in RoutesTitle.cs). buy/amethystAndroidEnd records the purchase the client reports; it
 // does not verify a store signature (it stands in for the game's server, not for a store).
 using System;
 using System.Collections.Generic;
@@ -32,7 +32,6 @@ namespace GameServer
 			public int gold = 10000, amethyst = 0, free_amethyst = 100;
 			public string birth_year_month;
 			public int charge_this_month;
-			public int big_arcana_push = 1, open_answer_push = 1;
 			public List<Card> arcana = new List<Card>();
 			public Dictionary<int, int> skill_items = new Dictionary<int, int>();
 			public List<int> equip = new List<int>(), hair = new List<int>();
@@ -68,17 +67,17 @@ namespace GameServer
 
 		ShopUser ShopUserOf(JsonObject q) { return ShopUserOf((string)q["sessionId"]); }
 
-		static JsonObject Data(JsonObject q) { return q["data"] as JsonObject ?? new JsonObject(); }
-		static int Int(JsonObject data, string key) { return data[key] == null ? 0 : (int)data[key].AsValue().GetValue<long>(); }
-		static JsonArray List(IEnumerable<JsonNode> items) { return new JsonArray(items.ToArray()); }
+		static JsonObject ShopData(JsonObject q) { return q["data"] as JsonObject ?? new JsonObject(); }
+		static int ShopInt(JsonObject data, string key) { return data[key] == null ? 0 : (int)data[key].AsValue().GetValue<long>(); }
+		static JsonArray ShopList(IEnumerable<JsonNode> items) { return new JsonArray(items.ToArray()); }
 
-		JsonObject Wallet(ShopUser user)
+		JsonObject ShopWallet(ShopUser user)
 		{
 			return new JsonObject { ["gold"] = user.gold, ["amethyst"] = user.amethyst, ["freeAmethyst"] = user.free_amethyst };
 		}
 
 		/// <summary>Takes the price from the free amethyst first, then the paid; false when it is not there.</summary>
-		static bool Pay(ShopUser user, int buy_type, int amethyst, int gold)
+		static bool ShopPay(ShopUser user, int buy_type, int amethyst, int gold)
 		{
 			if (buy_type == 1)
 			{
@@ -93,7 +92,7 @@ namespace GameServer
 			return true;
 		}
 
-		static JsonObject ArcanaJson(Card c, bool is_new, int mixed = -1)
+		static JsonObject ShopArcanaJson(Card c, bool is_new, int mixed = -1)
 		{
 			var o = new JsonObject
 			{
@@ -106,7 +105,7 @@ namespace GameServer
 		}
 
 		/// <summary>Draws cnt cards into the user's arcana: the drawn cards and the user's arcana afterwards.</summary>
-		JsonObject Draw(ShopUser user, int cnt)
+		JsonObject ShopDraw(ShopUser user, int cnt)
 		{
 			var got = new List<JsonNode>();
 			var rnd = new Random();
@@ -115,14 +114,14 @@ namespace GameServer
 				Card c = summon_pool[rnd.Next(summon_pool.Count)];
 				bool is_new = !user.arcana.Any(a => a.arcanaId == c.arcanaId);
 				user.arcana.Add(c);
-				got.Add(ArcanaJson(c, is_new));
+				got.Add(ShopArcanaJson(c, is_new));
 			}
-			var owned = user.arcana.GroupBy(a => a.arcanaId).Select(g => (JsonNode)ArcanaJson(g.First(), false, g.Count() - 1));
-			return new JsonObject { ["get_arcana"] = List(got), ["user_arcana"] = List(owned) };
+			var owned = user.arcana.GroupBy(a => a.arcanaId).Select(g => (JsonNode)ShopArcanaJson(g.First(), false, g.Count() - 1));
+			return new JsonObject { ["get_arcana"] = ShopList(got), ["user_arcana"] = ShopList(owned) };
 		}
 
 		/// <summary>Monthly charge limit by age (under 16, 16 to 19; none from 20).</summary>
-		static int ChargeLimit(string birth_year_month)
+		static int ShopChargeLimit(string birth_year_month)
 		{
 			if (string.IsNullOrEmpty(birth_year_month)) return 0;
 			var born = DateTime.ParseExact(birth_year_month, "yyyy-MM", null);
@@ -140,24 +139,24 @@ namespace GameServer
 				{
 					["id"] = 1, ["name"] = "Summon", ["normalGacha"] = 1, ["rareGacha"] = 1, ["artemisGacha"] = 0, ["limitedGacha"] = 0,
 					["banner"] = "", ["startDate"] = "2000-01-01 00:00:00", ["endDate"] = "2099-12-31 23:59:59",
-					["gachaRate"] = List(summon_pool.GroupBy(c => c.rank).Select((g, i) => (JsonNode)new JsonObject
+					["gachaRate"] = ShopList(summon_pool.GroupBy(c => c.rank).Select((g, i) => (JsonNode)new JsonObject
 					{
 						["rank"] = g.Key, ["rate"] = (100.0 * g.Count() / summon_pool.Count).ToString("0.00"), ["dispOrder"] = i + 1,
 					})),
-					["gachaRateDetail"] = List(summon_pool.Select(c => (JsonNode)new JsonObject
+					["gachaRateDetail"] = ShopList(summon_pool.Select(c => (JsonNode)new JsonObject
 					{
 						["arcanaId"] = c.arcanaId, ["rank"] = c.rank, ["suitId"] = c.suitId, ["number"] = c.number, ["name"] = "",
 						["rate"] = (100.0 / summon_pool.Count).ToString("0.00"), ["correction"] = 0, ["attributeId"] = 0,
 					})),
 				}),
 			});
-			Route("gacha/normal", q => Draw(ShopUserOf(q), Int(Data(q), "cnt")));
+			Route("gacha/normal", q => ShopDraw(ShopUserOf(q), ShopInt(ShopData(q), "cnt")));
 			Route("gacha/rare", q =>
 			{
 				ShopUser user = ShopUserOf(q);
-				int cnt = Math.Max(1, Int(Data(q), "cnt"));
-				if (!Pay(user, 1, RareSummonCost * cnt, 0)) return new JsonObject { ["code"] = ErrorShortOfMoney };
-				JsonObject answer = Draw(user, cnt);
+				int cnt = Math.Max(1, ShopInt(ShopData(q), "cnt"));
+				if (!ShopPay(user, 1, RareSummonCost * cnt, 0)) return new JsonObject { ["code"] = ErrorShortOfMoney };
+				JsonObject answer = ShopDraw(user, cnt);
 				answer["amethyst"] = user.amethyst;
 				answer["freeAmethyst"] = user.free_amethyst;
 				user.skill_items.TryGetValue(3, out int moon);
@@ -168,7 +167,7 @@ namespace GameServer
 			Route("campaign/info", q =>
 			{
 				ShopUser user = ShopUserOf(q);
-				campaigns.TryGetValue(Int(Data(q), "campaignId"), out bool ongoing);
+				campaigns.TryGetValue(ShopInt(ShopData(q), "campaignId"), out bool ongoing);
 				const int must_entry = 3000;
 				return new JsonObject
 				{
@@ -183,34 +182,34 @@ namespace GameServer
 				ShopUser user = ShopUserOf(q);
 				return new JsonObject
 				{
-					["equip"] = List(ShopEquips.Select(e => (JsonNode)new JsonObject
+					["equip"] = ShopList(ShopEquips.Select(e => (JsonNode)new JsonObject
 					{
 						["agility"] = 1, ["arcanaCaptureUp"] = 0, ["barrierBreak"] = 0, ["buyAmethyst"] = e.amethyst, ["buyGold"] = e.gold,
 						["description"] = "", ["equipId"] = e.id, ["godPower"] = 1, ["growthType"] = 1, ["level"] = 1, ["mp"] = 1, ["name"] = "equip " + e.id,
 						["predictionPower"] = 1, ["rank"] = 1, ["takeOffAmount"] = 0, ["soldout"] = user.equip.Contains(e.id) ? 1 : 0, ["newFlag"] = 0,
 					})),
-					["hair"] = List(ShopHairs.Select(h => (JsonNode)new JsonObject
+					["hair"] = ShopList(ShopHairs.Select(h => (JsonNode)new JsonObject
 					{
 						["buyAmethyst"] = h.amethyst, ["buyGold"] = h.gold, ["id"] = h.id, ["name"] = "hair " + h.id, ["newFlag"] = 0,
 						["sellTime"] = "2000-01-01 00:00:00", ["description"] = "",
 					})),
-					["skill"] = List(ShopSkills.Select(s => (JsonNode)new JsonObject
+					["skill"] = ShopList(ShopSkills.Select(s => (JsonNode)new JsonObject
 					{
 						["buyAmethyst"] = s.amethyst, ["buyGold"] = s.gold, ["id"] = s.id, ["name"] = "item " + s.id, ["newFlag"] = 0,
 						["description"] = "", ["skillId"] = s.id,
 					})),
-					["userSkillItem"] = List(user.skill_items.Select(p => (JsonNode)new JsonObject { ["itemId"] = p.Key, ["quantity"] = p.Value })),
+					["userSkillItem"] = ShopList(user.skill_items.Select(p => (JsonNode)new JsonObject { ["itemId"] = p.Key, ["quantity"] = p.Value })),
 				};
 			});
 			Route("shop/buy", q =>
 			{
 				ShopUser user = ShopUserOf(q);
-				JsonObject data = Data(q);
-				var e = ShopEquips.FirstOrDefault(x => x.id == Int(data, "buyItemId"));
+				JsonObject data = ShopData(q);
+				var e = ShopEquips.FirstOrDefault(x => x.id == ShopInt(data, "buyItemId"));
 				if (e == null) return new JsonObject { ["code"] = ErrorNoSuchItem };
-				if (!Pay(user, Int(data, "buyType"), e.amethyst, e.gold)) return new JsonObject { ["code"] = ErrorShortOfMoney };
+				if (!ShopPay(user, ShopInt(data, "buyType"), e.amethyst, e.gold)) return new JsonObject { ["code"] = ErrorShortOfMoney };
 				user.equip.Add(e.id);
-				JsonObject answer = Wallet(user);
+				JsonObject answer = ShopWallet(user);
 				var equip = new JsonObject
 				{
 					["agility"] = 1, ["equipId"] = e.id, ["godPower"] = 1, ["gold"] = user.gold, ["growthType"] = 1, ["level"] = 1, ["mp"] = 1,
@@ -224,24 +223,24 @@ namespace GameServer
 			Route("shop/hairBuy", q =>
 			{
 				ShopUser user = ShopUserOf(q);
-				JsonObject data = Data(q);
-				var h = ShopHairs.FirstOrDefault(x => x.id == Int(data, "buyItemId"));
+				JsonObject data = ShopData(q);
+				var h = ShopHairs.FirstOrDefault(x => x.id == ShopInt(data, "buyItemId"));
 				if (h == null) return new JsonObject { ["code"] = ErrorNoSuchItem };
-				if (!Pay(user, Int(data, "buyType"), h.amethyst, h.gold)) return new JsonObject { ["code"] = ErrorShortOfMoney };
+				if (!ShopPay(user, ShopInt(data, "buyType"), h.amethyst, h.gold)) return new JsonObject { ["code"] = ErrorShortOfMoney };
 				user.hair.Add(h.id);
-				return Wallet(user);
+				return ShopWallet(user);
 			});
 			Route("shop/skillBuy", q =>
 			{
 				ShopUser user = ShopUserOf(q);
-				JsonObject data = Data(q);
-				var s = ShopSkills.FirstOrDefault(x => x.id == Int(data, "buyItemId"));
-				int count = Math.Max(1, Int(data, "value"));
+				JsonObject data = ShopData(q);
+				var s = ShopSkills.FirstOrDefault(x => x.id == ShopInt(data, "buyItemId"));
+				int count = Math.Max(1, ShopInt(data, "value"));
 				if (s == null) return new JsonObject { ["code"] = ErrorNoSuchItem };
-				if (!Pay(user, Int(data, "buyType"), s.amethyst * count, s.gold * count)) return new JsonObject { ["code"] = ErrorShortOfMoney };
+				if (!ShopPay(user, ShopInt(data, "buyType"), s.amethyst * count, s.gold * count)) return new JsonObject { ["code"] = ErrorShortOfMoney };
 				user.skill_items.TryGetValue(s.id, out int have);
 				user.skill_items[s.id] = have + count;
-				JsonObject answer = Wallet(user);
+				JsonObject answer = ShopWallet(user);
 				answer["value"] = have + count;
 				return answer;
 			});
@@ -249,7 +248,7 @@ namespace GameServer
 			// Amethyst purchase and age limits (job 22)
 			Route("product/getIdAndroid", q => new JsonObject
 			{
-				["products"] = List(products.Select(p => (JsonNode)new JsonObject { ["amethyst"] = p.amethyst, ["bonus"] = p.bonus, ["productId"] = p.productId })),
+				["products"] = ShopList(products.Select(p => (JsonNode)new JsonObject { ["amethyst"] = p.amethyst, ["bonus"] = p.bonus, ["productId"] = p.productId })),
 			});
 			Route("bridge/getBirth", q =>
 			{
@@ -258,7 +257,7 @@ namespace GameServer
 			});
 			Route("bridge/setBirth", q =>
 			{
-				string birth = (string)Data(q)["birthYearMonth"];
+				string birth = (string)ShopData(q)["birthYearMonth"];
 				if (!DateTime.TryParseExact(birth ?? "", "yyyy-MM", null, System.Globalization.DateTimeStyles.None, out _)) return new JsonObject { ["code"] = ErrorNoSuchItem };
 				ShopUserOf(q).birth_year_month = birth;
 				return new JsonObject();
@@ -266,9 +265,9 @@ namespace GameServer
 			Route("buy/amethystAndroidStart", q =>
 			{
 				ShopUser user = ShopUserOf(q);
-				var product = products.FirstOrDefault(p => p.productId == (string)Data(q)["productId"]);
+				var product = products.FirstOrDefault(p => p.productId == (string)ShopData(q)["productId"]);
 				if (product == null) return new JsonObject { ["code"] = ErrorNoSuchItem };
-				if (user.charge_this_month + product.yen > ChargeLimit(user.birth_year_month)) return new JsonObject { ["code"] = ErrorChargeLimit };
+				if (user.charge_this_month + product.yen > ShopChargeLimit(user.birth_year_month)) return new JsonObject { ["code"] = ErrorChargeLimit };
 				uint trans = next_trans_id_++;
 				user.open_purchases[trans] = product.productId;
 				return new JsonObject { ["bridgeTransId"] = trans };
@@ -276,8 +275,8 @@ namespace GameServer
 			Route("buy/amethystAndroidEnd", q =>
 			{
 				ShopUser user = ShopUserOf(q);
-				JsonObject data = Data(q);
-				uint trans = (uint)Int(data, "bridgeTransId");
+				JsonObject data = ShopData(q);
+				uint trans = (uint)ShopInt(data, "bridgeTransId");
 				if (!user.open_purchases.TryGetValue(trans, out string product_id)) return new JsonObject { ["code"] = ErrorStalePurchase };
 				// The purchase the store reported (base64 of its JSON) must be for the product this transaction opened.
 				var purchase = JsonNode.Parse(Encoding.UTF8.GetString(Convert.FromBase64String((string)data["purchaseData"] ?? "")));
@@ -296,16 +295,11 @@ namespace GameServer
 				return new JsonObject
 				{
 					["hasAmethyst"] = user.amethyst + user.free_amethyst, ["hasPaidAmethyst"] = user.amethyst, ["hasFreeAmethyst"] = user.free_amethyst,
-					["deposit"] = List(user.deposits.Select(d => d.DeepClone())),
+					["deposit"] = ShopList(user.deposits.Select(d => d.DeepClone())),
 				};
 			});
 
-			// Options / other menu (job 27)
-			Route("common/optionLoad", q =>
-			{
-				ShopUser user = ShopUserOf(q);
-				return new JsonObject { ["optionLoad"] = new JsonObject { ["bigArcanaPushNoticeFlag"] = user.big_arcana_push, ["openAnswerPushNoticeFlag"] = user.open_answer_push } };
-			});
+			// Other menu: contact (job 27)
 			Route("bridge/peopleGet", q =>
 			{
 				ShopUser user = ShopUserOf(q);
@@ -323,7 +317,7 @@ namespace GameServer
 			Route("cslog/set", q =>
 			{
 				ShopUser user = ShopUserOf(q);
-				lock (user.cs_logs) user.cs_logs.Add(Data(q));
+				lock (user.cs_logs) user.cs_logs.Add(ShopData(q));
 				return new JsonObject { ["CsLogResponse"] = true };
 			});
 		}

@@ -13,6 +13,7 @@ namespace Academy.Tests {
 
 		public void Dispose() {
 			Engine.Reset();
+			ShopScene.Leave();
 			folder_.Dispose();
 		}
 
@@ -57,7 +58,8 @@ namespace Academy.Tests {
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
-			[Fact]
+
+		[Fact]
 		public void SnsShareIsLoggedToTheServerBeforeTheShareOpens() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
 				URLList.LoadURLList("[{\"key\":\"Twitter_Tweet\",\"url\":\"https://sns.example/share?text={0}\",\"url_review\":\"https://sns.example/share?text={0}\",\"type\":1,\"type_review\":1}]");
@@ -79,7 +81,8 @@ namespace Academy.Tests {
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
-			[Fact]
+
+		[Fact]
 		public void PaidSummonDrawsTheServersCardsAndTakesItsPriceFromTheShownAmethyst() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
 				server.ShopUserOf(ShopScene.Session).amethyst = 1000;
@@ -120,10 +123,10 @@ namespace Academy.Tests {
 				Assert.True(Campaign.campaign_status(Campaign.CampaignType.tarot));
 			}
 		}
-			[Fact]
-		public void OptionsShowTheServersPushSettingsAndLeavingThemSavesThem() {
+
+		[Fact]
+		public void OptionsShowTheAccountsPushSettingsAndLeavingSavesTheChange() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
-				server.ShopUserOf(ShopScene.Session).big_arcana_push = 0;
 				GameSystem.user.user_info.bigArcanaHp = 1;
 				Academy.Other.OtherState state = null;
 				ShopScene.Register(Academy.Common.SceneName.Other, center => {
@@ -147,17 +150,22 @@ namespace Academy.Tests {
 				Engine.Run(30);
 				ShopScene.Click(ShopScene.Get<Academy.UI.DecisionButton>(state, "option_button_"));
 				Assert.True(Engine.RunUntil(() => state.mainState is Academy.Other.OtherState.OptionState, 300));
+				// A new account's push notices are off.
 				var menu = ShopScene.Get<Academy.Other.OptionMenu>(state, "option_menu_");
 				Assert.False(menu.push_major_arcana.value);
-				Assert.True(menu.push_prodict_answer.value);
+				Assert.False(menu.push_prodict_answer.value);
 
 				Engine.Run(30);
+				ShopScene.Click(menu.push_major_arcana);
 				ShopScene.Click(ShopScene.Get<Academy.UI.DecisionButton>(GameSystem.header, "back_button_"));
-				Assert.True(Engine.RunUntil(() => server.requests.Contains("common/optionSave"), 300));
+				Assert.True(Engine.RunUntil(() => state.current_state == "MainState" && server.requests.Contains("common/optionSave"), 300));
+				Assert.Equal(1, AppGameData.temporary.big_arcana_push_notice_flag_);
+				Assert.Equal(0, AppGameData.temporary.open_answer_push_notice_flag_);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
-			[Fact]
+
+		[Fact]
 		public void ShopSceneFetchesTheServersWaresAndGreets() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
 				ShopScene.Art(folder_.path, "MYROOM", "SHOP", "PARCHMENT_00");
