@@ -184,5 +184,28 @@ namespace Academy.Tests {
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
+			[Fact]
+		public void StoreOpeningEndsAPurchaseLeftPendingAndDropsOneTheServerNoLongerKnows() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				var user = server.ShopUserOf(ShopScene.Session);
+				user.birth_year_month = "1990-04";
+				user.open_purchases[1000] = "amethyst_500";
+				// Paid and consumed, but the app stopped before buy/amethystAndroidEnd: both stay in the game data.
+				foreach (uint trans in new uint[] { 1000, 999 })
+					GameConfig.game_config_data.purchase_trans_list.Add(new GameConfigData.PurchaseParameter {
+						product_id = "amethyst_500", bridge_trans_id = trans.ToString(),
+						purchase = new GooglePurchase { productId = "amethyst_500", signature = "", originalJson = "{\"productId\":\"amethyst_500\"}" },
+					});
+				GoogleIAB.CompleteNextPurchaseForTest(new GoogleSkuInfo { productId = "amethyst_500", title = "500 Amethyst (Academy)", price = "¥980", priceCurrencyCode = "JPY" });
+				ItemStoreManager store = Store();
+				store.BirthCheckOpen();
+				Assert.True(Engine.RunUntil(() => Items(store).Count == 1, 600));
+
+				Assert.Empty(GameConfig.game_config_data.purchase_trans_list);
+				Assert.Equal(500, user.amethyst);
+				Assert.Empty(user.open_purchases);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
 	}
 }
