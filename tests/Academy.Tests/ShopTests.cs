@@ -159,6 +159,7 @@ namespace Academy.Tests {
 				ShopScene.Click(menu.push_major_arcana);
 				ShopScene.Click(ShopScene.Get<Academy.UI.DecisionButton>(GameSystem.header, "back_button_"));
 				Assert.True(Engine.RunUntil(() => state.current_state == "MainState" && server.requests.Contains("common/optionSave"), 300));
+				Assert.Equal(1, server.ShopUserOf(ShopScene.Session).big_arcana_push);
 				Assert.Equal(1, AppGameData.temporary.big_arcana_push_notice_flag_);
 				Assert.Equal(0, AppGameData.temporary.open_answer_push_notice_flag_);
 				Assert.Equal(0, Engine.ExceptionCount);
