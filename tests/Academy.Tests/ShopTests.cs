@@ -208,5 +208,38 @@ namespace Academy.Tests {
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
+			[Fact]
+		public void StoreAsksTheBirthMonthFirstAndSendsItBeforeOpening() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				GoogleIAB.CompleteNextPurchaseForTest(new GoogleSkuInfo { productId = "amethyst_500", title = "500 Amethyst (Academy)", price = "¥980", priceCurrencyCode = "JPY" });
+				ItemStoreManager store = Store();
+				// The age popup's views start hidden, each with its decision button.
+				var age = ShopScene.Get<AccountingAgePopup>(store, "age_popup_");
+				var buttons = new List<Academy.UI.ButtonTemplate>();
+				foreach (string view in new[] { "registration_", "confirmation_" }) {
+					object o = ShopScene.Get<object>(age, view);
+					var view_base = (GameObject)o.GetType().GetField("base_obj_").GetValue(o);
+					var button = ShopScene.Object("select_button", view_base.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>();
+					o.GetType().GetField("select_button_").SetValue(o, button);
+					view_base.SetActive(false);
+					buttons.Add(button);
+				}
+				// Its background binder (the prefab names the parchment texture).
+				object binder = ShopScene.Get<object>(age, "binders_");
+				binder.GetType().GetField("tag_").SetValue(binder, "PARCHMENT_00");
+				binder.GetType().GetField("binder_").SetValue(binder, ShopScene.Object("binder", age.transform, typeof(Academy.Common.SetBinderTexture)).GetComponent<Academy.Common.SetBinderTexture>());
+				ShopScene.Set(age, "binders_", binder);
+				store.BirthCheckOpen();
+				Assert.True(Engine.RunUntil(() => ShopScene.Get<object>(age, "registration_").GetType().GetField("base_obj_").GetValue(ShopScene.Get<object>(age, "registration_")) is GameObject g && g.activeInHierarchy, 300));
+				Assert.Empty(Items(store));
+
+				ShopScene.Click(buttons[0]);
+				ShopScene.Click(buttons[1]);
+				Assert.True(Engine.RunUntil(() => Items(store).Count == 1, 300));
+				// The pull-downs start on April 1985.
+				Assert.Equal("1985-04", server.ShopUserOf(ShopScene.Session).birth_year_month);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
 	}
 }
