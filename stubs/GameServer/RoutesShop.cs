@@ -32,7 +32,8 @@ namespace GameServer
 			public int gold = 10000, amethyst = 0, free_amethyst = 100;
 			public string birth_year_month;
 			public int charge_this_month;
-			public int big_arcana_push = 1, open_answer_push = 1;
+			/// <summary>Push notices: a new account has not been asked yet (0).</summary>
+			public int big_arcana_push, open_answer_push;
 			public List<Card> arcana = new List<Card>();
 			public Dictionary<int, int> skill_items = new Dictionary<int, int>();
 			public List<int> equip = new List<int>(), hair = new List<int>();
@@ -49,7 +50,7 @@ namespace GameServer
 			new Product { productId = "amethyst_500", amethyst = 500, bonus = 50, yen = 980 },
 		};
 		/// <summary>Amethyst a rare summon costs per card.</summary>
-		public const int RareSummonCost = 50;
+		public const int RareSummonCost = 500;
 		/// <summary>Campaign id → whether it runs.</summary>
 		public Dictionary<int, bool> campaigns { get; } = new Dictionary<int, bool> { { 1, true } };
 

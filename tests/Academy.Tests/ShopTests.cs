@@ -13,6 +13,7 @@ namespace Academy.Tests {
 
 		public void Dispose() {
 			Engine.Reset();
+			ShopScene.Leave();
 			folder_.Dispose();
 		}
 
@@ -57,7 +58,8 @@ namespace Academy.Tests {
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
-			[Fact]
+
+		[Fact]
 		public void SnsShareIsLoggedToTheServerBeforeTheShareOpens() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
 				URLList.LoadURLList("[{\"key\":\"Twitter_Tweet\",\"url\":\"https://sns.example/share?text={0}\",\"url_review\":\"https://sns.example/share?text={0}\",\"type\":1,\"type_review\":1}]");
@@ -79,9 +81,11 @@ namespace Academy.Tests {
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
-			[Fact]
+
+		[Fact]
 		public void PaidSummonDrawsTheServersCardsAndTakesItsPriceFromTheShownAmethyst() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				server.ShopUserOf(ShopScene.Session).amethyst = 1000;
 				AppGameData.SetArcanaData("[{\"id\":1,\"suit\":1,\"rank\":1}]");
 				GameSystem.arcana_manager.AddArcanaData(new Academy.Arcana.BattleArcanaData { id = 1, suit = 1, rank = 1 });
 				var set = ShopScene.Object("summon_data", null, typeof(Academy.Summon.SummonArcanaDataSet)).GetComponent<Academy.Summon.SummonArcanaDataSet>();
@@ -92,7 +96,7 @@ namespace Academy.Tests {
 
 				Assert.Equal(1, set.GetSummonData().get_summon_arcana_data.Single().arcana_id);
 				Assert.Equal(1, set.GetSummonData().user_summon_arcana_data.Single().arcana_id);
-				Assert.Equal(100 - GameServer.Server.RareSummonCost, GameSystem.user.item_data.amethyst);
+				Assert.Equal(1000 + 100 - GameServer.Server.RareSummonCost, GameSystem.user.item_data.amethyst);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
@@ -119,10 +123,10 @@ namespace Academy.Tests {
 				Assert.True(Campaign.campaign_status(Campaign.CampaignType.tarot));
 			}
 		}
-			[Fact]
-		public void OptionsShowTheServersPushSettingsAndLeavingThemSavesThem() {
+
+		[Fact]
+		public void OptionsShowTheAccountsPushSettingsAndLeavingSavesTheChange() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
-				server.ShopUserOf(ShopScene.Session).big_arcana_push = 0;
 				GameSystem.user.user_info.bigArcanaHp = 1;
 				Academy.Other.OtherState state = null;
 				ShopScene.Register(Academy.Common.SceneName.Other, center => {
@@ -146,13 +150,94 @@ namespace Academy.Tests {
 				Engine.Run(30);
 				ShopScene.Click(ShopScene.Get<Academy.UI.DecisionButton>(state, "option_button_"));
 				Assert.True(Engine.RunUntil(() => state.mainState is Academy.Other.OtherState.OptionState, 300));
+				// A new account's push notices are off.
 				var menu = ShopScene.Get<Academy.Other.OptionMenu>(state, "option_menu_");
 				Assert.False(menu.push_major_arcana.value);
-				Assert.True(menu.push_prodict_answer.value);
+				Assert.False(menu.push_prodict_answer.value);
 
 				Engine.Run(30);
+				ShopScene.Click(menu.push_major_arcana);
 				ShopScene.Click(ShopScene.Get<Academy.UI.DecisionButton>(GameSystem.header, "back_button_"));
-				Assert.True(Engine.RunUntil(() => server.requests.Contains("common/optionSave"), 300));
+				Assert.True(Engine.RunUntil(() => state.current_state == "MainState" && server.requests.Contains("common/optionSave"), 300));
+				Assert.Equal(1, server.ShopUserOf(ShopScene.Session).big_arcana_push);
+				Assert.Equal(1, AppGameData.temporary.big_arcana_push_notice_flag_);
+				Assert.Equal(0, AppGameData.temporary.open_answer_push_notice_flag_);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		[Fact]
+		public void ShopSceneFetchesTheServersWaresAndGreets() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				ShopScene.Art(folder_.path, "MYROOM", "SHOP", "PARCHMENT_00");
+				AppGameData.SetSkillData("[{\"id\":6,\"color\":1},{\"id\":36,\"color\":0}]");
+				GameSystem.user.user_info.bigArcanaHp = 1;
+				Academy.Shop.ShopState state = null;
+				ShopScene.Register(Academy.Common.SceneName.Shop, center => {
+					state = ShopScene.Shop(center);
+					return state.GetComponent<Academy.Shop.ShopController>();
+				});
+				GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Shop);
+				// Resources loaded, faded in and the teacher's greeting played: the daily print's stamp comes next (job 29).
+				Assert.True(Engine.RunUntil(() => state != null && state.mainState is Academy.Shop.ShopState.DailyPrintState, 900));
+				var wares = state.GetComponent<Academy.Shop.ShopController>().shop_list_api_data;
+				Assert.Equal(10100002, wares.equip.Single().equipId);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+			[Fact]
+		public void StoreOpeningEndsAPurchaseLeftPendingAndDropsOneTheServerNoLongerKnows() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				var user = server.ShopUserOf(ShopScene.Session);
+				user.birth_year_month = "1990-04";
+				user.open_purchases[1000] = "amethyst_500";
+				// Paid and consumed, but the app stopped before buy/amethystAndroidEnd: both stay in the game data.
+				foreach (uint trans in new uint[] { 1000, 999 })
+					GameConfig.game_config_data.purchase_trans_list.Add(new GameConfigData.PurchaseParameter {
+						product_id = "amethyst_500", bridge_trans_id = trans.ToString(),
+						purchase = new GooglePurchase { productId = "amethyst_500", signature = "", originalJson = "{\"productId\":\"amethyst_500\"}" },
+					});
+				GoogleIAB.CompleteNextPurchaseForTest(new GoogleSkuInfo { productId = "amethyst_500", title = "500 Amethyst (Academy)", price = "¥980", priceCurrencyCode = "JPY" });
+				ItemStoreManager store = Store();
+				store.BirthCheckOpen();
+				Assert.True(Engine.RunUntil(() => Items(store).Count == 1, 600));
+
+				Assert.Empty(GameConfig.game_config_data.purchase_trans_list);
+				Assert.Equal(500, user.amethyst);
+				Assert.Empty(user.open_purchases);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+			[Fact]
+		public void StoreAsksTheBirthMonthFirstAndSendsItBeforeOpening() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				GoogleIAB.CompleteNextPurchaseForTest(new GoogleSkuInfo { productId = "amethyst_500", title = "500 Amethyst (Academy)", price = "¥980", priceCurrencyCode = "JPY" });
+				ItemStoreManager store = Store();
+				// The age popup's views start hidden, each with its decision button.
+				var age = ShopScene.Get<AccountingAgePopup>(store, "age_popup_");
+				var buttons = new List<Academy.UI.ButtonTemplate>();
+				foreach (string view in new[] { "registration_", "confirmation_" }) {
+					object o = ShopScene.Get<object>(age, view);
+					var view_base = (GameObject)o.GetType().GetField("base_obj_").GetValue(o);
+					var button = ShopScene.Object("select_button", view_base.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>();
+					o.GetType().GetField("select_button_").SetValue(o, button);
+					view_base.SetActive(false);
+					buttons.Add(button);
+				}
+				// Its background binder (the prefab names the parchment texture).
+				object binder = ShopScene.Get<object>(age, "binders_");
+				binder.GetType().GetField("tag_").SetValue(binder, "PARCHMENT_00");
+				binder.GetType().GetField("binder_").SetValue(binder, ShopScene.Object("binder", age.transform, typeof(Academy.Common.SetBinderTexture)).GetComponent<Academy.Common.SetBinderTexture>());
+				ShopScene.Set(age, "binders_", binder);
+				store.BirthCheckOpen();
+				Assert.True(Engine.RunUntil(() => ShopScene.Get<object>(age, "registration_").GetType().GetField("base_obj_").GetValue(ShopScene.Get<object>(age, "registration_")) is GameObject g && g.activeInHierarchy, 300));
+				Assert.Empty(Items(store));
+
+				ShopScene.Click(buttons[0]);
+				ShopScene.Click(buttons[1]);
+				Assert.True(Engine.RunUntil(() => Items(store).Count == 1, 300));
+				// The pull-downs start on April 1985.
+				Assert.Equal("1985-04", server.ShopUserOf(ShopScene.Session).birth_year_month);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
