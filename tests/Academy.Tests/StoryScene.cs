@@ -24,9 +24,39 @@ namespace Academy.Tests {
 			for (int pass = 0; pass < 3; pass++)
 				foreach (Component c in scene.GetComponentsInChildren<Component>(true))
 					if (c is MonoBehaviour && filled.Add(c)) Fill(c, c.transform, scene);
+			foreach (StoryChoiceController choice in scene.GetComponentsInChildren<StoryChoiceController>(true)) Wire(choice, scene);
+			foreach (TextWindow window in scene.GetComponentsInChildren<TextWindow>(true)) Wire(window, scene);
 			foreach (Component c in scene.GetComponentsInChildren<Component>(true)) {
 				if (c is Academy.Common.LoadingAnimation) Set(c, "info_wards_", new[] { "" });
 			}
+		}
+
+		/// <summary>The choice menu's prefab: two choice buttons "choice_0" and "choice_1" under its item parent, and
+		/// a position, backing height and sprite per choice count and colour.</summary>
+		static void Wire(StoryChoiceController choice, Transform scene) {
+			var parent = (Transform)typeof(StoryChoiceController).GetField("item_parent_", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(choice);
+			for (int id = 0; id < 2; id++) {
+				GameObject item = Blank("choice_" + id, parent, typeof(BoxCollider), typeof(StoryButtonTemplate), typeof(StoryChoiceItem));
+				Set(item.GetComponent<StoryChoiceItem>(), "id_", id);
+				Set(item.GetComponent<StoryChoiceItem>(), "button_", item.GetComponent<StoryButtonTemplate>());
+				Fill(item.GetComponent<StoryChoiceItem>(), item.transform, scene);
+				Fill(item.GetComponent<StoryButtonTemplate>(), item.transform, scene);
+			}
+			Set(choice, "button_position_y_", new[] { 0, 50 });
+			Set(choice, "button_back_scale_y_", new[] { 1f, 1f });
+			Set(choice, "sprite_type_", new[] { "choice_white", "choice_red" });
+		}
+
+		/// <summary>The text window's prefab: two lines of 20 character cells (labels named by their index).</summary>
+		static void Wire(TextWindow window, Transform scene) {
+			var lines = new List<TextWindowLine>();
+			for (int i = 0; i < 2; i++) {
+				GameObject line = Blank("line_" + i, window.transform, typeof(TextWindowLine));
+				for (int c = 0; c < 20; c++) Blank(c.ToString(), line.transform, typeof(UILabel));
+				Fill(line.GetComponent<TextWindowLine>(), line.transform, scene);
+				lines.Add(line.GetComponent<TextWindowLine>());
+			}
+			Set(window, "lines_", lines);
 		}
 
 		/// <summary>As the host's Fill, for a whole scene: an empty reference to one of the game's own components that

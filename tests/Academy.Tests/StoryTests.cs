@@ -41,13 +41,18 @@ namespace Academy.Tests {
 			using (GameServer.Server server = Start()) {
 				StoryManager.SetStoryNumber(1, 1);
 				GameSystem.scene_manager.NextScene((int)SceneName.Story);
-				bool done = Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString(), 3000);
-				File.WriteAllLines("/tmp/story.log", Engine.Log); File.AppendAllLines("/tmp/story.log", server.requests);
-				Assert.True(done);
+				// The script asks a question; the second answer is tapped once the menu is open.
+				Assert.True(Engine.RunUntil(() => AdvLuaController.GetInstance()?.is_playing == true
+					&& AdvLuaController.GetInstance().choice_controller.is_busy
+					&& GameObject.Find("choice_1").GetComponent<StoryButtonTemplate>().flag == 1, 3000));
+				Assert.DoesNotContain("story/readEnd", server.requests);
+				Assert.True(Host.Tap("choice_1"));
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString(), 3000));
 
 				Assert.Contains("story/info", server.requests);
 				Assert.Contains(1, server.read_parts);
 				Assert.True(File.Exists(Path.Combine(folder_.path, "story", "event", "01", "story_event_01_01.lua")));
+				Assert.Equal(new[] { 1 }, StoryExternalData.Instance.data.selectList);
 				Assert.Equal(new[] { 1, 2 }, AppGameData.temporary.open_character_introduce_temp_list_);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}

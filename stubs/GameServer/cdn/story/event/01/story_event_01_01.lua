@@ -8,5 +8,15 @@ return coroutine.create(function(dt)
   wait(function() return adv:IsFade() end)
   tw:AddText("Welcome to the academy, <Player>.", false)
   wait(function() return tw:IsDrawingText() end)
+  adv:AddChoiceItem("I will.", 0)
+  adv:AddChoiceItem("Not yet.", 1)
+  adv:SetupChoice()
+  wait(function() return adv:IsBusyChoice() end)
+  if adv:GetChoiceResult() == 0 then
+    tw:AddText("Then let us begin.", false)
+  else
+    tw:AddText("Come back when you are ready.", false)
+  end
+  wait(function() return tw:IsDrawingText() end)
   return 1
 end)
