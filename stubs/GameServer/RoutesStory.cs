@@ -1,5 +1,5 @@
 // Stand-in for the game server's story and event endpoints: the chapter list and what the player has read
-// (story/info, story/readEnd, story/answer) and the special event's votes, vote rewards and bonus
+// (story/info, story/readEnd, story/answer; per account, or per server without one) and the special event's votes, vote rewards and bonus
 // (vote/*, common/eventSpecialBonus). Plain state per server: one chapter whose parts open one after another as
 // they are read, and a vote count per arcana.
 using System.Collections.Generic;
@@ -12,8 +12,9 @@ namespace GameServer
 	{
 		/// <summary>Parts of chapter 1: the story parts, then the character introductions (story id = category + 10).</summary>
 		static readonly int[] story_parts_ = { 1, 2, 3, 11, 12, 13 };
-		/// <summary>Story parts read so far, and the characters each part opens for the introductions.</summary>
-		public readonly HashSet<int> read_parts = new HashSet<int>();
+		/// <summary>Whose reading a request without an account's session records.</summary>
+		public Player guest { get; } = new Player();
+		/// <summary>The characters each part opens for the introductions.</summary>
 		static readonly Dictionary<int, string> open_character_ = new Dictionary<int, string> { [1] = "1,2", [2] = "3" };
 		/// <summary>Votes per arcana id, the player's own, and vote rewards already received.</summary>
 		public readonly Dictionary<int, int> votes = new Dictionary<int, int>();
@@ -24,11 +25,10 @@ namespace GameServer
 
 		void RoutesStory()
 		{
-			Route("story/info", q => new JsonObject { ["chapters"] = new JsonArray(Chapter()) });
+			Route("story/info", q => new JsonObject { ["chapters"] = new JsonArray(Chapter(PlayerOf(q) ?? guest)) });
 			Route("story/readEnd", q =>
 			{
-				int part = (int)q["data"]["story"];
-				bool first = read_parts.Add(part);
+				bool first = (PlayerOf(q) ?? guest).stories_read.Add(((int)q["data"]["chapter"], (int)q["data"]["story"]));
 				var answer = new JsonObject
 				{
 					["rewardType"] = 1, ["rewardId"] = 0, ["rewardQuantity"] = first ? 100 : 0,
@@ -89,19 +89,20 @@ namespace GameServer
 			Route("common/eventSpecialBonus", q => new JsonObject { ["presentList"] = new JsonArray(Present(1, 0, 100, "gold")) });
 		}
 
-		/// <summary>Chapter 1 with its parts: read (2), open (1: the first, the next after a read one, and the
-		/// introductions) or locked (0).</summary>
-		JsonObject Chapter()
+		/// <summary>Chapter 1 with its parts: read (2), open (1: the first, the tutorial story, the next after a read
+		/// one, and the introductions) or locked (0).</summary>
+		static JsonObject Chapter(Player p)
 		{
+			HashSet<int> read = p.stories_read.Where(r => r.Item1 == 1).Select(r => r.Item2).ToHashSet();
 			var storys = new JsonArray();
 			for (int i = 0; i < story_parts_.Length; i++)
 			{
 				int id = story_parts_[i];
-				bool open = id > 10 || i == 0 || read_parts.Contains(story_parts_[i - 1]);
+				bool open = id > 10 || i == 0 || read.Contains(story_parts_[i - 1]);
 				storys.Add(new JsonObject
 				{
-					["id"] = id, ["status"] = read_parts.Contains(id) ? 2 : open ? 1 : 0, ["battleFlag"] = 0, ["arcanaId"] = 0,
-					["tutorialFlag"] = 0, ["introductionFlag"] = id > 10 ? 1 : 0, ["eventFlag"] = 0,
+					["id"] = id, ["status"] = read.Contains(id) ? 2 : open ? 1 : 0, ["battleFlag"] = 0, ["arcanaId"] = 0,
+					["tutorialFlag"] = id == 1 ? 1 : 0, ["introductionFlag"] = id > 10 ? 1 : 0, ["eventFlag"] = 0,
 					["openCharacter"] = open_character_.GetValueOrDefault(id, ""), ["dataUrl"] = "", ["storyId"] = id,
 				});
 			}

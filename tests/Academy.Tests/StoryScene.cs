@@ -135,18 +135,35 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>The Story scene: StoryController with its StoryManager and AdvLuaController.</summary>
-		public static void BuildStory() {
+		public static void BuildStory() { Build(BuildAdv(typeof(StoryController), typeof(StoryManager))); }
+
+		/// <summary>The Introduce scene: IntroduceSceneController with its IntroduceManager and AdvLuaController, one
+		/// character in its line-up, and the scroll plate the player taps.</summary>
+		public static void BuildIntroduce() {
 			Build(root => {
-				GameObject story = Blank("Story", root, typeof(StoryController));
-				GameObject manager = Blank("StoryManager", story.transform, typeof(StoryManager));
-				GameObject lua = Blank("AdvLuaController", story.transform, typeof(AdvLuaController));
-				var controller = story.GetComponent<StoryController>();
-				var adv = lua.GetComponent<AdvLuaController>();
-				Set(controller, "manager_", manager.GetComponent<StoryManager>());
-				Set(controller, "lua_controller_", adv);
+				var controller = (Academy.Introduce.IntroduceSceneController)BuildAdv(typeof(Academy.Introduce.IntroduceSceneController), typeof(Academy.Introduce.IntroduceManager), root);
+				Blank("chara_1", controller.characters_root_transform, typeof(AdvCharacter));
+				GameObject scroll = Blank("scroll", controller.transform, typeof(UIScrollView), typeof(UIPanel), typeof(BoxCollider), typeof(Academy.UI.DecisionButton));
+				Set(controller, "scroll_", scroll.GetComponent<UIScrollView>());
 				FillScene(root);
 				return controller;
 			});
+		}
+
+		/// <summary>A novel scene's objects: its controller, manager and AdvLuaController, the rest filled.</summary>
+		static Func<Transform, Academy.Common.SceneControllerBase> BuildAdv(Type controller_type, Type manager_type) {
+			return root => { var c = BuildAdv(controller_type, manager_type, root); FillScene(root); return c; };
+		}
+
+		static Academy.Story.BaseClass.StorySceneControllerBase BuildAdv(Type controller_type, Type manager_type, Transform root) {
+			GameObject scene = Blank(controller_type.Name, root, controller_type);
+			GameObject manager = Blank(manager_type.Name, scene.transform, manager_type);
+			GameObject lua = Blank("AdvLuaController", scene.transform, typeof(AdvLuaController));
+			var controller = (Academy.Story.BaseClass.StorySceneControllerBase)scene.GetComponent(controller_type);
+			Set(controller, "manager_", manager.GetComponent(manager_type));
+			Set(controller, "lua_controller_", lua.GetComponent<AdvLuaController>());
+			Set(controller, "characters_root_transform_", Blank("characters", scene.transform).transform);
+			return controller;
 		}
 
 		/// <summary>The smallest lib/root and Adv/_adv_root the story state loads (downloaded game data, not in the

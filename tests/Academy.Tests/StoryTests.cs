@@ -22,8 +22,8 @@ namespace Academy.Tests {
 			folder_.Dispose();
 		}
 
-		/// <summary>Boots to the first launch's game data (addresses, resource key) and sets the story key list as
-		/// the loading scene leaves it.</summary>
+		/// <summary>Boots to the first launch's game data (addresses, resource key) and sets the session key, the
+		/// story key list and the sound tables as the title and loading scenes leave them.</summary>
 		GameServer.Server Start() {
 			GameServer.Server server = Host.Boot(folder_.path);
 			Engine.Run(60);
@@ -31,8 +31,12 @@ namespace Academy.Tests {
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Title", Host.WaitFrames));
 			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);	// as the title's native/session leaves it
 			StoryManagerBase.SetKeyList(File.ReadAllText(Path.Combine(server.cdn_root, "story_key")));
+			// The sound tables the loading scene reads (tag → cue → sheet) for the bookshelf music.
+			CRI.AtomAudioPlayer.SetSoundData("[{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_bookshelf\"}]",
+				"[{\"sheet_name\":\"BGM_BOOKSHELF\",\"cue_name\":\"bgm_bookshelf\"}]", "[ ]");
 			StoryScene.WriteLuaRoot(folder_.path);
 			Engine.RegisterScene(SceneName.Story.ToString(), StoryScene.BuildStory);
+			Engine.RegisterScene(SceneName.Introduce.ToString(), StoryScene.BuildIntroduce);
 			return server;
 		}
 
@@ -50,10 +54,36 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString(), 3000));
 
 				Assert.Contains("story/info", server.requests);
-				Assert.Contains(1, server.read_parts);
+				Assert.Contains((1, 1), server.guest.stories_read);
 				Assert.True(File.Exists(Path.Combine(folder_.path, "story", "event", "01", "story_event_01_01.lua")));
 				Assert.Equal(new[] { 1 }, StoryExternalData.Instance.data.selectList);
 				Assert.Equal(new[] { 1, 2 }, AppGameData.temporary.open_character_introduce_temp_list_);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+	
+
+		/// <summary>Character introductions: the category's line-up and background come from the CDN, the visit is
+		/// reported as a read of the category's story (id category + 10, chapter 1), and the return button goes back to
+		/// the bookshelf.</summary>
+		[Fact]
+		public void IntroductionLoadsTheCategoryAndReportsTheVisit() {
+			using (GameServer.Server server = Start()) {
+				// The chapter list the login fetched.
+				var info = new API.StoryInfoAPI(GameSystem.instance);
+				GameSystem.instance.StartCoroutine(info.RequestToPost());
+				Assert.True(Engine.RunUntil(() => AppGameData.temporary.story_chapter_info_list_.Count > 0, Host.WaitFrames));
+
+				Introduce.IntroduceManager.SetId(1);
+				GameSystem.scene_manager.NextScene((int)SceneName.Introduce);
+				Academy.Introduce.IntroduceSceneController scene = null;
+				// Ready once the visit is reported and the line-up can be tapped.
+				Assert.True(Engine.RunUntil(() => server.guest.stories_read.Contains((1, 11))
+					&& (scene = UnityEngine.Object.FindObjectOfType<Introduce.IntroduceSceneController>()).scroll.gameObject.activeSelf, 3000));
+				Assert.False(scene.background.is_loading);
+
+				scene.return_button.SendMessage("OnClick");
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString(), Host.WaitFrames));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
