@@ -90,7 +90,12 @@ namespace GameServer
 				try { ctx = listener_.GetContext(); }
 				catch (Exception) { return; }
 				try { Answer(ctx); }
-				catch (Exception e) { Console.Error.WriteLine("GameServer: " + e); ctx.Response.StatusCode = 500; ctx.Response.Close(); }
+				catch (Exception e)
+				{
+					// A request whose client has gone (or a server being stopped) is dropped; the server goes on.
+					Console.Error.WriteLine("GameServer: " + e.Message);
+					try { ctx.Response.StatusCode = 500; ctx.Response.Close(); } catch (Exception) { }
+				}
 			}
 		}
 
