@@ -29,6 +29,8 @@ namespace GameServer
 		public string cdn_root { get; set; }
 		/// <summary>Every path asked, in order.</summary>
 		public List<string> requests { get; } = new List<string>();
+		/// <summary>CDN files the routes generate, by path under cdn/ (before the folder's files).</summary>
+		readonly Dictionary<string, byte[]> cdn_files_ = new Dictionary<string, byte[]>();
 
 		public Server()
 		{
@@ -40,6 +42,9 @@ namespace GameServer
 				if (m.Name.StartsWith("Routes") && m.GetParameters().Length == 0) m.Invoke(this, null);
 			}
 		}
+
+		/// <summary>The request's decrypted data (an empty object when it sent none).</summary>
+		static JsonObject Data(JsonObject q) { return q["data"] as JsonObject ?? new JsonObject(); }
 
 		/// <summary>An encrypted endpoint: the handler gets the request (its data decrypted) and returns the endpoint's fields.</summary>
 		void Route(string path, Func<JsonObject, JsonObject> handler)
@@ -85,7 +90,12 @@ namespace GameServer
 				try { ctx = listener_.GetContext(); }
 				catch (Exception) { return; }
 				try { Answer(ctx); }
-				catch (Exception e) { Console.Error.WriteLine("GameServer: " + e); ctx.Response.StatusCode = 500; ctx.Response.Close(); }
+				catch (Exception e)
+				{
+					// A request whose client has gone (or a server being stopped) is dropped; the server goes on.
+					Console.Error.WriteLine("GameServer: " + e.Message);
+					try { ctx.Response.StatusCode = 500; ctx.Response.Close(); } catch (Exception) { }
+				}
 			}
 		}
 
@@ -98,8 +108,9 @@ namespace GameServer
 			if (path.StartsWith("cdn/"))
 			{
 				string file = Path.Combine(cdn_root, path.Substring(4));
-				if (!File.Exists(file)) { ctx.Response.StatusCode = 404; ctx.Response.Close(); return; }
-				body = File.ReadAllBytes(file);
+				if (cdn_files_.TryGetValue(path.Substring(4), out body)) { }
+				else if (!File.Exists(file)) { ctx.Response.StatusCode = 404; ctx.Response.Close(); return; }
+				else body = File.ReadAllBytes(file);
 			}
 			else if (routes_.TryGetValue(path, out var handler))
 			{

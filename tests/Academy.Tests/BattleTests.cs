@@ -1,0 +1,324 @@
+using System;
+using System.Linq;
+using Academy.Arcana;
+using Academy.ArcanaBattle;
+using Academy.GameData;
+using UnityEngine;
+using Xunit;
+
+namespace Academy.Tests {
+	/// <summary>The Battle group's jobs: the arcana battle (simulation, server stacks, resume, start, deck,
+	/// end), reserved battles, the arcana book and mixing.</summary>
+	[Collection("Engine")]
+	public sealed class BattleTests : IDisposable {
+		readonly PersistentFolder folder_ = new PersistentFolder();
+		readonly System.Collections.Generic.Dictionary<string, ResourceManager.ResourceCode> resources_ = ResourceManager.resource_code_list_;
+		GameServer.Server server_;
+
+		public void Dispose() {
+			ResourceManager.resource_code_list_ = resources_;
+			server_?.Dispose();
+			Engine.Reset();
+			folder_.Dispose();
+		}
+
+		void Boot() {
+			// The server addresses are static: an earlier test's login/getUrl left its own server's there.
+			GameConfig.SetConnectServer(string.Empty, string.Empty, 0);
+			server_ = Host.Boot(folder_.path);
+			Engine.Run(60);
+		}
+
+		[Fact]
+		public void AProphecyBattleStartsFromTheServerAndIsSavedForResume() {
+			Boot();
+			BattleScene.Online(new[] { 900, 100, 10, 5, 1 });
+
+			// ProphecyPopup starts the battle of a prophecy this way, then loads the battle scene.
+			BattleScene.Run(GameSystem.arcana_manager.LoadEnemyData(true, -1, 7));
+
+			Assert.Equal(0, GameSystem.arcana_manager.error_code);
+			ArcanaBattleContainer container = AppGameData.temporary.arcana_battle_container;
+			Assert.Equal(900, container.battle_enemy.id);
+			Assert.Equal(7, container.battle_environment.prophecy_id);
+			Assert.Equal((int)BattleType.Minor, container.battle_environment.battle_type);
+			Assert.Equal(100, container.battle_environment.enemy_hp);
+			Assert.Equal((int)BattleResumeState.Start, ArcanaBattleResume.GetState());
+
+			// The battle scene picks the saved start up again when it was left before the battle.
+			int battle_id = container.battle_environment.battle_id;
+			AppGameData.temporary.arcana_battle_container = new ArcanaBattleContainer();
+			ArcanaBattleResume.BattleLoad();
+			Assert.Equal(battle_id, AppGameData.temporary.arcana_battle_container.battle_environment.battle_id);
+			Assert.Equal(900, AppGameData.temporary.arcana_battle_container.battle_enemy.id);
+			Assert.Equal((int)BattleResumeState.Start, AppGameData.temporary.arcana_battle_container.resume_state);
+			Assert.Equal(0, Engine.ExceptionCount);
+		}
+
+		/// <summary>The enemy's actions a turn come as "whole.fraction": the whole number of actions, and the
+		/// fraction's digits as the chance in percent of one more.</summary>
+		[Theory]
+		[InlineData("1", 1, 1, 100)]
+		[InlineData("1.5", 1, 2, 50)]
+		[InlineData("2.05", 2, 3, 5)]
+		public void TheEnemysActionCountReadsAsActionsAndTheChanceOfOneMore(string action_count, int min, int max, int chance) {
+			Boot();
+			BattleScene.Online(new[] { 900, 100, 10, 5, 1 });
+			var data = new API.BattleStartData {
+				arcana = new API.EnemyArcana { arcanaId = 900, id = 1, type = 1, maxHp = 100, skills = new System.Collections.Generic.List<int>(), actionCount = action_count },
+				user_info = new API.UserInfoPpData { pp = 10 },
+			};
+			API.BattleStartAPI.OnAPICompleteBattleSetting(data, null);
+
+			BattleArcanaData enemy = AppGameData.temporary.arcana_battle_container.battle_enemy;
+			Assert.Equal(min, enemy.min_action_count);
+			Assert.Equal(max, enemy.max_action_count);
+			Assert.Equal(chance, enemy.max_action_probability);
+		}
+
+		[Fact]
+		public void AReservedBattleIsListedInMyRoomAndResumesWhereItWasLeft() {
+			Boot();
+			BattleScene.Online(new[] { 900, 100, 10, 5, 1 });
+			BattleScene.Run(GameSystem.arcana_manager.LoadEnemyData(true, -1, 7));
+			int battle_id = AppGameData.temporary.arcana_battle_container.battle_environment.battle_id;
+
+			// ArcanaBattle_State_Reserve: the battle is kept on the server and the local resume file dropped.
+			ArcanaBattleResume.DeleteSave();
+			var save = new API.SavedBattleSaveAPI(GameSystem.instance);
+			save.SetPostParam(new API.BattleSavePost { id = battle_id });
+			BattleScene.Run(save.RequestToPost());
+			Assert.Equal(0, save.data.code);
+			Assert.Equal(-1, ArcanaBattleResume.GetState());
+
+			// My room asks for the list; the reserve list resumes the battle picked.
+			var room = new GameObject("MyRoomController").AddComponent<MyRoom.MyRoomController>();
+			BattleScene.Run(room.ReserveBattleApi());
+			API.SaveArcanaData saved = Assert.Single(room.GetSavedBattleData().savedBattle);
+			Assert.Equal(battle_id, saved.id);
+			Assert.Equal(900, saved.arcanaId);
+
+			AppGameData.temporary.arcana_battle_container = new ArcanaBattleContainer();
+			BattleScene.Run(GameSystem.arcana_manager.LoadEnemyData(true, -1, -1, saved.id, true, true));
+			Assert.Equal(0, GameSystem.arcana_manager.error_code);
+			Assert.Equal(battle_id, AppGameData.temporary.arcana_battle_container.battle_environment.battle_id);
+			Assert.Equal(900, AppGameData.temporary.arcana_battle_container.battle_enemy.id);
+			Assert.Equal(0, Engine.ExceptionCount);
+		}
+
+		[Fact]
+		public void TheDeckSelectionRefreshesThePlayersArcanasFromTheServer() {
+			Boot();
+			BattleScene.Online(new[] { 900, 100, 10, 5, 1 }, new[] { 1, 40, 20, 5, 10 }, new[] { 2, 40, 20, 5, 9 }, new[] { 3, 40, 20, 5, 8 });
+			server_.battle_arcanas[2].exp = 5;
+
+			var select = BattleScene.Widget<BattleArcanaSelect>("BattleArcanaSelect");
+			BattleScene.Run(select.UpdateUserArcanaData());
+
+			Assert.Equal(0, select.error_code);
+			BattleArcanaData owned = GameSystem.arcana_manager.GetHasArcanaData(2);
+			Assert.Equal(2, owned.id);
+			Assert.Equal(5, owned.exp);
+			Assert.Equal(50, owned.hp);
+			Assert.Null(GameSystem.arcana_manager.GetHasArcanaData(900));
+		}
+
+		[Fact]
+		public void TheArcanaBookClearsTheNewMarkAndPinsTheViewedRank() {
+			Boot();
+			BattleScene.Online(new[] { 1, 40, 20, 5, 10 });
+			GameSystem.arcana_manager.SetUserArcanaData(1, 0, 0, 1, 1);
+			int suit = GameSystem.arcana_manager.GetSuit(1);
+			BattleScene.SceneController<MyRoom.MyRoomController>("MyRoom");
+
+			// The detail view opened on the arcana (Initialize's first steps; its page widgets are prefab art) clears
+			// the visit mark, and its lock button pins the rank on view.
+			var view = BattleScene.Widget<ArcanaBook.ArcanaDetileView>("ArcanaDetileView");
+			BattleScene.Set(view, "arcana_data_", GameSystem.arcana_manager.arcana_list[suit]);
+			view.StartCoroutine("ClearNewEvolveApi");
+			Engine.RunUntil(() => GameSystem.arcana_manager.arcana_list[suit].isNew == 0, 120);
+			Assert.Equal(0, GameSystem.arcana_manager.arcana_list[suit].isNew);
+			Assert.Equal(0, GameSystem.arcana_manager.arcana_list[suit].isEvolve);
+
+			view.SendMessage("DispLockButton", 0);
+			Engine.RunUntil(() => GameSystem.arcana_manager.arcana_list[suit].dispRank != 0, 120);
+			Assert.Equal(1, GameSystem.arcana_manager.arcana_list[suit].dispRank);
+			Assert.Equal(1, server_.battle_arcanas[1].disp_rank);
+		}
+
+		[Fact]
+		public void AWonBattleEndsOnTheServerWithTheDecksExperience() {
+			Boot();
+			BattleScene.Online(new[] { 900, 100, 10, 5, 1 }, new[] { 1, 40, 20, 5, 10 }, new[] { 2, 40, 20, 5, 9 });
+			BattleScene.SceneController<ArcanaBattleController>("ArcanaBattle");
+			BattleScene.Run(GameSystem.arcana_manager.LoadEnemyData(true, -1, 7));
+
+			// BattleArcanaSelect.DeckDecision sends the picked arcanas.
+			var decide = new API.DeckDecisionAPI(GameSystem.instance);
+			decide.SetPostParam(new API.DeckDecisionPost { arcanaId = { 1, 2 } });
+			BattleScene.Run(decide.RequestToPost());
+			Assert.Equal(0, decide.data.code);
+
+			// ArcanaBattle_State_Result sends the end of a won minor battle.
+			ArcanaBattleContainer.BattleEnvironment environment = AppGameData.temporary.arcana_battle_container.battle_environment;
+			var end = new API.BattleEndAPI(GameSystem.instance);
+			end.SetPostParam(new API.BattleEndRequest { id = environment.battle_id, arcanaId = 900, type = environment.battle_type, predictId = environment.prophecy_id, endFlag = 1, damage = 99999, winFlag = -1 });
+			BattleScene.Run(end.RequestToPost());
+
+			Assert.Equal(0, end.data.code);
+			Assert.True(environment.is_get_result);
+			Assert.Equal(new[] { 1, 2 }, environment.battle_end_data_list_.Select(r => r.arcanaId));
+			Assert.All(environment.battle_end_data_list_, r => Assert.Equal(10, r.exp));
+			Assert.Equal(end.data.winFlag == 1, server_.battle_arcanas.ContainsKey(900));
+			Assert.Equal(0, Engine.ExceptionCount);
+		}
+
+		[Fact]
+		public void TheServersStacksBecomeTheTurnsTheBattlePlays() {
+			// A major battle's rv2 (deck/decide, battle/end), read as APIBase reads it: a party attack with a
+			// critical hit, a classmate attack, a rolled-back turn, and a turn with no actions.
+			string rv2 = @"{""all_stack"":[
+				{""action_stack"":[
+					{""id"":1,""receive_skill_type"":[{""type"":25,""turn"":2}],""is_rollback"":0,""skills"":[{""id"":1,""use_special_skill"":1,""actions"":[{""skill_id"":36,""reactions"":[
+						{""id"":9,""fix_damage"":40,""buff_only_hit"":0,""avoid"":0,""critical"":1,""r_receive_skills"":[{""type"":19,""turn"":3}]}]}]}]},
+					{""id"":6,""receive_skill_type"":[ ],""skills"":[{""id"":6,""actions"":[{""skill_id"":99,""reactions"":[
+						{""id"":4,""fix_damage"":15,""buff_only_hit"":0,""r_receive_skills"":[ ]}]}]}]}],
+				 ""end_stack"":[{""id"":7,""end_skill_point"":5,""poison_damage"":2,""poison_type"":3}],
+				 ""param_stack"":[{""battle_id"":1,""current_hp"":30,""max_hp_"":50,""current_skill_point_"":20,""t_receive_skills"":[{""type"":25,""turn"":1}]},{""battle_id"":5,""current_hp"":1}]},
+				{""action_stack"":[{""id"":4,""receive_skill_type"":[ ],""is_rollback"":1,""skills"":[ ]}]},
+				{""end_stack"":[ ]}]}";
+			var server = LitJson.JsonMapper.ToObject<API.BattleResponseV2>(rv2);
+			Boot();
+			AppGameData.temporary.arcana_battle_container = new ArcanaBattleContainer { battle_environment = new ArcanaBattleContainer.BattleEnvironment() };
+			var stacks = new APIresponseToStack().ToStack(server);
+
+			Assert.Equal(2, stacks.Count);
+			BattleTurnActionStack party = stacks[0].action_stack[0];
+			Assert.Equal(new[] { (int)Skill.SkillType.PowUp }, party.receive_skill_type);
+			BattleReactionStack hit = party.skills[0].actions[0].reactions[0];
+			Assert.Equal(4, hit.id);
+			Assert.True(hit.is_critical);
+			Assert.Equal((int)BattleSkillType.SPECIAL, party.skills[0].actions[0].skill_num);
+			Assert.Equal(new[] { (int)Skill.SkillType.PowDown }, hit.receive_skill_type);
+
+			// The classmate's attack: its skill is the classmate skill, its hits count as buff hits, and its
+			// damage waits for SetClassmateAttack, which hands it on once.
+			BattleTurnActionStack classmate = stacks[0].action_stack[1];
+			Assert.Equal(BattleConst.ClassmateSkillId, classmate.skills[0].actions[0].skill_id);
+			Assert.True(classmate.skills[0].actions[0].reactions[0].buff_only_hit);
+			Assert.Equal(15, new APIresponseToStack().SetClassmateAttack().skills[0].actions[0].reactions[0].fix_damage);
+			Assert.Equal(0, AppGameData.temporary.arcana_battle_container.battle_environment.classmate_damage);
+
+			Assert.Equal(4, stacks[0].end_stack[0].id);
+			ArcanaObject.Parameter param = Assert.Single(stacks[0].param_stack);
+			Assert.Equal(20, param.temp_skill_point_);
+			Assert.False(stacks[0].is_rollback);
+			Assert.True(stacks[1].is_rollback);
+		}
+
+		[Theory]
+		[InlineData(10, true)]
+		[InlineData(5, false)]
+		public void MixingRanksUpTheArcanaWhoseEvolveBarFills(int result_evp, bool rank_up) {
+			Boot();
+			BattleScene.Online(new[] { 1, 40, 20, 5, 10 }, new[] { 2, 40, 20, 5, 10 });
+			GameSystem.arcana_manager.SetUserArcanaData(1, 0, 0);
+
+			// ArcanaMixidProduction hands the mixed arcana, as the server now has it, to the evolve-point bar (the
+			// bar's effect object carries its depth setter in the prefab).
+			var evp_up = BattleScene.Widget<ArcanaMixed.ArcanaEvpUp>("ArcanaEvpUp");
+			((GameObject)typeof(ArcanaMixed.ArcanaEvpUp).GetField("evp_bar_eff_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(evp_up)).AddComponent<Common.EffectDepthSet>();
+			evp_up.ArcanaMixidEvpUp(1, new System.Collections.Generic.List<int> { 2 }, new Summon.UserSummonArcanaData { arcana_id = 1, evp = result_evp, rank = 0 });
+			Assert.Equal(rank_up, evp_up.ArcanaMixidRankUpFlag());
+		}
+
+		/// <summary>The effects an arcana carries when a skill lands (SkillManager.AddResaveSkill): a cure lifts its
+		/// status (a poison cure the deadly one too), a down and its up offset, deadly poison replaces poison and
+		/// poison does not stack on it, a buff of the same type lasts the longest turn of the two.</summary>
+		[Theory]
+		[InlineData(new[] { 3, 4, 7 }, 49, new[] { 7 })]
+		[InlineData(new[] { 7, 8 }, 53, new[] { 8 })]
+		[InlineData(new[] { 25 }, 19, new int[0])]
+		[InlineData(new[] { 20 }, 26, new int[0])]
+		[InlineData(new[] { 3 }, 4, new[] { 4 })]
+		[InlineData(new[] { 4 }, 3, new[] { 4 })]
+		[InlineData(new[] { 25 }, 25, new[] { 25, 25 })]
+		public void ALandedSkillCuresOffsetsOrStacksTheEffects(int[] carried, int landed, int[] left) {
+			var effects = carried.Select(t => new Skill.SkillData { type = t, turn = 2 }).ToList();
+			effects = Skill.SkillManager.AddResaveSkill(effects, new Skill.SkillData { type = landed, turn = 4 });
+			Assert.Equal(left, effects.Select(e => e.type));
+			Assert.All(effects.Where(e => e.type == landed), e => Assert.Equal(4, e.turn));
+		}
+
+		/// <summary>A minor battle set up as the battle states set it up: two allies against the enemy, simulated.</summary>
+		ArcanaBattleController Simulated() {
+			ArcanaBattleController controller = BattleScene.Controller();
+			BattleScene.Master(new[] { 900, 100, 10, 5, 1 }, new[] { 1, 50, 30, 0, 10 }, new[] { 2, 50, 30, 0, 9 });
+			BattleScene.Container((int)BattleType.Minor, GameSystem.arcana_manager.GetEnemyArcanaData(900),
+				GameSystem.arcana_manager.CreateArcanaData(1), GameSystem.arcana_manager.CreateArcanaData(2));
+			controller.simulater.Initialize();
+			controller.simulater.SimulateStart();
+			return controller;
+		}
+
+		[Fact]
+		public void SimulationPlaysTheTurnsWithTheLuaRulesUntilTheEnemyFalls() {
+			Boot();
+			ArcanaBattleController controller = Simulated();
+			BattleTurnStack turn = controller.simulater.GetNextTurnData();
+
+			// Each ally's plain attack does power less the enemy's defence (the chunk's GetSkillDamage), 25 a hit; a
+			// critical hit skips the defence, 30.
+			var hits = turn.action_stack.Where(a => a.id < 4).SelectMany(a => a.skills).SelectMany(s => s.actions).SelectMany(x => x.reactions).Where(r => r.id == 4).ToList();
+			Assert.Equal(2, hits.Count);
+			Assert.All(hits, r => Assert.Equal(r.is_critical ? 30 : 25, r.fix_damage));
+			Assert.Equal(100 - hits.Sum(r => r.fix_damage), turn.param_stack[4].current_hp);
+			Assert.Equal(100, controller.simulater.GetVictoryPercentage());
+		}
+
+		[Fact]
+		public void APoisonedArcanaLosesHpAtTheTurnsEnd() {
+			Boot();
+			ArcanaBattleController controller = BattleScene.Controller();
+			BattleScene.Master(new[] { 900, 100, 10, 5, 1, BattleScene.PoisonSkill }, new[] { 1, 50, 30, 0, 10 });
+			BattleScene.Container((int)BattleType.Minor, GameSystem.arcana_manager.GetEnemyArcanaData(900), GameSystem.arcana_manager.CreateArcanaData(1));
+			controller.simulater.Initialize();
+			controller.simulater.SimulateStart();
+			BattleTurnStack turn = controller.simulater.GetNextTurnData();
+
+			// The enemy's poison lands on the ally; at the turn's end the poison (the chunk's GetPoisonDamage, 1) bites.
+			BattleReactionStack poisoned = turn.action_stack.Single(a => a.id == 4).skills[0].actions[0].reactions.Single();
+			Assert.Equal(0, poisoned.id);
+			Assert.Contains((int)Skill.SkillType.Poison, poisoned.receive_skill_type);
+			BattleEndStack end = turn.end_stack.Single(e => e.id == 0);
+			Assert.Equal(1, end.poison_damage);
+			Assert.Equal((int)Skill.SkillType.Poison, end.poison_type);
+			Assert.Equal(49, turn.param_stack[0].current_hp);
+		}
+
+		[Fact]
+		public void ABattleSavedMidwayResumesWithItsSimulatedTurns() {
+			Boot();
+			BattleScene.Online();
+			ArcanaBattleController controller = Simulated();
+			BattleScene.Set(GameSystem.instance, "scene_controller_", controller);
+			int turns = controller.simulater.full_stacks.Count;
+			int enemy_hp = controller.simulater.GetNextTurnData().param_stack[4].current_hp;
+
+			// The battle states save after each simulation; the scene picks the file up when it starts again.
+			ArcanaBattleResume.BattleSave(BattleResumeState.Battle);
+			Assert.Equal((int)BattleResumeState.Battle, ArcanaBattleResume.GetState());
+			AppGameData.temporary.arcana_battle_container = new ArcanaBattleContainer();
+			controller.simulater = new BattleSimulate();
+			ArcanaBattleResume.BattleLoad();
+
+			ArcanaBattleContainer container = AppGameData.temporary.arcana_battle_container;
+			Assert.Equal((int)BattleResumeState.Battle, container.resume_state);
+			Assert.Equal(turns, controller.simulater.full_stacks.Count);
+			Assert.Equal(enemy_hp, controller.simulater.GetNextTurnData().param_stack[4].current_hp);
+			Assert.Equal(100, container.arcana_params[4].current_hp);
+			Assert.Equal(900, container.battle_enemy.id);
+			Assert.Equal(new[] { 1, 2 }, container.battle_arcana_entry_list.Where(a => a != null && a.id != 900).Select(a => a.id));
+		}
+	}
+}

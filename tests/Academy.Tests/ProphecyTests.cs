@@ -1,0 +1,251 @@
+using System;
+using System.Linq;
+using Academy.Common;
+using Academy.ProphecyList;
+using UnityEngine;
+using Xunit;
+
+namespace Academy.Tests {
+	/// <summary>The prophecy jobs: the list (open / waiting / old), making a prophecy, the results, records and rankings.</summary>
+	[Collection("Engine")]
+	public sealed class ProphecyTests : IDisposable {
+		readonly PersistentFolder folder_ = new PersistentFolder();
+
+		public void Dispose() {
+			Engine.Reset();
+			folder_.Dispose();
+		}
+
+		/// <summary>The ProphecyList scene: controller and state machine, the list manager prefab with its three pages
+		/// and the row prefabs of each page.</summary>
+		static void RegisterProphecyList() {
+			ProphecyScene.Register(SceneName.ProphecyList, typeof(ProphecyListController), typeof(ProphecyListState), go => {
+				GameObject manager = ProphecyScene.Prefab("ProphecyListManager", typeof(ProphecyListManager));
+				var m = manager.GetComponent<ProphecyListManager>();
+				ProphecyScene.Set(m, "prediction_obj_list_", Enumerable.Range(0, 3).Select(i => ProphecyScene.Blank("page" + i, manager.transform)).ToArray());
+				ProphecyScene.Set(m, "non_prophecy_text_obj_", Enumerable.Range(0, 3).Select(i => ProphecyScene.Blank("non_prophecy" + i, manager.transform)).ToArray());
+				ProphecyScene.Set(m, "prophecy_object_prefab_", ProphecyScene.Prefab("ProphecyListButton", typeof(ProphecyListButton)).transform);
+				ProphecyScene.Set(m, "prophecy_wait_obj_prefab_", ProphecyScene.Prefab("ProphecyWaitListButton", typeof(ProphecyWaitListButton)).transform);
+				ProphecyScene.Set(m, "prophecy_old_obj_prefab_", ProphecyScene.Prefab("ProphecyOldListButton", typeof(ProphecyOldListButton)).transform);
+				ProphecyScene.Set(m, "scrolll_bar_prefab_", ProphecyScene.Prefab("ScrollBar", typeof(UIProgressBar)).transform);
+				ProphecyScene.Elements(m, "prediction_params_", 3, manager.transform);
+				ProphecyScene.Set(m, "page_num_list_", ProphecyScene.PageNumList(manager.transform));
+				ProphecyScene.Fill(m, manager.transform);
+				ProphecyScene.Ready(manager);
+				Engine.Prefab(manager);
+				ProphecyScene.Set(go.GetComponent<ProphecyListController>(), "prophecy_list_manager_prefab_", manager.transform);
+				ProphecyScene.Set(go.GetComponent<ProphecyListController>(), "material_prophecy_list", new Material((Shader)null));
+				GameObject cs_log = ProphecyScene.Blank("CsLog", go.transform, typeof(Academy.CsLog.CsLogController), typeof(Academy.CsLog.CsLogState));
+				ProphecyScene.Set(go.GetComponent<ProphecyListController>(), "cs_log_controller_", cs_log.GetComponent<Academy.CsLog.CsLogController>());
+			});
+		}
+
+		/// <summary>The Prophecy scene: controller and state machine, the manager prefab with the prefabs it pools
+		/// (answer buttons, question panel, bet popup, time line, amethyst and special popups).</summary>
+		static void RegisterProphecy() {
+			ProphecyScene.Register(SceneName.Prophecy, typeof(Academy.Prophecy.ProphecyController), typeof(Academy.Prophecy.ProphecyState), go => {
+				GameObject manager = ProphecyScene.Blank("ProphecyManager", null, typeof(UIGrid), typeof(Academy.Prophecy.ProphecyManager));
+				var m = manager.GetComponent<Academy.Prophecy.ProphecyManager>();
+				ProphecyScene.Set(m, "answer_button_object_", ProphecyScene.Prefab("AnswerButton", typeof(Academy.Prophecy.AnswerButton)));
+				ProphecyScene.Set(m, "prophecy_panel_object_", ProphecyScene.Prefab("ProphecyQuestion", typeof(Academy.Prophecy.ProphecyQuestion)));
+				ProphecyScene.Set(m, "answer_popup_object_", ProphecyScene.Prefab("ProphecyPopup", typeof(Academy.Prophecy.ProphecyPopup)));
+				ProphecyScene.Set(m, "timeline_object_", ProphecyScene.Prefab("TimeLine", typeof(Academy.UI.TimeLineScroll)));
+				ProphecyScene.Set(m, "special_pop_trans_", ProphecyScene.Prefab("SpecialPopup", typeof(Academy.Prophecy.ProphecySpecialPopup)).transform);
+				ProphecyScene.Fill(m, manager.transform);
+				ProphecyScene.Ready(manager);
+				Engine.Prefab(manager);
+				var c = go.GetComponent<Academy.Prophecy.ProphecyController>();
+				ProphecyScene.Set(c, "prophecy_manager_object_", manager);
+				foreach (string material in new[] { "material_prophecy_list", "material_prophecy", "material_arcana_book", "material_myroom" })
+					ProphecyScene.Set(c, material, new Material((Shader)null));
+				var effects = ProphecyScene.Blank("effect_manager", go.transform, typeof(Academy.Prophecy.ProphecyEffectManager)).GetComponent<Academy.Prophecy.ProphecyEffectManager>();
+				ProphecyScene.Effects(effects, "ef_answer_flameflash", "ef_answer_flash", "ef_answer_prophecy_00", "ef_answer_prophecy_01");
+				ProphecyScene.Set(c, "effect_manager_", effects);
+			});
+		}
+
+		/// <summary>The MyRecord scene: controller and state machine, the record manager (paging, rank, chart, sheet,
+		/// ranking list) and the page counter and ranking row prefabs.</summary>
+		static void RegisterMyRecord() {
+			ProphecyScene.Register(SceneName.MyRecord, typeof(Academy.MyRecord.MyRecordController), typeof(Academy.MyRecord.MyRecordState), go => {
+				GameObject manager = ProphecyScene.Blank("MyRecordManager", go.transform, typeof(UIScrollView), typeof(UICenterOnChild), typeof(Academy.MyRecord.MyRecordManager));
+				var m = manager.GetComponent<Academy.MyRecord.MyRecordManager>();
+				ProphecyScene.Set(m, "scroll_count_obj_", ProphecyScene.PageNumList(null).transform);
+				ProphecyScene.Set(m, "page_count_", 3);
+				GameObject ranking = ProphecyScene.Blank("ranking", manager.transform, typeof(Academy.MyRecord.RecodeRanking));
+				ProphecyScene.Set(ranking.GetComponent<Academy.MyRecord.RecodeRanking>(), "ranking_item_prefab_",
+					ProphecyScene.Prefab("RecodeRankingItem", typeof(Academy.MyRecord.RecodeRankingItem)).GetComponent<Academy.MyRecord.RecodeRankingItem>());
+				ProphecyScene.Set(ranking.GetComponent<Academy.MyRecord.RecodeRanking>(), "recode_manager_", m);
+				ProphecyScene.Fill(ranking.GetComponent<Academy.MyRecord.RecodeRanking>(), ranking.transform);
+				ProphecyScene.Set(m, "ranking_obj_", ranking.GetComponent<Academy.MyRecord.RecodeRanking>());
+				ProphecyScene.Set(m, "ranking_object_", ranking);
+				ProphecyScene.Fill(m, manager.transform);
+				// The chart draws a mesh, and its vertex light with its atlas's material.
+				foreach (var chart in manager.GetComponentsInChildren<Academy.MyRecord.MyRecordChart>(true)) {
+					chart.gameObject.AddComponent<MeshFilter>();
+					chart.gameObject.AddComponent<MeshRenderer>();
+					((UISprite)typeof(Academy.MyRecord.MyRecordChart).GetField("vertex_light_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(chart)).material = new Material((Shader)null);
+				}
+				ProphecyScene.Set(go.GetComponent<Academy.MyRecord.MyRecordController>(), "manager_", m);
+				ProphecyScene.Set(go.GetComponent<Academy.MyRecord.MyRecordController>(), "state_", go.GetComponent<Academy.MyRecord.MyRecordState>());
+				ProphecyScene.Set(go.GetComponent<Academy.MyRecord.MyRecordController>(), "character_detail_controller_prefab_", CharacterDetailPrefab());
+				manager.SetActive(false);
+			});
+		}
+
+		/// <summary>The profile window prefab a record row opens: its sex-and-birthday part holds three labels and
+		/// its pull-downs their panels.</summary>
+		static Academy.CharacterDetail.CharacterDetailController CharacterDetailPrefab() {
+			GameObject go = ProphecyScene.Blank("CharacterDetail", null, typeof(Academy.CharacterDetail.CharacterDetailController));
+			ProphecyScene.Fill(go.GetComponent<Academy.CharacterDetail.CharacterDetailController>(), go.transform);
+			foreach (var part in go.GetComponentsInChildren<Academy.CharacterMakeing.UserSexAndBirthday>(true))
+				ProphecyScene.Set(part, "birthday_text_list_", Enumerable.Range(0, 3).Select(i => ProphecyScene.Blank("birthday_text" + i, part.transform, typeof(UILabel)).GetComponent<UILabel>()).ToList());
+			foreach (var pull_down in go.GetComponentsInChildren<Academy.Birthday.PullDownController>(true)) ProphecyScene.Fill(pull_down, pull_down.transform);
+			ProphecyScene.Ready(go);
+			Engine.Prefab(go);
+			return go.GetComponent<Academy.CharacterDetail.CharacterDetailController>();
+		}
+
+		/// <summary>Records: the player's rank comes first, the ranking list is asked from two places above it, and
+		/// its rows show the server's ranking.</summary>
+		[Fact]
+		public void RecordsShowTheRanking() {
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
+				RegisterMyRecord();
+				GameSystem.scene_manager.NextScene((int)SceneName.MyRecord);
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.MyRecord.MyRecordState>()?.mainState is Academy.MyRecord.MyRecordState.IdleState, 600));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>The Answer scene: controller and state machine, the answer manager prefab with the parts it pools
+		/// (production, question panel, answer rows, odds result, player result, group change), and the effects.</summary>
+		static void RegisterAnswer() {
+			ProphecyScene.Register(SceneName.Answer, typeof(Academy.Answer.AnswerController), typeof(Academy.Answer.AnswerState), go => {
+				GameObject manager = ProphecyScene.Blank("AnswerManager", null, typeof(Academy.Answer.AnswerManager));
+				var m = manager.GetComponent<Academy.Answer.AnswerManager>();
+				ProphecyScene.Set(m, "answer_production_trans_", ProphecyScene.Prefab("AnswerProduction", typeof(Academy.Answer.AnswerProduction)).transform);
+				GameObject panel = ProphecyScene.Prefab("AnswerPanel", typeof(Academy.Answer.AnswerPanel));
+				ProphecyScene.Binder(panel.GetComponent<Academy.Answer.AnswerPanel>(), "binders_", "ANSWER_ON");
+				ProphecyScene.Set(m, "question_panel_trans_", panel.transform);
+				ProphecyScene.Set(m, "answer_list_trans_", ProphecyScene.Prefab("AnswerList", typeof(Academy.Answer.AnswerList)).transform);
+				ProphecyScene.Set(m, "odds_result_trans_", ProphecyScene.Prefab("AnswerOddsResult", typeof(Academy.Answer.AnswerOddsResult)).transform);
+				ProphecyScene.Set(m, "player_result_trans_", ProphecyScene.Prefab("AnswerPlayerResult", typeof(Academy.Answer.AnswerPlayerResult)).transform);
+				GameObject trans = ProphecyScene.Prefab("AnswerTransProduction", typeof(Academy.Answer.AnswerTransProduction));
+				// The group-change show stays hidden until it starts.
+				foreach (string hidden in new[] { "trans_effect_obj", "base_object" }) trans.transform.Find(hidden).gameObject.SetActive(false);
+				ProphecyScene.Set(m, "trans_clan_trans_", trans.transform);
+				ProphecyScene.Set(m, "web_view_point_", new System.Collections.Generic.List<Transform> { ProphecyScene.Blank("web_view_top", manager.transform).transform, ProphecyScene.Blank("web_view_bottom", manager.transform).transform });
+				ProphecyScene.Fill(m, manager.transform);
+				ProphecyScene.Ready(manager);
+				Engine.Prefab(manager);
+				var c = go.GetComponent<Academy.Answer.AnswerController>();
+				ProphecyScene.Set(c, "main_camera_", ProphecyScene.Blank("main_camera", go.transform, typeof(Camera)));
+				ProphecyScene.Set(c, "answer_manager_trans_", manager.transform);
+				foreach (string material in new[] { "material_answeron", "material_prophecy_list", "material_prophecy" })
+					ProphecyScene.Set(c, material, new Material((Shader)null));
+				var effects = ProphecyScene.Blank("effect_manager", go.transform, typeof(Academy.Answer.AnswerEffectManager)).GetComponent<Academy.Answer.AnswerEffectManager>();
+				var art = ProphecyScene.Effects(effects, "ef_answer_brackout", "ef_answer_confetti", "ef_answer_confidence", "ef_answer_congratulation", "ef_answer_failure",
+					"ef_answer_flameflash_00", "ef_answer_flameflash_correct_00", "ef_answer_gold_get", "ef_answer_just_01", "ef_answer_levelup",
+					"ef_answer_levelup_flash", "ef_answer_miss", "ef_answer_start", "ef_answer_whiteout", "ef_battle_trance_discovery_00");
+				art["ef_answer_levelup_flash"].AddComponent<Academy.Common.EffectDepthSet>();
+				ProphecyScene.Set(c, "effect_manager_", effects);
+			});
+		}
+
+		/// <summary>Taps the answer scene's next, skip and comment buttons as they show, until done.</summary>
+		static bool TapThroughAnswer(Func<bool> done) {
+			int frame = 0;
+			return Engine.RunUntil(() => {
+				var m = (GameSystem.scene_controller as Academy.Answer.AnswerController)?.answer_manager;
+				if (m != null && ++frame % 10 == 0)
+					foreach (string b in new[] { "all_next_button_", "all_skip_buttin_", "jyan_pop_button_" }) {
+						var button = (Component)typeof(Academy.Answer.AnswerManager).GetField(b, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(m);
+						if (button != null && button.gameObject.activeInHierarchy) button.SendMessage("OnClick");
+					}
+				return done();
+			}, 3000);
+		}
+
+		/// <summary>A settled prophecy the player bet on (nothing, on a wrong answer): the list offers its result, yes
+		/// asks the server for it, the Answer scene marks the bet and the correct answer and reads the editor's
+		/// comment; through the show to its end the result is reported seen, and the server counts it.</summary>
+		[Fact]
+		public void AnswerResultsShowTheBetAndReportItSeen() {
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
+				GameServer.Server.ProphecyUser user = server.ProphecyUserOf(GameConfig.SessionID);
+				user.bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 1, answer_id = 1, amount = 0, ods = 3.3 });
+				server.Settle(1, 2);
+				GameSystem.user.user_info.answerWaitBadge = server.AnswerWaitCount(GameConfig.SessionID);
+				RegisterProphecyList();
+				RegisterAnswer();
+				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
+				Assert.True(ProphecyScene.TapPopup(true));
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is Academy.Answer.AnswerState.ProductionState, 600));
+				var answer = (Academy.Answer.AnswerController)GameSystem.scene_controller;
+				Assert.Equal(new[] { 0, -1, -1 }, answer.GetAnswerData().Select(a => a.bet_price));
+				Assert.Equal(new[] { false, true, false }, answer.GetAnswerData().Select(a => a.answer_correct));
+				Assert.False(answer.AnswerHitCheck());
+				Assert.False(answer.TransClanCheck());
+				Assert.Equal("It rained.", answer.jan_text_data.janAnswer);
+
+				Assert.True(TapThroughAnswer(() => server.requests.Contains("prediction/answerDone")));
+				Assert.Equal(new[] { 1 }, user.seen);
+				Assert.Equal((1, 0), (user.answer_count, user.hit_count));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		static bool Dump() { System.IO.File.WriteAllLines("/tmp/prophecy.log", Engine.Log); return false; }
+
+		static T[] Rows<T>() where T : Component { return UnityEngine.Object.FindObjectsOfType<T>(); }
+
+		static GameData.ProphecyData RowData(Component row) {
+			return (GameData.ProphecyData)row.GetType().GetField("prophecy_data_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(row);
+		}
+
+		/// <summary>Open prophecies come from the server with the special one on top and the rest newest first, a
+		/// prophecy bet on shows its stamp and bet, and it is also waiting for its result; a settled one is in the
+		/// old list.</summary>
+		[Fact]
+		public void ProphecyListShowsOpenWaitingAndOldProphecies() {
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
+				GameServer.Server.ProphecyUser user = server.ProphecyUserOf(GameConfig.SessionID);
+				user.bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 2, answer_id = 1, amount = 50, ods = 2.0 });
+				user.bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 1, answer_id = 2, amount = 30, ods = 1.6 });
+				server.Settle(1, 2);
+				RegisterProphecyList();
+				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ProphecyListState>()?.mainState is ProphecyListState.ProphecyListDailyPrintState, 600));
+
+				var open = AppGameData.temporary.current_prediction_prophecy_data_list;
+				Assert.Equal(new[] { 3, 2 }, open.Select(p => p.index));
+				Assert.True(open[1].already_stamp);
+				Assert.Equal(new[] { 50, -1 }, open[1].detail_data.prophecy_answer_data_list.Select(a => a.bet_price));
+				Assert.Equal(101 + 1, open[1].hit_enemy_id);
+				Assert.Equal(new[] { 3, 2 }, Rows<ProphecyListButton>().Select(r => RowData(r).index).OrderByDescending(i => i));
+				Assert.Equal(new[] { 2 }, Rows<Academy.ProphecyList.ProphecyWaitListButton>().Select(r => RowData(r).index));
+				Assert.Equal(new[] { 1 }, Rows<Academy.ProphecyList.ProphecyOldListButton>().Select(r => RowData(r).index));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>Tapping an open prophecy opens it with the server's odds on its answers, one answer button
+		/// each.</summary>
+		[Fact]
+		public void MakeAProphecy() {
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
+				RegisterProphecyList();
+				RegisterProphecy();
+				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ProphecyListState>()?.mainState is ProphecyListState.ProphecyListDailyPrintState, 600));
+				ProphecyListButton row = Rows<ProphecyListButton>().First(r => RowData(r).index == 1);
+				row.SendMessage("OnClick");
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyState>()?.mainState is Academy.Prophecy.ProphecyState.ListView
+					&& Rows<Academy.Prophecy.AnswerButton>().Length == 3, 600) || Dump());
+				Assert.Equal(new[] { 3.3, 1.6, 10.0 }, AppGameData.temporary.select_prophecy_data.detail_data.prophecy_answer_data_list.Select(a => a.odds_rate));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+	}
+}

@@ -1,0 +1,245 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Academy.Shop;
+using UnityEngine;
+using Xunit;
+
+namespace Academy.Tests {
+	/// <summary>The shop group's jobs: summon, shop, amethyst purchase and age limits, options, CS log.</summary>
+	[Collection("Engine")]
+	public sealed class ShopTests : IDisposable {
+		readonly PersistentFolder folder_ = new PersistentFolder();
+
+		public void Dispose() {
+			Engine.Reset();
+			ShopScene.Leave();
+			folder_.Dispose();
+		}
+
+		/// <summary>The amethyst store (GameSystem.store_manager) with the three footer buttons its prefab wires.</summary>
+		static ItemStoreManager Store() {
+			// The store spawns its rows in the scene controller's pool, which each scene's Initialize creates.
+			GameSystem.scene_controller.PoolCreate("Store", GameSystem.scene_controller.gameObject);
+			ItemStoreManager store = GameSystem.store_manager;
+			var buttons = new List<Academy.UI.DecisionButton>();
+			for (int i = 0; i < 3; i++)
+				buttons.Add(ShopScene.Object("store_button" + i, store.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
+			ShopScene.Set(store, "button", buttons);
+			// A row's buy button is a decision button in the row prefab.
+			var row = ShopScene.Get<ShopAmethystList>(store, "store_item_prefab");
+			object param = ShopScene.Get<object>(row, "param_obj_");
+			param.GetType().GetField("buy_button_").SetValue(param, ShopScene.Object("buy_button", row.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
+			return store;
+		}
+
+		static List<ShopAmethystList> Items(ItemStoreManager store) { return ShopScene.Get<List<ShopAmethystList>>(store, "item_list"); }
+
+		[Fact]
+		public void AmethystPurchasePaidByTheStoreIsRecordedByTheServerAndShownInTheHeader() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				server.ShopUserOf(ShopScene.Session).birth_year_month = "1990-04";
+				// The test's own call: the store will complete the next purchase of this product.
+				GoogleIAB.CompleteNextPurchaseForTest(new GoogleSkuInfo { productId = "amethyst_500", title = "500 Amethyst (Academy)", price = "¥980", priceCurrencyCode = "JPY" });
+				ItemStoreManager store = Store();
+				store.BirthCheckOpen();
+				Assert.True(Engine.RunUntil(() => Items(store).Count == 1, 300));
+				Assert.Contains("bridge/getBirth", server.requests);
+				Assert.Contains("product/getIdAndroid", server.requests);
+
+				object row = ShopScene.Get<object>(Items(store)[0], "param_obj_");
+				ShopScene.Click((Component)row.GetType().GetField("buy_button_").GetValue(row));
+				BuyPopObject popup = ShopScene.Get<BuyPopObject>(store, "popup");
+				ShopScene.Click(ShopScene.Get<Academy.UI.DecisionButton>(popup, "buy_ok_button"));
+				Assert.True(Engine.RunUntil(() => server.requests.Contains("buy/amethystAndroidEnd") && GameConfig.game_config_data.purchase_trans_list.Count == 0, 300));
+
+				Assert.Equal(500, server.ShopUserOf(ShopScene.Session).amethyst);
+				Assert.Equal(500 + 50 + 100, GameSystem.user.header_data.user_item_.amethyst);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		[Fact]
+		public void SnsShareIsLoggedToTheServerBeforeTheShareOpens() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				URLList.LoadURLList("[{\"key\":\"Twitter_Tweet\",\"url\":\"https://sns.example/share?text={0}\",\"url_review\":\"https://sns.example/share?text={0}\",\"type\":1,\"type_review\":1}]");
+				GameObject log = ShopScene.CsLog(null).gameObject;
+				log.SetActive(true);
+				var sns = ShopScene.Object("sns_button", null, go => ShopScene.Set(go.GetComponent<SNSButton>(), "cs_log_controller_", log.GetComponent<Academy.CsLog.CsLogController>()),
+					typeof(BoxCollider), typeof(SNSButton)).GetComponent<SNSButton>();
+				sns.snsType = SNSButton.SNSType.Twitter;
+				sns.SetText("my fortune");
+				sns.cs_log_param = 12;
+				sns.gameObject.SetActive(true);
+				Engine.Step();
+
+				ShopScene.Click(sns);
+				Assert.True(Engine.RunUntil(() => Engine.Log.Exists(l => l.Contains("Application.OpenURL: https://sns.example/share?text=my+fortune")), 300));
+				var sent = server.ShopUserOf(ShopScene.Session).cs_logs.Single();
+				Assert.Equal(76, (int)sent["csLogType"]);
+				Assert.Equal(12, (int)sent["param"]);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		[Fact]
+		public void PaidSummonDrawsTheServersCardsAndTakesItsPriceFromTheShownAmethyst() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				server.ShopUserOf(ShopScene.Session).amethyst = 1000;
+				AppGameData.SetArcanaData("[{\"id\":1,\"suit\":1,\"rank\":1}]");
+				GameSystem.arcana_manager.AddArcanaData(new Academy.Arcana.BattleArcanaData { id = 1, suit = 1, rank = 1 });
+				var set = ShopScene.Object("summon_data", null, typeof(Academy.Summon.SummonArcanaDataSet)).GetComponent<Academy.Summon.SummonArcanaDataSet>();
+				set.gameObject.SetActive(true);
+				bool done = false;
+				set.StartCoroutine(Then(set.SummonApi(null, Academy.Common.GameData.SummonType.Accounting, 1), () => done = true));
+				Assert.True(Engine.RunUntil(() => done, 300));
+
+				Assert.Equal(1, set.GetSummonData().get_summon_arcana_data.Single().arcana_id);
+				Assert.Equal(1, set.GetSummonData().user_summon_arcana_data.Single().arcana_id);
+				Assert.Equal(1000 + 100 - GameServer.Server.RareSummonCost, GameSystem.user.item_data.amethyst);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		static System.Collections.IEnumerator Then(System.Collections.IEnumerator first, Action then) {
+			yield return first;
+			then();
+		}
+
+		[Fact]
+		public void TarotCampaignShowsWhatIsLeftToChargeBeforeItsCode() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				server.ShopUserOf(ShopScene.Session).charge_this_month = 980;
+				var campaign = ShopScene.Object("tarot_campaign", null, typeof(TarotCampaign)).GetComponent<TarotCampaign>();
+				campaign.gameObject.SetActive(true);
+				campaign.Init();
+				bool? open = null;
+				campaign.StartCoroutine(campaign.Request(ok => open = ok));
+				Assert.True(Engine.RunUntil(() => open != null, 300));
+
+				Assert.True(open);
+				Assert.Equal("2020 yen to go", ShopScene.Get<UILabel>(campaign, "unapprov_msg_").text);
+				Assert.False(ShopScene.Get<GameObject>(campaign, "approv_group_").activeSelf);
+				Assert.True(Campaign.campaign_status(Campaign.CampaignType.tarot));
+			}
+		}
+
+		[Fact]
+		public void OptionsShowTheAccountsPushSettingsAndLeavingSavesTheChange() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				GameSystem.user.user_info.bigArcanaHp = 1;
+				Academy.Other.OtherState state = null;
+				ShopScene.Register(Academy.Common.SceneName.Other, center => {
+					GameObject other = ShopScene.Object("Other", null, go => {
+						state = go.GetComponent<Academy.Other.OtherState>();
+						ShopScene.Set(go.GetComponent<Academy.Other.OtherController>(), "state_", state);
+						ShopScene.Set(go.GetComponent<Academy.Other.OtherController>(), "move_animation_list_",
+							new List<Academy.Common.MoveCurveAnimation> { ShopScene.Slide("list0", go.transform), ShopScene.Slide("list1", go.transform) });
+						ShopScene.Set(go.GetComponent<Academy.Other.OtherController>(), "cs_log_controller_", ShopScene.CsLog(go.transform));
+						ShopScene.Set(state, "option_button_", ShopScene.Object("option_button", go.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
+					}, typeof(Academy.Other.OtherController), typeof(Academy.Other.OtherState));
+					// The character detail prefab's birthday input carries its three labels.
+					foreach (var birthday in other.GetComponentsInChildren<Academy.CharacterMakeing.UserSexAndBirthday>(true))
+						ShopScene.Set(birthday, "birthday_text_list_", Enumerable.Range(0, 3).Select(i => ShopScene.Object("label" + i, birthday.transform, typeof(UILabel)).GetComponent<UILabel>()).ToList());
+					other.transform.parent = center;
+					return other.GetComponent<Academy.Other.OtherController>();
+				});
+				GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Other);
+				Assert.True(Engine.RunUntil(() => state != null && state.current_state == "MainState", 600));
+
+				Engine.Run(30);
+				ShopScene.Click(ShopScene.Get<Academy.UI.DecisionButton>(state, "option_button_"));
+				Assert.True(Engine.RunUntil(() => state.mainState is Academy.Other.OtherState.OptionState, 300));
+				// A new account's push notices are off.
+				var menu = ShopScene.Get<Academy.Other.OptionMenu>(state, "option_menu_");
+				Assert.False(menu.push_major_arcana.value);
+				Assert.False(menu.push_prodict_answer.value);
+
+				Engine.Run(30);
+				ShopScene.Click(menu.push_major_arcana);
+				ShopScene.Click(ShopScene.Get<Academy.UI.DecisionButton>(GameSystem.header, "back_button_"));
+				Assert.True(Engine.RunUntil(() => state.current_state == "MainState" && server.requests.Contains("common/optionSave"), 300));
+				Assert.Equal(1, server.ShopUserOf(ShopScene.Session).big_arcana_push);
+				Assert.Equal(1, AppGameData.temporary.big_arcana_push_notice_flag_);
+				Assert.Equal(0, AppGameData.temporary.open_answer_push_notice_flag_);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		[Fact]
+		public void ShopSceneFetchesTheServersWaresAndGreets() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				ShopScene.Art(folder_.path, "MYROOM", "SHOP", "PARCHMENT_00");
+				AppGameData.SetSkillData("[{\"id\":6,\"color\":1},{\"id\":36,\"color\":0}]");
+				GameSystem.user.user_info.bigArcanaHp = 1;
+				Academy.Shop.ShopState state = null;
+				ShopScene.Register(Academy.Common.SceneName.Shop, center => {
+					state = ShopScene.Shop(center);
+					return state.GetComponent<Academy.Shop.ShopController>();
+				});
+				GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Shop);
+				// Resources loaded, faded in and the teacher's greeting played: the daily print's stamp comes next (job 29).
+				Assert.True(Engine.RunUntil(() => state != null && state.mainState is Academy.Shop.ShopState.DailyPrintState, 900));
+				var wares = state.GetComponent<Academy.Shop.ShopController>().shop_list_api_data;
+				Assert.Equal(10100002, wares.equip.Single().equipId);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+			[Fact]
+		public void StoreOpeningEndsAPurchaseLeftPendingAndDropsOneTheServerNoLongerKnows() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				var user = server.ShopUserOf(ShopScene.Session);
+				user.birth_year_month = "1990-04";
+				user.open_purchases[1000] = "amethyst_500";
+				// Paid and consumed, but the app stopped before buy/amethystAndroidEnd: both stay in the game data.
+				foreach (uint trans in new uint[] { 1000, 999 })
+					GameConfig.game_config_data.purchase_trans_list.Add(new GameConfigData.PurchaseParameter {
+						product_id = "amethyst_500", bridge_trans_id = trans.ToString(),
+						purchase = new GooglePurchase { productId = "amethyst_500", signature = "", originalJson = "{\"productId\":\"amethyst_500\"}" },
+					});
+				GoogleIAB.CompleteNextPurchaseForTest(new GoogleSkuInfo { productId = "amethyst_500", title = "500 Amethyst (Academy)", price = "¥980", priceCurrencyCode = "JPY" });
+				ItemStoreManager store = Store();
+				store.BirthCheckOpen();
+				Assert.True(Engine.RunUntil(() => Items(store).Count == 1, 600));
+
+				Assert.Empty(GameConfig.game_config_data.purchase_trans_list);
+				Assert.Equal(500, user.amethyst);
+				Assert.Empty(user.open_purchases);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+			[Fact]
+		public void StoreAsksTheBirthMonthFirstAndSendsItBeforeOpening() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				GoogleIAB.CompleteNextPurchaseForTest(new GoogleSkuInfo { productId = "amethyst_500", title = "500 Amethyst (Academy)", price = "¥980", priceCurrencyCode = "JPY" });
+				ItemStoreManager store = Store();
+				// The age popup's views start hidden, each with its decision button.
+				var age = ShopScene.Get<AccountingAgePopup>(store, "age_popup_");
+				var buttons = new List<Academy.UI.ButtonTemplate>();
+				foreach (string view in new[] { "registration_", "confirmation_" }) {
+					object o = ShopScene.Get<object>(age, view);
+					var view_base = (GameObject)o.GetType().GetField("base_obj_").GetValue(o);
+					var button = ShopScene.Object("select_button", view_base.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>();
+					o.GetType().GetField("select_button_").SetValue(o, button);
+					view_base.SetActive(false);
+					buttons.Add(button);
+				}
+				// Its background binder (the prefab names the parchment texture).
+				object binder = ShopScene.Get<object>(age, "binders_");
+				binder.GetType().GetField("tag_").SetValue(binder, "PARCHMENT_00");
+				binder.GetType().GetField("binder_").SetValue(binder, ShopScene.Object("binder", age.transform, typeof(Academy.Common.SetBinderTexture)).GetComponent<Academy.Common.SetBinderTexture>());
+				ShopScene.Set(age, "binders_", binder);
+				store.BirthCheckOpen();
+				Assert.True(Engine.RunUntil(() => ShopScene.Get<object>(age, "registration_").GetType().GetField("base_obj_").GetValue(ShopScene.Get<object>(age, "registration_")) is GameObject g && g.activeInHierarchy, 300));
+				Assert.Empty(Items(store));
+
+				ShopScene.Click(buttons[0]);
+				ShopScene.Click(buttons[1]);
+				Assert.True(Engine.RunUntil(() => Items(store).Count == 1, 300));
+				// The pull-downs start on April 1985.
+				Assert.Equal("1985-04", server.ShopUserOf(ShopScene.Session).birth_year_month);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+	}
+}

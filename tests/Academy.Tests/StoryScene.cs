@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Academy.Story;
+using UnityEngine;
+
+namespace Academy.Tests {
+	/// <summary>The Story group's scene objects, built as Unity's scene loading would (the scenes are engine assets):
+	/// the host's helpers fill the serialised fields the scene leaves to its prefabs.</summary>
+	static class StoryScene {
+		static readonly Type host_ = typeof(Host);
+
+		public static GameObject Blank(string name, Transform parent, params Type[] components) {
+			return (GameObject)Call("Blank", name, parent, components);
+		}
+
+		public static void Set(object target, string field, object value) { Call("Set", target, field, value); }
+
+		/// <summary>Fills every component of the scene, those added beside others (RequireComponent) included; then
+		/// the values the code relies on that a blank object lacks.</summary>
+		public static void FillScene(Transform scene) {
+			var filled = new HashSet<Component>();
+			for (int pass = 0; pass < 3; pass++)
+				foreach (Component c in scene.GetComponentsInChildren<Component>(true))
+					if (c is MonoBehaviour && filled.Add(c)) Fill(c, c.transform, scene);
+			foreach (StoryChoiceController choice in scene.GetComponentsInChildren<StoryChoiceController>(true)) Wire(choice, scene);
+			foreach (TextWindow window in scene.GetComponentsInChildren<TextWindow>(true)) Wire(window, scene);
+			foreach (Component c in scene.GetComponentsInChildren<Component>(true)) {
+				if (c is Academy.Common.LoadingAnimation) Set(c, "info_wards_", new[] { "" });
+			}
+		}
+
+		/// <summary>The choice menu's prefab: two choice buttons "choice_0" and "choice_1" under its item parent, and
+		/// a position, backing height and sprite per choice count and colour.</summary>
+		static void Wire(StoryChoiceController choice, Transform scene) {
+			var parent = (Transform)typeof(StoryChoiceController).GetField("item_parent_", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(choice);
+			for (int id = 0; id < 2; id++) {
+				GameObject item = Blank("choice_" + id, parent, typeof(BoxCollider), typeof(StoryButtonTemplate), typeof(StoryChoiceItem));
+				Set(item.GetComponent<StoryChoiceItem>(), "id_", id);
+				Set(item.GetComponent<StoryChoiceItem>(), "button_", item.GetComponent<StoryButtonTemplate>());
+				Fill(item.GetComponent<StoryChoiceItem>(), item.transform, scene);
+				Fill(item.GetComponent<StoryButtonTemplate>(), item.transform, scene);
+			}
+			Set(choice, "button_position_y_", new[] { 0, 50 });
+			Set(choice, "button_back_scale_y_", new[] { 1f, 1f });
+			Set(choice, "sprite_type_", new[] { "choice_white", "choice_red" });
+		}
+
+		/// <summary>The text window's prefab: two lines of 20 character cells (labels named by their index).</summary>
+		static void Wire(TextWindow window, Transform scene) {
+			var lines = new List<TextWindowLine>();
+			for (int i = 0; i < 2; i++) {
+				GameObject line = Blank("line_" + i, window.transform, typeof(TextWindowLine));
+				for (int c = 0; c < 20; c++) Blank(c.ToString(), line.transform, typeof(UILabel));
+				Fill(line.GetComponent<TextWindowLine>(), line.transform, scene);
+				lines.Add(line.GetComponent<TextWindowLine>());
+			}
+			Set(window, "lines_", lines);
+		}
+
+		/// <summary>As the host's Fill, for a whole scene: an empty reference to one of the game's own components that
+		/// the scene already holds (a manager, a controller) points at it, as scene references do; other empty
+		/// references get a blank child of their own, filled in turn.</summary>
+		public static void Fill(object target, Transform parent, Transform scene, int depth = 0, int nest = 0) {
+			for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
+					Type ft = f.FieldType;
+					if (!(bool)Call("Serialized", ft)) continue;
+					object v = f.GetValue(target);
+					bool plain = (bool)Call("Plain", ft);
+					if (v != null && !(v is UnityEngine.Object) && plain && nest < 5) Fill(v, parent, scene, depth, nest + 1);
+					if (v is UnityEngine.Object o ? o != null : v != null) continue;
+					if (ft == typeof(string)) f.SetValue(target, "");
+					else if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+					else if (ft.IsGenericType) f.SetValue(target, Activator.CreateInstance(ft));
+					else if (depth >= 8) continue;
+					else if (ft == typeof(GameObject) || ft == typeof(Transform)) {
+						GameObject child = Blank(f.Name.Trim('_'), parent);
+						f.SetValue(target, ft == typeof(GameObject) ? child : child.transform);
+					}
+					else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft != typeof(Component) && ft != typeof(Behaviour) && ft != typeof(MonoBehaviour)) {
+						Component shared = Shared(ft, scene);
+						if (shared != null) { f.SetValue(target, shared); continue; }
+						GameObject child = Blank(f.Name.Trim('_'), parent);
+						if (typeof(Academy.UI.ButtonTemplate).IsAssignableFrom(ft)) child.AddComponent<BoxCollider>();
+						Component c = child.AddComponent(ft);
+						foreach (var with in companions_) if (with.Key.IsAssignableFrom(ft)) child.AddComponent(with.Value);
+						f.SetValue(target, c);
+						Fill(c, child.transform, scene, depth + 1);
+						Call("Wire", c);
+					}
+					else if (plain && nest < 5 && ft.GetConstructor(Type.EmptyTypes) != null) {
+						object n = Activator.CreateInstance(ft);
+						f.SetValue(target, n);
+						Fill(n, parent, scene, depth, nest + 1);
+					}
+				}
+		}
+
+		/// <summary>Components the scene's prefabs carry beside another that the code reaches for with GetComponent.</summary>
+		static readonly Dictionary<Type, Type> companions_ = new Dictionary<Type, Type> {
+			[typeof(UIScrollView)] = typeof(UIPanel),
+			[typeof(Academy.CustomShader.MonoToneEffect)] = typeof(Camera),
+			[typeof(Academy.Story.StoryButtonTemplate)] = typeof(StoryObjectBase),
+		};
+
+		/// <summary>The scene's one component of a game type that is not a widget or button.</summary>
+		static Component Shared(Type t, Transform scene) {
+			if (t.Assembly != typeof(GameSystem).Assembly || t == typeof(Academy.UI.ButtonTemplate) || t == typeof(Academy.UI.DecisionButton)
+				|| t == typeof(Academy.Story.StoryButtonTemplate)) return null;
+			foreach (Component c in scene.GetComponentsInChildren<Component>(true))
+				if (t.IsInstanceOfType(c)) return c;
+			return null;
+		}
+
+		static object Call(string name, params object[] args) {
+			return host_.GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
+		}
+
+		/// <summary>A scene: the UI root with its anchors, the scene's objects, and the GameSystemInitializer that
+		/// hands the controller to GameSystem; woken initializer first.</summary>
+		public static void Build(Func<Transform, Academy.Common.SceneControllerBase> objects) {
+			GameObject ui_root = Blank("UI Root", null);
+			Blank("headerAnchor", ui_root.transform);
+			Blank("footerAnchor", ui_root.transform);
+			Blank("centerAnchor", ui_root.transform);
+			Academy.Common.SceneControllerBase controller = objects(ui_root.transform);
+			GameObject initializer = Blank("GameSystemInitializer", null, typeof(GameSystemInitializer));
+			Set(initializer.GetComponent<GameSystemInitializer>(), "ui_root_", ui_root.transform);
+			Set(initializer.GetComponent<GameSystemInitializer>(), "scene_controller_", controller);
+			initializer.SetActive(true);
+			ui_root.SetActive(true);
+		}
+
+		/// <summary>The Story scene: StoryController with its StoryManager and AdvLuaController.</summary>
+		public static void BuildStory() { Build(BuildAdv(typeof(StoryController), typeof(StoryManager))); }
+
+		/// <summary>The Introduce scene: IntroduceSceneController with its IntroduceManager and AdvLuaController, one
+		/// character in its line-up, and the scroll plate the player taps.</summary>
+		public static void BuildIntroduce() {
+			Build(root => {
+				var controller = (Academy.Introduce.IntroduceSceneController)BuildAdv(typeof(Academy.Introduce.IntroduceSceneController), typeof(Academy.Introduce.IntroduceManager), root);
+				Blank("chara_1", controller.characters_root_transform, typeof(AdvCharacter));
+				GameObject scroll = Blank("scroll", controller.transform, typeof(UIScrollView), typeof(UIPanel), typeof(BoxCollider), typeof(Academy.UI.DecisionButton));
+				Set(controller, "scroll_", scroll.GetComponent<UIScrollView>());
+				FillScene(root);
+				return controller;
+			});
+		}
+
+		/// <summary>A novel scene's objects: its controller, manager and AdvLuaController, the rest filled.</summary>
+		static Func<Transform, Academy.Common.SceneControllerBase> BuildAdv(Type controller_type, Type manager_type) {
+			return root => { var c = BuildAdv(controller_type, manager_type, root); FillScene(root); return c; };
+		}
+
+		static Academy.Story.BaseClass.StorySceneControllerBase BuildAdv(Type controller_type, Type manager_type, Transform root) {
+			GameObject scene = Blank(controller_type.Name, root, controller_type);
+			GameObject manager = Blank(manager_type.Name, scene.transform, manager_type);
+			GameObject lua = Blank("AdvLuaController", scene.transform, typeof(AdvLuaController));
+			var controller = (Academy.Story.BaseClass.StorySceneControllerBase)scene.GetComponent(controller_type);
+			Set(controller, "manager_", manager.GetComponent(manager_type));
+			Set(controller, "lua_controller_", lua.GetComponent<AdvLuaController>());
+			Set(controller, "characters_root_transform_", Blank("characters", scene.transform).transform);
+			return controller;
+		}
+
+		/// <summary>The smallest lib/root and Adv/_adv_root the story state loads (downloaded game data, not in the
+		/// tree): the constructors the C# side calls when it pushes vectors.</summary>
+		public static void WriteLuaRoot(string persistent_path) {
+			string root = Path.Combine(persistent_path, "LuaRoot");
+			Directory.CreateDirectory(Path.Combine(root, "lib"));
+			Directory.CreateDirectory(Path.Combine(root, "Adv"));
+			File.WriteAllText(Path.Combine(root, "lib", "root.bin"),
+				"Vector2 = { New = function(x, y) return { x = x, y = y } end }\n" +
+				"Vector3 = { New = function(x, y, z) return { x = x, y = y, z = z } end }\n" +
+				"Vector4 = { New = function(x, y, z, w) return { x = x, y = y, z = z, w = w } end }\n" +
+				"Quaternion = { New = function(x, y, z, w) return { x = x, y = y, z = z, w = w } end }\n");
+			File.WriteAllText(Path.Combine(root, "Adv", "_adv_root.bin"), "Adv = CSharp.AdvLuaController\n");
+		}
+	}
+}

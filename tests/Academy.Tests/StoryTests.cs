@@ -1,0 +1,110 @@
+using System;
+using System.IO;
+using Academy.Common;
+using Academy.Story;
+using Academy.Story.BaseClass;
+using UnityEngine;
+using Xunit;
+
+namespace Academy.Tests {
+	/// <summary>Story reading: the story scene fetches the chapter list, starts the Lua story state from LuaRoot,
+	/// downloads the part's list and script from the CDN, plays the script to its end and reports the read.</summary>
+	[Collection("Engine")]
+	public sealed class StoryTests : IDisposable {
+		readonly PersistentFolder folder_ = new PersistentFolder();
+
+		public void Dispose() {
+			Engine.Reset();
+			GameConfig.SetConnectServer("", "", 1);
+			GameConfig.SetSharedSecurityKey(null);
+			Environment.SetEnvironmentVariable("UNITY_WWW_HOSTS", null);
+			AppGameData.temporary.story_chapter_info_list_.Clear();
+			folder_.Dispose();
+		}
+
+		/// <summary>Boots to the first launch's game data (addresses, resource key) and sets the session key, the
+		/// story key list and the sound tables as the title and loading scenes leave them.</summary>
+		GameServer.Server Start() {
+			GameServer.Server server = Host.Boot(folder_.path);
+			Engine.Run(60);
+			Assert.True(Host.Tap("button_yes"));
+			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Title", Host.WaitFrames));
+			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);	// as the title's native/session leaves it
+			StoryManagerBase.SetKeyList(File.ReadAllText(Path.Combine(server.cdn_root, "story_key")));
+			// The sound tables the loading scene reads (tag → cue → sheet) for the bookshelf music.
+			CRI.AtomAudioPlayer.SetSoundData("[{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_bookshelf\"}]",
+				"[{\"sheet_name\":\"BGM_BOOKSHELF\",\"cue_name\":\"bgm_bookshelf\"}]", "[ ]");
+			StoryScene.WriteLuaRoot(folder_.path);
+			Engine.RegisterScene(SceneName.Story.ToString(), StoryScene.BuildStory);
+			Engine.RegisterScene(SceneName.Introduce.ToString(), StoryScene.BuildIntroduce);
+			return server;
+		}
+
+		[Fact]
+		public void StoryPlaysToItsEndAndReportsTheRead() {
+			using (GameServer.Server server = Start()) {
+				StoryManager.SetStoryNumber(1, 1);
+				GameSystem.scene_manager.NextScene((int)SceneName.Story);
+				// The script asks a question; the second answer is tapped once the menu is open.
+				Assert.True(Engine.RunUntil(() => AdvLuaController.GetInstance()?.is_playing == true
+					&& AdvLuaController.GetInstance().choice_controller.is_busy
+					&& GameObject.Find("choice_1").GetComponent<StoryButtonTemplate>().flag == 1, 3000));
+				Assert.DoesNotContain("story/readEnd", server.requests);
+				Assert.True(Host.Tap("choice_1"));
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString(), 3000));
+
+				Assert.Contains("story/info", server.requests);
+				Assert.Contains((1, 1), server.guest.stories_read);
+				Assert.True(File.Exists(Path.Combine(folder_.path, "story", "event", "01", "story_event_01_01.lua")));
+				Assert.Equal(new[] { 1 }, StoryExternalData.Instance.data.selectList);
+				Assert.Equal(new[] { 1, 2 }, AppGameData.temporary.open_character_introduce_temp_list_);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+	
+
+		/// <summary>Character introductions: the category's line-up and background come from the CDN, the visit is
+		/// reported as a read of the category's story (id category + 10, chapter 1), and the return button goes back to
+		/// the bookshelf.</summary>
+		[Fact]
+		public void IntroductionLoadsTheCategoryAndReportsTheVisit() {
+			using (GameServer.Server server = Start()) {
+				// The chapter list the login fetched.
+				var info = new API.StoryInfoAPI(GameSystem.instance);
+				GameSystem.instance.StartCoroutine(info.RequestToPost());
+				Assert.True(Engine.RunUntil(() => AppGameData.temporary.story_chapter_info_list_.Count > 0, Host.WaitFrames));
+
+				Introduce.IntroduceManager.SetId(1);
+				GameSystem.scene_manager.NextScene((int)SceneName.Introduce);
+				Academy.Introduce.IntroduceSceneController scene = null;
+				// Ready once the visit is reported and the line-up can be tapped.
+				Assert.True(Engine.RunUntil(() => server.guest.stories_read.Contains((1, 11))
+					&& (scene = UnityEngine.Object.FindObjectOfType<Introduce.IntroduceSceneController>()).scroll.gameObject.activeSelf, 3000));
+				Assert.False(scene.background.is_loading);
+
+				scene.return_button.SendMessage("OnClick");
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString(), Host.WaitFrames));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+	
+
+		/// <summary>A special event's story: its list and script come from the CDN (special_NN, story/event/SP), the
+		/// end is recorded in the event's save data instead of being reported, and the player returns to the event.</summary>
+		[Fact]
+		public void SpecialEventStoryIsRecordedInTheEventData() {
+			using (GameServer.Server server = Start()) {
+				SpecialEvent.SpecialEventExternalData.Instance.SetupCurrentEventData(1);	// as the event scene does
+				StoryManager.SetSpecialEventStory(1);
+				GameSystem.scene_manager.NextScene((int)SceneName.Story);
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.SpecialEvent.ToString(), 3000));
+
+				Assert.Contains("cdn/story/event/SP/special_event_01.lua", server.requests);
+				Assert.DoesNotContain("story/readEnd", server.requests);
+				SpecialEvent.SpecialEventExternalData.Instance.Load();
+				Assert.True(SpecialEvent.SpecialEventExternalData.Instance.IsReadEventStory(1));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+	}
+}
