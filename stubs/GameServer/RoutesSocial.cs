@@ -11,7 +11,8 @@ namespace GameServer
 {
 	public partial class Server
 	{
-		/// <summary>A player as the social endpoints show it.</summary>
+		/// <summary>A player as the social endpoints show it (for the session's own player, its account's name, ids, sex
+		/// and birthday when it has one).</summary>
 		public class SocialPlayer
 		{
 			public int user_id;
@@ -59,6 +60,16 @@ namespace GameServer
 					s.received.Add(classmates[classmates.Count - 1].friend_id);
 					social_[session] = s;
 				}
+				// The account (RoutesTitle) names the player, when the session logged in through the server.
+				Player account = PlayerOf(q);
+				if (account != null)
+				{
+					s.me.user_id = (int)account.user_id;
+					s.me.name = account.name;
+					s.me.friend_id = account.friend_id;
+					if (account.sex != 0) s.me.sex = account.sex;
+					s.me.birthday = account.birthday;
+				}
 				return s;
 			}
 		}
@@ -102,7 +113,8 @@ namespace GameServer
 			{
 				SocialState s = Social(q);
 				int private_rank = PrivateOrder(s).IndexOf(s.me) + 1;
-				var users = new JsonArray(classmates.Select(p => (JsonNode)new JsonObject
+				// The player sits among the classmates once the server knows their id.
+				var users = new JsonArray(classmates.Concat(s.me.user_id != 0 ? new[] { s.me } : new SocialPlayer[0]).Select(p => (JsonNode)new JsonObject
 				{
 					["userId"] = p.user_id, ["sex"] = p.sex, ["iconSrc"] = "", ["userName"] = p.name, ["level"] = p.level,
 					["degreeOfContribution"] = p.contribution.ToString(), ["degreeId"] = 0, ["degreeName"] = "", ["introduction"] = p.introduction,
@@ -222,15 +234,15 @@ namespace GameServer
 				return new JsonObject();
 			});
 
-
 			// UserUpdateAPI sends {userSex?,userBirthday} or {name,introduction} (its name is a fixed placeholder, so
 			// the name stays as it was); GetUserInfoAPI sends {}. Both response shapes go out together.
 			Route("user/updateInfo", q =>
 			{
 				SocialState s = Social(q);
 				JsonObject d = Data(q);
-				if (d["userSex"] != null) s.me.sex = d["userSex"].GetValue<int>();
-				if (d["userBirthday"] != null) s.me.birthday = d["userBirthday"].GetValue<string>();
+				Player account = PlayerOf(q);
+				if (d["userSex"] != null) { s.me.sex = d["userSex"].GetValue<int>(); if (account != null) account.sex = s.me.sex; }
+				if (d["userBirthday"] != null) { s.me.birthday = d["userBirthday"].GetValue<string>(); if (account != null) account.birthday = s.me.birthday; }
 				if (d["introduction"] != null) s.me.introduction = d["introduction"].GetValue<string>();
 				return new JsonObject
 				{
