@@ -91,13 +91,19 @@ namespace GameServer
 			return new JsonObject { ["face"] = part(3), ["hair"] = part(2), ["wear"] = part(5) };
 		}
 
+		/// <summary>Face and hair as equipment ids (the client cuts the item and colour out of them).</summary>
+		static JsonObject CharaMakeData(int sex)
+		{
+			return new JsonObject { ["sex"] = sex, ["headId"] = 0, ["hairId"] = sex * 10000000 + 2 * 100000 + 100, ["hairColorId"] = 0, ["faceId"] = sex * 10000000 + 3 * 100000 + 100, ["eyeId"] = 0 };
+		}
+
 		JsonObject FriendEntry(SocialPlayer p)
 		{
 			return new JsonObject
 			{
-				["name"] = p.name, ["level"] = p.level, ["lastLoginDate"] = 0, ["friendRegistDate"] = 0, ["friendId"] = p.friend_id,
+				["name"] = p.name, ["level"] = p.level, ["lastLoginDate"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), ["friendRegistDate"] = 0, ["friendId"] = p.friend_id,
 				["friendInfo"] = new JsonObject { ["userId"] = p.user_id, ["degreeName"] = "", ["contribution"] = p.contribution, ["point"] = 0, ["hittimes"] = 0, ["totalPrediction"] = 0 },
-				["charaMakeData"] = new JsonObject { ["sex"] = p.sex, ["headId"] = 0, ["hairId"] = 1, ["hairColorId"] = 0, ["faceId"] = 1, ["eyeId"] = 0 },
+				["charaMakeData"] = CharaMakeData(p.sex),
 				["equipment"] = new JsonObject { ["caneId"] = 0, ["hatId"] = 0, ["clothesId"] = 0, ["cloakId"] = 0, ["shoesId"] = 0, ["accessoryId"] = 0 },
 			};
 		}
@@ -201,7 +207,7 @@ namespace GameServer
 				{
 					["name"] = p.name, ["level"] = p.level, ["lastLoginDate"] = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss"), ["friendId"] = p.friend_id,
 					["friendInfo"] = new JsonObject { ["userId"] = p.user_id, ["introduction"] = p.introduction, ["pp"] = 0, ["degreeName"] = "", ["hittimes"] = 0, ["totalPrediction"] = 0, ["constellationId"] = 1 },
-					["charaMakeData"] = new JsonObject { ["sex"] = p.sex, ["headId"] = 0, ["hairId"] = 1, ["hairColorId"] = 0, ["faceId"] = 1, ["eyeId"] = 0 },
+					["charaMakeData"] = CharaMakeData(p.sex),
 				};
 			});
 			Route("friend/request", q =>

@@ -38,6 +38,7 @@ namespace Academy.Tests {
 			}, typeof(Academy.Popup.Popup)).transform);
 			GameSystem.user.parameter.user_id = UserId;
 			GameSystem.user.parameter.user_name = "Player";
+			GameSystem.user.parameter.friendId = "3000000077";
 			GameSystem.instance.is_login = true;
 			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);
 			GameTextBank.GameTextList.Load(Texts);
@@ -157,6 +158,9 @@ namespace Academy.Tests {
 			// The panels learn their scene controller in Preparation: a prefab holds none.
 			foreach (Academy.ClassRoom.ClassRoomObjectBase panel in root.GetComponentsInChildren<Academy.ClassRoom.ClassRoomObjectBase>(true))
 				if (panel.class_room_ != null && panel.class_room_.gameObject != root) { UnityEngine.Object.DestroyImmediate(panel.class_room_.gameObject); panel.class_room_ = null; }
+			// A number is drawn with digit sprites.
+			foreach (MonoBehaviour number in root.GetComponentsInChildren<MonoBehaviour>(true).Where(n => n is SpriteNumber || n is NumberSprite))
+				if (Get(number, "sprite_obj_") is Transform digit && digit.GetComponent<UISprite>() == null) digit.gameObject.AddComponent<UISprite>();
 			// A time line spawns labels.
 			foreach (Academy.UI.TimeLineScroll line in root.GetComponentsInChildren<Academy.UI.TimeLineScroll>(true))
 				if (((GameObject)Get(line, "text_obj_")).GetComponent<UILabel>() == null) ((GameObject)Get(line, "text_obj_")).AddComponent<UILabel>();
@@ -194,6 +198,17 @@ namespace Academy.Tests {
 			{""scene"":""Twitter"",""tag"":""TW_CLASS_ROOM"",""text"":""{0}期生 {1}組""},
 			{""scene"":""Facebook"",""tag"":""FB_CLASS_ROOM"",""text"":""{0}期生 {1}組""},
 			{""scene"":""LINE"",""tag"":""LINE_CLASS_ROOM"",""text"":""{0}期生 {1}組""},
+			{""scene"":""Twitter"",""tag"":""TW_FRIENDROOM"",""text"":""{0} {1}""},
+			{""scene"":""Facebook"",""tag"":""FB_FRIENDROOM"",""text"":""{0} {1}""},
+			{""scene"":""LINE"",""tag"":""LINE_FRIENDROOM"",""text"":""{0} {1}""},
+			{""scene"":""Friend"",""tag"":""FRIEND_TEXT_01"",""text"":""フレンドがいません""},
+			{""scene"":""Friend"",""tag"":""FRIEND_TEXT_02"",""text"":""承認待ちはいません""},
+			{""scene"":""Friend"",""tag"":""FRIEND_TEXT_03"",""text"":""申請中はいません""},
+			{""scene"":""Friend"",""tag"":""FRIEND_TEXT_07"",""text"":""承認しますか？""},
+			{""scene"":""Friend"",""tag"":""FRIEND_TEXT_08"",""text"":""申請を取り消しますか？""},
+			{""scene"":""Friend"",""tag"":""FRIEND_TEXT_17"",""text"":""日前""},
+			{""scene"":""Friend"",""tag"":""FRIEND_TEXT_18"",""text"":""時間前""},
+			{""scene"":""Friend"",""tag"":""FRIEND_TEXT_19"",""text"":""分前""},
 			{""scene"":""Friend"",""tag"":""FRIEND_TEXT_12"",""text"":""にフレンド申請しますか？""},
 			{""scene"":""Friend"",""tag"":""FRIEND_TEXT_15"",""text"":""フレンド申請しました""},
 			{""scene"":""Profile"",""tag"":""PROFILE_TEXT_01"",""text"":""21文字まで""},

@@ -2,7 +2,9 @@ using System;
 using System.Linq;
 using Academy.CharacterDetail;
 using Academy.ClassRoom;
+using System.Collections.Generic;
 using Academy.Common;
+using Academy.Friend;
 using Academy.Profile;
 using UnityEngine;
 using Xunit;
@@ -38,6 +40,56 @@ namespace Academy.Tests {
 			SocialScene.Set(controller, "character_detail_controller_prefab_", SocialScene.CharacterDetailPrefab().GetComponent<CharacterDetailController>());
 			SocialScene.Fill(controller, go.transform);
 			return controller;
+		}
+
+		static FriendController BuildFriend(Transform center) {
+			GameObject go = SocialScene.Blank("Friend", null, typeof(FriendController), typeof(FriendState));
+			var controller = go.GetComponent<FriendController>();
+			SocialScene.Set(controller, "friend_state_", go.GetComponent<FriendState>());
+			foreach (var part in new (string field, Type type)[] { ("friend_list_object_prefab_", typeof(FriendListObject)),
+				("friend_search_object_prefab_", typeof(FriendSearchObject)), ("friend_search_window_prefab_", typeof(FriendSearchWindow)) })
+				SocialScene.Set(controller, part.field, SocialScene.Prefab(part.type.Name,
+					p => { if (p.GetComponent<FriendListObject>() != null) SocialScene.Set(p.GetComponent<FriendListObject>(), "no_friend_list_text_", new List<string> { "", "", "" }); },
+					typeof(UIPanel), part.type).GetComponent(part.type));
+			SocialScene.Set(controller, "character_detail_controller_prefab_", SocialScene.CharacterDetailPrefab().GetComponent<CharacterDetailController>());
+			// The four tabs (list, waiting for approval, applying, search), each with its sprites.
+			var tabs = new List<FriendController.TabData>();
+			foreach (FriendTabButton.TabType type in Enum.GetValues(typeof(FriendTabButton.TabType))) {
+				GameObject tab = SocialScene.Blank("tab_" + type, go.transform, typeof(UISprite), typeof(BoxCollider), typeof(FriendTabButton));
+				SocialScene.Set(tab.GetComponent<FriendTabButton>(), "tab_type_", type);
+				tabs.Add(new FriendController.TabData { sprite_ = tab.GetComponent<UISprite>(), button_ = tab.GetComponent<FriendTabButton>(), collider_ = tab.GetComponent<BoxCollider>() });
+			}
+			SocialScene.Set(controller, "tab_list_", tabs);
+			SocialScene.Set(controller, "active_tab_list_", tabs.Select(t => SocialScene.Blank("active", t.button_.transform, typeof(UITexture)).GetComponent<UITexture>()).ToList());
+			SocialScene.Set(controller, "inactive_tab_list_", tabs.Select(t => SocialScene.Blank("inactive", t.button_.transform)).ToList());
+			SocialScene.Fill(controller, go.transform);
+			return controller;
+		}
+
+		[Fact]
+		public void FriendsApproveTheRequestWaitingAndFindAndAskAnother() {
+			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
+				SocialScene.Load(SceneName.Friend, BuildFriend);
+				FriendState state = null;
+				Assert.True(Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<FriendState>())?.mainState is FriendState.FriendListState, Host.WaitFrames), state?.mainState + SocialScene.Trace());
+				var controller = (FriendController)GameSystem.scene_controller;
+				Assert.Equal(0, controller.friend_now_count.GetNum());
+				Assert.Equal(GameServer.Server.MaxFriendCount, controller.friend_max_count.GetNum());
+				Assert.Equal("1", controller.approval_pending_bach.back_count_label.text);
+
+				// The waiting tab lists who asked; approving one makes a friend of them.
+				GameServer.Server.SocialPlayer asker = server.classmates.Last();
+				var tabs = (List<FriendController.TabData>)SocialScene.Get(controller, "tab_list_");
+				Assert.True(SocialScene.Click(tabs[(int)FriendTabButton.TabType.kWait].button_, () => state.mainState is FriendState.FriendApprovalPendingState), SocialScene.Trace());
+				FriendItem item = null;
+				Assert.True(Engine.RunUntil(() => (item = UnityEngine.Object.FindObjectsOfType<FriendItem>().FirstOrDefault(i => ((FriendData)SocialScene.Get(i, "item_data_"))?.friendId == asker.friend_id)) != null, Host.WaitFrames), SocialScene.Trace());
+				var friend_button = (Academy.UI.DecisionButton)SocialScene.Get(SocialScene.Get(item, "friend_button_"), "button_");
+				Assert.True(SocialScene.Click(friend_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
+				Assert.True(SocialScene.ClickPopup(() => server.requests.Contains("friend/agree") && state.mainState is FriendState.FriendApprovalPendingState), SocialScene.Trace());
+				Assert.Contains(asker.friend_id, server.Social(new System.Text.Json.Nodes.JsonObject()).friends);
+				Assert.Equal(1, controller.friend_now_count.GetNum());
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
 		}
 
 		[Fact]

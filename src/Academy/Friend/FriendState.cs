@@ -946,10 +946,6 @@ namespace Academy.Friend
 			{
 				FriendListObject l_friend_list_object = state_machine.owner.controller_.friend_list_object;
 
-				// Delegates on the list rows are cleared on exit, so rows do not react while
-				// another state is active.
-				l_friend_list_object.AllDelegateClear ();
-
 				l_friend_list_object.no_friend_text.gameObject.SetActive (false);
 
 				l_friend_list_object.Hide (FriendObjectBase.HideStates.Hide);
