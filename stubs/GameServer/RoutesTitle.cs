@@ -89,6 +89,8 @@ namespace GameServer
 			public string ncmb_id;
 			/// <summary>Tutorial ids finished (tutorial/finish).</summary>
 			public List<int> tutorials = new List<int>();
+			/// <summary>Stories the account has read to the end, as (chapter, story).</summary>
+			public HashSet<(int, int)> stories_read = new HashSet<(int, int)>();
 		}
 
 		/// <summary>Accounts by UUID (the device's install id), and by user id.</summary>

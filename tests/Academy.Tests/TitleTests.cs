@@ -49,7 +49,7 @@ namespace Academy.Tests {
 			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
 				GameServer.Server.Player player = server.CreatePlayer(GameConfig.UUID);
 				player.name = "Sara";
-				if (first_tutorial_read) server.read_parts.Add(1);
+				if (first_tutorial_read) player.stories_read.Add((1, 1));
 				GameConfig.SetUserID(player.user_id.ToString());
 				GameConfig.SaveGameData();
 
@@ -143,7 +143,7 @@ namespace Academy.Tests {
 			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
 				GameServer.Server.Player player = server.CreatePlayer("another-device");
 				player.name = "Sara";
-				server.read_parts.Add(1);
+				player.stories_read.Add((1, 1));
 				server.takeover_user_id = player.user_id;
 				string uuid = GameConfig.UUID;
 
@@ -172,7 +172,7 @@ namespace Academy.Tests {
 		/// buttons taking taps (as the home scene lets them once it is ready).</summary>
 		static GameServer.Server.Player Home(GameServer.Server server) {
 			GameServer.Server.Player player = server.CreatePlayer(GameConfig.UUID);
-			server.read_parts.Add(1);
+			player.stories_read.Add((1, 1));
 			GameConfig.SetUserID(player.user_id.ToString());
 			GameConfig.SaveGameData();
 			TitleScene.StartToLoading();
