@@ -90,7 +90,12 @@ namespace GameServer
 				try { ctx = listener_.GetContext(); }
 				catch (Exception) { return; }
 				try { Answer(ctx); }
-				catch (Exception e) { Console.Error.WriteLine("GameServer: " + e); ctx.Response.StatusCode = 500; ctx.Response.Close(); }
+				catch (Exception e)
+				{
+					Console.Error.WriteLine("GameServer: " + e);
+					// The answer may be half sent, or the server stopped under it (a test ended): nothing more to send then.
+					try { ctx.Response.StatusCode = 500; ctx.Response.Close(); } catch (Exception) { }
+				}
 			}
 		}
 
