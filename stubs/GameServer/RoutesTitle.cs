@@ -89,11 +89,11 @@ namespace GameServer
 			public string ncmb_id;
 			/// <summary>Tutorial ids finished (tutorial/finish).</summary>
 			public List<int> tutorials = new List<int>();
-			/// <summary>Stories the account has read to the end, as (chapter, story).</summary>
+			/// <summary>Story parts read, as (chapter, part) (story/readEnd).</summary>
 			public HashSet<(int, int)> stories_read = new HashSet<(int, int)>();
 		}
 
-		/// <summary>Accounts by UUID (the install id the device signs in with); a takeover links a second UUID.</summary>
+		/// <summary>Accounts by UUID (the device's install id), and by user id.</summary>
 		public Dictionary<string, Player> players { get; } = new Dictionary<string, Player>();
 		/// <summary>The account the restore web page linked for the next /user/takeover (0: none).</summary>
 		public uint takeover_user_id { get; set; }
@@ -157,11 +157,11 @@ namespace GameServer
 			});
 			Plain("user/takeover", q =>
 			{
-				// A plain form: {"uuid":..,"deviceType":2}, no envelope.
+				JsonObject data = q["data"] as JsonObject ?? q;
 				Player linked = null;
 				foreach (Player p in players.Values) if (p.user_id == takeover_user_id) linked = p;
 				if (linked == null) return new JsonObject { ["userId"] = 0 };
-				players[(string)q["uuid"] ?? ""] = linked;
+				players[(string)data["uuid"] ?? ""] = linked;
 				takeover_user_id = 0;
 				return new JsonObject { ["userId"] = linked.user_id };
 			});

@@ -92,8 +92,8 @@ namespace GameServer
 				try { Answer(ctx); }
 				catch (Exception e)
 				{
-					Console.Error.WriteLine("GameServer: " + e);
-					// The answer may be half sent, or the server stopped under it (a test ended): nothing more to send then.
+					// A request whose client has gone (or a server being stopped) is dropped; the server goes on.
+					Console.Error.WriteLine("GameServer: " + e.Message);
 					try { ctx.Response.StatusCode = 500; ctx.Response.Close(); } catch (Exception) { }
 				}
 			}
