@@ -93,7 +93,7 @@ namespace GameServer
 			public HashSet<(int, int)> stories_read = new HashSet<(int, int)>();
 		}
 
-		/// <summary>Accounts by UUID (the device's install id), and by user id.</summary>
+		/// <summary>Accounts by UUID (the install id the device signs in with); a takeover links a second UUID.</summary>
 		public Dictionary<string, Player> players { get; } = new Dictionary<string, Player>();
 		/// <summary>The account the restore web page linked for the next /user/takeover (0: none).</summary>
 		public uint takeover_user_id { get; set; }
@@ -157,11 +157,11 @@ namespace GameServer
 			});
 			Plain("user/takeover", q =>
 			{
-				JsonObject data = q["data"] as JsonObject ?? q;
+				// A plain form: {"uuid":..,"deviceType":2}, no envelope.
 				Player linked = null;
 				foreach (Player p in players.Values) if (p.user_id == takeover_user_id) linked = p;
 				if (linked == null) return new JsonObject { ["userId"] = 0 };
-				players[(string)data["uuid"] ?? ""] = linked;
+				players[(string)q["uuid"] ?? ""] = linked;
 				takeover_user_id = 0;
 				return new JsonObject { ["userId"] = linked.user_id };
 			});
