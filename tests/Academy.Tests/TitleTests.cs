@@ -112,6 +112,26 @@ namespace Academy.Tests {
 			}
 		}
 	
+		/// <summary>Job 2, error path: a sign-in that finds no server shows the retry popup (code -1); its button
+		/// signs in again, and with the server back the start goes on to the download.</summary>
+		[Fact]
+		public void AFailedSignInIsRetriedFromItsErrorPopup() {
+			GameServer.Server server = TitleScene.BootToTitle(folder_.path);
+			int port = server.port;
+			server.Dispose();
+			Assert.True(Host.Tap("title_button"));
+			Popup.Popup popup = null;
+			Assert.True(Engine.RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<Popup.Popup>()) != null, Host.WaitFrames));
+			Assert.IsType<TitleState.GetBridGetTokenConnectionState>(Title().mainState);
+
+			using (GameServer.Server again = new GameServer.Server()) {
+				again.Start(port);
+				TitleScene.Click(popup, "ok_button_");
+				Assert.True(Engine.RunUntil(() => Title().mainState is TitleState.DownloadState && GameConfig.game_config_data.resVer == 1, Host.WaitFrames));
+				Assert.Equal(new[] { "login/getToken", "native/session", "master/getData" }, again.requests.GetRange(0, 3));
+			}
+		}
+
 		/// <summary>Job 2, data clear: from the title's data menu, the repair deletes the downloaded resources and
 		/// their list, and the next start downloads them all again.</summary>
 		[Fact]
