@@ -40,8 +40,8 @@ namespace Academy.Tests {
 			}
 		}
 	
-		/// <summary>Job 3: Loading reads the master data, logs in (login/user, options, finished tutorials, story
-		/// info) and goes home once the first tutorial story is read, else to that story.</summary>
+		/// <summary>Job 3: Loading reads the master data, logs in (login/user, push id, options, finished tutorials,
+		/// story info) and goes home once the first tutorial story is read, else to that story.</summary>
 		[Theory]
 		[InlineData(true, "MyRoom")]
 		[InlineData(false, "Story")]
@@ -51,6 +51,7 @@ namespace Academy.Tests {
 				player.name = "Sara";
 				if (first_tutorial_read) player.stories_read.Add((1, 1));
 				GameConfig.SetUserID(player.user_id.ToString());
+				GameConfig.ObjectId = "push-1";
 				GameConfig.SaveGameData();
 
 				TitleScene.StartToLoading();
@@ -58,8 +59,9 @@ namespace Academy.Tests {
 				Assert.True(GameSystem.instance.is_login);
 				Assert.Equal("Sara", GameSystem.user.parameter.user_name);
 				Assert.Equal(12, AppGameData.temporary.user_data_table[1].max_pp);
-				Assert.Equal(new[] { "login/user", "common/optionLoad", "tutorial/finished", "story/info" },
-					server.requests.FindAll(r => r is "login/user" or "common/optionLoad" or "tutorial/finished" or "story/info"));
+				Assert.Equal(new[] { "login/user", "user/ncmbIdRegist", "common/optionLoad", "tutorial/finished", "story/info" },
+					server.requests.FindAll(r => r is "login/user" or "user/ncmbIdRegist" or "common/optionLoad" or "tutorial/finished" or "story/info"));
+				Assert.Equal("push-1", player.ncmb_id);
 				if (!first_tutorial_read) Assert.True(Story.StoryManager.is_prologue);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
