@@ -139,7 +139,7 @@ namespace Academy.Tests {
 				q.question_list.Add(new CharacterMakeing.TeacherQuestion.QuestionData { question_text_list_ = { "", "Are you ready?" } });
 			// and the three labels of the birthday page.
 			if (c is CharacterMakeing.UserSexAndBirthday b)
-				set_.Invoke(null, new object[] { b, "birthday_text_list_", new List<UILabel> { new GameObject("year").AddComponent<UILabel>(), new GameObject("month").AddComponent<UILabel>(), new GameObject("day").AddComponent<UILabel>() } });
+				set_.Invoke(null, new object[] { b, "birthday_text_list_", new List<string> { "year", "month", "day" }.ConvertAll(n => Blank(n, b.transform, typeof(UILabel)).GetComponent<UILabel>()) });
 		}
 
 		/// <summary>A move animation as the prefabs author it: a 0.3 s curve and a point for each position the
