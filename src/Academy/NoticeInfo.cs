@@ -639,14 +639,14 @@ namespace Academy
 				// テクスチャ読み込み停止.
 				if(load_tex_enumerator_ != null)
 				{
-					StopCoroutine(load_tex_enumerator_);
+					GameSystem.scene_controller.StopCoroutine(load_tex_enumerator_);
 					load_tex_enumerator_ = null;
 				}
 
 				// ダウンロードテクスチャ回しっ放し防止のコルーチン.
 				if(download_tex_enumerator_ != null)
 				{
-					StopCoroutine(download_tex_enumerator_);
+					GameSystem.scene_controller.StopCoroutine(download_tex_enumerator_);
 					download_tex_enumerator_ = null;
 				}
 				// This also hides the window and returns pooled banners through BannerListDespown.

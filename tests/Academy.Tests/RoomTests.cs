@@ -132,6 +132,8 @@ namespace Academy.Tests {
 				Assert.False(AppGameData.temporary.login_flag);
 				Assert.True(GameSystem.daily_print.is_title);
 				Assert.True(AppGameData.temporary.daily_fortune.is_check);
+				// Nothing of the room's own throws on the way (the notice closed while its banner still loads, among others).
+				Assert.DoesNotContain(Engine.Log, entry => entry.StartsWith("Exception") && entry.Contains(" at Academy.MyRoom."));
 			}
 		}
 
