@@ -1,7 +1,8 @@
 // Stand-in for the game server's title and login endpoints (part of the game-server stand-in, see Server.cs):
 // the token and native-session handshake, the resource list of master/getData with the CDN files it names
 // (the small master-data tables the loading scene reads, encrypted with each file's own key as the client reads
-// them), the account takeover, login, new-user creation, push-id registration, options, tutorials and story info.
+// them), the account takeover, login, new-user creation, push-id registration and tutorials (options and story
+// info are answered by RoutesShop and RoutesStory).
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
@@ -88,7 +89,7 @@ namespace GameServer
 			public string ncmb_id;
 			/// <summary>Tutorial ids finished (tutorial/finish).</summary>
 			public List<int> tutorials = new List<int>();
-			/// <summary>Stories read to the end, as (chapter, story).</summary>
+			/// <summary>Story parts read, as (chapter, part) (story/readEnd).</summary>
 			public HashSet<(int, int)> stories_read = new HashSet<(int, int)>();
 		}
 

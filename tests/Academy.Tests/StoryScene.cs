@@ -24,9 +24,39 @@ namespace Academy.Tests {
 			for (int pass = 0; pass < 3; pass++)
 				foreach (Component c in scene.GetComponentsInChildren<Component>(true))
 					if (c is MonoBehaviour && filled.Add(c)) Fill(c, c.transform, scene);
+			foreach (StoryChoiceController choice in scene.GetComponentsInChildren<StoryChoiceController>(true)) Wire(choice, scene);
+			foreach (TextWindow window in scene.GetComponentsInChildren<TextWindow>(true)) Wire(window, scene);
 			foreach (Component c in scene.GetComponentsInChildren<Component>(true)) {
 				if (c is Academy.Common.LoadingAnimation) Set(c, "info_wards_", new[] { "" });
 			}
+		}
+
+		/// <summary>The choice menu's prefab: two choice buttons "choice_0" and "choice_1" under its item parent, and
+		/// a position, backing height and sprite per choice count and colour.</summary>
+		static void Wire(StoryChoiceController choice, Transform scene) {
+			var parent = (Transform)typeof(StoryChoiceController).GetField("item_parent_", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(choice);
+			for (int id = 0; id < 2; id++) {
+				GameObject item = Blank("choice_" + id, parent, typeof(BoxCollider), typeof(StoryButtonTemplate), typeof(StoryChoiceItem));
+				Set(item.GetComponent<StoryChoiceItem>(), "id_", id);
+				Set(item.GetComponent<StoryChoiceItem>(), "button_", item.GetComponent<StoryButtonTemplate>());
+				Fill(item.GetComponent<StoryChoiceItem>(), item.transform, scene);
+				Fill(item.GetComponent<StoryButtonTemplate>(), item.transform, scene);
+			}
+			Set(choice, "button_position_y_", new[] { 0, 50 });
+			Set(choice, "button_back_scale_y_", new[] { 1f, 1f });
+			Set(choice, "sprite_type_", new[] { "choice_white", "choice_red" });
+		}
+
+		/// <summary>The text window's prefab: two lines of 20 character cells (labels named by their index).</summary>
+		static void Wire(TextWindow window, Transform scene) {
+			var lines = new List<TextWindowLine>();
+			for (int i = 0; i < 2; i++) {
+				GameObject line = Blank("line_" + i, window.transform, typeof(TextWindowLine));
+				for (int c = 0; c < 20; c++) Blank(c.ToString(), line.transform, typeof(UILabel));
+				Fill(line.GetComponent<TextWindowLine>(), line.transform, scene);
+				lines.Add(line.GetComponent<TextWindowLine>());
+			}
+			Set(window, "lines_", lines);
 		}
 
 		/// <summary>As the host's Fill, for a whole scene: an empty reference to one of the game's own components that
@@ -105,18 +135,35 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>The Story scene: StoryController with its StoryManager and AdvLuaController.</summary>
-		public static void BuildStory() {
+		public static void BuildStory() { Build(BuildAdv(typeof(StoryController), typeof(StoryManager))); }
+
+		/// <summary>The Introduce scene: IntroduceSceneController with its IntroduceManager and AdvLuaController, one
+		/// character in its line-up, and the scroll plate the player taps.</summary>
+		public static void BuildIntroduce() {
 			Build(root => {
-				GameObject story = Blank("Story", root, typeof(StoryController));
-				GameObject manager = Blank("StoryManager", story.transform, typeof(StoryManager));
-				GameObject lua = Blank("AdvLuaController", story.transform, typeof(AdvLuaController));
-				var controller = story.GetComponent<StoryController>();
-				var adv = lua.GetComponent<AdvLuaController>();
-				Set(controller, "manager_", manager.GetComponent<StoryManager>());
-				Set(controller, "lua_controller_", adv);
+				var controller = (Academy.Introduce.IntroduceSceneController)BuildAdv(typeof(Academy.Introduce.IntroduceSceneController), typeof(Academy.Introduce.IntroduceManager), root);
+				Blank("chara_1", controller.characters_root_transform, typeof(AdvCharacter));
+				GameObject scroll = Blank("scroll", controller.transform, typeof(UIScrollView), typeof(UIPanel), typeof(BoxCollider), typeof(Academy.UI.DecisionButton));
+				Set(controller, "scroll_", scroll.GetComponent<UIScrollView>());
 				FillScene(root);
 				return controller;
 			});
+		}
+
+		/// <summary>A novel scene's objects: its controller, manager and AdvLuaController, the rest filled.</summary>
+		static Func<Transform, Academy.Common.SceneControllerBase> BuildAdv(Type controller_type, Type manager_type) {
+			return root => { var c = BuildAdv(controller_type, manager_type, root); FillScene(root); return c; };
+		}
+
+		static Academy.Story.BaseClass.StorySceneControllerBase BuildAdv(Type controller_type, Type manager_type, Transform root) {
+			GameObject scene = Blank(controller_type.Name, root, controller_type);
+			GameObject manager = Blank(manager_type.Name, scene.transform, manager_type);
+			GameObject lua = Blank("AdvLuaController", scene.transform, typeof(AdvLuaController));
+			var controller = (Academy.Story.BaseClass.StorySceneControllerBase)scene.GetComponent(controller_type);
+			Set(controller, "manager_", manager.GetComponent(manager_type));
+			Set(controller, "lua_controller_", lua.GetComponent<AdvLuaController>());
+			Set(controller, "characters_root_transform_", Blank("characters", scene.transform).transform);
+			return controller;
 		}
 
 		/// <summary>The smallest lib/root and Adv/_adv_root the story state loads (downloaded game data, not in the
