@@ -90,7 +90,7 @@ namespace Academy.Tests {
 
 		/// <summary>Boots the start in folder and runs it until GameSystem has loaded its instance, then does what the
 		/// title and loading scenes leave behind for the room: the session key, the texts, the scene's pool; and gives the
-		/// GameSystem prefab's header, fade and daily print the prefab values they need.</summary>
+		/// GameSystem prefab's header, fade, popup manager and daily print the prefab values they need.</summary>
 		public static GameServer.Server Boot(string folder) {
 			GameConfig.SetConnectServer("", "", 1);	// the addresses the code starts with, whatever ran before
 			GameServer.Server server = Host.Boot(folder);
@@ -107,10 +107,22 @@ namespace Academy.Tests {
 			black.SetActive(false);
 			Set(GameSystem.fade_controller, "back_object_", new[] { black });
 			Set(GameSystem.fade_controller, "back_sprite_", new[] { black.AddComponent<UISprite>() });
+			// The popup manager's default popup (window, text, OK and cancel buttons that close it).
+			Transform popup = Prefab("Popup", typeof(Academy.Popup.Popup));
+			var window = popup.GetComponent<Academy.Popup.Popup>();
+			foreach (string button in new[] { "ok_button_", "cancel_button_" }) {
+				Component b = Get<Component>(window, button);
+				if (b.GetComponent<UISprite>() == null) b.gameObject.AddComponent<UISprite>();
+				Set(b, "popup_", window);
+			}
+			Get<UIPanel>(window, "text_panel_").gameObject.AddComponent<UIScrollView>();
+			Get<Transform>(window, "slider_").gameObject.AddComponent<UISlider>();
+			Get<System.Collections.Generic.List<Transform>>(GameSystem.popup_manager, "spawn_obj_").Add(popup);
 			// The daily print's sheet prefab (GameSystem's DailyPrint spawns it).
 			Transform sheet = Prefab("DailyPrintObject", typeof(Academy.DailyPrint.DailyPrintObject));
 			var print = sheet.GetComponent<Academy.DailyPrint.DailyPrintObject>();
 			Button(print, "back_button_");
+			Button(print, "recovery_button_");
 			SetIn(print, "binders_", "tag_", "PRINT");
 			SetIn(print, "binders_", "binder_", Binder(print, "binder_"));
 			Set(GameSystem.daily_print, "print_prefab_", sheet);
