@@ -290,10 +290,13 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>Logs in (Login), loads the MyRoom scene as the launcher's room button does, taps through the login
-		/// windows (today's fortune, notice, the term's ranking result when login brought one, released title, today's print) and runs it to its main state; returns the room's manager.</summary>
-		public static Academy.MyRoom.MyRoomManager LoadRoom(GameServer.Server server, string folder, API.UserRankingLogData ranking = null) {
+		/// windows (today's fortune, notice, the term's ranking result when login brought one, released title, today's print);
+		/// login may bring a ranking result and equipment. and runs it to its main state; returns the room's manager.</summary>
+		public static Academy.MyRoom.MyRoomManager LoadRoom(GameServer.Server server, string folder, API.UserRankingLogData ranking = null,
+			Action<System.Collections.Generic.List<Academy.Equipment.EquipmentData>> equipment = null) {
 			Login(folder);
 			AppGameData.temporary.ranking_log_data = ranking;
+			equipment?.Invoke(AppGameData.temporary.equipment_data_list);
 			server.cdn_root = System.IO.Path.Combine(folder, "cdn");
 			System.IO.Directory.CreateDirectory(System.IO.Path.Combine(server.cdn_root, "banner"));
 			System.IO.File.WriteAllBytes(System.IO.Path.Combine(server.cdn_root, "banner", "notice.png"), new byte[] { 1 });
@@ -379,6 +382,14 @@ namespace Academy.Tests {
 			// The coordination panel's curtain.
 			var coordination = Get<Academy.MyRoom.MyRoomCoordination>(script, "myroom_coordination_");
 			Set(coordination, "curtain_trans_", Prefab("Curtain", typeof(Curtain)));
+			// The coordination panel: seven category buttons, and one decision button both it and its changer drive;
+			// the changer's rows and its two status pages.
+			Items<Academy.UI.DecisionButton>(coordination, "coordination_button_list_", 7);
+			var clothes = Get<Academy.MyRoom.ChangeClothes>(coordination, "change_clothes_");
+			Set(clothes, "desicion_button_", Button(coordination, "select_button_"));
+			Under(coordination, "select_button_", "change_clothes_obj_");
+			Set(clothes, "create_prefab_", Prefab("ClothesRow", typeof(UISprite), typeof(BoxCollider), typeof(Academy.MyRoom.ChangeClothesObject)));
+			Get<System.Collections.Generic.List<Transform>>(clothes, "item_status_list_").AddRange(new[] { new GameObject("params").transform, new GameObject("paramsText").transform });
 			var buttons = Get<Academy.MyRoom.MyRoomButton>(script, "myroom_button_script_");
 			Items<Academy.UI.DecisionButton>(buttons, "button_push_", 6);
 			Items<BadgeNum>(buttons, "badge_list_", 6);

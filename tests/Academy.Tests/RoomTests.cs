@@ -196,6 +196,25 @@ namespace Academy.Tests {
 			}
 		}
 
+		/// <summary>Job 7: a hat the user owns is put on from the hat list: the room sends the equipment of every slot in
+		/// the server's order (hat first, an empty slot as 0) and keeps the new avatar.</summary>
+		[Fact]
+		public void HatIsPutOnAndTheEquipmentSent() {
+			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
+				int hat = (int)Academy.CharacterAvatar.EquipCategory.hat;
+				var coordination = RoomScene.LoadRoom(server, folder_.path, equipment: owned => owned.Add(new Academy.Equipment.EquipmentData {
+					equip_id = 10100201, sex = GameSystem.user.parameter.sex, category = hat, id = 2, color = 1, name = "とんがり帽子", description = "" }))
+					.myroom_menu_.myroom_coordination;
+				Assert.True(RoomScene.Tap(() => RoomScene.Get<Academy.UI.ButtonTemplate[]>(coordination, "coordination_button_list_")[0]));
+				Assert.True(RoomScene.Tap(() => UnityEngine.Object.FindObjectsOfType<Academy.MyRoom.ChangeClothesObject>().FirstOrDefault(o => o.equipment_data?.equip_id == 10100201)));
+				Assert.True(RoomScene.Tap(() => RoomScene.Get<Component>(coordination, "select_button_")));
+				Assert.True(Engine.RunUntil(() => server.room_title_set != null, 600));
+				Assert.Equal("[10100201,0,0,0,0,0,0,0]", server.room_title_set["equip"].ToJsonString());
+				Assert.True(Engine.RunUntil(() => GameSystem.user.avatar.avatars[hat].avatar_id == 2, 600));
+				Assert.Equal(1, GameSystem.user.avatar.avatars[hat].avatar_color_id);
+			}
+		}
+
 		/// <summary>Job 7: the muffler button puts the muffler on behind the curtain and sends only the muffler flag.</summary>
 		[Fact]
 		public void MufflerGoesOnAndIsSent() {
