@@ -1,6 +1,6 @@
-// Stand-in for the game server's my-room endpoints (room info and badges, titles, presents, the daily print):
-// plain answers in the shapes of the client's response classes, with a
-// little state for the one user of a run (titles, presents, print challenges, amethyst and gold).
+// Stand-in for the game server's my-room endpoints (room info and badges, titles, presents, the daily print): plain
+// answers in the shapes of the client's response classes, with a little state for the one user of a run (titles,
+// presents, print challenges, amethyst and gold).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,7 +12,7 @@ namespace GameServer
 	{
 		/// <summary>A present: type 1 amethyst, 2 gold, 5 item (presentTypeId is the item id).</summary>
 		sealed class RoomPresent { public int id, type, type_id, quantity; public bool received; }
-		/// <summary>A title: id (slot order of release), page and sort are 1-based as the server sends them.</summary>
+		/// <summary>A title: its id, and its page and sort, 1-based as the server sends them.</summary>
 		sealed class RoomTitle { public int id, page, sort; public string name; }
 
 		readonly List<RoomPresent> room_presents_ = new List<RoomPresent>
