@@ -34,22 +34,20 @@ namespace Academy.Tests {
 			info.gourmet = new System.Collections.Generic.List<int> { 0, 0 }; info.non = new System.Collections.Generic.List<int> { 0, 0 };
 			info.hobby = new System.Collections.Generic.List<int> { 0, 0 }; info.sport = new System.Collections.Generic.List<int> { 2, 3 };
 			info.Entertainment = new System.Collections.Generic.List<int> { 0, 0 }; info.anime = new System.Collections.Generic.List<int> { 0, 0 };
-			// The launcher prefab's six scene buttons, each with its badge.
+			// The launcher prefab's six scene buttons, each with its badge (what the button's Start finds; the
+			// launcher stays hidden here).
 			for (int i = 0; i < (int)Academy.Launcher.Launcher.LauncherScene.MaxSize; i++) {
-				GameObject button = Blank("launcher_button" + i, GameSystem.launcher.transform, typeof(BoxCollider), typeof(Academy.Launcher.LauncherButton));
-				Fill(button.GetComponent<Academy.Launcher.LauncherButton>(), button.transform);
-				GameObject badge = Blank("badge", button.transform, typeof(Academy.Common.BadgeNum));
-				Fill(badge.GetComponent<Academy.Common.BadgeNum>(), badge.transform);
-				// What the button's Start finds (the launcher stays hidden here).
-				Set(button.GetComponent<Academy.Launcher.LauncherButton>(), "badg_", badge.GetComponent<Academy.Common.BadgeNum>());
-				GameSystem.launcher.button_list.Add(button.GetComponent<Academy.Launcher.LauncherButton>());
-			}
-			// The fade controller's black back (BackType.kBlack): an object with its sprite.
-			if (((GameObject[])typeof(Academy.UI.FadeController).GetField("back_object_", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameSystem.fade_controller)).Length == 0) {
-				GameObject back = Blank("back_black", GameSystem.fade_controller.transform, typeof(UISprite));
-				back.SetActive(false);
-				Set(GameSystem.fade_controller, "back_object_", new[] { back });
-				Set(GameSystem.fade_controller, "back_sprite_", new[] { back.GetComponent<UISprite>() });
+				if (GameSystem.launcher.button_list.Count <= i) {
+					GameObject button = Blank("launcher_button" + i, GameSystem.launcher.transform, typeof(BoxCollider), typeof(Academy.Launcher.LauncherButton));
+					Fill(button.GetComponent<Academy.Launcher.LauncherButton>(), button.transform);
+					GameSystem.launcher.button_list.Add(button.GetComponent<Academy.Launcher.LauncherButton>());
+				}
+				Academy.Launcher.LauncherButton b = GameSystem.launcher.button_list[i];
+				if (b.badg == null) {
+					GameObject badge = Blank("badge", b.transform, typeof(Academy.Common.BadgeNum));
+					Fill(badge.GetComponent<Academy.Common.BadgeNum>(), badge.transform);
+					Set(b, "badg_", badge.GetComponent<Academy.Common.BadgeNum>());
+				}
 			}
 			// The popup manager's first popup (the yes/no window); its buttons close it.
 			var popups = (System.Collections.Generic.List<Transform>)typeof(Academy.Popup.PopupManager).GetField("spawn_obj_", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameSystem.popup_manager);

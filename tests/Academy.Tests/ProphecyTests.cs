@@ -196,8 +196,6 @@ namespace Academy.Tests {
 			}
 		}
 
-		static bool Dump() { System.IO.File.WriteAllLines("/tmp/prophecy.log", Engine.Log); return false; }
-
 		static T[] Rows<T>() where T : Component { return UnityEngine.Object.FindObjectsOfType<T>(); }
 
 		static GameData.ProphecyData RowData(Component row) {
@@ -242,7 +240,7 @@ namespace Academy.Tests {
 				ProphecyListButton row = Rows<ProphecyListButton>().First(r => RowData(r).index == 1);
 				row.SendMessage("OnClick");
 				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyState>()?.mainState is Academy.Prophecy.ProphecyState.ListView
-					&& Rows<Academy.Prophecy.AnswerButton>().Length == 3, 600) || Dump());
+					&& Rows<Academy.Prophecy.AnswerButton>().Length == 3, 600));
 				Assert.Equal(new[] { 3.3, 1.6, 10.0 }, AppGameData.temporary.select_prophecy_data.detail_data.prophecy_answer_data_list.Select(a => a.odds_rate));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
