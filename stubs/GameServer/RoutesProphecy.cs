@@ -189,12 +189,10 @@ namespace GameServer
 				foreach (Prophecy p in prophecies.Where(x => x.correct != 0))
 				{
 					var answers = new JsonArray();
-					var chosen = new JsonArray();
 					double[] ods = ProphecyOds(p);
 					for (int i = 0; i < p.answers.Length; i++)
 					{
 						ProphecyBet bet = user.bets.FirstOrDefault(b => b.prediction_id == p.id && b.answer_id == i + 1);
-						if (bet != null) chosen.Add(new JsonObject { ["id"] = i + 1 });
 						answers.Add(new JsonObject { ["id"] = i + 1, ["text"] = p.answers[i], ["ods"] = ods[i], ["amount"] = bet?.amount ?? -1,
 							["amountOds"] = bet?.ods ?? 0, ["confidenceFlag"] = bet?.confident ?? 0, ["freeRideTo"] = bet?.friend_id ?? 0 });
 					}
@@ -255,7 +253,7 @@ namespace GameServer
 				ProphecyUser user = ProphecyUserOf(q);
 				List<JsonObject> ranks = ProphecyRanking(q);
 				int index = ranks.FindIndex(r => (bool)r["isMy"]);
-				return new JsonObject { ["id"] = index, ["userId"] = 1, ["ranking"] = (int)ranks[index]["ranking"], ["rankingIndex"] = index,
+				return new JsonObject { ["id"] = index + 1, ["userId"] = 1, ["ranking"] = (int)ranks[index]["ranking"], ["rankingIndex"] = index,
 					["upperPositionPercent"] = Math.Round(100.0 * (index + 1) / ranks.Count, 1), ["hitCount"] = user.hit_count,
 					["confidenceHitCount"] = user.confidence_hit_count, ["answerCount"] = user.answer_count, ["userTotal"] = ranks.Count };
 			});
@@ -263,7 +261,8 @@ namespace GameServer
 			Route("common/getRecordRanking", q =>
 			{
 				List<JsonObject> ranks = ProphecyRanking(q);
-				int begin = Math.Max(0, DataInt(q, "beginRank")), count = DataInt(q, "rankingCount");
+				// beginRank is the first rank asked for (1 is the top; the client may ask 0 for its own rank near it).
+				int begin = Math.Max(0, DataInt(q, "beginRank") - 1), count = DataInt(q, "rankingCount");
 				var list = new JsonArray();
 				foreach (JsonObject r in ranks.Skip(begin).Take(count > 0 ? count : ranks.Count)) list.Add(r);
 				return new JsonObject { ["summaryTime"] = now.ToString("yyyy/MM/dd HH:mm"), ["ranks"] = list };
@@ -271,7 +270,8 @@ namespace GameServer
 
 		}
 
-		/// <summary>The hit ranking: the user among a few classmates, by hit rate then hits; rank 1 first.</summary>
+		/// <summary>The hit ranking: the user among a few classmates, by hit rate then hits; rank 1 first, each row's id
+		/// its rank.</summary>
 		List<JsonObject> ProphecyRanking(JsonObject q)
 		{
 			ProphecyUser user = ProphecyUserOf(q);
@@ -284,7 +284,7 @@ namespace GameServer
 			rows.Sort((a, b) => Rate(b.hits, b.answers) != Rate(a.hits, a.answers) ? Rate(b.hits, b.answers).CompareTo(Rate(a.hits, a.answers)) : b.hits.CompareTo(a.hits));
 			var list = new List<JsonObject>();
 			for (int i = 0; i < rows.Count; i++)
-				list.Add(new JsonObject { ["userId"] = rows[i].user_id, ["id"] = i, ["userName"] = rows[i].name, ["level"] = 1, ["ranking"] = i + 1,
+				list.Add(new JsonObject { ["userId"] = rows[i].user_id, ["id"] = i + 1, ["userName"] = rows[i].name, ["level"] = 1, ["ranking"] = i + 1,
 					["rankingIndex"] = i, ["hitaverage"] = Rate(rows[i].hits, rows[i].answers), ["hitCount"] = rows[i].hits,
 					["confidenceHitCount"] = rows[i].confident, ["isMy"] = rows[i].my, ["isFriend"] = false });
 			return list;

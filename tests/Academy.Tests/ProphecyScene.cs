@@ -49,6 +49,8 @@ namespace Academy.Tests {
 					Set(b, "badg_", badge.GetComponent<Academy.Common.BadgeNum>());
 				}
 			}
+			// The header's move animations (the back button's) as its prefab holds them.
+			Curves(GameSystem.header.gameObject);
 			// The popup manager's first popup (the yes/no window); its buttons close it.
 			var popups = (System.Collections.Generic.List<Transform>)typeof(Academy.Popup.PopupManager).GetField("spawn_obj_", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameSystem.popup_manager);
 			if (popups.Count == 0) {
@@ -103,7 +105,7 @@ namespace Academy.Tests {
 					texts.Add(scene + "/" + tag);
 			foreach (string sns in new[] { "Twitter/TW", "Facebook/FB", "LINE/LINE" })
 				foreach (string tag in new[] { "ANSWER", "ANSWER_HIT", "ANSWER_MISS", "PROPHECY" }) texts.Add(sns + "_" + tag);
-			texts.AddRange(("MyRoom/MAJOR_POP_TEXT_01 Popup/JYAN_NON_WEBVIEW_TEXT_01 MyRecord/MYRECORD_RANK_TEXT_01 MyRecord/MYRECORD_RANK_TEXT_02 "
+			texts.AddRange(("MyRoom/MAJOR_POP_TEXT_01 ClassRoom/CLASS_ROOM_TEXT_05 Popup/JYAN_NON_WEBVIEW_TEXT_01 MyRecord/MYRECORD_RANK_TEXT_01 MyRecord/MYRECORD_RANK_TEXT_02 "
 				+ "Ranking/RANKING_TEXT_02 Ranking/RANKING_TEXT_03 Ranking/RANKING_TEXT_04 Ranking/RANKING_TEXT_05").Split(' '));
 			for (int i = 1; i <= 10; i++) texts.Add("MyRecord/MY_RECORD_TEXT_" + i.ToString("00"));
 			for (int i = 2; i <= 4; i++) texts.Add("CharacterMake/CHARACTER_MAKE_TEXT_0" + i);
@@ -168,6 +170,16 @@ namespace Academy.Tests {
 						if (f.GetValue(c) is Academy.UI.ButtonTemplate b && swap.TryGetValue(b, out var d)) f.SetValue(c, d);
 		}
 
+		/// <summary>A move animation's curve in the game's prefabs runs from 0 to 1 over its time (here 0.1 s).</summary>
+		static void Curves(GameObject root) {
+			FieldInfo f = typeof(Academy.Common.MoveCurveAnimation).GetField("animation_", BindingFlags.Instance | BindingFlags.NonPublic);
+			foreach (Academy.Common.MoveCurveAnimation move in root.GetComponentsInChildren<Academy.Common.MoveCurveAnimation>(true)) {
+				var curve = (AnimationCurve)f.GetValue(move);
+				if (curve == null) f.SetValue(move, curve = new AnimationCurve());
+				if (curve.length == 0) curve.keys = new[] { new Keyframe { time = 0f, value = 0f }, new Keyframe { time = 0.1f, value = 1f } };
+			}
+		}
+
 		/// <summary>A CS-log controller and its state machine share one object in the game's prefabs.</summary>
 		static void CsLog(GameObject root) {
 			foreach (Academy.CsLog.CsLogState state in root.GetComponentsInChildren<Academy.CsLog.CsLogState>(true))
@@ -180,6 +192,7 @@ namespace Academy.Tests {
 
 		public static void Ready(GameObject root) {
 			CsLog(root);
+			Curves(root);
 			Buttons(root);
 			// A binder draws into the texture widget beside it.
 			foreach (Academy.Common.SetBinderTexture binder in root.GetComponentsInChildren<Academy.Common.SetBinderTexture>(true))

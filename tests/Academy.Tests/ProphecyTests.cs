@@ -72,6 +72,7 @@ namespace Academy.Tests {
 				var m = manager.GetComponent<Academy.MyRecord.MyRecordManager>();
 				ProphecyScene.Set(m, "scroll_count_obj_", ProphecyScene.PageNumList(null).transform);
 				ProphecyScene.Set(m, "page_count_", 3);
+				ProphecyScene.Set(m, "scroll_collider_", Enumerable.Range(0, 3).Select(i => ProphecyScene.Blank("page" + i, manager.transform, typeof(BoxCollider)).GetComponent<BoxCollider>()).ToArray());
 				GameObject ranking = ProphecyScene.Blank("ranking", manager.transform, typeof(Academy.MyRecord.RecodeRanking));
 				ProphecyScene.Set(ranking.GetComponent<Academy.MyRecord.RecodeRanking>(), "ranking_item_prefab_",
 					ProphecyScene.Prefab("RecodeRankingItem", typeof(Academy.MyRecord.RecodeRankingItem)).GetComponent<Academy.MyRecord.RecodeRankingItem>());
@@ -106,14 +107,27 @@ namespace Academy.Tests {
 			return go.GetComponent<Academy.CharacterDetail.CharacterDetailController>();
 		}
 
-		/// <summary>Records: the player's rank comes first, the ranking list is asked from two places above it, and
-		/// its rows show the server's ranking.</summary>
+		/// <summary>Records: the ranking button asks the player's rank first, then the ranking from two ranks above it,
+		/// and its rows show the server's ranking.</summary>
 		[Fact]
-		public void RecordsShowTheRanking() {
+		public void RecordsShowTheRankingAroundThePlayer() {
 			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
 				RegisterMyRecord();
 				GameSystem.scene_manager.NextScene((int)SceneName.MyRecord);
-				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.MyRecord.MyRecordState>()?.mainState is Academy.MyRecord.MyRecordState.IdleState, 600));
+				var state = (Academy.MyRecord.MyRecordState)null;
+				Assert.True(Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<Academy.MyRecord.MyRecordState>())?.mainState is Academy.MyRecord.MyRecordState.IdleState
+					&& GameSystem.daily_print.is_end, 600));
+				var manager = ((Academy.MyRecord.MyRecordController)GameSystem.scene_controller).myrecord_manager_;
+				Engine.Run(5);
+				manager.my_record_rank.ranking_button.SendMessage("OnClick");
+				Assert.True(Engine.RunUntil(() => state.mainState is Academy.MyRecord.MyRecordState.RankingState, 600));
+				Assert.Equal(5, manager.ranking_obj.my_recode_data.id);
+				Assert.Equal(3, manager.ranking_obj.begin_rank);
+				var rows = Rows<Academy.MyRecord.RecodeRankingItem>().Where(r => r.gameObject.activeInHierarchy)
+					.Select(r => (global::API.RecodeRankingData.RecodeData)typeof(Academy.BaseItem<global::API.RecodeRankingData.RecodeData>).GetField("item_data_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(r))
+					.OrderBy(d => d.ranking).ToList();
+				Assert.Equal(new[] { 3, 4, 5 }, rows.Select(d => d.ranking));
+				Assert.True(rows.Last().isMy);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
