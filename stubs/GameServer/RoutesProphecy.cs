@@ -34,7 +34,7 @@ namespace GameServer
 		/// <summary>What the server keeps for one user's prophecies.</summary>
 		public sealed class ProphecyUser
 		{
-			public int pp = 12, max_pp = 12, gold = 1000, exp;
+			public int pp = 30, max_pp = 30, gold = 500, exp;
 			public readonly List<ProphecyBet> bets = new List<ProphecyBet>();
 			/// <summary>Settled prophecies whose result the user has not seen (answerDone not called).</summary>
 			public readonly List<int> unseen = new List<int>();
@@ -134,12 +134,15 @@ namespace GameServer
 				// A user bets on a choice once; the deck of bets per prophecy is full at the allowed count (special: one).
 				int made = user.bets.Count(b => b.prediction_id == p.id);
 				if (user.bets.Any(b => b.prediction_id == p.id && b.answer_id == answer) || (p.type == 9 && made >= 1)) return new JsonObject { ["code"] = 20017 };
-				if (user.pp <= 0) return new JsonObject { ["code"] = 20011 };
-				p.pool[answer - 1] += amount;
+				// A declaration costs 10 PP (the client's answer_pp_cost_); special prophecies cost none.
+				int cost = p.type == 9 ? 0 : 10;
+				if (user.pp < cost) return new JsonObject { ["code"] = 20011 };
+				// The bet keeps the odds the player saw; then it joins the pool.
 				user.bets.Add(new ProphecyBet { prediction_id = p.id, answer_id = answer, amount = amount, confident = DataInt(q, "confidentFlag"),
 					friend_id = DataInt(q, "friendId"), ods = ProphecyOds(p)[answer - 1] });
+				p.pool[answer - 1] += amount;
 				user.gold -= amount;
-				user.pp -= 1;
+				user.pp -= cost;
 				return new JsonObject { ["pp"] = user.pp, ["maxPp"] = user.max_pp, ["ppRecoveryTime"] = 0, ["onePpRecoveryTime"] = 300, ["joinPresent"] = new JsonArray() };
 			});
 

@@ -40,6 +40,45 @@ namespace Academy.Tests {
 			});
 		}
 
+		/// <summary>The bet popup: the gold choice (its buttons under its base, hidden until shown; five digit reels of
+		/// ten numbers each) and the declaration buttons (under their base, hidden until shown).</summary>
+		static GameObject BetPopupPrefab() {
+			GameObject go = ProphecyScene.Blank("ProphecyPopup", null, typeof(Academy.Prophecy.ProphecyPopup));
+			var popup = go.GetComponent<Academy.Prophecy.ProphecyPopup>();
+			GameObject gold = ProphecyScene.Blank("popup_gold", go.transform, typeof(Academy.Prophecy.AnswerPopupGold));
+			GameObject gold_base = ProphecyScene.Blank("gold_base", gold.transform);
+			foreach (string button in new[] { "ok_button_", "no_button_", "bet_max_button_", "bet_clear_button_" })
+				ProphecyScene.Set(gold.GetComponent<Academy.Prophecy.AnswerPopupGold>(), button, ProphecyScene.Blank(button, gold_base.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
+			ProphecyScene.Set(gold.GetComponent<Academy.Prophecy.AnswerPopupGold>(), "gold_base_object_", gold_base);
+			GameObject drum = ProphecyScene.Blank("drum_roll", gold_base.transform, typeof(Academy.Prophecy.AnswerDrumRoll));
+			ProphecyScene.Set(drum.GetComponent<Academy.Prophecy.AnswerDrumRoll>(), "drum_roll_num_", Enumerable.Range(0, 5).Select(i => {
+				GameObject view = ProphecyScene.Blank("reel_view" + i, drum.transform, typeof(UIPanel), typeof(UIScrollView));
+				GameObject reel = ProphecyScene.Blank("reel" + i, view.transform, typeof(UICenterOnChild), typeof(Academy.Prophecy.AnswerDrumRollNum));
+				ProphecyScene.Set(reel.GetComponent<Academy.Prophecy.AnswerDrumRollNum>(), "reel_center_", reel.GetComponent<UICenterOnChild>());
+				for (int n = 0; n < 10; n++) ProphecyScene.Blank(n.ToString(), reel.transform);
+				return reel.GetComponent<Academy.Prophecy.AnswerDrumRollNum>();
+			}).ToArray());
+			ProphecyScene.Fill(drum.GetComponent<Academy.Prophecy.AnswerDrumRoll>(), drum.transform);
+			ProphecyScene.Set(gold.GetComponent<Academy.Prophecy.AnswerPopupGold>(), "drum_roll_", drum.GetComponent<Academy.Prophecy.AnswerDrumRoll>());
+			ProphecyScene.Fill(gold.GetComponent<Academy.Prophecy.AnswerPopupGold>(), gold.transform);
+			ProphecyScene.Set(popup, "popup_gold_", gold.GetComponent<Academy.Prophecy.AnswerPopupGold>());
+			GameObject choices = ProphecyScene.Blank("popup_button", go.transform, typeof(Academy.Prophecy.AnswerPopupChoices));
+			GameObject end_base = ProphecyScene.Blank("prophecy_end_base", choices.transform);
+			foreach (string button in new[] { "cancel_button_", "finish_button_" })
+				ProphecyScene.Set(choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>(), button, ProphecyScene.Blank(button, end_base.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
+			ProphecyScene.Set(choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>(), "prophecy_end_base_", end_base);
+			ProphecyScene.Fill(choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>(), choices.transform);
+			ProphecyScene.Set(popup, "popup_button_", choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>());
+			ProphecyScene.Fill(popup, go.transform);
+			// The title art comes from the app's own archive (an engine asset): a blank placeholder.
+			((UITexture)Field(popup, "header_title_")).mainTexture = new Texture2D(1, 1, TextureFormat.ARGB32, false);
+			gold_base.SetActive(false);
+			end_base.SetActive(false);
+			ProphecyScene.Ready(go);
+			Engine.Prefab(go);
+			return go;
+		}
+
 		/// <summary>The Prophecy scene: controller and state machine, the manager prefab with the prefabs it pools
 		/// (answer buttons, question panel, bet popup, time line, amethyst and special popups).</summary>
 		static void RegisterProphecy() {
@@ -47,8 +86,10 @@ namespace Academy.Tests {
 				GameObject manager = ProphecyScene.Blank("ProphecyManager", null, typeof(UIGrid), typeof(Academy.Prophecy.ProphecyManager));
 				var m = manager.GetComponent<Academy.Prophecy.ProphecyManager>();
 				ProphecyScene.Set(m, "answer_button_object_", ProphecyScene.Prefab("AnswerButton", typeof(Academy.Prophecy.AnswerButton)));
-				ProphecyScene.Set(m, "prophecy_panel_object_", ProphecyScene.Prefab("ProphecyQuestion", typeof(Academy.Prophecy.ProphecyQuestion)));
-				ProphecyScene.Set(m, "answer_popup_object_", ProphecyScene.Prefab("ProphecyPopup", typeof(Academy.Prophecy.ProphecyPopup)));
+				GameObject question = ProphecyScene.Prefab("ProphecyQuestion", typeof(Academy.Prophecy.ProphecyQuestion));
+				ProphecyScene.Binder(question.GetComponent<Academy.Prophecy.ProphecyQuestion>(), "binders_", "PROPHECY");
+				ProphecyScene.Set(m, "prophecy_panel_object_", question);
+				ProphecyScene.Set(m, "answer_popup_object_", BetPopupPrefab());
 				ProphecyScene.Set(m, "timeline_object_", ProphecyScene.Prefab("TimeLine", typeof(Academy.UI.TimeLineScroll)));
 				ProphecyScene.Set(m, "special_pop_trans_", ProphecyScene.Prefab("SpecialPopup", typeof(Academy.Prophecy.ProphecySpecialPopup)).transform);
 				ProphecyScene.Fill(m, manager.transform);
@@ -210,6 +251,10 @@ namespace Academy.Tests {
 			}
 		}
 
+		static Component Field(object owner, string field) {
+			return (Component)owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
+		}
+
 		static T[] Rows<T>() where T : Component { return UnityEngine.Object.FindObjectsOfType<T>(); }
 
 		static GameData.ProphecyData RowData(Component row) {
@@ -228,7 +273,7 @@ namespace Academy.Tests {
 				server.Settle(1, 2);
 				RegisterProphecyList();
 				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
-				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ProphecyListState>()?.mainState is ProphecyListState.ProphecyListDailyPrintState, 600));
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ProphecyListState>()?.mainState is ProphecyListState.Wait, 600));
 
 				var open = AppGameData.temporary.current_prediction_prophecy_data_list;
 				Assert.Equal(new[] { 3, 2 }, open.Select(p => p.index));
@@ -250,12 +295,35 @@ namespace Academy.Tests {
 				RegisterProphecyList();
 				RegisterProphecy();
 				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
-				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ProphecyListState>()?.mainState is ProphecyListState.ProphecyListDailyPrintState, 600));
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ProphecyListState>()?.mainState is ProphecyListState.Wait, 600));
 				ProphecyListButton row = Rows<ProphecyListButton>().First(r => RowData(r).index == 1);
 				row.SendMessage("OnClick");
 				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyState>()?.mainState is Academy.Prophecy.ProphecyState.ListView
 					&& Rows<Academy.Prophecy.AnswerButton>().Length == 3, 600));
 				Assert.Equal(new[] { 3.3, 1.6, 10.0 }, AppGameData.temporary.select_prophecy_data.detail_data.prophecy_answer_data_list.Select(a => a.odds_rate));
+				Assert.Equal(0, Engine.ExceptionCount);
+
+				// The player holds 30 PP and 500 gold (as the server keeps them): at level 1 the bet is at most 100. Tapping the first answer
+				// opens the bet; maximum, decide, declare.
+				GameSystem.user.parameter.pp = 30;
+				GameSystem.user.item_data.money = 500;
+				var first = Rows<Academy.Prophecy.AnswerButton>().Single(b => (int)b.GetType().GetField("answer_num_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(b) == 0);
+				Assert.True(Engine.RunUntil(() => first.flag == 1 && !GameSystem.fade_controller.IsFade(), 300));
+				first.SendMessage("OnClick");
+				var popup = UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyPopup>();
+				var gold = Field(popup, "popup_gold_");
+				Assert.True(Engine.RunUntil(() => Field(gold, "bet_max_button_").gameObject.activeInHierarchy, 60));
+				foreach (Component button in new[] { Field(gold, "bet_max_button_"), Field(gold, "ok_button_"), Field(Field(popup, "popup_button_"), "finish_button_") }) {
+					Engine.Run(5);
+					button.SendMessage("OnClick");
+				}
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyState>().mainState is Academy.Prophecy.ProphecyState.End, 600));
+				GameServer.Server.ProphecyBet bet = server.ProphecyUserOf(GameConfig.SessionID).bets.Single();
+				Assert.Equal((1, 1, 100, 3.3), (bet.prediction_id, bet.answer_id, bet.amount, bet.ods));
+				Assert.Equal((20, 400), (server.ProphecyUserOf(GameConfig.SessionID).pp, server.ProphecyUserOf(GameConfig.SessionID).gold));
+				var answered = AppGameData.temporary.select_prophecy_data;
+				Assert.True(answered.already_stamp);
+				Assert.Equal(new[] { 100, -1, -1 }, answered.detail_data.prophecy_answer_data_list.Select(a => a.bet_price));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
