@@ -90,7 +90,8 @@ namespace GameServer
 				try { ctx = listener_.GetContext(); }
 				catch (Exception) { return; }
 				try { Answer(ctx); }
-				catch (Exception e) { Console.Error.WriteLine("GameServer: " + e); ctx.Response.StatusCode = 500; ctx.Response.Close(); }
+				// A request cut off by Dispose (a test ending) leaves a closed response: answering it must not end the process.
+				catch (Exception e) { Console.Error.WriteLine("GameServer: " + e); try { ctx.Response.StatusCode = 500; ctx.Response.Close(); } catch (Exception) { } }
 			}
 		}
 
