@@ -158,7 +158,7 @@ namespace Academy.Tests {
 				Engine.Run(30);
 				ShopScene.Click(menu.push_major_arcana);
 				ShopScene.Click(ShopScene.Get<Academy.UI.DecisionButton>(GameSystem.header, "back_button_"));
-				Assert.True(Engine.RunUntil(() => state.current_state == "MainState" && server.requests.Contains("common/optionSave"), 300));
+				Assert.True(Engine.RunUntil(() => state.mainState is Academy.Other.OtherState.MainState && server.requests.Contains("common/optionSave"), 300));
 				Assert.Equal(1, server.ShopUserOf(ShopScene.Session).big_arcana_push);
 				Assert.Equal(1, AppGameData.temporary.big_arcana_push_notice_flag_);
 				Assert.Equal(0, AppGameData.temporary.open_answer_push_notice_flag_);
@@ -167,11 +167,12 @@ namespace Academy.Tests {
 		}
 
 		[Fact]
-		public void ShopSceneFetchesTheServersWaresAndGreets() {
+		public void ShopSellsASkillItemForGoldAndShowsTheNewQuantity() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
 				ShopScene.Art(folder_.path, "MYROOM", "SHOP", "PARCHMENT_00");
 				AppGameData.SetSkillData("[{\"id\":6,\"color\":1},{\"id\":36,\"color\":0}]");
 				GameSystem.user.user_info.bigArcanaHp = 1;
+				GameSystem.user.item_data.money = 10000;
 				Academy.Shop.ShopState state = null;
 				ShopScene.Register(Academy.Common.SceneName.Shop, center => {
 					state = ShopScene.Shop(center);
@@ -180,11 +181,31 @@ namespace Academy.Tests {
 				GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Shop);
 				// Resources loaded, faded in and the teacher's greeting played: the daily print's stamp comes next (job 29).
 				Assert.True(Engine.RunUntil(() => state != null && state.mainState is Academy.Shop.ShopState.DailyPrintState, 900));
-				var wares = state.GetComponent<Academy.Shop.ShopController>().shop_list_api_data;
-				Assert.Equal(10100002, wares.equip.Single().equipId);
+				var shop = state.GetComponent<Academy.Shop.ShopController>();
+				Assert.Equal(10100002, shop.shop_list_api_data.equip.Single().equipId);
+				Engine.Run(30);
+
+				// Item shop → the item's card → buy for gold → yes.
+				ShopScene.Click(ShopScene.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[5]);
+				var menu = shop.shop_manager.coordinate_buy_menu;
+				Assert.True(Engine.RunUntil(() => ShopScene.Get<List<Academy.UI.ButtonTemplate>>(menu, "item_button_list_").Count == 1, 300));
+				Engine.Run(10);
+				ShopScene.Click(ShopScene.Get<List<Academy.UI.ButtonTemplate>>(menu, "item_button_list_")[0]);
+				Engine.Run(10);
+				object select = ShopScene.Get<object>(menu, "select_product_data_obj_");
+				ShopScene.Click((Component)select.GetType().GetField("item_gold_button_").GetValue(select));
+				Engine.Run(10);
+				object check = ShopScene.Get<object>(menu, "cost_check_obj_");
+				ShopScene.Click((Component)check.GetType().GetField("ok_button_").GetValue(check));
+				Assert.True(Engine.RunUntil(() => shop.shop_list_api_data.userSkillItem.Any(i => i.itemId == 6), 300));
+
+				Assert.Equal(1, server.ShopUserOf(ShopScene.Session).skill_items[6]);
+				Assert.Equal(1, shop.shop_list_api_data.userSkillItem.Single(i => i.itemId == 6).quantity);
+				Assert.Equal(10000 - 100, GameSystem.user.item_data.money);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
+
 			[Fact]
 		public void StoreOpeningEndsAPurchaseLeftPendingAndDropsOneTheServerNoLongerKnows() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
