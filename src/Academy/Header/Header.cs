@@ -161,8 +161,8 @@ namespace Academy.Header {
 		}
 
 		/// <summary>
-		/// 戻るボタンの処理を設定 (only BackButtonFlag.DISPLAY is used): callers push a button layer first, so
-		/// the back button is put on the current layer to be pressable.
+		/// 戻るボタンの処理を設定 (only BackButtonFlag.DISPLAY is used): the back button is put on the current
+		/// layer, since screens set it after pushing a button layer for themselves (e.g. the option screen).
 		/// </summary>
 		public void SetBackButton(ButtonTemplate.DelegateFlag in_delegate, int in_flag = (int)BackButtonFlag.DISPLAY) {
 			is_later_reset_ = false;
