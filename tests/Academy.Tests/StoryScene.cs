@@ -47,7 +47,8 @@ namespace Academy.Tests {
 			Set(choice, "sprite_type_", new[] { "choice_white", "choice_red" });
 		}
 
-		/// <summary>The text window's prefab: two lines of 20 character cells (labels named by their index).</summary>
+		/// <summary>The text window's prefab: two lines of 20 character cells (labels named by their index); the
+		/// return button shows with the window.</summary>
 		static void Wire(TextWindow window, Transform scene) {
 			var lines = new List<TextWindowLine>();
 			for (int i = 0; i < 2; i++) {
@@ -57,6 +58,7 @@ namespace Academy.Tests {
 				lines.Add(line.GetComponent<TextWindowLine>());
 			}
 			Set(window, "lines_", lines);
+			Set(window, "hide_include_return_button_", true);
 		}
 
 		/// <summary>As the host's Fill, for a whole scene: an empty reference to one of the game's own components that
@@ -83,7 +85,8 @@ namespace Academy.Tests {
 					else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft != typeof(Component) && ft != typeof(Behaviour) && ft != typeof(MonoBehaviour)) {
 						Component shared = Shared(ft, scene);
 						if (shared != null) { f.SetValue(target, shared); continue; }
-						GameObject child = Blank(f.Name.Trim('_'), parent);
+						// The scene's own parts sit at its top, as in the scene file; widgets under their owner.
+						GameObject child = Blank(f.Name.Trim('_'), Sharable(ft) ? scene : parent);
 						if (typeof(Academy.UI.ButtonTemplate).IsAssignableFrom(ft)) child.AddComponent<BoxCollider>();
 						Component c = child.AddComponent(ft);
 						foreach (var with in companions_) if (with.Key.IsAssignableFrom(ft)) child.AddComponent(with.Value);
@@ -106,10 +109,14 @@ namespace Academy.Tests {
 			[typeof(Academy.Story.StoryButtonTemplate)] = typeof(StoryObjectBase),
 		};
 
+		static bool Sharable(Type t) {
+			return t.Assembly == typeof(GameSystem).Assembly && t != typeof(Academy.UI.ButtonTemplate) && t != typeof(Academy.UI.DecisionButton)
+				&& t != typeof(Academy.Story.StoryButtonTemplate);
+		}
+
 		/// <summary>The scene's one component of a game type that is not a widget or button.</summary>
 		static Component Shared(Type t, Transform scene) {
-			if (t.Assembly != typeof(GameSystem).Assembly || t == typeof(Academy.UI.ButtonTemplate) || t == typeof(Academy.UI.DecisionButton)
-				|| t == typeof(Academy.Story.StoryButtonTemplate)) return null;
+			if (!Sharable(t)) return null;
 			foreach (Component c in scene.GetComponentsInChildren<Component>(true))
 				if (t.IsInstanceOfType(c)) return c;
 			return null;
@@ -164,6 +171,26 @@ namespace Academy.Tests {
 			Set(controller, "lua_controller_", lua.GetComponent<AdvLuaController>());
 			Set(controller, "characters_root_transform_", Blank("characters", scene.transform).transform);
 			return controller;
+		}
+
+		/// <summary>The GameSystem prefab's default popup (its OK button named "popup_ok") and the fade's black back
+		/// panel, which the story's interruption dialog shows.</summary>
+		public static void Popups() {
+			GameObject popup = Blank("Popup", null, typeof(Academy.Popup.Popup));
+			var component = popup.GetComponent<Academy.Popup.Popup>();
+			foreach (string button in new[] { "ok", "cancel" }) {
+				GameObject b = Blank("popup_" + button, popup.transform, typeof(BoxCollider), typeof(UISprite), typeof(Academy.Popup.PopupButton));
+				Set(b.GetComponent<Academy.Popup.PopupButton>(), "popup_", component);
+				Set(component, button + "_button_", b.GetComponent<Academy.Popup.PopupButton>());
+			}
+			Set(component, "slider_", Blank("slider", popup.transform, typeof(UISlider)).transform);
+			Set(component, "text_panel_", Blank("text_panel", popup.transform, typeof(UIPanel), typeof(UIScrollView)).GetComponent<UIPanel>());
+			FillScene(popup.transform);
+			Engine.Prefab(popup);
+			Set(GameSystem.popup_manager, "spawn_obj_", new List<Transform> { popup.transform });
+			GameObject black = Blank("back_black", GameSystem.fade_controller.transform, typeof(UISprite));
+			Set(GameSystem.fade_controller, "back_object_", new[] { black });
+			Set(GameSystem.fade_controller, "back_sprite_", new[] { black.GetComponent<UISprite>() });
 		}
 
 		/// <summary>The smallest lib/root and Adv/_adv_root the story state loads (downloaded game data, not in the

@@ -46,9 +46,7 @@ namespace Academy.Tests {
 				StoryManager.SetStoryNumber(1, 1);
 				GameSystem.scene_manager.NextScene((int)SceneName.Story);
 				// The script asks a question; the second answer is tapped once the menu is open.
-				Assert.True(Engine.RunUntil(() => AdvLuaController.GetInstance()?.is_playing == true
-					&& AdvLuaController.GetInstance().choice_controller.is_busy
-					&& GameObject.Find("choice_1").GetComponent<StoryButtonTemplate>().flag == 1, 3000));
+				Assert.True(Engine.RunUntil(ChoiceOpen, 3000));
 				Assert.DoesNotContain("story/readEnd", server.requests);
 				Assert.True(Host.Tap("choice_1"));
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString(), 3000));
@@ -105,6 +103,46 @@ namespace Academy.Tests {
 				Assert.True(SpecialEvent.SpecialEventExternalData.Instance.IsReadEventStory(1));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
+		}
+	
+
+		/// <summary>Leaving a story part way saves a bookmark (chapter, part, text reached); reopening it to resume
+		/// skips the text already read, then plays on to the end, and the bookmark is used up.</summary>
+		[Fact]
+		public void ReturningMidStoryBookmarksItAndResumingSkipsToThere() {
+			using (GameServer.Server server = Start()) {
+				StoryScene.Popups();
+				GameTextBank.GameTextList.Load("[{\"scene\":\"Story\",\"tag\":\"INTERRUPTION_STORY_NEW\",\"text\":\"Saved.\"}]");
+				StoryManager.SetStoryNumber(1, 1);
+				GameSystem.scene_manager.NextScene((int)SceneName.Story);
+				Assert.True(Engine.RunUntil(ChoiceOpen, 3000));
+				StoryButtonTemplate back = UnityEngine.Object.FindObjectOfType<StoryController>().return_button;
+				Assert.True(Engine.RunUntil(() => back.flag == 1, Host.WaitFrames));
+				back.SendMessage("OnClick");
+				Assert.True(Host.Tap("popup_ok"));
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString(), Host.WaitFrames));
+				StoryExternalData.Instance.Load(true);
+				Data saved = StoryExternalData.Instance.data;
+				Assert.Equal((1, 1, 1, false), (saved.chapter, saved.part, saved.currentReadIndex, saved.battleMode));
+
+				StoryManager.SetStoryNumber(1, 1, true);
+				GameSystem.scene_manager.NextScene((int)SceneName.Story);
+				Assert.True(Engine.RunUntil(() => AdvLuaController.GetInstance()?.is_continue_skipping == true, 3000));
+				Assert.True(Engine.RunUntil(ChoiceOpen, 3000));
+				Assert.True(Host.Tap("choice_0"));
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString(), 3000));
+				Assert.Contains((1, 1), server.guest.stories_read);
+				StoryExternalData.Instance.Load(true);
+				Assert.Equal(-1, StoryExternalData.Instance.data.chapter);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>The story's question is open: the script is playing and waits on the menu, whose buttons can be
+		/// tapped.</summary>
+		static bool ChoiceOpen() {
+			return AdvLuaController.GetInstance()?.is_playing == true && AdvLuaController.GetInstance().choice_controller.is_busy
+				&& GameObject.Find("choice_1").GetComponent<StoryButtonTemplate>().flag == 1;
 		}
 	}
 }
