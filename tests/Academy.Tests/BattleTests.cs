@@ -8,13 +8,15 @@ using Xunit;
 
 namespace Academy.Tests {
 	/// <summary>The Battle group's jobs: the arcana battle (simulation, server stacks, resume, start, deck,
-	/// end), reserved battles and the arcana book.</summary>
+	/// end), reserved battles, the arcana book and mixing.</summary>
 	[Collection("Engine")]
 	public sealed class BattleTests : IDisposable {
 		readonly PersistentFolder folder_ = new PersistentFolder();
+		readonly System.Collections.Generic.Dictionary<string, ResourceManager.ResourceCode> resources_ = ResourceManager.resource_code_list_;
 		GameServer.Server server_;
 
 		public void Dispose() {
+			ResourceManager.resource_code_list_ = resources_;
 			server_?.Dispose();
 			Engine.Reset();
 			folder_.Dispose();
@@ -31,7 +33,6 @@ namespace Academy.Tests {
 		public void AProphecyBattleStartsFromTheServerAndIsSavedForResume() {
 			Boot();
 			BattleScene.Online(new[] { 900, 100, 10, 5, 1 });
-			server_.battle_enemy_arcana_id = 900;
 
 			// ProphecyPopup starts the battle of a prophecy this way, then loads the battle scene.
 			BattleScene.Run(GameSystem.arcana_manager.LoadEnemyData(true, -1, 7));
@@ -52,6 +53,27 @@ namespace Academy.Tests {
 			Assert.Equal(900, AppGameData.temporary.arcana_battle_container.battle_enemy.id);
 			Assert.Equal((int)BattleResumeState.Start, AppGameData.temporary.arcana_battle_container.resume_state);
 			Assert.Equal(0, Engine.ExceptionCount);
+		}
+
+		/// <summary>The enemy's actions a turn come as "whole.fraction": the whole number of actions, and the
+		/// fraction's digits as the chance in percent of one more.</summary>
+		[Theory]
+		[InlineData("1", 1, 1, 100)]
+		[InlineData("1.5", 1, 2, 50)]
+		[InlineData("2.05", 2, 3, 5)]
+		public void TheEnemysActionCountReadsAsActionsAndTheChanceOfOneMore(string action_count, int min, int max, int chance) {
+			Boot();
+			BattleScene.Online(new[] { 900, 100, 10, 5, 1 });
+			var data = new API.BattleStartData {
+				arcana = new API.EnemyArcana { arcanaId = 900, id = 1, type = 1, maxHp = 100, skills = new System.Collections.Generic.List<int>(), actionCount = action_count },
+				user_info = new API.UserInfoPpData { pp = 10 },
+			};
+			API.BattleStartAPI.OnAPICompleteBattleSetting(data, null);
+
+			BattleArcanaData enemy = AppGameData.temporary.arcana_battle_container.battle_enemy;
+			Assert.Equal(min, enemy.min_action_count);
+			Assert.Equal(max, enemy.max_action_count);
+			Assert.Equal(chance, enemy.max_action_probability);
 		}
 
 		[Fact]
@@ -194,16 +216,55 @@ namespace Academy.Tests {
 			Assert.True(stacks[1].is_rollback);
 		}
 
-		[Fact]
-		public void SimulationPlaysTheTurnsWithTheLuaRulesUntilTheEnemyFalls() {
+		[Theory]
+		[InlineData(10, true)]
+		[InlineData(5, false)]
+		public void MixingRanksUpTheArcanaWhoseEvolveBarFills(int result_evp, bool rank_up) {
 			Boot();
+			BattleScene.Online(new[] { 1, 40, 20, 5, 10 }, new[] { 2, 40, 20, 5, 10 });
+			GameSystem.arcana_manager.SetUserArcanaData(1, 0, 0);
+
+			// ArcanaMixidProduction hands the mixed arcana, as the server now has it, to the evolve-point bar (the
+			// bar's effect object carries its depth setter in the prefab).
+			var evp_up = BattleScene.Widget<ArcanaMixed.ArcanaEvpUp>("ArcanaEvpUp");
+			((GameObject)typeof(ArcanaMixed.ArcanaEvpUp).GetField("evp_bar_eff_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(evp_up)).AddComponent<Common.EffectDepthSet>();
+			evp_up.ArcanaMixidEvpUp(1, new System.Collections.Generic.List<int> { 2 }, new Summon.UserSummonArcanaData { arcana_id = 1, evp = result_evp, rank = 0 });
+			Assert.Equal(rank_up, evp_up.ArcanaMixidRankUpFlag());
+		}
+
+		/// <summary>The effects an arcana carries when a skill lands (SkillManager.AddResaveSkill): a cure lifts its
+		/// status (a poison cure the deadly one too), a down and its up offset, deadly poison replaces poison and
+		/// poison does not stack on it, a buff of the same type lasts the longest turn of the two.</summary>
+		[Theory]
+		[InlineData(new[] { 3, 4, 7 }, 49, new[] { 7 })]
+		[InlineData(new[] { 7, 8 }, 53, new[] { 8 })]
+		[InlineData(new[] { 25 }, 19, new int[0])]
+		[InlineData(new[] { 20 }, 26, new int[0])]
+		[InlineData(new[] { 3 }, 4, new[] { 4 })]
+		[InlineData(new[] { 4 }, 3, new[] { 4 })]
+		[InlineData(new[] { 25 }, 25, new[] { 25, 25 })]
+		public void ALandedSkillCuresOffsetsOrStacksTheEffects(int[] carried, int landed, int[] left) {
+			var effects = carried.Select(t => new Skill.SkillData { type = t, turn = 2 }).ToList();
+			effects = Skill.SkillManager.AddResaveSkill(effects, new Skill.SkillData { type = landed, turn = 4 });
+			Assert.Equal(left, effects.Select(e => e.type));
+			Assert.All(effects.Where(e => e.type == landed), e => Assert.Equal(4, e.turn));
+		}
+
+		/// <summary>A minor battle set up as the battle states set it up: two allies against the enemy, simulated.</summary>
+		ArcanaBattleController Simulated() {
 			ArcanaBattleController controller = BattleScene.Controller();
 			BattleScene.Master(new[] { 900, 100, 10, 5, 1 }, new[] { 1, 50, 30, 0, 10 }, new[] { 2, 50, 30, 0, 9 });
 			BattleScene.Container((int)BattleType.Minor, GameSystem.arcana_manager.GetEnemyArcanaData(900),
 				GameSystem.arcana_manager.CreateArcanaData(1), GameSystem.arcana_manager.CreateArcanaData(2));
-
 			controller.simulater.Initialize();
 			controller.simulater.SimulateStart();
+			return controller;
+		}
+
+		[Fact]
+		public void SimulationPlaysTheTurnsWithTheLuaRulesUntilTheEnemyFalls() {
+			Boot();
+			ArcanaBattleController controller = Simulated();
 			BattleTurnStack turn = controller.simulater.GetNextTurnData();
 
 			// Each ally's plain attack does power less the enemy's defence (the chunk's GetSkillDamage), 25 a hit; a
@@ -213,6 +274,51 @@ namespace Academy.Tests {
 			Assert.All(hits, r => Assert.Equal(r.is_critical ? 30 : 25, r.fix_damage));
 			Assert.Equal(100 - hits.Sum(r => r.fix_damage), turn.param_stack[4].current_hp);
 			Assert.Equal(100, controller.simulater.GetVictoryPercentage());
+		}
+
+		[Fact]
+		public void APoisonedArcanaLosesHpAtTheTurnsEnd() {
+			Boot();
+			ArcanaBattleController controller = BattleScene.Controller();
+			BattleScene.Master(new[] { 900, 100, 10, 5, 1, BattleScene.PoisonSkill }, new[] { 1, 50, 30, 0, 10 });
+			BattleScene.Container((int)BattleType.Minor, GameSystem.arcana_manager.GetEnemyArcanaData(900), GameSystem.arcana_manager.CreateArcanaData(1));
+			controller.simulater.Initialize();
+			controller.simulater.SimulateStart();
+			BattleTurnStack turn = controller.simulater.GetNextTurnData();
+
+			// The enemy's poison lands on the ally; at the turn's end the poison (the chunk's GetPoisonDamage, 1) bites.
+			BattleReactionStack poisoned = turn.action_stack.Single(a => a.id == 4).skills[0].actions[0].reactions.Single();
+			Assert.Equal(0, poisoned.id);
+			Assert.Contains((int)Skill.SkillType.Poison, poisoned.receive_skill_type);
+			BattleEndStack end = turn.end_stack.Single(e => e.id == 0);
+			Assert.Equal(1, end.poison_damage);
+			Assert.Equal((int)Skill.SkillType.Poison, end.poison_type);
+			Assert.Equal(49, turn.param_stack[0].current_hp);
+		}
+
+		[Fact]
+		public void ABattleSavedMidwayResumesWithItsSimulatedTurns() {
+			Boot();
+			BattleScene.Online();
+			ArcanaBattleController controller = Simulated();
+			BattleScene.Set(GameSystem.instance, "scene_controller_", controller);
+			int turns = controller.simulater.full_stacks.Count;
+			int enemy_hp = controller.simulater.GetNextTurnData().param_stack[4].current_hp;
+
+			// The battle states save after each simulation; the scene picks the file up when it starts again.
+			ArcanaBattleResume.BattleSave(BattleResumeState.Battle);
+			Assert.Equal((int)BattleResumeState.Battle, ArcanaBattleResume.GetState());
+			AppGameData.temporary.arcana_battle_container = new ArcanaBattleContainer();
+			controller.simulater = new BattleSimulate();
+			ArcanaBattleResume.BattleLoad();
+
+			ArcanaBattleContainer container = AppGameData.temporary.arcana_battle_container;
+			Assert.Equal((int)BattleResumeState.Battle, container.resume_state);
+			Assert.Equal(turns, controller.simulater.full_stacks.Count);
+			Assert.Equal(enemy_hp, controller.simulater.GetNextTurnData().param_stack[4].current_hp);
+			Assert.Equal(100, container.arcana_params[4].current_hp);
+			Assert.Equal(900, container.battle_enemy.id);
+			Assert.Equal(new[] { 1, 2 }, container.battle_arcana_entry_list.Where(a => a != null && a.id != 900).Select(a => a.id));
 		}
 	}
 }

@@ -58,14 +58,145 @@ namespace Academy.Tests {
 				ProphecyScene.Set(c, "prophecy_manager_object_", manager);
 				foreach (string material in new[] { "material_prophecy_list", "material_prophecy", "material_arcana_book", "material_myroom" })
 					ProphecyScene.Set(c, material, new Material((Shader)null));
-				// The answer effects come from asset bundles (art): blank prefabs, already loaded.
 				var effects = ProphecyScene.Blank("effect_manager", go.transform, typeof(Academy.Prophecy.ProphecyEffectManager)).GetComponent<Academy.Prophecy.ProphecyEffectManager>();
-				var table = (System.Collections.Hashtable)typeof(Academy.Prophecy.ProphecyEffectManager).GetField("effect_table", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(effects);
-				foreach (string effect in new[] { "ef_answer_flameflash", "ef_answer_flash", "ef_answer_prophecy_00", "ef_answer_prophecy_01" })
-					table[effect] = ProphecyScene.Prefab(effect).transform;
+				ProphecyScene.Effects(effects, "ef_answer_flameflash", "ef_answer_flash", "ef_answer_prophecy_00", "ef_answer_prophecy_01");
 				ProphecyScene.Set(c, "effect_manager_", effects);
 			});
 		}
+
+		/// <summary>The MyRecord scene: controller and state machine, the record manager (paging, rank, chart, sheet,
+		/// ranking list) and the page counter and ranking row prefabs.</summary>
+		static void RegisterMyRecord() {
+			ProphecyScene.Register(SceneName.MyRecord, typeof(Academy.MyRecord.MyRecordController), typeof(Academy.MyRecord.MyRecordState), go => {
+				GameObject manager = ProphecyScene.Blank("MyRecordManager", go.transform, typeof(UIScrollView), typeof(UICenterOnChild), typeof(Academy.MyRecord.MyRecordManager));
+				var m = manager.GetComponent<Academy.MyRecord.MyRecordManager>();
+				ProphecyScene.Set(m, "scroll_count_obj_", ProphecyScene.PageNumList(null).transform);
+				ProphecyScene.Set(m, "page_count_", 3);
+				GameObject ranking = ProphecyScene.Blank("ranking", manager.transform, typeof(Academy.MyRecord.RecodeRanking));
+				ProphecyScene.Set(ranking.GetComponent<Academy.MyRecord.RecodeRanking>(), "ranking_item_prefab_",
+					ProphecyScene.Prefab("RecodeRankingItem", typeof(Academy.MyRecord.RecodeRankingItem)).GetComponent<Academy.MyRecord.RecodeRankingItem>());
+				ProphecyScene.Set(ranking.GetComponent<Academy.MyRecord.RecodeRanking>(), "recode_manager_", m);
+				ProphecyScene.Fill(ranking.GetComponent<Academy.MyRecord.RecodeRanking>(), ranking.transform);
+				ProphecyScene.Set(m, "ranking_obj_", ranking.GetComponent<Academy.MyRecord.RecodeRanking>());
+				ProphecyScene.Set(m, "ranking_object_", ranking);
+				ProphecyScene.Fill(m, manager.transform);
+				// The chart draws a mesh, and its vertex light with its atlas's material.
+				foreach (var chart in manager.GetComponentsInChildren<Academy.MyRecord.MyRecordChart>(true)) {
+					chart.gameObject.AddComponent<MeshFilter>();
+					chart.gameObject.AddComponent<MeshRenderer>();
+					((UISprite)typeof(Academy.MyRecord.MyRecordChart).GetField("vertex_light_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(chart)).material = new Material((Shader)null);
+				}
+				ProphecyScene.Set(go.GetComponent<Academy.MyRecord.MyRecordController>(), "manager_", m);
+				ProphecyScene.Set(go.GetComponent<Academy.MyRecord.MyRecordController>(), "state_", go.GetComponent<Academy.MyRecord.MyRecordState>());
+				ProphecyScene.Set(go.GetComponent<Academy.MyRecord.MyRecordController>(), "character_detail_controller_prefab_", CharacterDetailPrefab());
+				manager.SetActive(false);
+			});
+		}
+
+		/// <summary>The profile window prefab a record row opens: its sex-and-birthday part holds three labels and
+		/// its pull-downs their panels.</summary>
+		static Academy.CharacterDetail.CharacterDetailController CharacterDetailPrefab() {
+			GameObject go = ProphecyScene.Blank("CharacterDetail", null, typeof(Academy.CharacterDetail.CharacterDetailController));
+			ProphecyScene.Fill(go.GetComponent<Academy.CharacterDetail.CharacterDetailController>(), go.transform);
+			foreach (var part in go.GetComponentsInChildren<Academy.CharacterMakeing.UserSexAndBirthday>(true))
+				ProphecyScene.Set(part, "birthday_text_list_", Enumerable.Range(0, 3).Select(i => ProphecyScene.Blank("birthday_text" + i, part.transform, typeof(UILabel)).GetComponent<UILabel>()).ToList());
+			foreach (var pull_down in go.GetComponentsInChildren<Academy.Birthday.PullDownController>(true)) ProphecyScene.Fill(pull_down, pull_down.transform);
+			ProphecyScene.Ready(go);
+			Engine.Prefab(go);
+			return go.GetComponent<Academy.CharacterDetail.CharacterDetailController>();
+		}
+
+		/// <summary>Records: the player's rank comes first, the ranking list is asked from two places above it, and
+		/// its rows show the server's ranking.</summary>
+		[Fact]
+		public void RecordsShowTheRanking() {
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
+				RegisterMyRecord();
+				GameSystem.scene_manager.NextScene((int)SceneName.MyRecord);
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.MyRecord.MyRecordState>()?.mainState is Academy.MyRecord.MyRecordState.IdleState, 600));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>The Answer scene: controller and state machine, the answer manager prefab with the parts it pools
+		/// (production, question panel, answer rows, odds result, player result, group change), and the effects.</summary>
+		static void RegisterAnswer() {
+			ProphecyScene.Register(SceneName.Answer, typeof(Academy.Answer.AnswerController), typeof(Academy.Answer.AnswerState), go => {
+				GameObject manager = ProphecyScene.Blank("AnswerManager", null, typeof(Academy.Answer.AnswerManager));
+				var m = manager.GetComponent<Academy.Answer.AnswerManager>();
+				ProphecyScene.Set(m, "answer_production_trans_", ProphecyScene.Prefab("AnswerProduction", typeof(Academy.Answer.AnswerProduction)).transform);
+				GameObject panel = ProphecyScene.Prefab("AnswerPanel", typeof(Academy.Answer.AnswerPanel));
+				ProphecyScene.Binder(panel.GetComponent<Academy.Answer.AnswerPanel>(), "binders_", "ANSWER_ON");
+				ProphecyScene.Set(m, "question_panel_trans_", panel.transform);
+				ProphecyScene.Set(m, "answer_list_trans_", ProphecyScene.Prefab("AnswerList", typeof(Academy.Answer.AnswerList)).transform);
+				ProphecyScene.Set(m, "odds_result_trans_", ProphecyScene.Prefab("AnswerOddsResult", typeof(Academy.Answer.AnswerOddsResult)).transform);
+				ProphecyScene.Set(m, "player_result_trans_", ProphecyScene.Prefab("AnswerPlayerResult", typeof(Academy.Answer.AnswerPlayerResult)).transform);
+				GameObject trans = ProphecyScene.Prefab("AnswerTransProduction", typeof(Academy.Answer.AnswerTransProduction));
+				// The group-change show stays hidden until it starts.
+				foreach (string hidden in new[] { "trans_effect_obj", "base_object" }) trans.transform.Find(hidden).gameObject.SetActive(false);
+				ProphecyScene.Set(m, "trans_clan_trans_", trans.transform);
+				ProphecyScene.Set(m, "web_view_point_", new System.Collections.Generic.List<Transform> { ProphecyScene.Blank("web_view_top", manager.transform).transform, ProphecyScene.Blank("web_view_bottom", manager.transform).transform });
+				ProphecyScene.Fill(m, manager.transform);
+				ProphecyScene.Ready(manager);
+				Engine.Prefab(manager);
+				var c = go.GetComponent<Academy.Answer.AnswerController>();
+				ProphecyScene.Set(c, "main_camera_", ProphecyScene.Blank("main_camera", go.transform, typeof(Camera)));
+				ProphecyScene.Set(c, "answer_manager_trans_", manager.transform);
+				foreach (string material in new[] { "material_answeron", "material_prophecy_list", "material_prophecy" })
+					ProphecyScene.Set(c, material, new Material((Shader)null));
+				var effects = ProphecyScene.Blank("effect_manager", go.transform, typeof(Academy.Answer.AnswerEffectManager)).GetComponent<Academy.Answer.AnswerEffectManager>();
+				var art = ProphecyScene.Effects(effects, "ef_answer_brackout", "ef_answer_confetti", "ef_answer_confidence", "ef_answer_congratulation", "ef_answer_failure",
+					"ef_answer_flameflash_00", "ef_answer_flameflash_correct_00", "ef_answer_gold_get", "ef_answer_just_01", "ef_answer_levelup",
+					"ef_answer_levelup_flash", "ef_answer_miss", "ef_answer_start", "ef_answer_whiteout", "ef_battle_trance_discovery_00");
+				art["ef_answer_levelup_flash"].AddComponent<Academy.Common.EffectDepthSet>();
+				ProphecyScene.Set(c, "effect_manager_", effects);
+			});
+		}
+
+		/// <summary>Taps the answer scene's next, skip and comment buttons as they show, until done.</summary>
+		static bool TapThroughAnswer(Func<bool> done) {
+			int frame = 0;
+			return Engine.RunUntil(() => {
+				var m = (GameSystem.scene_controller as Academy.Answer.AnswerController)?.answer_manager;
+				if (m != null && ++frame % 10 == 0)
+					foreach (string b in new[] { "all_next_button_", "all_skip_buttin_", "jyan_pop_button_" }) {
+						var button = (Component)typeof(Academy.Answer.AnswerManager).GetField(b, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(m);
+						if (button != null && button.gameObject.activeInHierarchy) button.SendMessage("OnClick");
+					}
+				return done();
+			}, 3000);
+		}
+
+		/// <summary>A settled prophecy the player bet on (nothing, on a wrong answer): the list offers its result, yes
+		/// asks the server for it, the Answer scene marks the bet and the correct answer and reads the editor's
+		/// comment; through the show to its end the result is reported seen, and the server counts it.</summary>
+		[Fact]
+		public void AnswerResultsShowTheBetAndReportItSeen() {
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
+				GameServer.Server.ProphecyUser user = server.ProphecyUserOf(GameConfig.SessionID);
+				user.bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 1, answer_id = 1, amount = 0, ods = 3.3 });
+				server.Settle(1, 2);
+				GameSystem.user.user_info.answerWaitBadge = server.AnswerWaitCount(GameConfig.SessionID);
+				RegisterProphecyList();
+				RegisterAnswer();
+				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
+				Assert.True(ProphecyScene.TapPopup(true));
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is Academy.Answer.AnswerState.ProductionState, 600));
+				var answer = (Academy.Answer.AnswerController)GameSystem.scene_controller;
+				Assert.Equal(new[] { 0, -1, -1 }, answer.GetAnswerData().Select(a => a.bet_price));
+				Assert.Equal(new[] { false, true, false }, answer.GetAnswerData().Select(a => a.answer_correct));
+				Assert.False(answer.AnswerHitCheck());
+				Assert.False(answer.TransClanCheck());
+				Assert.Equal("It rained.", answer.jan_text_data.janAnswer);
+
+				Assert.True(TapThroughAnswer(() => server.requests.Contains("prediction/answerDone")));
+				Assert.Equal(new[] { 1 }, user.seen);
+				Assert.Equal((1, 0), (user.answer_count, user.hit_count));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		static bool Dump() { System.IO.File.WriteAllLines("/tmp/prophecy.log", Engine.Log); return false; }
 
 		static T[] Rows<T>() where T : Component { return UnityEngine.Object.FindObjectsOfType<T>(); }
 
@@ -110,11 +241,8 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ProphecyListState>()?.mainState is ProphecyListState.ProphecyListDailyPrintState, 600));
 				ProphecyListButton row = Rows<ProphecyListButton>().First(r => RowData(r).index == 1);
 				row.SendMessage("OnClick");
-				bool ok = Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyState>()?.mainState is Academy.Prophecy.ProphecyState.ListView
-					&& Rows<Academy.Prophecy.AnswerButton>().Length == 3, 600);
-				foreach (var st in UnityEngine.Object.FindObjectsOfType<Academy.CsLog.CsLogState>()) { string path = st.name; for (Transform t = st.transform.parent; t != null; t = t.parent) path = t.name + "/" + path; Engine.Log.Add("CSLOG " + path + " " + (st.GetComponent<Academy.CsLog.CsLogController>() != null)); }
-				System.IO.File.WriteAllLines("/tmp/prophecy.log", Engine.Log);
-				Assert.True(ok);
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyState>()?.mainState is Academy.Prophecy.ProphecyState.ListView
+					&& Rows<Academy.Prophecy.AnswerButton>().Length == 3, 600) || Dump());
 				Assert.Equal(new[] { 3.3, 1.6, 10.0 }, AppGameData.temporary.select_prophecy_data.detail_data.prophecy_answer_data_list.Select(a => a.odds_rate));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}

@@ -13,8 +13,11 @@ namespace Academy.Tests {
 
 		public void Dispose() {
 			Engine.Reset();
-			// The addresses login/getUrl gave point at this test's server: back to those the code starts with.
+			// The addresses login/getUrl gave and the sessions the sign-in gave belong to this test's server: back to
+			// what the code starts with.
 			GameConfig.SetConnectServer(string.Empty, string.Empty, 1);
+			GameConfig.SessionID = null;
+			GameConfig.NativeSessionId = null;
 			folder_.Dispose();
 		}
 
@@ -37,26 +40,47 @@ namespace Academy.Tests {
 			}
 		}
 	
-		[Fact]
-		public void LoadingReadsTheMasterDataLogsInAndGoesHome() {
+		/// <summary>Job 3: Loading reads the master data, logs in (login/user, options, finished tutorials, story
+		/// info) and goes home once the first tutorial story is read, else to that story.</summary>
+		[Theory]
+		[InlineData(true, "MyRoom")]
+		[InlineData(false, "Story")]
+		public void LoadingReadsTheMasterDataAndLogsIn(bool first_tutorial_read, string next_scene) {
 			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
 				GameServer.Server.Player player = server.CreatePlayer(GameConfig.UUID);
 				player.name = "Sara";
-				player.stories_read.Add((1, 1));
+				if (first_tutorial_read) player.stories_read.Add((1, 1));
 				GameConfig.SetUserID(player.user_id.ToString());
 				GameConfig.SaveGameData();
 
 				TitleScene.StartToLoading();
-				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", Host.WaitFrames));
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == next_scene, Host.WaitFrames));
 				Assert.True(GameSystem.instance.is_login);
 				Assert.Equal("Sara", GameSystem.user.parameter.user_name);
 				Assert.Equal(12, AppGameData.temporary.user_data_table[1].max_pp);
 				Assert.Equal(new[] { "login/user", "common/optionLoad", "tutorial/finished", "story/info" },
 					server.requests.FindAll(r => r is "login/user" or "common/optionLoad" or "tutorial/finished" or "story/info"));
+				if (!first_tutorial_read) Assert.True(Story.StoryManager.is_prologue);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
-	
+
+		/// <summary>Job 3: a user id the server does not know (login/user answers 20007) starts new-user creation:
+		/// the tutorial story, with no login.</summary>
+		[Fact]
+		public void LoginOfAnUnknownAccountStartsNewUserCreation() {
+			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
+				GameConfig.SetUserID("999");
+				GameConfig.SaveGameData();
+				TitleScene.StartToLoading();
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Story", Host.WaitFrames));
+				Assert.Contains("login/user", server.requests);
+				Assert.DoesNotContain("common/optionLoad", server.requests);
+				Assert.False(GameSystem.instance.is_login);
+				Assert.True(Story.StoryManager.is_prologue);
+			}
+		}
+
 		/// <summary>Job 4: a new device (no user id) goes from Loading to the tutorial story; the character-making
 		/// scene starts on the teacher's question and, once the made character is confirmed (its end popup enters
 		/// FadeOutState), signs in again and creates the account, loads the options, registers the push id and starts
@@ -84,6 +108,111 @@ namespace Academy.Tests {
 				Assert.Equal("push-1", player.ncmb_id);
 				Assert.Equal("Sara", GameSystem.user.parameter.user_name);
 				Assert.True(Story.StoryManager.is_prologue);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+	
+		/// <summary>Job 2, data clear: from the title's data menu, the repair deletes the downloaded resources and
+		/// their list, and the next start downloads them all again.</summary>
+		[Fact]
+		public void DataClearDeletesTheResourcesAndTheNextStartDownloadsThemAgain() {
+			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
+				TitleScene.StartToLoading();
+				GameSystem.scene_manager.NextScene((int)Common.SceneName.Title);
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Title" && Title()?.mainState is TitleState.MainState && !GameSystem.fade_controller.IsFade(), Host.WaitFrames));
+				Assert.True(Host.Tap("inheriting_button"));
+				Assert.IsType<TitleState.DataState>(Title().mainState);
+				Assert.True(Host.Tap("gamedata_clear_button"));
+				TitleScene.Click(UnityEngine.Object.FindObjectOfType<Popup.Popup>(), "ok_button_");
+				Assert.IsType<TitleState.MainState>(Title().mainState);
+				Assert.False(File.Exists(Path.Combine(folder_.path, "ArcanaData")));
+				Assert.False(File.Exists(Path.Combine(folder_.path, "resource_list")));
+				Assert.Equal(0, GameConfig.game_config_data.resVer);
+
+				int downloads = server.requests.FindAll(r => r == "cdn/ArcanaData").Count;
+				TitleScene.StartToLoading();
+				Assert.Equal(downloads + 1, server.requests.FindAll(r => r == "cdn/ArcanaData").Count);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>Job 2, data transfer: after two confirmations the game data is made anew, the restore page opens
+		/// and, once closed, /user/takeover gives the account the page linked; the next start logs into it.</summary>
+		[Fact]
+		public void DataTransferTakesOverTheLinkedAccount() {
+			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
+				GameServer.Server.Player player = server.CreatePlayer("another-device");
+				player.name = "Sara";
+				player.stories_read.Add((1, 1));
+				server.takeover_user_id = player.user_id;
+				string uuid = GameConfig.UUID;
+
+				Assert.True(Host.Tap("inheriting_button"));
+				Assert.True(Host.Tap("backup_data_load_button"));
+				TitleScene.Click(UnityEngine.Object.FindObjectOfType<Popup.Popup>(), "ok_button_");
+				TitlePopUp warning = null;
+				Assert.True(Engine.RunUntil(() => (warning = UnityEngine.Object.FindObjectOfType<TitlePopUp>()) != null, Host.WaitFrames));
+				TitleScene.Click(warning, "ok_button_");
+				WebViewController web = null;
+				Assert.True(Engine.RunUntil(() => (web = UnityEngine.Object.FindObjectOfType<WebViewController>()) != null, Host.WaitFrames));
+				Assert.IsType<TitleState.InheritingState>(Title().mainState);
+				TitleScene.Click(web, "close");
+				Assert.True(Engine.RunUntil(() => Title().mainState is TitleState.MainState, Host.WaitFrames));
+				Assert.NotEqual(uuid, GameConfig.UUID);
+				Assert.Equal(player.user_id.ToString(), GameConfig.UserID);
+
+				TitleScene.StartToLoading();
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", Host.WaitFrames));
+				Assert.Equal("Sara", GameSystem.user.parameter.user_name);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>Boots, logs in a player who has read the first tutorial, and waits at home with the launcher's
+		/// buttons taking taps (as the home scene lets them once it is ready).</summary>
+		static GameServer.Server.Player Home(GameServer.Server server) {
+			GameServer.Server.Player player = server.CreatePlayer(GameConfig.UUID);
+			player.stories_read.Add((1, 1));
+			GameConfig.SetUserID(player.user_id.ToString());
+			GameConfig.SaveGameData();
+			TitleScene.StartToLoading();
+			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom" && GameSystem.launcher.isActiveAndEnabled && !GameSystem.fade_controller.IsFade(), Host.WaitFrames));
+			TitleScene.LauncherButtons();
+			GameSystem.launcher.ActiveButton();
+			return player;
+		}
+
+		/// <summary>Job 5: accepting a launcher's tutorial plays its tutorial story, which returns to the scene
+		/// asked for.</summary>
+		[Fact]
+		public void AcceptingALaunchersTutorialPlaysItsStory() {
+			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
+				GameServer.Server.Player player = Home(server);
+				Assert.True(Host.Tap("launcher_shop"));
+				TitleScene.Click(UnityEngine.Object.FindObjectOfType<Popup.Popup>(), "ok_button_");
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Story", Host.WaitFrames));
+				Assert.Equal((0, (int)Tutorial.TutorialContrller.TutorialSequence.kShop), (Story.StoryManager.chapter_number, Story.StoryManager.part_number));
+				Assert.True(Story.StoryManager.is_tutorial_book);
+				Assert.Equal((int)Common.SceneName.Shop, Story.StoryManager.return_complete);
+				Assert.Equal(Tutorial.TutorialContrller.TutorialSequence.kShop, GameSystem.tutorial_contrller.previous_sequence);
+				Assert.Empty(player.tutorials);
+				// The story scene's end (not built here) would set the return scenes back to none.
+				Story.StoryManager.SetReturnScene((Common.SceneName)(-1), (Common.SceneName)(-1));
+			}
+		}
+
+		/// <summary>Job 5: the launcher's summon button offers its tutorial once; declining records it as finished and
+		/// goes to the summon scene, and the next tap goes straight there.</summary>
+		[Fact]
+		public void DecliningALaunchersTutorialFinishesItAndOpensTheScene() {
+			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
+				GameServer.Server.Player player = Home(server);
+				Assert.True(GameSystem.tutorial_contrller.IsTutorial(Tutorial.TutorialContrller.TutorialSequence.kSummon));
+				Assert.True(Host.Tap("launcher_gacha"));
+				TitleScene.Click(UnityEngine.Object.FindObjectOfType<Popup.Popup>(), "cancel_button_");
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Gacha", Host.WaitFrames));
+				Assert.Equal(new[] { (int)Tutorial.TutorialContrller.TutorialSequence.kSummon }, player.tutorials);
+				Assert.False(GameSystem.tutorial_contrller.IsTutorial(Tutorial.TutorialContrller.TutorialSequence.kSummon));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
