@@ -113,15 +113,20 @@ namespace GameServer
 			};
 		}
 
+		/// <summary>The vote-total rewards the player has reached and not yet received, each with its arcana to
+		/// choose from (the entry's id is the reward id vote/getReward takes).</summary>
 		JsonArray VoteRewards()
 		{
 			var list = new JsonArray();
 			for (int i = 0; i < vote_reward_steps_.Length; i++)
+			{
+				if (self_votes_ < vote_reward_steps_[i] || vote_rewards_got_.Contains(i + 1)) continue;
 				list.Add(new JsonObject
 				{
 					["achievedVoteNumber"] = vote_reward_steps_[i],
 					["arcanaList"] = new JsonArray(new JsonObject { ["id"] = i + 1, ["arcanaId"] = i + 1, ["number"] = 1 }),
 				});
+			}
 			return list;
 		}
 

@@ -19,6 +19,8 @@ namespace Academy.Tests {
 			GameConfig.SetSharedSecurityKey(null);
 			Environment.SetEnvironmentVariable("UNITY_WWW_HOSTS", null);
 			AppGameData.temporary.story_chapter_info_list_.Clear();
+			AppGameData.temporary.open_character_introduce_temp_list_.Clear();
+			AppGameData.temporary.story_chapter_reward_temp_list_.Clear();
 			folder_.Dispose();
 		}
 
