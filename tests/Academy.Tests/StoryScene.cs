@@ -107,6 +107,7 @@ namespace Academy.Tests {
 			[typeof(UIScrollView)] = typeof(UIPanel),
 			[typeof(Academy.CustomShader.MonoToneEffect)] = typeof(Camera),
 			[typeof(Academy.Story.StoryButtonTemplate)] = typeof(StoryObjectBase),
+			[typeof(Academy.Common.SetBinderTexture)] = typeof(UITexture),
 		};
 
 		static bool Sharable(Type t) {
@@ -120,6 +121,15 @@ namespace Academy.Tests {
 			foreach (Component c in scene.GetComponentsInChildren<Component>(true))
 				if (t.IsInstanceOfType(c)) return c;
 			return null;
+		}
+
+		/// <summary>A private field's value (what the scene's objects keep to themselves).</summary>
+		public static object Get(object target, string field) {
+			for (Type t = target.GetType(); t != null; t = t.BaseType) {
+				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+				if (f != null) return f.GetValue(target);
+			}
+			throw new MissingFieldException(target.GetType().Name, field);
 		}
 
 		static object Call(string name, params object[] args) {

@@ -21,6 +21,7 @@ namespace Academy.Tests {
 			AppGameData.temporary.story_chapter_info_list_.Clear();
 			AppGameData.temporary.open_character_introduce_temp_list_.Clear();
 			AppGameData.temporary.story_chapter_reward_temp_list_.Clear();
+			StoryExternalData.Instance.ClearData();
 			folder_.Dispose();
 		}
 
@@ -136,6 +137,33 @@ namespace Academy.Tests {
 				Assert.Contains((1, 1), server.guest.stories_read);
 				StoryExternalData.Instance.Load(true);
 				Assert.Equal(-1, StoryExternalData.Instance.data.chapter);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>A written answer: the script opens the input, what the player types is sent with the question
+		/// (story/answer), the server's verdict comes back to the script and is kept with the story's save data.</summary>
+		[Fact]
+		public void WrittenAnswerIsSentAndItsVerdictReachesTheScript() {
+			using (GameServer.Server server = Start()) {
+				server.guest.stories_read.Add((1, 1));
+				StoryManager.SetStoryNumber(1, 2);
+				GameSystem.scene_manager.NextScene((int)SceneName.Story);
+				StoryTextInput input = null;
+				Assert.True(Engine.RunUntil(() => AdvLuaController.GetInstance()?.is_playing == true
+					&& (input = UnityEngine.Object.FindObjectOfType<StoryTextInput>()).is_busy, 3000));
+				var keyboard = (TouchScreenKeyboard)StoryScene.Get(StoryScene.Get(input, "keyboard_"), "keyboard_");
+				keyboard.text = "The Fool";
+				keyboard.active = false;
+				var decide = (Academy.UI.DecisionButton)StoryScene.Get(input, "decision_button_");
+				Assert.True(Engine.RunUntil(() => decide.gameObject.activeInHierarchy, Host.WaitFrames));
+				decide.SendMessage("OnClick");
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString(), 3000));
+
+				Assert.Contains("story/answer", server.requests);
+				Assert.Contains((1, 2), server.guest.stories_read);
+				InputText kept = Assert.Single(StoryExternalData.Instance.data.inputList);
+				Assert.Equal((true, "The Fool"), (kept.sucsess, kept.text));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
