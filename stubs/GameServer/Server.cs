@@ -90,7 +90,13 @@ namespace GameServer
 				try { ctx = listener_.GetContext(); }
 				catch (Exception) { return; }
 				try { Answer(ctx); }
-				catch (Exception e) { Console.Error.WriteLine("GameServer: " + e); ctx.Response.StatusCode = 500; ctx.Response.Close(); }
+				catch (Exception) when (!listener_.IsListening) { return; }	// stopped under a request: no one waits for it
+				catch (Exception e)
+				{
+					Console.Error.WriteLine("GameServer: " + e);
+					// The client may have gone, and the response with it.
+					try { ctx.Response.StatusCode = 500; ctx.Response.Close(); } catch (Exception) { }
+				}
 			}
 		}
 

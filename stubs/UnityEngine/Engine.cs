@@ -20,6 +20,7 @@ namespace UnityEngine
 		internal static readonly List<AsyncOperation> scene_loads_ = new List<AsyncOperation>();
 		internal static readonly List<WWW> requests_ = new List<WWW>();
 		static readonly Dictionary<(Type, string), MethodInfo> messages_ = new Dictionary<(Type, string), MethodInfo>();
+		static readonly List<Action> resets_ = new List<Action>();
 
 		///<summary>Every Debug line (also printed to the console).</summary>
 		public static List<string> Log { get; } = new List<string>();
@@ -80,7 +81,12 @@ namespace UnityEngine
 			RunSceneLoads();
 		}
 
-		///<summary>Destroys every object and clears scenes, resources, log and time.</summary>
+		///<summary>What another stand-in (the plugins' libraries) clears of its own statics on Reset: the scripts around
+		/// the engine start anew with it, as in a new process.</summary>
+		public static void OnReset(Action reset) { lock (resets_) resets_.Add(reset); }
+
+		///<summary>Leaves the engine as a new process has it: destroys every object and clears scenes, resources, log,
+		/// time, input, the player settings the scripts set, and what the other stand-ins registered with OnReset.</summary>
 		public static void Reset()
 		{
 			foreach (GameObject go in AllObjects())
@@ -100,6 +106,12 @@ namespace UnityEngine
 			Time.ResetTime();
 			Input.Reset();
 			PlayerPrefs.Unload();
+			Application.targetFrameRate = -1;
+			Application.runInBackground = false;
+			Screen.orientation = ScreenOrientation.Portrait;
+			Screen.sleepTimeout = SleepTimeout.SystemSetting;
+			Random.seed = Environment.TickCount;
+			lock (resets_) foreach (Action reset in resets_) reset();
 		}
 
 		// --- objects ---

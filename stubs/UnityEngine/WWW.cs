@@ -16,6 +16,7 @@ namespace UnityEngine
 
 		string url_;
 		volatile bool done_;
+		int start_frame_;
 		string error_;
 		byte[] bytes_;
 		Task task_;
@@ -36,10 +37,12 @@ namespace UnityEngine
 		}
 
 		public string url { get { return url_; } }
-		public bool isDone { get { return done_; } }
-		public float progress { get { return done_ ? 1f : 0f; } }
-		public string error { get { return done_ ? error_ : null; } }
-		public byte[] bytes { get { return done_ ? bytes_ ?? new byte[0] : new byte[0]; } }
+		///<summary>As in Unity, a request is done at the earliest in the frame after the one it started in, however
+		/// fast the loopback answers.</summary>
+		public bool isDone { get { return done_ && Time.frameCount > start_frame_; } }
+		public float progress { get { return isDone ? 1f : 0f; } }
+		public string error { get { return isDone ? error_ : null; } }
+		public byte[] bytes { get { return isDone ? bytes_ ?? new byte[0] : new byte[0]; } }
 		public string text
 		{
 			get
@@ -72,6 +75,7 @@ namespace UnityEngine
 		void Start(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			url_ = url;
+			start_frame_ = Time.frameCount;
 			done_ = false;
 			error_ = null;
 			bytes_ = null;

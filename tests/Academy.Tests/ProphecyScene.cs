@@ -23,16 +23,10 @@ namespace Academy.Tests {
 			GameConfig.SessionID = "prophecy-test";
 			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);
 			GameSystem.user.user_info = new UserParameter.UserInfoData();
-			// The launcher prefab's six scene buttons, each with its badge.
-			for (int i = 0; i < (int)Academy.Launcher.Launcher.LauncherScene.MaxSize; i++) {
-				GameObject button = Blank("launcher_button" + i, GameSystem.launcher.transform, typeof(BoxCollider), typeof(Academy.Launcher.LauncherButton));
-				Fill(button.GetComponent<Academy.Launcher.LauncherButton>(), button.transform);
-				GameObject badge = Blank("badge", button.transform, typeof(Academy.Common.BadgeNum));
-				Fill(badge.GetComponent<Academy.Common.BadgeNum>(), badge.transform);
-				// What the button's Start finds (the launcher stays hidden here).
-				Set(button.GetComponent<Academy.Launcher.LauncherButton>(), "badg_", badge.GetComponent<Academy.Common.BadgeNum>());
-				GameSystem.launcher.button_list.Add(button.GetComponent<Academy.Launcher.LauncherButton>());
-			}
+			// The launcher prefab's scene buttons (host/Host.cs) never start here, as the launcher stays hidden: each
+			// gets the badge its Start finds.
+			foreach (Academy.Launcher.LauncherButton button in GameSystem.launcher.button_list)
+				Set(button, "badg_", button.GetComponentsInChildren<Academy.Common.BadgeNum>(true)[0]);
 			// Master data: suit 1 numbers 1 to 3 (the enemies the server's prophecies name), one rank-1 arcana each.
 			AppGameData.temporary.arcana_suit_data = new System.Collections.Generic.List<Academy.GameData.SuitData>();
 			AppGameData.temporary.arcana_data = new System.Collections.Generic.List<Academy.Arcana.BattleArcanaData>();

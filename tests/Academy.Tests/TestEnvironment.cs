@@ -7,17 +7,22 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Academy.Tests {
-	/// <summary>A fresh persistentDataPath for one test, set through the engine stand-in's setting.</summary>
+	/// <summary>A fresh persistentDataPath for one test, set through the engine stand-in's setting; the other
+	/// settings start unset (a test before may have set them).</summary>
 	public sealed class PersistentFolder : IDisposable {
 		public readonly string path = Path.Combine(Path.GetTempPath(), "academy-test-" + Guid.NewGuid().ToString("N"));
 
 		public PersistentFolder() {
 			Directory.CreateDirectory(path);
 			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", path);
+			Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", null);
+			Environment.SetEnvironmentVariable("UNITY_WWW_HOSTS", null);
 		}
 
 		public void Dispose() {
 			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
+			Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", null);
+			Environment.SetEnvironmentVariable("UNITY_WWW_HOSTS", null);
 			try { Directory.Delete(path, true); } catch (IOException) { }
 		}
 	}

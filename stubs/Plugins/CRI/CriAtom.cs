@@ -61,6 +61,8 @@ public class CriAtom : MonoBehaviour
 	static Dictionary<string, CriAtomCueSheet> cue_sheets_ = new Dictionary<string, CriAtomCueSheet>();
 	static Dictionary<string, float> category_volumes_ = new Dictionary<string, float>();
 
+	static CriAtom() { Engine.OnReset(() => { cue_sheets_.Clear(); category_volumes_.Clear(); }); }
+
 	public static CriAtomCueSheet AddCueSheet(string name, string acbFile, string awbFile, CriFsBinder binder = null)
 	{
 		var sheet = new CriAtomCueSheet { name = name, acbFile = acbFile, awbFile = awbFile };
@@ -127,6 +129,8 @@ public static class CriAtomEx
 	}
 
 	static byte[] acf_;
+
+	static CriAtomEx() { Engine.OnReset(() => acf_ = null); }
 
 	public static void RegisterAcf(CriFsBinder binder, string acfPath)
 	{

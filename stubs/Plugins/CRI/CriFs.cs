@@ -28,6 +28,8 @@ public class CriFsBinder : IDisposable
 	static uint next_id_ = 1;
 	static Dictionary<uint, Binding> bindings_ = new Dictionary<uint, Binding>();
 
+	static CriFsBinder() { Engine.OnReset(() => { next_id_ = 1; bindings_.Clear(); }); }
+
 	internal static uint Add(CriFsBinder owner, string path, bool is_directory, HashSet<string> cpk_entries)
 	{
 		var binding = new Binding { id = next_id_++, owner = owner, path = path, is_directory = is_directory, cpk_entries = cpk_entries };

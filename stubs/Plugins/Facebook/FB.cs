@@ -50,6 +50,8 @@ namespace Facebook.Unity
 
 		public static bool IsLoggedIn { get { return false; } }
 
+		static FB() { UnityEngine.Engine.OnReset(() => { IsInitialized = false; Mobile.ShareDialogMode = default(ShareDialogMode); }); }
+
 		public static void Init(InitDelegate onInitComplete)
 		{
 			IsInitialized = true;

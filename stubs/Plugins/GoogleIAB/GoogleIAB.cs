@@ -61,6 +61,18 @@ public class GoogleIABManager : MonoBehaviour
 	static GoogleIABManager instance_;
 	static List<Action> replies_ = new List<Action>();
 
+	static GoogleIABManager()
+	{
+		Engine.OnReset(() =>
+		{
+			billingSupportedEvent = null; billingNotSupportedEvent = null; queryInventorySucceededEvent = null; queryInventoryFailedEvent = null;
+			purchaseCompleteAwaitingVerificationEvent = null; purchaseSucceededEvent = null; purchaseFailedEvent = null;
+			consumePurchaseSucceededEvent = null; consumePurchaseFailedEvent = null;
+			instance_ = null;
+			replies_.Clear();
+		});
+	}
+
 	/// <summary>返事を積む（受け手のオブジェクトが無ければ作り、前のオブジェクト宛ての返事は捨てる）</summary>
 	static void Reply(Action reply)
 	{
@@ -130,6 +142,9 @@ public static class GoogleIAB
 	static GoogleSkuInfo paid_sku_;
 	static List<GooglePurchase> owned_ = new List<GooglePurchase>();
 	static int order_count_;
+
+	/// <summary>A new process's store: nothing owned, no purchase made to complete.</summary>
+	static GoogleIAB() { Engine.OnReset(() => { paid_sku_ = null; owned_.Clear(); order_count_ = 0; }); }
 
 	/// <summary>
 	/// テスト専用：次にこの商品を買うと購入が完了する（src・ホストからは呼ばない）

@@ -62,6 +62,8 @@ namespace NLua
     {
         private static PathHook path_hook_ = null;
 
+        static LuaFile() { UnityEngine.Engine.OnReset(() => path_hook_ = null); }
+
         public static void SetPathHook(PathHook hook)
         {
             path_hook_ = hook;

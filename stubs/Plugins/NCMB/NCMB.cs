@@ -29,6 +29,8 @@ namespace NCMB
 		public delegate void OnNotificationReceivedDelegate(NCMBPushPayload payload);
 
 		public static OnNotificationReceivedDelegate onNotificationReceived;
+
+		static NCMBManager() { Engine.OnReset(() => onNotificationReceived = null); }
 	}
 
 	/// <summary>

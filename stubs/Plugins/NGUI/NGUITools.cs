@@ -86,6 +86,8 @@ public class UICamera : MonoBehaviour
 
 	/// <summary>World position of the last touch that hit something.</summary>
 	public static Vector3 lastWorldPosition = Vector3.zero;
+
+	static UICamera() { Engine.OnReset(() => { fallThrough = null; lastWorldPosition = Vector3.zero; }); }
 }
 
 public class UIAtlas : MonoBehaviour { }

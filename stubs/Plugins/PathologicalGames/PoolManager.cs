@@ -10,11 +10,13 @@ namespace PathologicalGames
 	{
 		/// <summary>Every live SpawnPool by name.</summary>
 		public static readonly SpawnPoolsDict Pools = new SpawnPoolsDict();
+
+		static PoolManager() { Engine.OnReset(() => Pools.pools.Clear()); }
 	}
 
 	public class SpawnPoolsDict
 	{
-		readonly Dictionary<string, SpawnPool> pools = new Dictionary<string, SpawnPool>();
+		internal readonly Dictionary<string, SpawnPool> pools = new Dictionary<string, SpawnPool>();
 
 		/// <summary>A new pool on a new object named poolName + "Pool".</summary>
 		public SpawnPool Create(string poolName)

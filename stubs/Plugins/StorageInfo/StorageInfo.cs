@@ -51,6 +51,8 @@ public class ClipBoard
 	/// <summary>最後にコピーした文字列</summary>
 	static string text_;
 
+	static ClipBoard() { Engine.OnReset(() => text_ = null); }
+
 	public void ExportString(string text)
 	{
 		text_ = text;

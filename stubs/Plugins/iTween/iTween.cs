@@ -21,6 +21,8 @@ public class iTween : MonoBehaviour
 	/// <summary>The arguments of every running tween, each with its "target", "type" and "method".</summary>
 	public static ArrayList tweens = new ArrayList();
 
+	static iTween() { Engine.OnReset(() => tweens.Clear()); }
+
 	Hashtable args;
 	string type;
 	string method;
