@@ -334,6 +334,20 @@ namespace Academy
 				}
 			}
 
+			/// <summary>キャラメイクへ遷移する（非ユーザーのプロローグの既読位置は StoryController.Final が保存し、キャラメイクの終わりにストーリーへ戻る）</summary>
+			public void CreateCharaMakeSystem()
+			{
+				is_chara_make_ = true;
+				GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.CharacterMakeing);
+			}
+
+			public void DeleteCharaMakeSystem() { is_chara_make_ = false; }
+
+			///<summary>キャラメイク中（シーンが切り替わるまで）</summary>
+			public bool IsBusyCharaMakeSystem() { return is_chara_make_; }
+
+			private bool is_chara_make_ = false;
+
 			public void OpenTodayPrint()
 			{
 				if (!this.manager_.is_continue_skipping)

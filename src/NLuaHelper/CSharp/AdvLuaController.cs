@@ -53,15 +53,11 @@ namespace NLuaHelper.CSharp
 
         public int GetSelectCharacterId() { return instance_.select_character_id; }
 
-        /// <summary>
-        /// The three chara-make functions do nothing, and IsBusyCharaMakeSystem always returns
-        /// false, so a script waiting on them continues at once.
-        /// </summary>
-        public void CreateCharaMakeSystem() { }
+        public void CreateCharaMakeSystem() { instance_.CreateCharaMakeSystem(); }
 
-        public void DeleteCharaMakeSystem() { }
+        public void DeleteCharaMakeSystem() { instance_.DeleteCharaMakeSystem(); }
 
-        public bool IsBusyCharaMakeSystem() { return false; }
+        public bool IsBusyCharaMakeSystem() { return instance_.IsBusyCharaMakeSystem(); }
 
         public void OpenTodayPrint() { instance_.OpenTodayPrint(); }
 
