@@ -46,12 +46,18 @@ namespace Academy.Tests {
 		const string Textures = "[{\"tag_name\":\"MYROOM\",\"file_name\":\"myroom.png\"},{\"tag_name\":\"ARCANA_BOOK\",\"file_name\":\"arcana_book.png\"}," +
 			"{\"tag_name\":\"ARCANA_LIST_NUMBER\",\"file_name\":\"arcana_list_number.png\"},{\"tag_name\":\"BATTLE_COMMON\",\"file_name\":\"battle_common.png\"}]";
 
+		/// <summary>The sound list and tags the loading scene sets: the room's music and sounds (cue and sheet, tag and cue).</summary>
+		const string Sounds = "[{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_myroom\"},{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_enemy\"}," +
+			"{\"sheet_name\":\"se_i_v1\",\"cue_name\":\"myroom_curtain\"},{\"sheet_name\":\"se_i_v1\",\"cue_name\":\"print_stamp\"}]";
+		const string SoundTags = "[{\"sheet_name\":\"BGM_MYROOM\",\"cue_name\":\"bgm_myroom\"},{\"sheet_name\":\"BGM_BATTLE_ENEMY_VIEW\",\"cue_name\":\"bgm_enemy\"}," +
+			"{\"sheet_name\":\"MYROOM_CURTAIN\",\"cue_name\":\"myroom_curtain\"},{\"sheet_name\":\"PRINT_STAMP\",\"cue_name\":\"print_stamp\"}]";
+
 		/// <summary>The user's master rows the loading scene sets (levels 0 and 1).</summary>
 		const string UserTable = "[{\"level\":0,\"total_exp\":0,\"exp\":0,\"max_pp\":12,\"max_mp\":3},{\"level\":1,\"total_exp\":0,\"exp\":100,\"max_pp\":12,\"max_mp\":3}]";
 
 		/// <summary>What the loading scene leaves for the room after login: the user's master rows and defaults, the
-		/// first-login flags, no term ranking result, today's fortune (and the downloaded tarot cards), the titles, a notice banner, the equipment cache, the sound tags, and the room atlases bound from a downloaded archive (blank
-		/// images).</summary>
+		/// first-login flags, no term ranking result, today's fortune (and the downloaded tarot cards), the titles, a notice
+		/// banner, the equipment cache, and the room atlases bound from a downloaded archive (blank images).</summary>
 		public static void Login(string folder) {
 			AppGameData.SetUserData(UserTable);
 			GameSystem.SetUserData();
@@ -72,8 +78,6 @@ namespace Academy.Tests {
 			slots[0] = GameSystem.user.parameter.main_degree = 1;
 			GameSystem.user.banner_info = new System.Collections.Generic.List<API.BannerInformationData> {
 				new API.BannerInformationData { big = "banner/notice.png", small = "banner/notice_s.png", summon = "banner/notice_g.png", url = "" } };
-			CRI.AtomAudioPlayer.SetSoundData("[{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_myroom\"},{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_enemy\"}]",
-				"[{\"sheet_name\":\"BGM_MYROOM\",\"cue_name\":\"bgm_myroom\"},{\"sheet_name\":\"BGM_BATTLE_ENEMY_VIEW\",\"cue_name\":\"bgm_enemy\"}]", "[ ]");
 			using (var cpk = new System.IO.Compression.ZipArchive(System.IO.File.Create(System.IO.Path.Combine(folder, "room.cpk")), System.IO.Compression.ZipArchiveMode.Create))
 				foreach (string file in new[] { "myroom.png", "arcana_book.png", "arcana_list_number.png", "battle_common.png" }) cpk.CreateEntry(file);
 			GameSystem.scene_controller.StartCoroutine(GameSystem.binder.BindCpk(GameSystem.scene_controller, CRI.BindModule.installTargetPath, "room.cpk"));
@@ -89,7 +93,8 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>Boots the start in folder and runs it until GameSystem has loaded its instance, then does what the
-		/// title and loading scenes leave behind for the room: the session key, the texts, the scene's pool; and gives the
+		/// title and loading scenes leave behind for the room: the session key, the texts, texture list and sound tags, the
+		/// scene's pool; and gives the
 		/// GameSystem prefab's header, fade, popup manager and daily print the prefab values they need.</summary>
 		public static GameServer.Server Boot(string folder) {
 			GameConfig.SetConnectServer("", "", 1);	// the addresses the code starts with, whatever ran before
@@ -99,6 +104,7 @@ namespace Academy.Tests {
 			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);
 			GameTextBank.GameTextList.Load(Texts);
 			TextureList.LoadTexList(Textures);
+			CRI.AtomAudioPlayer.SetSoundData(Sounds, SoundTags, "[ ]");
 			GameSystem.scene_controller.PoolCreate("Room", GameSystem.scene_controller.gameObject);
 			Wire(GameSystem.header);
 			// The fade prefab's black backdrop (BackType.kBlack is its index 0).
