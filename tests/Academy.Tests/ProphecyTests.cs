@@ -244,7 +244,9 @@ namespace Academy.Tests {
 				Assert.False(answer.TransClanCheck());
 				Assert.Equal("It rained.", answer.jan_text_data.janAnswer);
 
-				Assert.True(TapThroughAnswer(() => server.requests.Contains("prediction/answerDone")));
+				// Done once the server has answered the report (the scene has moved on from it).
+				Assert.True(TapThroughAnswer(() => server.requests.Contains("prediction/answerDone")
+					&& !(UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is Academy.Answer.AnswerState.AnswerDoneConnectionState)));
 				Assert.Equal(new[] { 1 }, user.seen);
 				Assert.Equal((1, 0), (user.answer_count, user.hit_count));
 				Assert.Equal(0, Engine.ExceptionCount);
