@@ -79,6 +79,9 @@ namespace GameServer
 		/// <summary>The number of results waiting for the user (the home badge).</summary>
 		public int AnswerWaitCount(string session_id) { return ProphecyUserOf(session_id).unseen.Count; }
 
+		/// <summary>The arcana a prophecy's hit brings to battle: suit 1, numbers 1 to 3 in turn, rank 1.</summary>
+		static JsonObject ProphecyEnemy(Prophecy p) { return new JsonObject { ["suit"] = 1, ["number"] = (p.id - 1) % 3 + 1, ["rank"] = 1 }; }
+
 		static long Unix(DateTime t) { return new DateTimeOffset(t).ToUnixTimeSeconds(); }
 
 		void RoutesProphecy()
@@ -90,6 +93,8 @@ namespace GameServer
 				answers = new[] { "Home", "Away" }, pool = new[] { 500, 500 }, release = now.AddHours(-1), deadline = now.AddDays(2) });
 			prophecies.Add(new Prophecy { id = 3, type = 9, head = "Special", detail = "Which card is drawn?", jan = "One of three.", jan_answer = "The Star.",
 				answers = new[] { "The Star", "The Moon", "The Sun" }, pool = new[] { 200, 200, 200 }, release = now.AddHours(-3), deadline = now.AddHours(12) });
+			prophecies.Add(new Prophecy { id = 4, type = 3, head = "Music", detail = "Which song tops the chart?", jan = "A close race.", jan_answer = "The ballad.",
+				answers = new[] { "The ballad", "The dance tune" }, pool = new[] { 400, 100 }, release = now.AddMinutes(-30), deadline = now.AddDays(3) });
 
 			Route("prediction/list", q =>
 			{
@@ -110,7 +115,7 @@ namespace GameServer
 						["time"] = (long)Math.Max(0, (p.deadline - DateTime.UtcNow).TotalSeconds), ["head"] = p.head, ["detail"] = p.detail, ["jan"] = p.jan,
 						["releaseDate"] = Unix(p.release), ["odsFixingTime"] = (long)Math.Max(0, (p.deadline - DateTime.UtcNow).TotalSeconds - 3600),
 						["onceAnswerFlag"] = p.type == 9 ? 1 : 0, ["answerlist"] = answers, ["friend"] = new JsonArray(),
-						["enemy"] = new JsonObject { ["suit"] = 1, ["number"] = p.id, ["rank"] = 1 }, ["predictionPossibleCnt"] = p.type == 9 ? 1 : 0,
+						["enemy"] = ProphecyEnemy(p), ["predictionPossibleCnt"] = p.type == 9 ? 1 : 0,
 						["tweetId"] = p.id.ToString() });
 				}
 				return new JsonObject { ["prediction"] = list };
@@ -179,7 +184,7 @@ namespace GameServer
 					}
 					list.Add(new JsonObject { ["id"] = p.id, ["type"] = p.type, ["head"] = p.head, ["detail"] = p.detail, ["jan"] = p.jan,
 						["releaseDate"] = Unix(p.release), ["endDate"] = p.deadline.ToString("yyyy/MM/dd HH:mm"), ["predictFlag"] = 1, ["arcanaId"] = 0,
-						["answerlist"] = answers, ["friend"] = new JsonArray(), ["enemy"] = new JsonObject { ["suit"] = 1, ["number"] = p.id, ["rank"] = 1 },
+						["answerlist"] = answers, ["friend"] = new JsonArray(), ["enemy"] = ProphecyEnemy(p),
 						["predictionPossibleCnt"] = p.type == 9 ? 1 : 0 });
 				}
 				return new JsonObject { ["prediction"] = list };

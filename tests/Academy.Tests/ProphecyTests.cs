@@ -253,6 +253,23 @@ namespace Academy.Tests {
 			}
 		}
 
+		/// <summary>Whether a prophecy still takes a prediction, and whether the one-left alarm shows: by the allowed
+		/// count (from the data, else one for a special prophecy, else one per answer), the bets made (0 gold counts)
+		/// and the once-only flag.</summary>
+		[Theory]
+		[InlineData(1, 0, 0, new[] { -1, -1, -1 }, true, false)]
+		[InlineData(1, 2, 0, new[] { 5, -1, -1 }, true, true)]
+		[InlineData(1, 2, 0, new[] { 5, 0, -1 }, false, false)]
+		[InlineData(1, 0, 1, new[] { 0, -1, -1 }, false, false)]
+		[InlineData(9, 0, 0, new[] { -1, -1, -1 }, true, false)]
+		[InlineData(9, 0, 0, new[] { -1, 10, -1 }, false, false)]
+		public void PredictionChoicesFollowTheAllowedCount(int category, int possible, int once, int[] bets, bool has_choices, bool alarm) {
+			var data = new GameData.ProphecyData { category = category, prediction_possible_cnt = possible, onceAnswerFlag = once,
+				detail_data = new GameData.ProphecyDetailData { prophecy_answer_data_list = bets.Select(b => new GameData.ProphecyAnswerData { bet_price = b }).ToList() } };
+			Assert.Equal(has_choices, Academy.Prophecy.ProphecyUtil.HasAnswerChoices(data));
+			Assert.Equal(alarm, Academy.Prophecy.ProphecyUtil.IsShowAlarmPossibleCnt(data));
+		}
+
 		static Component Field(object owner, string field) {
 			return (Component)owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
 		}
@@ -278,13 +295,19 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ProphecyListState>()?.mainState is ProphecyListState.Wait, 600));
 
 				var open = AppGameData.temporary.current_prediction_prophecy_data_list;
-				Assert.Equal(new[] { 3, 2 }, open.Select(p => p.index));
-				Assert.True(open[1].already_stamp);
-				Assert.Equal(new[] { 50, -1 }, open[1].detail_data.prophecy_answer_data_list.Select(a => a.bet_price));
-				Assert.Equal(101 + 1, open[1].hit_enemy_id);
-				Assert.Equal(new[] { 3, 2 }, Rows<ProphecyListButton>().Select(r => RowData(r).index).OrderByDescending(i => i));
+				Assert.Equal(new[] { 3, 4, 2 }, open.Select(p => p.index));
+				Assert.True(open[2].already_stamp);
+				Assert.Equal(new[] { 50, -1 }, open[2].detail_data.prophecy_answer_data_list.Select(a => a.bet_price));
+				Assert.Equal(101 + 1, open[2].hit_enemy_id);
+				Assert.Equal(new[] { 2, 3, 4 }, Rows<ProphecyListButton>().Select(r => RowData(r).index).OrderBy(i => i));
 				Assert.Equal(new[] { 2 }, Rows<Academy.ProphecyList.ProphecyWaitListButton>().Select(r => RowData(r).index));
 				Assert.Equal(new[] { 1 }, Rows<Academy.ProphecyList.ProphecyOldListButton>().Select(r => RowData(r).index));
+
+				// The sort button turns to oldest first: the special one stays on top, the rows follow, the choice is kept.
+				Field(UnityEngine.Object.FindObjectOfType<ProphecyListManager>(), "sort_button_").SendMessage("OnClick");
+				Engine.Step();
+				Assert.Equal(new[] { 3, 2, 4 }, AppGameData.temporary.current_prediction_prophecy_data_list.Select(p => p.index));
+				Assert.Equal((int)ProphecyListController.SortType.ReleaseDateAsc, PlayerPrefs.GetInt(ProphecyListManager.SaveKeyProphecySort));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
