@@ -1,7 +1,8 @@
 // Stand-in for the game server's title and login endpoints (part of the game-server stand-in, see Server.cs):
 // the token and native-session handshake, the resource list of master/getData with the CDN files it names
 // (the small master-data tables the loading scene reads, encrypted with each file's own key as the client reads
-// them), the account takeover, login, new-user creation, push-id registration, options, tutorials and story info.
+// them), the account takeover, login, new-user creation, push-id registration and tutorials (options and story
+// info are answered by RoutesShop and RoutesStory).
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
@@ -88,11 +89,11 @@ namespace GameServer
 			public string ncmb_id;
 			/// <summary>Tutorial ids finished (tutorial/finish).</summary>
 			public List<int> tutorials = new List<int>();
-			/// <summary>Stories read to the end, as (chapter, story).</summary>
+			/// <summary>Story parts read, as (chapter, part) (story/readEnd).</summary>
 			public HashSet<(int, int)> stories_read = new HashSet<(int, int)>();
 		}
 
-		/// <summary>Accounts by UUID (the device's install id), and by user id.</summary>
+		/// <summary>Accounts by UUID (the install id the device signs in with); a takeover links a second UUID.</summary>
 		public Dictionary<string, Player> players { get; } = new Dictionary<string, Player>();
 		/// <summary>The account the restore web page linked for the next /user/takeover (0: none).</summary>
 		public uint takeover_user_id { get; set; }
@@ -156,11 +157,11 @@ namespace GameServer
 			});
 			Plain("user/takeover", q =>
 			{
-				JsonObject data = q["data"] as JsonObject ?? q;
+				// A plain form: {"uuid":..,"deviceType":2}, no envelope.
 				Player linked = null;
 				foreach (Player p in players.Values) if (p.user_id == takeover_user_id) linked = p;
 				if (linked == null) return new JsonObject { ["userId"] = 0 };
-				players[(string)data["uuid"] ?? ""] = linked;
+				players[(string)q["uuid"] ?? ""] = linked;
 				takeover_user_id = 0;
 				return new JsonObject { ["userId"] = linked.user_id };
 			});

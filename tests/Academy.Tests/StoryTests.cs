@@ -19,11 +19,14 @@ namespace Academy.Tests {
 			GameConfig.SetSharedSecurityKey(null);
 			Environment.SetEnvironmentVariable("UNITY_WWW_HOSTS", null);
 			AppGameData.temporary.story_chapter_info_list_.Clear();
+			AppGameData.temporary.open_character_introduce_temp_list_.Clear();
+			AppGameData.temporary.story_chapter_reward_temp_list_.Clear();
+			StoryExternalData.Instance.ClearData();
 			folder_.Dispose();
 		}
 
-		/// <summary>Boots to the first launch's game data (addresses, resource key) and sets the story key list as
-		/// the loading scene leaves it.</summary>
+		/// <summary>Boots to the first launch's game data (addresses, resource key) and sets the session key, the
+		/// story key list and the sound tables as the title and loading scenes leave them.</summary>
 		GameServer.Server Start() {
 			GameServer.Server server = Host.Boot(folder_.path);
 			Engine.Run(60);
@@ -31,8 +34,12 @@ namespace Academy.Tests {
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Title", Host.WaitFrames));
 			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);	// as the title's native/session leaves it
 			StoryManagerBase.SetKeyList(File.ReadAllText(Path.Combine(server.cdn_root, "story_key")));
+			// The sound tables the loading scene reads (tag → cue → sheet) for the bookshelf music.
+			CRI.AtomAudioPlayer.SetSoundData("[{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_bookshelf\"}]",
+				"[{\"sheet_name\":\"BGM_BOOKSHELF\",\"cue_name\":\"bgm_bookshelf\"}]", "[ ]");
 			StoryScene.WriteLuaRoot(folder_.path);
 			Engine.RegisterScene(SceneName.Story.ToString(), StoryScene.BuildStory);
+			Engine.RegisterScene(SceneName.Introduce.ToString(), StoryScene.BuildIntroduce);
 			return server;
 		}
 
@@ -41,16 +48,131 @@ namespace Academy.Tests {
 			using (GameServer.Server server = Start()) {
 				StoryManager.SetStoryNumber(1, 1);
 				GameSystem.scene_manager.NextScene((int)SceneName.Story);
-				bool done = Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString(), 3000);
-				File.WriteAllLines("/tmp/story.log", Engine.Log); File.AppendAllLines("/tmp/story.log", server.requests);
-				Assert.True(done);
+				// The script asks a question; the second answer is tapped once the menu is open.
+				Assert.True(Engine.RunUntil(ChoiceOpen, 3000));
+				Assert.DoesNotContain("story/readEnd", server.requests);
+				Assert.True(Host.Tap("choice_1"));
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString(), 3000));
 
 				Assert.Contains("story/info", server.requests);
-				Assert.Contains(1, server.read_parts);
+				Assert.Contains((1, 1), server.guest.stories_read);
 				Assert.True(File.Exists(Path.Combine(folder_.path, "story", "event", "01", "story_event_01_01.lua")));
+				Assert.Equal(new[] { 1 }, StoryExternalData.Instance.data.selectList);
 				Assert.Equal(new[] { 1, 2 }, AppGameData.temporary.open_character_introduce_temp_list_);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
+		}
+	
+
+		/// <summary>Character introductions: the category's line-up and background come from the CDN, the visit is
+		/// reported as a read of the category's story (id category + 10, chapter 1), and the return button goes back to
+		/// the bookshelf.</summary>
+		[Fact]
+		public void IntroductionLoadsTheCategoryAndReportsTheVisit() {
+			using (GameServer.Server server = Start()) {
+				// The chapter list the login fetched.
+				var info = new API.StoryInfoAPI(GameSystem.instance);
+				GameSystem.instance.StartCoroutine(info.RequestToPost());
+				Assert.True(Engine.RunUntil(() => AppGameData.temporary.story_chapter_info_list_.Count > 0, Host.WaitFrames));
+
+				Introduce.IntroduceManager.SetId(1);
+				GameSystem.scene_manager.NextScene((int)SceneName.Introduce);
+				Academy.Introduce.IntroduceSceneController scene = null;
+				// Ready once the visit is reported and the line-up can be tapped.
+				Assert.True(Engine.RunUntil(() => server.guest.stories_read.Contains((1, 11))
+					&& (scene = UnityEngine.Object.FindObjectOfType<Introduce.IntroduceSceneController>()).scroll.gameObject.activeSelf, 3000));
+				Assert.False(scene.background.is_loading);
+
+				scene.return_button.SendMessage("OnClick");
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString(), Host.WaitFrames));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+	
+
+		/// <summary>A special event's story: its list and script come from the CDN (special_NN, story/event/SP), the
+		/// end is recorded in the event's save data instead of being reported, and the player returns to the event.</summary>
+		[Fact]
+		public void SpecialEventStoryIsRecordedInTheEventData() {
+			using (GameServer.Server server = Start()) {
+				SpecialEvent.SpecialEventExternalData.Instance.SetupCurrentEventData(1);	// as the event scene does
+				StoryManager.SetSpecialEventStory(1);
+				GameSystem.scene_manager.NextScene((int)SceneName.Story);
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.SpecialEvent.ToString(), 3000));
+
+				Assert.Contains("cdn/story/event/SP/special_event_01.lua", server.requests);
+				Assert.DoesNotContain("story/readEnd", server.requests);
+				SpecialEvent.SpecialEventExternalData.Instance.Load();
+				Assert.True(SpecialEvent.SpecialEventExternalData.Instance.IsReadEventStory(1));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+	
+
+		/// <summary>Leaving a story part way saves a bookmark (chapter, part, text reached); reopening it to resume
+		/// skips the text already read, then plays on to the end, and the bookmark is used up.</summary>
+		[Fact]
+		public void ReturningMidStoryBookmarksItAndResumingSkipsToThere() {
+			using (GameServer.Server server = Start()) {
+				StoryScene.Popups();
+				GameTextBank.GameTextList.Load("[{\"scene\":\"Story\",\"tag\":\"INTERRUPTION_STORY_NEW\",\"text\":\"Saved.\"}]");
+				StoryManager.SetStoryNumber(1, 1);
+				GameSystem.scene_manager.NextScene((int)SceneName.Story);
+				Assert.True(Engine.RunUntil(ChoiceOpen, 3000));
+				StoryButtonTemplate back = UnityEngine.Object.FindObjectOfType<StoryController>().return_button;
+				Assert.True(Engine.RunUntil(() => back.flag == 1, Host.WaitFrames));
+				back.SendMessage("OnClick");
+				Assert.True(Host.Tap("popup_ok"));
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString(), Host.WaitFrames));
+				StoryExternalData.Instance.Load(true);
+				Data saved = StoryExternalData.Instance.data;
+				Assert.Equal((1, 1, 1, false), (saved.chapter, saved.part, saved.currentReadIndex, saved.battleMode));
+
+				StoryManager.SetStoryNumber(1, 1, true);
+				GameSystem.scene_manager.NextScene((int)SceneName.Story);
+				Assert.True(Engine.RunUntil(() => AdvLuaController.GetInstance()?.is_continue_skipping == true, 3000));
+				Assert.True(Engine.RunUntil(ChoiceOpen, 3000));
+				Assert.True(Host.Tap("choice_0"));
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString(), 3000));
+				Assert.Contains((1, 1), server.guest.stories_read);
+				StoryExternalData.Instance.Load(true);
+				Assert.Equal(-1, StoryExternalData.Instance.data.chapter);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>A written answer: the script opens the input, what the player types is sent with the question
+		/// (story/answer), the server's verdict comes back to the script and is kept with the story's save data.</summary>
+		[Fact]
+		public void WrittenAnswerIsSentAndItsVerdictReachesTheScript() {
+			using (GameServer.Server server = Start()) {
+				server.guest.stories_read.Add((1, 1));
+				StoryManager.SetStoryNumber(1, 2);
+				GameSystem.scene_manager.NextScene((int)SceneName.Story);
+				StoryTextInput input = null;
+				Assert.True(Engine.RunUntil(() => AdvLuaController.GetInstance()?.is_playing == true
+					&& (input = UnityEngine.Object.FindObjectOfType<StoryTextInput>()).is_busy, 3000));
+				var keyboard = (TouchScreenKeyboard)StoryScene.Get(StoryScene.Get(input, "keyboard_"), "keyboard_");
+				keyboard.text = "The Fool";
+				keyboard.active = false;
+				var decide = (Academy.UI.DecisionButton)StoryScene.Get(input, "decision_button_");
+				Assert.True(Engine.RunUntil(() => decide.gameObject.activeInHierarchy, Host.WaitFrames));
+				decide.SendMessage("OnClick");
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString(), 3000));
+
+				Assert.Contains("story/answer", server.requests);
+				Assert.Contains((1, 2), server.guest.stories_read);
+				InputText kept = Assert.Single(StoryExternalData.Instance.data.inputList);
+				Assert.Equal((true, "The Fool"), (kept.sucsess, kept.text));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>The story's question is open: the script is playing and waits on the menu, whose buttons can be
+		/// tapped.</summary>
+		static bool ChoiceOpen() {
+			return AdvLuaController.GetInstance()?.is_playing == true && AdvLuaController.GetInstance().choice_controller.is_busy
+				&& GameObject.Find("choice_1").GetComponent<StoryButtonTemplate>().flag == 1;
 		}
 	}
 }
