@@ -343,7 +343,7 @@ namespace GameServer
 		{
 			public int id, amethyst, gold;
 		}
-		static readonly Ware[] ShopEquips = { new Ware { id = 10100002, amethyst = 30, gold = 500 } };
+		static readonly Ware[] ShopEquips = { new Ware { id = 10500200, amethyst = 30, gold = 500 } };
 		static readonly Ware[] ShopHairs = { new Ware { id = 2, amethyst = 20, gold = 300 } };
 		static readonly Ware[] ShopSkills = { new Ware { id = 6, amethyst = 10, gold = 100 } };
 	}

@@ -166,37 +166,51 @@ namespace Academy.Tests {
 			}
 		}
 
+		/// <summary>Opens the shop scene up to its greeting (the daily print's stamp, job 29, comes next).</summary>
+		static Academy.Shop.ShopController OpenShop(string folder) {
+			ShopScene.Art(folder, "MYROOM", "SHOP", "PARCHMENT_00");
+			AppGameData.SetSkillData("[{\"id\":6,\"color\":1},{\"id\":36,\"color\":0}]");
+			GameSystem.user.user_info.bigArcanaHp = 1;
+			GameSystem.user.item_data.money = 10000;
+			// What a login leaves: the worn avatar (one entry per equipment category) and the equipment owned.
+			GameSystem.user.avatar.avatars = Enumerable.Range(0, 15).Select(i => new Academy.CharacterAvatar.AvatarData { avatar_category_id = i }).ToList();
+			AppGameData.temporary.equipment_data_list = new List<Academy.Equipment.EquipmentData>();
+			Academy.Shop.ShopState state = null;
+			ShopScene.Register(Academy.Common.SceneName.Shop, center => {
+				state = ShopScene.Shop(center);
+				return state.GetComponent<Academy.Shop.ShopController>();
+			});
+			GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Shop);
+			Assert.True(Engine.RunUntil(() => state != null && state.mainState is Academy.Shop.ShopState.DailyPrintState, 900));
+			Engine.Run(30);
+			return state.GetComponent<Academy.Shop.ShopController>();
+		}
+
+		/// <summary>The list's one card, then its gold button, then yes on the cost check.</summary>
+		static void BuyForGold(Academy.Shop.ShopCoordinateBuyMenu menu, string gold_button) {
+			Assert.True(Engine.RunUntil(() => ShopScene.Get<List<Academy.UI.ButtonTemplate>>(menu, "item_button_list_").Count == 1, 300));
+			Engine.Run(10);
+			ShopScene.Click(ShopScene.Get<List<Academy.UI.ButtonTemplate>>(menu, "item_button_list_")[0]);
+			Engine.Run(10);
+			object select = ShopScene.Get<object>(menu, "select_product_data_obj_");
+			var gold = (Academy.UI.ButtonTemplate)select.GetType().GetField(gold_button).GetValue(select);
+			// The button can be pressed once the card's view (and a try-on curtain) has settled.
+			Assert.True(Engine.RunUntil(() => gold.flag == 1 && gold.gameObject.activeInHierarchy, 300));
+			ShopScene.Click(gold);
+			object check = ShopScene.Get<object>(menu, "cost_check_obj_");
+			var ok = (Academy.UI.ButtonTemplate)check.GetType().GetField("ok_button_").GetValue(check);
+			Assert.True(Engine.RunUntil(() => ok.flag == 1 && ok.gameObject.activeInHierarchy, 300));
+			ShopScene.Click(ok);
+		}
+
 		[Fact]
 		public void ShopSellsASkillItemForGoldAndShowsTheNewQuantity() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
-				ShopScene.Art(folder_.path, "MYROOM", "SHOP", "PARCHMENT_00");
-				AppGameData.SetSkillData("[{\"id\":6,\"color\":1},{\"id\":36,\"color\":0}]");
-				GameSystem.user.user_info.bigArcanaHp = 1;
-				GameSystem.user.item_data.money = 10000;
-				Academy.Shop.ShopState state = null;
-				ShopScene.Register(Academy.Common.SceneName.Shop, center => {
-					state = ShopScene.Shop(center);
-					return state.GetComponent<Academy.Shop.ShopController>();
-				});
-				GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Shop);
-				// Resources loaded, faded in and the teacher's greeting played: the daily print's stamp comes next (job 29).
-				Assert.True(Engine.RunUntil(() => state != null && state.mainState is Academy.Shop.ShopState.DailyPrintState, 900));
-				var shop = state.GetComponent<Academy.Shop.ShopController>();
-				Assert.Equal(10100002, shop.shop_list_api_data.equip.Single().equipId);
-				Engine.Run(30);
-
+				var shop = OpenShop(folder_.path);
+				Assert.Equal(10500200, shop.shop_list_api_data.equip.Single().equipId);
 				// Item shop → the item's card → buy for gold → yes.
 				ShopScene.Click(ShopScene.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[5]);
-				var menu = shop.shop_manager.coordinate_buy_menu;
-				Assert.True(Engine.RunUntil(() => ShopScene.Get<List<Academy.UI.ButtonTemplate>>(menu, "item_button_list_").Count == 1, 300));
-				Engine.Run(10);
-				ShopScene.Click(ShopScene.Get<List<Academy.UI.ButtonTemplate>>(menu, "item_button_list_")[0]);
-				Engine.Run(10);
-				object select = ShopScene.Get<object>(menu, "select_product_data_obj_");
-				ShopScene.Click((Component)select.GetType().GetField("item_gold_button_").GetValue(select));
-				Engine.Run(10);
-				object check = ShopScene.Get<object>(menu, "cost_check_obj_");
-				ShopScene.Click((Component)check.GetType().GetField("ok_button_").GetValue(check));
+				BuyForGold(shop.shop_manager.coordinate_buy_menu, "item_gold_button_");
 				Assert.True(Engine.RunUntil(() => shop.shop_list_api_data.userSkillItem.Any(i => i.itemId == 6), 300));
 
 				Assert.Equal(1, server.ShopUserOf(ShopScene.Session).skill_items[6]);
@@ -205,6 +219,23 @@ namespace Academy.Tests {
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
+
+		[Fact]
+		public void ShopSellsClothesForGoldAndKeepsThemWithTheEquipment() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				var shop = OpenShop(folder_.path);
+				// Clothes shop → clothes → the card → buy for gold → yes.
+				ShopScene.Click(ShopScene.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[1]);
+				ShopScene.Click(ShopScene.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "coordinate_buy_button_list_")[2]);
+				BuyForGold(shop.shop_manager.coordinate_buy_menu, "product_gold_button_");
+				Assert.True(Engine.RunUntil(() => AppGameData.temporary.equipment_data_list.Any(e => e.equip_id == 10500200), 300));
+
+				Assert.Contains(10500200, server.ShopUserOf(ShopScene.Session).equip);
+				Assert.Equal(10000 - 500, GameSystem.user.item_data.money);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
 
 			[Fact]
 		public void StoreOpeningEndsAPurchaseLeftPendingAndDropsOneTheServerNoLongerKnows() {
