@@ -34,23 +34,23 @@ namespace Academy.Tests {
 			info.gourmet = new System.Collections.Generic.List<int> { 0, 0 }; info.non = new System.Collections.Generic.List<int> { 0, 0 };
 			info.hobby = new System.Collections.Generic.List<int> { 0, 0 }; info.sport = new System.Collections.Generic.List<int> { 2, 3 };
 			info.Entertainment = new System.Collections.Generic.List<int> { 0, 0 }; info.anime = new System.Collections.Generic.List<int> { 0, 0 };
-			// The launcher prefab's six scene buttons, each with its badge.
+			// The launcher prefab's six scene buttons, each with its badge (what the button's Start finds; the
+			// launcher stays hidden here).
 			for (int i = 0; i < (int)Academy.Launcher.Launcher.LauncherScene.MaxSize; i++) {
-				GameObject button = Blank("launcher_button" + i, GameSystem.launcher.transform, typeof(BoxCollider), typeof(Academy.Launcher.LauncherButton));
-				Fill(button.GetComponent<Academy.Launcher.LauncherButton>(), button.transform);
-				GameObject badge = Blank("badge", button.transform, typeof(Academy.Common.BadgeNum));
-				Fill(badge.GetComponent<Academy.Common.BadgeNum>(), badge.transform);
-				// What the button's Start finds (the launcher stays hidden here).
-				Set(button.GetComponent<Academy.Launcher.LauncherButton>(), "badg_", badge.GetComponent<Academy.Common.BadgeNum>());
-				GameSystem.launcher.button_list.Add(button.GetComponent<Academy.Launcher.LauncherButton>());
+				if (GameSystem.launcher.button_list.Count <= i) {
+					GameObject button = Blank("launcher_button" + i, GameSystem.launcher.transform, typeof(BoxCollider), typeof(Academy.Launcher.LauncherButton));
+					Fill(button.GetComponent<Academy.Launcher.LauncherButton>(), button.transform);
+					GameSystem.launcher.button_list.Add(button.GetComponent<Academy.Launcher.LauncherButton>());
+				}
+				Academy.Launcher.LauncherButton b = GameSystem.launcher.button_list[i];
+				if (b.badg == null) {
+					GameObject badge = Blank("badge", b.transform, typeof(Academy.Common.BadgeNum));
+					Fill(badge.GetComponent<Academy.Common.BadgeNum>(), badge.transform);
+					Set(b, "badg_", badge.GetComponent<Academy.Common.BadgeNum>());
+				}
 			}
-			// The fade controller's black back (BackType.kBlack): an object with its sprite.
-			if (((GameObject[])typeof(Academy.UI.FadeController).GetField("back_object_", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameSystem.fade_controller)).Length == 0) {
-				GameObject back = Blank("back_black", GameSystem.fade_controller.transform, typeof(UISprite));
-				back.SetActive(false);
-				Set(GameSystem.fade_controller, "back_object_", new[] { back });
-				Set(GameSystem.fade_controller, "back_sprite_", new[] { back.GetComponent<UISprite>() });
-			}
+			// The header's move animations (the back button's) as its prefab holds them.
+			Curves(GameSystem.header.gameObject);
 			// The popup manager's first popup (the yes/no window); its buttons close it.
 			var popups = (System.Collections.Generic.List<Transform>)typeof(Academy.Popup.PopupManager).GetField("spawn_obj_", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameSystem.popup_manager);
 			if (popups.Count == 0) {
@@ -105,7 +105,7 @@ namespace Academy.Tests {
 					texts.Add(scene + "/" + tag);
 			foreach (string sns in new[] { "Twitter/TW", "Facebook/FB", "LINE/LINE" })
 				foreach (string tag in new[] { "ANSWER", "ANSWER_HIT", "ANSWER_MISS", "PROPHECY" }) texts.Add(sns + "_" + tag);
-			texts.AddRange(("MyRoom/MAJOR_POP_TEXT_01 Popup/JYAN_NON_WEBVIEW_TEXT_01 MyRecord/MYRECORD_RANK_TEXT_01 MyRecord/MYRECORD_RANK_TEXT_02 "
+			texts.AddRange(("MyRoom/MAJOR_POP_TEXT_01 ClassRoom/CLASS_ROOM_TEXT_05 Popup/JYAN_NON_WEBVIEW_TEXT_01 MyRecord/MYRECORD_RANK_TEXT_01 MyRecord/MYRECORD_RANK_TEXT_02 "
 				+ "Ranking/RANKING_TEXT_02 Ranking/RANKING_TEXT_03 Ranking/RANKING_TEXT_04 Ranking/RANKING_TEXT_05").Split(' '));
 			for (int i = 1; i <= 10; i++) texts.Add("MyRecord/MY_RECORD_TEXT_" + i.ToString("00"));
 			for (int i = 2; i <= 4; i++) texts.Add("CharacterMake/CHARACTER_MAKE_TEXT_0" + i);
@@ -170,6 +170,16 @@ namespace Academy.Tests {
 						if (f.GetValue(c) is Academy.UI.ButtonTemplate b && swap.TryGetValue(b, out var d)) f.SetValue(c, d);
 		}
 
+		/// <summary>A move animation's curve in the game's prefabs runs from 0 to 1 over its time (here 0.1 s).</summary>
+		static void Curves(GameObject root) {
+			FieldInfo f = typeof(Academy.Common.MoveCurveAnimation).GetField("animation_", BindingFlags.Instance | BindingFlags.NonPublic);
+			foreach (Academy.Common.MoveCurveAnimation move in root.GetComponentsInChildren<Academy.Common.MoveCurveAnimation>(true)) {
+				var curve = (AnimationCurve)f.GetValue(move);
+				if (curve == null) f.SetValue(move, curve = new AnimationCurve());
+				if (curve.length == 0) curve.keys = new[] { new Keyframe { time = 0f, value = 0f }, new Keyframe { time = 0.1f, value = 1f } };
+			}
+		}
+
 		/// <summary>A CS-log controller and its state machine share one object in the game's prefabs.</summary>
 		static void CsLog(GameObject root) {
 			foreach (Academy.CsLog.CsLogState state in root.GetComponentsInChildren<Academy.CsLog.CsLogState>(true))
@@ -182,6 +192,7 @@ namespace Academy.Tests {
 
 		public static void Ready(GameObject root) {
 			CsLog(root);
+			Curves(root);
 			Buttons(root);
 			// A binder draws into the texture widget beside it.
 			foreach (Academy.Common.SetBinderTexture binder in root.GetComponentsInChildren<Academy.Common.SetBinderTexture>(true))
