@@ -1,7 +1,8 @@
 // Stand-in for the game server's story and event endpoints: the chapter list and what the player has read
-// (story/info, story/readEnd, story/answer; per account, or per server without one) and the special event's votes, vote rewards and bonus
-// (vote/*, common/eventSpecialBonus). Plain state per server: one chapter whose parts open one after another as
-// they are read, and a vote count per arcana.
+// (story/info, story/readEnd, story/answer; per account, or per server without one) and the special event's votes,
+// vote rewards and bonus (vote/*, common/eventSpecialBonus). Two chapters: the tutorial book (id 1, shown as 0) with
+// the character introductions, and chapter 1 (id 2, shown as 1) whose parts open one after another as they are read;
+// a vote count per arcana.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -10,8 +11,9 @@ namespace GameServer
 {
 	public partial class Server
 	{
-		/// <summary>Parts of chapter 1: the story parts, then the character introductions (story id = category + 10).</summary>
-		static readonly int[] story_parts_ = { 1, 2, 3, 11, 12, 13 };
+		/// <summary>The chapters (id, number shown, parts): the tutorial book holds the character introductions (part id =
+		/// category + 10); chapter 1's first part is the prologue.</summary>
+		static readonly (int id, int disp, int[] parts)[] chapters_ = { (1, 0, new[] { 11, 12, 13 }), (2, 1, new[] { 1, 2, 3 }) };
 		/// <summary>Whose reading a request without an account's session records.</summary>
 		public Player guest { get; } = new Player();
 		/// <summary>The characters each part opens for the introductions.</summary>
@@ -25,10 +27,16 @@ namespace GameServer
 
 		void RoutesStory()
 		{
-			Route("story/info", q => new JsonObject { ["chapters"] = new JsonArray(Chapter(PlayerOf(q) ?? guest)) });
+			Route("story/info", q => new JsonObject
+			{
+				["chapters"] = new JsonArray(chapters_.Select(c => (JsonNode)Chapter(PlayerOf(q) ?? guest, c.id, c.disp, c.parts)).ToArray()),
+			});
 			Route("story/readEnd", q =>
 			{
-				bool first = (PlayerOf(q) ?? guest).stories_read.Add(((int)q["data"]["chapter"], (int)q["data"]["story"]));
+				// Reads are kept as (number shown, part).
+				int chapter = (int)q["data"]["chapter"];
+				int disp = chapters_.FirstOrDefault(c => c.id == chapter).disp;
+				bool first = (PlayerOf(q) ?? guest).stories_read.Add((disp, (int)q["data"]["story"]));
 				var answer = new JsonObject
 				{
 					["rewardType"] = 1, ["rewardId"] = 0, ["rewardQuantity"] = first ? 100 : 0,
@@ -89,27 +97,27 @@ namespace GameServer
 			Route("common/eventSpecialBonus", q => new JsonObject { ["presentList"] = new JsonArray(Present(1, 0, 100, "gold")) });
 		}
 
-		/// <summary>Chapter 1 with its parts: read (2), open (1: the first, the tutorial story, the next after a read
-		/// one, and the introductions) or locked (0).</summary>
-		static JsonObject Chapter(Player p)
+		/// <summary>A chapter with its parts: read (2), open (1: an introduction, the first part, the next after a read
+		/// one) or locked (0).</summary>
+		static JsonObject Chapter(Player p, int chapter_id, int disp, int[] parts)
 		{
-			HashSet<int> read = p.stories_read.Where(r => r.Item1 == 1).Select(r => r.Item2).ToHashSet();
+			HashSet<int> read = p.stories_read.Where(r => r.Item1 == disp).Select(r => r.Item2).ToHashSet();
 			var storys = new JsonArray();
-			for (int i = 0; i < story_parts_.Length; i++)
+			for (int i = 0; i < parts.Length; i++)
 			{
-				int id = story_parts_[i];
-				bool open = id > 10 || i == 0 || read.Contains(story_parts_[i - 1]);
+				int id = parts[i];
+				bool open = disp == 0 || i == 0 || read.Contains(parts[i - 1]);
 				storys.Add(new JsonObject
 				{
 					["id"] = id, ["status"] = read.Contains(id) ? 2 : open ? 1 : 0, ["battleFlag"] = 0, ["arcanaId"] = 0,
-					["tutorialFlag"] = id == 1 ? 1 : 0, ["introductionFlag"] = id > 10 ? 1 : 0, ["eventFlag"] = 0,
-					["openCharacter"] = open_character_.GetValueOrDefault(id, ""), ["dataUrl"] = "", ["storyId"] = id,
+					["tutorialFlag"] = disp == 1 && id == 1 ? 1 : 0, ["introductionFlag"] = disp == 0 ? 1 : 0, ["eventFlag"] = 0,
+					["openCharacter"] = disp == 1 ? open_character_.GetValueOrDefault(id, "") : "", ["dataUrl"] = "", ["storyId"] = id,
 				});
 			}
 			return new JsonObject
 			{
-				["id"] = 1, ["chapterDisp"] = 1, ["chapterTitle"] = "Chapter 1", ["rewardType"] = 1, ["rewardId"] = 0,
-				["rewardQuantity"] = 100, ["rewardName"] = "gold", ["storys"] = storys,
+				["id"] = chapter_id, ["chapterDisp"] = disp, ["chapterTitle"] = disp == 0 ? "Tutorial" : "Chapter " + disp,
+				["rewardType"] = 1, ["rewardId"] = 0, ["rewardQuantity"] = 100, ["rewardName"] = "gold", ["storys"] = storys,
 			};
 		}
 

@@ -65,7 +65,7 @@ namespace Academy.Tests {
 	
 
 		/// <summary>Character introductions: the category's line-up and background come from the CDN, the visit is
-		/// reported as a read of the category's story (id category + 10, chapter 1), and the return button goes back to
+		/// reported as a read of the category's story (id category + 10 in chapter id 1, the tutorial book), and the return button goes back to
 		/// the bookshelf.</summary>
 		[Fact]
 		public void IntroductionLoadsTheCategoryAndReportsTheVisit() {
@@ -79,7 +79,7 @@ namespace Academy.Tests {
 				GameSystem.scene_manager.NextScene((int)SceneName.Introduce);
 				Academy.Introduce.IntroduceSceneController scene = null;
 				// Ready once the visit is reported and the line-up can be tapped.
-				Assert.True(Engine.RunUntil(() => server.guest.stories_read.Contains((1, 11))
+				Assert.True(Engine.RunUntil(() => server.guest.stories_read.Contains((0, 11))
 					&& (scene = UnityEngine.Object.FindObjectOfType<Introduce.IntroduceSceneController>()).scroll.gameObject.activeSelf, 3000));
 				Assert.False(scene.background.is_loading);
 
