@@ -90,10 +90,11 @@ namespace GameServer
 				try { ctx = listener_.GetContext(); }
 				catch (Exception) { return; }
 				try { Answer(ctx); }
+				catch (Exception) when (!listener_.IsListening) { return; }	// stopped under a request: no one waits for it
 				catch (Exception e)
 				{
-					// A request whose client has gone (or a server being stopped) is dropped; the server goes on.
-					Console.Error.WriteLine("GameServer: " + e.Message);
+					Console.Error.WriteLine("GameServer: " + e);
+					// The client may have gone, and the response with it.
 					try { ctx.Response.StatusCode = 500; ctx.Response.Close(); } catch (Exception) { }
 				}
 			}

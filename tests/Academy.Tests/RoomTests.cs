@@ -90,6 +90,31 @@ namespace Academy.Tests {
 			}
 		}
 	
+		/// <summary>Daily print, a new sheet: with every challenge achieved the sheet offers a new print; taking it
+		/// (and saying yes) pays 250 amethyst and reopens the sheet on fresh challenges.</summary>
+		[Fact]
+		public void DailyPrintAllAchievedTakesANewSheet() {
+			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
+				var print = GameSystem.daily_print;
+				GameSystem.user.item_data.amethyst = 300;
+				print.StartCoroutine(print.PrintSetData());
+				Engine.RunUntil(() => print.is_end, 300);
+				foreach (int challenge in new[] { 6, 8, 32 }) {
+					print.StartCoroutine(print.PrintClearApi(challenge));
+					Engine.Run(10);
+				}
+				print.StartCoroutine(print.OpenPrint(true, false));
+				Assert.True(RoomScene.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>() is Component sheet
+					? RoomScene.Get<Component>(sheet, "recovery_button_") : null));
+				Assert.True(RoomScene.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() is Component popup
+					? RoomScene.Get<Component>(popup, "ok_button_") : null));
+				Assert.True(Engine.RunUntil(() => server.requests.Contains("common/printRecovery") && print.api_print_data.print.All(p => p.achieved == 0)
+					&& UnityEngine.Object.FindObjectsOfType<Academy.DailyPrint.DailyPrintObject>().Length == 1
+					&& !UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>().is_animation, 600));
+				Assert.Equal(50, GameSystem.user.item_data.amethyst);
+			}
+		}
+
 		/// <summary>Job 30: today's fortune, as login stores it, opens its card: the card and side worked out from the
 		/// fortune id and position (ids run card * 2 + position + 1, position 1 reversed), the bonus sprite from the reward
 		/// rank (7-11 one, 12 and up two); OK closes it.</summary>
@@ -132,6 +157,8 @@ namespace Academy.Tests {
 				Assert.False(AppGameData.temporary.login_flag);
 				Assert.True(GameSystem.daily_print.is_title);
 				Assert.True(AppGameData.temporary.daily_fortune.is_check);
+				// Nothing of the room's own throws on the way (the notice closed while its banner still loads, among others).
+				Assert.DoesNotContain(Engine.Log, entry => entry.StartsWith("Exception") && entry.Contains(" at Academy.MyRoom."));
 			}
 		}
 
@@ -166,6 +193,25 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => server.room_title_set != null, 300));
 				Assert.Equal("[1,2,0,0,0]", server.room_title_set["title"].ToJsonString());
 				Assert.Equal(new[] { 1, 2, -1, -1, -1 }, GameSystem.user.parameter.degree_list.degree_id);
+			}
+		}
+
+		/// <summary>Job 7: a hat the user owns is put on from the hat list: the room sends the equipment of every slot in
+		/// the server's order (hat first, an empty slot as 0) and keeps the new avatar.</summary>
+		[Fact]
+		public void HatIsPutOnAndTheEquipmentSent() {
+			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
+				int hat = (int)Academy.CharacterAvatar.EquipCategory.hat;
+				var coordination = RoomScene.LoadRoom(server, folder_.path, equipment: owned => owned.Add(new Academy.Equipment.EquipmentData {
+					equip_id = 10100201, sex = GameSystem.user.parameter.sex, category = hat, id = 2, color = 1, name = "とんがり帽子", description = "" }))
+					.myroom_menu_.myroom_coordination;
+				Assert.True(RoomScene.Tap(() => RoomScene.Get<Academy.UI.ButtonTemplate[]>(coordination, "coordination_button_list_")[0]));
+				Assert.True(RoomScene.Tap(() => UnityEngine.Object.FindObjectsOfType<Academy.MyRoom.ChangeClothesObject>().FirstOrDefault(o => o.equipment_data?.equip_id == 10100201)));
+				Assert.True(RoomScene.Tap(() => RoomScene.Get<Component>(coordination, "select_button_")));
+				Assert.True(Engine.RunUntil(() => server.room_title_set != null, 600));
+				Assert.Equal("[10100201,0,0,0,0,0,0,0]", server.room_title_set["equip"].ToJsonString());
+				Assert.True(Engine.RunUntil(() => GameSystem.user.avatar.avatars[hat].avatar_id == 2, 600));
+				Assert.Equal(1, GameSystem.user.avatar.avatars[hat].avatar_color_id);
 			}
 		}
 

@@ -40,8 +40,8 @@ namespace Academy.Tests {
 			}
 		}
 	
-		/// <summary>Job 3: Loading reads the master data, logs in (login/user, options, finished tutorials, story
-		/// info) and goes home once the first tutorial story is read, else to that story.</summary>
+		/// <summary>Job 3: Loading reads the master data, logs in (login/user, push id, options, finished tutorials,
+		/// story info) and goes home once the first tutorial story is read, else to that story.</summary>
 		[Theory]
 		[InlineData(true, "MyRoom")]
 		[InlineData(false, "Story")]
@@ -51,6 +51,7 @@ namespace Academy.Tests {
 				player.name = "Sara";
 				if (first_tutorial_read) player.stories_read.Add((1, 1));
 				GameConfig.SetUserID(player.user_id.ToString());
+				GameConfig.ObjectId = "push-1";
 				GameConfig.SaveGameData();
 
 				TitleScene.StartToLoading();
@@ -58,8 +59,9 @@ namespace Academy.Tests {
 				Assert.True(GameSystem.instance.is_login);
 				Assert.Equal("Sara", GameSystem.user.parameter.user_name);
 				Assert.Equal(12, AppGameData.temporary.user_data_table[1].max_pp);
-				Assert.Equal(new[] { "login/user", "common/optionLoad", "tutorial/finished", "story/info" },
-					server.requests.FindAll(r => r is "login/user" or "common/optionLoad" or "tutorial/finished" or "story/info"));
+				Assert.Equal(new[] { "login/user", "user/ncmbIdRegist", "common/optionLoad", "tutorial/finished", "story/info" },
+					server.requests.FindAll(r => r is "login/user" or "user/ncmbIdRegist" or "common/optionLoad" or "tutorial/finished" or "story/info"));
+				Assert.Equal("push-1", player.ncmb_id);
 				if (!first_tutorial_read) Assert.True(Story.StoryManager.is_prologue);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
@@ -112,6 +114,26 @@ namespace Academy.Tests {
 			}
 		}
 	
+		/// <summary>Job 2, error path: a sign-in that finds no server shows the retry popup (code -1); its button
+		/// signs in again, and with the server back the start goes on to the download.</summary>
+		[Fact]
+		public void AFailedSignInIsRetriedFromItsErrorPopup() {
+			GameServer.Server server = TitleScene.BootToTitle(folder_.path);
+			int port = server.port;
+			server.Dispose();
+			Assert.True(Host.Tap("title_button"));
+			Popup.Popup popup = null;
+			Assert.True(Engine.RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<Popup.Popup>()) != null, Host.WaitFrames));
+			Assert.IsType<TitleState.GetBridGetTokenConnectionState>(Title().mainState);
+
+			using (GameServer.Server again = new GameServer.Server()) {
+				again.Start(port);
+				TitleScene.Click(popup, "ok_button_");
+				Assert.True(Engine.RunUntil(() => Title().mainState is TitleState.DownloadState && GameConfig.game_config_data.resVer == 1, Host.WaitFrames));
+				Assert.Equal(new[] { "login/getToken", "native/session", "master/getData" }, again.requests.GetRange(0, 3));
+			}
+		}
+
 		/// <summary>Job 2, data clear: from the title's data menu, the repair deletes the downloaded resources and
 		/// their list, and the next start downloads them all again.</summary>
 		[Fact]
