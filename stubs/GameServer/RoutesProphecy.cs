@@ -34,7 +34,7 @@ namespace GameServer
 		/// <summary>What the server keeps for one user's prophecies.</summary>
 		public sealed class ProphecyUser
 		{
-			public int pp = 12, max_pp = 12, gold = 1000, exp;
+			public int pp = 30, max_pp = 30, gold = 500, exp;
 			public readonly List<ProphecyBet> bets = new List<ProphecyBet>();
 			/// <summary>Settled prophecies whose result the user has not seen (answerDone not called).</summary>
 			public readonly List<int> unseen = new List<int>();
@@ -79,6 +79,9 @@ namespace GameServer
 		/// <summary>The number of results waiting for the user (the home badge).</summary>
 		public int AnswerWaitCount(string session_id) { return ProphecyUserOf(session_id).unseen.Count; }
 
+		/// <summary>The arcana a prophecy's hit brings to battle: suit 1, numbers 1 to 3 in turn, rank 1.</summary>
+		static JsonObject ProphecyEnemy(Prophecy p) { return new JsonObject { ["suit"] = 1, ["number"] = (p.id - 1) % 3 + 1, ["rank"] = 1 }; }
+
 		static long Unix(DateTime t) { return new DateTimeOffset(t).ToUnixTimeSeconds(); }
 
 		void RoutesProphecy()
@@ -90,6 +93,8 @@ namespace GameServer
 				answers = new[] { "Home", "Away" }, pool = new[] { 500, 500 }, release = now.AddHours(-1), deadline = now.AddDays(2) });
 			prophecies.Add(new Prophecy { id = 3, type = 9, head = "Special", detail = "Which card is drawn?", jan = "One of three.", jan_answer = "The Star.",
 				answers = new[] { "The Star", "The Moon", "The Sun" }, pool = new[] { 200, 200, 200 }, release = now.AddHours(-3), deadline = now.AddHours(12) });
+			prophecies.Add(new Prophecy { id = 4, type = 3, head = "Music", detail = "Which song tops the chart?", jan = "A close race.", jan_answer = "The ballad.",
+				answers = new[] { "The ballad", "The dance tune" }, pool = new[] { 400, 100 }, release = now.AddMinutes(-30), deadline = now.AddDays(3) });
 
 			Route("prediction/list", q =>
 			{
@@ -110,7 +115,7 @@ namespace GameServer
 						["time"] = (long)Math.Max(0, (p.deadline - DateTime.UtcNow).TotalSeconds), ["head"] = p.head, ["detail"] = p.detail, ["jan"] = p.jan,
 						["releaseDate"] = Unix(p.release), ["odsFixingTime"] = (long)Math.Max(0, (p.deadline - DateTime.UtcNow).TotalSeconds - 3600),
 						["onceAnswerFlag"] = p.type == 9 ? 1 : 0, ["answerlist"] = answers, ["friend"] = new JsonArray(),
-						["enemy"] = new JsonObject { ["suit"] = 1, ["number"] = p.id, ["rank"] = 1 }, ["predictionPossibleCnt"] = p.type == 9 ? 1 : 0,
+						["enemy"] = ProphecyEnemy(p), ["predictionPossibleCnt"] = p.type == 9 ? 1 : 0,
 						["tweetId"] = p.id.ToString() });
 				}
 				return new JsonObject { ["prediction"] = list };
@@ -134,12 +139,15 @@ namespace GameServer
 				// A user bets on a choice once; the deck of bets per prophecy is full at the allowed count (special: one).
 				int made = user.bets.Count(b => b.prediction_id == p.id);
 				if (user.bets.Any(b => b.prediction_id == p.id && b.answer_id == answer) || (p.type == 9 && made >= 1)) return new JsonObject { ["code"] = 20017 };
-				if (user.pp <= 0) return new JsonObject { ["code"] = 20011 };
-				p.pool[answer - 1] += amount;
+				// A declaration costs 10 PP (the client's answer_pp_cost_); special prophecies cost none.
+				int cost = p.type == 9 ? 0 : 10;
+				if (user.pp < cost) return new JsonObject { ["code"] = 20011 };
+				// The bet keeps the odds the player saw; then it joins the pool.
 				user.bets.Add(new ProphecyBet { prediction_id = p.id, answer_id = answer, amount = amount, confident = DataInt(q, "confidentFlag"),
 					friend_id = DataInt(q, "friendId"), ods = ProphecyOds(p)[answer - 1] });
+				p.pool[answer - 1] += amount;
 				user.gold -= amount;
-				user.pp -= 1;
+				user.pp -= cost;
 				return new JsonObject { ["pp"] = user.pp, ["maxPp"] = user.max_pp, ["ppRecoveryTime"] = 0, ["onePpRecoveryTime"] = 300, ["joinPresent"] = new JsonArray() };
 			});
 
@@ -176,7 +184,7 @@ namespace GameServer
 					}
 					list.Add(new JsonObject { ["id"] = p.id, ["type"] = p.type, ["head"] = p.head, ["detail"] = p.detail, ["jan"] = p.jan,
 						["releaseDate"] = Unix(p.release), ["endDate"] = p.deadline.ToString("yyyy/MM/dd HH:mm"), ["predictFlag"] = 1, ["arcanaId"] = 0,
-						["answerlist"] = answers, ["friend"] = new JsonArray(), ["enemy"] = new JsonObject { ["suit"] = 1, ["number"] = p.id, ["rank"] = 1 },
+						["answerlist"] = answers, ["friend"] = new JsonArray(), ["enemy"] = ProphecyEnemy(p),
 						["predictionPossibleCnt"] = p.type == 9 ? 1 : 0 });
 				}
 				return new JsonObject { ["prediction"] = list };
@@ -189,12 +197,10 @@ namespace GameServer
 				foreach (Prophecy p in prophecies.Where(x => x.correct != 0))
 				{
 					var answers = new JsonArray();
-					var chosen = new JsonArray();
 					double[] ods = ProphecyOds(p);
 					for (int i = 0; i < p.answers.Length; i++)
 					{
 						ProphecyBet bet = user.bets.FirstOrDefault(b => b.prediction_id == p.id && b.answer_id == i + 1);
-						if (bet != null) chosen.Add(new JsonObject { ["id"] = i + 1 });
 						answers.Add(new JsonObject { ["id"] = i + 1, ["text"] = p.answers[i], ["ods"] = ods[i], ["amount"] = bet?.amount ?? -1,
 							["amountOds"] = bet?.ods ?? 0, ["confidenceFlag"] = bet?.confident ?? 0, ["freeRideTo"] = bet?.friend_id ?? 0 });
 					}
@@ -255,7 +261,7 @@ namespace GameServer
 				ProphecyUser user = ProphecyUserOf(q);
 				List<JsonObject> ranks = ProphecyRanking(q);
 				int index = ranks.FindIndex(r => (bool)r["isMy"]);
-				return new JsonObject { ["id"] = index, ["userId"] = 1, ["ranking"] = (int)ranks[index]["ranking"], ["rankingIndex"] = index,
+				return new JsonObject { ["id"] = index + 1, ["userId"] = 1, ["ranking"] = (int)ranks[index]["ranking"], ["rankingIndex"] = index,
 					["upperPositionPercent"] = Math.Round(100.0 * (index + 1) / ranks.Count, 1), ["hitCount"] = user.hit_count,
 					["confidenceHitCount"] = user.confidence_hit_count, ["answerCount"] = user.answer_count, ["userTotal"] = ranks.Count };
 			});
@@ -263,7 +269,8 @@ namespace GameServer
 			Route("common/getRecordRanking", q =>
 			{
 				List<JsonObject> ranks = ProphecyRanking(q);
-				int begin = Math.Max(0, DataInt(q, "beginRank")), count = DataInt(q, "rankingCount");
+				// beginRank is the first rank asked for (1 is the top; the client may ask 0 for its own rank near it).
+				int begin = Math.Max(0, DataInt(q, "beginRank") - 1), count = DataInt(q, "rankingCount");
 				var list = new JsonArray();
 				foreach (JsonObject r in ranks.Skip(begin).Take(count > 0 ? count : ranks.Count)) list.Add(r);
 				return new JsonObject { ["summaryTime"] = now.ToString("yyyy/MM/dd HH:mm"), ["ranks"] = list };
@@ -271,7 +278,8 @@ namespace GameServer
 
 		}
 
-		/// <summary>The hit ranking: the user among a few classmates, by hit rate then hits; rank 1 first.</summary>
+		/// <summary>The hit ranking: the user among a few classmates, by hit rate then hits; rank 1 first, each row's id
+		/// its rank.</summary>
 		List<JsonObject> ProphecyRanking(JsonObject q)
 		{
 			ProphecyUser user = ProphecyUserOf(q);
@@ -284,7 +292,7 @@ namespace GameServer
 			rows.Sort((a, b) => Rate(b.hits, b.answers) != Rate(a.hits, a.answers) ? Rate(b.hits, b.answers).CompareTo(Rate(a.hits, a.answers)) : b.hits.CompareTo(a.hits));
 			var list = new List<JsonObject>();
 			for (int i = 0; i < rows.Count; i++)
-				list.Add(new JsonObject { ["userId"] = rows[i].user_id, ["id"] = i, ["userName"] = rows[i].name, ["level"] = 1, ["ranking"] = i + 1,
+				list.Add(new JsonObject { ["userId"] = rows[i].user_id, ["id"] = i + 1, ["userName"] = rows[i].name, ["level"] = 1, ["ranking"] = i + 1,
 					["rankingIndex"] = i, ["hitaverage"] = Rate(rows[i].hits, rows[i].answers), ["hitCount"] = rows[i].hits,
 					["confidenceHitCount"] = rows[i].confident, ["isMy"] = rows[i].my, ["isFriend"] = false });
 			return list;

@@ -46,12 +46,18 @@ namespace Academy.Tests {
 		const string Textures = "[{\"tag_name\":\"MYROOM\",\"file_name\":\"myroom.png\"},{\"tag_name\":\"ARCANA_BOOK\",\"file_name\":\"arcana_book.png\"}," +
 			"{\"tag_name\":\"ARCANA_LIST_NUMBER\",\"file_name\":\"arcana_list_number.png\"},{\"tag_name\":\"BATTLE_COMMON\",\"file_name\":\"battle_common.png\"}]";
 
+		/// <summary>The sound list and tags the loading scene sets: the room's music and sounds (cue and sheet, tag and cue).</summary>
+		const string Sounds = "[{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_myroom\"},{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_enemy\"}," +
+			"{\"sheet_name\":\"se_i_v1\",\"cue_name\":\"myroom_curtain\"},{\"sheet_name\":\"se_i_v1\",\"cue_name\":\"print_stamp\"}]";
+		const string SoundTags = "[{\"sheet_name\":\"BGM_MYROOM\",\"cue_name\":\"bgm_myroom\"},{\"sheet_name\":\"BGM_BATTLE_ENEMY_VIEW\",\"cue_name\":\"bgm_enemy\"}," +
+			"{\"sheet_name\":\"MYROOM_CURTAIN\",\"cue_name\":\"myroom_curtain\"},{\"sheet_name\":\"PRINT_STAMP\",\"cue_name\":\"print_stamp\"}]";
+
 		/// <summary>The user's master rows the loading scene sets (levels 0 and 1).</summary>
 		const string UserTable = "[{\"level\":0,\"total_exp\":0,\"exp\":0,\"max_pp\":12,\"max_mp\":3},{\"level\":1,\"total_exp\":0,\"exp\":100,\"max_pp\":12,\"max_mp\":3}]";
 
 		/// <summary>What the loading scene leaves for the room after login: the user's master rows and defaults, the
-		/// first-login flags, no term ranking result, today's fortune (and the downloaded tarot cards), the titles, a notice banner, the equipment cache, the sound tags, and the room atlases bound from a downloaded archive (blank
-		/// images).</summary>
+		/// first-login flags, no term ranking result, today's fortune (and the downloaded tarot cards), the titles, a notice
+		/// banner, the equipment cache, and the room atlases bound from a downloaded archive (blank images).</summary>
 		public static void Login(string folder) {
 			AppGameData.SetUserData(UserTable);
 			GameSystem.SetUserData();
@@ -72,8 +78,6 @@ namespace Academy.Tests {
 			slots[0] = GameSystem.user.parameter.main_degree = 1;
 			GameSystem.user.banner_info = new System.Collections.Generic.List<API.BannerInformationData> {
 				new API.BannerInformationData { big = "banner/notice.png", small = "banner/notice_s.png", summon = "banner/notice_g.png", url = "" } };
-			CRI.AtomAudioPlayer.SetSoundData("[{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_myroom\"},{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_enemy\"}]",
-				"[{\"sheet_name\":\"BGM_MYROOM\",\"cue_name\":\"bgm_myroom\"},{\"sheet_name\":\"BGM_BATTLE_ENEMY_VIEW\",\"cue_name\":\"bgm_enemy\"}]", "[ ]");
 			using (var cpk = new System.IO.Compression.ZipArchive(System.IO.File.Create(System.IO.Path.Combine(folder, "room.cpk")), System.IO.Compression.ZipArchiveMode.Create))
 				foreach (string file in new[] { "myroom.png", "arcana_book.png", "arcana_list_number.png", "battle_common.png" }) cpk.CreateEntry(file);
 			GameSystem.scene_controller.StartCoroutine(GameSystem.binder.BindCpk(GameSystem.scene_controller, CRI.BindModule.installTargetPath, "room.cpk"));
@@ -89,8 +93,9 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>Boots the start in folder and runs it until GameSystem has loaded its instance, then does what the
-		/// title and loading scenes leave behind for the room: the session key, the texts, the scene's pool; and gives the
-		/// GameSystem prefab's header, fade and daily print the prefab values they need.</summary>
+		/// title and loading scenes leave behind for the room: the session key, the texts, texture list and sound tags, the
+		/// scene's pool; and gives the
+		/// GameSystem prefab's header, fade, popup manager and daily print the prefab values they need.</summary>
 		public static GameServer.Server Boot(string folder) {
 			GameConfig.SetConnectServer("", "", 1);	// the addresses the code starts with, whatever ran before
 			GameServer.Server server = Host.Boot(folder);
@@ -99,6 +104,7 @@ namespace Academy.Tests {
 			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);
 			GameTextBank.GameTextList.Load(Texts);
 			TextureList.LoadTexList(Textures);
+			CRI.AtomAudioPlayer.SetSoundData(Sounds, SoundTags, "[ ]");
 			GameSystem.scene_controller.PoolCreate("Room", GameSystem.scene_controller.gameObject);
 			Wire(GameSystem.header);
 			// The fade prefab's black backdrop (BackType.kBlack is its index 0).
@@ -107,10 +113,22 @@ namespace Academy.Tests {
 			black.SetActive(false);
 			Set(GameSystem.fade_controller, "back_object_", new[] { black });
 			Set(GameSystem.fade_controller, "back_sprite_", new[] { black.AddComponent<UISprite>() });
+			// The popup manager's default popup (window, text, OK and cancel buttons that close it).
+			Transform popup = Prefab("Popup", typeof(Academy.Popup.Popup));
+			var window = popup.GetComponent<Academy.Popup.Popup>();
+			foreach (string button in new[] { "ok_button_", "cancel_button_" }) {
+				Component b = Get<Component>(window, button);
+				if (b.GetComponent<UISprite>() == null) b.gameObject.AddComponent<UISprite>();
+				Set(b, "popup_", window);
+			}
+			Get<UIPanel>(window, "text_panel_").gameObject.AddComponent<UIScrollView>();
+			Get<Transform>(window, "slider_").gameObject.AddComponent<UISlider>();
+			Get<System.Collections.Generic.List<Transform>>(GameSystem.popup_manager, "spawn_obj_").Add(popup);
 			// The daily print's sheet prefab (GameSystem's DailyPrint spawns it).
 			Transform sheet = Prefab("DailyPrintObject", typeof(Academy.DailyPrint.DailyPrintObject));
 			var print = sheet.GetComponent<Academy.DailyPrint.DailyPrintObject>();
 			Button(print, "back_button_");
+			Button(print, "recovery_button_");
 			SetIn(print, "binders_", "tag_", "PRINT");
 			SetIn(print, "binders_", "binder_", Binder(print, "binder_"));
 			Set(GameSystem.daily_print, "print_prefab_", sheet);
@@ -278,10 +296,13 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>Logs in (Login), loads the MyRoom scene as the launcher's room button does, taps through the login
-		/// windows (today's fortune, notice, the term's ranking result when login brought one, released title, today's print) and runs it to its main state; returns the room's manager.</summary>
-		public static Academy.MyRoom.MyRoomManager LoadRoom(GameServer.Server server, string folder, API.UserRankingLogData ranking = null) {
+		/// windows (today's fortune, notice, the term's ranking result when login brought one, released title, today's print);
+		/// login may bring a ranking result and equipment. and runs it to its main state; returns the room's manager.</summary>
+		public static Academy.MyRoom.MyRoomManager LoadRoom(GameServer.Server server, string folder, API.UserRankingLogData ranking = null,
+			Action<System.Collections.Generic.List<Academy.Equipment.EquipmentData>> equipment = null) {
 			Login(folder);
 			AppGameData.temporary.ranking_log_data = ranking;
+			equipment?.Invoke(AppGameData.temporary.equipment_data_list);
 			server.cdn_root = System.IO.Path.Combine(folder, "cdn");
 			System.IO.Directory.CreateDirectory(System.IO.Path.Combine(server.cdn_root, "banner"));
 			System.IO.File.WriteAllBytes(System.IO.Path.Combine(server.cdn_root, "banner", "notice.png"), new byte[] { 1 });
@@ -367,6 +388,14 @@ namespace Academy.Tests {
 			// The coordination panel's curtain.
 			var coordination = Get<Academy.MyRoom.MyRoomCoordination>(script, "myroom_coordination_");
 			Set(coordination, "curtain_trans_", Prefab("Curtain", typeof(Curtain)));
+			// The coordination panel: seven category buttons, and one decision button both it and its changer drive;
+			// the changer's rows and its two status pages.
+			Items<Academy.UI.DecisionButton>(coordination, "coordination_button_list_", 7);
+			var clothes = Get<Academy.MyRoom.ChangeClothes>(coordination, "change_clothes_");
+			Set(clothes, "desicion_button_", Button(coordination, "select_button_"));
+			Under(coordination, "select_button_", "change_clothes_obj_");
+			Set(clothes, "create_prefab_", Prefab("ClothesRow", typeof(UISprite), typeof(BoxCollider), typeof(Academy.MyRoom.ChangeClothesObject)));
+			Get<System.Collections.Generic.List<Transform>>(clothes, "item_status_list_").AddRange(new[] { new GameObject("params").transform, new GameObject("paramsText").transform });
 			var buttons = Get<Academy.MyRoom.MyRoomButton>(script, "myroom_button_script_");
 			Items<Academy.UI.DecisionButton>(buttons, "button_push_", 6);
 			Items<BadgeNum>(buttons, "badge_list_", 6);
