@@ -42,7 +42,7 @@ namespace GameServer
 		/// <summary>The player's classmates; the last of them has asked each new player to be friends.</summary>
 		public readonly List<SocialPlayer> classmates = Enumerable.Range(1, 5).Select(i => new SocialPlayer
 		{
-			user_id = 1000 + i, name = "Classmate " + i, friend_id = (100000 + i).ToString(), sex = 1 + i % 2,
+			user_id = 1000 + i, name = "Classmate " + i, friend_id = (2000000000 + 1000 + i).ToString(), sex = 1 + i % 2,
 			level = 10 - i, contribution = 600 - 100 * i, introduction = "Hello from classmate " + i,
 		}).ToList();
 

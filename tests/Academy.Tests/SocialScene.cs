@@ -168,6 +168,13 @@ namespace Academy.Tests {
 			foreach (MoveCurveAnimation move in root.GetComponentsInChildren<MoveCurveAnimation>(true))
 				if (((Get(move, "animation_") as AnimationCurve)?.length ?? 0) == 0)
 					Set(move, "animation_", new AnimationCurve { keys = new[] { new Keyframe { time = 0, value = 0 }, new Keyframe { time = 0.1f, value = 1 } } });
+			// A scale curve closes (0) and opens (1) in a tenth of a second.
+			foreach (ScaleCurveAnimation scale in root.GetComponentsInChildren<ScaleCurveAnimation>(true)) {
+				var list = (System.Collections.Generic.List<ScaleCurveAnimation.ScaleCurveData>)Get(scale, "scale_curve_data_list_");
+				if (list.Count == 0)
+					foreach (float size in new[] { 0f, 1f })
+						list.Add(new ScaleCurveAnimation.ScaleCurveData { animation_ = new AnimationCurve { keys = new[] { new Keyframe { time = 0, value = 0 }, new Keyframe { time = 0.1f, value = 1 } } }, scale_point_ = Vector3.one * size });
+			}
 			return root;
 		}
 		public static void Set(object target, string field, object value) {

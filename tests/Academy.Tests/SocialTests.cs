@@ -88,6 +88,25 @@ namespace Academy.Tests {
 				Assert.True(SocialScene.ClickPopup(() => server.requests.Contains("friend/agree") && state.mainState is FriendState.FriendApprovalPendingState), SocialScene.Trace());
 				Assert.Contains(asker.friend_id, server.Social(new System.Text.Json.Nodes.JsonObject()).friends);
 				Assert.Equal(1, controller.friend_now_count.GetNum());
+
+				// The search tab finds a player by the friend id typed, and its window's yes asks them.
+				GameServer.Server.SocialPlayer found = server.classmates[0];
+				Assert.True(SocialScene.Click(tabs[(int)FriendTabButton.TabType.kSearch].button_, () => state.mainState is FriendState.FriendSearchState), SocialScene.Trace());
+				FriendSearchObject search = controller.friend_search_object;
+				object input = SocialScene.Get(search, "input_keyboard_");
+				Assert.True(SocialScene.Click(search.input_area_button, () => SocialScene.Get(input, "keyboard_") != null), SocialScene.Trace());
+				var keyboard = (TouchScreenKeyboard)SocialScene.Get(input, "keyboard_");
+				keyboard.text = found.friend_id;
+				keyboard.active = false;
+				Assert.True(SocialScene.Click(search.search_button, () => server.requests.Contains("friend/search")), SocialScene.Trace());
+				// (one tap: the window's closing animation runs before the request)
+				ScaleCurveAnimation opening = search.friend_search_window.scale_animation;
+				Assert.True(Engine.RunUntil(() => opening.transform.localScale.x == 1 && !opening.enabled, Host.WaitFrames));
+				Assert.True(SocialScene.Click(search.friend_search_window.yes_button, () => opening.enabled));
+				Assert.True(Engine.RunUntil(() => server.requests.Contains("friend/request") && state.mainState is FriendState.FriendSearchState, Host.WaitFrames), SocialScene.Trace());
+				Assert.Equal(found.name, search.friend_search_window.name_label.text);
+				Assert.Contains(found.friend_id, server.Social(new System.Text.Json.Nodes.JsonObject()).sent);
+				Assert.Equal("1", controller.applying_list_bach.back_count_label.text);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
