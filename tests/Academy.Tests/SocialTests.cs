@@ -99,9 +99,9 @@ namespace Academy.Tests {
 				keyboard.text = found.friend_id;
 				keyboard.active = false;
 				Assert.True(SocialScene.Click(search.search_button, () => server.requests.Contains("friend/search")), SocialScene.Trace());
-				// (one tap: the window's closing animation runs before the request)
 				ScaleCurveAnimation opening = search.friend_search_window.scale_animation;
-				Assert.True(Engine.RunUntil(() => opening.transform.localScale.x == 1 && !opening.enabled, Host.WaitFrames));
+				Assert.True(Engine.RunUntil(() => search.friend_search_data != null && opening.transform.localScale.x == 1 && !opening.enabled, Host.WaitFrames));
+				// (one tap: the window's closing animation runs before the request)
 				Assert.True(SocialScene.Click(search.friend_search_window.yes_button, () => opening.enabled));
 				Assert.True(Engine.RunUntil(() => server.requests.Contains("friend/request") && state.mainState is FriendState.FriendSearchState, Host.WaitFrames), SocialScene.Trace());
 				Assert.Equal(found.name, search.friend_search_window.name_label.text);
