@@ -60,14 +60,22 @@ namespace Academy.Tests {
 		}
 
 		public static void Register() {
-			Engine.RegisterScene(SceneName.Title.ToString(), () => Build("Title", typeof(Title.TitleController), typeof(Title.TitleState), typeof(DownloadManager)));
+			Engine.RegisterScene(SceneName.Title.ToString(), () =>
+			{
+				// The download queue keeps itself across scenes (DontDestroyOnLoad), so it sits on its own object.
+				Blank("DownloadManager", null, typeof(DownloadManager)).SetActive(true);
+				Build("Title", typeof(Title.TitleController), typeof(Title.TitleState));
+			});
 			Engine.RegisterScene(SceneName.Loading.ToString(), () => Build("Loading", typeof(Loading.LoadingController), typeof(Loading.LoadingState)));
+			// The home scene's own objects belong to the room group; here it is the scene that shows the launcher.
+			Engine.RegisterScene(SceneName.MyRoom.ToString(), () => Build("MyRoom", true, typeof(SceneControllerBase)));
 			Engine.RegisterScene(SceneName.CharacterMakeing.ToString(), () => Build("CharacterMakeing", typeof(CharacterMakeing.CharacterMakeingController), typeof(CharacterMakeing.CharacterMakeingState)));
 		}
 
 		/// <summary>A scene: the UI root, one object holding the controller (first type) and the rest, and the
 		/// initializer pointing at the controller.</summary>
-		static void Build(string name, params Type[] components) {
+		static void Build(string name, params Type[] components) { Build(name, false, components); }
+		static void Build(string name, bool use_launcher, params Type[] components) {
 			GameObject ui_root = Blank("UI Root", null, typeof(UIPanel));
 			Blank("headerAnchor", ui_root.transform);
 			Blank("footerAnchor", ui_root.transform);
@@ -81,6 +89,7 @@ namespace Academy.Tests {
 			foreach (Common.MoveCurveAnimation m in ui_root.GetComponentsInChildren<Common.MoveCurveAnimation>(true)) Curve(m);
 			GameObject initializer = Blank("GameSystemInitializer", null, typeof(GameSystemInitializer));
 			set_.Invoke(null, new object[] { initializer.GetComponent<GameSystemInitializer>(), "ui_root_", ui_root.transform });
+			set_.Invoke(null, new object[] { initializer.GetComponent<GameSystemInitializer>(), "use_launcher_", use_launcher });
 			set_.Invoke(null, new object[] { initializer.GetComponent<GameSystemInitializer>(), "scene_controller_", scene.GetComponent(components[0]) });
 			ui_root.SetActive(true);
 			initializer.SetActive(true);
@@ -107,6 +116,7 @@ namespace Academy.Tests {
 						GameObject popup = Blank(f.Name.Trim('_'), parent, typeof(Title.TitlePopUp));
 						Fill(popup.GetComponent<Title.TitlePopUp>(), popup.transform);
 						f.SetValue(c, popup.GetComponent<Title.TitlePopUp>());
+						popup.SetActive(false);	// shown by its SetData
 					}
 				}
 			fill_.Invoke(null, new object[] { c, parent, 0, 0 });
