@@ -199,7 +199,6 @@ namespace Academy.Tests {
 			GameConfig.SaveGameData();
 			TitleScene.StartToLoading();
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom" && GameSystem.launcher.isActiveAndEnabled && !GameSystem.fade_controller.IsFade(), Host.WaitFrames));
-			TitleScene.LauncherButtons();
 			GameSystem.launcher.ActiveButton();
 			return player;
 		}
