@@ -11,7 +11,9 @@ namespace Academy.Tests {
 		static readonly MethodInfo blank_ = typeof(Host).GetMethod("Blank", BindingFlags.NonPublic | BindingFlags.Static);
 		static readonly MethodInfo fill_ = typeof(Host).GetMethod("Fill", BindingFlags.NonPublic | BindingFlags.Static);
 
-		/// <summary>Boots, waits for GameSystem, and sets the user as login does.</summary>
+		/// <summary>Boots to the first-launch terms, then sets what title and login leave (game data, session, the
+		/// user), the master data the group's scenes read, and the GameSystem prefab parts they use (launcher
+		/// badges, the header's move curves, the yes/no popup).</summary>
 		public static GameServer.Server Boot(string folder) {
 			// The addresses the code names (a test before may have left its own server's).
 			GameConfig.SetConnectServer(string.Empty, string.Empty, 1);
@@ -190,6 +192,8 @@ namespace Academy.Tests {
 			}
 		}
 
+		/// <summary>Gives a filled tree what the game's prefabs hold beyond the filling: CS-log pairs, move curves,
+		/// decision buttons, texture widgets under binders, and the components in needs_.</summary>
 		public static void Ready(GameObject root) {
 			CsLog(root);
 			Curves(root);
