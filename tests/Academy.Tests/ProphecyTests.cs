@@ -253,6 +253,28 @@ namespace Academy.Tests {
 			}
 		}
 
+		/// <summary>A past prophecy opens from the old list as a record: its odds come, no friend free-ride count is
+		/// asked, and the correct answer's button shows its hit.</summary>
+		[Fact]
+		public void APastProphecyOpensWithItsCorrectAnswer() {
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
+				server.ProphecyUserOf(GameConfig.SessionID).bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 1, answer_id = 2, amount = 30, ods = 1.6 });
+				server.Settle(1, 2);
+				RegisterProphecyList();
+				RegisterProphecy();
+				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ProphecyListState>()?.mainState is ProphecyListState.Wait, 600));
+				Rows<Academy.ProphecyList.ProphecyOldListButton>().Single().SendMessage("OnClick");
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyState>()?.mainState is Academy.Prophecy.ProphecyState.ListView
+					&& Rows<Academy.Prophecy.AnswerButton>().Length == 3, 600));
+				Assert.Contains("prediction/getOds", server.requests);
+				Assert.DoesNotContain("prediction/friendAnsNum", server.requests);
+				Assert.Equal(new[] { 1 }, Rows<Academy.Prophecy.AnswerButton>().Where(b => ((GameObject)b.GetType().GetField("answer_hit_effect_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(b)).activeSelf)
+					.Select(b => (int)b.GetType().GetField("answer_num_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(b)));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
 		/// <summary>Whether a prophecy still takes a prediction, and whether the one-left alarm shows: by the allowed
 		/// count (from the data, else one for a special prophecy, else one per answer), the bets made (0 gold counts)
 		/// and the once-only flag.</summary>
