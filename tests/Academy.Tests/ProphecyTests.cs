@@ -253,6 +253,28 @@ namespace Academy.Tests {
 			}
 		}
 
+		/// <summary>A hit: the show pays out, the player gains the result's exp, the result is reported (the server
+		/// credits the payout) and the prophecy's enemy is fought.</summary>
+		[Fact]
+		public void AHitPaysOutAndLeadsToTheBattle() {
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
+				GameServer.Server.ProphecyUser user = server.ProphecyUserOf(GameConfig.SessionID);
+				user.bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 1, answer_id = 2, amount = 100, ods = 1.6 });
+				server.Settle(1, 2);
+				GameSystem.user.user_info.answerWaitBadge = server.AnswerWaitCount(GameConfig.SessionID);
+				RegisterProphecyList();
+				RegisterAnswer();
+				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
+				Assert.True(ProphecyScene.TapPopup(true));
+				Assert.True(TapThroughAnswer(() => Engine.LoadedScene == SceneName.ArcanaBattle.ToString()));
+				Assert.Equal(10, GameSystem.user.parameter.exp);
+				Assert.Equal((1, 1, 500 + 160), (user.answer_count, user.hit_count, user.gold));
+				Assert.Contains("battle/start", server.requests);
+				Assert.Null(AppGameData.temporary.prediction_answer_data);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
 		/// <summary>A past prophecy opens from the old list as a record: its odds come, no friend free-ride count is
 		/// asked, and the correct answer's button shows its hit.</summary>
 		[Fact]
