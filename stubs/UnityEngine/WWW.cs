@@ -1,6 +1,7 @@
 // Stands in for Unity's WWW and WWWForm over HttpClient. `file://` URLs and plain local paths read local files; a
 // request for a host named in the setting UNITY_WWW_HOSTS ("host=127.0.0.1:port;...") goes to that loopback address;
 // localhost/127.0.0.1 go as they are; any other host fails at once as on an offline device (error set, no bytes).
+// A request goes out when the next frame starts and is done in that frame (Engine.Step waits for its answer).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,6 +21,7 @@ namespace UnityEngine
 		string error_;
 		byte[] bytes_;
 		Task task_;
+		HttpRequestMessage request_;
 
 		public WWW(string url) { InitWWW(url, null, null); }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers) { Start(url, postData, headers); }
@@ -107,7 +109,8 @@ namespace UnityEngine
 				request.Content = new ByteArrayContent(postData);
 				request.Content.Headers.TryAddWithoutValidation("Content-Type", contentType);
 			}
-			task_ = Send(request);
+			request_ = request;
+			task_ = null;
 			lock (Engine.requests_) Engine.requests_.Add(this);
 		}
 
@@ -154,7 +157,8 @@ namespace UnityEngine
 			return null;
 		}
 
-		///<summary>Lets the requests in flight finish before a frame, so a frame-counted timeout sees a loopback answer.</summary>
+		///<summary>Sends the requests the last frame made and lets them finish before the next frame, so a frame-counted
+		/// timeout sees a loopback answer and the server answers only between frames.</summary>
 		internal static void WaitInFlight()
 		{
 			WWW[] pending;
@@ -163,6 +167,8 @@ namespace UnityEngine
 				Engine.requests_.RemoveAll(w => w.done_);
 				pending = Engine.requests_.ToArray();
 			}
+			foreach (WWW w in pending)
+				if (w.task_ == null && w.request_ != null) { w.task_ = w.Send(w.request_); w.request_ = null; }
 			foreach (WWW w in pending)
 			{
 				try { w.task_?.Wait(TimeSpan.FromSeconds(30)); } catch (AggregateException) { }

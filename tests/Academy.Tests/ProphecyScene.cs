@@ -51,6 +51,13 @@ namespace Academy.Tests {
 					Set(b, "badg_", badge.GetComponent<Academy.Common.BadgeNum>());
 				}
 			}
+			// The fade controller's black back (BackType.kBlack): an object with its sprite.
+			if (((GameObject[])typeof(Academy.UI.FadeController).GetField("back_object_", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameSystem.fade_controller)).Length == 0) {
+				GameObject back = Blank("back_black", GameSystem.fade_controller.transform, typeof(UISprite));
+				back.SetActive(false);
+				Set(GameSystem.fade_controller, "back_object_", new[] { back });
+				Set(GameSystem.fade_controller, "back_sprite_", new[] { back.GetComponent<UISprite>() });
+			}
 			// The header's move animations (the back button's) as its prefab holds them.
 			Curves(GameSystem.header.gameObject);
 			// The popup manager's first popup (the yes/no window); its buttons close it.

@@ -51,20 +51,6 @@ namespace Academy.Tests {
 				throw new InvalidOperationException("the Loading scene did not load");
 		}
 
-		/// <summary>The launcher prefab's scene buttons (one per Launcher.LauncherScene, each with its badge), wired
-		/// as the launcher's Awake wires its list.</summary>
-		public static void LauncherButtons() {
-			var names = new List<string>();
-			for (int i = 0; i < (int)Launcher.Launcher.LauncherScene.MaxSize; i++) {
-				names.Add("launcher_" + ((Launcher.Launcher.LauncherScene)i).ToString().ToLower());
-				GameObject button = Blank(names[i], GameSystem.launcher.transform, typeof(UISprite), typeof(BoxCollider), typeof(Launcher.LauncherButton));
-				Fill(Blank("badge", button.transform, typeof(BadgeNum)).GetComponent<BadgeNum>(), button.transform);
-				GameSystem.launcher.button_list.Add(button.GetComponent<Launcher.LauncherButton>());
-			}
-			GameSystem.launcher.SetButtonList(names);
-			Engine.Step();
-		}
-
 		/// <summary>Clicks the button a component holds in a serialised field, once no fade holds the buttons.</summary>
 		public static void Click(Component owner, string field) {
 			Engine.RunUntil(() => !GameSystem.fade_controller.IsFade(), Host.WaitFrames);
