@@ -356,36 +356,41 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Tapping an open prophecy opens it with the server's odds on its answers, one answer button
-		/// each.</summary>
+		/// <summary>From the list, opens prophecy 1 (checking its odds) and declares the maximum bet on its first
+		/// answer; before the declaration, closing runs (the server settling it meanwhile).</summary>
+		static void OpenAndDeclare(Action before_declaring = null) {
+			RegisterProphecyList();
+			RegisterProphecy();
+			GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
+			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ProphecyListState>()?.mainState is ProphecyListState.Wait, 600));
+			Rows<ProphecyListButton>().First(r => RowData(r).index == 1).SendMessage("OnClick");
+			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyState>()?.mainState is Academy.Prophecy.ProphecyState.ListView
+				&& Rows<Academy.Prophecy.AnswerButton>().Length == 3, 600));
+			Assert.Equal(new[] { 3.3, 1.6, 10.0 }, AppGameData.temporary.select_prophecy_data.detail_data.prophecy_answer_data_list.Select(a => a.odds_rate));
+
+			// The player holds 30 PP and 500 gold (as the server keeps them): at level 1 the bet is at most 100.
+			// Tapping the first answer opens the bet; maximum, decide, declare.
+			GameSystem.user.parameter.pp = 30;
+			GameSystem.user.item_data.money = 500;
+			var first = Rows<Academy.Prophecy.AnswerButton>().Single(b => (int)b.GetType().GetField("answer_num_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(b) == 0);
+			Assert.True(Engine.RunUntil(() => first.flag == 1 && !GameSystem.fade_controller.IsFade(), 300));
+			first.SendMessage("OnClick");
+			var popup = UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyPopup>();
+			var gold = Field(popup, "popup_gold_");
+			Assert.True(Engine.RunUntil(() => Field(gold, "bet_max_button_").gameObject.activeInHierarchy, 60));
+			foreach (Component button in new[] { Field(gold, "bet_max_button_"), Field(gold, "ok_button_"), Field(Field(popup, "popup_button_"), "finish_button_") }) {
+				Engine.Run(5);
+				if (button.name == "finish_button_") before_declaring?.Invoke();
+				button.SendMessage("OnClick");
+			}
+		}
+
+		/// <summary>Making a prophecy: the open prophecy shows the server's odds, and the declared bet is recorded at the
+		/// odds shown with its PP and gold spent, and marked on the prophecy.</summary>
 		[Fact]
 		public void MakeAProphecy() {
 			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
-				RegisterProphecyList();
-				RegisterProphecy();
-				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
-				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ProphecyListState>()?.mainState is ProphecyListState.Wait, 600));
-				ProphecyListButton row = Rows<ProphecyListButton>().First(r => RowData(r).index == 1);
-				row.SendMessage("OnClick");
-				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyState>()?.mainState is Academy.Prophecy.ProphecyState.ListView
-					&& Rows<Academy.Prophecy.AnswerButton>().Length == 3, 600));
-				Assert.Equal(new[] { 3.3, 1.6, 10.0 }, AppGameData.temporary.select_prophecy_data.detail_data.prophecy_answer_data_list.Select(a => a.odds_rate));
-				Assert.Equal(0, Engine.ExceptionCount);
-
-				// The player holds 30 PP and 500 gold (as the server keeps them): at level 1 the bet is at most 100. Tapping the first answer
-				// opens the bet; maximum, decide, declare.
-				GameSystem.user.parameter.pp = 30;
-				GameSystem.user.item_data.money = 500;
-				var first = Rows<Academy.Prophecy.AnswerButton>().Single(b => (int)b.GetType().GetField("answer_num_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(b) == 0);
-				Assert.True(Engine.RunUntil(() => first.flag == 1 && !GameSystem.fade_controller.IsFade(), 300));
-				first.SendMessage("OnClick");
-				var popup = UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyPopup>();
-				var gold = Field(popup, "popup_gold_");
-				Assert.True(Engine.RunUntil(() => Field(gold, "bet_max_button_").gameObject.activeInHierarchy, 60));
-				foreach (Component button in new[] { Field(gold, "bet_max_button_"), Field(gold, "ok_button_"), Field(Field(popup, "popup_button_"), "finish_button_") }) {
-					Engine.Run(5);
-					button.SendMessage("OnClick");
-				}
+				OpenAndDeclare();
 				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyState>().mainState is Academy.Prophecy.ProphecyState.End, 600));
 				GameServer.Server.ProphecyBet bet = server.ProphecyUserOf(GameConfig.SessionID).bets.Single();
 				Assert.Equal((1, 1, 100, 3.3), (bet.prediction_id, bet.answer_id, bet.amount, bet.ods));
@@ -393,6 +398,24 @@ namespace Academy.Tests {
 				var answered = AppGameData.temporary.select_prophecy_data;
 				Assert.True(answered.already_stamp);
 				Assert.Equal(new[] { 100, -1, -1 }, answered.detail_data.prophecy_answer_data_list.Select(a => a.bet_price));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>A declaration the server refuses (the prophecy closed meanwhile) shows the error, and its popup
+		/// cancels the answer: nothing is marked.</summary>
+		[Fact]
+		public void ARefusedDeclarationMarksNothing() {
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
+				OpenAndDeclare(() => server.Settle(1, 2));
+				var popup = UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyPopup>();
+				Assert.True(ProphecyScene.TapPopup(true));
+				Assert.True(Engine.RunUntil(() => !popup.gameObject.activeSelf, 600));
+				Assert.Empty(server.ProphecyUserOf(GameConfig.SessionID).bets);
+				var answer = AppGameData.temporary.select_prophecy_data;
+				Assert.False(answer.already_stamp);
+				Assert.All(answer.detail_data.prophecy_answer_data_list, a => Assert.Equal(-1, a.bet_price));
+				Assert.IsType<Academy.Prophecy.ProphecyState.ListView>(UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyState>().mainState);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
