@@ -34,7 +34,7 @@ namespace GameServer
 		/// <summary>What the server keeps for one user's prophecies.</summary>
 		public sealed class ProphecyUser
 		{
-			public int pp = 30, max_pp = 30, gold = 500, exp;
+			public int pp = 30, max_pp = 30, gold = 500;
 			public readonly List<ProphecyBet> bets = new List<ProphecyBet>();
 			/// <summary>Settled prophecies whose result the user has not seen (answerDone not called).</summary>
 			public readonly List<int> unseen = new List<int>();
@@ -247,11 +247,13 @@ namespace GameServer
 				Prophecy p = prophecies.First(x => x.id == id);
 				user.seen.Add(id);
 				user.answer_count++;
-				foreach (ProphecyBet bet in user.bets.Where(b => b.prediction_id == id && b.answer_id == p.correct))
+				// A prophecy counts one hit when a bet was on the correct choice (a confident hit when that bet was).
+				ProphecyBet hit = user.bets.FirstOrDefault(b => b.prediction_id == id && b.answer_id == p.correct);
+				if (hit != null)
 				{
-					user.gold += (int)(bet.amount * bet.ods);
+					user.gold += (int)(hit.amount * hit.ods);
 					user.hit_count++;
-					if (bet.confident == 1) user.confidence_hit_count++;
+					if (hit.confident == 1) user.confidence_hit_count++;
 				}
 				return new JsonObject();
 			});
