@@ -29,6 +29,9 @@ namespace Academy.Tests {
 			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);
 			GameSystem.user.user_info = new UserParameter.UserInfoData();
 			GameSystem.user.parameter.level = 1;
+			// The tutorials finished (as /tutorial/finished leaves them), so no tutorial question interrupts.
+			GameSystem.tutorial_contrller.tutorial_end_sequence_list = new System.Collections.Generic.List<int>(
+				Array.ConvertAll((Academy.Tutorial.TutorialContrller.TutorialSequence[])Enum.GetValues(typeof(Academy.Tutorial.TutorialContrller.TutorialSequence)), t => (int)t));
 			GameSystem.user.user_info.weekly_info.startDate = "2026-12-07";
 			GameSystem.user.user_info.weekly_info.endDate = "2026-12-13";
 			UserParameter.UserInfoData info = GameSystem.user.user_info;

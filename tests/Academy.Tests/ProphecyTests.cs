@@ -67,13 +67,20 @@ namespace Academy.Tests {
 			foreach (string button in new[] { "cancel_button_", "finish_button_" })
 				ProphecyScene.Set(choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>(), button, ProphecyScene.Blank(button, end_base.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
 			ProphecyScene.Set(choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>(), "prophecy_end_base_", end_base);
+			GameObject sns_base = ProphecyScene.Blank("sns_share_base", choices.transform);
+			ProphecyScene.Set(choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>(), "next_button_", ProphecyScene.Blank("next_button_", sns_base.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
+			ProphecyScene.Set(choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>(), "sns_share_base_", sns_base);
 			ProphecyScene.Fill(choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>(), choices.transform);
 			ProphecyScene.Set(popup, "popup_button_", choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>());
+			// The push notice row: its check box button under it, hidden until shown.
+			object push = popup.GetType().GetField("push_state_param_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(popup);
+			GameObject push_obj = ProphecyScene.Blank("push_obj", go.transform);
+			push.GetType().GetField("push_obj_").SetValue(push, push_obj);
+			push.GetType().GetField("push_button_").SetValue(push, ProphecyScene.Blank("push_button_", push_obj.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
 			ProphecyScene.Fill(popup, go.transform);
 			// The title art comes from the app's own archive (an engine asset): a blank placeholder.
 			((UITexture)Field(popup, "header_title_")).mainTexture = new Texture2D(1, 1, TextureFormat.ARGB32, false);
-			gold_base.SetActive(false);
-			end_base.SetActive(false);
+			foreach (GameObject hidden in new[] { gold_base, end_base, sns_base, push_obj }) hidden.SetActive(false);
 			ProphecyScene.Ready(go);
 			Engine.Prefab(go);
 			return go;
@@ -385,8 +392,9 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Making a prophecy: the open prophecy shows the server's odds, and the declared bet is recorded at the
-		/// odds shown with its PP and gold spent, and marked on the prophecy.</summary>
+		/// <summary>Making a prophecy: the open prophecy shows the server's odds, the declared bet is recorded at the
+		/// odds shown with its PP and gold spent and marked on the prophecy, the answer notice asked the first time is
+		/// saved, and the prophecy's enemy is fought.</summary>
 		[Fact]
 		public void MakeAProphecy() {
 			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
@@ -398,6 +406,19 @@ namespace Academy.Tests {
 				var answered = AppGameData.temporary.select_prophecy_data;
 				Assert.True(answered.already_stamp);
 				Assert.Equal(new[] { 100, -1, -1 }, answered.detail_data.prophecy_answer_data_list.Select(a => a.bet_price));
+
+				// Asked the first time, the player checks the answer notice and goes on: the notice setting is saved
+				// and the prophecy's enemy is fought.
+				var popup = UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyPopup>();
+				object push = popup.GetType().GetField("push_state_param_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(popup);
+				var check = (Component)push.GetType().GetField("push_button_").GetValue(push);
+				Assert.True(Engine.RunUntil(() => check.gameObject.activeInHierarchy, 300));
+				Engine.Run(5);
+				check.SendMessage("OnClick");
+				Field(Field(popup, "popup_button_"), "next_button_").SendMessage("OnClick");
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.ArcanaBattle.ToString(), 600));
+				Assert.Contains("common/optionSave", server.requests);
+				Assert.Equal((int)Academy.GlobalConstants.OpenAnswerPushNoticeFlag.kPositive, AppGameData.temporary.open_answer_push_notice_flag_);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
