@@ -1,8 +1,8 @@
 // Stand-in for the game server's story and event endpoints: the chapter list and what the player has read
-// (story/info, story/readEnd, story/answer; per account, or per server without one) and the special event's votes,
-// vote rewards and bonus (vote/*, common/eventSpecialBonus). Two chapters: the tutorial book (id 1, shown as 0) with
-// the character introductions, and chapter 1 (id 2, shown as 1) whose parts open one after another as they are read;
-// a vote count per arcana.
+// (story/info, story/readEnd, story/answer; per account, or per server without one), the special event's votes,
+// vote rewards and bonus (vote/*, common/eventSpecialBonus) and its battle's start (battle/eventBattleStart).
+// Two chapters: the tutorial book (id 1, shown as 0) with the character introductions, and chapter 1 (id 2, shown
+// as 1) whose parts open one after another as they are read; a vote count per arcana.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -95,6 +95,8 @@ namespace GameServer
 				return new JsonObject { ["presentList"] = given ? new JsonArray(Present(3, reward, 1, "arcana")) : new JsonArray() };
 			});
 			Route("common/eventSpecialBonus", q => new JsonObject { ["presentList"] = new JsonArray(Present(1, 0, 100, "gold")) });
+			// The event's battle starts as a battle/start does (the battle routes keep the battle).
+			Route("battle/eventBattleStart", q => routes_["battle/start"](q));
 		}
 
 		/// <summary>A chapter with its parts: read (2), open (1: an introduction, the first part, the next after a read
