@@ -104,14 +104,11 @@ namespace GameServer
 		{
 			// Half the client's paths start with '/', so addresses carry '//'.
 			string path = string.Join("/", ctx.Request.Url.AbsolutePath.Split('/', StringSplitOptions.RemoveEmptyEntries));
-			lock (requests) requests.Add(path);
-			byte[] body;
+			byte[] body = null;
 			if (path.StartsWith("cdn/"))
 			{
 				string file = Path.Combine(cdn_root, path.Substring(4));
-				if (cdn_files_.TryGetValue(path.Substring(4), out body)) { }
-				else if (!File.Exists(file)) { ctx.Response.StatusCode = 404; ctx.Response.Close(); return; }
-				else body = File.ReadAllBytes(file);
+				if (!cdn_files_.TryGetValue(path.Substring(4), out body) && File.Exists(file)) body = File.ReadAllBytes(file);
 			}
 			else if (routes_.TryGetValue(path, out var handler))
 			{
@@ -122,10 +119,9 @@ namespace GameServer
 				string json = answer.ToJsonString().Replace("[]", "[ ]");
 				body = Encoding.UTF8.GetBytes(plain_.Contains(path) ? json : Encrypt(json));
 			}
-			else
-			{
-				ctx.Response.StatusCode = 404; ctx.Response.Close(); return;
-			}
+			// Listed once its handler has run, so that whoever sees a path listed sees what it did.
+			lock (requests) requests.Add(path);
+			if (body == null) { ctx.Response.StatusCode = 404; ctx.Response.Close(); return; }
 			ctx.Response.StatusCode = 200;
 			ctx.Response.ContentLength64 = body.Length;
 			ctx.Response.OutputStream.Write(body, 0, body.Length);
