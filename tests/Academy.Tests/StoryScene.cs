@@ -28,6 +28,9 @@ namespace Academy.Tests {
 			foreach (TextWindow window in scene.GetComponentsInChildren<TextWindow>(true)) Wire(window, scene);
 			foreach (Component c in scene.GetComponentsInChildren<Component>(true)) {
 				if (c is Academy.Common.LoadingAnimation) Set(c, "info_wards_", new[] { "" });
+				// A number's digit prefab is a sprite.
+				if (c is Academy.Common.SpriteNumber && ((Transform)Get(c, "sprite_obj_")).GetComponent<UISprite>() == null)
+					((Transform)Get(c, "sprite_obj_")).gameObject.AddComponent<UISprite>();
 			}
 		}
 

@@ -70,10 +70,7 @@ namespace Academy.Tests {
 		[Fact]
 		public void IntroductionLoadsTheCategoryAndReportsTheVisit() {
 			using (GameServer.Server server = Start()) {
-				// The chapter list the login fetched.
-				var info = new API.StoryInfoAPI(GameSystem.instance);
-				GameSystem.instance.StartCoroutine(info.RequestToPost());
-				Assert.True(Engine.RunUntil(() => AppGameData.temporary.story_chapter_info_list_.Count > 0, Host.WaitFrames));
+				FetchChapters();
 
 				Introduce.IntroduceManager.SetId(1);
 				GameSystem.scene_manager.NextScene((int)SceneName.Introduce);
@@ -166,6 +163,41 @@ namespace Academy.Tests {
 				Assert.Equal((true, "The Fool"), (kept.sucsess, kept.text));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
+		}
+
+		/// <summary>The bookshelf marks the last part of a chapter as its last book, finding the chapter by its id in
+		/// the chapter list (the tutorial book comes first, so an id is not a position).</summary>
+		[Fact]
+		public void BookOfAChaptersLastPartIsMarkedLast() {
+			using (GameServer.Server server = Start()) {
+				FetchChapters();
+				// The bookshelf scene's controller and its object pool (the books' numbers come from it).
+				BookShelf.BookShelfController shelf = null;
+				StoryScene.Build(root => {
+					shelf = StoryScene.Blank("BookShelf", root, typeof(BookShelf.BookShelfController)).GetComponent<BookShelf.BookShelfController>();
+					StoryScene.FillScene(root);
+					return shelf;
+				});
+				Engine.Step();
+				shelf.PoolCreate(shelf.GetType().ToString(), shelf.gameObject);
+				API.Chapter chapter = AppGameData.temporary.story_chapter_info_list_.Find(c => c.chapterDisp == 1);
+				foreach (API.Episode part in chapter.storys) {
+					GameObject book = StoryScene.Blank("book", null, typeof(UISprite), typeof(BoxCollider), typeof(Academy.UI.DecisionButton), typeof(BookShelf.BookObject));
+					StoryScene.FillScene(book.transform);
+					book.SetActive(true);
+					book.GetComponent<BookShelf.BookObject>().Initialize(chapter.id, chapter.chapterDisp,
+						new BookShelf.BookData { adv_id = part.id, status = (BookShelf.BookStatus)part.status });
+					bool last = part == chapter.storys[chapter.storys.Count - 1];
+					Assert.Equal(last, ((UISprite)StoryScene.Get(book.GetComponent<BookShelf.BookObject>(), "last_book_")).gameObject.activeSelf);
+				}
+			}
+		}
+
+		/// <summary>The chapter list, fetched as the login does.</summary>
+		static void FetchChapters() {
+			var info = new API.StoryInfoAPI(GameSystem.instance);
+			GameSystem.instance.StartCoroutine(info.RequestToPost());
+			Assert.True(Engine.RunUntil(() => AppGameData.temporary.story_chapter_info_list_.Count > 0, Host.WaitFrames));
 		}
 
 		/// <summary>The story's question is open: the script is playing and waits on the menu, whose buttons can be

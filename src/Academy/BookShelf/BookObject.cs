@@ -143,7 +143,7 @@ namespace Academy.BookShelf
             {
                 // 最終話かどうか
                 // 章の最後の話数のidと本棚要素のidが等しい場合は最終話と判定する
-                List<API.Episode> episodeList = AppGameData.temporary.story_chapter_info_list_[chapterId].storys;
+                List<API.Episode> episodeList = AppGameData.temporary.story_chapter_info_list_.Find(p => p.id == chapterId).storys;
                 API.Episode lastEpisode = episodeList[episodeList.Count - 1];
                 bool isLastEpisode = lastEpisode.id == in_book_data.adv_id;
 
