@@ -18,8 +18,10 @@ namespace GameServer
 		public Player guest { get; } = new Player();
 		/// <summary>The characters each part opens for the introductions.</summary>
 		static readonly Dictionary<int, string> open_character_ = new Dictionary<int, string> { [1] = "1,2", [2] = "3" };
-		/// <summary>Votes per arcana id, the player's own, and vote rewards already received.</summary>
-		public readonly Dictionary<int, int> votes = new Dictionary<int, int>();
+		/// <summary>The arcana the event's vote is between (their ids), the votes per arcana id, the player's own, and
+		/// vote rewards already received.</summary>
+		static readonly int[] vote_candidates_ = { 1, 2, 3 };
+		public readonly Dictionary<int, int> votes = vote_candidates_.ToDictionary(id => id, id => 0);
 		int self_votes_;
 		readonly HashSet<int> vote_rewards_got_ = new HashSet<int>();
 		/// <summary>Vote totals that give a reward (reward id = index + 1) and the arcana each gives.</summary>
@@ -60,6 +62,7 @@ namespace GameServer
 			{
 				["infoResponse"] = new JsonObject
 				{
+					// Every candidate, with its votes so far: the client lists these to vote for.
 					["votesTotal"] = Listed(votes.Select(v => (JsonNode)new JsonObject { ["arcanaId"] = v.Key, ["vote"] = v.Value })),
 				},
 			});
