@@ -67,13 +67,20 @@ namespace Academy.Tests {
 			foreach (string button in new[] { "cancel_button_", "finish_button_" })
 				ProphecyScene.Set(choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>(), button, ProphecyScene.Blank(button, end_base.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
 			ProphecyScene.Set(choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>(), "prophecy_end_base_", end_base);
+			GameObject sns_base = ProphecyScene.Blank("sns_share_base", choices.transform);
+			ProphecyScene.Set(choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>(), "next_button_", ProphecyScene.Blank("next_button_", sns_base.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
+			ProphecyScene.Set(choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>(), "sns_share_base_", sns_base);
 			ProphecyScene.Fill(choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>(), choices.transform);
 			ProphecyScene.Set(popup, "popup_button_", choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>());
+			// The push notice row: its check box button under it, hidden until shown.
+			object push = popup.GetType().GetField("push_state_param_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(popup);
+			GameObject push_obj = ProphecyScene.Blank("push_obj", go.transform);
+			push.GetType().GetField("push_obj_").SetValue(push, push_obj);
+			push.GetType().GetField("push_button_").SetValue(push, ProphecyScene.Blank("push_button_", push_obj.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
 			ProphecyScene.Fill(popup, go.transform);
 			// The title art comes from the app's own archive (an engine asset): a blank placeholder.
 			((UITexture)Field(popup, "header_title_")).mainTexture = new Texture2D(1, 1, TextureFormat.ARGB32, false);
-			gold_base.SetActive(false);
-			end_base.SetActive(false);
+			foreach (GameObject hidden in new[] { gold_base, end_base, sns_base, push_obj }) hidden.SetActive(false);
 			ProphecyScene.Ready(go);
 			Engine.Prefab(go);
 			return go;
@@ -253,6 +260,50 @@ namespace Academy.Tests {
 			}
 		}
 
+		/// <summary>A hit: the show pays out, the player gains the result's exp, the result is reported (the server
+		/// credits the payout) and the prophecy's enemy is fought.</summary>
+		[Fact]
+		public void AHitPaysOutAndLeadsToTheBattle() {
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
+				GameServer.Server.ProphecyUser user = server.ProphecyUserOf(GameConfig.SessionID);
+				user.bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 1, answer_id = 2, amount = 100, ods = 1.6 });
+				server.Settle(1, 2);
+				GameSystem.user.user_info.answerWaitBadge = server.AnswerWaitCount(GameConfig.SessionID);
+				RegisterProphecyList();
+				RegisterAnswer();
+				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
+				Assert.True(ProphecyScene.TapPopup(true));
+				Assert.True(TapThroughAnswer(() => Engine.LoadedScene == SceneName.ArcanaBattle.ToString()));
+				Assert.Equal(10, GameSystem.user.parameter.exp);
+				Assert.Equal((1, 1, 500 + 160), (user.answer_count, user.hit_count, user.gold));
+				Assert.Contains("battle/start", server.requests);
+				Assert.Null(AppGameData.temporary.prediction_answer_data);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>A past prophecy opens from the old list as a record: its odds come, no friend free-ride count is
+		/// asked, and the correct answer's button shows its hit.</summary>
+		[Fact]
+		public void APastProphecyOpensWithItsCorrectAnswer() {
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
+				server.ProphecyUserOf(GameConfig.SessionID).bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 1, answer_id = 2, amount = 30, ods = 1.6 });
+				server.Settle(1, 2);
+				RegisterProphecyList();
+				RegisterProphecy();
+				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ProphecyListState>()?.mainState is ProphecyListState.Wait, 600));
+				Rows<Academy.ProphecyList.ProphecyOldListButton>().Single().SendMessage("OnClick");
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyState>()?.mainState is Academy.Prophecy.ProphecyState.ListView
+					&& Rows<Academy.Prophecy.AnswerButton>().Length == 3, 600));
+				Assert.Contains("prediction/getOds", server.requests);
+				Assert.DoesNotContain("prediction/friendAnsNum", server.requests);
+				Assert.Equal(new[] { 1 }, Rows<Academy.Prophecy.AnswerButton>().Where(b => ((GameObject)b.GetType().GetField("answer_hit_effect_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(b)).activeSelf)
+					.Select(b => (int)b.GetType().GetField("answer_num_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(b)));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
 		/// <summary>Whether a prophecy still takes a prediction, and whether the one-left alarm shows: by the allowed
 		/// count (from the data, else one for a special prophecy, else one per answer), the bets made (0 gold counts)
 		/// and the once-only flag.</summary>
@@ -312,36 +363,42 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Tapping an open prophecy opens it with the server's odds on its answers, one answer button
-		/// each.</summary>
+		/// <summary>From the list, opens prophecy 1 (checking its odds) and declares the maximum bet on its first
+		/// answer; before the declaration, closing runs (the server settling it meanwhile).</summary>
+		static void OpenAndDeclare(Action before_declaring = null) {
+			RegisterProphecyList();
+			RegisterProphecy();
+			GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
+			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ProphecyListState>()?.mainState is ProphecyListState.Wait, 600));
+			Rows<ProphecyListButton>().First(r => RowData(r).index == 1).SendMessage("OnClick");
+			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyState>()?.mainState is Academy.Prophecy.ProphecyState.ListView
+				&& Rows<Academy.Prophecy.AnswerButton>().Length == 3, 600));
+			Assert.Equal(new[] { 3.3, 1.6, 10.0 }, AppGameData.temporary.select_prophecy_data.detail_data.prophecy_answer_data_list.Select(a => a.odds_rate));
+
+			// The player holds 30 PP and 500 gold (as the server keeps them): at level 1 the bet is at most 100.
+			// Tapping the first answer opens the bet; maximum, decide, declare.
+			GameSystem.user.parameter.pp = 30;
+			GameSystem.user.item_data.money = 500;
+			var first = Rows<Academy.Prophecy.AnswerButton>().Single(b => (int)b.GetType().GetField("answer_num_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(b) == 0);
+			Assert.True(Engine.RunUntil(() => first.flag == 1 && !GameSystem.fade_controller.IsFade(), 300));
+			first.SendMessage("OnClick");
+			var popup = UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyPopup>();
+			var gold = Field(popup, "popup_gold_");
+			Assert.True(Engine.RunUntil(() => Field(gold, "bet_max_button_").gameObject.activeInHierarchy, 60));
+			foreach (Component button in new[] { Field(gold, "bet_max_button_"), Field(gold, "ok_button_"), Field(Field(popup, "popup_button_"), "finish_button_") }) {
+				Engine.Run(5);
+				if (button.name == "finish_button_") before_declaring?.Invoke();
+				button.SendMessage("OnClick");
+			}
+		}
+
+		/// <summary>Making a prophecy: the open prophecy shows the server's odds, the declared bet is recorded at the
+		/// odds shown with its PP and gold spent and marked on the prophecy, the answer notice asked the first time is
+		/// saved, and the prophecy's enemy is fought.</summary>
 		[Fact]
 		public void MakeAProphecy() {
 			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
-				RegisterProphecyList();
-				RegisterProphecy();
-				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
-				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ProphecyListState>()?.mainState is ProphecyListState.Wait, 600));
-				ProphecyListButton row = Rows<ProphecyListButton>().First(r => RowData(r).index == 1);
-				row.SendMessage("OnClick");
-				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyState>()?.mainState is Academy.Prophecy.ProphecyState.ListView
-					&& Rows<Academy.Prophecy.AnswerButton>().Length == 3, 600));
-				Assert.Equal(new[] { 3.3, 1.6, 10.0 }, AppGameData.temporary.select_prophecy_data.detail_data.prophecy_answer_data_list.Select(a => a.odds_rate));
-				Assert.Equal(0, Engine.ExceptionCount);
-
-				// The player holds 30 PP and 500 gold (as the server keeps them): at level 1 the bet is at most 100. Tapping the first answer
-				// opens the bet; maximum, decide, declare.
-				GameSystem.user.parameter.pp = 30;
-				GameSystem.user.item_data.money = 500;
-				var first = Rows<Academy.Prophecy.AnswerButton>().Single(b => (int)b.GetType().GetField("answer_num_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(b) == 0);
-				Assert.True(Engine.RunUntil(() => first.flag == 1 && !GameSystem.fade_controller.IsFade(), 300));
-				first.SendMessage("OnClick");
-				var popup = UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyPopup>();
-				var gold = Field(popup, "popup_gold_");
-				Assert.True(Engine.RunUntil(() => Field(gold, "bet_max_button_").gameObject.activeInHierarchy, 60));
-				foreach (Component button in new[] { Field(gold, "bet_max_button_"), Field(gold, "ok_button_"), Field(Field(popup, "popup_button_"), "finish_button_") }) {
-					Engine.Run(5);
-					button.SendMessage("OnClick");
-				}
+				OpenAndDeclare();
 				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyState>().mainState is Academy.Prophecy.ProphecyState.End, 600));
 				GameServer.Server.ProphecyBet bet = server.ProphecyUserOf(GameConfig.SessionID).bets.Single();
 				Assert.Equal((1, 1, 100, 3.3), (bet.prediction_id, bet.answer_id, bet.amount, bet.ods));
@@ -349,6 +406,37 @@ namespace Academy.Tests {
 				var answered = AppGameData.temporary.select_prophecy_data;
 				Assert.True(answered.already_stamp);
 				Assert.Equal(new[] { 100, -1, -1 }, answered.detail_data.prophecy_answer_data_list.Select(a => a.bet_price));
+
+				// Asked the first time, the player checks the answer notice and goes on: the notice setting is saved
+				// and the prophecy's enemy is fought.
+				var popup = UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyPopup>();
+				object push = popup.GetType().GetField("push_state_param_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(popup);
+				var check = (Component)push.GetType().GetField("push_button_").GetValue(push);
+				Assert.True(Engine.RunUntil(() => check.gameObject.activeInHierarchy, 300));
+				Engine.Run(5);
+				check.SendMessage("OnClick");
+				Field(Field(popup, "popup_button_"), "next_button_").SendMessage("OnClick");
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.ArcanaBattle.ToString(), 600));
+				Assert.Contains("common/optionSave", server.requests);
+				Assert.Equal((int)Academy.GlobalConstants.OpenAnswerPushNoticeFlag.kPositive, AppGameData.temporary.open_answer_push_notice_flag_);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>A declaration the server refuses (the prophecy closed meanwhile) shows the error, and its popup
+		/// cancels the answer: nothing is marked.</summary>
+		[Fact]
+		public void ARefusedDeclarationMarksNothing() {
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
+				OpenAndDeclare(() => server.Settle(1, 2));
+				var popup = UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyPopup>();
+				Assert.True(ProphecyScene.TapPopup(true));
+				Assert.True(Engine.RunUntil(() => !popup.gameObject.activeSelf, 600));
+				Assert.Empty(server.ProphecyUserOf(GameConfig.SessionID).bets);
+				var answer = AppGameData.temporary.select_prophecy_data;
+				Assert.False(answer.already_stamp);
+				Assert.All(answer.detail_data.prophecy_answer_data_list, a => Assert.Equal(-1, a.bet_price));
+				Assert.IsType<Academy.Prophecy.ProphecyState.ListView>(UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyState>().mainState);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
