@@ -76,10 +76,12 @@ namespace Academy.Tests {
 			return string.Join("\n", Engine.Log.Where(l => l.StartsWith("Exception")).Distinct().Take(3).Concat(Engine.Log.TakeLast(20)));
 		}
 
-		/// <summary>Taps the button (NGUI's click message) each frame until done: a button answers only once its
-		/// layer is on top and no fade runs.</summary>
-		public static bool Click(Component button, Func<bool> done) {
-			return Engine.RunUntil(() => { button.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver); return done(); }, Host.WaitFrames);
+		/// <summary>Taps the button once (NGUI's click message) when it answers (its layer on top, no fade running),
+		/// then runs frames until done.</summary>
+		public static bool Click(Academy.UI.ButtonTemplate button, Func<bool> done) {
+			if (!Engine.RunUntil(() => button.flag == 1 && !GameSystem.fade_controller.IsFade(), Host.WaitFrames)) return false;
+			button.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			return Engine.RunUntil(done, Host.WaitFrames);
 		}
 
 		/// <summary>Taps the OK button of the popup shown until done.</summary>

@@ -111,12 +111,19 @@ namespace Academy.Tests {
 			}
 		}
 
+		/// <summary>Opens the class room and waits for its member list, whose taps are wired once its print check ends.</summary>
+		static ClassRoomState EnterClassRoom() {
+			SocialScene.Load(SceneName.ClassRoom, BuildClassRoom);
+			ClassRoomState state = null;
+			Assert.True(Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<ClassRoomState>())?.mainState is ClassRoomState.ClassMenberListState
+				&& ((ClassRoomController)GameSystem.scene_controller).member_list.push_member != null, Host.WaitFrames), SocialScene.Trace());
+			return state;
+		}
+
 		[Fact]
 		public void ClassRoomShowsTheClassmatesAndTheirTweets() {
 			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
-				SocialScene.Load(SceneName.ClassRoom, BuildClassRoom);
-				ClassRoomState state = null;
-				Assert.True(Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<ClassRoomState>())?.mainState is ClassRoomState.ClassMenberListState, Host.WaitFrames), state?.mainState + " " + GameSystem.fade_controller.IsFade() + SocialScene.Trace());
+				ClassRoomState state = EnterClassRoom();
 				Assert.Equal(new[] { "class/info", "class/tweet" }, server.requests.Where(r => r.StartsWith("class/")));
 				var controller = (ClassRoomController)GameSystem.scene_controller;
 				Assert.Equal(server.classmates.Select(p => (uint)p.user_id), controller.member_list.character_icon_object_list.Select(i => i.member_param.userId));
@@ -124,19 +131,44 @@ namespace Academy.Tests {
 			}
 		}
 
+		[Theory]
+		[InlineData("class_ranking_button_")]
+		[InlineData("solo_ranking_button_")]
+		public void ClassRankingsOpenAroundTheClassAndThePlayer(string button) {
+			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
+				ClassRoomState state = EnterClassRoom();
+				var controller = (ClassRoomController)GameSystem.scene_controller;
+				server.Social(new System.Text.Json.Nodes.JsonObject()).me.user_id = SocialScene.UserId;	// the account login names
+
+				// The class detail opens the ranking menu; each ranking lists from two rows above the own place.
+				Assert.True(SocialScene.Click((Academy.UI.ButtonTemplate)SocialScene.Get(controller.detail, "detail_button"), () => state.mainState is ClassRoomState.ClassDetailState), SocialScene.Trace());
+				bool solo = button == "solo_ranking_button_";
+				Assert.True(SocialScene.Click((Academy.UI.ButtonTemplate)SocialScene.Get(controller.event_menu, button),
+					() => solo ? state.mainState is ClassRoomState.PrivateRankingState : state.mainState is ClassRoomState.ClassRankingState), SocialScene.Trace());
+				var rows = ((ClassRankingList)SocialScene.Get(controller.ranking, "ranking_list_")).item_list;
+				if (solo) {
+					int own = server.classmates.Count(p => p.contribution > 0) + 1;
+					Assert.Equal(Math.Max(1, own - 2), rows[0].rank);
+					Assert.True(rows.Single(r => r.rank == own).is_self);
+				} else {
+					Assert.Equal(Enumerable.Range(1, GameServer.Server.ClassTotal), rows.Select(r => r.rank));
+					Assert.Equal(GameServer.Server.ClassId, rows.Single(r => r.applicable).classId);
+				}
+				Assert.True(Engine.ExceptionCount == 0, SocialScene.Trace());
+			}
+		}
+
 		[Fact]
 		public void ClassmateDetailSendsAFriendRequest() {
 			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
-				SocialScene.Load(SceneName.ClassRoom, BuildClassRoom);
-				ClassRoomState state = null;
-				Assert.True(Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<ClassRoomState>())?.mainState is ClassRoomState.ClassMenberListState, Host.WaitFrames), state?.mainState + " " + GameSystem.fade_controller.IsFade() + SocialScene.Trace());
+				ClassRoomState state = EnterClassRoom();
 				var controller = (ClassRoomController)GameSystem.scene_controller;
 				CharacterDetailController detail = controller.character_detail_controller;
 
 				// A classmate's icon opens their detail, read from the server.
 				GameServer.Server.SocialPlayer classmate = server.classmates[1];
 				CharaIconObject icon = controller.member_list.character_icon_object_list.Find(i => i.member_param.userId == classmate.user_id);
-				Assert.True(SocialScene.Click((Component)SocialScene.Get(icon, "button_"), () => state.mainState is ClassRoomState.ClassMenberState), SocialScene.Trace());
+				Assert.True(SocialScene.Click((Academy.UI.ButtonTemplate)SocialScene.Get(icon, "button_"), () => state.mainState is ClassRoomState.ClassMenberState), SocialScene.Trace());
 				Assert.True(Engine.RunUntil(() => detail.GetComponentInChildren<CharacterDetailState>().mainState is CharacterDetailState.IdleState && detail.friend_profile.gameObject.activeSelf, Host.WaitFrames), SocialScene.Trace());
 				Assert.Equal(classmate.name, detail.user_name_label.text);
 				Assert.Equal(classmate.friend_id, detail.character_detail_data.friendId);
