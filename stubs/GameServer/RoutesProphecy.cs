@@ -271,10 +271,11 @@ namespace GameServer
 			Route("common/getRecordRanking", q =>
 			{
 				List<JsonObject> ranks = ProphecyRanking(q);
-				// beginRank is the first rank asked for (1 is the top; the client may ask 0 for its own rank near it).
-				int begin = Math.Max(0, DataInt(q, "beginRank") - 1), count = DataInt(q, "rankingCount");
+				// Ranks beginRank to beginRank + rankingCount - 1, the part below rank 1 cut off (the client asks from
+				// rank 0 or below near the top).
+				int first = DataInt(q, "beginRank"), last = first + DataInt(q, "rankingCount") - 1;
 				var list = new JsonArray();
-				foreach (JsonObject r in ranks.Skip(begin).Take(count > 0 ? count : ranks.Count)) list.Add(r);
+				foreach (JsonObject r in ranks.Where(r => (int)r["ranking"] >= first && (int)r["ranking"] <= last)) list.Add(r);
 				return new JsonObject { ["summaryTime"] = now.ToString("yyyy/MM/dd HH:mm"), ["ranks"] = list };
 			});
 
