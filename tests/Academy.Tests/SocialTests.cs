@@ -182,8 +182,12 @@ namespace Academy.Tests {
 			}
 		}
 
-		[Fact]
-		public void ProfileEditSendsTheIntroductionAndShowsIt() {
+		/// <summary>The own profile's edit button opens the keyboard; what is typed is sent and shown in rows of seven.
+		/// Over 21 characters, a warning comes first and only the first 21 are kept.</summary>
+		[Theory]
+		[InlineData("Tarot every morning", "Tarot every morning", "Tarot e\nvery mo\nrning")]
+		[InlineData("Tarot every single morning!", "Tarot every single mo", "Tarot e\nvery si\nngle mo")]
+		public void ProfileEditSendsTheIntroductionAndShowsIt(string typed, string sent, string shown) {
 			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
 				SocialScene.Load(SceneName.Profile, BuildProfile);
 				CharacterDetailController detail = null;
@@ -191,16 +195,15 @@ namespace Academy.Tests {
 					&& detail.GetComponentInChildren<CharacterDetailState>().mainState is CharacterDetailState.IdleState, Host.WaitFrames), SocialScene.Trace());
 				Assert.Contains("class/classmate", server.requests);
 
-				// The own profile's edit button opens the keyboard; what is typed is sent and shown.
 				ProfileWindow window = detail.profile_window;
 				Assert.True(Engine.RunUntil(() => detail.user_profile.gameObject.activeSelf, Host.WaitFrames), SocialScene.Trace());
 				Assert.True(SocialScene.Click(window.edit_button, () => SocialScene.Get(SocialScene.Get(window, "input_"), "keyboard_") != null));
 				var keyboard = (TouchScreenKeyboard)SocialScene.Get(SocialScene.Get(window, "input_"), "keyboard_");
-				keyboard.text = "Tarot every morning";
+				keyboard.text = typed;
 				keyboard.active = false;
-				Assert.True(Engine.RunUntil(() => detail.character_detail_data.introduction == "Tarot e\nvery mo\nrning", Host.WaitFrames), SocialScene.Trace());
-				Assert.Equal("Tarot every morning", server.Social(new System.Text.Json.Nodes.JsonObject()).me.introduction);
-				Assert.Equal("Tarot e\nvery mo\nrning", window.profile_label);
+				Assert.True(SocialScene.ClickPopup(() => detail.character_detail_data.introduction == shown), SocialScene.Trace());
+				Assert.Equal(sent, server.Social(new System.Text.Json.Nodes.JsonObject()).me.introduction);
+				Assert.Equal(shown, window.profile_label);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
