@@ -178,6 +178,13 @@ namespace Academy.Tests {
 				Assert.True(SocialScene.ClickPopup(() => server.requests.Contains("friend/request")
 					&& detail.GetComponentInChildren<CharacterDetailState>().mainState is CharacterDetailState.IdleState && !GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
 				Assert.Contains(classmate.friend_id, server.Social(new System.Text.Json.Nodes.JsonObject()).sent);
+
+				// Asking again is refused (already asked): the error shows, and closing it returns to the detail.
+				server.requests.Clear();
+				Assert.True(SocialScene.Click(detail.character_detail_avater.friend_request_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
+				Assert.True(SocialScene.ClickPopup(() => server.requests.Contains("friend/request")
+					&& detail.GetComponentInChildren<CharacterDetailState>().mainState is CharacterDetailState.IdleState && !GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
+				Assert.Contains(Engine.Log, l => l.EndsWith("ResCode : 20027"));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
