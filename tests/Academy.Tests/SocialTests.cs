@@ -111,6 +111,35 @@ namespace Academy.Tests {
 			}
 		}
 
+		[Fact]
+		public void AFriendsEntryOpensTheirDetailAndItsRemoveButtonEndsTheFriendship() {
+			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
+				GameServer.Server.SocialPlayer friend = server.classmates[2];
+				server.Social(new System.Text.Json.Nodes.JsonObject()).friends.Add(friend.friend_id);
+				SocialScene.Load(SceneName.Friend, BuildFriend);
+				FriendState state = null;
+				Assert.True(Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<FriendState>())?.mainState is FriendState.FriendListState, Host.WaitFrames), SocialScene.Trace());
+				var controller = (FriendController)GameSystem.scene_controller;
+				FriendItem item = UnityEngine.Object.FindObjectsOfType<FriendItem>().Single(i => ((FriendData)SocialScene.Get(i, "item_data_"))?.friendId == friend.friend_id);
+
+				// The entry's detail button opens the friend's detail, read from the server by their user id.
+				CharacterDetailController detail = controller.character_detail_controller;
+				var detail_button = (Academy.UI.DecisionButton)SocialScene.Get(SocialScene.Get(item, "friend_button_"), "button_");
+				Assert.True(SocialScene.Click(detail_button, () => state.mainState is FriendState.FriendInformationState
+					&& detail.GetComponentInChildren<CharacterDetailState>().mainState is CharacterDetailState.IdleState && detail.friend_profile.gameObject.activeSelf), SocialScene.Trace());
+				Assert.Equal(friend.name, detail.user_name_label.text);
+				Assert.True(detail.character_detail_data.isFriend);
+
+				// Back on the list, its remove button (after the confirmation) ends the friendship.
+				Assert.True(SocialScene.Click((Academy.UI.ButtonTemplate)SocialScene.Get(GameSystem.header, "back_button_"), () => state.mainState is FriendState.FriendListState), SocialScene.Trace());
+				var remove_button = (Academy.UI.DecisionButton)SocialScene.Get(SocialScene.Get(item, "denial_button_"), "button_");
+				Assert.True(SocialScene.Click(remove_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
+				Assert.True(SocialScene.ClickPopup(() => server.requests.Contains("friend/reject") && state.mainState is FriendState.FriendListState), SocialScene.Trace());
+				Assert.Empty(server.Social(new System.Text.Json.Nodes.JsonObject()).friends);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
 		/// <summary>Opens the class room and waits for its member list, whose taps are wired once its print check ends.</summary>
 		static ClassRoomState EnterClassRoom() {
 			SocialScene.Load(SceneName.ClassRoom, BuildClassRoom);
