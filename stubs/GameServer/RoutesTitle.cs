@@ -229,7 +229,7 @@ namespace GameServer
 			return new JsonObject
 			{
 				["sendFreeGachaTicket"] = 0, ["sendFreeRideTicket"] = 0, ["user_info"] = user_info,
-				["banner_info"] = new JsonArray(), ["personal_info"] = new JsonObject { ["sex"] = p.sex, ["birthday"] = p.birthday },
+				["banner_info"] = new JsonArray(), ["personal_info"] = new JsonObject { ["sex"] = p.sex, ["birthday"] = p.birthday == "" ? null : p.birthday },	// none yet: null, as the profile reads it
 				["user_arcana"] = new JsonArray(), ["user_big_arcana"] = new JsonArray(),
 				["user_ranking_log"] = new JsonObject { ["classId"] = 1, ["classRankId"] = 1, ["nowClassRankId"] = 1, ["classColorCodeL"] = "", ["classColorCodeR"] = "" },
 				["launcher_info"] = new JsonArray(), ["firstLoginFlag"] = first, ["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),

@@ -39,6 +39,7 @@ namespace Academy.Tests {
 			GameSystem.user.parameter.user_id = UserId;
 			GameSystem.user.parameter.user_name = "Player";
 			GameSystem.user.parameter.friendId = "3000000077";
+			GameSystem.user.personal_info = new API.PersonalInfo();	// no birthday registered yet
 			GameSystem.instance.is_login = true;
 			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);
 			GameTextBank.GameTextList.Load(Texts);
@@ -76,10 +77,11 @@ namespace Academy.Tests {
 			return string.Join("\n", Engine.Log.Where(l => l.StartsWith("Exception")).Distinct().Take(3).Concat(Engine.Log.TakeLast(20)));
 		}
 
-		/// <summary>Taps the button once (NGUI's click message) when it answers (its layer on top, no fade running),
-		/// then runs frames until done.</summary>
+		/// <summary>Taps the button once (NGUI's click message) when it answers (its layer on top, no fade running, a
+		/// decision button's handler set), then runs frames until done.</summary>
 		public static bool Click(Academy.UI.ButtonTemplate button, Func<bool> done) {
-			if (!Engine.RunUntil(() => button.flag == 1 && !GameSystem.fade_controller.IsFade(), Host.WaitFrames)) return false;
+			if (!Engine.RunUntil(() => button.flag == 1 && !GameSystem.fade_controller.IsFade()
+				&& (!(button is Academy.UI.DecisionButton) || Get(button, "call_flag_") != null), Host.WaitFrames)) return false;
 			button.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 			return Engine.RunUntil(done, Host.WaitFrames);
 		}

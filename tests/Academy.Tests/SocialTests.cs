@@ -218,6 +218,29 @@ namespace Academy.Tests {
 			}
 		}
 
+		[Fact]
+		public void ProfileRegistersTheBirthdayAndSex() {
+			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
+				SocialScene.Load(SceneName.Profile, BuildProfile);
+				CharacterDetailController detail = null;
+				Assert.True(Engine.RunUntil(() => (detail = UnityEngine.Object.FindObjectOfType<ProfileContrller>()?.character_detail_contrller) != null
+					&& detail.user_profile.gameObject.activeSelf, Host.WaitFrames), SocialScene.Trace());
+				var state = detail.GetComponentInChildren<CharacterDetailState>();
+
+				// No birthday yet: its button opens the sex and birthday input; OK asks to confirm, then sends both.
+				Assert.True(SocialScene.Click((Academy.UI.ButtonTemplate)SocialScene.Get(detail.user_profile, "birthday_button_"), () => state.mainState is CharacterDetailState.UserBirthdayInputState), SocialScene.Trace());
+				var input = detail.user_sex_and_birthday;
+				Assert.True(SocialScene.Click(input.ok_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
+				Assert.True(SocialScene.ClickPopup(() => server.requests.Contains("user/updateInfo") && state.mainState is CharacterDetailState.IdleState), SocialScene.Trace());
+				var data = input.sex_and_birthday_data;
+				string birthday = data.year + "-" + data.month.ToString("D2") + "-" + data.day.ToString("D2");
+				GameServer.Server.SocialPlayer me = server.Social(new System.Text.Json.Nodes.JsonObject()).me;
+				Assert.Equal((data.sex, birthday), (me.sex, me.birthday));
+				Assert.Equal((data.sex, birthday), (GameSystem.user.personal_info.sex, GameSystem.user.personal_info.birthday));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
 		/// <summary>The own profile's edit button opens the keyboard; what is typed is sent and shown in rows of seven.
 		/// Over 21 characters, a warning comes first and only the first 21 are kept.</summary>
 		[Theory]
