@@ -160,6 +160,26 @@ namespace Academy.Tests {
 			}
 		}
 
+		[Fact]
+		public void TheSchedulesRankingLogOpensAndClosesBackToTheMemberList() {
+			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
+				ClassRoomState state = EnterClassRoom();
+				var controller = (ClassRoomController)GameSystem.scene_controller;
+
+				// The week's schedule opens over the member list; its ranking log button fetches the class's log.
+				ClassScheduleList schedule = controller.detail.class_schedule_list;
+				Assert.True(SocialScene.Click((Academy.UI.ButtonTemplate)SocialScene.Get(controller.detail, "schedule_button_"), () => ((ScaleCurveAnimation)SocialScene.Get(schedule, "scale_animation_")).enabled), SocialScene.Trace());
+				Assert.True(SocialScene.Click((Academy.UI.ButtonTemplate)SocialScene.Get(schedule, "ranking_log_button_"), () => state.mainState is ClassRoomState.ClassRankingLogState), SocialScene.Trace());
+				Assert.Contains("class/classRankingLog", server.requests);
+				Assert.True(((UILabel)SocialScene.Get(controller.log, "warning_label_")).gameObject.activeSelf);	// no battle logged yet
+
+				// Closing the log returns to the member list, its panels left as they were.
+				Assert.True(SocialScene.Click((Academy.UI.ButtonTemplate)SocialScene.Get(controller.log, "close_"), () => state.mainState is ClassRoomState.ClassMenberListState), SocialScene.Trace());
+				Assert.True(Engine.RunUntil(() => controller.member_list.push_member != null, Host.WaitFrames));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
 		[Theory]
 		[InlineData("class_ranking_button_")]
 		[InlineData("solo_ranking_button_")]
