@@ -168,19 +168,24 @@ namespace Academy.Tests {
 			// A time line spawns labels.
 			foreach (Academy.UI.TimeLineScroll line in root.GetComponentsInChildren<Academy.UI.TimeLineScroll>(true))
 				if (((GameObject)Get(line, "text_obj_")).GetComponent<UILabel>() == null) ((GameObject)Get(line, "text_obj_")).AddComponent<UILabel>();
-			// A move curve runs from 0 to 1 in a tenth of a second.
+			// A move curve runs its course (Curve).
 			foreach (MoveCurveAnimation move in root.GetComponentsInChildren<MoveCurveAnimation>(true))
 				if (((Get(move, "animation_") as AnimationCurve)?.length ?? 0) == 0)
-					Set(move, "animation_", new AnimationCurve { keys = new[] { new Keyframe { time = 0, value = 0 }, new Keyframe { time = 0.1f, value = 1 } } });
-			// A scale curve closes (0) and opens (1) in a tenth of a second.
+					Set(move, "animation_", Curve());
+			// A scale curve closes (0) and opens (1).
 			foreach (ScaleCurveAnimation scale in root.GetComponentsInChildren<ScaleCurveAnimation>(true)) {
 				var list = (System.Collections.Generic.List<ScaleCurveAnimation.ScaleCurveData>)Get(scale, "scale_curve_data_list_");
 				if (list.Count == 0)
 					foreach (float size in new[] { 0f, 1f })
-						list.Add(new ScaleCurveAnimation.ScaleCurveData { animation_ = new AnimationCurve { keys = new[] { new Keyframe { time = 0, value = 0 }, new Keyframe { time = 0.1f, value = 1 } } }, scale_point_ = Vector3.one * size });
+						list.Add(new ScaleCurveAnimation.ScaleCurveData { animation_ = Curve(), scale_point_ = Vector3.one * size });
 			}
 			return root;
 		}
+		/// <summary>An animation curve from 0 to 1 in a tenth of a second.</summary>
+		static AnimationCurve Curve() {
+			return new AnimationCurve { keys = new[] { new Keyframe { time = 0, value = 0 }, new Keyframe { time = 0.1f, value = 1 } } };
+		}
+
 		public static void Set(object target, string field, object value) {
 			Call("Set", new[] { typeof(object), typeof(string), typeof(object) }, target, field, value);
 		}
