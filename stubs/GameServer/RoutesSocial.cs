@@ -48,20 +48,21 @@ namespace GameServer
 
 		readonly Dictionary<string, SocialState> social_ = new Dictionary<string, SocialState>();
 
-		/// <summary>The state of the session that asks (one per sessionId).</summary>
+		/// <summary>The state of the player that asks: by account (RoutesTitle) when the session logged in through the
+		/// server, so that it outlives the session, else by sessionId.</summary>
 		public SocialState Social(JsonObject q)
 		{
-			string session = q["sessionId"]?.GetValue<string>() ?? "";
+			Player account = PlayerOf(q);
+			string key = account != null ? "account " + account.user_id : q["sessionId"]?.GetValue<string>() ?? "";
 			lock (social_)
 			{
-				if (!social_.TryGetValue(session, out var s))
+				if (!social_.TryGetValue(key, out var s))
 				{
 					s = new SocialState();
 					s.received.Add(classmates[classmates.Count - 1].friend_id);
-					social_[session] = s;
+					social_[key] = s;
 				}
-				// The account (RoutesTitle) names the player, when the session logged in through the server.
-				Player account = PlayerOf(q);
+				// The account names the player.
 				if (account != null)
 				{
 					s.me.user_id = (int)account.user_id;
