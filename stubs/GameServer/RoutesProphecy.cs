@@ -34,7 +34,7 @@ namespace GameServer
 		/// <summary>What the server keeps for one user's prophecies.</summary>
 		public sealed class ProphecyUser
 		{
-			public int pp = 30, max_pp = 30, gold = 500, exp;
+			public int pp = 30, max_pp = 30, gold = 500;
 			public readonly List<ProphecyBet> bets = new List<ProphecyBet>();
 			/// <summary>Settled prophecies whose result the user has not seen (answerDone not called).</summary>
 			public readonly List<int> unseen = new List<int>();
@@ -247,11 +247,13 @@ namespace GameServer
 				Prophecy p = prophecies.First(x => x.id == id);
 				user.seen.Add(id);
 				user.answer_count++;
-				foreach (ProphecyBet bet in user.bets.Where(b => b.prediction_id == id && b.answer_id == p.correct))
+				// A prophecy counts one hit when a bet was on the correct choice (a confident hit when that bet was).
+				ProphecyBet hit = user.bets.FirstOrDefault(b => b.prediction_id == id && b.answer_id == p.correct);
+				if (hit != null)
 				{
-					user.gold += (int)(bet.amount * bet.ods);
+					user.gold += (int)(hit.amount * hit.ods);
 					user.hit_count++;
-					if (bet.confident == 1) user.confidence_hit_count++;
+					if (hit.confident == 1) user.confidence_hit_count++;
 				}
 				return new JsonObject();
 			});
@@ -269,10 +271,11 @@ namespace GameServer
 			Route("common/getRecordRanking", q =>
 			{
 				List<JsonObject> ranks = ProphecyRanking(q);
-				// beginRank is the first rank asked for (1 is the top; the client may ask 0 for its own rank near it).
-				int begin = Math.Max(0, DataInt(q, "beginRank") - 1), count = DataInt(q, "rankingCount");
+				// Ranks beginRank to beginRank + rankingCount - 1, the part below rank 1 cut off (the client asks from
+				// rank 0 or below near the top).
+				int first = DataInt(q, "beginRank"), last = first + DataInt(q, "rankingCount") - 1;
 				var list = new JsonArray();
-				foreach (JsonObject r in ranks.Skip(begin).Take(count > 0 ? count : ranks.Count)) list.Add(r);
+				foreach (JsonObject r in ranks.Where(r => (int)r["ranking"] >= first && (int)r["ranking"] <= last)) list.Add(r);
 				return new JsonObject { ["summaryTime"] = now.ToString("yyyy/MM/dd HH:mm"), ["ranks"] = list };
 			});
 
