@@ -111,7 +111,9 @@ namespace UnityEngine
 			Screen.orientation = ScreenOrientation.Portrait;
 			Screen.sleepTimeout = SleepTimeout.SystemSetting;
 			Random.seed = Environment.TickCount;
-			lock (resets_) foreach (Action reset in resets_) reset();
+			Action[] resets;
+			lock (resets_) resets = resets_.ToArray();
+			foreach (Action reset in resets) reset();
 		}
 
 		// --- objects ---
