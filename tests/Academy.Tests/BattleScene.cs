@@ -93,7 +93,7 @@ function GetSkillDamage(id, damage, def, level) local d = damage - def if d < 1 
 			ResourceManager.SetResourceCode(codes);
 
 			var controller = new GameObject("ArcanaBattleController").AddComponent<ArcanaBattleController>();
-			Set(controller, "<player_command>k__BackingField", new GameObject("PlayerCommand").AddComponent<PlayerCommand>());
+			Host.Set(controller, "<player_command>k__BackingField", new GameObject("PlayerCommand").AddComponent<PlayerCommand>());
 			ArcanaProperty.Controller_ = controller;
 			SkillManager.Controller_ = controller;
 			controller.simulater.Controller_ = controller;
@@ -149,12 +149,9 @@ function GetSkillDamage(id, damage, def, level) local d = damage - def if d < 1 
 		/// <summary>A scene object of type T as Unity's scene loading leaves it: its empty serialised references
 		/// filled with blank widgets (the host's Fill), then woken.</summary>
 		public static T Widget<T>(string name) where T : MonoBehaviour {
-			var go = new GameObject(name);
-			go.SetActive(false);
-			T c = go.AddComponent<T>();
-			typeof(Host).GetMethod("Fill", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { c, go.transform, 0, 0 });
+			GameObject go = SceneKit.Object(name, null, typeof(T));
 			go.SetActive(true);
-			return c;
+			return go.GetComponent<T>();
 		}
 
 		/// <summary>The scene's controller as GameSystem.LoadInstance hands it on, with the object pool its
@@ -162,16 +159,8 @@ function GetSkillDamage(id, damage, def, level) local d = damage - def if d < 1 
 		public static T SceneController<T>(string pool) where T : Common.SceneControllerBase {
 			T controller = new GameObject(typeof(T).Name).AddComponent<T>();
 			controller.PoolCreate(pool, controller.gameObject, true);
-			Set(GameSystem.instance, "scene_controller_", controller);
+			Host.Set(GameSystem.instance, "scene_controller_", controller);
 			return controller;
-		}
-
-		public static void Set(object target, string field, object value) {
-			for (Type t = target.GetType(); t != null; t = t.BaseType) {
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null) { f.SetValue(target, value); return; }
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
 		}
 	}
 }

@@ -134,7 +134,7 @@ namespace Academy.Tests {
 			// The detail view opened on the arcana (Initialize's first steps; its page widgets are prefab art) clears
 			// the visit mark, and its lock button pins the rank on view.
 			var view = BattleScene.Widget<ArcanaBook.ArcanaDetileView>("ArcanaDetileView");
-			BattleScene.Set(view, "arcana_data_", GameSystem.arcana_manager.arcana_list[suit]);
+			Host.Set(view, "arcana_data_", GameSystem.arcana_manager.arcana_list[suit]);
 			view.StartCoroutine("ClearNewEvolveApi");
 			Engine.RunUntil(() => GameSystem.arcana_manager.arcana_list[suit].isNew == 0, 120);
 			Assert.Equal(0, GameSystem.arcana_manager.arcana_list[suit].isNew);
@@ -227,7 +227,7 @@ namespace Academy.Tests {
 			// ArcanaMixidProduction hands the mixed arcana, as the server now has it, to the evolve-point bar (the
 			// bar's effect object carries its depth setter in the prefab).
 			var evp_up = BattleScene.Widget<ArcanaMixed.ArcanaEvpUp>("ArcanaEvpUp");
-			((GameObject)typeof(ArcanaMixed.ArcanaEvpUp).GetField("evp_bar_eff_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(evp_up)).AddComponent<Common.EffectDepthSet>();
+			SceneKit.Get<GameObject>(evp_up, "evp_bar_eff_").AddComponent<Common.EffectDepthSet>();
 			evp_up.ArcanaMixidEvpUp(1, new System.Collections.Generic.List<int> { 2 }, new Summon.UserSummonArcanaData { arcana_id = 1, evp = result_evp, rank = 0 });
 			Assert.Equal(rank_up, evp_up.ArcanaMixidRankUpFlag());
 		}
@@ -301,7 +301,7 @@ namespace Academy.Tests {
 			Boot();
 			BattleScene.Online();
 			ArcanaBattleController controller = Simulated();
-			BattleScene.Set(GameSystem.instance, "scene_controller_", controller);
+			Host.Set(GameSystem.instance, "scene_controller_", controller);
 			int turns = controller.simulater.full_stacks.Count;
 			int enemy_hp = controller.simulater.GetNextTurnData().param_stack[4].current_hp;
 

@@ -8,8 +8,8 @@ namespace Academy.Tests {
 	/// as login leaves it, then a scene's GameSystemInitializer, controller and state machine with their serialised
 	/// fields filled the way host/ fills a prefab's.</summary>
 	public static class ProphecyScene {
-		static readonly MethodInfo blank_ = typeof(Host).GetMethod("Blank", BindingFlags.NonPublic | BindingFlags.Static);
-		static readonly MethodInfo fill_ = typeof(Host).GetMethod("Fill", BindingFlags.NonPublic | BindingFlags.Static);
+		static readonly MethodInfo blank_ = typeof(Host).GetMethod("Blank", BindingFlags.Public | BindingFlags.Static);
+		static readonly MethodInfo fill_ = typeof(Host).GetMethod("Fill", BindingFlags.Public | BindingFlags.Static);
 
 		/// <summary>Boots to the first-launch terms, then sets what title and login leave (game data, session, the
 		/// user), the master data the group's scenes read, and the GameSystem prefab parts they use (launcher

@@ -111,19 +111,19 @@ namespace Academy.Tests {
 			var black = new GameObject("back_black");
 			black.transform.parent = GameSystem.fade_controller.transform;
 			black.SetActive(false);
-			Set(GameSystem.fade_controller, "back_object_", new[] { black });
-			Set(GameSystem.fade_controller, "back_sprite_", new[] { black.AddComponent<UISprite>() });
+			Host.Set(GameSystem.fade_controller, "back_object_", new[] { black });
+			Host.Set(GameSystem.fade_controller, "back_sprite_", new[] { black.AddComponent<UISprite>() });
 			// The popup manager's default popup (window, text, OK and cancel buttons that close it).
 			Transform popup = Prefab("Popup", typeof(Academy.Popup.Popup));
 			var window = popup.GetComponent<Academy.Popup.Popup>();
 			foreach (string button in new[] { "ok_button_", "cancel_button_" }) {
-				Component b = Get<Component>(window, button);
+				Component b = SceneKit.Get<Component>(window, button);
 				if (b.GetComponent<UISprite>() == null) b.gameObject.AddComponent<UISprite>();
-				Set(b, "popup_", window);
+				Host.Set(b, "popup_", window);
 			}
-			Get<UIPanel>(window, "text_panel_").gameObject.AddComponent<UIScrollView>();
-			Get<Transform>(window, "slider_").gameObject.AddComponent<UISlider>();
-			Get<System.Collections.Generic.List<Transform>>(GameSystem.popup_manager, "spawn_obj_").Add(popup);
+			SceneKit.Get<UIPanel>(window, "text_panel_").gameObject.AddComponent<UIScrollView>();
+			SceneKit.Get<Transform>(window, "slider_").gameObject.AddComponent<UISlider>();
+			SceneKit.Get<System.Collections.Generic.List<Transform>>(GameSystem.popup_manager, "spawn_obj_").Add(popup);
 			// The daily print's sheet prefab (GameSystem's DailyPrint spawns it).
 			Transform sheet = Prefab("DailyPrintObject", typeof(Academy.DailyPrint.DailyPrintObject));
 			var print = sheet.GetComponent<Academy.DailyPrint.DailyPrintObject>();
@@ -131,7 +131,7 @@ namespace Academy.Tests {
 			Button(print, "recovery_button_");
 			SetIn(print, "binders_", "tag_", "PRINT");
 			SetIn(print, "binders_", "binder_", Binder(print, "binder_"));
-			Set(GameSystem.daily_print, "print_prefab_", sheet);
+			Host.Set(GameSystem.daily_print, "print_prefab_", sheet);
 			return server;
 		}
 
@@ -139,8 +139,8 @@ namespace Academy.Tests {
 		/// ease from the start point to the end point) and the sprite a SpriteNumber or PageNumList clones.</summary>
 		public static void Wire(Component root) {
 			foreach (var move in root.GetComponentsInChildren<MoveCurveAnimation>(true)) {
-				var curve = Get<AnimationCurve>(move, "animation_");
-				if (curve == null) Set(move, "animation_", curve = new AnimationCurve());
+				var curve = SceneKit.Get<AnimationCurve>(move, "animation_");
+				if (curve == null) Host.Set(move, "animation_", curve = new AnimationCurve());
 				if (curve.length == 0) curve.keys = new[] { new Keyframe { time = 0f, value = 0f }, new Keyframe { time = 0.3f, value = 1f } };
 			}
 			// A button field holds the concrete decision button the prefab carries, with its sprite.
@@ -154,57 +154,28 @@ namespace Academy.Tests {
 							f.SetValue(owner, go.AddComponent<Academy.UI.DecisionButton>());
 						}
 			foreach (var number in root.GetComponentsInChildren<SpriteNumber>(true))
-				if (Get<Transform>(number, "sprite_obj_")?.GetComponent<UISprite>() == null) Set(number, "sprite_obj_", Prefab("digit", typeof(UISprite)));
+				if (SceneKit.Get<Transform>(number, "sprite_obj_")?.GetComponent<UISprite>() == null) Host.Set(number, "sprite_obj_", Prefab("digit", typeof(UISprite)));
 			foreach (var pages in root.GetComponentsInChildren<PageNumList>(true))
 			{
-				if (Get<Transform>(pages, "icon_obj_")?.GetComponent<UISprite>() == null) Set(pages, "icon_obj_", Prefab("page_icon", typeof(UISprite)));
+				if (SceneKit.Get<Transform>(pages, "icon_obj_")?.GetComponent<UISprite>() == null) Host.Set(pages, "icon_obj_", Prefab("page_icon", typeof(UISprite)));
 				foreach (string arrow in new[] { "left_arrow_", "right_arrow_" })
-					if (Get<GameObject>(pages, arrow) is GameObject go && go.GetComponent<UISprite>() == null) go.AddComponent<UISprite>();
+					if (SceneKit.Get<GameObject>(pages, arrow) is GameObject go && go.GetComponent<UISprite>() == null) go.AddComponent<UISprite>();
 			}
 		}
 
-		/// <summary>A GameObject (inactive root) with the components, their serialised fields filled.</summary>
-		public static GameObject Make(string name, params Type[] components) {
-			var go = new GameObject(name);
-			go.SetActive(false);
-			foreach (Type t in components) go.AddComponent(t);
-			foreach (Type t in components) if (typeof(MonoBehaviour).IsAssignableFrom(t)) Fill(go.GetComponent(t), go.transform);
-			return go;
-		}
-
-		/// <summary>A prefab asset made of Make's object.</summary>
+		/// <summary>A prefab asset made of SceneKit.Object's object, its widgets wired (Wire).</summary>
 		public static Transform Prefab(string name, params Type[] components) {
-			GameObject go = Make(name, components);
+			GameObject go = SceneKit.Object(name, null, components);
 			Wire(go.transform);
 			Engine.Prefab(go);
 			return go.transform;
 		}
 
-		public static void Fill(object target, Transform parent) {
-			typeof(Host).GetMethod("Fill", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { target, parent, 0, 0 });
-		}
-
-		public static T Get<T>(object target, string field) {
-			for (Type t = target.GetType(); t != null; t = t.BaseType) {
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null) return (T)f.GetValue(target);
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
-		}
-
 		/// <summary>Sets a field of a struct held in target's field (a serialised struct the prefab saves).</summary>
 		public static void SetIn(object target, string field, string inner, object value) {
-			object box = Get<object>(target, field);
+			object box = SceneKit.Get<object>(target, field);
 			box.GetType().GetField(inner).SetValue(box, value);
-			Set(target, field, box);
-		}
-
-		public static void Set(object target, string field, object value) {
-			for (Type t = target.GetType(); t != null; t = t.BaseType) {
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null) { f.SetValue(target, value); return; }
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
+			Host.Set(target, field, box);
 		}
 
 		/// <summary>A decision button (the concrete button the prefabs carry) put in the ButtonTemplate field.</summary>
@@ -214,8 +185,8 @@ namespace Academy.Tests {
 			go.AddComponent<UISprite>();
 			go.AddComponent<BoxCollider>();
 			var button = go.AddComponent<Academy.UI.DecisionButton>();
-			Fill(button, go.transform);
-			Set(owner, field, button);
+			Host.Fill(button, go.transform);
+			Host.Set(owner, field, button);
 			return button;
 		}
 
@@ -225,7 +196,7 @@ namespace Academy.Tests {
 			go.transform.parent = owner.transform;
 			go.AddComponent<UITexture>();
 			var binder = go.AddComponent<SetBinderTexture>();
-			if (owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) != null) Set(owner, field, binder);
+			if (owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) != null) Host.Set(owner, field, binder);
 			return binder;
 		}
 
@@ -234,21 +205,16 @@ namespace Academy.Tests {
 			Component b = null;
 			if (!Engine.RunUntil(() => (b = button()) != null && b.gameObject.activeInHierarchy && ((Academy.UI.ButtonTemplate)b).flag == 1
 				&& !GameSystem.fade_controller.IsFade(), frames)) return false;
-			Click(b);
+			SceneKit.Click(b);
 			return true;
 		}
 
-		/// <summary>Clicks a button (NGUI's click message) and runs a frame.</summary>
-		public static void Click(Component button) {
-			button.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-			Engine.Step();
-		}
 	
 		/// <summary>Puts the object of owner's field under the window object of its other field, the window hidden as
 		/// the prefab saves it (its buttons wake when the window opens).</summary>
 		public static void Under(Component owner, string field, string window) {
-			GameObject go = Get<GameObject>(owner, window);
-			Get<Component>(owner, field).transform.parent = go.transform;
+			GameObject go = SceneKit.Get<GameObject>(owner, window);
+			SceneKit.Get<Component>(owner, field).transform.parent = go.transform;
 			go.SetActive(false);
 		}
 
@@ -260,9 +226,9 @@ namespace Academy.Tests {
 				go.transform.parent = owner.transform;
 				if (typeof(Academy.UI.ButtonTemplate).IsAssignableFrom(typeof(T))) { go.AddComponent<UISprite>(); go.AddComponent<BoxCollider>(); }
 				items[i] = go.AddComponent<T>();
-				Fill(items[i], go.transform);
+				Host.Fill(items[i], go.transform);
 			}
-			Set(owner, field, items);
+			Host.Set(owner, field, items);
 			return items;
 		}
 
@@ -277,19 +243,19 @@ namespace Academy.Tests {
 				new GameObject("footerAnchor").transform.parent = ui_root.transform;
 				new GameObject("centerAnchor").transform.parent = ui_root.transform;
 
-				GameObject room = Make("MyRoom", typeof(Academy.MyRoom.MyRoomController), typeof(Academy.MyRoom.MyRoomState));
+				GameObject room = SceneKit.Object("MyRoom", null, typeof(Academy.MyRoom.MyRoomController), typeof(Academy.MyRoom.MyRoomState));
 				var controller = room.GetComponent<Academy.MyRoom.MyRoomController>();
 				Binder(controller, "binder_");
 				foreach (string material in new[] { "material_myroom", "material_arcana_book", "material_arcana_list", "material_battle" })
-					Set(controller, material, new Material((Shader)null));
-				Set(controller, "daily_divination_obj_", Divination());
-				Set(controller, "manager_object_", MyRoomManager().gameObject);
+					Host.Set(controller, material, new Material((Shader)null));
+				Host.Set(controller, "daily_divination_obj_", Divination());
+				Host.Set(controller, "manager_object_", MyRoomManager().gameObject);
 
 
-				GameObject initializer = Make("GameSystemInitializer", typeof(GameSystemInitializer));
-				Set(initializer.GetComponent<GameSystemInitializer>(), "ui_root_", ui_root.transform);
-				Set(initializer.GetComponent<GameSystemInitializer>(), "scene_controller_", controller);
-				Set(initializer.GetComponent<GameSystemInitializer>(), "use_launcher_", true);
+				GameObject initializer = SceneKit.Object("GameSystemInitializer", null, typeof(GameSystemInitializer));
+				Host.Set(initializer.GetComponent<GameSystemInitializer>(), "ui_root_", ui_root.transform);
+				Host.Set(initializer.GetComponent<GameSystemInitializer>(), "scene_controller_", controller);
+				Host.Set(initializer.GetComponent<GameSystemInitializer>(), "use_launcher_", true);
 				initializer.SetActive(true);
 				room.SetActive(true);
 			});
@@ -312,24 +278,24 @@ namespace Academy.Tests {
 			Academy.MyRoom.MyRoomManager manager = null;
 			if (!Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<Academy.MyRoom.MyRoomState>()) != null
 				&& (manager = UnityEngine.Object.FindObjectOfType<Academy.MyRoom.MyRoomController>().myroom_manager_) != null, 600)) return null;
-			Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyDivination.DailyDivinationObject>() is Component card ? Get<Component>(card, "ok_button_") : null);
-			Tap(() => Get<Component>(manager.notice_info_, "ok_button_"));
+			Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyDivination.DailyDivinationObject>() is Component card ? SceneKit.Get<Component>(card, "ok_button_") : null);
+			Tap(() => SceneKit.Get<Component>(manager.notice_info_, "ok_button_"));
 			if (ranking != null) {
-				Tap(() => Get<Component>(manager.reward_popup_, "ok_button_"));
-				if (ranking.classRankPresent > 0 || ranking.privateRankPresent > 0) Tap(() => Get<Component>(manager.reward_popup_, "ok_button_"));
+				Tap(() => SceneKit.Get<Component>(manager.reward_popup_, "ok_button_"));
+				if (ranking.classRankPresent > 0 || ranking.privateRankPresent > 0) Tap(() => SceneKit.Get<Component>(manager.reward_popup_, "ok_button_"));
 			}
-			Tap(() => Get<Component>(manager.degree_pop, "ok_button_"));
-			Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>() is Component sheet ? Get<Component>(sheet, "back_button_") : null);
+			Tap(() => SceneKit.Get<Component>(manager.degree_pop, "ok_button_"));
+			Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>() is Component sheet ? SceneKit.Get<Component>(sheet, "back_button_") : null);
 			return Engine.RunUntil(() => state.mainState is Academy.MyRoom.MyRoomState.MainState, 3000) ? manager : null;
 		}
 
 		/// <summary>The present box as the Other scene spawns it: rows from the present prefab, its result window hidden
 		/// with its OK button inside.</summary>
 		public static Academy.Other.PresentBox PresentBox() {
-			GameObject go = Make("PresentBox", typeof(Academy.Other.PresentBox));
+			GameObject go = SceneKit.Object("PresentBox", null, typeof(Academy.Other.PresentBox));
 			var box = go.GetComponent<Academy.Other.PresentBox>();
-			Set(Get<object>(box, "create_prefabs_"), "present", Prefab("PresentObject", typeof(Academy.Other.PresentObject)));
-			Get<UILabel>(box, "pop_get_item_").gameObject.AddComponent<BoxCollider>();
+			Host.Set(SceneKit.Get<object>(box, "create_prefabs_"), "present", Prefab("PresentObject", typeof(Academy.Other.PresentObject)));
+			SceneKit.Get<UILabel>(box, "pop_get_item_").gameObject.AddComponent<BoxCollider>();
 			Wire(box);
 			Under(box, "pop_button_", "pop_obj_");
 			go.SetActive(true);
@@ -346,26 +312,26 @@ namespace Academy.Tests {
 		static Transform MyRoomManager() {
 			Transform manager = Prefab("MyRoomManager", typeof(Academy.MyRoom.MyRoomManager));
 			var script = manager.GetComponent<Academy.MyRoom.MyRoomManager>();
-			Set(script, "myroom_button_object_", MyRoomMenu().gameObject);
-			Set(script, "reserve_battle_object_", Prefab("ReserveBattle", typeof(Academy.MyRoom.ReserveBattle)).gameObject);
+			Host.Set(script, "myroom_button_object_", MyRoomMenu().gameObject);
+			Host.Set(script, "reserve_battle_object_", Prefab("ReserveBattle", typeof(Academy.MyRoom.ReserveBattle)).gameObject);
 			// The avatar view carries the room's avatar coordinator (the one the room's state finds), drawing into a texture.
 			Transform view = Prefab("AvaterView", typeof(Academy.MyRoom.MyRoomAvaterView));
-			new GameObject("avatar_tex").AddComponent<UITexture>().transform.parent = Get<CharacterCoordinator>(view.GetComponent<Academy.MyRoom.MyRoomAvaterView>(), "avatar_").transform;
-			Set(script, "avater_view_object_", view.gameObject);
+			new GameObject("avatar_tex").AddComponent<UITexture>().transform.parent = SceneKit.Get<CharacterCoordinator>(view.GetComponent<Academy.MyRoom.MyRoomAvaterView>(), "avatar_").transform;
+			Host.Set(script, "avater_view_object_", view.gameObject);
 			// The arcana book (another group's job) is spawned bare: the room only holds it.
 			var book = new GameObject("ArcanaBook");
 			book.SetActive(false);
 			book.AddComponent<Academy.ArcanaBook.ArcanaBook>();
 			Engine.Prefab(book);
-			Set(script, "arcana_book_object_", book.transform);
-			Set(script, "zoom_avater_trans_", Prefab("ZoomAvater", typeof(Academy.MyRoom.MyRoomZoomAvater)));
+			Host.Set(script, "arcana_book_object_", book.transform);
+			Host.Set(script, "zoom_avater_trans_", Prefab("ZoomAvater", typeof(Academy.MyRoom.MyRoomZoomAvater)));
 			Transform notice = Prefab("NoticeInfo", typeof(Academy.MyRoom.NoticeInfo));
 			Transform banner = Prefab("Banner", typeof(UITexture), typeof(UISprite), typeof(BoxCollider), typeof(UIDragScrollView), typeof(Academy.UI.DecisionButton));
-			Set(notice.GetComponent<Academy.MyRoom.NoticeInfo>(), "banner_base_", banner);
+			Host.Set(notice.GetComponent<Academy.MyRoom.NoticeInfo>(), "banner_base_", banner);
 			Under(notice.GetComponent<Academy.MyRoom.NoticeInfo>(), "ok_button_", "ui_base_obj_");
 			Under(script.degree_pop, "ok_button_", "pop_obj_");
-			Set(script, "notice_info_trans_", notice);
-			Set(script, "reward_popup_object_", Prefab("RewardPopup", typeof(RewardPopup)));
+			Host.Set(script, "notice_info_trans_", notice);
+			Host.Set(script, "reward_popup_object_", Prefab("RewardPopup", typeof(RewardPopup)));
 			SetIn(script, "binders_", "tag_", "DEGREE");
 			SetIn(script, "binders_", "binder_", Binder(script, "degree_binder"));
 			return manager;
@@ -374,29 +340,29 @@ namespace Academy.Tests {
 		static Transform MyRoomMenu() {
 			Transform menu = Prefab("MyRoomMenu", typeof(UIScrollView), typeof(UICenterOnChild), typeof(Academy.MyRoom.MyRoomMenu));
 			var script = menu.GetComponent<Academy.MyRoom.MyRoomMenu>();
-			Set(script, "scroll_count_obj_", Prefab("PageNumList", typeof(PageNumList)));
-			Set(script, "page_count_", 2);
+			Host.Set(script, "scroll_count_obj_", Prefab("PageNumList", typeof(PageNumList)));
+			Host.Set(script, "page_count_", 2);
 			Button(script, "present_button_");
 			Button(script, "profile_button_");
 			Items<BoxCollider>(script, "scroll_collider_", 2);
 			// The title panel: four slot buttons, and one decision button both the panel and its title list drive.
-			var degree = Get<Academy.MyRoom.MyRoomDegree>(script, "myroom_degree_");
+			var degree = SceneKit.Get<Academy.MyRoom.MyRoomDegree>(script, "myroom_degree_");
 			Items<Academy.UI.DecisionButton>(degree, "change_degree_button_list_", 4);
-			var titles = Get<Academy.MyRoom.MyRoomChangeDegreeSet>(degree, "change_degree_");
-			Set(titles, "decision_button_", Button(degree, "degree_select_button_"));
-			Set(titles, "degree_onject_prefab_", Prefab("SelectDegree", typeof(UISprite), typeof(BoxCollider), typeof(SelectDegreeObject)));
+			var titles = SceneKit.Get<Academy.MyRoom.MyRoomChangeDegreeSet>(degree, "change_degree_");
+			Host.Set(titles, "decision_button_", Button(degree, "degree_select_button_"));
+			Host.Set(titles, "degree_onject_prefab_", Prefab("SelectDegree", typeof(UISprite), typeof(BoxCollider), typeof(SelectDegreeObject)));
 			// The coordination panel's curtain.
-			var coordination = Get<Academy.MyRoom.MyRoomCoordination>(script, "myroom_coordination_");
-			Set(coordination, "curtain_trans_", Prefab("Curtain", typeof(Curtain)));
+			var coordination = SceneKit.Get<Academy.MyRoom.MyRoomCoordination>(script, "myroom_coordination_");
+			Host.Set(coordination, "curtain_trans_", Prefab("Curtain", typeof(Curtain)));
 			// The coordination panel: seven category buttons, and one decision button both it and its changer drive;
 			// the changer's rows and its two status pages.
 			Items<Academy.UI.DecisionButton>(coordination, "coordination_button_list_", 7);
-			var clothes = Get<Academy.MyRoom.ChangeClothes>(coordination, "change_clothes_");
-			Set(clothes, "desicion_button_", Button(coordination, "select_button_"));
+			var clothes = SceneKit.Get<Academy.MyRoom.ChangeClothes>(coordination, "change_clothes_");
+			Host.Set(clothes, "desicion_button_", Button(coordination, "select_button_"));
 			Under(coordination, "select_button_", "change_clothes_obj_");
-			Set(clothes, "create_prefab_", Prefab("ClothesRow", typeof(UISprite), typeof(BoxCollider), typeof(Academy.MyRoom.ChangeClothesObject)));
-			Get<System.Collections.Generic.List<Transform>>(clothes, "item_status_list_").AddRange(new[] { new GameObject("params").transform, new GameObject("paramsText").transform });
-			var buttons = Get<Academy.MyRoom.MyRoomButton>(script, "myroom_button_script_");
+			Host.Set(clothes, "create_prefab_", Prefab("ClothesRow", typeof(UISprite), typeof(BoxCollider), typeof(Academy.MyRoom.ChangeClothesObject)));
+			SceneKit.Get<System.Collections.Generic.List<Transform>>(clothes, "item_status_list_").AddRange(new[] { new GameObject("params").transform, new GameObject("paramsText").transform });
+			var buttons = SceneKit.Get<Academy.MyRoom.MyRoomButton>(script, "myroom_button_script_");
 			Items<Academy.UI.DecisionButton>(buttons, "button_push_", 6);
 			Items<BadgeNum>(buttons, "badge_list_", 6);
 			Wire(menu);

@@ -25,18 +25,18 @@ namespace Academy.Tests {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
 				PresentBox box = RoomScene.PresentBox();
 				GameObject go = box.gameObject;
-				var take_all = RoomScene.Get<Academy.UI.ButtonTemplate>(box, "all_get_button_");
+				var take_all = SceneKit.Get<Academy.UI.ButtonTemplate>(box, "all_get_button_");
 
 				box.OpenList();
 				Assert.True(Engine.RunUntil(() => server.requests.Contains("present/list") && GameSystem.user.user_info.presentBadge == 3, 300));
 				Assert.Equal(3, go.GetComponentsInChildren<PresentObject>().Count(p => !p.is_received));
 
-				RoomScene.Click(take_all);
+				SceneKit.Click(take_all);
 				Assert.True(Engine.RunUntil(() => server.requests.Contains("present/getPresent") && GameSystem.user.item_data.money == 1500, 300));
 				Assert.Equal(350, GameSystem.user.item_data.amethyst);
 				Assert.Equal(1, GameSystem.user.item_data.ticket);
 				Assert.All(go.GetComponentsInChildren<PresentObject>(), p => Assert.True(p.is_received));
-				RoomScene.Click(RoomScene.Get<Component>(box, "pop_button_"));
+				SceneKit.Click(SceneKit.Get<Component>(box, "pop_button_"));
 				Assert.True(Engine.RunUntil(() => GameSystem.user.user_info.presentBadge == 0, 300));
 			}
 		}
@@ -47,10 +47,10 @@ namespace Academy.Tests {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
 				PresentBox box = RoomScene.PresentBox();
 				GameObject go = box.gameObject;
-				var take_all = RoomScene.Get<Academy.UI.ButtonTemplate>(box, "all_get_button_");
+				var take_all = SceneKit.Get<Academy.UI.ButtonTemplate>(box, "all_get_button_");
 				box.OpenList();
 				Assert.True(RoomScene.Tap(() => go.GetComponentsInChildren<PresentObject>().FirstOrDefault(p => p.present_data.presentType == 2) is Component gold
-					? RoomScene.Get<Component>(gold, "get_button_") : null));
+					? SceneKit.Get<Component>(gold, "get_button_") : null));
 				Assert.True(Engine.RunUntil(() => GameSystem.user.item_data.money == 1500, 300));
 				Assert.Equal(0, GameSystem.user.item_data.amethyst);
 				Assert.Equal(new[] { false, true, false }, go.GetComponentsInChildren<PresentObject>().OrderBy(p => p.present_data.presentId).Select(p => p.is_received));
@@ -68,8 +68,8 @@ namespace Academy.Tests {
 				print.StartCoroutine(print.OpenPrint(true, false));
 				Academy.DailyPrint.DailyPrintObject sheet = null;
 				Assert.True(Engine.RunUntil(() => (sheet = UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>()) != null && !sheet.is_animation, 300));
-				Assert.StartsWith(DateTime.Today.ToString("yyyy/MM/dd"), RoomScene.Get<UILabel>(sheet, "print_time_label_").text);
-				RoomScene.Click(RoomScene.Get<Component>(sheet, "back_button_"));
+				Assert.StartsWith(DateTime.Today.ToString("yyyy/MM/dd"), SceneKit.Get<UILabel>(sheet, "print_time_label_").text);
+				SceneKit.Click(SceneKit.Get<Component>(sheet, "back_button_"));
 				Assert.True(Engine.RunUntil(() => print.is_end, 300));
 
 				print.StartCoroutine(print.PrintClearApi(19));
@@ -105,9 +105,9 @@ namespace Academy.Tests {
 				}
 				print.StartCoroutine(print.OpenPrint(true, false));
 				Assert.True(RoomScene.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>() is Component sheet
-					? RoomScene.Get<Component>(sheet, "recovery_button_") : null));
+					? SceneKit.Get<Component>(sheet, "recovery_button_") : null));
 				Assert.True(RoomScene.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() is Component popup
-					? RoomScene.Get<Component>(popup, "ok_button_") : null));
+					? SceneKit.Get<Component>(popup, "ok_button_") : null));
 				Assert.True(Engine.RunUntil(() => server.requests.Contains("common/printRecovery") && print.api_print_data.print.All(p => p.achieved == 0)
 					&& UnityEngine.Object.FindObjectsOfType<Academy.DailyPrint.DailyPrintObject>().Length == 1
 					&& !UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>().is_animation, 600));
@@ -131,14 +131,14 @@ namespace Academy.Tests {
 				divination.Open();
 				Academy.DailyDivination.DailyDivinationObject shown = null;
 				Assert.True(Engine.RunUntil(() => (shown = UnityEngine.Object.FindObjectOfType<Academy.DailyDivination.DailyDivinationObject>()) != null
-					&& RoomScene.Get<Component>(shown, "ok_button_").gameObject.activeSelf, 600));
-				Assert.Equal(card, RoomScene.Get<int>(shown, "card_id_"));
-				Assert.Equal(position == 1, RoomScene.Get<bool>(shown, "reverse_"));
-				Assert.Equal(name, RoomScene.Get<UILabel>(shown, "name_").text);
-				Assert.Equal(bonus, RoomScene.Get<UISprite>(shown, "bonus_").spriteName);
+					&& SceneKit.Get<Component>(shown, "ok_button_").gameObject.activeSelf, 600));
+				Assert.Equal(card, SceneKit.Get<int>(shown, "card_id_"));
+				Assert.Equal(position == 1, SceneKit.Get<bool>(shown, "reverse_"));
+				Assert.Equal(name, SceneKit.Get<UILabel>(shown, "name_").text);
+				Assert.Equal(bonus, SceneKit.Get<UISprite>(shown, "bonus_").spriteName);
 				Assert.False(divination.is_finish);
 
-				RoomScene.Click(RoomScene.Get<Component>(shown, "ok_button_"));
+				SceneKit.Click(SceneKit.Get<Component>(shown, "ok_button_"));
 				Assert.True(divination.is_finish);
 			}
 		}
@@ -173,9 +173,9 @@ namespace Academy.Tests {
 				Assert.NotNull(popup);
 				Assert.Null(AppGameData.temporary.ranking_log_data);
 				Assert.False(popup.IsOpen());
-				Assert.Equal("12", RoomScene.Get<UILabel>(RoomScene.Get<object>(popup, "reward_ui_class_change_"), "term_rank_").text);
-				Assert.Equal("classroom_rankIcon01", RoomScene.Get<UISprite>(RoomScene.Get<object>(popup, "reward_ui_class_change_"), "class_icon_").spriteName);
-				Assert.Equal("20", RoomScene.Get<UILabel>(RoomScene.Get<object>(popup, "reward_ui_rank_"), "private_rank_present_").text);
+				Assert.Equal("12", SceneKit.Get<UILabel>(SceneKit.Get<object>(popup, "reward_ui_class_change_"), "term_rank_").text);
+				Assert.Equal("classroom_rankIcon01", SceneKit.Get<UISprite>(SceneKit.Get<object>(popup, "reward_ui_class_change_"), "class_icon_").spriteName);
+				Assert.Equal("20", SceneKit.Get<UILabel>(SceneKit.Get<object>(popup, "reward_ui_rank_"), "private_rank_present_").text);
 			}
 		}
 
@@ -185,11 +185,11 @@ namespace Academy.Tests {
 		public void TitleSlotTakesANewTitle() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
 				var menu = RoomScene.LoadRoom(server, folder_.path).myroom_menu_;
-				var slots = RoomScene.Get<Academy.UI.ButtonTemplate[]>(menu.myroom_degree, "change_degree_button_list_");
+				var slots = SceneKit.Get<Academy.UI.ButtonTemplate[]>(menu.myroom_degree, "change_degree_button_list_");
 				Assert.True(RoomScene.Tap(() => slots[1]));
 				Assert.True(RoomScene.Tap(() => UnityEngine.Object.FindObjectsOfType<SelectDegreeObject>()
-					.FirstOrDefault(o => RoomScene.Get<UILabel>(o, "name_").text == "占い好き")));
-				Assert.True(RoomScene.Tap(() => RoomScene.Get<Component>(menu.myroom_degree, "degree_select_button_")));
+					.FirstOrDefault(o => SceneKit.Get<UILabel>(o, "name_").text == "占い好き")));
+				Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(menu.myroom_degree, "degree_select_button_")));
 				Assert.True(Engine.RunUntil(() => server.room_title_set != null, 300));
 				Assert.Equal("[1,2,0,0,0]", server.room_title_set["title"].ToJsonString());
 				Assert.Equal(new[] { 1, 2, -1, -1, -1 }, GameSystem.user.parameter.degree_list.degree_id);
@@ -205,9 +205,9 @@ namespace Academy.Tests {
 				var coordination = RoomScene.LoadRoom(server, folder_.path, equipment: owned => owned.Add(new Academy.Equipment.EquipmentData {
 					equip_id = 10100201, sex = GameSystem.user.parameter.sex, category = hat, id = 2, color = 1, name = "とんがり帽子", description = "" }))
 					.myroom_menu_.myroom_coordination;
-				Assert.True(RoomScene.Tap(() => RoomScene.Get<Academy.UI.ButtonTemplate[]>(coordination, "coordination_button_list_")[0]));
+				Assert.True(RoomScene.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate[]>(coordination, "coordination_button_list_")[0]));
 				Assert.True(RoomScene.Tap(() => UnityEngine.Object.FindObjectsOfType<Academy.MyRoom.ChangeClothesObject>().FirstOrDefault(o => o.equipment_data?.equip_id == 10100201)));
-				Assert.True(RoomScene.Tap(() => RoomScene.Get<Component>(coordination, "select_button_")));
+				Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(coordination, "select_button_")));
 				Assert.True(Engine.RunUntil(() => server.room_title_set != null, 600));
 				Assert.Equal("[10100201,0,0,0,0,0,0,0]", server.room_title_set["equip"].ToJsonString());
 				Assert.True(Engine.RunUntil(() => GameSystem.user.avatar.avatars[hat].avatar_id == 2, 600));
@@ -220,11 +220,11 @@ namespace Academy.Tests {
 		public void MufflerGoesOnAndIsSent() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
 				var coordination = RoomScene.LoadRoom(server, folder_.path).myroom_menu_.myroom_coordination;
-				Assert.True(RoomScene.Tap(() => RoomScene.Get<Component>(coordination, "muffler_button_")));
+				Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(coordination, "muffler_button_")));
 				Assert.True(Engine.RunUntil(() => server.room_title_set != null, 600));
 				Assert.Equal("{\"mufflerFlag\":1}", server.room_title_set.ToJsonString());
 				Assert.True(GameSystem.user.avatar.muffler);
-				Assert.True(RoomScene.Get<GameObject>(coordination, "muffler_obj_").activeSelf);
+				Assert.True(SceneKit.Get<GameObject>(coordination, "muffler_obj_").activeSelf);
 			}
 		}
 	}

@@ -24,16 +24,16 @@ namespace Academy.Tests {
 			ItemStoreManager store = GameSystem.store_manager;
 			var buttons = new List<Academy.UI.DecisionButton>();
 			for (int i = 0; i < 3; i++)
-				buttons.Add(ShopScene.Object("store_button" + i, store.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
-			ShopScene.Set(store, "button", buttons);
+				buttons.Add(SceneKit.Object("store_button" + i, store.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
+			Host.Set(store, "button", buttons);
 			// A row's buy button is a decision button in the row prefab.
-			var row = ShopScene.Get<ShopAmethystList>(store, "store_item_prefab");
-			object param = ShopScene.Get<object>(row, "param_obj_");
-			param.GetType().GetField("buy_button_").SetValue(param, ShopScene.Object("buy_button", row.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
+			var row = SceneKit.Get<ShopAmethystList>(store, "store_item_prefab");
+			object param = SceneKit.Get<object>(row, "param_obj_");
+			Host.Set(param, "buy_button_", SceneKit.Object("buy_button", row.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
 			return store;
 		}
 
-		static List<ShopAmethystList> Items(ItemStoreManager store) { return ShopScene.Get<List<ShopAmethystList>>(store, "item_list"); }
+		static List<ShopAmethystList> Items(ItemStoreManager store) { return SceneKit.Get<List<ShopAmethystList>>(store, "item_list"); }
 
 		[Fact]
 		public void AmethystPurchasePaidByTheStoreIsRecordedByTheServerAndShownInTheHeader() {
@@ -47,10 +47,10 @@ namespace Academy.Tests {
 				Assert.Contains("bridge/getBirth", server.requests);
 				Assert.Contains("product/getIdAndroid", server.requests);
 
-				object row = ShopScene.Get<object>(Items(store)[0], "param_obj_");
-				ShopScene.Click((Component)row.GetType().GetField("buy_button_").GetValue(row));
-				BuyPopObject popup = ShopScene.Get<BuyPopObject>(store, "popup");
-				ShopScene.Click(ShopScene.Get<Academy.UI.DecisionButton>(popup, "buy_ok_button"));
+				object row = SceneKit.Get<object>(Items(store)[0], "param_obj_");
+				SceneKit.Click(SceneKit.Get<Component>(row, "buy_button_"));
+				BuyPopObject popup = SceneKit.Get<BuyPopObject>(store, "popup");
+				SceneKit.Click(SceneKit.Get<Academy.UI.DecisionButton>(popup, "buy_ok_button"));
 				Assert.True(Engine.RunUntil(() => server.requests.Contains("buy/amethystAndroidEnd") && GameConfig.game_config_data.purchase_trans_list.Count == 0, 300));
 
 				Assert.Equal(500, server.ShopUserOf(ShopScene.Session).amethyst);
@@ -65,7 +65,7 @@ namespace Academy.Tests {
 				URLList.LoadURLList("[{\"key\":\"Twitter_Tweet\",\"url\":\"https://sns.example/share?text={0}\",\"url_review\":\"https://sns.example/share?text={0}\",\"type\":1,\"type_review\":1}]");
 				GameObject log = ShopScene.CsLog(null).gameObject;
 				log.SetActive(true);
-				var sns = ShopScene.Object("sns_button", null, go => ShopScene.Set(go.GetComponent<SNSButton>(), "cs_log_controller_", log.GetComponent<Academy.CsLog.CsLogController>()),
+				var sns = SceneKit.Object("sns_button", null, go => Host.Set(go.GetComponent<SNSButton>(), "cs_log_controller_", log.GetComponent<Academy.CsLog.CsLogController>()),
 					typeof(BoxCollider), typeof(SNSButton)).GetComponent<SNSButton>();
 				sns.snsType = SNSButton.SNSType.Twitter;
 				sns.SetText("my fortune");
@@ -73,7 +73,7 @@ namespace Academy.Tests {
 				sns.gameObject.SetActive(true);
 				Engine.Step();
 
-				ShopScene.Click(sns);
+				SceneKit.Click(sns);
 				Assert.True(Engine.RunUntil(() => Engine.Log.Exists(l => l.Contains("Application.OpenURL: https://sns.example/share?text=my+fortune")), 300));
 				var sent = server.ShopUserOf(ShopScene.Session).cs_logs.Single();
 				Assert.Equal(76, (int)sent["csLogType"]);
@@ -88,7 +88,7 @@ namespace Academy.Tests {
 				server.ShopUserOf(ShopScene.Session).amethyst = 1000;
 				AppGameData.SetArcanaData("[{\"id\":1,\"suit\":1,\"rank\":1}]");
 				GameSystem.arcana_manager.AddArcanaData(new Academy.Arcana.BattleArcanaData { id = 1, suit = 1, rank = 1 });
-				var set = ShopScene.Object("summon_data", null, typeof(Academy.Summon.SummonArcanaDataSet)).GetComponent<Academy.Summon.SummonArcanaDataSet>();
+				var set = SceneKit.Object("summon_data", null, typeof(Academy.Summon.SummonArcanaDataSet)).GetComponent<Academy.Summon.SummonArcanaDataSet>();
 				set.gameObject.SetActive(true);
 				bool done = false;
 				set.StartCoroutine(Then(set.SummonApi(null, Academy.Common.GameData.SummonType.Accounting, 1), () => done = true));
@@ -110,7 +110,7 @@ namespace Academy.Tests {
 		public void TarotCampaignShowsWhatIsLeftToChargeBeforeItsCode() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
 				server.ShopUserOf(ShopScene.Session).charge_this_month = 980;
-				var campaign = ShopScene.Object("tarot_campaign", null, typeof(TarotCampaign)).GetComponent<TarotCampaign>();
+				var campaign = SceneKit.Object("tarot_campaign", null, typeof(TarotCampaign)).GetComponent<TarotCampaign>();
 				campaign.gameObject.SetActive(true);
 				campaign.Init();
 				bool? open = null;
@@ -118,8 +118,8 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => open != null, 300));
 
 				Assert.True(open);
-				Assert.Equal("2020 yen to go", ShopScene.Get<UILabel>(campaign, "unapprov_msg_").text);
-				Assert.False(ShopScene.Get<GameObject>(campaign, "approv_group_").activeSelf);
+				Assert.Equal("2020 yen to go", SceneKit.Get<UILabel>(campaign, "unapprov_msg_").text);
+				Assert.False(SceneKit.Get<GameObject>(campaign, "approv_group_").activeSelf);
 				Assert.True(Campaign.campaign_status(Campaign.CampaignType.tarot));
 			}
 		}
@@ -130,17 +130,17 @@ namespace Academy.Tests {
 				GameSystem.user.user_info.bigArcanaHp = 1;
 				Academy.Other.OtherState state = null;
 				ShopScene.Register(Academy.Common.SceneName.Other, center => {
-					GameObject other = ShopScene.Object("Other", null, go => {
+					GameObject other = SceneKit.Object("Other", null, go => {
 						state = go.GetComponent<Academy.Other.OtherState>();
-						ShopScene.Set(go.GetComponent<Academy.Other.OtherController>(), "state_", state);
-						ShopScene.Set(go.GetComponent<Academy.Other.OtherController>(), "move_animation_list_",
+						Host.Set(go.GetComponent<Academy.Other.OtherController>(), "state_", state);
+						Host.Set(go.GetComponent<Academy.Other.OtherController>(), "move_animation_list_",
 							new List<Academy.Common.MoveCurveAnimation> { ShopScene.Slide("list0", go.transform), ShopScene.Slide("list1", go.transform) });
-						ShopScene.Set(go.GetComponent<Academy.Other.OtherController>(), "cs_log_controller_", ShopScene.CsLog(go.transform));
-						ShopScene.Set(state, "option_button_", ShopScene.Object("option_button", go.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
+						Host.Set(go.GetComponent<Academy.Other.OtherController>(), "cs_log_controller_", ShopScene.CsLog(go.transform));
+						Host.Set(state, "option_button_", SceneKit.Object("option_button", go.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
 					}, typeof(Academy.Other.OtherController), typeof(Academy.Other.OtherState));
 					// The character detail prefab's birthday input carries its three labels.
 					foreach (var birthday in other.GetComponentsInChildren<Academy.CharacterMakeing.UserSexAndBirthday>(true))
-						ShopScene.Set(birthday, "birthday_text_list_", Enumerable.Range(0, 3).Select(i => ShopScene.Object("label" + i, birthday.transform, typeof(UILabel)).GetComponent<UILabel>()).ToList());
+						Host.Set(birthday, "birthday_text_list_", Enumerable.Range(0, 3).Select(i => SceneKit.Object("label" + i, birthday.transform, typeof(UILabel)).GetComponent<UILabel>()).ToList());
 					other.transform.parent = center;
 					return other.GetComponent<Academy.Other.OtherController>();
 				});
@@ -148,16 +148,16 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => state != null && state.current_state == "MainState", 600));
 
 				Engine.Run(30);
-				ShopScene.Click(ShopScene.Get<Academy.UI.DecisionButton>(state, "option_button_"));
+				SceneKit.Click(SceneKit.Get<Academy.UI.DecisionButton>(state, "option_button_"));
 				Assert.True(Engine.RunUntil(() => state.mainState is Academy.Other.OtherState.OptionState, 300));
 				// A new account's push notices are off.
-				var menu = ShopScene.Get<Academy.Other.OptionMenu>(state, "option_menu_");
+				var menu = SceneKit.Get<Academy.Other.OptionMenu>(state, "option_menu_");
 				Assert.False(menu.push_major_arcana.value);
 				Assert.False(menu.push_prodict_answer.value);
 
 				Engine.Run(30);
-				ShopScene.Click(menu.push_major_arcana);
-				ShopScene.Click(ShopScene.Get<Academy.UI.DecisionButton>(GameSystem.header, "back_button_"));
+				SceneKit.Click(menu.push_major_arcana);
+				SceneKit.Click(SceneKit.Get<Academy.UI.DecisionButton>(GameSystem.header, "back_button_"));
 				Assert.True(Engine.RunUntil(() => state.mainState is Academy.Other.OtherState.MainState && server.requests.Contains("common/optionSave"), 300));
 				Assert.Equal(1, server.ShopUserOf(ShopScene.Session).big_arcana_push);
 				Assert.Equal(1, AppGameData.temporary.big_arcana_push_notice_flag_);
@@ -188,19 +188,17 @@ namespace Academy.Tests {
 
 		/// <summary>The list's one card, then its gold button, then yes on the cost check.</summary>
 		static void BuyForGold(Academy.Shop.ShopCoordinateBuyMenu menu, string gold_button) {
-			Assert.True(Engine.RunUntil(() => ShopScene.Get<List<Academy.UI.ButtonTemplate>>(menu, "item_button_list_").Count == 1, 300));
+			Assert.True(Engine.RunUntil(() => SceneKit.Get<List<Academy.UI.ButtonTemplate>>(menu, "item_button_list_").Count == 1, 300));
 			Engine.Run(10);
-			ShopScene.Click(ShopScene.Get<List<Academy.UI.ButtonTemplate>>(menu, "item_button_list_")[0]);
+			SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(menu, "item_button_list_")[0]);
 			Engine.Run(10);
-			object select = ShopScene.Get<object>(menu, "select_product_data_obj_");
-			var gold = (Academy.UI.ButtonTemplate)select.GetType().GetField(gold_button).GetValue(select);
+			var gold = SceneKit.Get<Academy.UI.ButtonTemplate>(SceneKit.Get<object>(menu, "select_product_data_obj_"), gold_button);
 			// The button can be pressed once the card's view (and a try-on curtain) has settled.
 			Assert.True(Engine.RunUntil(() => gold.flag == 1 && gold.gameObject.activeInHierarchy, 300));
-			ShopScene.Click(gold);
-			object check = ShopScene.Get<object>(menu, "cost_check_obj_");
-			var ok = (Academy.UI.ButtonTemplate)check.GetType().GetField("ok_button_").GetValue(check);
+			SceneKit.Click(gold);
+			var ok = SceneKit.Get<Academy.UI.ButtonTemplate>(SceneKit.Get<object>(menu, "cost_check_obj_"), "ok_button_");
 			Assert.True(Engine.RunUntil(() => ok.flag == 1 && ok.gameObject.activeInHierarchy, 300));
-			ShopScene.Click(ok);
+			SceneKit.Click(ok);
 		}
 
 		[Fact]
@@ -209,7 +207,7 @@ namespace Academy.Tests {
 				var shop = OpenShop(folder_.path);
 				Assert.Equal(10500200, shop.shop_list_api_data.equip.Single().equipId);
 				// Item shop → the item's card → buy for gold → yes.
-				ShopScene.Click(ShopScene.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[5]);
+				SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[5]);
 				BuyForGold(shop.shop_manager.coordinate_buy_menu, "item_gold_button_");
 				Assert.True(Engine.RunUntil(() => shop.shop_list_api_data.userSkillItem.Any(i => i.itemId == 6), 300));
 
@@ -225,8 +223,8 @@ namespace Academy.Tests {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
 				var shop = OpenShop(folder_.path);
 				// Clothes shop → clothes → the card → buy for gold → yes.
-				ShopScene.Click(ShopScene.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[1]);
-				ShopScene.Click(ShopScene.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "coordinate_buy_button_list_")[2]);
+				SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[1]);
+				SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "coordinate_buy_button_list_")[2]);
 				BuyForGold(shop.shop_manager.coordinate_buy_menu, "product_gold_button_");
 				Assert.True(Engine.RunUntil(() => AppGameData.temporary.equipment_data_list.Any(e => e.equip_id == 10500200), 300));
 
@@ -266,27 +264,27 @@ namespace Academy.Tests {
 				GoogleIAB.CompleteNextPurchaseForTest(new GoogleSkuInfo { productId = "amethyst_500", title = "500 Amethyst (Academy)", price = "¥980", priceCurrencyCode = "JPY" });
 				ItemStoreManager store = Store();
 				// The age popup's views start hidden, each with its decision button.
-				var age = ShopScene.Get<AccountingAgePopup>(store, "age_popup_");
+				var age = SceneKit.Get<AccountingAgePopup>(store, "age_popup_");
 				var buttons = new List<Academy.UI.ButtonTemplate>();
 				foreach (string view in new[] { "registration_", "confirmation_" }) {
-					object o = ShopScene.Get<object>(age, view);
-					var view_base = (GameObject)o.GetType().GetField("base_obj_").GetValue(o);
-					var button = ShopScene.Object("select_button", view_base.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>();
-					o.GetType().GetField("select_button_").SetValue(o, button);
+					object o = SceneKit.Get<object>(age, view);
+					var view_base = SceneKit.Get<GameObject>(o, "base_obj_");
+					var button = SceneKit.Object("select_button", view_base.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>();
+					Host.Set(o, "select_button_", button);
 					view_base.SetActive(false);
 					buttons.Add(button);
 				}
 				// Its background binder (the prefab names the parchment texture).
-				object binder = ShopScene.Get<object>(age, "binders_");
-				binder.GetType().GetField("tag_").SetValue(binder, "PARCHMENT_00");
-				binder.GetType().GetField("binder_").SetValue(binder, ShopScene.Object("binder", age.transform, typeof(Academy.Common.SetBinderTexture)).GetComponent<Academy.Common.SetBinderTexture>());
-				ShopScene.Set(age, "binders_", binder);
+				object binder = SceneKit.Get<object>(age, "binders_");
+				Host.Set(binder, "tag_", "PARCHMENT_00");
+				Host.Set(binder, "binder_", SceneKit.Object("binder", age.transform, typeof(Academy.Common.SetBinderTexture)).GetComponent<Academy.Common.SetBinderTexture>());
+				Host.Set(age, "binders_", binder);
 				store.BirthCheckOpen();
-				Assert.True(Engine.RunUntil(() => ShopScene.Get<object>(age, "registration_").GetType().GetField("base_obj_").GetValue(ShopScene.Get<object>(age, "registration_")) is GameObject g && g.activeInHierarchy, 300));
+				Assert.True(Engine.RunUntil(() => SceneKit.Get<object>(SceneKit.Get<object>(age, "registration_"), "base_obj_") is GameObject g && g.activeInHierarchy, 300));
 				Assert.Empty(Items(store));
 
-				ShopScene.Click(buttons[0]);
-				ShopScene.Click(buttons[1]);
+				SceneKit.Click(buttons[0]);
+				SceneKit.Click(buttons[1]);
 				Assert.True(Engine.RunUntil(() => Items(store).Count == 1, 300));
 				// The pull-downs start on April 1985.
 				Assert.Equal("1985-04", server.ShopUserOf(ShopScene.Session).birth_year_month);

@@ -191,7 +191,7 @@ namespace Academy.Tests {
 			throw new MissingFieldException(target.GetType().Name, field);
 		}
 		static object Call(string name, Type[] types, params object[] args) {
-			MethodInfo m = typeof(Host).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static, null, types, null);
+			MethodInfo m = typeof(Host).GetMethod(name, BindingFlags.Public | BindingFlags.Static, null, types, null);
 			try { return m.Invoke(null, args); }
 			catch (TargetInvocationException e) { throw e.InnerException; }
 		}

@@ -9,14 +9,6 @@ namespace Academy.Tests {
 	/// <summary>The Story group's scene objects, built as Unity's scene loading would (the scenes are engine assets):
 	/// the host's helpers fill the serialised fields the scene leaves to its prefabs.</summary>
 	static class StoryScene {
-		static readonly Type host_ = typeof(Host);
-
-		public static GameObject Blank(string name, Transform parent, params Type[] components) {
-			return (GameObject)Call("Blank", name, parent, components);
-		}
-
-		public static void Set(object target, string field, object value) { Call("Set", target, field, value); }
-
 		/// <summary>Fills every component of the scene, those added beside others (RequireComponent) included; then
 		/// the values the code relies on that a blank object lacks.</summary>
 		public static void FillScene(Transform scene) {
@@ -27,27 +19,27 @@ namespace Academy.Tests {
 			foreach (StoryChoiceController choice in scene.GetComponentsInChildren<StoryChoiceController>(true)) Wire(choice, scene);
 			foreach (TextWindow window in scene.GetComponentsInChildren<TextWindow>(true)) Wire(window, scene);
 			foreach (Component c in scene.GetComponentsInChildren<Component>(true)) {
-				if (c is Academy.Common.LoadingAnimation) Set(c, "info_wards_", new[] { "" });
+				if (c is Academy.Common.LoadingAnimation) Host.Set(c, "info_wards_", new[] { "" });
 				// A number's digit prefab is a sprite.
-				if (c is Academy.Common.SpriteNumber && ((Transform)Get(c, "sprite_obj_")).GetComponent<UISprite>() == null)
-					((Transform)Get(c, "sprite_obj_")).gameObject.AddComponent<UISprite>();
+				if (c is Academy.Common.SpriteNumber && SceneKit.Get<Transform>(c, "sprite_obj_").GetComponent<UISprite>() == null)
+					SceneKit.Get<Transform>(c, "sprite_obj_").gameObject.AddComponent<UISprite>();
 			}
 		}
 
 		/// <summary>The choice menu's prefab: two choice buttons "choice_0" and "choice_1" under its item parent, and
 		/// a position, backing height and sprite per choice count and colour.</summary>
 		static void Wire(StoryChoiceController choice, Transform scene) {
-			var parent = (Transform)typeof(StoryChoiceController).GetField("item_parent_", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(choice);
+			var parent = SceneKit.Get<Transform>(choice, "item_parent_");
 			for (int id = 0; id < 2; id++) {
-				GameObject item = Blank("choice_" + id, parent, typeof(BoxCollider), typeof(StoryButtonTemplate), typeof(StoryChoiceItem));
-				Set(item.GetComponent<StoryChoiceItem>(), "id_", id);
-				Set(item.GetComponent<StoryChoiceItem>(), "button_", item.GetComponent<StoryButtonTemplate>());
+				GameObject item = Host.Blank("choice_" + id, parent, typeof(BoxCollider), typeof(StoryButtonTemplate), typeof(StoryChoiceItem));
+				Host.Set(item.GetComponent<StoryChoiceItem>(), "id_", id);
+				Host.Set(item.GetComponent<StoryChoiceItem>(), "button_", item.GetComponent<StoryButtonTemplate>());
 				Fill(item.GetComponent<StoryChoiceItem>(), item.transform, scene);
 				Fill(item.GetComponent<StoryButtonTemplate>(), item.transform, scene);
 			}
-			Set(choice, "button_position_y_", new[] { 0, 50 });
-			Set(choice, "button_back_scale_y_", new[] { 1f, 1f });
-			Set(choice, "sprite_type_", new[] { "choice_white", "choice_red" });
+			Host.Set(choice, "button_position_y_", new[] { 0, 50 });
+			Host.Set(choice, "button_back_scale_y_", new[] { 1f, 1f });
+			Host.Set(choice, "sprite_type_", new[] { "choice_white", "choice_red" });
 		}
 
 		/// <summary>The text window's prefab: two lines of 20 character cells (labels named by their index); the
@@ -55,13 +47,13 @@ namespace Academy.Tests {
 		static void Wire(TextWindow window, Transform scene) {
 			var lines = new List<TextWindowLine>();
 			for (int i = 0; i < 2; i++) {
-				GameObject line = Blank("line_" + i, window.transform, typeof(TextWindowLine));
-				for (int c = 0; c < 20; c++) Blank(c.ToString(), line.transform, typeof(UILabel));
+				GameObject line = Host.Blank("line_" + i, window.transform, typeof(TextWindowLine));
+				for (int c = 0; c < 20; c++) Host.Blank(c.ToString(), line.transform, typeof(UILabel));
 				Fill(line.GetComponent<TextWindowLine>(), line.transform, scene);
 				lines.Add(line.GetComponent<TextWindowLine>());
 			}
-			Set(window, "lines_", lines);
-			Set(window, "hide_include_return_button_", true);
+			Host.Set(window, "lines_", lines);
+			Host.Set(window, "hide_include_return_button_", true);
 		}
 
 		/// <summary>As the host's Fill, for a whole scene: an empty reference to one of the game's own components that
@@ -72,9 +64,9 @@ namespace Academy.Tests {
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
 					Type ft = f.FieldType;
-					if (!(bool)Call("Serialized", ft)) continue;
+					if (!Host.Serialized(ft)) continue;
 					object v = f.GetValue(target);
-					bool plain = (bool)Call("Plain", ft);
+					bool plain = Host.Plain(ft);
 					if (v != null && !(v is UnityEngine.Object) && plain && nest < 5) Fill(v, parent, scene, depth, nest + 1);
 					if (v is UnityEngine.Object o ? o != null : v != null) continue;
 					if (ft == typeof(string)) f.SetValue(target, "");
@@ -82,20 +74,20 @@ namespace Academy.Tests {
 					else if (ft.IsGenericType) f.SetValue(target, Activator.CreateInstance(ft));
 					else if (depth >= 8) continue;
 					else if (ft == typeof(GameObject) || ft == typeof(Transform)) {
-						GameObject child = Blank(f.Name.Trim('_'), parent);
+						GameObject child = Host.Blank(f.Name.Trim('_'), parent);
 						f.SetValue(target, ft == typeof(GameObject) ? child : child.transform);
 					}
 					else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft != typeof(Component) && ft != typeof(Behaviour) && ft != typeof(MonoBehaviour)) {
 						Component shared = Shared(ft, scene);
 						if (shared != null) { f.SetValue(target, shared); continue; }
 						// The scene's own parts sit at its top, as in the scene file; widgets under their owner.
-						GameObject child = Blank(f.Name.Trim('_'), Sharable(ft) ? scene : parent);
+						GameObject child = Host.Blank(f.Name.Trim('_'), Sharable(ft) ? scene : parent);
 						if (typeof(Academy.UI.ButtonTemplate).IsAssignableFrom(ft)) child.AddComponent<BoxCollider>();
 						Component c = child.AddComponent(ft);
 						foreach (var with in companions_) if (with.Key.IsAssignableFrom(ft)) child.AddComponent(with.Value);
 						f.SetValue(target, c);
 						Fill(c, child.transform, scene, depth + 1);
-						Call("Wire", c);
+						Host.Wire(c);
 					}
 					else if (plain && nest < 5 && ft.GetConstructor(Type.EmptyTypes) != null) {
 						object n = Activator.CreateInstance(ft);
@@ -126,30 +118,17 @@ namespace Academy.Tests {
 			return null;
 		}
 
-		/// <summary>A private field's value (what the scene's objects keep to themselves).</summary>
-		public static object Get(object target, string field) {
-			for (Type t = target.GetType(); t != null; t = t.BaseType) {
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null) return f.GetValue(target);
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
-		}
-
-		static object Call(string name, params object[] args) {
-			return host_.GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
-		}
-
 		/// <summary>A scene: the UI root with its anchors, the scene's objects, and the GameSystemInitializer that
 		/// hands the controller to GameSystem; woken initializer first.</summary>
 		public static void Build(Func<Transform, Academy.Common.SceneControllerBase> objects) {
-			GameObject ui_root = Blank("UI Root", null);
-			Blank("headerAnchor", ui_root.transform);
-			Blank("footerAnchor", ui_root.transform);
-			Blank("centerAnchor", ui_root.transform);
+			GameObject ui_root = Host.Blank("UI Root", null);
+			Host.Blank("headerAnchor", ui_root.transform);
+			Host.Blank("footerAnchor", ui_root.transform);
+			Host.Blank("centerAnchor", ui_root.transform);
 			Academy.Common.SceneControllerBase controller = objects(ui_root.transform);
-			GameObject initializer = Blank("GameSystemInitializer", null, typeof(GameSystemInitializer));
-			Set(initializer.GetComponent<GameSystemInitializer>(), "ui_root_", ui_root.transform);
-			Set(initializer.GetComponent<GameSystemInitializer>(), "scene_controller_", controller);
+			GameObject initializer = Host.Blank("GameSystemInitializer", null, typeof(GameSystemInitializer));
+			Host.Set(initializer.GetComponent<GameSystemInitializer>(), "ui_root_", ui_root.transform);
+			Host.Set(initializer.GetComponent<GameSystemInitializer>(), "scene_controller_", controller);
 			initializer.SetActive(true);
 			ui_root.SetActive(true);
 		}
@@ -162,9 +141,9 @@ namespace Academy.Tests {
 		public static void BuildIntroduce() {
 			Build(root => {
 				var controller = (Academy.Introduce.IntroduceSceneController)BuildAdv(typeof(Academy.Introduce.IntroduceSceneController), typeof(Academy.Introduce.IntroduceManager), root);
-				Blank("chara_1", controller.characters_root_transform, typeof(AdvCharacter));
-				GameObject scroll = Blank("scroll", controller.transform, typeof(UIScrollView), typeof(UIPanel), typeof(BoxCollider), typeof(Academy.UI.DecisionButton));
-				Set(controller, "scroll_", scroll.GetComponent<UIScrollView>());
+				Host.Blank("chara_1", controller.characters_root_transform, typeof(AdvCharacter));
+				GameObject scroll = Host.Blank("scroll", controller.transform, typeof(UIScrollView), typeof(UIPanel), typeof(BoxCollider), typeof(Academy.UI.DecisionButton));
+				Host.Set(controller, "scroll_", scroll.GetComponent<UIScrollView>());
 				FillScene(root);
 				return controller;
 			});
@@ -176,34 +155,34 @@ namespace Academy.Tests {
 		}
 
 		static Academy.Story.BaseClass.StorySceneControllerBase BuildAdv(Type controller_type, Type manager_type, Transform root) {
-			GameObject scene = Blank(controller_type.Name, root, controller_type);
-			GameObject manager = Blank(manager_type.Name, scene.transform, manager_type);
-			GameObject lua = Blank("AdvLuaController", scene.transform, typeof(AdvLuaController));
+			GameObject scene = Host.Blank(controller_type.Name, root, controller_type);
+			GameObject manager = Host.Blank(manager_type.Name, scene.transform, manager_type);
+			GameObject lua = Host.Blank("AdvLuaController", scene.transform, typeof(AdvLuaController));
 			var controller = (Academy.Story.BaseClass.StorySceneControllerBase)scene.GetComponent(controller_type);
-			Set(controller, "manager_", manager.GetComponent(manager_type));
-			Set(controller, "lua_controller_", lua.GetComponent<AdvLuaController>());
-			Set(controller, "characters_root_transform_", Blank("characters", scene.transform).transform);
+			Host.Set(controller, "manager_", manager.GetComponent(manager_type));
+			Host.Set(controller, "lua_controller_", lua.GetComponent<AdvLuaController>());
+			Host.Set(controller, "characters_root_transform_", Host.Blank("characters", scene.transform).transform);
 			return controller;
 		}
 
 		/// <summary>The GameSystem prefab's default popup (its OK button named "popup_ok") and the fade's black back
 		/// panel, which the story's interruption dialog shows.</summary>
 		public static void Popups() {
-			GameObject popup = Blank("Popup", null, typeof(Academy.Popup.Popup));
+			GameObject popup = Host.Blank("Popup", null, typeof(Academy.Popup.Popup));
 			var component = popup.GetComponent<Academy.Popup.Popup>();
 			foreach (string button in new[] { "ok", "cancel" }) {
-				GameObject b = Blank("popup_" + button, popup.transform, typeof(BoxCollider), typeof(UISprite), typeof(Academy.Popup.PopupButton));
-				Set(b.GetComponent<Academy.Popup.PopupButton>(), "popup_", component);
-				Set(component, button + "_button_", b.GetComponent<Academy.Popup.PopupButton>());
+				GameObject b = Host.Blank("popup_" + button, popup.transform, typeof(BoxCollider), typeof(UISprite), typeof(Academy.Popup.PopupButton));
+				Host.Set(b.GetComponent<Academy.Popup.PopupButton>(), "popup_", component);
+				Host.Set(component, button + "_button_", b.GetComponent<Academy.Popup.PopupButton>());
 			}
-			Set(component, "slider_", Blank("slider", popup.transform, typeof(UISlider)).transform);
-			Set(component, "text_panel_", Blank("text_panel", popup.transform, typeof(UIPanel), typeof(UIScrollView)).GetComponent<UIPanel>());
+			Host.Set(component, "slider_", Host.Blank("slider", popup.transform, typeof(UISlider)).transform);
+			Host.Set(component, "text_panel_", Host.Blank("text_panel", popup.transform, typeof(UIPanel), typeof(UIScrollView)).GetComponent<UIPanel>());
 			FillScene(popup.transform);
 			Engine.Prefab(popup);
-			Set(GameSystem.popup_manager, "spawn_obj_", new List<Transform> { popup.transform });
-			GameObject black = Blank("back_black", GameSystem.fade_controller.transform, typeof(UISprite));
-			Set(GameSystem.fade_controller, "back_object_", new[] { black });
-			Set(GameSystem.fade_controller, "back_sprite_", new[] { black.GetComponent<UISprite>() });
+			Host.Set(GameSystem.popup_manager, "spawn_obj_", new List<Transform> { popup.transform });
+			GameObject black = Host.Blank("back_black", GameSystem.fade_controller.transform, typeof(UISprite));
+			Host.Set(GameSystem.fade_controller, "back_object_", new[] { black });
+			Host.Set(GameSystem.fade_controller, "back_sprite_", new[] { black.GetComponent<UISprite>() });
 		}
 
 		/// <summary>The smallest lib/root and Adv/_adv_root the story state loads (downloaded game data, not in the

@@ -149,10 +149,10 @@ namespace Academy.Tests {
 				StoryTextInput input = null;
 				Assert.True(Engine.RunUntil(() => AdvLuaController.GetInstance()?.is_playing == true
 					&& (input = UnityEngine.Object.FindObjectOfType<StoryTextInput>()).is_busy, 3000));
-				var keyboard = (TouchScreenKeyboard)StoryScene.Get(StoryScene.Get(input, "keyboard_"), "keyboard_");
+				var keyboard = SceneKit.Get<TouchScreenKeyboard>(SceneKit.Get<object>(input, "keyboard_"), "keyboard_");
 				keyboard.text = "The Fool";
 				keyboard.active = false;
-				var decide = (Academy.UI.DecisionButton)StoryScene.Get(input, "decision_button_");
+				var decide = SceneKit.Get<Academy.UI.DecisionButton>(input, "decision_button_");
 				Assert.True(Engine.RunUntil(() => decide.gameObject.activeInHierarchy, Host.WaitFrames));
 				decide.SendMessage("OnClick");
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString(), 3000));
@@ -174,7 +174,7 @@ namespace Academy.Tests {
 				// The bookshelf scene's controller and its object pool (the books' numbers come from it).
 				BookShelf.BookShelfController shelf = null;
 				StoryScene.Build(root => {
-					shelf = StoryScene.Blank("BookShelf", root, typeof(BookShelf.BookShelfController)).GetComponent<BookShelf.BookShelfController>();
+					shelf = Host.Blank("BookShelf", root, typeof(BookShelf.BookShelfController)).GetComponent<BookShelf.BookShelfController>();
 					StoryScene.FillScene(root);
 					return shelf;
 				});
@@ -182,13 +182,13 @@ namespace Academy.Tests {
 				shelf.PoolCreate(shelf.GetType().ToString(), shelf.gameObject);
 				API.Chapter chapter = AppGameData.temporary.story_chapter_info_list_.Find(c => c.chapterDisp == 1);
 				foreach (API.Episode part in chapter.storys) {
-					GameObject book = StoryScene.Blank("book", null, typeof(UISprite), typeof(BoxCollider), typeof(Academy.UI.DecisionButton), typeof(BookShelf.BookObject));
+					GameObject book = Host.Blank("book", null, typeof(UISprite), typeof(BoxCollider), typeof(Academy.UI.DecisionButton), typeof(BookShelf.BookObject));
 					StoryScene.FillScene(book.transform);
 					book.SetActive(true);
 					book.GetComponent<BookShelf.BookObject>().Initialize(chapter.id, chapter.chapterDisp,
 						new BookShelf.BookData { adv_id = part.id, status = (BookShelf.BookStatus)part.status });
 					bool last = part == chapter.storys[chapter.storys.Count - 1];
-					Assert.Equal(last, ((UISprite)StoryScene.Get(book.GetComponent<BookShelf.BookObject>(), "last_book_")).gameObject.activeSelf);
+					Assert.Equal(last, SceneKit.Get<UISprite>(book.GetComponent<BookShelf.BookObject>(), "last_book_").gameObject.activeSelf);
 				}
 			}
 		}

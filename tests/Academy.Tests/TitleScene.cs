@@ -12,10 +12,6 @@ namespace Academy.Tests {
 	/// root with its anchors, the scene's controller and state machine with the serialised fields their path touches
 	/// (empty references filled by the host's rules), and the GameSystemInitializer, woken after the fields are set.</summary>
 	static class TitleScene {
-		static readonly MethodInfo blank_ = typeof(Host).GetMethod("Blank", BindingFlags.NonPublic | BindingFlags.Static);
-		static readonly MethodInfo set_ = typeof(Host).GetMethod("Set", BindingFlags.NonPublic | BindingFlags.Static);
-		static readonly MethodInfo fill_ = typeof(Host).GetMethod("Fill", BindingFlags.NonPublic | BindingFlags.Static);
-
 		/// <summary>Boots on a fresh folder, registers the group's scenes, and takes the first-launch terms' yes so
 		/// that the Title scene loads.</summary>
 		public static GameServer.Server BootToTitle(string folder) {
@@ -54,16 +50,14 @@ namespace Academy.Tests {
 		/// <summary>Clicks the button a component holds in a serialised field, once no fade holds the buttons.</summary>
 		public static void Click(Component owner, string field) {
 			Engine.RunUntil(() => !GameSystem.fade_controller.IsFade(), Host.WaitFrames);
-			var button = (Component)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
-			button.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-			Engine.Step();
+			SceneKit.Click(SceneKit.Get<Component>(owner, field));
 		}
 
 		public static void Register() {
 			Engine.RegisterScene(SceneName.Title.ToString(), () =>
 			{
 				// The download queue keeps itself across scenes (DontDestroyOnLoad), so it sits on its own object.
-				Blank("DownloadManager", null, typeof(DownloadManager)).SetActive(true);
+				Host.Blank("DownloadManager", null, typeof(DownloadManager)).SetActive(true);
 				Build("Title", typeof(Title.TitleController), typeof(Title.TitleState));
 			});
 			Engine.RegisterScene(SceneName.Loading.ToString(), () => Build("Loading", typeof(Loading.LoadingController), typeof(Loading.LoadingState)));
@@ -76,21 +70,21 @@ namespace Academy.Tests {
 		/// initializer pointing at the controller.</summary>
 		static void Build(string name, params Type[] components) { Build(name, false, components); }
 		static void Build(string name, bool use_launcher, params Type[] components) {
-			GameObject ui_root = Blank("UI Root", null, typeof(UIPanel));
-			Blank("headerAnchor", ui_root.transform);
-			Blank("footerAnchor", ui_root.transform);
-			Transform center = Blank("centerAnchor", ui_root.transform).transform;
-			GameObject scene = Blank(name, null, components);
+			GameObject ui_root = Host.Blank("UI Root", null, typeof(UIPanel));
+			Host.Blank("headerAnchor", ui_root.transform);
+			Host.Blank("footerAnchor", ui_root.transform);
+			Transform center = Host.Blank("centerAnchor", ui_root.transform).transform;
+			GameObject scene = Host.Blank(name, null, components);
 			// A field naming another component of the scene object points at it.
 			foreach (Type t in components)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
 					if (Array.IndexOf(components, f.FieldType) >= 0) f.SetValue(scene.GetComponent(t), scene.GetComponent(f.FieldType));
 			foreach (Type t in components) Fill(scene.GetComponent(t), center);
 			foreach (Common.MoveCurveAnimation m in ui_root.GetComponentsInChildren<Common.MoveCurveAnimation>(true)) Curve(m);
-			GameObject initializer = Blank("GameSystemInitializer", null, typeof(GameSystemInitializer));
-			set_.Invoke(null, new object[] { initializer.GetComponent<GameSystemInitializer>(), "ui_root_", ui_root.transform });
-			set_.Invoke(null, new object[] { initializer.GetComponent<GameSystemInitializer>(), "use_launcher_", use_launcher });
-			set_.Invoke(null, new object[] { initializer.GetComponent<GameSystemInitializer>(), "scene_controller_", scene.GetComponent(components[0]) });
+			GameObject initializer = Host.Blank("GameSystemInitializer", null, typeof(GameSystemInitializer));
+			Host.Set(initializer.GetComponent<GameSystemInitializer>(), "ui_root_", ui_root.transform);
+			Host.Set(initializer.GetComponent<GameSystemInitializer>(), "use_launcher_", use_launcher);
+			Host.Set(initializer.GetComponent<GameSystemInitializer>(), "scene_controller_", scene.GetComponent(components[0]));
 			ui_root.SetActive(true);
 			initializer.SetActive(true);
 			scene.SetActive(true);
@@ -103,9 +97,9 @@ namespace Academy.Tests {
 			for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly)) {
 					if (f.FieldType == typeof(UI.ButtonTemplate) && f.GetValue(c) == null)
-						f.SetValue(c, Blank(f.Name.Trim('_'), parent, typeof(BoxCollider), typeof(DecisionButton)).GetComponent<DecisionButton>());
+						f.SetValue(c, Host.Blank(f.Name.Trim('_'), parent, typeof(BoxCollider), typeof(DecisionButton)).GetComponent<DecisionButton>());
 					if (f.Name.EndsWith("_prefab_") && typeof(Component).IsAssignableFrom(f.FieldType) && f.GetValue(c) == null) {
-						GameObject prefab = Blank(f.Name.Trim('_'), null, f.FieldType);
+						GameObject prefab = Host.Blank(f.Name.Trim('_'), null, f.FieldType);
 						Fill(prefab.GetComponent(f.FieldType), prefab.transform);
 						foreach (Common.MoveCurveAnimation m in prefab.GetComponentsInChildren<Common.MoveCurveAnimation>(true)) Curve(m);
 						Engine.Prefab(prefab);
@@ -113,34 +107,30 @@ namespace Academy.Tests {
 					}
 					if (f.FieldType == typeof(TextAsset) && f.GetValue(c) == null) f.SetValue(c, new TextAsset(AvatarParts));
 					if (f.FieldType == typeof(Title.TitlePopUp) && f.GetValue(c) == null) {
-						GameObject popup = Blank(f.Name.Trim('_'), parent, typeof(Title.TitlePopUp));
+						GameObject popup = Host.Blank(f.Name.Trim('_'), parent, typeof(Title.TitlePopUp));
 						Fill(popup.GetComponent<Title.TitlePopUp>(), popup.transform);
 						f.SetValue(c, popup.GetComponent<Title.TitlePopUp>());
 						popup.SetActive(false);	// shown by its SetData
 					}
 				}
-			fill_.Invoke(null, new object[] { c, parent, 0, 0 });
+			Host.Fill(c, parent);
 			// What the prefabs carry as authored data: the teacher's one question, with its texts.
 			if (c is CharacterMakeing.TeacherQuestion q)
 				q.question_list.Add(new CharacterMakeing.TeacherQuestion.QuestionData { question_text_list_ = { "", "Are you ready?" } });
 			// and the three labels of the birthday page.
 			if (c is CharacterMakeing.UserSexAndBirthday b)
-				set_.Invoke(null, new object[] { b, "birthday_text_list_", new List<string> { "year", "month", "day" }.ConvertAll(n => Blank(n, b.transform, typeof(UILabel)).GetComponent<UILabel>()) });
+				Host.Set(b, "birthday_text_list_", new List<string> { "year", "month", "day" }.ConvertAll(n => Host.Blank(n, b.transform, typeof(UILabel)).GetComponent<UILabel>()));
 		}
 
 		/// <summary>A move animation as the prefabs author it: a 0.3 s curve and a point for each position the
 		/// screens ask for (0-4).</summary>
 		static void Curve(Common.MoveCurveAnimation m) {
-			set_.Invoke(null, new object[] { m, "animation_", new AnimationCurve { keys = new[] { new Keyframe { time = 0f, value = 0f }, new Keyframe { time = 0.3f, value = 1f } } } });
-			set_.Invoke(null, new object[] { m, "point_list_", new List<Vector3> { Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero } });
+			Host.Set(m, "animation_", new AnimationCurve { keys = new[] { new Keyframe { time = 0f, value = 0f }, new Keyframe { time = 0.3f, value = 1f } } });
+			Host.Set(m, "point_list_", new List<Vector3> { Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero });
 		}
 
 		/// <summary>The character-making parts list (a text asset of the prefab): one hair, one face, one eye colour,
 		/// each the default of its kind.</summary>
 		const string AvatarParts = "[{\"name\":\"hair\",\"category\":2,\"id\":10200000},{\"name\":\"face\",\"category\":3,\"id\":10300000},{\"name\":\"eye\",\"category\":4,\"id\":0}]";
-
-		static GameObject Blank(string name, Transform parent, params Type[] components) {
-			return (GameObject)blank_.Invoke(null, new object[] { name, parent, components });
-		}
 	}
 }
