@@ -108,8 +108,7 @@ namespace Academy.Tests {
 			GameSystem.scene_controller.PoolCreate("Room", GameSystem.scene_controller.gameObject);
 			Wire(GameSystem.header);
 			// The fade prefab's black backdrop (BackType.kBlack is its index 0).
-			var black = new GameObject("back_black");
-			black.transform.parent = GameSystem.fade_controller.transform;
+			var black = Host.Blank("back_black", GameSystem.fade_controller.transform);
 			black.SetActive(false);
 			Host.Set(GameSystem.fade_controller, "back_object_", new[] { black });
 			Host.Set(GameSystem.fade_controller, "back_sprite_", new[] { black.AddComponent<UISprite>() });
@@ -138,11 +137,7 @@ namespace Academy.Tests {
 		/// <summary>Prefab values the widgets under root rely on: the decision button behind a button field, the move curve a MoveCurveAnimation saves (a 0.3 s
 		/// ease from the start point to the end point) and the sprite a SpriteNumber or PageNumList clones.</summary>
 		public static void Wire(Component root) {
-			foreach (var move in root.GetComponentsInChildren<MoveCurveAnimation>(true)) {
-				var curve = SceneKit.Get<AnimationCurve>(move, "animation_");
-				if (curve == null) Host.Set(move, "animation_", curve = new AnimationCurve());
-				if (curve.length == 0) curve.keys = new[] { new Keyframe { time = 0f, value = 0f }, new Keyframe { time = 0.3f, value = 1f } };
-			}
+			SceneKit.Curves(root, 0.3f);
 			// A button field holds the concrete decision button the prefab carries, with its sprite.
 			foreach (var owner in root.GetComponentsInChildren<MonoBehaviour>(true))
 				for (Type t = owner.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
@@ -180,11 +175,8 @@ namespace Academy.Tests {
 
 		/// <summary>A decision button (the concrete button the prefabs carry) put in the ButtonTemplate field.</summary>
 		public static Academy.UI.DecisionButton Button(Component owner, string field, GameObject parent = null) {
-			var go = new GameObject(field.Trim('_'));
-			go.transform.parent = (parent ?? owner.gameObject).transform;
-			go.AddComponent<UISprite>();
-			go.AddComponent<BoxCollider>();
-			var button = go.AddComponent<Academy.UI.DecisionButton>();
+			GameObject go = Host.Blank(field.Trim('_'), (parent ?? owner.gameObject).transform, typeof(UISprite), typeof(BoxCollider), typeof(Academy.UI.DecisionButton));
+			var button = go.GetComponent<Academy.UI.DecisionButton>();
 			Host.Fill(button, go.transform);
 			Host.Set(owner, field, button);
 			return button;
@@ -192,10 +184,7 @@ namespace Academy.Tests {
 
 		/// <summary>A texture binder (with the UITexture it draws into) under owner, put in owner's field when owner has it.</summary>
 		public static SetBinderTexture Binder(Component owner, string field) {
-			var go = new GameObject(field.Trim('_'));
-			go.transform.parent = owner.transform;
-			go.AddComponent<UITexture>();
-			var binder = go.AddComponent<SetBinderTexture>();
+			var binder = Host.Blank(field.Trim('_'), owner.transform, typeof(UITexture), typeof(SetBinderTexture)).GetComponent<SetBinderTexture>();
 			if (owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) != null) Host.Set(owner, field, binder);
 			return binder;
 		}
@@ -222,8 +211,7 @@ namespace Academy.Tests {
 		public static T[] Items<T>(Component owner, string field, int n) where T : Component {
 			var items = new T[n];
 			for (int i = 0; i < n; i++) {
-				var go = new GameObject(field.Trim('_') + i);
-				go.transform.parent = owner.transform;
+				GameObject go = Host.Blank(field.Trim('_') + i, owner.transform);
 				if (typeof(Academy.UI.ButtonTemplate).IsAssignableFrom(typeof(T))) { go.AddComponent<UISprite>(); go.AddComponent<BoxCollider>(); }
 				items[i] = go.AddComponent<T>();
 				Host.Fill(items[i], go.transform);
@@ -237,11 +225,7 @@ namespace Academy.Tests {
 		/// order as the scene file does.</summary>
 		public static void RegisterMyRoom() {
 			Engine.RegisterScene(SceneName.MyRoom.ToString(), () => {
-				GameObject ui_root = new GameObject("UI Root");
-				ui_root.SetActive(false);
-				new GameObject("headerAnchor").transform.parent = ui_root.transform;
-				new GameObject("footerAnchor").transform.parent = ui_root.transform;
-				new GameObject("centerAnchor").transform.parent = ui_root.transform;
+				GameObject ui_root = Host.UiRoot();
 
 				GameObject room = SceneKit.Object("MyRoom", null, typeof(Academy.MyRoom.MyRoomController), typeof(Academy.MyRoom.MyRoomState));
 				var controller = room.GetComponent<Academy.MyRoom.MyRoomController>();
@@ -319,9 +303,7 @@ namespace Academy.Tests {
 			new GameObject("avatar_tex").AddComponent<UITexture>().transform.parent = SceneKit.Get<CharacterCoordinator>(view.GetComponent<Academy.MyRoom.MyRoomAvaterView>(), "avatar_").transform;
 			Host.Set(script, "avater_view_object_", view.gameObject);
 			// The arcana book (another group's job) is spawned bare: the room only holds it.
-			var book = new GameObject("ArcanaBook");
-			book.SetActive(false);
-			book.AddComponent<Academy.ArcanaBook.ArcanaBook>();
+			GameObject book = Host.Blank("ArcanaBook", null, typeof(Academy.ArcanaBook.ArcanaBook));
 			Engine.Prefab(book);
 			Host.Set(script, "arcana_book_object_", book.transform);
 			Host.Set(script, "zoom_avater_trans_", Prefab("ZoomAvater", typeof(Academy.MyRoom.MyRoomZoomAvater)));

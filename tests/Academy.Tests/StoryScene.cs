@@ -121,14 +121,9 @@ namespace Academy.Tests {
 		/// <summary>A scene: the UI root with its anchors, the scene's objects, and the GameSystemInitializer that
 		/// hands the controller to GameSystem; woken initializer first.</summary>
 		public static void Build(Func<Transform, Academy.Common.SceneControllerBase> objects) {
-			GameObject ui_root = Host.Blank("UI Root", null);
-			Host.Blank("headerAnchor", ui_root.transform);
-			Host.Blank("footerAnchor", ui_root.transform);
-			Host.Blank("centerAnchor", ui_root.transform);
+			GameObject ui_root = Host.UiRoot();
 			Academy.Common.SceneControllerBase controller = objects(ui_root.transform);
-			GameObject initializer = Host.Blank("GameSystemInitializer", null, typeof(GameSystemInitializer));
-			Host.Set(initializer.GetComponent<GameSystemInitializer>(), "ui_root_", ui_root.transform);
-			Host.Set(initializer.GetComponent<GameSystemInitializer>(), "scene_controller_", controller);
+			GameObject initializer = Host.Initializer(ui_root.transform, controller);
 			initializer.SetActive(true);
 			ui_root.SetActive(true);
 		}

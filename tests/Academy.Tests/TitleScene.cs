@@ -70,10 +70,8 @@ namespace Academy.Tests {
 		/// initializer pointing at the controller.</summary>
 		static void Build(string name, params Type[] components) { Build(name, false, components); }
 		static void Build(string name, bool use_launcher, params Type[] components) {
-			GameObject ui_root = Host.Blank("UI Root", null, typeof(UIPanel));
-			Host.Blank("headerAnchor", ui_root.transform);
-			Host.Blank("footerAnchor", ui_root.transform);
-			Transform center = Host.Blank("centerAnchor", ui_root.transform).transform;
+			GameObject ui_root = Host.UiRoot(typeof(UIPanel));
+			Transform center = ui_root.transform.Find("centerAnchor");
 			GameObject scene = Host.Blank(name, null, components);
 			// A field naming another component of the scene object points at it.
 			foreach (Type t in components)
@@ -81,10 +79,7 @@ namespace Academy.Tests {
 					if (Array.IndexOf(components, f.FieldType) >= 0) f.SetValue(scene.GetComponent(t), scene.GetComponent(f.FieldType));
 			foreach (Type t in components) Fill(scene.GetComponent(t), center);
 			foreach (Common.MoveCurveAnimation m in ui_root.GetComponentsInChildren<Common.MoveCurveAnimation>(true)) Curve(m);
-			GameObject initializer = Host.Blank("GameSystemInitializer", null, typeof(GameSystemInitializer));
-			Host.Set(initializer.GetComponent<GameSystemInitializer>(), "ui_root_", ui_root.transform);
-			Host.Set(initializer.GetComponent<GameSystemInitializer>(), "use_launcher_", use_launcher);
-			Host.Set(initializer.GetComponent<GameSystemInitializer>(), "scene_controller_", scene.GetComponent(components[0]));
+			GameObject initializer = Host.Initializer(ui_root.transform, (SceneControllerBase)scene.GetComponent(components[0]), use_launcher);
 			ui_root.SetActive(true);
 			initializer.SetActive(true);
 			scene.SetActive(true);
