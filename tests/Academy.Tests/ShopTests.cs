@@ -91,7 +91,7 @@ namespace Academy.Tests {
 				var set = SceneKit.Object("summon_data", null, typeof(Academy.Summon.SummonArcanaDataSet)).GetComponent<Academy.Summon.SummonArcanaDataSet>();
 				set.gameObject.SetActive(true);
 				bool done = false;
-				set.StartCoroutine(Then(set.SummonApi(null, Academy.Common.GameData.SummonType.Accounting, 1), () => done = true));
+				set.StartCoroutine(ShopScene.Then(set.SummonApi(null, Academy.Common.GameData.SummonType.Accounting, 1), () => done = true));
 				Assert.True(Engine.RunUntil(() => done, 300));
 
 				Assert.Equal(1, set.GetSummonData().get_summon_arcana_data.Single().arcana_id);
@@ -99,11 +99,6 @@ namespace Academy.Tests {
 				Assert.Equal(1000 + 100 - GameServer.Server.RareSummonCost, GameSystem.user.item_data.amethyst);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
-		}
-
-		static System.Collections.IEnumerator Then(System.Collections.IEnumerator first, Action then) {
-			yield return first;
-			then();
 		}
 
 		[Fact]

@@ -80,7 +80,7 @@ namespace Academy.Tests {
 					&& (scene = UnityEngine.Object.FindObjectOfType<Introduce.IntroduceSceneController>()).scroll.gameObject.activeSelf, 3000));
 				Assert.False(scene.background.is_loading);
 
-				scene.return_button.SendMessage("OnClick");
+				SceneKit.Click(scene.return_button);
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString(), Host.WaitFrames));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
@@ -118,7 +118,7 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(ChoiceOpen, 3000));
 				StoryButtonTemplate back = UnityEngine.Object.FindObjectOfType<StoryController>().return_button;
 				Assert.True(Engine.RunUntil(() => back.flag == 1, Host.WaitFrames));
-				back.SendMessage("OnClick");
+				SceneKit.Click(back);
 				Assert.True(Host.Tap("popup_ok"));
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString(), Host.WaitFrames));
 				StoryExternalData.Instance.Load(true);
@@ -154,7 +154,7 @@ namespace Academy.Tests {
 				keyboard.active = false;
 				var decide = SceneKit.Get<Academy.UI.DecisionButton>(input, "decision_button_");
 				Assert.True(Engine.RunUntil(() => decide.gameObject.activeInHierarchy, Host.WaitFrames));
-				decide.SendMessage("OnClick");
+				SceneKit.Click(decide);
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString(), 3000));
 
 				Assert.Contains("story/answer", server.requests);
