@@ -56,17 +56,10 @@ namespace Academy.Tests {
 		/// <summary>Loads the scene through the SceneManager, as the launcher does, building it with build.</summary>
 		public static void Load(SceneName scene, Func<Transform, SceneControllerBase> build) {
 			Engine.RegisterScene(scene.ToString(), () => {
-				GameObject ui_root = Blank("UI Root", null);
-				Blank("headerAnchor", ui_root.transform);
-				Blank("footerAnchor", ui_root.transform);
-				Transform center = Blank("centerAnchor", ui_root.transform).transform;
-				SceneControllerBase controller = build(center);
+				GameObject ui_root = Host.UiRoot();
+				SceneControllerBase controller = build(ui_root.transform.Find("centerAnchor"));
 				Complete(controller.gameObject);
-				GameObject initializer = Blank("GameSystemInitializer", null, typeof(GameSystemInitializer));
-				Set(initializer.GetComponent<GameSystemInitializer>(), "ui_root_", ui_root.transform);
-				Set(initializer.GetComponent<GameSystemInitializer>(), "scene_controller_", controller);
-				Set(initializer.GetComponent<GameSystemInitializer>(), "use_launcher_", true);
-				initializer.SetActive(true);
+				Host.Initializer(ui_root.transform, controller, true).SetActive(true);
 				controller.gameObject.SetActive(true);
 			});
 			GameSystem.scene_manager.NextScene((int)scene);
@@ -125,13 +118,12 @@ namespace Academy.Tests {
 			return Enumerable.Range(0, count).Select(i => Blank("label" + i, parent, typeof(UILabel)).GetComponent<UILabel>()).ToList();
 		}
 
-		// The start's own scene builders (host/Host.cs): blank objects, prefabs, serialised fields.
-		public static GameObject Blank(string name, Transform parent, params Type[] components) {
-			return (GameObject)Call("Blank", new[] { typeof(string), typeof(Transform), typeof(Type[]) }, name, parent, components);
-		}
-		public static GameObject Prefab(string name, Action<GameObject> wire, params Type[] components) {
-			return Complete((GameObject)Call("Prefab", new[] { typeof(string), typeof(Action<GameObject>), typeof(Type[]) }, name, wire, components));
-		}
+		// The start's own scene builders (host/Host.cs) and the shared test kit.
+		public static GameObject Blank(string name, Transform parent, params Type[] components) { return Host.Blank(name, parent, components); }
+		public static GameObject Prefab(string name, Action<GameObject> wire, params Type[] components) { return Complete(Host.Prefab(name, wire, components)); }
+		public static void Set(object target, string field, object value) { Host.Set(target, field, value); }
+		public static void Fill(object target, Transform parent) { Host.Fill(target, parent); }
+		public static object Get(object target, string field) { return SceneKit.Get<object>(target, field); }
 
 		/// <summary>What the prefabs hold beside each part: a texture setter sits on its UITexture.</summary>
 		static GameObject Complete(GameObject root) {
@@ -168,10 +160,7 @@ namespace Academy.Tests {
 			// A time line spawns labels.
 			foreach (Academy.UI.TimeLineScroll line in root.GetComponentsInChildren<Academy.UI.TimeLineScroll>(true))
 				if (((GameObject)Get(line, "text_obj_")).GetComponent<UILabel>() == null) ((GameObject)Get(line, "text_obj_")).AddComponent<UILabel>();
-			// A move curve runs its course (Curve).
-			foreach (MoveCurveAnimation move in root.GetComponentsInChildren<MoveCurveAnimation>(true))
-				if (((Get(move, "animation_") as AnimationCurve)?.length ?? 0) == 0)
-					Set(move, "animation_", Curve());
+			SceneKit.Curves(root.transform, 0.1f);
 			// A scale curve closes (0) and opens (1).
 			foreach (ScaleCurveAnimation scale in root.GetComponentsInChildren<ScaleCurveAnimation>(true)) {
 				var list = (System.Collections.Generic.List<ScaleCurveAnimation.ScaleCurveData>)Get(scale, "scale_curve_data_list_");
@@ -184,25 +173,6 @@ namespace Academy.Tests {
 		/// <summary>An animation curve from 0 to 1 in a tenth of a second.</summary>
 		static AnimationCurve Curve() {
 			return new AnimationCurve { keys = new[] { new Keyframe { time = 0, value = 0 }, new Keyframe { time = 0.1f, value = 1 } } };
-		}
-
-		public static void Set(object target, string field, object value) {
-			Call("Set", new[] { typeof(object), typeof(string), typeof(object) }, target, field, value);
-		}
-		public static void Fill(object target, Transform parent) {
-			Call("Fill", new[] { typeof(object), typeof(Transform), typeof(int), typeof(int) }, target, parent, 0, 0);
-		}
-		public static object Get(object target, string field) {
-			for (Type t = target.GetType(); t != null; t = t.BaseType) {
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null) return f.GetValue(target);
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
-		}
-		static object Call(string name, Type[] types, params object[] args) {
-			MethodInfo m = typeof(Host).GetMethod(name, BindingFlags.Public | BindingFlags.Static, null, types, null);
-			try { return m.Invoke(null, args); }
-			catch (TargetInvocationException e) { throw e.InnerException; }
 		}
 
 		/// <summary>The texts of the master data's message list that the social scenes show.</summary>
