@@ -19,23 +19,6 @@ namespace Academy.Tests {
 			// First launch: the terms' yes creates the game data and leaves for the title.
 			if (!Host.Tap("button_yes") || !Engine.RunUntil(() => Engine.LoadedScene == "Title", Host.WaitFrames))
 				throw new InvalidOperationException("the start did not reach the title: " + string.Join("\n", Engine.Log.TakeLast(30)));
-			Complete(GameSystem.instance.gameObject);
-			Complete(GameSystem.header.gameObject);
-			// The launcher's six buttons, as its prefab holds them.
-			var buttons = GameSystem.launcher.button_list;
-			for (int i = buttons.Count; i < (int)Academy.Launcher.Launcher.LauncherScene.MaxSize; i++) {
-				GameObject button = Blank("launcher_button" + i, GameSystem.launcher.transform, typeof(BoxCollider));
-				button.SetActive(false);
-				Fill(Blank("badge", button.transform, typeof(BadgeNum)).GetComponent<BadgeNum>(), button.transform);
-				buttons.Add(button.AddComponent<Academy.Launcher.LauncherButton>());
-				Fill(buttons[i], button.transform);
-				button.SetActive(true);
-			}
-			// The popup manager's popup prefab (its first, the plain popup).
-			((System.Collections.Generic.List<Transform>)Get(GameSystem.popup_manager, "spawn_obj_")).Add(Prefab("Popup", p => {
-				Set(p.GetComponent<Academy.Popup.Popup>(), "slider_", Blank("Slider", p.transform, typeof(UISlider)).transform);
-				Set(p.GetComponent<Academy.Popup.Popup>(), "text_panel_", Blank("TextPanel", p.transform, typeof(UIPanel), typeof(UIScrollView)).GetComponent<UIPanel>());
-			}, typeof(Academy.Popup.Popup)).transform);
 			GameSystem.user.parameter.user_id = UserId;
 			GameSystem.user.parameter.user_name = "Player";
 			GameSystem.user.parameter.friendId = "3000000077";
