@@ -95,7 +95,7 @@ namespace Academy.Tests {
 		/// <summary>Boots the start in folder and runs it until GameSystem has loaded its instance, then does what the
 		/// title and loading scenes leave behind for the room: the session key, the texts, texture list and sound tags, the
 		/// scene's pool; and gives the
-		/// GameSystem prefab's header, fade, popup manager and daily print the prefab values they need.</summary>
+		/// GameSystem prefab's header and daily print the prefab values they need (its fade backdrop and default popup are the start's).</summary>
 		public static GameServer.Server Boot(string folder) {
 			GameConfig.SetConnectServer("", "", 1);	// the addresses the code starts with, whatever ran before
 			GameServer.Server server = Host.Boot(folder);
@@ -107,22 +107,6 @@ namespace Academy.Tests {
 			CRI.AtomAudioPlayer.SetSoundData(Sounds, SoundTags, "[ ]");
 			GameSystem.scene_controller.PoolCreate("Room", GameSystem.scene_controller.gameObject);
 			Wire(GameSystem.header);
-			// The fade prefab's black backdrop (BackType.kBlack is its index 0).
-			var black = Host.Blank("back_black", GameSystem.fade_controller.transform);
-			black.SetActive(false);
-			Host.Set(GameSystem.fade_controller, "back_object_", new[] { black });
-			Host.Set(GameSystem.fade_controller, "back_sprite_", new[] { black.AddComponent<UISprite>() });
-			// The popup manager's default popup (window, text, OK and cancel buttons that close it).
-			Transform popup = Prefab("Popup", typeof(Academy.Popup.Popup));
-			var window = popup.GetComponent<Academy.Popup.Popup>();
-			foreach (string button in new[] { "ok_button_", "cancel_button_" }) {
-				Component b = SceneKit.Get<Component>(window, button);
-				if (b.GetComponent<UISprite>() == null) b.gameObject.AddComponent<UISprite>();
-				Host.Set(b, "popup_", window);
-			}
-			SceneKit.Get<UIPanel>(window, "text_panel_").gameObject.AddComponent<UIScrollView>();
-			SceneKit.Get<Transform>(window, "slider_").gameObject.AddComponent<UISlider>();
-			SceneKit.Get<System.Collections.Generic.List<Transform>>(GameSystem.popup_manager, "spawn_obj_").Add(popup);
 			// The daily print's sheet prefab (GameSystem's DailyPrint spawns it).
 			Transform sheet = Prefab("DailyPrintObject", typeof(Academy.DailyPrint.DailyPrintObject));
 			var print = sheet.GetComponent<Academy.DailyPrint.DailyPrintObject>();

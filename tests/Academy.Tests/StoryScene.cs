@@ -160,8 +160,8 @@ namespace Academy.Tests {
 			return controller;
 		}
 
-		/// <summary>The GameSystem prefab's default popup (its OK button named "popup_ok") and the fade's black back
-		/// panel, which the story's interruption dialog shows.</summary>
+		/// <summary>The GameSystem prefab's default popup (its OK button named "popup_ok"), which the story's
+		/// interruption dialog shows over the start's black fade backdrop.</summary>
 		public static void Popups() {
 			GameObject popup = Host.Blank("Popup", null, typeof(Academy.Popup.Popup));
 			var component = popup.GetComponent<Academy.Popup.Popup>();
@@ -175,9 +175,6 @@ namespace Academy.Tests {
 			FillScene(popup.transform);
 			Engine.Prefab(popup);
 			Host.Set(GameSystem.popup_manager, "spawn_obj_", new List<Transform> { popup.transform });
-			GameObject black = Host.Blank("back_black", GameSystem.fade_controller.transform, typeof(UISprite));
-			Host.Set(GameSystem.fade_controller, "back_object_", new[] { black });
-			Host.Set(GameSystem.fade_controller, "back_sprite_", new[] { black.GetComponent<UISprite>() });
 		}
 
 		/// <summary>The smallest lib/root and Adv/_adv_root the story state loads (downloaded game data, not in the
