@@ -39,6 +39,7 @@ namespace Academy.Tests {
 			GameSystem.user.parameter.user_id = UserId;
 			GameSystem.user.parameter.user_name = "Player";
 			GameSystem.user.parameter.friendId = "3000000077";
+			GameSystem.user.personal_info = new API.PersonalInfo();	// no birthday registered yet
 			GameSystem.instance.is_login = true;
 			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);
 			GameTextBank.GameTextList.Load(Texts);
@@ -76,10 +77,13 @@ namespace Academy.Tests {
 			return string.Join("\n", Engine.Log.Where(l => l.StartsWith("Exception")).Distinct().Take(3).Concat(Engine.Log.TakeLast(20)));
 		}
 
-		/// <summary>Taps the button (NGUI's click message) each frame until done: a button answers only once its
-		/// layer is on top and no fade runs.</summary>
-		public static bool Click(Component button, Func<bool> done) {
-			return Engine.RunUntil(() => { button.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver); return done(); }, Host.WaitFrames);
+		/// <summary>Taps the button once (NGUI's click message) when it answers (its layer on top, no fade running, a
+		/// decision button's handler set), then runs frames until done.</summary>
+		public static bool Click(Academy.UI.ButtonTemplate button, Func<bool> done) {
+			if (!Engine.RunUntil(() => button.flag == 1 && !GameSystem.fade_controller.IsFade()
+				&& (!(button is Academy.UI.DecisionButton) || Get(button, "call_flag_") != null), Host.WaitFrames)) return false;
+			button.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			return Engine.RunUntil(done, Host.WaitFrames);
 		}
 
 		/// <summary>Taps the OK button of the popup shown until done.</summary>
@@ -164,19 +168,24 @@ namespace Academy.Tests {
 			// A time line spawns labels.
 			foreach (Academy.UI.TimeLineScroll line in root.GetComponentsInChildren<Academy.UI.TimeLineScroll>(true))
 				if (((GameObject)Get(line, "text_obj_")).GetComponent<UILabel>() == null) ((GameObject)Get(line, "text_obj_")).AddComponent<UILabel>();
-			// A move curve runs from 0 to 1 in a tenth of a second.
+			// A move curve runs its course (Curve).
 			foreach (MoveCurveAnimation move in root.GetComponentsInChildren<MoveCurveAnimation>(true))
 				if (((Get(move, "animation_") as AnimationCurve)?.length ?? 0) == 0)
-					Set(move, "animation_", new AnimationCurve { keys = new[] { new Keyframe { time = 0, value = 0 }, new Keyframe { time = 0.1f, value = 1 } } });
-			// A scale curve closes (0) and opens (1) in a tenth of a second.
+					Set(move, "animation_", Curve());
+			// A scale curve closes (0) and opens (1).
 			foreach (ScaleCurveAnimation scale in root.GetComponentsInChildren<ScaleCurveAnimation>(true)) {
 				var list = (System.Collections.Generic.List<ScaleCurveAnimation.ScaleCurveData>)Get(scale, "scale_curve_data_list_");
 				if (list.Count == 0)
 					foreach (float size in new[] { 0f, 1f })
-						list.Add(new ScaleCurveAnimation.ScaleCurveData { animation_ = new AnimationCurve { keys = new[] { new Keyframe { time = 0, value = 0 }, new Keyframe { time = 0.1f, value = 1 } } }, scale_point_ = Vector3.one * size });
+						list.Add(new ScaleCurveAnimation.ScaleCurveData { animation_ = Curve(), scale_point_ = Vector3.one * size });
 			}
 			return root;
 		}
+		/// <summary>An animation curve from 0 to 1 in a tenth of a second.</summary>
+		static AnimationCurve Curve() {
+			return new AnimationCurve { keys = new[] { new Keyframe { time = 0, value = 0 }, new Keyframe { time = 0.1f, value = 1 } } };
+		}
+
 		public static void Set(object target, string field, object value) {
 			Call("Set", new[] { typeof(object), typeof(string), typeof(object) }, target, field, value);
 		}

@@ -112,11 +112,47 @@ namespace Academy.Tests {
 		}
 
 		[Fact]
+		public void AFriendsEntryOpensTheirDetailAndItsRemoveButtonEndsTheFriendship() {
+			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
+				GameServer.Server.SocialPlayer friend = server.classmates[2];
+				server.Social(new System.Text.Json.Nodes.JsonObject()).friends.Add(friend.friend_id);
+				SocialScene.Load(SceneName.Friend, BuildFriend);
+				FriendState state = null;
+				Assert.True(Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<FriendState>())?.mainState is FriendState.FriendListState, Host.WaitFrames), SocialScene.Trace());
+				var controller = (FriendController)GameSystem.scene_controller;
+				FriendItem item = UnityEngine.Object.FindObjectsOfType<FriendItem>().Single(i => ((FriendData)SocialScene.Get(i, "item_data_"))?.friendId == friend.friend_id);
+
+				// The entry's detail button opens the friend's detail, read from the server by their user id.
+				CharacterDetailController detail = controller.character_detail_controller;
+				var detail_button = (Academy.UI.DecisionButton)SocialScene.Get(SocialScene.Get(item, "friend_button_"), "button_");
+				Assert.True(SocialScene.Click(detail_button, () => state.mainState is FriendState.FriendInformationState
+					&& detail.GetComponentInChildren<CharacterDetailState>().mainState is CharacterDetailState.IdleState && detail.friend_profile.gameObject.activeSelf), SocialScene.Trace());
+				Assert.Equal(friend.name, detail.user_name_label.text);
+				Assert.True(detail.character_detail_data.isFriend);
+
+				// Back on the list, its remove button (after the confirmation) ends the friendship.
+				Assert.True(SocialScene.Click((Academy.UI.ButtonTemplate)SocialScene.Get(GameSystem.header, "back_button_"), () => state.mainState is FriendState.FriendListState), SocialScene.Trace());
+				var remove_button = (Academy.UI.DecisionButton)SocialScene.Get(SocialScene.Get(item, "denial_button_"), "button_");
+				Assert.True(SocialScene.Click(remove_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
+				Assert.True(SocialScene.ClickPopup(() => server.requests.Contains("friend/reject") && state.mainState is FriendState.FriendListState), SocialScene.Trace());
+				Assert.Empty(server.Social(new System.Text.Json.Nodes.JsonObject()).friends);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>Opens the class room and waits for its member list, whose taps are wired once its print check ends.</summary>
+		static ClassRoomState EnterClassRoom() {
+			SocialScene.Load(SceneName.ClassRoom, BuildClassRoom);
+			ClassRoomState state = null;
+			Assert.True(Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<ClassRoomState>())?.mainState is ClassRoomState.ClassMenberListState
+				&& ((ClassRoomController)GameSystem.scene_controller).member_list.push_member != null, Host.WaitFrames), SocialScene.Trace());
+			return state;
+		}
+
+		[Fact]
 		public void ClassRoomShowsTheClassmatesAndTheirTweets() {
 			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
-				SocialScene.Load(SceneName.ClassRoom, BuildClassRoom);
-				ClassRoomState state = null;
-				Assert.True(Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<ClassRoomState>())?.mainState is ClassRoomState.ClassMenberListState, Host.WaitFrames), state?.mainState + " " + GameSystem.fade_controller.IsFade() + SocialScene.Trace());
+				ClassRoomState state = EnterClassRoom();
 				Assert.Equal(new[] { "class/info", "class/tweet" }, server.requests.Where(r => r.StartsWith("class/")));
 				var controller = (ClassRoomController)GameSystem.scene_controller;
 				Assert.Equal(server.classmates.Select(p => (uint)p.user_id), controller.member_list.character_icon_object_list.Select(i => i.member_param.userId));
@@ -125,18 +161,63 @@ namespace Academy.Tests {
 		}
 
 		[Fact]
+		public void TheSchedulesRankingLogOpensAndClosesBackToTheMemberList() {
+			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
+				ClassRoomState state = EnterClassRoom();
+				var controller = (ClassRoomController)GameSystem.scene_controller;
+
+				// The week's schedule opens over the member list; its ranking log button fetches the class's log.
+				ClassScheduleList schedule = controller.detail.class_schedule_list;
+				Assert.True(SocialScene.Click((Academy.UI.ButtonTemplate)SocialScene.Get(controller.detail, "schedule_button_"), () => ((ScaleCurveAnimation)SocialScene.Get(schedule, "scale_animation_")).enabled), SocialScene.Trace());
+				Assert.True(SocialScene.Click((Academy.UI.ButtonTemplate)SocialScene.Get(schedule, "ranking_log_button_"), () => state.mainState is ClassRoomState.ClassRankingLogState), SocialScene.Trace());
+				Assert.Contains("class/classRankingLog", server.requests);
+				Assert.True(((UILabel)SocialScene.Get(controller.log, "warning_label_")).gameObject.activeSelf);	// no battle logged yet
+
+				// Closing the log returns to the member list, its panels left as they were.
+				Assert.True(SocialScene.Click((Academy.UI.ButtonTemplate)SocialScene.Get(controller.log, "close_"), () => state.mainState is ClassRoomState.ClassMenberListState), SocialScene.Trace());
+				Assert.True(Engine.RunUntil(() => controller.member_list.push_member != null, Host.WaitFrames));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		[Theory]
+		[InlineData("class_ranking_button_")]
+		[InlineData("solo_ranking_button_")]
+		public void ClassRankingsOpenAroundTheClassAndThePlayer(string button) {
+			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
+				ClassRoomState state = EnterClassRoom();
+				var controller = (ClassRoomController)GameSystem.scene_controller;
+				server.Social(new System.Text.Json.Nodes.JsonObject()).me.user_id = SocialScene.UserId;	// the account login names
+
+				// The class detail opens the ranking menu; each ranking lists from two rows above the own place.
+				Assert.True(SocialScene.Click((Academy.UI.ButtonTemplate)SocialScene.Get(controller.detail, "detail_button"), () => state.mainState is ClassRoomState.ClassDetailState), SocialScene.Trace());
+				bool solo = button == "solo_ranking_button_";
+				Assert.True(SocialScene.Click((Academy.UI.ButtonTemplate)SocialScene.Get(controller.event_menu, button),
+					() => solo ? state.mainState is ClassRoomState.PrivateRankingState : state.mainState is ClassRoomState.ClassRankingState), SocialScene.Trace());
+				var rows = ((ClassRankingList)SocialScene.Get(controller.ranking, "ranking_list_")).item_list;
+				if (solo) {
+					int own = server.classmates.Count(p => p.contribution > 0) + 1;
+					Assert.Equal(Math.Max(1, own - 2), rows[0].rank);
+					Assert.True(rows.Single(r => r.rank == own).is_self);
+				} else {
+					Assert.Equal(Enumerable.Range(1, GameServer.Server.ClassTotal), rows.Select(r => r.rank));
+					Assert.Equal(GameServer.Server.ClassId, rows.Single(r => r.applicable).classId);
+				}
+				Assert.True(Engine.ExceptionCount == 0, SocialScene.Trace());
+			}
+		}
+
+		[Fact]
 		public void ClassmateDetailSendsAFriendRequest() {
 			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
-				SocialScene.Load(SceneName.ClassRoom, BuildClassRoom);
-				ClassRoomState state = null;
-				Assert.True(Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<ClassRoomState>())?.mainState is ClassRoomState.ClassMenberListState, Host.WaitFrames), state?.mainState + " " + GameSystem.fade_controller.IsFade() + SocialScene.Trace());
+				ClassRoomState state = EnterClassRoom();
 				var controller = (ClassRoomController)GameSystem.scene_controller;
 				CharacterDetailController detail = controller.character_detail_controller;
 
 				// A classmate's icon opens their detail, read from the server.
 				GameServer.Server.SocialPlayer classmate = server.classmates[1];
 				CharaIconObject icon = controller.member_list.character_icon_object_list.Find(i => i.member_param.userId == classmate.user_id);
-				Assert.True(SocialScene.Click((Component)SocialScene.Get(icon, "button_"), () => state.mainState is ClassRoomState.ClassMenberState), SocialScene.Trace());
+				Assert.True(SocialScene.Click((Academy.UI.ButtonTemplate)SocialScene.Get(icon, "button_"), () => state.mainState is ClassRoomState.ClassMenberState), SocialScene.Trace());
 				Assert.True(Engine.RunUntil(() => detail.GetComponentInChildren<CharacterDetailState>().mainState is CharacterDetailState.IdleState && detail.friend_profile.gameObject.activeSelf, Host.WaitFrames), SocialScene.Trace());
 				Assert.Equal(classmate.name, detail.user_name_label.text);
 				Assert.Equal(classmate.friend_id, detail.character_detail_data.friendId);
@@ -146,12 +227,46 @@ namespace Academy.Tests {
 				Assert.True(SocialScene.ClickPopup(() => server.requests.Contains("friend/request")
 					&& detail.GetComponentInChildren<CharacterDetailState>().mainState is CharacterDetailState.IdleState && !GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
 				Assert.Contains(classmate.friend_id, server.Social(new System.Text.Json.Nodes.JsonObject()).sent);
+
+				// Asking again is refused (already asked): the error shows, and closing it returns to the detail.
+				server.requests.Clear();
+				Assert.True(SocialScene.Click(detail.character_detail_avater.friend_request_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
+				Assert.True(SocialScene.ClickPopup(() => server.requests.Contains("friend/request")
+					&& detail.GetComponentInChildren<CharacterDetailState>().mainState is CharacterDetailState.IdleState && !GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
+				Assert.Contains(Engine.Log, l => l.EndsWith("ResCode : 20027"));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 
 		[Fact]
-		public void ProfileEditSendsTheIntroductionAndShowsIt() {
+		public void ProfileRegistersTheBirthdayAndSex() {
+			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
+				SocialScene.Load(SceneName.Profile, BuildProfile);
+				CharacterDetailController detail = null;
+				Assert.True(Engine.RunUntil(() => (detail = UnityEngine.Object.FindObjectOfType<ProfileContrller>()?.character_detail_contrller) != null
+					&& detail.user_profile.gameObject.activeSelf, Host.WaitFrames), SocialScene.Trace());
+				var state = detail.GetComponentInChildren<CharacterDetailState>();
+
+				// No birthday yet: its button opens the sex and birthday input; OK asks to confirm, then sends both.
+				Assert.True(SocialScene.Click((Academy.UI.ButtonTemplate)SocialScene.Get(detail.user_profile, "birthday_button_"), () => state.mainState is CharacterDetailState.UserBirthdayInputState), SocialScene.Trace());
+				var input = detail.user_sex_and_birthday;
+				Assert.True(SocialScene.Click(input.ok_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
+				Assert.True(SocialScene.ClickPopup(() => server.requests.Contains("user/updateInfo") && state.mainState is CharacterDetailState.IdleState), SocialScene.Trace());
+				var data = input.sex_and_birthday_data;
+				string birthday = data.year + "-" + data.month.ToString("D2") + "-" + data.day.ToString("D2");
+				GameServer.Server.SocialPlayer me = server.Social(new System.Text.Json.Nodes.JsonObject()).me;
+				Assert.Equal((data.sex, birthday), (me.sex, me.birthday));
+				Assert.Equal((data.sex, birthday), (GameSystem.user.personal_info.sex, GameSystem.user.personal_info.birthday));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>The own profile's edit button opens the keyboard; what is typed is sent and shown in rows of seven.
+		/// Over 21 characters, a warning comes first and only the first 21 are kept.</summary>
+		[Theory]
+		[InlineData("Tarot every morning", "Tarot every morning", "Tarot e\nvery mo\nrning")]
+		[InlineData("Tarot every single morning!", "Tarot every single mo", "Tarot e\nvery si\nngle mo")]
+		public void ProfileEditSendsTheIntroductionAndShowsIt(string typed, string sent, string shown) {
 			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
 				SocialScene.Load(SceneName.Profile, BuildProfile);
 				CharacterDetailController detail = null;
@@ -159,16 +274,15 @@ namespace Academy.Tests {
 					&& detail.GetComponentInChildren<CharacterDetailState>().mainState is CharacterDetailState.IdleState, Host.WaitFrames), SocialScene.Trace());
 				Assert.Contains("class/classmate", server.requests);
 
-				// The own profile's edit button opens the keyboard; what is typed is sent and shown.
 				ProfileWindow window = detail.profile_window;
 				Assert.True(Engine.RunUntil(() => detail.user_profile.gameObject.activeSelf, Host.WaitFrames), SocialScene.Trace());
 				Assert.True(SocialScene.Click(window.edit_button, () => SocialScene.Get(SocialScene.Get(window, "input_"), "keyboard_") != null));
 				var keyboard = (TouchScreenKeyboard)SocialScene.Get(SocialScene.Get(window, "input_"), "keyboard_");
-				keyboard.text = "Tarot every morning";
+				keyboard.text = typed;
 				keyboard.active = false;
-				Assert.True(Engine.RunUntil(() => detail.character_detail_data.introduction == "Tarot e\nvery mo\nrning", Host.WaitFrames), SocialScene.Trace());
-				Assert.Equal("Tarot every morning", server.Social(new System.Text.Json.Nodes.JsonObject()).me.introduction);
-				Assert.Equal("Tarot e\nvery mo\nrning", window.profile_label);
+				Assert.True(SocialScene.ClickPopup(() => detail.character_detail_data.introduction == shown), SocialScene.Trace());
+				Assert.Equal(sent, server.Social(new System.Text.Json.Nodes.JsonObject()).me.introduction);
+				Assert.Equal(shown, window.profile_label);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
