@@ -143,7 +143,7 @@ namespace Academy.Tests {
 			// A time line spawns labels.
 			foreach (Academy.UI.TimeLineScroll line in root.GetComponentsInChildren<Academy.UI.TimeLineScroll>(true))
 				if (((GameObject)Get(line, "text_obj_")).GetComponent<UILabel>() == null) ((GameObject)Get(line, "text_obj_")).AddComponent<UILabel>();
-			SceneKit.Curves(root.transform, 0.1f);
+			SceneKit.Curves(root.transform, 0.1f, false);
 			// A scale curve closes (0) and opens (1).
 			foreach (ScaleCurveAnimation scale in root.GetComponentsInChildren<ScaleCurveAnimation>(true)) {
 				var list = (System.Collections.Generic.List<ScaleCurveAnimation.ScaleCurveData>)Get(scale, "scale_curve_data_list_");
