@@ -2,7 +2,8 @@
 // battle arcanas, the battle in play and the reserved (saved) battles, and answers in the shapes of the client's
 // response classes (src/API/BattleStart.cs, DeckSelectAPI.cs, DeckDecision.cs, BattleTurn.cs, FriendInformation.cs).
 // Minor battles are fought by the client's own simulation; the server only keeps score: the deck, the enemy's HP
-// and capture rate, experience for the deck and the captured arcana at the end.
+// and capture rate, experience for the deck and the captured arcana at the end. Continues and all-dead saves are
+// paid from the account's wallet (Accounts.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,8 +35,6 @@ namespace GameServer
 		};
 		/// <summary>The enemy a new battle sets against the player (an arcana of the master data).</summary>
 		public int battle_enemy_arcana_id = 900;
-		/// <summary>Amethyst the player holds for continues (100 each).</summary>
-		public int battle_amethyst = 300;
 		/// <summary>The reserved battles, in the order they were saved.</summary>
 		public readonly List<BattleInPlay> saved_battles = new List<BattleInPlay>();
 
@@ -67,7 +66,7 @@ namespace GameServer
 						["pow"] = 10, ["def"] = 5, ["beauty"] = 10, ["speed"] = 5, ["totalEval"] = 0, ["upsideDownFlag"] = battle_.upside_down,
 						["captureRate"] = battle_.capture_rate, ["skills"] = new JsonArray(), ["actionCount"] = "1", ["lv"] = 1, ["lvMax"] = 15, ["isMasterMode"] = false,
 					},
-					["user_info"] = new JsonObject { ["pp"] = 10, ["maxPp"] = 10, ["ppRecoveryTime"] = 0, ["onePpRecoveryTime"] = 180 },
+					["user_info"] = new JsonObject { ["pp"] = AccountOf(q).pp, ["maxPp"] = AccountOf(q).max_pp, ["ppRecoveryTime"] = 0, ["onePpRecoveryTime"] = 180 },
 					["message"] = "",
 					["barrier"] = new JsonObject { ["id"] = 0, ["name"] = "", ["hp"] = 0, ["maxHp"] = 0 },
 					["majorTurn"] = 0,
@@ -123,9 +122,10 @@ namespace GameServer
 			});
 			Route("battle/continue", q =>
 			{
-				if (battle_amethyst < 100) return new JsonObject { ["code"] = 30000 };
-				battle_amethyst -= 100;
-				return new JsonObject { ["battleResponse"] = new JsonObject { ["amethyst"] = battle_amethyst, ["freeAmethyst"] = 0, ["gold"] = 0 }, ["skillItem"] = new JsonArray() };
+				// A continue costs 100 amethyst; the client keeps the amethyst it is sent as its whole (paid and free).
+				Player account = AccountOf(q);
+				if (!Pay(account, 1, 100, 0)) return new JsonObject { ["code"] = 30000 };
+				return new JsonObject { ["battleResponse"] = new JsonObject { ["amethyst"] = account.amethyst + account.free_amethyst, ["freeAmethyst"] = 0, ["gold"] = account.gold }, ["skillItem"] = new JsonArray() };
 			});
 			Route("arcana/restRecover", q =>
 			{
@@ -159,10 +159,10 @@ namespace GameServer
 			{
 				int id = BattleInt(Data(q), "id");
 				if (!battles_.TryGetValue(id, out BattleInPlay battle)) return new JsonObject { ["code"] = 30002 };
-				if (battle_amethyst < 300) return new JsonObject { ["code"] = 30000 };
-				battle_amethyst -= 300;
+				Player account = AccountOf(q);
+				if (!Pay(account, 1, 300, 0)) return new JsonObject { ["code"] = 30000 };
 				if (!saved_battles.Exists(b => b.id == id)) saved_battles.Add(battle);
-				return new JsonObject { ["savedBattle"] = SmallArcanas(), ["battleSaveAllDeadResponse"] = new JsonObject { ["amethyst"] = battle_amethyst }, ["skillItem"] = new JsonArray() };
+				return new JsonObject { ["savedBattle"] = SmallArcanas(), ["battleSaveAllDeadResponse"] = new JsonObject { ["amethyst"] = account.amethyst + account.free_amethyst }, ["skillItem"] = new JsonArray() };
 			});
 			Route("arcana/dispLock", q => ArcanaFlag(q, a => a.disp_rank = BattleInt(Data(q), "dispRank")));
 			Route("arcana/clearNewEvolve", q => ArcanaFlag(q, a => { a.is_new = 0; a.is_evolve = 0; }));

@@ -1,8 +1,8 @@
 // Stand-in for the game server's prophecy (prediction) part: the open prophecies, the bets a user makes on them
 // (gold, confidence, a friend's free ride), their odds (pari-mutuel over the bets placed), the results once a
-// prophecy is settled, and the records and rankings drawn from those results. State is kept per user (the
-// request's sessionId). The prophecies are the server's own few plain ones; Settle() publishes a result, as the
-// game's editors would.
+// prophecy is settled, and the records and rankings drawn from those results. State is kept per account (the
+// request's sessionId, see Accounts.cs), whose wallet the bets are paid from. The prophecies are the server's own
+// few plain ones; Settle() publishes a result, as the game's editors would.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -31,10 +31,9 @@ namespace GameServer
 			public double ods;
 		}
 
-		/// <summary>What the server keeps for one user's prophecies.</summary>
+		/// <summary>What the server keeps for one account's prophecies.</summary>
 		public sealed class ProphecyUser
 		{
-			public int pp = 30, max_pp = 30, gold = 500;
 			public readonly List<ProphecyBet> bets = new List<ProphecyBet>();
 			/// <summary>Settled prophecies whose result the user has not seen (answerDone not called).</summary>
 			public readonly List<int> unseen = new List<int>();
@@ -44,12 +43,12 @@ namespace GameServer
 		}
 
 		public readonly List<Prophecy> prophecies = new List<Prophecy>();
-		readonly Dictionary<string, ProphecyUser> prophecy_users_ = new Dictionary<string, ProphecyUser>();
+		readonly Dictionary<Player, ProphecyUser> prophecy_users_ = new Dictionary<Player, ProphecyUser>();
 
 		public ProphecyUser ProphecyUserOf(string session_id)
 		{
-			session_id ??= "";
-			if (!prophecy_users_.TryGetValue(session_id, out ProphecyUser user)) prophecy_users_[session_id] = user = new ProphecyUser();
+			Player account = AccountOf(session_id);
+			if (!prophecy_users_.TryGetValue(account, out ProphecyUser user)) prophecy_users_[account] = user = new ProphecyUser();
 			return user;
 		}
 
@@ -133,22 +132,23 @@ namespace GameServer
 			Route("prediction/predict", q =>
 			{
 				ProphecyUser user = ProphecyUserOf(q);
+				Player account = AccountOf(q);
 				Prophecy p = prophecies.FirstOrDefault(x => x.id == DataInt(q, "predictionId") && x.correct == 0);
 				int answer = DataInt(q, "answerId"), amount = DataInt(q, "investmentAmount");
-				if (p == null || answer < 1 || answer > p.answers.Length || amount < 0 || amount > user.gold) return new JsonObject { ["code"] = 20001 };
+				if (p == null || answer < 1 || answer > p.answers.Length || amount < 0 || amount > account.gold) return new JsonObject { ["code"] = 20001 };
 				// A user bets on a choice once; the deck of bets per prophecy is full at the allowed count (special: one).
 				int made = user.bets.Count(b => b.prediction_id == p.id);
 				if (user.bets.Any(b => b.prediction_id == p.id && b.answer_id == answer) || (p.type == 9 && made >= 1)) return new JsonObject { ["code"] = 20017 };
 				// A declaration costs 10 PP (the client's answer_pp_cost_); special prophecies cost none.
 				int cost = p.type == 9 ? 0 : 10;
-				if (user.pp < cost) return new JsonObject { ["code"] = 20011 };
+				if (account.pp < cost) return new JsonObject { ["code"] = 20011 };
 				// The bet keeps the odds the player saw; then it joins the pool.
 				user.bets.Add(new ProphecyBet { prediction_id = p.id, answer_id = answer, amount = amount, confident = DataInt(q, "confidentFlag"),
 					friend_id = DataInt(q, "friendId"), ods = ProphecyOds(p)[answer - 1] });
 				p.pool[answer - 1] += amount;
-				user.gold -= amount;
-				user.pp -= cost;
-				return new JsonObject { ["pp"] = user.pp, ["maxPp"] = user.max_pp, ["ppRecoveryTime"] = 0, ["onePpRecoveryTime"] = 300, ["joinPresent"] = new JsonArray() };
+				account.gold -= amount;
+				account.pp -= cost;
+				return new JsonObject { ["pp"] = account.pp, ["maxPp"] = account.max_pp, ["ppRecoveryTime"] = 0, ["onePpRecoveryTime"] = 300, ["joinPresent"] = new JsonArray() };
 			});
 
 			Route("prediction/tweet", q => new JsonObject { ["tweets"] = new JsonArray() });
@@ -233,9 +233,9 @@ namespace GameServer
 				return new JsonObject { ["prediction"] = new JsonObject { ["answerList"] = answers,
 					["correctList"] = new JsonArray(new JsonObject { ["number"] = p.correct, ["predictId"] = p.id }), ["userAnsList"] = user_answers,
 					["head"] = p.head, ["detail"] = p.detail, ["type"] = p.type, ["id"] = p.id, ["janAnswer"] = p.jan_answer,
-					["user_info"] = new JsonObject { ["exp"] = payout > 0 ? 10 : 0, ["level"] = 1, ["maxPp"] = user.max_pp, ["nextExp"] = 100,
+					["user_info"] = new JsonObject { ["exp"] = payout > 0 ? 10 : 0, ["level"] = 1, ["maxPp"] = AccountOf(q).max_pp, ["nextExp"] = 100,
 						["onePpRecoveryTime"] = 300, ["ppRecoveryTime"] = 0, ["getAmethyst"] = 0 },
-					["giveawayAmount"] = payout, ["totalAmount"] = user.gold + payout, ["friendBonus"] = 0, ["cancelFlag"] = false } };
+					["giveawayAmount"] = payout, ["totalAmount"] = AccountOf(q).gold + payout, ["friendBonus"] = 0, ["cancelFlag"] = false } };
 			});
 
 			// The user has seen the result: the payout is credited and the record counts it.
@@ -251,7 +251,7 @@ namespace GameServer
 				ProphecyBet hit = user.bets.FirstOrDefault(b => b.prediction_id == id && b.answer_id == p.correct);
 				if (hit != null)
 				{
-					user.gold += (int)(hit.amount * hit.ods);
+					AccountOf(q).gold += (int)(hit.amount * hit.ods);
 					user.hit_count++;
 					if (hit.confident == 1) user.confidence_hit_count++;
 				}

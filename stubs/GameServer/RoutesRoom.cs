@@ -1,6 +1,7 @@
 // Stand-in for the game server's my-room endpoints (room info and badges, titles, presents, the daily print): plain
 // answers in the shapes of the client's response classes, with a little state for the one user of a run (titles,
-// presents, print challenges, amethyst and gold).
+// presents, print challenges); presents and a new print are paid into and from the account's wallet and items
+// (Accounts.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -36,13 +37,12 @@ namespace GameServer
 		/// their achieved flags.</summary>
 		static readonly int[] RoomChallenges = { 6, 8, 32 };
 		readonly int[] room_print_ = new int[3];
-		int room_amethyst_ = 300, room_gold_ = 500, room_tickets_ = 0;
 
 		void RoutesRoom()
 		{
 			Route("myroom/info", q => new JsonObject
 			{
-				["battleBadge"] = 0, ["friendBadge"] = 0, ["storyBadge"] = 0, ["newPredictionBadge"] = 0, ["answerWaitBadge"] = 0,
+				["battleBadge"] = 0, ["friendBadge"] = 0, ["storyBadge"] = 0, ["newPredictionBadge"] = 0, ["answerWaitBadge"] = AnswerWaitCount((string)q["sessionId"]),
 				["presentBadge"] = room_presents_.Count(p => !p.received), ["classBadge"] = false, ["shopBadge"] = false,
 				["bannerSec"] = 5, ["BannerUrl"] = new JsonArray(),
 				["Entertainment"] = new JsonArray(), ["anime"] = new JsonArray(), ["currentEvents"] = new JsonArray(), ["hobby"] = new JsonArray(),
@@ -80,13 +80,16 @@ namespace GameServer
 				int id = (int?)q["data"]?["presentId"] ?? 0, all = (int?)q["data"]?["allGetFlag"] ?? 0;
 				var got = room_presents_.Where(p => !p.received && (all == 1 || p.id == id)).ToList();
 				if (got.Count == 0) return new JsonObject { ["code"] = 20075 };
+				Player account = AccountOf(q);
 				JsonArray amethyst = new JsonArray(), gold = new JsonArray(), item = new JsonArray();
 				foreach (RoomPresent p in got)
 				{
 					p.received = true;
-					if (p.type == 1) amethyst.Add(new JsonObject { ["amethyst"] = room_amethyst_ += p.quantity, ["addAmethyst"] = p.quantity });
-					else if (p.type == 2) gold.Add(new JsonObject { ["gold"] = room_gold_ += p.quantity, ["addGold"] = p.quantity });
-					else item.Add(new JsonObject { ["itemId"] = p.type_id, ["itemName"] = "チケット", ["quantity"] = p.quantity, ["addQuantity"] = p.quantity, ["totalQuantity"] = room_tickets_ += p.quantity });
+					// Amethyst given is free amethyst; the client keeps the total it is sent (paid and free together).
+					if (p.type == 1) amethyst.Add(new JsonObject { ["amethyst"] = account.amethyst + (account.free_amethyst += p.quantity), ["addAmethyst"] = p.quantity });
+					else if (p.type == 2) gold.Add(new JsonObject { ["gold"] = account.gold += p.quantity, ["addGold"] = p.quantity });
+					else item.Add(new JsonObject { ["itemId"] = p.type_id, ["itemName"] = "チケット", ["quantity"] = p.quantity, ["addQuantity"] = p.quantity,
+						["totalQuantity"] = account.items[p.type_id] = account.items.GetValueOrDefault(p.type_id) + p.quantity });
 				}
 				return new JsonObject { ["get_amethyst"] = amethyst, ["get_gold"] = gold, ["get_item"] = item };
 			});
@@ -104,9 +107,10 @@ namespace GameServer
 			Route("common/printRecovery", q =>
 			{
 				// A new print costs 250 amethyst (the price DailyPrintObject shows).
-				room_amethyst_ -= 250;
+				Player account = AccountOf(q);
+				if (!Pay(account, 1, 250, 0)) return new JsonObject { ["code"] = ErrorShortOfMoney };
 				Array.Clear(room_print_);
-				return new JsonObject { ["amethyst"] = 0, ["freeAmethyst"] = room_amethyst_, ["print_info"] = Prints() };
+				return new JsonObject { ["amethyst"] = account.amethyst, ["freeAmethyst"] = account.free_amethyst, ["print_info"] = Prints() };
 			});
 		}
 

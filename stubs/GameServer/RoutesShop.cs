@@ -1,7 +1,7 @@
 // Stand-in for the game server's summon, shop, amethyst purchase, option, campaign and CS-log endpoints
-// (the client's jobs 20, 21, 22, 27, 31). Plain: each user (by sessionId) keeps a wallet, the arcana
-// drawn, the skill items and equipment bought, the birth month, the month's charges, the push options
-// and the CS log entries it sent. buy/amethystAndroidEnd records the purchase the client reports; it
+// (the client's jobs 20, 21, 22, 27, 31). Plain: each account (Accounts.cs) pays from its wallet and
+// keeps here the arcana drawn, the skill items and equipment bought, the birth month, the month's
+// charges, the push options and the CS log entries it sent. buy/amethystAndroidEnd records the purchase the client reports; it
 // does not verify a store signature (it stands in for the game's server, not for a store).
 using System;
 using System.Collections.Generic;
@@ -26,10 +26,9 @@ namespace GameServer
 			public int amethyst, bonus, yen;
 		}
 
-		/// <summary>What the server keeps for one user.</summary>
+		/// <summary>What the shop keeps for one account.</summary>
 		public class ShopUser
 		{
-			public int gold = 10000, amethyst = 0, free_amethyst = 100;
 			public string birth_year_month;
 			public int charge_this_month;
 			/// <summary>Push notices: a new account has not been asked yet (0).</summary>
@@ -54,15 +53,16 @@ namespace GameServer
 		/// <summary>Campaign id → whether it runs.</summary>
 		public Dictionary<int, bool> campaigns { get; } = new Dictionary<int, bool> { { 1, true } };
 
-		readonly Dictionary<string, ShopUser> shop_users_ = new Dictionary<string, ShopUser>();
+		readonly Dictionary<Player, ShopUser> shop_users_ = new Dictionary<Player, ShopUser>();
 		uint next_trans_id_ = 1000;
 
-		/// <summary>The user a request comes from (by its sessionId).</summary>
+		/// <summary>The shop's part of the account a request comes from (by its sessionId).</summary>
 		public ShopUser ShopUserOf(string session_id)
 		{
+			Player account = AccountOf(session_id);
 			lock (shop_users_)
 			{
-				if (!shop_users_.TryGetValue(session_id ?? "", out var user)) shop_users_[session_id ?? ""] = user = new ShopUser();
+				if (!shop_users_.TryGetValue(account, out var user)) shop_users_[account] = user = new ShopUser();
 				return user;
 			}
 		}
@@ -72,25 +72,9 @@ namespace GameServer
 		static int Int(JsonObject data, string key) { return data[key] == null ? 0 : (int)data[key].AsValue().GetValue<long>(); }
 		static JsonArray List(IEnumerable<JsonNode> items) { return new JsonArray(items.ToArray()); }
 
-		JsonObject Wallet(ShopUser user)
+		static JsonObject Wallet(Player user)
 		{
 			return new JsonObject { ["gold"] = user.gold, ["amethyst"] = user.amethyst, ["freeAmethyst"] = user.free_amethyst };
-		}
-
-		/// <summary>Takes the price from the free amethyst first, then the paid; false when it is not there.</summary>
-		static bool Pay(ShopUser user, int buy_type, int amethyst, int gold)
-		{
-			if (buy_type == 1)
-			{
-				if (user.amethyst + user.free_amethyst < amethyst) return false;
-				int from_free = Math.Min(user.free_amethyst, amethyst);
-				user.free_amethyst -= from_free;
-				user.amethyst -= amethyst - from_free;
-				return true;
-			}
-			if (user.gold < gold) return false;
-			user.gold -= gold;
-			return true;
 		}
 
 		static JsonObject ArcanaJson(Card c, bool is_new, int mixed = -1)
@@ -154,14 +138,14 @@ namespace GameServer
 			Route("gacha/normal", q => Draw(ShopUserOf(q), Int(Data(q), "cnt")));
 			Route("gacha/rare", q =>
 			{
-				ShopUser user = ShopUserOf(q);
+				Player account = AccountOf(q);
 				int cnt = Math.Max(1, Int(Data(q), "cnt"));
-				if (!Pay(user, 1, RareSummonCost * cnt, 0)) return new JsonObject { ["code"] = ErrorShortOfMoney };
-				JsonObject answer = Draw(user, cnt);
-				answer["amethyst"] = user.amethyst;
-				answer["freeAmethyst"] = user.free_amethyst;
-				user.skill_items.TryGetValue(3, out int moon);
-				answer["moonFragment"] = moon;
+				if (!Pay(account, 1, RareSummonCost * cnt, 0)) return new JsonObject { ["code"] = ErrorShortOfMoney };
+				JsonObject answer = Draw(ShopUserOf(q), cnt);
+				answer["amethyst"] = account.amethyst;
+				answer["freeAmethyst"] = account.free_amethyst;
+				// Item 3: the moon shards.
+				answer["moonFragment"] = account.items.GetValueOrDefault(3);
 				answer["voteTicket"] = 0;
 				return answer;
 			});
@@ -205,15 +189,16 @@ namespace GameServer
 			Route("shop/buy", q =>
 			{
 				ShopUser user = ShopUserOf(q);
+				Player account = AccountOf(q);
 				JsonObject data = Data(q);
 				var e = ShopEquips.FirstOrDefault(x => x.id == Int(data, "buyItemId"));
 				if (e == null) return new JsonObject { ["code"] = ErrorNoSuchItem };
-				if (!Pay(user, Int(data, "buyType"), e.amethyst, e.gold)) return new JsonObject { ["code"] = ErrorShortOfMoney };
+				if (!Pay(account, Int(data, "buyType"), e.amethyst, e.gold)) return new JsonObject { ["code"] = ErrorShortOfMoney };
 				user.equip.Add(e.id);
-				JsonObject answer = Wallet(user);
+				JsonObject answer = Wallet(account);
 				var equip = new JsonObject
 				{
-					["agility"] = 1, ["equipId"] = e.id, ["godPower"] = 1, ["gold"] = user.gold, ["growthType"] = 1, ["level"] = 1, ["mp"] = 1,
+					["agility"] = 1, ["equipId"] = e.id, ["godPower"] = 1, ["gold"] = account.gold, ["growthType"] = 1, ["level"] = 1, ["mp"] = 1,
 					["predictionPower"] = 1, ["name"] = "equip " + e.id, ["arcanaCaptureUp"] = 0, ["barrierBreak"] = 0, ["description"] = "",
 				};
 				answer["get_equip"] = equip;
@@ -224,24 +209,26 @@ namespace GameServer
 			Route("shop/hairBuy", q =>
 			{
 				ShopUser user = ShopUserOf(q);
+				Player account = AccountOf(q);
 				JsonObject data = Data(q);
 				var h = ShopHairs.FirstOrDefault(x => x.id == Int(data, "buyItemId"));
 				if (h == null) return new JsonObject { ["code"] = ErrorNoSuchItem };
-				if (!Pay(user, Int(data, "buyType"), h.amethyst, h.gold)) return new JsonObject { ["code"] = ErrorShortOfMoney };
+				if (!Pay(account, Int(data, "buyType"), h.amethyst, h.gold)) return new JsonObject { ["code"] = ErrorShortOfMoney };
 				user.hair.Add(h.id);
-				return Wallet(user);
+				return Wallet(account);
 			});
 			Route("shop/skillBuy", q =>
 			{
 				ShopUser user = ShopUserOf(q);
+				Player account = AccountOf(q);
 				JsonObject data = Data(q);
 				var s = ShopSkills.FirstOrDefault(x => x.id == Int(data, "buyItemId"));
 				int count = Math.Max(1, Int(data, "value"));
 				if (s == null) return new JsonObject { ["code"] = ErrorNoSuchItem };
-				if (!Pay(user, Int(data, "buyType"), s.amethyst * count, s.gold * count)) return new JsonObject { ["code"] = ErrorShortOfMoney };
+				if (!Pay(account, Int(data, "buyType"), s.amethyst * count, s.gold * count)) return new JsonObject { ["code"] = ErrorShortOfMoney };
 				user.skill_items.TryGetValue(s.id, out int have);
 				user.skill_items[s.id] = have + count;
-				JsonObject answer = Wallet(user);
+				JsonObject answer = Wallet(account);
 				answer["value"] = have + count;
 				return answer;
 			});
@@ -276,6 +263,7 @@ namespace GameServer
 			Route("buy/amethystAndroidEnd", q =>
 			{
 				ShopUser user = ShopUserOf(q);
+				Player account = AccountOf(q);
 				JsonObject data = Data(q);
 				uint trans = (uint)Int(data, "bridgeTransId");
 				if (!user.open_purchases.TryGetValue(trans, out string product_id)) return new JsonObject { ["code"] = ErrorStalePurchase };
@@ -284,18 +272,19 @@ namespace GameServer
 				if ((string)purchase?["productId"] != product_id) return new JsonObject { ["code"] = ErrorStalePurchase };
 				user.open_purchases.Remove(trans);
 				Product product = products.First(p => p.productId == product_id);
-				user.amethyst += product.amethyst;
-				user.free_amethyst += product.bonus;
+				account.amethyst += product.amethyst;
+				account.free_amethyst += product.bonus;
 				user.charge_this_month += product.yen;
 				user.deposits.Add(new JsonObject { ["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), ["itemName"] = product_id, ["yen"] = product.yen });
-				return new JsonObject { ["amethyst"] = user.amethyst, ["freeAmethyst"] = user.free_amethyst };
+				return new JsonObject { ["amethyst"] = account.amethyst, ["freeAmethyst"] = account.free_amethyst };
 			});
 			Route("bridge/getAmethyst", q =>
 			{
 				ShopUser user = ShopUserOf(q);
+				Player account = AccountOf(q);
 				return new JsonObject
 				{
-					["hasAmethyst"] = user.amethyst + user.free_amethyst, ["hasPaidAmethyst"] = user.amethyst, ["hasFreeAmethyst"] = user.free_amethyst,
+					["hasAmethyst"] = account.amethyst + account.free_amethyst, ["hasPaidAmethyst"] = account.amethyst, ["hasFreeAmethyst"] = account.free_amethyst,
 					["deposit"] = List(user.deposits.Select(d => d.DeepClone())),
 				};
 			});

@@ -1,6 +1,6 @@
 // Stand-in for the game server's social endpoints (class room, friends, another player's detail, own profile
-// edit): a small class of other players, and per session the player's friends, the requests sent and received,
-// the introduction, sex and birthday. Answers /user/updateInfo in both of its shapes ({today_fortune} for
+// edit): a small class of other players, and per account (Accounts.cs, which holds the profile and wallet) the
+// player's friends and the requests sent and received. Answers /user/updateInfo in both of its shapes ({today_fortune} for
 // UserUpdateAPI, {user_info} for GetUserInfoAPI).
 using System;
 using System.Collections.Generic;
@@ -11,8 +11,7 @@ namespace GameServer
 {
 	public partial class Server
 	{
-		/// <summary>A player as the social endpoints show it (for the session's own player, its account's name, ids, sex
-		/// and birthday when it has one).</summary>
+		/// <summary>A player as the social endpoints show it (for the session's own player, its account's profile).</summary>
 		public class SocialPlayer
 		{
 			public int user_id;
@@ -25,7 +24,7 @@ namespace GameServer
 			public string birthday = "";
 		}
 
-		/// <summary>What the social endpoints keep for one session's player.</summary>
+		/// <summary>What the social endpoints keep for one account's player.</summary>
 		public class SocialState
 		{
 			public SocialPlayer me = new SocialPlayer { name = "", friend_id = "" };
@@ -46,30 +45,28 @@ namespace GameServer
 			level = 10 - i, contribution = 600 - 100 * i, introduction = "Hello from classmate " + i,
 		}).ToList();
 
-		readonly Dictionary<string, SocialState> social_ = new Dictionary<string, SocialState>();
+		readonly Dictionary<Player, SocialState> social_ = new Dictionary<Player, SocialState>();
 
-		/// <summary>The state of the session that asks (one per sessionId).</summary>
+		/// <summary>The state of the account that asks (by its sessionId), its player as the account describes it.</summary>
 		public SocialState Social(JsonObject q)
 		{
-			string session = q["sessionId"]?.GetValue<string>() ?? "";
+			Player account = AccountOf(q);
 			lock (social_)
 			{
-				if (!social_.TryGetValue(session, out var s))
+				if (!social_.TryGetValue(account, out var s))
 				{
 					s = new SocialState();
 					s.received.Add(classmates[classmates.Count - 1].friend_id);
-					social_[session] = s;
+					social_[account] = s;
 				}
-				// The account (RoutesTitle) names the player, when the session logged in through the server.
-				Player account = PlayerOf(q);
-				if (account != null)
-				{
-					s.me.user_id = (int)account.user_id;
-					s.me.name = account.name;
-					s.me.friend_id = account.friend_id;
-					if (account.sex != 0) s.me.sex = account.sex;
-					s.me.birthday = account.birthday;
-				}
+				// The default account has no id until the player's own detail names it (class/classmate).
+				if (account.user_id != 0) s.me.user_id = (int)account.user_id;
+				s.me.name = account.name;
+				s.me.friend_id = account.friend_id;
+				if (account.sex != 0) s.me.sex = account.sex;
+				s.me.birthday = account.birthday;
+				s.me.introduction = account.introduction;
+				s.me.level = account.level;
 				return s;
 			}
 		}
@@ -244,12 +241,12 @@ namespace GameServer
 			// the name stays as it was); GetUserInfoAPI sends {}. Both response shapes go out together.
 			Route("user/updateInfo", q =>
 			{
-				SocialState s = Social(q);
 				JsonObject d = Data(q);
-				Player account = PlayerOf(q);
-				if (d["userSex"] != null) { s.me.sex = d["userSex"].GetValue<int>(); if (account != null) account.sex = s.me.sex; }
-				if (d["userBirthday"] != null) { s.me.birthday = d["userBirthday"].GetValue<string>(); if (account != null) account.birthday = s.me.birthday; }
-				if (d["introduction"] != null) s.me.introduction = d["introduction"].GetValue<string>();
+				Player account = AccountOf(q);
+				if (d["userSex"] != null) account.sex = d["userSex"].GetValue<int>();
+				if (d["userBirthday"] != null) account.birthday = d["userBirthday"].GetValue<string>();
+				if (d["introduction"] != null) account.introduction = d["introduction"].GetValue<string>();
+				SocialState s = Social(q);
 				return new JsonObject
 				{
 					["today_fortune"] = new JsonObject
@@ -259,8 +256,8 @@ namespace GameServer
 					},
 					["user_info"] = new JsonObject
 					{
-						["name"] = s.me.name, ["sex"] = s.me.sex, ["level"] = s.me.level, ["pp"] = 12, ["maxPp"] = 12, ["amethyst"] = room_amethyst_,
-						["gold"] = room_gold_, ["ppRecoveryTime"] = 0, ["onePpRecoveryTime"] = 300, ["ppRecovery"] = 0, ["ppRecoveryRate"] = "1.05",
+						["name"] = s.me.name, ["sex"] = s.me.sex, ["level"] = s.me.level, ["pp"] = account.pp, ["maxPp"] = account.max_pp,
+						["amethyst"] = account.amethyst + account.free_amethyst, ["gold"] = account.gold, ["ppRecoveryTime"] = 0, ["onePpRecoveryTime"] = 300, ["ppRecovery"] = 0, ["ppRecoveryRate"] = "1.05",
 					},
 				};
 			});

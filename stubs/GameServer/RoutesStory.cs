@@ -1,5 +1,5 @@
 // Stand-in for the game server's story and event endpoints: the chapter list and what the player has read
-// (story/info, story/readEnd, story/answer; per account, or per server without one), the special event's votes,
+// (story/info, story/readEnd, story/answer; per account, see Accounts.cs), the special event's votes,
 // vote rewards and bonus (vote/*, common/eventSpecialBonus) and its battle's start (battle/eventBattleStart).
 // Two chapters: the tutorial book (id 1, shown as 0) with the character introductions, and chapter 1 (id 2, shown
 // as 1) whose parts open one after another as they are read; a vote count per arcana.
@@ -14,8 +14,6 @@ namespace GameServer
 		/// <summary>The chapters (id, number shown, parts): the tutorial book holds the character introductions (part id =
 		/// category + 10); chapter 1's first part is the prologue.</summary>
 		static readonly (int id, int disp, int[] parts)[] chapters_ = { (1, 0, new[] { 11, 12, 13 }), (2, 1, new[] { 1, 2, 3 }) };
-		/// <summary>Whose reading a request without an account's session records.</summary>
-		public Player guest { get; } = new Player();
 		/// <summary>The characters each part opens for the introductions.</summary>
 		static readonly Dictionary<int, string> open_character_ = new Dictionary<int, string> { [1] = "1,2", [2] = "3" };
 		/// <summary>The arcana the event's vote is between (their ids), the votes per arcana id, the player's own, and
@@ -31,14 +29,14 @@ namespace GameServer
 		{
 			Route("story/info", q => new JsonObject
 			{
-				["chapters"] = new JsonArray(chapters_.Select(c => (JsonNode)Chapter(PlayerOf(q) ?? guest, c.id, c.disp, c.parts)).ToArray()),
+				["chapters"] = new JsonArray(chapters_.Select(c => (JsonNode)Chapter(AccountOf(q), c.id, c.disp, c.parts)).ToArray()),
 			});
 			Route("story/readEnd", q =>
 			{
 				// Reads are kept as (number shown, part).
 				int chapter = (int)q["data"]["chapter"];
 				int disp = chapters_.FirstOrDefault(c => c.id == chapter).disp;
-				bool first = (PlayerOf(q) ?? guest).stories_read.Add((disp, (int)q["data"]["story"]));
+				bool first = AccountOf(q).stories_read.Add((disp, (int)q["data"]["story"]));
 				var answer = new JsonObject
 				{
 					["rewardType"] = 1, ["rewardId"] = 0, ["rewardQuantity"] = first ? 100 : 0,

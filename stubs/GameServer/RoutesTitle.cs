@@ -79,46 +79,12 @@ namespace GameServer
 		/// <summary>Version of every resource file and of the resource list.</summary>
 		public int resource_version { get; set; } = 1;
 
-		/// <summary>A player's account as the stand-in keeps it.</summary>
-		public class Player
-		{
-			public uint user_id;
-			public string name = "", birthday = "";
-			public int sex, hair_id, face_id;
-			public string friend_id;
-			public string ncmb_id;
-			/// <summary>Tutorial ids finished (tutorial/finish).</summary>
-			public List<int> tutorials = new List<int>();
-			/// <summary>Story parts read, as (chapter, part) (story/readEnd).</summary>
-			public HashSet<(int, int)> stories_read = new HashSet<(int, int)>();
-		}
-
-		/// <summary>Accounts by UUID (the install id the device signs in with); a takeover links a second UUID.</summary>
-		public Dictionary<string, Player> players { get; } = new Dictionary<string, Player>();
 		/// <summary>The account the restore web page linked for the next /user/takeover (0: none).</summary>
 		public uint takeover_user_id { get; set; }
 
 		JsonArray resource_list_;
 		int sessions_;
-		uint next_user_id_ = 100001;
 		readonly Dictionary<string, string> token_session_ = new Dictionary<string, string>();
-		readonly Dictionary<string, string> session_uuid_ = new Dictionary<string, string>();
-
-		/// <summary>The account of the device that made the request's session (null: none yet).</summary>
-		public Player PlayerOf(JsonObject q)
-		{
-			string session = (string)q["sessionId"];
-			return session != null && session_uuid_.TryGetValue(session, out string uuid) && players.TryGetValue(uuid, out Player p) ? p : null;
-		}
-
-		/// <summary>A new account for the device (its friend code 10 digits from the user id).</summary>
-		public Player CreatePlayer(string uuid)
-		{
-			var p = new Player { user_id = next_user_id_++ };
-			p.friend_id = (3000000000u + p.user_id).ToString();
-			players[uuid] = p;
-			return p;
-		}
 
 		void RoutesTitle()
 		{
@@ -186,16 +152,14 @@ namespace GameServer
 			});
 			Route("user/ncmbIdRegist", q =>
 			{
-				Player p = PlayerOf(q);
-				if (p != null) p.ncmb_id = (string)q["data"]?["ncmbId"];
+				AccountOf(q).ncmb_id = (string)q["data"]?["ncmbId"];
 				return new JsonObject();
 			});
-			Route("tutorial/finished", q => new JsonObject { ["tutorialIdAry"] = List((PlayerOf(q) ?? new Player()).tutorials) });
+			Route("tutorial/finished", q => new JsonObject { ["tutorialIdAry"] = List(AccountOf(q).tutorials) });
 			Route("tutorial/finish", q =>
 			{
-				Player p = PlayerOf(q);
+				Player p = AccountOf(q);
 				int id = (int?)q["data"]?["tutorialId"] ?? 0;
-				if (p == null) return new JsonObject { ["code"] = 20007 };
 				if (p.tutorials.Contains(id)) return new JsonObject { ["code"] = 20091 };
 				p.tutorials.Add(id);
 				return new JsonObject();
@@ -210,16 +174,17 @@ namespace GameServer
 			return a;
 		}
 
-		/// <summary>What login/user and user/create answer (LoginUserData): the account, items 1 and 2 (print and
-		/// summon tickets), equipment with no part worn, a level-1 ranking log.</summary>
+		/// <summary>What login/user and user/create answer (LoginUserData): the account with its wallet (amethyst paid and
+		/// free together, as the client shows it) and items (1 and 2, the tickets, always listed), equipment with no part
+		/// worn, a level-1 ranking log.</summary>
 		static JsonObject LoginUserData(Player p, bool first)
 		{
 			var items = new JsonArray();
-			for (int id = 1; id <= 2; id++) items.Add(new JsonObject { ["itemId"] = id, ["type"] = "item", ["quantity"] = 1 });
+			foreach (int id in new SortedSet<int>(p.items.Keys) { 1, 2 }) items.Add(new JsonObject { ["itemId"] = id, ["type"] = "item", ["quantity"] = p.items.GetValueOrDefault(id) });
 			var user_info = new JsonObject
 			{
-				["name"] = p.name, ["introduction"] = "", ["sex"] = p.sex, ["className"] = "", ["level"] = 1, ["exp"] = 0, ["nextExp"] = 100,
-				["pp"] = 12, ["maxPp"] = 12, ["onePpRecoveryTime"] = 300, ["ppRecoveryTime"] = 0, ["gold"] = 0, ["amethyst"] = 0,
+				["name"] = p.name, ["introduction"] = p.introduction, ["sex"] = p.sex, ["className"] = "", ["level"] = p.level, ["exp"] = 0, ["nextExp"] = 100,
+				["pp"] = p.pp, ["maxPp"] = p.max_pp, ["onePpRecoveryTime"] = 300, ["ppRecoveryTime"] = 0, ["gold"] = p.gold, ["amethyst"] = p.amethyst + p.free_amethyst,
 				["userId"] = p.user_id, ["friendId"] = p.friend_id, ["mufflerFlag"] = 0,
 				["degree"] = new JsonArray(new JsonObject { ["id"] = 1, ["degreeId"] = 1, ["degreeName"] = "", ["page"] = 1, ["sort"] = 1, ["explanation"] = "" }),
 				["degreeList"] = new JsonArray(new JsonObject { ["id"] = 1, ["degreeId"] = 1, ["degreeName"] = "", ["page"] = 1, ["sort"] = 1, ["explanation"] = "" }),

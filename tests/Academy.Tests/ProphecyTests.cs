@@ -275,7 +275,7 @@ namespace Academy.Tests {
 				Assert.True(ProphecyScene.TapPopup(true));
 				Assert.True(TapThroughAnswer(() => Engine.LoadedScene == SceneName.ArcanaBattle.ToString()));
 				Assert.Equal(10, GameSystem.user.parameter.exp);
-				Assert.Equal((1, 1, 500 + 160), (user.answer_count, user.hit_count, user.gold));
+				Assert.Equal((1, 1, 500 + 160), (user.answer_count, user.hit_count, server.AccountOf(GameConfig.SessionID).gold));
 				Assert.Contains("battle/start", server.requests);
 				Assert.Null(AppGameData.temporary.prediction_answer_data);
 				Assert.Equal(0, Engine.ExceptionCount);
@@ -402,7 +402,7 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyState>().mainState is Academy.Prophecy.ProphecyState.End, 600));
 				GameServer.Server.ProphecyBet bet = server.ProphecyUserOf(GameConfig.SessionID).bets.Single();
 				Assert.Equal((1, 1, 100, 3.3), (bet.prediction_id, bet.answer_id, bet.amount, bet.ods));
-				Assert.Equal((20, 400), (server.ProphecyUserOf(GameConfig.SessionID).pp, server.ProphecyUserOf(GameConfig.SessionID).gold));
+				Assert.Equal((20, 400), (server.AccountOf(GameConfig.SessionID).pp, server.AccountOf(GameConfig.SessionID).gold));
 				var answered = AppGameData.temporary.select_prophecy_data;
 				Assert.True(answered.already_stamp);
 				Assert.Equal(new[] { 100, -1, -1 }, answered.detail_data.prophecy_answer_data_list.Select(a => a.bet_price));

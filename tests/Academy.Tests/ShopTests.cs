@@ -39,6 +39,7 @@ namespace Academy.Tests {
 		public void AmethystPurchasePaidByTheStoreIsRecordedByTheServerAndShownInTheHeader() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
 				server.ShopUserOf(ShopScene.Session).birth_year_month = "1990-04";
+				server.AccountOf(ShopScene.Session).free_amethyst = 100;
 				// The test's own call: the store will complete the next purchase of this product.
 				GoogleIAB.CompleteNextPurchaseForTest(new GoogleSkuInfo { productId = "amethyst_500", title = "500 Amethyst (Academy)", price = "¥980", priceCurrencyCode = "JPY" });
 				ItemStoreManager store = Store();
@@ -53,7 +54,7 @@ namespace Academy.Tests {
 				ShopScene.Click(ShopScene.Get<Academy.UI.DecisionButton>(popup, "buy_ok_button"));
 				Assert.True(Engine.RunUntil(() => server.requests.Contains("buy/amethystAndroidEnd") && GameConfig.game_config_data.purchase_trans_list.Count == 0, 300));
 
-				Assert.Equal(500, server.ShopUserOf(ShopScene.Session).amethyst);
+				Assert.Equal(500, server.AccountOf(ShopScene.Session).amethyst);
 				Assert.Equal(500 + 50 + 100, GameSystem.user.header_data.user_item_.amethyst);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
@@ -85,7 +86,8 @@ namespace Academy.Tests {
 		[Fact]
 		public void PaidSummonDrawsTheServersCardsAndTakesItsPriceFromTheShownAmethyst() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
-				server.ShopUserOf(ShopScene.Session).amethyst = 1000;
+				server.AccountOf(ShopScene.Session).amethyst = 1000;
+				server.AccountOf(ShopScene.Session).free_amethyst = 100;
 				AppGameData.SetArcanaData("[{\"id\":1,\"suit\":1,\"rank\":1}]");
 				GameSystem.arcana_manager.AddArcanaData(new Academy.Arcana.BattleArcanaData { id = 1, suit = 1, rank = 1 });
 				var set = ShopScene.Object("summon_data", null, typeof(Academy.Summon.SummonArcanaDataSet)).GetComponent<Academy.Summon.SummonArcanaDataSet>();
@@ -206,6 +208,7 @@ namespace Academy.Tests {
 		[Fact]
 		public void ShopSellsASkillItemForGoldAndShowsTheNewQuantity() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				server.AccountOf(ShopScene.Session).gold = 10000;
 				var shop = OpenShop(folder_.path);
 				Assert.Equal(10500200, shop.shop_list_api_data.equip.Single().equipId);
 				// Item shop → the item's card → buy for gold → yes.
@@ -223,6 +226,7 @@ namespace Academy.Tests {
 		[Fact]
 		public void ShopSellsClothesForGoldAndKeepsThemWithTheEquipment() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				server.AccountOf(ShopScene.Session).gold = 10000;
 				var shop = OpenShop(folder_.path);
 				// Clothes shop → clothes → the card → buy for gold → yes.
 				ShopScene.Click(ShopScene.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[1]);
@@ -255,7 +259,7 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => Items(store).Count == 1, 600));
 
 				Assert.Empty(GameConfig.game_config_data.purchase_trans_list);
-				Assert.Equal(500, user.amethyst);
+				Assert.Equal(500, server.AccountOf(ShopScene.Session).amethyst);
 				Assert.Empty(user.open_purchases);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}

@@ -1,0 +1,83 @@
+// Stand-in for the game server's accounts (part of the game-server stand-in, see Server.cs): one account per user,
+// found as the client names itself (the session login/getToken handed out, tied by native/session to the device's
+// UUID), holding what every endpoint shares once: the profile, the wallet (gold, paid and free amethyst, PP) and the
+// items. A request without a known session is the default account's (guest). Each job's own state (bets, battles,
+// presents...) stays with its routes.
+using System;
+using System.Collections.Generic;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public partial class Server
+	{
+		/// <summary>A player's account as the stand-in keeps it.</summary>
+		public class Player
+		{
+			public uint user_id;
+			public string name = "", birthday = "", introduction = "";
+			public int sex, hair_id, face_id, level = 1;
+			public string friend_id = "";
+			public string ncmb_id;
+			/// <summary>The wallet: gold, paid and free amethyst, PP.</summary>
+			public int gold = 500, amethyst = 0, free_amethyst = 300, pp = 30, max_pp = 30;
+			/// <summary>Items by id (1 ticket, 2 summon ticket, 3 moon shard, 4 event battle ticket, 5 vote ticket): quantity.</summary>
+			public Dictionary<int, int> items = new Dictionary<int, int>();
+			/// <summary>Tutorial ids finished (tutorial/finish).</summary>
+			public List<int> tutorials = new List<int>();
+			/// <summary>Story parts read, as (chapter, part) (story/readEnd).</summary>
+			public HashSet<(int, int)> stories_read = new HashSet<(int, int)>();
+		}
+
+		/// <summary>Accounts by UUID (the install id the device signs in with); a takeover links a second UUID.</summary>
+		public Dictionary<string, Player> players { get; } = new Dictionary<string, Player>();
+		/// <summary>The account of requests without a known session.</summary>
+		public Player guest { get; } = new Player();
+
+		uint next_user_id_ = 100001;
+		/// <summary>The device (UUID) each session signed in from (native/session).</summary>
+		readonly Dictionary<string, string> session_uuid_ = new Dictionary<string, string>();
+
+		/// <summary>The account of the device that made the session (null: none yet).</summary>
+		public Player PlayerOf(string session_id)
+		{
+			lock (players) return session_id != null && session_uuid_.TryGetValue(session_id, out string uuid) && players.TryGetValue(uuid, out Player p) ? p : null;
+		}
+
+		public Player PlayerOf(JsonObject q) { return PlayerOf((string)q["sessionId"]); }
+
+		/// <summary>The account a request comes from: its session's, else the default account.</summary>
+		public Player AccountOf(string session_id) { return PlayerOf(session_id) ?? guest; }
+
+		Player AccountOf(JsonObject q) { return AccountOf((string)q["sessionId"]); }
+
+		/// <summary>A new account for the device (its friend code 10 digits from the user id).</summary>
+		public Player CreatePlayer(string uuid)
+		{
+			lock (players)
+			{
+				var p = new Player { user_id = next_user_id_++ };
+				p.friend_id = (3000000000u + p.user_id).ToString();
+				players[uuid] = p;
+				return p;
+			}
+		}
+
+		/// <summary>Takes a price from the wallet: amethyst (buy type 1) from the free first, then the paid; else gold.
+		/// False when it is not there.</summary>
+		static bool Pay(Player user, int buy_type, int amethyst, int gold)
+		{
+			if (buy_type == 1)
+			{
+				if (user.amethyst + user.free_amethyst < amethyst) return false;
+				int from_free = Math.Min(user.free_amethyst, amethyst);
+				user.free_amethyst -= from_free;
+				user.amethyst -= amethyst - from_free;
+				return true;
+			}
+			if (user.gold < gold) return false;
+			user.gold -= gold;
+			return true;
+		}
+	}
+}
