@@ -112,7 +112,7 @@ namespace GameServer
 			Plain("native/session", q =>
 			{
 				if (!token_session_.TryGetValue((string)q["nativeToken"] ?? "", out string session)) return new JsonObject { ["code"] = 20001 };
-				session_uuid_[session] = (string)q["UUID"] ?? "";
+				lock (players) session_uuid_[session] = (string)q["UUID"] ?? "";
 				return new JsonObject { ["nativeSessionId"] = "native-" + session, ["sharedSecurityKey"] = SharedSecurityKey };
 			});
 			Route("master/getData", q =>
@@ -127,7 +127,7 @@ namespace GameServer
 				Player linked = null;
 				foreach (Player p in players.Values) if (p.user_id == takeover_user_id) linked = p;
 				if (linked == null) return new JsonObject { ["userId"] = 0 };
-				players[(string)q["uuid"] ?? ""] = linked;
+				lock (players) players[(string)q["uuid"] ?? ""] = linked;
 				takeover_user_id = 0;
 				return new JsonObject { ["userId"] = linked.user_id };
 			});
