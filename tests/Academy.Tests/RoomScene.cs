@@ -121,7 +121,7 @@ namespace Academy.Tests {
 		/// <summary>Prefab values the widgets under root rely on: the decision button behind a button field, the move curve a MoveCurveAnimation saves (a 0.3 s
 		/// ease from the start point to the end point) and the sprite a SpriteNumber or PageNumList clones.</summary>
 		public static void Wire(Component root) {
-			SceneKit.Curves(root, 0.3f, false);
+			SceneKit.Curves(root, 0.3f);
 			// A button field holds the concrete decision button the prefab carries, with its sprite.
 			foreach (var owner in root.GetComponentsInChildren<MonoBehaviour>(true))
 				for (Type t = owner.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
