@@ -8,9 +8,6 @@ namespace Academy.Tests {
 	/// as login leaves it, then a scene's GameSystemInitializer, controller and state machine with their serialised
 	/// fields filled the way host/ fills a prefab's.</summary>
 	public static class ProphecyScene {
-		static readonly MethodInfo blank_ = typeof(Host).GetMethod("Blank", BindingFlags.Public | BindingFlags.Static);
-		static readonly MethodInfo fill_ = typeof(Host).GetMethod("Fill", BindingFlags.Public | BindingFlags.Static);
-
 		/// <summary>Boots to the first-launch terms, then sets what title and login leave (game data, session, the
 		/// user), the master data the group's scenes read, and the GameSystem prefab parts they use (launcher
 		/// badges, the header's move curves, the yes/no popup).</summary>
@@ -43,39 +40,39 @@ namespace Academy.Tests {
 			// launcher stays hidden here).
 			for (int i = 0; i < (int)Academy.Launcher.Launcher.LauncherScene.MaxSize; i++) {
 				if (GameSystem.launcher.button_list.Count <= i) {
-					GameObject button = Blank("launcher_button" + i, GameSystem.launcher.transform, typeof(BoxCollider), typeof(Academy.Launcher.LauncherButton));
-					Fill(button.GetComponent<Academy.Launcher.LauncherButton>(), button.transform);
+					GameObject button = Host.Blank("launcher_button" + i, GameSystem.launcher.transform, typeof(BoxCollider), typeof(Academy.Launcher.LauncherButton));
+					Host.Fill(button.GetComponent<Academy.Launcher.LauncherButton>(), button.transform);
 					GameSystem.launcher.button_list.Add(button.GetComponent<Academy.Launcher.LauncherButton>());
 				}
 				Academy.Launcher.LauncherButton b = GameSystem.launcher.button_list[i];
 				if (b.badg == null) {
-					GameObject badge = Blank("badge", b.transform, typeof(Academy.Common.BadgeNum));
-					Fill(badge.GetComponent<Academy.Common.BadgeNum>(), badge.transform);
-					Set(b, "badg_", badge.GetComponent<Academy.Common.BadgeNum>());
+					GameObject badge = Host.Blank("badge", b.transform, typeof(Academy.Common.BadgeNum));
+					Host.Fill(badge.GetComponent<Academy.Common.BadgeNum>(), badge.transform);
+					Host.Set(b, "badg_", badge.GetComponent<Academy.Common.BadgeNum>());
 				}
 			}
 			// The fade controller's black back (BackType.kBlack): an object with its sprite.
-			if (((GameObject[])typeof(Academy.UI.FadeController).GetField("back_object_", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameSystem.fade_controller)).Length == 0) {
-				GameObject back = Blank("back_black", GameSystem.fade_controller.transform, typeof(UISprite));
+			if ((SceneKit.Get<GameObject[]>(GameSystem.fade_controller, "back_object_")).Length == 0) {
+				GameObject back = Host.Blank("back_black", GameSystem.fade_controller.transform, typeof(UISprite));
 				back.SetActive(false);
-				Set(GameSystem.fade_controller, "back_object_", new[] { back });
-				Set(GameSystem.fade_controller, "back_sprite_", new[] { back.GetComponent<UISprite>() });
+				Host.Set(GameSystem.fade_controller, "back_object_", new[] { back });
+				Host.Set(GameSystem.fade_controller, "back_sprite_", new[] { back.GetComponent<UISprite>() });
 			}
 			// The header's move animations (the back button's) as its prefab holds them.
-			Curves(GameSystem.header.gameObject);
+			SceneKit.Curves(GameSystem.header, 0.1f);
 			// The popup manager's first popup (the yes/no window); its buttons close it.
-			var popups = (System.Collections.Generic.List<Transform>)typeof(Academy.Popup.PopupManager).GetField("spawn_obj_", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameSystem.popup_manager);
+			var popups = SceneKit.Get<System.Collections.Generic.List<Transform>>(GameSystem.popup_manager, "spawn_obj_");
 			if (popups.Count == 0) {
-				GameObject popup = Blank("Popup", null, typeof(Academy.Popup.Popup));
-				Set(popup.GetComponent<Academy.Popup.Popup>(), "ok_button_", Blank("ok_button", popup.transform, typeof(BoxCollider), typeof(Academy.Popup.PopupButton)).GetComponent<Academy.Popup.PopupButton>());
-				Set(popup.GetComponent<Academy.Popup.Popup>(), "cancel_button_", Blank("cancel_button", popup.transform, typeof(BoxCollider), typeof(Academy.Popup.PopupButton)).GetComponent<Academy.Popup.PopupButton>());
+				GameObject popup = Host.Blank("Popup", null, typeof(Academy.Popup.Popup));
+				Host.Set(popup.GetComponent<Academy.Popup.Popup>(), "ok_button_", Host.Blank("ok_button", popup.transform, typeof(BoxCollider), typeof(Academy.Popup.PopupButton)).GetComponent<Academy.Popup.PopupButton>());
+				Host.Set(popup.GetComponent<Academy.Popup.Popup>(), "cancel_button_", Host.Blank("cancel_button", popup.transform, typeof(BoxCollider), typeof(Academy.Popup.PopupButton)).GetComponent<Academy.Popup.PopupButton>());
 				foreach (Academy.Popup.PopupButton button in popup.GetComponentsInChildren<Academy.Popup.PopupButton>(true)) {
-					Set(button, "popup_", popup.GetComponent<Academy.Popup.Popup>());
-					Fill(button, button.transform);
+					Host.Set(button, "popup_", popup.GetComponent<Academy.Popup.Popup>());
+					Host.Fill(button, button.transform);
 				}
-				Set(popup.GetComponent<Academy.Popup.Popup>(), "slider_", Blank("slider", popup.transform, typeof(UISlider)).transform);
-				Set(popup.GetComponent<Academy.Popup.Popup>(), "text_panel_", Blank("text_panel", popup.transform, typeof(UIPanel), typeof(UIScrollView)).GetComponent<UIPanel>());
-				Fill(popup.GetComponent<Academy.Popup.Popup>(), popup.transform);
+				Host.Set(popup.GetComponent<Academy.Popup.Popup>(), "slider_", Host.Blank("slider", popup.transform, typeof(UISlider)).transform);
+				Host.Set(popup.GetComponent<Academy.Popup.Popup>(), "text_panel_", Host.Blank("text_panel", popup.transform, typeof(UIPanel), typeof(UIScrollView)).GetComponent<UIPanel>());
+				Host.Fill(popup.GetComponent<Academy.Popup.Popup>(), popup.transform);
 				Ready(popup);
 				Engine.Prefab(popup);
 				popups.Add(popup.transform);
@@ -125,28 +122,19 @@ namespace Academy.Tests {
 			return server;
 		}
 
-		public static GameObject Blank(string name, Transform parent, params Type[] components) {
-			return (GameObject)blank_.Invoke(null, new object[] { name, parent, components });
-		}
 
-		public static void Fill(object target, Transform parent) { fill_.Invoke(null, new object[] { target, parent, 0, 0 }); }
 
 		/// <summary>Registers a scene: a UI root with its anchors, one object carrying the controller and the state
 		/// machine (wire sets what the scene file holds, the rest is filled), and the GameSystemInitializer that hands the controller on.</summary>
 		public static void Register(SceneName scene, Type controller, Type state, Action<GameObject> wire = null) {
 			Engine.RegisterScene(scene.ToString(), () => {
-				GameObject ui_root = Blank("UI Root", null);
-				Blank("headerAnchor", ui_root.transform);
-				Blank("footerAnchor", ui_root.transform);
-				Blank("centerAnchor", ui_root.transform);
-				GameObject go = Blank(scene.ToString(), null, controller, state);
+				GameObject ui_root = Host.UiRoot();
+				GameObject go = Host.Blank(scene.ToString(), null, controller, state);
 				wire?.Invoke(go);
-				Fill(go.GetComponent(controller), go.transform);
-				Fill(go.GetComponent(state), go.transform);
+				Host.Fill(go.GetComponent(controller), go.transform);
+				Host.Fill(go.GetComponent(state), go.transform);
 				Ready(go);
-				GameObject initializer = Blank("GameSystemInitializer", null, typeof(GameSystemInitializer));
-				typeof(GameSystemInitializer).GetField("ui_root_", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(initializer.GetComponent<GameSystemInitializer>(), ui_root.transform);
-				typeof(GameSystemInitializer).GetField("scene_controller_", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(initializer.GetComponent<GameSystemInitializer>(), go.GetComponent(controller));
+				GameObject initializer = Host.Initializer(ui_root.transform, (SceneControllerBase)go.GetComponent(controller));
 				initializer.SetActive(true);
 				go.SetActive(true);
 			});
@@ -154,8 +142,7 @@ namespace Academy.Tests {
 
 		/// <summary>A prefab asset carrying the components, its fields filled.</summary>
 		public static GameObject Prefab(string name, params Type[] components) {
-			GameObject go = Blank(name, null, components);
-			foreach (Type t in components) if (typeof(MonoBehaviour).IsAssignableFrom(t)) Fill(go.GetComponent(t), go.transform);
+			GameObject go = SceneKit.Object(name, null, components);
 			Ready(go);
 			Engine.Prefab(go);
 			return go;
@@ -182,15 +169,6 @@ namespace Academy.Tests {
 						if (f.GetValue(c) is Academy.UI.ButtonTemplate b && swap.TryGetValue(b, out var d)) f.SetValue(c, d);
 		}
 
-		/// <summary>A move animation's curve in the game's prefabs runs from 0 to 1 over its time (here 0.1 s).</summary>
-		static void Curves(GameObject root) {
-			FieldInfo f = typeof(Academy.Common.MoveCurveAnimation).GetField("animation_", BindingFlags.Instance | BindingFlags.NonPublic);
-			foreach (Academy.Common.MoveCurveAnimation move in root.GetComponentsInChildren<Academy.Common.MoveCurveAnimation>(true)) {
-				var curve = (AnimationCurve)f.GetValue(move);
-				if (curve == null) f.SetValue(move, curve = new AnimationCurve());
-				if (curve.length == 0) curve.keys = new[] { new Keyframe { time = 0f, value = 0f }, new Keyframe { time = 0.1f, value = 1f } };
-			}
-		}
 
 		/// <summary>A CS-log controller and its state machine share one object in the game's prefabs.</summary>
 		static void CsLog(GameObject root) {
@@ -198,7 +176,7 @@ namespace Academy.Tests {
 				if (state.GetComponent<Academy.CsLog.CsLogController>() == null) ((Component)state).gameObject.SetActive(false);
 			foreach (Academy.CsLog.CsLogController log in root.GetComponentsInChildren<Academy.CsLog.CsLogController>(true)) {
 				Academy.CsLog.CsLogState state = log.GetComponent<Academy.CsLog.CsLogState>() ?? log.gameObject.AddComponent<Academy.CsLog.CsLogState>();
-				Set(log, "cs_log_state_", state);
+				Host.Set(log, "cs_log_state_", state);
 			}
 		}
 
@@ -206,7 +184,7 @@ namespace Academy.Tests {
 		/// decision buttons, texture widgets under binders, and the components in needs_.</summary>
 		public static void Ready(GameObject root) {
 			CsLog(root);
-			Curves(root);
+			SceneKit.Curves(root.transform, 0.1f);	// a move curve runs from 0 to 1 in a tenth of a second where none is set
 			Buttons(root);
 			// A binder draws into the texture widget beside it.
 			foreach (Academy.Common.SetBinderTexture binder in root.GetComponentsInChildren<Academy.Common.SetBinderTexture>(true))
@@ -224,11 +202,11 @@ namespace Academy.Tests {
 		/// <summary>Effects are art loaded from asset bundles: blank prefabs (a "body" child with its animator), put in
 		/// the effect manager's table as its loader leaves them.</summary>
 		public static System.Collections.Generic.Dictionary<string, GameObject> Effects(MonoBehaviour manager, params string[] names) {
-			var table = (System.Collections.Hashtable)manager.GetType().GetField("effect_table", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager);
+			var table = SceneKit.Get<System.Collections.Hashtable>(manager, "effect_table");
 			var made = new System.Collections.Generic.Dictionary<string, GameObject>();
 			foreach (string name in names) {
-				GameObject go = Blank(name, null);
-				Blank("body", go.transform, typeof(Animator));
+				GameObject go = Host.Blank(name, null);
+				Host.Blank("body", go.transform, typeof(Animator));
 				Engine.Prefab(go);
 				table[name] = go.transform;
 				made[name] = go;
@@ -238,12 +216,12 @@ namespace Academy.Tests {
 
 		/// <summary>A page-number widget whose page icon prefab and arrows carry their sprites.</summary>
 		public static Academy.Common.PageNumList PageNumList(Transform parent) {
-			GameObject go = Blank("page_num_list", parent, typeof(Academy.Common.PageNumList));
+			GameObject go = Host.Blank("page_num_list", parent, typeof(Academy.Common.PageNumList));
 			if (parent == null) Engine.Prefab(go);
-			Set(go.GetComponent<Academy.Common.PageNumList>(), "icon_obj_", Prefab("page_icon", typeof(UISprite)).transform);
-			Set(go.GetComponent<Academy.Common.PageNumList>(), "left_arrow_", Blank("left_arrow", go.transform, typeof(UISprite)));
-			Set(go.GetComponent<Academy.Common.PageNumList>(), "right_arrow_", Blank("right_arrow", go.transform, typeof(UISprite)));
-			Fill(go.GetComponent<Academy.Common.PageNumList>(), go.transform);
+			Host.Set(go.GetComponent<Academy.Common.PageNumList>(), "icon_obj_", Prefab("page_icon", typeof(UISprite)).transform);
+			Host.Set(go.GetComponent<Academy.Common.PageNumList>(), "left_arrow_", Host.Blank("left_arrow", go.transform, typeof(UISprite)));
+			Host.Set(go.GetComponent<Academy.Common.PageNumList>(), "right_arrow_", Host.Blank("right_arrow", go.transform, typeof(UISprite)));
+			Host.Fill(go.GetComponent<Academy.Common.PageNumList>(), go.transform);
 			return go.GetComponent<Academy.Common.PageNumList>();
 		}
 
@@ -253,7 +231,7 @@ namespace Academy.Tests {
 			Array a = Array.CreateInstance(f.FieldType.GetElementType(), n);
 			for (int i = 0; i < n; i++) {
 				object e = Activator.CreateInstance(f.FieldType.GetElementType(), true);
-				Fill(e, parent);
+				Host.Fill(e, parent);
 				a.SetValue(e, i);
 			}
 			f.SetValue(target, a);
@@ -264,10 +242,10 @@ namespace Academy.Tests {
 		public static void Binder(Component owner, string field, string tag) {
 			FieldInfo f = owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
 			object binder = Activator.CreateInstance(f.FieldType);
-			GameObject go = Blank(field, owner.transform, typeof(UITexture), typeof(Academy.Common.SetBinderTexture));
-			Fill(go.GetComponent<Academy.Common.SetBinderTexture>(), go.transform);
-			f.FieldType.GetField("tag_").SetValue(binder, tag);
-			f.FieldType.GetField("binder_").SetValue(binder, go.GetComponent<Academy.Common.SetBinderTexture>());
+			GameObject go = Host.Blank(field, owner.transform, typeof(UITexture), typeof(Academy.Common.SetBinderTexture));
+			Host.Fill(go.GetComponent<Academy.Common.SetBinderTexture>(), go.transform);
+			Host.Set(binder, "tag_", tag);
+			Host.Set(binder, "binder_", go.GetComponent<Academy.Common.SetBinderTexture>());
 			f.SetValue(owner, binder);
 		}
 
@@ -275,19 +253,10 @@ namespace Academy.Tests {
 		public static bool TapPopup(bool yes) {
 			Academy.Popup.Popup popup = null;
 			if (!Engine.RunUntil(() => (popup = Array.Find(GameSystem.popup_manager.GetComponentsInChildren<Academy.Popup.Popup>(), p => p.gameObject.activeInHierarchy)) != null, Host.WaitFrames)) return false;
-			var button = (Component)typeof(Academy.Popup.Popup).GetField(yes ? "ok_button_" : "cancel_button_", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(popup);
-			button.SendMessage("OnClick");
-			Engine.Step();
+			var button = SceneKit.Get<Component>(popup, yes ? "ok_button_" : "cancel_button_");
+			SceneKit.Click(button);
 			return true;
 		}
 
-		/// <summary>Sets a field (private ones too) the way a scene file does.</summary>
-		public static void Set(object target, string field, object value) {
-			for (Type t = target.GetType(); t != null; t = t.BaseType) {
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null) { f.SetValue(target, value); return; }
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
-		}
 	}
 }

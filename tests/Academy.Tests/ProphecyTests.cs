@@ -22,64 +22,64 @@ namespace Academy.Tests {
 			ProphecyScene.Register(SceneName.ProphecyList, typeof(ProphecyListController), typeof(ProphecyListState), go => {
 				GameObject manager = ProphecyScene.Prefab("ProphecyListManager", typeof(ProphecyListManager));
 				var m = manager.GetComponent<ProphecyListManager>();
-				ProphecyScene.Set(m, "prediction_obj_list_", Enumerable.Range(0, 3).Select(i => ProphecyScene.Blank("page" + i, manager.transform)).ToArray());
-				ProphecyScene.Set(m, "non_prophecy_text_obj_", Enumerable.Range(0, 3).Select(i => ProphecyScene.Blank("non_prophecy" + i, manager.transform)).ToArray());
-				ProphecyScene.Set(m, "prophecy_object_prefab_", ProphecyScene.Prefab("ProphecyListButton", typeof(ProphecyListButton)).transform);
-				ProphecyScene.Set(m, "prophecy_wait_obj_prefab_", ProphecyScene.Prefab("ProphecyWaitListButton", typeof(ProphecyWaitListButton)).transform);
-				ProphecyScene.Set(m, "prophecy_old_obj_prefab_", ProphecyScene.Prefab("ProphecyOldListButton", typeof(ProphecyOldListButton)).transform);
-				ProphecyScene.Set(m, "scrolll_bar_prefab_", ProphecyScene.Prefab("ScrollBar", typeof(UIProgressBar)).transform);
+				Host.Set(m, "prediction_obj_list_", Enumerable.Range(0, 3).Select(i => Host.Blank("page" + i, manager.transform)).ToArray());
+				Host.Set(m, "non_prophecy_text_obj_", Enumerable.Range(0, 3).Select(i => Host.Blank("non_prophecy" + i, manager.transform)).ToArray());
+				Host.Set(m, "prophecy_object_prefab_", ProphecyScene.Prefab("ProphecyListButton", typeof(ProphecyListButton)).transform);
+				Host.Set(m, "prophecy_wait_obj_prefab_", ProphecyScene.Prefab("ProphecyWaitListButton", typeof(ProphecyWaitListButton)).transform);
+				Host.Set(m, "prophecy_old_obj_prefab_", ProphecyScene.Prefab("ProphecyOldListButton", typeof(ProphecyOldListButton)).transform);
+				Host.Set(m, "scrolll_bar_prefab_", ProphecyScene.Prefab("ScrollBar", typeof(UIProgressBar)).transform);
 				ProphecyScene.Elements(m, "prediction_params_", 3, manager.transform);
-				ProphecyScene.Set(m, "page_num_list_", ProphecyScene.PageNumList(manager.transform));
-				ProphecyScene.Fill(m, manager.transform);
+				Host.Set(m, "page_num_list_", ProphecyScene.PageNumList(manager.transform));
+				Host.Fill(m, manager.transform);
 				ProphecyScene.Ready(manager);
 				Engine.Prefab(manager);
-				ProphecyScene.Set(go.GetComponent<ProphecyListController>(), "prophecy_list_manager_prefab_", manager.transform);
-				ProphecyScene.Set(go.GetComponent<ProphecyListController>(), "material_prophecy_list", new Material((Shader)null));
-				GameObject cs_log = ProphecyScene.Blank("CsLog", go.transform, typeof(Academy.CsLog.CsLogController), typeof(Academy.CsLog.CsLogState));
-				ProphecyScene.Set(go.GetComponent<ProphecyListController>(), "cs_log_controller_", cs_log.GetComponent<Academy.CsLog.CsLogController>());
+				Host.Set(go.GetComponent<ProphecyListController>(), "prophecy_list_manager_prefab_", manager.transform);
+				Host.Set(go.GetComponent<ProphecyListController>(), "material_prophecy_list", new Material((Shader)null));
+				GameObject cs_log = Host.Blank("CsLog", go.transform, typeof(Academy.CsLog.CsLogController), typeof(Academy.CsLog.CsLogState));
+				Host.Set(go.GetComponent<ProphecyListController>(), "cs_log_controller_", cs_log.GetComponent<Academy.CsLog.CsLogController>());
 			});
 		}
 
 		/// <summary>The bet popup: the gold choice (its buttons under its base, hidden until shown; five digit reels of
 		/// ten numbers each) and the declaration buttons (under their base, hidden until shown).</summary>
 		static GameObject BetPopupPrefab() {
-			GameObject go = ProphecyScene.Blank("ProphecyPopup", null, typeof(Academy.Prophecy.ProphecyPopup));
+			GameObject go = Host.Blank("ProphecyPopup", null, typeof(Academy.Prophecy.ProphecyPopup));
 			var popup = go.GetComponent<Academy.Prophecy.ProphecyPopup>();
-			GameObject gold = ProphecyScene.Blank("popup_gold", go.transform, typeof(Academy.Prophecy.AnswerPopupGold));
-			GameObject gold_base = ProphecyScene.Blank("gold_base", gold.transform);
+			GameObject gold = Host.Blank("popup_gold", go.transform, typeof(Academy.Prophecy.AnswerPopupGold));
+			GameObject gold_base = Host.Blank("gold_base", gold.transform);
 			foreach (string button in new[] { "ok_button_", "no_button_", "bet_max_button_", "bet_clear_button_" })
-				ProphecyScene.Set(gold.GetComponent<Academy.Prophecy.AnswerPopupGold>(), button, ProphecyScene.Blank(button, gold_base.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
-			ProphecyScene.Set(gold.GetComponent<Academy.Prophecy.AnswerPopupGold>(), "gold_base_object_", gold_base);
-			GameObject drum = ProphecyScene.Blank("drum_roll", gold_base.transform, typeof(Academy.Prophecy.AnswerDrumRoll));
-			ProphecyScene.Set(drum.GetComponent<Academy.Prophecy.AnswerDrumRoll>(), "drum_roll_num_", Enumerable.Range(0, 5).Select(i => {
-				GameObject view = ProphecyScene.Blank("reel_view" + i, drum.transform, typeof(UIPanel), typeof(UIScrollView));
-				GameObject reel = ProphecyScene.Blank("reel" + i, view.transform, typeof(UICenterOnChild), typeof(Academy.Prophecy.AnswerDrumRollNum));
-				ProphecyScene.Set(reel.GetComponent<Academy.Prophecy.AnswerDrumRollNum>(), "reel_center_", reel.GetComponent<UICenterOnChild>());
-				for (int n = 0; n < 10; n++) ProphecyScene.Blank(n.ToString(), reel.transform);
+				Host.Set(gold.GetComponent<Academy.Prophecy.AnswerPopupGold>(), button, Host.Blank(button, gold_base.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
+			Host.Set(gold.GetComponent<Academy.Prophecy.AnswerPopupGold>(), "gold_base_object_", gold_base);
+			GameObject drum = Host.Blank("drum_roll", gold_base.transform, typeof(Academy.Prophecy.AnswerDrumRoll));
+			Host.Set(drum.GetComponent<Academy.Prophecy.AnswerDrumRoll>(), "drum_roll_num_", Enumerable.Range(0, 5).Select(i => {
+				GameObject view = Host.Blank("reel_view" + i, drum.transform, typeof(UIPanel), typeof(UIScrollView));
+				GameObject reel = Host.Blank("reel" + i, view.transform, typeof(UICenterOnChild), typeof(Academy.Prophecy.AnswerDrumRollNum));
+				Host.Set(reel.GetComponent<Academy.Prophecy.AnswerDrumRollNum>(), "reel_center_", reel.GetComponent<UICenterOnChild>());
+				for (int n = 0; n < 10; n++) Host.Blank(n.ToString(), reel.transform);
 				return reel.GetComponent<Academy.Prophecy.AnswerDrumRollNum>();
 			}).ToArray());
-			ProphecyScene.Fill(drum.GetComponent<Academy.Prophecy.AnswerDrumRoll>(), drum.transform);
-			ProphecyScene.Set(gold.GetComponent<Academy.Prophecy.AnswerPopupGold>(), "drum_roll_", drum.GetComponent<Academy.Prophecy.AnswerDrumRoll>());
-			ProphecyScene.Fill(gold.GetComponent<Academy.Prophecy.AnswerPopupGold>(), gold.transform);
-			ProphecyScene.Set(popup, "popup_gold_", gold.GetComponent<Academy.Prophecy.AnswerPopupGold>());
-			GameObject choices = ProphecyScene.Blank("popup_button", go.transform, typeof(Academy.Prophecy.AnswerPopupChoices));
-			GameObject end_base = ProphecyScene.Blank("prophecy_end_base", choices.transform);
+			Host.Fill(drum.GetComponent<Academy.Prophecy.AnswerDrumRoll>(), drum.transform);
+			Host.Set(gold.GetComponent<Academy.Prophecy.AnswerPopupGold>(), "drum_roll_", drum.GetComponent<Academy.Prophecy.AnswerDrumRoll>());
+			Host.Fill(gold.GetComponent<Academy.Prophecy.AnswerPopupGold>(), gold.transform);
+			Host.Set(popup, "popup_gold_", gold.GetComponent<Academy.Prophecy.AnswerPopupGold>());
+			GameObject choices = Host.Blank("popup_button", go.transform, typeof(Academy.Prophecy.AnswerPopupChoices));
+			GameObject end_base = Host.Blank("prophecy_end_base", choices.transform);
 			foreach (string button in new[] { "cancel_button_", "finish_button_" })
-				ProphecyScene.Set(choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>(), button, ProphecyScene.Blank(button, end_base.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
-			ProphecyScene.Set(choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>(), "prophecy_end_base_", end_base);
-			GameObject sns_base = ProphecyScene.Blank("sns_share_base", choices.transform);
-			ProphecyScene.Set(choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>(), "next_button_", ProphecyScene.Blank("next_button_", sns_base.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
-			ProphecyScene.Set(choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>(), "sns_share_base_", sns_base);
-			ProphecyScene.Fill(choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>(), choices.transform);
-			ProphecyScene.Set(popup, "popup_button_", choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>());
+				Host.Set(choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>(), button, Host.Blank(button, end_base.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
+			Host.Set(choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>(), "prophecy_end_base_", end_base);
+			GameObject sns_base = Host.Blank("sns_share_base", choices.transform);
+			Host.Set(choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>(), "next_button_", Host.Blank("next_button_", sns_base.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
+			Host.Set(choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>(), "sns_share_base_", sns_base);
+			Host.Fill(choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>(), choices.transform);
+			Host.Set(popup, "popup_button_", choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>());
 			// The push notice row: its check box button under it, hidden until shown.
-			object push = popup.GetType().GetField("push_state_param_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(popup);
-			GameObject push_obj = ProphecyScene.Blank("push_obj", go.transform);
-			push.GetType().GetField("push_obj_").SetValue(push, push_obj);
-			push.GetType().GetField("push_button_").SetValue(push, ProphecyScene.Blank("push_button_", push_obj.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
-			ProphecyScene.Fill(popup, go.transform);
+			object push = SceneKit.Get<object>(popup, "push_state_param_");
+			GameObject push_obj = Host.Blank("push_obj", go.transform);
+			Host.Set(push, "push_obj_", push_obj);
+			Host.Set(push, "push_button_", Host.Blank("push_button_", push_obj.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
+			Host.Fill(popup, go.transform);
 			// The title art comes from the app's own archive (an engine asset): a blank placeholder.
-			((UITexture)Field(popup, "header_title_")).mainTexture = new Texture2D(1, 1, TextureFormat.ARGB32, false);
+			SceneKit.Get<UITexture>(popup, "header_title_").mainTexture = new Texture2D(1, 1, TextureFormat.ARGB32, false);
 			foreach (GameObject hidden in new[] { gold_base, end_base, sns_base, push_obj }) hidden.SetActive(false);
 			ProphecyScene.Ready(go);
 			Engine.Prefab(go);
@@ -90,25 +90,25 @@ namespace Academy.Tests {
 		/// (answer buttons, question panel, bet popup, time line, amethyst and special popups).</summary>
 		static void RegisterProphecy() {
 			ProphecyScene.Register(SceneName.Prophecy, typeof(Academy.Prophecy.ProphecyController), typeof(Academy.Prophecy.ProphecyState), go => {
-				GameObject manager = ProphecyScene.Blank("ProphecyManager", null, typeof(UIGrid), typeof(Academy.Prophecy.ProphecyManager));
+				GameObject manager = Host.Blank("ProphecyManager", null, typeof(UIGrid), typeof(Academy.Prophecy.ProphecyManager));
 				var m = manager.GetComponent<Academy.Prophecy.ProphecyManager>();
-				ProphecyScene.Set(m, "answer_button_object_", ProphecyScene.Prefab("AnswerButton", typeof(Academy.Prophecy.AnswerButton)));
+				Host.Set(m, "answer_button_object_", ProphecyScene.Prefab("AnswerButton", typeof(Academy.Prophecy.AnswerButton)));
 				GameObject question = ProphecyScene.Prefab("ProphecyQuestion", typeof(Academy.Prophecy.ProphecyQuestion));
 				ProphecyScene.Binder(question.GetComponent<Academy.Prophecy.ProphecyQuestion>(), "binders_", "PROPHECY");
-				ProphecyScene.Set(m, "prophecy_panel_object_", question);
-				ProphecyScene.Set(m, "answer_popup_object_", BetPopupPrefab());
-				ProphecyScene.Set(m, "timeline_object_", ProphecyScene.Prefab("TimeLine", typeof(Academy.UI.TimeLineScroll)));
-				ProphecyScene.Set(m, "special_pop_trans_", ProphecyScene.Prefab("SpecialPopup", typeof(Academy.Prophecy.ProphecySpecialPopup)).transform);
-				ProphecyScene.Fill(m, manager.transform);
+				Host.Set(m, "prophecy_panel_object_", question);
+				Host.Set(m, "answer_popup_object_", BetPopupPrefab());
+				Host.Set(m, "timeline_object_", ProphecyScene.Prefab("TimeLine", typeof(Academy.UI.TimeLineScroll)));
+				Host.Set(m, "special_pop_trans_", ProphecyScene.Prefab("SpecialPopup", typeof(Academy.Prophecy.ProphecySpecialPopup)).transform);
+				Host.Fill(m, manager.transform);
 				ProphecyScene.Ready(manager);
 				Engine.Prefab(manager);
 				var c = go.GetComponent<Academy.Prophecy.ProphecyController>();
-				ProphecyScene.Set(c, "prophecy_manager_object_", manager);
+				Host.Set(c, "prophecy_manager_object_", manager);
 				foreach (string material in new[] { "material_prophecy_list", "material_prophecy", "material_arcana_book", "material_myroom" })
-					ProphecyScene.Set(c, material, new Material((Shader)null));
-				var effects = ProphecyScene.Blank("effect_manager", go.transform, typeof(Academy.Prophecy.ProphecyEffectManager)).GetComponent<Academy.Prophecy.ProphecyEffectManager>();
+					Host.Set(c, material, new Material((Shader)null));
+				var effects = Host.Blank("effect_manager", go.transform, typeof(Academy.Prophecy.ProphecyEffectManager)).GetComponent<Academy.Prophecy.ProphecyEffectManager>();
 				ProphecyScene.Effects(effects, "ef_answer_flameflash", "ef_answer_flash", "ef_answer_prophecy_00", "ef_answer_prophecy_01");
-				ProphecyScene.Set(c, "effect_manager_", effects);
+				Host.Set(c, "effect_manager_", effects);
 			});
 		}
 
@@ -116,28 +116,28 @@ namespace Academy.Tests {
 		/// ranking list) and the page counter and ranking row prefabs.</summary>
 		static void RegisterMyRecord() {
 			ProphecyScene.Register(SceneName.MyRecord, typeof(Academy.MyRecord.MyRecordController), typeof(Academy.MyRecord.MyRecordState), go => {
-				GameObject manager = ProphecyScene.Blank("MyRecordManager", go.transform, typeof(UIScrollView), typeof(UICenterOnChild), typeof(Academy.MyRecord.MyRecordManager));
+				GameObject manager = Host.Blank("MyRecordManager", go.transform, typeof(UIScrollView), typeof(UICenterOnChild), typeof(Academy.MyRecord.MyRecordManager));
 				var m = manager.GetComponent<Academy.MyRecord.MyRecordManager>();
-				ProphecyScene.Set(m, "scroll_count_obj_", ProphecyScene.PageNumList(null).transform);
-				ProphecyScene.Set(m, "page_count_", 3);
-				ProphecyScene.Set(m, "scroll_collider_", Enumerable.Range(0, 3).Select(i => ProphecyScene.Blank("page" + i, manager.transform, typeof(BoxCollider)).GetComponent<BoxCollider>()).ToArray());
-				GameObject ranking = ProphecyScene.Blank("ranking", manager.transform, typeof(Academy.MyRecord.RecodeRanking));
-				ProphecyScene.Set(ranking.GetComponent<Academy.MyRecord.RecodeRanking>(), "ranking_item_prefab_",
+				Host.Set(m, "scroll_count_obj_", ProphecyScene.PageNumList(null).transform);
+				Host.Set(m, "page_count_", 3);
+				Host.Set(m, "scroll_collider_", Enumerable.Range(0, 3).Select(i => Host.Blank("page" + i, manager.transform, typeof(BoxCollider)).GetComponent<BoxCollider>()).ToArray());
+				GameObject ranking = Host.Blank("ranking", manager.transform, typeof(Academy.MyRecord.RecodeRanking));
+				Host.Set(ranking.GetComponent<Academy.MyRecord.RecodeRanking>(), "ranking_item_prefab_",
 					ProphecyScene.Prefab("RecodeRankingItem", typeof(Academy.MyRecord.RecodeRankingItem)).GetComponent<Academy.MyRecord.RecodeRankingItem>());
-				ProphecyScene.Set(ranking.GetComponent<Academy.MyRecord.RecodeRanking>(), "recode_manager_", m);
-				ProphecyScene.Fill(ranking.GetComponent<Academy.MyRecord.RecodeRanking>(), ranking.transform);
-				ProphecyScene.Set(m, "ranking_obj_", ranking.GetComponent<Academy.MyRecord.RecodeRanking>());
-				ProphecyScene.Set(m, "ranking_object_", ranking);
-				ProphecyScene.Fill(m, manager.transform);
+				Host.Set(ranking.GetComponent<Academy.MyRecord.RecodeRanking>(), "recode_manager_", m);
+				Host.Fill(ranking.GetComponent<Academy.MyRecord.RecodeRanking>(), ranking.transform);
+				Host.Set(m, "ranking_obj_", ranking.GetComponent<Academy.MyRecord.RecodeRanking>());
+				Host.Set(m, "ranking_object_", ranking);
+				Host.Fill(m, manager.transform);
 				// The chart draws a mesh, and its vertex light with its atlas's material.
 				foreach (var chart in manager.GetComponentsInChildren<Academy.MyRecord.MyRecordChart>(true)) {
 					chart.gameObject.AddComponent<MeshFilter>();
 					chart.gameObject.AddComponent<MeshRenderer>();
-					((UISprite)typeof(Academy.MyRecord.MyRecordChart).GetField("vertex_light_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(chart)).material = new Material((Shader)null);
+					SceneKit.Get<UISprite>(chart, "vertex_light_").material = new Material((Shader)null);
 				}
-				ProphecyScene.Set(go.GetComponent<Academy.MyRecord.MyRecordController>(), "manager_", m);
-				ProphecyScene.Set(go.GetComponent<Academy.MyRecord.MyRecordController>(), "state_", go.GetComponent<Academy.MyRecord.MyRecordState>());
-				ProphecyScene.Set(go.GetComponent<Academy.MyRecord.MyRecordController>(), "character_detail_controller_prefab_", CharacterDetailPrefab());
+				Host.Set(go.GetComponent<Academy.MyRecord.MyRecordController>(), "manager_", m);
+				Host.Set(go.GetComponent<Academy.MyRecord.MyRecordController>(), "state_", go.GetComponent<Academy.MyRecord.MyRecordState>());
+				Host.Set(go.GetComponent<Academy.MyRecord.MyRecordController>(), "character_detail_controller_prefab_", CharacterDetailPrefab());
 				manager.SetActive(false);
 			});
 		}
@@ -145,11 +145,11 @@ namespace Academy.Tests {
 		/// <summary>The profile window prefab a record row opens: its sex-and-birthday part holds three labels and
 		/// its pull-downs their panels.</summary>
 		static Academy.CharacterDetail.CharacterDetailController CharacterDetailPrefab() {
-			GameObject go = ProphecyScene.Blank("CharacterDetail", null, typeof(Academy.CharacterDetail.CharacterDetailController));
-			ProphecyScene.Fill(go.GetComponent<Academy.CharacterDetail.CharacterDetailController>(), go.transform);
+			GameObject go = Host.Blank("CharacterDetail", null, typeof(Academy.CharacterDetail.CharacterDetailController));
+			Host.Fill(go.GetComponent<Academy.CharacterDetail.CharacterDetailController>(), go.transform);
 			foreach (var part in go.GetComponentsInChildren<Academy.CharacterMakeing.UserSexAndBirthday>(true))
-				ProphecyScene.Set(part, "birthday_text_list_", Enumerable.Range(0, 3).Select(i => ProphecyScene.Blank("birthday_text" + i, part.transform, typeof(UILabel)).GetComponent<UILabel>()).ToList());
-			foreach (var pull_down in go.GetComponentsInChildren<Academy.Birthday.PullDownController>(true)) ProphecyScene.Fill(pull_down, pull_down.transform);
+				Host.Set(part, "birthday_text_list_", Enumerable.Range(0, 3).Select(i => Host.Blank("birthday_text" + i, part.transform, typeof(UILabel)).GetComponent<UILabel>()).ToList());
+			foreach (var pull_down in go.GetComponentsInChildren<Academy.Birthday.PullDownController>(true)) Host.Fill(pull_down, pull_down.transform);
 			ProphecyScene.Ready(go);
 			Engine.Prefab(go);
 			return go.GetComponent<Academy.CharacterDetail.CharacterDetailController>();
@@ -172,7 +172,7 @@ namespace Academy.Tests {
 				Assert.Equal(5, manager.ranking_obj.my_recode_data.id);
 				Assert.Equal(3, manager.ranking_obj.begin_rank);
 				var rows = Rows<Academy.MyRecord.RecodeRankingItem>().Where(r => r.gameObject.activeInHierarchy)
-					.Select(r => (global::API.RecodeRankingData.RecodeData)typeof(Academy.BaseItem<global::API.RecodeRankingData.RecodeData>).GetField("item_data_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(r))
+					.Select(r => SceneKit.Get<global::API.RecodeRankingData.RecodeData>(r, "item_data_"))
 					.OrderBy(d => d.ranking).ToList();
 				Assert.Equal(new[] { 3, 4, 5 }, rows.Select(d => d.ranking));
 				Assert.True(rows.Last().isMy);
@@ -184,34 +184,34 @@ namespace Academy.Tests {
 		/// (production, question panel, answer rows, odds result, player result, group change), and the effects.</summary>
 		static void RegisterAnswer() {
 			ProphecyScene.Register(SceneName.Answer, typeof(Academy.Answer.AnswerController), typeof(Academy.Answer.AnswerState), go => {
-				GameObject manager = ProphecyScene.Blank("AnswerManager", null, typeof(Academy.Answer.AnswerManager));
+				GameObject manager = Host.Blank("AnswerManager", null, typeof(Academy.Answer.AnswerManager));
 				var m = manager.GetComponent<Academy.Answer.AnswerManager>();
-				ProphecyScene.Set(m, "answer_production_trans_", ProphecyScene.Prefab("AnswerProduction", typeof(Academy.Answer.AnswerProduction)).transform);
+				Host.Set(m, "answer_production_trans_", ProphecyScene.Prefab("AnswerProduction", typeof(Academy.Answer.AnswerProduction)).transform);
 				GameObject panel = ProphecyScene.Prefab("AnswerPanel", typeof(Academy.Answer.AnswerPanel));
 				ProphecyScene.Binder(panel.GetComponent<Academy.Answer.AnswerPanel>(), "binders_", "ANSWER_ON");
-				ProphecyScene.Set(m, "question_panel_trans_", panel.transform);
-				ProphecyScene.Set(m, "answer_list_trans_", ProphecyScene.Prefab("AnswerList", typeof(Academy.Answer.AnswerList)).transform);
-				ProphecyScene.Set(m, "odds_result_trans_", ProphecyScene.Prefab("AnswerOddsResult", typeof(Academy.Answer.AnswerOddsResult)).transform);
-				ProphecyScene.Set(m, "player_result_trans_", ProphecyScene.Prefab("AnswerPlayerResult", typeof(Academy.Answer.AnswerPlayerResult)).transform);
+				Host.Set(m, "question_panel_trans_", panel.transform);
+				Host.Set(m, "answer_list_trans_", ProphecyScene.Prefab("AnswerList", typeof(Academy.Answer.AnswerList)).transform);
+				Host.Set(m, "odds_result_trans_", ProphecyScene.Prefab("AnswerOddsResult", typeof(Academy.Answer.AnswerOddsResult)).transform);
+				Host.Set(m, "player_result_trans_", ProphecyScene.Prefab("AnswerPlayerResult", typeof(Academy.Answer.AnswerPlayerResult)).transform);
 				GameObject trans = ProphecyScene.Prefab("AnswerTransProduction", typeof(Academy.Answer.AnswerTransProduction));
 				// The group-change show stays hidden until it starts.
 				foreach (string hidden in new[] { "trans_effect_obj", "base_object" }) trans.transform.Find(hidden).gameObject.SetActive(false);
-				ProphecyScene.Set(m, "trans_clan_trans_", trans.transform);
-				ProphecyScene.Set(m, "web_view_point_", new System.Collections.Generic.List<Transform> { ProphecyScene.Blank("web_view_top", manager.transform).transform, ProphecyScene.Blank("web_view_bottom", manager.transform).transform });
-				ProphecyScene.Fill(m, manager.transform);
+				Host.Set(m, "trans_clan_trans_", trans.transform);
+				Host.Set(m, "web_view_point_", new System.Collections.Generic.List<Transform> { Host.Blank("web_view_top", manager.transform).transform, Host.Blank("web_view_bottom", manager.transform).transform });
+				Host.Fill(m, manager.transform);
 				ProphecyScene.Ready(manager);
 				Engine.Prefab(manager);
 				var c = go.GetComponent<Academy.Answer.AnswerController>();
-				ProphecyScene.Set(c, "main_camera_", ProphecyScene.Blank("main_camera", go.transform, typeof(Camera)));
-				ProphecyScene.Set(c, "answer_manager_trans_", manager.transform);
+				Host.Set(c, "main_camera_", Host.Blank("main_camera", go.transform, typeof(Camera)));
+				Host.Set(c, "answer_manager_trans_", manager.transform);
 				foreach (string material in new[] { "material_answeron", "material_prophecy_list", "material_prophecy" })
-					ProphecyScene.Set(c, material, new Material((Shader)null));
-				var effects = ProphecyScene.Blank("effect_manager", go.transform, typeof(Academy.Answer.AnswerEffectManager)).GetComponent<Academy.Answer.AnswerEffectManager>();
+					Host.Set(c, material, new Material((Shader)null));
+				var effects = Host.Blank("effect_manager", go.transform, typeof(Academy.Answer.AnswerEffectManager)).GetComponent<Academy.Answer.AnswerEffectManager>();
 				var art = ProphecyScene.Effects(effects, "ef_answer_brackout", "ef_answer_confetti", "ef_answer_confidence", "ef_answer_congratulation", "ef_answer_failure",
 					"ef_answer_flameflash_00", "ef_answer_flameflash_correct_00", "ef_answer_gold_get", "ef_answer_just_01", "ef_answer_levelup",
 					"ef_answer_levelup_flash", "ef_answer_miss", "ef_answer_start", "ef_answer_whiteout", "ef_battle_trance_discovery_00");
 				art["ef_answer_levelup_flash"].AddComponent<Academy.Common.EffectDepthSet>();
-				ProphecyScene.Set(c, "effect_manager_", effects);
+				Host.Set(c, "effect_manager_", effects);
 			});
 		}
 
@@ -222,7 +222,7 @@ namespace Academy.Tests {
 				var m = (GameSystem.scene_controller as Academy.Answer.AnswerController)?.answer_manager;
 				if (m != null && ++frame % 10 == 0)
 					foreach (string b in new[] { "all_next_button_", "all_skip_buttin_", "jyan_pop_button_" }) {
-						var button = (Component)typeof(Academy.Answer.AnswerManager).GetField(b, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(m);
+						var button = SceneKit.Get<Component>(m, b);
 						if (button != null && button.gameObject.activeInHierarchy) button.SendMessage("OnClick");
 					}
 				return done();
@@ -298,8 +298,8 @@ namespace Academy.Tests {
 					&& Rows<Academy.Prophecy.AnswerButton>().Length == 3, 600));
 				Assert.Contains("prediction/getOds", server.requests);
 				Assert.DoesNotContain("prediction/friendAnsNum", server.requests);
-				Assert.Equal(new[] { 1 }, Rows<Academy.Prophecy.AnswerButton>().Where(b => ((GameObject)b.GetType().GetField("answer_hit_effect_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(b)).activeSelf)
-					.Select(b => (int)b.GetType().GetField("answer_num_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(b)));
+				Assert.Equal(new[] { 1 }, Rows<Academy.Prophecy.AnswerButton>().Where(b => SceneKit.Get<GameObject>(b, "answer_hit_effect_").activeSelf)
+					.Select(b => SceneKit.Get<int>(b, "answer_num_")));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
@@ -321,14 +321,10 @@ namespace Academy.Tests {
 			Assert.Equal(alarm, Academy.Prophecy.ProphecyUtil.IsShowAlarmPossibleCnt(data));
 		}
 
-		static Component Field(object owner, string field) {
-			return (Component)owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
-		}
-
 		static T[] Rows<T>() where T : Component { return UnityEngine.Object.FindObjectsOfType<T>(); }
 
 		static GameData.ProphecyData RowData(Component row) {
-			return (GameData.ProphecyData)row.GetType().GetField("prophecy_data_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(row);
+			return SceneKit.Get<GameData.ProphecyData>(row, "prophecy_data_");
 		}
 
 		/// <summary>Open prophecies come from the server with the special one on top and the rest newest first, a
@@ -355,7 +351,7 @@ namespace Academy.Tests {
 				Assert.Equal(new[] { 1 }, Rows<Academy.ProphecyList.ProphecyOldListButton>().Select(r => RowData(r).index));
 
 				// The sort button turns to oldest first: the special one stays on top, the rows follow, the choice is kept.
-				Field(UnityEngine.Object.FindObjectOfType<ProphecyListManager>(), "sort_button_").SendMessage("OnClick");
+				SceneKit.Get<Component>(UnityEngine.Object.FindObjectOfType<ProphecyListManager>(), "sort_button_").SendMessage("OnClick");
 				Engine.Step();
 				Assert.Equal(new[] { 3, 2, 4 }, AppGameData.temporary.current_prediction_prophecy_data_list.Select(p => p.index));
 				Assert.Equal((int)ProphecyListController.SortType.ReleaseDateAsc, PlayerPrefs.GetInt(ProphecyListManager.SaveKeyProphecySort));
@@ -379,13 +375,13 @@ namespace Academy.Tests {
 			// Tapping the first answer opens the bet; maximum, decide, declare.
 			GameSystem.user.parameter.pp = 30;
 			GameSystem.user.item_data.money = 500;
-			var first = Rows<Academy.Prophecy.AnswerButton>().Single(b => (int)b.GetType().GetField("answer_num_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(b) == 0);
+			var first = Rows<Academy.Prophecy.AnswerButton>().Single(b => SceneKit.Get<int>(b, "answer_num_") == 0);
 			Assert.True(Engine.RunUntil(() => first.flag == 1 && !GameSystem.fade_controller.IsFade(), 300));
 			first.SendMessage("OnClick");
 			var popup = UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyPopup>();
-			var gold = Field(popup, "popup_gold_");
-			Assert.True(Engine.RunUntil(() => Field(gold, "bet_max_button_").gameObject.activeInHierarchy, 60));
-			foreach (Component button in new[] { Field(gold, "bet_max_button_"), Field(gold, "ok_button_"), Field(Field(popup, "popup_button_"), "finish_button_") }) {
+			var gold = SceneKit.Get<Component>(popup, "popup_gold_");
+			Assert.True(Engine.RunUntil(() => SceneKit.Get<Component>(gold, "bet_max_button_").gameObject.activeInHierarchy, 60));
+			foreach (Component button in new[] { SceneKit.Get<Component>(gold, "bet_max_button_"), SceneKit.Get<Component>(gold, "ok_button_"), SceneKit.Get<Component>(SceneKit.Get<Component>(popup, "popup_button_"), "finish_button_") }) {
 				Engine.Run(5);
 				if (button.name == "finish_button_") before_declaring?.Invoke();
 				button.SendMessage("OnClick");
@@ -410,12 +406,12 @@ namespace Academy.Tests {
 				// Asked the first time, the player checks the answer notice and goes on: the notice setting is saved
 				// and the prophecy's enemy is fought.
 				var popup = UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyPopup>();
-				object push = popup.GetType().GetField("push_state_param_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(popup);
-				var check = (Component)push.GetType().GetField("push_button_").GetValue(push);
+				object push = SceneKit.Get<object>(popup, "push_state_param_");
+				var check = SceneKit.Get<Component>(push, "push_button_");
 				Assert.True(Engine.RunUntil(() => check.gameObject.activeInHierarchy, 300));
 				Engine.Run(5);
 				check.SendMessage("OnClick");
-				Field(Field(popup, "popup_button_"), "next_button_").SendMessage("OnClick");
+				SceneKit.Get<Component>(SceneKit.Get<Component>(popup, "popup_button_"), "next_button_").SendMessage("OnClick");
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.ArcanaBattle.ToString(), 600));
 				Assert.Contains("common/optionSave", server.requests);
 				Assert.Equal((int)Academy.GlobalConstants.OpenAnswerPushNoticeFlag.kPositive, AppGameData.temporary.open_answer_push_notice_flag_);

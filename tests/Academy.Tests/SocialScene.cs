@@ -57,7 +57,7 @@ namespace Academy.Tests {
 		/// decision button's handler set), then runs frames until done.</summary>
 		public static bool Click(Academy.UI.ButtonTemplate button, Func<bool> done) {
 			if (!Engine.RunUntil(() => button.flag == 1 && !GameSystem.fade_controller.IsFade()
-				&& (!(button is Academy.UI.DecisionButton) || Get(button, "call_flag_") != null), Host.WaitFrames)) return false;
+				&& (!(button is Academy.UI.DecisionButton) || SceneKit.Get<object>(button, "call_flag_") != null), Host.WaitFrames)) return false;
 			button.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 			return Engine.RunUntil(done, Host.WaitFrames);
 		}
@@ -66,7 +66,7 @@ namespace Academy.Tests {
 		public static bool ClickPopup(Func<bool> done) {
 			return Engine.RunUntil(() => {
 				foreach (Academy.Popup.Popup popup in UnityEngine.Object.FindObjectsOfType<Academy.Popup.Popup>())
-					((Component)Get(popup, "ok_button_")).SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+					SceneKit.Get<Component>(popup, "ok_button_").SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 				return done();
 			}, Host.WaitFrames);
 		}
@@ -75,38 +75,34 @@ namespace Academy.Tests {
 		/// prefab wires them.</summary>
 		public static GameObject CharacterDetailPrefab() {
 			return Prefab("CharacterDetail", go => {
-				var state = Blank("detail_state", go.transform, typeof(Academy.CharacterDetail.CharacterDetailState)).GetComponent<Academy.CharacterDetail.CharacterDetailState>();
-				Set(state, "controller_", go.GetComponent<Academy.CharacterDetail.CharacterDetailController>());
-				Set(go.GetComponent<Academy.CharacterDetail.CharacterDetailController>(), "detail_state_", state);
-				Set(go.GetComponent<Academy.CharacterDetail.CharacterDetailController>(), "user_sex_and_birthday_prefab_", Part<Academy.CharacterMakeing.UserSexAndBirthday>(go.transform, "user_sex_and_birthday",
-					p => Set(p, "birthday_text_list_", Labels(p.transform, 3))));
-				Set(go.GetComponent<Academy.CharacterDetail.CharacterDetailController>(), "friend_profile_prefab_", Part<Academy.CharacterDetail.FriendProfile>(go.transform, "friend_profile", p => {
-					Set(p, "degree_label_list_", Labels(p.transform, 4));
-					Set(p, "equipment_label_list_", Labels(p.transform, 7));
-					Set(p, "goal_transform_list_", Enumerable.Range(0, 2).Select(i => Blank("goal" + i, p.transform).transform).ToList());
+				var state = Host.Blank("detail_state", go.transform, typeof(Academy.CharacterDetail.CharacterDetailState)).GetComponent<Academy.CharacterDetail.CharacterDetailState>();
+				Host.Set(state, "controller_", go.GetComponent<Academy.CharacterDetail.CharacterDetailController>());
+				Host.Set(go.GetComponent<Academy.CharacterDetail.CharacterDetailController>(), "detail_state_", state);
+				Host.Set(go.GetComponent<Academy.CharacterDetail.CharacterDetailController>(), "user_sex_and_birthday_prefab_", Part<Academy.CharacterMakeing.UserSexAndBirthday>(go.transform, "user_sex_and_birthday",
+					p => Host.Set(p, "birthday_text_list_", Labels(p.transform, 3))));
+				Host.Set(go.GetComponent<Academy.CharacterDetail.CharacterDetailController>(), "friend_profile_prefab_", Part<Academy.CharacterDetail.FriendProfile>(go.transform, "friend_profile", p => {
+					Host.Set(p, "degree_label_list_", Labels(p.transform, 4));
+					Host.Set(p, "equipment_label_list_", Labels(p.transform, 7));
+					Host.Set(p, "goal_transform_list_", Enumerable.Range(0, 2).Select(i => Host.Blank("goal" + i, p.transform).transform).ToList());
 				}));
 			}, typeof(Academy.CharacterDetail.CharacterDetailController));
 		}
 
 		/// <summary>A child carrying T (with a UIPanel when T needs one), wired and then filled as a prefab's part.</summary>
 		public static T Part<T>(Transform parent, string name, Action<T> wire = null) where T : Component {
-			GameObject go = Blank(name, parent, typeof(UIPanel), typeof(T));
+			GameObject go = Host.Blank(name, parent, typeof(UIPanel), typeof(T));
 			T part = go.GetComponent<T>();
 			wire?.Invoke(part);
-			Fill(part, go.transform);
+			Host.Fill(part, go.transform);
 			return part;
 		}
 
 		public static System.Collections.Generic.List<UILabel> Labels(Transform parent, int count) {
-			return Enumerable.Range(0, count).Select(i => Blank("label" + i, parent, typeof(UILabel)).GetComponent<UILabel>()).ToList();
+			return Enumerable.Range(0, count).Select(i => Host.Blank("label" + i, parent, typeof(UILabel)).GetComponent<UILabel>()).ToList();
 		}
 
-		// The start's own scene builders (host/Host.cs) and the shared test kit.
-		public static GameObject Blank(string name, Transform parent, params Type[] components) { return Host.Blank(name, parent, components); }
+		/// <summary>The start's prefab (Host.Prefab), completed as the game's prefabs are (Complete).</summary>
 		public static GameObject Prefab(string name, Action<GameObject> wire, params Type[] components) { return Complete(Host.Prefab(name, wire, components)); }
-		public static void Set(object target, string field, object value) { Host.Set(target, field, value); }
-		public static void Fill(object target, Transform parent) { Host.Fill(target, parent); }
-		public static object Get(object target, string field) { return SceneKit.Get<object>(target, field); }
 
 		/// <summary>What the prefabs hold beside each part: a texture setter sits on its UITexture.</summary>
 		static GameObject Complete(GameObject root) {
@@ -139,14 +135,14 @@ namespace Academy.Tests {
 				if (panel.class_room_ != null && panel.class_room_.gameObject != root) { UnityEngine.Object.DestroyImmediate(panel.class_room_.gameObject); panel.class_room_ = null; }
 			// A number is drawn with digit sprites.
 			foreach (MonoBehaviour number in root.GetComponentsInChildren<MonoBehaviour>(true).Where(n => n is SpriteNumber || n is NumberSprite))
-				if (Get(number, "sprite_obj_") is Transform digit && digit.GetComponent<UISprite>() == null) digit.gameObject.AddComponent<UISprite>();
+				if (SceneKit.Get<object>(number, "sprite_obj_") is Transform digit && digit.GetComponent<UISprite>() == null) digit.gameObject.AddComponent<UISprite>();
 			// A time line spawns labels.
 			foreach (Academy.UI.TimeLineScroll line in root.GetComponentsInChildren<Academy.UI.TimeLineScroll>(true))
-				if (((GameObject)Get(line, "text_obj_")).GetComponent<UILabel>() == null) ((GameObject)Get(line, "text_obj_")).AddComponent<UILabel>();
+				if (SceneKit.Get<GameObject>(line, "text_obj_").GetComponent<UILabel>() == null) SceneKit.Get<GameObject>(line, "text_obj_").AddComponent<UILabel>();
 			SceneKit.Curves(root.transform, 0.1f, false);
 			// A scale curve closes (0) and opens (1).
 			foreach (ScaleCurveAnimation scale in root.GetComponentsInChildren<ScaleCurveAnimation>(true)) {
-				var list = (System.Collections.Generic.List<ScaleCurveAnimation.ScaleCurveData>)Get(scale, "scale_curve_data_list_");
+				var list = SceneKit.Get<System.Collections.Generic.List<ScaleCurveAnimation.ScaleCurveData>>(scale, "scale_curve_data_list_");
 				if (list.Count == 0)
 					foreach (float size in new[] { 0f, 1f })
 						list.Add(new ScaleCurveAnimation.ScaleCurveData { animation_ = Curve(), scale_point_ = Vector3.one * size });

@@ -23,46 +23,46 @@ namespace Academy.Tests {
 		}
 
 		static ProfileContrller BuildProfile(Transform center) {
-			GameObject go = SocialScene.Blank("Profile", null, typeof(ProfileContrller), typeof(ProfileState));
-			SocialScene.Set(go.GetComponent<ProfileContrller>(), "character_detail_contrller_prefab_", SocialScene.CharacterDetailPrefab().GetComponent<CharacterDetailController>());
-			SocialScene.Fill(go.GetComponent<ProfileContrller>(), go.transform);
+			GameObject go = Host.Blank("Profile", null, typeof(ProfileContrller), typeof(ProfileState));
+			Host.Set(go.GetComponent<ProfileContrller>(), "character_detail_contrller_prefab_", SocialScene.CharacterDetailPrefab().GetComponent<CharacterDetailController>());
+			Host.Fill(go.GetComponent<ProfileContrller>(), go.transform);
 			return go.GetComponent<ProfileContrller>();
 		}
 
 		static ClassRoomController BuildClassRoom(Transform center) {
-			GameObject go = SocialScene.Blank("ClassRoom", null, typeof(ClassRoomController), typeof(ClassRoomState));
+			GameObject go = Host.Blank("ClassRoom", null, typeof(ClassRoomController), typeof(ClassRoomState));
 			var controller = go.GetComponent<ClassRoomController>();
-			SocialScene.Set(controller, "state_", go.GetComponent<ClassRoomState>());
+			Host.Set(controller, "state_", go.GetComponent<ClassRoomState>());
 			foreach (var part in new (string field, Type type)[] { ("member_list_prefab_", typeof(ClassRoomMemberList)), ("detail_prefab_", typeof(ClassDetail)),
 				("ranking_prefab_", typeof(ClassRoomRanking)), ("log_prefab_", typeof(ClassRoomLogRanking)), ("event_menu_prefab_", typeof(ClassRoomRankingButton)),
 				("open_event_prefab_", typeof(ClassRoomHoldingEvent)), ("sns_prefab_", typeof(ClassSNS)), ("ranking_rule_prefab_", typeof(RankingRule)) })
-				SocialScene.Set(controller, part.field, SocialScene.Prefab(part.type.Name, null, typeof(UIPanel), part.type).GetComponent(part.type));
-			SocialScene.Set(controller, "character_detail_controller_prefab_", SocialScene.CharacterDetailPrefab().GetComponent<CharacterDetailController>());
-			SocialScene.Fill(controller, go.transform);
+				Host.Set(controller, part.field, SocialScene.Prefab(part.type.Name, null, typeof(UIPanel), part.type).GetComponent(part.type));
+			Host.Set(controller, "character_detail_controller_prefab_", SocialScene.CharacterDetailPrefab().GetComponent<CharacterDetailController>());
+			Host.Fill(controller, go.transform);
 			return controller;
 		}
 
 		static FriendController BuildFriend(Transform center) {
-			GameObject go = SocialScene.Blank("Friend", null, typeof(FriendController), typeof(FriendState));
+			GameObject go = Host.Blank("Friend", null, typeof(FriendController), typeof(FriendState));
 			var controller = go.GetComponent<FriendController>();
-			SocialScene.Set(controller, "friend_state_", go.GetComponent<FriendState>());
+			Host.Set(controller, "friend_state_", go.GetComponent<FriendState>());
 			foreach (var part in new (string field, Type type)[] { ("friend_list_object_prefab_", typeof(FriendListObject)),
 				("friend_search_object_prefab_", typeof(FriendSearchObject)), ("friend_search_window_prefab_", typeof(FriendSearchWindow)) })
-				SocialScene.Set(controller, part.field, SocialScene.Prefab(part.type.Name,
-					p => { if (p.GetComponent<FriendListObject>() != null) SocialScene.Set(p.GetComponent<FriendListObject>(), "no_friend_list_text_", new List<string> { "", "", "" }); },
+				Host.Set(controller, part.field, SocialScene.Prefab(part.type.Name,
+					p => { if (p.GetComponent<FriendListObject>() != null) Host.Set(p.GetComponent<FriendListObject>(), "no_friend_list_text_", new List<string> { "", "", "" }); },
 					typeof(UIPanel), part.type).GetComponent(part.type));
-			SocialScene.Set(controller, "character_detail_controller_prefab_", SocialScene.CharacterDetailPrefab().GetComponent<CharacterDetailController>());
+			Host.Set(controller, "character_detail_controller_prefab_", SocialScene.CharacterDetailPrefab().GetComponent<CharacterDetailController>());
 			// The four tabs (list, waiting for approval, applying, search), each with its sprites.
 			var tabs = new List<FriendController.TabData>();
 			foreach (FriendTabButton.TabType type in Enum.GetValues(typeof(FriendTabButton.TabType))) {
-				GameObject tab = SocialScene.Blank("tab_" + type, go.transform, typeof(UISprite), typeof(BoxCollider), typeof(FriendTabButton));
-				SocialScene.Set(tab.GetComponent<FriendTabButton>(), "tab_type_", type);
+				GameObject tab = Host.Blank("tab_" + type, go.transform, typeof(UISprite), typeof(BoxCollider), typeof(FriendTabButton));
+				Host.Set(tab.GetComponent<FriendTabButton>(), "tab_type_", type);
 				tabs.Add(new FriendController.TabData { sprite_ = tab.GetComponent<UISprite>(), button_ = tab.GetComponent<FriendTabButton>(), collider_ = tab.GetComponent<BoxCollider>() });
 			}
-			SocialScene.Set(controller, "tab_list_", tabs);
-			SocialScene.Set(controller, "active_tab_list_", tabs.Select(t => SocialScene.Blank("active", t.button_.transform, typeof(UITexture)).GetComponent<UITexture>()).ToList());
-			SocialScene.Set(controller, "inactive_tab_list_", tabs.Select(t => SocialScene.Blank("inactive", t.button_.transform)).ToList());
-			SocialScene.Fill(controller, go.transform);
+			Host.Set(controller, "tab_list_", tabs);
+			Host.Set(controller, "active_tab_list_", tabs.Select(t => Host.Blank("active", t.button_.transform, typeof(UITexture)).GetComponent<UITexture>()).ToList());
+			Host.Set(controller, "inactive_tab_list_", tabs.Select(t => Host.Blank("inactive", t.button_.transform)).ToList());
+			Host.Fill(controller, go.transform);
 			return controller;
 		}
 
@@ -79,11 +79,11 @@ namespace Academy.Tests {
 
 				// The waiting tab lists who asked; approving one makes a friend of them.
 				GameServer.Server.SocialPlayer asker = server.classmates.Last();
-				var tabs = (List<FriendController.TabData>)SocialScene.Get(controller, "tab_list_");
+				var tabs = SceneKit.Get<List<FriendController.TabData>>(controller, "tab_list_");
 				Assert.True(SocialScene.Click(tabs[(int)FriendTabButton.TabType.kWait].button_, () => state.mainState is FriendState.FriendApprovalPendingState), SocialScene.Trace());
 				FriendItem item = null;
-				Assert.True(Engine.RunUntil(() => (item = UnityEngine.Object.FindObjectsOfType<FriendItem>().FirstOrDefault(i => ((FriendData)SocialScene.Get(i, "item_data_"))?.friendId == asker.friend_id)) != null, Host.WaitFrames), SocialScene.Trace());
-				var friend_button = (Academy.UI.DecisionButton)SocialScene.Get(SocialScene.Get(item, "friend_button_"), "button_");
+				Assert.True(Engine.RunUntil(() => (item = UnityEngine.Object.FindObjectsOfType<FriendItem>().FirstOrDefault(i => SceneKit.Get<FriendData>(i, "item_data_")?.friendId == asker.friend_id)) != null, Host.WaitFrames), SocialScene.Trace());
+				var friend_button = SceneKit.Get<Academy.UI.DecisionButton>(SceneKit.Get<object>(item, "friend_button_"), "button_");
 				Assert.True(SocialScene.Click(friend_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
 				Assert.True(SocialScene.ClickPopup(() => server.requests.Contains("friend/agree") && state.mainState is FriendState.FriendApprovalPendingState), SocialScene.Trace());
 				Assert.Contains(asker.friend_id, server.Social(new System.Text.Json.Nodes.JsonObject()).friends);
@@ -93,9 +93,9 @@ namespace Academy.Tests {
 				GameServer.Server.SocialPlayer found = server.classmates[0];
 				Assert.True(SocialScene.Click(tabs[(int)FriendTabButton.TabType.kSearch].button_, () => state.mainState is FriendState.FriendSearchState), SocialScene.Trace());
 				FriendSearchObject search = controller.friend_search_object;
-				object input = SocialScene.Get(search, "input_keyboard_");
-				Assert.True(SocialScene.Click(search.input_area_button, () => SocialScene.Get(input, "keyboard_") != null), SocialScene.Trace());
-				var keyboard = (TouchScreenKeyboard)SocialScene.Get(input, "keyboard_");
+				object input = SceneKit.Get<object>(search, "input_keyboard_");
+				Assert.True(SocialScene.Click(search.input_area_button, () => SceneKit.Get<object>(input, "keyboard_") != null), SocialScene.Trace());
+				var keyboard = SceneKit.Get<TouchScreenKeyboard>(input, "keyboard_");
 				keyboard.text = found.friend_id;
 				keyboard.active = false;
 				Assert.True(SocialScene.Click(search.search_button, () => server.requests.Contains("friend/search")), SocialScene.Trace());
@@ -120,19 +120,19 @@ namespace Academy.Tests {
 				FriendState state = null;
 				Assert.True(Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<FriendState>())?.mainState is FriendState.FriendListState, Host.WaitFrames), SocialScene.Trace());
 				var controller = (FriendController)GameSystem.scene_controller;
-				FriendItem item = UnityEngine.Object.FindObjectsOfType<FriendItem>().Single(i => ((FriendData)SocialScene.Get(i, "item_data_"))?.friendId == friend.friend_id);
+				FriendItem item = UnityEngine.Object.FindObjectsOfType<FriendItem>().Single(i => SceneKit.Get<FriendData>(i, "item_data_")?.friendId == friend.friend_id);
 
 				// The entry's detail button opens the friend's detail, read from the server by their user id.
 				CharacterDetailController detail = controller.character_detail_controller;
-				var detail_button = (Academy.UI.DecisionButton)SocialScene.Get(SocialScene.Get(item, "friend_button_"), "button_");
+				var detail_button = SceneKit.Get<Academy.UI.DecisionButton>(SceneKit.Get<object>(item, "friend_button_"), "button_");
 				Assert.True(SocialScene.Click(detail_button, () => state.mainState is FriendState.FriendInformationState
 					&& detail.GetComponentInChildren<CharacterDetailState>().mainState is CharacterDetailState.IdleState && detail.friend_profile.gameObject.activeSelf), SocialScene.Trace());
 				Assert.Equal(friend.name, detail.user_name_label.text);
 				Assert.True(detail.character_detail_data.isFriend);
 
 				// Back on the list, its remove button (after the confirmation) ends the friendship.
-				Assert.True(SocialScene.Click((Academy.UI.ButtonTemplate)SocialScene.Get(GameSystem.header, "back_button_"), () => state.mainState is FriendState.FriendListState), SocialScene.Trace());
-				var remove_button = (Academy.UI.DecisionButton)SocialScene.Get(SocialScene.Get(item, "denial_button_"), "button_");
+				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.ButtonTemplate>(GameSystem.header, "back_button_"), () => state.mainState is FriendState.FriendListState), SocialScene.Trace());
+				var remove_button = SceneKit.Get<Academy.UI.DecisionButton>(SceneKit.Get<object>(item, "denial_button_"), "button_");
 				Assert.True(SocialScene.Click(remove_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
 				Assert.True(SocialScene.ClickPopup(() => server.requests.Contains("friend/reject") && state.mainState is FriendState.FriendListState), SocialScene.Trace());
 				Assert.Empty(server.Social(new System.Text.Json.Nodes.JsonObject()).friends);
@@ -168,13 +168,13 @@ namespace Academy.Tests {
 
 				// The week's schedule opens over the member list; its ranking log button fetches the class's log.
 				ClassScheduleList schedule = controller.detail.class_schedule_list;
-				Assert.True(SocialScene.Click((Academy.UI.ButtonTemplate)SocialScene.Get(controller.detail, "schedule_button_"), () => ((ScaleCurveAnimation)SocialScene.Get(schedule, "scale_animation_")).enabled), SocialScene.Trace());
-				Assert.True(SocialScene.Click((Academy.UI.ButtonTemplate)SocialScene.Get(schedule, "ranking_log_button_"), () => state.mainState is ClassRoomState.ClassRankingLogState), SocialScene.Trace());
+				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.ButtonTemplate>(controller.detail, "schedule_button_"), () => SceneKit.Get<ScaleCurveAnimation>(schedule, "scale_animation_").enabled), SocialScene.Trace());
+				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.ButtonTemplate>(schedule, "ranking_log_button_"), () => state.mainState is ClassRoomState.ClassRankingLogState), SocialScene.Trace());
 				Assert.Contains("class/classRankingLog", server.requests);
-				Assert.True(((UILabel)SocialScene.Get(controller.log, "warning_label_")).gameObject.activeSelf);	// no battle logged yet
+				Assert.True(SceneKit.Get<UILabel>(controller.log, "warning_label_").gameObject.activeSelf);	// no battle logged yet
 
 				// Closing the log returns to the member list, its panels left as they were.
-				Assert.True(SocialScene.Click((Academy.UI.ButtonTemplate)SocialScene.Get(controller.log, "close_"), () => state.mainState is ClassRoomState.ClassMenberListState), SocialScene.Trace());
+				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.ButtonTemplate>(controller.log, "close_"), () => state.mainState is ClassRoomState.ClassMenberListState), SocialScene.Trace());
 				Assert.True(Engine.RunUntil(() => controller.member_list.push_member != null, Host.WaitFrames));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
@@ -190,11 +190,11 @@ namespace Academy.Tests {
 				server.Social(new System.Text.Json.Nodes.JsonObject()).me.user_id = SocialScene.UserId;	// the account login names
 
 				// The class detail opens the ranking menu; each ranking lists from two rows above the own place.
-				Assert.True(SocialScene.Click((Academy.UI.ButtonTemplate)SocialScene.Get(controller.detail, "detail_button"), () => state.mainState is ClassRoomState.ClassDetailState), SocialScene.Trace());
+				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.ButtonTemplate>(controller.detail, "detail_button"), () => state.mainState is ClassRoomState.ClassDetailState), SocialScene.Trace());
 				bool solo = button == "solo_ranking_button_";
-				Assert.True(SocialScene.Click((Academy.UI.ButtonTemplate)SocialScene.Get(controller.event_menu, button),
+				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.ButtonTemplate>(controller.event_menu, button),
 					() => solo ? state.mainState is ClassRoomState.PrivateRankingState : state.mainState is ClassRoomState.ClassRankingState), SocialScene.Trace());
-				var rows = ((ClassRankingList)SocialScene.Get(controller.ranking, "ranking_list_")).item_list;
+				var rows = SceneKit.Get<ClassRankingList>(controller.ranking, "ranking_list_").item_list;
 				if (solo) {
 					int own = server.classmates.Count(p => p.contribution > 0) + 1;
 					Assert.Equal(Math.Max(1, own - 2), rows[0].rank);
@@ -217,7 +217,7 @@ namespace Academy.Tests {
 				// A classmate's icon opens their detail, read from the server.
 				GameServer.Server.SocialPlayer classmate = server.classmates[1];
 				CharaIconObject icon = controller.member_list.character_icon_object_list.Find(i => i.member_param.userId == classmate.user_id);
-				Assert.True(SocialScene.Click((Academy.UI.ButtonTemplate)SocialScene.Get(icon, "button_"), () => state.mainState is ClassRoomState.ClassMenberState), SocialScene.Trace());
+				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.ButtonTemplate>(icon, "button_"), () => state.mainState is ClassRoomState.ClassMenberState), SocialScene.Trace());
 				Assert.True(Engine.RunUntil(() => detail.GetComponentInChildren<CharacterDetailState>().mainState is CharacterDetailState.IdleState && detail.friend_profile.gameObject.activeSelf, Host.WaitFrames), SocialScene.Trace());
 				Assert.Equal(classmate.name, detail.user_name_label.text);
 				Assert.Equal(classmate.friend_id, detail.character_detail_data.friendId);
@@ -248,7 +248,7 @@ namespace Academy.Tests {
 				var state = detail.GetComponentInChildren<CharacterDetailState>();
 
 				// No birthday yet: its button opens the sex and birthday input; OK asks to confirm, then sends both.
-				Assert.True(SocialScene.Click((Academy.UI.ButtonTemplate)SocialScene.Get(detail.user_profile, "birthday_button_"), () => state.mainState is CharacterDetailState.UserBirthdayInputState), SocialScene.Trace());
+				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.ButtonTemplate>(detail.user_profile, "birthday_button_"), () => state.mainState is CharacterDetailState.UserBirthdayInputState), SocialScene.Trace());
 				var input = detail.user_sex_and_birthday;
 				Assert.True(SocialScene.Click(input.ok_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
 				Assert.True(SocialScene.ClickPopup(() => server.requests.Contains("user/updateInfo") && state.mainState is CharacterDetailState.IdleState), SocialScene.Trace());
@@ -276,8 +276,8 @@ namespace Academy.Tests {
 
 				ProfileWindow window = detail.profile_window;
 				Assert.True(Engine.RunUntil(() => detail.user_profile.gameObject.activeSelf, Host.WaitFrames), SocialScene.Trace());
-				Assert.True(SocialScene.Click(window.edit_button, () => SocialScene.Get(SocialScene.Get(window, "input_"), "keyboard_") != null));
-				var keyboard = (TouchScreenKeyboard)SocialScene.Get(SocialScene.Get(window, "input_"), "keyboard_");
+				Assert.True(SocialScene.Click(window.edit_button, () => SceneKit.Get<object>(SceneKit.Get<object>(window, "input_"), "keyboard_") != null));
+				var keyboard = SceneKit.Get<TouchScreenKeyboard>(SceneKit.Get<object>(window, "input_"), "keyboard_");
 				keyboard.text = typed;
 				keyboard.active = false;
 				Assert.True(SocialScene.ClickPopup(() => detail.character_detail_data.introduction == shown), SocialScene.Trace());
