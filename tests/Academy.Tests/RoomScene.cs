@@ -153,7 +153,7 @@ namespace Academy.Tests {
 		/// <summary>Sets a field of a struct held in target's field (a serialised struct the prefab saves).</summary>
 		public static void SetIn(object target, string field, string inner, object value) {
 			object box = SceneKit.Get<object>(target, field);
-			box.GetType().GetField(inner).SetValue(box, value);
+			Host.Set(box, inner, value);
 			Host.Set(target, field, box);
 		}
 
