@@ -51,32 +51,8 @@ namespace Academy.Tests {
 					Host.Set(b, "badg_", badge.GetComponent<Academy.Common.BadgeNum>());
 				}
 			}
-			// The fade controller's black back (BackType.kBlack): an object with its sprite.
-			if ((SceneKit.Get<GameObject[]>(GameSystem.fade_controller, "back_object_")).Length == 0) {
-				GameObject back = Host.Blank("back_black", GameSystem.fade_controller.transform, typeof(UISprite));
-				back.SetActive(false);
-				Host.Set(GameSystem.fade_controller, "back_object_", new[] { back });
-				Host.Set(GameSystem.fade_controller, "back_sprite_", new[] { back.GetComponent<UISprite>() });
-			}
 			// The header's move animations (the back button's) as its prefab holds them.
 			SceneKit.Curves(GameSystem.header, 0.1f);
-			// The popup manager's first popup (the yes/no window); its buttons close it.
-			var popups = SceneKit.Get<System.Collections.Generic.List<Transform>>(GameSystem.popup_manager, "spawn_obj_");
-			if (popups.Count == 0) {
-				GameObject popup = Host.Blank("Popup", null, typeof(Academy.Popup.Popup));
-				Host.Set(popup.GetComponent<Academy.Popup.Popup>(), "ok_button_", Host.Blank("ok_button", popup.transform, typeof(BoxCollider), typeof(Academy.Popup.PopupButton)).GetComponent<Academy.Popup.PopupButton>());
-				Host.Set(popup.GetComponent<Academy.Popup.Popup>(), "cancel_button_", Host.Blank("cancel_button", popup.transform, typeof(BoxCollider), typeof(Academy.Popup.PopupButton)).GetComponent<Academy.Popup.PopupButton>());
-				foreach (Academy.Popup.PopupButton button in popup.GetComponentsInChildren<Academy.Popup.PopupButton>(true)) {
-					Host.Set(button, "popup_", popup.GetComponent<Academy.Popup.Popup>());
-					Host.Fill(button, button.transform);
-				}
-				Host.Set(popup.GetComponent<Academy.Popup.Popup>(), "slider_", Host.Blank("slider", popup.transform, typeof(UISlider)).transform);
-				Host.Set(popup.GetComponent<Academy.Popup.Popup>(), "text_panel_", Host.Blank("text_panel", popup.transform, typeof(UIPanel), typeof(UIScrollView)).GetComponent<UIPanel>());
-				Host.Fill(popup.GetComponent<Academy.Popup.Popup>(), popup.transform);
-				Ready(popup);
-				Engine.Prefab(popup);
-				popups.Add(popup.transform);
-			}
 			// Master data: suit 1 numbers 1 to 3 (the enemies the server's prophecies name), one rank-1 arcana each.
 			AppGameData.temporary.arcana_suit_data = new System.Collections.Generic.List<Academy.GameData.SuitData>();
 			AppGameData.temporary.arcana_data = new System.Collections.Generic.List<Academy.Arcana.BattleArcanaData>();
