@@ -23,8 +23,6 @@ namespace Academy.Tests {
 		}
 
 		void Boot() {
-			// The server addresses are static: an earlier test's login/getUrl left its own server's there.
-			GameConfig.SetConnectServer(string.Empty, string.Empty, 0);
 			server_ = Host.Boot(folder_.path);
 			Engine.Run(60);
 		}

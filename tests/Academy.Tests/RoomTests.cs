@@ -13,8 +13,6 @@ namespace Academy.Tests {
 
 		public void Dispose() {
 			Engine.Reset();
-			GameConfig.SetConnectServer("", "", 1);	// the addresses the code starts with
-			Environment.SetEnvironmentVariable("UNITY_WWW_HOSTS", null);
 			folder_.Dispose();
 		}
 

@@ -15,13 +15,6 @@ namespace Academy.Tests {
 
 		public void Dispose() {
 			Engine.Reset();
-			GameConfig.SetConnectServer("", "", 1);
-			GameConfig.SetSharedSecurityKey(null);
-			Environment.SetEnvironmentVariable("UNITY_WWW_HOSTS", null);
-			AppGameData.temporary.story_chapter_info_list_.Clear();
-			AppGameData.temporary.open_character_introduce_temp_list_.Clear();
-			AppGameData.temporary.story_chapter_reward_temp_list_.Clear();
-			StoryExternalData.Instance.ClearData();
 			folder_.Dispose();
 		}
 

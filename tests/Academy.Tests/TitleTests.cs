@@ -13,11 +13,6 @@ namespace Academy.Tests {
 
 		public void Dispose() {
 			Engine.Reset();
-			// The addresses login/getUrl gave and the sessions the sign-in gave belong to this test's server: back to
-			// what the code starts with.
-			GameConfig.SetConnectServer(string.Empty, string.Empty, 1);
-			GameConfig.SessionID = null;
-			GameConfig.NativeSessionId = null;
 			folder_.Dispose();
 		}
 
