@@ -128,6 +128,8 @@ public class CriFsBinder : IDisposable
 public class CriFsRequest : IDisposable
 {
 	protected bool done_;
+	/// <summary>URLから取りに行っている間のWWW</summary>
+	protected WWW www_;
 
 	public bool isDone { get { if (!done_) Update(); return done_; } }
 	public string error { get; protected set; }
@@ -145,6 +147,11 @@ public class CriFsRequest : IDisposable
 
 	public virtual void Stop()
 	{
+		if (www_ != null)
+		{
+			www_.Dispose();
+			www_ = null;
+		}
 		if (!done_) Done("stopped");
 	}
 
@@ -182,7 +189,6 @@ public class CriFsLoadFileRequest : CriFsRequest
 {
 	CriFsBinder binder_;
 	string path_;
-	WWW www_;
 
 	public byte[] bytes { get; private set; }
 
@@ -213,16 +219,6 @@ public class CriFsLoadFileRequest : CriFsRequest
 		{
 			Done(e.Message);
 		}
-	}
-
-	public override void Stop()
-	{
-		if (www_ != null)
-		{
-			www_.Dispose();
-			www_ = null;
-		}
-		base.Stop();
 	}
 }
 
@@ -276,7 +272,6 @@ public class CriFsBindRequest : CriFsRequest
 public class CriFsInstallRequest : CriFsRequest
 {
 	CriFsBinder binder_;
-	WWW www_;
 
 	public string sourcePath { get; private set; }
 	public string destinationPath { get; private set; }
@@ -326,16 +321,6 @@ public class CriFsInstallRequest : CriFsRequest
 		{
 			Done(e.Message);
 		}
-	}
-
-	public override void Stop()
-	{
-		if (www_ != null)
-		{
-			www_.Dispose();
-			www_ = null;
-		}
-		base.Stop();
 	}
 }
 
