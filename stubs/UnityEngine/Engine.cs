@@ -1,7 +1,8 @@
 // Stands in for the Unity player's own loop (the part of the engine that is not script API): the public class a host
 // or a test uses to step frames, register scenes and resources and read the log. It keeps every live GameObject,
 // calls the script messages (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy, ...)
-// found by reflection on any method of that name, runs coroutines and Invoke, and applies Destroy at frame end.
+// found by reflection on any method of that name, runs coroutines, Invoke and the Animators (after Update), and
+// applies Destroy at frame end.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -65,7 +66,7 @@ namespace UnityEngine
 			return done();
 		}
 
-		///<summary>One frame: Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate, end-of-frame coroutines, Destroy, scene loads.</summary>
+		///<summary>One frame: Start, FixedUpdate, Update, Invoke, coroutines, animators, LateUpdate, end-of-frame coroutines, Destroy, scene loads.</summary>
 		public static void Step()
 		{
 			WWW.WaitInFlight();
@@ -75,6 +76,7 @@ namespace UnityEngine
 			Broadcast("Update");
 			RunInvokes();
 			RunCoroutines(false);
+			StepAnimators();
 			Broadcast("LateUpdate");
 			RunCoroutines(true);
 			ApplyDestroys();
@@ -281,6 +283,13 @@ namespace UnityEngine
 				foreach (MonoBehaviour mb in go.Behaviours())
 					if (mb.started_ && mb.enabled_ && !mb.destroyed_ && go.activeInHierarchy) Call(mb, message);
 			}
+		}
+
+		static void StepAnimators()
+		{
+			foreach (GameObject go in AllObjects())
+				foreach (Component c in go.components_.ToArray())
+					if (c is Animator a && a.enabled_ && !a.destroyed_ && go.activeInHierarchy) a.Step();
 		}
 
 		///<summary>The device pausing or resuming the app: OnApplicationPause(paused) on every live behaviour.</summary>

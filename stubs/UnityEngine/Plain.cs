@@ -1,6 +1,6 @@
 // Stands in for Unity's rendering, animation, audio, camera, particle and physics types: plain holders of the values
 // the scripts set and read. Nothing is drawn, played or simulated; Texture2D.LoadImage keeps a blank placeholder of the
-// image's size, Animator keeps its parameters and lets a state's normalizedTime run from its entry.
+// image's size. The Animator is in Animator.cs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -179,63 +179,6 @@ namespace UnityEngine
 	}
 
 	// --- animation ---
-
-	public struct AnimatorStateInfo
-	{
-		internal float normalized_time_;
-		internal int hash_;
-		public float normalizedTime { get { return normalized_time_; } }
-		public float length { get { return 1f; } }
-		public bool loop { get { return false; } }
-		public int shortNameHash { get { return hash_; } }
-		public bool IsTag(string tag) { return false; }
-	}
-
-	///<summary>No controller asset: parameters are kept; a state "plays" for one second from its entry (Play or a trigger).</summary>
-	public sealed class Animator : Behaviour
-	{
-		readonly Dictionary<string, object> parameters_ = new Dictionary<string, object>();
-		float entered_;
-		float start_normalized_;
-		int state_;
-
-		internal static int StringToHash(string name) { unchecked { int h = 17; foreach (char c in name ?? "") h = h * 31 + c; return h; } }
-
-		void Enter(int state, float normalizedTime)
-		{
-			state_ = state;
-			entered_ = Time.time;
-			start_normalized_ = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
-		}
-
-		public void SetTrigger(string name) { parameters_[name] = true; Enter(StringToHash(name), 0f); }
-		public void ResetTrigger(string name) { parameters_[name] = false; }
-		public void SetBool(string name, bool value) { parameters_[name] = value; }
-		public bool GetBool(string name) { return parameters_.TryGetValue(name, out object v) && v is bool b && b; }
-		public void SetInteger(string name, int value) { parameters_[name] = value; }
-		public int GetInteger(string name) { return parameters_.TryGetValue(name, out object v) && v is int i ? i : 0; }
-
-		public void Play(string stateName) { Play(StringToHash(stateName), -1, float.NegativeInfinity); }
-		public void Play(string stateName, int layer) { Play(StringToHash(stateName), layer, float.NegativeInfinity); }
-		public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName), layer, normalizedTime); }
-		public void Play(int stateNameHash) { Play(stateNameHash, -1, float.NegativeInfinity); }
-		public void Play(int stateNameHash, int layer) { Play(stateNameHash, layer, float.NegativeInfinity); }
-		public void Play(int stateNameHash, int layer, float normalizedTime) { Enter(stateNameHash, normalizedTime); }
-
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-		{
-			return new AnimatorStateInfo { normalized_time_ = start_normalized_ + (Time.time - entered_), hash_ = state_ };
-		}
-	}
-
-	public class StateMachineBehaviour : ScriptableObject
-	{
-		public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-		public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-		public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-		public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash) { }
-		public virtual void OnStateMachineExit(Animator animator, int stateMachinePathHash) { }
-	}
 
 	public struct Keyframe
 	{
