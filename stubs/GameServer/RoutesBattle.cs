@@ -81,9 +81,17 @@ namespace GameServer
 			{
 				var self = new JsonArray();
 				foreach (BattleArcana a in battle_arcanas.Values) self.Add(ArcanaJson(a));
+				// The best deck (also the one recommended): the four strongest arcanas by their summed stats.
+				var best = new JsonArray();
+				var recommend = new JsonArray();
+				foreach (BattleArcana a in battle_arcanas.Values.OrderByDescending(a => a.hp + a.pow + a.def + a.beauty + a.speed).Take(4))
+				{
+					best.Add(ArcanaJson(a));
+					recommend.Add(ArcanaJson(a));
+				}
 				return new JsonObject
 				{
-					["deck"] = new JsonObject { ["best"] = new JsonArray(), ["help"] = new JsonArray(), ["recommend"] = new JsonArray(), ["self"] = self },
+					["deck"] = new JsonObject { ["best"] = best, ["help"] = new JsonArray(), ["recommend"] = recommend, ["self"] = self },
 					["restBeginnerCnt"] = 0,
 				};
 			});

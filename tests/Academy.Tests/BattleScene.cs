@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Academy.Arcana;
 using Academy.ArcanaBattle;
@@ -53,7 +54,7 @@ function GetSkillDamage(id, damage, def, level) local d = damage - def if d < 1 
 		/// <summary>The master tables the loading scene sets (AppGameData.Set*Data), in their plainest form: one
 		/// plain attack (type Normal, one enemy, its power as damage), level 1 of two per rank with a growth factor of
 		/// 1000, and the arcanas given as {id, hp, pow, def, agi[, skill]} (one suit each, rank 0, open to poison, the skill (the
-		/// attack by default) in all seven slots).</summary>
+		/// attack by default) in all seven slots, their own movies).</summary>
 		public static void Master(params int[][] arcanas) {
 			AppGameData.SetSkillData("[{\"id\":" + AttackSkill + ",\"name\":\"attack\",\"type\":1,\"normal_attack\":true,\"physics_attack\":true,\"target\":1,\"attack_count\":1,\"probability\":100},"
 				+ "{\"id\":" + PoisonSkill + ",\"name\":\"poison\",\"type\":3,\"buff_only\":true,\"target\":1,\"attack_count\":1,\"probability\":100}]");
@@ -64,7 +65,7 @@ function GetSkillDamage(id, damage, def, level) local d = damage - def if d < 1 
 			var suits = new List<string>();
 			foreach (int[] a in arcanas) {
 				suits.Add(string.Format("{{\"id\":{0},\"name\":\"suit{0}\",\"suit\":{0},\"number\":0}}", suits.Count));
-				rows.Add(string.Format("{{\"id\":{0},\"suit\":{6},\"rank\":0,\"name\":\"arcana{0}\",\"hp\":{1},\"pow\":{2},\"def\":{3},\"agi\":{4},\"min_action_count\":1,\"max_action_count\":1,\"max_action_probability\":100,\"min_deathblow\":99,\"max_deathblow\":99,\"physical_attr_endure\":100,\"poison_avoid\":100,\"skill_data\":[{5},{5},{5},{5},{5},{5},{5}]}}",
+				rows.Add(string.Format("{{\"id\":{0},\"sprite_id\":{0},\"suit\":{6},\"rank\":0,\"name\":\"arcana{0}\",\"hp\":{1},\"pow\":{2},\"def\":{3},\"agi\":{4},\"min_action_count\":1,\"max_action_count\":1,\"max_action_probability\":100,\"min_deathblow\":99,\"max_deathblow\":99,\"physical_attr_endure\":100,\"poison_avoid\":100,\"start_movie\":\"arcana{0}_start.usme\",\"wait_movie\":\"arcana{0}_wait.usme\",\"effect_movie\":\"arcana{0}_effect.usme\",\"skill_data\":[{5},{5},{5},{5},{5},{5},{5}]}}",
 					a[0], a[1], a[2], a[3], a[4], a.Length > 5 ? a[5] : AttackSkill, suits.Count - 1));
 			}
 			AppGameData.SetSuitData("[" + string.Join(",", suits) + "]");
@@ -76,22 +77,50 @@ function GetSkillDamage(id, damage, def, level) local d = damage - def if d < 1 
 			"ArcanaBattle/simulate/ArcanaPropertyFunction.lua", "ArcanaBattle/simulate/SkillManagerFunction.lua", "ArcanaBattle/simulate/SimulateFunction.lua",
 		};
 
-		/// <summary>The battle scene's controller with the player command the simulator reads, its Lua chunks loaded
-		/// the way LuaPreCompileExecute loads them: each downloaded file, encrypted under its resource code's key,
-		/// read through ResourceManager.GetDecryptCodeData.</summary>
-		public static ArcanaBattleController Controller() {
+		/// <summary>The skills' downloaded scripts (their animation): each pops the damage of the reactions it hits,
+		/// in the shape ArcanaBattleSkill rewrites (the coroutine, Start and SetLoadBundle).</summary>
+		const string SkillScript = @"local coro = coroutine.create(function()
+	for i = 0, hit_reactions_count - 1 do
+		BATTLE:DamagePop(hit_reactions[i].id, hit_reactions[i].fix_damage, hit_reactions[i].buff_only_hit)
+	end
+	BATTLE:Wait(0.3)
+	coroutine.yield()
+	BATTLE:LuaStat(false)
+end)
+function Start()
+	coroutine.resume(coro)
+	return 0
+end
+function SetLoadBundle()
+end";
+		/// <summary>The skill scripts the battle loads: the attack (0 and the arcanas' 36, poison 50), the status change,
+		/// the last defence, survival and the firewall.</summary>
+		static readonly string[] skill_files_ = {
+			"ArcanaBattle/skill/skill_000.lua", "ArcanaBattle/skill/skill_036.lua", "ArcanaBattle/skill/skill_050.lua", "ArcanaBattle/skill/StatusAdmire.lua",
+			"ArcanaBattle/skill/AutoSelfRecover.lua", "ArcanaBattle/skill/Survival.lua", "ArcanaBattle/skill/SpecialSkill.lua",
+		};
+
+		/// <summary>The battle chunks as the download leaves them: each file encrypted under its resource code's key,
+		/// which ResourceManager.GetDecryptCodeData reads.</summary>
+		public static void LuaData() {
 			var codes = new Dictionary<string, ResourceManager.ResourceCode>();
-			for (int i = 0; i < LuaFiles.Length; i++) {
-				var code = new ResourceManager.ResourceCode(LuaFiles[i], 1, "battle-iv-" + i + "-----", "battle-key-" + i + "----", true, 2, 0);
+			string[] files = LuaFiles.Concat(skill_files_).ToArray();
+			for (int i = 0; i < files.Length; i++) {
+				var code = new ResourceManager.ResourceCode(files[i], 1, "battle-iv-" + (i % 10) + "-----", "battle-key-" + (i % 10) + "----", true, 2, 0);
 				var aes = new Encryption.AES();
 				aes.SetAesKey(code.init_vector, code.pass_key);
-				string path = System.IO.Path.Combine(CRI.BindModule.installTargetPath, LuaFiles[i]);
+				string path = System.IO.Path.Combine(CRI.BindModule.installTargetPath, files[i]);
 				System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
-				System.IO.File.WriteAllBytes(path, aes.EncryptToByte(LuaChunks[i]));
-				codes[LuaFiles[i]] = code;
+				System.IO.File.WriteAllBytes(path, aes.EncryptToByte(i < LuaChunks.Length ? LuaChunks[i] : SkillScript));
+				codes[files[i]] = code;
 			}
 			ResourceManager.SetResourceCode(codes);
+		}
 
+		/// <summary>The battle scene's controller with the player command the simulator reads, its Lua chunks loaded
+		/// the way LuaPreCompileExecute loads them.</summary>
+		public static ArcanaBattleController Controller() {
+			LuaData();
 			var controller = new GameObject("ArcanaBattleController").AddComponent<ArcanaBattleController>();
 			Host.Set(controller, "<player_command>k__BackingField", new GameObject("PlayerCommand").AddComponent<PlayerCommand>());
 			ArcanaProperty.Controller_ = controller;
@@ -132,6 +161,337 @@ function GetSkillDamage(id, damage, def, level) local d = damage - def if d < 1 
 			GameConfig.CreateGameData();
 			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);
 			Master(arcanas);
+		}
+
+		/// <summary>The battle scene's Animator Controller asset, read from the parameters each state sets: the entry
+		/// (Initialize: Entry, or NextState to resume), the enemy's appearance (minor or major on ArcanaType), the battle
+		/// select window (BattleSelect: 0 battle, 1 reserve, 2 escape, 3 avoid, 4 back) and the deck choice (BattleStatus -1
+		/// to the battle, -2 back), the battle phase (start, first strike, arousal, then the rounds: simulation, command,
+		/// prophecy, action; BattleStatus 1 ends it in the result), the result (capture, mix, experience, friend request,
+		/// or the major's result and transfer on BattleStatus 3; EventBattleResult picks the event battle that follows)
+		/// and the way out (Finalize).</summary>
+		public static AnimatorController Graph() {
+			return new AnimatorController()
+				.State("Initialize", S<ArcanaBattle_State_Initialize>())
+				.State("Encount")
+				.State("AppearedProduction", S<ArcanaBattle_State_AppearedProduction>())
+				.State("AppearedProductionMajor", Major())
+				.State("ResumeStart", S<ArcanaBattle_State_ResumeStart>())
+				.Machine("BattleSelect", S<ArcanaBattle_State_BattleSelect_SelectWindowOpen>())
+				.State("BattleSelect/SelectWindow", S<ArcanaBattle_State_BattleSelect>())
+				.State("ArcanaSelect", S<ArcanaBattle_State_ArcanaSelect>())
+				.State("Reserve", S<ArcanaBattle_State_Reserve>())
+				.State("BattleEscape", S<ArcanaBattle_State_BattleEscape>())
+				.State("BattlePhase/BattleStart", S<ArcanaBattle_State_BattlePhase_BattleStart>())
+				.State("BattlePhase/PreemptiAttack", S<ArcanaBattle_State_BattlePhase_PreemptiAttack>())
+				.State("BattlePhase/ArousalAttack", S<ArcanaBattle_State_BattlePhase_ArousalAttack>())
+				.State("BattlePhase/Simulate", S<ArcanaBattle_State_BattlePhase_Simulate>())
+				.Machine("BattlePhase/CommandSelect", S<ArcanaBattle_State_BattlePhase_CommandSelect>())
+				.State("BattlePhase/CommandSelect/Command")
+				.State("BattlePhase/Prophecy", S<ArcanaBattle_State_BattlePhase_Prophecy>())
+				.State("BattlePhase/Action", S<ArcanaBattle_State_BattlePhase_Action>())
+				.State("Lose", S<ArcanaBattle_State_Lose>())
+				.Machine("Result", S<ArcanaBattle_State_Result>())
+				.State("Result/Win")
+				.State("Result/Capture", S<ArcanaBattle_State_Result_Capture>())
+				.State("Result/ArcanaMix", S<ArcanaBattle_State_Result_ArcanaMix>())
+				.State("Result/ArcanaResult", S<ArcanaBattle_State_Result_ArcanaResult>())
+				.State("Result/FriendRequest", S<ArcanaBattle_State_Result_FriendRequest>())
+				.State("Result/MajorResult", S<ArcanaBattle_State_Result_MajorResult>())
+				.State("Result/TransRequest", S<ArcanaBattle_State_Result_TransRequest>())
+				.State("Result/EventBattleRestart", S<ArcanaBattle_State_Result_EventBattleRestart>())
+				.State("Result/EventBattlePresents", S<ArcanaBattle_State_Result_EventBattlePresents>())
+				.State("Finalize", S<ArcanaBattle_State_Finalize>())
+				.State("Restart", S<ArcanaBattle_State_Restart>())
+				.Transition("Initialize", "Encount", "Entry")
+				.Transition("Initialize", "ResumeStart", "NextState")
+				.Transition("Encount", "AppearedProductionMajor", "ArcanaType==2")
+				.Transition("Encount", "AppearedProduction", "ArcanaType!=2")
+				.Transition("AppearedProduction", "BattleSelect", "NextState")
+				.Transition("AppearedProductionMajor", "BattleSelect", "NextState")
+				.Transition("ResumeStart", "BattlePhase", "NextState", "BattleStatus==-1")
+				.Transition("ResumeStart", "Result", "NextState", "BattleStatus==4")
+				.Transition("BattleSelect", "ArcanaSelect", "BattleSelect==0")
+				.Transition("BattleSelect", "Reserve", "BattleSelect==1")
+				.Transition("BattleSelect", "BattleEscape", "BattleSelect==2")
+				.Transition("BattleSelect", "Finalize", "BattleSelect==3")
+				.Transition("BattleSelect", "Finalize", "BattleSelect==4")
+				.Transition("ArcanaSelect", "BattlePhase", "BattleStatus==-1")
+				.Transition("ArcanaSelect", "BattleSelect", "NextState", "BattleStatus==-2")
+				.Transition("ArcanaSelect", "Finalize", "Avoidance")
+				.Transition("Reserve", "Finalize", "NextState")
+				.Transition("Reserve", "BattleSelect", "Cancel")
+				.Transition("BattleEscape", "Finalize", "NextState")
+				.Transition("BattlePhase/BattleStart", "BattlePhase/PreemptiAttack", "NextState")
+				.Transition("BattlePhase/PreemptiAttack", "BattlePhase/ArousalAttack", "NextState")
+				.Transition("BattlePhase/ArousalAttack", "BattlePhase/Simulate", "NextState")
+				.Transition("BattlePhase/Simulate", "BattlePhase/CommandSelect", "NextState", "BattleStatus==1")
+				.Transition("BattlePhase/Simulate", "Result", "NextState", "BattleStatus==3")
+				.Transition("BattlePhase/Simulate", "BattlePhase/Action", "NextState")
+				.Transition("BattlePhase/CommandSelect", "Result", "NextState", "BattleStatus==1")
+				.Transition("BattlePhase/CommandSelect", "BattlePhase/Prophecy", "NextState")
+				.Transition("BattlePhase/CommandSelect", "Lose", "Escape")
+				.Transition("BattlePhase/Prophecy", "BattlePhase/Action", "NextState")
+				.Transition("BattlePhase/Action", "Result", "NextState", "BattleStatus==1")
+				.Transition("BattlePhase/Action", "BattlePhase/Simulate", "NextState")
+				.Transition("BattlePhase/Action", "Finalize", "Escape")
+				.Transition("BattlePhase/Action", "Finalize", "Exit")
+				.Transition("Lose", "BattlePhase/CommandSelect", "NextState", "BattleStatus==0")
+				.Transition("Lose", "Finalize", "Escape")
+				.Transition("Result/Win", "Result/MajorResult", "NextState", "BattleStatus==3")
+				.Transition("Result/Win", "Result/Capture", "NextState")
+				.Transition("Result/Capture", "Result/ArcanaMix", "NextState")
+				.Transition("Result/Capture", "Result/ArcanaResult", "Skip")
+				.Transition("Result/ArcanaMix", "Result/ArcanaResult", "NextState")
+				.Transition("Result/ArcanaResult", "Result/FriendRequest", "NextState")
+				.Transition("Result/MajorResult", "Result/TransRequest", "NextState")
+				.Transition("Result/FriendRequest", "Result/EventBattleRestart", "NextState", "EventBattleResult==1")
+				.Transition("Result/FriendRequest", "Result/EventBattlePresents", "NextState", "EventBattleResult==2")
+				.Transition("Result/FriendRequest", "Finalize", "NextState")
+				.Transition("Result/TransRequest", "Result/EventBattleRestart", "NextState", "EventBattleResult==1")
+				.Transition("Result/TransRequest", "Result/EventBattlePresents", "NextState", "EventBattleResult==2")
+				.Transition("Result/TransRequest", "Finalize", "NextState")
+				.Transition("Result/EventBattlePresents", "Finalize", "NextState")
+				.Transition("Finalize", "Restart", "EventBattleReStart");
+		}
+
+		static StateMachineBehaviour S<T>() where T : StateMachineBehaviour { return ScriptableObject.CreateInstance<T>(); }
+
+		static StateMachineBehaviour Major() {
+			var state = ScriptableObject.CreateInstance<ArcanaBattle_State_AppearedProduction>();
+			state.isMajor = true;
+			return state;
+		}
+
+		/// <summary>The sound tags the battle and mixing play.</summary>
+		const string sounds_ = "BATTLE_ARCANA_ACTION BATTLE_ARCANA_CRITICAL BATTLE_ATACK_MISS BATTLE_AVOID BATTLE_BARRIER_BREAK BATTLE_BARRIER_CONFIRM "
+			+ "BATTLE_BARRIER_CONFIRM_TAP BATTLE_BARRIER_DAMAGE BATTLE_CARE_POP BATTLE_CRITICAL_BEFORE BATTLE_DAMAGE BATTLE_ENEMY_ACTION BATTLE_ENEMY_CRITICAL "
+			+ "BATTLE_ENEMY_MAJOR_DIE BATTLE_ENEMY_MINOR_DIE BATTLE_GUARD_BREAK BATTLE_GUARD_SUCCESS BATTLE_LOSE BATTLE_MAJOR_DISCOVERY BATTLE_MAJOR_ENCOUNTER "
+			+ "BATTLE_MAJOR_START BATTLE_MY_ARCANA_DIE BATTLE_OPEN BATTLE_PROPHECY_COUNT_UP BATTLE_PROPHECY_CUTIN_01 BATTLE_PROPHECY_CUTIN_03 "
+			+ "BATTLE_PROPHECY_END_CUTIN BATTLE_QUICK_ATTACK_CUTIN BATTLE_RINSEN_EFFECT BATTLE_ROULETTE_BEFORE_EFFECT BATTLE_ROULETTE_CAPTURE__ROLL "
+			+ "BATTLE_ROULETTE_END BATTLE_ROULETTE_START BATTLE_SKILL_MAX BATTLE_SUPPORT_CUTIN BATTLE_TARGET_SELECT BATTLE_WIN BGM_BATTLE_CONTINUE_ON "
+			+ "BGM_BATTLE_ENEMY_VIEW BGM_BATTLE_TANPORA_VIEW BGM_MAJOR_BATTLE_START BGM_MINOR_BATTLE_START BGM_MYROOM EVENT_REWARD_POPUP MIXID_ARCANA_EXP_COUNT "
+			+ "MIXID_ARCANA_RANKUP MIXID_BALL_IN MIXID_RANKUP_START MIXID_RANKUP_TEXT MIXID_RESULT";
+
+		/// <summary>The texture list tags the battle loads (the loading scene's list), their files in a downloaded
+		/// archive of blank images.</summary>
+		static readonly string[] textures_ = { "BATTLE_EFF", "BATTLE_MAIN", "BATTLE_START", "BATTLE_END", "BATTLE_COMMON", "ARCANA_BOOK", "BATTLE_MAJOR" };
+
+		/// <summary>Registers the ArcanaBattle scene: the UI root with its anchors and camera, the controller with its
+		/// Animator running the scene's controller asset (Graph) and the prefabs its fields name, and the
+		/// GameSystemInitializer, woken in that order as the scene file does.</summary>
+		public static void RegisterArcanaBattle() {
+			Engine.RegisterScene(Common.SceneName.ArcanaBattle.ToString(), () => {
+				GameObject ui_root = Host.UiRoot();
+				GameObject camera = Host.Blank("Camera", ui_root.transform, typeof(Camera), typeof(UnityStandardAssets.ImageEffects.Blur),
+					typeof(UnityStandardAssets.ImageEffects.Vortex), typeof(UnityStandardAssets.ImageEffects.MotionBlur), typeof(CustomShader.MonoToneEffect));
+				camera.tag = "MainCamera";
+
+				GameObject go = Host.Blank("ArcanaBattle", null, typeof(ArcanaBattleController), typeof(Animator));
+				var controller = go.GetComponent<ArcanaBattleController>();
+				go.GetComponent<Animator>().runtimeAnimatorController = Graph();
+				foreach (var f in typeof(ArcanaBattleController).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+					if (f.Name.EndsWith("_prefab_") && typeof(BattleObjectBase).IsAssignableFrom(f.FieldType))
+						Host.Set(controller, f.Name, Prefab(f.FieldType.Name, typeof(UIPanel), f.FieldType).GetComponent(f.FieldType));
+				Host.Set(controller, "movie_player_prefab_", RoomScene.Prefab("MoviePlayer", typeof(MoviePlayer)).GetComponent<MoviePlayer>());
+				Host.Set(controller, "screen_button_prefab_", RoomScene.Prefab("ScreenButton", typeof(UISprite), typeof(BoxCollider), typeof(UI.DecisionButton)).gameObject);
+				foreach (string material in new[] { "material_main", "material_eff", "material_eff_gray", "material_major", "material_start", "material_end", "material_common", "material_arcana_book" })
+					Host.Set(controller, material, new Material((Shader)null));
+				Host.Fill(controller, go.transform);
+				// The event battle's spot light, shown only for an event encounter.
+				SceneKit.Get<Component>(controller, "spot_light_").gameObject.SetActive(false);
+
+				GameObject initializer = Host.Initializer(ui_root.transform, controller);
+				initializer.SetActive(true);
+				go.SetActive(true);
+			});
+		}
+
+		/// <summary>Objects the battle's prefabs give a component that the code fetches with GetComponent: (owner,
+		/// field, component).</summary>
+		static readonly (Type owner, string field, Type component)[] needs_ = {
+			(typeof(BattleArcanaIcon), "", typeof(TweenPosition)),
+			(typeof(BattleArcanaIcon), "", typeof(TweenScale)),
+			(typeof(ArcanaObject), "effect_arcana", typeof(UITexture)),
+		};
+
+		/// <summary>A prefab of the battle scene: SceneKit's object, the components its code fetches (needs_), the
+		/// prefabs and lists its fields hold (Parts), its widgets wired (RoomScene.Wire).</summary>
+		static GameObject Prefab(string name, params Type[] components) {
+			GameObject go = SceneKit.Object(name, null, components);
+			Parts(go);
+			foreach (var (owner, field, component) in needs_)
+				foreach (MonoBehaviour o in go.GetComponentsInChildren<MonoBehaviour>(true))
+					if (owner.IsInstanceOfType(o)) {
+						object target = field == "" ? o : SceneKit.Get<object>(o, field);
+						GameObject holder = target as GameObject ?? (target as Component)?.gameObject;
+						if (holder != null && holder.GetComponent(component) == null) holder.AddComponent(component);
+					}
+			Buttons(go);
+			RoomScene.Wire(go.transform);
+			Engine.Prefab(go);
+			return go;
+		}
+
+		/// <summary>A button the prefabs hold is the concrete decision button (with its sprite), in the fields of the
+		/// behaviours and of the serialised classes and lists they hold.</summary>
+		static void Buttons(GameObject root) {
+			var swap = new Dictionary<UI.ButtonTemplate, UI.ButtonTemplate>();
+			foreach (UI.ButtonTemplate b in root.GetComponentsInChildren<UI.ButtonTemplate>(true))
+				if (b.GetType() == typeof(UI.ButtonTemplate)) {
+					GameObject go = b.gameObject;
+					UnityEngine.Object.DestroyImmediate(b);
+					if (go.GetComponent<UISprite>() == null) go.AddComponent<UISprite>();
+					swap[b] = go.AddComponent<UI.DecisionButton>();
+				}
+			foreach (MonoBehaviour c in root.GetComponentsInChildren<MonoBehaviour>(true)) Swap(c, swap, 0);
+		}
+
+		static void Swap(object target, Dictionary<UI.ButtonTemplate, UI.ButtonTemplate> swap, int nest) {
+			for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+					object v = f.GetValue(target);
+					if (v is UI.ButtonTemplate b) { if (swap.TryGetValue(b, out var d)) f.SetValue(target, d); }
+					else if (v is System.Collections.IList list && !f.FieldType.IsArray || v is UI.ButtonTemplate[]) {
+						var items = (System.Collections.IList)v;
+						for (int i = 0; i < items.Count; i++) if (items[i] is UI.ButtonTemplate item && swap.TryGetValue(item, out var d)) items[i] = d;
+					}
+					else if (v != null && Host.Plain(f.FieldType) && nest < 3) Swap(v, swap, nest + 1);
+				}
+		}
+
+		/// <summary>The prefabs the battle's objects instantiate: (owner, field ("nested.field" in a serialised class),
+		/// the prefab's components).</summary>
+		static readonly (Type owner, string field, Type[] components)[] prefabs_ = {
+			(typeof(BattleParty), "card_prefab_", new[] { typeof(UIPanel), typeof(ArcanaBattle.ArcanaCardObject) }),
+			(typeof(ArcanaAutoSelectButton), "create_prefab_.arcana_card", new[] { typeof(UISprite), typeof(BoxCollider), typeof(ArcanaBattleSelectButton) }),
+			(typeof(SelectArcanaList), "create_prefab_.card", new[] { typeof(UISprite), typeof(BoxCollider), typeof(ArcanaBattleSelectButton) }),
+			(typeof(SelectArcanaList), "create_prefab_.line", new[] { typeof(UIGrid) }),
+		};
+
+		/// <summary>Serialised lists the code indexes: (owner, field, entries), each entry a filled new item.</summary>
+		static readonly (Type owner, string field, int count)[] lists_ = {
+			(typeof(EnemyArcana), "enemy_arcana_anime_data", 1),
+		};
+
+		/// <summary>References the prefabs leave empty (the filling made an object for them): (owner, field).</summary>
+		static readonly (Type owner, string field)[] none_ = {
+			(typeof(ArcanaBattleSelectButton), "_BattleArcanaSelect"),
+		};
+
+		/// <summary>The owners whose prefab is being made (a prefab holding its own kind holds no further one).</summary>
+		static readonly HashSet<Type> building_ = new HashSet<Type>();
+
+		/// <summary>Objects the prefabs save inactive (the code shows them): (owner, field).</summary>
+		static readonly (Type owner, string field)[] hidden_ = {
+			(typeof(SkillConfirmation), ""),
+			(typeof(SkillConfirmation), "mp_bar_"),
+		};
+
+		/// <summary>The prefabs and lists inside the battle's prefabs that the code instantiates or indexes.</summary>
+		static void Parts(GameObject go) {
+			foreach (MonoBehaviour o in go.GetComponentsInChildren<MonoBehaviour>(true)) {
+				foreach (var (owner, field, components) in prefabs_)
+					if (owner.IsInstanceOfType(o) && building_.Add(owner)) {
+						string[] path = field.Split('.');
+						object holder = path.Length > 1 ? SceneKit.Get<object>(o, path[0]) : o;
+						GameObject prefab = Prefab(components[components.Length - 1].Name, components);
+						bool is_transform = holder.GetType().GetField(path[path.Length - 1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.FieldType == typeof(Transform)
+							|| SceneKit.Get<object>(holder, path[path.Length - 1]) is Transform;
+						Host.Set(holder, path[path.Length - 1], is_transform ? (object)prefab.transform : prefab);
+						building_.Remove(owner);
+					}
+				foreach (var (owner, field, count) in lists_)
+					if (owner.IsInstanceOfType(o)) {
+						var list = SceneKit.Get<System.Collections.IList>(o, field);
+						for (int i = 0; i < count; i++) {
+							object item = Activator.CreateInstance(list.GetType().GetGenericArguments()[0], true);
+							Host.Fill(item, o.transform);
+							list.Add(item);
+						}
+					}
+				foreach (var (owner, field) in none_)
+					if (owner.IsInstanceOfType(o)) {
+						UnityEngine.Object.DestroyImmediate(SceneKit.Get<Component>(o, field).gameObject);
+						Host.Set(o, field, null);
+					}
+				foreach (var (owner, field) in hidden_)
+					if (owner.IsInstanceOfType(o)) {
+						object target = field == "" ? o : SceneKit.Get<object>(o, field);
+						(target as GameObject ?? (target as Component).gameObject).SetActive(false);
+					}
+				if (o is SelectArcanaList arcana_list) {
+					// Its two pages (minor arcanas, protections), each with its grid and slider.
+					var pages = SceneKit.Get<System.Collections.IList>(arcana_list, "pages_");
+					Type page = pages.GetType().GetGenericArguments()[0];
+					for (int i = 0; i < 2; i++) {
+						object data = Activator.CreateInstance(page, true);
+						Host.Fill(data, Host.Blank("page" + i, arcana_list.transform).transform);
+						Host.Set(data, "arcana_type", i);
+						pages.Add(data);
+					}
+				}
+				if (o is BattleSelectObject window)
+					// Each layout's buttons under its own object.
+					foreach (string layout in new[] { "major_", "minor_", "trans_" }) {
+						object buttons = SceneKit.Get<object>(window, layout);
+						foreach (string button in new[] { "battle", "escape", "other" })
+							SceneKit.Get<Component>(buttons, button).transform.parent = SceneKit.Get<GameObject>(buttons, "main_obj").transform;
+					}
+				if (o is BattleArcanaSelect select)
+					// The two auto-select buttons (the just deck, the best deck), each in its own group.
+					foreach (string button in new[] { "auto_button0_", "auto_button1_" })
+						SceneKit.Get<Component>(select, button).transform.parent = Host.Blank(button.Trim('_') + "_group", select.transform).transform;
+				if (o is Arcana.ResultArcana result) {
+					// Its two pages: the rank on the first, the before/after rows of the stats on the second.
+					object param = SceneKit.Get<object>(result, "param_obj_");
+					SceneKit.Get<UISprite>(param, "rank_label").transform.parent = Host.Blank("page0", result.transform).transform;
+					Transform row = Host.Blank("row", Host.Blank("page1", result.transform).transform).transform;
+					foreach (string list in new[] { "up_level_label", "up_pow_label", "up_def_label", "up_hp_label", "up_agi_label", "up_beauty_label" })
+						for (int i = 0; i < 2; i++) SceneKit.Get<List<UILabel>>(param, list).Add(Host.Blank(list + i, row, typeof(UILabel)).GetComponent<UILabel>());
+				}
+				if (o is UITexture texture && texture.material == null) texture.material = new Material(Shader.Find("Unlit/Transparent Colored"));
+			}
+		}
+
+		/// <summary>What the title and loading scenes leave for the battle: the battle chunks, its texts, the texture list with
+		/// the battle's atlases bound from a downloaded archive (blank images).</summary>
+		public static void Downloads(string folder) {
+			LuaData();
+			// The battle's texts in the master data (each "{0}"), beside those the bank holds.
+			var battle = new List<GameTextBank.TextTable> { new GameTextBank.TextTable("Battle", "BATTLE_EVENT_REWARDS", "{0}") };
+			for (int i = 1; i <= 70; i++) battle.Add(new GameTextBank.TextTable("Battle", "BATTLE_TEXT_" + i.ToString("00"), "{0}"));
+			GameTextBank.GameTextList.text_bank["Battle"] = battle;
+			TextureList.LoadTexList("[" + string.Join(",", Array.ConvertAll(textures_, t => "{\"tag_name\":\"" + t + "\",\"file_name\":\"" + t.ToLower() + ".png\"}")) + "]");
+			var images = new List<string>(Array.ConvertAll(textures_, t => t.ToLower() + ".png"));
+			foreach (BattleArcanaData arcana in AppGameData.temporary.arcana_data) {
+				images.Add(GameSystem.arcana_manager.GetArcanaCardSpriteName(arcana.id));
+				images.Add(GameSystem.arcana_manager.GetArcanaUpSpriteName(arcana.id));
+				foreach (string movie in new[] { arcana.start_movie, arcana.wait_movie, arcana.effect_movie })
+					System.IO.File.WriteAllBytes(System.IO.Path.Combine(CRI.BindModule.installTargetPath, movie), new byte[] { 0 });
+			}
+			// The battle's sounds in the sound lists (tag and cue, cue and sheet), beside those already set.
+			var tags = new Dictionary<string, string>(CRI.AtomAudioPlayer.SoundKeyList);
+			foreach (string tag in sounds_.Split(' ')) tags[tag] = tag.ToLower();
+			CRI.AtomAudioPlayer.SetSoundData(
+				"[" + string.Join(",", tags.Select(t => "{\"sheet_name\":\"" + (t.Key.StartsWith("BGM_") ? "bgm_i_v1" : "se_i_v1") + "\",\"cue_name\":\"" + t.Value + "\"}")) + "]",
+				"[" + string.Join(",", tags.Select(t => "{\"sheet_name\":\"" + t.Key + "\",\"cue_name\":\"" + t.Value + "\"}")) + "]", "[ ]");
+			// The player's skills by level in the user master rows: the attack from level 1.
+			AppGameData.temporary.user_data_table[1].skills.Add(AttackSkill);
+			Archive(folder, "battle.cpk", images);
+			// The effect bundles (each a bundle whose prefabs are blank placeholders), which the effect manager binds itself.
+			Archive(folder, "BattleEffectsANDROID.cpk", new[] { "ef_battle_arousal", "ef_battle_skill_selection", "ef_battle_defense", "ef_battle_resuscitation", "ef_battle_lose",
+				"ef_battle_rinsen", "ef_battle_cutin_foretel", "ef_battle_win", "ef_battle_arcana_discovery", "ef_battle_arcana_appearance", "ef_battle_arcana_win",
+				"ef_battle_deathblow_arcana", "ef_battle_arcana_barrier" });
+			GameSystem.instance.StartCoroutine(GameSystem.binder.BindCpk(GameSystem.instance, CRI.BindModule.installTargetPath, "battle.cpk"));
+			Engine.Run(5);
+		}
+
+		/// <summary>A stand-in CPK in folder holding the files (each a blank, non-empty placeholder).</summary>
+		static void Archive(string folder, string name, IEnumerable<string> files) {
+			using (var cpk = new System.IO.Compression.ZipArchive(System.IO.File.Create(System.IO.Path.Combine(folder, name)), System.IO.Compression.ZipArchiveMode.Create))
+				foreach (string file in new HashSet<string>(files))
+					using (var entry = cpk.CreateEntry(file).Open()) entry.WriteByte(0);
 		}
 
 		/// <summary>Runs a coroutine of the program on the GameSystem object until it ends.</summary>
