@@ -2,8 +2,8 @@
 // battle arcanas, the battle in play and the reserved (saved) battles, and answers in the shapes of the client's
 // response classes (src/API/BattleStart.cs, DeckSelectAPI.cs, DeckDecision.cs, BattleTurn.cs, FriendInformation.cs).
 // Minor battles are fought by the client's own simulation; the server only keeps score: the deck, the enemy's HP
-// and capture rate, experience for the deck and the captured arcana at the end. Continues and all-dead saves are
-// paid from the account's wallet (Accounts.cs).
+// and capture rate, experience for the deck and the captured arcana at the end (which the capture roulette shows).
+// Continues and all-dead saves are paid from the account's wallet (Accounts.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -23,6 +23,8 @@ namespace GameServer
 		public class BattleInPlay
 		{
 			public int id, arcana_id, type, hp, max_hp, capture_rate, upside_down;
+			/// <summary>At its end: whether the enemy was captured, and whether the player already had it (a mix).</summary>
+			public bool captured, mixed;
 			public string saved_date = "";
 		}
 
@@ -116,15 +118,30 @@ namespace GameServer
 					var result = new JsonArray();
 					foreach (int id in deck_) { battle_arcanas[id].exp += 10; result.Add(new JsonObject { ["arcanaId"] = id, ["exp"] = battle_arcanas[id].exp }); }
 					answer["battleResult"] = result;
-					bool captured = new Random(battle_.id).Next(100) < battle_.capture_rate;
+					bool captured = battle_.captured = new Random(battle_.id).Next(100) < battle_.capture_rate;
 					if (captured)
 					{
-						if (!battle_arcanas.ContainsKey(battle_.arcana_id))
+						battle_.mixed = battle_arcanas.ContainsKey(battle_.arcana_id);
+						if (!battle_.mixed)
 							battle_arcanas[battle_.arcana_id] = new BattleArcana { arcana_id = battle_.arcana_id, hp = battle_.max_hp, pow = 10, def = 5, beauty = 10, speed = 5, is_new = 1 };
 						answer["arcana"] = ArcanaJson(battle_arcanas[battle_.arcana_id]);
 					}
 					answer["winFlag"] = captured ? 1 : 0;
 					saved_battles.RemoveAll(b => b.id == battle_.id);
+				}
+				return answer;
+			});
+			Route("battle/arcanaGetRoulette", q =>
+			{
+				// The capture roulette stops on what the battle's end decided: the enemy got, mixed into the one owned.
+				if (!battles_.TryGetValue(BattleInt(Data(q), "battleId"), out BattleInPlay battle)) return new JsonObject { ["code"] = 30002 };
+				var answer = new JsonObject { ["captureResult"] = battle.captured ? 1 : 0 };
+				if (battle.captured)
+				{
+					BattleArcana a = battle_arcanas[battle.arcana_id];
+					var got = new JsonObject { ["id"] = a.arcana_id, ["exp"] = a.exp, ["evp"] = a.evp, ["rank"] = 0, ["suitId"] = 0, ["number"] = 0, ["lv"] = 1, ["isEvolve"] = a.is_evolve, ["allDispRank"] = "" };
+					answer["getArcanaData"] = got;
+					if (battle.mixed) answer["mixedArcanaData"] = got.DeepClone();
 				}
 				return answer;
 			});

@@ -264,7 +264,7 @@ end";
 		}
 
 		/// <summary>The sound tags the battle and mixing play.</summary>
-		const string sounds_ = "BATTLE_ARCANA_ACTION BATTLE_ARCANA_CRITICAL BATTLE_ATACK_MISS BATTLE_AVOID BATTLE_BARRIER_BREAK BATTLE_BARRIER_CONFIRM "
+		const string sounds_ = "ANSWER_BATTLE_LIGHT ANSWER_HIT_TEXT ANSWER_ODDS_BAR ANSWER_TRANS_SEARCH_LIRHT BATTLE_ARCANA_ACTION BATTLE_ARCANA_CRITICAL BATTLE_ATACK_MISS BATTLE_AVOID BATTLE_BARRIER_BREAK BATTLE_BARRIER_CONFIRM "
 			+ "BATTLE_BARRIER_CONFIRM_TAP BATTLE_BARRIER_DAMAGE BATTLE_CARE_POP BATTLE_CRITICAL_BEFORE BATTLE_DAMAGE BATTLE_ENEMY_ACTION BATTLE_ENEMY_CRITICAL "
 			+ "BATTLE_ENEMY_MAJOR_DIE BATTLE_ENEMY_MINOR_DIE BATTLE_GUARD_BREAK BATTLE_GUARD_SUCCESS BATTLE_LOSE BATTLE_MAJOR_DISCOVERY BATTLE_MAJOR_ENCOUNTER "
 			+ "BATTLE_MAJOR_START BATTLE_MY_ARCANA_DIE BATTLE_OPEN BATTLE_PROPHECY_COUNT_UP BATTLE_PROPHECY_CUTIN_01 BATTLE_PROPHECY_CUTIN_03 "
@@ -273,9 +273,9 @@ end";
 			+ "BGM_BATTLE_ENEMY_VIEW BGM_BATTLE_TANPORA_VIEW BGM_MAJOR_BATTLE_START BGM_MINOR_BATTLE_START BGM_MYROOM EVENT_REWARD_POPUP MIXID_ARCANA_EXP_COUNT "
 			+ "MIXID_ARCANA_RANKUP MIXID_BALL_IN MIXID_RANKUP_START MIXID_RANKUP_TEXT MIXID_RESULT";
 
-		/// <summary>The texture list tags the battle loads (the loading scene's list), their files in a downloaded
-		/// archive of blank images.</summary>
-		static readonly string[] textures_ = { "BATTLE_EFF", "BATTLE_MAIN", "BATTLE_START", "BATTLE_END", "BATTLE_COMMON", "ARCANA_BOOK", "BATTLE_MAJOR" };
+		/// <summary>The texture list tags the battle and the room load (the loading scene's list), their files in a
+		/// downloaded archive of blank images.</summary>
+		static readonly string[] textures_ = { "BATTLE_EFF", "BATTLE_MAIN", "BATTLE_START", "BATTLE_END", "BATTLE_COMMON", "ARCANA_BOOK", "BATTLE_MAJOR", "MYROOM", "ARCANA_LIST_NUMBER" };
 
 		/// <summary>Registers the ArcanaBattle scene: the UI root with its anchors and camera, the controller with its
 		/// Animator running the scene's controller asset (Graph) and the prefabs its fields name, and the
@@ -454,7 +454,7 @@ end";
 			}
 		}
 
-		/// <summary>What the title and loading scenes leave for the battle: the battle chunks, its texts, the texture list with
+		/// <summary>What the title and loading scenes leave for the battle: the battle tutorial done, the battle chunks, its texts, the texture list with
 		/// the battle's atlases bound from a downloaded archive (blank images).</summary>
 		public static void Downloads(string folder) {
 			LuaData();
@@ -462,6 +462,8 @@ end";
 			var battle = new List<GameTextBank.TextTable> { new GameTextBank.TextTable("Battle", "BATTLE_EVENT_REWARDS", "{0}") };
 			for (int i = 1; i <= 70; i++) battle.Add(new GameTextBank.TextTable("Battle", "BATTLE_TEXT_" + i.ToString("00"), "{0}"));
 			GameTextBank.GameTextList.text_bank["Battle"] = battle;
+			// The room's battle menu shows the event battle tickets held.
+			GameTextBank.GameTextList.text_bank["Event"] = new List<GameTextBank.TextTable> { new GameTextBank.TextTable("Event", "EVENT_BATTLE_TICKET_NUM", "{0}") };
 			TextureList.LoadTexList("[" + string.Join(",", Array.ConvertAll(textures_, t => "{\"tag_name\":\"" + t + "\",\"file_name\":\"" + t.ToLower() + ".png\"}")) + "]");
 			var images = new List<string>(Array.ConvertAll(textures_, t => t.ToLower() + ".png"));
 			foreach (BattleArcanaData arcana in AppGameData.temporary.arcana_data) {
@@ -476,6 +478,8 @@ end";
 			CRI.AtomAudioPlayer.SetSoundData(
 				"[" + string.Join(",", tags.Select(t => "{\"sheet_name\":\"" + (t.Key.StartsWith("BGM_") ? "bgm_i_v1" : "se_i_v1") + "\",\"cue_name\":\"" + t.Value + "\"}")) + "]",
 				"[" + string.Join(",", tags.Select(t => "{\"sheet_name\":\"" + t.Key + "\",\"cue_name\":\"" + t.Value + "\"}")) + "]", "[ ]");
+			// The battle tutorial, finished (the title's tutorial/finished).
+			GameSystem.tutorial_contrller.tutorial_end_sequence_list.Add((int)Tutorial.TutorialContrller.TutorialSequence.kBattle);
 			// The player's skills by level in the user master rows: the attack from level 1.
 			AppGameData.temporary.user_data_table[1].skills.Add(AttackSkill);
 			Archive(folder, "battle.cpk", images);

@@ -288,6 +288,14 @@ namespace Academy.Tests {
 			Host.Set(script, "avater_view_object_", view.gameObject);
 			// The arcana book (another group's job) is spawned bare: the room only holds it.
 			GameObject book = Host.Blank("ArcanaBook", null, typeof(Academy.ArcanaBook.ArcanaBook));
+			// Its two pages (hidden) with the textures its start loads, and no binders.
+			foreach (string page in new[] { "select_arcana", "arcana_list" }) {
+				GameObject go = Host.Blank(page + "_object", book.transform);
+				go.SetActive(false);
+				Host.Set(book.GetComponent<Academy.ArcanaBook.ArcanaBook>(), page + "_object_", go);
+				Host.Set(book.GetComponent<Academy.ArcanaBook.ArcanaBook>(), page + "_tex_", Host.Blank(page + "_tex", go.transform, typeof(UITexture)).GetComponent<UITexture>());
+			}
+			Host.Fill(book.GetComponent<Academy.ArcanaBook.ArcanaBook>(), book.transform, 5);
 			Engine.Prefab(book);
 			Host.Set(script, "arcana_book_object_", book.transform);
 			Host.Set(script, "zoom_avater_trans_", Prefab("ZoomAvater", typeof(Academy.MyRoom.MyRoomZoomAvater)));
@@ -328,6 +336,8 @@ namespace Academy.Tests {
 			Under(coordination, "select_button_", "change_clothes_obj_");
 			Host.Set(clothes, "create_prefab_", Prefab("ClothesRow", typeof(UISprite), typeof(BoxCollider), typeof(Academy.MyRoom.ChangeClothesObject)));
 			SceneKit.Get<System.Collections.Generic.List<Transform>>(clothes, "item_status_list_").AddRange(new[] { new GameObject("params").transform, new GameObject("paramsText").transform });
+			// The battle menu's buttons (back, battle, reserved battles).
+			Items<Academy.UI.DecisionButton>(SceneKit.Get<Academy.MyRoom.MyRoomBattleMenu>(script, "myroom_battle_menu_script_"), "battle_button_push_", 3);
 			var buttons = SceneKit.Get<Academy.MyRoom.MyRoomButton>(script, "myroom_button_script_");
 			Items<Academy.UI.DecisionButton>(buttons, "button_push_", 6);
 			Items<BadgeNum>(buttons, "badge_list_", 6);
