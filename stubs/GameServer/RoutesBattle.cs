@@ -42,7 +42,7 @@ namespace GameServer
 
 		BattleInPlay battle_;
 		/// <summary>Every battle started, by id: a battle left for another (the reserve list) can still be saved.</summary>
-		readonly Dictionary<int, BattleInPlay> battles_ = new Dictionary<int, BattleInPlay>();
+		public readonly Dictionary<int, BattleInPlay> battles = new Dictionary<int, BattleInPlay>();
 		int next_battle_id_ = 1;
 		readonly List<int> deck_ = new List<int>();
 
@@ -53,12 +53,12 @@ namespace GameServer
 				JsonObject d = Data(q);
 				// A reserved battle (savedBattleId) or a battle fought again (battleId) comes back as it was left.
 				int saved = BattleInt(d, "savedBattleId"), again = BattleInt(d, "battleId");
-				battle_ = saved > 0 ? saved_battles.FirstOrDefault(b => b.id == saved) : again > 0 && battles_.ContainsKey(again) ? battles_[again] : null;
+				battle_ = saved > 0 ? saved_battles.FirstOrDefault(b => b.id == saved) : again > 0 && battles.ContainsKey(again) ? battles[again] : null;
 				if (saved > 0 && battle_ == null) return new JsonObject { ["code"] = 30002 };
 				if (battle_ == null)
 				{
 					battle_ = new BattleInPlay { id = next_battle_id_++, arcana_id = battle_enemy_arcana_id, type = d.ContainsKey("storyId") ? 4 : 1, hp = 100, max_hp = 100, capture_rate = 30 };
-					battles_[battle_.id] = battle_;
+					battles[battle_.id] = battle_;
 				}
 				return new JsonObject
 				{
@@ -134,7 +134,7 @@ namespace GameServer
 			Route("battle/arcanaGetRoulette", q =>
 			{
 				// The capture roulette stops on what the battle's end decided: the enemy got, mixed into the one owned.
-				if (!battles_.TryGetValue(BattleInt(Data(q), "battleId"), out BattleInPlay battle)) return new JsonObject { ["code"] = 30002 };
+				if (!battles.TryGetValue(BattleInt(Data(q), "battleId"), out BattleInPlay battle)) return new JsonObject { ["code"] = 30002 };
 				var answer = new JsonObject { ["captureResult"] = battle.captured ? 1 : 0 };
 				if (battle.captured)
 				{
@@ -163,13 +163,12 @@ namespace GameServer
 				var list = new JsonArray();
 				foreach (BattleInPlay b in saved_battles)
 					list.Add(new JsonObject { ["arcanaId"] = b.arcana_id, ["hp"] = b.hp, ["id"] = b.id, ["number"] = 0, ["rank"] = 0, ["suit"] = 0, ["captureRate"] = b.capture_rate, ["savedDate"] = b.saved_date, ["upsideDownFlag"] = b.upside_down });
-				// No reserved battle is sent as no list at all (the client reads a missing list as none).
-				return saved_battles.Count == 0 ? new JsonObject() : new JsonObject { ["savedBattle"] = list };
+				return new JsonObject { ["savedBattle"] = list };
 			});
 			Route("savedBattle/save", q =>
 			{
 				int id = BattleInt(Data(q), "id");
-				if (!battles_.TryGetValue(id, out BattleInPlay battle)) return new JsonObject { ["code"] = 30002 };
+				if (!battles.TryGetValue(id, out BattleInPlay battle)) return new JsonObject { ["code"] = 30002 };
 				if (saved_battles.Exists(b => b.id == id)) return new JsonObject { ["code"] = 30016 };
 				battle.saved_date = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 				saved_battles.Add(battle);
@@ -183,7 +182,7 @@ namespace GameServer
 			Route("savedBattle/saveAllDead", q =>
 			{
 				int id = BattleInt(Data(q), "id");
-				if (!battles_.TryGetValue(id, out BattleInPlay battle)) return new JsonObject { ["code"] = 30002 };
+				if (!battles.TryGetValue(id, out BattleInPlay battle)) return new JsonObject { ["code"] = 30002 };
 				Player account = AccountOf(q);
 				if (!Pay(account, 1, 300, 0)) return new JsonObject { ["code"] = 30000 };
 				if (!saved_battles.Exists(b => b.id == id)) saved_battles.Add(battle);

@@ -431,6 +431,12 @@ end";
 						pages.Add(data);
 					}
 				}
+				if (o is ResultObject panels)
+					// Each panel's buttons under it.
+					foreach (string[] pair in new[] { new[] { "exp_button_", "exp_panel_" }, new[] { "roulette_stop_button_", "roulette_panel_" },
+						new[] { "capture_button_", "capture_panel_" }, new[] { "not_capture_button_", "not_capture_panel_" }, new[] { "mix_button_", "mix_panel_" },
+						new[] { "friend_yes_button_", "friend_panel_" }, new[] { "friend_no_button_", "friend_panel_" }, new[] { "trans_button_", "trans_panel_" } })
+						SceneKit.Get<Component>(panels, pair[0]).transform.parent = SceneKit.Get<GameObject>(panels, pair[1]).transform;
 				if (o is BattleSelectObject window)
 					// Each layout's buttons under its own object.
 					foreach (string layout in new[] { "major_", "minor_", "trans_" }) {
@@ -496,6 +502,64 @@ end";
 			using (var cpk = new System.IO.Compression.ZipArchive(System.IO.File.Create(System.IO.Path.Combine(folder, name)), System.IO.Compression.ZipArchiveMode.Create))
 				foreach (string file in new HashSet<string>(files))
 					using (var entry = cpk.CreateEntry(file).Open()) entry.WriteByte(0);
+		}
+
+		/// <summary>The arcanas of the server's battles in the master data: its enemy (900) and the player's three.</summary>
+		static readonly int[][] server_arcanas_ = { new[] { 900, 100, 10, 5, 5 }, new[] { 1, 50, 30, 5, 10 }, new[] { 2, 50, 30, 5, 9 }, new[] { 3, 50, 30, 5, 8 } };
+
+		/// <summary>My room after login (RoomScene.LoadRoom) with the master data of the server's arcanas and what the
+		/// title and loading scenes leave for the battle (Downloads), the battle scene registered; its battle menu
+		/// opened (the room's battle button): returns the room's manager.</summary>
+		public static MyRoom.MyRoomManager Room(GameServer.Server server, string folder) {
+			Master(server_arcanas_);
+			MyRoom.MyRoomManager room = RoomScene.LoadRoom(server, folder);
+			Downloads(folder);
+			RegisterArcanaBattle();
+			return Menu(room) ? room : null;
+		}
+
+		/// <summary>Opens the room's battle menu (its battle button).</summary>
+		public static bool Menu(MyRoom.MyRoomManager room) {
+			var buttons = SceneKit.Get<MyRoom.MyRoomButton>(room.myroom_menu_, "myroom_button_script_");
+			return RoomScene.Tap(() => SceneKit.Get<UI.ButtonTemplate[]>(buttons, "button_push_")[1]);
+		}
+
+		/// <summary>A button of the room's battle menu (MyRoomBattleMenu.BattleButtonType: 1 battle, 2 reserved battles).</summary>
+		public static Component MenuButton(MyRoom.MyRoomManager room, MyRoom.MyRoomBattleMenu.BattleButtonType type) {
+			return SceneKit.Get<UI.ButtonTemplate[]>(room.myroom_menu_.myroom_battle_menu, "battle_button_push_")[(int)type];
+		}
+
+		/// <summary>The battle scene's controller once its select window takes taps (the minor layout's battle button).</summary>
+		public static ArcanaBattleController SelectWindow(int frames = 3000) {
+			ArcanaBattleController battle = null;
+			return Engine.RunUntil(() => (battle = UnityEngine.Object.FindObjectOfType<ArcanaBattleController>()) != null && battle.battle_select != null
+				&& RoomScene.Ready(WindowButton(battle, "battle")), frames) ? battle : null;
+		}
+
+		/// <summary>A button of the select window's minor layout: battle, escape, other (reserve).</summary>
+		public static Component WindowButton(ArcanaBattleController battle, string button) {
+			return SceneKit.Get<Component>(SceneKit.Get<object>(battle.battle_select, "minor_"), button);
+		}
+
+		/// <summary>Taps "watch" at each command selection until the battle is over (battle/end asked).</summary>
+		public static bool Watch(ArcanaBattleController battle, GameServer.Server server) {
+			var see = SceneKit.Get<Component>(battle.player_command, "see_button_");
+			while (Engine.RunUntil(() => server.requests.Contains("battle/end") || RoomScene.Ready(see), 3000))
+				if (!server.requests.Contains("battle/end")) SceneKit.Click(see);
+				else return true;
+			return false;
+		}
+
+		/// <summary>The result screens: stops the capture roulette, closes the capture result, the mix and the
+		/// experience; the battle then leaves for the scene it came from.</summary>
+		public static bool Result(ArcanaBattleController battle) {
+			ResultObject result = battle.result;
+			return RoomScene.Tap(() => SceneKit.Get<Component>(result, "roulette_stop_button_"))
+				&& RoomScene.Tap(() => SceneKit.Get<GameObject>(result, "capture_panel_").activeSelf ? SceneKit.Get<Component>(result, "capture_button_")
+					: SceneKit.Get<GameObject>(result, "not_capture_panel_").activeSelf ? SceneKit.Get<Component>(result, "not_capture_button_") : null)
+				&& (!Engine.RunUntil(() => SceneKit.Get<GameObject>(result, "mix_panel_").activeSelf || SceneKit.Get<GameObject>(result, "exp_panel_").activeSelf, 300)
+					|| !SceneKit.Get<GameObject>(result, "mix_panel_").activeSelf || RoomScene.Tap(() => SceneKit.Get<Component>(result, "mix_button_")))
+				&& RoomScene.Tap(() => SceneKit.Get<Component>(result, "exp_button_"));
 		}
 
 		/// <summary>Runs a coroutine of the program on the GameSystem object until it ends.</summary>

@@ -144,30 +144,33 @@ namespace Academy.Tests {
 			Assert.Equal(1, server_.battle_arcanas[1].disp_rank);
 		}
 
+		/// <summary>A battle from my room's battle menu: the server starts it, the battle scene loads, the best deck is
+		/// chosen on its button, the states play the turns with the Lua rules (25 a hit, 30 a critical one) until the enemy
+		/// falls; the end is sent and the server records it; the result screens lead back to my room.</summary>
 		[Fact]
-		public void AWonBattleEndsOnTheServerWithTheDecksExperience() {
-			Boot();
-			BattleScene.Online(new[] { 900, 100, 10, 5, 1 }, new[] { 1, 40, 20, 5, 10 }, new[] { 2, 40, 20, 5, 9 });
-			BattleScene.SceneController<ArcanaBattleController>("ArcanaBattle");
-			BattleScene.Run(GameSystem.arcana_manager.LoadEnemyData(true, -1, 7));
+		public void AWonBattleFromMyRoomPlaysItsTurnsUntilTheEnemyFallsAndEndsOnTheServer() {
+			server_ = RoomScene.Boot(folder_.path);
+			MyRoom.MyRoomManager room = BattleScene.Room(server_, folder_.path);
+			Assert.True(RoomScene.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
 
-			// BattleArcanaSelect.DeckDecision sends the picked arcanas.
-			var decide = new API.DeckDecisionAPI(GameSystem.instance);
-			decide.SetPostParam(new API.DeckDecisionPost { arcanaId = { 1, 2 } });
-			BattleScene.Run(decide.RequestToPost());
-			Assert.Equal(0, decide.data.code);
+			ArcanaBattleController battle = BattleScene.SelectWindow();
+			Assert.NotNull(battle);
+			Assert.True(RoomScene.Tap(() => BattleScene.WindowButton(battle, "battle")));
+			Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "auto_button1_")));
+			Assert.True(BattleScene.Watch(battle, server_));
 
-			// ArcanaBattle_State_Result sends the end of a won minor battle.
-			ArcanaBattleContainer.BattleEnvironment environment = AppGameData.temporary.arcana_battle_container.battle_environment;
-			var end = new API.BattleEndAPI(GameSystem.instance);
-			end.SetPostParam(new API.BattleEndRequest { id = environment.battle_id, arcanaId = 900, type = environment.battle_type, predictId = environment.prophecy_id, endFlag = 1, damage = 99999, winFlag = -1 });
-			BattleScene.Run(end.RequestToPost());
+			ArcanaBattleContainer container = AppGameData.temporary.arcana_battle_container;
+			int battle_id = container.battle_environment.battle_id;
+			Assert.Equal(new[] { 1, 2, 3 }, container.battle_arcana_entry_list.Take(3).Select(a => a.id));
+			Assert.True(container.battle_environment.is_win);
+			Assert.True(container.battle_environment.battle_round >= 2);
+			Assert.Equal(0, container.arcana_params[4].current_hp);
+			Assert.True(Engine.RunUntil(() => server_.battles[battle_id].hp == 0, 300));
+			Assert.All(new[] { 1, 2, 3 }, id => Assert.Equal(10, server_.battle_arcanas[id].exp));
 
-			Assert.Equal(0, end.data.code);
-			Assert.True(environment.is_get_result);
-			Assert.Equal(new[] { 1, 2 }, environment.battle_end_data_list_.Select(r => r.arcanaId));
-			Assert.All(environment.battle_end_data_list_, r => Assert.Equal(10, r.exp));
-			Assert.Equal(end.data.winFlag == 1, server_.battle_arcanas.ContainsKey(900));
+			Assert.True(BattleScene.Result(battle));
+			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom" && UnityEngine.Object.FindObjectOfType<MyRoom.MyRoomController>()?.myroom_manager_ != null, 3000));
+			Assert.Equal(-1, ArcanaBattleResume.GetState());
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 

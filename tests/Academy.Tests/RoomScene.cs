@@ -173,13 +173,17 @@ namespace Academy.Tests {
 			return binder;
 		}
 
-		/// <summary>Runs frames until the button is shown and takes taps (its layer current, no fade), then clicks it.</summary>
+		/// <summary>Runs frames until the button is shown and takes taps (Ready), then clicks it.</summary>
 		public static bool Tap(Func<Component> button, int frames = 600) {
 			Component b = null;
-			if (!Engine.RunUntil(() => (b = button()) != null && b.gameObject.activeInHierarchy && ((Academy.UI.ButtonTemplate)b).flag == 1
-				&& !GameSystem.fade_controller.IsFade(), frames)) return false;
+			if (!Engine.RunUntil(() => Ready(b = button()), frames)) return false;
 			SceneKit.Click(b);
 			return true;
+		}
+
+		/// <summary>Whether the button is shown and takes taps: active, its layer current, no fade.</summary>
+		public static bool Ready(Component b) {
+			return b != null && b.gameObject.activeInHierarchy && ((Academy.UI.ButtonTemplate)b).flag == 1 && !GameSystem.fade_controller.IsFade();
 		}
 
 	
@@ -281,7 +285,10 @@ namespace Academy.Tests {
 			Transform manager = Prefab("MyRoomManager", typeof(Academy.MyRoom.MyRoomManager));
 			var script = manager.GetComponent<Academy.MyRoom.MyRoomManager>();
 			Host.Set(script, "myroom_button_object_", MyRoomMenu().gameObject);
-			Host.Set(script, "reserve_battle_object_", Prefab("ReserveBattle", typeof(Academy.MyRoom.ReserveBattle)).gameObject);
+			// The reserved battles' list and its button prefab.
+			Transform reserve = Prefab("ReserveBattle", typeof(Academy.MyRoom.ReserveBattle));
+			Host.Set(reserve.GetComponent<Academy.MyRoom.ReserveBattle>(), "reserve_button_obuject_", Prefab("ReserveBattleButton", typeof(UISprite), typeof(BoxCollider), typeof(Academy.MyRoom.ReserveBattleButton)).gameObject);
+			Host.Set(script, "reserve_battle_object_", reserve.gameObject);
 			// The avatar view carries the room's avatar coordinator (the one the room's state finds), drawing into a texture.
 			Transform view = Prefab("AvaterView", typeof(Academy.MyRoom.MyRoomAvaterView));
 			new GameObject("avatar_tex").AddComponent<UITexture>().transform.parent = SceneKit.Get<CharacterCoordinator>(view.GetComponent<Academy.MyRoom.MyRoomAvaterView>(), "avatar_").transform;
