@@ -367,6 +367,7 @@ end";
 			(typeof(ArcanaAutoSelectButton), "create_prefab_.arcana_card", new[] { typeof(UISprite), typeof(BoxCollider), typeof(ArcanaBattleSelectButton) }),
 			(typeof(SelectArcanaList), "create_prefab_.card", new[] { typeof(UISprite), typeof(BoxCollider), typeof(ArcanaBattleSelectButton) }),
 			(typeof(SelectArcanaList), "create_prefab_.line", new[] { typeof(UIGrid) }),
+			(typeof(BattleReserveList), "reserve_button_obuject_", new[] { typeof(UISprite), typeof(BoxCollider), typeof(MyRoom.ReserveBattleButton) }),
 		};
 
 		/// <summary>Serialised lists the code indexes: (owner, field, entries), each entry a filled new item.</summary>
@@ -431,6 +432,16 @@ end";
 						pages.Add(data);
 					}
 				}
+				if (o is BattleProphecyObject prophecy)
+					// Its buttons and its confirm panel, each under a parent it shows when the percentage is up.
+					foreach (string[] group in new[] { new[] { "buttons", "finish_button_", "continue_button_" }, new[] { "panel", "confirm_", "not_confirm_" } }) {
+						GameObject parent = Host.Blank(group[0], prophecy.transform);
+						parent.SetActive(false);
+						foreach (string field in group.Skip(1)) {
+							object part = SceneKit.Get<object>(prophecy, field);
+							(part as GameObject ?? ((Component)part).gameObject).transform.parent = parent.transform;
+						}
+					}
 				if (o is ResultObject panels)
 					// Each panel's buttons under it.
 					foreach (string[] pair in new[] { new[] { "exp_button_", "exp_panel_" }, new[] { "roulette_stop_button_", "roulette_panel_" },
@@ -460,7 +471,7 @@ end";
 			}
 		}
 
-		/// <summary>What the title and loading scenes leave for the battle: the battle tutorial done, the battle chunks, its texts, the texture list with
+		/// <summary>What the title and loading scenes leave for the battle: the battle chunks, its texts, the texture list with
 		/// the battle's atlases bound from a downloaded archive (blank images).</summary>
 		public static void Downloads(string folder) {
 			LuaData();
@@ -484,8 +495,6 @@ end";
 			CRI.AtomAudioPlayer.SetSoundData(
 				"[" + string.Join(",", tags.Select(t => "{\"sheet_name\":\"" + (t.Key.StartsWith("BGM_") ? "bgm_i_v1" : "se_i_v1") + "\",\"cue_name\":\"" + t.Value + "\"}")) + "]",
 				"[" + string.Join(",", tags.Select(t => "{\"sheet_name\":\"" + t.Key + "\",\"cue_name\":\"" + t.Value + "\"}")) + "]", "[ ]");
-			// The battle tutorial, finished (the title's tutorial/finished).
-			GameSystem.tutorial_contrller.tutorial_end_sequence_list.Add((int)Tutorial.TutorialContrller.TutorialSequence.kBattle);
 			// The player's skills by level in the user master rows: the attack from level 1.
 			AppGameData.temporary.user_data_table[1].skills.Add(AttackSkill);
 			Archive(folder, "battle.cpk", images);
@@ -507,11 +516,13 @@ end";
 		/// <summary>The arcanas of the server's battles in the master data: its enemy (900) and the player's three.</summary>
 		static readonly int[][] server_arcanas_ = { new[] { 900, 100, 10, 5, 5 }, new[] { 1, 50, 30, 5, 10 }, new[] { 2, 50, 30, 5, 9 }, new[] { 3, 50, 30, 5, 8 } };
 
-		/// <summary>My room after login (RoomScene.LoadRoom) with the master data of the server's arcanas and what the
+		/// <summary>My room after login (RoomScene.LoadRoom), the battle tutorial done, with the master data of the server's arcanas and what the
 		/// title and loading scenes leave for the battle (Downloads), the battle scene registered; its battle menu
 		/// opened (the room's battle button): returns the room's manager.</summary>
 		public static MyRoom.MyRoomManager Room(GameServer.Server server, string folder) {
 			Master(server_arcanas_);
+			// The player has done the battle tutorial (the room asks tutorial/finished).
+			server.guest.tutorials.Add((int)Tutorial.TutorialContrller.TutorialSequence.kBattle);
 			MyRoom.MyRoomManager room = RoomScene.LoadRoom(server, folder);
 			Downloads(folder);
 			RegisterArcanaBattle();
@@ -544,8 +555,10 @@ end";
 		/// <summary>Taps "watch" at each command selection until the battle is over (battle/end asked).</summary>
 		public static bool Watch(ArcanaBattleController battle, GameServer.Server server) {
 			var see = SceneKit.Get<Component>(battle.player_command, "see_button_");
-			while (Engine.RunUntil(() => server.requests.Contains("battle/end") || RoomScene.Ready(see), 3000))
-				if (!server.requests.Contains("battle/end")) SceneKit.Click(see);
+			var finish = SceneKit.Get<Component>(battle.battle_Prophecy, "finish_button_");
+			// A prophecy may show itself between rounds (its chance each round): its finish button closes it.
+			while (Engine.RunUntil(() => server.requests.Contains("battle/end") || RoomScene.Ready(see) || RoomScene.Ready(finish), 3000))
+				if (!server.requests.Contains("battle/end")) SceneKit.Click(RoomScene.Ready(see) ? see : finish);
 				else return true;
 			return false;
 		}

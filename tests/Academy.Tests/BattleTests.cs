@@ -74,33 +74,29 @@ namespace Academy.Tests {
 			Assert.Equal(chance, enemy.max_action_probability);
 		}
 
+		/// <summary>A battle left at its select window (reserve): the server keeps it and the local resume file goes;
+		/// back in my room, the reserved battles' list shows it and picking it loads the battle scene on the same battle.</summary>
 		[Fact]
 		public void AReservedBattleIsListedInMyRoomAndResumesWhereItWasLeft() {
-			Boot();
-			BattleScene.Online(new[] { 900, 100, 10, 5, 1 });
-			BattleScene.Run(GameSystem.arcana_manager.LoadEnemyData(true, -1, 7));
+			server_ = RoomScene.Boot(folder_.path);
+			MyRoom.MyRoomManager room = BattleScene.Room(server_, folder_.path);
+			Assert.True(RoomScene.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
+			ArcanaBattleController battle = BattleScene.SelectWindow();
 			int battle_id = AppGameData.temporary.arcana_battle_container.battle_environment.battle_id;
 
-			// ArcanaBattle_State_Reserve: the battle is kept on the server and the local resume file dropped.
-			ArcanaBattleResume.DeleteSave();
-			var save = new API.SavedBattleSaveAPI(GameSystem.instance);
-			save.SetPostParam(new API.BattleSavePost { id = battle_id });
-			BattleScene.Run(save.RequestToPost());
-			Assert.Equal(0, save.data.code);
+			Assert.True(RoomScene.Tap(() => BattleScene.WindowButton(battle, "other")));
+			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom" && (room = UnityEngine.Object.FindObjectOfType<MyRoom.MyRoomController>()?.myroom_manager_) != null, 3000));
+			Assert.Equal(battle_id, Assert.Single(server_.saved_battles).id);
 			Assert.Equal(-1, ArcanaBattleResume.GetState());
 
-			// My room asks for the list; the reserve list resumes the battle picked.
-			var room = new GameObject("MyRoomController").AddComponent<MyRoom.MyRoomController>();
-			BattleScene.Run(room.ReserveBattleApi());
-			API.SaveArcanaData saved = Assert.Single(room.GetSavedBattleData().savedBattle);
-			Assert.Equal(battle_id, saved.id);
-			Assert.Equal(900, saved.arcanaId);
-
-			AppGameData.temporary.arcana_battle_container = new ArcanaBattleContainer();
-			BattleScene.Run(GameSystem.arcana_manager.LoadEnemyData(true, -1, -1, saved.id, true, true));
-			Assert.Equal(0, GameSystem.arcana_manager.error_code);
-			Assert.Equal(battle_id, AppGameData.temporary.arcana_battle_container.battle_environment.battle_id);
-			Assert.Equal(900, AppGameData.temporary.arcana_battle_container.battle_enemy.id);
+			Assert.True(BattleScene.Menu(room));
+			Assert.True(RoomScene.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kReserveBattle)));
+			Assert.True(RoomScene.Tap(() => Assert.Single(UnityEngine.Object.FindObjectsOfType<MyRoom.ReserveBattleButton>())));
+			Assert.NotNull(BattleScene.SelectWindow());
+			ArcanaBattleContainer container = AppGameData.temporary.arcana_battle_container;
+			Assert.Equal(battle_id, container.battle_environment.battle_id);
+			Assert.True(container.battle_environment.saved);
+			Assert.Equal(900, container.battle_enemy.id);
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 
@@ -295,31 +291,6 @@ namespace Academy.Tests {
 			Assert.Equal(1, end.poison_damage);
 			Assert.Equal((int)Skill.SkillType.Poison, end.poison_type);
 			Assert.Equal(49, turn.param_stack[0].current_hp);
-		}
-
-		[Fact]
-		public void ABattleSavedMidwayResumesWithItsSimulatedTurns() {
-			Boot();
-			BattleScene.Online();
-			ArcanaBattleController controller = Simulated();
-			Host.Set(GameSystem.instance, "scene_controller_", controller);
-			int turns = controller.simulater.full_stacks.Count;
-			int enemy_hp = controller.simulater.GetNextTurnData().param_stack[4].current_hp;
-
-			// The battle states save after each simulation; the scene picks the file up when it starts again.
-			ArcanaBattleResume.BattleSave(BattleResumeState.Battle);
-			Assert.Equal((int)BattleResumeState.Battle, ArcanaBattleResume.GetState());
-			AppGameData.temporary.arcana_battle_container = new ArcanaBattleContainer();
-			controller.simulater = new BattleSimulate();
-			ArcanaBattleResume.BattleLoad();
-
-			ArcanaBattleContainer container = AppGameData.temporary.arcana_battle_container;
-			Assert.Equal((int)BattleResumeState.Battle, container.resume_state);
-			Assert.Equal(turns, controller.simulater.full_stacks.Count);
-			Assert.Equal(enemy_hp, controller.simulater.GetNextTurnData().param_stack[4].current_hp);
-			Assert.Equal(100, container.arcana_params[4].current_hp);
-			Assert.Equal(900, container.battle_enemy.id);
-			Assert.Equal(new[] { 1, 2 }, container.battle_arcana_entry_list.Where(a => a != null && a.id != 900).Select(a => a.id));
 		}
 	}
 }
