@@ -11,7 +11,7 @@ namespace GameServer
 {
 	public partial class Server
 	{
-		/// <summary>A present: type 1 amethyst, 2 gold, 5 item (presentTypeId is the item id).</summary>
+		/// <summary>A present: type 1 amethyst, 2 gold, 3 arcana, 5 item (presentTypeId is the arcana or item id).</summary>
 		sealed class RoomPresent { public int id, type, type_id, quantity; public bool received; }
 		/// <summary>A title: its id, and its page and sort, 1-based as the server sends them.</summary>
 		sealed class RoomTitle { public int id, page, sort; public string name; }
@@ -37,6 +37,33 @@ namespace GameServer
 		/// their achieved flags.</summary>
 		static readonly int[] RoomChallenges = { 6, 8, 32 };
 		readonly int[] room_print_ = new int[3];
+
+		/// <summary>A present the game's operators send (tests call it in place of their tools).</summary>
+		public void GivePresent(int type, int type_id, int quantity = 1)
+		{
+			room_presents_.Add(new RoomPresent { id = room_presents_.Max(p => p.id) + 1, type = type, type_id = type_id, quantity = quantity });
+		}
+
+		/// <summary>An arcana given into the user's cards: as got, and, when the user held it already, as it is after the
+		/// mix (5 evolve points a card mixed in).</summary>
+		JsonObject PresentArcana(ShopUser user, int arcana_id)
+		{
+			Card held = user.arcana.FirstOrDefault(a => a.arcanaId == arcana_id) ?? new Card { arcanaId = arcana_id };
+			bool mixed = user.arcana.Contains(held);
+			user.arcana.Add(held);
+			var got = new JsonObject
+			{
+				["arcanaId"] = held.arcanaId, ["suitId"] = held.suitId, ["number"] = held.number, ["rank"] = held.rank, ["exp"] = 0, ["evp"] = 0, ["level"] = 1,
+				["allDispRank"] = held.rank.ToString(),
+			};
+			if (!mixed) return new JsonObject { ["get_arcana"] = got };
+			int mixed_count = user.arcana.Count(a => a.arcanaId == arcana_id) - 1;
+			JsonObject now = (JsonObject)got.DeepClone();
+			now["evp"] = 5 * mixed_count;
+			now["mixedCnt"] = mixed_count;
+			now["evolutionFlag"] = 0;
+			return new JsonObject { ["get_arcana"] = got, ["user_arcana"] = now };
+		}
 
 		void RoutesRoom()
 		{
@@ -81,17 +108,18 @@ namespace GameServer
 				var got = room_presents_.Where(p => !p.received && (all == 1 || p.id == id)).ToList();
 				if (got.Count == 0) return new JsonObject { ["code"] = 20075 };
 				Player account = AccountOf(q);
-				JsonArray amethyst = new JsonArray(), gold = new JsonArray(), item = new JsonArray();
+				JsonArray amethyst = new JsonArray(), gold = new JsonArray(), item = new JsonArray(), arcana = new JsonArray();
 				foreach (RoomPresent p in got)
 				{
 					p.received = true;
 					// Amethyst given is free amethyst; the client keeps the total it is sent (paid and free together).
 					if (p.type == 1) amethyst.Add(new JsonObject { ["amethyst"] = account.amethyst + (account.free_amethyst += p.quantity), ["addAmethyst"] = p.quantity });
 					else if (p.type == 2) gold.Add(new JsonObject { ["gold"] = account.gold += p.quantity, ["addGold"] = p.quantity });
+					else if (p.type == 3) arcana.Add(PresentArcana(ShopUserOf(q), p.type_id));
 					else item.Add(new JsonObject { ["itemId"] = p.type_id, ["itemName"] = "チケット", ["quantity"] = p.quantity, ["addQuantity"] = p.quantity,
 						["totalQuantity"] = account.items[p.type_id] = account.items.GetValueOrDefault(p.type_id) + p.quantity });
 				}
-				return new JsonObject { ["get_amethyst"] = amethyst, ["get_gold"] = gold, ["get_item"] = item };
+				return new JsonObject { ["get_amethyst"] = amethyst, ["get_gold"] = gold, ["get_item"] = item, ["get_arcana"] = arcana };
 			});
 			Route("story/todayPrint", q => new JsonObject
 			{

@@ -313,6 +313,10 @@ end";
 			(typeof(BattleArcanaIcon), "", typeof(TweenPosition)),
 			(typeof(BattleArcanaIcon), "", typeof(TweenScale)),
 			(typeof(ArcanaObject), "effect_arcana", typeof(UITexture)),
+			(typeof(ArcanaMixed.ArcanaEvpUp), "evp_bar_eff_", typeof(Common.EffectDepthSet)),
+			(typeof(ArcanaMixed.ArcanaMixidProduction), "status_flash_obj_", typeof(Common.EffectDepthSet)),
+			(typeof(ArcanaMixed.ArcanaMixidProduction), "arcana_back_eff_obj_", typeof(Common.EffectDepthSet)),
+			(typeof(ArcanaMixed.ArcanaRankUpProduction), "arcana_back_eff_obj_", typeof(Common.EffectDepthSet)),
 		};
 
 		/// <summary>A prefab of the battle scene: SceneKit's object, the components its code fetches (needs_), the
@@ -573,6 +577,11 @@ end";
 				&& (!Engine.RunUntil(() => SceneKit.Get<GameObject>(result, "mix_panel_").activeSelf || SceneKit.Get<GameObject>(result, "exp_panel_").activeSelf, 300)
 					|| !SceneKit.Get<GameObject>(result, "mix_panel_").activeSelf || RoomScene.Tap(() => SceneKit.Get<Component>(result, "mix_button_")))
 				&& RoomScene.Tap(() => SceneKit.Get<Component>(result, "exp_button_"));
+		}
+
+		/// <summary>The mixing prefab (ArcanaMixedControl with its productions) the present box and the summon spawn.</summary>
+		public static Transform Mixing() {
+			return Prefab("ArcanaMixedControl", typeof(ArcanaMixed.ArcanaMixedControl)).transform;
 		}
 
 		/// <summary>Runs a coroutine of the program on the GameSystem object until it ends.</summary>

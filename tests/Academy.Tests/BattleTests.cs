@@ -229,6 +229,37 @@ namespace Academy.Tests {
 			Assert.Equal(rank_up, evp_up.ArcanaMixidRankUpFlag());
 		}
 
+		/// <summary>An arcana given as a present that the player holds already is mixed into it: the present box plays the
+		/// mix (the card's image from the downloaded art) to the evolve-point bar, which fills to the points the server
+		/// gave (5 a card); its next button ends the mix.</summary>
+		[Fact]
+		public void AnArcanaPresentAlreadyHeldMixesToTheEvolveBarOfTheServersPoints() {
+			server_ = RoomScene.Boot(folder_.path);
+			BattleScene.Master(new[] { 1, 50, 30, 5, 10 });
+			RoomScene.Login(folder_.path);
+			BattleScene.Downloads(folder_.path);
+			// The player holds arcana 1, on the server and as login leaves it.
+			server_.ShopUserOf(null).arcana.Add(new GameServer.Server.Card { arcanaId = 1 });
+			GameSystem.arcana_manager.SetUserArcanaData(1, 0, 0);
+			server_.GivePresent(3, 1);
+
+			var box = RoomScene.PresentBox();
+			RoomScene.SetIn(box, "create_prefabs_", "arcana_mix", BattleScene.Mixing());
+			box.OpenList();
+			Assert.True(RoomScene.Tap(() => box.GetComponentsInChildren<Other.PresentObject>().FirstOrDefault(p => p.present_data.presentType == 3) is Component arcana
+				? SceneKit.Get<Component>(arcana, "get_button_") : null));
+			Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(box, "pop_button_")));
+
+			ArcanaMixed.ArcanaEvpUp evp_up = Assert.Single(UnityEngine.Object.FindObjectsOfType<ArcanaMixed.ArcanaMixedControl>()).arcana_evp_up;
+			var mix = Assert.Single(UnityEngine.Object.FindObjectsOfType<ArcanaMixed.ArcanaMixidProduction>());
+			Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(mix, "next_button_")));
+			Assert.Equal("5/10", SceneKit.Get<UILabel>(SceneKit.Get<object>(evp_up, "param_obj_"), "evp_label_").text);
+			Assert.Equal(5, GameSystem.arcana_manager.arcana_list[GameSystem.arcana_manager.GetSuit(1)].evp);
+			Assert.False(evp_up.ArcanaMixidRankUpFlag());
+			Assert.True(Engine.RunUntil(() => SceneKit.Get<bool>(box, "is_mixing_") == false, 300));
+			Assert.Equal(0, Engine.ExceptionCount);
+		}
+
 		/// <summary>The effects an arcana carries when a skill lands (SkillManager.AddResaveSkill): a cure lifts its
 		/// status (a poison cure the deadly one too), a down and its up offset, deadly poison replaces poison and
 		/// poison does not stack on it, a buff of the same type lasts the longest turn of the two.</summary>
