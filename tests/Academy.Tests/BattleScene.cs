@@ -10,8 +10,10 @@ using Academy.Skill;
 using UnityEngine;
 
 namespace Academy.Tests {
-	/// <summary>Shared set-up of the Battle group's tests: the start with the server stand-in, and the battle
-	/// scene's controller with its Lua chunks and container as the battle states leave them.</summary>
+	/// <summary>Shared set-up of the Battle group's tests: the start with the server stand-in; the ArcanaBattle scene's
+	/// builder (its Animator Controller asset, its controller and the prefabs it spawns), the battle's downloaded data,
+	/// and the taps a player makes through the battle; the battle's controller with its Lua chunks and container as the
+	/// battle states leave them.</summary>
 	static class BattleScene {
 		/// <summary>The three battle chunks (ArcanaPropertyFunction, SkillManagerFunction, SimulateFunction) in the
 		/// shape their callers read: each function returns its values by position.</summary>
@@ -475,8 +477,10 @@ end";
 			}
 		}
 
-		/// <summary>What the title and loading scenes leave for the battle: the battle chunks, its texts, the texture list with
-		/// the battle's atlases bound from a downloaded archive (blank images).</summary>
+		/// <summary>What the title and loading scenes leave for the battle and the mixing (after RoomScene.Login): the
+		/// battle's Lua chunks and skill scripts, its texts and sounds, the texture list with the atlases, the arcanas' card
+		/// and up images bound from a downloaded archive, their movies and the effect bundles (blank placeholders), and the
+		/// player's skill in the user master rows.</summary>
 		public static void Downloads(string folder) {
 			LuaData();
 			// The battle's texts in the master data (each "{0}"), beside those the bank holds.
@@ -520,9 +524,9 @@ end";
 		/// <summary>The arcanas of the server's battles in the master data: its enemy (900) and the player's three.</summary>
 		static readonly int[][] server_arcanas_ = { new[] { 900, 100, 10, 5, 5 }, new[] { 1, 50, 30, 5, 10 }, new[] { 2, 50, 30, 5, 9 }, new[] { 3, 50, 30, 5, 8 } };
 
-		/// <summary>My room after login (RoomScene.LoadRoom), the battle tutorial done, with the master data of the server's arcanas and what the
-		/// title and loading scenes leave for the battle (Downloads), the battle scene registered; its battle menu
-		/// opened (the room's battle button): returns the room's manager.</summary>
+		/// <summary>My room after login (RoomScene.LoadRoom), the battle tutorial done, with the master data of the
+		/// server's arcanas and what the title and loading scenes leave for the battle (Downloads), the battle scene
+		/// registered; its battle menu opened (the room's battle button): returns the room's manager.</summary>
 		public static MyRoom.MyRoomManager Room(GameServer.Server server, string folder) {
 			Master(server_arcanas_);
 			// The player has done the battle tutorial (the room asks tutorial/finished).
