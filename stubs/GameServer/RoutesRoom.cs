@@ -1,7 +1,7 @@
-// Stand-in for the game server's my-room endpoints (room info and badges, titles, presents, the daily print): plain
-// answers in the shapes of the client's response classes, with a little state for the one user of a run (titles,
-// presents, print challenges); presents and a new print are paid into and from the account's wallet and items
-// (Accounts.cs).
+// Stand-in for the game server's my-room endpoints (room info and badges, titles, presents, the daily print, the
+// header's PP recovery): plain answers in the shapes of the client's response classes, with a little state for the
+// one user of a run (titles, presents, print challenges); presents, a new print and PP recovery are paid into and
+// from the account's wallet and items (Accounts.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,6 +37,9 @@ namespace GameServer
 		/// their achieved flags.</summary>
 		static readonly int[] RoomChallenges = { 6, 8, 32 };
 		readonly int[] room_print_ = new int[3];
+		/// <summary>PP recovery: its amethyst price and the rate of the missing PP it gives back (login sends both).</summary>
+		public const int PpRecoveryCost = 100;
+		const string PpRecoveryRate = "1.05";
 
 		void RoutesRoom()
 		{
@@ -108,9 +111,23 @@ namespace GameServer
 			{
 				// A new print costs 250 amethyst (the price DailyPrintObject shows).
 				Player account = AccountOf(q);
-				if (!Pay(account, 1, 250, 0)) return new JsonObject { ["code"] = ErrorShortOfMoney };
+				if (!Pay(account, 1, 250, 0)) return new JsonObject { ["code"] = ErrorShortageAmethyst };
 				Array.Clear(room_print_);
 				return new JsonObject { ["amethyst"] = account.amethyst, ["freeAmethyst"] = account.free_amethyst, ["print_info"] = Prints() };
+			});
+			Route("common/ppRecover", q =>
+			{
+				// PP back to full and more: the missing PP times the rate, paid with amethyst (the price and rate login sends).
+				Player account = AccountOf(q);
+				if (account.pp >= account.max_pp) return new JsonObject { ["code"] = 20015 };
+				if (!Pay(account, 1, PpRecoveryCost, 0)) return new JsonObject { ["code"] = ErrorShortageAmethyst };
+				int recover = (int)Math.Ceiling((account.max_pp - account.pp) * double.Parse(PpRecoveryRate, System.Globalization.CultureInfo.InvariantCulture));
+				account.pp += recover;
+				return new JsonObject
+				{
+					["pp"] = account.pp, ["maxPp"] = account.max_pp, ["recoverPp"] = recover, ["ppRecoveryTime"] = 0, ["onePpRecoveryTime"] = 300,
+					["amethyst"] = account.amethyst, ["freeAmethyst"] = account.free_amethyst,
+				};
 			});
 		}
 

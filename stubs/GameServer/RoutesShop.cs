@@ -115,8 +115,34 @@ namespace GameServer
 			return age < 16 ? 5000 : age < 20 ? 20000 : int.MaxValue;
 		}
 
+		/// <summary>The summon's effect pack (SummonEffectAndroid.cpk, downloaded data): a stand-in CPK (a zip) of stand-in
+		/// asset bundles, each listing its effect prefabs and the parts the summon reads of them (an animator on the
+		/// "body" child; the tap square's collider, depth and button).</summary>
+		static byte[] SummonEffectPack()
+		{
+			string body = "body/Animator", squares = "Academy.Common.EffectDepthSet, " + body;
+			var bundles = new Dictionary<string, string[]>
+			{
+				["ef_summons"] = new[] { "ef_summons_01: BoxCollider, UISprite, Academy.UI.DecisionButton, " + squares, "ef_summons_01_rare: " + squares,
+					"ef_summons_02: ", "ef_summons_02 rare: ", "ef_summons_03: " + body, "ef_summons_03 rare: " + body, "ef_summons_04: " + body,
+					"ef_summons_04 rare: " + body, "ef_summons_s_from_a: " + body, "ef_summons_ticket: " + body, "ef_summons_sp_from_s: " + body },
+				["ef_evolution"] = new[] { "ef_evolution_01: " + body },
+				["ef_summons_art"] = new[] { "ef_summons_01_art: " + squares, "ef_summons_03_art: " + body },
+				["ef_summons_moon"] = new[] { "ef_summons_moon: " + body },
+				["ef_summons_ss_cutin"] = new[] { "ef_summons_ss_cutin: " + body },
+			};
+			var pack = new System.IO.MemoryStream();
+			using (var zip = new System.IO.Compression.ZipArchive(pack, System.IO.Compression.ZipArchiveMode.Create, true))
+				foreach (var bundle in bundles)
+					using (var entry = new System.IO.StreamWriter(zip.CreateEntry(bundle.Key).Open())) entry.Write(string.Join("\n", bundle.Value));
+			return pack.ToArray();
+		}
+
 		void RoutesShop()
 		{
+			cdn_files_["SummonEffectAndroid.cpk"] = SummonEffectPack();
+			resource_list_.Add(Resource("SummonEffectAndroid.cpk", false, cdn_files_["SummonEffectAndroid.cpk"].Length));
+
 			// Summon (job 20)
 			Route("gacha/list", q => new JsonObject
 			{
@@ -135,12 +161,19 @@ namespace GameServer
 					})),
 				}),
 			});
-			Route("gacha/normal", q => Draw(ShopUserOf(q), Int(Data(q), "cnt")));
+			Route("gacha/normal", q =>
+			{
+				// A normal summon spends the summon ticket (item 2).
+				Player account = AccountOf(q);
+				if (account.items.GetValueOrDefault(2) <= 0) return new JsonObject { ["code"] = ErrorShortageTicket };
+				account.items[2]--;
+				return Draw(ShopUserOf(q), Int(Data(q), "cnt"));
+			});
 			Route("gacha/rare", q =>
 			{
 				Player account = AccountOf(q);
 				int cnt = Math.Max(1, Int(Data(q), "cnt"));
-				if (!Pay(account, 1, RareSummonCost * cnt, 0)) return new JsonObject { ["code"] = ErrorShortOfMoney };
+				if (!Pay(account, 1, RareSummonCost * cnt, 0)) return new JsonObject { ["code"] = ErrorShortageAmethyst };
 				JsonObject answer = Draw(ShopUserOf(q), cnt);
 				answer["amethyst"] = account.amethyst;
 				answer["freeAmethyst"] = account.free_amethyst;
@@ -193,7 +226,7 @@ namespace GameServer
 				JsonObject data = Data(q);
 				var e = ShopEquips.FirstOrDefault(x => x.id == Int(data, "buyItemId"));
 				if (e == null) return new JsonObject { ["code"] = ErrorNoSuchItem };
-				if (!Pay(account, Int(data, "buyType"), e.amethyst, e.gold)) return new JsonObject { ["code"] = ErrorShortOfMoney };
+				if (!Pay(account, Int(data, "buyType"), e.amethyst, e.gold)) return new JsonObject { ["code"] = Shortage(Int(data, "buyType")) };
 				user.equip.Add(e.id);
 				JsonObject answer = Wallet(account);
 				var equip = new JsonObject
@@ -213,8 +246,9 @@ namespace GameServer
 				JsonObject data = Data(q);
 				var h = ShopHairs.FirstOrDefault(x => x.id == Int(data, "buyItemId"));
 				if (h == null) return new JsonObject { ["code"] = ErrorNoSuchItem };
-				if (!Pay(account, Int(data, "buyType"), h.amethyst, h.gold)) return new JsonObject { ["code"] = ErrorShortOfMoney };
+				if (!Pay(account, Int(data, "buyType"), h.amethyst, h.gold)) return new JsonObject { ["code"] = Shortage(Int(data, "buyType")) };
 				user.hair.Add(h.id);
+				account.hair_id = h.id;
 				return Wallet(account);
 			});
 			Route("shop/skillBuy", q =>
@@ -225,7 +259,7 @@ namespace GameServer
 				var s = ShopSkills.FirstOrDefault(x => x.id == Int(data, "buyItemId"));
 				int count = Math.Max(1, Int(data, "value"));
 				if (s == null) return new JsonObject { ["code"] = ErrorNoSuchItem };
-				if (!Pay(account, Int(data, "buyType"), s.amethyst * count, s.gold * count)) return new JsonObject { ["code"] = ErrorShortOfMoney };
+				if (!Pay(account, Int(data, "buyType"), s.amethyst * count, s.gold * count)) return new JsonObject { ["code"] = Shortage(Int(data, "buyType")) };
 				user.skill_items.TryGetValue(s.id, out int have);
 				user.skill_items[s.id] = have + count;
 				JsonObject answer = Wallet(account);
@@ -324,16 +358,22 @@ namespace GameServer
 			});
 		}
 
-		/// <summary>Error codes the client knows: 20103 the month's charge limit, 20039 a stale purchase.</summary>
-		const int ErrorChargeLimit = 20103, ErrorStalePurchase = 20039, ErrorShortOfMoney = 20032, ErrorNoSuchItem = 20016;
+		/// <summary>Error codes the client knows: 20103 the month's charge limit, 20039 a stale purchase, 70007 too little
+		/// amethyst, 70005 no ticket (ErrorCodeList.ErrorCodeType); the client names no code for too little gold.</summary>
+		const int ErrorChargeLimit = 20103, ErrorStalePurchase = 20039, ErrorShortOfMoney = 20032, ErrorNoSuchItem = 20016,
+			ErrorShortageAmethyst = 70007, ErrorShortageTicket = 70005;
 
-		/// <summary>What the shop sells: id, amethyst price, gold price.</summary>
+		/// <summary>The code for a price the wallet does not hold, by buy type (1 amethyst, else gold).</summary>
+		static int Shortage(int buy_type) { return buy_type == 1 ? ErrorShortageAmethyst : ErrorShortOfMoney; }
+
+		/// <summary>What the shop sells: id, amethyst price, gold price. Equipment and hair ids are eight digits, as the
+		/// client reads them: sex, category (two digits: 05 clothes, 02 hair), id (three) and colour (two).</summary>
 		class Ware
 		{
 			public int id, amethyst, gold;
 		}
 		static readonly Ware[] ShopEquips = { new Ware { id = 10500200, amethyst = 30, gold = 500 } };
-		static readonly Ware[] ShopHairs = { new Ware { id = 2, amethyst = 20, gold = 300 } };
+		static readonly Ware[] ShopHairs = { new Ware { id = 10200101, amethyst = 20, gold = 300 } };
 		static readonly Ware[] ShopSkills = { new Ware { id = 6, amethyst = 10, gold = 100 } };
 	}
 }

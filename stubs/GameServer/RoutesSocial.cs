@@ -257,7 +257,7 @@ namespace GameServer
 					["user_info"] = new JsonObject
 					{
 						["name"] = s.me.name, ["sex"] = s.me.sex, ["level"] = s.me.level, ["pp"] = account.pp, ["maxPp"] = account.max_pp,
-						["amethyst"] = account.amethyst + account.free_amethyst, ["gold"] = account.gold, ["ppRecoveryTime"] = 0, ["onePpRecoveryTime"] = 300, ["ppRecovery"] = 0, ["ppRecoveryRate"] = "1.05",
+						["amethyst"] = account.amethyst + account.free_amethyst, ["gold"] = account.gold, ["ppRecoveryTime"] = 0, ["onePpRecoveryTime"] = 300, ["ppRecovery"] = PpRecoveryCost, ["ppRecoveryRate"] = PpRecoveryRate,
 					},
 				};
 			});

@@ -82,13 +82,12 @@ namespace GameServer
 		/// <summary>The account the restore web page linked for the next /user/takeover (0: none).</summary>
 		public uint takeover_user_id { get; set; }
 
-		JsonArray resource_list_;
+		readonly JsonArray resource_list_ = new JsonArray();
 		int sessions_;
 		readonly Dictionary<string, string> token_session_ = new Dictionary<string, string>();
 
 		void RoutesTitle()
 		{
-			resource_list_ = new JsonArray();
 			foreach (var (name, json) in master_data_)
 			{
 				// The story key list is the story files' list in the CDN folder, when it has one.
@@ -189,7 +188,7 @@ namespace GameServer
 				["degree"] = new JsonArray(new JsonObject { ["id"] = 1, ["degreeId"] = 1, ["degreeName"] = "", ["page"] = 1, ["sort"] = 1, ["explanation"] = "" }),
 				["degreeList"] = new JsonArray(new JsonObject { ["id"] = 1, ["degreeId"] = 1, ["degreeName"] = "", ["page"] = 1, ["sort"] = 1, ["explanation"] = "" }),
 				["myItemList"] = items, ["myEquipLists"] = new JsonArray(), ["equipment"] = new JsonObject(),
-				["ppRecovery"] = 0, ["ppRecoveryRate"] = "1.05", ["hairId"] = p.hair_id, ["faceId"] = p.face_id, ["colorId"] = 1,
+				["ppRecovery"] = PpRecoveryCost, ["ppRecoveryRate"] = PpRecoveryRate, ["hairId"] = p.hair_id, ["faceId"] = p.face_id, ["colorId"] = 1,
 			};
 			return new JsonObject
 			{

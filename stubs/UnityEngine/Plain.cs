@@ -156,13 +156,26 @@ namespace UnityEngine
 		public string text { get; private set; } = "";
 	}
 
-	///<summary>No bundle format is read: a prefab asked of a bundle is a blank placeholder (an empty prefab of that
-	/// name); anything else is missing.</summary>
+	///<summary>A stand-in bundle is text: each line names a prefab it holds and the parts the scripts read of it,
+	/// "name: part, part", a part being a component type (by name) on the prefab or "child/Type" on a child of that
+	/// name. A prefab asked of a bundle is a placeholder of that name carrying its parts (blank when the bundle lists
+	/// none); anything else is missing.</summary>
 	public class AssetBundle : Object
 	{
 		readonly Dictionary<string, Object> assets_ = new Dictionary<string, Object>();
+		readonly Dictionary<string, string[]> parts_ = new Dictionary<string, string[]>();
 
-		public static AssetBundle CreateFromMemoryImmediate(byte[] binary) { return binary != null && binary.Length > 0 ? new AssetBundle() : null; }
+		public static AssetBundle CreateFromMemoryImmediate(byte[] binary)
+		{
+			if (binary == null || binary.Length == 0) return null;
+			var bundle = new AssetBundle();
+			foreach (string line in System.Text.Encoding.UTF8.GetString(binary).Split('\n'))
+			{
+				int colon = line.IndexOf(':');
+				if (colon > 0) bundle.parts_[line.Substring(0, colon).Trim()] = line.Substring(colon + 1).Split(',', StringSplitOptions.TrimEntries | StringSplitOptions.RemoveEmptyEntries);
+			}
+			return bundle;
+		}
 		public static AssetBundleCreateRequest CreateFromMemory(byte[] binary) { return new AssetBundleCreateRequest(CreateFromMemoryImmediate(binary)); }
 
 		public Object LoadAsset(string name)
@@ -170,9 +183,24 @@ namespace UnityEngine
 			if (assets_.TryGetValue(name, out Object o)) return o;
 			if (!name.EndsWith(".prefab", StringComparison.OrdinalIgnoreCase)) return null;
 			var placeholder = new GameObject(name.Substring(0, name.Length - ".prefab".Length));
+			placeholder.SetActive(false);
+			foreach (string part in parts_.GetValueOrDefault(placeholder.name, new string[0]))
+			{
+				string[] path = part.Split('/');
+				GameObject owner = placeholder;
+				if (path.Length > 1) owner = owner.transform.Find(path[0])?.gameObject ?? new GameObject(path[0]) { transform = { parent = placeholder.transform } };
+				owner.AddComponent(ComponentType(path[path.Length - 1]));
+			}
 			Engine.Prefab(placeholder);
 			assets_[name] = placeholder;
 			return placeholder;
+		}
+		static Type ComponentType(string name)
+		{
+			foreach (System.Reflection.Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+				foreach (Type t in a.IsDynamic ? Type.EmptyTypes : a.GetExportedTypes())
+					if ((t.FullName == name || t.Name == name) && typeof(Component).IsAssignableFrom(t)) return t;
+			throw new ArgumentException("no component type " + name);
 		}
 		public AssetBundleRequest LoadAssetAsync(string name) { return new AssetBundleRequest(LoadAsset(name)); }
 		public void Unload(bool unloadAllLoadedObjects) { destroyed_ = true; }

@@ -95,7 +95,7 @@ namespace Academy.Tests {
 		/// <summary>Boots the start in folder and runs it until GameSystem has loaded its instance, then does what the
 		/// title and loading scenes leave behind for the room: the session key, the texts, texture list and sound tags, the
 		/// scene's pool; and gives the
-		/// GameSystem prefab's header and daily print the prefab values they need (its fade backdrop and default popup are the start's).</summary>
+		/// GameSystem prefab's header the prefab values it needs (its fade backdrop, default popup and print sheet are the start's).</summary>
 		public static GameServer.Server Boot(string folder) {
 			GameConfig.SetConnectServer("", "", 1);	// the addresses the code starts with, whatever ran before
 			GameServer.Server server = Host.Boot(folder);
@@ -107,14 +107,6 @@ namespace Academy.Tests {
 			CRI.AtomAudioPlayer.SetSoundData(Sounds, SoundTags, "[ ]");
 			GameSystem.scene_controller.PoolCreate("Room", GameSystem.scene_controller.gameObject);
 			Wire(GameSystem.header);
-			// The daily print's sheet prefab (GameSystem's DailyPrint spawns it).
-			Transform sheet = Prefab("DailyPrintObject", typeof(Academy.DailyPrint.DailyPrintObject));
-			var print = sheet.GetComponent<Academy.DailyPrint.DailyPrintObject>();
-			Button(print, "back_button_");
-			Button(print, "recovery_button_");
-			SetIn(print, "binders_", "tag_", "PRINT");
-			SetIn(print, "binders_", "binder_", Binder(print, "binder_"));
-			Host.Set(GameSystem.daily_print, "print_prefab_", sheet);
 			return server;
 		}
 
