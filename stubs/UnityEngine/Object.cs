@@ -201,7 +201,8 @@ namespace UnityEngine
 				if (v == null) return null;
 				if (v is Object o) return o != null && map_.TryGetValue(o, out Object m) ? m : v;
 				Type t = v.GetType();
-				if (t.IsPrimitive || t.IsEnum || v is string || t.IsValueType) return v;
+				// A [Serializable] struct of the scripts is copied field by field below, its references mapped as a class's are.
+				if (t.IsPrimitive || t.IsEnum || v is string || (t.IsValueType && !(t.IsSerializable && t.Assembly != typeof(Object).Assembly))) return v;
 				if (copies_.TryGetValue(v, out object done)) return done;
 				if (v is Array a)
 				{
@@ -219,7 +220,9 @@ namespace UnityEngine
 				}
 				if (t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && !(v is IDictionary))
 				{
-					object n = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+					// Made by its constructor, as Unity's deserialiser does: fields it does not serialise keep their initial values.
+					object n = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
+						? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
 					copies_[v] = n;
 					for (Type bt = t; bt != null && bt != typeof(object); bt = bt.BaseType)
 						foreach (FieldInfo f in bt.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))

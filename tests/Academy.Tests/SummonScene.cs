@@ -1,0 +1,63 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Academy.Summon;
+
+namespace Academy.Tests {
+	/// <summary>The summon (Gacha) scene as the engine loads it: its controller and state machine with the atlas
+	/// materials, and the manager prefab with the prefabs of its parts (type select, Marseille's popup, the effect view,
+	/// the data set, the card list, the mixing), their buttons the decision buttons the prefabs carry.</summary>
+	public static class SummonScene {
+		/// <summary>Art the scene loads from the binder: the atlases, the card list's title and background.</summary>
+		public static readonly string[] Art = { "BATTLE_END", "BATTLE_START", "SUMMON", "ARCANA_BOOK", "BATTLE_COMMON", "TITLE_22", "SUMMON_LIST" };
+
+		/// <summary>The sound tables the loading scene reads (tag → cue → sheet) for the summon's music and sounds.</summary>
+		public static void Sounds() {
+			string[] tags = { "BGM_SUMMON", "SUMMON_TAP_WAIT", "SUMMON_START_1_1", "SUMMON_START_1_2", "SUMMON_TICKET_PLAY", "SUMMON_AMETHYST_PLAY", "SUMMON_BALL_POP" };
+			string sheet(string tag) => tag.StartsWith("BGM") ? "bgm_i_v1" : "se_i_v1";
+			CRI.AtomAudioPlayer.SetSoundData("[" + string.Join(",", tags.Select(t => "{\"sheet_name\":\"" + sheet(t) + "\",\"cue_name\":\"" + t.ToLowerInvariant() + "\"}")) + "]",
+				"[" + string.Join(",", tags.Select(t => "{\"sheet_name\":\"" + t + "\",\"cue_name\":\"" + t.ToLowerInvariant() + "\"}")) + "]", "[ ]");
+		}
+
+		/// <summary>Registers the scene; its state machine is handed to got once it is built.</summary>
+		public static void Register(Action<SummonState> got) {
+			ShopScene.Register(Academy.Common.SceneName.Gacha, center => {
+				GameObject summon = SceneKit.Object("Summon", center, go => {
+					var controller = go.GetComponent<SummonController>();
+					Host.Set(controller, "gacha_manager_trans_", Manager());
+					foreach (string material in new[] { "material_start", "material_end", "material_summon", "material_arcana_book", "material_battle" })
+						Host.Set(controller, material, new Material(Shader.Find("Unlit/Transparent")));
+				}, typeof(SummonController), typeof(SummonState));
+				got(summon.GetComponent<SummonState>());
+				return summon.GetComponent<SummonController>();
+			});
+		}
+
+		static Transform Manager() {
+			return ShopScene.Prefab("SummonManager", m => {
+				var manager = m.GetComponent<SummonManager>();
+				Host.Set(manager, "summon_type_select_trans_", Part("SummonTypeSelect", typeof(SummonTypeSelect)));
+				Host.Set(manager, "summon_maeseille_popup_trasn_", Part("SummonMarseillePopup", typeof(SummonMarseillePopup)));
+				Host.Set(manager, "summon_effect_trans_", Part("SummonEffectView", typeof(Academy.Summon.SummonEffectView)));
+				Host.Set(manager, "summon_arcana_data_trans_", Part("SummonArcanaDataSet", typeof(SummonArcanaDataSet)));
+				Host.Set(manager, "summon_list_view_trans_", Part("SummonArcanaListView", typeof(SummonArcanaListView), list => {
+					// A row of the drawn cards is a decision button; the detail view a card opens; the list's background binder.
+					var view = list.GetComponent<SummonArcanaListView>();
+					Host.Set(view, "summon_list_trans_", Part("SummonArcanaList", typeof(SummonArcanaList), null, typeof(UISprite), typeof(BoxCollider), typeof(Academy.UI.DecisionButton)));
+					Host.Set(view, "arcana_detile_trans_", Part("ArcanaDetileView", typeof(Academy.ArcanaBook.ArcanaDetileView)));
+					ProphecyScene.Binder(view, "binders_", "SUMMON_LIST");
+				}));
+				Host.Set(manager, "arcana_mixid_trans_", Part("ArcanaMixedControl", typeof(Academy.ArcanaMixed.ArcanaMixedControl)));
+			}, typeof(SummonManager));
+		}
+
+		/// <summary>A part's prefab, filled, its button fields holding decision buttons and its number and page widgets
+		/// their sprites.</summary>
+		static Transform Part(string name, Type component, Action<GameObject> wire = null, params Type[] others) {
+			Transform part = ShopScene.Prefab(name, wire, others.Append(component).ToArray());
+			foreach (var c in part.GetComponentsInChildren<MonoBehaviour>(true).ToList()) ShopScene.Decide(c, 0);
+			RoomScene.Wire(part);
+			return part;
+		}
+	}
+}
