@@ -83,68 +83,151 @@ namespace Academy.Tests {
 			}
 		}
 
-		[Fact]
-		public void PaidSummonDrawsTheServersCardsAndTakesItsPriceFromTheShownAmethyst() {
-			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
-				server.AccountOf(ShopScene.Session).amethyst = 1000;
-				server.AccountOf(ShopScene.Session).free_amethyst = 100;
-				AppGameData.SetArcanaData("[{\"id\":1,\"suit\":1,\"rank\":1}]");
-				GameSystem.arcana_manager.AddArcanaData(new Academy.Arcana.BattleArcanaData { id = 1, suit = 1, rank = 1 });
-				var set = SceneKit.Object("summon_data", null, typeof(Academy.Summon.SummonArcanaDataSet)).GetComponent<Academy.Summon.SummonArcanaDataSet>();
-				set.gameObject.SetActive(true);
-				bool done = false;
-				set.StartCoroutine(ShopScene.Then(set.SummonApi(null, Academy.Common.GameData.SummonType.Accounting, 1), () => done = true));
-				Assert.True(Engine.RunUntil(() => done, 300));
+		/// <summary>Opens the summon scene up to its top (Marseille's counter), the wallet as a login left it: its manager.</summary>
+		static Academy.Summon.SummonManager OpenSummon(GameServer.Server server, string folder) {
+			var account = server.AccountOf(ShopScene.Session);
+			GameSystem.user.item_data.amethyst = account.amethyst + account.free_amethyst;
+			GameSystem.user.item_data.summon_ticket = account.items.GetValueOrDefault(2);
+			GameSystem.user.user_info.bigArcanaHp = 1;
+			// Master data: the cards the server's summon draws, one suit each (a suit's id is its index).
+			AppGameData.SetSuitData("[" + string.Join(",", Enumerable.Range(0, server.summon_pool.Max(c => c.suitId) + 1).Select(i => string.Format("{{\"id\":{0},\"name\":\"suit{0}\",\"suit\":{0},\"number\":{1}}}",
+				i, server.summon_pool.FirstOrDefault(c => c.suitId == i)?.number ?? 0))) + "]");
+			AppGameData.SetArcanaData("[" + string.Join(",", server.summon_pool.Select(c => string.Format("{{\"id\":{0},\"suit\":{1},\"rank\":{2},\"name\":\"arcana{0}\",\"sprite_id\":{0}}}", c.arcanaId, c.suitId, c.rank - 1))) + "]");
+			AppGameData.SetExpData("{\"tables\":[{\"table\":[{\"difference\":10,\"need\":10,\"total\":0},{\"difference\":10,\"need\":10,\"total\":10}]}]}");
+			AppGameData.SetGrowData("[{\"lebel\":1,\"growth\":[1000,1000,1000,1000,1000]}]");
+			AppGameData.SetRankData("[{\"rank\":0,\"get_evp\":1,\"need_evp\":10,\"next_need_evp\":10,\"next_total_evp\":10}]");
+			// The art, and the cards' pictures (downloaded).
+			ShopScene.Art(folder, SummonScene.Art.Concat(server.summon_pool.SelectMany(c => new[] { GameSystem.arcana_manager.GetArcanaUpSpriteName(c.arcanaId), GameSystem.arcana_manager.GetArcanaCardSpriteName(c.arcanaId) })).ToArray());
+			SummonScene.Sounds();
+			// The effect pack the loading scene downloads (with its completion handler set, as the downloader sets it).
+			bool installed = false;
+			GameSystem.binder.installComplete = () => installed = true;
+			GameSystem.instance.StartCoroutine(GameSystem.binder.InstallRequest(GameSystem.instance, GameConfig.CDNServerPath, "SummonEffectAndroid.cpk"));
+			Assert.True(Engine.RunUntil(() => installed, 300));
+			GameSystem.binder.installComplete = null;
+			Academy.Summon.SummonState state = null;
+			SummonScene.Register(s => state = s);
+			GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Gacha);
+			Assert.True(Engine.RunUntil(() => state != null && SceneKit.Get<string>(state, "current_state").EndsWith("Top"), 900));
+			return ((Academy.Summon.SummonController)GameSystem.scene_controller).manager;
+		}
 
-				Assert.Equal(1, set.GetSummonData().get_summon_arcana_data.Single().arcana_id);
-				Assert.Equal(1, set.GetSummonData().user_summon_arcana_data.Single().arcana_id);
-				Assert.Equal(1000 + 100 - GameServer.Server.RareSummonCost, GameSystem.user.item_data.amethyst);
+		/// <summary>Plays a summon's effect from the tap on the square, skips it, steps through the cards and leaves the
+		/// list of the drawn cards by its next button: the suit names the list showed.</summary>
+		static List<string> PlaySummon(Academy.Summon.SummonManager manager) {
+			var view = manager.summon_effect_view;
+			object effects = SceneKit.Get<object>(view, "effect_data_");
+			Assert.True(RoomScene.Tap(() => SceneKit.Get<Collider>(effects, "square_collider_").enabled ? SceneKit.Get<Component>(effects, "square_button_") : null));
+			Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(view, "skip_button_")));
+			var list = manager.summon_list_view;
+			for (int i = 0; i < 20 && !SceneKit.Get<GameObject>(list, "list_object_").activeInHierarchy; i++)
+				Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(view, "all_tap_button_")));
+			var shown = SceneKit.Get<List<Transform>>(list, "summon_list_").Where(row => row.gameObject.activeSelf)
+				.Select(row => SceneKit.Get<UILabel>(row.GetComponent<Academy.Summon.SummonArcanaList>(), "arcana_suit_label_").text).ToList();
+			Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(list, "next_button_")));
+			return shown;
+		}
+
+		/// <summary>The button of the rare summon's banner (the oracle's) on the type select.</summary>
+		static Component RareBanner(Academy.Summon.SummonManager manager) {
+			var banner = SceneKit.Get<List<Academy.Summon.SummonSpBanner>>(SceneKit.Get<object>(manager.summon_type_select, "special_summon_param_"), "banner_list_")
+				.Single(b => b.summon_type == Academy.Summon.SummonSpBanner.SummonBannerType.kSummonKindOracle);
+			return SceneKit.Get<Component>(banner, "button_");
+		}
+
+		[Fact]
+		public void SummonDrawsTheServersCardsForATicketAndForAmethyst() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				var account = server.AccountOf(ShopScene.Session);
+				account.amethyst = 1000;
+				account.free_amethyst = 100;
+				account.items[2] = 1;
+				server.summon_pool.Add(new GameServer.Server.Card { arcanaId = 2, suitId = 2, number = 2, rank = 1 });
+				var manager = OpenSummon(server, folder_.path);
+				var user = server.ShopUserOf(ShopScene.Session);
+
+				// The normal summon, for the ticket.
+				Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(manager.summon_type_select, "normal_summon_param_"), "summon_button_")));
+				Assert.Equal(new[] { "suit" + user.arcana.Single().suitId }, PlaySummon(manager));
+				Assert.Equal(0, account.items[2]);
+				Assert.Equal(0, GameSystem.user.item_data.summon_ticket);
+
+				// The rare summon (the oracle's banner), one card for amethyst: a card not owned yet (an owned one is mixed).
+				server.summon_pool.RemoveAll(c => c.arcanaId == user.arcana.Single().arcanaId);
+				Assert.True(RoomScene.Tap(() => RareBanner(manager)));
+				Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(manager.summon_marseille_popup, "accounting_one_button_")));
+				Assert.Equal(new[] { "suit" + user.arcana.Last().suitId }, PlaySummon(manager));
+				Assert.Equal(2, user.arcana.Count);
+				Assert.Equal(1000 + 100 - GameServer.Server.RareSummonCost, account.amethyst + account.free_amethyst);
+				Assert.Equal(account.amethyst + account.free_amethyst, GameSystem.user.item_data.amethyst);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 
 		[Fact]
-		public void TarotCampaignShowsWhatIsLeftToChargeBeforeItsCode() {
+		public void RareSummonWithTooLittleAmethystShowsTheShortageAndAsksNothing() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				server.AccountOf(ShopScene.Session).free_amethyst = GameServer.Server.RareSummonCost - 1;
+				var manager = OpenSummon(server, folder_.path);
+				Assert.True(RoomScene.Tap(() => RareBanner(manager)));
+				Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(manager.summon_marseille_popup, "accounting_one_button_")));
+				Engine.Run(30);
+
+				Assert.True(SceneKit.Get<GameObject>(manager.summon_marseille_popup, "non_amethyst_obj_").activeInHierarchy);
+				Assert.Equal("short", SceneKit.Get<UILabel>(manager.summon_marseille_popup, "chara_popup_label_").text);
+				Assert.DoesNotContain("gacha/rare", server.requests);
+				Assert.Equal(GameServer.Server.RareSummonCost - 1, server.AccountOf(ShopScene.Session).free_amethyst);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>Opens the other menu up to its main state: its controller and state machine with the slide lists, the
+		/// CS log and the option and buy-history buttons (decision buttons) the scene holds.</summary>
+		static Academy.Other.OtherState OpenOther() {
+			GameSystem.user.user_info.bigArcanaHp = 1;
+			Academy.Other.OtherState state = null;
+			ShopScene.Register(Academy.Common.SceneName.Other, center => {
+				GameObject other = SceneKit.Object("Other", null, go => {
+					state = go.GetComponent<Academy.Other.OtherState>();
+					Host.Set(go.GetComponent<Academy.Other.OtherController>(), "state_", state);
+					Host.Set(go.GetComponent<Academy.Other.OtherController>(), "move_animation_list_",
+						new List<Academy.Common.MoveCurveAnimation> { ShopScene.Slide("list0", go.transform), ShopScene.Slide("list1", go.transform) });
+					Host.Set(go.GetComponent<Academy.Other.OtherController>(), "cs_log_controller_", ShopScene.CsLog(go.transform));
+					foreach (string button in new[] { "option_button_", "buy_history_button_" })
+						Host.Set(state, button, SceneKit.Object(button.Trim('_'), go.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
+				}, typeof(Academy.Other.OtherController), typeof(Academy.Other.OtherState));
+				// The character detail prefab's birthday input carries its three labels.
+				foreach (var birthday in other.GetComponentsInChildren<Academy.CharacterMakeing.UserSexAndBirthday>(true))
+					Host.Set(birthday, "birthday_text_list_", Enumerable.Range(0, 3).Select(i => SceneKit.Object("label" + i, birthday.transform, typeof(UILabel)).GetComponent<UILabel>()).ToList());
+				other.transform.parent = center;
+				return other.GetComponent<Academy.Other.OtherController>();
+			});
+			GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Other);
+			Assert.True(Engine.RunUntil(() => state != null && state.current_state == "MainState", 600));
+			Engine.Run(30);
+			return state;
+		}
+
+		[Fact]
+		public void BuyHistoryShowsWhatIsLeftToChargeForTheTarotCampaign() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
 				server.ShopUserOf(ShopScene.Session).charge_this_month = 980;
-				var campaign = SceneKit.Object("tarot_campaign", null, typeof(TarotCampaign)).GetComponent<TarotCampaign>();
-				campaign.gameObject.SetActive(true);
-				campaign.Init();
-				bool? open = null;
-				campaign.StartCoroutine(campaign.Request(ok => open = ok));
-				Assert.True(Engine.RunUntil(() => open != null, 300));
+				var state = OpenOther();
+				SceneKit.Click(SceneKit.Get<Academy.UI.DecisionButton>(state, "buy_history_button_"));
+				Assert.True(Engine.RunUntil(() => state.mainState is Academy.Other.OtherState.BuyHistoryIdleState, 300));
 
-				Assert.True(open);
+				var campaign = SceneKit.Get<TarotCampaign>(state.GetComponent<Academy.Other.OtherController>().buy_history_object, "tarot_campaign_");
 				Assert.Equal("2020 yen to go", SceneKit.Get<UILabel>(campaign, "unapprov_msg_").text);
 				Assert.False(SceneKit.Get<GameObject>(campaign, "approv_group_").activeSelf);
 				Assert.True(Campaign.campaign_status(Campaign.CampaignType.tarot));
+				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 
 		[Fact]
 		public void OptionsShowTheAccountsPushSettingsAndLeavingSavesTheChange() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
-				GameSystem.user.user_info.bigArcanaHp = 1;
-				Academy.Other.OtherState state = null;
-				ShopScene.Register(Academy.Common.SceneName.Other, center => {
-					GameObject other = SceneKit.Object("Other", null, go => {
-						state = go.GetComponent<Academy.Other.OtherState>();
-						Host.Set(go.GetComponent<Academy.Other.OtherController>(), "state_", state);
-						Host.Set(go.GetComponent<Academy.Other.OtherController>(), "move_animation_list_",
-							new List<Academy.Common.MoveCurveAnimation> { ShopScene.Slide("list0", go.transform), ShopScene.Slide("list1", go.transform) });
-						Host.Set(go.GetComponent<Academy.Other.OtherController>(), "cs_log_controller_", ShopScene.CsLog(go.transform));
-						Host.Set(state, "option_button_", SceneKit.Object("option_button", go.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
-					}, typeof(Academy.Other.OtherController), typeof(Academy.Other.OtherState));
-					// The character detail prefab's birthday input carries its three labels.
-					foreach (var birthday in other.GetComponentsInChildren<Academy.CharacterMakeing.UserSexAndBirthday>(true))
-						Host.Set(birthday, "birthday_text_list_", Enumerable.Range(0, 3).Select(i => SceneKit.Object("label" + i, birthday.transform, typeof(UILabel)).GetComponent<UILabel>()).ToList());
-					other.transform.parent = center;
-					return other.GetComponent<Academy.Other.OtherController>();
-				});
-				GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Other);
-				Assert.True(Engine.RunUntil(() => state != null && state.current_state == "MainState", 600));
-
-				Engine.Run(30);
+				var state = OpenOther();
 				SceneKit.Click(SceneKit.Get<Academy.UI.DecisionButton>(state, "option_button_"));
 				Assert.True(Engine.RunUntil(() => state.mainState is Academy.Other.OtherState.OptionState, 300));
 				// A new account's push notices are off.
@@ -165,7 +248,7 @@ namespace Academy.Tests {
 
 		/// <summary>Opens the shop scene up to its greeting (the daily print's stamp, job 29, comes next).</summary>
 		static Academy.Shop.ShopController OpenShop(string folder) {
-			ShopScene.Art(folder, "MYROOM", "SHOP", "PARCHMENT_00");
+			ShopScene.Art(folder, "MYROOM", "SHOP", "PARCHMENT_00", "PRINT");
 			AppGameData.SetSkillData("[{\"id\":6,\"color\":1},{\"id\":36,\"color\":0}]");
 			GameSystem.user.user_info.bigArcanaHp = 1;
 			GameSystem.user.item_data.money = 10000;
@@ -233,6 +316,89 @@ namespace Academy.Tests {
 			}
 		}
 
+		[Fact]
+		public void ShopSellsAHairFromItsHairListAndTheAvatarWearsIt() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				server.AccountOf(ShopScene.Session).gold = 10000;
+				var shop = OpenShop(folder_.path);
+				// Hair shop → the hair's card → buy for gold → yes.
+				SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[2]);
+				BuyForGold(shop.shop_manager.coordinate_buy_menu, "hair_gold_button_");
+				Assert.True(Engine.RunUntil(() => server.ShopUserOf(ShopScene.Session).hair.Count == 1, 300));
+
+				int hair = server.ShopUserOf(ShopScene.Session).hair.Single();
+				Assert.Equal(hair, server.AccountOf(ShopScene.Session).hair_id);
+				Assert.Equal(hair, GameSystem.user.parameter.hair_id);
+				Assert.Equal(10000 - 300, server.AccountOf(ShopScene.Session).gold);
+				Assert.Equal(10000 - 300, GameSystem.user.item_data.money);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		[Fact]
+		public void ReprintIsTakenFromItsMenuForAmethystAndTheNewSheetOpens() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				server.AccountOf(ShopScene.Session).free_amethyst = 300;
+				GameSystem.user.item_data.amethyst = 300;
+				var shop = OpenShop(folder_.path);
+				// Re-print → yes (not every theme is stamped) → yes, for 250 amethyst.
+				SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[3]);
+				object view = SceneKit.Get<object>(shop.shop_manager.print_again_menu, "print_again_obj_");
+				Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(view, "yes_button_")));
+				Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(view, "yes_button_")));
+				Academy.DailyPrint.DailyPrintObject sheet = null;
+				Assert.True(Engine.RunUntil(() => (sheet = UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>()) != null && !sheet.is_animation, 600));
+
+				Assert.Contains("common/printRecovery", server.requests);
+				Assert.Equal(300 - 250, server.AccountOf(ShopScene.Session).free_amethyst);
+				Assert.Equal(300 - 250, GameSystem.user.item_data.amethyst);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>Opens the shop with the account's PP at 10 of 30 and its free amethyst, as a login left them (with
+		/// the recovery's price), then taps the header's PP button and the recovery popup's OK.</summary>
+		static void RecoverPp(GameServer.Server server, string folder, int amethyst) {
+			var account = server.AccountOf(ShopScene.Session);
+			account.pp = GameSystem.user.parameter.pp = 10;
+			GameSystem.user.parameter.max_pp = account.max_pp;
+			account.free_amethyst = GameSystem.user.item_data.amethyst = amethyst;
+			AppGameData.temporary.pp_recovery = GameServer.Server.PpRecoveryCost;
+			OpenShop(folder);
+			Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(GameSystem.header, "pp_recovery_button_")));
+			Assert.True(RoomScene.Tap(() => GameSystem.popup_manager.GetComponentsInChildren<Academy.Popup.PpPopup>().Select(p => SceneKit.Get<Component>(p, "ok_button_")).FirstOrDefault()));
+		}
+
+		[Fact]
+		public void PpIsRecoveredFromTheHeaderForAmethyst() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				RecoverPp(server, folder_.path, 150);
+				Assert.True(Engine.RunUntil(() => GameSystem.user.parameter.pp != 10, 300));
+
+				var account = server.AccountOf(ShopScene.Session);
+				Assert.Equal(10 + (int)Math.Ceiling((30 - 10) * 1.05), account.pp);
+				Assert.Equal(account.pp, GameSystem.user.parameter.pp);
+				Assert.Equal(150 - GameServer.Server.PpRecoveryCost, account.free_amethyst);
+				Assert.Equal(account.free_amethyst, GameSystem.user.header_data.user_item_.amethyst);
+				Assert.Empty(GameSystem.popup_manager.GetComponentsInChildren<Academy.Popup.PpPopup>());
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		[Fact]
+		public void PpRecoveryWithTooLittleAmethystIsRefusedWithTheShortageCode() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				RecoverPp(server, folder_.path, GameServer.Server.PpRecoveryCost - 1);
+				Academy.Popup.Popup popup = null;
+				Assert.True(Engine.RunUntil(() => (popup = GameSystem.popup_manager.GetComponentsInChildren<Academy.Popup.Popup>().FirstOrDefault()) != null, 300));
+
+				Assert.Contains(API.ErrorCodeList.ErrorCodeType.ShortageAmethyst.ToString("D"), SceneKit.Get<UILabel>(popup, "text_").text);
+				Assert.Equal(10, server.AccountOf(ShopScene.Session).pp);
+				Assert.Equal(10, GameSystem.user.parameter.pp);
+				Assert.Equal(GameServer.Server.PpRecoveryCost - 1, server.AccountOf(ShopScene.Session).free_amethyst);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
 
 			[Fact]
 		public void StoreOpeningEndsAPurchaseLeftPendingAndDropsOneTheServerNoLongerKnows() {

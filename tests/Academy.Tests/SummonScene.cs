@@ -8,12 +8,12 @@ namespace Academy.Tests {
 	/// materials, and the manager prefab with the prefabs of its parts (type select, Marseille's popup, the effect view,
 	/// the data set, the card list, the mixing), their buttons the decision buttons the prefabs carry.</summary>
 	public static class SummonScene {
-		/// <summary>Art the scene loads from the binder: the atlases, the card list's title and background.</summary>
-		public static readonly string[] Art = { "BATTLE_END", "BATTLE_START", "SUMMON", "ARCANA_BOOK", "BATTLE_COMMON", "TITLE_22", "SUMMON_LIST" };
+		/// <summary>Art the scene loads from the binder: the atlases, the card list's background and title.</summary>
+		public static readonly string[] Art = { "BATTLE_END", "BATTLE_START", "SUMMON", "ARCANA_BOOK", "BATTLE_COMMON", "SUMMON_LIST", "title_22.png" };
 
 		/// <summary>The sound tables the loading scene reads (tag → cue → sheet) for the summon's music and sounds.</summary>
 		public static void Sounds() {
-			string[] tags = { "BGM_SUMMON", "SUMMON_TAP_WAIT", "SUMMON_START_1_1", "SUMMON_START_1_2", "SUMMON_TICKET_PLAY", "SUMMON_AMETHYST_PLAY", "SUMMON_BALL_POP" };
+			string[] tags = { "BGM_SUMMON", "SUMMON_TAP_WAIT", "SUMMON_START_1_1", "SUMMON_START_1_2", "SUMMON_TICKET_PLAY", "SUMMON_AMETHYST_PLAY", "SUMMON_BALL_POP", "ANSWER_HIT_TEXT" };
 			string sheet(string tag) => tag.StartsWith("BGM") ? "bgm_i_v1" : "se_i_v1";
 			CRI.AtomAudioPlayer.SetSoundData("[" + string.Join(",", tags.Select(t => "{\"sheet_name\":\"" + sheet(t) + "\",\"cue_name\":\"" + t.ToLowerInvariant() + "\"}")) + "]",
 				"[" + string.Join(",", tags.Select(t => "{\"sheet_name\":\"" + t + "\",\"cue_name\":\"" + t.ToLowerInvariant() + "\"}")) + "]", "[ ]");
@@ -38,7 +38,10 @@ namespace Academy.Tests {
 				var manager = m.GetComponent<SummonManager>();
 				Host.Set(manager, "summon_type_select_trans_", Part("SummonTypeSelect", typeof(SummonTypeSelect)));
 				Host.Set(manager, "summon_maeseille_popup_trasn_", Part("SummonMarseillePopup", typeof(SummonMarseillePopup)));
-				Host.Set(manager, "summon_effect_trans_", Part("SummonEffectView", typeof(Academy.Summon.SummonEffectView)));
+				// The effect view's skip button is saved hidden (the effect shows it once it can be skipped).
+				Transform effect = Part("SummonEffectView", typeof(Academy.Summon.SummonEffectView));
+				SceneKit.Get<Component>(effect.GetComponent<Academy.Summon.SummonEffectView>(), "skip_button_").gameObject.SetActive(false);
+				Host.Set(manager, "summon_effect_trans_", effect);
 				Host.Set(manager, "summon_arcana_data_trans_", Part("SummonArcanaDataSet", typeof(SummonArcanaDataSet)));
 				Host.Set(manager, "summon_list_view_trans_", Part("SummonArcanaListView", typeof(SummonArcanaListView), list => {
 					// A row of the drawn cards is a decision button; the detail view a card opens; the list's background binder.
