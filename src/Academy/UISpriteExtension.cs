@@ -1,5 +1,3 @@
-using System.Runtime.CompilerServices;
-
 namespace Academy
 {
 	/// <summary>
@@ -7,35 +5,16 @@ namespace Academy
 	/// </summary>
 	public static class UISpriteExtension
 	{
-		// スプライト毎の外部アトラス名
-		private static ConditionalWeakTable<UISprite, string> ex_atlas_names_ = new ConditionalWeakTable<UISprite, string>();
-
-		extension(UISprite in_sprite)
+		/// <summary>
+		/// 外部アトラス名からアトラスを設定
+		/// </summary>
+		public static void SetAtlasFromName(this UISprite in_sprite)
 		{
-			/// <summary>
-			/// 外部アトラス名(SceneAtlasManagerが読み込むアトラスの名前、無ければ空)
-			/// </summary>
-			public string exAtlasName
+			if (string.IsNullOrEmpty(in_sprite.exAtlasName))
 			{
-				get
-				{
-					string name;
-					return ex_atlas_names_.TryGetValue(in_sprite, out name) ? name : string.Empty;
-				}
-				set { ex_atlas_names_.AddOrUpdate(in_sprite, value ?? string.Empty); }
+				return;
 			}
-
-			/// <summary>
-			/// 外部アトラス名からアトラスを設定
-			/// </summary>
-			public void SetAtlasFromName()
-			{
-				if (string.IsNullOrEmpty(in_sprite.exAtlasName))
-				{
-					return;
-				}
-				in_sprite.atlas = SceneAtlasManager.GetAtlas(in_sprite.exAtlasName);
-			}
+			in_sprite.atlas = SceneAtlasManager.GetAtlas(in_sprite.exAtlasName);
 		}
 	}
 }

@@ -126,6 +126,9 @@ public class UISprite : UIBasicSprite
 	[SerializeField] UIAtlas mAtlas;
 	[SerializeField] string mSpriteName;
 
+	/// <summary>The game's own field: name of the scene atlas (SceneAtlasManager) this sprite takes, or empty.</summary>
+	public string exAtlasName = string.Empty;
+
 	public UIAtlas atlas { get { return mAtlas; } set { mAtlas = value; } }
 	public string spriteName { get { return mSpriteName; } set { mSpriteName = value; } }
 }
