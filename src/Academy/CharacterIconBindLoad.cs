@@ -84,8 +84,8 @@ namespace Academy
 		private CharacterAvatar.AvatarData[] avatar_data_ = new CharacterAvatar.AvatarData[2];
 
 		public UIInfo[] ui_info { get { return ui_info_; } }
-		public string cri_cue { get { return cri_cue_; } set { cri_cue_ = value; } }
-		public string icon_name { get { return icon_name_; } set { icon_name_ = value; } }
+		public string cri_cue { get { return cri_cue_; } }
+		public string icon_name { get { return icon_name_; } }
 
 		/// <summary>
 		/// 写真にするアバター (左、右)。nullの所は読まない

@@ -1059,7 +1059,6 @@ namespace CRI
             /// <param name="in_stream">awbからストリーム再生するか(BGM)、メモリに載せるか(SE)</param>
             public void CashePush(string in_group_name, CuesheetPostData in_cue_sheet, bool in_stream = true)
             {
-                in_cue_sheet.is_stream = in_stream;
                 if (!cache_.ContainsKey(in_group_name))
                 {
                     cache_.Add(in_group_name, new List<CuesheetPostData>());

@@ -7,17 +7,12 @@ namespace CRI
 	{
 		/// <summary>acbファイル名(拡張子なし)</summary>
 		public string acb_name;
-		/// <summary>awbファイル名(なければnull)</summary>
-		public string awb_name;
 		/// <summary>キューシートのファイル名</summary>
 		public string file_name;
-		/// <summary>awbからストリーム再生するか</summary>
-		public bool is_stream;
 
 		public CuesheetPostData(string in_acb_name, string in_awb_name, string in_file_name)
 		{
 			acb_name = in_acb_name;
-			awb_name = in_awb_name;
 			file_name = in_file_name;
 			load_type = (int)LoadFileType.CueSheet;
 		}

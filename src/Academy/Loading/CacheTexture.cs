@@ -1,5 +1,3 @@
-using UnityEngine;
-
 namespace Academy.Loading
 {
     /// <summary>
@@ -13,15 +11,6 @@ namespace Academy.Loading
             Low,
             Middle,
             High,
-        }
-
-        public Texture2D texture { get; private set; }
-        public Priority priority;
-
-        public CacheTexture(Texture2D in_texture, Priority in_priority)
-        {
-            texture = in_texture;
-            priority = in_priority;
         }
     }
 }
