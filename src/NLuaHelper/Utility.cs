@@ -1,4 +1,5 @@
 using System;
+using KopiLua;
 using NLua.Tools;
 using NLuaBinder;
 using ConvertTable = NLuaBinder.ConvertTable;
