@@ -100,30 +100,6 @@ namespace Academy.Tests {
 
 
 
-		/// <summary>Registers a scene: a UI root with its anchors, one object carrying the controller and the state
-		/// machine (wire sets what the scene file holds, the rest is filled), and the GameSystemInitializer that hands the controller on.</summary>
-		public static void Register(SceneName scene, Type controller, Type state, Action<GameObject> wire = null) {
-			Engine.RegisterScene(scene.ToString(), () => {
-				GameObject ui_root = Host.UiRoot();
-				GameObject go = Host.Blank(scene.ToString(), null, controller, state);
-				wire?.Invoke(go);
-				Host.Fill(go.GetComponent(controller), go.transform);
-				Host.Fill(go.GetComponent(state), go.transform);
-				Ready(go);
-				GameObject initializer = Host.Initializer(ui_root.transform, (SceneControllerBase)go.GetComponent(controller));
-				initializer.SetActive(true);
-				go.SetActive(true);
-			});
-		}
-
-		/// <summary>A prefab asset carrying the components, its fields filled.</summary>
-		public static GameObject Prefab(string name, params Type[] components) {
-			GameObject go = SceneKit.Object(name, null, components);
-			Ready(go);
-			Engine.Prefab(go);
-			return go;
-		}
-
 		/// <summary>Objects the game's prefabs give a component that the code fetches with GetComponent: (owner,
 		/// field, component).</summary>
 		static readonly (Type owner, string field, Type component)[] needs_ = {
@@ -194,7 +170,7 @@ namespace Academy.Tests {
 		public static Academy.Common.PageNumList PageNumList(Transform parent) {
 			GameObject go = Host.Blank("page_num_list", parent, typeof(Academy.Common.PageNumList));
 			if (parent == null) Engine.Prefab(go);
-			Host.Set(go.GetComponent<Academy.Common.PageNumList>(), "icon_obj_", Prefab("page_icon", typeof(UISprite)).transform);
+			Host.Set(go.GetComponent<Academy.Common.PageNumList>(), "icon_obj_", SceneKit.Prefab(Ready, "page_icon", null, typeof(UISprite)).transform);
 			Host.Set(go.GetComponent<Academy.Common.PageNumList>(), "left_arrow_", Host.Blank("left_arrow", go.transform, typeof(UISprite)));
 			Host.Set(go.GetComponent<Academy.Common.PageNumList>(), "right_arrow_", Host.Blank("right_arrow", go.transform, typeof(UISprite)));
 			Host.Fill(go.GetComponent<Academy.Common.PageNumList>(), go.transform);
@@ -213,26 +189,5 @@ namespace Academy.Tests {
 			f.SetValue(target, a);
 			return a;
 		}
-
-		/// <summary>A serialised binder struct (tag_, binder_) as the prefab holds it: the texture tag and a binder.</summary>
-		public static void Binder(Component owner, string field, string tag) {
-			FieldInfo f = owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-			object binder = Activator.CreateInstance(f.FieldType);
-			GameObject go = Host.Blank(field, owner.transform, typeof(UITexture), typeof(Academy.Common.SetBinderTexture));
-			Host.Fill(go.GetComponent<Academy.Common.SetBinderTexture>(), go.transform);
-			Host.Set(binder, "tag_", tag);
-			Host.Set(binder, "binder_", go.GetComponent<Academy.Common.SetBinderTexture>());
-			f.SetValue(owner, binder);
-		}
-
-		/// <summary>Clicks the open popup's yes (or no) button once the popup shows.</summary>
-		public static bool TapPopup(bool yes) {
-			Academy.Popup.Popup popup = null;
-			if (!Engine.RunUntil(() => (popup = Array.Find(GameSystem.popup_manager.GetComponentsInChildren<Academy.Popup.Popup>(), p => p.gameObject.activeInHierarchy)) != null, Host.WaitFrames)) return false;
-			var button = SceneKit.Get<Component>(popup, yes ? "ok_button_" : "cancel_button_");
-			SceneKit.Click(button);
-			return true;
-		}
-
 	}
 }

@@ -19,24 +19,28 @@ namespace Academy.Tests {
 		/// <summary>The ProphecyList scene: controller and state machine, the list manager prefab with its three pages
 		/// and the row prefabs of each page.</summary>
 		static void RegisterProphecyList() {
-			ProphecyScene.Register(SceneName.ProphecyList, typeof(ProphecyListController), typeof(ProphecyListState), go => {
-				GameObject manager = ProphecyScene.Prefab("ProphecyListManager", typeof(ProphecyListManager));
-				var m = manager.GetComponent<ProphecyListManager>();
-				Host.Set(m, "prediction_obj_list_", Enumerable.Range(0, 3).Select(i => Host.Blank("page" + i, manager.transform)).ToArray());
-				Host.Set(m, "non_prophecy_text_obj_", Enumerable.Range(0, 3).Select(i => Host.Blank("non_prophecy" + i, manager.transform)).ToArray());
-				Host.Set(m, "prophecy_object_prefab_", ProphecyScene.Prefab("ProphecyListButton", typeof(ProphecyListButton)).transform);
-				Host.Set(m, "prophecy_wait_obj_prefab_", ProphecyScene.Prefab("ProphecyWaitListButton", typeof(ProphecyWaitListButton)).transform);
-				Host.Set(m, "prophecy_old_obj_prefab_", ProphecyScene.Prefab("ProphecyOldListButton", typeof(ProphecyOldListButton)).transform);
-				Host.Set(m, "scrolll_bar_prefab_", ProphecyScene.Prefab("ScrollBar", typeof(UIProgressBar)).transform);
-				ProphecyScene.Elements(m, "prediction_params_", 3, manager.transform);
-				Host.Set(m, "page_num_list_", ProphecyScene.PageNumList(manager.transform));
-				Host.Fill(m, manager.transform);
-				ProphecyScene.Ready(manager);
-				Engine.Prefab(manager);
-				Host.Set(go.GetComponent<ProphecyListController>(), "prophecy_list_manager_prefab_", manager.transform);
-				Host.Set(go.GetComponent<ProphecyListController>(), "material_prophecy_list", new Material((Shader)null));
-				GameObject cs_log = Host.Blank("CsLog", go.transform, typeof(Academy.CsLog.CsLogController), typeof(Academy.CsLog.CsLogState));
-				Host.Set(go.GetComponent<ProphecyListController>(), "cs_log_controller_", cs_log.GetComponent<Academy.CsLog.CsLogController>());
+			SceneKit.Register(SceneName.ProphecyList, center => {
+				GameObject scene = SceneKit.Object("ProphecyList", null, go => {
+					GameObject manager = SceneKit.Prefab(ProphecyScene.Ready, "ProphecyListManager", null, typeof(ProphecyListManager));
+					var m = manager.GetComponent<ProphecyListManager>();
+					Host.Set(m, "prediction_obj_list_", Enumerable.Range(0, 3).Select(i => Host.Blank("page" + i, manager.transform)).ToArray());
+					Host.Set(m, "non_prophecy_text_obj_", Enumerable.Range(0, 3).Select(i => Host.Blank("non_prophecy" + i, manager.transform)).ToArray());
+					Host.Set(m, "prophecy_object_prefab_", SceneKit.Prefab(ProphecyScene.Ready, "ProphecyListButton", null, typeof(ProphecyListButton)).transform);
+					Host.Set(m, "prophecy_wait_obj_prefab_", SceneKit.Prefab(ProphecyScene.Ready, "ProphecyWaitListButton", null, typeof(ProphecyWaitListButton)).transform);
+					Host.Set(m, "prophecy_old_obj_prefab_", SceneKit.Prefab(ProphecyScene.Ready, "ProphecyOldListButton", null, typeof(ProphecyOldListButton)).transform);
+					Host.Set(m, "scrolll_bar_prefab_", SceneKit.Prefab(ProphecyScene.Ready, "ScrollBar", null, typeof(UIProgressBar)).transform);
+					ProphecyScene.Elements(m, "prediction_params_", 3, manager.transform);
+					Host.Set(m, "page_num_list_", ProphecyScene.PageNumList(manager.transform));
+					Host.Fill(m, manager.transform);
+					ProphecyScene.Ready(manager);
+					Engine.Prefab(manager);
+					Host.Set(go.GetComponent<ProphecyListController>(), "prophecy_list_manager_prefab_", manager.transform);
+					Host.Set(go.GetComponent<ProphecyListController>(), "material_prophecy_list", new Material((Shader)null));
+					GameObject cs_log = Host.Blank("CsLog", go.transform, typeof(Academy.CsLog.CsLogController), typeof(Academy.CsLog.CsLogState));
+					Host.Set(go.GetComponent<ProphecyListController>(), "cs_log_controller_", cs_log.GetComponent<Academy.CsLog.CsLogController>());
+				}, typeof(ProphecyListController), typeof(ProphecyListState));
+				ProphecyScene.Ready(scene);
+				return scene.GetComponent<ProphecyListController>();
 			});
 		}
 
@@ -89,70 +93,65 @@ namespace Academy.Tests {
 		/// <summary>The Prophecy scene: controller and state machine, the manager prefab with the prefabs it pools
 		/// (answer buttons, question panel, bet popup, time line, amethyst and special popups).</summary>
 		static void RegisterProphecy() {
-			ProphecyScene.Register(SceneName.Prophecy, typeof(Academy.Prophecy.ProphecyController), typeof(Academy.Prophecy.ProphecyState), go => {
-				GameObject manager = Host.Blank("ProphecyManager", null, typeof(UIGrid), typeof(Academy.Prophecy.ProphecyManager));
-				var m = manager.GetComponent<Academy.Prophecy.ProphecyManager>();
-				Host.Set(m, "answer_button_object_", ProphecyScene.Prefab("AnswerButton", typeof(Academy.Prophecy.AnswerButton)));
-				GameObject question = ProphecyScene.Prefab("ProphecyQuestion", typeof(Academy.Prophecy.ProphecyQuestion));
-				ProphecyScene.Binder(question.GetComponent<Academy.Prophecy.ProphecyQuestion>(), "binders_", "PROPHECY");
-				Host.Set(m, "prophecy_panel_object_", question);
-				Host.Set(m, "answer_popup_object_", BetPopupPrefab());
-				Host.Set(m, "timeline_object_", ProphecyScene.Prefab("TimeLine", typeof(Academy.UI.TimeLineScroll)));
-				Host.Set(m, "special_pop_trans_", ProphecyScene.Prefab("SpecialPopup", typeof(Academy.Prophecy.ProphecySpecialPopup)).transform);
-				Host.Fill(m, manager.transform);
-				ProphecyScene.Ready(manager);
-				Engine.Prefab(manager);
-				var c = go.GetComponent<Academy.Prophecy.ProphecyController>();
-				Host.Set(c, "prophecy_manager_object_", manager);
-				foreach (string material in new[] { "material_prophecy_list", "material_prophecy", "material_arcana_book", "material_myroom" })
-					Host.Set(c, material, new Material((Shader)null));
-				var effects = Host.Blank("effect_manager", go.transform, typeof(Academy.Prophecy.ProphecyEffectManager)).GetComponent<Academy.Prophecy.ProphecyEffectManager>();
-				ProphecyScene.Effects(effects, "ef_answer_flameflash", "ef_answer_flash", "ef_answer_prophecy_00", "ef_answer_prophecy_01");
-				Host.Set(c, "effect_manager_", effects);
+			SceneKit.Register(SceneName.Prophecy, center => {
+				GameObject scene = SceneKit.Object("Prophecy", null, go => {
+					GameObject manager = Host.Blank("ProphecyManager", null, typeof(UIGrid), typeof(Academy.Prophecy.ProphecyManager));
+					var m = manager.GetComponent<Academy.Prophecy.ProphecyManager>();
+					Host.Set(m, "answer_button_object_", SceneKit.Prefab(ProphecyScene.Ready, "AnswerButton", null, typeof(Academy.Prophecy.AnswerButton)));
+					GameObject question = SceneKit.Prefab(ProphecyScene.Ready, "ProphecyQuestion", null, typeof(Academy.Prophecy.ProphecyQuestion));
+					SceneKit.Binder(question.GetComponent<Academy.Prophecy.ProphecyQuestion>(), "binders_", "PROPHECY");
+					Host.Set(m, "prophecy_panel_object_", question);
+					Host.Set(m, "answer_popup_object_", BetPopupPrefab());
+					Host.Set(m, "timeline_object_", SceneKit.Prefab(ProphecyScene.Ready, "TimeLine", null, typeof(Academy.UI.TimeLineScroll)));
+					Host.Set(m, "special_pop_trans_", SceneKit.Prefab(ProphecyScene.Ready, "SpecialPopup", null, typeof(Academy.Prophecy.ProphecySpecialPopup)).transform);
+					Host.Fill(m, manager.transform);
+					ProphecyScene.Ready(manager);
+					Engine.Prefab(manager);
+					var c = go.GetComponent<Academy.Prophecy.ProphecyController>();
+					Host.Set(c, "prophecy_manager_object_", manager);
+					foreach (string material in new[] { "material_prophecy_list", "material_prophecy", "material_arcana_book", "material_myroom" })
+						Host.Set(c, material, new Material((Shader)null));
+					var effects = Host.Blank("effect_manager", go.transform, typeof(Academy.Prophecy.ProphecyEffectManager)).GetComponent<Academy.Prophecy.ProphecyEffectManager>();
+					ProphecyScene.Effects(effects, "ef_answer_flameflash", "ef_answer_flash", "ef_answer_prophecy_00", "ef_answer_prophecy_01");
+					Host.Set(c, "effect_manager_", effects);
+				}, typeof(Academy.Prophecy.ProphecyController), typeof(Academy.Prophecy.ProphecyState));
+				ProphecyScene.Ready(scene);
+				return scene.GetComponent<Academy.Prophecy.ProphecyController>();
 			});
 		}
 
 		/// <summary>The MyRecord scene: controller and state machine, the record manager (paging, rank, chart, sheet,
 		/// ranking list) and the page counter and ranking row prefabs.</summary>
 		static void RegisterMyRecord() {
-			ProphecyScene.Register(SceneName.MyRecord, typeof(Academy.MyRecord.MyRecordController), typeof(Academy.MyRecord.MyRecordState), go => {
-				GameObject manager = Host.Blank("MyRecordManager", go.transform, typeof(UIScrollView), typeof(UICenterOnChild), typeof(Academy.MyRecord.MyRecordManager));
-				var m = manager.GetComponent<Academy.MyRecord.MyRecordManager>();
-				Host.Set(m, "scroll_count_obj_", ProphecyScene.PageNumList(null).transform);
-				Host.Set(m, "page_count_", 3);
-				Host.Set(m, "scroll_collider_", Enumerable.Range(0, 3).Select(i => Host.Blank("page" + i, manager.transform, typeof(BoxCollider)).GetComponent<BoxCollider>()).ToArray());
-				GameObject ranking = Host.Blank("ranking", manager.transform, typeof(Academy.MyRecord.RecodeRanking));
-				Host.Set(ranking.GetComponent<Academy.MyRecord.RecodeRanking>(), "ranking_item_prefab_",
-					ProphecyScene.Prefab("RecodeRankingItem", typeof(Academy.MyRecord.RecodeRankingItem)).GetComponent<Academy.MyRecord.RecodeRankingItem>());
-				Host.Set(ranking.GetComponent<Academy.MyRecord.RecodeRanking>(), "recode_manager_", m);
-				Host.Fill(ranking.GetComponent<Academy.MyRecord.RecodeRanking>(), ranking.transform);
-				Host.Set(m, "ranking_obj_", ranking.GetComponent<Academy.MyRecord.RecodeRanking>());
-				Host.Set(m, "ranking_object_", ranking);
-				Host.Fill(m, manager.transform);
-				// The chart draws a mesh, and its vertex light with its atlas's material.
-				foreach (var chart in manager.GetComponentsInChildren<Academy.MyRecord.MyRecordChart>(true)) {
-					chart.gameObject.AddComponent<MeshFilter>();
-					chart.gameObject.AddComponent<MeshRenderer>();
-					SceneKit.Get<UISprite>(chart, "vertex_light_").material = new Material((Shader)null);
-				}
-				Host.Set(go.GetComponent<Academy.MyRecord.MyRecordController>(), "manager_", m);
-				Host.Set(go.GetComponent<Academy.MyRecord.MyRecordController>(), "state_", go.GetComponent<Academy.MyRecord.MyRecordState>());
-				Host.Set(go.GetComponent<Academy.MyRecord.MyRecordController>(), "character_detail_controller_prefab_", CharacterDetailPrefab());
-				manager.SetActive(false);
+			SceneKit.Register(SceneName.MyRecord, center => {
+				GameObject scene = SceneKit.Object("MyRecord", null, go => {
+					GameObject manager = Host.Blank("MyRecordManager", go.transform, typeof(UIScrollView), typeof(UICenterOnChild), typeof(Academy.MyRecord.MyRecordManager));
+					var m = manager.GetComponent<Academy.MyRecord.MyRecordManager>();
+					Host.Set(m, "scroll_count_obj_", ProphecyScene.PageNumList(null).transform);
+					Host.Set(m, "page_count_", 3);
+					Host.Set(m, "scroll_collider_", Enumerable.Range(0, 3).Select(i => Host.Blank("page" + i, manager.transform, typeof(BoxCollider)).GetComponent<BoxCollider>()).ToArray());
+					GameObject ranking = Host.Blank("ranking", manager.transform, typeof(Academy.MyRecord.RecodeRanking));
+					Host.Set(ranking.GetComponent<Academy.MyRecord.RecodeRanking>(), "ranking_item_prefab_",
+						SceneKit.Prefab(ProphecyScene.Ready, "RecodeRankingItem", null, typeof(Academy.MyRecord.RecodeRankingItem)).GetComponent<Academy.MyRecord.RecodeRankingItem>());
+					Host.Set(ranking.GetComponent<Academy.MyRecord.RecodeRanking>(), "recode_manager_", m);
+					Host.Fill(ranking.GetComponent<Academy.MyRecord.RecodeRanking>(), ranking.transform);
+					Host.Set(m, "ranking_obj_", ranking.GetComponent<Academy.MyRecord.RecodeRanking>());
+					Host.Set(m, "ranking_object_", ranking);
+					Host.Fill(m, manager.transform);
+					// The chart draws a mesh, and its vertex light with its atlas's material.
+					foreach (var chart in manager.GetComponentsInChildren<Academy.MyRecord.MyRecordChart>(true)) {
+						chart.gameObject.AddComponent<MeshFilter>();
+						chart.gameObject.AddComponent<MeshRenderer>();
+						SceneKit.Get<UISprite>(chart, "vertex_light_").material = new Material((Shader)null);
+					}
+					Host.Set(go.GetComponent<Academy.MyRecord.MyRecordController>(), "manager_", m);
+					Host.Set(go.GetComponent<Academy.MyRecord.MyRecordController>(), "state_", go.GetComponent<Academy.MyRecord.MyRecordState>());
+					Host.Set(go.GetComponent<Academy.MyRecord.MyRecordController>(), "character_detail_controller_prefab_", SceneKit.CharacterDetailPrefab(ProphecyScene.Ready).GetComponent<Academy.CharacterDetail.CharacterDetailController>());
+					manager.SetActive(false);
+				}, typeof(Academy.MyRecord.MyRecordController), typeof(Academy.MyRecord.MyRecordState));
+				ProphecyScene.Ready(scene);
+				return scene.GetComponent<Academy.MyRecord.MyRecordController>();
 			});
-		}
-
-		/// <summary>The profile window prefab a record row opens: its sex-and-birthday part holds three labels and
-		/// its pull-downs their panels.</summary>
-		static Academy.CharacterDetail.CharacterDetailController CharacterDetailPrefab() {
-			GameObject go = Host.Blank("CharacterDetail", null, typeof(Academy.CharacterDetail.CharacterDetailController));
-			Host.Fill(go.GetComponent<Academy.CharacterDetail.CharacterDetailController>(), go.transform);
-			foreach (var part in go.GetComponentsInChildren<Academy.CharacterMakeing.UserSexAndBirthday>(true))
-				Host.Set(part, "birthday_text_list_", Enumerable.Range(0, 3).Select(i => Host.Blank("birthday_text" + i, part.transform, typeof(UILabel)).GetComponent<UILabel>()).ToList());
-			foreach (var pull_down in go.GetComponentsInChildren<Academy.Birthday.PullDownController>(true)) Host.Fill(pull_down, pull_down.transform);
-			ProphecyScene.Ready(go);
-			Engine.Prefab(go);
-			return go.GetComponent<Academy.CharacterDetail.CharacterDetailController>();
 		}
 
 		/// <summary>Records: the ranking button asks the player's rank first, then the ranking from two ranks above it,
@@ -183,35 +182,39 @@ namespace Academy.Tests {
 		/// <summary>The Answer scene: controller and state machine, the answer manager prefab with the parts it pools
 		/// (production, question panel, answer rows, odds result, player result, group change), and the effects.</summary>
 		static void RegisterAnswer() {
-			ProphecyScene.Register(SceneName.Answer, typeof(Academy.Answer.AnswerController), typeof(Academy.Answer.AnswerState), go => {
-				GameObject manager = Host.Blank("AnswerManager", null, typeof(Academy.Answer.AnswerManager));
-				var m = manager.GetComponent<Academy.Answer.AnswerManager>();
-				Host.Set(m, "answer_production_trans_", ProphecyScene.Prefab("AnswerProduction", typeof(Academy.Answer.AnswerProduction)).transform);
-				GameObject panel = ProphecyScene.Prefab("AnswerPanel", typeof(Academy.Answer.AnswerPanel));
-				ProphecyScene.Binder(panel.GetComponent<Academy.Answer.AnswerPanel>(), "binders_", "ANSWER_ON");
-				Host.Set(m, "question_panel_trans_", panel.transform);
-				Host.Set(m, "answer_list_trans_", ProphecyScene.Prefab("AnswerList", typeof(Academy.Answer.AnswerList)).transform);
-				Host.Set(m, "odds_result_trans_", ProphecyScene.Prefab("AnswerOddsResult", typeof(Academy.Answer.AnswerOddsResult)).transform);
-				Host.Set(m, "player_result_trans_", ProphecyScene.Prefab("AnswerPlayerResult", typeof(Academy.Answer.AnswerPlayerResult)).transform);
-				GameObject trans = ProphecyScene.Prefab("AnswerTransProduction", typeof(Academy.Answer.AnswerTransProduction));
-				// The group-change show stays hidden until it starts.
-				foreach (string hidden in new[] { "trans_effect_obj", "base_object" }) trans.transform.Find(hidden).gameObject.SetActive(false);
-				Host.Set(m, "trans_clan_trans_", trans.transform);
-				Host.Set(m, "web_view_point_", new System.Collections.Generic.List<Transform> { Host.Blank("web_view_top", manager.transform).transform, Host.Blank("web_view_bottom", manager.transform).transform });
-				Host.Fill(m, manager.transform);
-				ProphecyScene.Ready(manager);
-				Engine.Prefab(manager);
-				var c = go.GetComponent<Academy.Answer.AnswerController>();
-				Host.Set(c, "main_camera_", Host.Blank("main_camera", go.transform, typeof(Camera)));
-				Host.Set(c, "answer_manager_trans_", manager.transform);
-				foreach (string material in new[] { "material_answeron", "material_prophecy_list", "material_prophecy" })
-					Host.Set(c, material, new Material((Shader)null));
-				var effects = Host.Blank("effect_manager", go.transform, typeof(Academy.Answer.AnswerEffectManager)).GetComponent<Academy.Answer.AnswerEffectManager>();
-				var art = ProphecyScene.Effects(effects, "ef_answer_brackout", "ef_answer_confetti", "ef_answer_confidence", "ef_answer_congratulation", "ef_answer_failure",
-					"ef_answer_flameflash_00", "ef_answer_flameflash_correct_00", "ef_answer_gold_get", "ef_answer_just_01", "ef_answer_levelup",
-					"ef_answer_levelup_flash", "ef_answer_miss", "ef_answer_start", "ef_answer_whiteout", "ef_battle_trance_discovery_00");
-				art["ef_answer_levelup_flash"].AddComponent<Academy.Common.EffectDepthSet>();
-				Host.Set(c, "effect_manager_", effects);
+			SceneKit.Register(SceneName.Answer, center => {
+				GameObject scene = SceneKit.Object("Answer", null, go => {
+					GameObject manager = Host.Blank("AnswerManager", null, typeof(Academy.Answer.AnswerManager));
+					var m = manager.GetComponent<Academy.Answer.AnswerManager>();
+					Host.Set(m, "answer_production_trans_", SceneKit.Prefab(ProphecyScene.Ready, "AnswerProduction", null, typeof(Academy.Answer.AnswerProduction)).transform);
+					GameObject panel = SceneKit.Prefab(ProphecyScene.Ready, "AnswerPanel", null, typeof(Academy.Answer.AnswerPanel));
+					SceneKit.Binder(panel.GetComponent<Academy.Answer.AnswerPanel>(), "binders_", "ANSWER_ON");
+					Host.Set(m, "question_panel_trans_", panel.transform);
+					Host.Set(m, "answer_list_trans_", SceneKit.Prefab(ProphecyScene.Ready, "AnswerList", null, typeof(Academy.Answer.AnswerList)).transform);
+					Host.Set(m, "odds_result_trans_", SceneKit.Prefab(ProphecyScene.Ready, "AnswerOddsResult", null, typeof(Academy.Answer.AnswerOddsResult)).transform);
+					Host.Set(m, "player_result_trans_", SceneKit.Prefab(ProphecyScene.Ready, "AnswerPlayerResult", null, typeof(Academy.Answer.AnswerPlayerResult)).transform);
+					GameObject trans = SceneKit.Prefab(ProphecyScene.Ready, "AnswerTransProduction", null, typeof(Academy.Answer.AnswerTransProduction));
+					// The group-change show stays hidden until it starts.
+					foreach (string hidden in new[] { "trans_effect_obj", "base_object" }) trans.transform.Find(hidden).gameObject.SetActive(false);
+					Host.Set(m, "trans_clan_trans_", trans.transform);
+					Host.Set(m, "web_view_point_", new System.Collections.Generic.List<Transform> { Host.Blank("web_view_top", manager.transform).transform, Host.Blank("web_view_bottom", manager.transform).transform });
+					Host.Fill(m, manager.transform);
+					ProphecyScene.Ready(manager);
+					Engine.Prefab(manager);
+					var c = go.GetComponent<Academy.Answer.AnswerController>();
+					Host.Set(c, "main_camera_", Host.Blank("main_camera", go.transform, typeof(Camera)));
+					Host.Set(c, "answer_manager_trans_", manager.transform);
+					foreach (string material in new[] { "material_answeron", "material_prophecy_list", "material_prophecy" })
+						Host.Set(c, material, new Material((Shader)null));
+					var effects = Host.Blank("effect_manager", go.transform, typeof(Academy.Answer.AnswerEffectManager)).GetComponent<Academy.Answer.AnswerEffectManager>();
+					var art = ProphecyScene.Effects(effects, "ef_answer_brackout", "ef_answer_confetti", "ef_answer_confidence", "ef_answer_congratulation", "ef_answer_failure",
+						"ef_answer_flameflash_00", "ef_answer_flameflash_correct_00", "ef_answer_gold_get", "ef_answer_just_01", "ef_answer_levelup",
+						"ef_answer_levelup_flash", "ef_answer_miss", "ef_answer_start", "ef_answer_whiteout", "ef_battle_trance_discovery_00");
+					art["ef_answer_levelup_flash"].AddComponent<Academy.Common.EffectDepthSet>();
+					Host.Set(c, "effect_manager_", effects);
+				}, typeof(Academy.Answer.AnswerController), typeof(Academy.Answer.AnswerState));
+				ProphecyScene.Ready(scene);
+				return scene.GetComponent<Academy.Answer.AnswerController>();
 			});
 		}
 
@@ -242,8 +245,7 @@ namespace Academy.Tests {
 				RegisterProphecyList();
 				RegisterAnswer();
 				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
-				Assert.True(ProphecyScene.TapPopup(true));
-				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is Academy.Answer.AnswerState.ProductionState, 600));
+				Assert.True(SceneKit.TapPopup(() => UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is Academy.Answer.AnswerState.ProductionState));
 				var answer = (Academy.Answer.AnswerController)GameSystem.scene_controller;
 				Assert.Equal(new[] { 0, -1, -1 }, answer.GetAnswerData().Select(a => a.bet_price));
 				Assert.Equal(new[] { false, true, false }, answer.GetAnswerData().Select(a => a.answer_correct));
@@ -272,7 +274,7 @@ namespace Academy.Tests {
 				RegisterProphecyList();
 				RegisterAnswer();
 				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
-				Assert.True(ProphecyScene.TapPopup(true));
+				Assert.True(SceneKit.TapPopup(() => Engine.LoadedScene == SceneName.Answer.ToString()));
 				Assert.True(TapThroughAnswer(() => Engine.LoadedScene == SceneName.ArcanaBattle.ToString()));
 				Assert.Equal(10, GameSystem.user.parameter.exp);
 				Assert.Equal((1, 1, 500 + 160), (user.answer_count, user.hit_count, server.AccountOf(GameConfig.SessionID).gold));
@@ -426,8 +428,7 @@ namespace Academy.Tests {
 			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
 				OpenAndDeclare(() => server.Settle(1, 2));
 				var popup = UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyPopup>();
-				Assert.True(ProphecyScene.TapPopup(true));
-				Assert.True(Engine.RunUntil(() => !popup.gameObject.activeSelf, 600));
+				Assert.True(SceneKit.TapPopup(() => !popup.gameObject.activeSelf));
 				Assert.Empty(server.ProphecyUserOf(GameConfig.SessionID).bets);
 				var answer = AppGameData.temporary.select_prophecy_data;
 				Assert.False(answer.already_stamp);

@@ -106,22 +106,21 @@ namespace Academy.Tests {
 			TextureList.LoadTexList(Textures);
 			CRI.AtomAudioPlayer.SetSoundData(Sounds, SoundTags, "[ ]");
 			GameSystem.scene_controller.PoolCreate("Room", GameSystem.scene_controller.gameObject);
-			Wire(GameSystem.header);
+			Wire(GameSystem.header.gameObject);
 			// The daily print's sheet prefab (GameSystem's DailyPrint spawns it).
-			Transform sheet = Prefab("DailyPrintObject", typeof(Academy.DailyPrint.DailyPrintObject));
+			Transform sheet = SceneKit.Prefab(Wire, "DailyPrintObject", null, typeof(Academy.DailyPrint.DailyPrintObject)).transform;
 			var print = sheet.GetComponent<Academy.DailyPrint.DailyPrintObject>();
 			Button(print, "back_button_");
 			Button(print, "recovery_button_");
-			SetIn(print, "binders_", "tag_", "PRINT");
-			SetIn(print, "binders_", "binder_", Binder(print, "binder_"));
+			SceneKit.Binder(print, "binders_", "PRINT");
 			Host.Set(GameSystem.daily_print, "print_prefab_", sheet);
 			return server;
 		}
 
 		/// <summary>Prefab values the widgets under root rely on: the decision button behind a button field, the move curve a MoveCurveAnimation saves (a 0.3 s
 		/// ease from the start point to the end point) and the sprite a SpriteNumber or PageNumList clones.</summary>
-		public static void Wire(Component root) {
-			SceneKit.Curves(root, 0.3f);
+		public static void Wire(GameObject root) {
+			SceneKit.Curves(root.transform, 0.3f);
 			// A button field holds the concrete decision button the prefab carries, with its sprite.
 			foreach (var owner in root.GetComponentsInChildren<MonoBehaviour>(true))
 				for (Type t = owner.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
@@ -133,28 +132,13 @@ namespace Academy.Tests {
 							f.SetValue(owner, go.AddComponent<Academy.UI.DecisionButton>());
 						}
 			foreach (var number in root.GetComponentsInChildren<SpriteNumber>(true))
-				if (SceneKit.Get<Transform>(number, "sprite_obj_")?.GetComponent<UISprite>() == null) Host.Set(number, "sprite_obj_", Prefab("digit", typeof(UISprite)));
+				if (SceneKit.Get<Transform>(number, "sprite_obj_")?.GetComponent<UISprite>() == null) Host.Set(number, "sprite_obj_", SceneKit.Prefab(Wire, "digit", null, typeof(UISprite)).transform);
 			foreach (var pages in root.GetComponentsInChildren<PageNumList>(true))
 			{
-				if (SceneKit.Get<Transform>(pages, "icon_obj_")?.GetComponent<UISprite>() == null) Host.Set(pages, "icon_obj_", Prefab("page_icon", typeof(UISprite)));
+				if (SceneKit.Get<Transform>(pages, "icon_obj_")?.GetComponent<UISprite>() == null) Host.Set(pages, "icon_obj_", SceneKit.Prefab(Wire, "page_icon", null, typeof(UISprite)).transform);
 				foreach (string arrow in new[] { "left_arrow_", "right_arrow_" })
 					if (SceneKit.Get<GameObject>(pages, arrow) is GameObject go && go.GetComponent<UISprite>() == null) go.AddComponent<UISprite>();
 			}
-		}
-
-		/// <summary>A prefab asset made of SceneKit.Object's object, its widgets wired (Wire).</summary>
-		public static Transform Prefab(string name, params Type[] components) {
-			GameObject go = SceneKit.Object(name, null, components);
-			Wire(go.transform);
-			Engine.Prefab(go);
-			return go.transform;
-		}
-
-		/// <summary>Sets a field of a struct held in target's field (a serialised struct the prefab saves).</summary>
-		public static void SetIn(object target, string field, string inner, object value) {
-			object box = SceneKit.Get<object>(target, field);
-			Host.Set(box, inner, value);
-			Host.Set(target, field, box);
 		}
 
 		/// <summary>A decision button (the concrete button the prefabs carry) put in the ButtonTemplate field.</summary>
@@ -164,22 +148,6 @@ namespace Academy.Tests {
 			Host.Fill(button, go.transform);
 			Host.Set(owner, field, button);
 			return button;
-		}
-
-		/// <summary>A texture binder (with the UITexture it draws into) under owner, put in owner's field when owner has it.</summary>
-		public static SetBinderTexture Binder(Component owner, string field) {
-			var binder = Host.Blank(field.Trim('_'), owner.transform, typeof(UITexture), typeof(SetBinderTexture)).GetComponent<SetBinderTexture>();
-			if (owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) != null) Host.Set(owner, field, binder);
-			return binder;
-		}
-
-		/// <summary>Runs frames until the button is shown and takes taps (its layer current, no fade), then clicks it.</summary>
-		public static bool Tap(Func<Component> button, int frames = 600) {
-			Component b = null;
-			if (!Engine.RunUntil(() => (b = button()) != null && b.gameObject.activeInHierarchy && ((Academy.UI.ButtonTemplate)b).flag == 1
-				&& !GameSystem.fade_controller.IsFade(), frames)) return false;
-			SceneKit.Click(b);
-			return true;
 		}
 
 	
@@ -213,7 +181,7 @@ namespace Academy.Tests {
 
 				GameObject room = SceneKit.Object("MyRoom", null, typeof(Academy.MyRoom.MyRoomController), typeof(Academy.MyRoom.MyRoomState));
 				var controller = room.GetComponent<Academy.MyRoom.MyRoomController>();
-				Binder(controller, "binder_");
+				SceneKit.Binder(controller, "binder_");
 				foreach (string material in new[] { "material_myroom", "material_arcana_book", "material_arcana_list", "material_battle" })
 					Host.Set(controller, material, new Material((Shader)null));
 				Host.Set(controller, "daily_divination_obj_", Divination());
@@ -246,14 +214,14 @@ namespace Academy.Tests {
 			Academy.MyRoom.MyRoomManager manager = null;
 			if (!Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<Academy.MyRoom.MyRoomState>()) != null
 				&& (manager = UnityEngine.Object.FindObjectOfType<Academy.MyRoom.MyRoomController>().myroom_manager_) != null, 600)) return null;
-			Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyDivination.DailyDivinationObject>() is Component card ? SceneKit.Get<Component>(card, "ok_button_") : null);
-			Tap(() => SceneKit.Get<Component>(manager.notice_info_, "ok_button_"));
+			SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyDivination.DailyDivinationObject>() is Component card ? SceneKit.Get<Component>(card, "ok_button_") : null);
+			SceneKit.Tap(() => SceneKit.Get<Component>(manager.notice_info_, "ok_button_"));
 			if (ranking != null) {
-				Tap(() => SceneKit.Get<Component>(manager.reward_popup_, "ok_button_"));
-				if (ranking.classRankPresent > 0 || ranking.privateRankPresent > 0) Tap(() => SceneKit.Get<Component>(manager.reward_popup_, "ok_button_"));
+				SceneKit.Tap(() => SceneKit.Get<Component>(manager.reward_popup_, "ok_button_"));
+				if (ranking.classRankPresent > 0 || ranking.privateRankPresent > 0) SceneKit.Tap(() => SceneKit.Get<Component>(manager.reward_popup_, "ok_button_"));
 			}
-			Tap(() => SceneKit.Get<Component>(manager.degree_pop, "ok_button_"));
-			Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>() is Component sheet ? SceneKit.Get<Component>(sheet, "back_button_") : null);
+			SceneKit.Tap(() => SceneKit.Get<Component>(manager.degree_pop, "ok_button_"));
+			SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>() is Component sheet ? SceneKit.Get<Component>(sheet, "back_button_") : null);
 			return Engine.RunUntil(() => state.mainState is Academy.MyRoom.MyRoomState.MainState, 3000) ? manager : null;
 		}
 
@@ -262,9 +230,9 @@ namespace Academy.Tests {
 		public static Academy.Other.PresentBox PresentBox() {
 			GameObject go = SceneKit.Object("PresentBox", null, typeof(Academy.Other.PresentBox));
 			var box = go.GetComponent<Academy.Other.PresentBox>();
-			Host.Set(SceneKit.Get<object>(box, "create_prefabs_"), "present", Prefab("PresentObject", typeof(Academy.Other.PresentObject)));
+			Host.Set(SceneKit.Get<object>(box, "create_prefabs_"), "present", SceneKit.Prefab(Wire, "PresentObject", null, typeof(Academy.Other.PresentObject)).transform);
 			SceneKit.Get<UILabel>(box, "pop_get_item_").gameObject.AddComponent<BoxCollider>();
-			Wire(box);
+			Wire(box.gameObject);
 			Under(box, "pop_button_", "pop_obj_");
 			go.SetActive(true);
 			return box;
@@ -272,41 +240,40 @@ namespace Academy.Tests {
 
 		/// <summary>Today's fortune window: the card drawn through a texture binder.</summary>
 		public static Transform Divination() {
-			Transform prefab = Prefab("DailyDivination", typeof(Academy.DailyDivination.DailyDivinationObject));
-			Binder(prefab.GetComponent<Academy.DailyDivination.DailyDivinationObject>(), "binder_texture_");
+			Transform prefab = SceneKit.Prefab(Wire, "DailyDivination", null, typeof(Academy.DailyDivination.DailyDivinationObject)).transform;
+			SceneKit.Binder(prefab.GetComponent<Academy.DailyDivination.DailyDivinationObject>(), "binder_texture_");
 			return prefab;
 		}
 
 		static Transform MyRoomManager() {
-			Transform manager = Prefab("MyRoomManager", typeof(Academy.MyRoom.MyRoomManager));
+			Transform manager = SceneKit.Prefab(Wire, "MyRoomManager", null, typeof(Academy.MyRoom.MyRoomManager)).transform;
 			var script = manager.GetComponent<Academy.MyRoom.MyRoomManager>();
 			Host.Set(script, "myroom_button_object_", MyRoomMenu().gameObject);
-			Host.Set(script, "reserve_battle_object_", Prefab("ReserveBattle", typeof(Academy.MyRoom.ReserveBattle)).gameObject);
+			Host.Set(script, "reserve_battle_object_", SceneKit.Prefab(Wire, "ReserveBattle", null, typeof(Academy.MyRoom.ReserveBattle)).gameObject);
 			// The avatar view carries the room's avatar coordinator (the one the room's state finds), drawing into a texture.
-			Transform view = Prefab("AvaterView", typeof(Academy.MyRoom.MyRoomAvaterView));
+			Transform view = SceneKit.Prefab(Wire, "AvaterView", null, typeof(Academy.MyRoom.MyRoomAvaterView)).transform;
 			new GameObject("avatar_tex").AddComponent<UITexture>().transform.parent = SceneKit.Get<CharacterCoordinator>(view.GetComponent<Academy.MyRoom.MyRoomAvaterView>(), "avatar_").transform;
 			Host.Set(script, "avater_view_object_", view.gameObject);
 			// The arcana book (another group's job) is spawned bare: the room only holds it.
 			GameObject book = Host.Blank("ArcanaBook", null, typeof(Academy.ArcanaBook.ArcanaBook));
 			Engine.Prefab(book);
 			Host.Set(script, "arcana_book_object_", book.transform);
-			Host.Set(script, "zoom_avater_trans_", Prefab("ZoomAvater", typeof(Academy.MyRoom.MyRoomZoomAvater)));
-			Transform notice = Prefab("NoticeInfo", typeof(Academy.MyRoom.NoticeInfo));
-			Transform banner = Prefab("Banner", typeof(UITexture), typeof(UISprite), typeof(BoxCollider), typeof(UIDragScrollView), typeof(Academy.UI.DecisionButton));
+			Host.Set(script, "zoom_avater_trans_", SceneKit.Prefab(Wire, "ZoomAvater", null, typeof(Academy.MyRoom.MyRoomZoomAvater)).transform);
+			Transform notice = SceneKit.Prefab(Wire, "NoticeInfo", null, typeof(Academy.MyRoom.NoticeInfo)).transform;
+			Transform banner = SceneKit.Prefab(Wire, "Banner", null, typeof(UITexture), typeof(UISprite), typeof(BoxCollider), typeof(UIDragScrollView), typeof(Academy.UI.DecisionButton)).transform;
 			Host.Set(notice.GetComponent<Academy.MyRoom.NoticeInfo>(), "banner_base_", banner);
 			Under(notice.GetComponent<Academy.MyRoom.NoticeInfo>(), "ok_button_", "ui_base_obj_");
 			Under(script.degree_pop, "ok_button_", "pop_obj_");
 			Host.Set(script, "notice_info_trans_", notice);
-			Host.Set(script, "reward_popup_object_", Prefab("RewardPopup", typeof(RewardPopup)));
-			SetIn(script, "binders_", "tag_", "DEGREE");
-			SetIn(script, "binders_", "binder_", Binder(script, "degree_binder"));
+			Host.Set(script, "reward_popup_object_", SceneKit.Prefab(Wire, "RewardPopup", null, typeof(RewardPopup)).transform);
+			SceneKit.Binder(script, "binders_", "DEGREE");
 			return manager;
 		}
 
 		static Transform MyRoomMenu() {
-			Transform menu = Prefab("MyRoomMenu", typeof(UIScrollView), typeof(UICenterOnChild), typeof(Academy.MyRoom.MyRoomMenu));
+			Transform menu = SceneKit.Prefab(Wire, "MyRoomMenu", null, typeof(UIScrollView), typeof(UICenterOnChild), typeof(Academy.MyRoom.MyRoomMenu)).transform;
 			var script = menu.GetComponent<Academy.MyRoom.MyRoomMenu>();
-			Host.Set(script, "scroll_count_obj_", Prefab("PageNumList", typeof(PageNumList)));
+			Host.Set(script, "scroll_count_obj_", SceneKit.Prefab(Wire, "PageNumList", null, typeof(PageNumList)).transform);
 			Host.Set(script, "page_count_", 2);
 			Button(script, "present_button_");
 			Button(script, "profile_button_");
@@ -316,22 +283,22 @@ namespace Academy.Tests {
 			Items<Academy.UI.DecisionButton>(degree, "change_degree_button_list_", 4);
 			var titles = SceneKit.Get<Academy.MyRoom.MyRoomChangeDegreeSet>(degree, "change_degree_");
 			Host.Set(titles, "decision_button_", Button(degree, "degree_select_button_"));
-			Host.Set(titles, "degree_onject_prefab_", Prefab("SelectDegree", typeof(UISprite), typeof(BoxCollider), typeof(SelectDegreeObject)));
+			Host.Set(titles, "degree_onject_prefab_", SceneKit.Prefab(Wire, "SelectDegree", null, typeof(UISprite), typeof(BoxCollider), typeof(SelectDegreeObject)).transform);
 			// The coordination panel's curtain.
 			var coordination = SceneKit.Get<Academy.MyRoom.MyRoomCoordination>(script, "myroom_coordination_");
-			Host.Set(coordination, "curtain_trans_", Prefab("Curtain", typeof(Curtain)));
+			Host.Set(coordination, "curtain_trans_", SceneKit.Prefab(Wire, "Curtain", null, typeof(Curtain)).transform);
 			// The coordination panel: seven category buttons, and one decision button both it and its changer drive;
 			// the changer's rows and its two status pages.
 			Items<Academy.UI.DecisionButton>(coordination, "coordination_button_list_", 7);
 			var clothes = SceneKit.Get<Academy.MyRoom.ChangeClothes>(coordination, "change_clothes_");
 			Host.Set(clothes, "desicion_button_", Button(coordination, "select_button_"));
 			Under(coordination, "select_button_", "change_clothes_obj_");
-			Host.Set(clothes, "create_prefab_", Prefab("ClothesRow", typeof(UISprite), typeof(BoxCollider), typeof(Academy.MyRoom.ChangeClothesObject)));
+			Host.Set(clothes, "create_prefab_", SceneKit.Prefab(Wire, "ClothesRow", null, typeof(UISprite), typeof(BoxCollider), typeof(Academy.MyRoom.ChangeClothesObject)).transform);
 			SceneKit.Get<System.Collections.Generic.List<Transform>>(clothes, "item_status_list_").AddRange(new[] { new GameObject("params").transform, new GameObject("paramsText").transform });
 			var buttons = SceneKit.Get<Academy.MyRoom.MyRoomButton>(script, "myroom_button_script_");
 			Items<Academy.UI.DecisionButton>(buttons, "button_push_", 6);
 			Items<BadgeNum>(buttons, "badge_list_", 6);
-			Wire(menu);
+			Wire(menu.gameObject);
 			return menu;
 		}
 	}

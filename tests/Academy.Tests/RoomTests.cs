@@ -47,7 +47,7 @@ namespace Academy.Tests {
 				GameObject go = box.gameObject;
 				var take_all = SceneKit.Get<Academy.UI.ButtonTemplate>(box, "all_get_button_");
 				box.OpenList();
-				Assert.True(RoomScene.Tap(() => go.GetComponentsInChildren<PresentObject>().FirstOrDefault(p => p.present_data.presentType == 2) is Component gold
+				Assert.True(SceneKit.Tap(() => go.GetComponentsInChildren<PresentObject>().FirstOrDefault(p => p.present_data.presentType == 2) is Component gold
 					? SceneKit.Get<Component>(gold, "get_button_") : null));
 				Assert.True(Engine.RunUntil(() => GameSystem.user.item_data.money == 1500, 300));
 				Assert.Equal(0, GameSystem.user.item_data.amethyst);
@@ -102,9 +102,9 @@ namespace Academy.Tests {
 					Engine.Run(10);
 				}
 				print.StartCoroutine(print.OpenPrint(true, false));
-				Assert.True(RoomScene.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>() is Component sheet
+				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>() is Component sheet
 					? SceneKit.Get<Component>(sheet, "recovery_button_") : null));
-				Assert.True(RoomScene.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() is Component popup
+				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() is Component popup
 					? SceneKit.Get<Component>(popup, "ok_button_") : null));
 				Assert.True(Engine.RunUntil(() => server.requests.Contains("common/printRecovery") && print.api_print_data.print.All(p => p.achieved == 0)
 					&& UnityEngine.Object.FindObjectsOfType<Academy.DailyPrint.DailyPrintObject>().Length == 1
@@ -184,10 +184,10 @@ namespace Academy.Tests {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
 				var menu = RoomScene.LoadRoom(server, folder_.path).myroom_menu_;
 				var slots = SceneKit.Get<Academy.UI.ButtonTemplate[]>(menu.myroom_degree, "change_degree_button_list_");
-				Assert.True(RoomScene.Tap(() => slots[1]));
-				Assert.True(RoomScene.Tap(() => UnityEngine.Object.FindObjectsOfType<SelectDegreeObject>()
+				Assert.True(SceneKit.Tap(() => slots[1]));
+				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectsOfType<SelectDegreeObject>()
 					.FirstOrDefault(o => SceneKit.Get<UILabel>(o, "name_").text == "占い好き")));
-				Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(menu.myroom_degree, "degree_select_button_")));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(menu.myroom_degree, "degree_select_button_")));
 				Assert.True(Engine.RunUntil(() => server.room_title_set != null, 300));
 				Assert.Equal("[1,2,0,0,0]", server.room_title_set["title"].ToJsonString());
 				Assert.Equal(new[] { 1, 2, -1, -1, -1 }, GameSystem.user.parameter.degree_list.degree_id);
@@ -203,9 +203,9 @@ namespace Academy.Tests {
 				var coordination = RoomScene.LoadRoom(server, folder_.path, equipment: owned => owned.Add(new Academy.Equipment.EquipmentData {
 					equip_id = 10100201, sex = GameSystem.user.parameter.sex, category = hat, id = 2, color = 1, name = "とんがり帽子", description = "" }))
 					.myroom_menu_.myroom_coordination;
-				Assert.True(RoomScene.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate[]>(coordination, "coordination_button_list_")[0]));
-				Assert.True(RoomScene.Tap(() => UnityEngine.Object.FindObjectsOfType<Academy.MyRoom.ChangeClothesObject>().FirstOrDefault(o => o.equipment_data?.equip_id == 10100201)));
-				Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(coordination, "select_button_")));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate[]>(coordination, "coordination_button_list_")[0]));
+				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectsOfType<Academy.MyRoom.ChangeClothesObject>().FirstOrDefault(o => o.equipment_data?.equip_id == 10100201)));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(coordination, "select_button_")));
 				Assert.True(Engine.RunUntil(() => server.room_title_set != null, 600));
 				Assert.Equal("[10100201,0,0,0,0,0,0,0]", server.room_title_set["equip"].ToJsonString());
 				Assert.True(Engine.RunUntil(() => GameSystem.user.avatar.avatars[hat].avatar_id == 2, 600));
@@ -218,7 +218,7 @@ namespace Academy.Tests {
 		public void MufflerGoesOnAndIsSent() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
 				var coordination = RoomScene.LoadRoom(server, folder_.path).myroom_menu_.myroom_coordination;
-				Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(coordination, "muffler_button_")));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(coordination, "muffler_button_")));
 				Assert.True(Engine.RunUntil(() => server.room_title_set != null, 600));
 				Assert.Equal("{\"mufflerFlag\":1}", server.room_title_set.ToJsonString());
 				Assert.True(GameSystem.user.avatar.muffler);

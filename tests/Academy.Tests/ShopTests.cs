@@ -126,7 +126,7 @@ namespace Academy.Tests {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
 				GameSystem.user.user_info.bigArcanaHp = 1;
 				Academy.Other.OtherState state = null;
-				ShopScene.Register(Academy.Common.SceneName.Other, center => {
+				SceneKit.Register(Academy.Common.SceneName.Other, center => {
 					GameObject other = SceneKit.Object("Other", null, go => {
 						state = go.GetComponent<Academy.Other.OtherState>();
 						Host.Set(go.GetComponent<Academy.Other.OtherController>(), "state_", state);
@@ -137,10 +137,11 @@ namespace Academy.Tests {
 					}, typeof(Academy.Other.OtherController), typeof(Academy.Other.OtherState));
 					// The character detail prefab's birthday input carries its three labels.
 					foreach (var birthday in other.GetComponentsInChildren<Academy.CharacterMakeing.UserSexAndBirthday>(true))
-						Host.Set(birthday, "birthday_text_list_", Enumerable.Range(0, 3).Select(i => SceneKit.Object("label" + i, birthday.transform, typeof(UILabel)).GetComponent<UILabel>()).ToList());
+						Host.Set(birthday, "birthday_text_list_", SceneKit.Labels(birthday.transform, 3));
 					other.transform.parent = center;
+					SceneKit.Curves(other.transform, 0.1f, true);
 					return other.GetComponent<Academy.Other.OtherController>();
-				});
+				}, true);
 				GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Other);
 				Assert.True(Engine.RunUntil(() => state != null && state.current_state == "MainState", 600));
 
@@ -173,10 +174,10 @@ namespace Academy.Tests {
 			GameSystem.user.avatar.avatars = Enumerable.Range(0, 15).Select(i => new Academy.CharacterAvatar.AvatarData { avatar_category_id = i }).ToList();
 			AppGameData.temporary.equipment_data_list = new List<Academy.Equipment.EquipmentData>();
 			Academy.Shop.ShopState state = null;
-			ShopScene.Register(Academy.Common.SceneName.Shop, center => {
+			SceneKit.Register(Academy.Common.SceneName.Shop, center => {
 				state = ShopScene.Shop(center);
 				return state.GetComponent<Academy.Shop.ShopController>();
-			});
+			}, true);
 			GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Shop);
 			Assert.True(Engine.RunUntil(() => state != null && state.mainState is Academy.Shop.ShopState.DailyPrintState, 900));
 			Engine.Run(30);

@@ -36,76 +36,13 @@ namespace Academy.Tests {
 			return server;
 		}
 
-		/// <summary>Loads the scene through the SceneManager, as the launcher does, building it with build.</summary>
-		public static void Load(SceneName scene, Func<Transform, SceneControllerBase> build) {
-			Engine.RegisterScene(scene.ToString(), () => {
-				GameObject ui_root = Host.UiRoot();
-				SceneControllerBase controller = build(ui_root.transform.Find("centerAnchor"));
-				Complete(controller.gameObject);
-				Host.Initializer(ui_root.transform, controller, true).SetActive(true);
-				controller.gameObject.SetActive(true);
-			});
-			GameSystem.scene_manager.NextScene((int)scene);
-		}
-
 		/// <summary>The log for a failure message: its first exceptions and its last lines.</summary>
 		public static string Trace() {
 			return string.Join("\n", Engine.Log.Where(l => l.StartsWith("Exception")).Distinct().Take(3).Concat(Engine.Log.TakeLast(20)));
 		}
 
-		/// <summary>Taps the button once (NGUI's click message) when it answers (its layer on top, no fade running, a
-		/// decision button's handler set), then runs frames until done.</summary>
-		public static bool Click(Academy.UI.ButtonTemplate button, Func<bool> done) {
-			if (!Engine.RunUntil(() => button.flag == 1 && !GameSystem.fade_controller.IsFade()
-				&& (!(button is Academy.UI.DecisionButton) || SceneKit.Get<object>(button, "call_flag_") != null), Host.WaitFrames)) return false;
-			button.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-			return Engine.RunUntil(done, Host.WaitFrames);
-		}
-
-		/// <summary>Taps the OK button of the popup shown until done.</summary>
-		public static bool ClickPopup(Func<bool> done) {
-			return Engine.RunUntil(() => {
-				foreach (Academy.Popup.Popup popup in UnityEngine.Object.FindObjectsOfType<Academy.Popup.Popup>())
-					SceneKit.Get<Component>(popup, "ok_button_").SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-				return done();
-			}, Host.WaitFrames);
-		}
-
-		/// <summary>A CharacterDetailController prefab: its state machine and it point at each other, as the
-		/// prefab wires them.</summary>
-		public static GameObject CharacterDetailPrefab() {
-			return Prefab("CharacterDetail", go => {
-				var state = Host.Blank("detail_state", go.transform, typeof(Academy.CharacterDetail.CharacterDetailState)).GetComponent<Academy.CharacterDetail.CharacterDetailState>();
-				Host.Set(state, "controller_", go.GetComponent<Academy.CharacterDetail.CharacterDetailController>());
-				Host.Set(go.GetComponent<Academy.CharacterDetail.CharacterDetailController>(), "detail_state_", state);
-				Host.Set(go.GetComponent<Academy.CharacterDetail.CharacterDetailController>(), "user_sex_and_birthday_prefab_", Part<Academy.CharacterMakeing.UserSexAndBirthday>(go.transform, "user_sex_and_birthday",
-					p => Host.Set(p, "birthday_text_list_", Labels(p.transform, 3))));
-				Host.Set(go.GetComponent<Academy.CharacterDetail.CharacterDetailController>(), "friend_profile_prefab_", Part<Academy.CharacterDetail.FriendProfile>(go.transform, "friend_profile", p => {
-					Host.Set(p, "degree_label_list_", Labels(p.transform, 4));
-					Host.Set(p, "equipment_label_list_", Labels(p.transform, 7));
-					Host.Set(p, "goal_transform_list_", Enumerable.Range(0, 2).Select(i => Host.Blank("goal" + i, p.transform).transform).ToList());
-				}));
-			}, typeof(Academy.CharacterDetail.CharacterDetailController));
-		}
-
-		/// <summary>A child carrying T (with a UIPanel when T needs one), wired and then filled as a prefab's part.</summary>
-		public static T Part<T>(Transform parent, string name, Action<T> wire = null) where T : Component {
-			GameObject go = Host.Blank(name, parent, typeof(UIPanel), typeof(T));
-			T part = go.GetComponent<T>();
-			wire?.Invoke(part);
-			Host.Fill(part, go.transform);
-			return part;
-		}
-
-		public static System.Collections.Generic.List<UILabel> Labels(Transform parent, int count) {
-			return Enumerable.Range(0, count).Select(i => Host.Blank("label" + i, parent, typeof(UILabel)).GetComponent<UILabel>()).ToList();
-		}
-
-		/// <summary>The start's prefab (Host.Prefab), completed as the game's prefabs are (Complete).</summary>
-		public static GameObject Prefab(string name, Action<GameObject> wire, params Type[] components) { return Complete(Host.Prefab(name, wire, components)); }
-
 		/// <summary>What the prefabs hold beside each part: a texture setter sits on its UITexture.</summary>
-		static GameObject Complete(GameObject root) {
+		public static void Complete(GameObject root) {
 			foreach (SetBinderTexture setter in root.GetComponentsInChildren<SetBinderTexture>(true))
 				if (setter.GetComponent<UITexture>() == null) setter.gameObject.AddComponent<UITexture>();
 			// A part's reference to the part above it (a list's ranking, a schedule's detail) points up the tree, where
@@ -147,7 +84,6 @@ namespace Academy.Tests {
 					foreach (float size in new[] { 0f, 1f })
 						list.Add(new ScaleCurveAnimation.ScaleCurveData { animation_ = Curve(), scale_point_ = Vector3.one * size });
 			}
-			return root;
 		}
 		/// <summary>An animation curve from 0 to 1 in a tenth of a second.</summary>
 		static AnimationCurve Curve() {

@@ -22,8 +22,9 @@ namespace Academy.Tests {
 
 		static ProfileContrller BuildProfile(Transform center) {
 			GameObject go = Host.Blank("Profile", null, typeof(ProfileContrller), typeof(ProfileState));
-			Host.Set(go.GetComponent<ProfileContrller>(), "character_detail_contrller_prefab_", SocialScene.CharacterDetailPrefab().GetComponent<CharacterDetailController>());
+			Host.Set(go.GetComponent<ProfileContrller>(), "character_detail_contrller_prefab_", SceneKit.CharacterDetailPrefab(SocialScene.Complete).GetComponent<CharacterDetailController>());
 			Host.Fill(go.GetComponent<ProfileContrller>(), go.transform);
+			SocialScene.Complete(go);
 			return go.GetComponent<ProfileContrller>();
 		}
 
@@ -34,9 +35,10 @@ namespace Academy.Tests {
 			foreach (var part in new (string field, Type type)[] { ("member_list_prefab_", typeof(ClassRoomMemberList)), ("detail_prefab_", typeof(ClassDetail)),
 				("ranking_prefab_", typeof(ClassRoomRanking)), ("log_prefab_", typeof(ClassRoomLogRanking)), ("event_menu_prefab_", typeof(ClassRoomRankingButton)),
 				("open_event_prefab_", typeof(ClassRoomHoldingEvent)), ("sns_prefab_", typeof(ClassSNS)), ("ranking_rule_prefab_", typeof(RankingRule)) })
-				Host.Set(controller, part.field, SocialScene.Prefab(part.type.Name, null, typeof(UIPanel), part.type).GetComponent(part.type));
-			Host.Set(controller, "character_detail_controller_prefab_", SocialScene.CharacterDetailPrefab().GetComponent<CharacterDetailController>());
+				Host.Set(controller, part.field, SceneKit.Prefab(SocialScene.Complete, part.type.Name, null, typeof(UIPanel), part.type).GetComponent(part.type));
+			Host.Set(controller, "character_detail_controller_prefab_", SceneKit.CharacterDetailPrefab(SocialScene.Complete).GetComponent<CharacterDetailController>());
 			Host.Fill(controller, go.transform);
+			SocialScene.Complete(go);
 			return controller;
 		}
 
@@ -46,10 +48,10 @@ namespace Academy.Tests {
 			Host.Set(controller, "friend_state_", go.GetComponent<FriendState>());
 			foreach (var part in new (string field, Type type)[] { ("friend_list_object_prefab_", typeof(FriendListObject)),
 				("friend_search_object_prefab_", typeof(FriendSearchObject)), ("friend_search_window_prefab_", typeof(FriendSearchWindow)) })
-				Host.Set(controller, part.field, SocialScene.Prefab(part.type.Name,
+				Host.Set(controller, part.field, SceneKit.Prefab(SocialScene.Complete, part.type.Name,
 					p => { if (p.GetComponent<FriendListObject>() != null) Host.Set(p.GetComponent<FriendListObject>(), "no_friend_list_text_", new List<string> { "", "", "" }); },
 					typeof(UIPanel), part.type).GetComponent(part.type));
-			Host.Set(controller, "character_detail_controller_prefab_", SocialScene.CharacterDetailPrefab().GetComponent<CharacterDetailController>());
+			Host.Set(controller, "character_detail_controller_prefab_", SceneKit.CharacterDetailPrefab(SocialScene.Complete).GetComponent<CharacterDetailController>());
 			// The four tabs (list, waiting for approval, applying, search), each with its sprites.
 			var tabs = new List<FriendController.TabData>();
 			foreach (FriendTabButton.TabType type in Enum.GetValues(typeof(FriendTabButton.TabType))) {
@@ -61,13 +63,15 @@ namespace Academy.Tests {
 			Host.Set(controller, "active_tab_list_", tabs.Select(t => Host.Blank("active", t.button_.transform, typeof(UITexture)).GetComponent<UITexture>()).ToList());
 			Host.Set(controller, "inactive_tab_list_", tabs.Select(t => Host.Blank("inactive", t.button_.transform)).ToList());
 			Host.Fill(controller, go.transform);
+			SocialScene.Complete(go);
 			return controller;
 		}
 
 		[Fact]
 		public void FriendsApproveTheRequestWaitingAndFindAndAskAnother() {
 			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
-				SocialScene.Load(SceneName.Friend, BuildFriend);
+				SceneKit.Register(SceneName.Friend, BuildFriend, true);
+				GameSystem.scene_manager.NextScene((int)SceneName.Friend);
 				FriendState state = null;
 				Assert.True(Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<FriendState>())?.mainState is FriendState.FriendListState, Host.WaitFrames), state?.mainState + SocialScene.Trace());
 				var controller = (FriendController)GameSystem.scene_controller;
@@ -78,29 +82,29 @@ namespace Academy.Tests {
 				// The waiting tab lists who asked; approving one makes a friend of them.
 				GameServer.Server.SocialPlayer asker = server.classmates.Last();
 				var tabs = SceneKit.Get<List<FriendController.TabData>>(controller, "tab_list_");
-				Assert.True(SocialScene.Click(tabs[(int)FriendTabButton.TabType.kWait].button_, () => state.mainState is FriendState.FriendApprovalPendingState), SocialScene.Trace());
+				Assert.True(SceneKit.Tap(() => tabs[(int)FriendTabButton.TabType.kWait].button_, () => state.mainState is FriendState.FriendApprovalPendingState), SocialScene.Trace());
 				FriendItem item = null;
 				Assert.True(Engine.RunUntil(() => (item = UnityEngine.Object.FindObjectsOfType<FriendItem>().FirstOrDefault(i => SceneKit.Get<FriendData>(i, "item_data_")?.friendId == asker.friend_id)) != null, Host.WaitFrames), SocialScene.Trace());
 				var friend_button = SceneKit.Get<Academy.UI.DecisionButton>(SceneKit.Get<object>(item, "friend_button_"), "button_");
-				Assert.True(SocialScene.Click(friend_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
-				Assert.True(SocialScene.ClickPopup(() => server.requests.Contains("friend/agree") && state.mainState is FriendState.FriendApprovalPendingState), SocialScene.Trace());
+				Assert.True(SceneKit.Tap(() => friend_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
+				Assert.True(SceneKit.TapPopup(() => server.requests.Contains("friend/agree") && state.mainState is FriendState.FriendApprovalPendingState), SocialScene.Trace());
 				Assert.Contains(asker.friend_id, server.Social(new System.Text.Json.Nodes.JsonObject()).friends);
 				Assert.Equal(1, controller.friend_now_count.GetNum());
 
 				// The search tab finds a player by the friend id typed, and its window's yes asks them.
 				GameServer.Server.SocialPlayer found = server.classmates[0];
-				Assert.True(SocialScene.Click(tabs[(int)FriendTabButton.TabType.kSearch].button_, () => state.mainState is FriendState.FriendSearchState), SocialScene.Trace());
+				Assert.True(SceneKit.Tap(() => tabs[(int)FriendTabButton.TabType.kSearch].button_, () => state.mainState is FriendState.FriendSearchState), SocialScene.Trace());
 				FriendSearchObject search = controller.friend_search_object;
 				object input = SceneKit.Get<object>(search, "input_keyboard_");
-				Assert.True(SocialScene.Click(search.input_area_button, () => SceneKit.Get<object>(input, "keyboard_") != null), SocialScene.Trace());
+				Assert.True(SceneKit.Tap(() => search.input_area_button, () => SceneKit.Get<object>(input, "keyboard_") != null), SocialScene.Trace());
 				var keyboard = SceneKit.Get<TouchScreenKeyboard>(input, "keyboard_");
 				keyboard.text = found.friend_id;
 				keyboard.active = false;
-				Assert.True(SocialScene.Click(search.search_button, () => server.requests.Contains("friend/search")), SocialScene.Trace());
+				Assert.True(SceneKit.Tap(() => search.search_button, () => server.requests.Contains("friend/search")), SocialScene.Trace());
 				ScaleCurveAnimation opening = search.friend_search_window.scale_animation;
 				Assert.True(Engine.RunUntil(() => search.friend_search_data != null && opening.transform.localScale.x == 1 && !opening.enabled, Host.WaitFrames));
 				// (one tap: the window's closing animation runs before the request)
-				Assert.True(SocialScene.Click(search.friend_search_window.yes_button, () => opening.enabled));
+				Assert.True(SceneKit.Tap(() => search.friend_search_window.yes_button, () => opening.enabled));
 				Assert.True(Engine.RunUntil(() => server.requests.Contains("friend/request") && state.mainState is FriendState.FriendSearchState, Host.WaitFrames), SocialScene.Trace());
 				Assert.Equal(found.name, search.friend_search_window.name_label.text);
 				Assert.Contains(found.friend_id, server.Social(new System.Text.Json.Nodes.JsonObject()).sent);
@@ -114,7 +118,8 @@ namespace Academy.Tests {
 			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
 				GameServer.Server.SocialPlayer friend = server.classmates[2];
 				server.Social(new System.Text.Json.Nodes.JsonObject()).friends.Add(friend.friend_id);
-				SocialScene.Load(SceneName.Friend, BuildFriend);
+				SceneKit.Register(SceneName.Friend, BuildFriend, true);
+				GameSystem.scene_manager.NextScene((int)SceneName.Friend);
 				FriendState state = null;
 				Assert.True(Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<FriendState>())?.mainState is FriendState.FriendListState, Host.WaitFrames), SocialScene.Trace());
 				var controller = (FriendController)GameSystem.scene_controller;
@@ -123,16 +128,16 @@ namespace Academy.Tests {
 				// The entry's detail button opens the friend's detail, read from the server by their user id.
 				CharacterDetailController detail = controller.character_detail_controller;
 				var detail_button = SceneKit.Get<Academy.UI.DecisionButton>(SceneKit.Get<object>(item, "friend_button_"), "button_");
-				Assert.True(SocialScene.Click(detail_button, () => state.mainState is FriendState.FriendInformationState
+				Assert.True(SceneKit.Tap(() => detail_button, () => state.mainState is FriendState.FriendInformationState
 					&& detail.GetComponentInChildren<CharacterDetailState>().mainState is CharacterDetailState.IdleState && detail.friend_profile.gameObject.activeSelf), SocialScene.Trace());
 				Assert.Equal(friend.name, detail.user_name_label.text);
 				Assert.True(detail.character_detail_data.isFriend);
 
 				// Back on the list, its remove button (after the confirmation) ends the friendship.
-				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.ButtonTemplate>(GameSystem.header, "back_button_"), () => state.mainState is FriendState.FriendListState), SocialScene.Trace());
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(GameSystem.header, "back_button_"), () => state.mainState is FriendState.FriendListState), SocialScene.Trace());
 				var remove_button = SceneKit.Get<Academy.UI.DecisionButton>(SceneKit.Get<object>(item, "denial_button_"), "button_");
-				Assert.True(SocialScene.Click(remove_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
-				Assert.True(SocialScene.ClickPopup(() => server.requests.Contains("friend/reject") && state.mainState is FriendState.FriendListState), SocialScene.Trace());
+				Assert.True(SceneKit.Tap(() => remove_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
+				Assert.True(SceneKit.TapPopup(() => server.requests.Contains("friend/reject") && state.mainState is FriendState.FriendListState), SocialScene.Trace());
 				Assert.Empty(server.Social(new System.Text.Json.Nodes.JsonObject()).friends);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
@@ -140,7 +145,8 @@ namespace Academy.Tests {
 
 		/// <summary>Opens the class room and waits for its member list, whose taps are wired once its print check ends.</summary>
 		static ClassRoomState EnterClassRoom() {
-			SocialScene.Load(SceneName.ClassRoom, BuildClassRoom);
+			SceneKit.Register(SceneName.ClassRoom, BuildClassRoom, true);
+			GameSystem.scene_manager.NextScene((int)SceneName.ClassRoom);
 			ClassRoomState state = null;
 			Assert.True(Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<ClassRoomState>())?.mainState is ClassRoomState.ClassMenberListState
 				&& ((ClassRoomController)GameSystem.scene_controller).member_list.push_member != null, Host.WaitFrames), SocialScene.Trace());
@@ -166,13 +172,13 @@ namespace Academy.Tests {
 
 				// The week's schedule opens over the member list; its ranking log button fetches the class's log.
 				ClassScheduleList schedule = controller.detail.class_schedule_list;
-				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.ButtonTemplate>(controller.detail, "schedule_button_"), () => SceneKit.Get<ScaleCurveAnimation>(schedule, "scale_animation_").enabled), SocialScene.Trace());
-				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.ButtonTemplate>(schedule, "ranking_log_button_"), () => state.mainState is ClassRoomState.ClassRankingLogState), SocialScene.Trace());
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(controller.detail, "schedule_button_"), () => SceneKit.Get<ScaleCurveAnimation>(schedule, "scale_animation_").enabled), SocialScene.Trace());
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(schedule, "ranking_log_button_"), () => state.mainState is ClassRoomState.ClassRankingLogState), SocialScene.Trace());
 				Assert.Contains("class/classRankingLog", server.requests);
 				Assert.True(SceneKit.Get<UILabel>(controller.log, "warning_label_").gameObject.activeSelf);	// no battle logged yet
 
 				// Closing the log returns to the member list, its panels left as they were.
-				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.ButtonTemplate>(controller.log, "close_"), () => state.mainState is ClassRoomState.ClassMenberListState), SocialScene.Trace());
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(controller.log, "close_"), () => state.mainState is ClassRoomState.ClassMenberListState), SocialScene.Trace());
 				Assert.True(Engine.RunUntil(() => controller.member_list.push_member != null, Host.WaitFrames));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
@@ -188,9 +194,9 @@ namespace Academy.Tests {
 				server.Social(new System.Text.Json.Nodes.JsonObject()).me.user_id = SocialScene.UserId;	// the account login names
 
 				// The class detail opens the ranking menu; each ranking lists from two rows above the own place.
-				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.ButtonTemplate>(controller.detail, "detail_button"), () => state.mainState is ClassRoomState.ClassDetailState), SocialScene.Trace());
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(controller.detail, "detail_button"), () => state.mainState is ClassRoomState.ClassDetailState), SocialScene.Trace());
 				bool solo = button == "solo_ranking_button_";
-				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.ButtonTemplate>(controller.event_menu, button),
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(controller.event_menu, button),
 					() => solo ? state.mainState is ClassRoomState.PrivateRankingState : state.mainState is ClassRoomState.ClassRankingState), SocialScene.Trace());
 				var rows = SceneKit.Get<ClassRankingList>(controller.ranking, "ranking_list_").item_list;
 				if (solo) {
@@ -215,21 +221,21 @@ namespace Academy.Tests {
 				// A classmate's icon opens their detail, read from the server.
 				GameServer.Server.SocialPlayer classmate = server.classmates[1];
 				CharaIconObject icon = controller.member_list.character_icon_object_list.Find(i => i.member_param.userId == classmate.user_id);
-				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.ButtonTemplate>(icon, "button_"), () => state.mainState is ClassRoomState.ClassMenberState), SocialScene.Trace());
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(icon, "button_"), () => state.mainState is ClassRoomState.ClassMenberState), SocialScene.Trace());
 				Assert.True(Engine.RunUntil(() => detail.GetComponentInChildren<CharacterDetailState>().mainState is CharacterDetailState.IdleState && detail.friend_profile.gameObject.activeSelf, Host.WaitFrames), SocialScene.Trace());
 				Assert.Equal(classmate.name, detail.user_name_label.text);
 				Assert.Equal(classmate.friend_id, detail.character_detail_data.friendId);
 
 				// Its friend request button asks to confirm, then sends the request.
-				Assert.True(SocialScene.Click(detail.character_detail_avater.friend_request_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
-				Assert.True(SocialScene.ClickPopup(() => server.requests.Contains("friend/request")
+				Assert.True(SceneKit.Tap(() => detail.character_detail_avater.friend_request_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
+				Assert.True(SceneKit.TapPopup(() => server.requests.Contains("friend/request")
 					&& detail.GetComponentInChildren<CharacterDetailState>().mainState is CharacterDetailState.IdleState && !GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
 				Assert.Contains(classmate.friend_id, server.Social(new System.Text.Json.Nodes.JsonObject()).sent);
 
 				// Asking again is refused (already asked): the error shows, and closing it returns to the detail.
 				server.requests.Clear();
-				Assert.True(SocialScene.Click(detail.character_detail_avater.friend_request_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
-				Assert.True(SocialScene.ClickPopup(() => server.requests.Contains("friend/request")
+				Assert.True(SceneKit.Tap(() => detail.character_detail_avater.friend_request_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
+				Assert.True(SceneKit.TapPopup(() => server.requests.Contains("friend/request")
 					&& detail.GetComponentInChildren<CharacterDetailState>().mainState is CharacterDetailState.IdleState && !GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
 				Assert.Contains(Engine.Log, l => l.EndsWith("ResCode : 20027"));
 				Assert.Equal(0, Engine.ExceptionCount);
@@ -239,17 +245,18 @@ namespace Academy.Tests {
 		[Fact]
 		public void ProfileRegistersTheBirthdayAndSex() {
 			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
-				SocialScene.Load(SceneName.Profile, BuildProfile);
+				SceneKit.Register(SceneName.Profile, BuildProfile, true);
+				GameSystem.scene_manager.NextScene((int)SceneName.Profile);
 				CharacterDetailController detail = null;
 				Assert.True(Engine.RunUntil(() => (detail = UnityEngine.Object.FindObjectOfType<ProfileContrller>()?.character_detail_contrller) != null
 					&& detail.user_profile.gameObject.activeSelf, Host.WaitFrames), SocialScene.Trace());
 				var state = detail.GetComponentInChildren<CharacterDetailState>();
 
 				// No birthday yet: its button opens the sex and birthday input; OK asks to confirm, then sends both.
-				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.ButtonTemplate>(detail.user_profile, "birthday_button_"), () => state.mainState is CharacterDetailState.UserBirthdayInputState), SocialScene.Trace());
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(detail.user_profile, "birthday_button_"), () => state.mainState is CharacterDetailState.UserBirthdayInputState), SocialScene.Trace());
 				var input = detail.user_sex_and_birthday;
-				Assert.True(SocialScene.Click(input.ok_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
-				Assert.True(SocialScene.ClickPopup(() => server.requests.Contains("user/updateInfo") && state.mainState is CharacterDetailState.IdleState), SocialScene.Trace());
+				Assert.True(SceneKit.Tap(() => input.ok_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
+				Assert.True(SceneKit.TapPopup(() => server.requests.Contains("user/updateInfo") && state.mainState is CharacterDetailState.IdleState), SocialScene.Trace());
 				var data = input.sex_and_birthday_data;
 				string birthday = data.year + "-" + data.month.ToString("D2") + "-" + data.day.ToString("D2");
 				GameServer.Server.SocialPlayer me = server.Social(new System.Text.Json.Nodes.JsonObject()).me;
@@ -266,7 +273,8 @@ namespace Academy.Tests {
 		[InlineData("Tarot every single morning!", "Tarot every single mo", "Tarot e\nvery si\nngle mo")]
 		public void ProfileEditSendsTheIntroductionAndShowsIt(string typed, string sent, string shown) {
 			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
-				SocialScene.Load(SceneName.Profile, BuildProfile);
+				SceneKit.Register(SceneName.Profile, BuildProfile, true);
+				GameSystem.scene_manager.NextScene((int)SceneName.Profile);
 				CharacterDetailController detail = null;
 				Assert.True(Engine.RunUntil(() => (detail = UnityEngine.Object.FindObjectOfType<ProfileContrller>()?.character_detail_contrller) != null
 					&& detail.GetComponentInChildren<CharacterDetailState>().mainState is CharacterDetailState.IdleState, Host.WaitFrames), SocialScene.Trace());
@@ -274,11 +282,11 @@ namespace Academy.Tests {
 
 				ProfileWindow window = detail.profile_window;
 				Assert.True(Engine.RunUntil(() => detail.user_profile.gameObject.activeSelf, Host.WaitFrames), SocialScene.Trace());
-				Assert.True(SocialScene.Click(window.edit_button, () => SceneKit.Get<object>(SceneKit.Get<object>(window, "input_"), "keyboard_") != null));
+				Assert.True(SceneKit.Tap(() => window.edit_button, () => SceneKit.Get<object>(SceneKit.Get<object>(window, "input_"), "keyboard_") != null));
 				var keyboard = SceneKit.Get<TouchScreenKeyboard>(SceneKit.Get<object>(window, "input_"), "keyboard_");
 				keyboard.text = typed;
 				keyboard.active = false;
-				Assert.True(SocialScene.ClickPopup(() => detail.character_detail_data.introduction == shown), SocialScene.Trace());
+				Assert.True(SceneKit.TapPopup(() => detail.character_detail_data.introduction == shown), SocialScene.Trace());
 				Assert.Equal(sent, server.Social(new System.Text.Json.Nodes.JsonObject()).me.introduction);
 				Assert.Equal(shown, window.profile_label);
 				Assert.Equal(0, Engine.ExceptionCount);

@@ -118,23 +118,13 @@ namespace Academy.Tests {
 			return null;
 		}
 
-		/// <summary>A scene: the UI root with its anchors, the scene's objects, and the GameSystemInitializer that
-		/// hands the controller to GameSystem; woken initializer first.</summary>
-		public static void Build(Func<Transform, Academy.Common.SceneControllerBase> objects) {
-			GameObject ui_root = Host.UiRoot();
-			Academy.Common.SceneControllerBase controller = objects(ui_root.transform);
-			GameObject initializer = Host.Initializer(ui_root.transform, controller);
-			initializer.SetActive(true);
-			ui_root.SetActive(true);
-		}
-
 		/// <summary>The Story scene: StoryController with its StoryManager and AdvLuaController.</summary>
-		public static void BuildStory() { Build(BuildAdv(typeof(StoryController), typeof(StoryManager))); }
+		public static void BuildStory() { SceneKit.Build(BuildAdv(typeof(StoryController), typeof(StoryManager))); }
 
 		/// <summary>The Introduce scene: IntroduceSceneController with its IntroduceManager and AdvLuaController, one
 		/// character in its line-up, and the scroll plate the player taps.</summary>
 		public static void BuildIntroduce() {
-			Build(root => {
+			SceneKit.Build(root => {
 				var controller = (Academy.Introduce.IntroduceSceneController)BuildAdv(typeof(Academy.Introduce.IntroduceSceneController), typeof(Academy.Introduce.IntroduceManager), root);
 				Host.Blank("chara_1", controller.characters_root_transform, typeof(AdvCharacter));
 				GameObject scroll = Host.Blank("scroll", controller.transform, typeof(UIScrollView), typeof(UIPanel), typeof(BoxCollider), typeof(Academy.UI.DecisionButton));

@@ -166,7 +166,7 @@ namespace Academy.Tests {
 				FetchChapters();
 				// The bookshelf scene's controller and its object pool (the books' numbers come from it).
 				BookShelf.BookShelfController shelf = null;
-				StoryScene.Build(root => {
+				SceneKit.Build(root => {
 					shelf = Host.Blank("BookShelf", root, typeof(BookShelf.BookShelfController)).GetComponent<BookShelf.BookShelfController>();
 					StoryScene.FillScene(root);
 					return shelf;

@@ -114,7 +114,7 @@ namespace Academy.Tests {
 				q.question_list.Add(new CharacterMakeing.TeacherQuestion.QuestionData { question_text_list_ = { "", "Are you ready?" } });
 			// and the three labels of the birthday page.
 			if (c is CharacterMakeing.UserSexAndBirthday b)
-				Host.Set(b, "birthday_text_list_", new List<string> { "year", "month", "day" }.ConvertAll(n => Host.Blank(n, b.transform, typeof(UILabel)).GetComponent<UILabel>()));
+				Host.Set(b, "birthday_text_list_", SceneKit.Labels(b.transform, 3));
 		}
 
 		/// <summary>A move animation as the prefabs author it: a 0.3 s curve and a point for each position the
