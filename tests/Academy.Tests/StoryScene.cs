@@ -14,8 +14,10 @@ namespace Academy.Tests {
 		public static void FillScene(Transform scene) {
 			var filled = new HashSet<Component>();
 			for (int pass = 0; pass < 3; pass++)
-				foreach (Component c in scene.GetComponentsInChildren<Component>(true))
-					if (c is MonoBehaviour && filled.Add(c)) Fill(c, c.transform, scene);
+				foreach (Component c in scene.GetComponentsInChildren<Component>(true)) {
+					foreach (var with in companions_) if (with.Key.IsInstanceOfType(c) && c.GetComponent(with.Value) == null) c.gameObject.AddComponent(with.Value);
+					if (c is MonoBehaviour && filled.Add(c)) Fill(c, scene);
+				}
 			foreach (StoryChoiceController choice in scene.GetComponentsInChildren<StoryChoiceController>(true)) Wire(choice, scene);
 			foreach (TextWindow window in scene.GetComponentsInChildren<TextWindow>(true)) Wire(window, scene);
 			foreach (Component c in scene.GetComponentsInChildren<Component>(true)) {
@@ -34,8 +36,8 @@ namespace Academy.Tests {
 				GameObject item = Host.Blank("choice_" + id, parent, typeof(BoxCollider), typeof(StoryButtonTemplate), typeof(StoryChoiceItem));
 				Host.Set(item.GetComponent<StoryChoiceItem>(), "id_", id);
 				Host.Set(item.GetComponent<StoryChoiceItem>(), "button_", item.GetComponent<StoryButtonTemplate>());
-				Fill(item.GetComponent<StoryChoiceItem>(), item.transform, scene);
-				Fill(item.GetComponent<StoryButtonTemplate>(), item.transform, scene);
+				Fill(item.GetComponent<StoryChoiceItem>(), scene);
+				Fill(item.GetComponent<StoryButtonTemplate>(), scene);
 			}
 			Host.Set(choice, "button_position_y_", new[] { 0, 50 });
 			Host.Set(choice, "button_back_scale_y_", new[] { 1f, 1f });
@@ -49,53 +51,16 @@ namespace Academy.Tests {
 			for (int i = 0; i < 2; i++) {
 				GameObject line = Host.Blank("line_" + i, window.transform, typeof(TextWindowLine));
 				for (int c = 0; c < 20; c++) Host.Blank(c.ToString(), line.transform, typeof(UILabel));
-				Fill(line.GetComponent<TextWindowLine>(), line.transform, scene);
+				Fill(line.GetComponent<TextWindowLine>(), scene);
 				lines.Add(line.GetComponent<TextWindowLine>());
 			}
 			Host.Set(window, "lines_", lines);
 			Host.Set(window, "hide_include_return_button_", true);
 		}
 
-		/// <summary>As the host's Fill, for a whole scene: an empty reference to one of the game's own components that
-		/// the scene already holds (a manager, a controller) points at it, as scene references do; other empty
-		/// references get a blank child of their own, filled in turn.</summary>
-		public static void Fill(object target, Transform parent, Transform scene, int depth = 0, int nest = 0) {
-			for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
-				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
-					Type ft = f.FieldType;
-					if (!Host.Serialized(ft)) continue;
-					object v = f.GetValue(target);
-					bool plain = Host.Plain(ft);
-					if (v != null && !(v is UnityEngine.Object) && plain && nest < 5) Fill(v, parent, scene, depth, nest + 1);
-					if (v is UnityEngine.Object o ? o != null : v != null) continue;
-					if (ft == typeof(string)) f.SetValue(target, "");
-					else if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
-					else if (ft.IsGenericType) f.SetValue(target, Activator.CreateInstance(ft));
-					else if (depth >= 8) continue;
-					else if (ft == typeof(GameObject) || ft == typeof(Transform)) {
-						GameObject child = Host.Blank(f.Name.Trim('_'), parent);
-						f.SetValue(target, ft == typeof(GameObject) ? child : child.transform);
-					}
-					else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft != typeof(Component) && ft != typeof(Behaviour) && ft != typeof(MonoBehaviour)) {
-						Component shared = Shared(ft, scene);
-						if (shared != null) { f.SetValue(target, shared); continue; }
-						// The scene's own parts sit at its top, as in the scene file; widgets under their owner.
-						GameObject child = Host.Blank(f.Name.Trim('_'), Sharable(ft) ? scene : parent);
-						if (typeof(Academy.UI.ButtonTemplate).IsAssignableFrom(ft)) child.AddComponent<BoxCollider>();
-						Component c = child.AddComponent(ft);
-						foreach (var with in companions_) if (with.Key.IsAssignableFrom(ft)) child.AddComponent(with.Value);
-						f.SetValue(target, c);
-						Fill(c, child.transform, scene, depth + 1);
-						Host.Wire(c);
-					}
-					else if (plain && nest < 5 && ft.GetConstructor(Type.EmptyTypes) != null) {
-						object n = Activator.CreateInstance(ft);
-						f.SetValue(target, n);
-						Fill(n, parent, scene, depth, nest + 1);
-					}
-				}
-		}
+		/// <summary>The host's Fill, for a whole scene: an empty reference to one of the game's own components that
+		/// the scene already holds (a manager, a controller) points at it, as scene references do.</summary>
+		static void Fill(Component c, Transform scene) { Host.Fill(c, c.transform, 0, 0, t => Shared(t, scene)); }
 
 		/// <summary>Components the scene's prefabs carry beside another that the code reaches for with GetComponent.</summary>
 		static readonly Dictionary<Type, Type> companions_ = new Dictionary<Type, Type> {
