@@ -23,7 +23,7 @@ namespace GameServer
 			("game_message_list", GameMessages()),
 			("ArcanaData", "[]"),
 			("SkillData", "[]"),
-			("UserParameter", "[{\"level\":0,\"total_exp\":0,\"exp\":0,\"max_pp\":12},{\"level\":1,\"total_exp\":0,\"exp\":100,\"max_pp\":12,\"max_bet\":10}]"),
+			("UserParameter", UserParameters()),
 			("SuitData", "[]"),
 			("ArcanaExpTable", "{\"tables\":[]}"),
 			("ArcanaRankTable", "[]"),
@@ -42,6 +42,20 @@ namespace GameServer
 			("rule_sound", ""),
 			("rule_texture", ""),
 		};
+
+		/// <summary>The highest level an account reaches.</summary>
+		public const int MaxLevel = 99;
+
+		/// <summary>The level table (UserParameter): row i is level i + 1, with the total exp that reaches it, the exp of
+		/// the step to it and its stats. The client reads the row after an account's level for its next step, so the
+		/// rows run to MaxLevel + 1.</summary>
+		static string UserParameters()
+		{
+			var rows = new JsonArray();
+			for (int level = 1, total = 0; level <= MaxLevel + 1; total += 100 * level++)
+				rows.Add(new JsonObject { ["level"] = level, ["total_exp"] = total, ["exp"] = 100 * (level - 1), ["max_pp"] = 11 + level, ["max_bet"] = 10 });
+			return rows.ToJsonString();
+		}
 
 		/// <summary>The text bank (game_message_list): the texts the title group's screens look up, by scene and tag.</summary>
 		static string GameMessages()

@@ -36,7 +36,8 @@ namespace Academy.Tests {
 		}
 	
 		/// <summary>Job 3: Loading reads the master data, logs in (login/user, push id, options, finished tutorials,
-		/// story info) and goes home once the first tutorial story is read, else to that story.</summary>
+		/// story info) an account past the first levels with its profile and wallet, and goes home once the first
+		/// tutorial story is read, else to that story.</summary>
 		[Theory]
 		[InlineData(true, "MyRoom")]
 		[InlineData(false, "Story")]
@@ -44,6 +45,8 @@ namespace Academy.Tests {
 			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
 				GameServer.Server.Player player = server.CreatePlayer(GameConfig.UUID);
 				player.name = "Sara";
+				(player.level, player.hair_id, player.face_id, player.birthday) = (5, 10200100, 10300102, "1990-05-06");
+				(player.gold, player.amethyst, player.free_amethyst, player.items[1]) = (1234, 20, 30, 4);
 				if (first_tutorial_read) player.stories_read.Add((1, 1));
 				GameConfig.SetUserID(player.user_id.ToString());
 				GameConfig.ObjectId = "push-1";
@@ -52,8 +55,11 @@ namespace Academy.Tests {
 				TitleScene.StartToLoading();
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == next_scene, Host.WaitFrames));
 				Assert.True(GameSystem.instance.is_login);
-				Assert.Equal("Sara", GameSystem.user.parameter.user_name);
-				Assert.Equal(12, AppGameData.temporary.user_data_table[1].max_pp);
+				Common.UserParameter user = GameSystem.user;
+				Assert.Equal(("Sara", 5, 10200100, 10300102, "1990-05-06"), (user.parameter.user_name, user.parameter.level, user.parameter.hair_id, user.parameter.face_id, user.personal_info.birthday));
+				Assert.Equal((1234, 50, 4), (user.item_data.money, user.item_data.amethyst, user.item_data.ticket));
+				// Its level's row of the level table: the total exp that reached it, the next step and the PP limit.
+				Assert.Equal((1000, 500, 16), (user.parameter.exp, user.parameter.next_exp, user.parameter.max_pp));
 				Assert.Equal(new[] { "login/user", "user/ncmbIdRegist", "common/optionLoad", "tutorial/finished", "story/info" },
 					server.requests.FindAll(r => r is "login/user" or "user/ncmbIdRegist" or "common/optionLoad" or "tutorial/finished" or "story/info"));
 				Assert.Equal("push-1", player.ncmb_id);
