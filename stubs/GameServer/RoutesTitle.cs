@@ -5,6 +5,7 @@
 // info are answered by RoutesShop and RoutesStory).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json.Nodes;
@@ -82,13 +83,23 @@ namespace GameServer
 			return texts.ToJsonString();
 		}
 
-		/// <summary>Images: the tutorial's story backgrounds and the atlas textures AtlasController loads (blank
-		/// placeholders, served plain).</summary>
-		static readonly string[] images_ =
+		/// <summary>Images: the tutorial's story backgrounds, the atlas textures AtlasController loads and the default
+		/// avatar's parts character making draws (blank placeholders, served plain).</summary>
+		static readonly string[] images_ = new[]
 		{
 			"story/background/story2_bg_01.png", "AMETHYST_BUY", "NUMBER", "HEADER", "DAILYPRINT", "BIRTHDAY", "ARCANA_ATTR", "ARCANA_COMMON",
 			"ARCANA_CARD", "DIVINATION", "NOTICEINFO", "BATTLE_COMMON", "BATTLE_END", "BATTLE_START",
-		};
+		}.Concat(AvatarParts()).ToArray();
+
+		/// <summary>The default avatar of each sex (CharacterCoordinator.DefalutAvatar): body, eyes, mouth, head accessory
+		/// and head, each a picture and its depth map, named as AvatarData names them (sex, category, id, colour).</summary>
+		static IEnumerable<string> AvatarParts()
+		{
+			foreach (int sex in new[] { 1, 2 })
+				foreach (string part in new[] { "0000000", "0100000", "0200000", "0500100", "0800000" })
+					foreach (string suffix in new[] { "", "_depth" })
+						yield return "avatar_" + sex + part + suffix + ".png";
+		}
 
 		/// <summary>Version of every resource file and of the resource list.</summary>
 		public int resource_version { get; set; } = 1;

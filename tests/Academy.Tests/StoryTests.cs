@@ -195,7 +195,7 @@ namespace Academy.Tests {
 
 		/// <summary>The story's question is open: the script is playing and waits on the menu, whose buttons can be
 		/// tapped.</summary>
-		static bool ChoiceOpen() {
+		internal static bool ChoiceOpen() {
 			return AdvLuaController.GetInstance()?.is_playing == true && AdvLuaController.GetInstance().choice_controller.is_busy
 				&& GameObject.Find("choice_1").GetComponent<StoryButtonTemplate>().flag == 1;
 		}

@@ -47,10 +47,12 @@ namespace Academy.Tests {
 				throw new InvalidOperationException("the Loading scene did not load");
 		}
 
-		/// <summary>Clicks the button a component holds in a serialised field, once no fade holds the buttons.</summary>
+		/// <summary>Clicks the button a component holds in a serialised field, once no fade holds the buttons and the
+		/// button is on the current layer.</summary>
 		public static void Click(Component owner, string field) {
-			Engine.RunUntil(() => !GameSystem.fade_controller.IsFade(), Host.WaitFrames);
-			SceneKit.Click(SceneKit.Get<Component>(owner, field));
+			Component button = SceneKit.Get<Component>(owner, field);
+			Engine.RunUntil(() => !GameSystem.fade_controller.IsFade() && (!(button is UI.ButtonTemplate b) || b.flag == 1), Host.WaitFrames);
+			SceneKit.Click(button);
 		}
 
 		public static void Register() {
@@ -115,6 +117,13 @@ namespace Academy.Tests {
 			// and the three labels of the birthday page.
 			if (c is CharacterMakeing.UserSexAndBirthday b)
 				Host.Set(b, "birthday_text_list_", new List<string> { "year", "month", "day" }.ConvertAll(n => Host.Blank(n, b.transform, typeof(UILabel)).GetComponent<UILabel>()));
+			// The avatar's zoom, shrunk (0) and enlarged (1), over 0.3 s,
+			if (c is CharacterMakeing.CharacterMakeingController maker)
+				Host.Set(maker.avater_data.scale_animation_, "scale_curve_data_list_", new List<float> { 1f, 1.5f }.ConvertAll(scale => new Common.ScaleCurveAnimation.ScaleCurveData {
+					animation_ = new AnimationCurve { keys = new[] { new Keyframe { time = 0f, value = 0f }, new Keyframe { time = 0.3f, value = 1f } } }, scale_point_ = Vector3.one * scale }));
+			// and the parts window that slides in and out.
+			if (c is CharacterMakeing.ChangeOfClothes clothes)
+				Host.Set(clothes, "clothes_move_list_", new List<Common.MoveCurveAnimation> { Host.Blank("clothes_window", clothes.transform, typeof(Common.MoveCurveAnimation)).GetComponent<Common.MoveCurveAnimation>() });
 		}
 
 		/// <summary>A move animation as the prefabs author it: a 0.3 s curve and a point for each position the

@@ -84,33 +84,61 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Job 4: a new device (no user id) goes from Loading to the tutorial story; the character-making
-		/// scene starts on the teacher's question and, once the made character is confirmed (its end popup enters
-		/// FadeOutState), signs in again and creates the account, loads the options, registers the push id and starts
-		/// the tutorial story.</summary>
+		/// <summary>Job 4: a new device goes from Loading into the prologue, whose script calls character making. There the
+		/// player answers the teacher, picks the sex, is refused finishing with no name, names the character on the
+		/// keyboard and enters the birthday; once the character is confirmed the scene signs in again, creates the account
+		/// (name, sex, birthday), loads the options, registers the push id and the prologue goes on to its end.</summary>
 		[Fact]
-		public void CharacterMakingCreatesTheAccountAndStartsTheTutorialStory() {
+		public void ANewPlayerMakesTheCharacterFromThePrologue() {
 			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
-				TitleScene.StartToLoading();
-				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Story", Host.WaitFrames));
-				Assert.True(Story.StoryManager.is_prologue);
-				Assert.Null(GameConfig.UserID);
-
-				GameSystem.scene_manager.NextScene((int)Common.SceneName.CharacterMakeing);
-				CharacterMakeing.CharacterMakeingState maker = null;
-				Assert.True(Engine.RunUntil(() => (maker = UnityEngine.Object.FindObjectOfType<CharacterMakeing.CharacterMakeingState>())?.mainState is CharacterMakeing.CharacterMakeingState.TeacherQuestionState, Host.WaitFrames));
-				var controller = (CharacterMakeing.CharacterMakeingController)GameSystem.scene_controller;
-				controller.character_makeing_data.user_name_ = "Sara";
+				StoryScene.WriteLuaRoot(folder_.path);
+				Engine.RegisterScene(Common.SceneName.Story.ToString(), StoryScene.BuildStory);
 				GameConfig.ObjectId = "push-1";
-				maker.SetState<CharacterMakeing.CharacterMakeingState.FadeOutState>();
+				TitleScene.StartToLoading();
+				CharacterMakeing.CharacterMakeingState maker = null;
+				Assert.True(Engine.RunUntil(() => (maker = UnityEngine.Object.FindObjectOfType<CharacterMakeing.CharacterMakeingState>())?.mainState is CharacterMakeing.CharacterMakeingState.TeacherQuestionState, 3000));
+				Assert.True(Story.StoryManager.is_prologue);
+				var controller = (CharacterMakeing.CharacterMakeingController)GameSystem.scene_controller;
+
+				TitleScene.Click(controller.teacher_question, "next_button_");
+				Assert.True(Engine.RunUntil(() => maker.mainState is CharacterMakeing.CharacterMakeingState.CharacterSexSelectState && controller.is_avater_load, Host.WaitFrames));
+				TitleScene.Click(controller.select_sex, "select_man_button_");
+				TitleScene.Click(controller, "next_button_");
+				Assert.True(Engine.RunUntil(() => maker.mainState is CharacterMakeing.CharacterMakeingState.CharacterPartsTypeSelectState, Host.WaitFrames));
+				// With no name yet, finishing is refused.
+				TitleScene.Click(controller, "small_next_button_");
+				Popup.Popup refusal = UnityEngine.Object.FindObjectOfType<Popup.Popup>();
+				Assert.Equal("Enter your name.", SceneKit.Get<UILabel>(refusal, "text_").text);
+				TitleScene.Click(refusal, "ok_button_");
+				Assert.IsType<CharacterMakeing.CharacterMakeingState.CharacterPartsTypeSelectState>(maker.mainState);
+
+				TitleScene.Click(controller.user_name_input, "name_input_area_button_");
+				Assert.True(Engine.RunUntil(() => maker.mainState is CharacterMakeing.CharacterMakeingState.NameInputState, Host.WaitFrames));
+				var keyboard = SceneKit.Get<TouchScreenKeyboard>(SceneKit.Get<object>(controller.user_name_input, "keyboard_"), "keyboard_");
+				keyboard.text = "Sara";
+				keyboard.active = false;
+				Assert.True(Engine.RunUntil(() => controller.user_name_input.input_name == "Sara", Host.WaitFrames));
+				TitleScene.Click(controller, "small_next_button_");
+				Assert.True(Engine.RunUntil(() => maker.mainState is CharacterMakeing.CharacterMakeingState.CharacterPartsTypeSelectState, Host.WaitFrames));
+
+				TitleScene.Click(controller.change_of_clothes, "sex_and_birthday_button_");
+				Assert.True(Engine.RunUntil(() => maker.mainState is CharacterMakeing.CharacterMakeingState.UserSexAndBirthdaySelectState, Host.WaitFrames));
+				TitleScene.Click(controller.user_sex_and_birthday, "man_button_");
+				TitleScene.Click(controller.user_sex_and_birthday, "ok_button_");
+				Assert.True(Engine.RunUntil(() => maker.mainState is CharacterMakeing.CharacterMakeingState.CharacterPartsTypeSelectState, Host.WaitFrames));
+				TitleScene.Click(controller, "small_next_button_");
+				TitleScene.Click(UnityEngine.Object.FindObjectOfType<Popup.Popup>(), "ok_button_");
 
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Story", Host.WaitFrames));
 				GameServer.Server.Player player = server.players[GameConfig.UUID];
 				Assert.Equal(player.user_id.ToString(), GameConfig.UserID);
-				Assert.Equal(("Sara", 2, 10200000, 10300000), (player.name, player.sex, player.hair_id, player.face_id));
+				Assert.Equal(("Sara", 1, "1985-04-01", 10200000, 10300000), (player.name, player.sex, player.birthday, player.hair_id, player.face_id));
 				Assert.Equal("push-1", player.ncmb_id);
-				Assert.Equal("Sara", GameSystem.user.parameter.user_name);
-				Assert.True(Story.StoryManager.is_prologue);
+				// The prologue starts again as the new account's and is read to its end.
+				Assert.True(Engine.RunUntil(StoryTests.ChoiceOpen, 3000));
+				Assert.True(Host.Tap("choice_0"));
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
+				Assert.Contains((1, 1), player.stories_read);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}

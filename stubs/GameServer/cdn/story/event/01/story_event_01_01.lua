@@ -11,6 +11,11 @@ return coroutine.create(function(dt)
   end
   adv:FadeIn({r = 0, g = 0, b = 0, a = 1}, 0.5)
   wait(function() return adv:IsFade() end)
+  -- The prologue of a player with no account makes the character first; the story starts again once it is made.
+  if adv:IsTutorialMode() and adv:IsNotUser() then
+    adv:CreateCharaMakeSystem()
+    wait(function() return adv:IsBusyCharaMakeSystem() end)
+  end
   draw("Welcome to the academy, <Player>.")
   adv:AddChoiceItem("I will.", 0)
   adv:AddChoiceItem("Not yet.", 1)
