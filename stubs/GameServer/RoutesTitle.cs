@@ -5,6 +5,7 @@
 // info are answered by RoutesShop and RoutesStory).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json.Nodes;
@@ -23,7 +24,7 @@ namespace GameServer
 			("game_message_list", GameMessages()),
 			("ArcanaData", "[]"),
 			("SkillData", "[]"),
-			("UserParameter", "[{\"level\":0,\"total_exp\":0,\"exp\":0,\"max_pp\":12},{\"level\":1,\"total_exp\":0,\"exp\":100,\"max_pp\":12,\"max_bet\":10}]"),
+			("UserParameter", UserParameters()),
 			("SuitData", "[]"),
 			("ArcanaExpTable", "{\"tables\":[]}"),
 			("ArcanaRankTable", "[]"),
@@ -42,6 +43,20 @@ namespace GameServer
 			("rule_sound", ""),
 			("rule_texture", ""),
 		};
+
+		/// <summary>The highest level an account reaches.</summary>
+		public const int MaxLevel = 99;
+
+		/// <summary>The level table (UserParameter): row i is level i + 1, with the total exp that reaches it, the exp of
+		/// the step to it and its stats. The client reads the row after an account's level for its next step, so the
+		/// rows run to MaxLevel + 1.</summary>
+		static string UserParameters()
+		{
+			var rows = new JsonArray();
+			for (int level = 1, total = 0; level <= MaxLevel + 1; total += 100 * level++)
+				rows.Add(new JsonObject { ["level"] = level, ["total_exp"] = total, ["exp"] = 100 * (level - 1), ["max_pp"] = 11 + level, ["max_bet"] = 10 });
+			return rows.ToJsonString();
+		}
 
 		/// <summary>The text bank (game_message_list): the texts the title group's screens look up, by scene and tag.</summary>
 		static string GameMessages()
@@ -68,13 +83,23 @@ namespace GameServer
 			return texts.ToJsonString();
 		}
 
-		/// <summary>Images: the tutorial's story backgrounds and the atlas textures AtlasController loads (blank
-		/// placeholders, served plain).</summary>
-		static readonly string[] images_ =
+		/// <summary>Images: the tutorial's story backgrounds, the atlas textures AtlasController loads and the default
+		/// avatar's parts character making draws (blank placeholders, served plain).</summary>
+		static readonly string[] images_ = new[]
 		{
 			"story/background/story2_bg_01.png", "AMETHYST_BUY", "NUMBER", "HEADER", "DAILYPRINT", "BIRTHDAY", "ARCANA_ATTR", "ARCANA_COMMON",
 			"ARCANA_CARD", "DIVINATION", "NOTICEINFO", "BATTLE_COMMON", "BATTLE_END", "BATTLE_START",
-		};
+		}.Concat(AvatarParts()).ToArray();
+
+		/// <summary>The default avatar of each sex (CharacterCoordinator.DefalutAvatar): body, eyes, mouth, head accessory
+		/// and head, each a picture and its depth map, named as AvatarData names them (sex, category, id, colour).</summary>
+		static IEnumerable<string> AvatarParts()
+		{
+			foreach (int sex in new[] { 1, 2 })
+				foreach (string part in new[] { "0000000", "0100000", "0200000", "0500100", "0800000" })
+					foreach (string suffix in new[] { "", "_depth" })
+						yield return "avatar_" + sex + part + suffix + ".png";
+		}
 
 		/// <summary>Version of every resource file and of the resource list.</summary>
 		public int resource_version { get; set; } = 1;
