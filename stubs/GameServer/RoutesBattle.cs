@@ -55,7 +55,8 @@ namespace GameServer
 				if (saved > 0 && battle_ == null) return new JsonObject { ["code"] = 30002 };
 				if (battle_ == null)
 				{
-					battle_ = new BattleInPlay { id = next_battle_id_++, arcana_id = battle_enemy_arcana_id, type = d.ContainsKey("storyId") ? 4 : 1, hp = 100, max_hp = 100, capture_rate = 30 };
+					// A prophecy's battle (predictId) is against its enemy.
+					battle_ = new BattleInPlay { id = next_battle_id_++, arcana_id = ProphecyEnemyArcana(BattleInt(d, "predictId")) ?? battle_enemy_arcana_id, type = d.ContainsKey("storyId") ? 4 : 1, hp = 100, max_hp = 100, capture_rate = 30 };
 					battles_[battle_.id] = battle_;
 				}
 				return new JsonObject

@@ -2,7 +2,9 @@
 // (gold, confidence, a friend's free ride), their odds (pari-mutuel over the bets placed), the results once a
 // prophecy is settled, and the records and rankings drawn from those results. State is kept per account (the
 // request's sessionId, see Accounts.cs), whose wallet the bets are paid from. The prophecies are the server's own
-// few plain ones; Settle() publishes a result, as the game's editors would.
+// few plain ones, each with the bets and tweets of the other players (the classmates of RoutesSocial.cs), of whom the
+// player's friends show with their bets; Settle() publishes a result, as the game's editors would. A list with
+// nothing in it answers 20008, as the client reads an empty list.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,12 +24,24 @@ namespace GameServer
 			public DateTime release, deadline;
 			/// <summary>The correct choice (1-based) once settled, else 0.</summary>
 			public int correct;
+			/// <summary>The other players' bets (by their user id), part of the pool.</summary>
+			public readonly List<ProphecyBet> others = new List<ProphecyBet>();
+			/// <summary>What the players tweeted about it, oldest first.</summary>
+			public readonly List<ProphecyTweet> tweets = new List<ProphecyTweet>();
 		}
 
-		/// <summary>One bet of a user: choice (1-based), gold, confidence, the friend ridden on and the odds at the time.</summary>
+		/// <summary>A tweet about a prophecy: who, their account, the text and when.</summary>
+		public sealed class ProphecyTweet
+		{
+			public string name, account, text;
+			public DateTime date;
+		}
+
+		/// <summary>One bet of a user: choice (1-based), gold, confidence, the friend ridden on (their user id) and the odds
+		/// at the time; user_id names the player of another player's bet.</summary>
 		public sealed class ProphecyBet
 		{
-			public int prediction_id, answer_id, amount, confident, friend_id;
+			public int prediction_id, answer_id, amount, confident, friend_id, user_id;
 			public double ods;
 		}
 
@@ -81,6 +95,39 @@ namespace GameServer
 		/// <summary>The arcana a prophecy's hit brings to battle: suit 1, numbers 1 to 3 in turn, rank 1.</summary>
 		static JsonObject ProphecyEnemy(Prophecy p) { return new JsonObject { ["suit"] = 1, ["number"] = (p.id - 1) % 3 + 1, ["rank"] = 1 }; }
 
+		/// <summary>The master-data arcana id of a prophecy's enemy, by the client's formula (ArcanaDataManager.GetArcanaId:
+		/// (suit - 1) * 9 * 14 + 9 * (number - 1) + rank); null when there is no such prophecy.</summary>
+		int? ProphecyEnemyArcana(int prediction_id)
+		{
+			Prophecy p = prophecies.FirstOrDefault(x => x.id == prediction_id);
+			if (p == null) return null;
+			JsonObject e = ProphecyEnemy(p);
+			return ((int)e["suit"] - 1) * 9 * 14 + 9 * ((int)e["number"] - 1) + (int)e["rank"];
+		}
+
+		/// <summary>The player's friends who bet on a prophecy: their bets on it, how many rode on each, and their hit rates
+		/// (in percent, over the settled prophecies they bet on: all, and those of this prophecy's type).</summary>
+		JsonArray ProphecyFriends(JsonObject q, Prophecy p)
+		{
+			var list = new JsonArray();
+			foreach (SocialPlayer f in Social(q).friends.Select(Classmate).Where(c => c != null))
+			{
+				var answers = new JsonArray();
+				foreach (ProphecyBet b in p.others.Where(b => b.user_id == f.user_id))
+					answers.Add(new JsonObject { ["freeRideTo"] = b.friend_id, ["friendAmount"] = b.amount, ["friendAnserId"] = b.answer_id, ["friendConfidentFlg"] = b.confident,
+						["friendFreeRidden"] = prophecy_users_.Values.SelectMany(u => u.bets).Concat(p.others).Count(r => r.prediction_id == p.id && r.friend_id == f.user_id && r.answer_id == b.answer_id) });
+				if (answers.Count == 0) continue;
+				double Rate(Func<Prophecy, bool> which)
+				{
+					var settled = prophecies.Where(x => x.correct != 0 && which(x) && x.others.Any(b => b.user_id == f.user_id)).ToList();
+					return settled.Count == 0 ? 0 : 100.0 * settled.Count(x => x.others.Any(b => b.user_id == f.user_id && b.answer_id == x.correct)) / settled.Count;
+				}
+				list.Add(new JsonObject { ["friendId"] = f.user_id, ["friendName"] = f.name, ["friendLevel"] = f.level, ["iconSrc"] = "",
+					["friendAllPercent"] = Rate(x => true), ["friendJanePercent"] = Rate(x => x.type == p.type), ["friendAnswers"] = answers });
+			}
+			return list;
+		}
+
 		static long Unix(DateTime t) { return new DateTimeOffset(t).ToUnixTimeSeconds(); }
 
 		void RoutesProphecy()
@@ -94,6 +141,12 @@ namespace GameServer
 				answers = new[] { "The Star", "The Moon", "The Sun" }, pool = new[] { 200, 200, 200 }, release = now.AddHours(-3), deadline = now.AddHours(12) });
 			prophecies.Add(new Prophecy { id = 4, type = 3, head = "Music", detail = "Which song tops the chart?", jan = "A close race.", jan_answer = "The ballad.",
 				answers = new[] { "The ballad", "The dance tune" }, pool = new[] { 400, 100 }, release = now.AddMinutes(-30), deadline = now.AddDays(3) });
+			// The classmates' bets and tweets on the first two.
+			prophecies[0].others.Add(new ProphecyBet { prediction_id = 1, user_id = classmates[0].user_id, answer_id = 1, amount = 200, confident = 1, ods = 3.3 });
+			prophecies[0].others.Add(new ProphecyBet { prediction_id = 1, user_id = classmates[1].user_id, answer_id = 2, amount = 100, ods = 1.6 });
+			prophecies[1].others.Add(new ProphecyBet { prediction_id = 2, user_id = classmates[0].user_id, answer_id = 2, amount = 50, ods = 2.0 });
+			prophecies[0].tweets.Add(new ProphecyTweet { name = classmates[0].name, account = "classmate" + classmates[0].user_id, text = "Rain, I am sure of it.", date = now.AddHours(-1) });
+			prophecies[0].tweets.Add(new ProphecyTweet { name = classmates[1].name, account = "classmate" + classmates[1].user_id, text = "The sky says sun.", date = now.AddMinutes(-20) });
 
 			Route("prediction/list", q =>
 			{
@@ -113,11 +166,11 @@ namespace GameServer
 						["predictFlag"] = user.bets.Any(b => b.prediction_id == p.id) ? 1 : 0, ["type"] = p.type,
 						["time"] = (long)Math.Max(0, (p.deadline - DateTime.UtcNow).TotalSeconds), ["head"] = p.head, ["detail"] = p.detail, ["jan"] = p.jan,
 						["releaseDate"] = Unix(p.release), ["odsFixingTime"] = (long)Math.Max(0, (p.deadline - DateTime.UtcNow).TotalSeconds - 3600),
-						["onceAnswerFlag"] = p.type == 9 ? 1 : 0, ["answerlist"] = answers, ["friend"] = new JsonArray(),
+						["onceAnswerFlag"] = p.type == 9 ? 1 : 0, ["answerlist"] = answers, ["friend"] = ProphecyFriends(q, p),
 						["enemy"] = ProphecyEnemy(p), ["predictionPossibleCnt"] = p.type == 9 ? 1 : 0,
 						["tweetId"] = p.id.ToString() });
 				}
-				return new JsonObject { ["prediction"] = list };
+				return list.Count == 0 ? new JsonObject { ["code"] = 20008 } : new JsonObject { ["prediction"] = list };
 			});
 
 			Route("prediction/getOds", q =>
@@ -134,24 +187,36 @@ namespace GameServer
 				ProphecyUser user = ProphecyUserOf(q);
 				Player account = AccountOf(q);
 				Prophecy p = prophecies.FirstOrDefault(x => x.id == DataInt(q, "predictionId") && x.correct == 0);
-				int answer = DataInt(q, "answerId"), amount = DataInt(q, "investmentAmount");
-				if (p == null || answer < 1 || answer > p.answers.Length || amount < 0 || amount > account.gold) return new JsonObject { ["code"] = 20001 };
+				int answer = DataInt(q, "answerId"), amount = DataInt(q, "investmentAmount"), friend = DataInt(q, "friendId");
+				// A ride on a friend's choice bets what the friend bet there, paid with a ride ticket (item 1): no gold, no PP.
+				bool ride = friend > 0;
+				if (p == null || answer < 1 || answer > p.answers.Length || amount < 0 || (!ride && amount > account.gold)) return new JsonObject { ["code"] = 20001 };
+				if (ride && (account.items.GetValueOrDefault(1) < 1 || !p.others.Any(b => b.user_id == friend && b.answer_id == answer && b.amount == amount)
+					|| !classmates.Any(c => c.user_id == friend && Social(q).friends.Contains(c.friend_id)))) return new JsonObject { ["code"] = 20001 };
 				// A user bets on a choice once; the deck of bets per prophecy is full at the allowed count (special: one).
 				int made = user.bets.Count(b => b.prediction_id == p.id);
 				if (user.bets.Any(b => b.prediction_id == p.id && b.answer_id == answer) || (p.type == 9 && made >= 1)) return new JsonObject { ["code"] = 20017 };
 				// A declaration costs 10 PP (the client's answer_pp_cost_); special prophecies cost none.
-				int cost = p.type == 9 ? 0 : 10;
+				int cost = p.type == 9 || ride ? 0 : 10;
 				if (account.pp < cost) return new JsonObject { ["code"] = 20011 };
 				// The bet keeps the odds the player saw; then it joins the pool.
 				user.bets.Add(new ProphecyBet { prediction_id = p.id, answer_id = answer, amount = amount, confident = DataInt(q, "confidentFlag"),
-					friend_id = DataInt(q, "friendId"), ods = ProphecyOds(p)[answer - 1] });
+					friend_id = friend, ods = ProphecyOds(p)[answer - 1] });
 				p.pool[answer - 1] += amount;
-				account.gold -= amount;
+				if (ride) account.items[1]--;
+				else account.gold -= amount;
 				account.pp -= cost;
 				return new JsonObject { ["pp"] = account.pp, ["maxPp"] = account.max_pp, ["ppRecoveryTime"] = 0, ["onePpRecoveryTime"] = 300, ["joinPresent"] = new JsonArray() };
 			});
 
-			Route("prediction/tweet", q => new JsonObject { ["tweets"] = new JsonArray() });
+			// The prophecy's tweets, newest first.
+			Route("prediction/tweet", q =>
+			{
+				var tweets = new JsonArray();
+				foreach (ProphecyTweet t in Enumerable.Reverse(prophecies.FirstOrDefault(x => x.id == DataInt(q, "predictionId"))?.tweets ?? new List<ProphecyTweet>()))
+					tweets.Add(new JsonObject { ["name"] = t.name, ["account"] = t.account, ["text"] = t.text, ["tweetDate"] = Unix(t.date) });
+				return new JsonObject { ["tweets"] = tweets };
+			});
 
 			Route("prediction/jan", q =>
 			{
@@ -184,10 +249,10 @@ namespace GameServer
 					}
 					list.Add(new JsonObject { ["id"] = p.id, ["type"] = p.type, ["head"] = p.head, ["detail"] = p.detail, ["jan"] = p.jan,
 						["releaseDate"] = Unix(p.release), ["endDate"] = p.deadline.ToString("yyyy/MM/dd HH:mm"), ["predictFlag"] = 1, ["arcanaId"] = 0,
-						["answerlist"] = answers, ["friend"] = new JsonArray(), ["enemy"] = ProphecyEnemy(p),
+						["answerlist"] = answers, ["friend"] = ProphecyFriends(q, p), ["enemy"] = ProphecyEnemy(p),
 						["predictionPossibleCnt"] = p.type == 9 ? 1 : 0 });
 				}
-				return new JsonObject { ["prediction"] = list };
+				return list.Count == 0 ? new JsonObject { ["code"] = 20008 } : new JsonObject { ["prediction"] = list };
 			});
 
 			Route("prediction/oldList", q =>
@@ -207,9 +272,9 @@ namespace GameServer
 					list.Add(new JsonObject { ["id"] = p.id, ["type"] = p.type, ["head"] = p.head, ["detail"] = p.detail, ["janAnswer"] = p.jan_answer,
 						["openAnswerDate"] = p.deadline.ToString("yyyy/MM/dd HH:mm"), ["releaseDate"] = Unix(p.release),
 						["userAnswerFlag"] = user.seen.Contains(p.id) ? 1 : 0, ["answerId"] = new JsonArray(new JsonObject { ["id"] = p.correct }),
-						["answerList"] = answers, ["friend"] = new JsonArray(), ["predictionPossibleCnt"] = p.type == 9 ? 1 : 0 });
+						["answerList"] = answers, ["friend"] = ProphecyFriends(q, p), ["predictionPossibleCnt"] = p.type == 9 ? 1 : 0 });
 				}
-				return new JsonObject { ["prediction"] = list };
+				return list.Count == 0 ? new JsonObject { ["code"] = 20008 } : new JsonObject { ["prediction"] = list };
 			});
 
 			// The first result waiting for the user, with the user's bets and their payout; none: no "prediction".

@@ -53,13 +53,25 @@ namespace Academy.Tests {
 			}
 			// The header's move animations (the back button's) as its prefab holds them.
 			SceneKit.Curves(GameSystem.header, 0.1f);
-			// Master data: suit 1 numbers 1 to 3 (the enemies the server's prophecies name), one rank-1 arcana each.
-			AppGameData.temporary.arcana_suit_data = new System.Collections.Generic.List<Academy.GameData.SuitData>();
-			AppGameData.temporary.arcana_data = new System.Collections.Generic.List<Academy.Arcana.BattleArcanaData>();
+			// Master data: suit 1 numbers 1 to 3 (the enemies the server's prophecies name), one rank-1 arcana each, as the
+			// master files hold them: suit, number and rank from 0, a suit row's id its place in the list, an arcana's id by
+			// the client's formula (ArcanaDataManager.GetArcanaId) and its art its own.
+			var suits = new System.Collections.Generic.List<string>();
+			var arcanas = new System.Collections.Generic.List<string>();
 			for (int n = 0; n < 3; n++) {
-				AppGameData.temporary.arcana_suit_data.Add(new Academy.GameData.SuitData { id = n + 1, suit = 0, number = n });
-				AppGameData.temporary.arcana_data.Add(new Academy.Arcana.BattleArcanaData { id = 101 + n, suit = n + 1, rank = 0 });
+				suits.Add("{\"id\":" + n + ",\"name\":\"suit\",\"suit\":0,\"number\":" + n + "}");
+				arcanas.Add("{\"id\":" + (9 * n + 1) + ",\"sprite_id\":" + (9 * n + 1) + ",\"suit\":" + n + ",\"rank\":0}");
 			}
+			AppGameData.SetSuitData("[" + string.Join(",", suits) + "]");
+			AppGameData.SetArcanaData("[" + string.Join(",", arcanas) + "]");
+			// Their card and up art, downloaded game data bound as the loading scene binds it: blank images.
+			System.IO.Directory.CreateDirectory(CRI.BindModule.installTargetPath);
+			using (var cpk = new System.IO.Compression.ZipArchive(System.IO.File.Create(System.IO.Path.Combine(CRI.BindModule.installTargetPath, "arcana.cpk")), System.IO.Compression.ZipArchiveMode.Create))
+				for (int n = 0; n < 3; n++)
+					foreach (string art in new[] { "CardMinorArcana_0", "UpMinorArcana_0" }) cpk.CreateEntry(art + "0000" + n.ToString("D2") + ".png");
+			bool bound = false;
+			GameSystem.instance.StartCoroutine(ShopScene.Then(GameSystem.binder.BindCpk(GameSystem.instance, CRI.BindModule.installTargetPath, "arcana.cpk"), () => bound = true));
+			Engine.RunUntil(() => bound, 300);
 			// Master data: the rank-1 exp, growth and evolution rows those arcana need.
 			AppGameData.SetExpData("{\"tables\":[{\"table\":[{\"difference\":10,\"need\":10,\"total\":0},{\"difference\":10,\"need\":10,\"total\":10}]}]}");
 			AppGameData.SetGrowData("[{\"lebel\":1,\"growth\":[1000,1000,1000,1000,1000]}]");
@@ -130,6 +142,7 @@ namespace Academy.Tests {
 			(typeof(Academy.Common.SpriteNumber), "sprite_obj_", typeof(UISprite)),
 			(typeof(Academy.Prophecy.AnswerButton), "ride_badge_", typeof(UISprite)),
 			(typeof(Academy.Common.UiLabelSet), "label_object_", typeof(UILabel)),
+			(typeof(Academy.UI.TimeLineScroll), "text_obj_", typeof(UILabel)),
 		};
 
 		/// <summary>A button field typed ButtonTemplate holds a decision button (one that calls its delegate) in the

@@ -77,6 +77,12 @@ namespace Academy.Tests {
 			GameObject push_obj = Host.Blank("push_obj", go.transform);
 			Host.Set(push, "push_obj_", push_obj);
 			Host.Set(push, "push_button_", Host.Blank("push_button_", push_obj.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
+			// The friend list and its row prefab (a friend's bet on the answer, a button).
+			GameObject friends = Host.Blank("friend_list", go.transform, typeof(Academy.Prophecy.ProphecyFriendList));
+			Host.Set(friends.GetComponent<Academy.Prophecy.ProphecyFriendList>(), "friend_list_trans_",
+				ProphecyScene.Prefab("ProphecyFriend", typeof(BoxCollider), typeof(Academy.UI.DecisionButton), typeof(Academy.Prophecy.ProphecyFriend)).transform);
+			Host.Fill(friends.GetComponent<Academy.Prophecy.ProphecyFriendList>(), friends.transform);
+			Host.Set(popup, "prophecy_friend_list_", friends.GetComponent<Academy.Prophecy.ProphecyFriendList>());
 			Host.Fill(popup, go.transform);
 			// The title art comes from the app's own archive (an engine asset): a blank placeholder.
 			SceneKit.Get<UITexture>(popup, "header_title_").mainTexture = new Texture2D(1, 1, TextureFormat.ARGB32, false);
@@ -282,6 +288,26 @@ namespace Academy.Tests {
 			}
 		}
 
+		/// <summary>A miss with gold on it: the result changes the player's group, the change's show draws the
+		/// prophecy's enemy (the one the server's battle/start hands out), and the battle against it follows.</summary>
+		[Fact]
+		public void AMissWithGoldLeadsToTheGroupChangeBattle() {
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
+				server.ProphecyUserOf(GameConfig.SessionID).bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 3, answer_id = 1, amount = 100, ods = 3.0 });
+				server.Settle(3, 2);
+				GameSystem.user.user_info.answerWaitBadge = server.AnswerWaitCount(GameConfig.SessionID);
+				RegisterProphecyList();
+				RegisterAnswer();
+				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
+				Assert.True(ProphecyScene.TapPopup(true));
+				Assert.True(Engine.RunUntil(() => (GameSystem.scene_controller as Academy.Answer.AnswerController)?.TransClanCheck() == true, 600));
+				Assert.True(TapThroughAnswer(() => Engine.LoadedScene == SceneName.ArcanaBattle.ToString()));
+				Assert.Contains("battle/start", server.requests);
+				Assert.Equal(19, AppGameData.temporary.arcana_battle_container.battle_enemy.id);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
 		/// <summary>A past prophecy opens from the old list as a record: its odds come, no friend free-ride count is
 		/// asked, and the correct answer's button shows its hit.</summary>
 		[Fact]
@@ -345,10 +371,11 @@ namespace Academy.Tests {
 				Assert.Equal(new[] { 3, 4, 2 }, open.Select(p => p.index));
 				Assert.True(open[2].already_stamp);
 				Assert.Equal(new[] { 50, -1 }, open[2].detail_data.prophecy_answer_data_list.Select(a => a.bet_price));
-				Assert.Equal(101 + 1, open[2].hit_enemy_id);
+				Assert.Equal(10, open[2].hit_enemy_id);
 				Assert.Equal(new[] { 2, 3, 4 }, Rows<ProphecyListButton>().Select(r => RowData(r).index).OrderBy(i => i));
 				Assert.Equal(new[] { 2 }, Rows<Academy.ProphecyList.ProphecyWaitListButton>().Select(r => RowData(r).index));
 				Assert.Equal(new[] { 1 }, Rows<Academy.ProphecyList.ProphecyOldListButton>().Select(r => RowData(r).index));
+				Assert.All(NoProphecyTexts(), t => Assert.False(t.activeSelf));
 
 				// The sort button turns to oldest first: the special one stays on top, the rows follow, the choice is kept.
 				SceneKit.Get<Component>(UnityEngine.Object.FindObjectOfType<ProphecyListManager>(), "sort_button_").SendMessage("OnClick");
@@ -359,9 +386,29 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>From the list, opens prophecy 1 (checking its odds) and declares the maximum bet on its first
-		/// answer; before the declaration, closing runs (the server settling it meanwhile).</summary>
-		static void OpenAndDeclare(Action before_declaring = null) {
+		/// <summary>The list manager's "no prophecy" texts of the open, waiting and old pages.</summary>
+		static GameObject[] NoProphecyTexts() {
+			return SceneKit.Get<GameObject[]>(UnityEngine.Object.FindObjectOfType<ProphecyListManager>(), "non_prophecy_text_obj_");
+		}
+
+		/// <summary>With no prophecy open, waiting or past, the server says each list is empty and each page shows its
+		/// "no prophecy" text.</summary>
+		[Fact]
+		public void EmptyPagesShowTheirNoProphecyText() {
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
+				server.prophecies.Clear();
+				RegisterProphecyList();
+				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ProphecyListState>()?.mainState is ProphecyListState.Wait, 600));
+				Assert.Empty(AppGameData.temporary.current_prediction_prophecy_data_list);
+				Assert.All(NoProphecyTexts(), t => Assert.True(t.activeSelf));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>From the list, opens prophecy 1 (checking its odds) and taps its first answer, with the PP and gold
+		/// the server keeps (30 and 500); returns the bet popup.</summary>
+		static Academy.Prophecy.ProphecyPopup OpenAndTapTheFirstAnswer() {
 			RegisterProphecyList();
 			RegisterProphecy();
 			GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
@@ -371,14 +418,18 @@ namespace Academy.Tests {
 				&& Rows<Academy.Prophecy.AnswerButton>().Length == 3, 600));
 			Assert.Equal(new[] { 3.3, 1.6, 10.0 }, AppGameData.temporary.select_prophecy_data.detail_data.prophecy_answer_data_list.Select(a => a.odds_rate));
 
-			// The player holds 30 PP and 500 gold (as the server keeps them): at level 1 the bet is at most 100.
-			// Tapping the first answer opens the bet; maximum, decide, declare.
 			GameSystem.user.parameter.pp = 30;
 			GameSystem.user.item_data.money = 500;
 			var first = Rows<Academy.Prophecy.AnswerButton>().Single(b => SceneKit.Get<int>(b, "answer_num_") == 0);
 			Assert.True(Engine.RunUntil(() => first.flag == 1 && !GameSystem.fade_controller.IsFade(), 300));
 			first.SendMessage("OnClick");
-			var popup = UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyPopup>();
+			return UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyPopup>();
+		}
+
+		/// <summary>Opens prophecy 1 and declares the maximum bet on its first answer (at level 1 at most 100): maximum,
+		/// decide, declare; before the declaration, closing runs (the server settling it meanwhile).</summary>
+		static void OpenAndDeclare(Action before_declaring = null) {
+			var popup = OpenAndTapTheFirstAnswer();
 			var gold = SceneKit.Get<Component>(popup, "popup_gold_");
 			Assert.True(Engine.RunUntil(() => SceneKit.Get<Component>(gold, "bet_max_button_").gameObject.activeInHierarchy, 60));
 			foreach (Component button in new[] { SceneKit.Get<Component>(gold, "bet_max_button_"), SceneKit.Get<Component>(gold, "ok_button_"), SceneKit.Get<Component>(SceneKit.Get<Component>(popup, "popup_button_"), "finish_button_") }) {
@@ -433,6 +484,38 @@ namespace Academy.Tests {
 				Assert.False(answer.already_stamp);
 				Assert.All(answer.detail_data.prophecy_answer_data_list, a => Assert.Equal(-1, a.bet_price));
 				Assert.IsType<Academy.Prophecy.ProphecyState.ListView>(UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyState>().mainState);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>Betting with a friend: the open prophecy runs the players' tweets on its time line; the first answer,
+		/// which a friend bet on, lists that friend, and riding on them declares the friend's bet for a ticket, which
+		/// the server records as a ride (no gold, no PP).</summary>
+		[Fact]
+		public void ABetRidesOnAFriendsAnswer() {
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
+				GameServer.Server.SocialPlayer friend = server.classmates[0];
+				server.Social(new System.Text.Json.Nodes.JsonObject()).friends.Add(friend.friend_id);
+				// One ride ticket, as the server keeps it and login leaves it.
+				server.AccountOf(GameConfig.SessionID).items[1] = 1;
+				GameSystem.user.item_data.ticket = 1;
+				var popup = OpenAndTapTheFirstAnswer();
+				Assert.Equal(new[] { "classmate1002:The sky says sun.", "classmate1001:Rain, I am sure of it." },
+					SceneKit.Get<System.Collections.Generic.List<string>>(UnityEngine.Object.FindObjectOfType<Academy.UI.TimeLineScroll>(), "text_data_"));
+
+				var list = SceneKit.Get<Academy.Prophecy.ProphecyFriendList>(popup, "prophecy_friend_list_");
+				Component row = null;
+				Assert.True(Engine.RunUntil(() => (row = Rows<Academy.Prophecy.ProphecyFriend>().FirstOrDefault(r => r.transform.parent == SceneKit.Get<Transform>(list, "list_parent_trans_"))) != null, 60));
+				Assert.Equal(friend.name, SceneKit.Get<UILabel>(SceneKit.Get<object>(row, "param_obj_"), "name_label_").text);
+				foreach (Component button in new[] { row, SceneKit.Get<Component>(list, "friend_select_button_"), SceneKit.Get<Component>(SceneKit.Get<Component>(popup, "popup_button_"), "finish_button_") }) {
+					Engine.Run(10);
+					SceneKit.Click(button);
+				}
+				Assert.True(Engine.RunUntil(() => server.requests.Contains("prediction/predict"), 300));
+				GameServer.Server.ProphecyBet bet = server.ProphecyUserOf(GameConfig.SessionID).bets.Single();
+				Assert.Equal((1, 1, 200, friend.user_id), (bet.prediction_id, bet.answer_id, bet.amount, bet.friend_id));
+				GameServer.Server.Player account = server.AccountOf(GameConfig.SessionID);
+				Assert.Equal((0, 500, 30), (account.items[1], account.gold, account.pp));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
