@@ -84,7 +84,7 @@ namespace Academy.Tests {
 			// The friend list and its row prefab (a friend's bet on the answer, a button).
 			GameObject friends = Host.Blank("friend_list", go.transform, typeof(Academy.Prophecy.ProphecyFriendList));
 			Host.Set(friends.GetComponent<Academy.Prophecy.ProphecyFriendList>(), "friend_list_trans_",
-				ProphecyScene.Prefab("ProphecyFriend", typeof(BoxCollider), typeof(Academy.UI.DecisionButton), typeof(Academy.Prophecy.ProphecyFriend)).transform);
+				SceneKit.Prefab(ProphecyScene.Ready, "ProphecyFriend", null, typeof(BoxCollider), typeof(Academy.UI.DecisionButton), typeof(Academy.Prophecy.ProphecyFriend)).transform);
 			Host.Fill(friends.GetComponent<Academy.Prophecy.ProphecyFriendList>(), friends.transform);
 			Host.Set(popup, "prophecy_friend_list_", friends.GetComponent<Academy.Prophecy.ProphecyFriendList>());
 			Host.Fill(popup, go.transform);
@@ -301,8 +301,7 @@ namespace Academy.Tests {
 				RegisterProphecyList();
 				RegisterAnswer();
 				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
-				Assert.True(ProphecyScene.TapPopup(true));
-				Assert.True(Engine.RunUntil(() => (GameSystem.scene_controller as Academy.Answer.AnswerController)?.TransClanCheck() == true, 600));
+				Assert.True(SceneKit.TapPopup(() => (GameSystem.scene_controller as Academy.Answer.AnswerController)?.TransClanCheck() == true));
 				Assert.True(TapThroughAnswer(() => Engine.LoadedScene == SceneName.ArcanaBattle.ToString()));
 				Assert.Contains("battle/start", server.requests);
 				Assert.Equal(19, AppGameData.temporary.arcana_battle_container.battle_enemy.id);
