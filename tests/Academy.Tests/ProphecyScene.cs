@@ -53,13 +53,25 @@ namespace Academy.Tests {
 			}
 			// The header's move animations (the back button's) as its prefab holds them.
 			SceneKit.Curves(GameSystem.header, 0.1f);
-			// Master data: suit 1 numbers 1 to 3 (the enemies the server's prophecies name), one rank-1 arcana each.
-			AppGameData.temporary.arcana_suit_data = new System.Collections.Generic.List<Academy.GameData.SuitData>();
-			AppGameData.temporary.arcana_data = new System.Collections.Generic.List<Academy.Arcana.BattleArcanaData>();
+			// Master data: suit 1 numbers 1 to 3 (the enemies the server's prophecies name), one rank-1 arcana each, as the
+			// master files hold them: suit, number and rank from 0, a suit row's id its place in the list, an arcana's id by
+			// the client's formula (ArcanaDataManager.GetArcanaId) and its art its own.
+			var suits = new System.Collections.Generic.List<string>();
+			var arcanas = new System.Collections.Generic.List<string>();
 			for (int n = 0; n < 3; n++) {
-				AppGameData.temporary.arcana_suit_data.Add(new Academy.GameData.SuitData { id = n + 1, suit = 0, number = n });
-				AppGameData.temporary.arcana_data.Add(new Academy.Arcana.BattleArcanaData { id = 101 + n, suit = n + 1, rank = 0 });
+				suits.Add("{\"id\":" + n + ",\"name\":\"suit\",\"suit\":0,\"number\":" + n + "}");
+				arcanas.Add("{\"id\":" + (9 * n + 1) + ",\"sprite_id\":" + (9 * n + 1) + ",\"suit\":" + n + ",\"rank\":0}");
 			}
+			AppGameData.SetSuitData("[" + string.Join(",", suits) + "]");
+			AppGameData.SetArcanaData("[" + string.Join(",", arcanas) + "]");
+			// Their card and up art, downloaded game data bound as the loading scene binds it: blank images.
+			System.IO.Directory.CreateDirectory(CRI.BindModule.installTargetPath);
+			using (var cpk = new System.IO.Compression.ZipArchive(System.IO.File.Create(System.IO.Path.Combine(CRI.BindModule.installTargetPath, "arcana.cpk")), System.IO.Compression.ZipArchiveMode.Create))
+				for (int n = 0; n < 3; n++)
+					foreach (string art in new[] { "CardMinorArcana_0", "UpMinorArcana_0" }) cpk.CreateEntry(art + "0000" + n.ToString("D2") + ".png");
+			bool bound = false;
+			GameSystem.instance.StartCoroutine(ShopScene.Then(GameSystem.binder.BindCpk(GameSystem.instance, CRI.BindModule.installTargetPath, "arcana.cpk"), () => bound = true));
+			Engine.RunUntil(() => bound, 300);
 			// Master data: the rank-1 exp, growth and evolution rows those arcana need.
 			AppGameData.SetExpData("{\"tables\":[{\"table\":[{\"difference\":10,\"need\":10,\"total\":0},{\"difference\":10,\"need\":10,\"total\":10}]}]}");
 			AppGameData.SetGrowData("[{\"lebel\":1,\"growth\":[1000,1000,1000,1000,1000]}]");
@@ -100,36 +112,13 @@ namespace Academy.Tests {
 
 
 
-		/// <summary>Registers a scene: a UI root with its anchors, one object carrying the controller and the state
-		/// machine (wire sets what the scene file holds, the rest is filled), and the GameSystemInitializer that hands the controller on.</summary>
-		public static void Register(SceneName scene, Type controller, Type state, Action<GameObject> wire = null) {
-			Engine.RegisterScene(scene.ToString(), () => {
-				GameObject ui_root = Host.UiRoot();
-				GameObject go = Host.Blank(scene.ToString(), null, controller, state);
-				wire?.Invoke(go);
-				Host.Fill(go.GetComponent(controller), go.transform);
-				Host.Fill(go.GetComponent(state), go.transform);
-				Ready(go);
-				GameObject initializer = Host.Initializer(ui_root.transform, (SceneControllerBase)go.GetComponent(controller));
-				initializer.SetActive(true);
-				go.SetActive(true);
-			});
-		}
-
-		/// <summary>A prefab asset carrying the components, its fields filled.</summary>
-		public static GameObject Prefab(string name, params Type[] components) {
-			GameObject go = SceneKit.Object(name, null, components);
-			Ready(go);
-			Engine.Prefab(go);
-			return go;
-		}
-
 		/// <summary>Objects the game's prefabs give a component that the code fetches with GetComponent: (owner,
 		/// field, component).</summary>
 		static readonly (Type owner, string field, Type component)[] needs_ = {
 			(typeof(Academy.Common.SpriteNumber), "sprite_obj_", typeof(UISprite)),
 			(typeof(Academy.Prophecy.AnswerButton), "ride_badge_", typeof(UISprite)),
 			(typeof(Academy.Common.UiLabelSet), "label_object_", typeof(UILabel)),
+			(typeof(Academy.UI.TimeLineScroll), "text_obj_", typeof(UILabel)),
 		};
 
 		/// <summary>A button field typed ButtonTemplate holds a decision button (one that calls its delegate) in the
@@ -194,7 +183,7 @@ namespace Academy.Tests {
 		public static Academy.Common.PageNumList PageNumList(Transform parent) {
 			GameObject go = Host.Blank("page_num_list", parent, typeof(Academy.Common.PageNumList));
 			if (parent == null) Engine.Prefab(go);
-			Host.Set(go.GetComponent<Academy.Common.PageNumList>(), "icon_obj_", Prefab("page_icon", typeof(UISprite)).transform);
+			Host.Set(go.GetComponent<Academy.Common.PageNumList>(), "icon_obj_", SceneKit.Prefab(Ready, "page_icon", null, typeof(UISprite)).transform);
 			Host.Set(go.GetComponent<Academy.Common.PageNumList>(), "left_arrow_", Host.Blank("left_arrow", go.transform, typeof(UISprite)));
 			Host.Set(go.GetComponent<Academy.Common.PageNumList>(), "right_arrow_", Host.Blank("right_arrow", go.transform, typeof(UISprite)));
 			Host.Fill(go.GetComponent<Academy.Common.PageNumList>(), go.transform);
@@ -213,26 +202,5 @@ namespace Academy.Tests {
 			f.SetValue(target, a);
 			return a;
 		}
-
-		/// <summary>A serialised binder struct (tag_, binder_) as the prefab holds it: the texture tag and a binder.</summary>
-		public static void Binder(Component owner, string field, string tag) {
-			FieldInfo f = owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-			object binder = Activator.CreateInstance(f.FieldType);
-			GameObject go = Host.Blank(field, owner.transform, typeof(UITexture), typeof(Academy.Common.SetBinderTexture));
-			Host.Fill(go.GetComponent<Academy.Common.SetBinderTexture>(), go.transform);
-			Host.Set(binder, "tag_", tag);
-			Host.Set(binder, "binder_", go.GetComponent<Academy.Common.SetBinderTexture>());
-			f.SetValue(owner, binder);
-		}
-
-		/// <summary>Clicks the open popup's yes (or no) button once the popup shows.</summary>
-		public static bool TapPopup(bool yes) {
-			Academy.Popup.Popup popup = null;
-			if (!Engine.RunUntil(() => (popup = Array.Find(GameSystem.popup_manager.GetComponentsInChildren<Academy.Popup.Popup>(), p => p.gameObject.activeInHierarchy)) != null, Host.WaitFrames)) return false;
-			var button = SceneKit.Get<Component>(popup, yes ? "ok_button_" : "cancel_button_");
-			SceneKit.Click(button);
-			return true;
-		}
-
 	}
 }

@@ -117,14 +117,14 @@ namespace Academy.Tests {
 		static List<string> PlaySummon(Academy.Summon.SummonManager manager) {
 			var view = manager.summon_effect_view;
 			object effects = SceneKit.Get<object>(view, "effect_data_");
-			Assert.True(RoomScene.Tap(() => SceneKit.Get<Collider>(effects, "square_collider_").enabled ? SceneKit.Get<Component>(effects, "square_button_") : null));
-			Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(view, "skip_button_")));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Collider>(effects, "square_collider_").enabled ? SceneKit.Get<Component>(effects, "square_button_") : null));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(view, "skip_button_")));
 			var list = manager.summon_list_view;
 			for (int i = 0; i < 20 && !SceneKit.Get<GameObject>(list, "list_object_").activeInHierarchy; i++)
-				Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(view, "all_tap_button_")));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(view, "all_tap_button_")));
 			var shown = SceneKit.Get<List<Transform>>(list, "summon_list_").Where(row => row.gameObject.activeSelf)
 				.Select(row => SceneKit.Get<UILabel>(row.GetComponent<Academy.Summon.SummonArcanaList>(), "arcana_suit_label_").text).ToList();
-			Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(list, "next_button_")));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(list, "next_button_")));
 			return shown;
 		}
 
@@ -147,15 +147,15 @@ namespace Academy.Tests {
 				var user = server.ShopUserOf(ShopScene.Session);
 
 				// The normal summon, for the ticket.
-				Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(manager.summon_type_select, "normal_summon_param_"), "summon_button_")));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(manager.summon_type_select, "normal_summon_param_"), "summon_button_")));
 				Assert.Equal(new[] { "suit" + user.arcana.Single().suitId }, PlaySummon(manager));
 				Assert.Equal(0, account.items[2]);
 				Assert.Equal(0, GameSystem.user.item_data.summon_ticket);
 
 				// The rare summon (the oracle's banner), one card for amethyst: a card not owned yet (an owned one is mixed).
 				server.summon_pool.RemoveAll(c => c.arcanaId == user.arcana.Single().arcanaId);
-				Assert.True(RoomScene.Tap(() => RareBanner(manager)));
-				Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(manager.summon_marseille_popup, "accounting_one_button_")));
+				Assert.True(SceneKit.Tap(() => RareBanner(manager)));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(manager.summon_marseille_popup, "accounting_one_button_")));
 				Assert.Equal(new[] { "suit" + user.arcana.Last().suitId }, PlaySummon(manager));
 				Assert.Equal(2, user.arcana.Count);
 				Assert.Equal(1000 + 100 - GameServer.Server.RareSummonCost, account.amethyst + account.free_amethyst);
@@ -169,8 +169,8 @@ namespace Academy.Tests {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
 				server.AccountOf(ShopScene.Session).free_amethyst = GameServer.Server.RareSummonCost - 1;
 				var manager = OpenSummon(server, folder_.path);
-				Assert.True(RoomScene.Tap(() => RareBanner(manager)));
-				Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(manager.summon_marseille_popup, "accounting_one_button_")));
+				Assert.True(SceneKit.Tap(() => RareBanner(manager)));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(manager.summon_marseille_popup, "accounting_one_button_")));
 				Engine.Run(30);
 
 				Assert.True(SceneKit.Get<GameObject>(manager.summon_marseille_popup, "non_amethyst_obj_").activeInHierarchy);
@@ -186,7 +186,7 @@ namespace Academy.Tests {
 		static Academy.Other.OtherState OpenOther() {
 			GameSystem.user.user_info.bigArcanaHp = 1;
 			Academy.Other.OtherState state = null;
-			ShopScene.Register(Academy.Common.SceneName.Other, center => {
+			SceneKit.Register(Academy.Common.SceneName.Other, center => {
 				GameObject other = SceneKit.Object("Other", null, go => {
 					state = go.GetComponent<Academy.Other.OtherState>();
 					Host.Set(go.GetComponent<Academy.Other.OtherController>(), "state_", state);
@@ -198,10 +198,11 @@ namespace Academy.Tests {
 				}, typeof(Academy.Other.OtherController), typeof(Academy.Other.OtherState));
 				// The character detail prefab's birthday input carries its three labels.
 				foreach (var birthday in other.GetComponentsInChildren<Academy.CharacterMakeing.UserSexAndBirthday>(true))
-					Host.Set(birthday, "birthday_text_list_", Enumerable.Range(0, 3).Select(i => SceneKit.Object("label" + i, birthday.transform, typeof(UILabel)).GetComponent<UILabel>()).ToList());
+					Host.Set(birthday, "birthday_text_list_", SceneKit.Labels(birthday.transform, 3));
 				other.transform.parent = center;
+				SceneKit.Curves(other.transform, 0.1f, true);
 				return other.GetComponent<Academy.Other.OtherController>();
-			});
+			}, true);
 			GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Other);
 			Assert.True(Engine.RunUntil(() => state != null && state.current_state == "MainState", 600));
 			Engine.Run(30);
@@ -256,10 +257,10 @@ namespace Academy.Tests {
 			GameSystem.user.avatar.avatars = Enumerable.Range(0, 15).Select(i => new Academy.CharacterAvatar.AvatarData { avatar_category_id = i }).ToList();
 			AppGameData.temporary.equipment_data_list = new List<Academy.Equipment.EquipmentData>();
 			Academy.Shop.ShopState state = null;
-			ShopScene.Register(Academy.Common.SceneName.Shop, center => {
+			SceneKit.Register(Academy.Common.SceneName.Shop, center => {
 				state = ShopScene.Shop(center);
 				return state.GetComponent<Academy.Shop.ShopController>();
-			});
+			}, true);
 			GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Shop);
 			Assert.True(Engine.RunUntil(() => state != null && state.mainState is Academy.Shop.ShopState.DailyPrintState, 900));
 			Engine.Run(30);
@@ -344,8 +345,8 @@ namespace Academy.Tests {
 				// Re-print → yes (not every theme is stamped) → yes, for 250 amethyst.
 				SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[3]);
 				object view = SceneKit.Get<object>(shop.shop_manager.print_again_menu, "print_again_obj_");
-				Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(view, "yes_button_")));
-				Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(view, "yes_button_")));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(view, "yes_button_")));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(view, "yes_button_")));
 				Academy.DailyPrint.DailyPrintObject sheet = null;
 				Assert.True(Engine.RunUntil(() => (sheet = UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>()) != null && !sheet.is_animation, 600));
 
@@ -365,8 +366,8 @@ namespace Academy.Tests {
 			account.free_amethyst = GameSystem.user.item_data.amethyst = amethyst;
 			AppGameData.temporary.pp_recovery = GameServer.Server.PpRecoveryCost;
 			OpenShop(folder);
-			Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(GameSystem.header, "pp_recovery_button_")));
-			Assert.True(RoomScene.Tap(() => GameSystem.popup_manager.GetComponentsInChildren<Academy.Popup.PpPopup>().Select(p => SceneKit.Get<Component>(p, "ok_button_")).FirstOrDefault()));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(GameSystem.header, "pp_recovery_button_")));
+			Assert.True(SceneKit.Tap(() => GameSystem.popup_manager.GetComponentsInChildren<Academy.Popup.PpPopup>().Select(p => SceneKit.Get<Component>(p, "ok_button_")).FirstOrDefault()));
 		}
 
 		[Fact]

@@ -21,20 +21,21 @@ namespace Academy.Tests {
 
 		/// <summary>Registers the scene; its state machine is handed to got once it is built.</summary>
 		public static void Register(Action<SummonState> got) {
-			ShopScene.Register(Academy.Common.SceneName.Gacha, center => {
+			SceneKit.Register(Academy.Common.SceneName.Gacha, center => {
 				GameObject summon = SceneKit.Object("Summon", center, go => {
 					var controller = go.GetComponent<SummonController>();
 					Host.Set(controller, "gacha_manager_trans_", Manager());
 					foreach (string material in new[] { "material_start", "material_end", "material_summon", "material_arcana_book", "material_battle" })
 						Host.Set(controller, material, new Material(Shader.Find("Unlit/Transparent")));
 				}, typeof(SummonController), typeof(SummonState));
+				SceneKit.Curves(summon.transform, 0.1f, true);
 				got(summon.GetComponent<SummonState>());
 				return summon.GetComponent<SummonController>();
-			});
+			}, true);
 		}
 
 		static Transform Manager() {
-			return ShopScene.Prefab("SummonManager", m => {
+			return SceneKit.Prefab(Complete, "SummonManager", m => {
 				var manager = m.GetComponent<SummonManager>();
 				Host.Set(manager, "summon_type_select_trans_", Part("SummonTypeSelect", typeof(SummonTypeSelect)));
 				Host.Set(manager, "summon_maeseille_popup_trasn_", Part("SummonMarseillePopup", typeof(SummonMarseillePopup)));
@@ -48,19 +49,23 @@ namespace Academy.Tests {
 					var view = list.GetComponent<SummonArcanaListView>();
 					Host.Set(view, "summon_list_trans_", Part("SummonArcanaList", typeof(SummonArcanaList), null, typeof(UISprite), typeof(BoxCollider), typeof(Academy.UI.DecisionButton)));
 					Host.Set(view, "arcana_detile_trans_", Part("ArcanaDetileView", typeof(Academy.ArcanaBook.ArcanaDetileView)));
-					ProphecyScene.Binder(view, "binders_", "SUMMON_LIST");
+					SceneKit.Binder(view, "binders_", "SUMMON_LIST");
 				}));
 				Host.Set(manager, "arcana_mixid_trans_", Part("ArcanaMixedControl", typeof(Academy.ArcanaMixed.ArcanaMixedControl)));
-			}, typeof(SummonManager));
+			}, typeof(SummonManager)).transform;
 		}
 
-		/// <summary>A part's prefab, filled, its button fields holding decision buttons and its number and page widgets
-		/// their sprites.</summary>
+		/// <summary>A part's prefab.</summary>
 		static Transform Part(string name, Type component, Action<GameObject> wire = null, params Type[] others) {
-			Transform part = ShopScene.Prefab(name, wire, others.Append(component).ToArray());
-			foreach (var c in part.GetComponentsInChildren<MonoBehaviour>(true).ToList()) ShopScene.Decide(c, 0);
-			RoomScene.Wire(part);
-			return part;
+			return SceneKit.Prefab(Complete, name, wire, others.Append(component).ToArray()).transform;
+		}
+
+		/// <summary>What the summon's prefabs carry beyond the filling: their slide curves, the decision buttons behind
+		/// their button fields and the sprites of their number and page widgets.</summary>
+		static void Complete(GameObject go) {
+			SceneKit.Curves(go.transform, 0.1f, true);
+			foreach (var c in go.GetComponentsInChildren<MonoBehaviour>(true).ToList()) ShopScene.Decide(c, 0);
+			RoomScene.Wire(go);
 		}
 	}
 }
