@@ -1,7 +1,7 @@
 // Stand-in for the game server's social endpoints (class room, friends, another player's detail, own profile
 // edit): a small class of other players, and per account (Accounts.cs, which holds the profile and wallet) the
 // player's friends and the requests sent and received. Answers /user/updateInfo in both of its shapes ({today_fortune} for
-// UserUpdateAPI, {user_info} for GetUserInfoAPI).
+// UserUpdateAPI, the account's fortune of the day as login draws it; {user_info} for GetUserInfoAPI).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -249,11 +249,7 @@ namespace GameServer
 				SocialState s = Social(q);
 				return new JsonObject
 				{
-					["today_fortune"] = new JsonObject
-					{
-						["id"] = 2 * 17 + 0 + 1, ["number"] = "XVII", ["arcanaName"] = "星", ["position"] = 0, ["keyword"] = "希望",
-						["detail"] = "希望が見える日", ["rewardRank"] = 7, ["poComment"] = "いい日になりそう",
-					},
+					["today_fortune"] = TodayFortune(account),
 					["user_info"] = new JsonObject
 					{
 						["name"] = s.me.name, ["sex"] = s.me.sex, ["level"] = s.me.level, ["pp"] = account.pp, ["maxPp"] = account.max_pp,

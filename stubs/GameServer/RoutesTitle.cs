@@ -102,6 +102,7 @@ namespace GameServer
 				cdn_files_[name] = new byte[] { 0 };
 				resource_list_.Add(Resource(name, false, 1));
 			}
+			foreach (string image in new[] { Notice.big, Notice.small, Notice.summon }) cdn_files_[image] = new byte[] { 0 };
 
 			Plain("login/getToken", q =>
 			{
@@ -134,7 +135,7 @@ namespace GameServer
 			Route("login/user", q =>
 			{
 				Player p = PlayerOf(q);
-				return p == null ? new JsonObject { ["code"] = 20007 } : LoginUserData(p, false);
+				return p == null ? new JsonObject { ["code"] = 20007 } : LoginUserData(p, FirstLoginToday(p), TodayFortune(p));
 			});
 			Route("user/create", q =>
 			{
@@ -148,7 +149,7 @@ namespace GameServer
 				p.birthday = (string)q["userBirthday"] ?? "";
 				p.hair_id = (int?)chara["hairId"] ?? 0;
 				p.face_id = (int?)chara["faceId"] ?? 0;
-				return LoginUserData(p, true);
+				return LoginUserData(p, FirstLoginToday(p), TodayFortune(p));
 			});
 			Route("user/ncmbIdRegist", q =>
 			{
@@ -174,10 +175,62 @@ namespace GameServer
 			return a;
 		}
 
+		/// <summary>The notice login lists (banner_info): its banner images in three sizes, blank, served by the CDN.</summary>
+		static readonly (string big, string small, string summon) Notice = ("banner/notice.png", "banner/notice_s.png", "banner/notice_g.png");
+
+		/// <summary>The day each account last logged in (login/user, user/create).</summary>
+		readonly Dictionary<Player, DateTime> last_login_ = new Dictionary<Player, DateTime>();
+
+		/// <summary>Whether this is the account's first login of the day (the client then shows today's fortune,
+		/// the notices and today's print), and records it.</summary>
+		bool FirstLoginToday(Player p)
+		{
+			lock (last_login_)
+			{
+				bool first = !last_login_.TryGetValue(p, out DateTime day) || day != DateTime.Today;
+				last_login_[p] = DateTime.Today;
+				return first;
+			}
+		}
+
+		/// <summary>The major arcana, by card number: the number as the card shows it and the name.</summary>
+		static readonly (string number, string name)[] MajorArcana =
+		{
+			("0", "愚者"), ("I", "魔術師"), ("II", "女教皇"), ("III", "女帝"), ("IV", "皇帝"), ("V", "教皇"), ("VI", "恋人"), ("VII", "戦車"),
+			("VIII", "力"), ("IX", "隠者"), ("X", "運命の輪"), ("XI", "正義"), ("XII", "吊された男"), ("XIII", "死神"), ("XIV", "節制"), ("XV", "悪魔"),
+			("XVI", "塔"), ("XVII", "星"), ("XVIII", "月"), ("XIX", "太陽"), ("XX", "審判"), ("XXI", "世界"),
+		};
+
+		/// <summary>Today's fortunes drawn, by account and day.</summary>
+		readonly Dictionary<(Player, DateTime), JsonObject> fortunes_ = new Dictionary<(Player, DateTime), JsonObject>();
+		readonly Random fortune_random_ = new Random();
+
+		/// <summary>The account's fortune for today (TodayFortune), drawn on the day's first asking: a major arcana card
+		/// upright (position 0) or reversed (1), its id card * 2 + position + 1, and a reward rank of 1-15.</summary>
+		public JsonObject TodayFortune(Player p)
+		{
+			lock (fortunes_)
+			{
+				if (!fortunes_.TryGetValue((p, DateTime.Today), out JsonObject fortune))
+				{
+					int card = fortune_random_.Next(MajorArcana.Length), position = fortune_random_.Next(2), rank = fortune_random_.Next(1, 16);
+					string side = position == 0 ? "正位置" : "逆位置";
+					fortune = new JsonObject
+					{
+						["id"] = card * 2 + position + 1, ["number"] = MajorArcana[card].number, ["arcanaName"] = MajorArcana[card].name,
+						["position"] = position, ["keyword"] = MajorArcana[card].name, ["detail"] = MajorArcana[card].name + "の" + side + "が出た日",
+						["rewardRank"] = rank, ["poComment"] = rank >= 12 ? "とてもいい日" : rank >= 7 ? "いい日" : "ふつうの日",
+					};
+					fortunes_[(p, DateTime.Today)] = fortune;
+				}
+				return (JsonObject)fortune.DeepClone();
+			}
+		}
+
 		/// <summary>What login/user and user/create answer (LoginUserData): the account with its wallet (amethyst paid and
 		/// free together, as the client shows it) and items (1 and 2, the tickets, always listed), equipment with no part
-		/// worn, a level-1 ranking log.</summary>
-		static JsonObject LoginUserData(Player p, bool first)
+		/// worn, a level-1 ranking log, the notice, whether this is the day's first login, and today's fortune.</summary>
+		static JsonObject LoginUserData(Player p, bool first, JsonObject fortune)
 		{
 			var items = new JsonArray();
 			foreach (int id in new SortedSet<int>(p.items.Keys) { 1, 2 }) items.Add(new JsonObject { ["itemId"] = id, ["type"] = "item", ["quantity"] = p.items.GetValueOrDefault(id) });
@@ -194,10 +247,10 @@ namespace GameServer
 			return new JsonObject
 			{
 				["sendFreeGachaTicket"] = 0, ["sendFreeRideTicket"] = 0, ["user_info"] = user_info,
-				["banner_info"] = new JsonArray(), ["personal_info"] = new JsonObject { ["sex"] = p.sex, ["birthday"] = p.birthday == "" ? null : p.birthday },	// none yet: null, as the profile reads it
+				["banner_info"] = new JsonArray(new JsonObject { ["big"] = Notice.big, ["small"] = Notice.small, ["summon"] = Notice.summon, ["type"] = 0, ["url"] = "" }), ["personal_info"] = new JsonObject { ["sex"] = p.sex, ["birthday"] = p.birthday == "" ? null : p.birthday },	// none yet: null, as the profile reads it
 				["user_arcana"] = new JsonArray(), ["user_big_arcana"] = new JsonArray(),
 				["user_ranking_log"] = new JsonObject { ["classId"] = 1, ["classRankId"] = 1, ["nowClassRankId"] = 1, ["classColorCodeL"] = "", ["classColorCodeR"] = "" },
-				["launcher_info"] = new JsonArray(), ["firstLoginFlag"] = first, ["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
+				["launcher_info"] = new JsonArray(), ["firstLoginFlag"] = first, ["today_fortune"] = fortune, ["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
 				["eventPrintCount"] = 0,
 			};
 		}

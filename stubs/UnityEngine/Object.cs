@@ -201,7 +201,8 @@ namespace UnityEngine
 				if (v == null) return null;
 				if (v is Object o) return o != null && map_.TryGetValue(o, out Object m) ? m : v;
 				Type t = v.GetType();
-				if (t.IsPrimitive || t.IsEnum || v is string || t.IsValueType) return v;
+				// a game's [Serializable] struct is copied field by field below, so that its references are remapped too
+				if (t.IsPrimitive || t.IsEnum || v is string || (t.IsValueType && (!t.IsSerializable || t.Assembly == typeof(Object).Assembly))) return v;
 				if (copies_.TryGetValue(v, out object done)) return done;
 				if (v is Array a)
 				{

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using Academy.Common;
 using UnityEngine;
@@ -56,8 +57,8 @@ namespace Academy.Tests {
 		const string UserTable = "[{\"level\":0,\"total_exp\":0,\"exp\":0,\"max_pp\":12,\"max_mp\":3},{\"level\":1,\"total_exp\":0,\"exp\":100,\"max_pp\":12,\"max_mp\":3}]";
 
 		/// <summary>What the loading scene leaves for the room after login: the user's master rows and defaults, the
-		/// first-login flags, no term ranking result, today's fortune (and the downloaded tarot cards), the titles, a notice
-		/// banner, the equipment cache, and the room atlases bound from a downloaded archive (blank images).</summary>
+		/// first-login flags, no term ranking result, the titles, a notice banner, the equipment cache, and the
+		/// archives (Archives). Today's fortune comes only from a login through the loading scene (Launch).</summary>
 		public static void Login(string folder) {
 			AppGameData.SetUserData(UserTable);
 			GameSystem.SetUserData();
@@ -65,10 +66,6 @@ namespace Academy.Tests {
 			AppGameData.temporary.login_flag = true;
 			AppGameData.temporary.equipment_data_list = new System.Collections.Generic.List<Academy.Equipment.EquipmentData>();
 			AppGameData.temporary.ranking_log_data = null;
-			// Today's fortune as login stores the server's today_fortune: card XVII upright (ids run card * 2 + position + 1).
-			AppGameData.temporary.daily_fortune = new Academy.GameData.DailyFortuneData {
-				id = 35, number = "XVII", arcanaName = "星", position = 0, detail = "希望が見える日", rewardRank = 7, poComment = "いい日" };
-			Cards(folder, 17);
 			// The titles login stores: the list the user holds (title 1, page 1, sort 1) and the slots, emptied (-1)
 			// and then filled from the server's (title 1 in slot 1, the main title).
 			AppGameData.temporary.degree_list.Clear();
@@ -78,6 +75,13 @@ namespace Academy.Tests {
 			slots[0] = GameSystem.user.parameter.main_degree = 1;
 			GameSystem.user.banner_info = new System.Collections.Generic.List<API.BannerInformationData> {
 				new API.BannerInformationData { big = "banner/notice.png", small = "banner/notice_s.png", summon = "banner/notice_g.png", url = "" } };
+			Archives(folder);
+		}
+
+		/// <summary>The archives the title scene downloads and binds: the tarot cards (every major arcana's face) and the
+		/// room atlases (blank images).</summary>
+		public static void Archives(string folder) {
+			Cards(folder, Enumerable.Range(0, 22).ToArray());
 			using (var cpk = new System.IO.Compression.ZipArchive(System.IO.File.Create(System.IO.Path.Combine(folder, "room.cpk")), System.IO.Compression.ZipArchiveMode.Create))
 				foreach (string file in new[] { "myroom.png", "arcana_book.png", "arcana_list_number.png", "battle_common.png" }) cpk.CreateEntry(file);
 			GameSystem.scene_controller.StartCoroutine(GameSystem.binder.BindCpk(GameSystem.scene_controller, CRI.BindModule.installTargetPath, "room.cpk"));
@@ -102,10 +106,44 @@ namespace Academy.Tests {
 			Engine.Run(30);
 			GameConfig.CreateGameData();
 			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);
+			Data();
+			GameSystem.scene_controller.PoolCreate("Room", GameSystem.scene_controller.gameObject);
+			return server;
+		}
+
+		/// <summary>Launches the game for the account the server holds for this device (its first tutorial story read)
+		/// and logs in as the player does: the first launch takes the terms and makes the account, and its title start
+		/// downloads the resources; a later one (with the running server) starts at the title, and its start has nothing
+		/// to download; the loading scene's login then loads the room (RegisterMyRoom, Settle).</summary>
+		public static GameServer.Server Launch(string folder, GameServer.Server server = null) {
+			bool first = server == null;
+			if (first) {
+				server = TitleScene.BootToTitle(folder);
+				GameServer.Server.Player player = server.CreatePlayer(GameConfig.UUID);
+				player.stories_read.Add((1, 1));
+				GameConfig.SetUserID(player.user_id.ToString());
+				GameConfig.SaveGameData();
+			} else {
+				Host.Boot(folder, server);
+				TitleScene.Register();
+				if (!Engine.RunUntil(() => Engine.LoadedScene == "Title" && UnityEngine.Object.FindObjectOfType<Academy.Title.TitleState>()?.mainState != null
+					&& !GameSystem.fade_controller.IsFade(), Host.WaitFrames))
+					throw new InvalidOperationException("the Title scene did not load");
+			}
+			server.cdn_root = System.IO.Path.Combine(folder, "cdn");
+			Archives(folder);
+			RegisterMyRoom(true);
+			if (first) TitleScene.StartToLoading();
+			else Host.Tap("title_button");
+			return server;
+		}
+
+		/// <summary>What the loading scene reads from the downloaded master data for the room (its texts, texture list
+		/// and sound tags), and the prefab values of GameSystem's header and daily print.</summary>
+		static void Data() {
 			GameTextBank.GameTextList.Load(Texts);
 			TextureList.LoadTexList(Textures);
 			CRI.AtomAudioPlayer.SetSoundData(Sounds, SoundTags, "[ ]");
-			GameSystem.scene_controller.PoolCreate("Room", GameSystem.scene_controller.gameObject);
 			Wire(GameSystem.header);
 			// The daily print's sheet prefab (GameSystem's DailyPrint spawns it).
 			Transform sheet = Prefab("DailyPrintObject", typeof(Academy.DailyPrint.DailyPrintObject));
@@ -115,7 +153,6 @@ namespace Academy.Tests {
 			SetIn(print, "binders_", "tag_", "PRINT");
 			SetIn(print, "binders_", "binder_", Binder(print, "binder_"));
 			Host.Set(GameSystem.daily_print, "print_prefab_", sheet);
-			return server;
 		}
 
 		/// <summary>Prefab values the widgets under root rely on: the decision button behind a button field, the move curve a MoveCurveAnimation saves (a 0.3 s
@@ -207,8 +244,9 @@ namespace Academy.Tests {
 		/// <summary>Registers the MyRoom scene: the UI root with its anchors, the room's controller and state machine
 		/// with the prefabs their path spawns, and the GameSystemInitializer, woken in that
 		/// order as the scene file does.</summary>
-		public static void RegisterMyRoom() {
+		public static void RegisterMyRoom(bool data = false) {
 			Engine.RegisterScene(SceneName.MyRoom.ToString(), () => {
+				if (data) Data();	// after the loading scene read the master data
 				GameObject ui_root = Host.UiRoot();
 
 				GameObject room = SceneKit.Object("MyRoom", null, typeof(Academy.MyRoom.MyRoomController), typeof(Academy.MyRoom.MyRoomState));
@@ -229,9 +267,8 @@ namespace Academy.Tests {
 			});
 		}
 
-		/// <summary>Logs in (Login), loads the MyRoom scene as the launcher's room button does, taps through the login
-		/// windows (today's fortune, notice, the term's ranking result when login brought one, released title, today's print);
-		/// login may bring a ranking result and equipment. and runs it to its main state; returns the room's manager.</summary>
+		/// <summary>Logs in (Login; it may bring a ranking result and equipment), loads the MyRoom scene as the launcher's
+		/// room button does and settles it (Settle).</summary>
 		public static Academy.MyRoom.MyRoomManager LoadRoom(GameServer.Server server, string folder, API.UserRankingLogData ranking = null,
 			Action<System.Collections.Generic.List<Academy.Equipment.EquipmentData>> equipment = null) {
 			Login(folder);
@@ -242,11 +279,20 @@ namespace Academy.Tests {
 			System.IO.File.WriteAllBytes(System.IO.Path.Combine(server.cdn_root, "banner", "notice.png"), new byte[] { 1 });
 			RegisterMyRoom();
 			GameSystem.scene_manager.NextScene((int)SceneName.MyRoom);
+			return Settle();
+		}
+
+		/// <summary>Runs the room loading and taps through its login windows (today's fortune when login brought one,
+		/// notice, the term's ranking result when login brought one, released title, today's print); returns the room's
+		/// manager once the room is in its main state.</summary>
+		public static Academy.MyRoom.MyRoomManager Settle() {
 			Academy.MyRoom.MyRoomState state = null;
 			Academy.MyRoom.MyRoomManager manager = null;
 			if (!Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<Academy.MyRoom.MyRoomState>()) != null
-				&& (manager = UnityEngine.Object.FindObjectOfType<Academy.MyRoom.MyRoomController>().myroom_manager_) != null, 600)) return null;
-			Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyDivination.DailyDivinationObject>() is Component card ? SceneKit.Get<Component>(card, "ok_button_") : null);
+				&& (manager = UnityEngine.Object.FindObjectOfType<Academy.MyRoom.MyRoomController>().myroom_manager_) != null, Host.WaitFrames)) return null;
+			API.UserRankingLogData ranking = AppGameData.temporary.ranking_log_data;
+			if (GameSystem.user.is_first_login && AppGameData.temporary.daily_fortune is { is_check: false })
+				Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyDivination.DailyDivinationObject>() is Component card ? SceneKit.Get<Component>(card, "ok_button_") : null);
 			Tap(() => SceneKit.Get<Component>(manager.notice_info_, "ok_button_"));
 			if (ranking != null) {
 				Tap(() => SceneKit.Get<Component>(manager.reward_popup_, "ok_button_"));
@@ -286,8 +332,22 @@ namespace Academy.Tests {
 			Transform view = Prefab("AvaterView", typeof(Academy.MyRoom.MyRoomAvaterView));
 			new GameObject("avatar_tex").AddComponent<UITexture>().transform.parent = SceneKit.Get<CharacterCoordinator>(view.GetComponent<Academy.MyRoom.MyRoomAvaterView>(), "avatar_").transform;
 			Host.Set(script, "avater_view_object_", view.gameObject);
-			// The arcana book (another group's job) is spawned bare: the room only holds it.
+			// The arcana book (another group's job) carries only what it loads when spawned: its two panels, each with
+			// the texture a binder fills (the book's and the list's art).
 			GameObject book = Host.Blank("ArcanaBook", null, typeof(Academy.ArcanaBook.ArcanaBook));
+			var book_script = book.GetComponent<Academy.ArcanaBook.ArcanaBook>();
+			var binders = (System.Collections.IList)Activator.CreateInstance(book_script.GetType().GetField("binders_", BindingFlags.Instance | BindingFlags.NonPublic).FieldType);
+			foreach (var (panel, tag) in new[] { ("select_arcana", "ARCANA_BOOK"), ("arcana_list", "ARCANA_LIST_NUMBER") }) {
+				GameObject go = Host.Blank(panel, book.transform);
+				Host.Set(book_script, panel + "_object_", go);
+				SetBinderTexture binder = Binder(go.transform, panel + "_tex_");
+				Host.Set(book_script, panel + "_tex_", binder.GetComponent<UITexture>());
+				object file = Activator.CreateInstance(binders.GetType().GetGenericArguments()[0]);
+				Host.Set(file, "tag_", tag);
+				Host.Set(file, "binder_", binder);
+				binders.Add(file);
+			}
+			Host.Set(book_script, "binders_", binders);
 			Engine.Prefab(book);
 			Host.Set(script, "arcana_book_object_", book.transform);
 			Host.Set(script, "zoom_avater_trans_", Prefab("ZoomAvater", typeof(Academy.MyRoom.MyRoomZoomAvater)));

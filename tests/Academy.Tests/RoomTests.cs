@@ -141,8 +141,35 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Job 6: after login the room loads: today's fortune is shown once, the new title is announced and the
-		/// title list rebuilt from the server's (page and sort 0-based), today's print is shown once, the saved battles are read, and the room
+		/// <summary>Job 6, today's fortune: the day's first login brings the fortune the server drew for the account and
+		/// day, and the room shows its card once; a later launch that day logs in again, gets the same fortune and shows
+		/// none.</summary>
+		[Fact]
+		public void TodaysFortuneFromLoginIsShownOnceADay() {
+			using (GameServer.Server server = RoomScene.Launch(folder_.path)) {
+				System.Text.Json.Nodes.JsonObject drawn = server.TodayFortune(server.PlayerOf(GameConfig.SessionID));
+				int card = ((int)drawn["id"] - (int)drawn["position"] - 1) / 2;
+				Academy.DailyDivination.DailyDivinationObject shown = null;
+				Assert.True(Engine.RunUntil(() => (shown = UnityEngine.Object.FindObjectOfType<Academy.DailyDivination.DailyDivinationObject>()) != null
+					&& SceneKit.Get<Component>(shown, "ok_button_").gameObject.activeSelf, Host.WaitFrames));
+				Assert.Equal(card, SceneKit.Get<int>(shown, "card_id_"));
+				Assert.StartsWith((string)drawn["number"] + " " + (string)drawn["arcanaName"] + "\n", SceneKit.Get<UILabel>(shown, "name_").text);
+				Assert.NotNull(RoomScene.Settle());
+				Assert.True(AppGameData.temporary.daily_fortune.is_check);
+				Assert.Equal(0, Engine.ExceptionCount);
+
+				RoomScene.Launch(folder_.path, server);
+				Assert.NotNull(RoomScene.Settle());
+				Assert.False(GameSystem.user.is_first_login);
+				Assert.Null(UnityEngine.Object.FindObjectOfType<Academy.DailyDivination.DailyDivinationObject>());
+				Assert.Equal((int)drawn["id"], AppGameData.temporary.daily_fortune.id);
+				Assert.False(AppGameData.temporary.daily_fortune.is_check);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>Job 6: after login the room loads: the new title is announced and the title list rebuilt from the
+		/// server's (page and sort 0-based), today's print is shown once, the saved battles are read, and the room
 		/// settles in its main state.</summary>
 		[Fact]
 		public void MyRoomLoadsAfterLogin() {
@@ -154,9 +181,7 @@ namespace Academy.Tests {
 				Assert.Equal(new[] { (1, 0, 0), (2, 0, 1) }, AppGameData.temporary.degree_list.Select(d => (d.id, d.consonant_id, d.sort_id)));
 				Assert.False(AppGameData.temporary.login_flag);
 				Assert.True(GameSystem.daily_print.is_title);
-				Assert.True(AppGameData.temporary.daily_fortune.is_check);
-				// Nothing of the room's own throws on the way (the notice closed while its banner still loads, among others).
-				Assert.DoesNotContain(Engine.Log, entry => entry.StartsWith("Exception") && entry.Contains(" at Academy.MyRoom."));
+				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 
