@@ -1,7 +1,7 @@
 // Stand-in for the game server's my-room endpoints (room info and badges, titles, presents, the daily print): plain
 // answers in the shapes of the client's response classes, with a little state for the one user of a run (titles,
 // presents, print challenges); presents and a new print are paid into and from the account's wallet and items
-// (Accounts.cs).
+// (Accounts.cs); the room's badges and records are counted from what the other parts keep.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -40,19 +40,37 @@ namespace GameServer
 
 		void RoutesRoom()
 		{
-			Route("myroom/info", q => new JsonObject
+			// The badges and records count what the other parts keep: story parts open and unread (RoutesStory), friend
+			// requests waiting (RoutesSocial), reserved battles (RoutesBattle), prophecy results seen and hit
+			// (RoutesProphecy; the hit rate in per cent; per genre, [hits, results] of the prophecies of that category),
+			// and the class's and the player's place and points in the class.
+			Route("myroom/info", q =>
 			{
-				["battleBadge"] = 0, ["friendBadge"] = 0, ["storyBadge"] = 0, ["newPredictionBadge"] = 0, ["answerWaitBadge"] = AnswerWaitCount((string)q["sessionId"]),
-				["presentBadge"] = room_presents_.Count(p => !p.received), ["classBadge"] = false, ["shopBadge"] = false,
-				["bannerSec"] = 5, ["BannerUrl"] = new JsonArray(),
-				["Entertainment"] = new JsonArray(), ["anime"] = new JsonArray(), ["currentEvents"] = new JsonArray(), ["hobby"] = new JsonArray(),
-				["gourmet"] = new JsonArray(), ["news"] = new JsonArray(), ["non"] = new JsonArray(), ["politics"] = new JsonArray(), ["sport"] = new JsonArray(),
-				["totalPrediction"] = 0, ["hitrate"] = 0.0, ["hittimes"] = 0, ["continuation"] = 0, ["subdualtimes"] = 0, ["successtimes"] = 0,
-				["successHitRate"] = 0.0, ["totalBattle"] = 0, ["arcanaCaptureCnt"] = 0, ["classRanking"] = 0, ["privateRanking"] = 0,
-				["classPoint"] = 0, ["privatePoint"] = 0, ["classMaxRanking"] = 0, ["maxRanking"] = 0, ["bestRecordRanking"] = 0,
-				["bestHitMagnification"] = 0.0, ["loginCnt"] = 1, ["bigArcanaFound"] = false, ["information"] = "",
-				["weekly_info"] = new JsonObject { ["startDate"] = Today(0), ["endDate"] = Today(6), ["hitrate"] = 0, ["successtimes"] = 0, ["nowRecord"] = 0 },
-				["moonFragmentArtemisGacha"] = 0, ["amethystRareGacha"] = 0, ["ticketNormalGacha"] = 0, ["rareGachaCnt"] = 0,
+				ProphecyUser prophecy = ProphecyUserOf(q);
+				SocialState social = Social(q);
+				int stories = chapters_.Sum(c => Chapter(AccountOf(q), c.id, c.disp, c.parts)["storys"].AsArray().Count(p => (int)p["status"] == 1));
+				Func<int, JsonArray> genre = category =>
+				{
+					List<Prophecy> seen = prophecies.Where(p => p.type == category && prophecy.seen.Contains(p.id)).ToList();
+					return new JsonArray(seen.Count(p => prophecy.bets.Any(b => b.prediction_id == p.id && b.answer_id == p.correct)), seen.Count);
+				};
+				return new JsonObject
+				{
+					["battleBadge"] = saved_battles.Count, ["friendBadge"] = social.received.Count, ["storyBadge"] = stories, ["newPredictionBadge"] = 0,
+					["answerWaitBadge"] = AnswerWaitCount((string)q["sessionId"]),
+					["presentBadge"] = room_presents_.Count(p => !p.received), ["classBadge"] = false, ["shopBadge"] = false,
+					["bannerSec"] = 5, ["BannerUrl"] = new JsonArray(),
+					["currentEvents"] = genre(0), ["hobby"] = genre(1), ["politics"] = genre(2), ["anime"] = genre(3), ["Entertainment"] = genre(4),
+					["sport"] = genre(5), ["gourmet"] = genre(6), ["non"] = genre(7), ["news"] = new JsonArray(),
+					["totalPrediction"] = prophecy.answer_count, ["hitrate"] = prophecy.answer_count == 0 ? 0.0 : 100.0 * prophecy.hit_count / prophecy.answer_count,
+					["hittimes"] = prophecy.hit_count, ["continuation"] = 0, ["subdualtimes"] = 0, ["successtimes"] = 0,
+					["successHitRate"] = 0.0, ["totalBattle"] = 0, ["arcanaCaptureCnt"] = 0, ["classRanking"] = ClassId, ["privateRanking"] = PrivateOrder(social).IndexOf(social.me) + 1,
+					["classPoint"] = classmates.Sum(p => p.contribution) + social.me.contribution, ["privatePoint"] = social.me.contribution,
+					["classMaxRanking"] = 0, ["maxRanking"] = 0, ["bestRecordRanking"] = 0,
+					["bestHitMagnification"] = 0.0, ["loginCnt"] = 1, ["bigArcanaFound"] = false, ["information"] = "",
+					["weekly_info"] = new JsonObject { ["startDate"] = Today(0), ["endDate"] = Today(6), ["hitrate"] = 0, ["successtimes"] = 0, ["nowRecord"] = 0 },
+					["moonFragmentArtemisGacha"] = 0, ["amethystRareGacha"] = 0, ["ticketNormalGacha"] = 0, ["rareGachaCnt"] = 0,
+				};
 			});
 			Route("user/releaseTitle", q =>
 			{

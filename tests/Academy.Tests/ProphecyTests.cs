@@ -113,8 +113,9 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>The MyRecord scene: controller and state machine, the record manager (paging, rank, chart, sheet,
-		/// ranking list) and the page counter and ranking row prefabs.</summary>
-		static void RegisterMyRecord() {
+		/// ranking list, the record table with its ten heads and the label it places on each) and the page counter and
+		/// ranking row prefabs.</summary>
+		internal static void RegisterMyRecord() {
 			ProphecyScene.Register(SceneName.MyRecord, typeof(Academy.MyRecord.MyRecordController), typeof(Academy.MyRecord.MyRecordState), go => {
 				GameObject manager = Host.Blank("MyRecordManager", go.transform, typeof(UIScrollView), typeof(UICenterOnChild), typeof(Academy.MyRecord.MyRecordManager));
 				var m = manager.GetComponent<Academy.MyRecord.MyRecordManager>();
@@ -129,6 +130,10 @@ namespace Academy.Tests {
 				Host.Set(m, "ranking_obj_", ranking.GetComponent<Academy.MyRecord.RecodeRanking>());
 				Host.Set(m, "ranking_object_", ranking);
 				Host.Fill(m, manager.transform);
+				var table = Host.Blank("record_table", manager.transform, typeof(Academy.MyRecord.MyRecordTableManager)).GetComponent<Academy.MyRecord.MyRecordTableManager>();
+				Host.Set(table, "record_head", Enumerable.Range(0, 10).Select(i => Host.Blank("record_head" + i, table.transform)).ToArray());
+				Host.Set(table, "label_obj", SceneKit.Object("record_label", table.transform, typeof(Academy.MyRecord.MyRecordLabel)));
+				Host.Fill(table, table.transform);
 				// The chart draws a mesh, and its vertex light with its atlas's material.
 				foreach (var chart in manager.GetComponentsInChildren<Academy.MyRecord.MyRecordChart>(true)) {
 					chart.gameObject.AddComponent<MeshFilter>();

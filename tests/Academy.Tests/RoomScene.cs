@@ -41,7 +41,16 @@ namespace Academy.Tests {
 			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_02\",\"text\":\"{0}日\"}," +
 			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_03\",\"text\":\"特別\"}," +
 			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_04\",\"text\":\"引き直し\"}," +
-			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_05\",\"text\":\"倍\"}]";
+			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_05\",\"text\":\"倍\"}," +
+			// the record page's (the room's result button), its player detail's birthday labels among them
+			"{\"scene\":\"CharacterMake\",\"tag\":\"CHARACTER_MAKE_TEXT_02\",\"text\":\"年\"},{\"scene\":\"CharacterMake\",\"tag\":\"CHARACTER_MAKE_TEXT_03\",\"text\":\"月\"}," +
+			"{\"scene\":\"CharacterMake\",\"tag\":\"CHARACTER_MAKE_TEXT_04\",\"text\":\"日\"}," +
+			"{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_01\",\"text\":\"記録\"},{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_02\",\"text\":\"特級\"}," +
+			"{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_03\",\"text\":\"優等\"},{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_05\",\"text\":\"現在\"}," +
+			"{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_06\",\"text\":\"報酬\"},{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_07\",\"text\":\"更新\"}," +
+			"{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_08\",\"text\":\"{0}\"},{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_09\",\"text\":\"{0}\"}," +
+			"{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_10\",\"text\":\"{0}\"},{\"scene\":\"MyRecord\",\"tag\":\"MYRECORD_RANK_TEXT_01\",\"text\":\"{0}\"}," +
+			"{\"scene\":\"MyRecord\",\"tag\":\"MYRECORD_RANK_TEXT_02\",\"text\":\"{0}\"}]";
 
 		/// <summary>The texture list the loading scene reads: tag and file in the bound resources.</summary>
 		const string Textures = "[{\"tag_name\":\"MYROOM\",\"file_name\":\"myroom.png\"},{\"tag_name\":\"ARCANA_BOOK\",\"file_name\":\"arcana_book.png\"}," +

@@ -36,6 +36,7 @@ namespace Academy.Tests {
 				Assert.All(go.GetComponentsInChildren<PresentObject>(), p => Assert.True(p.is_received));
 				SceneKit.Click(SceneKit.Get<Component>(box, "pop_button_"));
 				Assert.True(Engine.RunUntil(() => GameSystem.user.user_info.presentBadge == 0, 300));
+				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 	
@@ -53,6 +54,7 @@ namespace Academy.Tests {
 				Assert.Equal(0, GameSystem.user.item_data.amethyst);
 				Assert.Equal(new[] { false, true, false }, go.GetComponentsInChildren<PresentObject>().OrderBy(p => p.present_data.presentId).Select(p => p.is_received));
 				Assert.Equal("button_uketoru_00", take_all.ui_sprite.spriteName);
+				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 
@@ -85,6 +87,7 @@ namespace Academy.Tests {
 				print.StartCoroutine(print.PrintClearApi(8));
 				Engine.Run(10);
 				Assert.Single(server.requests, "print/clear");
+				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 	
@@ -110,6 +113,7 @@ namespace Academy.Tests {
 					&& UnityEngine.Object.FindObjectsOfType<Academy.DailyPrint.DailyPrintObject>().Length == 1
 					&& !UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>().is_animation, 600));
 				Assert.Equal(50, GameSystem.user.item_data.amethyst);
+				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 
@@ -138,6 +142,7 @@ namespace Academy.Tests {
 
 				SceneKit.Click(SceneKit.Get<Component>(shown, "ok_button_"));
 				Assert.True(divination.is_finish);
+				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 
@@ -185,6 +190,41 @@ namespace Academy.Tests {
 			}
 		}
 
+		/// <summary>Job 6, badges and records: the room's story and friend badges, and the record page its result button
+		/// opens, show what the server counts: story parts open and unread, friend requests waiting, reserved battles,
+		/// prophecy results seen and hit.</summary>
+		[Fact]
+		public void RoomBadgesAndRecordPageShowTheServersCounts() {
+			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
+				// What the server holds of the player: one of the three introductions read (the other two and chapter 1's
+				// first part open and unread), the four prophecies' results seen, three of them hit, and one reserved
+				// battle (a classmate's friend request waits from the start).
+				server.guest.stories_read.Add((0, 11));
+				GameServer.Server.ProphecyUser prophecy = server.ProphecyUserOf(GameConfig.SessionID);
+				foreach (GameServer.Server.Prophecy p in server.prophecies) {
+					p.correct = 1;
+					prophecy.bets.Add(new GameServer.Server.ProphecyBet { prediction_id = p.id, answer_id = p.id == 4 ? 2 : 1, amount = 10, ods = 1 });
+					prophecy.seen.Add(p.id);
+				}
+				prophecy.answer_count = 4;
+				prophecy.hit_count = 3;
+				server.saved_battles.Add(new GameServer.Server.BattleInPlay { id = 7, arcana_id = 1, hp = 10, max_hp = 50 });
+				var buttons = RoomScene.LoadRoom(server, folder_.path).myroom_menu_.myroom_button_;
+				var badges = SceneKit.Get<Academy.Common.BadgeNum[]>(buttons, "badge_list_");
+				Assert.Equal(("3", true), (SceneKit.Get<UILabel>(badges[0], "badge_num_label_").text, badges[0].gameObject.activeSelf));
+				Assert.Equal(("1", true), (SceneKit.Get<UILabel>(badges[3], "badge_num_label_").text, badges[3].gameObject.activeSelf));
+				Assert.Equal(1, GameSystem.user.user_info.battleBadge);
+
+				ProphecyTests.RegisterMyRecord();
+				Assert.True(RoomScene.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate[]>(buttons, "button_push_")[4]));
+				Academy.MyRecord.MyRecordState state = null;
+				Assert.True(Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<Academy.MyRecord.MyRecordState>())?.mainState is Academy.MyRecord.MyRecordState.IdleState
+					&& GameObject.Find("record_head3_label") != null, Host.WaitFrames));
+				Assert.Equal(new[] { "4", "3", "75.00" }, new[] { 1, 2, 3 }.Select(i => GameObject.Find("record_head" + i + "_label").GetComponent<UILabel>().text));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
 		/// <summary>Job 6, rewards: a term's ranking result from login shows the class change and then, with a rank
 		/// present, the rank reward; once shown it is cleared.</summary>
 		[Fact]
@@ -199,6 +239,7 @@ namespace Academy.Tests {
 				Assert.Equal("12", SceneKit.Get<UILabel>(SceneKit.Get<object>(popup, "reward_ui_class_change_"), "term_rank_").text);
 				Assert.Equal("classroom_rankIcon01", SceneKit.Get<UISprite>(SceneKit.Get<object>(popup, "reward_ui_class_change_"), "class_icon_").spriteName);
 				Assert.Equal("20", SceneKit.Get<UILabel>(SceneKit.Get<object>(popup, "reward_ui_rank_"), "private_rank_present_").text);
+				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 
@@ -216,6 +257,7 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => server.room_title_set != null, 300));
 				Assert.Equal("[1,2,0,0,0]", server.room_title_set["title"].ToJsonString());
 				Assert.Equal(new[] { 1, 2, -1, -1, -1 }, GameSystem.user.parameter.degree_list.degree_id);
+				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 
@@ -235,6 +277,7 @@ namespace Academy.Tests {
 				Assert.Equal("[10100201,0,0,0,0,0,0,0]", server.room_title_set["equip"].ToJsonString());
 				Assert.True(Engine.RunUntil(() => GameSystem.user.avatar.avatars[hat].avatar_id == 2, 600));
 				Assert.Equal(1, GameSystem.user.avatar.avatars[hat].avatar_color_id);
+				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 
@@ -248,6 +291,7 @@ namespace Academy.Tests {
 				Assert.Equal("{\"mufflerFlag\":1}", server.room_title_set.ToJsonString());
 				Assert.True(GameSystem.user.avatar.muffler);
 				Assert.True(SceneKit.Get<GameObject>(coordination, "muffler_obj_").activeSelf);
+				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 	}
