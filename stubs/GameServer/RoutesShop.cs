@@ -305,11 +305,13 @@ namespace GameServer
 			Route("bridge/peopleGet", q =>
 			{
 				ShopUser user = ShopUserOf(q);
+				int native_user_id = Math.Abs(((string)q["sessionId"] ?? "").GetHashCode() % 10000000);
 				return new JsonObject
 				{
 					["data"] = new JsonObject
 					{
-						["nativeUserId"] = Math.Abs(((string)q["sessionId"] ?? "").GetHashCode() % 10000000), ["deviceType"] = 2, ["nickName"] = "",
+						// The platform's tag for the user (the contact page is opened with it).
+						["nativeUserId"] = native_user_id, ["nativeTagName"] = "u" + native_user_id, ["deviceType"] = 2, ["nickName"] = "",
 						["bridgeBirthYearMonth"] = user.birth_year_month ?? "", ["chargeMoneyThisMonth"] = user.charge_this_month,
 					},
 				};

@@ -158,8 +158,19 @@ namespace GameServer
 				}).ToArray());
 				return new JsonObject { ["ranks"] = ranks, ["summaryTime"] = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss"), ["maxRank"] = order.Count };
 			});
-			// No class battle is fought on the stand-in, so the log is empty.
-			Route("class/classRankingLog", q => new JsonObject { ["classRankingLogs"] = new JsonArray() });
+			// The class's battles against the week's major arcana, latest first: each member who has contributed attacked it
+			// (result type 2), dealing their contribution in damage; another class's log is empty.
+			Route("class/classRankingLog", q =>
+			{
+				bool mine = (Data(q)["classId"]?.GetValue<int>() ?? ClassId) == ClassId;
+				string arcana = MajorArcana[DateTime.Today.DayOfYear / 7 % MajorArcana.Length].name;
+				var logs = new JsonArray(PrivateOrder(Social(q)).Where(p => mine && p.contribution > 0).Select((p, i) => (JsonNode)new JsonObject
+				{
+					["userName"] = p.name, ["arcanaName"] = arcana, ["level"] = p.level, ["result"] = new JsonObject { ["type"] = 2, ["damage"] = p.contribution },
+					["actionTime"] = DateTime.Now.AddHours(-i - 1).ToString("yyyy-MM-dd HH:mm"), ["userId"] = p.user_id,
+				}).ToArray());
+				return new JsonObject { ["classRankingLogs"] = logs };
+			});
 			Route("class/tweet", q => new JsonObject
 			{
 				["tweets"] = new JsonArray(classmates.Take(2).Select(p => (JsonNode)new JsonObject

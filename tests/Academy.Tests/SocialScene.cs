@@ -156,10 +156,14 @@ namespace Academy.Tests {
 
 		/// <summary>The texts of the master data's message list that the social scenes show.</summary>
 		const string Texts = @"[
+			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_02"",""text"":""Lv""},
 			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_03"",""text"":""組""},
 			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_04"",""text"":""pt""},
 			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_05"",""text"":""位""},
+			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_09"",""text"":""に""},
+			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_12"",""text"":""のダメージ""},
 			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_16"",""text"":""データがありません""},
+			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_17"",""text"":""ログがありません""},
 			{""scene"":""Twitter"",""tag"":""TW_CLASS_ROOM"",""text"":""{0}期生 {1}組""},
 			{""scene"":""Facebook"",""tag"":""FB_CLASS_ROOM"",""text"":""{0}期生 {1}組""},
 			{""scene"":""LINE"",""tag"":""LINE_CLASS_ROOM"",""text"":""{0}期生 {1}組""},

@@ -159,7 +159,7 @@ namespace Academy.Tests {
 		}
 
 		[Fact]
-		public void TheSchedulesRankingLogOpensAndClosesBackToTheMemberList() {
+		public void TheSchedulesRankingLogListsTheClassBattlesAndClosesBackToTheMemberList() {
 			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
 				ClassRoomState state = EnterClassRoom();
 				var controller = (ClassRoomController)GameSystem.scene_controller;
@@ -169,7 +169,11 @@ namespace Academy.Tests {
 				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.ButtonTemplate>(controller.detail, "schedule_button_"), () => SceneKit.Get<ScaleCurveAnimation>(schedule, "scale_animation_").enabled), SocialScene.Trace());
 				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.ButtonTemplate>(schedule, "ranking_log_button_"), () => state.mainState is ClassRoomState.ClassRankingLogState), SocialScene.Trace());
 				Assert.Contains("class/classRankingLog", server.requests);
-				Assert.True(SceneKit.Get<UILabel>(controller.log, "warning_label_").gameObject.activeSelf);	// no battle logged yet
+				// One row for each classmate who has fought the week's arcana, latest first, with the damage dealt.
+				var rows = SceneKit.Get<ClassLogRankingList>(controller.log, "log_list_").GetComponentsInChildren<ClassRankingLogItem>();
+				Assert.Equal(server.classmates.Where(p => p.contribution > 0).Select(p => p.name), rows.Select(r => SceneKit.Get<UILabel>(r, "name_label_").text));
+				Assert.EndsWith(server.classmates[0].contribution + "のダメージ[-]", SceneKit.Get<UILabel>(rows[0], "message_label_").text);
+				Assert.False(SceneKit.Get<UILabel>(controller.log, "warning_label_").gameObject.activeSelf);
 
 				// Closing the log returns to the member list, its panels left as they were.
 				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.ButtonTemplate>(controller.log, "close_"), () => state.mainState is ClassRoomState.ClassMenberListState), SocialScene.Trace());
