@@ -22,6 +22,8 @@ namespace GameServer
 			public int contribution;
 			public string introduction = "";
 			public string birthday = "";
+			/// <summary>The player's prophecy record: results seen, and hits among them.</summary>
+			public int results, hits;
 		}
 
 		/// <summary>What the social endpoints keep for one account's player.</summary>
@@ -42,7 +44,7 @@ namespace GameServer
 		public readonly List<SocialPlayer> classmates = Enumerable.Range(1, 5).Select(i => new SocialPlayer
 		{
 			user_id = 1000 + i, name = "Classmate " + i, friend_id = (2000000000 + 1000 + i).ToString(), sex = 1 + i % 2,
-			level = 10 - i, contribution = 600 - 100 * i, introduction = "Hello from classmate " + i,
+			level = 10 - i, contribution = 600 - 100 * i, introduction = "Hello from classmate " + i, results = 8 + 2 * i, hits = 6 - i,
 		}).ToList();
 
 		readonly Dictionary<Player, SocialState> social_ = new Dictionary<Player, SocialState>();
@@ -99,7 +101,7 @@ namespace GameServer
 			return new JsonObject
 			{
 				["name"] = p.name, ["level"] = p.level, ["lastLoginDate"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), ["friendRegistDate"] = 0, ["friendId"] = p.friend_id,
-				["friendInfo"] = new JsonObject { ["userId"] = p.user_id, ["degreeName"] = "", ["contribution"] = p.contribution, ["point"] = 0, ["hittimes"] = 0, ["totalPrediction"] = 0 },
+				["friendInfo"] = new JsonObject { ["userId"] = p.user_id, ["degreeName"] = "", ["contribution"] = p.contribution, ["point"] = 0, ["hittimes"] = p.hits, ["totalPrediction"] = p.results },
 				["charaMakeData"] = CharaMakeData(p.sex),
 				["equipment"] = new JsonObject { ["caneId"] = 0, ["hatId"] = 0, ["clothesId"] = 0, ["cloakId"] = 0, ["shoesId"] = 0, ["accessoryId"] = 0 },
 			};
@@ -214,7 +216,7 @@ namespace GameServer
 				return new JsonObject
 				{
 					["name"] = p.name, ["level"] = p.level, ["lastLoginDate"] = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss"), ["friendId"] = p.friend_id,
-					["friendInfo"] = new JsonObject { ["userId"] = p.user_id, ["introduction"] = p.introduction, ["pp"] = 0, ["degreeName"] = "", ["hittimes"] = 0, ["totalPrediction"] = 0, ["constellationId"] = 1 },
+					["friendInfo"] = new JsonObject { ["userId"] = p.user_id, ["introduction"] = p.introduction, ["pp"] = 0, ["degreeName"] = "", ["hittimes"] = p.hits, ["totalPrediction"] = p.results, ["constellationId"] = 1 },
 					["charaMakeData"] = CharaMakeData(p.sex),
 				};
 			});

@@ -99,6 +99,8 @@ namespace Academy.Tests {
 				Assert.True(SocialScene.Click(search.search_button, () => server.requests.Contains("friend/search")), SocialScene.Trace());
 				ScaleCurveAnimation opening = search.friend_search_window.scale_animation;
 				Assert.True(Engine.RunUntil(() => search.friend_search_data != null && opening.transform.localScale.x == 1 && !opening.enabled, Host.WaitFrames));
+				// The found player's own record: classmate 1 has hit 5 of 10.
+				Assert.Equal((found.hits * 100.0 / found.results).ToString("0.00") + "%", search.friend_search_window.all_hit_label.text);
 				// (one tap: the window's closing animation runs before the request)
 				Assert.True(SocialScene.Click(search.friend_search_window.yes_button, () => opening.enabled));
 				Assert.True(Engine.RunUntil(() => server.requests.Contains("friend/request") && state.mainState is FriendState.FriendSearchState, Host.WaitFrames), SocialScene.Trace());

@@ -216,11 +216,6 @@ namespace Academy.Friend {
 				
 			}
 
-			// Hit counts are overwritten here with 3 and 32, so the window shows that rate
-			// regardless of server data.
-			this.friend_search_data_.friendInfo.hittimes		= 3;
-			this.friend_search_data_.friendInfo.totalPrediction	= 32;
-
 			if( this.friend_search_data_.friendInfo.totalPrediction == 0 || this.friend_search_data_.friendInfo.hittimes == 0 ) {
 				this.friend_search_window_.all_hit_label.text = "0.00%";
 			} else {
