@@ -42,6 +42,9 @@ namespace Academy.Tests {
 			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_03\",\"text\":\"特別\"}," +
 			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_04\",\"text\":\"引き直し\"}," +
 			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_05\",\"text\":\"倍\"}," +
+			// the profile's (the room menu's profile button): the class's number, points and place
+			"{\"scene\":\"ClassRoom\",\"tag\":\"CLASS_ROOM_TEXT_03\",\"text\":\"組\"},{\"scene\":\"ClassRoom\",\"tag\":\"CLASS_ROOM_TEXT_04\",\"text\":\"pt\"}," +
+			"{\"scene\":\"ClassRoom\",\"tag\":\"CLASS_ROOM_TEXT_05\",\"text\":\"位\"}," +
 			// the record page's (the room's result button), its player detail's birthday labels among them
 			"{\"scene\":\"CharacterMake\",\"tag\":\"CHARACTER_MAKE_TEXT_02\",\"text\":\"年\"},{\"scene\":\"CharacterMake\",\"tag\":\"CHARACTER_MAKE_TEXT_03\",\"text\":\"月\"}," +
 			"{\"scene\":\"CharacterMake\",\"tag\":\"CHARACTER_MAKE_TEXT_04\",\"text\":\"日\"}," +
@@ -71,6 +74,7 @@ namespace Academy.Tests {
 		public static void Login(string folder) {
 			AppGameData.SetUserData(UserTable);
 			GameSystem.SetUserData();
+			GameSystem.user.parameter.user_id = 0;	// the server's default account's (a request without a session is its)
 			GameSystem.user.is_first_login = true;
 			AppGameData.temporary.login_flag = true;
 			AppGameData.temporary.equipment_data_list = new System.Collections.Generic.List<Academy.Equipment.EquipmentData>();
@@ -373,13 +377,15 @@ namespace Academy.Tests {
 		}
 
 		static Transform MyRoomMenu() {
-			Transform menu = Prefab("MyRoomMenu", typeof(UIScrollView), typeof(UICenterOnChild), typeof(Academy.MyRoom.MyRoomMenu));
+			Transform menu = Prefab("MyRoomMenu", typeof(UIPanel), typeof(UIScrollView), typeof(UICenterOnChild), typeof(Academy.MyRoom.MyRoomMenu));
 			var script = menu.GetComponent<Academy.MyRoom.MyRoomMenu>();
 			Host.Set(script, "scroll_count_obj_", Prefab("PageNumList", typeof(PageNumList)));
 			Host.Set(script, "page_count_", 2);
 			Button(script, "present_button_");
 			Button(script, "profile_button_");
-			Items<BoxCollider>(script, "scroll_collider_", 2);
+			// The two pages' colliders: page 1 (the battle menu's) in the middle, page 0 (the room's, with the profile
+			// button) a page width (400) to its left.
+			Items<BoxCollider>(script, "scroll_collider_", 2)[1].transform.localPosition = new Vector3(-400, 0, 0);
 			// The title panel: four slot buttons, and one decision button both the panel and its title list drive.
 			var degree = SceneKit.Get<Academy.MyRoom.MyRoomDegree>(script, "myroom_degree_");
 			Items<Academy.UI.DecisionButton>(degree, "change_degree_button_list_", 4);

@@ -225,6 +225,24 @@ namespace Academy.Tests {
 			}
 		}
 
+		/// <summary>Job 6, the profile: the room menu opens on its second page; its left arrow centres the first, whose
+		/// profile button opens the player's profile.</summary>
+		[Fact]
+		public void TheRoomMenusFirstPageOpensTheProfile() {
+			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
+				var menu = RoomScene.LoadRoom(server, folder_.path).myroom_menu_;
+				SocialScene.AvatarArt(folder_.path);
+				SocialScene.Load(SceneName.Profile, SocialTests.BuildProfile, false);
+				Assert.True(RoomScene.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(menu.page_num_list, "left_arrow_button_")));
+				Assert.True(RoomScene.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(menu, "profile_button_")));
+				Academy.CharacterDetail.CharacterDetailController detail = null;
+				Assert.True(Engine.RunUntil(() => (detail = UnityEngine.Object.FindObjectOfType<Academy.Profile.ProfileContrller>()?.character_detail_contrller) != null
+					&& detail.user_profile.gameObject.activeSelf, Host.WaitFrames));
+				Assert.Contains("class/classmate", server.requests);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
 		/// <summary>Job 6, rewards: a term's ranking result from login shows the class change and then, with a rank
 		/// present, the rank reward; once shown it is cleared.</summary>
 		[Fact]

@@ -27,17 +27,22 @@ namespace Academy.Tests {
 			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);
 			GameTextBank.GameTextList.Load(Texts);
 			CRI.AtomAudioPlayer.SetSoundData(@"[{""sheet_name"":""bgm_i_v1"",""cue_name"":""bgm_myroom""}]", @"[{""sheet_name"":""BGM_MYROOM"",""cue_name"":""bgm_myroom""}]", "[ ]");
-			// The avatar art the download leaves in persistentDataPath (blank placeholders): both sexes, every
-			// category, the plain items 0 and 1 in colour 0 that the stand-in's players wear.
+			AvatarArt(folder);
+			return server;
+		}
+
+		/// <summary>The avatar art the download leaves in persistentDataPath (blank placeholders): both sexes, every
+		/// category, the plain items 0 and 1 in colour 0 that the stand-in's players wear.</summary>
+		public static void AvatarArt(string folder) {
 			foreach (int sex in new[] { 1, 2 })
 				for (int category = 0; category < 16; category++)
 					for (int id = 0; id < 2; id++)
 						System.IO.File.WriteAllBytes(System.IO.Path.Combine(folder, string.Format("avatar_{0}{1:00}{2:000}00.png", sex, category, id)), new byte[] { 0 });
-			return server;
 		}
 
-		/// <summary>Loads the scene through the SceneManager, as the launcher does, building it with build.</summary>
-		public static void Load(SceneName scene, Func<Transform, SceneControllerBase> build) {
+		/// <summary>Loads the scene through the SceneManager, as the launcher does, building it with build (or, go false,
+		/// only registers it for a button of the scene before to load).</summary>
+		public static void Load(SceneName scene, Func<Transform, SceneControllerBase> build, bool go = true) {
 			Engine.RegisterScene(scene.ToString(), () => {
 				GameObject ui_root = Host.UiRoot();
 				SceneControllerBase controller = build(ui_root.transform.Find("centerAnchor"));
@@ -45,7 +50,7 @@ namespace Academy.Tests {
 				Host.Initializer(ui_root.transform, controller, true).SetActive(true);
 				controller.gameObject.SetActive(true);
 			});
-			GameSystem.scene_manager.NextScene((int)scene);
+			if (go) GameSystem.scene_manager.NextScene((int)scene);
 		}
 
 		/// <summary>The log for a failure message: its first exceptions and its last lines.</summary>

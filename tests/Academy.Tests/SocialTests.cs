@@ -20,7 +20,7 @@ namespace Academy.Tests {
 			folder_.Dispose();
 		}
 
-		static ProfileContrller BuildProfile(Transform center) {
+		internal static ProfileContrller BuildProfile(Transform center) {
 			GameObject go = Host.Blank("Profile", null, typeof(ProfileContrller), typeof(ProfileState));
 			Host.Set(go.GetComponent<ProfileContrller>(), "character_detail_contrller_prefab_", SocialScene.CharacterDetailPrefab().GetComponent<CharacterDetailController>());
 			Host.Fill(go.GetComponent<ProfileContrller>(), go.transform);
