@@ -42,6 +42,9 @@ namespace Academy.Tests {
 			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_03\",\"text\":\"特別\"}," +
 			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_04\",\"text\":\"引き直し\"}," +
 			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_05\",\"text\":\"倍\"}," +
+			// the Other scene's (the room menu's present button): its menu and the tarot campaign's banner
+			"{\"scene\":\"Other\",\"tag\":\"OTHER_TEXT_08\",\"text\":\"通知\"},{\"scene\":\"Campaign\",\"tag\":\"CAMPAIGN_TAROT_MSG\",\"text\":\"占い\"}," +
+			"{\"scene\":\"Campaign\",\"tag\":\"CAMPAIGN_TAROT_HELP\",\"text\":\"説明\"},{\"scene\":\"Campaign\",\"tag\":\"CAMPAIGN_TAROT_MSG_UNAPPROV\",\"text\":\"あと{0}円\"}," +
 			// the profile's (the room menu's profile button): the class's number, points and place
 			"{\"scene\":\"ClassRoom\",\"tag\":\"CLASS_ROOM_TEXT_03\",\"text\":\"組\"},{\"scene\":\"ClassRoom\",\"tag\":\"CLASS_ROOM_TEXT_04\",\"text\":\"pt\"}," +
 			"{\"scene\":\"ClassRoom\",\"tag\":\"CLASS_ROOM_TEXT_05\",\"text\":\"位\"}," +
@@ -59,10 +62,11 @@ namespace Academy.Tests {
 		const string Textures = "[{\"tag_name\":\"MYROOM\",\"file_name\":\"myroom.png\"},{\"tag_name\":\"ARCANA_BOOK\",\"file_name\":\"arcana_book.png\"}," +
 			"{\"tag_name\":\"ARCANA_LIST_NUMBER\",\"file_name\":\"arcana_list_number.png\"},{\"tag_name\":\"BATTLE_COMMON\",\"file_name\":\"battle_common.png\"}]";
 
-		/// <summary>The sound list and tags the loading scene sets: the room's music and sounds (cue and sheet, tag and cue).</summary>
-		const string Sounds = "[{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_myroom\"},{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_enemy\"}," +
+		/// <summary>The sound list and tags the loading scene sets: the room's music and sounds and the Other scene's music
+		/// (cue and sheet, tag and cue).</summary>
+		const string Sounds = "[{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_myroom\"},{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_enemy\"},{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_other\"}," +
 			"{\"sheet_name\":\"se_i_v1\",\"cue_name\":\"myroom_curtain\"},{\"sheet_name\":\"se_i_v1\",\"cue_name\":\"print_stamp\"}]";
-		const string SoundTags = "[{\"sheet_name\":\"BGM_MYROOM\",\"cue_name\":\"bgm_myroom\"},{\"sheet_name\":\"BGM_BATTLE_ENEMY_VIEW\",\"cue_name\":\"bgm_enemy\"}," +
+		const string SoundTags = "[{\"sheet_name\":\"BGM_MYROOM\",\"cue_name\":\"bgm_myroom\"},{\"sheet_name\":\"BGM_BATTLE_ENEMY_VIEW\",\"cue_name\":\"bgm_enemy\"},{\"sheet_name\":\"BGM_OTHER\",\"cue_name\":\"bgm_other\"}," +
 			"{\"sheet_name\":\"MYROOM_CURTAIN\",\"cue_name\":\"myroom_curtain\"},{\"sheet_name\":\"PRINT_STAMP\",\"cue_name\":\"print_stamp\"}]";
 
 		/// <summary>The user's master rows the loading scene sets (levels 0 and 1).</summary>
@@ -158,6 +162,8 @@ namespace Academy.Tests {
 			TextureList.LoadTexList(Textures);
 			CRI.AtomAudioPlayer.SetSoundData(Sounds, SoundTags, "[ ]");
 			Wire(GameSystem.header);
+			// The atlas controller prefab's materials, one for each texture type.
+			Host.Set(GameSystem.atlas_controller, "materials", Enumerable.Range(0, 14).Select(i => new Material((Shader)null)).ToList());
 			// The daily print's sheet prefab (GameSystem's DailyPrint spawns it).
 			Transform sheet = Prefab("DailyPrintObject", typeof(Academy.DailyPrint.DailyPrintObject));
 			var print = sheet.GetComponent<Academy.DailyPrint.DailyPrintObject>();
@@ -316,16 +322,28 @@ namespace Academy.Tests {
 			return Engine.RunUntil(() => state.mainState is Academy.MyRoom.MyRoomState.MainState, 3000) ? manager : null;
 		}
 
-		/// <summary>The present box as the Other scene spawns it: rows from the present prefab, its result window hidden
+		/// <summary>The present box prefab the Other scene spawns: rows from the present prefab, its result window hidden
 		/// with its OK button inside.</summary>
-		public static Academy.Other.PresentBox PresentBox() {
+		static Transform PresentBox() {
 			GameObject go = SceneKit.Object("PresentBox", null, typeof(Academy.Other.PresentBox));
 			var box = go.GetComponent<Academy.Other.PresentBox>();
 			Host.Set(SceneKit.Get<object>(box, "create_prefabs_"), "present", Prefab("PresentObject", typeof(Academy.Other.PresentObject)));
 			SceneKit.Get<UILabel>(box, "pop_get_item_").gameObject.AddComponent<BoxCollider>();
 			Wire(box);
 			Under(box, "pop_button_", "pop_obj_");
-			go.SetActive(true);
+			Engine.Prefab(go);
+			return go.transform;
+		}
+
+		/// <summary>Loads the room (LoadRoom) and taps its present button: the Other scene (ShopScene.Other, holding the
+		/// present box prefab) loads and opens the present box; returns the box once it lists the server's presents.</summary>
+		public static Academy.Other.PresentBox OpenPresentBox(GameServer.Server server, string folder) {
+			var menu = LoadRoom(server, folder).myroom_menu_;
+			ShopScene.Register(SceneName.Other, center => ShopScene.Other(center, go => Host.Set(go.GetComponent<Academy.Other.OtherState>(), "present_prefab_", PresentBox())));
+			Tap(() => SceneKit.Get<Component>(menu, "present_button_"));
+			Academy.Other.PresentBox box = null;
+			Engine.RunUntil(() => (box = UnityEngine.Object.FindObjectOfType<Academy.Other.PresentBox>()) != null && server.requests.Contains("present/list")
+				&& box.GetComponentsInChildren<Academy.Other.PresentObject>().Length > 0, Host.WaitFrames);
 			return box;
 		}
 

@@ -16,20 +16,21 @@ namespace Academy.Tests {
 			folder_.Dispose();
 		}
 
-		/// <summary>Job 28: the present box lists the presents, unclaimed first, and "take all" claims them: the
-		/// user's amethyst, gold and tickets become the server's totals and the badge drops to 0.</summary>
+		/// <summary>Job 28: the room's present button opens the Other scene on its present box, which lists the presents,
+		/// unclaimed first; "take all" claims them: the user's amethyst, gold and tickets become the server's totals and
+		/// the badge drops to 0.</summary>
 		[Fact]
 		public void PresentBoxListsAndTakesAll() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
-				PresentBox box = RoomScene.PresentBox();
+				PresentBox box = RoomScene.OpenPresentBox(server, folder_.path);
+				Assert.IsType<OtherState.PresentState>(UnityEngine.Object.FindObjectOfType<OtherState>().mainState);
 				GameObject go = box.gameObject;
 				var take_all = SceneKit.Get<Academy.UI.ButtonTemplate>(box, "all_get_button_");
 
-				box.OpenList();
-				Assert.True(Engine.RunUntil(() => server.requests.Contains("present/list") && GameSystem.user.user_info.presentBadge == 3, 300));
+				Assert.True(Engine.RunUntil(() => GameSystem.user.user_info.presentBadge == 3, 300));
 				Assert.Equal(3, go.GetComponentsInChildren<PresentObject>().Count(p => !p.is_received));
 
-				SceneKit.Click(take_all);
+				Assert.True(RoomScene.Tap(() => take_all));
 				Assert.True(Engine.RunUntil(() => server.requests.Contains("present/getPresent") && GameSystem.user.item_data.money == 1500, 300));
 				Assert.Equal(350, GameSystem.user.item_data.amethyst);
 				Assert.Equal(1, GameSystem.user.item_data.ticket);
@@ -44,10 +45,9 @@ namespace Academy.Tests {
 		[Fact]
 		public void PresentBoxTakesOnePresent() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
-				PresentBox box = RoomScene.PresentBox();
+				PresentBox box = RoomScene.OpenPresentBox(server, folder_.path);
 				GameObject go = box.gameObject;
 				var take_all = SceneKit.Get<Academy.UI.ButtonTemplate>(box, "all_get_button_");
-				box.OpenList();
 				Assert.True(RoomScene.Tap(() => go.GetComponentsInChildren<PresentObject>().FirstOrDefault(p => p.present_data.presentType == 2) is Component gold
 					? SceneKit.Get<Component>(gold, "get_button_") : null));
 				Assert.True(Engine.RunUntil(() => GameSystem.user.item_data.money == 1500, 300));

@@ -126,21 +126,10 @@ namespace Academy.Tests {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
 				GameSystem.user.user_info.bigArcanaHp = 1;
 				Academy.Other.OtherState state = null;
-				ShopScene.Register(Academy.Common.SceneName.Other, center => {
-					GameObject other = SceneKit.Object("Other", null, go => {
-						state = go.GetComponent<Academy.Other.OtherState>();
-						Host.Set(go.GetComponent<Academy.Other.OtherController>(), "state_", state);
-						Host.Set(go.GetComponent<Academy.Other.OtherController>(), "move_animation_list_",
-							new List<Academy.Common.MoveCurveAnimation> { ShopScene.Slide("list0", go.transform), ShopScene.Slide("list1", go.transform) });
-						Host.Set(go.GetComponent<Academy.Other.OtherController>(), "cs_log_controller_", ShopScene.CsLog(go.transform));
-						Host.Set(state, "option_button_", SceneKit.Object("option_button", go.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
-					}, typeof(Academy.Other.OtherController), typeof(Academy.Other.OtherState));
-					// The character detail prefab's birthday input carries its three labels.
-					foreach (var birthday in other.GetComponentsInChildren<Academy.CharacterMakeing.UserSexAndBirthday>(true))
-						Host.Set(birthday, "birthday_text_list_", Enumerable.Range(0, 3).Select(i => SceneKit.Object("label" + i, birthday.transform, typeof(UILabel)).GetComponent<UILabel>()).ToList());
-					other.transform.parent = center;
-					return other.GetComponent<Academy.Other.OtherController>();
-				});
+				ShopScene.Register(Academy.Common.SceneName.Other, center => ShopScene.Other(center, go => {
+					state = go.GetComponent<Academy.Other.OtherState>();
+					Host.Set(state, "option_button_", SceneKit.Object("option_button", go.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
+				}));
 				GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Other);
 				Assert.True(Engine.RunUntil(() => state != null && state.current_state == "MainState", 600));
 
