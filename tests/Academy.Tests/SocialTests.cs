@@ -36,6 +36,7 @@ namespace Academy.Tests {
 				("open_event_prefab_", typeof(ClassRoomHoldingEvent)), ("sns_prefab_", typeof(ClassSNS)), ("ranking_rule_prefab_", typeof(RankingRule)) })
 				Host.Set(controller, part.field, SocialScene.Prefab(part.type.Name, null, typeof(UIPanel), part.type).GetComponent(part.type));
 			Host.Set(controller, "character_detail_controller_prefab_", SocialScene.CharacterDetailPrefab().GetComponent<CharacterDetailController>());
+			ShopScene.CsLog(go.transform);	// the scene's CS log, which its share buttons find
 			Host.Fill(controller, go.transform);
 			return controller;
 		}
@@ -180,6 +181,22 @@ namespace Academy.Tests {
 				// Closing the log returns to the member list, its panels left as they were.
 				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.ButtonTemplate>(controller.log, "close_"), () => state.mainState is ClassRoomState.ClassMenberListState), SocialScene.Trace());
 				Assert.True(Engine.RunUntil(() => controller.member_list.push_member != null, Host.WaitFrames));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>The class room's share: its tweet button has the share logged with the server (CS log 76), then
+		/// opens the share page with the class's text.</summary>
+		[Fact]
+		public void TheClassRoomsShareIsLoggedAndOpened() {
+			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
+				// The share page's address, as the master data's url list gives it.
+				URLList.LoadURLList("[{\"key\":\"Twitter_Tweet\",\"url\":\"https://sns.example/share?text={0}\",\"url_review\":\"https://sns.example/share?text={0}\",\"type\":1,\"type_review\":1}]");
+				EnterClassRoom();
+				var controller = (ClassRoomController)GameSystem.scene_controller;
+				string page = "Application.OpenURL: https://sns.example/share?text=" + WWW.EscapeURL("0期生 " + GameServer.Server.ClassId + "組", System.Text.Encoding.UTF8);
+				Assert.True(SocialScene.Click(SceneKit.Get<SNSButton>(controller.sns, "twiter_button_"), () => Engine.Log.Contains(page)), SocialScene.Trace());
+				Assert.Equal(76, (int)server.ShopUserOf(GameConfig.SessionID).cs_logs.Single()["csLogType"]);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
