@@ -41,6 +41,28 @@ namespace Academy.Tests {
 			}
 		}
 	
+		/// <summary>Options, contact: the Other scene's contact button asks the platform for the user (bridge/peopleGet)
+		/// and opens the contact page with the user's tag.</summary>
+		[Fact]
+		public void ContactOpensThePageWithTheUsersTag() {
+			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
+				RoomScene.Archives(folder_.path);
+				// The contact page's address, as the master data's url list gives it (opened in the browser).
+				URLList.LoadURLList("[{\"key\":\"Contact\",\"url\":\"https://contact.example/?v={1}&tag={2}\",\"url_review\":\"https://contact.example/?v={1}&tag={2}\",\"type\":1,\"type_review\":1}]");
+				OtherState state = null;
+				ShopScene.Register(SceneName.Other, center => ShopScene.Other(center, go => {
+					state = go.GetComponent<OtherState>();
+					Host.Set(state, "contact_button_", SceneKit.Object("contact_button", go.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
+				}));
+				GameSystem.scene_manager.NextScene((int)SceneName.Other);
+				Assert.True(Engine.RunUntil(() => state?.mainState is OtherState.MainState, Host.WaitFrames));
+				Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(state, "contact_button_")));
+				Assert.True(Engine.RunUntil(() => server.requests.Contains("bridge/peopleGet") && state.mainState is OtherState.MainState, Host.WaitFrames));
+				Assert.Matches("^Application.OpenURL: https://contact.example/\\?v=80&tag=u[0-9]+$", Engine.Log.Single(l => l.StartsWith("Application.OpenURL")));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
 		/// <summary>Present box, one present: only the present tapped is claimed, and "take all" stays on for the rest.</summary>
 		[Fact]
 		public void PresentBoxTakesOnePresent() {
@@ -117,9 +139,9 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Job 30: today's fortune, as login stores it, opens its card: the card and side worked out from the
-		/// fortune id and position (ids run card * 2 + position + 1, position 1 reversed), the bonus sprite from the reward
-		/// rank (7-11 one, 12 and up two); OK closes it.</summary>
+		/// <summary>Job 30, the fortune window's rules: a fortune opens its card and side worked out from the fortune id and
+		/// position (ids run card * 2 + position + 1, position 1 reversed), the bonus sprite from the reward rank (7-11 one,
+		/// 12 and up two); OK closes it. (The job itself, from login: TodaysFortuneFromLoginIsShownOnceADay.)</summary>
 		[Theory]
 		[InlineData(35, 0, 7, 17, "XVII 星\n(正位置)", "fortune_bonus_01")]
 		[InlineData(36, 1, 12, 17, "XVII 星\n(逆位置)", "fortune_bonus_02")]
