@@ -161,23 +161,22 @@ namespace Academy.Tests {
 			GameTextBank.GameTextList.Load(Texts);
 			TextureList.LoadTexList(Textures);
 			CRI.AtomAudioPlayer.SetSoundData(Sounds, SoundTags, "[ ]");
-			Wire(GameSystem.header);
+			Wire(GameSystem.header.gameObject);
 			// The atlas controller prefab's materials, one for each texture type.
 			Host.Set(GameSystem.atlas_controller, "materials", Enumerable.Range(0, 14).Select(i => new Material((Shader)null)).ToList());
 			// The daily print's sheet prefab (GameSystem's DailyPrint spawns it).
-			Transform sheet = Prefab("DailyPrintObject", typeof(Academy.DailyPrint.DailyPrintObject));
+			Transform sheet = SceneKit.Prefab(Wire, "DailyPrintObject", null, typeof(Academy.DailyPrint.DailyPrintObject)).transform;
 			var print = sheet.GetComponent<Academy.DailyPrint.DailyPrintObject>();
 			Button(print, "back_button_");
 			Button(print, "recovery_button_");
-			SetIn(print, "binders_", "tag_", "PRINT");
-			SetIn(print, "binders_", "binder_", Binder(print, "binder_"));
+			SceneKit.Binder(print, "binders_", "PRINT");
 			Host.Set(GameSystem.daily_print, "print_prefab_", sheet);
 		}
 
 		/// <summary>Prefab values the widgets under root rely on: the decision button behind a button field, the move curve a MoveCurveAnimation saves (a 0.3 s
 		/// ease from the start point to the end point) and the sprite a SpriteNumber or PageNumList clones.</summary>
-		public static void Wire(Component root) {
-			SceneKit.Curves(root, 0.3f);
+		public static void Wire(GameObject root) {
+			SceneKit.Curves(root.transform, 0.3f);
 			// A button field holds the concrete decision button the prefab carries, with its sprite.
 			foreach (var owner in root.GetComponentsInChildren<MonoBehaviour>(true))
 				for (Type t = owner.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
@@ -189,28 +188,13 @@ namespace Academy.Tests {
 							f.SetValue(owner, go.AddComponent<Academy.UI.DecisionButton>());
 						}
 			foreach (var number in root.GetComponentsInChildren<SpriteNumber>(true))
-				if (SceneKit.Get<Transform>(number, "sprite_obj_")?.GetComponent<UISprite>() == null) Host.Set(number, "sprite_obj_", Prefab("digit", typeof(UISprite)));
+				if (SceneKit.Get<Transform>(number, "sprite_obj_")?.GetComponent<UISprite>() == null) Host.Set(number, "sprite_obj_", SceneKit.Prefab(Wire, "digit", null, typeof(UISprite)).transform);
 			foreach (var pages in root.GetComponentsInChildren<PageNumList>(true))
 			{
-				if (SceneKit.Get<Transform>(pages, "icon_obj_")?.GetComponent<UISprite>() == null) Host.Set(pages, "icon_obj_", Prefab("page_icon", typeof(UISprite)));
+				if (SceneKit.Get<Transform>(pages, "icon_obj_")?.GetComponent<UISprite>() == null) Host.Set(pages, "icon_obj_", SceneKit.Prefab(Wire, "page_icon", null, typeof(UISprite)).transform);
 				foreach (string arrow in new[] { "left_arrow_", "right_arrow_" })
 					if (SceneKit.Get<GameObject>(pages, arrow) is GameObject go && go.GetComponent<UISprite>() == null) go.AddComponent<UISprite>();
 			}
-		}
-
-		/// <summary>A prefab asset made of SceneKit.Object's object, its widgets wired (Wire).</summary>
-		public static Transform Prefab(string name, params Type[] components) {
-			GameObject go = SceneKit.Object(name, null, components);
-			Wire(go.transform);
-			Engine.Prefab(go);
-			return go.transform;
-		}
-
-		/// <summary>Sets a field of a struct held in target's field (a serialised struct the prefab saves).</summary>
-		public static void SetIn(object target, string field, string inner, object value) {
-			object box = SceneKit.Get<object>(target, field);
-			Host.Set(box, inner, value);
-			Host.Set(target, field, box);
 		}
 
 		/// <summary>A decision button (the concrete button the prefabs carry) put in the ButtonTemplate field.</summary>
@@ -220,22 +204,6 @@ namespace Academy.Tests {
 			Host.Fill(button, go.transform);
 			Host.Set(owner, field, button);
 			return button;
-		}
-
-		/// <summary>A texture binder (with the UITexture it draws into) under owner, put in owner's field when owner has it.</summary>
-		public static SetBinderTexture Binder(Component owner, string field) {
-			var binder = Host.Blank(field.Trim('_'), owner.transform, typeof(UITexture), typeof(SetBinderTexture)).GetComponent<SetBinderTexture>();
-			if (owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) != null) Host.Set(owner, field, binder);
-			return binder;
-		}
-
-		/// <summary>Runs frames until the button is shown and takes taps (its layer current, no fade), then clicks it.</summary>
-		public static bool Tap(Func<Component> button, int frames = 600) {
-			Component b = null;
-			if (!Engine.RunUntil(() => (b = button()) != null && b.gameObject.activeInHierarchy && ((Academy.UI.ButtonTemplate)b).flag == 1
-				&& !GameSystem.fade_controller.IsFade(), frames)) return false;
-			SceneKit.Click(b);
-			return true;
 		}
 
 	
@@ -270,7 +238,7 @@ namespace Academy.Tests {
 
 				GameObject room = SceneKit.Object("MyRoom", null, typeof(Academy.MyRoom.MyRoomController), typeof(Academy.MyRoom.MyRoomState));
 				var controller = room.GetComponent<Academy.MyRoom.MyRoomController>();
-				Binder(controller, "binder_");
+				SceneKit.Binder(controller, "binder_");
 				foreach (string material in new[] { "material_myroom", "material_arcana_book", "material_arcana_list", "material_battle" })
 					Host.Set(controller, material, new Material((Shader)null));
 				Host.Set(controller, "daily_divination_obj_", Divination());
@@ -311,14 +279,14 @@ namespace Academy.Tests {
 				&& (manager = UnityEngine.Object.FindObjectOfType<Academy.MyRoom.MyRoomController>().myroom_manager_) != null, Host.WaitFrames)) return null;
 			API.UserRankingLogData ranking = AppGameData.temporary.ranking_log_data;
 			if (GameSystem.user.is_first_login && AppGameData.temporary.daily_fortune is { is_check: false })
-				Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyDivination.DailyDivinationObject>() is Component card ? SceneKit.Get<Component>(card, "ok_button_") : null);
-			Tap(() => SceneKit.Get<Component>(manager.notice_info_, "ok_button_"));
+				SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyDivination.DailyDivinationObject>() is Component card ? SceneKit.Get<Component>(card, "ok_button_") : null);
+			SceneKit.Tap(() => SceneKit.Get<Component>(manager.notice_info_, "ok_button_"));
 			if (ranking != null) {
-				Tap(() => SceneKit.Get<Component>(manager.reward_popup_, "ok_button_"));
-				if (ranking.classRankPresent > 0 || ranking.privateRankPresent > 0) Tap(() => SceneKit.Get<Component>(manager.reward_popup_, "ok_button_"));
+				SceneKit.Tap(() => SceneKit.Get<Component>(manager.reward_popup_, "ok_button_"));
+				if (ranking.classRankPresent > 0 || ranking.privateRankPresent > 0) SceneKit.Tap(() => SceneKit.Get<Component>(manager.reward_popup_, "ok_button_"));
 			}
-			Tap(() => SceneKit.Get<Component>(manager.degree_pop, "ok_button_"));
-			Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>() is Component sheet ? SceneKit.Get<Component>(sheet, "back_button_") : null);
+			SceneKit.Tap(() => SceneKit.Get<Component>(manager.degree_pop, "ok_button_"));
+			SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>() is Component sheet ? SceneKit.Get<Component>(sheet, "back_button_") : null);
 			return Engine.RunUntil(() => state.mainState is Academy.MyRoom.MyRoomState.MainState, 3000) ? manager : null;
 		}
 
@@ -327,9 +295,9 @@ namespace Academy.Tests {
 		static Transform PresentBox() {
 			GameObject go = SceneKit.Object("PresentBox", null, typeof(Academy.Other.PresentBox));
 			var box = go.GetComponent<Academy.Other.PresentBox>();
-			Host.Set(SceneKit.Get<object>(box, "create_prefabs_"), "present", Prefab("PresentObject", typeof(Academy.Other.PresentObject)));
+			Host.Set(SceneKit.Get<object>(box, "create_prefabs_"), "present", SceneKit.Prefab(Wire, "PresentObject", null, typeof(Academy.Other.PresentObject)).transform);
 			SceneKit.Get<UILabel>(box, "pop_get_item_").gameObject.AddComponent<BoxCollider>();
-			Wire(box);
+			Wire(box.gameObject);
 			Under(box, "pop_button_", "pop_obj_");
 			Engine.Prefab(go);
 			return go.transform;
@@ -339,8 +307,8 @@ namespace Academy.Tests {
 		/// present box prefab) loads and opens the present box; returns the box once it lists the server's presents.</summary>
 		public static Academy.Other.PresentBox OpenPresentBox(GameServer.Server server, string folder) {
 			var menu = LoadRoom(server, folder).myroom_menu_;
-			ShopScene.Register(SceneName.Other, center => ShopScene.Other(center, go => Host.Set(go.GetComponent<Academy.Other.OtherState>(), "present_prefab_", PresentBox())));
-			Tap(() => SceneKit.Get<Component>(menu, "present_button_"));
+			SceneKit.Register(SceneName.Other, center => ShopScene.Other(center, go => Host.Set(go.GetComponent<Academy.Other.OtherState>(), "present_prefab_", PresentBox())), true);
+			SceneKit.Tap(() => SceneKit.Get<Component>(menu, "present_button_"));
 			Academy.Other.PresentBox box = null;
 			Engine.RunUntil(() => (box = UnityEngine.Object.FindObjectOfType<Academy.Other.PresentBox>()) != null && server.requests.Contains("present/list")
 				&& box.GetComponentsInChildren<Academy.Other.PresentObject>().Length > 0, Host.WaitFrames);
@@ -349,18 +317,18 @@ namespace Academy.Tests {
 
 		/// <summary>Today's fortune window: the card drawn through a texture binder.</summary>
 		public static Transform Divination() {
-			Transform prefab = Prefab("DailyDivination", typeof(Academy.DailyDivination.DailyDivinationObject));
-			Binder(prefab.GetComponent<Academy.DailyDivination.DailyDivinationObject>(), "binder_texture_");
+			Transform prefab = SceneKit.Prefab(Wire, "DailyDivination", null, typeof(Academy.DailyDivination.DailyDivinationObject)).transform;
+			SceneKit.Binder(prefab.GetComponent<Academy.DailyDivination.DailyDivinationObject>(), "binder_texture_");
 			return prefab;
 		}
 
 		static Transform MyRoomManager() {
-			Transform manager = Prefab("MyRoomManager", typeof(Academy.MyRoom.MyRoomManager));
+			Transform manager = SceneKit.Prefab(Wire, "MyRoomManager", null, typeof(Academy.MyRoom.MyRoomManager)).transform;
 			var script = manager.GetComponent<Academy.MyRoom.MyRoomManager>();
 			Host.Set(script, "myroom_button_object_", MyRoomMenu().gameObject);
-			Host.Set(script, "reserve_battle_object_", Prefab("ReserveBattle", typeof(Academy.MyRoom.ReserveBattle)).gameObject);
+			Host.Set(script, "reserve_battle_object_", SceneKit.Prefab(Wire, "ReserveBattle", null, typeof(Academy.MyRoom.ReserveBattle)).gameObject);
 			// The avatar view carries the room's avatar coordinator (the one the room's state finds), drawing into a texture.
-			Transform view = Prefab("AvaterView", typeof(Academy.MyRoom.MyRoomAvaterView));
+			Transform view = SceneKit.Prefab(Wire, "AvaterView", null, typeof(Academy.MyRoom.MyRoomAvaterView)).transform;
 			new GameObject("avatar_tex").AddComponent<UITexture>().transform.parent = SceneKit.Get<CharacterCoordinator>(view.GetComponent<Academy.MyRoom.MyRoomAvaterView>(), "avatar_").transform;
 			Host.Set(script, "avater_view_object_", view.gameObject);
 			// The arcana book (another group's job) carries only what it loads when spawned: its two panels, each with
@@ -371,7 +339,7 @@ namespace Academy.Tests {
 			foreach (var (panel, tag) in new[] { ("select_arcana", "ARCANA_BOOK"), ("arcana_list", "ARCANA_LIST_NUMBER") }) {
 				GameObject go = Host.Blank(panel, book.transform);
 				Host.Set(book_script, panel + "_object_", go);
-				SetBinderTexture binder = Binder(go.transform, panel + "_tex_");
+				var binder = SceneKit.Object(panel + "_tex", go.transform, typeof(UITexture), typeof(SetBinderTexture)).GetComponent<SetBinderTexture>();
 				Host.Set(book_script, panel + "_tex_", binder.GetComponent<UITexture>());
 				object file = Activator.CreateInstance(binders.GetType().GetGenericArguments()[0]);
 				Host.Set(file, "tag_", tag);
@@ -381,23 +349,22 @@ namespace Academy.Tests {
 			Host.Set(book_script, "binders_", binders);
 			Engine.Prefab(book);
 			Host.Set(script, "arcana_book_object_", book.transform);
-			Host.Set(script, "zoom_avater_trans_", Prefab("ZoomAvater", typeof(Academy.MyRoom.MyRoomZoomAvater)));
-			Transform notice = Prefab("NoticeInfo", typeof(Academy.MyRoom.NoticeInfo));
-			Transform banner = Prefab("Banner", typeof(UITexture), typeof(UISprite), typeof(BoxCollider), typeof(UIDragScrollView), typeof(Academy.UI.DecisionButton));
+			Host.Set(script, "zoom_avater_trans_", SceneKit.Prefab(Wire, "ZoomAvater", null, typeof(Academy.MyRoom.MyRoomZoomAvater)).transform);
+			Transform notice = SceneKit.Prefab(Wire, "NoticeInfo", null, typeof(Academy.MyRoom.NoticeInfo)).transform;
+			Transform banner = SceneKit.Prefab(Wire, "Banner", null, typeof(UITexture), typeof(UISprite), typeof(BoxCollider), typeof(UIDragScrollView), typeof(Academy.UI.DecisionButton)).transform;
 			Host.Set(notice.GetComponent<Academy.MyRoom.NoticeInfo>(), "banner_base_", banner);
 			Under(notice.GetComponent<Academy.MyRoom.NoticeInfo>(), "ok_button_", "ui_base_obj_");
 			Under(script.degree_pop, "ok_button_", "pop_obj_");
 			Host.Set(script, "notice_info_trans_", notice);
-			Host.Set(script, "reward_popup_object_", Prefab("RewardPopup", typeof(RewardPopup)));
-			SetIn(script, "binders_", "tag_", "DEGREE");
-			SetIn(script, "binders_", "binder_", Binder(script, "degree_binder"));
+			Host.Set(script, "reward_popup_object_", SceneKit.Prefab(Wire, "RewardPopup", null, typeof(RewardPopup)).transform);
+			SceneKit.Binder(script, "binders_", "DEGREE");
 			return manager;
 		}
 
 		static Transform MyRoomMenu() {
-			Transform menu = Prefab("MyRoomMenu", typeof(UIPanel), typeof(UIScrollView), typeof(UICenterOnChild), typeof(Academy.MyRoom.MyRoomMenu));
+			Transform menu = SceneKit.Prefab(Wire, "MyRoomMenu", null, typeof(UIPanel), typeof(UIScrollView), typeof(UICenterOnChild), typeof(Academy.MyRoom.MyRoomMenu)).transform;
 			var script = menu.GetComponent<Academy.MyRoom.MyRoomMenu>();
-			Host.Set(script, "scroll_count_obj_", Prefab("PageNumList", typeof(PageNumList)));
+			Host.Set(script, "scroll_count_obj_", SceneKit.Prefab(Wire, "PageNumList", null, typeof(PageNumList)).transform);
 			Host.Set(script, "page_count_", 2);
 			Button(script, "present_button_");
 			Button(script, "profile_button_");
@@ -409,22 +376,22 @@ namespace Academy.Tests {
 			Items<Academy.UI.DecisionButton>(degree, "change_degree_button_list_", 4);
 			var titles = SceneKit.Get<Academy.MyRoom.MyRoomChangeDegreeSet>(degree, "change_degree_");
 			Host.Set(titles, "decision_button_", Button(degree, "degree_select_button_"));
-			Host.Set(titles, "degree_onject_prefab_", Prefab("SelectDegree", typeof(UISprite), typeof(BoxCollider), typeof(SelectDegreeObject)));
+			Host.Set(titles, "degree_onject_prefab_", SceneKit.Prefab(Wire, "SelectDegree", null, typeof(UISprite), typeof(BoxCollider), typeof(SelectDegreeObject)).transform);
 			// The coordination panel's curtain.
 			var coordination = SceneKit.Get<Academy.MyRoom.MyRoomCoordination>(script, "myroom_coordination_");
-			Host.Set(coordination, "curtain_trans_", Prefab("Curtain", typeof(Curtain)));
+			Host.Set(coordination, "curtain_trans_", SceneKit.Prefab(Wire, "Curtain", null, typeof(Curtain)).transform);
 			// The coordination panel: seven category buttons, and one decision button both it and its changer drive;
 			// the changer's rows and its two status pages.
 			Items<Academy.UI.DecisionButton>(coordination, "coordination_button_list_", 7);
 			var clothes = SceneKit.Get<Academy.MyRoom.ChangeClothes>(coordination, "change_clothes_");
 			Host.Set(clothes, "desicion_button_", Button(coordination, "select_button_"));
 			Under(coordination, "select_button_", "change_clothes_obj_");
-			Host.Set(clothes, "create_prefab_", Prefab("ClothesRow", typeof(UISprite), typeof(BoxCollider), typeof(Academy.MyRoom.ChangeClothesObject)));
+			Host.Set(clothes, "create_prefab_", SceneKit.Prefab(Wire, "ClothesRow", null, typeof(UISprite), typeof(BoxCollider), typeof(Academy.MyRoom.ChangeClothesObject)).transform);
 			SceneKit.Get<System.Collections.Generic.List<Transform>>(clothes, "item_status_list_").AddRange(new[] { new GameObject("params").transform, new GameObject("paramsText").transform });
 			var buttons = SceneKit.Get<Academy.MyRoom.MyRoomButton>(script, "myroom_button_script_");
 			Items<Academy.UI.DecisionButton>(buttons, "button_push_", 6);
 			Items<BadgeNum>(buttons, "badge_list_", 6);
-			Wire(menu);
+			Wire(menu.gameObject);
 			return menu;
 		}
 	}

@@ -30,7 +30,7 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => GameSystem.user.user_info.presentBadge == 3, 300));
 				Assert.Equal(3, go.GetComponentsInChildren<PresentObject>().Count(p => !p.is_received));
 
-				Assert.True(RoomScene.Tap(() => take_all));
+				Assert.True(SceneKit.Tap(() => take_all));
 				Assert.True(Engine.RunUntil(() => server.requests.Contains("present/getPresent") && GameSystem.user.item_data.money == 1500, 300));
 				Assert.Equal(350, GameSystem.user.item_data.amethyst);
 				Assert.Equal(1, GameSystem.user.item_data.ticket);
@@ -50,13 +50,13 @@ namespace Academy.Tests {
 				// The contact page's address, as the master data's url list gives it (opened in the browser).
 				URLList.LoadURLList("[{\"key\":\"Contact\",\"url\":\"https://contact.example/?v={1}&tag={2}\",\"url_review\":\"https://contact.example/?v={1}&tag={2}\",\"type\":1,\"type_review\":1}]");
 				OtherState state = null;
-				ShopScene.Register(SceneName.Other, center => ShopScene.Other(center, go => {
+				SceneKit.Register(SceneName.Other, center => ShopScene.Other(center, go => {
 					state = go.GetComponent<OtherState>();
 					Host.Set(state, "contact_button_", SceneKit.Object("contact_button", go.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
-				}));
+				}), true);
 				GameSystem.scene_manager.NextScene((int)SceneName.Other);
 				Assert.True(Engine.RunUntil(() => state?.mainState is OtherState.MainState, Host.WaitFrames));
-				Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(state, "contact_button_")));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(state, "contact_button_")));
 				Assert.True(Engine.RunUntil(() => server.requests.Contains("bridge/peopleGet") && state.mainState is OtherState.MainState, Host.WaitFrames));
 				Assert.Matches("^Application.OpenURL: https://contact.example/\\?v=80&tag=u[0-9]+$", Engine.Log.Single(l => l.StartsWith("Application.OpenURL")));
 				Assert.Equal(0, Engine.ExceptionCount);
@@ -70,7 +70,7 @@ namespace Academy.Tests {
 				PresentBox box = RoomScene.OpenPresentBox(server, folder_.path);
 				GameObject go = box.gameObject;
 				var take_all = SceneKit.Get<Academy.UI.ButtonTemplate>(box, "all_get_button_");
-				Assert.True(RoomScene.Tap(() => go.GetComponentsInChildren<PresentObject>().FirstOrDefault(p => p.present_data.presentType == 2) is Component gold
+				Assert.True(SceneKit.Tap(() => go.GetComponentsInChildren<PresentObject>().FirstOrDefault(p => p.present_data.presentType == 2) is Component gold
 					? SceneKit.Get<Component>(gold, "get_button_") : null));
 				Assert.True(Engine.RunUntil(() => GameSystem.user.item_data.money == 1500, 300));
 				Assert.Equal(0, GameSystem.user.item_data.amethyst);
@@ -127,9 +127,9 @@ namespace Academy.Tests {
 					Engine.Run(10);
 				}
 				print.StartCoroutine(print.OpenPrint(true, false));
-				Assert.True(RoomScene.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>() is Component sheet
+				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>() is Component sheet
 					? SceneKit.Get<Component>(sheet, "recovery_button_") : null));
-				Assert.True(RoomScene.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() is Component popup
+				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() is Component popup
 					? SceneKit.Get<Component>(popup, "ok_button_") : null));
 				Assert.True(Engine.RunUntil(() => server.requests.Contains("common/printRecovery") && print.api_print_data.print.All(p => p.achieved == 0)
 					&& UnityEngine.Object.FindObjectsOfType<Academy.DailyPrint.DailyPrintObject>().Length == 1
@@ -238,7 +238,7 @@ namespace Academy.Tests {
 				Assert.Equal(1, GameSystem.user.user_info.battleBadge);
 
 				ProphecyTests.RegisterMyRecord();
-				Assert.True(RoomScene.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate[]>(buttons, "button_push_")[4]));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate[]>(buttons, "button_push_")[4]));
 				Academy.MyRecord.MyRecordState state = null;
 				Assert.True(Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<Academy.MyRecord.MyRecordState>())?.mainState is Academy.MyRecord.MyRecordState.IdleState
 					&& GameObject.Find("record_head3_label") != null, Host.WaitFrames));
@@ -254,9 +254,9 @@ namespace Academy.Tests {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
 				var menu = RoomScene.LoadRoom(server, folder_.path).myroom_menu_;
 				SocialScene.AvatarArt(folder_.path);
-				SocialScene.Load(SceneName.Profile, SocialTests.BuildProfile, false);
-				Assert.True(RoomScene.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(menu.page_num_list, "left_arrow_button_")));
-				Assert.True(RoomScene.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(menu, "profile_button_")));
+				SceneKit.Register(SceneName.Profile, SocialTests.BuildProfile, true);
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(menu.page_num_list, "left_arrow_button_")));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(menu, "profile_button_")));
 				Academy.CharacterDetail.CharacterDetailController detail = null;
 				Assert.True(Engine.RunUntil(() => (detail = UnityEngine.Object.FindObjectOfType<Academy.Profile.ProfileContrller>()?.character_detail_contrller) != null
 					&& detail.user_profile.gameObject.activeSelf, Host.WaitFrames));
@@ -290,10 +290,10 @@ namespace Academy.Tests {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
 				var menu = RoomScene.LoadRoom(server, folder_.path).myroom_menu_;
 				var slots = SceneKit.Get<Academy.UI.ButtonTemplate[]>(menu.myroom_degree, "change_degree_button_list_");
-				Assert.True(RoomScene.Tap(() => slots[1]));
-				Assert.True(RoomScene.Tap(() => UnityEngine.Object.FindObjectsOfType<SelectDegreeObject>()
+				Assert.True(SceneKit.Tap(() => slots[1]));
+				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectsOfType<SelectDegreeObject>()
 					.FirstOrDefault(o => SceneKit.Get<UILabel>(o, "name_").text == "占い好き")));
-				Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(menu.myroom_degree, "degree_select_button_")));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(menu.myroom_degree, "degree_select_button_")));
 				Assert.True(Engine.RunUntil(() => server.room_title_set != null, 300));
 				Assert.Equal("[1,2,0,0,0]", server.room_title_set["title"].ToJsonString());
 				Assert.Equal(new[] { 1, 2, -1, -1, -1 }, GameSystem.user.parameter.degree_list.degree_id);
@@ -310,9 +310,9 @@ namespace Academy.Tests {
 				var coordination = RoomScene.LoadRoom(server, folder_.path, equipment: owned => owned.Add(new Academy.Equipment.EquipmentData {
 					equip_id = 10100201, sex = GameSystem.user.parameter.sex, category = hat, id = 2, color = 1, name = "とんがり帽子", description = "" }))
 					.myroom_menu_.myroom_coordination;
-				Assert.True(RoomScene.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate[]>(coordination, "coordination_button_list_")[0]));
-				Assert.True(RoomScene.Tap(() => UnityEngine.Object.FindObjectsOfType<Academy.MyRoom.ChangeClothesObject>().FirstOrDefault(o => o.equipment_data?.equip_id == 10100201)));
-				Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(coordination, "select_button_")));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate[]>(coordination, "coordination_button_list_")[0]));
+				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectsOfType<Academy.MyRoom.ChangeClothesObject>().FirstOrDefault(o => o.equipment_data?.equip_id == 10100201)));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(coordination, "select_button_")));
 				Assert.True(Engine.RunUntil(() => server.room_title_set != null, 600));
 				Assert.Equal("[10100201,0,0,0,0,0,0,0]", server.room_title_set["equip"].ToJsonString());
 				Assert.True(Engine.RunUntil(() => GameSystem.user.avatar.avatars[hat].avatar_id == 2, 600));
@@ -326,7 +326,7 @@ namespace Academy.Tests {
 		public void MufflerGoesOnAndIsSent() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
 				var coordination = RoomScene.LoadRoom(server, folder_.path).myroom_menu_.myroom_coordination;
-				Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(coordination, "muffler_button_")));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(coordination, "muffler_button_")));
 				Assert.True(Engine.RunUntil(() => server.room_title_set != null, 600));
 				Assert.Equal("{\"mufflerFlag\":1}", server.room_title_set.ToJsonString());
 				Assert.True(GameSystem.user.avatar.muffler);

@@ -126,10 +126,10 @@ namespace Academy.Tests {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
 				GameSystem.user.user_info.bigArcanaHp = 1;
 				Academy.Other.OtherState state = null;
-				ShopScene.Register(Academy.Common.SceneName.Other, center => ShopScene.Other(center, go => {
+				SceneKit.Register(Academy.Common.SceneName.Other, center => ShopScene.Other(center, go => {
 					state = go.GetComponent<Academy.Other.OtherState>();
 					Host.Set(state, "option_button_", SceneKit.Object("option_button", go.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
-				}));
+				}), true);
 				GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Other);
 				Assert.True(Engine.RunUntil(() => state != null && state.current_state == "MainState", 600));
 
@@ -162,10 +162,10 @@ namespace Academy.Tests {
 			GameSystem.user.avatar.avatars = Enumerable.Range(0, 15).Select(i => new Academy.CharacterAvatar.AvatarData { avatar_category_id = i }).ToList();
 			AppGameData.temporary.equipment_data_list = new List<Academy.Equipment.EquipmentData>();
 			Academy.Shop.ShopState state = null;
-			ShopScene.Register(Academy.Common.SceneName.Shop, center => {
+			SceneKit.Register(Academy.Common.SceneName.Shop, center => {
 				state = ShopScene.Shop(center);
 				return state.GetComponent<Academy.Shop.ShopController>();
-			});
+			}, true);
 			GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Shop);
 			Assert.True(Engine.RunUntil(() => state != null && state.mainState is Academy.Shop.ShopState.DailyPrintState, 900));
 			Engine.Run(30);
