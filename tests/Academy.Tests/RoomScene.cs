@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using Academy.Common;
 using UnityEngine;
@@ -40,35 +41,48 @@ namespace Academy.Tests {
 			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_02\",\"text\":\"{0}日\"}," +
 			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_03\",\"text\":\"特別\"}," +
 			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_04\",\"text\":\"引き直し\"}," +
-			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_05\",\"text\":\"倍\"}]";
+			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_05\",\"text\":\"倍\"}," +
+			// the Other scene's (the room menu's present button): its menu and the tarot campaign's banner
+			"{\"scene\":\"Other\",\"tag\":\"OTHER_TEXT_08\",\"text\":\"通知\"},{\"scene\":\"Campaign\",\"tag\":\"CAMPAIGN_TAROT_MSG\",\"text\":\"占い\"}," +
+			"{\"scene\":\"Campaign\",\"tag\":\"CAMPAIGN_TAROT_HELP\",\"text\":\"説明\"},{\"scene\":\"Campaign\",\"tag\":\"CAMPAIGN_TAROT_MSG_UNAPPROV\",\"text\":\"あと{0}円\"}," +
+			// the profile's (the room menu's profile button): the class's number, points and place
+			"{\"scene\":\"ClassRoom\",\"tag\":\"CLASS_ROOM_TEXT_03\",\"text\":\"組\"},{\"scene\":\"ClassRoom\",\"tag\":\"CLASS_ROOM_TEXT_04\",\"text\":\"pt\"}," +
+			"{\"scene\":\"ClassRoom\",\"tag\":\"CLASS_ROOM_TEXT_05\",\"text\":\"位\"}," +
+			// the record page's (the room's result button), its player detail's birthday labels among them
+			"{\"scene\":\"CharacterMake\",\"tag\":\"CHARACTER_MAKE_TEXT_02\",\"text\":\"年\"},{\"scene\":\"CharacterMake\",\"tag\":\"CHARACTER_MAKE_TEXT_03\",\"text\":\"月\"}," +
+			"{\"scene\":\"CharacterMake\",\"tag\":\"CHARACTER_MAKE_TEXT_04\",\"text\":\"日\"}," +
+			"{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_01\",\"text\":\"記録\"},{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_02\",\"text\":\"特級\"}," +
+			"{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_03\",\"text\":\"優等\"},{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_05\",\"text\":\"現在\"}," +
+			"{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_06\",\"text\":\"報酬\"},{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_07\",\"text\":\"更新\"}," +
+			"{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_08\",\"text\":\"{0}\"},{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_09\",\"text\":\"{0}\"}," +
+			"{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_10\",\"text\":\"{0}\"},{\"scene\":\"MyRecord\",\"tag\":\"MYRECORD_RANK_TEXT_01\",\"text\":\"{0}\"}," +
+			"{\"scene\":\"MyRecord\",\"tag\":\"MYRECORD_RANK_TEXT_02\",\"text\":\"{0}\"}]";
 
 		/// <summary>The texture list the loading scene reads: tag and file in the bound resources.</summary>
 		const string Textures = "[{\"tag_name\":\"MYROOM\",\"file_name\":\"myroom.png\"},{\"tag_name\":\"ARCANA_BOOK\",\"file_name\":\"arcana_book.png\"}," +
 			"{\"tag_name\":\"ARCANA_LIST_NUMBER\",\"file_name\":\"arcana_list_number.png\"},{\"tag_name\":\"BATTLE_COMMON\",\"file_name\":\"battle_common.png\"}]";
 
-		/// <summary>The sound list and tags the loading scene sets: the room's music and sounds (cue and sheet, tag and cue).</summary>
-		const string Sounds = "[{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_myroom\"},{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_enemy\"}," +
+		/// <summary>The sound list and tags the loading scene sets: the room's music and sounds and the Other scene's music
+		/// (cue and sheet, tag and cue).</summary>
+		const string Sounds = "[{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_myroom\"},{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_enemy\"},{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_other\"}," +
 			"{\"sheet_name\":\"se_i_v1\",\"cue_name\":\"myroom_curtain\"},{\"sheet_name\":\"se_i_v1\",\"cue_name\":\"print_stamp\"}]";
-		const string SoundTags = "[{\"sheet_name\":\"BGM_MYROOM\",\"cue_name\":\"bgm_myroom\"},{\"sheet_name\":\"BGM_BATTLE_ENEMY_VIEW\",\"cue_name\":\"bgm_enemy\"}," +
+		const string SoundTags = "[{\"sheet_name\":\"BGM_MYROOM\",\"cue_name\":\"bgm_myroom\"},{\"sheet_name\":\"BGM_BATTLE_ENEMY_VIEW\",\"cue_name\":\"bgm_enemy\"},{\"sheet_name\":\"BGM_OTHER\",\"cue_name\":\"bgm_other\"}," +
 			"{\"sheet_name\":\"MYROOM_CURTAIN\",\"cue_name\":\"myroom_curtain\"},{\"sheet_name\":\"PRINT_STAMP\",\"cue_name\":\"print_stamp\"}]";
 
 		/// <summary>The user's master rows the loading scene sets (levels 0 and 1).</summary>
 		const string UserTable = "[{\"level\":0,\"total_exp\":0,\"exp\":0,\"max_pp\":12,\"max_mp\":3},{\"level\":1,\"total_exp\":0,\"exp\":100,\"max_pp\":12,\"max_mp\":3}]";
 
 		/// <summary>What the loading scene leaves for the room after login: the user's master rows and defaults, the
-		/// first-login flags, no term ranking result, today's fortune (and the downloaded tarot cards), the titles, a notice
-		/// banner, the equipment cache, and the room atlases bound from a downloaded archive (blank images).</summary>
+		/// first-login flags, no term ranking result, the titles, a notice banner, the equipment cache, and the
+		/// archives (Archives). Today's fortune comes only from a login through the loading scene (Launch).</summary>
 		public static void Login(string folder) {
 			AppGameData.SetUserData(UserTable);
 			GameSystem.SetUserData();
+			GameSystem.user.parameter.user_id = 0;	// the server's default account's (a request without a session is its)
 			GameSystem.user.is_first_login = true;
 			AppGameData.temporary.login_flag = true;
 			AppGameData.temporary.equipment_data_list = new System.Collections.Generic.List<Academy.Equipment.EquipmentData>();
 			AppGameData.temporary.ranking_log_data = null;
-			// Today's fortune as login stores the server's today_fortune: card XVII upright (ids run card * 2 + position + 1).
-			AppGameData.temporary.daily_fortune = new Academy.GameData.DailyFortuneData {
-				id = 35, number = "XVII", arcanaName = "星", position = 0, detail = "希望が見える日", rewardRank = 7, poComment = "いい日" };
-			Cards(folder, 17);
 			// The titles login stores: the list the user holds (title 1, page 1, sort 1) and the slots, emptied (-1)
 			// and then filled from the server's (title 1 in slot 1, the main title).
 			AppGameData.temporary.degree_list.Clear();
@@ -78,6 +92,13 @@ namespace Academy.Tests {
 			slots[0] = GameSystem.user.parameter.main_degree = 1;
 			GameSystem.user.banner_info = new System.Collections.Generic.List<API.BannerInformationData> {
 				new API.BannerInformationData { big = "banner/notice.png", small = "banner/notice_s.png", summon = "banner/notice_g.png", url = "" } };
+			Archives(folder);
+		}
+
+		/// <summary>The archives the title scene downloads and binds: the tarot cards (every major arcana's face) and the
+		/// room atlases (blank images).</summary>
+		public static void Archives(string folder) {
+			Cards(folder, Enumerable.Range(0, 22).ToArray());
 			using (var cpk = new System.IO.Compression.ZipArchive(System.IO.File.Create(System.IO.Path.Combine(folder, "room.cpk")), System.IO.Compression.ZipArchiveMode.Create))
 				foreach (string file in new[] { "myroom.png", "arcana_book.png", "arcana_list_number.png", "battle_common.png" }) cpk.CreateEntry(file);
 			GameSystem.scene_controller.StartCoroutine(GameSystem.binder.BindCpk(GameSystem.scene_controller, CRI.BindModule.installTargetPath, "room.cpk"));
@@ -102,12 +123,47 @@ namespace Academy.Tests {
 			Engine.Run(30);
 			GameConfig.CreateGameData();
 			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);
+			Data();
+			GameSystem.scene_controller.PoolCreate("Room", GameSystem.scene_controller.gameObject);
+			return server;
+		}
+
+		/// <summary>Launches the game for the account the server holds for this device (its first tutorial story read)
+		/// and logs in as the player does: the first launch takes the terms and makes the account, and its title start
+		/// downloads the resources; a later one (with the running server) starts at the title, and its start has nothing
+		/// to download; the loading scene's login then loads the room (RegisterMyRoom, Settle).</summary>
+		public static GameServer.Server Launch(string folder, GameServer.Server server = null) {
+			bool first = server == null;
+			if (first) {
+				server = TitleScene.BootToTitle(folder);
+				GameServer.Server.Player player = server.CreatePlayer(GameConfig.UUID);
+				player.stories_read.Add((1, 1));
+				GameConfig.SetUserID(player.user_id.ToString());
+				GameConfig.SaveGameData();
+			} else {
+				Host.Boot(folder, server);
+				TitleScene.Register();
+				if (!Engine.RunUntil(() => Engine.LoadedScene == "Title" && UnityEngine.Object.FindObjectOfType<Academy.Title.TitleState>()?.mainState != null
+					&& !GameSystem.fade_controller.IsFade(), Host.WaitFrames))
+					throw new InvalidOperationException("the Title scene did not load");
+			}
+			server.cdn_root = System.IO.Path.Combine(folder, "cdn");
+			Archives(folder);
+			RegisterMyRoom(true);
+			if (first) TitleScene.StartToLoading();
+			else Host.Tap("title_button");
+			return server;
+		}
+
+		/// <summary>What the loading scene reads from the downloaded master data for the room (its texts, texture list
+		/// and sound tags), and the prefab values of GameSystem's header (its print sheet is the start's).</summary>
+		static void Data() {
 			GameTextBank.GameTextList.Load(Texts);
 			TextureList.LoadTexList(Textures);
 			CRI.AtomAudioPlayer.SetSoundData(Sounds, SoundTags, "[ ]");
-			GameSystem.scene_controller.PoolCreate("Room", GameSystem.scene_controller.gameObject);
 			Wire(GameSystem.header.gameObject);
-			return server;
+			// The atlas controller prefab's materials, one for each texture type.
+			Host.Set(GameSystem.atlas_controller, "materials", Enumerable.Range(0, 14).Select(i => new Material((Shader)null)).ToList());
 		}
 
 		/// <summary>Prefab values the widgets under root rely on: the decision button behind a button field, the move curve a MoveCurveAnimation saves (a 0.3 s
@@ -168,8 +224,9 @@ namespace Academy.Tests {
 		/// <summary>Registers the MyRoom scene: the UI root with its anchors, the room's controller and state machine
 		/// with the prefabs their path spawns, and the GameSystemInitializer, woken in that
 		/// order as the scene file does.</summary>
-		public static void RegisterMyRoom() {
+		public static void RegisterMyRoom(bool data = false) {
 			Engine.RegisterScene(SceneName.MyRoom.ToString(), () => {
+				if (data) Data();	// after the loading scene read the master data
 				GameObject ui_root = Host.UiRoot();
 
 				GameObject room = SceneKit.Object("MyRoom", null, typeof(Academy.MyRoom.MyRoomController), typeof(Academy.MyRoom.MyRoomState));
@@ -190,9 +247,8 @@ namespace Academy.Tests {
 			});
 		}
 
-		/// <summary>Logs in (Login), loads the MyRoom scene as the launcher's room button does, taps through the login
-		/// windows (today's fortune, notice, the term's ranking result when login brought one, released title, today's print);
-		/// login may bring a ranking result and equipment. and runs it to its main state; returns the room's manager.</summary>
+		/// <summary>Logs in (Login; it may bring a ranking result and equipment), loads the MyRoom scene as the launcher's
+		/// room button does and settles it (Settle).</summary>
 		public static Academy.MyRoom.MyRoomManager LoadRoom(GameServer.Server server, string folder, API.UserRankingLogData ranking = null,
 			Action<System.Collections.Generic.List<Academy.Equipment.EquipmentData>> equipment = null) {
 			Login(folder);
@@ -203,11 +259,20 @@ namespace Academy.Tests {
 			System.IO.File.WriteAllBytes(System.IO.Path.Combine(server.cdn_root, "banner", "notice.png"), new byte[] { 1 });
 			RegisterMyRoom();
 			GameSystem.scene_manager.NextScene((int)SceneName.MyRoom);
+			return Settle();
+		}
+
+		/// <summary>Runs the room loading and taps through its login windows (today's fortune when login brought one,
+		/// notice, the term's ranking result when login brought one, released title, today's print); returns the room's
+		/// manager once the room is in its main state.</summary>
+		public static Academy.MyRoom.MyRoomManager Settle() {
 			Academy.MyRoom.MyRoomState state = null;
 			Academy.MyRoom.MyRoomManager manager = null;
 			if (!Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<Academy.MyRoom.MyRoomState>()) != null
-				&& (manager = UnityEngine.Object.FindObjectOfType<Academy.MyRoom.MyRoomController>().myroom_manager_) != null, 600)) return null;
-			SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyDivination.DailyDivinationObject>() is Component card ? SceneKit.Get<Component>(card, "ok_button_") : null);
+				&& (manager = UnityEngine.Object.FindObjectOfType<Academy.MyRoom.MyRoomController>().myroom_manager_) != null, Host.WaitFrames)) return null;
+			API.UserRankingLogData ranking = AppGameData.temporary.ranking_log_data;
+			if (GameSystem.user.is_first_login && AppGameData.temporary.daily_fortune is { is_check: false })
+				SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyDivination.DailyDivinationObject>() is Component card ? SceneKit.Get<Component>(card, "ok_button_") : null);
 			SceneKit.Tap(() => SceneKit.Get<Component>(manager.notice_info_, "ok_button_"));
 			if (ranking != null) {
 				SceneKit.Tap(() => SceneKit.Get<Component>(manager.reward_popup_, "ok_button_"));
@@ -218,16 +283,28 @@ namespace Academy.Tests {
 			return Engine.RunUntil(() => state.mainState is Academy.MyRoom.MyRoomState.MainState, 3000) ? manager : null;
 		}
 
-		/// <summary>The present box as the Other scene spawns it: rows from the present prefab, its result window hidden
+		/// <summary>The present box prefab the Other scene spawns: rows from the present prefab, its result window hidden
 		/// with its OK button inside.</summary>
-		public static Academy.Other.PresentBox PresentBox() {
+		static Transform PresentBox() {
 			GameObject go = SceneKit.Object("PresentBox", null, typeof(Academy.Other.PresentBox));
 			var box = go.GetComponent<Academy.Other.PresentBox>();
 			Host.Set(SceneKit.Get<object>(box, "create_prefabs_"), "present", SceneKit.Prefab(Wire, "PresentObject", null, typeof(Academy.Other.PresentObject)).transform);
 			SceneKit.Get<UILabel>(box, "pop_get_item_").gameObject.AddComponent<BoxCollider>();
 			Wire(box.gameObject);
 			Under(box, "pop_button_", "pop_obj_");
-			go.SetActive(true);
+			Engine.Prefab(go);
+			return go.transform;
+		}
+
+		/// <summary>Loads the room (LoadRoom) and taps its present button: the Other scene (ShopScene.Other, holding the
+		/// present box prefab) loads and opens the present box; returns the box once it lists the server's presents.</summary>
+		public static Academy.Other.PresentBox OpenPresentBox(GameServer.Server server, string folder) {
+			var menu = LoadRoom(server, folder).myroom_menu_;
+			SceneKit.Register(SceneName.Other, center => ShopScene.Other(center, go => Host.Set(go.GetComponent<Academy.Other.OtherState>(), "present_prefab_", PresentBox())), true);
+			SceneKit.Tap(() => SceneKit.Get<Component>(menu, "present_button_"));
+			Academy.Other.PresentBox box = null;
+			Engine.RunUntil(() => (box = UnityEngine.Object.FindObjectOfType<Academy.Other.PresentBox>()) != null && server.requests.Contains("present/list")
+				&& box.GetComponentsInChildren<Academy.Other.PresentObject>().Length > 0, Host.WaitFrames);
 			return box;
 		}
 
@@ -247,8 +324,22 @@ namespace Academy.Tests {
 			Transform view = SceneKit.Prefab(Wire, "AvaterView", null, typeof(Academy.MyRoom.MyRoomAvaterView)).transform;
 			new GameObject("avatar_tex").AddComponent<UITexture>().transform.parent = SceneKit.Get<CharacterCoordinator>(view.GetComponent<Academy.MyRoom.MyRoomAvaterView>(), "avatar_").transform;
 			Host.Set(script, "avater_view_object_", view.gameObject);
-			// The arcana book (another group's job) is spawned bare: the room only holds it.
+			// The arcana book (another group's job) carries only what it loads when spawned: its two panels, each with
+			// the texture a binder fills (the book's and the list's art).
 			GameObject book = Host.Blank("ArcanaBook", null, typeof(Academy.ArcanaBook.ArcanaBook));
+			var book_script = book.GetComponent<Academy.ArcanaBook.ArcanaBook>();
+			var binders = (System.Collections.IList)Activator.CreateInstance(book_script.GetType().GetField("binders_", BindingFlags.Instance | BindingFlags.NonPublic).FieldType);
+			foreach (var (panel, tag) in new[] { ("select_arcana", "ARCANA_BOOK"), ("arcana_list", "ARCANA_LIST_NUMBER") }) {
+				GameObject go = Host.Blank(panel, book.transform);
+				Host.Set(book_script, panel + "_object_", go);
+				var binder = SceneKit.Object(panel + "_tex", go.transform, typeof(UITexture), typeof(SetBinderTexture)).GetComponent<SetBinderTexture>();
+				Host.Set(book_script, panel + "_tex_", binder.GetComponent<UITexture>());
+				object file = Activator.CreateInstance(binders.GetType().GetGenericArguments()[0]);
+				Host.Set(file, "tag_", tag);
+				Host.Set(file, "binder_", binder);
+				binders.Add(file);
+			}
+			Host.Set(book_script, "binders_", binders);
 			Engine.Prefab(book);
 			Host.Set(script, "arcana_book_object_", book.transform);
 			Host.Set(script, "zoom_avater_trans_", SceneKit.Prefab(Wire, "ZoomAvater", null, typeof(Academy.MyRoom.MyRoomZoomAvater)).transform);
@@ -264,13 +355,15 @@ namespace Academy.Tests {
 		}
 
 		static Transform MyRoomMenu() {
-			Transform menu = SceneKit.Prefab(Wire, "MyRoomMenu", null, typeof(UIScrollView), typeof(UICenterOnChild), typeof(Academy.MyRoom.MyRoomMenu)).transform;
+			Transform menu = SceneKit.Prefab(Wire, "MyRoomMenu", null, typeof(UIPanel), typeof(UIScrollView), typeof(UICenterOnChild), typeof(Academy.MyRoom.MyRoomMenu)).transform;
 			var script = menu.GetComponent<Academy.MyRoom.MyRoomMenu>();
 			Host.Set(script, "scroll_count_obj_", SceneKit.Prefab(Wire, "PageNumList", null, typeof(PageNumList)).transform);
 			Host.Set(script, "page_count_", 2);
 			Button(script, "present_button_");
 			Button(script, "profile_button_");
-			Items<BoxCollider>(script, "scroll_collider_", 2);
+			// The two pages' colliders: page 1 (the battle menu's) in the middle, page 0 (the room's, with the profile
+			// button) a page width (400) to its left.
+			Items<BoxCollider>(script, "scroll_collider_", 2)[1].transform.localPosition = new Vector3(-400, 0, 0);
 			// The title panel: four slot buttons, and one decision button both the panel and its title list drive.
 			var degree = SceneKit.Get<Academy.MyRoom.MyRoomDegree>(script, "myroom_degree_");
 			Items<Academy.UI.DecisionButton>(degree, "change_degree_button_list_", 4);

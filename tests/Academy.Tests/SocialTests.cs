@@ -20,7 +20,7 @@ namespace Academy.Tests {
 			folder_.Dispose();
 		}
 
-		static ProfileContrller BuildProfile(Transform center) {
+		internal static ProfileContrller BuildProfile(Transform center) {
 			GameObject go = Host.Blank("Profile", null, typeof(ProfileContrller), typeof(ProfileState));
 			Host.Set(go.GetComponent<ProfileContrller>(), "character_detail_contrller_prefab_", SceneKit.CharacterDetailPrefab(SocialScene.Complete).GetComponent<CharacterDetailController>());
 			Host.Fill(go.GetComponent<ProfileContrller>(), go.transform);
@@ -37,6 +37,7 @@ namespace Academy.Tests {
 				("open_event_prefab_", typeof(ClassRoomHoldingEvent)), ("sns_prefab_", typeof(ClassSNS)), ("ranking_rule_prefab_", typeof(RankingRule)) })
 				Host.Set(controller, part.field, SceneKit.Prefab(SocialScene.Complete, part.type.Name, null, typeof(UIPanel), part.type).GetComponent(part.type));
 			Host.Set(controller, "character_detail_controller_prefab_", SceneKit.CharacterDetailPrefab(SocialScene.Complete).GetComponent<CharacterDetailController>());
+			ShopScene.CsLog(go.transform);	// the scene's CS log, which its share buttons find
 			Host.Fill(controller, go.transform);
 			SocialScene.Complete(go);
 			return controller;
@@ -103,6 +104,8 @@ namespace Academy.Tests {
 				Assert.True(SceneKit.Tap(() => search.search_button, () => server.requests.Contains("friend/search")), SocialScene.Trace());
 				ScaleCurveAnimation opening = search.friend_search_window.scale_animation;
 				Assert.True(Engine.RunUntil(() => search.friend_search_data != null && opening.transform.localScale.x == 1 && !opening.enabled, Host.WaitFrames));
+				// The found player's own record: classmate 1 has hit 5 of 10.
+				Assert.Equal((found.hits * 100.0 / found.results).ToString("0.00") + "%", search.friend_search_window.all_hit_label.text);
 				// (one tap: the window's closing animation runs before the request)
 				Assert.True(SceneKit.Tap(() => search.friend_search_window.yes_button, () => opening.enabled));
 				Assert.True(Engine.RunUntil(() => server.requests.Contains("friend/request") && state.mainState is FriendState.FriendSearchState, Host.WaitFrames), SocialScene.Trace());
@@ -165,7 +168,7 @@ namespace Academy.Tests {
 		}
 
 		[Fact]
-		public void TheSchedulesRankingLogOpensAndClosesBackToTheMemberList() {
+		public void TheSchedulesRankingLogListsTheClassBattlesAndClosesBackToTheMemberList() {
 			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
 				ClassRoomState state = EnterClassRoom();
 				var controller = (ClassRoomController)GameSystem.scene_controller;
@@ -175,11 +178,31 @@ namespace Academy.Tests {
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(controller.detail, "schedule_button_"), () => SceneKit.Get<ScaleCurveAnimation>(schedule, "scale_animation_").enabled), SocialScene.Trace());
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(schedule, "ranking_log_button_"), () => state.mainState is ClassRoomState.ClassRankingLogState), SocialScene.Trace());
 				Assert.Contains("class/classRankingLog", server.requests);
-				Assert.True(SceneKit.Get<UILabel>(controller.log, "warning_label_").gameObject.activeSelf);	// no battle logged yet
+				// One row for each classmate who has fought the week's arcana, latest first, with the damage dealt.
+				var rows = SceneKit.Get<ClassLogRankingList>(controller.log, "log_list_").GetComponentsInChildren<ClassRankingLogItem>();
+				Assert.Equal(server.classmates.Where(p => p.contribution > 0).Select(p => p.name), rows.Select(r => SceneKit.Get<UILabel>(r, "name_label_").text));
+				Assert.EndsWith(server.classmates[0].contribution + "のダメージ[-]", SceneKit.Get<UILabel>(rows[0], "message_label_").text);
+				Assert.False(SceneKit.Get<UILabel>(controller.log, "warning_label_").gameObject.activeSelf);
 
 				// Closing the log returns to the member list, its panels left as they were.
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(controller.log, "close_"), () => state.mainState is ClassRoomState.ClassMenberListState), SocialScene.Trace());
 				Assert.True(Engine.RunUntil(() => controller.member_list.push_member != null, Host.WaitFrames));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>The class room's share: its tweet button has the share logged with the server (CS log 76), then
+		/// opens the share page with the class's text.</summary>
+		[Fact]
+		public void TheClassRoomsShareIsLoggedAndOpened() {
+			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
+				// The share page's address, as the master data's url list gives it.
+				URLList.LoadURLList("[{\"key\":\"Twitter_Tweet\",\"url\":\"https://sns.example/share?text={0}\",\"url_review\":\"https://sns.example/share?text={0}\",\"type\":1,\"type_review\":1}]");
+				EnterClassRoom();
+				var controller = (ClassRoomController)GameSystem.scene_controller;
+				string page = "Application.OpenURL: https://sns.example/share?text=" + WWW.EscapeURL("0期生 " + GameServer.Server.ClassId + "組", System.Text.Encoding.UTF8);
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<SNSButton>(controller.sns, "twiter_button_"), () => Engine.Log.Contains(page)), SocialScene.Trace());
+				Assert.Equal(76, (int)server.ShopUserOf(GameConfig.SessionID).cs_logs.Single()["csLogType"]);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
