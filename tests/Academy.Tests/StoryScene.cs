@@ -160,23 +160,6 @@ namespace Academy.Tests {
 			return controller;
 		}
 
-		/// <summary>The GameSystem prefab's default popup (its OK button named "popup_ok"), which the story's
-		/// interruption dialog shows over the start's black fade backdrop.</summary>
-		public static void Popups() {
-			GameObject popup = Host.Blank("Popup", null, typeof(Academy.Popup.Popup));
-			var component = popup.GetComponent<Academy.Popup.Popup>();
-			foreach (string button in new[] { "ok", "cancel" }) {
-				GameObject b = Host.Blank("popup_" + button, popup.transform, typeof(BoxCollider), typeof(UISprite), typeof(Academy.Popup.PopupButton));
-				Host.Set(b.GetComponent<Academy.Popup.PopupButton>(), "popup_", component);
-				Host.Set(component, button + "_button_", b.GetComponent<Academy.Popup.PopupButton>());
-			}
-			Host.Set(component, "slider_", Host.Blank("slider", popup.transform, typeof(UISlider)).transform);
-			Host.Set(component, "text_panel_", Host.Blank("text_panel", popup.transform, typeof(UIPanel), typeof(UIScrollView)).GetComponent<UIPanel>());
-			FillScene(popup.transform);
-			Engine.Prefab(popup);
-			Host.Set(GameSystem.popup_manager, "spawn_obj_", new List<Transform> { popup.transform });
-		}
-
 		/// <summary>The smallest lib/root and Adv/_adv_root the story state loads (downloaded game data, not in the
 		/// tree): the constructors the C# side calls when it pushes vectors.</summary>
 		public static void WriteLuaRoot(string persistent_path) {

@@ -104,7 +104,6 @@ namespace Academy.Tests {
 		[Fact]
 		public void ReturningMidStoryBookmarksItAndResumingSkipsToThere() {
 			using (GameServer.Server server = Start()) {
-				StoryScene.Popups();
 				GameTextBank.GameTextList.Load("[{\"scene\":\"Story\",\"tag\":\"INTERRUPTION_STORY_NEW\",\"text\":\"Saved.\"}]");
 				StoryManager.SetStoryNumber(1, 1);
 				GameSystem.scene_manager.NextScene((int)SceneName.Story);
@@ -112,8 +111,9 @@ namespace Academy.Tests {
 				StoryButtonTemplate back = UnityEngine.Object.FindObjectOfType<StoryController>().return_button;
 				Assert.True(Engine.RunUntil(() => back.flag == 1, Host.WaitFrames));
 				SceneKit.Click(back);
-				Assert.True(Host.Tap("popup_ok"));
-				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString(), Host.WaitFrames));
+				// The interruption dialog is the start's own popup; its OK button is tapped through it (the name
+				// "ok_button" is also the major arcana alert's).
+				Assert.True(SocialScene.ClickPopup(() => Engine.LoadedScene == SceneName.BookShelf.ToString()));
 				StoryExternalData.Instance.Load(true);
 				Data saved = StoryExternalData.Instance.data;
 				Assert.Equal((1, 1, 1, false), (saved.chapter, saved.part, saved.currentReadIndex, saved.battleMode));
