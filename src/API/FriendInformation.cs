@@ -977,10 +977,10 @@ public class Episode
     /// <summary> ストーリをダウンロードする時のジェイソンデータ </summary>
     public int storyId;
 
-    /// <summary> status: 0 未開放, 1 開放済み(未読), 2 既読 </summary>
+    /// <summary> status: 0 未開放, 1 開放済み(未読), 2 既読; 登場キャラクターは既読で開放 (kOpen) </summary>
     public enum OpenFlag
     {
-        kOpen = 1,
+        kOpen = 2,
     }
 
     /// <summary> 既読フラグ (status) </summary>

@@ -120,10 +120,10 @@ namespace Academy.Tests {
 
 		/// <summary>A scene: the UI root with its anchors, the scene's objects, and the GameSystemInitializer that
 		/// hands the controller to GameSystem; woken initializer first.</summary>
-		public static void Build(Func<Transform, Academy.Common.SceneControllerBase> objects) {
+		public static void Build(Func<Transform, Academy.Common.SceneControllerBase> objects, bool use_launcher = false) {
 			GameObject ui_root = Host.UiRoot();
 			Academy.Common.SceneControllerBase controller = objects(ui_root.transform);
-			GameObject initializer = Host.Initializer(ui_root.transform, controller);
+			GameObject initializer = Host.Initializer(ui_root.transform, controller, use_launcher);
 			initializer.SetActive(true);
 			ui_root.SetActive(true);
 		}
@@ -158,6 +158,23 @@ namespace Academy.Tests {
 			Host.Set(controller, "lua_controller_", lua.GetComponent<AdvLuaController>());
 			Host.Set(controller, "characters_root_transform_", Host.Blank("characters", scene.transform).transform);
 			return controller;
+		}
+
+		/// <summary>The BookShelf scene (with the launcher and header): BookShelfController with its state machine and
+		/// shelf list (a table), and the shelf and book prefabs the list spawns.</summary>
+		public static void BuildBookShelf() {
+			Build(root => {
+				GameObject scene = Host.Blank("BookShelf", root, typeof(BookShelf.BookShelfController), typeof(BookShelf.BookShelfState));
+				GameObject list = Host.Blank("BookShelfList", scene.transform, typeof(UITable), typeof(UIPanel), typeof(UIScrollView), typeof(BookShelf.BookShelfList));
+				GameObject shelf = Host.Blank("BookShelfObject", list.transform, typeof(UISprite), typeof(BookShelf.BookShelfObject));
+				GameObject book = Host.Blank("BookObject", list.transform, typeof(UISprite), typeof(BoxCollider), typeof(Academy.UI.DecisionButton), typeof(BookShelf.BookObject));
+				Host.Set(list.GetComponent<BookShelf.BookShelfList>(), "book_shelf_prefab_", shelf.GetComponent<BookShelf.BookShelfObject>());
+				Host.Set(list.GetComponent<BookShelf.BookShelfList>(), "book_prefab_", book.GetComponent<BookShelf.BookObject>());
+				FillScene(root);
+				shelf.SetActive(false);
+				book.SetActive(false);
+				return scene.GetComponent<BookShelf.BookShelfController>();
+			}, true);
 		}
 
 		/// <summary>The smallest lib/root and Adv/_adv_root the story state loads (downloaded game data, not in the

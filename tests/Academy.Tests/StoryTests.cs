@@ -18,6 +18,17 @@ namespace Academy.Tests {
 			folder_.Dispose();
 		}
 
+		/// <summary>The texts the story jobs read, in the game_message_list shape the loading scene hands to GameTextList.</summary>
+		const string Texts = "[{\"scene\":\"Story\",\"tag\":\"INTERRUPTION_STORY_NEW\",\"text\":\"Saved.\"}," +
+			"{\"scene\":\"BookShelf\",\"tag\":\"BOOK_SHELF_TIME_LINE\",\"text\":\"Stories\"}," +
+			"{\"scene\":\"BookShelf\",\"tag\":\"READ_COMPLETE\",\"text\":\"Chapter {0} {1} read: {2}{3}\"}," +
+			"{\"scene\":\"BookShelf\",\"tag\":\"OPEN_CHARACTER\",\"text\":\"{0} can now be introduced.\"}," +
+			"{\"scene\":\"BookShelf\",\"tag\":\"BOOKSHELF_CHAPTER\",\"text\":\"Chapter {0}\"}," +
+			"{\"scene\":\"BookShelf\",\"tag\":\"BOOKSHELF_TITLE\",\"text\":\"{0}\"}," +
+			"{\"scene\":\"BookShelf\",\"tag\":\"BOOKSHELF_BONUS\",\"text\":\"{0}\"}," +
+			"{\"scene\":\"Introduce\",\"tag\":\"CHARACTER_NAME_02\",\"text\":\"Rin\"}," +
+			"{\"scene\":\"ItemType\",\"tag\":\"ITEMTYPE_001\",\"text\":\"Gold\"}]";
+
 		/// <summary>Boots to the first launch's game data (addresses, resource key) and sets the session key, the
 		/// story key list and the sound tables as the title and loading scenes leave them.</summary>
 		GameServer.Server Start() {
@@ -31,8 +42,13 @@ namespace Academy.Tests {
 			CRI.AtomAudioPlayer.SetSoundData("[{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_bookshelf\"}]",
 				"[{\"sheet_name\":\"BGM_BOOKSHELF\",\"cue_name\":\"bgm_bookshelf\"}]", "[ ]");
 			StoryScene.WriteLuaRoot(folder_.path);
+			GameTextBank.GameTextList.Load(Texts);
+			// The texture list as master data leaves it: the shelf's background a blank image file.
+			File.WriteAllBytes(Path.Combine(folder_.path, "blank.png"), new byte[] { 0 });
+			TextureList.LoadTexList("[{\"tag_name\":\"BOOKSHELF_BG\",\"file_name\":\"" + Path.Combine(folder_.path, "blank.png") + "\"}]");
 			Engine.RegisterScene(SceneName.Story.ToString(), StoryScene.BuildStory);
 			Engine.RegisterScene(SceneName.Introduce.ToString(), StoryScene.BuildIntroduce);
+			Engine.RegisterScene(SceneName.BookShelf.ToString(), StoryScene.BuildBookShelf);
 			return server;
 		}
 
@@ -52,6 +68,10 @@ namespace Academy.Tests {
 				Assert.True(File.Exists(Path.Combine(folder_.path, "story", "event", "01", "story_event_01_01.lua")));
 				Assert.Equal(new[] { 1 }, StoryExternalData.Instance.data.selectList);
 				Assert.Equal(new[] { 1, 2 }, AppGameData.temporary.open_character_introduce_temp_list_);
+				// The shelf announces the characters the read part opened, one popup each, and unlocks them.
+				Assert.True(SocialScene.ClickPopup(() => AppGameData.temporary.open_character_introduce_temp_list_.Count == 0
+					&& !GameSystem.popup_manager.PopupIsActive() && UnityEngine.Object.FindObjectOfType<BookShelf.BookObject>() != null));
+				Assert.Equal(new[] { 1, 2 }, AppGameData.temporary.open_character_introduce_list_);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
@@ -104,7 +124,6 @@ namespace Academy.Tests {
 		[Fact]
 		public void ReturningMidStoryBookmarksItAndResumingSkipsToThere() {
 			using (GameServer.Server server = Start()) {
-				GameTextBank.GameTextList.Load("[{\"scene\":\"Story\",\"tag\":\"INTERRUPTION_STORY_NEW\",\"text\":\"Saved.\"}]");
 				StoryManager.SetStoryNumber(1, 1);
 				GameSystem.scene_manager.NextScene((int)SceneName.Story);
 				Assert.True(Engine.RunUntil(ChoiceOpen, 3000));
