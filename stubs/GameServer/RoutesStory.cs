@@ -1,6 +1,7 @@
 // Stand-in for the game server's story and event endpoints: the chapter list and what the player has read
-// (story/info, story/readEnd, story/answer; per account, see Accounts.cs), the special event's votes,
-// vote rewards and bonus (vote/*, common/eventSpecialBonus) and its battle's start (battle/eventBattleStart).
+// (story/info, story/readEnd; per account, see Accounts.cs), written answers judged by each question's own answer
+// (story/answer), the special event's votes, vote rewards and bonus (vote/*, common/eventSpecialBonus) and its
+// battle's start (battle/eventBattleStart).
 // Two chapters: the tutorial book (id 1, shown as 0) with the character introductions, and chapter 1 (id 2, shown
 // as 1) whose parts open one after another as they are read; a vote count per arcana.
 using System.Collections.Generic;
@@ -16,6 +17,8 @@ namespace GameServer
 		static readonly (int id, int disp, int[] parts)[] chapters_ = { (1, 0, new[] { 11, 12, 13 }), (2, 1, new[] { 1, 2, 3 }) };
 		/// <summary>The characters each part opens for the introductions.</summary>
 		static readonly Dictionary<int, string> open_character_ = new Dictionary<int, string> { [1] = "1,2", [2] = "3" };
+		/// <summary>The answer to each written question, by (chapter id, part, question): chapter 1's part 2 asks one.</summary>
+		static readonly Dictionary<(int, int, int), string> answers_ = new Dictionary<(int, int, int), string> { [(2, 2, 1)] = "The Fool" };
 		/// <summary>The arcana the event's vote is between (their ids), the votes per arcana id, the player's own, and
 		/// vote rewards already received.</summary>
 		static readonly int[] vote_candidates_ = { 1, 2, 3 };
@@ -46,8 +49,12 @@ namespace GameServer
 				if (!first) answer["response"] = 1;
 				return answer;
 			});
-			// The stand-in holds no answer key: any answer given counts as right (1).
-			Route("story/answer", q => new JsonObject { ["response"] = string.IsNullOrEmpty((string)q["data"]["answer"]) ? 0 : 1 });
+			// Judged by the question's answer: right (1) or wrong (0).
+			Route("story/answer", q => new JsonObject
+			{
+				["response"] = answers_.GetValueOrDefault(((int)q["data"]["chapter"], (int)q["data"]["story"], (int)q["data"]["question"])) is string right
+					&& right == (string)q["data"]["answer"] ? 1 : 0,
+			});
 
 			Route("vote/userInfo", q => new JsonObject
 			{

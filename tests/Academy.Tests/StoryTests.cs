@@ -151,9 +151,12 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>A written answer: the script opens the input, what the player types is sent with the question
-		/// (story/answer), the server's verdict comes back to the script and is kept with the story's save data.</summary>
-		[Fact]
-		public void WrittenAnswerIsSentAndItsVerdictReachesTheScript() {
+		/// (story/answer), the server judges it by the question's answer, and its verdict reaches the script, which
+		/// takes its right or wrong branch, and is kept with the story's save data.</summary>
+		[Theory]
+		[InlineData("The Fool", true, "The Fool, well answered.")]
+		[InlineData("The Tower", false, "Think about it again.")]
+		public void WrittenAnswerIsJudgedByTheServerAndTheScriptTakesItsBranch(string typed, bool right, string said) {
 			using (GameServer.Server server = Start()) {
 				server.guest.stories_read.Add((1, 1));
 				StoryManager.SetStoryNumber(1, 2);
@@ -162,17 +165,20 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => AdvLuaController.GetInstance()?.is_playing == true
 					&& (input = UnityEngine.Object.FindObjectOfType<StoryTextInput>()).is_busy, 3000));
 				var keyboard = SceneKit.Get<TouchScreenKeyboard>(SceneKit.Get<object>(input, "keyboard_"), "keyboard_");
-				keyboard.text = "The Fool";
+				keyboard.text = typed;
 				keyboard.active = false;
 				var decide = SceneKit.Get<Academy.UI.DecisionButton>(input, "decision_button_");
 				Assert.True(Engine.RunUntil(() => decide.gameObject.activeInHierarchy, Host.WaitFrames));
 				SceneKit.Click(decide);
+				// A line of the text window shows what the script's branch says (its first words).
+				var lines = SceneKit.Get<System.Collections.Generic.List<TextWindowLine>>(UnityEngine.Object.FindObjectOfType<TextWindow>(), "lines_");
+				Assert.True(Engine.RunUntil(() => lines.Exists(l => l.text.Length >= 8 && said.StartsWith(l.text)), 3000));
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString(), 3000));
 
 				Assert.Contains("story/answer", server.requests);
 				Assert.Contains((1, 2), server.guest.stories_read);
 				InputText kept = Assert.Single(StoryExternalData.Instance.data.inputList);
-				Assert.Equal((true, "The Fool"), (kept.sucsess, kept.text));
+				Assert.Equal((right, typed), (kept.sucsess, kept.text));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
