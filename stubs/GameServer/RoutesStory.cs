@@ -3,7 +3,8 @@
 // (story/answer), the special event's votes, vote rewards and bonus (vote/*, common/eventSpecialBonus) and its
 // battle's start (battle/eventBattleStart).
 // Two chapters: the tutorial book (id 1, shown as 0) with the character introductions, and chapter 1 (id 2, shown
-// as 1) whose parts open one after another as they are read; a vote count per arcana.
+// as 1) whose parts open one after another as they are read; a vote count per arcana. The introductions' character
+// archives (CPKs) are made in memory and served from the CDN.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -28,8 +29,18 @@ namespace GameServer
 		/// <summary>Vote totals that give a reward (reward id = index + 1) and the arcana each gives.</summary>
 		static readonly int[] vote_reward_steps_ = { 1, 10 };
 
+		/// <summary>The introductions' characters (the player's model for each sex, then the others), by their archive
+		/// names.</summary>
+		static readonly string[] introduce_characters_ = { "player_male", "player_female", "rin" };
+
 		void RoutesStory()
 		{
+			// Each character's archive (story/character): its pose table, file list and a blank body image; and the
+			// archive of the characters' prefab bundles (chara/name), blank, as the engine reads no bundle format.
+			foreach (string name in introduce_characters_)
+				cdn_files_["story/character/" + name + ".cpk"] = Cpk((name + "/face_pairs.txt", "A1:" + name + "_eyes_00," + name + "_mouth_00," + name + "_head_00"),
+					(name + "/file_list.txt", "body_A.png"), (name + "/body_A.png", "\0"));
+			cdn_files_["StoryChara_Android.cpk"] = Cpk(introduce_characters_.Select(name => ("chara/" + name, "bundle")).ToArray());
 			Route("story/info", q => new JsonObject
 			{
 				["chapters"] = new JsonArray(chapters_.Select(c => (JsonNode)Chapter(AccountOf(q), c.id, c.disp, c.parts)).ToArray()),
@@ -146,6 +157,16 @@ namespace GameServer
 				});
 			}
 			return list;
+		}
+
+		/// <summary>A stand-in CPK: a zip archive of the named files.</summary>
+		static byte[] Cpk(params (string name, string text)[] files)
+		{
+			var bytes = new System.IO.MemoryStream();
+			using (var zip = new System.IO.Compression.ZipArchive(bytes, System.IO.Compression.ZipArchiveMode.Create))
+				foreach (var (name, text) in files)
+					using (var writer = new System.IO.StreamWriter(zip.CreateEntry(name).Open())) writer.Write(text);
+			return bytes.ToArray();
 		}
 
 		static JsonObject Present(int type, int id, int quantity, string name)

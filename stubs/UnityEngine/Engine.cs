@@ -30,7 +30,8 @@ namespace UnityEngine
 		public static string LoadedScene { get; internal set; } = "";
 
 		public static void RegisterScene(string name, Action build) { scenes_[name] = build; }
-		///<summary>What Resources.Load(path) returns; a GameObject registered here becomes a prefab (see Prefab).</summary>
+		///<summary>What Resources.Load(path) returns (and an asset bundle's prefab of that name); a GameObject registered
+		/// here becomes a prefab (see Prefab).</summary>
 		public static void RegisterResource(string path, Object asset)
 		{
 			if (asset is GameObject go) Prefab(go);
@@ -50,8 +51,9 @@ namespace UnityEngine
 		}
 		internal static Object FindResource(string path) { return path != null && resources_.TryGetValue(path, out Object o) && o != null ? o : null; }
 
-		///<summary>A tap anywhere on the screen: the left mouse button is released (GetMouseButtonUp(0)) in the next frame.</summary>
-		public static void TapScreen() { Input.mouse_up_frame_ = Time.frameCount + 1; }
+		///<summary>A tap on the screen (at a point in pixels, the origin by default): the mouse rests there and the left
+		/// mouse button is released (GetMouseButtonUp(0)) in the next frame.</summary>
+		public static void TapScreen(Vector3 at = default) { Input.mouse_position_ = at; Input.mouse_up_frame_ = Time.frameCount + 1; }
 
 		public static void Run(int frames) { for (int i = 0; i < frames; i++) Step(); }
 

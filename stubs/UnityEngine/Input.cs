@@ -1,7 +1,7 @@
 // Stands in for Unity's device input and screen: Input (no keys, buttons or touches are ever down, but for a screen
-// tap a host asks for through Engine.TapScreen, released in the next frame; the mouse rests at the origin), Touch,
-// Gyroscope, Screen (a fixed 640x1136 portrait view), TouchScreenKeyboard (opens, keeps its text, and is done when
-// whoever drives it sets active to false).
+// tap a host asks for through Engine.TapScreen, released in the next frame; the mouse rests where the last tap was,
+// the origin at first), Touch, Gyroscope, Screen (a fixed 640x1136 portrait view), TouchScreenKeyboard (opens, keeps
+// its text, and is done when whoever drives it sets active to false).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -32,8 +32,9 @@ namespace UnityEngine
 	{
 		static readonly Gyroscope gyro_ = new Gyroscope();
 		internal static int mouse_up_frame_ = -1;
+		internal static Vector3 mouse_position_;
 
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		public static Vector3 mousePosition { get { return mouse_position_; } }
 		public static int touchCount { get { return 0; } }
 		public static Gyroscope gyro { get { return gyro_; } }
 
@@ -53,7 +54,7 @@ namespace UnityEngine
 		public static bool GetButtonDown(string buttonName) { return false; }
 		public static bool GetButtonUp(string buttonName) { return false; }
 
-		internal static void Reset() { gyro_.enabled = false; mouse_up_frame_ = -1; TouchScreenKeyboard.open_.Clear(); }
+		internal static void Reset() { gyro_.enabled = false; mouse_up_frame_ = -1; mouse_position_ = Vector3.zero; TouchScreenKeyboard.open_.Clear(); }
 	}
 
 	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }

@@ -156,8 +156,9 @@ namespace UnityEngine
 		public string text { get; private set; } = "";
 	}
 
-	///<summary>No bundle format is read: a prefab asked of a bundle is a blank placeholder (an empty prefab of that
-	/// name); anything else is missing.</summary>
+	///<summary>No bundle format is read: a prefab asked of a bundle is the prefab a host registered under its asset name
+	/// (Engine.RegisterResource; builders stand for the bundle's prefabs), else a blank placeholder (an empty prefab of
+	/// that name); anything else is missing.</summary>
 	public class AssetBundle : Object
 	{
 		readonly Dictionary<string, Object> assets_ = new Dictionary<string, Object>();
@@ -169,6 +170,7 @@ namespace UnityEngine
 		{
 			if (assets_.TryGetValue(name, out Object o)) return o;
 			if (!name.EndsWith(".prefab", StringComparison.OrdinalIgnoreCase)) return null;
+			if (Engine.FindResource(name) is GameObject registered) return assets_[name] = registered;
 			var placeholder = new GameObject(name.Substring(0, name.Length - ".prefab".Length));
 			Engine.Prefab(placeholder);
 			assets_[name] = placeholder;

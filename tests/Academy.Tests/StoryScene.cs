@@ -131,17 +131,51 @@ namespace Academy.Tests {
 		/// <summary>The Story scene: StoryController with its StoryManager and AdvLuaController.</summary>
 		public static void BuildStory() { Build(BuildAdv(typeof(StoryController), typeof(StoryManager))); }
 
-		/// <summary>The Introduce scene: IntroduceSceneController with its IntroduceManager and AdvLuaController, one
-		/// character in its line-up, and the scroll plate the player taps.</summary>
+		/// <summary>The Introduce scene: IntroduceSceneController with its IntroduceManager and AdvLuaController, two
+		/// characters in its line-up (ids 1 and 2; the manager's rows place one or two), the scroll plate the player taps,
+		/// the camera, and the UI root scaled as NGUI's (2 / screen height a unit); and the characters' prefabs that
+		/// their asset bundles hold.</summary>
 		public static void BuildIntroduce() {
+			foreach (var (name, id) in new[] { ("player_male", 1), ("player_female", 1), ("rin", 2) }) CharacterPrefab(name, id);
 			Build(root => {
+				root.localScale = Vector3.one * (2f / Screen.height);
 				var controller = (Academy.Introduce.IntroduceSceneController)BuildAdv(typeof(Academy.Introduce.IntroduceSceneController), typeof(Academy.Introduce.IntroduceManager), root);
-				Host.Blank("chara_1", controller.characters_root_transform, typeof(AdvCharacter));
+				for (int id = 1; id <= 2; id++) {
+					var chara = Host.Blank("chara_" + id, controller.characters_root_transform, typeof(AdvCharacter)).GetComponent<AdvCharacter>();
+					chara.id = id;
+					chara.scene_controller = controller;
+				}
+				var rows = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(typeof(Academy.Introduce.IntroduceManager).GetNestedType("PosList", BindingFlags.NonPublic)));
+				foreach (var xs in new[] { new List<float> { 0f }, new List<float> { -160f, 160f } }) {
+					object row = Activator.CreateInstance(rows.GetType().GetGenericArguments()[0]);
+					Host.Set(row, "pos_x_", xs);
+					rows.Add(row);
+				}
+				Host.Set(SceneKit.Get<object>(controller, "manager_"), "characters_", rows);
 				GameObject scroll = Host.Blank("scroll", controller.transform, typeof(UIScrollView), typeof(UIPanel), typeof(BoxCollider), typeof(Academy.UI.DecisionButton));
 				Host.Set(controller, "scroll_", scroll.GetComponent<UIScrollView>());
+				// The camera sits outside the UI root, as its projection ignores the root's scale.
+				GameObject camera = Host.Blank("Camera", null, typeof(Camera));
+				camera.SetActive(true);
+				Host.Set(controller, "main_camera_", camera);
 				FillScene(root);
+				// No introduction asks a question and nothing here initialises the choice menu: it stays inactive.
+				foreach (StoryChoiceController choice in root.GetComponentsInChildren<StoryChoiceController>(true)) choice.gameObject.SetActive(false);
 				return controller;
 			});
+		}
+
+		/// <summary>A character's prefab (in its asset bundle): AdvCharacterSprite2 with its panel, its character id, and
+		/// each layer's texture widget placed at the prefab's root; its touch box is the one Initialize adds.</summary>
+		static void CharacterPrefab(string name, int id) {
+			GameObject go = Host.Blank(name, null, typeof(UIPanel), typeof(AdvCharacterSprite2));
+			var sprite = go.GetComponent<AdvCharacterSprite2>();
+			Host.Set(sprite, "character_id_", id);
+			Host.Fill(sprite, go.transform);
+			Host.Set(sprite, "collider_", null);
+			foreach (FieldInfo f in typeof(AdvCharacterSprite2).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+				if (f.FieldType.Name == "CharacterSpriteData") Host.Set(f.GetValue(sprite), "pos_list_", new List<Transform> { go.transform });
+			Engine.RegisterResource(name + ".prefab", go);
 		}
 
 		/// <summary>A novel scene's objects: its controller, manager and AdvLuaController, the rest filled.</summary>

@@ -77,28 +77,43 @@ namespace Academy.Tests {
 		}
 	
 
-		/// <summary>Character introductions: the category's line-up and background come from the CDN, the visit is
-		/// reported as a read of the category's story (id category + 10 in chapter id 1, the tutorial book), and the return button goes back to
-		/// the bookshelf.</summary>
+		/// <summary>Character introductions, from the bookshelf's tutorial page: the category's line-up and background
+		/// come from the CDN, the visit is reported as a read of the category's story (id category + 10 in chapter id 1,
+		/// the tutorial book), a tapped character that the read parts unlocked plays its introduction, reported to the
+		/// CS log, and the return button goes back to the bookshelf.</summary>
 		[Fact]
-		public void IntroductionLoadsTheCategoryAndReportsTheVisit() {
+		public void IntroductionsOpenByTappingTheUnlockedCharacters() {
 			using (GameServer.Server server = Start()) {
-				FetchChapters();
-
-				Introduce.IntroduceManager.SetId(1);
-				GameSystem.scene_manager.NextScene((int)SceneName.Introduce);
-				Academy.Introduce.IntroduceSceneController scene = null;
+				server.guest.stories_read.Add((1, 1));
+				GameSystem.scene_manager.NextScene((int)SceneName.BookShelf);
+				BookShelf.BookShelfState shelf = null;
+				Assert.True(Engine.RunUntil(() => (shelf = UnityEngine.Object.FindObjectOfType<BookShelf.BookShelfState>()) != null, Host.WaitFrames));
+				var tutorial_page = SceneKit.Get<Academy.UI.DecisionButton>(shelf, "tutorial_page_button");
+				Assert.True(SocialScene.Click(tutorial_page, () => Array.Exists(UnityEngine.Object.FindObjectsOfType<BookShelf.BookObject>(), b => b.data.is_introduce)));
+				BookShelf.BookObject book = Array.Find(UnityEngine.Object.FindObjectsOfType<BookShelf.BookObject>(), b => b.data.adv_id == 11);
+				Introduce.IntroduceSceneController scene = null;
 				// Ready once the visit is reported and the line-up can be tapped.
-				Assert.True(Engine.RunUntil(() => server.guest.stories_read.Contains((0, 11))
-					&& (scene = UnityEngine.Object.FindObjectOfType<Introduce.IntroduceSceneController>()).scroll.gameObject.activeSelf, 3000));
+				Assert.True(SocialScene.Click(book.GetComponent<Academy.UI.DecisionButton>(), () => server.guest.stories_read.Contains((0, 11))
+					&& (scene = UnityEngine.Object.FindObjectOfType<Introduce.IntroduceSceneController>())?.scroll.gameObject.activeSelf == true));
 				Assert.False(scene.background.is_loading);
+
+				foreach (AdvCharacter chara in scene.introduce_manager.character_list) {
+					Vector3 centre = chara.transform.parent.TransformPoint(chara.transform.localPosition + new Vector3(0f, 500f, 0f));
+					Engine.TapScreen(scene.main_camera.WorldToScreenPoint(centre));
+					SceneKit.Click(scene.scroll);
+					string lua = "story/introduce/" + chara.name + ".lua";
+					Assert.True(Engine.RunUntil(() => AdvLuaController.GetInstance().playing_lua_path == lua, Host.WaitFrames));
+					Assert.True(Engine.RunUntil(() => scene.scroll.gameObject.activeSelf, 3000));
+				}
+				Assert.Equal(new[] { "player_female", "rin" }, scene.introduce_manager.character_list.ConvertAll(c => c.name));
+				Assert.Equal(new[] { 1, 2 }, server.ShopUserOf(null).cs_logs.ConvertAll(log => (int)log["param"]));
 
 				SceneKit.Click(scene.return_button);
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString(), Host.WaitFrames));
+				Engine.Run(5);	// the introductions' objects go
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
-	
 
 		/// <summary>A special event's story: its list and script come from the CDN (special_NN, story/event/SP), the
 		/// end is recorded in the event's save data instead of being reported, and the player returns to the event.</summary>
