@@ -21,6 +21,8 @@ namespace GameServer
 			public string ncmb_id;
 			/// <summary>The wallet: gold, paid and free amethyst, PP.</summary>
 			public int gold = 500, amethyst = 0, free_amethyst = 300, pp = 30, max_pp = 30;
+			/// <summary>The special event's prints left to take again (common/printRecovery with eventFlag 1).</summary>
+			public int event_prints = 1;
 			/// <summary>Items by id (1 ticket, 2 summon ticket, 3 moon shard, 4 event battle ticket, 5 vote ticket): quantity.</summary>
 			public Dictionary<int, int> items = new Dictionary<int, int>();
 			/// <summary>Tutorial ids finished (tutorial/finish).</summary>

@@ -106,9 +106,15 @@ namespace GameServer
 			});
 			Route("common/printRecovery", q =>
 			{
-				// A new print costs 250 amethyst (the price DailyPrintObject shows).
+				// A new print costs 250 amethyst (the price DailyPrintObject shows); the special event's (eventFlag 1) is one
+				// of the prints the event grants (login's eventPrintCount) instead, none left: 70003.
 				Player account = AccountOf(q);
-				if (!Pay(account, 1, 250, 0)) return new JsonObject { ["code"] = ErrorShortOfMoney };
+				if ((int?)q["data"]?["eventFlag"] == 1)
+				{
+					if (account.event_prints <= 0) return new JsonObject { ["code"] = 70003 };
+					account.event_prints--;
+				}
+				else if (!Pay(account, 1, 250, 0)) return new JsonObject { ["code"] = ErrorShortOfMoney };
 				Array.Clear(room_print_);
 				return new JsonObject { ["amethyst"] = account.amethyst, ["freeAmethyst"] = account.free_amethyst, ["print_info"] = Prints() };
 			});

@@ -5,6 +5,7 @@
 // Two chapters: the tutorial book (id 1, shown as 0) with the character introductions, and chapter 1 (id 2, shown
 // as 1) whose parts open one after another as they are read; a vote count per arcana. The introductions' character
 // archives (CPKs) are made in memory and served from the CDN.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -25,7 +26,7 @@ namespace GameServer
 		static readonly int[] vote_candidates_ = { 1, 2, 3 };
 		public readonly Dictionary<int, int> votes = vote_candidates_.ToDictionary(id => id, id => 0);
 		int self_votes_;
-		readonly HashSet<int> vote_rewards_got_ = new HashSet<int>();
+		public readonly HashSet<int> vote_rewards_got = new HashSet<int>();
 		/// <summary>Vote totals that give a reward (reward id = index + 1) and the arcana each gives.</summary>
 		static readonly int[] vote_reward_steps_ = { 1, 10 };
 
@@ -84,13 +85,19 @@ namespace GameServer
 			});
 			Route("vote/vote", q =>
 			{
+				// One vote ticket (item 5) a vote.
+				Player account = AccountOf(q);
 				var mine = new Dictionary<int, int>();
 				foreach (JsonNode entry in q["data"]["jsonUserVotes"].AsArray())
 				{
 					JsonNode vote = JsonNode.Parse((string)entry);
-					int arcana = (int)vote["arcanaId"], count = (int)vote["vote"];
+					mine[(int)vote["arcanaId"]] = mine.GetValueOrDefault((int)vote["arcanaId"]) + (int)vote["vote"];
+				}
+				if (mine.Values.Sum() > account.items.GetValueOrDefault(5)) return new JsonObject { ["code"] = 70005 };
+				account.items[5] = account.items.GetValueOrDefault(5) - mine.Values.Sum();
+				foreach (var (arcana, count) in mine)
+				{
 					votes[arcana] = votes.GetValueOrDefault(arcana) + count;
-					mine[arcana] = mine.GetValueOrDefault(arcana) + count;
 					self_votes_ += count;
 				}
 				return new JsonObject
@@ -110,12 +117,105 @@ namespace GameServer
 			Route("vote/getReward", q =>
 			{
 				int reward = (int)q["data"]["rewardId"];
-				bool given = reward >= 1 && reward <= vote_reward_steps_.Length && self_votes_ >= vote_reward_steps_[reward - 1] && vote_rewards_got_.Add(reward);
-				return new JsonObject { ["presentList"] = given ? new JsonArray(Present(3, reward, 1, "arcana")) : new JsonArray() };
+				bool given = reward >= 1 && reward <= vote_reward_steps_.Length && self_votes_ >= vote_reward_steps_[reward - 1] && vote_rewards_got.Add(reward);
+				// A reward not reached or already taken: 30003 (exchanged).
+				return given ? new JsonObject { ["presentList"] = new JsonArray(Present(3, reward, 1, "arcana")) } : new JsonObject { ["code"] = 30003 };
 			});
 			Route("common/eventSpecialBonus", q => new JsonObject { ["presentList"] = new JsonArray(Present(1, 0, 100, "gold")) });
-			// The event's battle starts as a battle/start does (the battle routes keep the battle).
-			Route("battle/eventBattleStart", q => routes_["battle/start"](q));
+			// The event's battle costs 5 event battle tickets (item 4; useType 1) or 500 amethyst (useType 2), short of
+			// which it is refused (70005, 70007); it starts as a battle/start does (the battle routes keep the battle),
+			// against the event's arcana (eventFlag).
+			Route("battle/eventBattleStart", q =>
+			{
+				Player account = AccountOf(q);
+				if ((int)q["data"]["useType"] == 1)
+				{
+					if (account.items.GetValueOrDefault(4) < 5) return new JsonObject { ["code"] = 70005 };
+					account.items[4] -= 5;
+				}
+				else if (!Pay(account, 1, 500, 0)) return new JsonObject { ["code"] = 70007 };
+				JsonObject answer = routes_["battle/start"](q);
+				answer["arcana"]["arcanaId"] = battle_.arcana_id = (int)q["data"]["eventFlag"];
+				answer["amethyst"] = account.amethyst + account.free_amethyst;
+				return answer;
+			});
+		}
+
+		/// <summary>The special event offered: number 2, a vote among the candidates, with a battle against candidate 1
+		/// running this week. Its banner (type 2: it opens the event's scene) links the event's page, which the replace
+		/// list (master data) maps to the number.</summary>
+		const string EventPage = "information/event02";
+		const string EventReplaceList = "[{\"src\":\"" + EventPage + "\",\"dst\":\"2\"}]";
+
+		static JsonArray EventBanners()
+		{
+			return new JsonArray(new JsonObject
+			{
+				["big"] = "banner/event02.png", ["small"] = "banner/event02_s.png", ["summon"] = "", ["type"] = 2, ["url"] = "https://api.game.example/" + EventPage,
+			});
+		}
+
+		/// <summary>The event's sounds (sound list: sheet by cue; sound key list: cue by tag).</summary>
+		const string EventSounds = "{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_event\"},{\"sheet_name\":\"se_i_v1\",\"cue_name\":\"event_shine\"}," +
+			"{\"sheet_name\":\"se_i_v1\",\"cue_name\":\"event_reward\"}";
+		const string EventSoundKeys = "{\"sheet_name\":\"BGM_SPECIAL_EVENT\",\"cue_name\":\"bgm_event\"},{\"sheet_name\":\"EVENT_BUTTON_SHINE\",\"cue_name\":\"event_shine\"}," +
+			"{\"sheet_name\":\"EVENT_REWARD_POPUP\",\"cue_name\":\"event_reward\"}";
+
+		/// <summary>The event's texts (text bank, scene "Event", by tag): counts, reward notes, and the teacher's word on a
+		/// battle short of amethyst.</summary>
+		static (string tag, string text)[] EventTexts()
+		{
+			return new[]
+			{
+				("EVENT_BATTLE_TICKET_NUM", "Tickets: {0}"), ("EVENT_CONTEST_ITEM_NAME", "Vote tickets"), ("EVENT_CONTEST_ITEM_NUM_FMT", "{0} held, {1} voted"),
+				("EVENT_VOTE_TICKET_NUM2", "{1} of {0} left"), ("EVENT_CONTEST_VOTE_NUM_FMT", "{0} votes"), ("EVENT_GET_SP_REWARD", "You got {0}{1}."),
+				("EVENT_VOTE_ACHIEVED_REWARD_ITEM", "{0} {1}×{2}"), ("EVENT_VOTE_ACHIEVED_REWARD_INFO", "You got {0}."),
+				("EVENT_BATTLE_READY_SHORTAGE_01_R", "Not enough amethyst for the battle."),
+			};
+		}
+
+		/// <summary>The candidates' master rows (arcana 1-3, one suit each (0-2, the suit list's positions), rank 0) and the tables their levels and growth
+		/// come from.</summary>
+		const string ArcanaMaster = "[{\"id\":1,\"suit\":0,\"rank\":0,\"name\":\"arcana1\"},{\"id\":2,\"suit\":1,\"rank\":0,\"name\":\"arcana2\"},{\"id\":3,\"suit\":2,\"rank\":0,\"name\":\"arcana3\"}]";
+		const string SuitMaster = "[{\"id\":0,\"name\":\"suit0\",\"suit\":0,\"number\":0},{\"id\":1,\"name\":\"suit1\",\"suit\":1,\"number\":0},{\"id\":2,\"name\":\"suit2\",\"suit\":2,\"number\":0}]";
+		const string ExpMaster = "{\"tables\":[{\"table\":[{\"difference\":0,\"need\":10,\"total\":0},{\"difference\":10,\"need\":10,\"total\":10}]}]}";
+		const string RankMaster = "[{\"rank\":0,\"get_evp\":1,\"need_evp\":0,\"next_need_evp\":10,\"next_total_evp\":10}]";
+		const string GrowthMaster = "[{\"lebel\":1,\"growth\":[1000,1000,1000,1000,1000]}]";
+		/// <summary>The image list (master data): the arcana book's pictures by tag.</summary>
+		const string ImageList = "[{\"tag_name\":\"ARCANA_BOOK\",\"file_name\":\"arcana_book.png\"},{\"tag_name\":\"ARCANA_LIST_NUMBER\",\"file_name\":\"arcana_list_number.png\"}]";
+
+		/// <summary>The event's resources, listed for download: its settings (setting_data_02.json, plain JSON), the
+		/// archive of its button effect's bundle, and blank pictures (those the settings and the scene name, the image
+		/// list's, each candidate's card).</summary>
+		void EventResources()
+		{
+			var settings = new JsonObject
+			{
+				["eventNo"] = 2, ["title"] = "event_title_02.png", ["background"] = "event_bg_02.png",
+				["leftChara"] = new JsonObject { ["bodyFile"] = "event_teacher_l.png", ["balloonTag"] = "BalloonLeft", ["position_x"] = -165, ["position_y"] = -300 },
+				["rightChara"] = new JsonObject { ["bodyFile"] = "event_teacher_r.png", ["balloonTag"] = "BalloonRight", ["position_x"] = 244, ["position_y"] = -222 },
+				["arcanaInfo"] = new JsonArray(new JsonObject
+				{
+					["arcanaId"] = vote_candidates_[0], ["banner"] = "event_arcana_01.png",
+					["startDate"] = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd HH:mm:ss"), ["endDate"] = DateTime.Today.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss"),
+				}),
+				["spPrintFlag"] = false, ["festivalFlag"] = false,
+				["buttonInfo"] = new JsonObject { ["enable"] = "event_vote_on.png", ["disable"] = "event_vote_off.png", ["function"] = "OnVote", ["position_x"] = 0, ["position_y"] = 0 },
+			};
+			var files = new Dictionary<string, byte[]>
+			{
+				["setting_data_02.json"] = System.Text.Encoding.UTF8.GetBytes(settings.ToJsonString()),
+				["SpecialEventEffect_Android.cpk"] = Cpk(("ef_events_button", "bundle")),
+			};
+			foreach (string picture in new[] { "event_title_02.png", "event_bg_02.png", "event_teacher_l.png", "event_teacher_r.png", "event_arcana_01.png",
+				"event_vote_on.png", "event_vote_off.png", "Events_txt_01.png", "Events_txt_02.png", "Events_btn_rank.png", "Events_btn_reset.png",
+				"arcana_book.png", "arcana_list_number.png" }.Concat(vote_candidates_.Select(id => "CardMinorArcana_0" + (id - 1).ToString("D2") + "0000.png")))
+				files[picture] = new byte[] { 0 };
+			foreach (var (name, file) in files)
+			{
+				cdn_files_[name] = file;
+				resource_list_.Add(Resource(name, false, file.Length));
+			}
 		}
 
 		/// <summary>A chapter with its parts: read (2), open (1: an introduction, the first part, the next after a read
@@ -149,7 +249,7 @@ namespace GameServer
 			var list = new JsonArray();
 			for (int i = 0; i < vote_reward_steps_.Length; i++)
 			{
-				if (self_votes_ < vote_reward_steps_[i] || vote_rewards_got_.Contains(i + 1)) continue;
+				if (self_votes_ < vote_reward_steps_[i] || vote_rewards_got.Contains(i + 1)) continue;
 				list.Add(new JsonObject
 				{
 					["achievedVoteNumber"] = vote_reward_steps_[i],

@@ -21,20 +21,20 @@ namespace GameServer
 		static readonly (string name, string json)[] master_data_ =
 		{
 			("game_message_list", GameMessages()),
-			("ArcanaData", "[]"),
+			("ArcanaData", ArcanaMaster),
 			("SkillData", "[]"),
 			("UserParameter", "[{\"level\":0,\"total_exp\":0,\"exp\":0,\"max_pp\":12},{\"level\":1,\"total_exp\":0,\"exp\":100,\"max_pp\":12,\"max_bet\":10}]"),
-			("SuitData", "[]"),
-			("ArcanaExpTable", "{\"tables\":[]}"),
-			("ArcanaRankTable", "[]"),
-			("ArcanaGrowthTable", "[]"),
+			("SuitData", SuitMaster),
+			("ArcanaExpTable", ExpMaster),
+			("ArcanaRankTable", RankMaster),
+			("ArcanaGrowthTable", GrowthMaster),
 			("PropertyData", "[]"),
 			("story_key", "[]"),
 			("url_list", "[]"),
-			("image_url_list", "[]"),
-			("event_replace_list", "[]"),
-			("sound_list", "[{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm06_Academy_standard\"}]"),
-			("sound_key_list", "[]"),
+			("image_url_list", ImageList),
+			("event_replace_list", EventReplaceList),
+			("sound_list", "[{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm06_Academy_standard\"}," + EventSounds + "]"),
+			("sound_key_list", "[" + EventSoundKeys + "]"),
 			("adx_file_group_list", "[]"),
 			("rule_avatar", ""),
 			("rule_bustup", ""),
@@ -65,6 +65,7 @@ namespace GameServer
 			Add("CharacterMake", "CHARACTER_MAKE_TEXT_15", "Male");
 			Add("CharacterMake", "CHARACTER_MAKE_TEXT_16", "Female");
 			for (int i = 1; i <= 5; i++) Add("Tutorial", string.Format("TUTORIAL_TEXT_{0:00}", i), "Play the tutorial?");
+			foreach (var (tag, text) in EventTexts()) Add("Event", tag, text);
 			return texts.ToJsonString();
 		}
 
@@ -102,6 +103,7 @@ namespace GameServer
 				cdn_files_[name] = new byte[] { 0 };
 				resource_list_.Add(Resource(name, false, 1));
 			}
+			EventResources();
 
 			Plain("login/getToken", q =>
 			{
@@ -194,11 +196,11 @@ namespace GameServer
 			return new JsonObject
 			{
 				["sendFreeGachaTicket"] = 0, ["sendFreeRideTicket"] = 0, ["user_info"] = user_info,
-				["banner_info"] = new JsonArray(), ["personal_info"] = new JsonObject { ["sex"] = p.sex, ["birthday"] = p.birthday == "" ? null : p.birthday },	// none yet: null, as the profile reads it
+				["banner_info"] = EventBanners(), ["personal_info"] = new JsonObject { ["sex"] = p.sex, ["birthday"] = p.birthday == "" ? null : p.birthday },	// none yet: null, as the profile reads it
 				["user_arcana"] = new JsonArray(), ["user_big_arcana"] = new JsonArray(),
 				["user_ranking_log"] = new JsonObject { ["classId"] = 1, ["classRankId"] = 1, ["nowClassRankId"] = 1, ["classColorCodeL"] = "", ["classColorCodeR"] = "" },
 				["launcher_info"] = new JsonArray(), ["firstLoginFlag"] = first, ["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
-				["eventPrintCount"] = 0,
+				["eventPrintCount"] = p.event_prints,
 			};
 		}
 

@@ -107,7 +107,7 @@ namespace Academy.Tests {
 
 		static bool Sharable(Type t) {
 			return t.Assembly == typeof(GameSystem).Assembly && t != typeof(Academy.UI.ButtonTemplate) && t != typeof(Academy.UI.DecisionButton)
-				&& t != typeof(Academy.Story.StoryButtonTemplate);
+				&& t != typeof(Academy.Story.StoryButtonTemplate) && t != typeof(Academy.Common.SetBinderTexture);
 		}
 
 		/// <summary>The scene's one component of a game type that is not a widget or button.</summary>

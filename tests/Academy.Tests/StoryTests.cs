@@ -115,25 +115,6 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>A special event's story: its list and script come from the CDN (special_NN, story/event/SP), the
-		/// end is recorded in the event's save data instead of being reported, and the player returns to the event.</summary>
-		[Fact]
-		public void SpecialEventStoryIsRecordedInTheEventData() {
-			using (GameServer.Server server = Start()) {
-				SpecialEvent.SpecialEventExternalData.Instance.SetupCurrentEventData(1);	// as the event scene does
-				StoryManager.SetSpecialEventStory(1);
-				GameSystem.scene_manager.NextScene((int)SceneName.Story);
-				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.SpecialEvent.ToString(), 3000));
-
-				Assert.Contains("cdn/story/event/SP/special_event_01.lua", server.requests);
-				Assert.DoesNotContain("story/readEnd", server.requests);
-				SpecialEvent.SpecialEventExternalData.Instance.Load();
-				Assert.True(SpecialEvent.SpecialEventExternalData.Instance.IsReadEventStory(1));
-				Assert.Equal(0, Engine.ExceptionCount);
-			}
-		}
-	
-
 		/// <summary>Leaving a story part way saves a bookmark (chapter, part, text reached); reopening it to resume
 		/// skips the text already read, then plays on to the end, and the bookmark is used up.</summary>
 		[Fact]

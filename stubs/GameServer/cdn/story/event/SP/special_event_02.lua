@@ -1,4 +1,4 @@
--- Special event 1's story (plain, for the server stand-in's CDN): written against the C# story API only.
+-- Special event 2's story (plain, for the server stand-in's CDN): written against the C# story API only.
 local chapter, part = ...
 return coroutine.create(function(dt)
   local adv = CSharp.AdvLuaController.GetController()

@@ -1,0 +1,126 @@
+using System;
+using Academy.Common;
+using Academy.SpecialEvent;
+using UnityEngine;
+using Xunit;
+
+namespace Academy.Tests {
+	/// <summary>The special event the server offers (login's banner, the master data's replace list, the event's settings
+	/// and pictures): its scene opens from the banner, votes, hands out the vote rewards and starts the event battle.</summary>
+	[Collection("Engine")]
+	public sealed class SpecialEventTests : IDisposable {
+		readonly PersistentFolder folder_ = new PersistentFolder();
+
+		public void Dispose() {
+			Engine.Reset();
+			folder_.Dispose();
+		}
+
+		/// <summary>Logs in a player holding the tickets (event battle, vote) and, once home, opens the event the server
+		/// offers as the home's notice board does with its banner; waits for the scene to take taps.</summary>
+		SpecialEventState Open(GameServer.Server server, int battle_tickets, int vote_tickets) {
+			SpecialEventScene.Register();
+			GameServer.Server.Player player = server.CreatePlayer(GameConfig.UUID);
+			player.stories_read.Add((1, 1));
+			player.items[4] = battle_tickets;
+			player.items[5] = vote_tickets;
+			GameConfig.SetUserID(player.user_id.ToString());
+			GameConfig.SaveGameData();
+			TitleScene.StartToLoading();
+			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom" && !GameSystem.fade_controller.IsFade(), Host.WaitFrames));
+			// The installed resources are read through GameSystem's binder by name (the event's settings and pictures, as
+			// the atlases and the divination's pictures are); nothing in src/ binds them there, so the test does.
+			GameSystem.instance.StartCoroutine(GameSystem.binder.BindDirectory(GameSystem.instance, CRI.BindModule.installTargetPath));
+			AppGameData.temporary.current_event_banner_index_ = GameSystem.user.banner_info.FindIndex(b => b.type == (int)BvsNetworkData.OpenBanner.kOpenBannerTypeSceneChange);
+			GameSystem.scene_manager.NextScene((int)SceneName.SpecialEvent);
+			SpecialEventState state = null;
+			Assert.True(Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<SpecialEventState>())?.mainState?.GetType().Name == "MainState", 3000));
+			return state;
+		}
+
+		/// <summary>The vote: the main button opens the book of candidates (vote/info), each tap on a card spends a
+		/// ticket on it, the decision is confirmed and sent (vote/vote); the vote's reward button and then the reward for
+		/// the votes cast so far (a card of those offered, vote/getReward) are taken, and the scene is back at its start.</summary>
+		[Fact]
+		public void AVoteIsCastAndItsRewardsTaken() {
+			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
+				SpecialEventState state = Open(server, 0, 3);
+				var controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
+				Assert.Equal(2, controller.event_number);
+				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.DecisionButton>(controller.main_button, "button_"), () => Cards().Length == 3));
+				ArcanaBook.ArcanaIcon first = Array.Find(Cards(), c => SceneKit.Get<Arcana.ArcanaData>(c, "arcana_data_").id == 1);
+				for (int vote = 0; vote < 2; vote++) Assert.True(SocialScene.Click(first.GetComponent<Academy.UI.DecisionButton>(), () => true));
+				VoteArcanaList book = controller.main_button.vote_arcana_book;
+				Assert.Equal(1, book.rest_ticket_num);
+				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.DecisionButton>(book, "decision_button_"), () => controller.selectables.is_busy));
+				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.DecisionButton>(controller.selectables, "ok_button_"), () => server.requests.Contains("vote/vote")));
+				Assert.Equal(2, server.votes[1]);
+				Assert.Equal(1, server.PlayerOf(GameConfig.SessionID).items[5]);
+
+				// The vote's own reward (its button shines), then the reward of the first vote total reached.
+				var contest = SceneKit.Get<SpecialEventContestObject>(controller.main_button, "contest_obj_");
+				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.DecisionButton>(contest, "vote_reward_button_"), () => GameSystem.popup_manager.PopupIsActive()));
+				Assert.True(SocialScene.ClickPopup(() => Cards().Length == 1));
+				Assert.True(SocialScene.Click(Cards()[0].GetComponent<Academy.UI.DecisionButton>(), () => controller.selectables.is_busy));
+				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.DecisionButton>(controller.selectables, "ok_button_"), () => GameSystem.popup_manager.PopupIsActive()));
+				Assert.True(SocialScene.ClickPopup(() => state.mainState.GetType().Name == "MainState"));
+				Assert.Equal(new[] { 1 }, server.vote_rewards_got);
+				Assert.Equal(1, GameSystem.user.item_data.event_queen_contest_ticket);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>The event battle: with five event battle tickets the player agrees to use them and the battle starts
+		/// (battle/eventBattleStart, against the event's arcana; the tickets are spent); with none, the scene offers
+		/// amethyst instead, finds the player short of it (its own check) and the battle is not asked for.</summary>
+		[Theory]
+		[InlineData(5)]
+		[InlineData(0)]
+		public void TheEventBattleStartsOnTicketsAndIsRefusedWithout(int tickets) {
+			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
+				SpecialEventState state = Open(server, tickets, 0);
+				var controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
+				var battle = SceneKit.Get<Academy.UI.DecisionButton>(controller, "event_battle_button_");
+				if (tickets == 5) {
+					Assert.True(SocialScene.Click(battle, () => controller.yesnotables.is_busy));
+					Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.DecisionButton>(controller.yesnotables, "ok_button_"), () => Engine.LoadedScene == SceneName.ArcanaBattle.ToString()));
+					Assert.Equal(0, server.PlayerOf(GameConfig.SessionID).items[4]);
+					Assert.Equal(1, AppGameData.temporary.arcana_battle_container.battle_enemy.id);
+				}
+				else {
+					Assert.True(SocialScene.Click(battle, () => controller.selectables.is_busy));
+					Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.DecisionButton>(controller.selectables, "ok_button_"), () => controller.selectables.is_busy
+						&& SceneKit.Get<UILabel>(controller.balloon_obj, "balloon_label_").text == "Not enough amethyst for the battle."));
+					Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.DecisionButton>(controller.selectables, "cancel_button_"), () => state.mainState.GetType().Name == "MainState"));
+					Assert.DoesNotContain("battle/eventBattleStart", server.requests);
+				}
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>The event's story, from its button: its list and script come from the CDN (special_NN,
+		/// story/event/SP), the end is recorded in the event's save data instead of being reported, and the player
+		/// returns to the event.</summary>
+		[Fact]
+		public void TheEventsStoryIsRecordedInTheEventData() {
+			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
+				StoryScene.WriteLuaRoot(folder_.path);
+				Engine.RegisterScene(SceneName.Story.ToString(), StoryScene.BuildStory);
+				Open(server, 0, 0);
+				var controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
+				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.DecisionButton>(controller, "event_story_button_"), () => Engine.LoadedScene == SceneName.Story.ToString()));
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.SpecialEvent.ToString()
+					&& UnityEngine.Object.FindObjectOfType<SpecialEventState>()?.mainState?.GetType().Name == "MainState", 3000));
+
+				Assert.Contains("cdn/story/event/SP/special_event_02.lua", server.requests);
+				Assert.DoesNotContain("story/readEnd", server.requests);
+				SpecialEventExternalData.Instance.Load();
+				Assert.True(SpecialEventExternalData.Instance.IsReadEventStory(2));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>The cards the event's book shows.</summary>
+		static ArcanaBook.ArcanaIcon[] Cards() { return UnityEngine.Object.FindObjectsOfType<ArcanaBook.ArcanaIcon>(); }
+	}
+}
