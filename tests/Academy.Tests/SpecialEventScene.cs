@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Reflection;
 using Academy.Common;
 using Academy.SpecialEvent;
@@ -16,7 +15,7 @@ namespace Academy.Tests {
 			GameObject effect = Host.Blank("ef_events_button", null);
 			Host.Blank("body", effect.transform, typeof(Animator));
 			Engine.RegisterResource("ef_events_button.prefab", effect);
-			Engine.RegisterScene(SceneName.SpecialEvent.ToString(), () => StoryScene.Build(Build, true));
+			SceneKit.Register(SceneName.SpecialEvent, Build, true);
 		}
 
 		static SceneControllerBase Build(Transform root) {
@@ -32,7 +31,7 @@ namespace Academy.Tests {
 			foreach (string binder in new[] { "left_chara_binder_", "right_chara_binder_", "jackman_binder_" })
 				Host.Wire(SceneKit.Get<Component>(teachers, binder).gameObject.AddComponent<MoveCurveAnimation>());
 			var selectables = One<SpecialEventSelectables>(root);
-			Host.Set(selectables, "back_sprite_list_", List(typeof(SpecialEventSelectables), "BackObject", 2, (i, back) => {
+			Host.Set(selectables, "back_sprite_list_", SceneKit.Structs(typeof(SpecialEventSelectables), "BackObject", 2, (i, back) => {
 				Host.Set(back, "back_sprite_", Host.Blank("back_" + i, selectables.transform, typeof(UISprite)).GetComponent<UISprite>());
 				Host.Set(back, "button_pos_base_trans_", Host.Blank("button_base_" + i, selectables.transform).transform);
 			}));
@@ -42,7 +41,7 @@ namespace Academy.Tests {
 			var contest = One<SpecialEventContestObject>(root);
 			foreach (string material in new[] { "material_book_", "material_list_" }) Host.Set(contest, material, new Material((Shader)null));
 			var book = One<VoteArcanaList>(root);
-			Host.Set(book, "binders_", List(typeof(VoteArcanaList), "BinderFile", 1, (i, file) => {
+			Host.Set(book, "binders_", SceneKit.Structs(typeof(VoteArcanaList), "BinderFile", 1, (i, file) => {
 				Host.Set(file, "filename_", "Events_txt_02.png");
 				Host.Set(file, "binder_", SceneKit.Get<SetBinderTexture>(book, "title_binder_"));
 			}));
@@ -67,18 +66,6 @@ namespace Academy.Tests {
 		}
 
 		static T One<T>(Transform root) where T : Component { return root.GetComponentsInChildren<T>(true)[0]; }
-
-		/// <summary>A list of count serialised structs of the owner's nested type, each set by fill.</summary>
-		static IList List(Type owner, string nested, int count, Action<int, object> fill) {
-			Type t = owner.GetNestedType(nested, BindingFlags.NonPublic);
-			var list = (IList)Activator.CreateInstance(typeof(System.Collections.Generic.List<>).MakeGenericType(t));
-			for (int i = 0; i < count; i++) {
-				object item = Activator.CreateInstance(t);
-				fill(i, item);
-				list.Add(item);
-			}
-			return list;
-		}
 
 		/// <summary>Puts each field's object under a holder of its own, in its place.</summary>
 		static void Held(Component owner, params string[] fields) {

@@ -47,23 +47,23 @@ namespace Academy.Tests {
 				SpecialEventState state = Open(server, 0, 3);
 				var controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
 				Assert.Equal(2, controller.event_number);
-				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.DecisionButton>(controller.main_button, "button_"), () => Cards().Length == 3));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller.main_button, "button_"), () => Cards().Length == 3));
 				ArcanaBook.ArcanaIcon first = Array.Find(Cards(), c => SceneKit.Get<Arcana.ArcanaData>(c, "arcana_data_").id == 1);
-				for (int vote = 0; vote < 2; vote++) Assert.True(SocialScene.Click(first.GetComponent<Academy.UI.DecisionButton>(), () => true));
+				for (int vote = 0; vote < 2; vote++) Assert.True(SceneKit.Tap(() => first.GetComponent<Academy.UI.DecisionButton>()));
 				VoteArcanaList book = controller.main_button.vote_arcana_book;
 				Assert.Equal(1, book.rest_ticket_num);
-				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.DecisionButton>(book, "decision_button_"), () => controller.selectables.is_busy));
-				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.DecisionButton>(controller.selectables, "ok_button_"), () => server.requests.Contains("vote/vote")));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(book, "decision_button_"), () => controller.selectables.is_busy));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller.selectables, "ok_button_"), () => server.requests.Contains("vote/vote")));
 				Assert.Equal(2, server.votes[1]);
 				Assert.Equal(1, server.PlayerOf(GameConfig.SessionID).items[5]);
 
 				// The vote's own reward (its button shines), then the reward of the first vote total reached.
 				var contest = SceneKit.Get<SpecialEventContestObject>(controller.main_button, "contest_obj_");
-				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.DecisionButton>(contest, "vote_reward_button_"), () => GameSystem.popup_manager.PopupIsActive()));
-				Assert.True(SocialScene.ClickPopup(() => Cards().Length == 1));
-				Assert.True(SocialScene.Click(Cards()[0].GetComponent<Academy.UI.DecisionButton>(), () => controller.selectables.is_busy));
-				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.DecisionButton>(controller.selectables, "ok_button_"), () => GameSystem.popup_manager.PopupIsActive()));
-				Assert.True(SocialScene.ClickPopup(() => state.mainState.GetType().Name == "MainState"));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(contest, "vote_reward_button_"), () => GameSystem.popup_manager.PopupIsActive()));
+				Assert.True(SceneKit.TapPopup(() => Cards().Length == 1));
+				Assert.True(SceneKit.Tap(() => Cards()[0].GetComponent<Academy.UI.DecisionButton>(), () => controller.selectables.is_busy));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller.selectables, "ok_button_"), () => GameSystem.popup_manager.PopupIsActive()));
+				Assert.True(SceneKit.TapPopup(() => state.mainState.GetType().Name == "MainState"));
 				Assert.Equal(new[] { 1 }, server.vote_rewards_got);
 				Assert.Equal(1, GameSystem.user.item_data.event_queen_contest_ticket);
 				Assert.Equal(0, Engine.ExceptionCount);
@@ -82,16 +82,16 @@ namespace Academy.Tests {
 				var controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
 				var battle = SceneKit.Get<Academy.UI.DecisionButton>(controller, "event_battle_button_");
 				if (tickets == 5) {
-					Assert.True(SocialScene.Click(battle, () => controller.yesnotables.is_busy));
-					Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.DecisionButton>(controller.yesnotables, "ok_button_"), () => Engine.LoadedScene == SceneName.ArcanaBattle.ToString()));
+					Assert.True(SceneKit.Tap(() => battle, () => controller.yesnotables.is_busy));
+					Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller.yesnotables, "ok_button_"), () => Engine.LoadedScene == SceneName.ArcanaBattle.ToString()));
 					Assert.Equal(0, server.PlayerOf(GameConfig.SessionID).items[4]);
 					Assert.Equal(1, AppGameData.temporary.arcana_battle_container.battle_enemy.id);
 				}
 				else {
-					Assert.True(SocialScene.Click(battle, () => controller.selectables.is_busy));
-					Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.DecisionButton>(controller.selectables, "ok_button_"), () => controller.selectables.is_busy
+					Assert.True(SceneKit.Tap(() => battle, () => controller.selectables.is_busy));
+					Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller.selectables, "ok_button_"), () => controller.selectables.is_busy
 						&& SceneKit.Get<UILabel>(controller.balloon_obj, "balloon_label_").text == "Not enough amethyst for the battle."));
-					Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.DecisionButton>(controller.selectables, "cancel_button_"), () => state.mainState.GetType().Name == "MainState"));
+					Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller.selectables, "cancel_button_"), () => state.mainState.GetType().Name == "MainState"));
 					Assert.DoesNotContain("battle/eventBattleStart", server.requests);
 				}
 				Assert.Equal(0, Engine.ExceptionCount);
@@ -108,7 +108,7 @@ namespace Academy.Tests {
 				Engine.RegisterScene(SceneName.Story.ToString(), StoryScene.BuildStory);
 				Open(server, 0, 0);
 				var controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
-				Assert.True(SocialScene.Click(SceneKit.Get<Academy.UI.DecisionButton>(controller, "event_story_button_"), () => Engine.LoadedScene == SceneName.Story.ToString()));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller, "event_story_button_"), () => Engine.LoadedScene == SceneName.Story.ToString()));
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.SpecialEvent.ToString()
 					&& UnityEngine.Object.FindObjectOfType<SpecialEventState>()?.mainState?.GetType().Name == "MainState", 3000));
 

@@ -69,7 +69,7 @@ namespace Academy.Tests {
 				Assert.Equal(new[] { 1 }, StoryExternalData.Instance.data.selectList);
 				Assert.Equal(new[] { 1, 2 }, AppGameData.temporary.open_character_introduce_temp_list_);
 				// The shelf announces the characters the read part opened, one popup each, and unlocks them.
-				Assert.True(SocialScene.ClickPopup(() => AppGameData.temporary.open_character_introduce_temp_list_.Count == 0
+				Assert.True(SceneKit.TapPopup(() => AppGameData.temporary.open_character_introduce_temp_list_.Count == 0
 					&& !GameSystem.popup_manager.PopupIsActive() && UnityEngine.Object.FindObjectOfType<BookShelf.BookObject>() != null));
 				Assert.Equal(new[] { 1, 2 }, AppGameData.temporary.open_character_introduce_list_);
 				Assert.Equal(0, Engine.ExceptionCount);
@@ -89,11 +89,11 @@ namespace Academy.Tests {
 				BookShelf.BookShelfState shelf = null;
 				Assert.True(Engine.RunUntil(() => (shelf = UnityEngine.Object.FindObjectOfType<BookShelf.BookShelfState>()) != null, Host.WaitFrames));
 				var tutorial_page = SceneKit.Get<Academy.UI.DecisionButton>(shelf, "tutorial_page_button");
-				Assert.True(SocialScene.Click(tutorial_page, () => Array.Exists(UnityEngine.Object.FindObjectsOfType<BookShelf.BookObject>(), b => b.data.is_introduce)));
+				Assert.True(SceneKit.Tap(() => tutorial_page, () => Array.Exists(UnityEngine.Object.FindObjectsOfType<BookShelf.BookObject>(), b => b.data.is_introduce)));
 				BookShelf.BookObject book = Array.Find(UnityEngine.Object.FindObjectsOfType<BookShelf.BookObject>(), b => b.data.adv_id == 11);
 				Introduce.IntroduceSceneController scene = null;
 				// Ready once the visit is reported and the line-up can be tapped.
-				Assert.True(SocialScene.Click(book.GetComponent<Academy.UI.DecisionButton>(), () => server.guest.stories_read.Contains((0, 11))
+				Assert.True(SceneKit.Tap(() => book.GetComponent<Academy.UI.DecisionButton>(), () => server.guest.stories_read.Contains((0, 11))
 					&& (scene = UnityEngine.Object.FindObjectOfType<Introduce.IntroduceSceneController>())?.scroll.gameObject.activeSelf == true));
 				Assert.False(scene.background.is_loading);
 
@@ -128,7 +128,7 @@ namespace Academy.Tests {
 				SceneKit.Click(back);
 				// The interruption dialog is the start's own popup; its OK button is tapped through it (the name
 				// "ok_button" is also the major arcana alert's).
-				Assert.True(SocialScene.ClickPopup(() => Engine.LoadedScene == SceneName.BookShelf.ToString()));
+				Assert.True(SceneKit.TapPopup(() => Engine.LoadedScene == SceneName.BookShelf.ToString()));
 				StoryExternalData.Instance.Load(true);
 				Data saved = StoryExternalData.Instance.data;
 				Assert.Equal((1, 1, 1, false), (saved.chapter, saved.part, saved.currentReadIndex, saved.battleMode));
@@ -187,7 +187,7 @@ namespace Academy.Tests {
 				FetchChapters();
 				// The bookshelf scene's controller and its object pool (the books' numbers come from it).
 				BookShelf.BookShelfController shelf = null;
-				StoryScene.Build(root => {
+				SceneKit.Build(root => {
 					shelf = Host.Blank("BookShelf", root, typeof(BookShelf.BookShelfController)).GetComponent<BookShelf.BookShelfController>();
 					StoryScene.FillScene(root);
 					return shelf;
@@ -216,7 +216,7 @@ namespace Academy.Tests {
 
 		/// <summary>The story's question is open: the script is playing and waits on the menu, whose buttons can be
 		/// tapped.</summary>
-		static bool ChoiceOpen() {
+		internal static bool ChoiceOpen() {
 			return AdvLuaController.GetInstance()?.is_playing == true && AdvLuaController.GetInstance().choice_controller.is_busy
 				&& GameObject.Find("choice_1").GetComponent<StoryButtonTemplate>().flag == 1;
 		}
