@@ -1,7 +1,7 @@
 // Stand-in for the game server's social endpoints (class room, friends, another player's detail, own profile
 // edit): a small class of other players, and per account (Accounts.cs, which holds the profile and wallet) the
 // player's friends and the requests sent and received. Answers /user/updateInfo in both of its shapes ({today_fortune} for
-// UserUpdateAPI, {user_info} for GetUserInfoAPI).
+// UserUpdateAPI, the account's fortune of the day as login draws it; {user_info} for GetUserInfoAPI).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,6 +22,8 @@ namespace GameServer
 			public int contribution;
 			public string introduction = "";
 			public string birthday = "";
+			/// <summary>The player's prophecy record: results seen, and hits among them.</summary>
+			public int results, hits;
 		}
 
 		/// <summary>What the social endpoints keep for one account's player.</summary>
@@ -42,7 +44,7 @@ namespace GameServer
 		public readonly List<SocialPlayer> classmates = Enumerable.Range(1, 5).Select(i => new SocialPlayer
 		{
 			user_id = 1000 + i, name = "Classmate " + i, friend_id = (2000000000 + 1000 + i).ToString(), sex = 1 + i % 2,
-			level = 10 - i, contribution = 600 - 100 * i, introduction = "Hello from classmate " + i,
+			level = 10 - i, contribution = 600 - 100 * i, introduction = "Hello from classmate " + i, results = 8 + 2 * i, hits = 6 - i,
 		}).ToList();
 
 		readonly Dictionary<Player, SocialState> social_ = new Dictionary<Player, SocialState>();
@@ -99,7 +101,7 @@ namespace GameServer
 			return new JsonObject
 			{
 				["name"] = p.name, ["level"] = p.level, ["lastLoginDate"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), ["friendRegistDate"] = 0, ["friendId"] = p.friend_id,
-				["friendInfo"] = new JsonObject { ["userId"] = p.user_id, ["degreeName"] = "", ["contribution"] = p.contribution, ["point"] = 0, ["hittimes"] = 0, ["totalPrediction"] = 0 },
+				["friendInfo"] = new JsonObject { ["userId"] = p.user_id, ["degreeName"] = "", ["contribution"] = p.contribution, ["point"] = 0, ["hittimes"] = p.hits, ["totalPrediction"] = p.results },
 				["charaMakeData"] = CharaMakeData(p.sex),
 				["equipment"] = new JsonObject { ["caneId"] = 0, ["hatId"] = 0, ["clothesId"] = 0, ["cloakId"] = 0, ["shoesId"] = 0, ["accessoryId"] = 0 },
 			};
@@ -158,8 +160,19 @@ namespace GameServer
 				}).ToArray());
 				return new JsonObject { ["ranks"] = ranks, ["summaryTime"] = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss"), ["maxRank"] = order.Count };
 			});
-			// No class battle is fought on the stand-in, so the log is empty.
-			Route("class/classRankingLog", q => new JsonObject { ["classRankingLogs"] = new JsonArray() });
+			// The class's battles against the week's major arcana, latest first: each member who has contributed attacked it
+			// (result type 2), dealing their contribution in damage; another class's log is empty.
+			Route("class/classRankingLog", q =>
+			{
+				bool mine = (Data(q)["classId"]?.GetValue<int>() ?? ClassId) == ClassId;
+				string arcana = MajorArcana[DateTime.Today.DayOfYear / 7 % MajorArcana.Length].name;
+				var logs = new JsonArray(PrivateOrder(Social(q)).Where(p => mine && p.contribution > 0).Select((p, i) => (JsonNode)new JsonObject
+				{
+					["userName"] = p.name, ["arcanaName"] = arcana, ["level"] = p.level, ["result"] = new JsonObject { ["type"] = 2, ["damage"] = p.contribution },
+					["actionTime"] = DateTime.Now.AddHours(-i - 1).ToString("yyyy-MM-dd HH:mm"), ["userId"] = p.user_id,
+				}).ToArray());
+				return new JsonObject { ["classRankingLogs"] = logs };
+			});
 			Route("class/tweet", q => new JsonObject
 			{
 				["tweets"] = new JsonArray(classmates.Take(2).Select(p => (JsonNode)new JsonObject
@@ -203,7 +216,7 @@ namespace GameServer
 				return new JsonObject
 				{
 					["name"] = p.name, ["level"] = p.level, ["lastLoginDate"] = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss"), ["friendId"] = p.friend_id,
-					["friendInfo"] = new JsonObject { ["userId"] = p.user_id, ["introduction"] = p.introduction, ["pp"] = 0, ["degreeName"] = "", ["hittimes"] = 0, ["totalPrediction"] = 0, ["constellationId"] = 1 },
+					["friendInfo"] = new JsonObject { ["userId"] = p.user_id, ["introduction"] = p.introduction, ["pp"] = 0, ["degreeName"] = "", ["hittimes"] = p.hits, ["totalPrediction"] = p.results, ["constellationId"] = 1 },
 					["charaMakeData"] = CharaMakeData(p.sex),
 				};
 			});
@@ -249,11 +262,7 @@ namespace GameServer
 				SocialState s = Social(q);
 				return new JsonObject
 				{
-					["today_fortune"] = new JsonObject
-					{
-						["id"] = 2 * 17 + 0 + 1, ["number"] = "XVII", ["arcanaName"] = "星", ["position"] = 0, ["keyword"] = "希望",
-						["detail"] = "希望が見える日", ["rewardRank"] = 7, ["poComment"] = "いい日になりそう",
-					},
+					["today_fortune"] = TodayFortune(account),
 					["user_info"] = new JsonObject
 					{
 						["name"] = s.me.name, ["sex"] = s.me.sex, ["level"] = s.me.level, ["pp"] = account.pp, ["maxPp"] = account.max_pp,

@@ -147,12 +147,12 @@ namespace GameServer
 		const string EventPage = "information/event02";
 		const string EventReplaceList = "[{\"src\":\"" + EventPage + "\",\"dst\":\"2\"}]";
 
-		static JsonArray EventBanners()
+		static JsonObject EventBanner()
 		{
-			return new JsonArray(new JsonObject
+			return new JsonObject
 			{
 				["big"] = "banner/event02.png", ["small"] = "banner/event02_s.png", ["summon"] = "", ["type"] = 2, ["url"] = "https://api.game.example/" + EventPage,
-			});
+			};
 		}
 
 		/// <summary>The event's sounds (sound list: sheet by cue; sound key list: cue by tag).</summary>
@@ -216,6 +216,8 @@ namespace GameServer
 				cdn_files_[name] = file;
 				resource_list_.Add(Resource(name, false, file.Length));
 			}
+			// The banner's pictures, which the home's notice board downloads.
+			foreach (string picture in new[] { "banner/event02.png", "banner/event02_s.png" }) cdn_files_[picture] = new byte[] { 0 };
 		}
 
 		/// <summary>A chapter with its parts: read (2), open (1: an introduction, the first part, the next after a read

@@ -16,43 +16,67 @@ namespace Academy.Tests {
 			folder_.Dispose();
 		}
 
-		/// <summary>Job 28: the present box lists the presents, unclaimed first, and "take all" claims them: the
-		/// user's amethyst, gold and tickets become the server's totals and the badge drops to 0.</summary>
+		/// <summary>Job 28: the room's present button opens the Other scene on its present box, which lists the presents,
+		/// unclaimed first; "take all" claims them: the user's amethyst, gold and tickets become the server's totals and
+		/// the badge drops to 0.</summary>
 		[Fact]
 		public void PresentBoxListsAndTakesAll() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
-				PresentBox box = RoomScene.PresentBox();
+				PresentBox box = RoomScene.OpenPresentBox(server, folder_.path);
+				Assert.IsType<OtherState.PresentState>(UnityEngine.Object.FindObjectOfType<OtherState>().mainState);
 				GameObject go = box.gameObject;
 				var take_all = SceneKit.Get<Academy.UI.ButtonTemplate>(box, "all_get_button_");
 
-				box.OpenList();
-				Assert.True(Engine.RunUntil(() => server.requests.Contains("present/list") && GameSystem.user.user_info.presentBadge == 3, 300));
+				Assert.True(Engine.RunUntil(() => GameSystem.user.user_info.presentBadge == 3, 300));
 				Assert.Equal(3, go.GetComponentsInChildren<PresentObject>().Count(p => !p.is_received));
 
-				SceneKit.Click(take_all);
+				Assert.True(SceneKit.Tap(() => take_all));
 				Assert.True(Engine.RunUntil(() => server.requests.Contains("present/getPresent") && GameSystem.user.item_data.money == 1500, 300));
 				Assert.Equal(350, GameSystem.user.item_data.amethyst);
 				Assert.Equal(1, GameSystem.user.item_data.ticket);
 				Assert.All(go.GetComponentsInChildren<PresentObject>(), p => Assert.True(p.is_received));
 				SceneKit.Click(SceneKit.Get<Component>(box, "pop_button_"));
 				Assert.True(Engine.RunUntil(() => GameSystem.user.user_info.presentBadge == 0, 300));
+				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 	
+		/// <summary>Options, contact: the Other scene's contact button asks the platform for the user (bridge/peopleGet)
+		/// and opens the contact page with the user's tag.</summary>
+		[Fact]
+		public void ContactOpensThePageWithTheUsersTag() {
+			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
+				RoomScene.Archives(folder_.path);
+				// The contact page's address, as the master data's url list gives it (opened in the browser).
+				URLList.LoadURLList("[{\"key\":\"Contact\",\"url\":\"https://contact.example/?v={1}&tag={2}\",\"url_review\":\"https://contact.example/?v={1}&tag={2}\",\"type\":1,\"type_review\":1}]");
+				OtherState state = null;
+				SceneKit.Register(SceneName.Other, center => ShopScene.Other(center, go => {
+					state = go.GetComponent<OtherState>();
+					Host.Set(state, "contact_button_", SceneKit.Object("contact_button", go.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
+				}), true);
+				GameSystem.scene_manager.NextScene((int)SceneName.Other);
+				Assert.True(Engine.RunUntil(() => state?.mainState is OtherState.MainState, Host.WaitFrames));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(state, "contact_button_")));
+				Assert.True(Engine.RunUntil(() => server.requests.Contains("bridge/peopleGet") && state.mainState is OtherState.MainState, Host.WaitFrames));
+				Assert.Matches("^Application.OpenURL: https://contact.example/\\?v=80&tag=u[0-9]+$", Engine.Log.Single(l => l.StartsWith("Application.OpenURL")));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
 		/// <summary>Present box, one present: only the present tapped is claimed, and "take all" stays on for the rest.</summary>
 		[Fact]
 		public void PresentBoxTakesOnePresent() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
-				PresentBox box = RoomScene.PresentBox();
+				PresentBox box = RoomScene.OpenPresentBox(server, folder_.path);
 				GameObject go = box.gameObject;
 				var take_all = SceneKit.Get<Academy.UI.ButtonTemplate>(box, "all_get_button_");
-				box.OpenList();
 				Assert.True(SceneKit.Tap(() => go.GetComponentsInChildren<PresentObject>().FirstOrDefault(p => p.present_data.presentType == 2) is Component gold
 					? SceneKit.Get<Component>(gold, "get_button_") : null));
 				Assert.True(Engine.RunUntil(() => GameSystem.user.item_data.money == 1500, 300));
 				Assert.Equal(0, GameSystem.user.item_data.amethyst);
 				Assert.Equal(new[] { false, true, false }, go.GetComponentsInChildren<PresentObject>().OrderBy(p => p.present_data.presentId).Select(p => p.is_received));
 				Assert.Equal("button_uketoru_00", take_all.ui_sprite.spriteName);
+				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 
@@ -85,6 +109,7 @@ namespace Academy.Tests {
 				print.StartCoroutine(print.PrintClearApi(8));
 				Engine.Run(10);
 				Assert.Single(server.requests, "print/clear");
+				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 	
@@ -110,12 +135,13 @@ namespace Academy.Tests {
 					&& UnityEngine.Object.FindObjectsOfType<Academy.DailyPrint.DailyPrintObject>().Length == 1
 					&& !UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>().is_animation, 600));
 				Assert.Equal(50, GameSystem.user.item_data.amethyst);
+				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 
-		/// <summary>Job 30: today's fortune, as login stores it, opens its card: the card and side worked out from the
-		/// fortune id and position (ids run card * 2 + position + 1, position 1 reversed), the bonus sprite from the reward
-		/// rank (7-11 one, 12 and up two); OK closes it.</summary>
+		/// <summary>Job 30, the fortune window's rules: a fortune opens its card and side worked out from the fortune id and
+		/// position (ids run card * 2 + position + 1, position 1 reversed), the bonus sprite from the reward rank (7-11 one,
+		/// 12 and up two); OK closes it. (The job itself, from login: TodaysFortuneFromLoginIsShownOnceADay.)</summary>
 		[Theory]
 		[InlineData(35, 0, 7, 17, "XVII 星\n(正位置)", "fortune_bonus_01")]
 		[InlineData(36, 1, 12, 17, "XVII 星\n(逆位置)", "fortune_bonus_02")]
@@ -138,11 +164,39 @@ namespace Academy.Tests {
 
 				SceneKit.Click(SceneKit.Get<Component>(shown, "ok_button_"));
 				Assert.True(divination.is_finish);
+				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 
-		/// <summary>Job 6: after login the room loads: today's fortune is shown once, the new title is announced and the
-		/// title list rebuilt from the server's (page and sort 0-based), today's print is shown once, the saved battles are read, and the room
+		/// <summary>Job 6, today's fortune: the day's first login brings the fortune the server drew for the account and
+		/// day, and the room shows its card once; a later launch that day logs in again, gets the same fortune and shows
+		/// none.</summary>
+		[Fact]
+		public void TodaysFortuneFromLoginIsShownOnceADay() {
+			using (GameServer.Server server = RoomScene.Launch(folder_.path)) {
+				System.Text.Json.Nodes.JsonObject drawn = server.TodayFortune(server.PlayerOf(GameConfig.SessionID));
+				int card = ((int)drawn["id"] - (int)drawn["position"] - 1) / 2;
+				Academy.DailyDivination.DailyDivinationObject shown = null;
+				Assert.True(Engine.RunUntil(() => (shown = UnityEngine.Object.FindObjectOfType<Academy.DailyDivination.DailyDivinationObject>()) != null
+					&& SceneKit.Get<Component>(shown, "ok_button_").gameObject.activeSelf, Host.WaitFrames));
+				Assert.Equal(card, SceneKit.Get<int>(shown, "card_id_"));
+				Assert.StartsWith((string)drawn["number"] + " " + (string)drawn["arcanaName"] + "\n", SceneKit.Get<UILabel>(shown, "name_").text);
+				Assert.NotNull(RoomScene.Settle());
+				Assert.True(AppGameData.temporary.daily_fortune.is_check);
+				Assert.Equal(0, Engine.ExceptionCount);
+
+				RoomScene.Launch(folder_.path, server);
+				Assert.NotNull(RoomScene.Settle());
+				Assert.False(GameSystem.user.is_first_login);
+				Assert.Null(UnityEngine.Object.FindObjectOfType<Academy.DailyDivination.DailyDivinationObject>());
+				Assert.Equal((int)drawn["id"], AppGameData.temporary.daily_fortune.id);
+				Assert.False(AppGameData.temporary.daily_fortune.is_check);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>Job 6: after login the room loads: the new title is announced and the title list rebuilt from the
+		/// server's (page and sort 0-based), today's print is shown once, the saved battles are read, and the room
 		/// settles in its main state.</summary>
 		[Fact]
 		public void MyRoomLoadsAfterLogin() {
@@ -154,9 +208,60 @@ namespace Academy.Tests {
 				Assert.Equal(new[] { (1, 0, 0), (2, 0, 1) }, AppGameData.temporary.degree_list.Select(d => (d.id, d.consonant_id, d.sort_id)));
 				Assert.False(AppGameData.temporary.login_flag);
 				Assert.True(GameSystem.daily_print.is_title);
-				Assert.True(AppGameData.temporary.daily_fortune.is_check);
-				// Nothing of the room's own throws on the way (the notice closed while its banner still loads, among others).
-				Assert.DoesNotContain(Engine.Log, entry => entry.StartsWith("Exception") && entry.Contains(" at Academy.MyRoom."));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>Job 6, badges and records: the room's story and friend badges, and the record page its result button
+		/// opens, show what the server counts: story parts open and unread, friend requests waiting, reserved battles,
+		/// prophecy results seen and hit.</summary>
+		[Fact]
+		public void RoomBadgesAndRecordPageShowTheServersCounts() {
+			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
+				// What the server holds of the player: one of the three introductions read (the other two and chapter 1's
+				// first part open and unread), the four prophecies' results seen, three of them hit, and one reserved
+				// battle (a classmate's friend request waits from the start).
+				server.guest.stories_read.Add((0, 11));
+				GameServer.Server.ProphecyUser prophecy = server.ProphecyUserOf(GameConfig.SessionID);
+				foreach (GameServer.Server.Prophecy p in server.prophecies) {
+					p.correct = 1;
+					prophecy.bets.Add(new GameServer.Server.ProphecyBet { prediction_id = p.id, answer_id = p.id == 4 ? 2 : 1, amount = 10, ods = 1 });
+					prophecy.seen.Add(p.id);
+				}
+				prophecy.answer_count = 4;
+				prophecy.hit_count = 3;
+				server.saved_battles.Add(new GameServer.Server.BattleInPlay { id = 7, arcana_id = 1, hp = 10, max_hp = 50 });
+				var buttons = RoomScene.LoadRoom(server, folder_.path).myroom_menu_.myroom_button_;
+				var badges = SceneKit.Get<Academy.Common.BadgeNum[]>(buttons, "badge_list_");
+				Assert.Equal(("3", true), (SceneKit.Get<UILabel>(badges[0], "badge_num_label_").text, badges[0].gameObject.activeSelf));
+				Assert.Equal(("1", true), (SceneKit.Get<UILabel>(badges[3], "badge_num_label_").text, badges[3].gameObject.activeSelf));
+				Assert.Equal(1, GameSystem.user.user_info.battleBadge);
+
+				ProphecyTests.RegisterMyRecord();
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate[]>(buttons, "button_push_")[4]));
+				Academy.MyRecord.MyRecordState state = null;
+				Assert.True(Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<Academy.MyRecord.MyRecordState>())?.mainState is Academy.MyRecord.MyRecordState.IdleState
+					&& GameObject.Find("record_head3_label") != null, Host.WaitFrames));
+				Assert.Equal(new[] { "4", "3", "75.00" }, new[] { 1, 2, 3 }.Select(i => GameObject.Find("record_head" + i + "_label").GetComponent<UILabel>().text));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>Job 6, the profile: the room menu opens on its second page; its left arrow centres the first, whose
+		/// profile button opens the player's profile.</summary>
+		[Fact]
+		public void TheRoomMenusFirstPageOpensTheProfile() {
+			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
+				var menu = RoomScene.LoadRoom(server, folder_.path).myroom_menu_;
+				SocialScene.AvatarArt(folder_.path);
+				SceneKit.Register(SceneName.Profile, SocialTests.BuildProfile, true);
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(menu.page_num_list, "left_arrow_button_")));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(menu, "profile_button_")));
+				Academy.CharacterDetail.CharacterDetailController detail = null;
+				Assert.True(Engine.RunUntil(() => (detail = UnityEngine.Object.FindObjectOfType<Academy.Profile.ProfileContrller>()?.character_detail_contrller) != null
+					&& detail.user_profile.gameObject.activeSelf, Host.WaitFrames));
+				Assert.Contains("class/classmate", server.requests);
+				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 
@@ -174,6 +279,7 @@ namespace Academy.Tests {
 				Assert.Equal("12", SceneKit.Get<UILabel>(SceneKit.Get<object>(popup, "reward_ui_class_change_"), "term_rank_").text);
 				Assert.Equal("classroom_rankIcon01", SceneKit.Get<UISprite>(SceneKit.Get<object>(popup, "reward_ui_class_change_"), "class_icon_").spriteName);
 				Assert.Equal("20", SceneKit.Get<UILabel>(SceneKit.Get<object>(popup, "reward_ui_rank_"), "private_rank_present_").text);
+				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 
@@ -191,6 +297,7 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => server.room_title_set != null, 300));
 				Assert.Equal("[1,2,0,0,0]", server.room_title_set["title"].ToJsonString());
 				Assert.Equal(new[] { 1, 2, -1, -1, -1 }, GameSystem.user.parameter.degree_list.degree_id);
+				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 
@@ -210,6 +317,7 @@ namespace Academy.Tests {
 				Assert.Equal("[10100201,0,0,0,0,0,0,0]", server.room_title_set["equip"].ToJsonString());
 				Assert.True(Engine.RunUntil(() => GameSystem.user.avatar.avatars[hat].avatar_id == 2, 600));
 				Assert.Equal(1, GameSystem.user.avatar.avatars[hat].avatar_color_id);
+				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 
@@ -223,6 +331,7 @@ namespace Academy.Tests {
 				Assert.Equal("{\"mufflerFlag\":1}", server.room_title_set.ToJsonString());
 				Assert.True(GameSystem.user.avatar.muffler);
 				Assert.True(SceneKit.Get<GameObject>(coordination, "muffler_obj_").activeSelf);
+				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 	}

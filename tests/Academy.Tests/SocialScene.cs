@@ -27,13 +27,17 @@ namespace Academy.Tests {
 			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);
 			GameTextBank.GameTextList.Load(Texts);
 			CRI.AtomAudioPlayer.SetSoundData(@"[{""sheet_name"":""bgm_i_v1"",""cue_name"":""bgm_myroom""}]", @"[{""sheet_name"":""BGM_MYROOM"",""cue_name"":""bgm_myroom""}]", "[ ]");
-			// The avatar art the download leaves in persistentDataPath (blank placeholders): both sexes, every
-			// category, the plain items 0 and 1 in colour 0 that the stand-in's players wear.
+			AvatarArt(folder);
+			return server;
+		}
+
+		/// <summary>The avatar art the download leaves in persistentDataPath (blank placeholders): both sexes, every
+		/// category, the plain items 0 and 1 in colour 0 that the stand-in's players wear.</summary>
+		public static void AvatarArt(string folder) {
 			foreach (int sex in new[] { 1, 2 })
 				for (int category = 0; category < 16; category++)
 					for (int id = 0; id < 2; id++)
 						System.IO.File.WriteAllBytes(System.IO.Path.Combine(folder, string.Format("avatar_{0}{1:00}{2:000}00.png", sex, category, id)), new byte[] { 0 });
-			return server;
 		}
 
 		/// <summary>The log for a failure message: its first exceptions and its last lines.</summary>
@@ -92,10 +96,14 @@ namespace Academy.Tests {
 
 		/// <summary>The texts of the master data's message list that the social scenes show.</summary>
 		const string Texts = @"[
+			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_02"",""text"":""Lv""},
 			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_03"",""text"":""組""},
 			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_04"",""text"":""pt""},
 			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_05"",""text"":""位""},
+			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_09"",""text"":""に""},
+			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_12"",""text"":""のダメージ""},
 			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_16"",""text"":""データがありません""},
+			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_17"",""text"":""ログがありません""},
 			{""scene"":""Twitter"",""tag"":""TW_CLASS_ROOM"",""text"":""{0}期生 {1}組""},
 			{""scene"":""Facebook"",""tag"":""FB_CLASS_ROOM"",""text"":""{0}期生 {1}組""},
 			{""scene"":""LINE"",""tag"":""LINE_CLASS_ROOM"",""text"":""{0}期生 {1}組""},
