@@ -115,26 +115,14 @@ namespace GameServer
 			return age < 16 ? 5000 : age < 20 ? 20000 : int.MaxValue;
 		}
 
-		/// <summary>The summon's effect pack (SummonEffectAndroid.cpk, downloaded data): a stand-in CPK (a zip) of stand-in
-		/// asset bundles, each listing its effect prefabs and the parts the summon reads of them (an animator on the
-		/// "body" child; the tap square's collider, depth and button).</summary>
+		/// <summary>The summon's effect pack (SummonEffectAndroid.cpk, downloaded data): a stand-in CPK (a zip) of the
+		/// asset bundles the summon reads, blank (their prefabs are the scene builder's).</summary>
 		static byte[] SummonEffectPack()
 		{
-			string body = "body/Animator", squares = "Academy.Common.EffectDepthSet, " + body;
-			var bundles = new Dictionary<string, string[]>
-			{
-				["ef_summons"] = new[] { "ef_summons_01: BoxCollider, UISprite, Academy.UI.DecisionButton, " + squares, "ef_summons_01_rare: " + squares,
-					"ef_summons_02: ", "ef_summons_02 rare: ", "ef_summons_03: " + body, "ef_summons_03 rare: " + body, "ef_summons_04: " + body,
-					"ef_summons_04 rare: " + body, "ef_summons_s_from_a: " + body, "ef_summons_ticket: " + body, "ef_summons_sp_from_s: " + body },
-				["ef_evolution"] = new[] { "ef_evolution_01: " + body },
-				["ef_summons_art"] = new[] { "ef_summons_01_art: " + squares, "ef_summons_03_art: " + body },
-				["ef_summons_moon"] = new[] { "ef_summons_moon: " + body },
-				["ef_summons_ss_cutin"] = new[] { "ef_summons_ss_cutin: " + body },
-			};
 			var pack = new System.IO.MemoryStream();
 			using (var zip = new System.IO.Compression.ZipArchive(pack, System.IO.Compression.ZipArchiveMode.Create, true))
-				foreach (var bundle in bundles)
-					using (var entry = new System.IO.StreamWriter(zip.CreateEntry(bundle.Key).Open())) entry.Write(string.Join("\n", bundle.Value));
+				foreach (string bundle in new[] { "ef_summons", "ef_evolution", "ef_summons_art", "ef_summons_moon", "ef_summons_ss_cutin" })
+					using (var entry = new System.IO.StreamWriter(zip.CreateEntry(bundle).Open())) entry.Write(bundle);
 			return pack.ToArray();
 		}
 

@@ -72,7 +72,7 @@ namespace Academy.Tests {
 
 		static bool Sharable(Type t) {
 			return t.Assembly == typeof(GameSystem).Assembly && t != typeof(Academy.UI.ButtonTemplate) && t != typeof(Academy.UI.DecisionButton)
-				&& t != typeof(Academy.Story.StoryButtonTemplate);
+				&& t != typeof(Academy.Story.StoryButtonTemplate) && t != typeof(Academy.Common.SetBinderTexture);
 		}
 
 		/// <summary>The scene's one component of a game type that is not a widget or button.</summary>
@@ -86,17 +86,47 @@ namespace Academy.Tests {
 		/// <summary>The Story scene: StoryController with its StoryManager and AdvLuaController.</summary>
 		public static void BuildStory() { SceneKit.Build(BuildAdv(typeof(StoryController), typeof(StoryManager))); }
 
-		/// <summary>The Introduce scene: IntroduceSceneController with its IntroduceManager and AdvLuaController, one
-		/// character in its line-up, and the scroll plate the player taps.</summary>
+		/// <summary>The Introduce scene: IntroduceSceneController with its IntroduceManager and AdvLuaController, two
+		/// characters in its line-up (ids 1 and 2; the manager's rows place one or two), the scroll plate the player taps,
+		/// the camera, and the UI root scaled as NGUI's (2 / screen height a unit); and the characters' prefabs that
+		/// their asset bundles hold.</summary>
 		public static void BuildIntroduce() {
+			foreach (var (name, id) in new[] { ("player_male", 1), ("player_female", 1), ("rin", 2) }) CharacterPrefab(name, id);
 			SceneKit.Build(root => {
+				root.parent.localScale = Vector3.one * (2f / Screen.height);	// the UI root
 				var controller = (Academy.Introduce.IntroduceSceneController)BuildAdv(typeof(Academy.Introduce.IntroduceSceneController), typeof(Academy.Introduce.IntroduceManager), root);
-				Host.Blank("chara_1", controller.characters_root_transform, typeof(AdvCharacter));
+				for (int id = 1; id <= 2; id++) {
+					var chara = Host.Blank("chara_" + id, controller.characters_root_transform, typeof(AdvCharacter)).GetComponent<AdvCharacter>();
+					chara.id = id;
+					chara.scene_controller = controller;
+				}
+				var xs = new[] { new List<float> { 0f }, new List<float> { -160f, 160f } };
+				var rows = SceneKit.Structs(typeof(Academy.Introduce.IntroduceManager), "PosList", 2, (i, row) => Host.Set(row, "pos_x_", xs[i]));
+				Host.Set(SceneKit.Get<object>(controller, "manager_"), "characters_", rows);
 				GameObject scroll = Host.Blank("scroll", controller.transform, typeof(UIScrollView), typeof(UIPanel), typeof(BoxCollider), typeof(Academy.UI.DecisionButton));
 				Host.Set(controller, "scroll_", scroll.GetComponent<UIScrollView>());
+				// The camera sits outside the UI root, as its projection ignores the root's scale.
+				GameObject camera = Host.Blank("Camera", null, typeof(Camera));
+				camera.SetActive(true);
+				Host.Set(controller, "main_camera_", camera);
 				FillScene(root);
+				// No introduction asks a question and nothing here initialises the choice menu: it stays inactive.
+				foreach (StoryChoiceController choice in root.GetComponentsInChildren<StoryChoiceController>(true)) choice.gameObject.SetActive(false);
 				return controller;
 			});
+		}
+
+		/// <summary>A character's prefab (in its asset bundle): AdvCharacterSprite2 with its panel, its character id, and
+		/// each layer's texture widget placed at the prefab's root; its touch box is the one Initialize adds.</summary>
+		static void CharacterPrefab(string name, int id) {
+			GameObject go = Host.Blank(name, null, typeof(UIPanel), typeof(AdvCharacterSprite2));
+			var sprite = go.GetComponent<AdvCharacterSprite2>();
+			Host.Set(sprite, "character_id_", id);
+			Host.Fill(sprite, go.transform);
+			Host.Set(sprite, "collider_", null);
+			foreach (FieldInfo f in typeof(AdvCharacterSprite2).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+				if (f.FieldType.Name == "CharacterSpriteData") Host.Set(f.GetValue(sprite), "pos_list_", new List<Transform> { go.transform });
+			Engine.RegisterResource(name + ".prefab", go);
 		}
 
 		/// <summary>A novel scene's objects: its controller, manager and AdvLuaController, the rest filled.</summary>
@@ -115,21 +145,21 @@ namespace Academy.Tests {
 			return controller;
 		}
 
-		/// <summary>The GameSystem prefab's default popup (its OK button named "popup_ok"), which the story's
-		/// interruption dialog shows over the start's black fade backdrop.</summary>
-		public static void Popups() {
-			GameObject popup = Host.Blank("Popup", null, typeof(Academy.Popup.Popup));
-			var component = popup.GetComponent<Academy.Popup.Popup>();
-			foreach (string button in new[] { "ok", "cancel" }) {
-				GameObject b = Host.Blank("popup_" + button, popup.transform, typeof(BoxCollider), typeof(UISprite), typeof(Academy.Popup.PopupButton));
-				Host.Set(b.GetComponent<Academy.Popup.PopupButton>(), "popup_", component);
-				Host.Set(component, button + "_button_", b.GetComponent<Academy.Popup.PopupButton>());
-			}
-			Host.Set(component, "slider_", Host.Blank("slider", popup.transform, typeof(UISlider)).transform);
-			Host.Set(component, "text_panel_", Host.Blank("text_panel", popup.transform, typeof(UIPanel), typeof(UIScrollView)).GetComponent<UIPanel>());
-			FillScene(popup.transform);
-			Engine.Prefab(popup);
-			Host.Set(GameSystem.popup_manager, "spawn_obj_", new List<Transform> { popup.transform });
+		/// <summary>The BookShelf scene (with the launcher and header): BookShelfController with its state machine and
+		/// shelf list (a table), and the shelf and book prefabs the list spawns.</summary>
+		public static void BuildBookShelf() {
+			SceneKit.Build(root => {
+				GameObject scene = Host.Blank("BookShelf", root, typeof(BookShelf.BookShelfController), typeof(BookShelf.BookShelfState));
+				GameObject list = Host.Blank("BookShelfList", scene.transform, typeof(UITable), typeof(UIPanel), typeof(UIScrollView), typeof(BookShelf.BookShelfList));
+				GameObject shelf = Host.Blank("BookShelfObject", list.transform, typeof(UISprite), typeof(BookShelf.BookShelfObject));
+				GameObject book = Host.Blank("BookObject", list.transform, typeof(UISprite), typeof(BoxCollider), typeof(Academy.UI.DecisionButton), typeof(BookShelf.BookObject));
+				Host.Set(list.GetComponent<BookShelf.BookShelfList>(), "book_shelf_prefab_", shelf.GetComponent<BookShelf.BookShelfObject>());
+				Host.Set(list.GetComponent<BookShelf.BookShelfList>(), "book_prefab_", book.GetComponent<BookShelf.BookObject>());
+				FillScene(root);
+				shelf.SetActive(false);
+				book.SetActive(false);
+				return scene.GetComponent<BookShelf.BookShelfController>();
+			}, true);
 		}
 
 		/// <summary>The smallest lib/root and Adv/_adv_root the story state loads (downloaded game data, not in the

@@ -19,8 +19,20 @@ namespace Academy.Tests {
 				"[" + string.Join(",", tags.Select(t => "{\"sheet_name\":\"" + t + "\",\"cue_name\":\"" + t.ToLowerInvariant() + "\"}")) + "]", "[ ]");
 		}
 
-		/// <summary>Registers the scene; its state machine is handed to got once it is built.</summary>
+		/// <summary>Registers the scene and the effect prefabs its asset bundles hold (SummonEffectAndroid.cpk): each plays on
+		/// its "body"'s animator but the pop bubbles; the tap square carries its collider, depth and button, the other
+		/// squares their depth. Its state machine is handed to got once it is built.</summary>
 		public static void Register(Action<SummonState> got) {
+			foreach (string name in new[] { "ef_summons_01", "ef_summons_01_rare", "ef_summons_01_art", "ef_summons_02", "ef_summons_02 rare", "ef_summons_03",
+				"ef_summons_03 rare", "ef_summons_03_art", "ef_summons_04", "ef_summons_04 rare", "ef_summons_s_from_a", "ef_summons_sp_from_s", "ef_evolution_01",
+				"ef_summons_moon", "ef_summons_ticket", "ef_summons_ss_cutin" }) {
+				GameObject effect = Host.Blank(name, null);
+				if (!name.StartsWith("ef_summons_02")) Host.Blank("body", effect.transform, typeof(Animator));
+				if (name.StartsWith("ef_summons_01")) effect.AddComponent<Academy.Common.EffectDepthSet>();
+				if (name == "ef_summons_01") foreach (Type t in new[] { typeof(BoxCollider), typeof(UISprite), typeof(Academy.UI.DecisionButton) }) effect.AddComponent(t);
+				Engine.Prefab(effect);
+				Engine.RegisterResource(name + ".prefab", effect);
+			}
 			SceneKit.Register(Academy.Common.SceneName.Gacha, center => {
 				GameObject summon = SceneKit.Object("Summon", center, go => {
 					var controller = go.GetComponent<SummonController>();
