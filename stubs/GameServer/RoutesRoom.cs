@@ -1,7 +1,8 @@
-// Stand-in for the game server's my-room endpoints (room info and badges, titles, presents, the daily print): plain
-// answers in the shapes of the client's response classes, with a little state for the one user of a run (titles,
-// presents, print challenges); presents and a new print are paid into and from the account's wallet and items
-// (Accounts.cs).
+// Stand-in for the game server's my-room endpoints (room info and badges, titles, presents, the daily print, the
+// header's PP recovery): plain answers in the shapes of the client's response classes, with a little state for the
+// one user of a run (titles, presents, print challenges); presents, a new print and PP recovery are paid into and
+// from the account's wallet and items (Accounts.cs); the room's badges and records are counted from what the other
+// parts keep.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,6 +38,9 @@ namespace GameServer
 		/// their achieved flags.</summary>
 		static readonly int[] RoomChallenges = { 6, 8, 32 };
 		readonly int[] room_print_ = new int[3];
+		/// <summary>PP recovery: its amethyst price and the rate of the missing PP it gives back (login sends both).</summary>
+		public const int PpRecoveryCost = 100;
+		const string PpRecoveryRate = "1.05";
 
 		/// <summary>A present the game's operators send (tests call it in place of their tools).</summary>
 		public void GivePresent(int type, int type_id, int quantity = 1)
@@ -67,19 +71,37 @@ namespace GameServer
 
 		void RoutesRoom()
 		{
-			Route("myroom/info", q => new JsonObject
+			// The badges and records count what the other parts keep: story parts open and unread (RoutesStory), friend
+			// requests waiting (RoutesSocial), reserved battles (RoutesBattle), prophecy results seen and hit
+			// (RoutesProphecy; the hit rate in per cent; per genre, [hits, results] of the prophecies of that category),
+			// and the class's and the player's place and points in the class.
+			Route("myroom/info", q =>
 			{
-				["battleBadge"] = 0, ["friendBadge"] = 0, ["storyBadge"] = 0, ["newPredictionBadge"] = 0, ["answerWaitBadge"] = AnswerWaitCount((string)q["sessionId"]),
-				["presentBadge"] = room_presents_.Count(p => !p.received), ["classBadge"] = false, ["shopBadge"] = false,
-				["bannerSec"] = 5, ["BannerUrl"] = new JsonArray(),
-				["Entertainment"] = new JsonArray(), ["anime"] = new JsonArray(), ["currentEvents"] = new JsonArray(), ["hobby"] = new JsonArray(),
-				["gourmet"] = new JsonArray(), ["news"] = new JsonArray(), ["non"] = new JsonArray(), ["politics"] = new JsonArray(), ["sport"] = new JsonArray(),
-				["totalPrediction"] = 0, ["hitrate"] = 0.0, ["hittimes"] = 0, ["continuation"] = 0, ["subdualtimes"] = 0, ["successtimes"] = 0,
-				["successHitRate"] = 0.0, ["totalBattle"] = 0, ["arcanaCaptureCnt"] = 0, ["classRanking"] = 0, ["privateRanking"] = 0,
-				["classPoint"] = 0, ["privatePoint"] = 0, ["classMaxRanking"] = 0, ["maxRanking"] = 0, ["bestRecordRanking"] = 0,
-				["bestHitMagnification"] = 0.0, ["loginCnt"] = 1, ["bigArcanaFound"] = false, ["information"] = "",
-				["weekly_info"] = new JsonObject { ["startDate"] = Today(0), ["endDate"] = Today(6), ["hitrate"] = 0, ["successtimes"] = 0, ["nowRecord"] = 0 },
-				["moonFragmentArtemisGacha"] = 0, ["amethystRareGacha"] = 0, ["ticketNormalGacha"] = 0, ["rareGachaCnt"] = 0,
+				ProphecyUser prophecy = ProphecyUserOf(q);
+				SocialState social = Social(q);
+				int stories = chapters_.Sum(c => Chapter(AccountOf(q), c.id, c.disp, c.parts)["storys"].AsArray().Count(p => (int)p["status"] == 1));
+				Func<int, JsonArray> genre = category =>
+				{
+					List<Prophecy> seen = prophecies.Where(p => p.type == category && prophecy.seen.Contains(p.id)).ToList();
+					return new JsonArray(seen.Count(p => prophecy.bets.Any(b => b.prediction_id == p.id && b.answer_id == p.correct)), seen.Count);
+				};
+				return new JsonObject
+				{
+					["battleBadge"] = saved_battles.Count, ["friendBadge"] = social.received.Count, ["storyBadge"] = stories, ["newPredictionBadge"] = 0,
+					["answerWaitBadge"] = AnswerWaitCount((string)q["sessionId"]),
+					["presentBadge"] = room_presents_.Count(p => !p.received), ["classBadge"] = false, ["shopBadge"] = false,
+					["bannerSec"] = 5, ["BannerUrl"] = new JsonArray(),
+					["currentEvents"] = genre(0), ["hobby"] = genre(1), ["politics"] = genre(2), ["anime"] = genre(3), ["Entertainment"] = genre(4),
+					["sport"] = genre(5), ["gourmet"] = genre(6), ["non"] = genre(7), ["news"] = new JsonArray(),
+					["totalPrediction"] = prophecy.answer_count, ["hitrate"] = prophecy.answer_count == 0 ? 0.0 : 100.0 * prophecy.hit_count / prophecy.answer_count,
+					["hittimes"] = prophecy.hit_count, ["continuation"] = 0, ["subdualtimes"] = 0, ["successtimes"] = 0,
+					["successHitRate"] = 0.0, ["totalBattle"] = 0, ["arcanaCaptureCnt"] = 0, ["classRanking"] = ClassId, ["privateRanking"] = PrivateOrder(social).IndexOf(social.me) + 1,
+					["classPoint"] = classmates.Sum(p => p.contribution) + social.me.contribution, ["privatePoint"] = social.me.contribution,
+					["classMaxRanking"] = 0, ["maxRanking"] = 0, ["bestRecordRanking"] = 0,
+					["bestHitMagnification"] = 0.0, ["loginCnt"] = 1, ["bigArcanaFound"] = false, ["information"] = "",
+					["weekly_info"] = new JsonObject { ["startDate"] = Today(0), ["endDate"] = Today(6), ["hitrate"] = 0, ["successtimes"] = 0, ["nowRecord"] = 0 },
+					["moonFragmentArtemisGacha"] = 0, ["amethystRareGacha"] = 0, ["ticketNormalGacha"] = 0, ["rareGachaCnt"] = 0,
+				};
 			});
 			Route("user/releaseTitle", q =>
 			{
@@ -134,11 +156,31 @@ namespace GameServer
 			});
 			Route("common/printRecovery", q =>
 			{
-				// A new print costs 250 amethyst (the price DailyPrintObject shows).
+				// A new print costs 250 amethyst (the price DailyPrintObject shows); the special event's (eventFlag 1) is one
+				// of the prints the event grants (login's eventPrintCount) instead, none left: 70003.
 				Player account = AccountOf(q);
-				if (!Pay(account, 1, 250, 0)) return new JsonObject { ["code"] = ErrorShortOfMoney };
+				if ((int?)q["data"]?["eventFlag"] == 1)
+				{
+					if (account.event_prints <= 0) return new JsonObject { ["code"] = 70003 };
+					account.event_prints--;
+				}
+				else if (!Pay(account, 1, 250, 0)) return new JsonObject { ["code"] = ErrorShortageAmethyst };
 				Array.Clear(room_print_);
 				return new JsonObject { ["amethyst"] = account.amethyst, ["freeAmethyst"] = account.free_amethyst, ["print_info"] = Prints() };
+			});
+			Route("common/ppRecover", q =>
+			{
+				// PP back to full and more: the missing PP times the rate, paid with amethyst (the price and rate login sends).
+				Player account = AccountOf(q);
+				if (account.pp >= account.max_pp) return new JsonObject { ["code"] = 20015 };
+				if (!Pay(account, 1, PpRecoveryCost, 0)) return new JsonObject { ["code"] = ErrorShortageAmethyst };
+				int recover = (int)Math.Ceiling((account.max_pp - account.pp) * double.Parse(PpRecoveryRate, System.Globalization.CultureInfo.InvariantCulture));
+				account.pp += recover;
+				return new JsonObject
+				{
+					["pp"] = account.pp, ["maxPp"] = account.max_pp, ["recoverPp"] = recover, ["ppRecoveryTime"] = 0, ["onePpRecoveryTime"] = 300,
+					["amethyst"] = account.amethyst, ["freeAmethyst"] = account.free_amethyst,
+				};
 			});
 		}
 

@@ -5,6 +5,7 @@
 // info are answered by RoutesShop and RoutesStory).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json.Nodes;
@@ -21,20 +22,20 @@ namespace GameServer
 		static readonly (string name, string json)[] master_data_ =
 		{
 			("game_message_list", GameMessages()),
-			("ArcanaData", "[]"),
+			("ArcanaData", ArcanaMaster),
 			("SkillData", "[]"),
-			("UserParameter", "[{\"level\":0,\"total_exp\":0,\"exp\":0,\"max_pp\":12},{\"level\":1,\"total_exp\":0,\"exp\":100,\"max_pp\":12,\"max_bet\":10}]"),
-			("SuitData", "[]"),
-			("ArcanaExpTable", "{\"tables\":[]}"),
-			("ArcanaRankTable", "[]"),
-			("ArcanaGrowthTable", "[]"),
+			("UserParameter", UserParameters()),
+			("SuitData", SuitMaster),
+			("ArcanaExpTable", ExpMaster),
+			("ArcanaRankTable", RankMaster),
+			("ArcanaGrowthTable", GrowthMaster),
 			("PropertyData", "[]"),
 			("story_key", "[]"),
 			("url_list", "[]"),
-			("image_url_list", "[]"),
-			("event_replace_list", "[]"),
-			("sound_list", "[{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm06_Academy_standard\"}]"),
-			("sound_key_list", "[]"),
+			("image_url_list", ImageList),
+			("event_replace_list", EventReplaceList),
+			("sound_list", "[{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm06_Academy_standard\"}," + EventSounds + "]"),
+			("sound_key_list", "[" + EventSoundKeys + "]"),
 			("adx_file_group_list", "[]"),
 			("rule_avatar", ""),
 			("rule_bustup", ""),
@@ -42,6 +43,20 @@ namespace GameServer
 			("rule_sound", ""),
 			("rule_texture", ""),
 		};
+
+		/// <summary>The highest level an account reaches.</summary>
+		public const int MaxLevel = 99;
+
+		/// <summary>The level table (UserParameter): row i is level i + 1, with the total exp that reaches it, the exp of
+		/// the step to it and its stats. The client reads the row after an account's level for its next step, so the
+		/// rows run to MaxLevel + 1.</summary>
+		static string UserParameters()
+		{
+			var rows = new JsonArray();
+			for (int level = 1, total = 0; level <= MaxLevel + 1; total += 100 * level++)
+				rows.Add(new JsonObject { ["level"] = level, ["total_exp"] = total, ["exp"] = 100 * (level - 1), ["max_pp"] = 11 + level, ["max_bet"] = 10 });
+			return rows.ToJsonString();
+		}
 
 		/// <summary>The text bank (game_message_list): the texts the title group's screens look up, by scene and tag.</summary>
 		static string GameMessages()
@@ -65,16 +80,27 @@ namespace GameServer
 			Add("CharacterMake", "CHARACTER_MAKE_TEXT_15", "Male");
 			Add("CharacterMake", "CHARACTER_MAKE_TEXT_16", "Female");
 			for (int i = 1; i <= 5; i++) Add("Tutorial", string.Format("TUTORIAL_TEXT_{0:00}", i), "Play the tutorial?");
+			foreach (var (tag, text) in EventTexts()) Add("Event", tag, text);
 			return texts.ToJsonString();
 		}
 
-		/// <summary>Images: the tutorial's story backgrounds and the atlas textures AtlasController loads (blank
-		/// placeholders, served plain).</summary>
-		static readonly string[] images_ =
+		/// <summary>Images: the tutorial's story backgrounds, the atlas textures AtlasController loads and the default
+		/// avatar's parts character making draws (blank placeholders, served plain).</summary>
+		static readonly string[] images_ = new[]
 		{
 			"story/background/story2_bg_01.png", "AMETHYST_BUY", "NUMBER", "HEADER", "DAILYPRINT", "BIRTHDAY", "ARCANA_ATTR", "ARCANA_COMMON",
 			"ARCANA_CARD", "DIVINATION", "NOTICEINFO", "BATTLE_COMMON", "BATTLE_END", "BATTLE_START",
-		};
+		}.Concat(AvatarParts()).ToArray();
+
+		/// <summary>The default avatar of each sex (CharacterCoordinator.DefalutAvatar): body, eyes, mouth, head accessory
+		/// and head, each a picture and its depth map, named as AvatarData names them (sex, category, id, colour).</summary>
+		static IEnumerable<string> AvatarParts()
+		{
+			foreach (int sex in new[] { 1, 2 })
+				foreach (string part in new[] { "0000000", "0100000", "0200000", "0500100", "0800000" })
+					foreach (string suffix in new[] { "", "_depth" })
+						yield return "avatar_" + sex + part + suffix + ".png";
+		}
 
 		/// <summary>Version of every resource file and of the resource list.</summary>
 		public int resource_version { get; set; } = 1;
@@ -82,13 +108,12 @@ namespace GameServer
 		/// <summary>The account the restore web page linked for the next /user/takeover (0: none).</summary>
 		public uint takeover_user_id { get; set; }
 
-		JsonArray resource_list_;
+		readonly JsonArray resource_list_ = new JsonArray();
 		int sessions_;
 		readonly Dictionary<string, string> token_session_ = new Dictionary<string, string>();
 
 		void RoutesTitle()
 		{
-			resource_list_ = new JsonArray();
 			foreach (var (name, json) in master_data_)
 			{
 				// The story key list is the story files' list in the CDN folder, when it has one.
@@ -102,6 +127,8 @@ namespace GameServer
 				cdn_files_[name] = new byte[] { 0 };
 				resource_list_.Add(Resource(name, false, 1));
 			}
+			foreach (string image in new[] { Notice.big, Notice.small, Notice.summon }) cdn_files_[image] = new byte[] { 0 };
+			EventResources();
 
 			Plain("login/getToken", q =>
 			{
@@ -134,7 +161,7 @@ namespace GameServer
 			Route("login/user", q =>
 			{
 				Player p = PlayerOf(q);
-				return p == null ? new JsonObject { ["code"] = 20007 } : LoginUserData(p, false);
+				return p == null ? new JsonObject { ["code"] = 20007 } : LoginUserData(p, FirstLoginToday(p), TodayFortune(p));
 			});
 			Route("user/create", q =>
 			{
@@ -148,7 +175,7 @@ namespace GameServer
 				p.birthday = (string)q["userBirthday"] ?? "";
 				p.hair_id = (int?)chara["hairId"] ?? 0;
 				p.face_id = (int?)chara["faceId"] ?? 0;
-				return LoginUserData(p, true);
+				return LoginUserData(p, FirstLoginToday(p), TodayFortune(p));
 			});
 			Route("user/ncmbIdRegist", q =>
 			{
@@ -174,10 +201,62 @@ namespace GameServer
 			return a;
 		}
 
+		/// <summary>The notice login lists (banner_info): its banner images in three sizes, blank, served by the CDN.</summary>
+		static readonly (string big, string small, string summon) Notice = ("banner/notice.png", "banner/notice_s.png", "banner/notice_g.png");
+
+		/// <summary>The day each account last logged in (login/user, user/create).</summary>
+		readonly Dictionary<Player, DateTime> last_login_ = new Dictionary<Player, DateTime>();
+
+		/// <summary>Whether this is the account's first login of the day (the client then shows today's fortune,
+		/// the notices and today's print), and records it.</summary>
+		bool FirstLoginToday(Player p)
+		{
+			lock (last_login_)
+			{
+				bool first = !last_login_.TryGetValue(p, out DateTime day) || day != DateTime.Today;
+				last_login_[p] = DateTime.Today;
+				return first;
+			}
+		}
+
+		/// <summary>The major arcana, by card number: the number as the card shows it and the name.</summary>
+		static readonly (string number, string name)[] MajorArcana =
+		{
+			("0", "愚者"), ("I", "魔術師"), ("II", "女教皇"), ("III", "女帝"), ("IV", "皇帝"), ("V", "教皇"), ("VI", "恋人"), ("VII", "戦車"),
+			("VIII", "力"), ("IX", "隠者"), ("X", "運命の輪"), ("XI", "正義"), ("XII", "吊された男"), ("XIII", "死神"), ("XIV", "節制"), ("XV", "悪魔"),
+			("XVI", "塔"), ("XVII", "星"), ("XVIII", "月"), ("XIX", "太陽"), ("XX", "審判"), ("XXI", "世界"),
+		};
+
+		/// <summary>Today's fortunes drawn, by account and day.</summary>
+		readonly Dictionary<(Player, DateTime), JsonObject> fortunes_ = new Dictionary<(Player, DateTime), JsonObject>();
+		readonly Random fortune_random_ = new Random();
+
+		/// <summary>The account's fortune for today (TodayFortune), drawn on the day's first asking: a major arcana card
+		/// upright (position 0) or reversed (1), its id card * 2 + position + 1, and a reward rank of 1-15.</summary>
+		public JsonObject TodayFortune(Player p)
+		{
+			lock (fortunes_)
+			{
+				if (!fortunes_.TryGetValue((p, DateTime.Today), out JsonObject fortune))
+				{
+					int card = fortune_random_.Next(MajorArcana.Length), position = fortune_random_.Next(2), rank = fortune_random_.Next(1, 16);
+					string side = position == 0 ? "正位置" : "逆位置";
+					fortune = new JsonObject
+					{
+						["id"] = card * 2 + position + 1, ["number"] = MajorArcana[card].number, ["arcanaName"] = MajorArcana[card].name,
+						["position"] = position, ["keyword"] = MajorArcana[card].name, ["detail"] = MajorArcana[card].name + "の" + side + "が出た日",
+						["rewardRank"] = rank, ["poComment"] = rank >= 12 ? "とてもいい日" : rank >= 7 ? "いい日" : "ふつうの日",
+					};
+					fortunes_[(p, DateTime.Today)] = fortune;
+				}
+				return (JsonObject)fortune.DeepClone();
+			}
+		}
+
 		/// <summary>What login/user and user/create answer (LoginUserData): the account with its wallet (amethyst paid and
 		/// free together, as the client shows it) and items (1 and 2, the tickets, always listed), equipment with no part
-		/// worn, a level-1 ranking log.</summary>
-		static JsonObject LoginUserData(Player p, bool first)
+		/// worn, a level-1 ranking log, the notice, whether this is the day's first login, and today's fortune.</summary>
+		static JsonObject LoginUserData(Player p, bool first, JsonObject fortune)
 		{
 			var items = new JsonArray();
 			foreach (int id in new SortedSet<int>(p.items.Keys) { 1, 2 }) items.Add(new JsonObject { ["itemId"] = id, ["type"] = "item", ["quantity"] = p.items.GetValueOrDefault(id) });
@@ -189,16 +268,16 @@ namespace GameServer
 				["degree"] = new JsonArray(new JsonObject { ["id"] = 1, ["degreeId"] = 1, ["degreeName"] = "", ["page"] = 1, ["sort"] = 1, ["explanation"] = "" }),
 				["degreeList"] = new JsonArray(new JsonObject { ["id"] = 1, ["degreeId"] = 1, ["degreeName"] = "", ["page"] = 1, ["sort"] = 1, ["explanation"] = "" }),
 				["myItemList"] = items, ["myEquipLists"] = new JsonArray(), ["equipment"] = new JsonObject(),
-				["ppRecovery"] = 0, ["ppRecoveryRate"] = "1.05", ["hairId"] = p.hair_id, ["faceId"] = p.face_id, ["colorId"] = 1,
+				["ppRecovery"] = PpRecoveryCost, ["ppRecoveryRate"] = PpRecoveryRate, ["hairId"] = p.hair_id, ["faceId"] = p.face_id, ["colorId"] = 1,
 			};
 			return new JsonObject
 			{
 				["sendFreeGachaTicket"] = 0, ["sendFreeRideTicket"] = 0, ["user_info"] = user_info,
-				["banner_info"] = new JsonArray(), ["personal_info"] = new JsonObject { ["sex"] = p.sex, ["birthday"] = p.birthday == "" ? null : p.birthday },	// none yet: null, as the profile reads it
+				["banner_info"] = new JsonArray(new JsonObject { ["big"] = Notice.big, ["small"] = Notice.small, ["summon"] = Notice.summon, ["type"] = 0, ["url"] = "" }, EventBanner()), ["personal_info"] = new JsonObject { ["sex"] = p.sex, ["birthday"] = p.birthday == "" ? null : p.birthday },	// none yet: null, as the profile reads it
 				["user_arcana"] = new JsonArray(), ["user_big_arcana"] = new JsonArray(),
 				["user_ranking_log"] = new JsonObject { ["classId"] = 1, ["classRankId"] = 1, ["nowClassRankId"] = 1, ["classColorCodeL"] = "", ["classColorCodeR"] = "" },
-				["launcher_info"] = new JsonArray(), ["firstLoginFlag"] = first, ["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
-				["eventPrintCount"] = 0,
+				["launcher_info"] = new JsonArray(), ["firstLoginFlag"] = first, ["today_fortune"] = fortune, ["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
+				["eventPrintCount"] = p.event_prints,
 			};
 		}
 

@@ -19,24 +19,28 @@ namespace Academy.Tests {
 		/// <summary>The ProphecyList scene: controller and state machine, the list manager prefab with its three pages
 		/// and the row prefabs of each page.</summary>
 		static void RegisterProphecyList() {
-			ProphecyScene.Register(SceneName.ProphecyList, typeof(ProphecyListController), typeof(ProphecyListState), go => {
-				GameObject manager = ProphecyScene.Prefab("ProphecyListManager", typeof(ProphecyListManager));
-				var m = manager.GetComponent<ProphecyListManager>();
-				Host.Set(m, "prediction_obj_list_", Enumerable.Range(0, 3).Select(i => Host.Blank("page" + i, manager.transform)).ToArray());
-				Host.Set(m, "non_prophecy_text_obj_", Enumerable.Range(0, 3).Select(i => Host.Blank("non_prophecy" + i, manager.transform)).ToArray());
-				Host.Set(m, "prophecy_object_prefab_", ProphecyScene.Prefab("ProphecyListButton", typeof(ProphecyListButton)).transform);
-				Host.Set(m, "prophecy_wait_obj_prefab_", ProphecyScene.Prefab("ProphecyWaitListButton", typeof(ProphecyWaitListButton)).transform);
-				Host.Set(m, "prophecy_old_obj_prefab_", ProphecyScene.Prefab("ProphecyOldListButton", typeof(ProphecyOldListButton)).transform);
-				Host.Set(m, "scrolll_bar_prefab_", ProphecyScene.Prefab("ScrollBar", typeof(UIProgressBar)).transform);
-				ProphecyScene.Elements(m, "prediction_params_", 3, manager.transform);
-				Host.Set(m, "page_num_list_", ProphecyScene.PageNumList(manager.transform));
-				Host.Fill(m, manager.transform);
-				ProphecyScene.Ready(manager);
-				Engine.Prefab(manager);
-				Host.Set(go.GetComponent<ProphecyListController>(), "prophecy_list_manager_prefab_", manager.transform);
-				Host.Set(go.GetComponent<ProphecyListController>(), "material_prophecy_list", new Material((Shader)null));
-				GameObject cs_log = Host.Blank("CsLog", go.transform, typeof(Academy.CsLog.CsLogController), typeof(Academy.CsLog.CsLogState));
-				Host.Set(go.GetComponent<ProphecyListController>(), "cs_log_controller_", cs_log.GetComponent<Academy.CsLog.CsLogController>());
+			SceneKit.Register(SceneName.ProphecyList, center => {
+				GameObject scene = SceneKit.Object("ProphecyList", null, go => {
+					GameObject manager = SceneKit.Prefab(ProphecyScene.Ready, "ProphecyListManager", null, typeof(ProphecyListManager));
+					var m = manager.GetComponent<ProphecyListManager>();
+					Host.Set(m, "prediction_obj_list_", Enumerable.Range(0, 3).Select(i => Host.Blank("page" + i, manager.transform)).ToArray());
+					Host.Set(m, "non_prophecy_text_obj_", Enumerable.Range(0, 3).Select(i => Host.Blank("non_prophecy" + i, manager.transform)).ToArray());
+					Host.Set(m, "prophecy_object_prefab_", SceneKit.Prefab(ProphecyScene.Ready, "ProphecyListButton", null, typeof(ProphecyListButton)).transform);
+					Host.Set(m, "prophecy_wait_obj_prefab_", SceneKit.Prefab(ProphecyScene.Ready, "ProphecyWaitListButton", null, typeof(ProphecyWaitListButton)).transform);
+					Host.Set(m, "prophecy_old_obj_prefab_", SceneKit.Prefab(ProphecyScene.Ready, "ProphecyOldListButton", null, typeof(ProphecyOldListButton)).transform);
+					Host.Set(m, "scrolll_bar_prefab_", SceneKit.Prefab(ProphecyScene.Ready, "ScrollBar", null, typeof(UIProgressBar)).transform);
+					ProphecyScene.Elements(m, "prediction_params_", 3, manager.transform);
+					Host.Set(m, "page_num_list_", ProphecyScene.PageNumList(manager.transform));
+					Host.Fill(m, manager.transform);
+					ProphecyScene.Ready(manager);
+					Engine.Prefab(manager);
+					Host.Set(go.GetComponent<ProphecyListController>(), "prophecy_list_manager_prefab_", manager.transform);
+					Host.Set(go.GetComponent<ProphecyListController>(), "material_prophecy_list", new Material((Shader)null));
+					GameObject cs_log = Host.Blank("CsLog", go.transform, typeof(Academy.CsLog.CsLogController), typeof(Academy.CsLog.CsLogState));
+					Host.Set(go.GetComponent<ProphecyListController>(), "cs_log_controller_", cs_log.GetComponent<Academy.CsLog.CsLogController>());
+				}, typeof(ProphecyListController), typeof(ProphecyListState));
+				ProphecyScene.Ready(scene);
+				return scene.GetComponent<ProphecyListController>();
 			});
 		}
 
@@ -77,6 +81,12 @@ namespace Academy.Tests {
 			GameObject push_obj = Host.Blank("push_obj", go.transform);
 			Host.Set(push, "push_obj_", push_obj);
 			Host.Set(push, "push_button_", Host.Blank("push_button_", push_obj.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
+			// The friend list and its row prefab (a friend's bet on the answer, a button).
+			GameObject friends = Host.Blank("friend_list", go.transform, typeof(Academy.Prophecy.ProphecyFriendList));
+			Host.Set(friends.GetComponent<Academy.Prophecy.ProphecyFriendList>(), "friend_list_trans_",
+				SceneKit.Prefab(ProphecyScene.Ready, "ProphecyFriend", null, typeof(BoxCollider), typeof(Academy.UI.DecisionButton), typeof(Academy.Prophecy.ProphecyFriend)).transform);
+			Host.Fill(friends.GetComponent<Academy.Prophecy.ProphecyFriendList>(), friends.transform);
+			Host.Set(popup, "prophecy_friend_list_", friends.GetComponent<Academy.Prophecy.ProphecyFriendList>());
 			Host.Fill(popup, go.transform);
 			// The title art comes from the app's own archive (an engine asset): a blank placeholder.
 			SceneKit.Get<UITexture>(popup, "header_title_").mainTexture = new Texture2D(1, 1, TextureFormat.ARGB32, false);
@@ -89,70 +99,70 @@ namespace Academy.Tests {
 		/// <summary>The Prophecy scene: controller and state machine, the manager prefab with the prefabs it pools
 		/// (answer buttons, question panel, bet popup, time line, amethyst and special popups).</summary>
 		static void RegisterProphecy() {
-			ProphecyScene.Register(SceneName.Prophecy, typeof(Academy.Prophecy.ProphecyController), typeof(Academy.Prophecy.ProphecyState), go => {
-				GameObject manager = Host.Blank("ProphecyManager", null, typeof(UIGrid), typeof(Academy.Prophecy.ProphecyManager));
-				var m = manager.GetComponent<Academy.Prophecy.ProphecyManager>();
-				Host.Set(m, "answer_button_object_", ProphecyScene.Prefab("AnswerButton", typeof(Academy.Prophecy.AnswerButton)));
-				GameObject question = ProphecyScene.Prefab("ProphecyQuestion", typeof(Academy.Prophecy.ProphecyQuestion));
-				ProphecyScene.Binder(question.GetComponent<Academy.Prophecy.ProphecyQuestion>(), "binders_", "PROPHECY");
-				Host.Set(m, "prophecy_panel_object_", question);
-				Host.Set(m, "answer_popup_object_", BetPopupPrefab());
-				Host.Set(m, "timeline_object_", ProphecyScene.Prefab("TimeLine", typeof(Academy.UI.TimeLineScroll)));
-				Host.Set(m, "special_pop_trans_", ProphecyScene.Prefab("SpecialPopup", typeof(Academy.Prophecy.ProphecySpecialPopup)).transform);
-				Host.Fill(m, manager.transform);
-				ProphecyScene.Ready(manager);
-				Engine.Prefab(manager);
-				var c = go.GetComponent<Academy.Prophecy.ProphecyController>();
-				Host.Set(c, "prophecy_manager_object_", manager);
-				foreach (string material in new[] { "material_prophecy_list", "material_prophecy", "material_arcana_book", "material_myroom" })
-					Host.Set(c, material, new Material((Shader)null));
-				var effects = Host.Blank("effect_manager", go.transform, typeof(Academy.Prophecy.ProphecyEffectManager)).GetComponent<Academy.Prophecy.ProphecyEffectManager>();
-				ProphecyScene.Effects(effects, "ef_answer_flameflash", "ef_answer_flash", "ef_answer_prophecy_00", "ef_answer_prophecy_01");
-				Host.Set(c, "effect_manager_", effects);
+			SceneKit.Register(SceneName.Prophecy, center => {
+				GameObject scene = SceneKit.Object("Prophecy", null, go => {
+					GameObject manager = Host.Blank("ProphecyManager", null, typeof(UIGrid), typeof(Academy.Prophecy.ProphecyManager));
+					var m = manager.GetComponent<Academy.Prophecy.ProphecyManager>();
+					Host.Set(m, "answer_button_object_", SceneKit.Prefab(ProphecyScene.Ready, "AnswerButton", null, typeof(Academy.Prophecy.AnswerButton)));
+					GameObject question = SceneKit.Prefab(ProphecyScene.Ready, "ProphecyQuestion", null, typeof(Academy.Prophecy.ProphecyQuestion));
+					SceneKit.Binder(question.GetComponent<Academy.Prophecy.ProphecyQuestion>(), "binders_", "PROPHECY");
+					Host.Set(m, "prophecy_panel_object_", question);
+					Host.Set(m, "answer_popup_object_", BetPopupPrefab());
+					Host.Set(m, "timeline_object_", SceneKit.Prefab(ProphecyScene.Ready, "TimeLine", null, typeof(Academy.UI.TimeLineScroll)));
+					Host.Set(m, "special_pop_trans_", SceneKit.Prefab(ProphecyScene.Ready, "SpecialPopup", null, typeof(Academy.Prophecy.ProphecySpecialPopup)).transform);
+					Host.Fill(m, manager.transform);
+					ProphecyScene.Ready(manager);
+					Engine.Prefab(manager);
+					var c = go.GetComponent<Academy.Prophecy.ProphecyController>();
+					Host.Set(c, "prophecy_manager_object_", manager);
+					foreach (string material in new[] { "material_prophecy_list", "material_prophecy", "material_arcana_book", "material_myroom" })
+						Host.Set(c, material, new Material((Shader)null));
+					var effects = Host.Blank("effect_manager", go.transform, typeof(Academy.Prophecy.ProphecyEffectManager)).GetComponent<Academy.Prophecy.ProphecyEffectManager>();
+					ProphecyScene.Effects(effects, "ef_answer_flameflash", "ef_answer_flash", "ef_answer_prophecy_00", "ef_answer_prophecy_01");
+					Host.Set(c, "effect_manager_", effects);
+				}, typeof(Academy.Prophecy.ProphecyController), typeof(Academy.Prophecy.ProphecyState));
+				ProphecyScene.Ready(scene);
+				return scene.GetComponent<Academy.Prophecy.ProphecyController>();
 			});
 		}
 
 		/// <summary>The MyRecord scene: controller and state machine, the record manager (paging, rank, chart, sheet,
-		/// ranking list) and the page counter and ranking row prefabs.</summary>
-		static void RegisterMyRecord() {
-			ProphecyScene.Register(SceneName.MyRecord, typeof(Academy.MyRecord.MyRecordController), typeof(Academy.MyRecord.MyRecordState), go => {
-				GameObject manager = Host.Blank("MyRecordManager", go.transform, typeof(UIScrollView), typeof(UICenterOnChild), typeof(Academy.MyRecord.MyRecordManager));
-				var m = manager.GetComponent<Academy.MyRecord.MyRecordManager>();
-				Host.Set(m, "scroll_count_obj_", ProphecyScene.PageNumList(null).transform);
-				Host.Set(m, "page_count_", 3);
-				Host.Set(m, "scroll_collider_", Enumerable.Range(0, 3).Select(i => Host.Blank("page" + i, manager.transform, typeof(BoxCollider)).GetComponent<BoxCollider>()).ToArray());
-				GameObject ranking = Host.Blank("ranking", manager.transform, typeof(Academy.MyRecord.RecodeRanking));
-				Host.Set(ranking.GetComponent<Academy.MyRecord.RecodeRanking>(), "ranking_item_prefab_",
-					ProphecyScene.Prefab("RecodeRankingItem", typeof(Academy.MyRecord.RecodeRankingItem)).GetComponent<Academy.MyRecord.RecodeRankingItem>());
-				Host.Set(ranking.GetComponent<Academy.MyRecord.RecodeRanking>(), "recode_manager_", m);
-				Host.Fill(ranking.GetComponent<Academy.MyRecord.RecodeRanking>(), ranking.transform);
-				Host.Set(m, "ranking_obj_", ranking.GetComponent<Academy.MyRecord.RecodeRanking>());
-				Host.Set(m, "ranking_object_", ranking);
-				Host.Fill(m, manager.transform);
-				// The chart draws a mesh, and its vertex light with its atlas's material.
-				foreach (var chart in manager.GetComponentsInChildren<Academy.MyRecord.MyRecordChart>(true)) {
-					chart.gameObject.AddComponent<MeshFilter>();
-					chart.gameObject.AddComponent<MeshRenderer>();
-					SceneKit.Get<UISprite>(chart, "vertex_light_").material = new Material((Shader)null);
-				}
-				Host.Set(go.GetComponent<Academy.MyRecord.MyRecordController>(), "manager_", m);
-				Host.Set(go.GetComponent<Academy.MyRecord.MyRecordController>(), "state_", go.GetComponent<Academy.MyRecord.MyRecordState>());
-				Host.Set(go.GetComponent<Academy.MyRecord.MyRecordController>(), "character_detail_controller_prefab_", CharacterDetailPrefab());
-				manager.SetActive(false);
+		/// ranking list, the record table with its ten heads and the label it places on each) and the page counter and
+		/// ranking row prefabs.</summary>
+		internal static void RegisterMyRecord() {
+			SceneKit.Register(SceneName.MyRecord, center => {
+				GameObject scene = SceneKit.Object("MyRecord", null, go => {
+					GameObject manager = Host.Blank("MyRecordManager", go.transform, typeof(UIScrollView), typeof(UICenterOnChild), typeof(Academy.MyRecord.MyRecordManager));
+					var m = manager.GetComponent<Academy.MyRecord.MyRecordManager>();
+					Host.Set(m, "scroll_count_obj_", ProphecyScene.PageNumList(null).transform);
+					Host.Set(m, "page_count_", 3);
+					Host.Set(m, "scroll_collider_", Enumerable.Range(0, 3).Select(i => Host.Blank("page" + i, manager.transform, typeof(BoxCollider)).GetComponent<BoxCollider>()).ToArray());
+					GameObject ranking = Host.Blank("ranking", manager.transform, typeof(Academy.MyRecord.RecodeRanking));
+					Host.Set(ranking.GetComponent<Academy.MyRecord.RecodeRanking>(), "ranking_item_prefab_",
+						SceneKit.Prefab(ProphecyScene.Ready, "RecodeRankingItem", null, typeof(Academy.MyRecord.RecodeRankingItem)).GetComponent<Academy.MyRecord.RecodeRankingItem>());
+					Host.Set(ranking.GetComponent<Academy.MyRecord.RecodeRanking>(), "recode_manager_", m);
+					Host.Fill(ranking.GetComponent<Academy.MyRecord.RecodeRanking>(), ranking.transform);
+					Host.Set(m, "ranking_obj_", ranking.GetComponent<Academy.MyRecord.RecodeRanking>());
+					Host.Set(m, "ranking_object_", ranking);
+					Host.Fill(m, manager.transform);
+					var table = Host.Blank("record_table", manager.transform, typeof(Academy.MyRecord.MyRecordTableManager)).GetComponent<Academy.MyRecord.MyRecordTableManager>();
+					Host.Set(table, "record_head", Enumerable.Range(0, 10).Select(i => Host.Blank("record_head" + i, table.transform)).ToArray());
+					Host.Set(table, "label_obj", SceneKit.Object("record_label", table.transform, typeof(Academy.MyRecord.MyRecordLabel)));
+					Host.Fill(table, table.transform);
+					// The chart draws a mesh, and its vertex light with its atlas's material.
+					foreach (var chart in manager.GetComponentsInChildren<Academy.MyRecord.MyRecordChart>(true)) {
+						chart.gameObject.AddComponent<MeshFilter>();
+						chart.gameObject.AddComponent<MeshRenderer>();
+						SceneKit.Get<UISprite>(chart, "vertex_light_").material = new Material((Shader)null);
+					}
+					Host.Set(go.GetComponent<Academy.MyRecord.MyRecordController>(), "manager_", m);
+					Host.Set(go.GetComponent<Academy.MyRecord.MyRecordController>(), "state_", go.GetComponent<Academy.MyRecord.MyRecordState>());
+					Host.Set(go.GetComponent<Academy.MyRecord.MyRecordController>(), "character_detail_controller_prefab_", SceneKit.CharacterDetailPrefab(ProphecyScene.Ready).GetComponent<Academy.CharacterDetail.CharacterDetailController>());
+					manager.SetActive(false);
+				}, typeof(Academy.MyRecord.MyRecordController), typeof(Academy.MyRecord.MyRecordState));
+				ProphecyScene.Ready(scene);
+				return scene.GetComponent<Academy.MyRecord.MyRecordController>();
 			});
-		}
-
-		/// <summary>The profile window prefab a record row opens: its sex-and-birthday part holds three labels and
-		/// its pull-downs their panels.</summary>
-		static Academy.CharacterDetail.CharacterDetailController CharacterDetailPrefab() {
-			GameObject go = Host.Blank("CharacterDetail", null, typeof(Academy.CharacterDetail.CharacterDetailController));
-			Host.Fill(go.GetComponent<Academy.CharacterDetail.CharacterDetailController>(), go.transform);
-			foreach (var part in go.GetComponentsInChildren<Academy.CharacterMakeing.UserSexAndBirthday>(true))
-				Host.Set(part, "birthday_text_list_", Enumerable.Range(0, 3).Select(i => Host.Blank("birthday_text" + i, part.transform, typeof(UILabel)).GetComponent<UILabel>()).ToList());
-			foreach (var pull_down in go.GetComponentsInChildren<Academy.Birthday.PullDownController>(true)) Host.Fill(pull_down, pull_down.transform);
-			ProphecyScene.Ready(go);
-			Engine.Prefab(go);
-			return go.GetComponent<Academy.CharacterDetail.CharacterDetailController>();
 		}
 
 		/// <summary>Records: the ranking button asks the player's rank first, then the ranking from two ranks above it,
@@ -183,35 +193,39 @@ namespace Academy.Tests {
 		/// <summary>The Answer scene: controller and state machine, the answer manager prefab with the parts it pools
 		/// (production, question panel, answer rows, odds result, player result, group change), and the effects.</summary>
 		static void RegisterAnswer() {
-			ProphecyScene.Register(SceneName.Answer, typeof(Academy.Answer.AnswerController), typeof(Academy.Answer.AnswerState), go => {
-				GameObject manager = Host.Blank("AnswerManager", null, typeof(Academy.Answer.AnswerManager));
-				var m = manager.GetComponent<Academy.Answer.AnswerManager>();
-				Host.Set(m, "answer_production_trans_", ProphecyScene.Prefab("AnswerProduction", typeof(Academy.Answer.AnswerProduction)).transform);
-				GameObject panel = ProphecyScene.Prefab("AnswerPanel", typeof(Academy.Answer.AnswerPanel));
-				ProphecyScene.Binder(panel.GetComponent<Academy.Answer.AnswerPanel>(), "binders_", "ANSWER_ON");
-				Host.Set(m, "question_panel_trans_", panel.transform);
-				Host.Set(m, "answer_list_trans_", ProphecyScene.Prefab("AnswerList", typeof(Academy.Answer.AnswerList)).transform);
-				Host.Set(m, "odds_result_trans_", ProphecyScene.Prefab("AnswerOddsResult", typeof(Academy.Answer.AnswerOddsResult)).transform);
-				Host.Set(m, "player_result_trans_", ProphecyScene.Prefab("AnswerPlayerResult", typeof(Academy.Answer.AnswerPlayerResult)).transform);
-				GameObject trans = ProphecyScene.Prefab("AnswerTransProduction", typeof(Academy.Answer.AnswerTransProduction));
-				// The group-change show stays hidden until it starts.
-				foreach (string hidden in new[] { "trans_effect_obj", "base_object" }) trans.transform.Find(hidden).gameObject.SetActive(false);
-				Host.Set(m, "trans_clan_trans_", trans.transform);
-				Host.Set(m, "web_view_point_", new System.Collections.Generic.List<Transform> { Host.Blank("web_view_top", manager.transform).transform, Host.Blank("web_view_bottom", manager.transform).transform });
-				Host.Fill(m, manager.transform);
-				ProphecyScene.Ready(manager);
-				Engine.Prefab(manager);
-				var c = go.GetComponent<Academy.Answer.AnswerController>();
-				Host.Set(c, "main_camera_", Host.Blank("main_camera", go.transform, typeof(Camera)));
-				Host.Set(c, "answer_manager_trans_", manager.transform);
-				foreach (string material in new[] { "material_answeron", "material_prophecy_list", "material_prophecy" })
-					Host.Set(c, material, new Material((Shader)null));
-				var effects = Host.Blank("effect_manager", go.transform, typeof(Academy.Answer.AnswerEffectManager)).GetComponent<Academy.Answer.AnswerEffectManager>();
-				var art = ProphecyScene.Effects(effects, "ef_answer_brackout", "ef_answer_confetti", "ef_answer_confidence", "ef_answer_congratulation", "ef_answer_failure",
-					"ef_answer_flameflash_00", "ef_answer_flameflash_correct_00", "ef_answer_gold_get", "ef_answer_just_01", "ef_answer_levelup",
-					"ef_answer_levelup_flash", "ef_answer_miss", "ef_answer_start", "ef_answer_whiteout", "ef_battle_trance_discovery_00");
-				art["ef_answer_levelup_flash"].AddComponent<Academy.Common.EffectDepthSet>();
-				Host.Set(c, "effect_manager_", effects);
+			SceneKit.Register(SceneName.Answer, center => {
+				GameObject scene = SceneKit.Object("Answer", null, go => {
+					GameObject manager = Host.Blank("AnswerManager", null, typeof(Academy.Answer.AnswerManager));
+					var m = manager.GetComponent<Academy.Answer.AnswerManager>();
+					Host.Set(m, "answer_production_trans_", SceneKit.Prefab(ProphecyScene.Ready, "AnswerProduction", null, typeof(Academy.Answer.AnswerProduction)).transform);
+					GameObject panel = SceneKit.Prefab(ProphecyScene.Ready, "AnswerPanel", null, typeof(Academy.Answer.AnswerPanel));
+					SceneKit.Binder(panel.GetComponent<Academy.Answer.AnswerPanel>(), "binders_", "ANSWER_ON");
+					Host.Set(m, "question_panel_trans_", panel.transform);
+					Host.Set(m, "answer_list_trans_", SceneKit.Prefab(ProphecyScene.Ready, "AnswerList", null, typeof(Academy.Answer.AnswerList)).transform);
+					Host.Set(m, "odds_result_trans_", SceneKit.Prefab(ProphecyScene.Ready, "AnswerOddsResult", null, typeof(Academy.Answer.AnswerOddsResult)).transform);
+					Host.Set(m, "player_result_trans_", SceneKit.Prefab(ProphecyScene.Ready, "AnswerPlayerResult", null, typeof(Academy.Answer.AnswerPlayerResult)).transform);
+					GameObject trans = SceneKit.Prefab(ProphecyScene.Ready, "AnswerTransProduction", null, typeof(Academy.Answer.AnswerTransProduction));
+					// The group-change show stays hidden until it starts.
+					foreach (string hidden in new[] { "trans_effect_obj", "base_object" }) trans.transform.Find(hidden).gameObject.SetActive(false);
+					Host.Set(m, "trans_clan_trans_", trans.transform);
+					Host.Set(m, "web_view_point_", new System.Collections.Generic.List<Transform> { Host.Blank("web_view_top", manager.transform).transform, Host.Blank("web_view_bottom", manager.transform).transform });
+					Host.Fill(m, manager.transform);
+					ProphecyScene.Ready(manager);
+					Engine.Prefab(manager);
+					var c = go.GetComponent<Academy.Answer.AnswerController>();
+					Host.Set(c, "main_camera_", Host.Blank("main_camera", go.transform, typeof(Camera)));
+					Host.Set(c, "answer_manager_trans_", manager.transform);
+					foreach (string material in new[] { "material_answeron", "material_prophecy_list", "material_prophecy" })
+						Host.Set(c, material, new Material((Shader)null));
+					var effects = Host.Blank("effect_manager", go.transform, typeof(Academy.Answer.AnswerEffectManager)).GetComponent<Academy.Answer.AnswerEffectManager>();
+					var art = ProphecyScene.Effects(effects, "ef_answer_brackout", "ef_answer_confetti", "ef_answer_confidence", "ef_answer_congratulation", "ef_answer_failure",
+						"ef_answer_flameflash_00", "ef_answer_flameflash_correct_00", "ef_answer_gold_get", "ef_answer_just_01", "ef_answer_levelup",
+						"ef_answer_levelup_flash", "ef_answer_miss", "ef_answer_start", "ef_answer_whiteout", "ef_battle_trance_discovery_00");
+					art["ef_answer_levelup_flash"].AddComponent<Academy.Common.EffectDepthSet>();
+					Host.Set(c, "effect_manager_", effects);
+				}, typeof(Academy.Answer.AnswerController), typeof(Academy.Answer.AnswerState));
+				ProphecyScene.Ready(scene);
+				return scene.GetComponent<Academy.Answer.AnswerController>();
 			});
 		}
 
@@ -242,8 +256,7 @@ namespace Academy.Tests {
 				RegisterProphecyList();
 				RegisterAnswer();
 				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
-				Assert.True(ProphecyScene.TapPopup(true));
-				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is Academy.Answer.AnswerState.ProductionState, 600));
+				Assert.True(SceneKit.TapPopup(() => UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is Academy.Answer.AnswerState.ProductionState));
 				var answer = (Academy.Answer.AnswerController)GameSystem.scene_controller;
 				Assert.Equal(new[] { 0, -1, -1 }, answer.GetAnswerData().Select(a => a.bet_price));
 				Assert.Equal(new[] { false, true, false }, answer.GetAnswerData().Select(a => a.answer_correct));
@@ -272,12 +285,31 @@ namespace Academy.Tests {
 				RegisterProphecyList();
 				RegisterAnswer();
 				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
-				Assert.True(ProphecyScene.TapPopup(true));
+				Assert.True(SceneKit.TapPopup(() => Engine.LoadedScene == SceneName.Answer.ToString()));
 				Assert.True(TapThroughAnswer(() => Engine.LoadedScene == SceneName.ArcanaBattle.ToString()));
 				Assert.Equal(10, GameSystem.user.parameter.exp);
 				Assert.Equal((1, 1, 500 + 160), (user.answer_count, user.hit_count, server.AccountOf(GameConfig.SessionID).gold));
 				Assert.Contains("battle/start", server.requests);
 				Assert.Null(AppGameData.temporary.prediction_answer_data);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>A miss with gold on it: the result changes the player's group, the change's show draws the
+		/// prophecy's enemy (the one the server's battle/start hands out), and the battle against it follows.</summary>
+		[Fact]
+		public void AMissWithGoldLeadsToTheGroupChangeBattle() {
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
+				server.ProphecyUserOf(GameConfig.SessionID).bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 3, answer_id = 1, amount = 100, ods = 3.0 });
+				server.Settle(3, 2);
+				GameSystem.user.user_info.answerWaitBadge = server.AnswerWaitCount(GameConfig.SessionID);
+				RegisterProphecyList();
+				RegisterAnswer();
+				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
+				Assert.True(SceneKit.TapPopup(() => (GameSystem.scene_controller as Academy.Answer.AnswerController)?.TransClanCheck() == true));
+				Assert.True(TapThroughAnswer(() => Engine.LoadedScene == SceneName.ArcanaBattle.ToString()));
+				Assert.Contains("battle/start", server.requests);
+				Assert.Equal(19, AppGameData.temporary.arcana_battle_container.battle_enemy.id);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
@@ -345,10 +377,11 @@ namespace Academy.Tests {
 				Assert.Equal(new[] { 3, 4, 2 }, open.Select(p => p.index));
 				Assert.True(open[2].already_stamp);
 				Assert.Equal(new[] { 50, -1 }, open[2].detail_data.prophecy_answer_data_list.Select(a => a.bet_price));
-				Assert.Equal(101 + 1, open[2].hit_enemy_id);
+				Assert.Equal(10, open[2].hit_enemy_id);
 				Assert.Equal(new[] { 2, 3, 4 }, Rows<ProphecyListButton>().Select(r => RowData(r).index).OrderBy(i => i));
 				Assert.Equal(new[] { 2 }, Rows<Academy.ProphecyList.ProphecyWaitListButton>().Select(r => RowData(r).index));
 				Assert.Equal(new[] { 1 }, Rows<Academy.ProphecyList.ProphecyOldListButton>().Select(r => RowData(r).index));
+				Assert.All(NoProphecyTexts(), t => Assert.False(t.activeSelf));
 
 				// The sort button turns to oldest first: the special one stays on top, the rows follow, the choice is kept.
 				SceneKit.Get<Component>(UnityEngine.Object.FindObjectOfType<ProphecyListManager>(), "sort_button_").SendMessage("OnClick");
@@ -359,9 +392,29 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>From the list, opens prophecy 1 (checking its odds) and declares the maximum bet on its first
-		/// answer; before the declaration, closing runs (the server settling it meanwhile).</summary>
-		static void OpenAndDeclare(Action before_declaring = null) {
+		/// <summary>The list manager's "no prophecy" texts of the open, waiting and old pages.</summary>
+		static GameObject[] NoProphecyTexts() {
+			return SceneKit.Get<GameObject[]>(UnityEngine.Object.FindObjectOfType<ProphecyListManager>(), "non_prophecy_text_obj_");
+		}
+
+		/// <summary>With no prophecy open, waiting or past, the server says each list is empty and each page shows its
+		/// "no prophecy" text.</summary>
+		[Fact]
+		public void EmptyPagesShowTheirNoProphecyText() {
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
+				server.prophecies.Clear();
+				RegisterProphecyList();
+				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ProphecyListState>()?.mainState is ProphecyListState.Wait, 600));
+				Assert.Empty(AppGameData.temporary.current_prediction_prophecy_data_list);
+				Assert.All(NoProphecyTexts(), t => Assert.True(t.activeSelf));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>From the list, opens prophecy 1 (checking its odds) and taps its first answer, with the PP and gold
+		/// the server keeps (30 and 500); returns the bet popup.</summary>
+		static Academy.Prophecy.ProphecyPopup OpenAndTapTheFirstAnswer() {
 			RegisterProphecyList();
 			RegisterProphecy();
 			GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
@@ -371,14 +424,18 @@ namespace Academy.Tests {
 				&& Rows<Academy.Prophecy.AnswerButton>().Length == 3, 600));
 			Assert.Equal(new[] { 3.3, 1.6, 10.0 }, AppGameData.temporary.select_prophecy_data.detail_data.prophecy_answer_data_list.Select(a => a.odds_rate));
 
-			// The player holds 30 PP and 500 gold (as the server keeps them): at level 1 the bet is at most 100.
-			// Tapping the first answer opens the bet; maximum, decide, declare.
 			GameSystem.user.parameter.pp = 30;
 			GameSystem.user.item_data.money = 500;
 			var first = Rows<Academy.Prophecy.AnswerButton>().Single(b => SceneKit.Get<int>(b, "answer_num_") == 0);
 			Assert.True(Engine.RunUntil(() => first.flag == 1 && !GameSystem.fade_controller.IsFade(), 300));
 			first.SendMessage("OnClick");
-			var popup = UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyPopup>();
+			return UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyPopup>();
+		}
+
+		/// <summary>Opens prophecy 1 and declares the maximum bet on its first answer (at level 1 at most 100): maximum,
+		/// decide, declare; before the declaration, closing runs (the server settling it meanwhile).</summary>
+		static void OpenAndDeclare(Action before_declaring = null) {
+			var popup = OpenAndTapTheFirstAnswer();
 			var gold = SceneKit.Get<Component>(popup, "popup_gold_");
 			Assert.True(Engine.RunUntil(() => SceneKit.Get<Component>(gold, "bet_max_button_").gameObject.activeInHierarchy, 60));
 			foreach (Component button in new[] { SceneKit.Get<Component>(gold, "bet_max_button_"), SceneKit.Get<Component>(gold, "ok_button_"), SceneKit.Get<Component>(SceneKit.Get<Component>(popup, "popup_button_"), "finish_button_") }) {
@@ -426,13 +483,44 @@ namespace Academy.Tests {
 			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
 				OpenAndDeclare(() => server.Settle(1, 2));
 				var popup = UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyPopup>();
-				Assert.True(ProphecyScene.TapPopup(true));
-				Assert.True(Engine.RunUntil(() => !popup.gameObject.activeSelf, 600));
+				Assert.True(SceneKit.TapPopup(() => !popup.gameObject.activeSelf));
 				Assert.Empty(server.ProphecyUserOf(GameConfig.SessionID).bets);
 				var answer = AppGameData.temporary.select_prophecy_data;
 				Assert.False(answer.already_stamp);
 				Assert.All(answer.detail_data.prophecy_answer_data_list, a => Assert.Equal(-1, a.bet_price));
 				Assert.IsType<Academy.Prophecy.ProphecyState.ListView>(UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyState>().mainState);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>Betting with a friend: the open prophecy runs the players' tweets on its time line; the first answer,
+		/// which a friend bet on, lists that friend, and riding on them declares the friend's bet for a ticket, which
+		/// the server records as a ride (no gold, no PP).</summary>
+		[Fact]
+		public void ABetRidesOnAFriendsAnswer() {
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
+				GameServer.Server.SocialPlayer friend = server.classmates[0];
+				server.Social(new System.Text.Json.Nodes.JsonObject()).friends.Add(friend.friend_id);
+				// One ride ticket, as the server keeps it and login leaves it.
+				server.AccountOf(GameConfig.SessionID).items[1] = 1;
+				GameSystem.user.item_data.ticket = 1;
+				var popup = OpenAndTapTheFirstAnswer();
+				Assert.Equal(new[] { "classmate1002:The sky says sun.", "classmate1001:Rain, I am sure of it." },
+					SceneKit.Get<System.Collections.Generic.List<string>>(UnityEngine.Object.FindObjectOfType<Academy.UI.TimeLineScroll>(), "text_data_"));
+
+				var list = SceneKit.Get<Academy.Prophecy.ProphecyFriendList>(popup, "prophecy_friend_list_");
+				Component row = null;
+				Assert.True(Engine.RunUntil(() => (row = Rows<Academy.Prophecy.ProphecyFriend>().FirstOrDefault(r => r.transform.parent == SceneKit.Get<Transform>(list, "list_parent_trans_"))) != null, 60));
+				Assert.Equal(friend.name, SceneKit.Get<UILabel>(SceneKit.Get<object>(row, "param_obj_"), "name_label_").text);
+				foreach (Component button in new[] { row, SceneKit.Get<Component>(list, "friend_select_button_"), SceneKit.Get<Component>(SceneKit.Get<Component>(popup, "popup_button_"), "finish_button_") }) {
+					Engine.Run(10);
+					SceneKit.Click(button);
+				}
+				Assert.True(Engine.RunUntil(() => server.requests.Contains("prediction/predict"), 300));
+				GameServer.Server.ProphecyBet bet = server.ProphecyUserOf(GameConfig.SessionID).bets.Single();
+				Assert.Equal((1, 1, 200, friend.user_id), (bet.prediction_id, bet.answer_id, bet.amount, bet.friend_id));
+				GameServer.Server.Player account = server.AccountOf(GameConfig.SessionID);
+				Assert.Equal((0, 500, 30), (account.items[1], account.gold, account.pp));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}

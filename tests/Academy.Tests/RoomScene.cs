@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using Academy.Common;
 using UnityEngine;
@@ -40,35 +41,48 @@ namespace Academy.Tests {
 			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_02\",\"text\":\"{0}日\"}," +
 			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_03\",\"text\":\"特別\"}," +
 			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_04\",\"text\":\"引き直し\"}," +
-			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_05\",\"text\":\"倍\"}]";
+			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_05\",\"text\":\"倍\"}," +
+			// the Other scene's (the room menu's present button): its menu and the tarot campaign's banner
+			"{\"scene\":\"Other\",\"tag\":\"OTHER_TEXT_08\",\"text\":\"通知\"},{\"scene\":\"Campaign\",\"tag\":\"CAMPAIGN_TAROT_MSG\",\"text\":\"占い\"}," +
+			"{\"scene\":\"Campaign\",\"tag\":\"CAMPAIGN_TAROT_HELP\",\"text\":\"説明\"},{\"scene\":\"Campaign\",\"tag\":\"CAMPAIGN_TAROT_MSG_UNAPPROV\",\"text\":\"あと{0}円\"}," +
+			// the profile's (the room menu's profile button): the class's number, points and place
+			"{\"scene\":\"ClassRoom\",\"tag\":\"CLASS_ROOM_TEXT_03\",\"text\":\"組\"},{\"scene\":\"ClassRoom\",\"tag\":\"CLASS_ROOM_TEXT_04\",\"text\":\"pt\"}," +
+			"{\"scene\":\"ClassRoom\",\"tag\":\"CLASS_ROOM_TEXT_05\",\"text\":\"位\"}," +
+			// the record page's (the room's result button), its player detail's birthday labels among them
+			"{\"scene\":\"CharacterMake\",\"tag\":\"CHARACTER_MAKE_TEXT_02\",\"text\":\"年\"},{\"scene\":\"CharacterMake\",\"tag\":\"CHARACTER_MAKE_TEXT_03\",\"text\":\"月\"}," +
+			"{\"scene\":\"CharacterMake\",\"tag\":\"CHARACTER_MAKE_TEXT_04\",\"text\":\"日\"}," +
+			"{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_01\",\"text\":\"記録\"},{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_02\",\"text\":\"特級\"}," +
+			"{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_03\",\"text\":\"優等\"},{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_05\",\"text\":\"現在\"}," +
+			"{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_06\",\"text\":\"報酬\"},{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_07\",\"text\":\"更新\"}," +
+			"{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_08\",\"text\":\"{0}\"},{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_09\",\"text\":\"{0}\"}," +
+			"{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_10\",\"text\":\"{0}\"},{\"scene\":\"MyRecord\",\"tag\":\"MYRECORD_RANK_TEXT_01\",\"text\":\"{0}\"}," +
+			"{\"scene\":\"MyRecord\",\"tag\":\"MYRECORD_RANK_TEXT_02\",\"text\":\"{0}\"}]";
 
 		/// <summary>The texture list the loading scene reads: tag and file in the bound resources.</summary>
 		const string Textures = "[{\"tag_name\":\"MYROOM\",\"file_name\":\"myroom.png\"},{\"tag_name\":\"ARCANA_BOOK\",\"file_name\":\"arcana_book.png\"}," +
 			"{\"tag_name\":\"ARCANA_LIST_NUMBER\",\"file_name\":\"arcana_list_number.png\"},{\"tag_name\":\"BATTLE_COMMON\",\"file_name\":\"battle_common.png\"}]";
 
-		/// <summary>The sound list and tags the loading scene sets: the room's music and sounds (cue and sheet, tag and cue).</summary>
-		const string Sounds = "[{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_myroom\"},{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_enemy\"}," +
+		/// <summary>The sound list and tags the loading scene sets: the room's music and sounds and the Other scene's music
+		/// (cue and sheet, tag and cue).</summary>
+		const string Sounds = "[{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_myroom\"},{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_enemy\"},{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_other\"}," +
 			"{\"sheet_name\":\"se_i_v1\",\"cue_name\":\"myroom_curtain\"},{\"sheet_name\":\"se_i_v1\",\"cue_name\":\"print_stamp\"}]";
-		const string SoundTags = "[{\"sheet_name\":\"BGM_MYROOM\",\"cue_name\":\"bgm_myroom\"},{\"sheet_name\":\"BGM_BATTLE_ENEMY_VIEW\",\"cue_name\":\"bgm_enemy\"}," +
+		const string SoundTags = "[{\"sheet_name\":\"BGM_MYROOM\",\"cue_name\":\"bgm_myroom\"},{\"sheet_name\":\"BGM_BATTLE_ENEMY_VIEW\",\"cue_name\":\"bgm_enemy\"},{\"sheet_name\":\"BGM_OTHER\",\"cue_name\":\"bgm_other\"}," +
 			"{\"sheet_name\":\"MYROOM_CURTAIN\",\"cue_name\":\"myroom_curtain\"},{\"sheet_name\":\"PRINT_STAMP\",\"cue_name\":\"print_stamp\"}]";
 
 		/// <summary>The user's master rows the loading scene sets (levels 0 and 1).</summary>
 		const string UserTable = "[{\"level\":0,\"total_exp\":0,\"exp\":0,\"max_pp\":12,\"max_mp\":3},{\"level\":1,\"total_exp\":0,\"exp\":100,\"max_pp\":12,\"max_mp\":3}]";
 
 		/// <summary>What the loading scene leaves for the room after login: the user's master rows and defaults, the
-		/// first-login flags, no term ranking result, today's fortune (and the downloaded tarot cards), the titles, a notice
-		/// banner, the equipment cache, and the room atlases bound from a downloaded archive (blank images).</summary>
+		/// first-login flags, no term ranking result, the titles, a notice banner, the equipment cache, and the
+		/// archives (Archives). Today's fortune comes only from a login through the loading scene (Launch).</summary>
 		public static void Login(string folder) {
 			AppGameData.SetUserData(UserTable);
 			GameSystem.SetUserData();
+			GameSystem.user.parameter.user_id = 0;	// the server's default account's (a request without a session is its)
 			GameSystem.user.is_first_login = true;
 			AppGameData.temporary.login_flag = true;
 			AppGameData.temporary.equipment_data_list = new System.Collections.Generic.List<Academy.Equipment.EquipmentData>();
 			AppGameData.temporary.ranking_log_data = null;
-			// Today's fortune as login stores the server's today_fortune: card XVII upright (ids run card * 2 + position + 1).
-			AppGameData.temporary.daily_fortune = new Academy.GameData.DailyFortuneData {
-				id = 35, number = "XVII", arcanaName = "星", position = 0, detail = "希望が見える日", rewardRank = 7, poComment = "いい日" };
-			Cards(folder, 17);
 			// The titles login stores: the list the user holds (title 1, page 1, sort 1) and the slots, emptied (-1)
 			// and then filled from the server's (title 1 in slot 1, the main title).
 			AppGameData.temporary.degree_list.Clear();
@@ -78,6 +92,13 @@ namespace Academy.Tests {
 			slots[0] = GameSystem.user.parameter.main_degree = 1;
 			GameSystem.user.banner_info = new System.Collections.Generic.List<API.BannerInformationData> {
 				new API.BannerInformationData { big = "banner/notice.png", small = "banner/notice_s.png", summon = "banner/notice_g.png", url = "" } };
+			Archives(folder);
+		}
+
+		/// <summary>The archives the title scene downloads and binds: the tarot cards (every major arcana's face) and the
+		/// room atlases (blank images).</summary>
+		public static void Archives(string folder) {
+			Cards(folder, Enumerable.Range(0, 22).ToArray());
 			using (var cpk = new System.IO.Compression.ZipArchive(System.IO.File.Create(System.IO.Path.Combine(folder, "room.cpk")), System.IO.Compression.ZipArchiveMode.Create))
 				foreach (string file in new[] { "myroom.png", "arcana_book.png", "arcana_list_number.png", "battle_common.png" }) cpk.CreateEntry(file);
 			GameSystem.scene_controller.StartCoroutine(GameSystem.binder.BindCpk(GameSystem.scene_controller, CRI.BindModule.installTargetPath, "room.cpk"));
@@ -95,33 +116,60 @@ namespace Academy.Tests {
 		/// <summary>Boots the start in folder and runs it until GameSystem has loaded its instance, then does what the
 		/// title and loading scenes leave behind for the room: the session key, the texts, texture list and sound tags, the
 		/// scene's pool; and gives the
-		/// GameSystem prefab's header and daily print the prefab values they need (its fade backdrop and default popup are the start's).</summary>
+		/// GameSystem prefab's header the prefab values it needs (its fade backdrop, default popup and print sheet are the start's).</summary>
 		public static GameServer.Server Boot(string folder) {
 			GameConfig.SetConnectServer("", "", 1);	// the addresses the code starts with, whatever ran before
 			GameServer.Server server = Host.Boot(folder);
 			Engine.Run(30);
 			GameConfig.CreateGameData();
 			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);
+			Data();
+			GameSystem.scene_controller.PoolCreate("Room", GameSystem.scene_controller.gameObject);
+			return server;
+		}
+
+		/// <summary>Launches the game for the account the server holds for this device (its first tutorial story read)
+		/// and logs in as the player does: the first launch takes the terms and makes the account, and its title start
+		/// downloads the resources; a later one (with the running server) starts at the title, and its start has nothing
+		/// to download; the loading scene's login then loads the room (RegisterMyRoom, Settle).</summary>
+		public static GameServer.Server Launch(string folder, GameServer.Server server = null) {
+			bool first = server == null;
+			if (first) {
+				server = TitleScene.BootToTitle(folder);
+				GameServer.Server.Player player = server.CreatePlayer(GameConfig.UUID);
+				player.stories_read.Add((1, 1));
+				GameConfig.SetUserID(player.user_id.ToString());
+				GameConfig.SaveGameData();
+			} else {
+				Host.Boot(folder, server);
+				TitleScene.Register();
+				if (!Engine.RunUntil(() => Engine.LoadedScene == "Title" && UnityEngine.Object.FindObjectOfType<Academy.Title.TitleState>()?.mainState != null
+					&& !GameSystem.fade_controller.IsFade(), Host.WaitFrames))
+					throw new InvalidOperationException("the Title scene did not load");
+			}
+			server.cdn_root = System.IO.Path.Combine(folder, "cdn");
+			Archives(folder);
+			RegisterMyRoom(true);
+			if (first) TitleScene.StartToLoading();
+			else Host.Tap("title_button");
+			return server;
+		}
+
+		/// <summary>What the loading scene reads from the downloaded master data for the room (its texts, texture list
+		/// and sound tags), and the prefab values of GameSystem's header (its print sheet is the start's).</summary>
+		static void Data() {
 			GameTextBank.GameTextList.Load(Texts);
 			TextureList.LoadTexList(Textures);
 			CRI.AtomAudioPlayer.SetSoundData(Sounds, SoundTags, "[ ]");
-			GameSystem.scene_controller.PoolCreate("Room", GameSystem.scene_controller.gameObject);
-			Wire(GameSystem.header);
-			// The daily print's sheet prefab (GameSystem's DailyPrint spawns it).
-			Transform sheet = Prefab("DailyPrintObject", typeof(Academy.DailyPrint.DailyPrintObject));
-			var print = sheet.GetComponent<Academy.DailyPrint.DailyPrintObject>();
-			Button(print, "back_button_");
-			Button(print, "recovery_button_");
-			SetIn(print, "binders_", "tag_", "PRINT");
-			SetIn(print, "binders_", "binder_", Binder(print, "binder_"));
-			Host.Set(GameSystem.daily_print, "print_prefab_", sheet);
-			return server;
+			Wire(GameSystem.header.gameObject);
+			// The atlas controller prefab's materials, one for each texture type.
+			Host.Set(GameSystem.atlas_controller, "materials", Enumerable.Range(0, 14).Select(i => new Material((Shader)null)).ToList());
 		}
 
 		/// <summary>Prefab values the widgets under root rely on: the decision button behind a button field, the move curve a MoveCurveAnimation saves (a 0.3 s
 		/// ease from the start point to the end point) and the sprite a SpriteNumber or PageNumList clones.</summary>
-		public static void Wire(Component root) {
-			SceneKit.Curves(root, 0.3f);
+		public static void Wire(GameObject root) {
+			SceneKit.Curves(root.transform, 0.3f);
 			// A button field holds the concrete decision button the prefab carries, with its sprite.
 			foreach (var owner in root.GetComponentsInChildren<MonoBehaviour>(true))
 				for (Type t = owner.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
@@ -133,28 +181,13 @@ namespace Academy.Tests {
 							f.SetValue(owner, go.AddComponent<Academy.UI.DecisionButton>());
 						}
 			foreach (var number in root.GetComponentsInChildren<SpriteNumber>(true))
-				if (SceneKit.Get<Transform>(number, "sprite_obj_")?.GetComponent<UISprite>() == null) Host.Set(number, "sprite_obj_", Prefab("digit", typeof(UISprite)));
+				if (SceneKit.Get<Transform>(number, "sprite_obj_")?.GetComponent<UISprite>() == null) Host.Set(number, "sprite_obj_", SceneKit.Prefab(Wire, "digit", null, typeof(UISprite)).transform);
 			foreach (var pages in root.GetComponentsInChildren<PageNumList>(true))
 			{
-				if (SceneKit.Get<Transform>(pages, "icon_obj_")?.GetComponent<UISprite>() == null) Host.Set(pages, "icon_obj_", Prefab("page_icon", typeof(UISprite)));
+				if (SceneKit.Get<Transform>(pages, "icon_obj_")?.GetComponent<UISprite>() == null) Host.Set(pages, "icon_obj_", SceneKit.Prefab(Wire, "page_icon", null, typeof(UISprite)).transform);
 				foreach (string arrow in new[] { "left_arrow_", "right_arrow_" })
 					if (SceneKit.Get<GameObject>(pages, arrow) is GameObject go && go.GetComponent<UISprite>() == null) go.AddComponent<UISprite>();
 			}
-		}
-
-		/// <summary>A prefab asset made of SceneKit.Object's object, its widgets wired (Wire).</summary>
-		public static Transform Prefab(string name, params Type[] components) {
-			GameObject go = SceneKit.Object(name, null, components);
-			Wire(go.transform);
-			Engine.Prefab(go);
-			return go.transform;
-		}
-
-		/// <summary>Sets a field of a struct held in target's field (a serialised struct the prefab saves).</summary>
-		public static void SetIn(object target, string field, string inner, object value) {
-			object box = SceneKit.Get<object>(target, field);
-			Host.Set(box, inner, value);
-			Host.Set(target, field, box);
 		}
 
 		/// <summary>A decision button (the concrete button the prefabs carry) put in the ButtonTemplate field.</summary>
@@ -164,26 +197,6 @@ namespace Academy.Tests {
 			Host.Fill(button, go.transform);
 			Host.Set(owner, field, button);
 			return button;
-		}
-
-		/// <summary>A texture binder (with the UITexture it draws into) under owner, put in owner's field when owner has it.</summary>
-		public static SetBinderTexture Binder(Component owner, string field) {
-			var binder = Host.Blank(field.Trim('_'), owner.transform, typeof(UITexture), typeof(SetBinderTexture)).GetComponent<SetBinderTexture>();
-			if (owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) != null) Host.Set(owner, field, binder);
-			return binder;
-		}
-
-		/// <summary>Runs frames until the button is shown and takes taps (Ready), then clicks it.</summary>
-		public static bool Tap(Func<Component> button, int frames = 600) {
-			Component b = null;
-			if (!Engine.RunUntil(() => Ready(b = button()), frames)) return false;
-			SceneKit.Click(b);
-			return true;
-		}
-
-		/// <summary>Whether the button is shown and takes taps: active, its layer current, no fade.</summary>
-		public static bool Ready(Component b) {
-			return b != null && b.gameObject.activeInHierarchy && ((Academy.UI.ButtonTemplate)b).flag == 1 && !GameSystem.fade_controller.IsFade();
 		}
 
 	
@@ -211,13 +224,14 @@ namespace Academy.Tests {
 		/// <summary>Registers the MyRoom scene: the UI root with its anchors, the room's controller and state machine
 		/// with the prefabs their path spawns, and the GameSystemInitializer, woken in that
 		/// order as the scene file does.</summary>
-		public static void RegisterMyRoom() {
+		public static void RegisterMyRoom(bool data = false) {
 			Engine.RegisterScene(SceneName.MyRoom.ToString(), () => {
+				if (data) Data();	// after the loading scene read the master data
 				GameObject ui_root = Host.UiRoot();
 
 				GameObject room = SceneKit.Object("MyRoom", null, typeof(Academy.MyRoom.MyRoomController), typeof(Academy.MyRoom.MyRoomState));
 				var controller = room.GetComponent<Academy.MyRoom.MyRoomController>();
-				Binder(controller, "binder_");
+				SceneKit.Binder(controller, "binder_");
 				foreach (string material in new[] { "material_myroom", "material_arcana_book", "material_arcana_list", "material_battle" })
 					Host.Set(controller, material, new Material((Shader)null));
 				Host.Set(controller, "daily_divination_obj_", Divination());
@@ -233,9 +247,8 @@ namespace Academy.Tests {
 			});
 		}
 
-		/// <summary>Logs in (Login), loads the MyRoom scene as the launcher's room button does, taps through the login
-		/// windows (today's fortune, notice, the term's ranking result when login brought one, released title, today's print);
-		/// login may bring a ranking result and equipment. and runs it to its main state; returns the room's manager.</summary>
+		/// <summary>Logs in (Login; it may bring a ranking result and equipment), loads the MyRoom scene as the launcher's
+		/// room button does and settles it (Settle).</summary>
 		public static Academy.MyRoom.MyRoomManager LoadRoom(GameServer.Server server, string folder, API.UserRankingLogData ranking = null,
 			Action<System.Collections.Generic.List<Academy.Equipment.EquipmentData>> equipment = null) {
 			Login(folder);
@@ -246,109 +259,137 @@ namespace Academy.Tests {
 			System.IO.File.WriteAllBytes(System.IO.Path.Combine(server.cdn_root, "banner", "notice.png"), new byte[] { 1 });
 			RegisterMyRoom();
 			GameSystem.scene_manager.NextScene((int)SceneName.MyRoom);
+			return Settle();
+		}
+
+		/// <summary>Runs the room loading and taps through its login windows (today's fortune when login brought one,
+		/// notice, the term's ranking result when login brought one, released title, today's print); returns the room's
+		/// manager once the room is in its main state.</summary>
+		public static Academy.MyRoom.MyRoomManager Settle() {
 			Academy.MyRoom.MyRoomState state = null;
 			Academy.MyRoom.MyRoomManager manager = null;
 			if (!Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<Academy.MyRoom.MyRoomState>()) != null
-				&& (manager = UnityEngine.Object.FindObjectOfType<Academy.MyRoom.MyRoomController>().myroom_manager_) != null, 600)) return null;
-			Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyDivination.DailyDivinationObject>() is Component card ? SceneKit.Get<Component>(card, "ok_button_") : null);
-			Tap(() => SceneKit.Get<Component>(manager.notice_info_, "ok_button_"));
+				&& (manager = UnityEngine.Object.FindObjectOfType<Academy.MyRoom.MyRoomController>().myroom_manager_) != null, Host.WaitFrames)) return null;
+			API.UserRankingLogData ranking = AppGameData.temporary.ranking_log_data;
+			if (GameSystem.user.is_first_login && AppGameData.temporary.daily_fortune is { is_check: false })
+				SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyDivination.DailyDivinationObject>() is Component card ? SceneKit.Get<Component>(card, "ok_button_") : null);
+			SceneKit.Tap(() => SceneKit.Get<Component>(manager.notice_info_, "ok_button_"));
 			if (ranking != null) {
-				Tap(() => SceneKit.Get<Component>(manager.reward_popup_, "ok_button_"));
-				if (ranking.classRankPresent > 0 || ranking.privateRankPresent > 0) Tap(() => SceneKit.Get<Component>(manager.reward_popup_, "ok_button_"));
+				SceneKit.Tap(() => SceneKit.Get<Component>(manager.reward_popup_, "ok_button_"));
+				if (ranking.classRankPresent > 0 || ranking.privateRankPresent > 0) SceneKit.Tap(() => SceneKit.Get<Component>(manager.reward_popup_, "ok_button_"));
 			}
-			Tap(() => SceneKit.Get<Component>(manager.degree_pop, "ok_button_"));
-			Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>() is Component sheet ? SceneKit.Get<Component>(sheet, "back_button_") : null);
+			SceneKit.Tap(() => SceneKit.Get<Component>(manager.degree_pop, "ok_button_"));
+			SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>() is Component sheet ? SceneKit.Get<Component>(sheet, "back_button_") : null);
 			return Engine.RunUntil(() => state.mainState is Academy.MyRoom.MyRoomState.MainState, 3000) ? manager : null;
 		}
 
-		/// <summary>The present box as the Other scene spawns it: rows from the present prefab, its result window hidden
-		/// with its OK button inside.</summary>
-		public static Academy.Other.PresentBox PresentBox() {
+		/// <summary>The present box prefab the Other scene spawns: rows from the present prefab, the mixing prefab
+		/// (BattleScene.Mixing), its result window hidden with its OK button inside.</summary>
+		static Transform PresentBox() {
 			GameObject go = SceneKit.Object("PresentBox", null, typeof(Academy.Other.PresentBox));
 			var box = go.GetComponent<Academy.Other.PresentBox>();
-			Host.Set(SceneKit.Get<object>(box, "create_prefabs_"), "present", Prefab("PresentObject", typeof(Academy.Other.PresentObject)));
+			Host.Set(SceneKit.Get<object>(box, "create_prefabs_"), "present", SceneKit.Prefab(Wire, "PresentObject", null, typeof(Academy.Other.PresentObject)).transform);
+			Host.Set(SceneKit.Get<object>(box, "create_prefabs_"), "arcana_mix", BattleScene.Mixing());
 			SceneKit.Get<UILabel>(box, "pop_get_item_").gameObject.AddComponent<BoxCollider>();
-			Wire(box);
+			Wire(box.gameObject);
 			Under(box, "pop_button_", "pop_obj_");
-			go.SetActive(true);
+			Engine.Prefab(go);
+			return go.transform;
+		}
+
+		/// <summary>Loads the room (LoadRoom) and taps its present button: the Other scene (ShopScene.Other, holding the
+		/// present box prefab) loads and opens the present box; returns the box once it lists the server's presents.</summary>
+		public static Academy.Other.PresentBox OpenPresentBox(GameServer.Server server, string folder) {
+			var menu = LoadRoom(server, folder).myroom_menu_;
+			SceneKit.Register(SceneName.Other, center => ShopScene.Other(center, go => Host.Set(go.GetComponent<Academy.Other.OtherState>(), "present_prefab_", PresentBox())), true);
+			SceneKit.Tap(() => SceneKit.Get<Component>(menu, "present_button_"));
+			Academy.Other.PresentBox box = null;
+			Engine.RunUntil(() => (box = UnityEngine.Object.FindObjectOfType<Academy.Other.PresentBox>()) != null && server.requests.Contains("present/list")
+				&& box.GetComponentsInChildren<Academy.Other.PresentObject>().Length > 0, Host.WaitFrames);
 			return box;
 		}
 
 		/// <summary>Today's fortune window: the card drawn through a texture binder.</summary>
 		public static Transform Divination() {
-			Transform prefab = Prefab("DailyDivination", typeof(Academy.DailyDivination.DailyDivinationObject));
-			Binder(prefab.GetComponent<Academy.DailyDivination.DailyDivinationObject>(), "binder_texture_");
+			Transform prefab = SceneKit.Prefab(Wire, "DailyDivination", null, typeof(Academy.DailyDivination.DailyDivinationObject)).transform;
+			SceneKit.Binder(prefab.GetComponent<Academy.DailyDivination.DailyDivinationObject>(), "binder_texture_");
 			return prefab;
 		}
 
 		static Transform MyRoomManager() {
-			Transform manager = Prefab("MyRoomManager", typeof(Academy.MyRoom.MyRoomManager));
+			Transform manager = SceneKit.Prefab(Wire, "MyRoomManager", null, typeof(Academy.MyRoom.MyRoomManager)).transform;
 			var script = manager.GetComponent<Academy.MyRoom.MyRoomManager>();
 			Host.Set(script, "myroom_button_object_", MyRoomMenu().gameObject);
 			// The reserved battles' list and its button prefab.
-			Transform reserve = Prefab("ReserveBattle", typeof(Academy.MyRoom.ReserveBattle));
-			Host.Set(reserve.GetComponent<Academy.MyRoom.ReserveBattle>(), "reserve_button_obuject_", Prefab("ReserveBattleButton", typeof(UISprite), typeof(BoxCollider), typeof(Academy.MyRoom.ReserveBattleButton)).gameObject);
-			Host.Set(script, "reserve_battle_object_", reserve.gameObject);
+			Host.Set(script, "reserve_battle_object_", SceneKit.Prefab(Wire, "ReserveBattle", go => Host.Set(go.GetComponent<Academy.MyRoom.ReserveBattle>(), "reserve_button_obuject_",
+				SceneKit.Prefab(Wire, "ReserveBattleButton", null, typeof(UISprite), typeof(BoxCollider), typeof(Academy.MyRoom.ReserveBattleButton))), typeof(Academy.MyRoom.ReserveBattle)));
 			// The avatar view carries the room's avatar coordinator (the one the room's state finds), drawing into a texture.
-			Transform view = Prefab("AvaterView", typeof(Academy.MyRoom.MyRoomAvaterView));
+			Transform view = SceneKit.Prefab(Wire, "AvaterView", null, typeof(Academy.MyRoom.MyRoomAvaterView)).transform;
 			new GameObject("avatar_tex").AddComponent<UITexture>().transform.parent = SceneKit.Get<CharacterCoordinator>(view.GetComponent<Academy.MyRoom.MyRoomAvaterView>(), "avatar_").transform;
 			Host.Set(script, "avater_view_object_", view.gameObject);
-			// The arcana book (another group's job) is spawned bare: the room only holds it.
+			// The arcana book (another group's job) carries only what it loads when spawned: its two panels, each with
+			// the texture a binder fills (the book's and the list's art).
 			GameObject book = Host.Blank("ArcanaBook", null, typeof(Academy.ArcanaBook.ArcanaBook));
-			// Its two pages (hidden) with the textures its start loads, and no binders.
-			foreach (string page in new[] { "select_arcana", "arcana_list" }) {
-				GameObject go = Host.Blank(page + "_object", book.transform);
-				go.SetActive(false);
-				Host.Set(book.GetComponent<Academy.ArcanaBook.ArcanaBook>(), page + "_object_", go);
-				Host.Set(book.GetComponent<Academy.ArcanaBook.ArcanaBook>(), page + "_tex_", Host.Blank(page + "_tex", go.transform, typeof(UITexture)).GetComponent<UITexture>());
+			var book_script = book.GetComponent<Academy.ArcanaBook.ArcanaBook>();
+			var binders = (System.Collections.IList)Activator.CreateInstance(book_script.GetType().GetField("binders_", BindingFlags.Instance | BindingFlags.NonPublic).FieldType);
+			foreach (var (panel, tag) in new[] { ("select_arcana", "ARCANA_BOOK"), ("arcana_list", "ARCANA_LIST_NUMBER") }) {
+				GameObject go = Host.Blank(panel, book.transform);
+				Host.Set(book_script, panel + "_object_", go);
+				var binder = SceneKit.Object(panel + "_tex", go.transform, typeof(UITexture), typeof(SetBinderTexture)).GetComponent<SetBinderTexture>();
+				Host.Set(book_script, panel + "_tex_", binder.GetComponent<UITexture>());
+				object file = Activator.CreateInstance(binders.GetType().GetGenericArguments()[0]);
+				Host.Set(file, "tag_", tag);
+				Host.Set(file, "binder_", binder);
+				binders.Add(file);
 			}
-			Host.Fill(book.GetComponent<Academy.ArcanaBook.ArcanaBook>(), book.transform, 5);
+			Host.Set(book_script, "binders_", binders);
 			Engine.Prefab(book);
 			Host.Set(script, "arcana_book_object_", book.transform);
-			Host.Set(script, "zoom_avater_trans_", Prefab("ZoomAvater", typeof(Academy.MyRoom.MyRoomZoomAvater)));
-			Transform notice = Prefab("NoticeInfo", typeof(Academy.MyRoom.NoticeInfo));
-			Transform banner = Prefab("Banner", typeof(UITexture), typeof(UISprite), typeof(BoxCollider), typeof(UIDragScrollView), typeof(Academy.UI.DecisionButton));
+			Host.Set(script, "zoom_avater_trans_", SceneKit.Prefab(Wire, "ZoomAvater", null, typeof(Academy.MyRoom.MyRoomZoomAvater)).transform);
+			Transform notice = SceneKit.Prefab(Wire, "NoticeInfo", null, typeof(Academy.MyRoom.NoticeInfo)).transform;
+			Transform banner = SceneKit.Prefab(Wire, "Banner", null, typeof(UITexture), typeof(UISprite), typeof(BoxCollider), typeof(UIDragScrollView), typeof(Academy.UI.DecisionButton)).transform;
 			Host.Set(notice.GetComponent<Academy.MyRoom.NoticeInfo>(), "banner_base_", banner);
 			Under(notice.GetComponent<Academy.MyRoom.NoticeInfo>(), "ok_button_", "ui_base_obj_");
 			Under(script.degree_pop, "ok_button_", "pop_obj_");
 			Host.Set(script, "notice_info_trans_", notice);
-			Host.Set(script, "reward_popup_object_", Prefab("RewardPopup", typeof(RewardPopup)));
-			SetIn(script, "binders_", "tag_", "DEGREE");
-			SetIn(script, "binders_", "binder_", Binder(script, "degree_binder"));
+			Host.Set(script, "reward_popup_object_", SceneKit.Prefab(Wire, "RewardPopup", null, typeof(RewardPopup)).transform);
+			SceneKit.Binder(script, "binders_", "DEGREE");
 			return manager;
 		}
 
 		static Transform MyRoomMenu() {
-			Transform menu = Prefab("MyRoomMenu", typeof(UIScrollView), typeof(UICenterOnChild), typeof(Academy.MyRoom.MyRoomMenu));
+			Transform menu = SceneKit.Prefab(Wire, "MyRoomMenu", null, typeof(UIPanel), typeof(UIScrollView), typeof(UICenterOnChild), typeof(Academy.MyRoom.MyRoomMenu)).transform;
 			var script = menu.GetComponent<Academy.MyRoom.MyRoomMenu>();
-			Host.Set(script, "scroll_count_obj_", Prefab("PageNumList", typeof(PageNumList)));
+			Host.Set(script, "scroll_count_obj_", SceneKit.Prefab(Wire, "PageNumList", null, typeof(PageNumList)).transform);
 			Host.Set(script, "page_count_", 2);
 			Button(script, "present_button_");
 			Button(script, "profile_button_");
-			Items<BoxCollider>(script, "scroll_collider_", 2);
+			// The two pages' colliders: page 1 (the battle menu's) in the middle, page 0 (the room's, with the profile
+			// button) a page width (400) to its left.
+			Items<BoxCollider>(script, "scroll_collider_", 2)[1].transform.localPosition = new Vector3(-400, 0, 0);
 			// The title panel: four slot buttons, and one decision button both the panel and its title list drive.
 			var degree = SceneKit.Get<Academy.MyRoom.MyRoomDegree>(script, "myroom_degree_");
 			Items<Academy.UI.DecisionButton>(degree, "change_degree_button_list_", 4);
 			var titles = SceneKit.Get<Academy.MyRoom.MyRoomChangeDegreeSet>(degree, "change_degree_");
 			Host.Set(titles, "decision_button_", Button(degree, "degree_select_button_"));
-			Host.Set(titles, "degree_onject_prefab_", Prefab("SelectDegree", typeof(UISprite), typeof(BoxCollider), typeof(SelectDegreeObject)));
+			Host.Set(titles, "degree_onject_prefab_", SceneKit.Prefab(Wire, "SelectDegree", null, typeof(UISprite), typeof(BoxCollider), typeof(SelectDegreeObject)).transform);
 			// The coordination panel's curtain.
 			var coordination = SceneKit.Get<Academy.MyRoom.MyRoomCoordination>(script, "myroom_coordination_");
-			Host.Set(coordination, "curtain_trans_", Prefab("Curtain", typeof(Curtain)));
+			Host.Set(coordination, "curtain_trans_", SceneKit.Prefab(Wire, "Curtain", null, typeof(Curtain)).transform);
 			// The coordination panel: seven category buttons, and one decision button both it and its changer drive;
 			// the changer's rows and its two status pages.
 			Items<Academy.UI.DecisionButton>(coordination, "coordination_button_list_", 7);
 			var clothes = SceneKit.Get<Academy.MyRoom.ChangeClothes>(coordination, "change_clothes_");
 			Host.Set(clothes, "desicion_button_", Button(coordination, "select_button_"));
 			Under(coordination, "select_button_", "change_clothes_obj_");
-			Host.Set(clothes, "create_prefab_", Prefab("ClothesRow", typeof(UISprite), typeof(BoxCollider), typeof(Academy.MyRoom.ChangeClothesObject)));
+			Host.Set(clothes, "create_prefab_", SceneKit.Prefab(Wire, "ClothesRow", null, typeof(UISprite), typeof(BoxCollider), typeof(Academy.MyRoom.ChangeClothesObject)).transform);
 			SceneKit.Get<System.Collections.Generic.List<Transform>>(clothes, "item_status_list_").AddRange(new[] { new GameObject("params").transform, new GameObject("paramsText").transform });
 			// The battle menu's buttons (back, battle, reserved battles).
 			Items<Academy.UI.DecisionButton>(SceneKit.Get<Academy.MyRoom.MyRoomBattleMenu>(script, "myroom_battle_menu_script_"), "battle_button_push_", 3);
 			var buttons = SceneKit.Get<Academy.MyRoom.MyRoomButton>(script, "myroom_button_script_");
 			Items<Academy.UI.DecisionButton>(buttons, "button_push_", 6);
 			Items<BadgeNum>(buttons, "badge_list_", 6);
-			Wire(menu);
+			Wire(menu.gameObject);
 			return menu;
 		}
 	}

@@ -14,8 +14,10 @@ namespace Academy.Tests {
 		public static void FillScene(Transform scene) {
 			var filled = new HashSet<Component>();
 			for (int pass = 0; pass < 3; pass++)
-				foreach (Component c in scene.GetComponentsInChildren<Component>(true))
-					if (c is MonoBehaviour && filled.Add(c)) Fill(c, c.transform, scene);
+				foreach (Component c in scene.GetComponentsInChildren<Component>(true)) {
+					foreach (var with in companions_) if (with.Key.IsInstanceOfType(c) && c.GetComponent(with.Value) == null) c.gameObject.AddComponent(with.Value);
+					if (c is MonoBehaviour && filled.Add(c)) Fill(c, scene);
+				}
 			foreach (StoryChoiceController choice in scene.GetComponentsInChildren<StoryChoiceController>(true)) Wire(choice, scene);
 			foreach (TextWindow window in scene.GetComponentsInChildren<TextWindow>(true)) Wire(window, scene);
 			foreach (Component c in scene.GetComponentsInChildren<Component>(true)) {
@@ -34,8 +36,8 @@ namespace Academy.Tests {
 				GameObject item = Host.Blank("choice_" + id, parent, typeof(BoxCollider), typeof(StoryButtonTemplate), typeof(StoryChoiceItem));
 				Host.Set(item.GetComponent<StoryChoiceItem>(), "id_", id);
 				Host.Set(item.GetComponent<StoryChoiceItem>(), "button_", item.GetComponent<StoryButtonTemplate>());
-				Fill(item.GetComponent<StoryChoiceItem>(), item.transform, scene);
-				Fill(item.GetComponent<StoryButtonTemplate>(), item.transform, scene);
+				Fill(item.GetComponent<StoryChoiceItem>(), scene);
+				Fill(item.GetComponent<StoryButtonTemplate>(), scene);
 			}
 			Host.Set(choice, "button_position_y_", new[] { 0, 50 });
 			Host.Set(choice, "button_back_scale_y_", new[] { 1f, 1f });
@@ -49,53 +51,16 @@ namespace Academy.Tests {
 			for (int i = 0; i < 2; i++) {
 				GameObject line = Host.Blank("line_" + i, window.transform, typeof(TextWindowLine));
 				for (int c = 0; c < 20; c++) Host.Blank(c.ToString(), line.transform, typeof(UILabel));
-				Fill(line.GetComponent<TextWindowLine>(), line.transform, scene);
+				Fill(line.GetComponent<TextWindowLine>(), scene);
 				lines.Add(line.GetComponent<TextWindowLine>());
 			}
 			Host.Set(window, "lines_", lines);
 			Host.Set(window, "hide_include_return_button_", true);
 		}
 
-		/// <summary>As the host's Fill, for a whole scene: an empty reference to one of the game's own components that
-		/// the scene already holds (a manager, a controller) points at it, as scene references do; other empty
-		/// references get a blank child of their own, filled in turn.</summary>
-		public static void Fill(object target, Transform parent, Transform scene, int depth = 0, int nest = 0) {
-			for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
-				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
-					Type ft = f.FieldType;
-					if (!Host.Serialized(ft)) continue;
-					object v = f.GetValue(target);
-					bool plain = Host.Plain(ft);
-					if (v != null && !(v is UnityEngine.Object) && plain && nest < 5) Fill(v, parent, scene, depth, nest + 1);
-					if (v is UnityEngine.Object o ? o != null : v != null) continue;
-					if (ft == typeof(string)) f.SetValue(target, "");
-					else if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
-					else if (ft.IsGenericType) f.SetValue(target, Activator.CreateInstance(ft));
-					else if (depth >= 8) continue;
-					else if (ft == typeof(GameObject) || ft == typeof(Transform)) {
-						GameObject child = Host.Blank(f.Name.Trim('_'), parent);
-						f.SetValue(target, ft == typeof(GameObject) ? child : child.transform);
-					}
-					else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft != typeof(Component) && ft != typeof(Behaviour) && ft != typeof(MonoBehaviour)) {
-						Component shared = Shared(ft, scene);
-						if (shared != null) { f.SetValue(target, shared); continue; }
-						// The scene's own parts sit at its top, as in the scene file; widgets under their owner.
-						GameObject child = Host.Blank(f.Name.Trim('_'), Sharable(ft) ? scene : parent);
-						if (typeof(Academy.UI.ButtonTemplate).IsAssignableFrom(ft)) child.AddComponent<BoxCollider>();
-						Component c = child.AddComponent(ft);
-						foreach (var with in companions_) if (with.Key.IsAssignableFrom(ft)) child.AddComponent(with.Value);
-						f.SetValue(target, c);
-						Fill(c, child.transform, scene, depth + 1);
-						Host.Wire(c);
-					}
-					else if (plain && nest < 5 && ft.GetConstructor(Type.EmptyTypes) != null) {
-						object n = Activator.CreateInstance(ft);
-						f.SetValue(target, n);
-						Fill(n, parent, scene, depth, nest + 1);
-					}
-				}
-		}
+		/// <summary>The host's Fill, for a whole scene: an empty reference to one of the game's own components that
+		/// the scene already holds (a manager, a controller) points at it, as scene references do.</summary>
+		static void Fill(Component c, Transform scene) { Host.Fill(c, c.transform, 0, 0, t => Shared(t, scene)); }
 
 		/// <summary>Components the scene's prefabs carry beside another that the code reaches for with GetComponent.</summary>
 		static readonly Dictionary<Type, Type> companions_ = new Dictionary<Type, Type> {
@@ -107,7 +72,7 @@ namespace Academy.Tests {
 
 		static bool Sharable(Type t) {
 			return t.Assembly == typeof(GameSystem).Assembly && t != typeof(Academy.UI.ButtonTemplate) && t != typeof(Academy.UI.DecisionButton)
-				&& t != typeof(Academy.Story.StoryButtonTemplate);
+				&& t != typeof(Academy.Story.StoryButtonTemplate) && t != typeof(Academy.Common.SetBinderTexture);
 		}
 
 		/// <summary>The scene's one component of a game type that is not a widget or button.</summary>
@@ -118,30 +83,50 @@ namespace Academy.Tests {
 			return null;
 		}
 
-		/// <summary>A scene: the UI root with its anchors, the scene's objects, and the GameSystemInitializer that
-		/// hands the controller to GameSystem; woken initializer first.</summary>
-		public static void Build(Func<Transform, Academy.Common.SceneControllerBase> objects) {
-			GameObject ui_root = Host.UiRoot();
-			Academy.Common.SceneControllerBase controller = objects(ui_root.transform);
-			GameObject initializer = Host.Initializer(ui_root.transform, controller);
-			initializer.SetActive(true);
-			ui_root.SetActive(true);
-		}
-
 		/// <summary>The Story scene: StoryController with its StoryManager and AdvLuaController.</summary>
-		public static void BuildStory() { Build(BuildAdv(typeof(StoryController), typeof(StoryManager))); }
+		public static void BuildStory() { SceneKit.Build(BuildAdv(typeof(StoryController), typeof(StoryManager))); }
 
-		/// <summary>The Introduce scene: IntroduceSceneController with its IntroduceManager and AdvLuaController, one
-		/// character in its line-up, and the scroll plate the player taps.</summary>
+		/// <summary>The Introduce scene: IntroduceSceneController with its IntroduceManager and AdvLuaController, two
+		/// characters in its line-up (ids 1 and 2; the manager's rows place one or two), the scroll plate the player taps,
+		/// the camera, and the UI root scaled as NGUI's (2 / screen height a unit); and the characters' prefabs that
+		/// their asset bundles hold.</summary>
 		public static void BuildIntroduce() {
-			Build(root => {
+			foreach (var (name, id) in new[] { ("player_male", 1), ("player_female", 1), ("rin", 2) }) CharacterPrefab(name, id);
+			SceneKit.Build(root => {
+				root.parent.localScale = Vector3.one * (2f / Screen.height);	// the UI root
 				var controller = (Academy.Introduce.IntroduceSceneController)BuildAdv(typeof(Academy.Introduce.IntroduceSceneController), typeof(Academy.Introduce.IntroduceManager), root);
-				Host.Blank("chara_1", controller.characters_root_transform, typeof(AdvCharacter));
+				for (int id = 1; id <= 2; id++) {
+					var chara = Host.Blank("chara_" + id, controller.characters_root_transform, typeof(AdvCharacter)).GetComponent<AdvCharacter>();
+					chara.id = id;
+					chara.scene_controller = controller;
+				}
+				var xs = new[] { new List<float> { 0f }, new List<float> { -160f, 160f } };
+				var rows = SceneKit.Structs(typeof(Academy.Introduce.IntroduceManager), "PosList", 2, (i, row) => Host.Set(row, "pos_x_", xs[i]));
+				Host.Set(SceneKit.Get<object>(controller, "manager_"), "characters_", rows);
 				GameObject scroll = Host.Blank("scroll", controller.transform, typeof(UIScrollView), typeof(UIPanel), typeof(BoxCollider), typeof(Academy.UI.DecisionButton));
 				Host.Set(controller, "scroll_", scroll.GetComponent<UIScrollView>());
+				// The camera sits outside the UI root, as its projection ignores the root's scale.
+				GameObject camera = Host.Blank("Camera", null, typeof(Camera));
+				camera.SetActive(true);
+				Host.Set(controller, "main_camera_", camera);
 				FillScene(root);
+				// No introduction asks a question and nothing here initialises the choice menu: it stays inactive.
+				foreach (StoryChoiceController choice in root.GetComponentsInChildren<StoryChoiceController>(true)) choice.gameObject.SetActive(false);
 				return controller;
 			});
+		}
+
+		/// <summary>A character's prefab (in its asset bundle): AdvCharacterSprite2 with its panel, its character id, and
+		/// each layer's texture widget placed at the prefab's root; its touch box is the one Initialize adds.</summary>
+		static void CharacterPrefab(string name, int id) {
+			GameObject go = Host.Blank(name, null, typeof(UIPanel), typeof(AdvCharacterSprite2));
+			var sprite = go.GetComponent<AdvCharacterSprite2>();
+			Host.Set(sprite, "character_id_", id);
+			Host.Fill(sprite, go.transform);
+			Host.Set(sprite, "collider_", null);
+			foreach (FieldInfo f in typeof(AdvCharacterSprite2).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+				if (f.FieldType.Name == "CharacterSpriteData") Host.Set(f.GetValue(sprite), "pos_list_", new List<Transform> { go.transform });
+			Engine.RegisterResource(name + ".prefab", go);
 		}
 
 		/// <summary>A novel scene's objects: its controller, manager and AdvLuaController, the rest filled.</summary>
@@ -160,21 +145,21 @@ namespace Academy.Tests {
 			return controller;
 		}
 
-		/// <summary>The GameSystem prefab's default popup (its OK button named "popup_ok"), which the story's
-		/// interruption dialog shows over the start's black fade backdrop.</summary>
-		public static void Popups() {
-			GameObject popup = Host.Blank("Popup", null, typeof(Academy.Popup.Popup));
-			var component = popup.GetComponent<Academy.Popup.Popup>();
-			foreach (string button in new[] { "ok", "cancel" }) {
-				GameObject b = Host.Blank("popup_" + button, popup.transform, typeof(BoxCollider), typeof(UISprite), typeof(Academy.Popup.PopupButton));
-				Host.Set(b.GetComponent<Academy.Popup.PopupButton>(), "popup_", component);
-				Host.Set(component, button + "_button_", b.GetComponent<Academy.Popup.PopupButton>());
-			}
-			Host.Set(component, "slider_", Host.Blank("slider", popup.transform, typeof(UISlider)).transform);
-			Host.Set(component, "text_panel_", Host.Blank("text_panel", popup.transform, typeof(UIPanel), typeof(UIScrollView)).GetComponent<UIPanel>());
-			FillScene(popup.transform);
-			Engine.Prefab(popup);
-			Host.Set(GameSystem.popup_manager, "spawn_obj_", new List<Transform> { popup.transform });
+		/// <summary>The BookShelf scene (with the launcher and header): BookShelfController with its state machine and
+		/// shelf list (a table), and the shelf and book prefabs the list spawns.</summary>
+		public static void BuildBookShelf() {
+			SceneKit.Build(root => {
+				GameObject scene = Host.Blank("BookShelf", root, typeof(BookShelf.BookShelfController), typeof(BookShelf.BookShelfState));
+				GameObject list = Host.Blank("BookShelfList", scene.transform, typeof(UITable), typeof(UIPanel), typeof(UIScrollView), typeof(BookShelf.BookShelfList));
+				GameObject shelf = Host.Blank("BookShelfObject", list.transform, typeof(UISprite), typeof(BookShelf.BookShelfObject));
+				GameObject book = Host.Blank("BookObject", list.transform, typeof(UISprite), typeof(BoxCollider), typeof(Academy.UI.DecisionButton), typeof(BookShelf.BookObject));
+				Host.Set(list.GetComponent<BookShelf.BookShelfList>(), "book_shelf_prefab_", shelf.GetComponent<BookShelf.BookShelfObject>());
+				Host.Set(list.GetComponent<BookShelf.BookShelfList>(), "book_prefab_", book.GetComponent<BookShelf.BookObject>());
+				FillScene(root);
+				shelf.SetActive(false);
+				book.SetActive(false);
+				return scene.GetComponent<BookShelf.BookShelfController>();
+			}, true);
 		}
 
 		/// <summary>The smallest lib/root and Adv/_adv_root the story state loads (downloaded game data, not in the

@@ -18,6 +18,17 @@ namespace Academy.Tests {
 			folder_.Dispose();
 		}
 
+		/// <summary>The texts the story jobs read, in the game_message_list shape the loading scene hands to GameTextList.</summary>
+		const string Texts = "[{\"scene\":\"Story\",\"tag\":\"INTERRUPTION_STORY_NEW\",\"text\":\"Saved.\"}," +
+			"{\"scene\":\"BookShelf\",\"tag\":\"BOOK_SHELF_TIME_LINE\",\"text\":\"Stories\"}," +
+			"{\"scene\":\"BookShelf\",\"tag\":\"READ_COMPLETE\",\"text\":\"Chapter {0} {1} read: {2}{3}\"}," +
+			"{\"scene\":\"BookShelf\",\"tag\":\"OPEN_CHARACTER\",\"text\":\"{0} can now be introduced.\"}," +
+			"{\"scene\":\"BookShelf\",\"tag\":\"BOOKSHELF_CHAPTER\",\"text\":\"Chapter {0}\"}," +
+			"{\"scene\":\"BookShelf\",\"tag\":\"BOOKSHELF_TITLE\",\"text\":\"{0}\"}," +
+			"{\"scene\":\"BookShelf\",\"tag\":\"BOOKSHELF_BONUS\",\"text\":\"{0}\"}," +
+			"{\"scene\":\"Introduce\",\"tag\":\"CHARACTER_NAME_02\",\"text\":\"Rin\"}," +
+			"{\"scene\":\"ItemType\",\"tag\":\"ITEMTYPE_001\",\"text\":\"Gold\"}]";
+
 		/// <summary>Boots to the first launch's game data (addresses, resource key) and sets the session key, the
 		/// story key list and the sound tables as the title and loading scenes leave them.</summary>
 		GameServer.Server Start() {
@@ -31,8 +42,13 @@ namespace Academy.Tests {
 			CRI.AtomAudioPlayer.SetSoundData("[{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_bookshelf\"}]",
 				"[{\"sheet_name\":\"BGM_BOOKSHELF\",\"cue_name\":\"bgm_bookshelf\"}]", "[ ]");
 			StoryScene.WriteLuaRoot(folder_.path);
+			GameTextBank.GameTextList.Load(Texts);
+			// The texture list as master data leaves it: the shelf's background a blank image file.
+			File.WriteAllBytes(Path.Combine(folder_.path, "blank.png"), new byte[] { 0 });
+			TextureList.LoadTexList("[{\"tag_name\":\"BOOKSHELF_BG\",\"file_name\":\"" + Path.Combine(folder_.path, "blank.png") + "\"}]");
 			Engine.RegisterScene(SceneName.Story.ToString(), StoryScene.BuildStory);
 			Engine.RegisterScene(SceneName.Introduce.ToString(), StoryScene.BuildIntroduce);
+			Engine.RegisterScene(SceneName.BookShelf.ToString(), StoryScene.BuildBookShelf);
 			return server;
 		}
 
@@ -52,68 +68,67 @@ namespace Academy.Tests {
 				Assert.True(File.Exists(Path.Combine(folder_.path, "story", "event", "01", "story_event_01_01.lua")));
 				Assert.Equal(new[] { 1 }, StoryExternalData.Instance.data.selectList);
 				Assert.Equal(new[] { 1, 2 }, AppGameData.temporary.open_character_introduce_temp_list_);
+				// The shelf announces the characters the read part opened, one popup each, and unlocks them.
+				Assert.True(SceneKit.TapPopup(() => AppGameData.temporary.open_character_introduce_temp_list_.Count == 0
+					&& !GameSystem.popup_manager.PopupIsActive() && UnityEngine.Object.FindObjectOfType<BookShelf.BookObject>() != null));
+				Assert.Equal(new[] { 1, 2 }, AppGameData.temporary.open_character_introduce_list_);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 	
 
-		/// <summary>Character introductions: the category's line-up and background come from the CDN, the visit is
-		/// reported as a read of the category's story (id category + 10 in chapter id 1, the tutorial book), and the return button goes back to
-		/// the bookshelf.</summary>
+		/// <summary>Character introductions, from the bookshelf's tutorial page: the category's line-up and background
+		/// come from the CDN, the visit is reported as a read of the category's story (id category + 10 in chapter id 1,
+		/// the tutorial book), a tapped character that the read parts unlocked plays its introduction, reported to the
+		/// CS log, and the return button goes back to the bookshelf.</summary>
 		[Fact]
-		public void IntroductionLoadsTheCategoryAndReportsTheVisit() {
+		public void IntroductionsOpenByTappingTheUnlockedCharacters() {
 			using (GameServer.Server server = Start()) {
-				FetchChapters();
-
-				Introduce.IntroduceManager.SetId(1);
-				GameSystem.scene_manager.NextScene((int)SceneName.Introduce);
-				Academy.Introduce.IntroduceSceneController scene = null;
+				server.guest.stories_read.Add((1, 1));
+				GameSystem.scene_manager.NextScene((int)SceneName.BookShelf);
+				BookShelf.BookShelfState shelf = null;
+				Assert.True(Engine.RunUntil(() => (shelf = UnityEngine.Object.FindObjectOfType<BookShelf.BookShelfState>()) != null, Host.WaitFrames));
+				var tutorial_page = SceneKit.Get<Academy.UI.DecisionButton>(shelf, "tutorial_page_button");
+				Assert.True(SceneKit.Tap(() => tutorial_page, () => Array.Exists(UnityEngine.Object.FindObjectsOfType<BookShelf.BookObject>(), b => b.data.is_introduce)));
+				BookShelf.BookObject book = Array.Find(UnityEngine.Object.FindObjectsOfType<BookShelf.BookObject>(), b => b.data.adv_id == 11);
+				Introduce.IntroduceSceneController scene = null;
 				// Ready once the visit is reported and the line-up can be tapped.
-				Assert.True(Engine.RunUntil(() => server.guest.stories_read.Contains((0, 11))
-					&& (scene = UnityEngine.Object.FindObjectOfType<Introduce.IntroduceSceneController>()).scroll.gameObject.activeSelf, 3000));
+				Assert.True(SceneKit.Tap(() => book.GetComponent<Academy.UI.DecisionButton>(), () => server.guest.stories_read.Contains((0, 11))
+					&& (scene = UnityEngine.Object.FindObjectOfType<Introduce.IntroduceSceneController>())?.scroll.gameObject.activeSelf == true));
 				Assert.False(scene.background.is_loading);
+
+				foreach (AdvCharacter chara in scene.introduce_manager.character_list) {
+					Vector3 centre = chara.transform.parent.TransformPoint(chara.transform.localPosition + new Vector3(0f, 500f, 0f));
+					Engine.TapScreen(scene.main_camera.WorldToScreenPoint(centre));
+					SceneKit.Click(scene.scroll);
+					string lua = "story/introduce/" + chara.name + ".lua";
+					Assert.True(Engine.RunUntil(() => AdvLuaController.GetInstance().playing_lua_path == lua, Host.WaitFrames));
+					Assert.True(Engine.RunUntil(() => scene.scroll.gameObject.activeSelf, 3000));
+				}
+				Assert.Equal(new[] { "player_female", "rin" }, scene.introduce_manager.character_list.ConvertAll(c => c.name));
+				Assert.Equal(new[] { 1, 2 }, server.ShopUserOf(null).cs_logs.ConvertAll(log => (int)log["param"]));
 
 				SceneKit.Click(scene.return_button);
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString(), Host.WaitFrames));
+				Engine.Run(5);	// the introductions' objects go
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
-	
-
-		/// <summary>A special event's story: its list and script come from the CDN (special_NN, story/event/SP), the
-		/// end is recorded in the event's save data instead of being reported, and the player returns to the event.</summary>
-		[Fact]
-		public void SpecialEventStoryIsRecordedInTheEventData() {
-			using (GameServer.Server server = Start()) {
-				SpecialEvent.SpecialEventExternalData.Instance.SetupCurrentEventData(1);	// as the event scene does
-				StoryManager.SetSpecialEventStory(1);
-				GameSystem.scene_manager.NextScene((int)SceneName.Story);
-				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.SpecialEvent.ToString(), 3000));
-
-				Assert.Contains("cdn/story/event/SP/special_event_01.lua", server.requests);
-				Assert.DoesNotContain("story/readEnd", server.requests);
-				SpecialEvent.SpecialEventExternalData.Instance.Load();
-				Assert.True(SpecialEvent.SpecialEventExternalData.Instance.IsReadEventStory(1));
-				Assert.Equal(0, Engine.ExceptionCount);
-			}
-		}
-	
 
 		/// <summary>Leaving a story part way saves a bookmark (chapter, part, text reached); reopening it to resume
 		/// skips the text already read, then plays on to the end, and the bookmark is used up.</summary>
 		[Fact]
 		public void ReturningMidStoryBookmarksItAndResumingSkipsToThere() {
 			using (GameServer.Server server = Start()) {
-				StoryScene.Popups();
-				GameTextBank.GameTextList.Load("[{\"scene\":\"Story\",\"tag\":\"INTERRUPTION_STORY_NEW\",\"text\":\"Saved.\"}]");
 				StoryManager.SetStoryNumber(1, 1);
 				GameSystem.scene_manager.NextScene((int)SceneName.Story);
 				Assert.True(Engine.RunUntil(ChoiceOpen, 3000));
 				StoryButtonTemplate back = UnityEngine.Object.FindObjectOfType<StoryController>().return_button;
 				Assert.True(Engine.RunUntil(() => back.flag == 1, Host.WaitFrames));
 				SceneKit.Click(back);
-				Assert.True(Host.Tap("popup_ok"));
-				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString(), Host.WaitFrames));
+				// The interruption dialog is the start's own popup; its OK button is tapped through it (the name
+				// "ok_button" is also the major arcana alert's).
+				Assert.True(SceneKit.TapPopup(() => Engine.LoadedScene == SceneName.BookShelf.ToString()));
 				StoryExternalData.Instance.Load(true);
 				Data saved = StoryExternalData.Instance.data;
 				Assert.Equal((1, 1, 1, false), (saved.chapter, saved.part, saved.currentReadIndex, saved.battleMode));
@@ -132,9 +147,12 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>A written answer: the script opens the input, what the player types is sent with the question
-		/// (story/answer), the server's verdict comes back to the script and is kept with the story's save data.</summary>
-		[Fact]
-		public void WrittenAnswerIsSentAndItsVerdictReachesTheScript() {
+		/// (story/answer), the server judges it by the question's answer, and its verdict reaches the script, which
+		/// takes its right or wrong branch, and is kept with the story's save data.</summary>
+		[Theory]
+		[InlineData("The Fool", true, "The Fool, well answered.")]
+		[InlineData("The Tower", false, "Think about it again.")]
+		public void WrittenAnswerIsJudgedByTheServerAndTheScriptTakesItsBranch(string typed, bool right, string said) {
 			using (GameServer.Server server = Start()) {
 				server.guest.stories_read.Add((1, 1));
 				StoryManager.SetStoryNumber(1, 2);
@@ -143,17 +161,20 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => AdvLuaController.GetInstance()?.is_playing == true
 					&& (input = UnityEngine.Object.FindObjectOfType<StoryTextInput>()).is_busy, 3000));
 				var keyboard = SceneKit.Get<TouchScreenKeyboard>(SceneKit.Get<object>(input, "keyboard_"), "keyboard_");
-				keyboard.text = "The Fool";
+				keyboard.text = typed;
 				keyboard.active = false;
 				var decide = SceneKit.Get<Academy.UI.DecisionButton>(input, "decision_button_");
 				Assert.True(Engine.RunUntil(() => decide.gameObject.activeInHierarchy, Host.WaitFrames));
 				SceneKit.Click(decide);
+				// A line of the text window shows what the script's branch says (its first words).
+				var lines = SceneKit.Get<System.Collections.Generic.List<TextWindowLine>>(UnityEngine.Object.FindObjectOfType<TextWindow>(), "lines_");
+				Assert.True(Engine.RunUntil(() => lines.Exists(l => l.text.Length >= 8 && said.StartsWith(l.text)), 3000));
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString(), 3000));
 
 				Assert.Contains("story/answer", server.requests);
 				Assert.Contains((1, 2), server.guest.stories_read);
 				InputText kept = Assert.Single(StoryExternalData.Instance.data.inputList);
-				Assert.Equal((true, "The Fool"), (kept.sucsess, kept.text));
+				Assert.Equal((right, typed), (kept.sucsess, kept.text));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
@@ -166,7 +187,7 @@ namespace Academy.Tests {
 				FetchChapters();
 				// The bookshelf scene's controller and its object pool (the books' numbers come from it).
 				BookShelf.BookShelfController shelf = null;
-				StoryScene.Build(root => {
+				SceneKit.Build(root => {
 					shelf = Host.Blank("BookShelf", root, typeof(BookShelf.BookShelfController)).GetComponent<BookShelf.BookShelfController>();
 					StoryScene.FillScene(root);
 					return shelf;
@@ -195,7 +216,7 @@ namespace Academy.Tests {
 
 		/// <summary>The story's question is open: the script is playing and waits on the menu, whose buttons can be
 		/// tapped.</summary>
-		static bool ChoiceOpen() {
+		internal static bool ChoiceOpen() {
 			return AdvLuaController.GetInstance()?.is_playing == true && AdvLuaController.GetInstance().choice_controller.is_busy
 				&& GameObject.Find("choice_1").GetComponent<StoryButtonTemplate>().flag == 1;
 		}

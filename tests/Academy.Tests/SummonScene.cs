@@ -1,0 +1,83 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Academy.Summon;
+
+namespace Academy.Tests {
+	/// <summary>The summon (Gacha) scene as the engine loads it: its controller and state machine with the atlas
+	/// materials, and the manager prefab with the prefabs of its parts (type select, Marseille's popup, the effect view,
+	/// the data set, the card list, the mixing), their buttons the decision buttons the prefabs carry.</summary>
+	public static class SummonScene {
+		/// <summary>Art the scene loads from the binder: the atlases, the card list's background and title.</summary>
+		public static readonly string[] Art = { "BATTLE_END", "BATTLE_START", "SUMMON", "ARCANA_BOOK", "BATTLE_COMMON", "SUMMON_LIST", "title_22.png" };
+
+		/// <summary>The sound tables the loading scene reads (tag → cue → sheet) for the summon's music and sounds.</summary>
+		public static void Sounds() {
+			string[] tags = { "BGM_SUMMON", "SUMMON_TAP_WAIT", "SUMMON_START_1_1", "SUMMON_START_1_2", "SUMMON_TICKET_PLAY", "SUMMON_AMETHYST_PLAY", "SUMMON_BALL_POP", "ANSWER_HIT_TEXT" };
+			string sheet(string tag) => tag.StartsWith("BGM") ? "bgm_i_v1" : "se_i_v1";
+			CRI.AtomAudioPlayer.SetSoundData("[" + string.Join(",", tags.Select(t => "{\"sheet_name\":\"" + sheet(t) + "\",\"cue_name\":\"" + t.ToLowerInvariant() + "\"}")) + "]",
+				"[" + string.Join(",", tags.Select(t => "{\"sheet_name\":\"" + t + "\",\"cue_name\":\"" + t.ToLowerInvariant() + "\"}")) + "]", "[ ]");
+		}
+
+		/// <summary>Registers the scene and the effect prefabs its asset bundles hold (SummonEffectAndroid.cpk): each plays on
+		/// its "body"'s animator but the pop bubbles; the tap square carries its collider, depth and button, the other
+		/// squares their depth. Its state machine is handed to got once it is built.</summary>
+		public static void Register(Action<SummonState> got) {
+			foreach (string name in new[] { "ef_summons_01", "ef_summons_01_rare", "ef_summons_01_art", "ef_summons_02", "ef_summons_02 rare", "ef_summons_03",
+				"ef_summons_03 rare", "ef_summons_03_art", "ef_summons_04", "ef_summons_04 rare", "ef_summons_s_from_a", "ef_summons_sp_from_s", "ef_evolution_01",
+				"ef_summons_moon", "ef_summons_ticket", "ef_summons_ss_cutin" }) {
+				GameObject effect = Host.Blank(name, null);
+				if (!name.StartsWith("ef_summons_02")) Host.Blank("body", effect.transform, typeof(Animator));
+				if (name.StartsWith("ef_summons_01")) effect.AddComponent<Academy.Common.EffectDepthSet>();
+				if (name == "ef_summons_01") foreach (Type t in new[] { typeof(BoxCollider), typeof(UISprite), typeof(Academy.UI.DecisionButton) }) effect.AddComponent(t);
+				Engine.Prefab(effect);
+				Engine.RegisterResource(name + ".prefab", effect);
+			}
+			SceneKit.Register(Academy.Common.SceneName.Gacha, center => {
+				GameObject summon = SceneKit.Object("Summon", center, go => {
+					var controller = go.GetComponent<SummonController>();
+					Host.Set(controller, "gacha_manager_trans_", Manager());
+					foreach (string material in new[] { "material_start", "material_end", "material_summon", "material_arcana_book", "material_battle" })
+						Host.Set(controller, material, new Material(Shader.Find("Unlit/Transparent")));
+				}, typeof(SummonController), typeof(SummonState));
+				SceneKit.Curves(summon.transform, 0.1f, true);
+				got(summon.GetComponent<SummonState>());
+				return summon.GetComponent<SummonController>();
+			}, true);
+		}
+
+		static Transform Manager() {
+			return SceneKit.Prefab(Complete, "SummonManager", m => {
+				var manager = m.GetComponent<SummonManager>();
+				Host.Set(manager, "summon_type_select_trans_", Part("SummonTypeSelect", typeof(SummonTypeSelect)));
+				Host.Set(manager, "summon_maeseille_popup_trasn_", Part("SummonMarseillePopup", typeof(SummonMarseillePopup)));
+				// The effect view's skip button is saved hidden (the effect shows it once it can be skipped).
+				Transform effect = Part("SummonEffectView", typeof(Academy.Summon.SummonEffectView));
+				SceneKit.Get<Component>(effect.GetComponent<Academy.Summon.SummonEffectView>(), "skip_button_").gameObject.SetActive(false);
+				Host.Set(manager, "summon_effect_trans_", effect);
+				Host.Set(manager, "summon_arcana_data_trans_", Part("SummonArcanaDataSet", typeof(SummonArcanaDataSet)));
+				Host.Set(manager, "summon_list_view_trans_", Part("SummonArcanaListView", typeof(SummonArcanaListView), list => {
+					// A row of the drawn cards is a decision button; the detail view a card opens; the list's background binder.
+					var view = list.GetComponent<SummonArcanaListView>();
+					Host.Set(view, "summon_list_trans_", Part("SummonArcanaList", typeof(SummonArcanaList), null, typeof(UISprite), typeof(BoxCollider), typeof(Academy.UI.DecisionButton)));
+					Host.Set(view, "arcana_detile_trans_", Part("ArcanaDetileView", typeof(Academy.ArcanaBook.ArcanaDetileView)));
+					SceneKit.Binder(view, "binders_", "SUMMON_LIST");
+				}));
+				Host.Set(manager, "arcana_mixid_trans_", Part("ArcanaMixedControl", typeof(Academy.ArcanaMixed.ArcanaMixedControl)));
+			}, typeof(SummonManager)).transform;
+		}
+
+		/// <summary>A part's prefab.</summary>
+		static Transform Part(string name, Type component, Action<GameObject> wire = null, params Type[] others) {
+			return SceneKit.Prefab(Complete, name, wire, others.Append(component).ToArray()).transform;
+		}
+
+		/// <summary>What the summon's prefabs carry beyond the filling: their slide curves, the decision buttons behind
+		/// their button fields and the sprites of their number and page widgets.</summary>
+		static void Complete(GameObject go) {
+			SceneKit.Curves(go.transform, 0.1f, true);
+			foreach (var c in go.GetComponentsInChildren<MonoBehaviour>(true).ToList()) ShopScene.Decide(c, 0);
+			RoomScene.Wire(go);
+		}
+	}
+}
