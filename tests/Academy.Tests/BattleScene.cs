@@ -295,8 +295,8 @@ end";
 				foreach (var f in typeof(ArcanaBattleController).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
 					if (f.Name.EndsWith("_prefab_") && typeof(BattleObjectBase).IsAssignableFrom(f.FieldType))
 						Host.Set(controller, f.Name, Prefab(f.FieldType.Name, typeof(UIPanel), f.FieldType).GetComponent(f.FieldType));
-				Host.Set(controller, "movie_player_prefab_", RoomScene.Prefab("MoviePlayer", typeof(MoviePlayer)).GetComponent<MoviePlayer>());
-				Host.Set(controller, "screen_button_prefab_", RoomScene.Prefab("ScreenButton", typeof(UISprite), typeof(BoxCollider), typeof(UI.DecisionButton)).gameObject);
+				Host.Set(controller, "movie_player_prefab_", SceneKit.Prefab(RoomScene.Wire, "MoviePlayer", null, typeof(MoviePlayer)).GetComponent<MoviePlayer>());
+				Host.Set(controller, "screen_button_prefab_", SceneKit.Prefab(RoomScene.Wire, "ScreenButton", null, typeof(UISprite), typeof(BoxCollider), typeof(UI.DecisionButton)));
 				foreach (string material in new[] { "material_main", "material_eff", "material_eff_gray", "material_major", "material_start", "material_end", "material_common", "material_arcana_book" })
 					Host.Set(controller, material, new Material((Shader)null));
 				Host.Fill(controller, go.transform);
@@ -333,37 +333,10 @@ end";
 						GameObject holder = target as GameObject ?? (target as Component)?.gameObject;
 						if (holder != null && holder.GetComponent(component) == null) holder.AddComponent(component);
 					}
-			Buttons(go);
-			RoomScene.Wire(go.transform);
+			SceneKit.Buttons(go);
+			RoomScene.Wire(go);
 			Engine.Prefab(go);
 			return go;
-		}
-
-		/// <summary>A button the prefabs hold is the concrete decision button (with its sprite), in the fields of the
-		/// behaviours and of the serialised classes and lists they hold.</summary>
-		static void Buttons(GameObject root) {
-			var swap = new Dictionary<UI.ButtonTemplate, UI.ButtonTemplate>();
-			foreach (UI.ButtonTemplate b in root.GetComponentsInChildren<UI.ButtonTemplate>(true))
-				if (b.GetType() == typeof(UI.ButtonTemplate)) {
-					GameObject go = b.gameObject;
-					UnityEngine.Object.DestroyImmediate(b);
-					if (go.GetComponent<UISprite>() == null) go.AddComponent<UISprite>();
-					swap[b] = go.AddComponent<UI.DecisionButton>();
-				}
-			foreach (MonoBehaviour c in root.GetComponentsInChildren<MonoBehaviour>(true)) Swap(c, swap, 0);
-		}
-
-		static void Swap(object target, Dictionary<UI.ButtonTemplate, UI.ButtonTemplate> swap, int nest) {
-			for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
-				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					object v = f.GetValue(target);
-					if (v is UI.ButtonTemplate b) { if (swap.TryGetValue(b, out var d)) f.SetValue(target, d); }
-					else if (v is System.Collections.IList list && !f.FieldType.IsArray || v is UI.ButtonTemplate[]) {
-						var items = (System.Collections.IList)v;
-						for (int i = 0; i < items.Count; i++) if (items[i] is UI.ButtonTemplate item && swap.TryGetValue(item, out var d)) items[i] = d;
-					}
-					else if (v != null && Host.Plain(f.FieldType) && nest < 3) Swap(v, swap, nest + 1);
-				}
 		}
 
 		/// <summary>The prefabs the battle's objects instantiate: (owner, field ("nested.field" in a serialised class),
@@ -540,7 +513,7 @@ end";
 		/// <summary>Opens the room's battle menu (its battle button).</summary>
 		public static bool Menu(MyRoom.MyRoomManager room) {
 			var buttons = SceneKit.Get<MyRoom.MyRoomButton>(room.myroom_menu_, "myroom_button_script_");
-			return RoomScene.Tap(() => SceneKit.Get<UI.ButtonTemplate[]>(buttons, "button_push_")[1]);
+			return SceneKit.Tap(() => SceneKit.Get<UI.ButtonTemplate[]>(buttons, "button_push_")[1]);
 		}
 
 		/// <summary>A button of the room's battle menu (MyRoomBattleMenu.BattleButtonType: 1 battle, 2 reserved battles).</summary>
@@ -552,7 +525,7 @@ end";
 		public static ArcanaBattleController SelectWindow(int frames = 3000) {
 			ArcanaBattleController battle = null;
 			return Engine.RunUntil(() => (battle = UnityEngine.Object.FindObjectOfType<ArcanaBattleController>()) != null && battle.battle_select != null
-				&& RoomScene.Ready(WindowButton(battle, "battle")), frames) ? battle : null;
+				&& SceneKit.Ready(WindowButton(battle, "battle")), frames) ? battle : null;
 		}
 
 		/// <summary>A button of the select window's minor layout: battle, escape, other (reserve).</summary>
@@ -565,8 +538,8 @@ end";
 			var see = SceneKit.Get<Component>(battle.player_command, "see_button_");
 			var finish = SceneKit.Get<Component>(battle.battle_Prophecy, "finish_button_");
 			// A prophecy may show itself between rounds (its chance each round): its finish button closes it.
-			while (Engine.RunUntil(() => server.requests.Contains("battle/end") || RoomScene.Ready(see) || RoomScene.Ready(finish), 3000))
-				if (!server.requests.Contains("battle/end")) SceneKit.Click(RoomScene.Ready(see) ? see : finish);
+			while (Engine.RunUntil(() => server.requests.Contains("battle/end") || SceneKit.Ready(see) || SceneKit.Ready(finish), 3000))
+				if (!server.requests.Contains("battle/end")) SceneKit.Click(SceneKit.Ready(see) ? see : finish);
 				else return true;
 			return false;
 		}
@@ -575,12 +548,12 @@ end";
 		/// experience; the battle then leaves for the scene it came from.</summary>
 		public static bool Result(ArcanaBattleController battle) {
 			ResultObject result = battle.result;
-			return RoomScene.Tap(() => SceneKit.Get<Component>(result, "roulette_stop_button_"))
-				&& RoomScene.Tap(() => SceneKit.Get<GameObject>(result, "capture_panel_").activeSelf ? SceneKit.Get<Component>(result, "capture_button_")
+			return SceneKit.Tap(() => SceneKit.Get<Component>(result, "roulette_stop_button_"))
+				&& SceneKit.Tap(() => SceneKit.Get<GameObject>(result, "capture_panel_").activeSelf ? SceneKit.Get<Component>(result, "capture_button_")
 					: SceneKit.Get<GameObject>(result, "not_capture_panel_").activeSelf ? SceneKit.Get<Component>(result, "not_capture_button_") : null)
 				&& (!Engine.RunUntil(() => SceneKit.Get<GameObject>(result, "mix_panel_").activeSelf || SceneKit.Get<GameObject>(result, "exp_panel_").activeSelf, 300)
-					|| !SceneKit.Get<GameObject>(result, "mix_panel_").activeSelf || RoomScene.Tap(() => SceneKit.Get<Component>(result, "mix_button_")))
-				&& RoomScene.Tap(() => SceneKit.Get<Component>(result, "exp_button_"));
+					|| !SceneKit.Get<GameObject>(result, "mix_panel_").activeSelf || SceneKit.Tap(() => SceneKit.Get<Component>(result, "mix_button_")))
+				&& SceneKit.Tap(() => SceneKit.Get<Component>(result, "exp_button_"));
 		}
 
 		/// <summary>The mixing prefab (ArcanaMixedControl with its productions) the present box and the summon spawn.</summary>

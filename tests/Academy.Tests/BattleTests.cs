@@ -80,18 +80,18 @@ namespace Academy.Tests {
 		public void AReservedBattleIsListedInMyRoomAndResumesWhereItWasLeft() {
 			server_ = RoomScene.Boot(folder_.path);
 			MyRoom.MyRoomManager room = BattleScene.Room(server_, folder_.path);
-			Assert.True(RoomScene.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
+			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
 			ArcanaBattleController battle = BattleScene.SelectWindow();
 			int battle_id = AppGameData.temporary.arcana_battle_container.battle_environment.battle_id;
 
-			Assert.True(RoomScene.Tap(() => BattleScene.WindowButton(battle, "other")));
+			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "other")));
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom" && (room = UnityEngine.Object.FindObjectOfType<MyRoom.MyRoomController>()?.myroom_manager_) != null, 3000));
 			Assert.Equal(battle_id, Assert.Single(server_.saved_battles).id);
 			Assert.Equal(-1, ArcanaBattleResume.GetState());
 
 			Assert.True(BattleScene.Menu(room));
-			Assert.True(RoomScene.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kReserveBattle)));
-			Assert.True(RoomScene.Tap(() => Assert.Single(UnityEngine.Object.FindObjectsOfType<MyRoom.ReserveBattleButton>())));
+			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kReserveBattle)));
+			Assert.True(SceneKit.Tap(() => Assert.Single(UnityEngine.Object.FindObjectsOfType<MyRoom.ReserveBattleButton>())));
 			Assert.NotNull(BattleScene.SelectWindow());
 			ArcanaBattleContainer container = AppGameData.temporary.arcana_battle_container;
 			Assert.Equal(battle_id, container.battle_environment.battle_id);
@@ -147,12 +147,12 @@ namespace Academy.Tests {
 		public void AWonBattleFromMyRoomPlaysItsTurnsUntilTheEnemyFallsAndEndsOnTheServer() {
 			server_ = RoomScene.Boot(folder_.path);
 			MyRoom.MyRoomManager room = BattleScene.Room(server_, folder_.path);
-			Assert.True(RoomScene.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
+			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
 
 			ArcanaBattleController battle = BattleScene.SelectWindow();
 			Assert.NotNull(battle);
-			Assert.True(RoomScene.Tap(() => BattleScene.WindowButton(battle, "battle")));
-			Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "auto_button1_")));
+			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle")));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "auto_button1_")));
 			Assert.True(BattleScene.Watch(battle, server_));
 
 			ArcanaBattleContainer container = AppGameData.temporary.arcana_battle_container;
@@ -229,30 +229,28 @@ namespace Academy.Tests {
 			Assert.Equal(rank_up, evp_up.ArcanaMixidRankUpFlag());
 		}
 
-		/// <summary>An arcana given as a present that the player holds already is mixed into it: the present box plays the
+		/// <summary>An arcana given as a present that the player holds already is mixed into it: the present box (from my
+		/// room's present button) plays the
 		/// mix (the card's image from the downloaded art) to the evolve-point bar, which fills to the points the server
 		/// gave (5 a card); its next button ends the mix.</summary>
 		[Fact]
 		public void AnArcanaPresentAlreadyHeldMixesToTheEvolveBarOfTheServersPoints() {
 			server_ = RoomScene.Boot(folder_.path);
 			BattleScene.Master(new[] { 1, 50, 30, 5, 10 });
-			RoomScene.Login(folder_.path);
-			BattleScene.Downloads(folder_.path);
 			// The player holds arcana 1, on the server and as login leaves it.
 			server_.ShopUserOf(null).arcana.Add(new GameServer.Server.Card { arcanaId = 1 });
 			GameSystem.arcana_manager.SetUserArcanaData(1, 0, 0);
 			server_.GivePresent(3, 1);
 
-			var box = RoomScene.PresentBox();
-			RoomScene.SetIn(box, "create_prefabs_", "arcana_mix", BattleScene.Mixing());
-			box.OpenList();
-			Assert.True(RoomScene.Tap(() => box.GetComponentsInChildren<Other.PresentObject>().FirstOrDefault(p => p.present_data.presentType == 3) is Component arcana
+			Other.PresentBox box = RoomScene.OpenPresentBox(server_, folder_.path);
+			BattleScene.Downloads(folder_.path);
+			Assert.True(SceneKit.Tap(() => box.GetComponentsInChildren<Other.PresentObject>().FirstOrDefault(p => p.present_data.presentType == 3) is Component arcana
 				? SceneKit.Get<Component>(arcana, "get_button_") : null));
-			Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(box, "pop_button_")));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(box, "pop_button_")));
 
 			ArcanaMixed.ArcanaEvpUp evp_up = Assert.Single(UnityEngine.Object.FindObjectsOfType<ArcanaMixed.ArcanaMixedControl>()).arcana_evp_up;
 			var mix = Assert.Single(UnityEngine.Object.FindObjectsOfType<ArcanaMixed.ArcanaMixidProduction>());
-			Assert.True(RoomScene.Tap(() => SceneKit.Get<Component>(mix, "next_button_")));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(mix, "next_button_")));
 			Assert.Equal("5/10", SceneKit.Get<UILabel>(SceneKit.Get<object>(evp_up, "param_obj_"), "evp_label_").text);
 			Assert.Equal(5, GameSystem.arcana_manager.arcana_list[GameSystem.arcana_manager.GetSuit(1)].evp);
 			Assert.False(evp_up.ArcanaMixidRankUpFlag());
