@@ -121,20 +121,6 @@ namespace Academy.Tests {
 			(typeof(Academy.UI.TimeLineScroll), "text_obj_", typeof(UILabel)),
 		};
 
-		/// <summary>A button field typed ButtonTemplate holds a decision button (one that calls its delegate) in the
-		/// game's prefabs: each plain ButtonTemplate the filling made gets one, and the fields point at it.</summary>
-		static void Buttons(GameObject root) {
-			var swap = new System.Collections.Generic.Dictionary<Academy.UI.ButtonTemplate, Academy.UI.ButtonTemplate>();
-			foreach (Academy.UI.ButtonTemplate b in root.GetComponentsInChildren<Academy.UI.ButtonTemplate>(true))
-				if (b.GetType() == typeof(Academy.UI.ButtonTemplate)) swap[b] = b.gameObject.AddComponent<Academy.UI.DecisionButton>();
-			if (swap.Count == 0) return;
-			foreach (MonoBehaviour c in root.GetComponentsInChildren<MonoBehaviour>(true))
-				for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-						if (f.GetValue(c) is Academy.UI.ButtonTemplate b && swap.TryGetValue(b, out var d)) f.SetValue(c, d);
-		}
-
-
 		/// <summary>A CS-log controller and its state machine share one object in the game's prefabs.</summary>
 		static void CsLog(GameObject root) {
 			foreach (Academy.CsLog.CsLogState state in root.GetComponentsInChildren<Academy.CsLog.CsLogState>(true))
@@ -150,7 +136,7 @@ namespace Academy.Tests {
 		public static void Ready(GameObject root) {
 			CsLog(root);
 			SceneKit.Curves(root.transform, 0.1f);	// a move curve runs from 0 to 1 in a tenth of a second where none is set
-			Buttons(root);
+			SceneKit.Buttons(root);
 			// A binder draws into the texture widget beside it.
 			foreach (Academy.Common.SetBinderTexture binder in root.GetComponentsInChildren<Academy.Common.SetBinderTexture>(true))
 				if (binder.GetComponent<UITexture>() == null) binder.gameObject.AddComponent<UITexture>();

@@ -170,16 +170,7 @@ namespace Academy.Tests {
 		/// ease from the start point to the end point) and the sprite a SpriteNumber or PageNumList clones.</summary>
 		public static void Wire(GameObject root) {
 			SceneKit.Curves(root.transform, 0.3f);
-			// A button field holds the concrete decision button the prefab carries, with its sprite.
-			foreach (var owner in root.GetComponentsInChildren<MonoBehaviour>(true))
-				for (Type t = owner.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-						if (f.FieldType == typeof(Academy.UI.ButtonTemplate) && f.GetValue(owner) is Academy.UI.ButtonTemplate plain && plain.GetType() == typeof(Academy.UI.ButtonTemplate)) {
-							GameObject go = plain.gameObject;
-							UnityEngine.Object.DestroyImmediate(plain);
-							if (go.GetComponent<UISprite>() == null) go.AddComponent<UISprite>();
-							f.SetValue(owner, go.AddComponent<Academy.UI.DecisionButton>());
-						}
+			SceneKit.Buttons(root);
 			foreach (var number in root.GetComponentsInChildren<SpriteNumber>(true))
 				if (SceneKit.Get<Transform>(number, "sprite_obj_")?.GetComponent<UISprite>() == null) Host.Set(number, "sprite_obj_", SceneKit.Prefab(Wire, "digit", null, typeof(UISprite)).transform);
 			foreach (var pages in root.GetComponentsInChildren<PageNumList>(true))
