@@ -95,19 +95,20 @@ namespace Academy.ArcanaBattle
             {
                 reserve_count_label_.text = saved_battle_data_.savedBattle.Count + "/10";
 
-                // Only the first ten entries have buttons, matching the cap in ButtonCreate; entries
-                // past ten stay in the data but get no button.
-                for(int i = 0; i < saved_battle_data_.savedBattle.Count; i++)
-                {
-                    if(i >= 10)
-                    {
-                        break;
-                    }
-                    list_button_[i].ButtonActive(true);
-                }
             }
             list_base_.gameObject.SetActive(true);
             list_base_sprite_.SetActive(true);
+
+            // Only the first ten entries have buttons, matching the cap in ButtonCreate; entries
+            // past ten stay in the data but get no button.
+            for(int i = 0; saved_battle_data_.savedBattle != null && i < saved_battle_data_.savedBattle.Count; i++)
+            {
+                if(i >= 10)
+                {
+                    break;
+                }
+                list_button_[i].ButtonActive(true);
+            }
 
             grid_.Reposition();
             slider_.value = 0;
