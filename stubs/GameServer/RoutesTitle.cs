@@ -275,7 +275,7 @@ namespace GameServer
 				["sendFreeGachaTicket"] = 0, ["sendFreeRideTicket"] = 0, ["user_info"] = user_info,
 				["banner_info"] = new JsonArray(new JsonObject { ["big"] = Notice.big, ["small"] = Notice.small, ["summon"] = Notice.summon, ["type"] = 0, ["url"] = "" }, EventBanner()), ["personal_info"] = new JsonObject { ["sex"] = p.sex, ["birthday"] = p.birthday == "" ? null : p.birthday },	// none yet: null, as the profile reads it
 				["user_arcana"] = new JsonArray(), ["user_big_arcana"] = new JsonArray(),
-				["user_ranking_log"] = new JsonObject { ["classId"] = 1, ["classRankId"] = 1, ["nowClassRankId"] = 1, ["classColorCodeL"] = "", ["classColorCodeR"] = "" },
+				// no user_ranking_log: no class ranking has closed since the last login, so no class change is announced
 				["launcher_info"] = new JsonArray(), ["firstLoginFlag"] = first, ["today_fortune"] = fortune, ["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
 				["eventPrintCount"] = p.event_prints,
 			};
