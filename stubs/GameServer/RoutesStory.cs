@@ -93,7 +93,7 @@ namespace GameServer
 					JsonNode vote = JsonNode.Parse((string)entry);
 					mine[(int)vote["arcanaId"]] = mine.GetValueOrDefault((int)vote["arcanaId"]) + (int)vote["vote"];
 				}
-				if (mine.Values.Sum() > account.items.GetValueOrDefault(5)) return new JsonObject { ["code"] = 70005 };
+				if (mine.Values.Sum() > account.items.GetValueOrDefault(5)) return new JsonObject { ["code"] = ErrorShortageTicket };
 				account.items[5] = account.items.GetValueOrDefault(5) - mine.Values.Sum();
 				foreach (var (arcana, count) in mine)
 				{
@@ -123,17 +123,17 @@ namespace GameServer
 			});
 			Route("common/eventSpecialBonus", q => new JsonObject { ["presentList"] = new JsonArray(Present(1, 0, 100, "gold")) });
 			// The event's battle costs 5 event battle tickets (item 4; useType 1) or 500 amethyst (useType 2), short of
-			// which it is refused (70005, 70007); it starts as a battle/start does (the battle routes keep the battle),
+			// which it is refused (ErrorShortageTicket, ErrorShortageAmethyst); it starts as a battle/start does (the battle routes keep the battle),
 			// against the event's arcana (eventFlag).
 			Route("battle/eventBattleStart", q =>
 			{
 				Player account = AccountOf(q);
 				if ((int)q["data"]["useType"] == 1)
 				{
-					if (account.items.GetValueOrDefault(4) < 5) return new JsonObject { ["code"] = 70005 };
+					if (account.items.GetValueOrDefault(4) < 5) return new JsonObject { ["code"] = ErrorShortageTicket };
 					account.items[4] -= 5;
 				}
-				else if (!Pay(account, 1, 500, 0)) return new JsonObject { ["code"] = 70007 };
+				else if (!Pay(account, 1, 500, 0)) return new JsonObject { ["code"] = ErrorShortageAmethyst };
 				JsonObject answer = routes_["battle/start"](q);
 				answer["arcana"]["arcanaId"] = battle_.arcana_id = (int)q["data"]["eventFlag"];
 				answer["amethyst"] = account.amethyst + account.free_amethyst;
