@@ -89,12 +89,17 @@ namespace UnityEngine
 		/// the engine start anew with it, as in a new process.</summary>
 		public static void OnReset(Action reset) { lock (resets_) resets_.Add(reset); }
 
-		///<summary>Leaves the engine as a new process has it: destroys every object and clears scenes, resources, log,
-		/// time, input, the player settings the scripts set, and what the other stand-ins registered with OnReset.</summary>
+		///<summary>Leaves the engine as a new process has it: clears the log, destroys every object (the log and counts
+		/// then hold only what that teardown logged) and clears scenes, resources, time, input, the player settings the
+		/// scripts set, and what the other stand-ins registered with OnReset.</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in AllObjects())
-				if (go.transform.parent_ == null) DestroyNow(go);
+			Log.Clear();
+			ErrorCount = 0;
+			ExceptionCount = 0;
+			foreach (bool kept in new[] { false, true })	// the scene's objects first, then those kept across loads
+				foreach (GameObject go in AllObjects())
+					if (go.transform.parent_ == null && go.dont_destroy_on_load_ == kept) DestroyNow(go);
 			objects_.Clear();
 			pending_destroys_.Clear();
 			coroutines_.Clear();
@@ -103,9 +108,6 @@ namespace UnityEngine
 			requests_.Clear();
 			scenes_.Clear();
 			resources_.Clear();
-			Log.Clear();
-			ErrorCount = 0;
-			ExceptionCount = 0;
 			LoadedScene = "";
 			Time.ResetTime();
 			Input.Reset();

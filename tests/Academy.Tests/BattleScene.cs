@@ -120,11 +120,12 @@ end";
 		}
 
 		/// <summary>The battle scene's controller with the player command the simulator reads, its Lua chunks loaded
-		/// the way LuaPreCompileExecute loads them.</summary>
+		/// the way LuaPreCompileExecute loads them, and the (empty) atlas list the scene holds.</summary>
 		public static ArcanaBattleController Controller() {
 			LuaData();
 			var controller = new GameObject("ArcanaBattleController").AddComponent<ArcanaBattleController>();
-			Host.Set(controller, "<player_command>k__BackingField", new GameObject("PlayerCommand").AddComponent<PlayerCommand>());
+			Host.Set(controller, "atlas_list_", new System.Collections.Generic.List<GameObject>());
+			Host.Set(controller, "<player_command>k__BackingField", Host.Blank("PlayerCommand", null, typeof(PlayerCommand)).GetComponent<PlayerCommand>());
 			ArcanaProperty.Controller_ = controller;
 			SkillManager.Controller_ = controller;
 			controller.simulater.Controller_ = controller;
@@ -584,7 +585,7 @@ end";
 		/// <summary>The scene's controller as GameSystem.LoadInstance hands it on, with the object pool its
 		/// Initialize makes.</summary>
 		public static T SceneController<T>(string pool) where T : Common.SceneControllerBase {
-			T controller = new GameObject(typeof(T).Name).AddComponent<T>();
+			T controller = Host.Blank(typeof(T).Name, null, typeof(T)).GetComponent<T>();
 			controller.PoolCreate(pool, controller.gameObject, true);
 			Host.Set(GameSystem.instance, "scene_controller_", controller);
 			return controller;

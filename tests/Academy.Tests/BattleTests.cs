@@ -107,6 +107,7 @@ namespace Academy.Tests {
 			server_.battle_arcanas[2].exp = 5;
 
 			var select = BattleScene.Widget<BattleArcanaSelect>("BattleArcanaSelect");
+			select.Preparation(null);	// as the battle scene prepares its widgets
 			BattleScene.Run(select.UpdateUserArcanaData());
 
 			Assert.Equal(0, select.error_code);
@@ -165,7 +166,8 @@ namespace Academy.Tests {
 			Assert.All(new[] { 1, 2, 3 }, id => Assert.Equal(10, server_.battle_arcanas[id].exp));
 
 			Assert.True(BattleScene.Result(battle));
-			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom" && UnityEngine.Object.FindObjectOfType<MyRoom.MyRoomController>()?.myroom_manager_ != null, 3000));
+			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
+			Assert.NotNull(RoomScene.Settle());
 			Assert.Equal(-1, ArcanaBattleResume.GetState());
 			Assert.Equal(0, Engine.ExceptionCount);
 		}

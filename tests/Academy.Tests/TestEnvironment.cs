@@ -19,11 +19,13 @@ namespace Academy.Tests {
 			Environment.SetEnvironmentVariable("UNITY_WWW_HOSTS", null);
 		}
 
+		/// <summary>Called after the test's Engine.Reset: what that teardown threw fails the test.</summary>
 		public void Dispose() {
 			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
 			Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", null);
 			Environment.SetEnvironmentVariable("UNITY_WWW_HOSTS", null);
 			try { Directory.Delete(path, true); } catch (IOException) { }
+			if (UnityEngine.Engine.ExceptionCount != 0) throw new InvalidOperationException("thrown at teardown: " + string.Join("\n", UnityEngine.Engine.Log));
 		}
 	}
 }
