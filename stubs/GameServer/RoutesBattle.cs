@@ -164,15 +164,16 @@ namespace GameServer
 				var list = new JsonArray();
 				foreach (BattleInPlay b in saved_battles)
 					list.Add(new JsonObject { ["arcanaId"] = b.arcana_id, ["hp"] = b.hp, ["id"] = b.id, ["number"] = 0, ["rank"] = 0, ["suit"] = 0, ["captureRate"] = b.capture_rate, ["savedDate"] = b.saved_date, ["upsideDownFlag"] = b.upside_down });
-				return new JsonObject { ["savedBattle"] = list };
+				// None reserved: no list at all, as the client reads it (ReserveBattle.OpenList shows its notice).
+				return list.Count == 0 ? new JsonObject() : new JsonObject { ["savedBattle"] = list };
 			});
 			Route("savedBattle/save", q =>
 			{
 				int id = BattleInt(Data(q), "id");
 				if (!battles.TryGetValue(id, out BattleInPlay battle)) return new JsonObject { ["code"] = 30002 };
-				if (saved_battles.Exists(b => b.id == id)) return new JsonObject { ["code"] = 30016 };
+				// A resumed battle left again is saved again: it keeps its place in the list, with the new date.
 				battle.saved_date = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-				saved_battles.Add(battle);
+				if (!saved_battles.Contains(battle)) saved_battles.Add(battle);
 				return new JsonObject { ["savedBattle"] = SmallArcanas() };
 			});
 			Route("savedBattle/delete", q =>

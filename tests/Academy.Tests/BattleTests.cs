@@ -76,27 +76,42 @@ namespace Academy.Tests {
 
 		/// <summary>A battle left at its select window (reserve): the server keeps it and the local resume file goes;
 		/// back in my room, the reserved battles' list shows it and picking it loads the battle scene on the same battle.</summary>
+		/// <summary>Reserved battles from my room's battle menu: with none the list's notice closes back to the menu; two
+		/// battles left at their select window are saved and listed, the list's back button closes it and the menu takes
+		/// taps again; one resumed and left again is saved again, the other resumed and escaped is deleted.</summary>
 		[Fact]
-		public void AReservedBattleIsListedInMyRoomAndResumesWhereItWasLeft() {
+		public void ReservedBattlesAreListedResumedSavedAgainAndDeleted() {
 			server_ = RoomScene.Boot(folder_.path);
 			MyRoom.MyRoomManager room = BattleScene.Room(server_, folder_.path);
-			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
-			ArcanaBattleController battle = BattleScene.SelectWindow();
-			int battle_id = AppGameData.temporary.arcana_battle_container.battle_environment.battle_id;
+			Func<Component> reserve = () => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kReserveBattle);
+			Assert.True(SceneKit.Tap(reserve, () => GameSystem.popup_manager.PopupIsActive()));
+			Assert.True(SceneKit.TapPopup(() => !GameSystem.popup_manager.PopupIsActive()));
 
-			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "other")));
-			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom" && (room = UnityEngine.Object.FindObjectOfType<MyRoom.MyRoomController>()?.myroom_manager_) != null, 3000));
-			Assert.Equal(battle_id, Assert.Single(server_.saved_battles).id);
+			// Each battle left at its select window ("other") is saved and my room comes back; a resumed one is saved
+			// again, and an escaped one deleted.
+			void Leave(Component button, string window_button) {
+				Assert.True(SceneKit.Tap(() => button));
+				Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(BattleScene.SelectWindow(), window_button)));
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
+				Assert.True(BattleScene.Menu(room = RoomScene.Settle()));
+			}
+			Func<int, Component> listed = i => UnityEngine.Object.FindObjectsOfType<MyRoom.ReserveBattleButton>().SingleOrDefault(b => b.return_flag == i);
+			Leave(BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle), "other");
+			Leave(BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle), "other");
+			int[] saved = server_.saved_battles.Select(b => b.id).ToArray();
+			Assert.Equal(2, saved.Distinct().Count());
+
+			Assert.True(SceneKit.Tap(reserve, () => listed(1) != null));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(UnityEngine.Object.FindObjectOfType<MyRoom.ReserveBattle>(), "back_button_"), () => listed(0) == null));
+			Assert.True(SceneKit.Tap(reserve, () => listed(1) != null));
+			Leave(listed(0), "other");
+			Assert.Equal(saved, server_.saved_battles.Select(b => b.id));
 			Assert.Equal(-1, ArcanaBattleResume.GetState());
 
-			Assert.True(BattleScene.Menu(room));
-			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kReserveBattle)));
-			Assert.True(SceneKit.Tap(() => Assert.Single(UnityEngine.Object.FindObjectsOfType<MyRoom.ReserveBattleButton>())));
-			Assert.NotNull(BattleScene.SelectWindow());
-			ArcanaBattleContainer container = AppGameData.temporary.arcana_battle_container;
-			Assert.Equal(battle_id, container.battle_environment.battle_id);
-			Assert.True(container.battle_environment.saved);
-			Assert.Equal(900, container.battle_enemy.id);
+			Assert.True(SceneKit.Tap(reserve, () => listed(1) != null));
+			Leave(listed(1), "escape");
+			Assert.Equal(saved[0], Assert.Single(server_.saved_battles).id);
+			Assert.False(GameSystem.popup_manager.PopupIsActive());
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 

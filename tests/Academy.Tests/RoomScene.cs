@@ -311,9 +311,15 @@ namespace Academy.Tests {
 			Transform manager = SceneKit.Prefab(Wire, "MyRoomManager", null, typeof(Academy.MyRoom.MyRoomManager)).transform;
 			var script = manager.GetComponent<Academy.MyRoom.MyRoomManager>();
 			Host.Set(script, "myroom_button_object_", MyRoomMenu().gameObject);
-			// The reserved battles' list and its button prefab.
-			Host.Set(script, "reserve_battle_object_", SceneKit.Prefab(Wire, "ReserveBattle", go => Host.Set(go.GetComponent<Academy.MyRoom.ReserveBattle>(), "reserve_button_obuject_",
-				SceneKit.Prefab(Wire, "ReserveBattleButton", null, typeof(UISprite), typeof(BoxCollider), typeof(Academy.MyRoom.ReserveBattleButton))), typeof(Academy.MyRoom.ReserveBattle)));
+			// The reserved battles' list and its button prefab; the list's base, saved hidden, holds its back button.
+			Host.Set(script, "reserve_battle_object_", SceneKit.Prefab(Wire, "ReserveBattle", go => {
+				var reserve = go.GetComponent<Academy.MyRoom.ReserveBattle>();
+				Host.Set(reserve, "reserve_button_obuject_", SceneKit.Prefab(Wire, "ReserveBattleButton", null, typeof(UISprite), typeof(BoxCollider), typeof(Academy.MyRoom.ReserveBattleButton)));
+				GameObject list = Host.Blank("list_base", go.transform);
+				Host.Set(reserve, "list_base_", list.transform);
+				Button(reserve, "back_button_", list);
+				list.SetActive(false);
+			}, typeof(Academy.MyRoom.ReserveBattle)));
 			// The avatar view carries the room's avatar coordinator (the one the room's state finds), drawing into a texture.
 			Transform view = SceneKit.Prefab(Wire, "AvaterView", null, typeof(Academy.MyRoom.MyRoomAvaterView)).transform;
 			new GameObject("avatar_tex").AddComponent<UITexture>().transform.parent = SceneKit.Get<CharacterCoordinator>(view.GetComponent<Academy.MyRoom.MyRoomAvaterView>(), "avatar_").transform;
