@@ -187,6 +187,30 @@ namespace Academy.Tests {
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 
+		/// <summary>After a prophecy the command bar shows again while the turn plays: a "watch" tap on it then (its
+		/// command selection over) starts nothing, and the battle plays on to its end.</summary>
+		[Fact]
+		public void AWatchTapWhileTheTurnPlaysAfterAProphecyStartsNothing() {
+			server_ = RoomScene.Boot(folder_.path);
+			MyRoom.MyRoomManager room = BattleScene.Room(server_, folder_.path);
+			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
+			ArcanaBattleController battle = BattleScene.SelectWindow();
+			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle")));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "auto_button1_")));
+
+			var command = battle.player_command;
+			Func<bool> still = () => !SceneKit.Get<bool>(command, "is_move");
+			Assert.True(SceneKit.Tap(() => still() && command.push_prophecy != null ? SceneKit.Get<Component>(command, "prophecy_button_") : null));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.battle_Prophecy, "finish_button_")));
+			Assert.True(SceneKit.Tap(() => still() ? SceneKit.Get<Component>(command, "see_button_") : null));
+			Assert.True(BattleScene.Watch(battle, server_));
+			Assert.True(AppGameData.temporary.arcana_battle_container.battle_environment.is_win);
+			Assert.True(BattleScene.Result(battle));
+			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
+			Assert.NotNull(RoomScene.Settle());
+			Assert.Equal(0, Engine.ExceptionCount);
+		}
+
 		[Fact]
 		public void TheServersStacksBecomeTheTurnsTheBattlePlays() {
 			// A major battle's rv2 (deck/decide, battle/end), read as APIBase reads it: a party attack with a

@@ -223,6 +223,8 @@ namespace Academy.ArcanaBattle
         {
             base.AllDelegateClear();
 
+            // The base clears only the copies Preparation put in delegates_, so the handlers themselves are cleared here.
+            push_prophecy = push_watch = push_skill_open = push_skill_close = push_skill_cansel = push_skill_use = null;
             push_skill_select = null;
         }
 
