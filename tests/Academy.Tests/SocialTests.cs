@@ -36,6 +36,9 @@ namespace Academy.Tests {
 				("ranking_prefab_", typeof(ClassRoomRanking)), ("log_prefab_", typeof(ClassRoomLogRanking)), ("event_menu_prefab_", typeof(ClassRoomRankingButton)),
 				("open_event_prefab_", typeof(ClassRoomHoldingEvent)), ("sns_prefab_", typeof(ClassSNS)), ("ranking_rule_prefab_", typeof(RankingRule)) })
 				Host.Set(controller, part.field, SceneKit.Prefab(SocialScene.Complete, part.type.Name, null, typeof(UIPanel), part.type).GetComponent(part.type));
+			// The share prefab's buttons each name their network.
+			SceneKit.Get<SNSButton>(SceneKit.Get<ClassSNS>(controller, "sns_prefab_"), "line_button_").snsType = SNSButton.SNSType.Line;
+			SceneKit.Get<SNSButton>(SceneKit.Get<ClassSNS>(controller, "sns_prefab_"), "facebook_button_").snsType = SNSButton.SNSType.Facebook;
 			Host.Set(controller, "character_detail_controller_prefab_", SceneKit.CharacterDetailPrefab(SocialScene.Complete).GetComponent<CharacterDetailController>());
 			ShopScene.CsLog(go.transform);	// the scene's CS log, which its share buttons find
 			Host.Fill(controller, go.transform);
@@ -191,18 +194,22 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>The class room's share: its tweet button has the share logged with the server (CS log 76), then
-		/// opens the share page with the class's text.</summary>
+		/// <summary>The class room's share: its Line button has the share logged with the server (CS log 78), then
+		/// opens Line's page with the class's text; its tweet button logs 76 and opens the tweet page.</summary>
 		[Fact]
 		public void TheClassRoomsShareIsLoggedAndOpened() {
 			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
-				// The share page's address, as the master data's url list gives it.
-				URLList.LoadURLList("[{\"key\":\"Twitter_Tweet\",\"url\":\"https://sns.example/share?text={0}\",\"url_review\":\"https://sns.example/share?text={0}\",\"type\":1,\"type_review\":1}]");
+				// The share pages' addresses, as the master data's url list gives them.
+				URLList.LoadURLList("[{\"key\":\"Twitter_Tweet\",\"url\":\"https://sns.example/share?text={0}\",\"url_review\":\"https://sns.example/share?text={0}\",\"type\":1,\"type_review\":1},"
+					+ "{\"key\":\"Line\",\"url\":\"https://line.example/msg/text/{0}\",\"url_review\":\"https://line.example/msg/text/{0}\",\"type\":1,\"type_review\":1}]");
 				EnterClassRoom();
 				var controller = (ClassRoomController)GameSystem.scene_controller;
-				string page = "Application.OpenURL: https://sns.example/share?text=" + WWW.EscapeURL("0期生 " + GameServer.Server.ClassId + "組", System.Text.Encoding.UTF8);
+				string text = "0期生 " + GameServer.Server.ClassId + "組";
+				string line = "Application.OpenURL: " + new Uri("https://line.example/msg/text/" + text).AbsoluteUri;
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<SNSButton>(controller.sns, "line_button_"), () => Engine.Log.Contains(line)), SocialScene.Trace());
+				string page = "Application.OpenURL: https://sns.example/share?text=" + WWW.EscapeURL(text, System.Text.Encoding.UTF8);
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<SNSButton>(controller.sns, "twiter_button_"), () => Engine.Log.Contains(page)), SocialScene.Trace());
-				Assert.Equal(76, (int)server.ShopUserOf(GameConfig.SessionID).cs_logs.Single()["csLogType"]);
+				Assert.Equal(new[] { 78, 76 }, server.ShopUserOf(GameConfig.SessionID).cs_logs.Select(l => (int)l["csLogType"]));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
