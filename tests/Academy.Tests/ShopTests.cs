@@ -230,6 +230,11 @@ namespace Academy.Tests {
 				Assert.Equal(1, server.ShopUserOf(ShopScene.Session).big_arcana_push);
 				Assert.Equal(1, AppGameData.temporary.big_arcana_push_notice_flag_);
 				Assert.Equal(0, AppGameData.temporary.open_answer_push_notice_flag_);
+
+				// A second visit loads the saved options (the font saved as 2 turns its toggle on) and shows them again.
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(state, "option_button_"), () => state.mainState is Academy.Other.OtherState.OptionState && menu.gm_font.value),
+					state.mainState + " " + string.Join("\n", Engine.Log.Where(l => l.StartsWith("Exception")).Take(3)));
+				Assert.True(menu.push_major_arcana.value);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
