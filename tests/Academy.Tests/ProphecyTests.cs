@@ -45,7 +45,7 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>The bet popup: the gold choice (its buttons under its base, hidden until shown; five digit reels of
-		/// ten numbers each) and the declaration buttons (under their base, hidden until shown).</summary>
+		/// ten numbers each, with their up and down arrows) and the declaration buttons (under their base, hidden until shown).</summary>
 		static GameObject BetPopupPrefab() {
 			GameObject go = Host.Blank("ProphecyPopup", null, typeof(Academy.Prophecy.ProphecyPopup));
 			var popup = go.GetComponent<Academy.Prophecy.ProphecyPopup>();
@@ -62,6 +62,10 @@ namespace Academy.Tests {
 				for (int n = 0; n < 10; n++) Host.Blank(n.ToString(), reel.transform);
 				return reel.GetComponent<Academy.Prophecy.AnswerDrumRollNum>();
 			}).ToArray());
+			// Each reel's up and down arrows (decision buttons).
+			foreach (string arrow in new[] { "up_button_", "down_button_" })
+				Host.Set(drum.GetComponent<Academy.Prophecy.AnswerDrumRoll>(), arrow, Enumerable.Range(0, 5).Select(i =>
+					(Academy.UI.ButtonTemplate)Host.Blank(arrow + i, drum.transform, typeof(UISprite), typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>()).ToArray());
 			Host.Fill(drum.GetComponent<Academy.Prophecy.AnswerDrumRoll>(), drum.transform);
 			Host.Set(gold.GetComponent<Academy.Prophecy.AnswerPopupGold>(), "drum_roll_", drum.GetComponent<Academy.Prophecy.AnswerDrumRoll>());
 			Host.Fill(gold.GetComponent<Academy.Prophecy.AnswerPopupGold>(), gold.transform);
@@ -96,8 +100,8 @@ namespace Academy.Tests {
 			return go;
 		}
 
-		/// <summary>The Prophecy scene: controller and state machine, the manager prefab with the prefabs it pools
-		/// (answer buttons, question panel, bet popup, time line, amethyst and special popups).</summary>
+		/// <summary>The Prophecy scene (with the launcher and header): controller and state machine, the manager prefab
+		/// with the prefabs it pools (answer buttons, question panel, bet popup, time line, amethyst and special popups).</summary>
 		static void RegisterProphecy() {
 			SceneKit.Register(SceneName.Prophecy, center => {
 				GameObject scene = SceneKit.Object("Prophecy", null, go => {
@@ -123,7 +127,7 @@ namespace Academy.Tests {
 				}, typeof(Academy.Prophecy.ProphecyController), typeof(Academy.Prophecy.ProphecyState));
 				ProphecyScene.Ready(scene);
 				return scene.GetComponent<Academy.Prophecy.ProphecyController>();
-			});
+			}, true);
 		}
 
 		/// <summary>The MyRecord scene: controller and state machine, the record manager (paging, rank, chart, sheet,
@@ -413,8 +417,8 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>From the list, opens prophecy 1 (checking its odds) and taps its first answer, with the PP and gold
-		/// the server keeps (30 and 500); returns the bet popup.</summary>
-		static Academy.Prophecy.ProphecyPopup OpenAndTapTheFirstAnswer() {
+		/// the server keeps (30, or pp, and 500); returns the bet popup.</summary>
+		static Academy.Prophecy.ProphecyPopup OpenAndTapTheFirstAnswer(int pp = 30) {
 			RegisterProphecyList();
 			RegisterProphecy();
 			GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
@@ -424,7 +428,7 @@ namespace Academy.Tests {
 				&& Rows<Academy.Prophecy.AnswerButton>().Length == 3, 600));
 			Assert.Equal(new[] { 3.3, 1.6, 10.0 }, AppGameData.temporary.select_prophecy_data.detail_data.prophecy_answer_data_list.Select(a => a.odds_rate));
 
-			GameSystem.user.parameter.pp = 30;
+			GameSystem.user.parameter.pp = pp;
 			GameSystem.user.item_data.money = 500;
 			var first = Rows<Academy.Prophecy.AnswerButton>().Single(b => SceneKit.Get<int>(b, "answer_num_") == 0);
 			Assert.True(Engine.RunUntil(() => first.flag == 1 && !GameSystem.fade_controller.IsFade(), 300));
@@ -476,6 +480,33 @@ namespace Academy.Tests {
 			}
 		}
 
+		/// <summary>Declaring with too little PP offers the PP recovery: its OK has the server recover the PP for amethyst
+		/// (common/ppRecover), and the bet set on the drum's arrows (the hundreds up once) is declared with the new PP.</summary>
+		[Fact]
+		public void TooLittlePpIsRecoveredForAmethystAndTheBetIsDeclared() {
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
+				GameServer.Server.Player account = server.AccountOf(GameConfig.SessionID);
+				(account.pp, account.free_amethyst) = (5, 150);
+				GameSystem.user.item_data.amethyst = 150;
+				AppGameData.temporary.pp_recovery = GameServer.Server.PpRecoveryCost;	// the price login sends
+				var popup = OpenAndTapTheFirstAnswer(5);
+				var gold = SceneKit.Get<Component>(popup, "popup_gold_");
+				var hundreds = SceneKit.Get<Academy.UI.ButtonTemplate[]>(SceneKit.Get<Component>(gold, "drum_roll_"), "up_button_")[2];
+				Assert.True(SceneKit.Tap(() => hundreds, () => SceneKit.Get<Academy.Prophecy.AnswerDrumRoll>(gold, "drum_roll_").GetDrumNum() == 100));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(gold, "ok_button_")));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(SceneKit.Get<Component>(popup, "popup_button_"), "finish_button_")));
+				Assert.True(SceneKit.Tap(() => GameSystem.popup_manager.GetComponentsInChildren<Academy.Popup.PpPopup>().Select(p => SceneKit.Get<Academy.UI.ButtonTemplate>(p, "ok_button_")).FirstOrDefault(),
+					() => server.requests.Contains("prediction/predict")), string.Join("\n", Engine.Log.TakeLast(20)));
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyState>().mainState is Academy.Prophecy.ProphecyState.End, 600));
+
+				Assert.Equal(new[] { "common/ppRecover", "prediction/predict" }, server.requests.FindAll(r => r is "common/ppRecover" or "prediction/predict"));
+				GameServer.Server.ProphecyBet bet = server.ProphecyUserOf(GameConfig.SessionID).bets.Single();
+				Assert.Equal((1, 1, 100), (bet.prediction_id, bet.answer_id, bet.amount));
+				Assert.Equal((5 + (int)Math.Ceiling((account.max_pp - 5) * 1.05) - 10, 150 - GameServer.Server.PpRecoveryCost, 400), (account.pp, account.free_amethyst, account.gold));
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
 		/// <summary>A declaration the server refuses (the prophecy closed meanwhile) shows the error, and its popup
 		/// cancels the answer: nothing is marked.</summary>
 		[Fact]
@@ -506,7 +537,7 @@ namespace Academy.Tests {
 				GameSystem.user.item_data.ticket = 1;
 				var popup = OpenAndTapTheFirstAnswer();
 				Assert.Equal(new[] { "classmate1002:The sky says sun.", "classmate1001:Rain, I am sure of it." },
-					SceneKit.Get<System.Collections.Generic.List<string>>(UnityEngine.Object.FindObjectOfType<Academy.UI.TimeLineScroll>(), "text_data_"));
+					SceneKit.Get<System.Collections.Generic.List<string>>(SceneKit.Get<Academy.UI.TimeLineScroll>(UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyManager>(), "time_line_"), "text_data_"));
 
 				var list = SceneKit.Get<Academy.Prophecy.ProphecyFriendList>(popup, "prophecy_friend_list_");
 				Component row = null;
