@@ -102,7 +102,7 @@ namespace Academy.Tests {
 						Engine.Prefab(prefab);
 						f.SetValue(c, prefab.GetComponent(f.FieldType));
 					}
-					if (f.FieldType == typeof(TextAsset) && f.GetValue(c) == null) f.SetValue(c, new TextAsset(AvatarParts));
+					if (f.FieldType == typeof(TextAsset) && f.GetValue(c) == null) f.SetValue(c, new TextAsset(AvatarParts(f.Name.StartsWith("woman") ? 2 : 1)));
 					if (f.FieldType == typeof(Title.TitlePopUp) && f.GetValue(c) == null) {
 						GameObject popup = Host.Blank(f.Name.Trim('_'), parent, typeof(Title.TitlePopUp));
 						Fill(popup.GetComponent<Title.TitlePopUp>(), popup.transform);
@@ -115,15 +115,22 @@ namespace Academy.Tests {
 			if (c is CharacterMakeing.TeacherQuestion q)
 				q.question_list.Add(new CharacterMakeing.TeacherQuestion.QuestionData { question_text_list_ = { "", "Are you ready?" } });
 			// and the three labels of the birthday page.
-			if (c is CharacterMakeing.UserSexAndBirthday b)
+			if (c is CharacterMakeing.UserSexAndBirthday b) {
 				Host.Set(b, "birthday_text_list_", SceneKit.Labels(b.transform, 3));
+				Host.Set(SceneKit.Get<CharacterMakeing.SelectSexButton>(b, "woman_button_"), "select_sex_type_", CharacterMakeing.CharacterMakeingController.SexType.kWoman);
+			}
+			// The woman buttons pick woman.
+			if (c is CharacterMakeing.SelectSex sex)
+				Host.Set(sex.select_woman_button, "select_sex_type_", CharacterMakeing.CharacterMakeingController.SexType.kWoman);
 			// The avatar's zoom, shrunk (0) and enlarged (1), over 0.3 s,
 			if (c is CharacterMakeing.CharacterMakeingController maker)
 				Host.Set(maker.avater_data.scale_animation_, "scale_curve_data_list_", new List<float> { 1f, 1.5f }.ConvertAll(scale => new Common.ScaleCurveAnimation.ScaleCurveData {
 					animation_ = new AnimationCurve { keys = new[] { new Keyframe { time = 0f, value = 0f }, new Keyframe { time = 0.3f, value = 1f } } }, scale_point_ = Vector3.one * scale }));
-			// and the parts window that slides in and out.
-			if (c is CharacterMakeing.ChangeOfClothes clothes)
+			// and the parts window that slides in and out, its list pointing back at it.
+			if (c is CharacterMakeing.ChangeOfClothes clothes) {
 				Host.Set(clothes, "clothes_move_list_", new List<Common.MoveCurveAnimation> { Host.Blank("clothes_window", clothes.transform, typeof(Common.MoveCurveAnimation)).GetComponent<Common.MoveCurveAnimation>() });
+				Host.Set(clothes.change_of_clothes_list, "change_of_clothes_", clothes);
+			}
 		}
 
 		/// <summary>A move animation as the prefabs author it: a 0.3 s curve and a point for each position the
@@ -133,8 +140,14 @@ namespace Academy.Tests {
 			Host.Set(m, "point_list_", new List<Vector3> { Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero });
 		}
 
-		/// <summary>The character-making parts list (a text asset of the prefab): one hair, one face, one eye colour,
-		/// each the default of its kind.</summary>
-		const string AvatarParts = "[{\"name\":\"hair\",\"category\":2,\"id\":10200000},{\"name\":\"face\",\"category\":3,\"id\":10300000},{\"name\":\"eye\",\"category\":4,\"id\":0}]";
+		/// <summary>A character-making parts list (a text asset of the prefab, one per sex): three hairs and three faces of
+		/// that sex (id: sex, category, number, colour) and three eye colours, the first of each the default.</summary>
+		static string AvatarParts(int sex) {
+			var parts = new List<string>();
+			foreach ((string name, int category) in new[] { ("hair", 2), ("face", 3), ("eye", 4) })
+				for (int i = 0; i < 3; i++)
+					parts.Add("{\"name\":\"" + name + i + "\",\"category\":" + category + ",\"id\":" + (category == 4 ? i : sex * 10000000 + category * 100000 + i * 100) + "}");
+			return "[" + string.Join(",", parts) + "]";
+		}
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Academy.Title;
 using UnityEngine;
 using Xunit;
@@ -85,8 +86,8 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>Job 4: a new device goes from Loading into the prologue, whose script calls character making. There the
-		/// player answers the teacher, picks the sex, is refused finishing with no name, names the character on the
-		/// keyboard and enters the birthday; once the character is confirmed the scene signs in again, creates the account
+		/// player answers the teacher, picks the sex (woman), is refused finishing with no name, names the character on the
+		/// keyboard, sees the woman's hairs and faces and enters the sex and birthday; once the character is confirmed the scene signs in again, creates the account
 		/// (name, sex, birthday), loads the options, registers the push id and the prologue goes on to its end.</summary>
 		[Fact]
 		public void ANewPlayerMakesTheCharacterFromThePrologue() {
@@ -102,7 +103,10 @@ namespace Academy.Tests {
 
 				TitleScene.Click(controller.teacher_question, "next_button_");
 				Assert.True(Engine.RunUntil(() => maker.mainState is CharacterMakeing.CharacterMakeingState.CharacterSexSelectState && controller.is_avater_load, Host.WaitFrames));
+				// Man, then woman: the woman's avatar and parts.
 				TitleScene.Click(controller.select_sex, "select_man_button_");
+				TitleScene.Click(controller.select_sex, "select_woman_button_");
+				Assert.Equal(2, GameSystem.user.parameter.sex);
 				TitleScene.Click(controller, "next_button_");
 				Assert.True(Engine.RunUntil(() => maker.mainState is CharacterMakeing.CharacterMakeingState.CharacterPartsTypeSelectState, Host.WaitFrames));
 				// With no name yet, finishing is refused.
@@ -121,9 +125,21 @@ namespace Academy.Tests {
 				TitleScene.Click(controller, "small_next_button_");
 				Assert.True(Engine.RunUntil(() => maker.mainState is CharacterMakeing.CharacterMakeingState.CharacterPartsTypeSelectState, Host.WaitFrames));
 
+				// The hair and face lists each offer the woman's three of their kind, the default worn.
+				foreach ((string button, int id) in new[] { ("hair_button_", 20200000), ("face_button_", 20300000) }) {
+					TitleScene.Click(controller.change_of_clothes, button);
+					Assert.True(Engine.RunUntil(() => maker.mainState is CharacterMakeing.CharacterMakeingState.CharacterPartsSelectState, Host.WaitFrames));
+					CharacterMakeing.ChangeOfClothesList list = controller.change_of_clothes.change_of_clothes_list;
+					Assert.Equal(new[] { id, id + 100, id + 200 }, list.item_object_list.Select(i => i.Key.id));
+					Assert.Equal(new[] { true, false, false }, list.item_object_list.Select(i => i.Key.is_select_item));
+					TitleScene.Click(controller, "back_button_");
+					Assert.True(Engine.RunUntil(() => maker.mainState is CharacterMakeing.CharacterMakeingState.CharacterPartsTypeSelectState, Host.WaitFrames));
+				}
+
 				TitleScene.Click(controller.change_of_clothes, "sex_and_birthday_button_");
 				Assert.True(Engine.RunUntil(() => maker.mainState is CharacterMakeing.CharacterMakeingState.UserSexAndBirthdaySelectState, Host.WaitFrames));
 				TitleScene.Click(controller.user_sex_and_birthday, "man_button_");
+				TitleScene.Click(controller.user_sex_and_birthday, "woman_button_");
 				TitleScene.Click(controller.user_sex_and_birthday, "ok_button_");
 				Assert.True(Engine.RunUntil(() => maker.mainState is CharacterMakeing.CharacterMakeingState.CharacterPartsTypeSelectState, Host.WaitFrames));
 				TitleScene.Click(controller, "small_next_button_");
@@ -132,7 +148,7 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Story", Host.WaitFrames));
 				GameServer.Server.Player player = server.players[GameConfig.UUID];
 				Assert.Equal(player.user_id.ToString(), GameConfig.UserID);
-				Assert.Equal(("Sara", 1, "1985-04-01", 10200000, 10300000), (player.name, player.sex, player.birthday, player.hair_id, player.face_id));
+				Assert.Equal(("Sara", 2, "1985-04-01", 20200000, 20300000), (player.name, player.sex, player.birthday, player.hair_id, player.face_id));
 				Assert.Equal("push-1", player.ncmb_id);
 				// The prologue starts again as the new account's and is read to its end.
 				Assert.True(Engine.RunUntil(StoryTests.ChoiceOpen, 3000));
