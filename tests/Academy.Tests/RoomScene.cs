@@ -158,7 +158,9 @@ namespace Academy.Tests {
 		/// <summary>What the loading scene reads from the downloaded master data for the room (its texts, texture list
 		/// and sound tags), and the prefab values of GameSystem's header (its print sheet is the start's).</summary>
 		static void Data() {
-			GameTextBank.GameTextList.Load(Texts);
+			// The room's texts join those the loading scene read from the download (a launcher's tutorial offer reads its own).
+			string downloaded = LitJson.JsonMapper.ToJson(GameTextBank.GameTextList.text_bank.Values.SelectMany(l => l).Select(t => new { t.scene, t.tag, t.text }).ToList());
+			GameTextBank.GameTextList.Load(downloaded == "[]" ? Texts : downloaded.TrimEnd(']') + "," + Texts.Substring(1));
 			TextureList.LoadTexList(Textures);
 			CRI.AtomAudioPlayer.SetSoundData(Sounds, SoundTags, "[ ]");
 			Wire(GameSystem.header.gameObject);

@@ -235,33 +235,31 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Boots, logs in a player who has read the first tutorial, and waits at home with the launcher's
-		/// buttons taking taps (as the home scene lets them once it is ready).</summary>
+		/// <summary>Waits at home after RoomScene.Launch (a player who has read the first tutorial logs in), the room
+		/// settled in its main state (its launcher's buttons taking taps): the player.</summary>
 		static GameServer.Server.Player Home(GameServer.Server server) {
-			GameServer.Server.Player player = server.CreatePlayer(GameConfig.UUID);
-			player.stories_read.Add((1, 1));
-			GameConfig.SetUserID(player.user_id.ToString());
-			GameConfig.SaveGameData();
-			TitleScene.StartToLoading();
-			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom" && GameSystem.launcher.isActiveAndEnabled && !GameSystem.fade_controller.IsFade(), Host.WaitFrames));
-			GameSystem.launcher.ActiveButton();
-			return player;
+			Assert.NotNull(RoomScene.Settle());
+			Assert.True(Engine.RunUntil(() => !GameSystem.fade_controller.IsFade(), Host.WaitFrames));
+			return server.players[GameConfig.UUID];
 		}
 
 		/// <summary>Job 5: accepting a launcher's tutorial plays its tutorial story, which returns to the scene
 		/// asked for.</summary>
 		[Fact]
 		public void AcceptingALaunchersTutorialPlaysItsStory() {
-			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
+			using (GameServer.Server server = RoomScene.Launch(folder_.path)) {
 				GameServer.Server.Player player = Home(server);
 				Assert.True(Host.Tap("launcher_shop"));
-				TitleScene.Click(UnityEngine.Object.FindObjectOfType<Popup.Popup>(), "ok_button_");
+				Popup.Popup offer = null;
+				Assert.True(Engine.RunUntil(() => (offer = UnityEngine.Object.FindObjectOfType<Popup.Popup>()) != null, Host.WaitFrames), string.Join("\n", Engine.Log.TakeLast(30)));
+				TitleScene.Click(offer, "ok_button_");
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Story", Host.WaitFrames));
 				Assert.Equal((0, (int)Tutorial.TutorialContrller.TutorialSequence.kShop), (Story.StoryManager.chapter_number, Story.StoryManager.part_number));
 				Assert.True(Story.StoryManager.is_tutorial_book);
 				Assert.Equal((int)Common.SceneName.Shop, Story.StoryManager.return_complete);
 				Assert.Equal(Tutorial.TutorialContrller.TutorialSequence.kShop, GameSystem.tutorial_contrller.previous_sequence);
 				Assert.Empty(player.tutorials);
+				Assert.Equal(0, Engine.ExceptionCount);
 				// The story scene's end (not built here) would set the return scenes back to none.
 				Story.StoryManager.SetReturnScene((Common.SceneName)(-1), (Common.SceneName)(-1));
 			}
@@ -271,7 +269,7 @@ namespace Academy.Tests {
 		/// goes to the summon scene, and the next tap goes straight there.</summary>
 		[Fact]
 		public void DecliningALaunchersTutorialFinishesItAndOpensTheScene() {
-			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
+			using (GameServer.Server server = RoomScene.Launch(folder_.path)) {
 				GameServer.Server.Player player = Home(server);
 				Assert.True(GameSystem.tutorial_contrller.IsTutorial(Tutorial.TutorialContrller.TutorialSequence.kSummon));
 				Assert.True(Host.Tap("launcher_gacha"));
