@@ -17,20 +17,10 @@ namespace Academy.Tests {
 			folder_.Dispose();
 		}
 
-		/// <summary>The amethyst store (GameSystem.store_manager) with the three footer buttons its prefab wires.</summary>
-		static ItemStoreManager Store() {
-			// The store spawns its rows in the scene controller's pool, which each scene's Initialize creates.
-			GameSystem.scene_controller.PoolCreate("Store", GameSystem.scene_controller.gameObject);
-			ItemStoreManager store = GameSystem.store_manager;
-			var buttons = new List<Academy.UI.DecisionButton>();
-			for (int i = 0; i < 3; i++)
-				buttons.Add(SceneKit.Object("store_button" + i, store.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
-			Host.Set(store, "button", buttons);
-			// A row's buy button is a decision button in the row prefab.
-			var row = SceneKit.Get<ShopAmethystList>(store, "store_item_prefab");
-			object param = SceneKit.Get<object>(row, "param_obj_");
-			Host.Set(param, "buy_button_", SceneKit.Object("buy_button", row.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
-			return store;
+		/// <summary>Opens the shop (OpenShop), whose controller's pool the amethyst store (GameSystem.store_manager) spawns its rows in: the store.</summary>
+		ItemStoreManager Store() {
+			OpenShop(folder_.path);
+			return GameSystem.store_manager;
 		}
 
 		static List<ShopAmethystList> Items(ItemStoreManager store) { return SceneKit.Get<List<ShopAmethystList>>(store, "item_list"); }
@@ -421,22 +411,8 @@ namespace Academy.Tests {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
 				GoogleIAB.CompleteNextPurchaseForTest(new GoogleSkuInfo { productId = "amethyst_500", title = "500 Amethyst (Academy)", price = "¥980", priceCurrencyCode = "JPY" });
 				ItemStoreManager store = Store();
-				// The age popup's views start hidden, each with its decision button.
 				var age = SceneKit.Get<AccountingAgePopup>(store, "age_popup_");
-				var buttons = new List<Academy.UI.ButtonTemplate>();
-				foreach (string view in new[] { "registration_", "confirmation_" }) {
-					object o = SceneKit.Get<object>(age, view);
-					var view_base = SceneKit.Get<GameObject>(o, "base_obj_");
-					var button = SceneKit.Object("select_button", view_base.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>();
-					Host.Set(o, "select_button_", button);
-					view_base.SetActive(false);
-					buttons.Add(button);
-				}
-				// Its background binder (the prefab names the parchment texture).
-				object binder = SceneKit.Get<object>(age, "binders_");
-				Host.Set(binder, "tag_", "PARCHMENT_00");
-				Host.Set(binder, "binder_", SceneKit.Object("binder", age.transform, typeof(Academy.Common.SetBinderTexture)).GetComponent<Academy.Common.SetBinderTexture>());
-				Host.Set(age, "binders_", binder);
+				var buttons = new[] { "registration_", "confirmation_" }.Select(view => SceneKit.Get<Component>(SceneKit.Get<object>(age, view), "select_button_")).ToList();
 				store.BirthCheckOpen();
 				Assert.True(Engine.RunUntil(() => SceneKit.Get<object>(SceneKit.Get<object>(age, "registration_"), "base_obj_") is GameObject g && g.activeInHierarchy, 300));
 				Assert.Empty(Items(store));
