@@ -264,37 +264,35 @@ namespace Academy.Tests {
 			SceneKit.Click(ok);
 		}
 
+		/// <summary>One shop visit: clothes bought for gold are kept with the equipment and worn at once (the choice that
+		/// follows the purchase); the header's back button then leads to the menu, and a skill item bought for gold shows
+		/// its new quantity.</summary>
 		[Fact]
-		public void ShopSellsASkillItemForGoldAndShowsTheNewQuantity() {
+		public void ShopSellsClothesAndThenASkillItemForGold() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
 				server.AccountOf(ShopScene.Session).gold = 10000;
 				var shop = OpenShop(folder_.path);
 				Assert.Equal(10500200, shop.shop_list_api_data.equip.Single().equipId);
-				// Item shop → the item's card → buy for gold → yes.
-				SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[5]);
-				BuyForGold(shop.shop_manager.coordinate_buy_menu, "item_gold_button_");
-				Assert.True(Engine.RunUntil(() => shop.shop_list_api_data.userSkillItem.Any(i => i.itemId == 6), 300));
-
-				Assert.Equal(1, server.ShopUserOf(ShopScene.Session).skill_items[6]);
-				Assert.Equal(1, shop.shop_list_api_data.userSkillItem.Single(i => i.itemId == 6).quantity);
-				Assert.Equal(10000 - 100, GameSystem.user.item_data.money);
-				Assert.Equal(0, Engine.ExceptionCount);
-			}
-		}
-
-		[Fact]
-		public void ShopSellsClothesForGoldAndKeepsThemWithTheEquipment() {
-			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
-				server.AccountOf(ShopScene.Session).gold = 10000;
-				var shop = OpenShop(folder_.path);
-				// Clothes shop → clothes → the card → buy for gold → yes.
-				SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[1]);
+				var menu = shop.shop_manager.coordinate_buy_menu;
+				var main_buttons = SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_");
+				// Clothes shop → clothes → the card → buy for gold → yes → wear it now → OK.
+				SceneKit.Click(main_buttons[1]);
 				SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "coordinate_buy_button_list_")[2]);
-				BuyForGold(shop.shop_manager.coordinate_buy_menu, "product_gold_button_");
+				BuyForGold(menu, "product_gold_button_");
 				Assert.True(Engine.RunUntil(() => AppGameData.temporary.equipment_data_list.Any(e => e.equip_id == 10500200), 300));
-
 				Assert.Contains(10500200, server.ShopUserOf(ShopScene.Session).equip);
 				Assert.Equal(10000 - 500, GameSystem.user.item_data.money);
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(menu, "equipment_select_obj_"), "now_button_")));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(menu, "equipment_complete_obj_"), "ok_button_")));
+
+				// Back to the menu → item shop → the item's card → buy for gold → yes.
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(GameSystem.header, "back_button_"), () => main_buttons[5].flag == 1));
+				SceneKit.Click(main_buttons[5]);
+				BuyForGold(menu, "item_gold_button_");
+				Assert.True(Engine.RunUntil(() => shop.shop_list_api_data.userSkillItem.Any(i => i.itemId == 6), 300));
+				Assert.Equal(1, server.ShopUserOf(ShopScene.Session).skill_items[6]);
+				Assert.Equal(1, shop.shop_list_api_data.userSkillItem.Single(i => i.itemId == 6).quantity);
+				Assert.Equal(10000 - 500 - 100, GameSystem.user.item_data.money);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
