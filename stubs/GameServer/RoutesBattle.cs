@@ -37,6 +37,8 @@ namespace GameServer
 		};
 		/// <summary>The enemy a new battle sets against the player (an arcana of the master data).</summary>
 		public int battle_enemy_arcana_id = 900;
+		/// <summary>The power and defence of a new battle's enemy.</summary>
+		public int battle_enemy_pow = 10, battle_enemy_def = 5;
 		/// <summary>The reserved battles, in the order they were saved.</summary>
 		public readonly List<BattleInPlay> saved_battles = new List<BattleInPlay>();
 
@@ -66,7 +68,7 @@ namespace GameServer
 					["arcana"] = new JsonObject
 					{
 						["arcanaId"] = battle_.arcana_id, ["id"] = battle_.id, ["type"] = battle_.type, ["hp"] = battle_.hp, ["maxHp"] = battle_.max_hp,
-						["pow"] = 10, ["def"] = 5, ["beauty"] = 10, ["speed"] = 5, ["totalEval"] = 0, ["upsideDownFlag"] = battle_.upside_down,
+						["pow"] = battle_enemy_pow, ["def"] = battle_enemy_def, ["beauty"] = 10, ["speed"] = 5, ["totalEval"] = 0, ["upsideDownFlag"] = battle_.upside_down,
 						["captureRate"] = battle_.capture_rate, ["skills"] = new JsonArray(), ["actionCount"] = "1", ["lv"] = 1, ["lvMax"] = 15, ["isMasterMode"] = false,
 					},
 					["user_info"] = new JsonObject { ["pp"] = AccountOf(q).pp, ["maxPp"] = AccountOf(q).max_pp, ["ppRecoveryTime"] = 0, ["onePpRecoveryTime"] = 180 },
@@ -112,7 +114,11 @@ namespace GameServer
 				int damage = BattleInt(d, "damage");
 				battle_.hp = Math.Max(0, battle_.hp - Math.Max(0, damage));
 				var answer = new JsonObject { ["token"] = "", ["classmate"] = "", ["classmateDamage"] = 0, ["winFlag"] = 0, ["timeBonus"] = 0, ["gold"] = 0, ["returnGold"] = 0 };
-				if (BattleInt(d, "endFlag") > 0)
+				// A battle left (escapedFlag, also after the party fell) or lost (winFlag 0) ends with nothing won; a won one
+				// sends winFlag 1, or none (a minor battle's -1).
+				bool won = BattleInt(d, "escapedFlag") == 0 && (d["winFlag"] == null || BattleInt(d, "winFlag") > 0);
+				if (BattleInt(d, "endFlag") > 0 && !won) saved_battles.RemoveAll(b => b.id == battle_.id);
+				else if (BattleInt(d, "endFlag") > 0)
 				{
 					// The battle is over: the deck gains experience, the enemy is captured at its capture rate, and a
 					// reserved copy of it is gone.

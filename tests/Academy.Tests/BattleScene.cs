@@ -533,13 +533,19 @@ end";
 			return SceneKit.Get<Component>(SceneKit.Get<object>(battle.battle_select, "minor_"), button);
 		}
 
-		/// <summary>Taps "watch" at each command selection until the battle is over (battle/end asked).</summary>
-		public static bool Watch(ArcanaBattleController battle, GameServer.Server server) {
+		/// <summary>Taps "watch" at each command selection until the battle is over (battle/end asked), or until the
+		/// player is asked something else (false then).</summary>
+		public static bool Watch(ArcanaBattleController battle, GameServer.Server server, Func<bool> until = null) {
+			until = until ?? (() => false);
+			// Each button is tapped in its own state (command selection, prophecy), not while the rounds play.
+			Func<string, Component, bool> ready = (state, button) => SceneKit.Ready(button)
+				&& battle.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash == Animator.StringToHash(state);
 			var see = SceneKit.Get<Component>(battle.player_command, "see_button_");
 			var finish = SceneKit.Get<Component>(battle.battle_Prophecy, "finish_button_");
 			// A prophecy may show itself between rounds (its chance each round): its finish button closes it.
-			while (Engine.RunUntil(() => server.requests.Contains("battle/end") || SceneKit.Ready(see) || SceneKit.Ready(finish), 3000))
-				if (!server.requests.Contains("battle/end")) SceneKit.Click(SceneKit.Ready(see) ? see : finish);
+			while (Engine.RunUntil(() => server.requests.Contains("battle/end") || until() || ready("Command", see) || ready("Prophecy", finish), 3000))
+				if (until()) return false;
+				else if (!server.requests.Contains("battle/end")) SceneKit.Click(ready("Command", see) ? see : finish);
 				else return true;
 			return false;
 		}

@@ -170,6 +170,31 @@ namespace Academy.Tests {
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 
+		/// <summary>A battle lost: against an enemy too strong for the deck the party falls, the player declines to
+		/// continue, the battle ends as left (battle/end's escapedFlag) and the server gives no experience and no capture;
+		/// the battle leaves for my room.</summary>
+		[Fact]
+		public void ALostBattleEndsWithNoExperienceAndNoCapture() {
+			server_ = RoomScene.Boot(folder_.path);
+			MyRoom.MyRoomManager room = BattleScene.Room(server_, folder_.path);
+			server_.battle_enemy_pow = 200;
+			server_.battle_enemy_def = 100;
+			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
+			ArcanaBattleController battle = BattleScene.SelectWindow();
+			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle")));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "auto_button1_")));
+			var no = SceneKit.Get<Component>(SceneKit.Get<object>(battle.battle_continue, "popup_param_"), "no_button_");
+			Assert.False(BattleScene.Watch(battle, server_, () => battle.battle_continue.hide == BattleObjectBase.HideStates.Display));
+			int battle_id = AppGameData.temporary.arcana_battle_container.battle_environment.battle_id;
+			Assert.True(SceneKit.Tap(() => no, () => server_.requests.Contains("battle/end")));
+
+			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom" && UnityEngine.Object.FindObjectOfType<MyRoom.MyRoomController>()?.myroom_manager_ != null, 3000));
+			Assert.All(new[] { 1, 2, 3 }, id => Assert.Equal(0, server_.battle_arcanas[id].exp));
+			Assert.False(server_.battles[battle_id].captured);
+			Assert.False(server_.battle_arcanas.ContainsKey(900));
+			Assert.Equal(0, Engine.ExceptionCount);
+		}
+
 		[Fact]
 		public void TheServersStacksBecomeTheTurnsTheBattlePlays() {
 			// A major battle's rv2 (deck/decide, battle/end), read as APIBase reads it: a party attack with a
