@@ -25,6 +25,11 @@ namespace GameServer
 			public int event_prints = 1;
 			/// <summary>Items by id (1 ticket, 2 summon ticket, 3 moon shard, 4 event battle ticket, 5 vote ticket): quantity.</summary>
 			public Dictionary<int, int> items = new Dictionary<int, int>();
+			/// <summary>The clothes owned, by equipment id (sex, category, item and colour digits; shop/buy adds them).</summary>
+			public List<int> equip = new List<int>();
+			/// <summary>The result of a class ranking that has closed, in login's user_ranking_log shape (classId, the ranks and
+			/// presents); the next login announces it once. Null: none has closed since the last login.</summary>
+			public JsonObject ranking_log;
 			/// <summary>Tutorial ids finished (tutorial/finish).</summary>
 			public List<int> tutorials = new List<int>();
 			/// <summary>Story parts read, as (chapter, part) (story/readEnd).</summary>

@@ -1,6 +1,6 @@
 // Stand-in for the game server's summon, shop, amethyst purchase, option, campaign and CS-log endpoints
-// (the client's jobs 20, 21, 22, 27, 31). Plain: each account (Accounts.cs) pays from its wallet and
-// keeps here the arcana drawn, the skill items and equipment bought, the birth month, the month's
+// (the client's jobs 20, 21, 22, 27, 31). Plain: each account (Accounts.cs) pays from its wallet, keeps there the
+// clothes bought, and keeps here the arcana drawn, the skill items bought, the birth month, the month's
 // charges, the push options and the CS log entries it sent. buy/amethystAndroidEnd records the purchase the client reports; it
 // does not verify a store signature (it stands in for the game's server, not for a store).
 using System;
@@ -35,7 +35,7 @@ namespace GameServer
 			public int big_arcana_push, open_answer_push;
 			public List<Card> arcana = new List<Card>();
 			public Dictionary<int, int> skill_items = new Dictionary<int, int>();
-			public List<int> equip = new List<int>(), hair = new List<int>();
+			public List<int> hair = new List<int>();
 			public Dictionary<uint, string> open_purchases = new Dictionary<uint, string>();
 			public List<JsonObject> deposits = new List<JsonObject>();
 			public List<JsonObject> cs_logs = new List<JsonObject>();
@@ -192,7 +192,7 @@ namespace GameServer
 					{
 						["agility"] = 1, ["arcanaCaptureUp"] = 0, ["barrierBreak"] = 0, ["buyAmethyst"] = e.amethyst, ["buyGold"] = e.gold,
 						["description"] = "", ["equipId"] = e.id, ["godPower"] = 1, ["growthType"] = 1, ["level"] = 1, ["mp"] = 1, ["name"] = "equip " + e.id,
-						["predictionPower"] = 1, ["rank"] = 1, ["takeOffAmount"] = 0, ["soldout"] = user.equip.Contains(e.id) ? 1 : 0, ["newFlag"] = 0,
+						["predictionPower"] = 1, ["rank"] = 1, ["takeOffAmount"] = 0, ["soldout"] = AccountOf(q).equip.Contains(e.id) ? 1 : 0, ["newFlag"] = 0,
 					})),
 					["hair"] = List(ShopHairs.Select(h => (JsonNode)new JsonObject
 					{
@@ -209,13 +209,12 @@ namespace GameServer
 			});
 			Route("shop/buy", q =>
 			{
-				ShopUser user = ShopUserOf(q);
 				Player account = AccountOf(q);
 				JsonObject data = Data(q);
 				var e = ShopEquips.FirstOrDefault(x => x.id == Int(data, "buyItemId"));
 				if (e == null) return new JsonObject { ["code"] = ErrorNoSuchItem };
 				if (!Pay(account, Int(data, "buyType"), e.amethyst, e.gold)) return new JsonObject { ["code"] = Shortage(Int(data, "buyType")) };
-				user.equip.Add(e.id);
+				account.equip.Add(e.id);
 				JsonObject answer = Wallet(account);
 				var equip = new JsonObject
 				{

@@ -254,8 +254,9 @@ namespace GameServer
 		}
 
 		/// <summary>What login/user and user/create answer (LoginUserData): the account with its wallet (amethyst paid and
-		/// free together, as the client shows it) and items (1 and 2, the tickets, always listed), equipment with no part
-		/// worn, a level-1 ranking log, the notice, whether this is the day's first login, and today's fortune.</summary>
+		/// free together, as the client shows it) and items (1 and 2, the tickets, always listed), the clothes owned with no
+		/// part worn, the class ranking closed since the last login, the notice, whether this is the day's first login, and
+		/// today's fortune.</summary>
 		static JsonObject LoginUserData(Player p, bool first, JsonObject fortune)
 		{
 			var items = new JsonArray();
@@ -267,18 +268,26 @@ namespace GameServer
 				["userId"] = p.user_id, ["friendId"] = p.friend_id, ["mufflerFlag"] = 0,
 				["degree"] = new JsonArray(new JsonObject { ["id"] = 1, ["degreeId"] = 1, ["degreeName"] = "", ["page"] = 1, ["sort"] = 1, ["explanation"] = "" }),
 				["degreeList"] = new JsonArray(new JsonObject { ["id"] = 1, ["degreeId"] = 1, ["degreeName"] = "", ["page"] = 1, ["sort"] = 1, ["explanation"] = "" }),
-				["myItemList"] = items, ["myEquipLists"] = new JsonArray(), ["equipment"] = new JsonObject(),
+				["myItemList"] = items, ["equipment"] = new JsonObject(),
+				["myEquipLists"] = new JsonArray(p.equip.Select(id => (JsonNode)new JsonObject
+				{
+					["equipId"] = id, ["name"] = "equip " + id, ["description"] = "", ["agility"] = 1, ["mp"] = 1, ["growthType"] = 1, ["barrierBreak"] = 0,
+					["level"] = 1, ["godPower"] = 1, ["predictionPower"] = 1,
+				}).ToArray()),
 				["ppRecovery"] = PpRecoveryCost, ["ppRecoveryRate"] = PpRecoveryRate, ["hairId"] = p.hair_id, ["faceId"] = p.face_id, ["colorId"] = 1,
 			};
-			return new JsonObject
+			var answer = new JsonObject
 			{
 				["sendFreeGachaTicket"] = 0, ["sendFreeRideTicket"] = 0, ["user_info"] = user_info,
 				["banner_info"] = new JsonArray(new JsonObject { ["big"] = Notice.big, ["small"] = Notice.small, ["summon"] = Notice.summon, ["type"] = 0, ["url"] = "" }, EventBanner()), ["personal_info"] = new JsonObject { ["sex"] = p.sex, ["birthday"] = p.birthday == "" ? null : p.birthday },	// none yet: null, as the profile reads it
 				["user_arcana"] = new JsonArray(), ["user_big_arcana"] = new JsonArray(),
-				// no user_ranking_log: no class ranking has closed since the last login, so no class change is announced
 				["launcher_info"] = new JsonArray(), ["firstLoginFlag"] = first, ["today_fortune"] = fortune, ["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
 				["eventPrintCount"] = p.event_prints,
 			};
+			// A class ranking closed since the last login is announced once; none: no user_ranking_log, no class change.
+			if (p.ranking_log != null) answer["user_ranking_log"] = p.ranking_log;
+			p.ranking_log = null;
+			return answer;
 		}
 
 		static JsonObject Resource(string name, bool security, long size)

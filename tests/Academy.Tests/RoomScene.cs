@@ -131,13 +131,15 @@ namespace Academy.Tests {
 		/// <summary>Launches the game for the account the server holds for this device (its first tutorial story read)
 		/// and logs in as the player does: the first launch takes the terms and makes the account, and its title start
 		/// downloads the resources; a later one (with the running server) starts at the title, and its start has nothing
-		/// to download; the loading scene's login then loads the room (RegisterMyRoom, Settle).</summary>
-		public static GameServer.Server Launch(string folder, GameServer.Server server = null) {
+		/// to download; the loading scene's login then loads the room (RegisterMyRoom, Settle). A first launch's account is
+		/// as account leaves it.</summary>
+		public static GameServer.Server Launch(string folder, GameServer.Server server = null, Action<GameServer.Server.Player> account = null) {
 			bool first = server == null;
 			if (first) {
 				server = TitleScene.BootToTitle(folder);
 				GameServer.Server.Player player = server.CreatePlayer(GameConfig.UUID);
 				player.stories_read.Add((1, 1));
+				account?.Invoke(player);
 				GameConfig.SetUserID(player.user_id.ToString());
 				GameConfig.SaveGameData();
 			} else {
@@ -238,13 +240,9 @@ namespace Academy.Tests {
 			});
 		}
 
-		/// <summary>Logs in (Login; it may bring a ranking result and equipment), loads the MyRoom scene as the launcher's
-		/// room button does and settles it (Settle).</summary>
-		public static Academy.MyRoom.MyRoomManager LoadRoom(GameServer.Server server, string folder, API.UserRankingLogData ranking = null,
-			Action<System.Collections.Generic.List<Academy.Equipment.EquipmentData>> equipment = null) {
+		/// <summary>Logs in (Login), loads the MyRoom scene as the launcher's room button does and settles it (Settle).</summary>
+		public static Academy.MyRoom.MyRoomManager LoadRoom(GameServer.Server server, string folder) {
 			Login(folder);
-			AppGameData.temporary.ranking_log_data = ranking;
-			equipment?.Invoke(AppGameData.temporary.equipment_data_list);
 			server.cdn_root = System.IO.Path.Combine(folder, "cdn");
 			System.IO.Directory.CreateDirectory(System.IO.Path.Combine(server.cdn_root, "banner"));
 			System.IO.File.WriteAllBytes(System.IO.Path.Combine(server.cdn_root, "banner", "notice.png"), new byte[] { 1 });

@@ -265,15 +265,16 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Job 6, rewards: a term's ranking result from login shows the class change and then, with a rank
-		/// present, the rank reward; once shown it is cleared.</summary>
+		/// <summary>Job 6, rewards: a term's ranking result that closed on the server is announced by the next login, which
+		/// shows the class change and then, with a rank present, the rank reward; once shown it is cleared.</summary>
 		[Fact]
 		public void RankingResultShowsClassChangeAndRankReward() {
-			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
-				var ranking = new API.UserRankingLogData { graduatingClass = 3, termRank = 12, termRankPresent = 100, classRankIdPresent = 50,
-					nowClassRankId = 2, classRank = 4, classRankPresent = 30, privateRank = 7, privateRankPresent = 20 };
-				var popup = RoomScene.LoadRoom(server, folder_.path, ranking).reward_popup_;
+			var ranking = new System.Text.Json.Nodes.JsonObject { ["graduatingClass"] = 3, ["termRank"] = 12, ["termRankPresent"] = 100, ["classRankIdPresent"] = 50,
+				["nowClassRankId"] = 2, ["classRank"] = 4, ["classRankPresent"] = 30, ["privateRank"] = 7, ["privateRankPresent"] = 20 };
+			using (GameServer.Server server = RoomScene.Launch(folder_.path, account: player => player.ranking_log = ranking)) {
+				var popup = RoomScene.Settle()?.reward_popup_;
 				Assert.NotNull(popup);
+				Assert.Null(server.PlayerOf(GameConfig.SessionID).ranking_log);
 				Assert.Null(AppGameData.temporary.ranking_log_data);
 				Assert.False(popup.IsOpen());
 				Assert.Equal("12", SceneKit.Get<UILabel>(SceneKit.Get<object>(popup, "reward_ui_class_change_"), "term_rank_").text);
@@ -301,20 +302,18 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Job 7: a hat the user owns is put on from the hat list: the room sends the equipment of every slot in
-		/// the server's order (hat first, an empty slot as 0) and keeps the new avatar.</summary>
+		/// <summary>Job 7: a hat the user owns (login lists it) is put on from the hat list: the room sends the equipment of
+		/// every slot in the server's order (hat first, an empty slot as 0) and keeps the new avatar.</summary>
 		[Fact]
 		public void HatIsPutOnAndTheEquipmentSent() {
-			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
+			using (GameServer.Server server = RoomScene.Launch(folder_.path, account: player => { player.sex = 1; player.equip.Add(10900201); })) {
 				int hat = (int)Academy.CharacterAvatar.EquipCategory.hat;
-				var coordination = RoomScene.LoadRoom(server, folder_.path, equipment: owned => owned.Add(new Academy.Equipment.EquipmentData {
-					equip_id = 10100201, sex = GameSystem.user.parameter.sex, category = hat, id = 2, color = 1, name = "とんがり帽子", description = "" }))
-					.myroom_menu_.myroom_coordination;
+				var coordination = RoomScene.Settle().myroom_menu_.myroom_coordination;
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate[]>(coordination, "coordination_button_list_")[0]));
-				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectsOfType<Academy.MyRoom.ChangeClothesObject>().FirstOrDefault(o => o.equipment_data?.equip_id == 10100201)));
+				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectsOfType<Academy.MyRoom.ChangeClothesObject>().FirstOrDefault(o => o.equipment_data?.equip_id == 10900201)));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(coordination, "select_button_")));
 				Assert.True(Engine.RunUntil(() => server.room_title_set != null, 600));
-				Assert.Equal("[10100201,0,0,0,0,0,0,0]", server.room_title_set["equip"].ToJsonString());
+				Assert.Equal("[10900201,0,0,0,0,0,0,0]", server.room_title_set["equip"].ToJsonString());
 				Assert.True(Engine.RunUntil(() => GameSystem.user.avatar.avatars[hat].avatar_id == 2, 600));
 				Assert.Equal(1, GameSystem.user.avatar.avatars[hat].avatar_color_id);
 				Assert.Equal(0, Engine.ExceptionCount);

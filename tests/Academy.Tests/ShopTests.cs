@@ -298,7 +298,7 @@ namespace Academy.Tests {
 				BuyForGold(shop.shop_manager.coordinate_buy_menu, "product_gold_button_");
 				Assert.True(Engine.RunUntil(() => AppGameData.temporary.equipment_data_list.Any(e => e.equip_id == 10500200), 300));
 
-				Assert.Contains(10500200, server.ShopUserOf(ShopScene.Session).equip);
+				Assert.Contains(10500200, server.AccountOf(ShopScene.Session).equip);
 				Assert.Equal(10000 - 500, GameSystem.user.item_data.money);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
