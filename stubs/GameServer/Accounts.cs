@@ -30,6 +30,10 @@ namespace GameServer
 			/// <summary>The result of a class ranking that has closed, in login's user_ranking_log shape (classId, the ranks and
 			/// presents); the next login announces it once. Null: none has closed since the last login.</summary>
 			public JsonObject ranking_log;
+			/// <summary>The special event's votes this account cast, by arcana id (vote/vote), and the vote-total rewards it took
+			/// (vote/getReward, by reward id).</summary>
+			public Dictionary<int, int> votes = new Dictionary<int, int>();
+			public HashSet<int> vote_rewards_got = new HashSet<int>();
 			/// <summary>Tutorial ids finished (tutorial/finish).</summary>
 			public List<int> tutorials = new List<int>();
 			/// <summary>Story parts read, as (chapter, part) (story/readEnd).</summary>

@@ -21,14 +21,14 @@ namespace GameServer
 		static readonly Dictionary<int, string> open_character_ = new Dictionary<int, string> { [1] = "1,2", [2] = "3" };
 		/// <summary>The answer to each written question, by (chapter id, part, question): chapter 1's part 2 asks one.</summary>
 		static readonly Dictionary<(int, int, int), string> answers_ = new Dictionary<(int, int, int), string> { [(2, 2, 1)] = "The Fool" };
-		/// <summary>The arcana the event's vote is between (their ids), the votes per arcana id, the player's own, and
-		/// vote rewards already received.</summary>
+		/// <summary>The arcana the event's vote is between (their ids) and the votes per arcana id of all accounts (each
+		/// account keeps its own and the vote rewards it took, Accounts.cs).</summary>
 		static readonly int[] vote_candidates_ = { 1, 2, 3 };
 		public readonly Dictionary<int, int> votes = vote_candidates_.ToDictionary(id => id, id => 0);
-		int self_votes_;
-		public readonly HashSet<int> vote_rewards_got = new HashSet<int>();
 		/// <summary>Vote totals that give a reward (reward id = index + 1) and the arcana each gives.</summary>
-		static readonly int[] vote_reward_steps_ = { 1, 10 };
+		static readonly (int total, int arcana)[] vote_reward_steps_ = { (1, 3), (10, 2) };
+		/// <summary>The gold the special event's bonus gives (common/eventSpecialBonus).</summary>
+		const int EventBonusGold = 100;
 
 		/// <summary>The introductions' characters (the player's model for each sex, then the others), by their archive
 		/// names.</summary>
@@ -72,7 +72,7 @@ namespace GameServer
 			{
 				["userInfoResponse"] = new JsonObject
 				{
-					["rewardsByVoteTotal"] = VoteRewards(), ["selfVoteTotalNumber"] = self_votes_, ["isEventOpen"] = true,
+					["rewardsByVoteTotal"] = VoteRewards(AccountOf(q)), ["selfVoteTotalNumber"] = AccountOf(q).votes.Values.Sum(), ["isEventOpen"] = true,
 				},
 			});
 			Route("vote/info", q => new JsonObject
@@ -98,7 +98,7 @@ namespace GameServer
 				foreach (var (arcana, count) in mine)
 				{
 					votes[arcana] = votes.GetValueOrDefault(arcana) + count;
-					self_votes_ += count;
+					account.votes[arcana] = account.votes.GetValueOrDefault(arcana) + count;
 				}
 				return new JsonObject
 				{
@@ -110,18 +110,28 @@ namespace GameServer
 						{
 							["arcanaId"] = v.Key, ["voteTotal"] = v.Value, ["thisUserVote"] = mine.GetValueOrDefault(v.Key),
 						})),
-						["rewardsByVoteTotal"] = VoteRewards(),
+						["rewardsByVoteTotal"] = VoteRewards(account),
 					},
 				};
 			});
 			Route("vote/getReward", q =>
 			{
+				// The reward's arcana goes into the account's cards, as a present's does (RoutesRoom.PresentArcana).
+				Player account = AccountOf(q);
 				int reward = (int)q["data"]["rewardId"];
-				bool given = reward >= 1 && reward <= vote_reward_steps_.Length && self_votes_ >= vote_reward_steps_[reward - 1] && vote_rewards_got.Add(reward);
+				bool given = reward >= 1 && reward <= vote_reward_steps_.Length && account.votes.Values.Sum() >= vote_reward_steps_[reward - 1].total
+					&& account.vote_rewards_got.Add(reward);
 				// A reward not reached or already taken: 30003 (exchanged).
-				return given ? new JsonObject { ["presentList"] = new JsonArray(Present(3, reward, 1, "arcana")) } : new JsonObject { ["code"] = 30003 };
+				if (!given) return new JsonObject { ["code"] = 30003 };
+				int arcana = vote_reward_steps_[reward - 1].arcana;
+				PresentArcana(ShopUserOf(q), arcana);
+				return new JsonObject { ["presentList"] = new JsonArray(Present(3, arcana, 1, "arcana" + arcana)) };
 			});
-			Route("common/eventSpecialBonus", q => new JsonObject { ["presentList"] = new JsonArray(Present(1, 0, 100, "gold")) });
+			Route("common/eventSpecialBonus", q =>
+			{
+				AccountOf(q).gold += EventBonusGold;
+				return new JsonObject { ["presentList"] = new JsonArray(Present(1, 0, EventBonusGold, "gold")) };
+			});
 			// The event's battle costs 5 event battle tickets (item 4; useType 1) or 500 amethyst (useType 2), short of
 			// which it is refused (ErrorShortageTicket, ErrorShortageAmethyst); it starts as a battle/start does (the battle routes keep the battle),
 			// against the event's arcana (eventFlag).
@@ -246,16 +256,16 @@ namespace GameServer
 
 		/// <summary>The vote-total rewards the player has reached and not yet received, each with its arcana to
 		/// choose from (the entry's id is the reward id vote/getReward takes).</summary>
-		JsonArray VoteRewards()
+		static JsonArray VoteRewards(Player account)
 		{
 			var list = new JsonArray();
 			for (int i = 0; i < vote_reward_steps_.Length; i++)
 			{
-				if (self_votes_ < vote_reward_steps_[i] || vote_rewards_got.Contains(i + 1)) continue;
+				if (account.votes.Values.Sum() < vote_reward_steps_[i].total || account.vote_rewards_got.Contains(i + 1)) continue;
 				list.Add(new JsonObject
 				{
-					["achievedVoteNumber"] = vote_reward_steps_[i],
-					["arcanaList"] = new JsonArray(new JsonObject { ["id"] = i + 1, ["arcanaId"] = i + 1, ["number"] = 1 }),
+					["achievedVoteNumber"] = vote_reward_steps_[i].total,
+					["arcanaList"] = new JsonArray(new JsonObject { ["id"] = i + 1, ["arcanaId"] = vote_reward_steps_[i].arcana, ["number"] = 1 }),
 				});
 			}
 			return list;

@@ -40,7 +40,8 @@ namespace Academy.Tests {
 
 		/// <summary>The vote: the main button opens the book of candidates (vote/info), each tap on a card spends a
 		/// ticket on it, the decision is confirmed and sent (vote/vote); the vote's reward button and then the reward for
-		/// the votes cast so far (a card of those offered, vote/getReward) are taken, and the scene is back at its start.</summary>
+		/// the votes cast so far (a card of those offered, vote/getReward, which goes into the player's cards) are taken, and
+		/// the scene is back at its start.</summary>
 		[Fact]
 		public void AVoteIsCastAndItsRewardsTaken() {
 			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
@@ -55,6 +56,7 @@ namespace Academy.Tests {
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(book, "decision_button_"), () => controller.selectables.is_busy));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller.selectables, "ok_button_"), () => server.requests.Contains("vote/vote")));
 				Assert.Equal(2, server.votes[1]);
+				Assert.Equal(2, server.PlayerOf(GameConfig.SessionID).votes[1]);
 				Assert.Equal(1, server.PlayerOf(GameConfig.SessionID).items[5]);
 
 				// The vote's own reward (its button shines), then the reward of the first vote total reached.
@@ -64,7 +66,8 @@ namespace Academy.Tests {
 				Assert.True(SceneKit.Tap(() => Cards()[0].GetComponent<Academy.UI.DecisionButton>(), () => controller.selectables.is_busy));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller.selectables, "ok_button_"), () => GameSystem.popup_manager.PopupIsActive()));
 				Assert.True(SceneKit.TapPopup(() => state.mainState.GetType().Name == "MainState"));
-				Assert.Equal(new[] { 1 }, server.vote_rewards_got);
+				Assert.Equal(new[] { 1 }, server.PlayerOf(GameConfig.SessionID).vote_rewards_got);
+				Assert.Contains(server.ShopUserOf(GameConfig.SessionID).arcana, card => card.arcanaId == 3);
 				Assert.Equal(1, GameSystem.user.item_data.event_queen_contest_ticket);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
