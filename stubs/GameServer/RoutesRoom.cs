@@ -38,6 +38,8 @@ namespace GameServer
 		/// their achieved flags.</summary>
 		static readonly int[] RoomChallenges = { 6, 8, 32 };
 		readonly int[] room_print_ = new int[3];
+		/// <summary>Today's print's achieved flags, by challenge (print/clear sets them, a test as the other jobs would).</summary>
+		public int[] room_print_achieved { get { return room_print_; } }
 		/// <summary>PP recovery: its amethyst price and the rate of the missing PP it gives back (login sends both).</summary>
 		public const int PpRecoveryCost = 100;
 		const string PpRecoveryRate = "1.05";

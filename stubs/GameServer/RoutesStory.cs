@@ -151,28 +151,30 @@ namespace GameServer
 			});
 		}
 
-		/// <summary>The special event offered: number 2, a vote among the candidates, with a battle against candidate 1
-		/// running this week. Its banner (type 2: it opens the event's scene) links the event's page, which the replace
-		/// list (master data) maps to the number.</summary>
-		const string EventPage = "information/event02";
-		const string EventReplaceList = "[{\"src\":\"" + EventPage + "\",\"dst\":\"2\"}]";
+		/// <summary>The special events offered: number 2, a vote among the candidates, with a battle against candidate 1
+		/// running this week; number 4, the special print (spPrintFlag: the day's print taken again, then its bonus). Each
+		/// banner (type 2: it opens the event's scene) links the event's page, which the replace list (master data) maps to
+		/// the number.</summary>
+		const string EventPage = "information/event0";
+		const string EventReplaceList = "[{\"src\":\"" + EventPage + "2\",\"dst\":\"2\"},{\"src\":\"" + EventPage + "4\",\"dst\":\"4\"}]";
 
-		static JsonObject EventBanner()
+		static JsonObject EventBanner(int number)
 		{
 			return new JsonObject
 			{
-				["big"] = "banner/event02.png", ["small"] = "banner/event02_s.png", ["summon"] = "", ["type"] = 2, ["url"] = "https://api.game.example/" + EventPage,
+				["big"] = "banner/event0" + number + ".png", ["small"] = "banner/event0" + number + "_s.png", ["summon"] = "", ["type"] = 2,
+				["url"] = "https://api.game.example/" + EventPage + number,
 			};
 		}
 
-		/// <summary>The event's sounds (sound list: sheet by cue; sound key list: cue by tag).</summary>
+		/// <summary>The event's sounds, the print's stamp among them (sound list: sheet by cue; sound key list: cue by tag).</summary>
 		const string EventSounds = "{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_event\"},{\"sheet_name\":\"se_i_v1\",\"cue_name\":\"event_shine\"}," +
-			"{\"sheet_name\":\"se_i_v1\",\"cue_name\":\"event_reward\"}";
+			"{\"sheet_name\":\"se_i_v1\",\"cue_name\":\"event_reward\"},{\"sheet_name\":\"se_i_v1\",\"cue_name\":\"print_stamp\"}";
 		const string EventSoundKeys = "{\"sheet_name\":\"BGM_SPECIAL_EVENT\",\"cue_name\":\"bgm_event\"},{\"sheet_name\":\"EVENT_BUTTON_SHINE\",\"cue_name\":\"event_shine\"}," +
-			"{\"sheet_name\":\"EVENT_REWARD_POPUP\",\"cue_name\":\"event_reward\"}";
+			"{\"sheet_name\":\"EVENT_REWARD_POPUP\",\"cue_name\":\"event_reward\"},{\"sheet_name\":\"PRINT_STAMP\",\"cue_name\":\"print_stamp\"}";
 
-		/// <summary>The event's texts (text bank, scene "Event", by tag): counts, reward notes, and the teacher's word on a
-		/// battle short of amethyst.</summary>
+		/// <summary>The event's texts (text bank, scene "Event", by tag): counts, reward notes, the teacher's word on a
+		/// battle short of amethyst, the new prints left.</summary>
 		static (string tag, string text)[] EventTexts()
 		{
 			return new[]
@@ -180,7 +182,8 @@ namespace GameServer
 				("EVENT_BATTLE_TICKET_NUM", "Tickets: {0}"), ("EVENT_CONTEST_ITEM_NAME", "Vote tickets"), ("EVENT_CONTEST_ITEM_NUM_FMT", "{0} held, {1} voted"),
 				("EVENT_VOTE_TICKET_NUM2", "{1} of {0} left"), ("EVENT_CONTEST_VOTE_NUM_FMT", "{0} votes"), ("EVENT_GET_SP_REWARD", "You got {0}{1}."),
 				("EVENT_VOTE_ACHIEVED_REWARD_ITEM", "{0} {1}×{2}"), ("EVENT_VOTE_ACHIEVED_REWARD_INFO", "You got {0}."),
-				("EVENT_BATTLE_READY_SHORTAGE_01_R", "Not enough amethyst for the battle."),
+				("EVENT_BATTLE_READY_SHORTAGE_01_R", "Not enough amethyst for the battle."), ("EVENT_REST_SP_PRINT_RECOVERY01", "New prints"),
+				("EVENT_REST_SP_PRINT_RECOVERY02", "left"),
 			};
 		}
 
@@ -194,9 +197,9 @@ namespace GameServer
 		/// <summary>The image list (master data): the arcana book's pictures by tag.</summary>
 		const string ImageList = "[{\"tag_name\":\"ARCANA_BOOK\",\"file_name\":\"arcana_book.png\"},{\"tag_name\":\"ARCANA_LIST_NUMBER\",\"file_name\":\"arcana_list_number.png\"}]";
 
-		/// <summary>The event's resources, listed for download: its settings (setting_data_02.json, plain JSON), the
-		/// archive of its button effect's bundle, and blank pictures (those the settings and the scene name, the image
-		/// list's, each candidate's card).</summary>
+		/// <summary>The events' resources, listed for download: their settings (setting_data_NN.json, plain JSON; the
+		/// print event's has no battle and no button of its own), the archive of the button effect's bundle, and blank
+		/// pictures (those the settings and the scene name, the image list's, each candidate's card).</summary>
 		void EventResources()
 		{
 			var settings = new JsonObject
@@ -212,9 +215,15 @@ namespace GameServer
 				["spPrintFlag"] = false, ["festivalFlag"] = false,
 				["buttonInfo"] = new JsonObject { ["enable"] = "event_vote_on.png", ["disable"] = "event_vote_off.png", ["function"] = "OnVote", ["position_x"] = 0, ["position_y"] = 0 },
 			};
+			var print_settings = (JsonObject)settings.DeepClone();
+			print_settings["eventNo"] = 4;
+			print_settings["arcanaInfo"] = new JsonArray();
+			print_settings["spPrintFlag"] = true;
+			print_settings["buttonInfo"] = new JsonObject { ["enable"] = "", ["disable"] = "", ["function"] = "", ["position_x"] = 0, ["position_y"] = 0 };
 			var files = new Dictionary<string, byte[]>
 			{
 				["setting_data_02.json"] = System.Text.Encoding.UTF8.GetBytes(settings.ToJsonString()),
+				["setting_data_04.json"] = System.Text.Encoding.UTF8.GetBytes(print_settings.ToJsonString()),
 				["SpecialEventEffect_Android.cpk"] = Cpk(("ef_events_button", "bundle")),
 			};
 			foreach (string picture in new[] { "event_title_02.png", "event_bg_02.png", "event_teacher_l.png", "event_teacher_r.png", "event_arcana_01.png",
@@ -226,8 +235,8 @@ namespace GameServer
 				cdn_files_[name] = file;
 				resource_list_.Add(Resource(name, false, file.Length));
 			}
-			// The banner's pictures, which the home's notice board downloads.
-			foreach (string picture in new[] { "banner/event02.png", "banner/event02_s.png" }) cdn_files_[picture] = new byte[] { 0 };
+			// The banners' pictures, which the home's notice board downloads.
+			foreach (string picture in new[] { "banner/event02.png", "banner/event02_s.png", "banner/event04.png", "banner/event04_s.png" }) cdn_files_[picture] = new byte[] { 0 };
 		}
 
 		/// <summary>A chapter with its parts: read (2), open (1: an introduction, the first part, the next after a read

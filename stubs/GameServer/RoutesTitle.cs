@@ -80,6 +80,14 @@ namespace GameServer
 			Add("CharacterMake", "CHARACTER_MAKE_TEXT_15", "Male");
 			Add("CharacterMake", "CHARACTER_MAKE_TEXT_16", "Female");
 			for (int i = 1; i <= 5; i++) Add("Tutorial", string.Format("TUTORIAL_TEXT_{0:00}", i), "Play the tutorial?");
+			// The day's print sheet: a row's story and reward notes, the special day, the bonus rate, the story it opens.
+			Add("Print", "PRINT_DETAIL_TEXT_01", "Story");
+			Add("Print", "PRINT_DETAIL_TEXT_02", "+{0}{1}");
+			Add("Print", "PRINT_DETAIL_TEXT_03", "{0}{1}");
+			Add("Print", "PRINT_TEXT_02", "Day {0}");
+			Add("Print", "PRINT_TEXT_03", "Special");
+			Add("Print", "PRINT_TEXT_04", "Read the story it opened?");
+			Add("Print", "PRINT_TEXT_05", "x2");
 			foreach (var (tag, text) in EventTexts()) Add("Event", tag, text);
 			return texts.ToJsonString();
 		}
@@ -279,7 +287,7 @@ namespace GameServer
 			var answer = new JsonObject
 			{
 				["sendFreeGachaTicket"] = 0, ["sendFreeRideTicket"] = 0, ["user_info"] = user_info,
-				["banner_info"] = new JsonArray(new JsonObject { ["big"] = Notice.big, ["small"] = Notice.small, ["summon"] = Notice.summon, ["type"] = 0, ["url"] = "" }, EventBanner()), ["personal_info"] = new JsonObject { ["sex"] = p.sex, ["birthday"] = p.birthday == "" ? null : p.birthday },	// none yet: null, as the profile reads it
+				["banner_info"] = new JsonArray(new JsonObject { ["big"] = Notice.big, ["small"] = Notice.small, ["summon"] = Notice.summon, ["type"] = 0, ["url"] = "" }, EventBanner(2), EventBanner(4)), ["personal_info"] = new JsonObject { ["sex"] = p.sex, ["birthday"] = p.birthday == "" ? null : p.birthday },	// none yet: null, as the profile reads it
 				["user_arcana"] = new JsonArray(), ["user_big_arcana"] = new JsonArray(),
 				["launcher_info"] = new JsonArray(), ["firstLoginFlag"] = first, ["today_fortune"] = fortune, ["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
 				["eventPrintCount"] = p.event_prints,

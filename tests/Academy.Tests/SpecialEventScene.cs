@@ -48,6 +48,8 @@ namespace Academy.Tests {
 			// The book's buttons and ticket count show with its contents.
 			foreach (string part in new[] { "decision_button_", "cancel_button_", "reset_button_", "label_ticket_" })
 				SceneKit.Get<Component>(book, part).transform.parent = SceneKit.Get<GameObject>(book, "contents_").transform;
+			// The print and reward buttons show their state in their own sprites.
+			foreach (string button in new[] { "special_print_button_", "get_reward_button_" }) SceneKit.Get<Component>(controller, button).gameObject.AddComponent<UISprite>();
 			// Widgets whose parent the code shows and hides sit in a holder of their own.
 			Held(controller, "ticket_num_", "rest_recovary_value_", "event_battle_button_");
 			Held(selectables, "ok_button_", "cancel_button_", "now_amethyst_label_", "use_amethyst_label_");

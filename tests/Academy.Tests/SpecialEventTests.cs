@@ -16,9 +16,10 @@ namespace Academy.Tests {
 			folder_.Dispose();
 		}
 
-		/// <summary>Logs in a player holding the tickets (event battle, vote) and, once home, opens the event the server
-		/// offers as the home's notice board does with its banner; waits for the scene to take taps.</summary>
-		SpecialEventState Open(GameServer.Server server, int battle_tickets, int vote_tickets) {
+		/// <summary>Logs in a player holding the tickets (event battle, vote) and, once home, opens an event the server
+		/// offers (the vote's, number 2, unless another is given) as the home's notice board does with its banner; waits for
+		/// the scene to take taps.</summary>
+		SpecialEventState Open(GameServer.Server server, int battle_tickets, int vote_tickets, int event_number = 2) {
 			SpecialEventScene.Register();
 			GameServer.Server.Player player = server.CreatePlayer(GameConfig.UUID);
 			player.stories_read.Add((1, 1));
@@ -31,11 +32,59 @@ namespace Academy.Tests {
 			// The installed resources are read through GameSystem's binder by name (the event's settings and pictures, as
 			// the atlases and the divination's pictures are); nothing in src/ binds them there, so the test does.
 			GameSystem.instance.StartCoroutine(GameSystem.binder.BindDirectory(GameSystem.instance, CRI.BindModule.installTargetPath));
-			AppGameData.temporary.current_event_banner_index_ = GameSystem.user.banner_info.FindIndex(b => b.type == (int)BvsNetworkData.OpenBanner.kOpenBannerTypeSceneChange);
+			AppGameData.temporary.current_event_banner_index_ = GameSystem.user.banner_info.FindIndex(b => b.type == (int)BvsNetworkData.OpenBanner.kOpenBannerTypeSceneChange
+				&& b.url.EndsWith("event0" + event_number));
+			return Enter();
+		}
+
+		/// <summary>Loads the event's scene (the banner chosen) and runs it until it takes taps, closing the day's print
+		/// each time the scene shows it.</summary>
+		static SpecialEventState Enter() {
 			GameSystem.scene_manager.NextScene((int)SceneName.SpecialEvent);
-			SpecialEventState state = null;
-			Assert.True(Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<SpecialEventState>())?.mainState?.GetType().Name == "MainState", 3000));
+			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.SpecialEvent.ToString() && UnityEngine.Object.FindObjectOfType<SpecialEventState>() != null, 3000));
+			SpecialEventState state = UnityEngine.Object.FindObjectOfType<SpecialEventState>();
+			Assert.True(AtStart(state));
 			return state;
+		}
+
+		/// <summary>Runs the scene until it is back at its start, closing the day's print each time it is shown.</summary>
+		static bool AtStart(SpecialEventState state) {
+			return Engine.RunUntil(() => {
+				if (UnityEngine.Object.FindObjectOfType<DailyPrint.DailyPrintObject>() is Component sheet && SceneKit.Ready(SceneKit.Get<Component>(sheet, "back_button_")))
+					SceneKit.Click(SceneKit.Get<Component>(sheet, "back_button_"));
+				return state.mainState?.GetType().Name == "MainState";
+			}, 3000);
+		}
+
+		/// <summary>The special print: with the day's print done (the server's, before the login) the print event's button
+		/// takes the print again (common/printRecovery, the one login granted: a new sheet); once the new sheet is done too
+		/// (as the other jobs clear it), the event's reward button takes its bonus, which the server pays.</summary>
+		[Fact]
+		public void TheSpecialPrintIsTakenAgainAndItsBonusPaid() {
+			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
+				Array.Fill(server.room_print_achieved, 1);
+				SpecialEventState state = Open(server, 0, 0, 4);
+				var controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
+				Assert.Equal(4, controller.event_number);
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller, "special_print_button_"), () => server.requests.Contains("common/printRecovery")));
+				Assert.True(AtStart(state));
+				GameServer.Server.Player player = server.PlayerOf(GameConfig.SessionID);
+				Assert.Equal(0, player.event_prints);
+				Assert.Equal(new[] { 0, 0, 0 }, server.room_print_achieved);
+				Assert.True(controller.savedata.IsGotTodaySpecialPrint(4));
+
+				// Home (the header's back button) and into the event again, its new print done as well (as the other jobs clear it).
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(GameSystem.header, "back_button_"), () => Engine.LoadedScene == "MyRoom"
+					&& UnityEngine.Object.FindObjectOfType<SpecialEventState>() == null));
+				Array.Fill(server.room_print_achieved, 1);
+				int gold = player.gold;
+				state = Enter();
+				controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller, "get_reward_button_"), () => GameSystem.popup_manager.PopupIsActive()));
+				Assert.True(SceneKit.TapPopup(() => AtStart(state)));
+				Assert.Equal(gold + 100, player.gold);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
 		}
 
 		/// <summary>The vote: the main button opens the book of candidates (vote/info), each tap on a card spends a
