@@ -280,7 +280,7 @@ namespace Academy.Tests {
 				SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "coordinate_buy_button_list_")[2]);
 				BuyForGold(menu, "product_gold_button_");
 				Assert.True(Engine.RunUntil(() => AppGameData.temporary.equipment_data_list.Any(e => e.equip_id == 10500200), 300));
-				Assert.Contains(10500200, server.ShopUserOf(ShopScene.Session).equip);
+				Assert.Contains(10500200, server.AccountOf(ShopScene.Session).equip);
 				Assert.Equal(10000 - 500, GameSystem.user.item_data.money);
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(menu, "equipment_select_obj_"), "now_button_")));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(menu, "equipment_complete_obj_"), "ok_button_")));
