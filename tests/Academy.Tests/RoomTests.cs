@@ -320,6 +320,44 @@ namespace Academy.Tests {
 			}
 		}
 
+		/// <summary>Job 29, today's print taken again from the room: with every task done, the header's print button opens
+		/// the sheet with its recovery button; with too little amethyst (250 a sheet) it is refused and asks nothing, and a
+		/// later launch with enough pays for it (common/printRecovery) and opens the new sheet.</summary>
+		[Fact]
+		public void TodaysPrintIsTakenAgainFromTheRoomOnceTheAmethystSuffices() {
+			using (GameServer.Server server = RoomScene.Launch(folder_.path, account: player => player.free_amethyst = 100)) {
+				Array.Fill(server.room_print_achieved, 1);
+				Assert.NotNull(RoomScene.Settle());
+				Academy.DailyPrint.DailyPrintObject sheet = OpenPrint();
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(sheet, "recovery_button_")));
+				Academy.Popup.Popup refusal = null;
+				Assert.True(Engine.RunUntil(() => (refusal = UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>()) != null, Host.WaitFrames));
+				Assert.StartsWith("アメジストが足りません", SceneKit.Get<UILabel>(refusal, "text_").text);
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(refusal, "cancel_button_")));
+				Assert.DoesNotContain("common/printRecovery", server.requests);
+				Assert.Equal(0, Engine.ExceptionCount);
+
+				server.AccountOf(GameConfig.SessionID).free_amethyst = 300;
+				RoomScene.Launch(folder_.path, server);
+				Assert.NotNull(RoomScene.Settle());
+				sheet = OpenPrint();
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(sheet, "recovery_button_")));
+				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() is Component offer ? SceneKit.Get<Component>(offer, "ok_button_") : null,
+					() => UnityEngine.Object.FindObjectsOfType<Academy.DailyPrint.DailyPrintObject>().Any(s => s != sheet && !s.is_animation)));
+				Assert.Equal(300 - 250, server.AccountOf(GameConfig.SessionID).free_amethyst);
+				Assert.Equal(new[] { 0, 0, 0 }, server.room_print_achieved);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>Taps the header's print button once the room takes taps: the sheet, opened.</summary>
+		static Academy.DailyPrint.DailyPrintObject OpenPrint() {
+			Academy.DailyPrint.DailyPrintObject sheet = null;
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(GameSystem.header, "print_button_"),
+				() => (sheet = UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>()) != null && !sheet.is_animation));
+			return sheet;
+		}
+
 		/// <summary>Job 7: the muffler button puts the muffler on behind the curtain and sends only the muffler flag.</summary>
 		[Fact]
 		public void MufflerGoesOnAndIsSent() {
