@@ -184,10 +184,10 @@ namespace GameServer
 		/// <summary>The image list (master data): the arcana book's pictures by tag.</summary>
 		const string ImageList = "[{\"tag_name\":\"ARCANA_BOOK\",\"file_name\":\"arcana_book.png\"},{\"tag_name\":\"ARCANA_LIST_NUMBER\",\"file_name\":\"arcana_list_number.png\"}]";
 
-		/// <summary>The event's resources, listed for download: its settings (setting_data_02.json, plain JSON), the
-		/// archive of its button effect's bundle, and blank pictures (those the settings and the scene name, the image
-		/// list's, each candidate's card).</summary>
-		void EventResources()
+		/// <summary>The event's resources: the archive of its button effect's bundle, listed for download; into files
+		/// (which the client reads by name, see Packs): its settings (setting_data_02.json, plain JSON) and blank pictures
+		/// (those the settings and the scene name, the image list's, each candidate's card).</summary>
+		void EventResources(Dictionary<string, byte[]> files)
 		{
 			var settings = new JsonObject
 			{
@@ -202,20 +202,13 @@ namespace GameServer
 				["spPrintFlag"] = false, ["festivalFlag"] = false,
 				["buttonInfo"] = new JsonObject { ["enable"] = "event_vote_on.png", ["disable"] = "event_vote_off.png", ["function"] = "OnVote", ["position_x"] = 0, ["position_y"] = 0 },
 			};
-			var files = new Dictionary<string, byte[]>
-			{
-				["setting_data_02.json"] = System.Text.Encoding.UTF8.GetBytes(settings.ToJsonString()),
-				["SpecialEventEffect_Android.cpk"] = Cpk(("ef_events_button", "bundle")),
-			};
+			cdn_files_["SpecialEventEffect_Android.cpk"] = Cpk(("ef_events_button", "bundle"));
+			resource_list_.Add(Resource("SpecialEventEffect_Android.cpk", false, cdn_files_["SpecialEventEffect_Android.cpk"].Length));
+			files["setting_data_02.json"] = System.Text.Encoding.UTF8.GetBytes(settings.ToJsonString());
 			foreach (string picture in new[] { "event_title_02.png", "event_bg_02.png", "event_teacher_l.png", "event_teacher_r.png", "event_arcana_01.png",
 				"event_vote_on.png", "event_vote_off.png", "Events_txt_01.png", "Events_txt_02.png", "Events_btn_rank.png", "Events_btn_reset.png",
 				"arcana_book.png", "arcana_list_number.png" }.Concat(vote_candidates_.Select(id => "CardMinorArcana_0" + (id - 1).ToString("D2") + "0000.png")))
 				files[picture] = new byte[] { 0 };
-			foreach (var (name, file) in files)
-			{
-				cdn_files_[name] = file;
-				resource_list_.Add(Resource(name, false, file.Length));
-			}
 			// The banner's pictures, which the home's notice board downloads.
 			foreach (string picture in new[] { "banner/event02.png", "banner/event02_s.png" }) cdn_files_[picture] = new byte[] { 0 };
 		}

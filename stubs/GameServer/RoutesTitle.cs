@@ -84,22 +84,24 @@ namespace GameServer
 			return texts.ToJsonString();
 		}
 
-		/// <summary>Images: the tutorial's story backgrounds, the atlas textures AtlasController loads and the default
-		/// avatar's parts character making draws (blank placeholders, served plain).</summary>
-		static readonly string[] images_ = new[]
-		{
-			"story/background/story2_bg_01.png", "AMETHYST_BUY", "NUMBER", "HEADER", "DAILYPRINT", "BIRTHDAY", "ARCANA_ATTR", "ARCANA_COMMON",
-			"ARCANA_CARD", "DIVINATION", "NOTICEINFO", "BATTLE_COMMON", "BATTLE_END", "BATTLE_START",
-		}.Concat(AvatarParts()).ToArray();
+		/// <summary>Images the client reads from the install folder: the tutorial's story backgrounds and the avatar parts
+		/// (blank placeholders, served plain; the art read by name is packed, see Packs).</summary>
+		static readonly string[] images_ = new[] { "story/background/story2_bg_01.png" }.Concat(AvatarParts()).ToArray();
 
-		/// <summary>The default avatar of each sex (CharacterCoordinator.DefalutAvatar): body, eyes, mouth, head accessory
-		/// and head, each a picture and its depth map, named as AvatarData names them (sex, category, id, colour).</summary>
+		/// <summary>The avatar parts of each sex, named as AvatarData names them (sex, category, id, colour): every
+		/// category's items 0 and 1 in colour 0, which character making and the classmates (item 1, see Equipments) wear,
+		/// and the depth maps of the default avatar's (CharacterCoordinator.DefalutAvatar: body, eyes, mouth, head
+		/// accessory and head; the other parts are drawn without one).</summary>
 		static IEnumerable<string> AvatarParts()
 		{
 			foreach (int sex in new[] { 1, 2 })
+			{
+				for (int category = 0; category < 16; category++)
+					for (int id = 0; id < 2; id++)
+						yield return string.Format("avatar_{0}{1:00}{2:000}00.png", sex, category, id);
 				foreach (string part in new[] { "0000000", "0100000", "0200000", "0500100", "0800000" })
-					foreach (string suffix in new[] { "", "_depth" })
-						yield return "avatar_" + sex + part + suffix + ".png";
+					yield return "avatar_" + sex + part + "_depth.png";
+			}
 		}
 
 		/// <summary>Version of every resource file and of the resource list.</summary>
@@ -128,7 +130,9 @@ namespace GameServer
 				resource_list_.Add(Resource(name, false, 1));
 			}
 			foreach (string image in new[] { Notice.big, Notice.small, Notice.summon }) cdn_files_[image] = new byte[] { 0 };
-			EventResources();
+			var by_name = new Dictionary<string, byte[]>();
+			EventResources(by_name);
+			Packs(by_name);
 
 			Plain("login/getToken", q =>
 			{

@@ -1,0 +1,101 @@
+// Stand-in for the game's downloadable packs (part of the game-server stand-in, see Server.cs): what the resource list
+// names beside the master data, served by the CDN. The stand-in CPKs (zip archives whose entry names are the file
+// names, made in memory) are those the client binds itself: Atlas_Android.cpk (the scenes' atlas bundles, and every
+// picture and file the client reads by bare name through GameSystem's binder: the texture list's art, the cards, the
+// special event's settings and pictures), tarotcard.cpk (the divination's cards) and the effect packs (a blank bundle
+// for each effect they name; the prefabs are the scene builders'). Loose files: the Lua roots and the battle's Lua
+// scripts (from the folder cdn/, the battle's encrypted with the master data's key as the client reads them), the
+// battle's movies and the avatar parts (blank placeholders).
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public partial class Server
+	{
+		/// <summary>The atlases the scenes list (SceneAtlasManager), each a bundle atlas/name holding its prefab.</summary>
+		static readonly string[] atlases_ = { "Common", "MyRoom", "Prophecy", "Battle", "Shop", "SpecialEvent" };
+
+		/// <summary>The art the texture list's tags name (tag in lower case, .png), and the pictures the code names itself.</summary>
+		static readonly string[] textures_ =
+		{
+			"MYROOM", "ARCANA_BOOK", "ARCANA_LIST_NUMBER", "BATTLE_COMMON", "BATTLE_EFF", "BATTLE_MAIN", "BATTLE_START", "BATTLE_END", "BATTLE_MAJOR",
+			"PROPHECY_LIST", "PROPHECY", "ANSWER_ON", "MYRECORD", "SHOP", "PARCHMENT_00", "PRINT", "SUMMON", "SUMMON_LIST", "AMETHYST_BUY", "NUMBER",
+			"HEADER", "DAILYPRINT", "BIRTHDAY", "ARCANA_ATTR", "ARCANA_COMMON", "ARCANA_CARD", "DIVINATION", "NOTICEINFO",
+		};
+
+		/// <summary>The effect packs: the bundles each holds.</summary>
+		static readonly (string pack, string[] bundles)[] effect_packs_ =
+		{
+			("ProphecyEffectAndroid.cpk", new[] { "ef_answer_flameflash", "ef_answer_flash", "ef_answer_prophecy" }),
+			("AnswerEffectAndroid.cpk", new[] { "ef_answer_brackout", "ef_answer_confetti", "ef_answer_confidence", "ef_answer_congratulation", "ef_answer_failure",
+				"ef_answer_flameflash_00", "ef_answer_flameflash_correct_00", "ef_answer_gold_get", "ef_answer_just_01", "ef_answer_levelup", "ef_answer_levelup_flash",
+				"ef_answer_miss", "ef_answer_start", "ef_answer_whiteout", "ef_battle_trance_discovery_00" }),
+			("BattleEffectsANDROID.cpk", new[] { "ef_battle_arousal", "ef_battle_skill_selection", "ef_battle_defense", "ef_battle_resuscitation", "ef_battle_lose",
+				"ef_battle_rinsen", "ef_battle_cutin_foretel", "ef_battle_win", "ef_battle_arcana_discovery", "ef_battle_arcana_appearance", "ef_battle_arcana_win",
+				"ef_battle_deathblow_arcana", "ef_battle_arcana_barrier" }),
+			("EquipMixidEffectAndroid.cpk", new[] { "ef_synthetic_item" }),
+		};
+
+		/// <summary>The cards' art as the client names it (ArcanaDataManager): each minor arcana's card and up picture by suit,
+		/// rank and number (suits 0-4, ranks 0-5, numbers 0-13), the major arcana's (504-525) and the enemy's (900) by id.</summary>
+		static IEnumerable<string> CardArt()
+		{
+			for (int suit = 0; suit < 5; suit++)
+				for (int rank = 0; rank < 6; rank++)
+					for (int number = 0; number < 14; number++)
+						foreach (string art in new[] { "CardMinorArcana_0", "UpMinorArcana_0" })
+							yield return string.Format("{0}{1:D2}{2:D2}{3:D2}.png", art, suit, rank, number);
+			foreach (int id in Enumerable.Range(504, 22).Append(900))
+				foreach (string art in new[] { "CardArcana_", "Arcana_" })
+					yield return string.Format("{0}{1:D5}.png", art, id);
+		}
+
+		/// <summary>The movies the arcanas play in battle (start, wait, effect), by id as the master rows name them.</summary>
+		static IEnumerable<string> Movies()
+		{
+			foreach (int id in new[] { 1, 2, 3, 900 })
+				foreach (string movie in new[] { "start", "wait", "effect" })
+					yield return "arcana" + id + "_" + movie + ".usme";
+		}
+
+		/// <summary>Makes the packs and lists them, with the loose files, in the resource list; by_name: the files the
+		/// client reads by bare name (beside the art), which go into Atlas_Android.cpk.</summary>
+		void Packs(Dictionary<string, byte[]> by_name)
+		{
+			var atlas = new Dictionary<string, byte[]>(by_name);
+			foreach (string name in atlases_) atlas["atlas/" + name.ToLower()] = new byte[] { 0 };
+			var images = textures_.Select(t => t.ToLower() + ".png").Append("title_22.png").Concat(CardArt());
+			var image_list = JsonNode.Parse(master_data_.First(m => m.name == "image_url_list").json).AsArray();
+			foreach (string image in images.Concat(image_list.Select(i => (string)i["file_name"]))) atlas[image] = new byte[] { 0 };
+			var files = new Dictionary<string, byte[]>
+			{
+				["Atlas_Android.cpk"] = Cpk(atlas.Select(f => (f.Key, System.Text.Encoding.UTF8.GetString(f.Value))).ToArray()),
+				["tarotcard.cpk"] = Cpk(Enumerable.Range(0, 22).Select(i => "tarotcard_" + i.ToString("D2") + ".png").Append("tarotcard_back.png").Select(f => (f, "\0")).ToArray()),
+			};
+			foreach (var (pack, bundles) in effect_packs_) files[pack] = Cpk(bundles.Select(b => (b, b)).ToArray());
+			foreach (string movie in Movies()) files[movie] = new byte[] { 0 };
+			foreach (var (name, file) in files)
+			{
+				cdn_files_[name] = file;
+				resource_list_.Add(Resource(name, false, file.Length));
+			}
+			// The Lua roots the story state loads (plain) and the battle's rules and skill scripts (encrypted).
+			foreach (string folder in new[] { "LuaRoot", "ArcanaBattle" })
+			{
+				string root = Path.Combine(cdn_root, folder);
+				if (!Directory.Exists(root)) continue;
+				foreach (string path in Directory.GetFiles(root, "*", SearchOption.AllDirectories).OrderBy(p => p))
+				{
+					string name = Path.GetRelativePath(cdn_root, path).Replace('\\', '/');
+					bool secure = folder == "ArcanaBattle";
+					byte[] file = secure ? EncryptFile(File.ReadAllText(path)) : File.ReadAllBytes(path);
+					cdn_files_[name] = file;
+					resource_list_.Add(Resource(name, secure, file.Length));
+				}
+			}
+		}
+	}
+}
