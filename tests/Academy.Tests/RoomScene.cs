@@ -119,9 +119,8 @@ namespace Academy.Tests {
 		/// GameSystem prefab's header the prefab values it needs (its fade backdrop, default popup and print sheet are the start's).</summary>
 		public static GameServer.Server Boot(string folder) {
 			GameConfig.SetConnectServer("", "", 1);	// the addresses the code starts with, whatever ran before
-			GameServer.Server server = Host.Boot(folder);
-			Engine.Run(30);
-			GameConfig.CreateGameData();
+			GameServer.Server server = TitleScene.BootToTitle(folder);
+			TitleScene.Download();
 			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);
 			Data();
 			GameSystem.scene_controller.PoolCreate("Room", GameSystem.scene_controller.gameObject);
@@ -219,6 +218,7 @@ namespace Academy.Tests {
 			Engine.RegisterScene(SceneName.MyRoom.ToString(), () => {
 				if (data) Data();	// after the loading scene read the master data
 				GameObject ui_root = Host.UiRoot();
+				SceneKit.Atlases(ui_root.transform, "Common", "MyRoom");
 
 				GameObject room = SceneKit.Object("MyRoom", null, typeof(Academy.MyRoom.MyRoomController), typeof(Academy.MyRoom.MyRoomState));
 				var controller = room.GetComponent<Academy.MyRoom.MyRoomController>();

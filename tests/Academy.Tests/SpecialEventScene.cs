@@ -19,6 +19,7 @@ namespace Academy.Tests {
 		}
 
 		static SceneControllerBase Build(Transform root) {
+			SceneKit.Atlases(root, "Common", "SpecialEvent");
 			GameObject scene = Host.Blank("SpecialEvent", root, typeof(SpecialEventController), typeof(SpecialEventState));
 			var controller = scene.GetComponent<SpecialEventController>();
 			Host.Set(controller, "state_", scene.GetComponent<SpecialEventState>());

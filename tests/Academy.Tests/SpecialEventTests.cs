@@ -28,9 +28,6 @@ namespace Academy.Tests {
 			GameConfig.SaveGameData();
 			TitleScene.StartToLoading();
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom" && !GameSystem.fade_controller.IsFade(), Host.WaitFrames));
-			// The installed resources are read through GameSystem's binder by name (the event's settings and pictures, as
-			// the atlases and the divination's pictures are); nothing in src/ binds them there, so the test does.
-			GameSystem.instance.StartCoroutine(GameSystem.binder.BindDirectory(GameSystem.instance, CRI.BindModule.installTargetPath));
 			AppGameData.temporary.current_event_banner_index_ = GameSystem.user.banner_info.FindIndex(b => b.type == (int)BvsNetworkData.OpenBanner.kOpenBannerTypeSceneChange);
 			GameSystem.scene_manager.NextScene((int)SceneName.SpecialEvent);
 			SpecialEventState state = null;

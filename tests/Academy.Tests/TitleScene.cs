@@ -40,11 +40,16 @@ namespace Academy.Tests {
 		/// <summary>Takes the title's start, lets the resource download run and taps the screen: the Loading scene
 		/// loads.</summary>
 		public static void StartToLoading() {
-			if (!Host.Tap("title_button") || !Engine.RunUntil(() => GameConfig.game_config_data.resVer != 0 && GameObject.Find("touch_icon") != null, Host.WaitFrames))
-				throw new InvalidOperationException("the resource download did not end");
+			Download();
 			Engine.TapScreen();
 			if (!Engine.RunUntil(() => Engine.LoadedScene == "Loading", Host.WaitFrames))
 				throw new InvalidOperationException("the Loading scene did not load");
+		}
+
+		/// <summary>Takes the title's start and lets the resource download run (the title then waits for a tap).</summary>
+		public static void Download() {
+			if (!Host.Tap("title_button") || !Engine.RunUntil(() => GameConfig.game_config_data.resVer != 0 && GameObject.Find("touch_icon") != null, Host.WaitFrames))
+				throw new InvalidOperationException("the resource download did not end");
 		}
 
 		/// <summary>Clicks the button a component holds in a serialised field, once no fade holds the buttons and the
