@@ -16,7 +16,7 @@ namespace GameServer
 	public partial class Server
 	{
 		/// <summary>The atlases the scenes list (SceneAtlasManager), each a bundle atlas/name holding its prefab.</summary>
-		static readonly string[] atlases_ = { "Common", "MyRoom", "Prophecy", "Battle", "Shop", "SpecialEvent" };
+		static readonly string[] atlases_ = { "Common", "MyRoom", "Prophecy", "Battle", "Shop", "Summon", "Other", "SpecialEvent" };
 
 		/// <summary>The art the texture list's tags name (tag in lower case, .png), and the pictures the code names itself.</summary>
 		static readonly string[] textures_ =

@@ -15,39 +15,6 @@ namespace Academy.Tests {
 	/// and the taps a player makes through the battle; the battle's controller with its Lua chunks and container as the
 	/// battle states leave them.</summary>
 	static class BattleScene {
-		/// <summary>The three battle chunks (ArcanaPropertyFunction, SkillManagerFunction, SimulateFunction) in the
-		/// shape their callers read: each function returns its values by position.</summary>
-		public static readonly string[] LuaChunks = {
-			@"function GetSurvival() return 10, 20, 30 end
-function GetOpeningArousalValue() return 0 end
-function GetArousalValue() return 0, 0 end
-function GetRecoveryValue() return 1, 2, 3, 4, 5, 6, 7, 8 end
-function GetMissValue() return 0, 0 end
-function GetCriticalValue() return 0, 0 end
-function GetChargeValue() return 0, 0 end
-function GetAvoidanceValue() return 0, 0 end
-function CheckNormalSuit(p, n, s) return 100 end
-function CheckProtectionArcana(p, n, s) return 100 end
-function CheckWeek(p, n, w) return 100 end
-function CheckMajor(p, n, s) return 100 end
-function CheckBarrier(p, n, s) return 100 end",
-			@"function GetWGuard(id) return false end
-function IsResaveDouble(id) return false end
-function GetSkillTurn(t) return 2, 2 end
-function GetPoisonDamage() return 1, 2, 3, 4 end
-function GetBuffValue(t, c) return 20 * c end",
-			@"function GetDamageSwingRange() return 100, 101, 100, 101 end
-function GetArousalUp() return 50, 100, 100 end
-function GetCondDamagePoint() return 1, 10 end
-function GetDamageSkillPoint() return 1, 2, 1, 2, 1, 2 end
-function GetDamageSkillPointOfGuard() return 1, 2, 1, 2, 1, 2 end
-function GetDamageSkillPointOfGuardBroken() return 1, 2, 1, 2, 1, 2 end
-function GetEndSkillPoint() return 1, 2, 1, 2, 1, 2 end
-function GetArousalCheck() return 40, 10 end
-function GetSkillShingan(id, damage, difficulty) return false, damage, false, false end
-function GetSkillDamage(id, damage, def, level) local d = damage - def if d < 1 then d = 1 end return d, 0 end",
-		};
-
 		/// <summary>The plain attack the test arcanas know by default: type Normal, one enemy, its power as damage.</summary>
 		public const int AttackSkill = 36;
 		/// <summary>A sure poisoning of one enemy (type Poison, effect only).</summary>
@@ -74,55 +41,9 @@ function GetSkillDamage(id, damage, def, level) local d = damage - def if d < 1 
 			AppGameData.SetArcanaData("[" + string.Join(",", rows) + "]");
 		}
 
-		/// <summary>The battle chunks' downloaded files, in the order LuaPreCompileExecute loads them.</summary>
-		public static readonly string[] LuaFiles = {
-			"ArcanaBattle/simulate/ArcanaPropertyFunction.lua", "ArcanaBattle/simulate/SkillManagerFunction.lua", "ArcanaBattle/simulate/SimulateFunction.lua",
-		};
-
-		/// <summary>The skills' downloaded scripts (their animation): each pops the damage of the reactions it hits,
-		/// in the shape ArcanaBattleSkill rewrites (the coroutine, Start and SetLoadBundle).</summary>
-		const string SkillScript = @"local coro = coroutine.create(function()
-	for i = 0, hit_reactions_count - 1 do
-		BATTLE:DamagePop(hit_reactions[i].id, hit_reactions[i].fix_damage, hit_reactions[i].buff_only_hit)
-	end
-	BATTLE:Wait(0.3)
-	coroutine.yield()
-	BATTLE:LuaStat(false)
-end)
-function Start()
-	coroutine.resume(coro)
-	return 0
-end
-function SetLoadBundle()
-end";
-		/// <summary>The skill scripts the battle loads: the attack (0 and the arcanas' 36, poison 50), the status change,
-		/// the last defence, survival and the firewall.</summary>
-		static readonly string[] skill_files_ = {
-			"ArcanaBattle/skill/skill_000.lua", "ArcanaBattle/skill/skill_036.lua", "ArcanaBattle/skill/skill_050.lua", "ArcanaBattle/skill/StatusAdmire.lua",
-			"ArcanaBattle/skill/AutoSelfRecover.lua", "ArcanaBattle/skill/Survival.lua", "ArcanaBattle/skill/SpecialSkill.lua",
-		};
-
-		/// <summary>The battle chunks as the download leaves them: each file encrypted under its resource code's key,
-		/// which ResourceManager.GetDecryptCodeData reads.</summary>
-		public static void LuaData() {
-			var codes = new Dictionary<string, ResourceManager.ResourceCode>();
-			string[] files = LuaFiles.Concat(skill_files_).ToArray();
-			for (int i = 0; i < files.Length; i++) {
-				var code = new ResourceManager.ResourceCode(files[i], 1, "battle-iv-" + (i % 10) + "-----", "battle-key-" + (i % 10) + "----", true, 2, 0);
-				var aes = new Encryption.AES();
-				aes.SetAesKey(code.init_vector, code.pass_key);
-				string path = System.IO.Path.Combine(CRI.BindModule.installTargetPath, files[i]);
-				System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
-				System.IO.File.WriteAllBytes(path, aes.EncryptToByte(i < LuaChunks.Length ? LuaChunks[i] : SkillScript));
-				codes[files[i]] = code;
-			}
-			ResourceManager.SetResourceCode(codes);
-		}
-
-		/// <summary>The battle scene's controller with the player command the simulator reads, its Lua chunks loaded
-		/// the way LuaPreCompileExecute loads them.</summary>
+		/// <summary>The battle scene's controller with the player command the simulator reads, its Lua chunks (the
+		/// title's download) loaded the way LuaPreCompileExecute loads them.</summary>
 		public static ArcanaBattleController Controller() {
-			LuaData();
 			var controller = new GameObject("ArcanaBattleController").AddComponent<ArcanaBattleController>();
 			Host.Set(controller, "<player_command>k__BackingField", new GameObject("PlayerCommand").AddComponent<PlayerCommand>());
 			ArcanaProperty.Controller_ = controller;
@@ -285,6 +206,7 @@ end";
 		public static void RegisterArcanaBattle() {
 			Engine.RegisterScene(Common.SceneName.ArcanaBattle.ToString(), () => {
 				GameObject ui_root = Host.UiRoot();
+				SceneKit.Atlases(ui_root.transform, "Common", "Battle");
 				GameObject camera = Host.Blank("Camera", ui_root.transform, typeof(Camera), typeof(UnityStandardAssets.ImageEffects.Blur),
 					typeof(UnityStandardAssets.ImageEffects.Vortex), typeof(UnityStandardAssets.ImageEffects.MotionBlur), typeof(CustomShader.MonoToneEffect));
 				camera.tag = "MainCamera";
@@ -450,12 +372,10 @@ end";
 			}
 		}
 
-		/// <summary>What the title and loading scenes leave for the battle and the mixing (after RoomScene.Login): the
-		/// battle's Lua chunks and skill scripts, its texts and sounds, the texture list with the atlases, the arcanas' card
-		/// and up images bound from a downloaded archive, their movies and the effect bundles (blank placeholders), and the
-		/// player's skill in the user master rows.</summary>
+		/// <summary>What the loading scene leaves for the battle and the mixing (after RoomScene.Login): its texts and
+		/// sounds, the texture list, and the player's skill in the user master rows (the Lua chunks and skill scripts, the
+		/// art, movies and effect bundles are the title's download).</summary>
 		public static void Downloads(string folder) {
-			LuaData();
 			// The battle's texts in the master data (each "{0}"), beside those the bank holds.
 			var battle = new List<GameTextBank.TextTable> { new GameTextBank.TextTable("Battle", "BATTLE_EVENT_REWARDS", "{0}") };
 			for (int i = 1; i <= 70; i++) battle.Add(new GameTextBank.TextTable("Battle", "BATTLE_TEXT_" + i.ToString("00"), "{0}"));
@@ -463,13 +383,6 @@ end";
 			// The room's battle menu shows the event battle tickets held.
 			GameTextBank.GameTextList.text_bank["Event"] = new List<GameTextBank.TextTable> { new GameTextBank.TextTable("Event", "EVENT_BATTLE_TICKET_NUM", "{0}") };
 			TextureList.LoadTexList("[" + string.Join(",", Array.ConvertAll(textures_, t => "{\"tag_name\":\"" + t + "\",\"file_name\":\"" + t.ToLower() + ".png\"}")) + "]");
-			var images = new List<string>(Array.ConvertAll(textures_, t => t.ToLower() + ".png"));
-			foreach (BattleArcanaData arcana in AppGameData.temporary.arcana_data) {
-				images.Add(GameSystem.arcana_manager.GetArcanaCardSpriteName(arcana.id));
-				images.Add(GameSystem.arcana_manager.GetArcanaUpSpriteName(arcana.id));
-				foreach (string movie in new[] { arcana.start_movie, arcana.wait_movie, arcana.effect_movie })
-					System.IO.File.WriteAllBytes(System.IO.Path.Combine(CRI.BindModule.installTargetPath, movie), new byte[] { 0 });
-			}
 			// The battle's sounds in the sound lists (tag and cue, cue and sheet), beside those already set.
 			var tags = new Dictionary<string, string>(CRI.AtomAudioPlayer.SoundKeyList);
 			foreach (string tag in sounds_.Split(' ')) tags[tag] = tag.ToLower();
@@ -478,20 +391,6 @@ end";
 				"[" + string.Join(",", tags.Select(t => "{\"sheet_name\":\"" + t.Key + "\",\"cue_name\":\"" + t.Value + "\"}")) + "]", "[ ]");
 			// The player's skills by level in the user master rows: the attack from level 1.
 			AppGameData.temporary.user_data_table[1].skills.Add(AttackSkill);
-			Archive(folder, "battle.cpk", images);
-			// The effect bundles (each a bundle whose prefabs are blank placeholders), which the effect manager binds itself.
-			Archive(folder, "BattleEffectsANDROID.cpk", new[] { "ef_battle_arousal", "ef_battle_skill_selection", "ef_battle_defense", "ef_battle_resuscitation", "ef_battle_lose",
-				"ef_battle_rinsen", "ef_battle_cutin_foretel", "ef_battle_win", "ef_battle_arcana_discovery", "ef_battle_arcana_appearance", "ef_battle_arcana_win",
-				"ef_battle_deathblow_arcana", "ef_battle_arcana_barrier" });
-			GameSystem.instance.StartCoroutine(GameSystem.binder.BindCpk(GameSystem.instance, CRI.BindModule.installTargetPath, "battle.cpk"));
-			Engine.Run(5);
-		}
-
-		/// <summary>A stand-in CPK in folder holding the files (each a blank, non-empty placeholder).</summary>
-		static void Archive(string folder, string name, IEnumerable<string> files) {
-			using (var cpk = new System.IO.Compression.ZipArchive(System.IO.File.Create(System.IO.Path.Combine(folder, name)), System.IO.Compression.ZipArchiveMode.Create))
-				foreach (string file in new HashSet<string>(files))
-					using (var entry = cpk.CreateEntry(file).Open()) entry.WriteByte(0);
 		}
 
 		/// <summary>The arcanas of the server's battles in the master data: its enemy (900) and the player's three.</summary>

@@ -23,8 +23,8 @@ namespace Academy.Tests {
 		}
 
 		void Boot() {
-			server_ = Host.Boot(folder_.path);
-			Engine.Run(60);
+			server_ = TitleScene.BootToTitle(folder_.path);
+			TitleScene.Download();
 		}
 
 		[Fact]

@@ -8,20 +8,18 @@ namespace Academy.Tests {
 	/// as login leaves it, then a scene's GameSystemInitializer, controller and state machine with their serialised
 	/// fields filled the way host/ fills a prefab's.</summary>
 	public static class ProphecyScene {
-		/// <summary>Boots to the first-launch terms, then sets what title and login leave (game data, session, the
-		/// user), the master data the group's scenes read, and the GameSystem prefab parts they use (launcher
+		/// <summary>Boots to the title (the terms' yes makes the game data), lets its start download the resources, then
+		/// sets what title and login leave (session, the user), the master data the group's scenes read, and the GameSystem prefab parts they use (launcher
 		/// badges, the header's move curves, the yes/no popup).</summary>
 		public static GameServer.Server Boot(string folder) {
 			// The addresses the code names (a test before may have left its own server's).
 			GameConfig.SetConnectServer(string.Empty, string.Empty, 1);
-			GameServer.Server server = Host.Boot(folder);
-			// The first launch has asked for the server's address and shows the terms.
-			Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Boot.BootState>()?.mainState is Academy.Boot.BootState.UseRuleState, 600);
+			GameServer.Server server = TitleScene.BootToTitle(folder);
+			TitleScene.Download();
 			// Master data: the player's level table (read when the user is first built).
 			AppGameData.SetUserData("[{\"level\":1,\"total_exp\":0,\"exp\":100,\"max_pp\":12,\"max_mp\":10},{\"level\":2,\"total_exp\":100,\"exp\":200,\"max_pp\":13,\"max_mp\":11},"
 				+ "{\"level\":3,\"total_exp\":300,\"exp\":300,\"max_pp\":14,\"max_mp\":12}]");
-			// What the title and login scenes leave: game data, the session and its key, the user.
-			GameConfig.CreateGameData();
+			// What the title and login scenes leave: the session and its key, the user.
 			GameConfig.SessionID = "prophecy-test";
 			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);
 			GameSystem.user.user_info = new UserParameter.UserInfoData();
@@ -64,14 +62,6 @@ namespace Academy.Tests {
 			}
 			AppGameData.SetSuitData("[" + string.Join(",", suits) + "]");
 			AppGameData.SetArcanaData("[" + string.Join(",", arcanas) + "]");
-			// Their card and up art, downloaded game data bound as the loading scene binds it: blank images.
-			System.IO.Directory.CreateDirectory(CRI.BindModule.installTargetPath);
-			using (var cpk = new System.IO.Compression.ZipArchive(System.IO.File.Create(System.IO.Path.Combine(CRI.BindModule.installTargetPath, "arcana.cpk")), System.IO.Compression.ZipArchiveMode.Create))
-				for (int n = 0; n < 3; n++)
-					foreach (string art in new[] { "CardMinorArcana_0", "UpMinorArcana_0" }) cpk.CreateEntry(art + "0000" + n.ToString("D2") + ".png");
-			bool bound = false;
-			GameSystem.instance.StartCoroutine(ShopScene.Then(GameSystem.binder.BindCpk(GameSystem.instance, CRI.BindModule.installTargetPath, "arcana.cpk"), () => bound = true));
-			Engine.RunUntil(() => bound, 300);
 			// Master data: the rank-1 exp, growth and evolution rows those arcana need.
 			AppGameData.SetExpData("{\"tables\":[{\"table\":[{\"difference\":10,\"need\":10,\"total\":0},{\"difference\":10,\"need\":10,\"total\":10}]}]}");
 			AppGameData.SetGrowData("[{\"lebel\":1,\"growth\":[1000,1000,1000,1000,1000]}]");
@@ -84,11 +74,9 @@ namespace Academy.Tests {
 				+ "PROPHECY_BATTLE_LIGHT PROPHECY_DRUMROLL PROPHECY_SQUARE_EFFECT").Split(' ');
 			CRI.AtomAudioPlayer.SetSoundData("[" + string.Join(",", Array.ConvertAll(bgm, t => "{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"" + t + "\"}")) + "]",
 				"[" + string.Join(",", Array.ConvertAll(bgm, t => "{\"sheet_name\":\"" + t + "\",\"cue_name\":\"" + t + "\"}")) + "]", "[]");
-			// The texture list as master data leaves it: each atlas a blank image file.
-			string blank = System.IO.Path.Combine(folder, "blank.png");
-			System.IO.File.WriteAllBytes(blank, new byte[] { 0 });
+			// The texture list as master data leaves it: each atlas's file in the downloaded art.
 			Academy.TextureList.LoadTexList("[" + string.Join(",", Array.ConvertAll(new[] { "PROPHECY_LIST", "PROPHECY", "ARCANA_BOOK", "MYROOM", "ANSWER_ON", "MYRECORD" },
-				t => "{\"tag_name\":\"" + t + "\",\"file_name\":\"" + blank + "\"}")) + "]");
+				t => "{\"tag_name\":\"" + t + "\",\"file_name\":\"" + t.ToLower() + ".png\"}")) + "]");
 			// Master data: the texts the group's scenes read, each "{0}".
 			var texts = new System.Collections.Generic.List<string>();
 			foreach (string scene in new[] { "Prophecy", "ProphecyList", "AnswerOn" })

@@ -20,6 +20,7 @@ namespace Academy.Tests {
 		/// and the row prefabs of each page.</summary>
 		static void RegisterProphecyList() {
 			SceneKit.Register(SceneName.ProphecyList, center => {
+				SceneKit.Atlases(center, "Common", "Prophecy");
 				GameObject scene = SceneKit.Object("ProphecyList", null, go => {
 					GameObject manager = SceneKit.Prefab(ProphecyScene.Ready, "ProphecyListManager", null, typeof(ProphecyListManager));
 					var m = manager.GetComponent<ProphecyListManager>();
@@ -100,6 +101,7 @@ namespace Academy.Tests {
 		/// (answer buttons, question panel, bet popup, time line, amethyst and special popups).</summary>
 		static void RegisterProphecy() {
 			SceneKit.Register(SceneName.Prophecy, center => {
+				SceneKit.Atlases(center, "Common", "Prophecy");
 				GameObject scene = SceneKit.Object("Prophecy", null, go => {
 					GameObject manager = Host.Blank("ProphecyManager", null, typeof(UIGrid), typeof(Academy.Prophecy.ProphecyManager));
 					var m = manager.GetComponent<Academy.Prophecy.ProphecyManager>();
@@ -131,6 +133,7 @@ namespace Academy.Tests {
 		/// ranking row prefabs.</summary>
 		internal static void RegisterMyRecord() {
 			SceneKit.Register(SceneName.MyRecord, center => {
+				SceneKit.Atlases(center, "Common", "Prophecy");
 				GameObject scene = SceneKit.Object("MyRecord", null, go => {
 					GameObject manager = Host.Blank("MyRecordManager", go.transform, typeof(UIScrollView), typeof(UICenterOnChild), typeof(Academy.MyRecord.MyRecordManager));
 					var m = manager.GetComponent<Academy.MyRecord.MyRecordManager>();
@@ -194,6 +197,7 @@ namespace Academy.Tests {
 		/// (production, question panel, answer rows, odds result, player result, group change), and the effects.</summary>
 		static void RegisterAnswer() {
 			SceneKit.Register(SceneName.Answer, center => {
+				SceneKit.Atlases(center, "Common", "Prophecy");
 				GameObject scene = SceneKit.Object("Answer", null, go => {
 					GameObject manager = Host.Blank("AnswerManager", null, typeof(Academy.Answer.AnswerManager));
 					var m = manager.GetComponent<Academy.Answer.AnswerManager>();

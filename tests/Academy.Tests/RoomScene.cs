@@ -73,8 +73,8 @@ namespace Academy.Tests {
 		const string UserTable = "[{\"level\":0,\"total_exp\":0,\"exp\":0,\"max_pp\":12,\"max_mp\":3},{\"level\":1,\"total_exp\":0,\"exp\":100,\"max_pp\":12,\"max_mp\":3}]";
 
 		/// <summary>What the loading scene leaves for the room after login: the user's master rows and defaults, the
-		/// first-login flags, no term ranking result, the titles, a notice banner, the equipment cache, and the
-		/// archives (Archives). Today's fortune comes only from a login through the loading scene (Launch).</summary>
+		/// first-login flags, no term ranking result, the titles, a notice banner and the equipment cache (the archives
+		/// are the title's download, see Boot). Today's fortune comes only from a login through the loading scene (Launch).</summary>
 		public static void Login(string folder) {
 			AppGameData.SetUserData(UserTable);
 			GameSystem.SetUserData();
@@ -92,25 +92,6 @@ namespace Academy.Tests {
 			slots[0] = GameSystem.user.parameter.main_degree = 1;
 			GameSystem.user.banner_info = new System.Collections.Generic.List<API.BannerInformationData> {
 				new API.BannerInformationData { big = "banner/notice.png", small = "banner/notice_s.png", summon = "banner/notice_g.png", url = "" } };
-			Archives(folder);
-		}
-
-		/// <summary>The archives the title scene downloads and binds: the tarot cards (every major arcana's face) and the
-		/// room atlases (blank images).</summary>
-		public static void Archives(string folder) {
-			Cards(folder, Enumerable.Range(0, 22).ToArray());
-			using (var cpk = new System.IO.Compression.ZipArchive(System.IO.File.Create(System.IO.Path.Combine(folder, "room.cpk")), System.IO.Compression.ZipArchiveMode.Create))
-				foreach (string file in new[] { "myroom.png", "arcana_book.png", "arcana_list_number.png", "battle_common.png" }) cpk.CreateEntry(file);
-			GameSystem.scene_controller.StartCoroutine(GameSystem.binder.BindCpk(GameSystem.scene_controller, CRI.BindModule.installTargetPath, "room.cpk"));
-			Engine.Run(5);
-		}
-
-		/// <summary>The tarot card archive the title scene downloads, with the card back and the given card faces (blank images).</summary>
-		public static void Cards(string folder, params int[] cards) {
-			using (var cpk = new System.IO.Compression.ZipArchive(System.IO.File.Create(System.IO.Path.Combine(folder, "tarotcard.cpk")), System.IO.Compression.ZipArchiveMode.Create)) {
-				cpk.CreateEntry("tarotcard_back.png");
-				foreach (int card in cards) cpk.CreateEntry("tarotcard_" + card.ToString("D2") + ".png");
-			}
 		}
 
 		/// <summary>Boots the start in folder and runs it until GameSystem has loaded its instance, then does what the
@@ -147,7 +128,6 @@ namespace Academy.Tests {
 					throw new InvalidOperationException("the Title scene did not load");
 			}
 			server.cdn_root = System.IO.Path.Combine(folder, "cdn");
-			Archives(folder);
 			RegisterMyRoom(true);
 			if (first) TitleScene.StartToLoading();
 			else Host.Tap("title_button");

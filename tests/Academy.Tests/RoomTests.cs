@@ -46,7 +46,6 @@ namespace Academy.Tests {
 		[Fact]
 		public void ContactOpensThePageWithTheUsersTag() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
-				RoomScene.Archives(folder_.path);
 				// The contact page's address, as the master data's url list gives it (opened in the browser).
 				URLList.LoadURLList("[{\"key\":\"Contact\",\"url\":\"https://contact.example/?v={1}&tag={2}\",\"url_review\":\"https://contact.example/?v={1}&tag={2}\",\"type\":1,\"type_review\":1}]");
 				OtherState state = null;
@@ -148,7 +147,6 @@ namespace Academy.Tests {
 		[InlineData(1, 0, 6, 0, "XVII 星\n(正位置)", "fortune_bonus_00")]
 		public void TodaysFortuneShowsItsCardAndCloses(int id, int position, int rank, int card, string name, string bonus) {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
-				RoomScene.Cards(folder_.path, card);
 				AppGameData.temporary.daily_fortune = new Academy.GameData.DailyFortuneData {
 					id = id, number = "XVII", arcanaName = "星", position = position, detail = "希望が見える日", rewardRank = rank, poComment = "いい日" };
 				var divination = new Academy.DailyDivination.DailyDivination { create_prefab_ = RoomScene.Divination() };
@@ -253,7 +251,6 @@ namespace Academy.Tests {
 		public void TheRoomMenusFirstPageOpensTheProfile() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
 				var menu = RoomScene.LoadRoom(server, folder_.path).myroom_menu_;
-				SocialScene.AvatarArt(folder_.path);
 				SceneKit.Register(SceneName.Profile, SocialTests.BuildProfile, true);
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(menu.page_num_list, "left_arrow_button_")));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(menu, "profile_button_")));

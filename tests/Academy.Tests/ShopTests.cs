@@ -99,12 +99,6 @@ namespace Academy.Tests {
 			// The art, and the cards' pictures (downloaded).
 			ShopScene.Art(folder, SummonScene.Art.Concat(server.summon_pool.SelectMany(c => new[] { GameSystem.arcana_manager.GetArcanaUpSpriteName(c.arcanaId), GameSystem.arcana_manager.GetArcanaCardSpriteName(c.arcanaId) })).ToArray());
 			SummonScene.Sounds();
-			// The effect pack the loading scene downloads (with its completion handler set, as the downloader sets it).
-			bool installed = false;
-			GameSystem.binder.installComplete = () => installed = true;
-			GameSystem.instance.StartCoroutine(GameSystem.binder.InstallRequest(GameSystem.instance, GameConfig.CDNServerPath, "SummonEffectAndroid.cpk"));
-			Assert.True(Engine.RunUntil(() => installed, 300));
-			GameSystem.binder.installComplete = null;
 			Academy.Summon.SummonState state = null;
 			SummonScene.Register(s => state = s);
 			GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Gacha);

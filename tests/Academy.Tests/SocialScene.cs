@@ -10,15 +10,12 @@ namespace Academy.Tests {
 	static class SocialScene {
 		public const int UserId = 77;
 
-		/// <summary>Boots to the title, and sets what login leaves behind: the player and the texts
+		/// <summary>Boots to the title, lets its start download the resources, and sets what login leaves behind: the player and the texts
 		/// the social scenes show.</summary>
 		public static GameServer.Server Boot(string folder) {
 			GameConfig.SetConnectServer("", "", 1);	// the addresses the code starts with, whatever ran before
-			GameServer.Server server = Host.Boot(folder);
-			Engine.Run(60);
-			// First launch: the terms' yes creates the game data and leaves for the title.
-			if (!Host.Tap("button_yes") || !Engine.RunUntil(() => Engine.LoadedScene == "Title", Host.WaitFrames))
-				throw new InvalidOperationException("the start did not reach the title: " + string.Join("\n", Engine.Log.TakeLast(30)));
+			GameServer.Server server = TitleScene.BootToTitle(folder);
+			TitleScene.Download();
 			GameSystem.user.parameter.user_id = UserId;
 			GameSystem.user.parameter.user_name = "Player";
 			GameSystem.user.parameter.friendId = "3000000077";
@@ -27,17 +24,7 @@ namespace Academy.Tests {
 			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);
 			GameTextBank.GameTextList.Load(Texts);
 			CRI.AtomAudioPlayer.SetSoundData(@"[{""sheet_name"":""bgm_i_v1"",""cue_name"":""bgm_myroom""}]", @"[{""sheet_name"":""BGM_MYROOM"",""cue_name"":""bgm_myroom""}]", "[ ]");
-			AvatarArt(folder);
 			return server;
-		}
-
-		/// <summary>The avatar art the download leaves in persistentDataPath (blank placeholders): both sexes, every
-		/// category, the plain items 0 and 1 in colour 0 that the stand-in's players wear.</summary>
-		public static void AvatarArt(string folder) {
-			foreach (int sex in new[] { 1, 2 })
-				for (int category = 0; category < 16; category++)
-					for (int id = 0; id < 2; id++)
-						System.IO.File.WriteAllBytes(System.IO.Path.Combine(folder, string.Format("avatar_{0}{1:00}{2:000}00.png", sex, category, id)), new byte[] { 0 });
 		}
 
 		/// <summary>The log for a failure message: its first exceptions and its last lines.</summary>

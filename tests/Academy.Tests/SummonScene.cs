@@ -34,6 +34,7 @@ namespace Academy.Tests {
 				Engine.RegisterResource(name + ".prefab", effect);
 			}
 			SceneKit.Register(Academy.Common.SceneName.Gacha, center => {
+				SceneKit.Atlases(center, "Common", "Summon");
 				GameObject summon = SceneKit.Object("Summon", center, go => {
 					var controller = go.GetComponent<SummonController>();
 					Host.Set(controller, "gacha_manager_trans_", Manager());
