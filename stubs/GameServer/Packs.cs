@@ -16,14 +16,14 @@ namespace GameServer
 	public partial class Server
 	{
 		/// <summary>The atlases the scenes list (SceneAtlasManager), each a bundle atlas/name holding its prefab.</summary>
-		static readonly string[] atlases_ = { "Common", "MyRoom", "Prophecy", "Battle", "Shop", "Summon", "Other", "SpecialEvent" };
+		static readonly string[] atlases_ = { "Common", "MyRoom", "Prophecy", "Battle", "Shop", "Summon", "Other", "BookShelf", "SpecialEvent" };
 
 		/// <summary>The art the texture list's tags name (tag in lower case, .png), and the pictures the code names itself.</summary>
 		static readonly string[] textures_ =
 		{
 			"MYROOM", "ARCANA_BOOK", "ARCANA_LIST_NUMBER", "BATTLE_COMMON", "BATTLE_EFF", "BATTLE_MAIN", "BATTLE_START", "BATTLE_END", "BATTLE_MAJOR",
 			"PROPHECY_LIST", "PROPHECY", "ANSWER_ON", "MYRECORD", "SHOP", "PARCHMENT_00", "PRINT", "SUMMON", "SUMMON_LIST", "AMETHYST_BUY", "NUMBER",
-			"HEADER", "DAILYPRINT", "BIRTHDAY", "ARCANA_ATTR", "ARCANA_COMMON", "ARCANA_CARD", "DIVINATION", "NOTICEINFO",
+			"HEADER", "DAILYPRINT", "BIRTHDAY", "ARCANA_ATTR", "ARCANA_COMMON", "ARCANA_CARD", "DIVINATION", "NOTICEINFO", "BOOKSHELF_BG",
 		};
 
 		/// <summary>The effect packs: the bundles each holds.</summary>

@@ -101,7 +101,6 @@ namespace Academy.Tests {
 		[Fact]
 		public void TheEventsStoryIsRecordedInTheEventData() {
 			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
-				StoryScene.WriteLuaRoot(folder_.path);
 				Engine.RegisterScene(SceneName.Story.ToString(), StoryScene.BuildStory);
 				Open(server, 0, 0);
 				var controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using Academy.Story;
 using UnityEngine;
@@ -149,6 +148,7 @@ namespace Academy.Tests {
 		/// shelf list (a table), and the shelf and book prefabs the list spawns.</summary>
 		public static void BuildBookShelf() {
 			SceneKit.Build(root => {
+				SceneKit.Atlases(root, "Common", "BookShelf");
 				GameObject scene = Host.Blank("BookShelf", root, typeof(BookShelf.BookShelfController), typeof(BookShelf.BookShelfState));
 				GameObject list = Host.Blank("BookShelfList", scene.transform, typeof(UITable), typeof(UIPanel), typeof(UIScrollView), typeof(BookShelf.BookShelfList));
 				GameObject shelf = Host.Blank("BookShelfObject", list.transform, typeof(UISprite), typeof(BookShelf.BookShelfObject));
@@ -160,20 +160,6 @@ namespace Academy.Tests {
 				book.SetActive(false);
 				return scene.GetComponent<BookShelf.BookShelfController>();
 			}, true);
-		}
-
-		/// <summary>The smallest lib/root and Adv/_adv_root the story state loads (downloaded game data, not in the
-		/// tree): the constructors the C# side calls when it pushes vectors.</summary>
-		public static void WriteLuaRoot(string persistent_path) {
-			string root = Path.Combine(persistent_path, "LuaRoot");
-			Directory.CreateDirectory(Path.Combine(root, "lib"));
-			Directory.CreateDirectory(Path.Combine(root, "Adv"));
-			File.WriteAllText(Path.Combine(root, "lib", "root.bin"),
-				"Vector2 = { New = function(x, y) return { x = x, y = y } end }\n" +
-				"Vector3 = { New = function(x, y, z) return { x = x, y = y, z = z } end }\n" +
-				"Vector4 = { New = function(x, y, z, w) return { x = x, y = y, z = z, w = w } end }\n" +
-				"Quaternion = { New = function(x, y, z, w) return { x = x, y = y, z = z, w = w } end }\n");
-			File.WriteAllText(Path.Combine(root, "Adv", "_adv_root.bin"), "Adv = CSharp.AdvLuaController\n");
 		}
 	}
 }

@@ -29,23 +29,20 @@ namespace Academy.Tests {
 			"{\"scene\":\"Introduce\",\"tag\":\"CHARACTER_NAME_02\",\"text\":\"Rin\"}," +
 			"{\"scene\":\"ItemType\",\"tag\":\"ITEMTYPE_001\",\"text\":\"Gold\"}]";
 
-		/// <summary>Boots to the first launch's game data (addresses, resource key) and sets the session key, the
-		/// story key list and the sound tables as the title and loading scenes leave them.</summary>
+		/// <summary>Boots to the title (the first launch's game data: addresses, resource key), lets its start download
+		/// the resources (the Lua roots among them) and sets the session key, the story key list and the sound tables as
+		/// the title and loading scenes leave them.</summary>
 		GameServer.Server Start() {
-			GameServer.Server server = Host.Boot(folder_.path);
-			Engine.Run(60);
-			Assert.True(Host.Tap("button_yes"));
-			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Title", Host.WaitFrames));
+			GameServer.Server server = TitleScene.BootToTitle(folder_.path);
+			TitleScene.Download();
 			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);	// as the title's native/session leaves it
 			StoryManagerBase.SetKeyList(File.ReadAllText(Path.Combine(server.cdn_root, "story_key")));
 			// The sound tables the loading scene reads (tag → cue → sheet) for the bookshelf music.
 			CRI.AtomAudioPlayer.SetSoundData("[{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_bookshelf\"}]",
 				"[{\"sheet_name\":\"BGM_BOOKSHELF\",\"cue_name\":\"bgm_bookshelf\"}]", "[ ]");
-			StoryScene.WriteLuaRoot(folder_.path);
 			GameTextBank.GameTextList.Load(Texts);
-			// The texture list as master data leaves it: the shelf's background a blank image file.
-			File.WriteAllBytes(Path.Combine(folder_.path, "blank.png"), new byte[] { 0 });
-			TextureList.LoadTexList("[{\"tag_name\":\"BOOKSHELF_BG\",\"file_name\":\"" + Path.Combine(folder_.path, "blank.png") + "\"}]");
+			// The texture list as master data leaves it: the shelf's background in the downloaded art.
+			TextureList.LoadTexList("[{\"tag_name\":\"BOOKSHELF_BG\",\"file_name\":\"bookshelf_bg.png\"}]");
 			Engine.RegisterScene(SceneName.Story.ToString(), StoryScene.BuildStory);
 			Engine.RegisterScene(SceneName.Introduce.ToString(), StoryScene.BuildIntroduce);
 			Engine.RegisterScene(SceneName.BookShelf.ToString(), StoryScene.BuildBookShelf);

@@ -91,7 +91,6 @@ namespace Academy.Tests {
 		[Fact]
 		public void ANewPlayerMakesTheCharacterFromThePrologue() {
 			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
-				StoryScene.WriteLuaRoot(folder_.path);
 				Engine.RegisterScene(Common.SceneName.Story.ToString(), StoryScene.BuildStory);
 				GameConfig.ObjectId = "push-1";
 				TitleScene.StartToLoading();
