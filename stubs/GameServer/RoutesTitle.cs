@@ -91,7 +91,7 @@ namespace GameServer
 		/// <summary>The avatar parts of each sex, named as AvatarData names them (sex, category, id, colour): every
 		/// category's items 0 and 1 in colour 0, which character making and the classmates (item 1, see Equipments) wear,
 		/// and the depth maps of the default avatar's (CharacterCoordinator.DefalutAvatar: body, eyes, mouth, head
-		/// accessory and head; the other parts are drawn without one).</summary>
+		/// accessory and head) and of the classmates' hair and face (the other parts are drawn without one).</summary>
 		static IEnumerable<string> AvatarParts()
 		{
 			foreach (int sex in new[] { 1, 2 })
@@ -99,7 +99,7 @@ namespace GameServer
 				for (int category = 0; category < 16; category++)
 					for (int id = 0; id < 2; id++)
 						yield return string.Format("avatar_{0}{1:00}{2:000}00.png", sex, category, id);
-				foreach (string part in new[] { "0000000", "0100000", "0200000", "0500100", "0800000" })
+				foreach (string part in new[] { "0000000", "0100000", "0200000", "0500100", "0800000", "0200100", "0300100" })
 					yield return "avatar_" + sex + part + "_depth.png";
 			}
 		}

@@ -375,7 +375,7 @@ namespace Academy.Tests {
 		/// <summary>What the loading scene leaves for the battle and the mixing (after RoomScene.Login): its texts and
 		/// sounds, the texture list, and the player's skill in the user master rows (the Lua chunks and skill scripts, the
 		/// art, movies and effect bundles are the title's download).</summary>
-		public static void Downloads(string folder) {
+		public static void Downloads() {
 			// The battle's texts in the master data (each "{0}"), beside those the bank holds.
 			var battle = new List<GameTextBank.TextTable> { new GameTextBank.TextTable("Battle", "BATTLE_EVENT_REWARDS", "{0}") };
 			for (int i = 1; i <= 70; i++) battle.Add(new GameTextBank.TextTable("Battle", "BATTLE_TEXT_" + i.ToString("00"), "{0}"));
@@ -404,7 +404,7 @@ namespace Academy.Tests {
 			// The player has done the battle tutorial (the room asks tutorial/finished).
 			server.guest.tutorials.Add((int)Tutorial.TutorialContrller.TutorialSequence.kBattle);
 			MyRoom.MyRoomManager room = RoomScene.LoadRoom(server, folder);
-			Downloads(folder);
+			Downloads();
 			RegisterArcanaBattle();
 			return Menu(room) ? room : null;
 		}

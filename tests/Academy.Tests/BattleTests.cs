@@ -243,7 +243,7 @@ namespace Academy.Tests {
 			server_.GivePresent(3, 1);
 
 			Other.PresentBox box = RoomScene.OpenPresentBox(server_, folder_.path);
-			BattleScene.Downloads(folder_.path);
+			BattleScene.Downloads();
 			Assert.True(SceneKit.Tap(() => box.GetComponentsInChildren<Other.PresentObject>().FirstOrDefault(p => p.present_data.presentType == 3) is Component arcana
 				? SceneKit.Get<Component>(arcana, "get_button_") : null));
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(box, "pop_button_")));
