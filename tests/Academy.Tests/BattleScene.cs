@@ -196,8 +196,8 @@ namespace Academy.Tests {
 			+ "BGM_BATTLE_ENEMY_VIEW BGM_BATTLE_TANPORA_VIEW BGM_MAJOR_BATTLE_START BGM_MINOR_BATTLE_START BGM_MYROOM EVENT_REWARD_POPUP MIXID_ARCANA_EXP_COUNT "
 			+ "MIXID_ARCANA_RANKUP MIXID_BALL_IN MIXID_RANKUP_START MIXID_RANKUP_TEXT MIXID_RESULT";
 
-		/// <summary>The texture list tags the battle and the room load (the loading scene's list), their files in a
-		/// downloaded archive of blank images.</summary>
+		/// <summary>The texture list tags the battle and the room load (the loading scene's list), their files in the
+		/// downloaded art.</summary>
 		static readonly string[] textures_ = { "BATTLE_EFF", "BATTLE_MAIN", "BATTLE_START", "BATTLE_END", "BATTLE_COMMON", "ARCANA_BOOK", "BATTLE_MAJOR", "MYROOM", "ARCANA_LIST_NUMBER" };
 
 		/// <summary>Registers the ArcanaBattle scene: the UI root with its anchors and camera, the controller with its

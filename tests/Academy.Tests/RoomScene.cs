@@ -58,7 +58,7 @@ namespace Academy.Tests {
 			"{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_10\",\"text\":\"{0}\"},{\"scene\":\"MyRecord\",\"tag\":\"MYRECORD_RANK_TEXT_01\",\"text\":\"{0}\"}," +
 			"{\"scene\":\"MyRecord\",\"tag\":\"MYRECORD_RANK_TEXT_02\",\"text\":\"{0}\"}]";
 
-		/// <summary>The texture list the loading scene reads: tag and file in the bound resources.</summary>
+		/// <summary>The texture list the loading scene reads: tag and file in the downloaded art.</summary>
 		const string Textures = "[{\"tag_name\":\"MYROOM\",\"file_name\":\"myroom.png\"},{\"tag_name\":\"ARCANA_BOOK\",\"file_name\":\"arcana_book.png\"}," +
 			"{\"tag_name\":\"ARCANA_LIST_NUMBER\",\"file_name\":\"arcana_list_number.png\"},{\"tag_name\":\"BATTLE_COMMON\",\"file_name\":\"battle_common.png\"}]";
 
@@ -94,7 +94,7 @@ namespace Academy.Tests {
 				new API.BannerInformationData { big = "banner/notice.png", small = "banner/notice_s.png", summon = "banner/notice_g.png", url = "" } };
 		}
 
-		/// <summary>Boots the start in folder and runs it until GameSystem has loaded its instance, then does what the
+		/// <summary>Boots the start in folder to the title and lets its start download the resources, then does what the
 		/// title and loading scenes leave behind for the room: the session key, the texts, texture list and sound tags, the
 		/// scene's pool; and gives the
 		/// GameSystem prefab's header the prefab values it needs (its fade backdrop, default popup and print sheet are the start's).</summary>
