@@ -2,7 +2,7 @@
 // names beside the master data, served by the CDN. The stand-in CPKs (zip archives whose entry names are the file
 // names, made in memory) are those the client binds itself: Atlas_Android.cpk (the scenes' atlas bundles, and every
 // picture and file the client reads by bare name through GameSystem's binder: the texture list's art, the cards, the
-// special event's settings and pictures), tarotcard.cpk (the divination's cards) and the effect packs (a blank bundle
+// players' icons, the special events' settings and pictures), tarotcard.cpk (the divination's cards) and the effect packs (a blank bundle
 // for each effect they name; the prefabs are the scene builders'). Loose files: the Lua roots and the battle's Lua
 // scripts (from the folder cdn/, the battle's encrypted with the master data's key as the client reads them), the
 // battle's movies and the avatar parts (blank placeholders).
@@ -16,7 +16,7 @@ namespace GameServer
 	public partial class Server
 	{
 		/// <summary>The atlases the scenes list (SceneAtlasManager), each a bundle atlas/name holding its prefab.</summary>
-		static readonly string[] atlases_ = { "Common", "MyRoom", "Prophecy", "Battle", "Shop", "Summon", "Other", "BookShelf", "SpecialEvent" };
+		static readonly string[] atlases_ = { "Common", "MyRoom", "Prophecy", "Battle", "Shop", "Summon", "Other", "BookShelf", "Social", "SpecialEvent" };
 
 		/// <summary>The art the texture list's tags name (tag in lower case, .png), and the pictures the code names itself.</summary>
 		static readonly string[] textures_ =
@@ -53,6 +53,18 @@ namespace GameServer
 					yield return string.Format("{0}{1:D5}.png", art, id);
 		}
 
+		/// <summary>The players' icons as the client names them: sex and iconSrc (which the class lists leave empty), and
+		/// sex with the face's and hair's digits of the chara-make data (FriendItem), for each sex.</summary>
+		static IEnumerable<string> Icons()
+		{
+			foreach (int sex in new[] { 1, 2 })
+			{
+				JsonObject chara = CharaMakeData(sex);
+				yield return sex + ".png";
+				yield return sex + ((int)chara["faceId"]).ToString().Substring(3, 5) + ((int)chara["hairId"]).ToString().Substring(3, 5) + ".png";
+			}
+		}
+
 		/// <summary>The movies the arcanas play in battle (start, wait, effect), by id as the master rows name them.</summary>
 		static IEnumerable<string> Movies()
 		{
@@ -67,7 +79,7 @@ namespace GameServer
 		{
 			var atlas = new Dictionary<string, byte[]>(by_name);
 			foreach (string name in atlases_) atlas["atlas/" + name.ToLower()] = new byte[] { 0 };
-			var images = textures_.Select(t => t.ToLower() + ".png").Append("title_22.png").Concat(CardArt());
+			var images = textures_.Select(t => t.ToLower() + ".png").Append("title_22.png").Concat(CardArt()).Concat(Icons());
 			var image_list = JsonNode.Parse(master_data_.First(m => m.name == "image_url_list").json).AsArray();
 			foreach (string image in images.Concat(image_list.Select(i => (string)i["file_name"]))) atlas[image] = new byte[] { 0 };
 			var files = new Dictionary<string, byte[]>

@@ -29,6 +29,7 @@ namespace Academy.Tests {
 		}
 
 		static ClassRoomController BuildClassRoom(Transform center) {
+			SceneKit.Atlases(center, "Common", "Social");
 			GameObject go = Host.Blank("ClassRoom", null, typeof(ClassRoomController), typeof(ClassRoomState));
 			var controller = go.GetComponent<ClassRoomController>();
 			Host.Set(controller, "state_", go.GetComponent<ClassRoomState>());
@@ -44,6 +45,7 @@ namespace Academy.Tests {
 		}
 
 		static FriendController BuildFriend(Transform center) {
+			SceneKit.Atlases(center, "Common", "Social");
 			GameObject go = Host.Blank("Friend", null, typeof(FriendController), typeof(FriendState));
 			var controller = go.GetComponent<FriendController>();
 			Host.Set(controller, "friend_state_", go.GetComponent<FriendState>());
