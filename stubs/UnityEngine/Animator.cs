@@ -4,7 +4,8 @@
 // hold, consuming the triggers it used (OnStateExit, OnStateMachineExit of the machines left, OnStateMachineEnter of
 // those entered, OnStateEnter), or else calls OnStateUpdate. A state's callbacks reach its own StateMachineBehaviours
 // and those of the sub-state machines holding it, as in Unity. Without a controller a state "plays" for one second
-// from its entry (Play or a trigger).
+// from its entry (Play or a trigger). A state's time runs only while the Animator is active and enabled, and starts
+// over when it is shown again, as Unity rebinds an Animator on enable; an inactive one reports time 0.
 using System;
 using System.Collections.Generic;
 
@@ -53,7 +54,8 @@ namespace UnityEngine
 	{
 		Dictionary<string, object> parameters_ = new Dictionary<string, object>();
 		HashSet<string> triggers_ = new HashSet<string>();
-		float entered_;
+		float played_;
+		int stepped_ = -1;
 		float start_normalized_;
 		int state_;
 		string current_;
@@ -71,7 +73,8 @@ namespace UnityEngine
 		void Enter(int state, float normalizedTime)
 		{
 			state_ = state;
-			entered_ = Time.time;
+			played_ = 0f;
+			stepped_ = Math.Max(stepped_, Time.frameCount - 1);	// entered now: plays on from here
 			start_normalized_ = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
 		}
 
@@ -96,13 +99,18 @@ namespace UnityEngine
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
-			return new AnimatorStateInfo { normalized_time_ = start_normalized_ + (Time.time - entered_), hash_ = state_ };
+			bool playing = isActiveAndEnabled && stepped_ >= Time.frameCount - 1;
+			return new AnimatorStateInfo { normalized_time_ = playing ? start_normalized_ + played_ : 0f, hash_ = state_ };
 		}
 
-		///<summary>One frame of the controller (Engine calls it after Update): the entry state on the first frame, then the
+		///<summary>One frame (Engine calls it after Update, while active): the state's time; with a controller the entry state on the first frame, then the
 		/// first transition that holds, or OnStateUpdate.</summary>
 		internal void Step()
 		{
+			// Stepped the frame before: the state plays on; else it was hidden or is new, and starts over.
+			if (stepped_ == Time.frameCount - 1) played_ += Time.deltaTime;
+			else played_ = start_normalized_ = 0f;
+			stepped_ = Time.frameCount;
 			if (!(runtimeAnimatorController is AnimatorController graph) || graph.states_.Count == 0) return;
 			if (current_ == null) { Switch(graph, null, graph.states_[0]); return; }
 			foreach (var (from, to, conditions) in graph.transitions_)
