@@ -1,5 +1,5 @@
-// Stand-in for the game server's battle endpoints (battle/*, deck/*, savedBattle/*, arcana/*): it keeps the player's
-// battle arcanas, the battle in play and the reserved (saved) battles, and answers in the shapes of the client's
+// Stand-in for the game server's battle endpoints (battle/*, deck/*, savedBattle/*, arcana/*): it plays with the
+// account's arcanas (ShopUser.arcana, RoutesShop.cs) and keeps the battle in play and the reserved (saved) battles, and answers in the shapes of the client's
 // response classes (src/API/BattleStart.cs, DeckSelectAPI.cs, DeckDecision.cs, BattleTurn.cs, FriendInformation.cs).
 // Minor battles are fought by the client's own simulation; the server only keeps score: the deck, the enemy's HP
 // and capture rate, experience for the deck and the captured arcana at the end (which the capture roulette shows).
@@ -13,10 +13,12 @@ namespace GameServer
 {
 	public partial class Server
 	{
-		/// <summary>A battle arcana of the player or an enemy: its master id and the stats the server sends.</summary>
+		/// <summary>An arcana of the player (the account's cards, ShopUser.arcana) or an enemy: its master id, its suit,
+		/// number and rank (1-based, as the server sends it), the stats the server sends, and the cards mixed into it.</summary>
 		public class BattleArcana
 		{
 			public int arcana_id, exp, evp, hp, pow, def, beauty, speed, disp_rank, is_new, is_evolve, big_new;
+			public int suit_id, number, rank = 1, mixed;
 		}
 
 		/// <summary>A battle started or reserved: its id, the enemy and what is left of it.</summary>
@@ -28,13 +30,6 @@ namespace GameServer
 			public string saved_date = "";
 		}
 
-		/// <summary>The player's battle arcanas, by arcana id (the deck's "self").</summary>
-		public readonly Dictionary<int, BattleArcana> battle_arcanas = new Dictionary<int, BattleArcana>
-		{
-			[1] = new BattleArcana { arcana_id = 1, hp = 50, pow = 30, def = 5, beauty = 10, speed = 10 },
-			[2] = new BattleArcana { arcana_id = 2, hp = 50, pow = 30, def = 5, beauty = 10, speed = 9 },
-			[3] = new BattleArcana { arcana_id = 3, hp = 50, pow = 30, def = 5, beauty = 10, speed = 8 },
-		};
 		/// <summary>The enemy a new battle sets against the player (an arcana of the master data).</summary>
 		public int battle_enemy_arcana_id = 900;
 		/// <summary>The reserved battles, in the order they were saved.</summary>
@@ -83,11 +78,11 @@ namespace GameServer
 			Route("deck/selection", q =>
 			{
 				var self = new JsonArray();
-				foreach (BattleArcana a in battle_arcanas.Values) self.Add(ArcanaJson(a));
+				foreach (BattleArcana a in ShopUserOf(q).arcana.Values) self.Add(ArcanaJson(a));
 				// The best deck (also the one recommended): the four strongest arcanas by their summed stats.
 				var best = new JsonArray();
 				var recommend = new JsonArray();
-				foreach (BattleArcana a in battle_arcanas.Values.OrderByDescending(a => a.hp + a.pow + a.def + a.beauty + a.speed).Take(4))
+				foreach (BattleArcana a in ShopUserOf(q).arcana.Values.OrderByDescending(a => a.hp + a.pow + a.def + a.beauty + a.speed).Take(4))
 				{
 					best.Add(ArcanaJson(a));
 					recommend.Add(ArcanaJson(a));
@@ -102,7 +97,7 @@ namespace GameServer
 			{
 				deck_.Clear();
 				if (Data(q)["arcanaId"] is JsonArray ids) foreach (JsonNode id in ids) deck_.Add((int)id);
-				if (deck_.Count == 0 || deck_.Exists(id => !battle_arcanas.ContainsKey(id))) return new JsonObject { ["code"] = 30003 };
+				if (deck_.Count == 0 || deck_.Exists(id => !ShopUserOf(q).arcana.ContainsKey(id))) return new JsonObject { ["code"] = 30003 };
 				return new JsonObject { ["deck"] = new JsonObject(), ["battlePlayerCount"] = 1 };
 			});
 			Route("battle/end", q =>
@@ -111,6 +106,7 @@ namespace GameServer
 				if (battle_ == null) return new JsonObject { ["code"] = 30002 };
 				int damage = BattleInt(d, "damage");
 				battle_.hp = Math.Max(0, battle_.hp - Math.Max(0, damage));
+				Dictionary<int, BattleArcana> battle_arcanas = ShopUserOf(q).arcana;
 				var answer = new JsonObject { ["token"] = "", ["classmate"] = "", ["classmateDamage"] = 0, ["winFlag"] = 0, ["timeBonus"] = 0, ["gold"] = 0, ["returnGold"] = 0 };
 				if (BattleInt(d, "endFlag") > 0)
 				{
@@ -139,7 +135,7 @@ namespace GameServer
 				var answer = new JsonObject { ["captureResult"] = battle.captured ? 1 : 0 };
 				if (battle.captured)
 				{
-					BattleArcana a = battle_arcanas[battle.arcana_id];
+					BattleArcana a = ShopUserOf(q).arcana[battle.arcana_id];
 					var got = new JsonObject { ["id"] = a.arcana_id, ["exp"] = a.exp, ["evp"] = a.evp, ["rank"] = 0, ["suitId"] = 0, ["number"] = 0, ["lv"] = 1, ["isEvolve"] = a.is_evolve, ["allDispRank"] = "" };
 					answer["getArcanaData"] = got;
 					if (battle.mixed) answer["mixedArcanaData"] = got.DeepClone();
@@ -156,8 +152,8 @@ namespace GameServer
 			Route("arcana/restRecover", q =>
 			{
 				int id = BattleInt(Data(q), "arcanaId");
-				if (!battle_arcanas.ContainsKey(id)) return new JsonObject { ["code"] = 30003 };
-				return new JsonObject { ["arcanaRest"] = ArcanaJson(battle_arcanas[id]) };
+				if (!ShopUserOf(q).arcana.TryGetValue(id, out BattleArcana a)) return new JsonObject { ["code"] = 30003 };
+				return new JsonObject { ["arcanaRest"] = ArcanaJson(a) };
 			});
 			Route("savedBattle/list", q =>
 			{
@@ -197,7 +193,7 @@ namespace GameServer
 		JsonObject ArcanaFlag(JsonObject q, Action<BattleArcana> change)
 		{
 			int id = BattleInt(Data(q), "arcanaId");
-			if (!battle_arcanas.TryGetValue(id, out BattleArcana a)) return new JsonObject { ["code"] = 30003, ["ret"] = false };
+			if (!ShopUserOf(q).arcana.TryGetValue(id, out BattleArcana a)) return new JsonObject { ["code"] = 30003, ["ret"] = false };
 			change(a);
 			return new JsonObject { ["ret"] = true };
 		}
@@ -213,7 +209,7 @@ namespace GameServer
 		{
 			return new JsonObject
 			{
-				["arcanaId"] = a.arcana_id, ["rank"] = 0, ["level"] = 1, ["exp"] = a.exp, ["evp"] = a.evp, ["suitId"] = 0, ["number"] = 0, ["newFlag"] = a.is_new,
+				["arcanaId"] = a.arcana_id, ["rank"] = a.rank, ["level"] = 1, ["exp"] = a.exp, ["evp"] = a.evp, ["suitId"] = a.suit_id, ["number"] = a.number, ["newFlag"] = a.is_new,
 				["isNew"] = a.is_new, ["isEvolve"] = a.is_evolve, ["dispRank"] = a.disp_rank, ["allDispRank"] = "",
 				["hp"] = a.hp, ["pow"] = a.pow, ["def"] = a.def, ["beauty"] = a.beauty, ["speed"] = a.speed, ["evalPoint"] = 0, ["restTime"] = 0, ["restFlag"] = 0, ["restRecoverTime"] = 0, ["totalEval"] = 0, ["weekFlag"] = 0,
 			};

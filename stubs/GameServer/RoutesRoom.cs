@@ -49,24 +49,59 @@ namespace GameServer
 		}
 
 		/// <summary>An arcana given into the user's cards: as got, and, when the user held it already, as it is after the
-		/// mix (5 evolve points a card mixed in).</summary>
+		/// mix (Give).</summary>
 		JsonObject PresentArcana(ShopUser user, int arcana_id)
 		{
-			Card held = user.arcana.FirstOrDefault(a => a.arcanaId == arcana_id) ?? new Card { arcanaId = arcana_id };
-			bool mixed = user.arcana.Contains(held);
-			user.arcana.Add(held);
+			BattleArcana held = Give(user, arcana_id, 0, 0, 1);
 			var got = new JsonObject
 			{
-				["arcanaId"] = held.arcanaId, ["suitId"] = held.suitId, ["number"] = held.number, ["rank"] = held.rank, ["exp"] = 0, ["evp"] = 0, ["level"] = 1,
-				["allDispRank"] = held.rank.ToString(),
+				["arcanaId"] = arcana_id, ["suitId"] = 0, ["number"] = 0, ["rank"] = held?.rank ?? 1, ["exp"] = 0, ["evp"] = 0, ["level"] = 1,
+				["allDispRank"] = (held?.rank ?? 1).ToString(),
 			};
-			if (!mixed) return new JsonObject { ["get_arcana"] = got };
-			int mixed_count = user.arcana.Count(a => a.arcanaId == arcana_id) - 1;
-			JsonObject now = (JsonObject)got.DeepClone();
-			now["evp"] = 5 * mixed_count;
-			now["mixedCnt"] = mixed_count;
-			now["evolutionFlag"] = 0;
-			return new JsonObject { ["get_arcana"] = got, ["user_arcana"] = now };
+			if (held == null) return new JsonObject { ["get_arcana"] = got };
+			return new JsonObject { ["get_arcana"] = got, ["user_arcana"] = Mixed(held) };
+		}
+
+		/// <summary>An arcana got into the user's cards: a new one (null), or mixed into the one held (returned): 5 evolve
+		/// points a card, and, at its rank's cap, the next rank, the next arcana id (the next rank of its suit, as the
+		/// client's RankUp takes it) and the evolve flag.</summary>
+		static BattleArcana Give(ShopUser user, int arcana_id, int suit_id, int number, int rank)
+		{
+			if (!user.arcana.TryGetValue(arcana_id, out BattleArcana held))
+			{
+				user.arcana[arcana_id] = new BattleArcana { arcana_id = arcana_id, suit_id = suit_id, number = number, rank = rank, is_new = 1 };
+				return null;
+			}
+			held.mixed++;
+			held.evp += 5;
+			int cap = RankCap(held.rank);
+			if (cap > 0 && held.evp >= cap)
+			{
+				user.arcana.Remove(held.arcana_id);
+				user.arcana[++held.arcana_id] = held;
+				held.rank++;
+				held.is_evolve = 1;
+			}
+			return held;
+		}
+
+		/// <summary>The evolve points that fill a rank (1-based, as sent): its row's next total in the rank table (the
+		/// master data's); 0 when the table has no row for it.</summary>
+		static int RankCap(int rank)
+		{
+			foreach (JsonNode row in JsonNode.Parse(RankMaster).AsArray())
+				if ((int)row["rank"] == rank - 1) return (int)row["next_total_evp"];
+			return 0;
+		}
+
+		/// <summary>A held arcana as a mix answers it (user_arcana): its rank, points, the cards mixed in and the evolve flag.</summary>
+		static JsonObject Mixed(BattleArcana a)
+		{
+			JsonObject o = ArcanaJson(a);
+			o["allDispRank"] = a.rank.ToString();
+			o["mixedCnt"] = a.mixed;
+			o["evolutionFlag"] = a.is_evolve;
+			return o;
 		}
 
 		void RoutesRoom()

@@ -33,7 +33,8 @@ namespace GameServer
 			public int charge_this_month;
 			/// <summary>Push notices: a new account has not been asked yet (0).</summary>
 			public int big_arcana_push, open_answer_push;
-			public List<Card> arcana = new List<Card>();
+			/// <summary>The arcanas held, by arcana id: drawn, given, captured, and those mixed into them (RoutesRoom.Give).</summary>
+			public Dictionary<int, BattleArcana> arcana = new Dictionary<int, BattleArcana>();
 			public Dictionary<int, int> skill_items = new Dictionary<int, int>();
 			public List<int> equip = new List<int>(), hair = new List<int>();
 			public Dictionary<uint, string> open_purchases = new Dictionary<uint, string>();
@@ -57,9 +58,11 @@ namespace GameServer
 		uint next_trans_id_ = 1000;
 
 		/// <summary>The shop's part of the account a request comes from (by its sessionId).</summary>
-		public ShopUser ShopUserOf(string session_id)
+		public ShopUser ShopUserOf(string session_id) { return ShopUserFor(AccountOf(session_id)); }
+
+		/// <summary>The shop's part of an account.</summary>
+		public ShopUser ShopUserFor(Player account)
 		{
-			Player account = AccountOf(session_id);
 			lock (shop_users_)
 			{
 				if (!shop_users_.TryGetValue(account, out var user)) shop_users_[account] = user = new ShopUser();
@@ -77,19 +80,8 @@ namespace GameServer
 			return new JsonObject { ["gold"] = user.gold, ["amethyst"] = user.amethyst, ["freeAmethyst"] = user.free_amethyst };
 		}
 
-		static JsonObject ArcanaJson(Card c, bool is_new, int mixed = -1)
-		{
-			var o = new JsonObject
-			{
-				["arcanaId"] = c.arcanaId, ["rank"] = c.rank, ["level"] = 1, ["exp"] = 0, ["evp"] = 0, ["suitId"] = c.suitId,
-				["number"] = c.number, ["newFlag"] = is_new ? 1 : 0, ["isNew"] = is_new ? 1 : 0, ["isEvolve"] = 0, ["dispRank"] = c.rank,
-				["allDispRank"] = c.rank.ToString(),
-			};
-			if (mixed >= 0) { o["mixedCnt"] = mixed; o["evolutionFlag"] = 0; }
-			return o;
-		}
-
-		/// <summary>Draws cnt cards into the user's arcana: the drawn cards and the user's arcana afterwards.</summary>
+		/// <summary>Draws cnt cards into the user's arcana (a card held already is mixed into it, RoutesRoom.Give): the
+		/// drawn cards and the user's arcana afterwards.</summary>
 		JsonObject Draw(ShopUser user, int cnt)
 		{
 			var got = new List<JsonNode>();
@@ -97,11 +89,13 @@ namespace GameServer
 			for (int i = 0; i < Math.Max(1, cnt); i++)
 			{
 				Card c = summon_pool[rnd.Next(summon_pool.Count)];
-				bool is_new = !user.arcana.Any(a => a.arcanaId == c.arcanaId);
-				user.arcana.Add(c);
-				got.Add(ArcanaJson(c, is_new));
+				bool is_new = Give(user, c.arcanaId, c.suitId, c.number, c.rank) == null;
+				JsonObject card = ArcanaJson(new BattleArcana { arcana_id = c.arcanaId, suit_id = c.suitId, number = c.number, rank = c.rank, is_new = is_new ? 1 : 0 });
+				card["dispRank"] = c.rank;
+				card["allDispRank"] = c.rank.ToString();
+				got.Add(card);
 			}
-			var owned = user.arcana.GroupBy(a => a.arcanaId).Select(g => (JsonNode)ArcanaJson(g.First(), false, g.Count() - 1));
+			var owned = user.arcana.Values.Select(a => (JsonNode)Mixed(a));
 			return new JsonObject { ["get_arcana"] = List(got), ["user_arcana"] = List(owned) };
 		}
 

@@ -255,8 +255,9 @@ namespace GameServer
 
 		/// <summary>What login/user and user/create answer (LoginUserData): the account with its wallet (amethyst paid and
 		/// free together, as the client shows it) and items (1 and 2, the tickets, always listed), equipment with no part
-		/// worn, a level-1 ranking log, the notice, whether this is the day's first login, and today's fortune.</summary>
-		static JsonObject LoginUserData(Player p, bool first, JsonObject fortune)
+		/// worn, the arcanas held with their points, a level-1 ranking log, the notice, whether this is the day's first
+		/// login, and today's fortune.</summary>
+		JsonObject LoginUserData(Player p, bool first, JsonObject fortune)
 		{
 			var items = new JsonArray();
 			foreach (int id in new SortedSet<int>(p.items.Keys) { 1, 2 }) items.Add(new JsonObject { ["itemId"] = id, ["type"] = "item", ["quantity"] = p.items.GetValueOrDefault(id) });
@@ -274,7 +275,7 @@ namespace GameServer
 			{
 				["sendFreeGachaTicket"] = 0, ["sendFreeRideTicket"] = 0, ["user_info"] = user_info,
 				["banner_info"] = new JsonArray(new JsonObject { ["big"] = Notice.big, ["small"] = Notice.small, ["summon"] = Notice.summon, ["type"] = 0, ["url"] = "" }, EventBanner()), ["personal_info"] = new JsonObject { ["sex"] = p.sex, ["birthday"] = p.birthday == "" ? null : p.birthday },	// none yet: null, as the profile reads it
-				["user_arcana"] = new JsonArray(), ["user_big_arcana"] = new JsonArray(),
+				["user_arcana"] = new JsonArray(ShopUserFor(p).arcana.Values.Select(a => (JsonNode)ArcanaJson(a)).ToArray()), ["user_big_arcana"] = new JsonArray(),
 				// no user_ranking_log: no class ranking has closed since the last login, so no class change is announced
 				["launcher_info"] = new JsonArray(), ["firstLoginFlag"] = first, ["today_fortune"] = fortune, ["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
 				["eventPrintCount"] = p.event_prints,

@@ -366,6 +366,16 @@ end";
 		static readonly (Type owner, string field)[] hidden_ = {
 			(typeof(SkillConfirmation), ""),
 			(typeof(SkillConfirmation), "mp_bar_"),
+			(typeof(ArcanaMixed.ArcanaRankUpProduction), "start_eff_obj_"),
+			(typeof(ArcanaMixed.ArcanaRankUpProduction), "evolution_object_"),
+			(typeof(ArcanaMixed.ArcanaRankUpProduction), "rank_up_end_button_"),
+			(typeof(ArcanaMixed.ArcanaRankUpProduction), "skip_button_"),
+		};
+
+		/// <summary>Animators the prefabs carry on an effect object of theirs: (owner, animator field, object field).</summary>
+		static readonly (Type owner, string animator, string on)[] animators_ = {
+			(typeof(ArcanaMixed.ArcanaRankUpProduction), "start_eff_anima_", "start_eff_obj_"),
+			(typeof(ArcanaMixed.ArcanaRankUpProduction), "evolution_anima_", "evolution_object_"),
 		};
 
 		/// <summary>The prefabs and lists inside the battle's prefabs that the code instantiates or indexes.</summary>
@@ -394,6 +404,11 @@ end";
 					if (owner.IsInstanceOfType(o)) {
 						UnityEngine.Object.DestroyImmediate(SceneKit.Get<Component>(o, field).gameObject);
 						Host.Set(o, field, null);
+					}
+				foreach (var (owner, animator, on) in animators_)
+					if (owner.IsInstanceOfType(o)) {
+						UnityEngine.Object.DestroyImmediate(SceneKit.Get<Animator>(o, animator).gameObject);
+						Host.Set(o, animator, SceneKit.Get<GameObject>(o, on).AddComponent<Animator>());
 					}
 				foreach (var (owner, field) in hidden_)
 					if (owner.IsInstanceOfType(o)) {
@@ -467,7 +482,7 @@ end";
 			foreach (BattleArcanaData arcana in AppGameData.temporary.arcana_data) {
 				images.Add(GameSystem.arcana_manager.GetArcanaCardSpriteName(arcana.id));
 				images.Add(GameSystem.arcana_manager.GetArcanaUpSpriteName(arcana.id));
-				foreach (string movie in new[] { arcana.start_movie, arcana.wait_movie, arcana.effect_movie })
+				foreach (string movie in new[] { arcana.start_movie, arcana.wait_movie, arcana.effect_movie }.Where(m => m != null))
 					System.IO.File.WriteAllBytes(System.IO.Path.Combine(CRI.BindModule.installTargetPath, movie), new byte[] { 0 });
 			}
 			// The battle's sounds in the sound lists (tag and cue, cue and sheet), beside those already set.
@@ -497,13 +512,21 @@ end";
 		/// <summary>The arcanas of the server's battles in the master data: its enemy (900) and the player's three.</summary>
 		static readonly int[][] server_arcanas_ = { new[] { 900, 100, 10, 5, 5 }, new[] { 1, 50, 30, 5, 10 }, new[] { 2, 50, 30, 5, 9 }, new[] { 3, 50, 30, 5, 8 } };
 
-		/// <summary>My room after login (RoomScene.LoadRoom), the battle tutorial done, with the master data of the
+		/// <summary>The player's three arcanas (server_arcanas_'s) held on the server, by its default account (a request
+		/// without a session is its).</summary>
+		public static void Held(GameServer.Server server) {
+			foreach (int[] a in server_arcanas_.Skip(1))
+				server.ShopUserOf(null).arcana[a[0]] = new GameServer.Server.BattleArcana { arcana_id = a[0], hp = a[1], pow = a[2], def = a[3], beauty = 10, speed = a[4] };
+		}
+
+		/// <summary>My room after login (RoomScene.LoadRoom), the battle tutorial done, the player's arcanas held (Held), with the master data of the
 		/// server's arcanas and what the title and loading scenes leave for the battle (Downloads), the battle scene
 		/// registered; its battle menu opened (the room's battle button): returns the room's manager.</summary>
 		public static MyRoom.MyRoomManager Room(GameServer.Server server, string folder) {
 			Master(server_arcanas_);
 			// The player has done the battle tutorial (the room asks tutorial/finished).
 			server.guest.tutorials.Add((int)Tutorial.TutorialContrller.TutorialSequence.kBattle);
+			Held(server);
 			MyRoom.MyRoomManager room = RoomScene.LoadRoom(server, folder);
 			Downloads(folder);
 			RegisterArcanaBattle();

@@ -104,7 +104,8 @@ namespace Academy.Tests {
 		public void TheDeckSelectionRefreshesThePlayersArcanasFromTheServer() {
 			Boot();
 			BattleScene.Online(new[] { 900, 100, 10, 5, 1 }, new[] { 1, 40, 20, 5, 10 }, new[] { 2, 40, 20, 5, 9 }, new[] { 3, 40, 20, 5, 8 });
-			server_.battle_arcanas[2].exp = 5;
+			BattleScene.Held(server_);
+			server_.ShopUserOf(null).arcana[2].exp = 5;
 
 			var select = BattleScene.Widget<BattleArcanaSelect>("BattleArcanaSelect");
 			BattleScene.Run(select.UpdateUserArcanaData());
@@ -121,6 +122,7 @@ namespace Academy.Tests {
 		public void TheArcanaBookClearsTheNewMarkAndPinsTheViewedRank() {
 			Boot();
 			BattleScene.Online(new[] { 1, 40, 20, 5, 10 });
+			BattleScene.Held(server_);
 			GameSystem.arcana_manager.SetUserArcanaData(1, 0, 0, 1, 1);
 			int suit = GameSystem.arcana_manager.GetSuit(1);
 			BattleScene.SceneController<MyRoom.MyRoomController>("MyRoom");
@@ -137,7 +139,7 @@ namespace Academy.Tests {
 			view.SendMessage("DispLockButton", 0);
 			Engine.RunUntil(() => GameSystem.arcana_manager.arcana_list[suit].dispRank != 0, 120);
 			Assert.Equal(1, GameSystem.arcana_manager.arcana_list[suit].dispRank);
-			Assert.Equal(1, server_.battle_arcanas[1].disp_rank);
+			Assert.Equal(1, server_.ShopUserOf(null).arcana[1].disp_rank);
 		}
 
 		/// <summary>A battle from my room's battle menu: the server starts it, the battle scene loads, the best deck is
@@ -162,7 +164,7 @@ namespace Academy.Tests {
 			Assert.True(container.battle_environment.battle_round >= 2);
 			Assert.Equal(0, container.arcana_params[4].current_hp);
 			Assert.True(Engine.RunUntil(() => server_.battles[battle_id].hp == 0, 300));
-			Assert.All(new[] { 1, 2, 3 }, id => Assert.Equal(10, server_.battle_arcanas[id].exp));
+			Assert.All(new[] { 1, 2, 3 }, id => Assert.Equal(10, server_.ShopUserOf(null).arcana[id].exp));
 
 			Assert.True(BattleScene.Result(battle));
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom" && UnityEngine.Object.FindObjectOfType<MyRoom.MyRoomController>()?.myroom_manager_ != null, 3000));
@@ -229,32 +231,44 @@ namespace Academy.Tests {
 			Assert.Equal(rank_up, evp_up.ArcanaMixidRankUpFlag());
 		}
 
-		/// <summary>An arcana given as a present that the player holds already is mixed into it: the present box (from my
-		/// room's present button) plays the
-		/// mix (the card's image from the downloaded art) to the evolve-point bar, which fills to the points the server
-		/// gave (5 a card); its next button ends the mix.</summary>
-		[Fact]
-		public void AnArcanaPresentAlreadyHeldMixesToTheEvolveBarOfTheServersPoints() {
-			server_ = RoomScene.Boot(folder_.path);
-			BattleScene.Master(new[] { 1, 50, 30, 5, 10 });
-			// The player holds arcana 1, on the server and as login leaves it.
-			server_.ShopUserOf(null).arcana.Add(new GameServer.Server.Card { arcanaId = 1 });
-			GameSystem.arcana_manager.SetUserArcanaData(1, 0, 0);
-			server_.GivePresent(3, 1);
+		/// <summary>An arcana given as a present that the player holds already (with the points login brought) is mixed
+		/// into it: the present box (from my room's present button) plays the mix (the card's image from the downloaded
+		/// art) to the evolve-point bar, filled to the points the server gave (5 a card). Short of the rank's cap its next
+		/// button ends the mix; at the cap (10/10) the rank-up plays to its end button, and the arcana stands a rank up,
+		/// the next arcana of its suit, on the client as on the server.</summary>
+		[Theory]
+		[InlineData(0, false)]
+		[InlineData(5, true)]
+		public void AnArcanaPresentAlreadyHeldMixesToTheServersPointsAndRanksUpAtTheCap(int held_evp, bool rank_up) {
+			GameServer.Server.ShopUser user = null;
+			server_ = RoomScene.Launch(folder_.path, account: (server, player) =>
+				(user = server.ShopUserFor(player)).arcana[4] = new GameServer.Server.BattleArcana { arcana_id = 4, evp = held_evp });
+			server_.GivePresent(3, 4);
+			MyRoom.MyRoomManager room = RoomScene.Settle();
+			int suit = GameSystem.arcana_manager.GetSuit(4);
+			Assert.Equal(held_evp, GameSystem.arcana_manager.arcana_list[suit].evp);
 
-			Other.PresentBox box = RoomScene.OpenPresentBox(server_, folder_.path);
+			Other.PresentBox box = RoomScene.OpenPresentBox(server_, folder_.path, room);
 			BattleScene.Downloads(folder_.path);
 			Assert.True(SceneKit.Tap(() => box.GetComponentsInChildren<Other.PresentObject>().FirstOrDefault(p => p.present_data.presentType == 3) is Component arcana
 				? SceneKit.Get<Component>(arcana, "get_button_") : null));
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(box, "pop_button_")));
 
-			ArcanaMixed.ArcanaEvpUp evp_up = Assert.Single(UnityEngine.Object.FindObjectsOfType<ArcanaMixed.ArcanaMixedControl>()).arcana_evp_up;
+			ArcanaMixed.ArcanaMixedControl control = Assert.Single(UnityEngine.Object.FindObjectsOfType<ArcanaMixed.ArcanaMixedControl>());
 			var mix = Assert.Single(UnityEngine.Object.FindObjectsOfType<ArcanaMixed.ArcanaMixidProduction>());
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(mix, "next_button_")));
-			Assert.Equal("5/10", SceneKit.Get<UILabel>(SceneKit.Get<object>(evp_up, "param_obj_"), "evp_label_").text);
-			Assert.Equal(5, GameSystem.arcana_manager.arcana_list[GameSystem.arcana_manager.GetSuit(1)].evp);
-			Assert.False(evp_up.ArcanaMixidRankUpFlag());
+			Assert.Equal(held_evp + 5 + "/10", SceneKit.Get<UILabel>(SceneKit.Get<object>(control.arcana_evp_up, "param_obj_"), "evp_label_").text);
+			Assert.Equal(rank_up, control.arcana_evp_up.ArcanaMixidRankUpFlag());
+			if (rank_up)
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<Component>(control, "rankup_production_"), "rank_up_end_button_")));
 			Assert.True(Engine.RunUntil(() => SceneKit.Get<bool>(box, "is_mixing_") == false, 300));
+
+			Arcana.ArcanaData mixed = GameSystem.arcana_manager.arcana_list[suit];
+			Assert.Equal(rank_up ? 5 : 4, mixed.id);
+			Assert.Equal(rank_up ? 1 : 0, mixed.rank);
+			Assert.Equal(held_evp + 5, mixed.evp);
+			GameServer.Server.BattleArcana held = Assert.Single(user.arcana.Values);
+			Assert.Equal((mixed.id, mixed.rank + 1, held_evp + 5), (held.arcana_id, held.rank, held.evp));
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 

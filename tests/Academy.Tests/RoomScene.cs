@@ -131,13 +131,15 @@ namespace Academy.Tests {
 		/// <summary>Launches the game for the account the server holds for this device (its first tutorial story read)
 		/// and logs in as the player does: the first launch takes the terms and makes the account, and its title start
 		/// downloads the resources; a later one (with the running server) starts at the title, and its start has nothing
-		/// to download; the loading scene's login then loads the room (RegisterMyRoom, Settle).</summary>
-		public static GameServer.Server Launch(string folder, GameServer.Server server = null) {
+		/// to download; the loading scene's login then loads the room (RegisterMyRoom, Settle). account sets the new
+		/// account's state on the server before its first login.</summary>
+		public static GameServer.Server Launch(string folder, GameServer.Server server = null, Action<GameServer.Server, GameServer.Server.Player> account = null) {
 			bool first = server == null;
 			if (first) {
 				server = TitleScene.BootToTitle(folder);
 				GameServer.Server.Player player = server.CreatePlayer(GameConfig.UUID);
 				player.stories_read.Add((1, 1));
+				account?.Invoke(server, player);
 				GameConfig.SetUserID(player.user_id.ToString());
 				GameConfig.SaveGameData();
 			} else {
@@ -288,10 +290,10 @@ namespace Academy.Tests {
 			return go.transform;
 		}
 
-		/// <summary>Loads the room (LoadRoom) and taps its present button: the Other scene (ShopScene.Other, holding the
+		/// <summary>Loads the room (LoadRoom; or takes the room loaded) and taps its present button: the Other scene (ShopScene.Other, holding the
 		/// present box prefab) loads and opens the present box; returns the box once it lists the server's presents.</summary>
-		public static Academy.Other.PresentBox OpenPresentBox(GameServer.Server server, string folder) {
-			var menu = LoadRoom(server, folder).myroom_menu_;
+		public static Academy.Other.PresentBox OpenPresentBox(GameServer.Server server, string folder, Academy.MyRoom.MyRoomManager room = null) {
+			var menu = (room ?? LoadRoom(server, folder)).myroom_menu_;
 			SceneKit.Register(SceneName.Other, center => ShopScene.Other(center, go => Host.Set(go.GetComponent<Academy.Other.OtherState>(), "present_prefab_", PresentBox())), true);
 			SceneKit.Tap(() => SceneKit.Get<Component>(menu, "present_button_"));
 			Academy.Other.PresentBox box = null;

@@ -148,15 +148,15 @@ namespace Academy.Tests {
 
 				// The normal summon, for the ticket.
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(manager.summon_type_select, "normal_summon_param_"), "summon_button_")));
-				Assert.Equal(new[] { "suit" + user.arcana.Single().suitId }, PlaySummon(manager));
+				Assert.Equal(new[] { "suit" + user.arcana.Values.Single().suit_id }, PlaySummon(manager));
 				Assert.Equal(0, account.items[2]);
 				Assert.Equal(0, GameSystem.user.item_data.summon_ticket);
 
 				// The rare summon (the oracle's banner), one card for amethyst: a card not owned yet (an owned one is mixed).
-				server.summon_pool.RemoveAll(c => c.arcanaId == user.arcana.Single().arcanaId);
+				server.summon_pool.RemoveAll(c => c.arcanaId == user.arcana.Values.Single().arcana_id);
 				Assert.True(SceneKit.Tap(() => RareBanner(manager)));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(manager.summon_marseille_popup, "accounting_one_button_")));
-				Assert.Equal(new[] { "suit" + user.arcana.Last().suitId }, PlaySummon(manager));
+				Assert.Equal(new[] { "suit" + user.arcana.Values.Last().suit_id }, PlaySummon(manager));
 				Assert.Equal(2, user.arcana.Count);
 				Assert.Equal(1000 + 100 - GameServer.Server.RareSummonCost, account.amethyst + account.free_amethyst);
 				Assert.Equal(account.amethyst + account.free_amethyst, GameSystem.user.item_data.amethyst);
