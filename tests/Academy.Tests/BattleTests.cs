@@ -118,30 +118,6 @@ namespace Academy.Tests {
 			Assert.Null(GameSystem.arcana_manager.GetHasArcanaData(900));
 		}
 
-		[Fact]
-		public void TheArcanaBookClearsTheNewMarkAndPinsTheViewedRank() {
-			Boot();
-			BattleScene.Online(new[] { 1, 40, 20, 5, 10 });
-			BattleScene.Held(server_);
-			GameSystem.arcana_manager.SetUserArcanaData(1, 0, 0, 1, 1);
-			int suit = GameSystem.arcana_manager.GetSuit(1);
-			BattleScene.SceneController<MyRoom.MyRoomController>("MyRoom");
-
-			// The detail view opened on the arcana (Initialize's first steps; its page widgets are prefab art) clears
-			// the visit mark, and its lock button pins the rank on view.
-			var view = BattleScene.Widget<ArcanaBook.ArcanaDetileView>("ArcanaDetileView");
-			Host.Set(view, "arcana_data_", GameSystem.arcana_manager.arcana_list[suit]);
-			view.StartCoroutine("ClearNewEvolveApi");
-			Engine.RunUntil(() => GameSystem.arcana_manager.arcana_list[suit].isNew == 0, 120);
-			Assert.Equal(0, GameSystem.arcana_manager.arcana_list[suit].isNew);
-			Assert.Equal(0, GameSystem.arcana_manager.arcana_list[suit].isEvolve);
-
-			view.SendMessage("DispLockButton", 0);
-			Engine.RunUntil(() => GameSystem.arcana_manager.arcana_list[suit].dispRank != 0, 120);
-			Assert.Equal(1, GameSystem.arcana_manager.arcana_list[suit].dispRank);
-			Assert.Equal(1, server_.ShopUserOf(null).arcana[1].disp_rank);
-		}
-
 		/// <summary>A battle from my room's battle menu: the server starts it, the battle scene loads, the best deck is
 		/// chosen on its button, the states play the turns with the Lua rules (25 a hit, 30 a critical one) until the enemy
 		/// falls; the end is sent and the server records it; the result screens lead back to my room.</summary>

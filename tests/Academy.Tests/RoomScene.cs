@@ -320,10 +320,27 @@ namespace Academy.Tests {
 			Transform view = SceneKit.Prefab(Wire, "AvaterView", null, typeof(Academy.MyRoom.MyRoomAvaterView)).transform;
 			new GameObject("avatar_tex").AddComponent<UITexture>().transform.parent = SceneKit.Get<CharacterCoordinator>(view.GetComponent<Academy.MyRoom.MyRoomAvaterView>(), "avatar_").transform;
 			Host.Set(script, "avater_view_object_", view.gameObject);
-			// The arcana book (another group's job) carries only what it loads when spawned: its two panels, each with
-			// the texture a binder fills (the book's and the list's art).
+			Host.Set(script, "arcana_book_object_", ArcanaBook().transform);
+			Host.Set(script, "zoom_avater_trans_", SceneKit.Prefab(Wire, "ZoomAvater", null, typeof(Academy.MyRoom.MyRoomZoomAvater)).transform);
+			Transform notice = SceneKit.Prefab(Wire, "NoticeInfo", null, typeof(Academy.MyRoom.NoticeInfo)).transform;
+			Transform banner = SceneKit.Prefab(Wire, "Banner", null, typeof(UITexture), typeof(UISprite), typeof(BoxCollider), typeof(UIDragScrollView), typeof(Academy.UI.DecisionButton)).transform;
+			Host.Set(notice.GetComponent<Academy.MyRoom.NoticeInfo>(), "banner_base_", banner);
+			Under(notice.GetComponent<Academy.MyRoom.NoticeInfo>(), "ok_button_", "ui_base_obj_");
+			Under(script.degree_pop, "ok_button_", "pop_obj_");
+			Host.Set(script, "notice_info_trans_", notice);
+			Host.Set(script, "reward_popup_object_", SceneKit.Prefab(Wire, "RewardPopup", null, typeof(RewardPopup)).transform);
+			SceneKit.Binder(script, "binders_", "DEGREE");
+			return manager;
+		}
+
+		/// <summary>The arcana book prefab: its two panels, each with the texture a binder fills (the book's and the list's
+		/// art); in the book's panel the type select (its type buttons) and the card list (the minor list, hidden, with its
+		/// card icon, row and number prefabs); the detail views, hidden (the minor's pages, one a rank from 0 to 8 named by
+		/// it, each with its picture, zoom button and text). Every part's reference to the book is the book.</summary>
+		static GameObject ArcanaBook() {
 			GameObject book = Host.Blank("ArcanaBook", null, typeof(Academy.ArcanaBook.ArcanaBook));
 			var book_script = book.GetComponent<Academy.ArcanaBook.ArcanaBook>();
+			Func<Type, Component> shared = t => t == typeof(Academy.ArcanaBook.ArcanaBook) ? book_script : null;
 			var binders = (System.Collections.IList)Activator.CreateInstance(book_script.GetType().GetField("binders_", BindingFlags.Instance | BindingFlags.NonPublic).FieldType);
 			foreach (var (panel, tag) in new[] { ("select_arcana", "ARCANA_BOOK"), ("arcana_list", "ARCANA_LIST_NUMBER") }) {
 				GameObject go = Host.Blank(panel, book.transform);
@@ -336,18 +353,40 @@ namespace Academy.Tests {
 				binders.Add(file);
 			}
 			Host.Set(book_script, "binders_", binders);
+			Transform select = SceneKit.Get<GameObject>(book_script, "select_arcana_object_").transform;
+			Component Part(string field, Transform parent, params Type[] components) {
+				GameObject go = Host.Blank(field.Trim('_'), parent, components);
+				Component part = go.GetComponent(components[components.Length - 1]);
+				Host.Set(book_script, field, part);
+				return part;
+			}
+			Part("list_select_", select, typeof(Academy.ArcanaBook.ListSelect));
+			var cards = (Academy.ArcanaBook.ArcanaCardList)Part("arcana_card_list_", select, typeof(Academy.ArcanaBook.ArcanaCardList));
+			var minor = Host.Blank("minor_arcana_list", cards.transform, typeof(UIPanel), typeof(UIScrollView), typeof(Academy.ArcanaBook.MinorArcanaList)).GetComponent<Academy.ArcanaBook.MinorArcanaList>();
+			Host.Set(cards, "minor_arcana_list_", minor);
+			minor.gameObject.SetActive(false);
+			Host.Set(minor, "card_icon_", SceneKit.Prefab(Wire, "ArcanaIcon", go => {
+				Host.Set(go.GetComponent<Academy.ArcanaBook.ArcanaIcon>(), "icon_button_", go.GetComponent<Academy.UI.DecisionButton>());
+				Host.Set(go.GetComponent<Academy.ArcanaBook.ArcanaIcon>(), "collider_", go.GetComponent<BoxCollider>());
+			}, typeof(UISprite), typeof(BoxCollider), typeof(Academy.UI.DecisionButton), typeof(Academy.ArcanaBook.ArcanaIcon)).transform);
+			Host.Set(minor, "line_object_", SceneKit.Prefab(Wire, "ArcanaIconLine", null, typeof(UIGrid), typeof(Academy.ArcanaBook.ArcanaIconLine)).transform);
+			Host.Set(minor, "arcana_number_", SceneKit.Prefab(Wire, "ArcanaNumber", null, typeof(UISprite)).transform);
+			foreach (string grid in new[] { "arcana_", "number_" }) Host.Set(minor, grid, Host.Blank(grid.Trim('_'), minor.transform, typeof(UIGrid)).transform);
+			var detail = (Academy.ArcanaBook.ArcanaDetileView)Part("arcana_detile_view_", book.transform, typeof(UIPanel), typeof(Academy.ArcanaBook.ArcanaDetileView));
+			Transform pages = Host.Blank("grid", detail.transform, typeof(UIGrid)).transform;
+			Host.Set(detail, "grid_", pages.GetComponent<UIGrid>());
+			var ranks = Enumerable.Range(0, 9).Select(i => Host.Blank(i.ToString(), pages, typeof(UITexture))).ToArray();
+			Host.Set(detail, "arcana_rank_trans_", ranks.Select(r => r.transform).ToArray());
+			Host.Set(detail, "ui_tex_", ranks.Select(r => r.GetComponent<UITexture>()).ToArray());
+			Host.Set(detail, "zoom_button_list_", ranks.Select(r => (Academy.UI.ButtonTemplate)Host.Blank("zoom_button", r.transform, typeof(UISprite), typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>()).ToList());
+			Host.Set(detail, "description_label_", ranks.Select(r => Host.Blank("description", r.transform, typeof(UILabel)).GetComponent<UILabel>()).ToArray());
+			detail.gameObject.SetActive(false);
+			Part("major_arcana_detile_view_", book.transform, typeof(UIPanel), typeof(Academy.ArcanaBook.MajorArcanaDetileView)).gameObject.SetActive(false);
+			foreach (MonoBehaviour part in book.GetComponentsInChildren<MonoBehaviour>(true))
+				if (part.GetType().Namespace?.StartsWith("Academy") == true) Host.Fill(part, part.transform, 0, 0, shared);
+			Wire(book);
 			Engine.Prefab(book);
-			Host.Set(script, "arcana_book_object_", book.transform);
-			Host.Set(script, "zoom_avater_trans_", SceneKit.Prefab(Wire, "ZoomAvater", null, typeof(Academy.MyRoom.MyRoomZoomAvater)).transform);
-			Transform notice = SceneKit.Prefab(Wire, "NoticeInfo", null, typeof(Academy.MyRoom.NoticeInfo)).transform;
-			Transform banner = SceneKit.Prefab(Wire, "Banner", null, typeof(UITexture), typeof(UISprite), typeof(BoxCollider), typeof(UIDragScrollView), typeof(Academy.UI.DecisionButton)).transform;
-			Host.Set(notice.GetComponent<Academy.MyRoom.NoticeInfo>(), "banner_base_", banner);
-			Under(notice.GetComponent<Academy.MyRoom.NoticeInfo>(), "ok_button_", "ui_base_obj_");
-			Under(script.degree_pop, "ok_button_", "pop_obj_");
-			Host.Set(script, "notice_info_trans_", notice);
-			Host.Set(script, "reward_popup_object_", SceneKit.Prefab(Wire, "RewardPopup", null, typeof(RewardPopup)).transform);
-			SceneKit.Binder(script, "binders_", "DEGREE");
-			return manager;
+			return book;
 		}
 
 		static Transform MyRoomMenu() {

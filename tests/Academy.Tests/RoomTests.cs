@@ -16,6 +16,49 @@ namespace Academy.Tests {
 			folder_.Dispose();
 		}
 
+		/// <summary>The arcana book from the room's arcana button, the arcanas held and their marks as login brought them
+		/// (no protection or major arcana: the type select skips to the minor list). A card opens its detail, which clears
+		/// its new and evolved marks on the server and here; its lock button pins the viewed rank, and again unpins it; its
+		/// back button returns to the list. A card the server no longer holds answers 30003: the error's button leaves the
+		/// detail for the list.</summary>
+		[Fact]
+		public void TheArcanaBookClearsACardsMarksAndLocksItsRank() {
+			GameServer.Server.ShopUser user = null;
+			using (GameServer.Server server = RoomScene.Launch(folder_.path, account: (s, player) => {
+				user = s.ShopUserFor(player);
+				user.arcana[4] = new GameServer.Server.BattleArcana { arcana_id = 4, is_new = 1, is_evolve = 1 };
+				user.arcana[1] = new GameServer.Server.BattleArcana { arcana_id = 1 };
+			})) {
+				Academy.MyRoom.MyRoomManager room = RoomScene.Settle();
+				int suit = GameSystem.arcana_manager.GetSuit(4);
+				Assert.Equal(1, GameSystem.arcana_manager.arcana_list[suit].isNew);
+				var buttons = SceneKit.Get<Academy.MyRoom.MyRoomButton>(room.myroom_menu_, "myroom_button_script_");
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate[]>(buttons, "button_push_")[2]));
+				// Today's print shows its stamp (the book's challenge cleared) after the book opens and after each card's request.
+				Func<bool> print = () => SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>() is Component sheet ? SceneKit.Get<Component>(sheet, "back_button_") : null);
+				Assert.True(print());
+				var minor = room.arcana_book_.arcana_card_list.minor_arcana_list;
+				var cards = SceneKit.Get<System.Collections.Generic.List<Academy.UI.ButtonTemplate>>(minor, "arcana_icon_button_list_");
+				var detail = room.arcana_book_.arcana_detile_view;
+				Component lock_button = SceneKit.Get<Component>(detail, "lock_button_");
+
+				Assert.True(SceneKit.Tap(() => cards.Count > suit ? cards[suit] : null) && print());
+				Assert.Equal((0, 0, 0, 0), (user.arcana[4].is_new, user.arcana[4].is_evolve, GameSystem.arcana_manager.arcana_list[suit].isNew, GameSystem.arcana_manager.arcana_list[suit].isEvolve));
+				Assert.True(SceneKit.Tap(() => lock_button) && print());
+				Assert.Equal((1, 1), (user.arcana[4].disp_rank, GameSystem.arcana_manager.arcana_list[suit].dispRank));
+				Assert.True(SceneKit.Tap(() => lock_button) && print());
+				Assert.Equal((0, 0), (user.arcana[4].disp_rank, GameSystem.arcana_manager.arcana_list[suit].dispRank));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(detail, "back_button_")) && print());
+				Assert.True(!detail.gameObject.activeSelf && minor.gameObject.activeInHierarchy);
+
+				user.arcana.Remove(1);
+				Assert.True(SceneKit.Tap(() => cards[GameSystem.arcana_manager.GetSuit(1)], () => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null));
+				Assert.True(SceneKit.TapPopup(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() == null) && print());
+				Assert.True(!detail.gameObject.activeSelf && minor.gameObject.activeInHierarchy);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
 		/// <summary>Job 28: the room's present button opens the Other scene on its present box, which lists the presents,
 		/// unclaimed first; "take all" claims them: the user's amethyst, gold and tickets become the server's totals and
 		/// the badge drops to 0.</summary>
