@@ -1,6 +1,7 @@
 // Stand-in for the game server's battle endpoints (battle/*, deck/*, savedBattle/*, arcana/*): it plays with the
-// account's arcanas (ShopUser.arcana, RoutesShop.cs) and keeps the battle in play and the reserved (saved) battles, and answers in the shapes of the client's
-// response classes (src/API/BattleStart.cs, DeckSelectAPI.cs, DeckDecision.cs, BattleTurn.cs, FriendInformation.cs).
+// account's arcanas (ShopUser.arcana, RoutesShop.cs), keeps the battle in play and the reserved (saved) battles,
+// and answers in the shapes of the client's response classes (src/API/BattleStart.cs, DeckSelectAPI.cs,
+// DeckDecision.cs, BattleTurn.cs, FriendInformation.cs).
 // Minor battles are fought by the client's own simulation; the server only keeps score: the deck, the enemy's HP
 // and capture rate, experience for the deck and the captured arcana at the end (which the capture roulette shows).
 // Continues and all-dead saves are paid from the account's wallet (Accounts.cs).

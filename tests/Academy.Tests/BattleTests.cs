@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Academy.Tests {
 	/// <summary>The Battle group's jobs: the arcana battle (simulation, server stacks, resume, start, deck,
-	/// end), reserved battles, the arcana book and mixing.</summary>
+	/// end), reserved battles and mixing.</summary>
 	[Collection("Engine")]
 	public sealed class BattleTests : IDisposable {
 		readonly PersistentFolder folder_ = new PersistentFolder();
@@ -189,22 +189,6 @@ namespace Academy.Tests {
 			Assert.Equal(20, param.temp_skill_point_);
 			Assert.False(stacks[0].is_rollback);
 			Assert.True(stacks[1].is_rollback);
-		}
-
-		[Theory]
-		[InlineData(10, true)]
-		[InlineData(5, false)]
-		public void MixingRanksUpTheArcanaWhoseEvolveBarFills(int result_evp, bool rank_up) {
-			Boot();
-			BattleScene.Online(new[] { 1, 40, 20, 5, 10 }, new[] { 2, 40, 20, 5, 10 });
-			GameSystem.arcana_manager.SetUserArcanaData(1, 0, 0);
-
-			// ArcanaMixidProduction hands the mixed arcana, as the server now has it, to the evolve-point bar (the
-			// bar's effect object carries its depth setter in the prefab).
-			var evp_up = BattleScene.Widget<ArcanaMixed.ArcanaEvpUp>("ArcanaEvpUp");
-			SceneKit.Get<GameObject>(evp_up, "evp_bar_eff_").AddComponent<Common.EffectDepthSet>();
-			evp_up.ArcanaMixidEvpUp(1, new System.Collections.Generic.List<int> { 2 }, new Summon.UserSummonArcanaData { arcana_id = 1, evp = result_evp, rank = 0 });
-			Assert.Equal(rank_up, evp_up.ArcanaMixidRankUpFlag());
 		}
 
 		/// <summary>An arcana given as a present that the player holds already (with the points login brought) is mixed

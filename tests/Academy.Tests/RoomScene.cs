@@ -290,8 +290,8 @@ namespace Academy.Tests {
 			return go.transform;
 		}
 
-		/// <summary>Loads the room (LoadRoom; or takes the room loaded) and taps its present button: the Other scene (ShopScene.Other, holding the
-		/// present box prefab) loads and opens the present box; returns the box once it lists the server's presents.</summary>
+		/// <summary>Loads the room (LoadRoom; or takes the room loaded) and taps its present button: the Other scene
+		/// (ShopScene.Other, holding the present box prefab) loads and opens the present box; returns the box once it lists the server's presents.</summary>
 		public static Academy.Other.PresentBox OpenPresentBox(GameServer.Server server, string folder, Academy.MyRoom.MyRoomManager room = null) {
 			var menu = (room ?? LoadRoom(server, folder)).myroom_menu_;
 			SceneKit.Register(SceneName.Other, center => ShopScene.Other(center, go => Host.Set(go.GetComponent<Academy.Other.OtherState>(), "present_prefab_", PresentBox())), true);

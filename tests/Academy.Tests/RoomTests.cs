@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 namespace Academy.Tests {
-	/// <summary>The my-room group's jobs: room, clothes, titles, present box, daily print, today's fortune.</summary>
+	/// <summary>The my-room group's jobs: room, arcana book, clothes, titles, present box, daily print, today's fortune.</summary>
 	[Collection("Engine")]
 	public sealed class RoomTests : IDisposable {
 		readonly PersistentFolder folder_ = new PersistentFolder();
