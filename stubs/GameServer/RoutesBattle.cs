@@ -1,5 +1,5 @@
 // Stand-in for the game server's battle endpoints (battle/*, deck/*, savedBattle/*, arcana/*): it plays with the
-// account's arcanas (ShopUser.arcana, RoutesShop.cs), keeps the battle in play and the reserved (saved) battles,
+// account's arcanas (Player.arcana, Accounts.cs), keeps the battle in play and the reserved (saved) battles,
 // and answers in the shapes of the client's response classes (src/API/BattleStart.cs, DeckSelectAPI.cs,
 // DeckDecision.cs, BattleTurn.cs, FriendInformation.cs).
 // Minor battles are fought by the client's own simulation; the server only keeps score: the deck, the enemy's HP
@@ -14,7 +14,7 @@ namespace GameServer
 {
 	public partial class Server
 	{
-		/// <summary>An arcana of the player (the account's cards, ShopUser.arcana) or an enemy: its master id, its suit,
+		/// <summary>An arcana of the player (the account's cards, Player.arcana) or an enemy: its master id, its suit,
 		/// number and rank (1-based, as the server sends it), the stats the server sends, and the cards mixed into it.</summary>
 		public class BattleArcana
 		{
@@ -33,6 +33,8 @@ namespace GameServer
 
 		/// <summary>The enemy a new battle sets against the player (an arcana of the master data).</summary>
 		public int battle_enemy_arcana_id = 900;
+		/// <summary>The power and defence of a new battle's enemy.</summary>
+		public int battle_enemy_pow = 10, battle_enemy_def = 5;
 		/// <summary>The reserved battles, in the order they were saved.</summary>
 		public readonly List<BattleInPlay> saved_battles = new List<BattleInPlay>();
 
@@ -62,7 +64,7 @@ namespace GameServer
 					["arcana"] = new JsonObject
 					{
 						["arcanaId"] = battle_.arcana_id, ["id"] = battle_.id, ["type"] = battle_.type, ["hp"] = battle_.hp, ["maxHp"] = battle_.max_hp,
-						["pow"] = 10, ["def"] = 5, ["beauty"] = 10, ["speed"] = 5, ["totalEval"] = 0, ["upsideDownFlag"] = battle_.upside_down,
+						["pow"] = battle_enemy_pow, ["def"] = battle_enemy_def, ["beauty"] = 10, ["speed"] = 5, ["totalEval"] = 0, ["upsideDownFlag"] = battle_.upside_down,
 						["captureRate"] = battle_.capture_rate, ["skills"] = new JsonArray(), ["actionCount"] = "1", ["lv"] = 1, ["lvMax"] = 15, ["isMasterMode"] = false,
 					},
 					["user_info"] = new JsonObject { ["pp"] = AccountOf(q).pp, ["maxPp"] = AccountOf(q).max_pp, ["ppRecoveryTime"] = 0, ["onePpRecoveryTime"] = 180 },
@@ -79,11 +81,11 @@ namespace GameServer
 			Route("deck/selection", q =>
 			{
 				var self = new JsonArray();
-				foreach (BattleArcana a in ShopUserOf(q).arcana.Values) self.Add(ArcanaJson(a));
+				foreach (BattleArcana a in AccountOf(q).arcana.Values) self.Add(ArcanaJson(a));
 				// The best deck (also the one recommended): the four strongest arcanas by their summed stats.
 				var best = new JsonArray();
 				var recommend = new JsonArray();
-				foreach (BattleArcana a in ShopUserOf(q).arcana.Values.OrderByDescending(a => a.hp + a.pow + a.def + a.beauty + a.speed).Take(4))
+				foreach (BattleArcana a in AccountOf(q).arcana.Values.OrderByDescending(a => a.hp + a.pow + a.def + a.beauty + a.speed).Take(4))
 				{
 					best.Add(ArcanaJson(a));
 					recommend.Add(ArcanaJson(a));
@@ -98,7 +100,7 @@ namespace GameServer
 			{
 				deck_.Clear();
 				if (Data(q)["arcanaId"] is JsonArray ids) foreach (JsonNode id in ids) deck_.Add((int)id);
-				if (deck_.Count == 0 || deck_.Exists(id => !ShopUserOf(q).arcana.ContainsKey(id))) return new JsonObject { ["code"] = 30003 };
+				if (deck_.Count == 0 || deck_.Exists(id => !AccountOf(q).arcana.ContainsKey(id))) return new JsonObject { ["code"] = 30003 };
 				return new JsonObject { ["deck"] = new JsonObject(), ["battlePlayerCount"] = 1 };
 			});
 			Route("battle/end", q =>
@@ -107,9 +109,13 @@ namespace GameServer
 				if (battle_ == null) return new JsonObject { ["code"] = 30002 };
 				int damage = BattleInt(d, "damage");
 				battle_.hp = Math.Max(0, battle_.hp - Math.Max(0, damage));
-				Dictionary<int, BattleArcana> battle_arcanas = ShopUserOf(q).arcana;
+				Dictionary<int, BattleArcana> battle_arcanas = AccountOf(q).arcana;
 				var answer = new JsonObject { ["token"] = "", ["classmate"] = "", ["classmateDamage"] = 0, ["winFlag"] = 0, ["timeBonus"] = 0, ["gold"] = 0, ["returnGold"] = 0 };
-				if (BattleInt(d, "endFlag") > 0)
+				// A battle left (escapedFlag, also after the party fell) or lost (winFlag 0) ends with nothing won; a won one
+				// sends winFlag 1, or none (a minor battle's -1).
+				bool won = BattleInt(d, "escapedFlag") == 0 && (d["winFlag"] == null || BattleInt(d, "winFlag") > 0);
+				if (BattleInt(d, "endFlag") > 0 && !won) saved_battles.RemoveAll(b => b.id == battle_.id);
+				else if (BattleInt(d, "endFlag") > 0)
 				{
 					// The battle is over: the deck gains experience, the enemy is captured at its capture rate, and a
 					// reserved copy of it is gone.
@@ -136,7 +142,7 @@ namespace GameServer
 				var answer = new JsonObject { ["captureResult"] = battle.captured ? 1 : 0 };
 				if (battle.captured)
 				{
-					BattleArcana a = ShopUserOf(q).arcana[battle.arcana_id];
+					BattleArcana a = AccountOf(q).arcana[battle.arcana_id];
 					var got = new JsonObject { ["id"] = a.arcana_id, ["exp"] = a.exp, ["evp"] = a.evp, ["rank"] = 0, ["suitId"] = 0, ["number"] = 0, ["lv"] = 1, ["isEvolve"] = a.is_evolve, ["allDispRank"] = "" };
 					answer["getArcanaData"] = got;
 					if (battle.mixed) answer["mixedArcanaData"] = got.DeepClone();
@@ -153,7 +159,7 @@ namespace GameServer
 			Route("arcana/restRecover", q =>
 			{
 				int id = BattleInt(Data(q), "arcanaId");
-				if (!ShopUserOf(q).arcana.TryGetValue(id, out BattleArcana a)) return new JsonObject { ["code"] = 30003 };
+				if (!AccountOf(q).arcana.TryGetValue(id, out BattleArcana a)) return new JsonObject { ["code"] = 30003 };
 				return new JsonObject { ["arcanaRest"] = ArcanaJson(a) };
 			});
 			Route("savedBattle/list", q =>
@@ -194,7 +200,7 @@ namespace GameServer
 		JsonObject ArcanaFlag(JsonObject q, Action<BattleArcana> change)
 		{
 			int id = BattleInt(Data(q), "arcanaId");
-			if (!ShopUserOf(q).arcana.TryGetValue(id, out BattleArcana a)) return new JsonObject { ["code"] = 30003, ["ret"] = false };
+			if (!AccountOf(q).arcana.TryGetValue(id, out BattleArcana a)) return new JsonObject { ["code"] = 30003, ["ret"] = false };
 			change(a);
 			return new JsonObject { ["ret"] = true };
 		}

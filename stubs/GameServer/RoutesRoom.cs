@@ -38,6 +38,8 @@ namespace GameServer
 		/// their achieved flags.</summary>
 		static readonly int[] RoomChallenges = { 6, 8, 32 };
 		readonly int[] room_print_ = new int[3];
+		/// <summary>Today's print's achieved flags, by challenge (print/clear sets them, a test as the other jobs would).</summary>
+		public int[] room_print_achieved { get { return room_print_; } }
 		/// <summary>PP recovery: its amethyst price and the rate of the missing PP it gives back (login sends both).</summary>
 		public const int PpRecoveryCost = 100;
 		const string PpRecoveryRate = "1.05";
@@ -50,7 +52,7 @@ namespace GameServer
 
 		/// <summary>An arcana given into the user's cards: as got, and, when the user held it already, as it is after the
 		/// mix (Give).</summary>
-		JsonObject PresentArcana(ShopUser user, int arcana_id)
+		JsonObject PresentArcana(Player user, int arcana_id)
 		{
 			BattleArcana held = Give(user, arcana_id, 0, 0, 1);
 			var got = new JsonObject
@@ -65,7 +67,7 @@ namespace GameServer
 		/// <summary>An arcana got into the user's cards: a new one (null), or mixed into the one held (returned): 5 evolve
 		/// points a card, and, at its rank's cap, the next rank, the next arcana id (the next rank of its suit, as the
 		/// client's RankUp takes it) and the evolve flag.</summary>
-		static BattleArcana Give(ShopUser user, int arcana_id, int suit_id, int number, int rank)
+		static BattleArcana Give(Player user, int arcana_id, int suit_id, int number, int rank)
 		{
 			if (!user.arcana.TryGetValue(arcana_id, out BattleArcana held))
 			{
@@ -172,7 +174,7 @@ namespace GameServer
 					// Amethyst given is free amethyst; the client keeps the total it is sent (paid and free together).
 					if (p.type == 1) amethyst.Add(new JsonObject { ["amethyst"] = account.amethyst + (account.free_amethyst += p.quantity), ["addAmethyst"] = p.quantity });
 					else if (p.type == 2) gold.Add(new JsonObject { ["gold"] = account.gold += p.quantity, ["addGold"] = p.quantity });
-					else if (p.type == 3) arcana.Add(PresentArcana(ShopUserOf(q), p.type_id));
+					else if (p.type == 3) arcana.Add(PresentArcana(account, p.type_id));
 					else item.Add(new JsonObject { ["itemId"] = p.type_id, ["itemName"] = "チケット", ["quantity"] = p.quantity, ["addQuantity"] = p.quantity,
 						["totalQuantity"] = account.items[p.type_id] = account.items.GetValueOrDefault(p.type_id) + p.quantity });
 				}

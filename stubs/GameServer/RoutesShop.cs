@@ -1,6 +1,6 @@
 // Stand-in for the game server's summon, shop, amethyst purchase, option, campaign and CS-log endpoints
-// (the client's jobs 20, 21, 22, 27, 31). Plain: each account (Accounts.cs) pays from its wallet and
-// keeps here the arcana drawn, the skill items and equipment bought, the birth month, the month's
+// (the client's jobs 20, 21, 22, 27, 31). Plain: each account (Accounts.cs) pays from its wallet, keeps there the
+// clothes bought and the arcana drawn, and keeps here the skill items bought, the birth month, the month's
 // charges, the push options and the CS log entries it sent. buy/amethystAndroidEnd records the purchase the client reports; it
 // does not verify a store signature (it stands in for the game's server, not for a store).
 using System;
@@ -33,10 +33,8 @@ namespace GameServer
 			public int charge_this_month;
 			/// <summary>Push notices: a new account has not been asked yet (0).</summary>
 			public int big_arcana_push, open_answer_push;
-			/// <summary>The arcanas held, by arcana id: drawn, given, captured, and those mixed into them (RoutesRoom.Give).</summary>
-			public Dictionary<int, BattleArcana> arcana = new Dictionary<int, BattleArcana>();
 			public Dictionary<int, int> skill_items = new Dictionary<int, int>();
-			public List<int> equip = new List<int>(), hair = new List<int>();
+			public List<int> hair = new List<int>();
 			public Dictionary<uint, string> open_purchases = new Dictionary<uint, string>();
 			public List<JsonObject> deposits = new List<JsonObject>();
 			public List<JsonObject> cs_logs = new List<JsonObject>();
@@ -58,11 +56,9 @@ namespace GameServer
 		uint next_trans_id_ = 1000;
 
 		/// <summary>The shop's part of the account a request comes from (by its sessionId).</summary>
-		public ShopUser ShopUserOf(string session_id) { return ShopUserFor(AccountOf(session_id)); }
-
-		/// <summary>The shop's part of an account.</summary>
-		public ShopUser ShopUserFor(Player account)
+		public ShopUser ShopUserOf(string session_id)
 		{
+			Player account = AccountOf(session_id);
 			lock (shop_users_)
 			{
 				if (!shop_users_.TryGetValue(account, out var user)) shop_users_[account] = user = new ShopUser();
@@ -82,7 +78,7 @@ namespace GameServer
 
 		/// <summary>Draws cnt cards into the user's arcana (a card held already is mixed into it, RoutesRoom.Give): the
 		/// drawn cards and the user's arcana afterwards.</summary>
-		JsonObject Draw(ShopUser user, int cnt)
+		JsonObject Draw(Player user, int cnt)
 		{
 			var got = new List<JsonNode>();
 			var rnd = new Random();
@@ -149,14 +145,14 @@ namespace GameServer
 				Player account = AccountOf(q);
 				if (account.items.GetValueOrDefault(2) <= 0) return new JsonObject { ["code"] = ErrorShortageTicket };
 				account.items[2]--;
-				return Draw(ShopUserOf(q), Int(Data(q), "cnt"));
+				return Draw(account, Int(Data(q), "cnt"));
 			});
 			Route("gacha/rare", q =>
 			{
 				Player account = AccountOf(q);
 				int cnt = Math.Max(1, Int(Data(q), "cnt"));
 				if (!Pay(account, 1, RareSummonCost * cnt, 0)) return new JsonObject { ["code"] = ErrorShortageAmethyst };
-				JsonObject answer = Draw(ShopUserOf(q), cnt);
+				JsonObject answer = Draw(account, cnt);
 				answer["amethyst"] = account.amethyst;
 				answer["freeAmethyst"] = account.free_amethyst;
 				// Item 3: the moon shards.
@@ -186,7 +182,7 @@ namespace GameServer
 					{
 						["agility"] = 1, ["arcanaCaptureUp"] = 0, ["barrierBreak"] = 0, ["buyAmethyst"] = e.amethyst, ["buyGold"] = e.gold,
 						["description"] = "", ["equipId"] = e.id, ["godPower"] = 1, ["growthType"] = 1, ["level"] = 1, ["mp"] = 1, ["name"] = "equip " + e.id,
-						["predictionPower"] = 1, ["rank"] = 1, ["takeOffAmount"] = 0, ["soldout"] = user.equip.Contains(e.id) ? 1 : 0, ["newFlag"] = 0,
+						["predictionPower"] = 1, ["rank"] = 1, ["takeOffAmount"] = 0, ["soldout"] = AccountOf(q).equip.Contains(e.id) ? 1 : 0, ["newFlag"] = 0,
 					})),
 					["hair"] = List(ShopHairs.Select(h => (JsonNode)new JsonObject
 					{
@@ -203,13 +199,12 @@ namespace GameServer
 			});
 			Route("shop/buy", q =>
 			{
-				ShopUser user = ShopUserOf(q);
 				Player account = AccountOf(q);
 				JsonObject data = Data(q);
 				var e = ShopEquips.FirstOrDefault(x => x.id == Int(data, "buyItemId"));
 				if (e == null) return new JsonObject { ["code"] = ErrorNoSuchItem };
 				if (!Pay(account, Int(data, "buyType"), e.amethyst, e.gold)) return new JsonObject { ["code"] = Shortage(Int(data, "buyType")) };
-				user.equip.Add(e.id);
+				account.equip.Add(e.id);
 				JsonObject answer = Wallet(account);
 				var equip = new JsonObject
 				{

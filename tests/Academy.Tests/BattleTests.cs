@@ -105,7 +105,7 @@ namespace Academy.Tests {
 			Boot();
 			BattleScene.Online(new[] { 900, 100, 10, 5, 1 }, new[] { 1, 40, 20, 5, 10 }, new[] { 2, 40, 20, 5, 9 }, new[] { 3, 40, 20, 5, 8 });
 			BattleScene.Held(server_);
-			server_.ShopUserOf(null).arcana[2].exp = 5;
+			server_.guest.arcana[2].exp = 5;
 
 			var select = BattleScene.Widget<BattleArcanaSelect>("BattleArcanaSelect");
 			BattleScene.Run(select.UpdateUserArcanaData());
@@ -140,11 +140,36 @@ namespace Academy.Tests {
 			Assert.True(container.battle_environment.battle_round >= 2);
 			Assert.Equal(0, container.arcana_params[4].current_hp);
 			Assert.True(Engine.RunUntil(() => server_.battles[battle_id].hp == 0, 300));
-			Assert.All(new[] { 1, 2, 3 }, id => Assert.Equal(10, server_.ShopUserOf(null).arcana[id].exp));
+			Assert.All(new[] { 1, 2, 3 }, id => Assert.Equal(10, server_.guest.arcana[id].exp));
 
 			Assert.True(BattleScene.Result(battle));
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom" && UnityEngine.Object.FindObjectOfType<MyRoom.MyRoomController>()?.myroom_manager_ != null, 3000));
 			Assert.Equal(-1, ArcanaBattleResume.GetState());
+			Assert.Equal(0, Engine.ExceptionCount);
+		}
+
+		/// <summary>A battle lost: against an enemy too strong for the deck the party falls, the player declines to
+		/// continue, the battle ends as left (battle/end's escapedFlag) and the server gives no experience and no capture;
+		/// the battle leaves for my room.</summary>
+		[Fact]
+		public void ALostBattleEndsWithNoExperienceAndNoCapture() {
+			server_ = RoomScene.Boot(folder_.path);
+			MyRoom.MyRoomManager room = BattleScene.Room(server_, folder_.path);
+			server_.battle_enemy_pow = 200;
+			server_.battle_enemy_def = 100;
+			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
+			ArcanaBattleController battle = BattleScene.SelectWindow();
+			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle")));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "auto_button1_")));
+			var no = SceneKit.Get<Component>(SceneKit.Get<object>(battle.battle_continue, "popup_param_"), "no_button_");
+			Assert.False(BattleScene.Watch(battle, server_, () => battle.battle_continue.hide == BattleObjectBase.HideStates.Display));
+			int battle_id = AppGameData.temporary.arcana_battle_container.battle_environment.battle_id;
+			Assert.True(SceneKit.Tap(() => no, () => server_.requests.Contains("battle/end")));
+
+			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom" && UnityEngine.Object.FindObjectOfType<MyRoom.MyRoomController>()?.myroom_manager_ != null, 3000));
+			Assert.All(new[] { 1, 2, 3 }, id => Assert.Equal(0, server_.guest.arcana[id].exp));
+			Assert.False(server_.battles[battle_id].captured);
+			Assert.False(server_.guest.arcana.ContainsKey(900));
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 
@@ -200,9 +225,8 @@ namespace Academy.Tests {
 		[InlineData(0, false)]
 		[InlineData(5, true)]
 		public void AnArcanaPresentAlreadyHeldMixesToTheServersPointsAndRanksUpAtTheCap(int held_evp, bool rank_up) {
-			GameServer.Server.ShopUser user = null;
-			server_ = RoomScene.Launch(folder_.path, account: (server, player) =>
-				(user = server.ShopUserFor(player)).arcana[4] = new GameServer.Server.BattleArcana { arcana_id = 4, evp = held_evp });
+			GameServer.Server.Player user = null;
+			server_ = RoomScene.Launch(folder_.path, account: player => (user = player).arcana[4] = new GameServer.Server.BattleArcana { arcana_id = 4, evp = held_evp });
 			server_.GivePresent(3, 4);
 			MyRoom.MyRoomManager room = RoomScene.Settle();
 			int suit = GameSystem.arcana_manager.GetSuit(4);

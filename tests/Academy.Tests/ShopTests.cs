@@ -144,20 +144,19 @@ namespace Academy.Tests {
 				account.items[2] = 1;
 				server.summon_pool.Add(new GameServer.Server.Card { arcanaId = 2, suitId = 2, number = 2, rank = 1 });
 				var manager = OpenSummon(server, folder_.path);
-				var user = server.ShopUserOf(ShopScene.Session);
 
 				// The normal summon, for the ticket.
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(manager.summon_type_select, "normal_summon_param_"), "summon_button_")));
-				Assert.Equal(new[] { "suit" + user.arcana.Values.Single().suit_id }, PlaySummon(manager));
+				Assert.Equal(new[] { "suit" + account.arcana.Values.Single().suit_id }, PlaySummon(manager));
 				Assert.Equal(0, account.items[2]);
 				Assert.Equal(0, GameSystem.user.item_data.summon_ticket);
 
 				// The rare summon (the oracle's banner), one card for amethyst: a card not owned yet (an owned one is mixed).
-				server.summon_pool.RemoveAll(c => c.arcanaId == user.arcana.Values.Single().arcana_id);
+				server.summon_pool.RemoveAll(c => c.arcanaId == account.arcana.Values.Single().arcana_id);
 				Assert.True(SceneKit.Tap(() => RareBanner(manager)));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(manager.summon_marseille_popup, "accounting_one_button_")));
-				Assert.Equal(new[] { "suit" + user.arcana.Values.Last().suit_id }, PlaySummon(manager));
-				Assert.Equal(2, user.arcana.Count);
+				Assert.Equal(new[] { "suit" + account.arcana.Values.Last().suit_id }, PlaySummon(manager));
+				Assert.Equal(2, account.arcana.Count);
 				Assert.Equal(1000 + 100 - GameServer.Server.RareSummonCost, account.amethyst + account.free_amethyst);
 				Assert.Equal(account.amethyst + account.free_amethyst, GameSystem.user.item_data.amethyst);
 				Assert.Equal(0, Engine.ExceptionCount);
@@ -298,7 +297,7 @@ namespace Academy.Tests {
 				BuyForGold(shop.shop_manager.coordinate_buy_menu, "product_gold_button_");
 				Assert.True(Engine.RunUntil(() => AppGameData.temporary.equipment_data_list.Any(e => e.equip_id == 10500200), 300));
 
-				Assert.Contains(10500200, server.ShopUserOf(ShopScene.Session).equip);
+				Assert.Contains(10500200, server.AccountOf(ShopScene.Session).equip);
 				Assert.Equal(10000 - 500, GameSystem.user.item_data.money);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
