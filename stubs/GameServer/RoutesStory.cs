@@ -188,7 +188,8 @@ namespace GameServer
 		}
 
 		/// <summary>The candidates' master rows (arcana 1-3, one suit each (0-2, the suit list's positions), rank 0), arcana 4
-		/// and 5 (ranks 0 and 1 of suit 3: a mix ranks 4 up into 5), each with its seven skill slots (none), and the tables their levels, ranks and growth come from.</summary>
+		/// and 5 (ranks 0 and 1 of suit 3: a mix ranks 4 up into 5), each with its sprite and seven skill slots (none), and
+		/// the tables their levels, ranks and growth come from.</summary>
 		const string ArcanaMaster = "[{\"id\":1,\"sprite_id\":1,\"suit\":0,\"rank\":0,\"name\":\"arcana1\",\"skill_data\":[0,0,0,0,0,0,0]},{\"id\":2,\"sprite_id\":2,\"suit\":1,\"rank\":0,\"name\":\"arcana2\",\"skill_data\":[0,0,0,0,0,0,0]},{\"id\":3,\"sprite_id\":3,\"suit\":2,\"rank\":0,\"name\":\"arcana3\",\"skill_data\":[0,0,0,0,0,0,0]}," +
 			"{\"id\":4,\"sprite_id\":4,\"suit\":3,\"rank\":0,\"name\":\"arcana4\",\"skill_data\":[0,0,0,0,0,0,0]},{\"id\":5,\"sprite_id\":5,\"suit\":3,\"rank\":1,\"name\":\"arcana5\",\"skill_data\":[0,0,0,0,0,0,0]}]";
 		const string SuitMaster = "[{\"id\":0,\"name\":\"suit0\",\"suit\":0,\"number\":0},{\"id\":1,\"name\":\"suit1\",\"suit\":1,\"number\":0},{\"id\":2,\"name\":\"suit2\",\"suit\":2,\"number\":0},{\"id\":3,\"name\":\"suit3\",\"suit\":3,\"number\":0}]";

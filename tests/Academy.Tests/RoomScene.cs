@@ -287,7 +287,8 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>Loads the room (LoadRoom; or takes the room loaded) and taps its present button: the Other scene
-		/// (ShopScene.Other, holding the present box prefab) loads and opens the present box; returns the box once it lists the server's presents.</summary>
+		/// (ShopScene.Other, holding the present box prefab) loads and opens the present box; returns the box once it lists
+		/// the server's presents.</summary>
 		public static Academy.Other.PresentBox OpenPresentBox(GameServer.Server server, string folder, Academy.MyRoom.MyRoomManager room = null) {
 			var menu = (room ?? LoadRoom(server, folder)).myroom_menu_;
 			SceneKit.Register(SceneName.Other, center => ShopScene.Other(center, go => Host.Set(go.GetComponent<Academy.Other.OtherState>(), "present_prefab_", PresentBox())), true);
@@ -316,24 +317,10 @@ namespace Academy.Tests {
 			Transform view = SceneKit.Prefab(Wire, "AvaterView", null, typeof(Academy.MyRoom.MyRoomAvaterView)).transform;
 			new GameObject("avatar_tex").AddComponent<UITexture>().transform.parent = SceneKit.Get<CharacterCoordinator>(view.GetComponent<Academy.MyRoom.MyRoomAvaterView>(), "avatar_").transform;
 			Host.Set(script, "avater_view_object_", view.gameObject);
-			Host.Set(script, "arcana_book_object_", ArcanaBook().transform);
-			Host.Set(script, "zoom_avater_trans_", SceneKit.Prefab(Wire, "ZoomAvater", null, typeof(Academy.MyRoom.MyRoomZoomAvater)).transform);
-			Transform notice = SceneKit.Prefab(Wire, "NoticeInfo", null, typeof(Academy.MyRoom.NoticeInfo)).transform;
-			Transform banner = SceneKit.Prefab(Wire, "Banner", null, typeof(UITexture), typeof(UISprite), typeof(BoxCollider), typeof(UIDragScrollView), typeof(Academy.UI.DecisionButton)).transform;
-			Host.Set(notice.GetComponent<Academy.MyRoom.NoticeInfo>(), "banner_base_", banner);
-			Under(notice.GetComponent<Academy.MyRoom.NoticeInfo>(), "ok_button_", "ui_base_obj_");
-			Under(script.degree_pop, "ok_button_", "pop_obj_");
-			Host.Set(script, "notice_info_trans_", notice);
-			Host.Set(script, "reward_popup_object_", SceneKit.Prefab(Wire, "RewardPopup", null, typeof(RewardPopup)).transform);
-			SceneKit.Binder(script, "binders_", "DEGREE");
-			return manager;
-		}
-
-		/// <summary>The arcana book prefab: its two panels, each with the texture a binder fills (the book's and the list's
-		/// art); in the book's panel the type select (its type buttons) and the card list (the minor list, hidden, with its
-		/// card icon, row and number prefabs); the detail views, hidden (the minor's pages, one a rank from 0 to 8 named by
-		/// it, each with its picture, zoom button and text). Every part's reference to the book is the book.</summary>
-		static GameObject ArcanaBook() {
+			// The arcana book: its two panels, each with the texture a binder fills (the book's and the list's art); in the
+			// book's panel the type select (its type buttons) and the card list (the minor list, hidden, with its card icon,
+			// row and number prefabs); the detail views, hidden (the minor's pages, one a rank from 0 to 8 named by it, each
+			// with its picture, zoom button and text). Every part's reference to the book is the book.
 			GameObject book = Host.Blank("ArcanaBook", null, typeof(Academy.ArcanaBook.ArcanaBook));
 			var book_script = book.GetComponent<Academy.ArcanaBook.ArcanaBook>();
 			Func<Type, Component> shared = t => t == typeof(Academy.ArcanaBook.ArcanaBook) ? book_script : null;
@@ -382,7 +369,17 @@ namespace Academy.Tests {
 				if (part.GetType().Namespace?.StartsWith("Academy") == true) Host.Fill(part, part.transform, 0, 0, shared);
 			Wire(book);
 			Engine.Prefab(book);
-			return book;
+			Host.Set(script, "arcana_book_object_", book.transform);
+			Host.Set(script, "zoom_avater_trans_", SceneKit.Prefab(Wire, "ZoomAvater", null, typeof(Academy.MyRoom.MyRoomZoomAvater)).transform);
+			Transform notice = SceneKit.Prefab(Wire, "NoticeInfo", null, typeof(Academy.MyRoom.NoticeInfo)).transform;
+			Transform banner = SceneKit.Prefab(Wire, "Banner", null, typeof(UITexture), typeof(UISprite), typeof(BoxCollider), typeof(UIDragScrollView), typeof(Academy.UI.DecisionButton)).transform;
+			Host.Set(notice.GetComponent<Academy.MyRoom.NoticeInfo>(), "banner_base_", banner);
+			Under(notice.GetComponent<Academy.MyRoom.NoticeInfo>(), "ok_button_", "ui_base_obj_");
+			Under(script.degree_pop, "ok_button_", "pop_obj_");
+			Host.Set(script, "notice_info_trans_", notice);
+			Host.Set(script, "reward_popup_object_", SceneKit.Prefab(Wire, "RewardPopup", null, typeof(RewardPopup)).transform);
+			SceneKit.Binder(script, "binders_", "DEGREE");
+			return manager;
 		}
 
 		static Transform MyRoomMenu() {
