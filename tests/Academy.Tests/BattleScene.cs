@@ -521,7 +521,8 @@ end";
 
 		/// <summary>My room after login (RoomScene.LoadRoom), the battle tutorial done, the player's arcanas held (Held),
 		/// with the master data of the server's arcanas and what the title and loading scenes leave for the battle
-		/// (Downloads), the battle scene registered; its battle menu opened (the room's battle button): returns the room's manager.</summary>
+		/// (Downloads), the battle scene registered; its battle menu opened (the room's battle button): returns the room's
+		/// manager.</summary>
 		public static MyRoom.MyRoomManager Room(GameServer.Server server, string folder) {
 			Master(server_arcanas_);
 			// The player has done the battle tutorial (the room asks tutorial/finished).
