@@ -1,6 +1,6 @@
 // Stand-in for the game server's summon, shop, amethyst purchase, option, campaign and CS-log endpoints
 // (the client's jobs 20, 21, 22, 27, 31). Plain: each account (Accounts.cs) pays from its wallet, keeps there the
-// clothes bought, and keeps here the arcana drawn, the skill items bought, the birth month, the month's
+// clothes bought and the arcana drawn, and keeps here the skill items bought, the birth month, the month's
 // charges, the push options and the CS log entries it sent. buy/amethystAndroidEnd records the purchase the client reports; it
 // does not verify a store signature (it stands in for the game's server, not for a store).
 using System;
@@ -33,7 +33,6 @@ namespace GameServer
 			public int charge_this_month;
 			/// <summary>Push notices: a new account has not been asked yet (0).</summary>
 			public int big_arcana_push, open_answer_push;
-			public List<Card> arcana = new List<Card>();
 			public Dictionary<int, int> skill_items = new Dictionary<int, int>();
 			public List<int> hair = new List<int>();
 			public Dictionary<uint, string> open_purchases = new Dictionary<uint, string>();
@@ -77,31 +76,22 @@ namespace GameServer
 			return new JsonObject { ["gold"] = user.gold, ["amethyst"] = user.amethyst, ["freeAmethyst"] = user.free_amethyst };
 		}
 
-		static JsonObject ArcanaJson(Card c, bool is_new, int mixed = -1)
-		{
-			var o = new JsonObject
-			{
-				["arcanaId"] = c.arcanaId, ["rank"] = c.rank, ["level"] = 1, ["exp"] = 0, ["evp"] = 0, ["suitId"] = c.suitId,
-				["number"] = c.number, ["newFlag"] = is_new ? 1 : 0, ["isNew"] = is_new ? 1 : 0, ["isEvolve"] = 0, ["dispRank"] = c.rank,
-				["allDispRank"] = c.rank.ToString(),
-			};
-			if (mixed >= 0) { o["mixedCnt"] = mixed; o["evolutionFlag"] = 0; }
-			return o;
-		}
-
-		/// <summary>Draws cnt cards into the user's arcana: the drawn cards and the user's arcana afterwards.</summary>
-		JsonObject Draw(ShopUser user, int cnt)
+		/// <summary>Draws cnt cards into the user's arcana (a card held already is mixed into it, RoutesRoom.Give): the
+		/// drawn cards and the user's arcana afterwards.</summary>
+		JsonObject Draw(Player user, int cnt)
 		{
 			var got = new List<JsonNode>();
 			var rnd = new Random();
 			for (int i = 0; i < Math.Max(1, cnt); i++)
 			{
 				Card c = summon_pool[rnd.Next(summon_pool.Count)];
-				bool is_new = !user.arcana.Any(a => a.arcanaId == c.arcanaId);
-				user.arcana.Add(c);
-				got.Add(ArcanaJson(c, is_new));
+				bool is_new = Give(user, c.arcanaId, c.suitId, c.number, c.rank) == null;
+				JsonObject card = ArcanaJson(new BattleArcana { arcana_id = c.arcanaId, suit_id = c.suitId, number = c.number, rank = c.rank, is_new = is_new ? 1 : 0 });
+				card["dispRank"] = c.rank;
+				card["allDispRank"] = c.rank.ToString();
+				got.Add(card);
 			}
-			var owned = user.arcana.GroupBy(a => a.arcanaId).Select(g => (JsonNode)ArcanaJson(g.First(), false, g.Count() - 1));
+			var owned = user.arcana.Values.Select(a => (JsonNode)Mixed(a));
 			return new JsonObject { ["get_arcana"] = List(got), ["user_arcana"] = List(owned) };
 		}
 
@@ -155,14 +145,14 @@ namespace GameServer
 				Player account = AccountOf(q);
 				if (account.items.GetValueOrDefault(2) <= 0) return new JsonObject { ["code"] = ErrorShortageTicket };
 				account.items[2]--;
-				return Draw(ShopUserOf(q), Int(Data(q), "cnt"));
+				return Draw(account, Int(Data(q), "cnt"));
 			});
 			Route("gacha/rare", q =>
 			{
 				Player account = AccountOf(q);
 				int cnt = Math.Max(1, Int(Data(q), "cnt"));
 				if (!Pay(account, 1, RareSummonCost * cnt, 0)) return new JsonObject { ["code"] = ErrorShortageAmethyst };
-				JsonObject answer = Draw(ShopUserOf(q), cnt);
+				JsonObject answer = Draw(account, cnt);
 				answer["amethyst"] = account.amethyst;
 				answer["freeAmethyst"] = account.free_amethyst;
 				// Item 3: the moon shards.

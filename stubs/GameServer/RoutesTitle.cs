@@ -267,8 +267,8 @@ namespace GameServer
 
 		/// <summary>What login/user and user/create answer (LoginUserData): the account with its wallet (amethyst paid and
 		/// free together, as the client shows it) and items (1 and 2, the tickets, always listed), the clothes owned with no
-		/// part worn, the class ranking closed since the last login, the notice, whether this is the day's first login, and
-		/// today's fortune.</summary>
+		/// part worn, the arcanas held with their points, the class ranking closed since the last login, the notice,
+		/// whether this is the day's first login, and today's fortune.</summary>
 		static JsonObject LoginUserData(Player p, bool first, JsonObject fortune)
 		{
 			var items = new JsonArray();
@@ -292,7 +292,7 @@ namespace GameServer
 			{
 				["sendFreeGachaTicket"] = 0, ["sendFreeRideTicket"] = 0, ["user_info"] = user_info,
 				["banner_info"] = new JsonArray(new JsonObject { ["big"] = Notice.big, ["small"] = Notice.small, ["summon"] = Notice.summon, ["type"] = 0, ["url"] = "" }, EventBanner(2), EventBanner(4)), ["personal_info"] = new JsonObject { ["sex"] = p.sex, ["birthday"] = p.birthday == "" ? null : p.birthday },	// none yet: null, as the profile reads it
-				["user_arcana"] = new JsonArray(), ["user_big_arcana"] = new JsonArray(),
+				["user_arcana"] = new JsonArray(p.arcana.Values.Select(a => (JsonNode)ArcanaJson(a)).ToArray()), ["user_big_arcana"] = new JsonArray(),
 				["launcher_info"] = new JsonArray(), ["firstLoginFlag"] = first, ["today_fortune"] = fortune, ["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
 				["eventPrintCount"] = p.event_prints,
 			};

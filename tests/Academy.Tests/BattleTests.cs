@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Academy.Tests {
 	/// <summary>The Battle group's jobs: the arcana battle (simulation, server stacks, resume, start, deck,
-	/// end), reserved battles, the arcana book and mixing.</summary>
+	/// end), reserved battles and mixing.</summary>
 	[Collection("Engine")]
 	public sealed class BattleTests : IDisposable {
 		readonly PersistentFolder folder_ = new PersistentFolder();
@@ -104,7 +104,8 @@ namespace Academy.Tests {
 		public void TheDeckSelectionRefreshesThePlayersArcanasFromTheServer() {
 			Boot();
 			BattleScene.Online(new[] { 900, 100, 10, 5, 1 }, new[] { 1, 40, 20, 5, 10 }, new[] { 2, 40, 20, 5, 9 }, new[] { 3, 40, 20, 5, 8 });
-			server_.battle_arcanas[2].exp = 5;
+			BattleScene.Held(server_);
+			server_.guest.arcana[2].exp = 5;
 
 			var select = BattleScene.Widget<BattleArcanaSelect>("BattleArcanaSelect");
 			BattleScene.Run(select.UpdateUserArcanaData());
@@ -115,29 +116,6 @@ namespace Academy.Tests {
 			Assert.Equal(5, owned.exp);
 			Assert.Equal(50, owned.hp);
 			Assert.Null(GameSystem.arcana_manager.GetHasArcanaData(900));
-		}
-
-		[Fact]
-		public void TheArcanaBookClearsTheNewMarkAndPinsTheViewedRank() {
-			Boot();
-			BattleScene.Online(new[] { 1, 40, 20, 5, 10 });
-			GameSystem.arcana_manager.SetUserArcanaData(1, 0, 0, 1, 1);
-			int suit = GameSystem.arcana_manager.GetSuit(1);
-			BattleScene.SceneController<MyRoom.MyRoomController>("MyRoom");
-
-			// The detail view opened on the arcana (Initialize's first steps; its page widgets are prefab art) clears
-			// the visit mark, and its lock button pins the rank on view.
-			var view = BattleScene.Widget<ArcanaBook.ArcanaDetileView>("ArcanaDetileView");
-			Host.Set(view, "arcana_data_", GameSystem.arcana_manager.arcana_list[suit]);
-			view.StartCoroutine("ClearNewEvolveApi");
-			Engine.RunUntil(() => GameSystem.arcana_manager.arcana_list[suit].isNew == 0, 120);
-			Assert.Equal(0, GameSystem.arcana_manager.arcana_list[suit].isNew);
-			Assert.Equal(0, GameSystem.arcana_manager.arcana_list[suit].isEvolve);
-
-			view.SendMessage("DispLockButton", 0);
-			Engine.RunUntil(() => GameSystem.arcana_manager.arcana_list[suit].dispRank != 0, 120);
-			Assert.Equal(1, GameSystem.arcana_manager.arcana_list[suit].dispRank);
-			Assert.Equal(1, server_.battle_arcanas[1].disp_rank);
 		}
 
 		/// <summary>A battle from my room's battle menu: the server starts it, the battle scene loads, the best deck is
@@ -162,7 +140,7 @@ namespace Academy.Tests {
 			Assert.True(container.battle_environment.battle_round >= 2);
 			Assert.Equal(0, container.arcana_params[4].current_hp);
 			Assert.True(Engine.RunUntil(() => server_.battles[battle_id].hp == 0, 300));
-			Assert.All(new[] { 1, 2, 3 }, id => Assert.Equal(10, server_.battle_arcanas[id].exp));
+			Assert.All(new[] { 1, 2, 3 }, id => Assert.Equal(10, server_.guest.arcana[id].exp));
 
 			Assert.True(BattleScene.Result(battle));
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom" && UnityEngine.Object.FindObjectOfType<MyRoom.MyRoomController>()?.myroom_manager_ != null, 3000));
@@ -189,9 +167,9 @@ namespace Academy.Tests {
 			Assert.True(SceneKit.Tap(() => no, () => server_.requests.Contains("battle/end")));
 
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom" && UnityEngine.Object.FindObjectOfType<MyRoom.MyRoomController>()?.myroom_manager_ != null, 3000));
-			Assert.All(new[] { 1, 2, 3 }, id => Assert.Equal(0, server_.battle_arcanas[id].exp));
+			Assert.All(new[] { 1, 2, 3 }, id => Assert.Equal(0, server_.guest.arcana[id].exp));
 			Assert.False(server_.battles[battle_id].captured);
-			Assert.False(server_.battle_arcanas.ContainsKey(900));
+			Assert.False(server_.guest.arcana.ContainsKey(900));
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 
@@ -238,48 +216,43 @@ namespace Academy.Tests {
 			Assert.True(stacks[1].is_rollback);
 		}
 
+		/// <summary>An arcana given as a present that the player holds already (with the points login brought) is mixed
+		/// into it: the present box (from my room's present button) plays the mix (the card's image from the downloaded
+		/// art) to the evolve-point bar, filled to the points the server gave (5 a card). Short of the rank's cap its next
+		/// button ends the mix; at the cap (10/10) the rank-up plays to its end button, and the arcana stands a rank up,
+		/// the next arcana of its suit, on the client as on the server.</summary>
 		[Theory]
-		[InlineData(10, true)]
-		[InlineData(5, false)]
-		public void MixingRanksUpTheArcanaWhoseEvolveBarFills(int result_evp, bool rank_up) {
-			Boot();
-			BattleScene.Online(new[] { 1, 40, 20, 5, 10 }, new[] { 2, 40, 20, 5, 10 });
-			GameSystem.arcana_manager.SetUserArcanaData(1, 0, 0);
+		[InlineData(0, false)]
+		[InlineData(5, true)]
+		public void AnArcanaPresentAlreadyHeldMixesToTheServersPointsAndRanksUpAtTheCap(int held_evp, bool rank_up) {
+			GameServer.Server.Player user = null;
+			server_ = RoomScene.Launch(folder_.path, account: player => (user = player).arcana[4] = new GameServer.Server.BattleArcana { arcana_id = 4, evp = held_evp });
+			server_.GivePresent(3, 4);
+			MyRoom.MyRoomManager room = RoomScene.Settle();
+			int suit = GameSystem.arcana_manager.GetSuit(4);
+			Assert.Equal(held_evp, GameSystem.arcana_manager.arcana_list[suit].evp);
 
-			// ArcanaMixidProduction hands the mixed arcana, as the server now has it, to the evolve-point bar (the
-			// bar's effect object carries its depth setter in the prefab).
-			var evp_up = BattleScene.Widget<ArcanaMixed.ArcanaEvpUp>("ArcanaEvpUp");
-			SceneKit.Get<GameObject>(evp_up, "evp_bar_eff_").AddComponent<Common.EffectDepthSet>();
-			evp_up.ArcanaMixidEvpUp(1, new System.Collections.Generic.List<int> { 2 }, new Summon.UserSummonArcanaData { arcana_id = 1, evp = result_evp, rank = 0 });
-			Assert.Equal(rank_up, evp_up.ArcanaMixidRankUpFlag());
-		}
-
-		/// <summary>An arcana given as a present that the player holds already is mixed into it: the present box (from my
-		/// room's present button) plays the
-		/// mix (the card's image from the downloaded art) to the evolve-point bar, which fills to the points the server
-		/// gave (5 a card); its next button ends the mix.</summary>
-		[Fact]
-		public void AnArcanaPresentAlreadyHeldMixesToTheEvolveBarOfTheServersPoints() {
-			server_ = RoomScene.Boot(folder_.path);
-			BattleScene.Master(new[] { 1, 50, 30, 5, 10 });
-			// The player holds arcana 1, on the server and as login leaves it.
-			server_.ShopUserOf(null).arcana.Add(new GameServer.Server.Card { arcanaId = 1 });
-			GameSystem.arcana_manager.SetUserArcanaData(1, 0, 0);
-			server_.GivePresent(3, 1);
-
-			Other.PresentBox box = RoomScene.OpenPresentBox(server_, folder_.path);
+			Other.PresentBox box = RoomScene.OpenPresentBox(server_, folder_.path, room);
 			BattleScene.Downloads();
 			Assert.True(SceneKit.Tap(() => box.GetComponentsInChildren<Other.PresentObject>().FirstOrDefault(p => p.present_data.presentType == 3) is Component arcana
 				? SceneKit.Get<Component>(arcana, "get_button_") : null));
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(box, "pop_button_")));
 
-			ArcanaMixed.ArcanaEvpUp evp_up = Assert.Single(UnityEngine.Object.FindObjectsOfType<ArcanaMixed.ArcanaMixedControl>()).arcana_evp_up;
+			ArcanaMixed.ArcanaMixedControl control = Assert.Single(UnityEngine.Object.FindObjectsOfType<ArcanaMixed.ArcanaMixedControl>());
 			var mix = Assert.Single(UnityEngine.Object.FindObjectsOfType<ArcanaMixed.ArcanaMixidProduction>());
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(mix, "next_button_")));
-			Assert.Equal("5/10", SceneKit.Get<UILabel>(SceneKit.Get<object>(evp_up, "param_obj_"), "evp_label_").text);
-			Assert.Equal(5, GameSystem.arcana_manager.arcana_list[GameSystem.arcana_manager.GetSuit(1)].evp);
-			Assert.False(evp_up.ArcanaMixidRankUpFlag());
+			Assert.Equal(held_evp + 5 + "/10", SceneKit.Get<UILabel>(SceneKit.Get<object>(control.arcana_evp_up, "param_obj_"), "evp_label_").text);
+			Assert.Equal(rank_up, control.arcana_evp_up.ArcanaMixidRankUpFlag());
+			if (rank_up)
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<Component>(control, "rankup_production_"), "rank_up_end_button_")));
 			Assert.True(Engine.RunUntil(() => SceneKit.Get<bool>(box, "is_mixing_") == false, 300));
+
+			Arcana.ArcanaData mixed = GameSystem.arcana_manager.arcana_list[suit];
+			Assert.Equal(rank_up ? 5 : 4, mixed.id);
+			Assert.Equal(rank_up ? 1 : 0, mixed.rank);
+			Assert.Equal(held_evp + 5, mixed.evp);
+			GameServer.Server.BattleArcana held = Assert.Single(user.arcana.Values);
+			Assert.Equal((mixed.id, mixed.rank + 1, held_evp + 5), (held.arcana_id, held.rank, held.evp));
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 

@@ -113,7 +113,7 @@ namespace Academy.Tests {
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller.selectables, "ok_button_"), () => GameSystem.popup_manager.PopupIsActive()));
 				Assert.True(SceneKit.TapPopup(() => state.mainState.GetType().Name == "MainState"));
 				Assert.Equal(new[] { 1 }, server.PlayerOf(GameConfig.SessionID).vote_rewards_got);
-				Assert.Contains(server.ShopUserOf(GameConfig.SessionID).arcana, card => card.arcanaId == 3);
+				Assert.Contains(3, server.PlayerOf(GameConfig.SessionID).arcana.Keys);
 				Assert.Equal(1, GameSystem.user.item_data.event_queen_contest_ticket);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
