@@ -124,7 +124,7 @@ namespace GameServer
 				// A reward not reached or already taken: 30003 (exchanged).
 				if (!given) return new JsonObject { ["code"] = 30003 };
 				int arcana = vote_reward_steps_[reward - 1].arcana;
-				PresentArcana(ShopUserOf(q), arcana);
+				PresentArcana(AccountOf(q), arcana);
 				return new JsonObject { ["presentList"] = new JsonArray(Present(3, arcana, 1, "arcana" + arcana)) };
 			});
 			Route("common/eventSpecialBonus", q =>
@@ -187,20 +187,23 @@ namespace GameServer
 			};
 		}
 
-		/// <summary>The candidates' master rows (arcana 1-3, one suit each (0-2, the suit list's positions), rank 0) and the tables their levels and growth
-		/// come from.</summary>
-		const string ArcanaMaster = "[{\"id\":1,\"suit\":0,\"rank\":0,\"name\":\"arcana1\"},{\"id\":2,\"suit\":1,\"rank\":0,\"name\":\"arcana2\"},{\"id\":3,\"suit\":2,\"rank\":0,\"name\":\"arcana3\"}]";
-		const string SuitMaster = "[{\"id\":0,\"name\":\"suit0\",\"suit\":0,\"number\":0},{\"id\":1,\"name\":\"suit1\",\"suit\":1,\"number\":0},{\"id\":2,\"name\":\"suit2\",\"suit\":2,\"number\":0}]";
-		const string ExpMaster = "{\"tables\":[{\"table\":[{\"difference\":0,\"need\":10,\"total\":0},{\"difference\":10,\"need\":10,\"total\":10}]}]}";
-		const string RankMaster = "[{\"rank\":0,\"get_evp\":1,\"need_evp\":0,\"next_need_evp\":10,\"next_total_evp\":10}]";
+		/// <summary>The candidates' master rows (arcana 1-3, one suit each (0-2, the suit list's positions), rank 0), arcana 4
+		/// and 5 (ranks 0 and 1 of suit 3: a mix ranks 4 up into 5), each with its sprite and seven skill slots (none), and
+		/// the tables their levels, ranks and growth come from.</summary>
+		const string ArcanaMaster = "[{\"id\":1,\"sprite_id\":1,\"suit\":0,\"rank\":0,\"name\":\"arcana1\",\"skill_data\":[0,0,0,0,0,0,0]},{\"id\":2,\"sprite_id\":2,\"suit\":1,\"rank\":0,\"name\":\"arcana2\",\"skill_data\":[0,0,0,0,0,0,0]},{\"id\":3,\"sprite_id\":3,\"suit\":2,\"rank\":0,\"name\":\"arcana3\",\"skill_data\":[0,0,0,0,0,0,0]}," +
+			"{\"id\":4,\"sprite_id\":4,\"suit\":3,\"rank\":0,\"name\":\"arcana4\",\"skill_data\":[0,0,0,0,0,0,0]},{\"id\":5,\"sprite_id\":5,\"suit\":3,\"rank\":1,\"name\":\"arcana5\",\"skill_data\":[0,0,0,0,0,0,0]}]";
+		const string SuitMaster = "[{\"id\":0,\"name\":\"suit0\",\"suit\":0,\"number\":0},{\"id\":1,\"name\":\"suit1\",\"suit\":1,\"number\":0},{\"id\":2,\"name\":\"suit2\",\"suit\":2,\"number\":0},{\"id\":3,\"name\":\"suit3\",\"suit\":3,\"number\":0}]";
+		const string ExpMaster = "{\"tables\":[{\"table\":[{\"difference\":0,\"need\":10,\"total\":0},{\"difference\":10,\"need\":10,\"total\":10}]},{\"table\":[{\"difference\":0,\"need\":10,\"total\":0},{\"difference\":10,\"need\":10,\"total\":10}]}]}";
+		const string RankMaster = "[{\"rank\":0,\"get_evp\":1,\"need_evp\":0,\"next_need_evp\":10,\"next_total_evp\":10},{\"rank\":1,\"get_evp\":2,\"need_evp\":10,\"next_need_evp\":20,\"next_total_evp\":30}]";
 		const string GrowthMaster = "[{\"lebel\":1,\"growth\":[1000,1000,1000,1000,1000]}]";
 		/// <summary>The image list (master data): the arcana book's pictures by tag.</summary>
 		const string ImageList = "[{\"tag_name\":\"ARCANA_BOOK\",\"file_name\":\"arcana_book.png\"},{\"tag_name\":\"ARCANA_LIST_NUMBER\",\"file_name\":\"arcana_list_number.png\"}]";
 
-		/// <summary>The events' resources, listed for download: their settings (setting_data_NN.json, plain JSON; the
-		/// print event's has no battle and no button of its own), the archive of the button effect's bundle, and blank
-		/// pictures (those the settings and the scene name, the image list's, each candidate's card).</summary>
-		void EventResources()
+		/// <summary>The events' resources: the archive of the button effect's bundle, listed for download; into files
+		/// (which the client reads by name, see Packs): their settings (setting_data_NN.json, plain JSON; the print event's
+		/// has no battle and no button of its own) and blank pictures (those the settings and the scene name, the image
+		/// list's, each candidate's card).</summary>
+		void EventResources(Dictionary<string, byte[]> files)
 		{
 			var settings = new JsonObject
 			{
@@ -220,21 +223,14 @@ namespace GameServer
 			print_settings["arcanaInfo"] = new JsonArray();
 			print_settings["spPrintFlag"] = true;
 			print_settings["buttonInfo"] = new JsonObject { ["enable"] = "", ["disable"] = "", ["function"] = "", ["position_x"] = 0, ["position_y"] = 0 };
-			var files = new Dictionary<string, byte[]>
-			{
-				["setting_data_02.json"] = System.Text.Encoding.UTF8.GetBytes(settings.ToJsonString()),
-				["setting_data_04.json"] = System.Text.Encoding.UTF8.GetBytes(print_settings.ToJsonString()),
-				["SpecialEventEffect_Android.cpk"] = Cpk(("ef_events_button", "bundle")),
-			};
+			cdn_files_["SpecialEventEffect_Android.cpk"] = Cpk(("ef_events_button", "bundle"));
+			resource_list_.Add(Resource("SpecialEventEffect_Android.cpk", false, cdn_files_["SpecialEventEffect_Android.cpk"].Length));
+			files["setting_data_02.json"] = System.Text.Encoding.UTF8.GetBytes(settings.ToJsonString());
+			files["setting_data_04.json"] = System.Text.Encoding.UTF8.GetBytes(print_settings.ToJsonString());
 			foreach (string picture in new[] { "event_title_02.png", "event_bg_02.png", "event_teacher_l.png", "event_teacher_r.png", "event_arcana_01.png",
 				"event_vote_on.png", "event_vote_off.png", "Events_txt_01.png", "Events_txt_02.png", "Events_btn_rank.png", "Events_btn_reset.png",
 				"arcana_book.png", "arcana_list_number.png" }.Concat(vote_candidates_.Select(id => "CardMinorArcana_0" + (id - 1).ToString("D2") + "0000.png")))
 				files[picture] = new byte[] { 0 };
-			foreach (var (name, file) in files)
-			{
-				cdn_files_[name] = file;
-				resource_list_.Add(Resource(name, false, file.Length));
-			}
 			// The banners' pictures, which the home's notice board downloads.
 			foreach (string picture in new[] { "banner/event02.png", "banner/event02_s.png", "banner/event04.png", "banner/event04_s.png" }) cdn_files_[picture] = new byte[] { 0 };
 		}

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 namespace Academy.Tests {
-	/// <summary>The my-room group's jobs: room, clothes, titles, present box, daily print, today's fortune.</summary>
+	/// <summary>The my-room group's jobs: room, arcana book, clothes, titles, present box, daily print, today's fortune.</summary>
 	[Collection("Engine")]
 	public sealed class RoomTests : IDisposable {
 		readonly PersistentFolder folder_ = new PersistentFolder();
@@ -14,6 +14,49 @@ namespace Academy.Tests {
 		public void Dispose() {
 			Engine.Reset();
 			folder_.Dispose();
+		}
+
+		/// <summary>The arcana book from the room's arcana button, the arcanas held and their marks as login brought them
+		/// (no protection or major arcana: the type select skips to the minor list). A card opens its detail, which clears
+		/// its new and evolved marks on the server and here; its lock button pins the viewed rank, and again unpins it; its
+		/// back button returns to the list. A card the server no longer holds answers 30003: the error's button leaves the
+		/// detail for the list.</summary>
+		[Fact]
+		public void TheArcanaBookClearsACardsMarksAndLocksItsRank() {
+			GameServer.Server.Player user = null;
+			using (GameServer.Server server = RoomScene.Launch(folder_.path, account: player => {
+				user = player;
+				user.arcana[4] = new GameServer.Server.BattleArcana { arcana_id = 4, is_new = 1, is_evolve = 1 };
+				user.arcana[1] = new GameServer.Server.BattleArcana { arcana_id = 1 };
+			})) {
+				Academy.MyRoom.MyRoomManager room = RoomScene.Settle();
+				int suit = GameSystem.arcana_manager.GetSuit(4);
+				Assert.Equal(1, GameSystem.arcana_manager.arcana_list[suit].isNew);
+				var buttons = SceneKit.Get<Academy.MyRoom.MyRoomButton>(room.myroom_menu_, "myroom_button_script_");
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate[]>(buttons, "button_push_")[2]));
+				// Today's print shows its stamp (the book's challenge cleared) after the book opens and after each card's request.
+				Func<bool> print = () => SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>() is Component sheet ? SceneKit.Get<Component>(sheet, "back_button_") : null);
+				Assert.True(print());
+				var minor = room.arcana_book_.arcana_card_list.minor_arcana_list;
+				var cards = SceneKit.Get<System.Collections.Generic.List<Academy.UI.ButtonTemplate>>(minor, "arcana_icon_button_list_");
+				var detail = room.arcana_book_.arcana_detile_view;
+				Component lock_button = SceneKit.Get<Component>(detail, "lock_button_");
+
+				Assert.True(SceneKit.Tap(() => cards.Count > suit ? cards[suit] : null) && print());
+				Assert.Equal((0, 0, 0, 0), (user.arcana[4].is_new, user.arcana[4].is_evolve, GameSystem.arcana_manager.arcana_list[suit].isNew, GameSystem.arcana_manager.arcana_list[suit].isEvolve));
+				Assert.True(SceneKit.Tap(() => lock_button) && print());
+				Assert.Equal((1, 1), (user.arcana[4].disp_rank, GameSystem.arcana_manager.arcana_list[suit].dispRank));
+				Assert.True(SceneKit.Tap(() => lock_button) && print());
+				Assert.Equal((0, 0), (user.arcana[4].disp_rank, GameSystem.arcana_manager.arcana_list[suit].dispRank));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(detail, "back_button_")) && print());
+				Assert.True(!detail.gameObject.activeSelf && minor.gameObject.activeInHierarchy);
+
+				user.arcana.Remove(1);
+				Assert.True(SceneKit.Tap(() => cards[GameSystem.arcana_manager.GetSuit(1)], () => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null));
+				Assert.True(SceneKit.TapPopup(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() == null) && print());
+				Assert.True(!detail.gameObject.activeSelf && minor.gameObject.activeInHierarchy);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
 		}
 
 		/// <summary>Job 28: the room's present button opens the Other scene on its present box, which lists the presents,
@@ -46,7 +89,6 @@ namespace Academy.Tests {
 		[Fact]
 		public void ContactOpensThePageWithTheUsersTag() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
-				RoomScene.Archives(folder_.path);
 				// The contact page's address, as the master data's url list gives it (opened in the browser).
 				URLList.LoadURLList("[{\"key\":\"Contact\",\"url\":\"https://contact.example/?v={1}&tag={2}\",\"url_review\":\"https://contact.example/?v={1}&tag={2}\",\"type\":1,\"type_review\":1}]");
 				OtherState state = null;
@@ -148,7 +190,6 @@ namespace Academy.Tests {
 		[InlineData(1, 0, 6, 0, "XVII 星\n(正位置)", "fortune_bonus_00")]
 		public void TodaysFortuneShowsItsCardAndCloses(int id, int position, int rank, int card, string name, string bonus) {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
-				RoomScene.Cards(folder_.path, card);
 				AppGameData.temporary.daily_fortune = new Academy.GameData.DailyFortuneData {
 					id = id, number = "XVII", arcanaName = "星", position = position, detail = "希望が見える日", rewardRank = rank, poComment = "いい日" };
 				var divination = new Academy.DailyDivination.DailyDivination { create_prefab_ = RoomScene.Divination() };
@@ -253,7 +294,6 @@ namespace Academy.Tests {
 		public void TheRoomMenusFirstPageOpensTheProfile() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
 				var menu = RoomScene.LoadRoom(server, folder_.path).myroom_menu_;
-				SocialScene.AvatarArt(folder_.path);
 				SceneKit.Register(SceneName.Profile, SocialTests.BuildProfile, true);
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(menu.page_num_list, "left_arrow_button_")));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(menu, "profile_button_")));
