@@ -87,7 +87,7 @@ namespace Academy.Tests {
 
 		/// <summary>Job 4: a new device goes from Loading into the prologue, whose script calls character making. There the
 		/// player answers the teacher, picks the sex (woman), is refused finishing with no name, names the character on the
-		/// keyboard, sees the woman's hairs and faces and enters the sex and birthday; once the character is confirmed the scene signs in again, creates the account
+		/// keyboard, picks a hair and a face of the woman's and enters the sex and birthday; once the character is confirmed the scene signs in again, creates the account
 		/// (name, sex, birthday), loads the options, registers the push id and the prologue goes on to its end.</summary>
 		[Fact]
 		public void ANewPlayerMakesTheCharacterFromThePrologue() {
@@ -124,14 +124,15 @@ namespace Academy.Tests {
 				TitleScene.Click(controller, "small_next_button_");
 				Assert.True(Engine.RunUntil(() => maker.mainState is CharacterMakeing.CharacterMakeingState.CharacterPartsTypeSelectState, Host.WaitFrames));
 
-				// The hair and face lists each offer the woman's three of their kind, the default worn.
-				foreach ((string button, int id) in new[] { ("hair_button_", 20200000), ("face_button_", 20300000) }) {
+				// A hair and a face other than the defaults, each list offering the woman's three of its kind.
+				foreach ((string button, int id) in new[] { ("hair_button_", 20200100), ("face_button_", 20300100) }) {
 					TitleScene.Click(controller.change_of_clothes, button);
 					Assert.True(Engine.RunUntil(() => maker.mainState is CharacterMakeing.CharacterMakeingState.CharacterPartsSelectState, Host.WaitFrames));
 					CharacterMakeing.ChangeOfClothesList list = controller.change_of_clothes.change_of_clothes_list;
-					Assert.Equal(new[] { id, id + 100, id + 200 }, list.item_object_list.Select(i => i.Key.id));
-					Assert.Equal(new[] { true, false, false }, list.item_object_list.Select(i => i.Key.is_select_item));
-					TitleScene.Click(controller, "back_button_");
+					Assert.Equal(new[] { id - 100, id, id + 100 }, list.item_object_list.Select(i => i.Key.id));
+					var item = list.item_object_list.Single(i => i.Key.id == id).Value.GetComponent<CharacterMakeing.ChangeOfClothesItem>();
+					Assert.True(SceneKit.Tap(() => item, () => !list.is_avater_load));
+					TitleScene.Click(controller, "small_next_button_");
 					Assert.True(Engine.RunUntil(() => maker.mainState is CharacterMakeing.CharacterMakeingState.CharacterPartsTypeSelectState, Host.WaitFrames));
 				}
 
@@ -147,7 +148,7 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Story", Host.WaitFrames));
 				GameServer.Server.Player player = server.players[GameConfig.UUID];
 				Assert.Equal(player.user_id.ToString(), GameConfig.UserID);
-				Assert.Equal(("Sara", 2, "1985-04-01", 20200000, 20300000), (player.name, player.sex, player.birthday, player.hair_id, player.face_id));
+				Assert.Equal(("Sara", 2, "1985-04-01", 20200100, 20300100), (player.name, player.sex, player.birthday, player.hair_id, player.face_id));
 				Assert.Equal("push-1", player.ncmb_id);
 				// The prologue starts again as the new account's and is read to its end.
 				Assert.True(Engine.RunUntil(StoryTests.ChoiceOpen, 3000));
