@@ -58,7 +58,7 @@ namespace Academy.Tests {
 			"{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_10\",\"text\":\"{0}\"},{\"scene\":\"MyRecord\",\"tag\":\"MYRECORD_RANK_TEXT_01\",\"text\":\"{0}\"}," +
 			"{\"scene\":\"MyRecord\",\"tag\":\"MYRECORD_RANK_TEXT_02\",\"text\":\"{0}\"}]";
 
-		/// <summary>The texture list the loading scene reads: tag and file in the bound resources.</summary>
+		/// <summary>The texture list the loading scene reads: tag and file in the downloaded art.</summary>
 		const string Textures = "[{\"tag_name\":\"MYROOM\",\"file_name\":\"myroom.png\"},{\"tag_name\":\"ARCANA_BOOK\",\"file_name\":\"arcana_book.png\"}," +
 			"{\"tag_name\":\"ARCANA_LIST_NUMBER\",\"file_name\":\"arcana_list_number.png\"},{\"tag_name\":\"BATTLE_COMMON\",\"file_name\":\"battle_common.png\"}]";
 
@@ -73,8 +73,8 @@ namespace Academy.Tests {
 		const string UserTable = "[{\"level\":0,\"total_exp\":0,\"exp\":0,\"max_pp\":12,\"max_mp\":3},{\"level\":1,\"total_exp\":0,\"exp\":100,\"max_pp\":12,\"max_mp\":3}]";
 
 		/// <summary>What the loading scene leaves for the room after login: the user's master rows and defaults, the
-		/// first-login flags, no term ranking result, the titles, a notice banner, the equipment cache, and the
-		/// archives (Archives). Today's fortune comes only from a login through the loading scene (Launch).</summary>
+		/// first-login flags, no term ranking result, the titles, a notice banner and the equipment cache (the archives
+		/// are the title's download, see Boot). Today's fortune comes only from a login through the loading scene (Launch).</summary>
 		public static void Login(string folder) {
 			AppGameData.SetUserData(UserTable);
 			GameSystem.SetUserData();
@@ -92,36 +92,16 @@ namespace Academy.Tests {
 			slots[0] = GameSystem.user.parameter.main_degree = 1;
 			GameSystem.user.banner_info = new System.Collections.Generic.List<API.BannerInformationData> {
 				new API.BannerInformationData { big = "banner/notice.png", small = "banner/notice_s.png", summon = "banner/notice_g.png", url = "" } };
-			Archives(folder);
 		}
 
-		/// <summary>The archives the title scene downloads and binds: the tarot cards (every major arcana's face) and the
-		/// room atlases (blank images).</summary>
-		public static void Archives(string folder) {
-			Cards(folder, Enumerable.Range(0, 22).ToArray());
-			using (var cpk = new System.IO.Compression.ZipArchive(System.IO.File.Create(System.IO.Path.Combine(folder, "room.cpk")), System.IO.Compression.ZipArchiveMode.Create))
-				foreach (string file in new[] { "myroom.png", "arcana_book.png", "arcana_list_number.png", "battle_common.png" }) cpk.CreateEntry(file);
-			GameSystem.scene_controller.StartCoroutine(GameSystem.binder.BindCpk(GameSystem.scene_controller, CRI.BindModule.installTargetPath, "room.cpk"));
-			Engine.Run(5);
-		}
-
-		/// <summary>The tarot card archive the title scene downloads, with the card back and the given card faces (blank images).</summary>
-		public static void Cards(string folder, params int[] cards) {
-			using (var cpk = new System.IO.Compression.ZipArchive(System.IO.File.Create(System.IO.Path.Combine(folder, "tarotcard.cpk")), System.IO.Compression.ZipArchiveMode.Create)) {
-				cpk.CreateEntry("tarotcard_back.png");
-				foreach (int card in cards) cpk.CreateEntry("tarotcard_" + card.ToString("D2") + ".png");
-			}
-		}
-
-		/// <summary>Boots the start in folder and runs it until GameSystem has loaded its instance, then does what the
+		/// <summary>Boots the start in folder to the title and lets its start download the resources, then does what the
 		/// title and loading scenes leave behind for the room: the session key, the texts, texture list and sound tags, the
 		/// scene's pool; and gives the
 		/// GameSystem prefab's header the prefab values it needs (its fade backdrop, default popup and print sheet are the start's).</summary>
 		public static GameServer.Server Boot(string folder) {
 			GameConfig.SetConnectServer("", "", 1);	// the addresses the code starts with, whatever ran before
-			GameServer.Server server = Host.Boot(folder);
-			Engine.Run(30);
-			GameConfig.CreateGameData();
+			GameServer.Server server = TitleScene.BootToTitle(folder);
+			TitleScene.Download();
 			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);
 			Data();
 			GameSystem.scene_controller.PoolCreate("Room", GameSystem.scene_controller.gameObject);
@@ -131,13 +111,15 @@ namespace Academy.Tests {
 		/// <summary>Launches the game for the account the server holds for this device (its first tutorial story read)
 		/// and logs in as the player does: the first launch takes the terms and makes the account, and its title start
 		/// downloads the resources; a later one (with the running server) starts at the title, and its start has nothing
-		/// to download; the loading scene's login then loads the room (RegisterMyRoom, Settle).</summary>
-		public static GameServer.Server Launch(string folder, GameServer.Server server = null) {
+		/// to download; the loading scene's login then loads the room (RegisterMyRoom, Settle). A first launch's account is
+		/// as account leaves it.</summary>
+		public static GameServer.Server Launch(string folder, GameServer.Server server = null, Action<GameServer.Server.Player> account = null) {
 			bool first = server == null;
 			if (first) {
 				server = TitleScene.BootToTitle(folder);
 				GameServer.Server.Player player = server.CreatePlayer(GameConfig.UUID);
 				player.stories_read.Add((1, 1));
+				account?.Invoke(player);
 				GameConfig.SetUserID(player.user_id.ToString());
 				GameConfig.SaveGameData();
 			} else {
@@ -148,7 +130,6 @@ namespace Academy.Tests {
 					throw new InvalidOperationException("the Title scene did not load");
 			}
 			server.cdn_root = System.IO.Path.Combine(folder, "cdn");
-			Archives(folder);
 			RegisterMyRoom(true);
 			if (first) TitleScene.StartToLoading();
 			else Host.Tap("title_button");
@@ -158,7 +139,9 @@ namespace Academy.Tests {
 		/// <summary>What the loading scene reads from the downloaded master data for the room (its texts, texture list
 		/// and sound tags), and the prefab values of GameSystem's header (its print sheet is the start's).</summary>
 		static void Data() {
-			GameTextBank.GameTextList.Load(Texts);
+			// The room's texts join those the loading scene read from the download (a launcher's tutorial offer reads its own).
+			string downloaded = LitJson.JsonMapper.ToJson(GameTextBank.GameTextList.text_bank.Values.SelectMany(l => l).Select(t => new { t.scene, t.tag, t.text }).ToList());
+			GameTextBank.GameTextList.Load(downloaded == "[]" ? Texts : downloaded.TrimEnd(']') + "," + Texts.Substring(1));
 			TextureList.LoadTexList(Textures);
 			CRI.AtomAudioPlayer.SetSoundData(Sounds, SoundTags, "[ ]");
 			Wire(GameSystem.header.gameObject);
@@ -219,6 +202,7 @@ namespace Academy.Tests {
 			Engine.RegisterScene(SceneName.MyRoom.ToString(), () => {
 				if (data) Data();	// after the loading scene read the master data
 				GameObject ui_root = Host.UiRoot();
+				SceneKit.Atlases(ui_root.transform, "Common", "MyRoom");
 
 				GameObject room = SceneKit.Object("MyRoom", null, typeof(Academy.MyRoom.MyRoomController), typeof(Academy.MyRoom.MyRoomState));
 				var controller = room.GetComponent<Academy.MyRoom.MyRoomController>();
@@ -238,13 +222,9 @@ namespace Academy.Tests {
 			});
 		}
 
-		/// <summary>Logs in (Login; it may bring a ranking result and equipment), loads the MyRoom scene as the launcher's
-		/// room button does and settles it (Settle).</summary>
-		public static Academy.MyRoom.MyRoomManager LoadRoom(GameServer.Server server, string folder, API.UserRankingLogData ranking = null,
-			Action<System.Collections.Generic.List<Academy.Equipment.EquipmentData>> equipment = null) {
+		/// <summary>Logs in (Login), loads the MyRoom scene as the launcher's room button does and settles it (Settle).</summary>
+		public static Academy.MyRoom.MyRoomManager LoadRoom(GameServer.Server server, string folder) {
 			Login(folder);
-			AppGameData.temporary.ranking_log_data = ranking;
-			equipment?.Invoke(AppGameData.temporary.equipment_data_list);
 			server.cdn_root = System.IO.Path.Combine(folder, "cdn");
 			System.IO.Directory.CreateDirectory(System.IO.Path.Combine(server.cdn_root, "banner"));
 			System.IO.File.WriteAllBytes(System.IO.Path.Combine(server.cdn_root, "banner", "notice.png"), new byte[] { 1 });
@@ -288,10 +268,11 @@ namespace Academy.Tests {
 			return go.transform;
 		}
 
-		/// <summary>Loads the room (LoadRoom) and taps its present button: the Other scene (ShopScene.Other, holding the
-		/// present box prefab) loads and opens the present box; returns the box once it lists the server's presents.</summary>
-		public static Academy.Other.PresentBox OpenPresentBox(GameServer.Server server, string folder) {
-			var menu = LoadRoom(server, folder).myroom_menu_;
+		/// <summary>Loads the room (LoadRoom; or takes the room loaded) and taps its present button: the Other scene
+		/// (ShopScene.Other, holding the present box prefab) loads and opens the present box; returns the box once it lists
+		/// the server's presents.</summary>
+		public static Academy.Other.PresentBox OpenPresentBox(GameServer.Server server, string folder, Academy.MyRoom.MyRoomManager room = null) {
+			var menu = (room ?? LoadRoom(server, folder)).myroom_menu_;
 			SceneKit.Register(SceneName.Other, center => ShopScene.Other(center, go => Host.Set(go.GetComponent<Academy.Other.OtherState>(), "present_prefab_", PresentBox())), true);
 			SceneKit.Tap(() => SceneKit.Get<Component>(menu, "present_button_"));
 			Academy.Other.PresentBox box = null;
@@ -324,10 +305,13 @@ namespace Academy.Tests {
 			Transform view = SceneKit.Prefab(Wire, "AvaterView", null, typeof(Academy.MyRoom.MyRoomAvaterView)).transform;
 			new GameObject("avatar_tex").AddComponent<UITexture>().transform.parent = SceneKit.Get<CharacterCoordinator>(view.GetComponent<Academy.MyRoom.MyRoomAvaterView>(), "avatar_").transform;
 			Host.Set(script, "avater_view_object_", view.gameObject);
-			// The arcana book (another group's job) carries only what it loads when spawned: its two panels, each with
-			// the texture a binder fills (the book's and the list's art).
+			// The arcana book: its two panels, each with the texture a binder fills (the book's and the list's art); in the
+			// book's panel the type select (its type buttons) and the card list (the minor list, hidden, with its card icon,
+			// row and number prefabs); the detail views, hidden (the minor's pages, one a rank from 0 to 8 named by it, each
+			// with its picture, zoom button and text). Every part's reference to the book is the book.
 			GameObject book = Host.Blank("ArcanaBook", null, typeof(Academy.ArcanaBook.ArcanaBook));
 			var book_script = book.GetComponent<Academy.ArcanaBook.ArcanaBook>();
+			Func<Type, Component> shared = t => t == typeof(Academy.ArcanaBook.ArcanaBook) ? book_script : null;
 			var binders = (System.Collections.IList)Activator.CreateInstance(book_script.GetType().GetField("binders_", BindingFlags.Instance | BindingFlags.NonPublic).FieldType);
 			foreach (var (panel, tag) in new[] { ("select_arcana", "ARCANA_BOOK"), ("arcana_list", "ARCANA_LIST_NUMBER") }) {
 				GameObject go = Host.Blank(panel, book.transform);
@@ -340,6 +324,38 @@ namespace Academy.Tests {
 				binders.Add(file);
 			}
 			Host.Set(book_script, "binders_", binders);
+			Transform select = SceneKit.Get<GameObject>(book_script, "select_arcana_object_").transform;
+			Component Part(string field, Transform parent, params Type[] components) {
+				GameObject go = Host.Blank(field.Trim('_'), parent, components);
+				Component part = go.GetComponent(components[components.Length - 1]);
+				Host.Set(book_script, field, part);
+				return part;
+			}
+			Part("list_select_", select, typeof(Academy.ArcanaBook.ListSelect));
+			var cards = (Academy.ArcanaBook.ArcanaCardList)Part("arcana_card_list_", select, typeof(Academy.ArcanaBook.ArcanaCardList));
+			var minor = Host.Blank("minor_arcana_list", cards.transform, typeof(UIPanel), typeof(UIScrollView), typeof(Academy.ArcanaBook.MinorArcanaList)).GetComponent<Academy.ArcanaBook.MinorArcanaList>();
+			Host.Set(cards, "minor_arcana_list_", minor);
+			minor.gameObject.SetActive(false);
+			Host.Set(minor, "card_icon_", SceneKit.Prefab(Wire, "ArcanaIcon", go => {
+				Host.Set(go.GetComponent<Academy.ArcanaBook.ArcanaIcon>(), "icon_button_", go.GetComponent<Academy.UI.DecisionButton>());
+				Host.Set(go.GetComponent<Academy.ArcanaBook.ArcanaIcon>(), "collider_", go.GetComponent<BoxCollider>());
+			}, typeof(UISprite), typeof(BoxCollider), typeof(Academy.UI.DecisionButton), typeof(Academy.ArcanaBook.ArcanaIcon)).transform);
+			Host.Set(minor, "line_object_", SceneKit.Prefab(Wire, "ArcanaIconLine", null, typeof(UIGrid), typeof(Academy.ArcanaBook.ArcanaIconLine)).transform);
+			Host.Set(minor, "arcana_number_", SceneKit.Prefab(Wire, "ArcanaNumber", null, typeof(UISprite)).transform);
+			foreach (string grid in new[] { "arcana_", "number_" }) Host.Set(minor, grid, Host.Blank(grid.Trim('_'), minor.transform, typeof(UIGrid)).transform);
+			var detail = (Academy.ArcanaBook.ArcanaDetileView)Part("arcana_detile_view_", book.transform, typeof(UIPanel), typeof(Academy.ArcanaBook.ArcanaDetileView));
+			Transform pages = Host.Blank("grid", detail.transform, typeof(UIGrid)).transform;
+			Host.Set(detail, "grid_", pages.GetComponent<UIGrid>());
+			var ranks = Enumerable.Range(0, 9).Select(i => Host.Blank(i.ToString(), pages, typeof(UITexture))).ToArray();
+			Host.Set(detail, "arcana_rank_trans_", ranks.Select(r => r.transform).ToArray());
+			Host.Set(detail, "ui_tex_", ranks.Select(r => r.GetComponent<UITexture>()).ToArray());
+			Host.Set(detail, "zoom_button_list_", ranks.Select(r => (Academy.UI.ButtonTemplate)Host.Blank("zoom_button", r.transform, typeof(UISprite), typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>()).ToList());
+			Host.Set(detail, "description_label_", ranks.Select(r => Host.Blank("description", r.transform, typeof(UILabel)).GetComponent<UILabel>()).ToArray());
+			detail.gameObject.SetActive(false);
+			Part("major_arcana_detile_view_", book.transform, typeof(UIPanel), typeof(Academy.ArcanaBook.MajorArcanaDetileView)).gameObject.SetActive(false);
+			foreach (MonoBehaviour part in book.GetComponentsInChildren<MonoBehaviour>(true))
+				if (part.GetType().Namespace?.StartsWith("Academy") == true) Host.Fill(part, part.transform, 0, 0, shared);
+			Wire(book);
 			Engine.Prefab(book);
 			Host.Set(script, "arcana_book_object_", book.transform);
 			Host.Set(script, "zoom_avater_trans_", SceneKit.Prefab(Wire, "ZoomAvater", null, typeof(Academy.MyRoom.MyRoomZoomAvater)).transform);

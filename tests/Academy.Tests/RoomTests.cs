@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 namespace Academy.Tests {
-	/// <summary>The my-room group's jobs: room, clothes, titles, present box, daily print, today's fortune.</summary>
+	/// <summary>The my-room group's jobs: room, arcana book, clothes, titles, present box, daily print, today's fortune.</summary>
 	[Collection("Engine")]
 	public sealed class RoomTests : IDisposable {
 		readonly PersistentFolder folder_ = new PersistentFolder();
@@ -14,6 +14,49 @@ namespace Academy.Tests {
 		public void Dispose() {
 			Engine.Reset();
 			folder_.Dispose();
+		}
+
+		/// <summary>The arcana book from the room's arcana button, the arcanas held and their marks as login brought them
+		/// (no protection or major arcana: the type select skips to the minor list). A card opens its detail, which clears
+		/// its new and evolved marks on the server and here; its lock button pins the viewed rank, and again unpins it; its
+		/// back button returns to the list. A card the server no longer holds answers 30003: the error's button leaves the
+		/// detail for the list.</summary>
+		[Fact]
+		public void TheArcanaBookClearsACardsMarksAndLocksItsRank() {
+			GameServer.Server.Player user = null;
+			using (GameServer.Server server = RoomScene.Launch(folder_.path, account: player => {
+				user = player;
+				user.arcana[4] = new GameServer.Server.BattleArcana { arcana_id = 4, is_new = 1, is_evolve = 1 };
+				user.arcana[1] = new GameServer.Server.BattleArcana { arcana_id = 1 };
+			})) {
+				Academy.MyRoom.MyRoomManager room = RoomScene.Settle();
+				int suit = GameSystem.arcana_manager.GetSuit(4);
+				Assert.Equal(1, GameSystem.arcana_manager.arcana_list[suit].isNew);
+				var buttons = SceneKit.Get<Academy.MyRoom.MyRoomButton>(room.myroom_menu_, "myroom_button_script_");
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate[]>(buttons, "button_push_")[2]));
+				// Today's print shows its stamp (the book's challenge cleared) after the book opens and after each card's request.
+				Func<bool> print = () => SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>() is Component sheet ? SceneKit.Get<Component>(sheet, "back_button_") : null);
+				Assert.True(print());
+				var minor = room.arcana_book_.arcana_card_list.minor_arcana_list;
+				var cards = SceneKit.Get<System.Collections.Generic.List<Academy.UI.ButtonTemplate>>(minor, "arcana_icon_button_list_");
+				var detail = room.arcana_book_.arcana_detile_view;
+				Component lock_button = SceneKit.Get<Component>(detail, "lock_button_");
+
+				Assert.True(SceneKit.Tap(() => cards.Count > suit ? cards[suit] : null) && print());
+				Assert.Equal((0, 0, 0, 0), (user.arcana[4].is_new, user.arcana[4].is_evolve, GameSystem.arcana_manager.arcana_list[suit].isNew, GameSystem.arcana_manager.arcana_list[suit].isEvolve));
+				Assert.True(SceneKit.Tap(() => lock_button) && print());
+				Assert.Equal((1, 1), (user.arcana[4].disp_rank, GameSystem.arcana_manager.arcana_list[suit].dispRank));
+				Assert.True(SceneKit.Tap(() => lock_button) && print());
+				Assert.Equal((0, 0), (user.arcana[4].disp_rank, GameSystem.arcana_manager.arcana_list[suit].dispRank));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(detail, "back_button_")) && print());
+				Assert.True(!detail.gameObject.activeSelf && minor.gameObject.activeInHierarchy);
+
+				user.arcana.Remove(1);
+				Assert.True(SceneKit.Tap(() => cards[GameSystem.arcana_manager.GetSuit(1)], () => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null));
+				Assert.True(SceneKit.TapPopup(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() == null) && print());
+				Assert.True(!detail.gameObject.activeSelf && minor.gameObject.activeInHierarchy);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
 		}
 
 		/// <summary>Job 28: the room's present button opens the Other scene on its present box, which lists the presents,
@@ -46,7 +89,6 @@ namespace Academy.Tests {
 		[Fact]
 		public void ContactOpensThePageWithTheUsersTag() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
-				RoomScene.Archives(folder_.path);
 				// The contact page's address, as the master data's url list gives it (opened in the browser).
 				URLList.LoadURLList("[{\"key\":\"Contact\",\"url\":\"https://contact.example/?v={1}&tag={2}\",\"url_review\":\"https://contact.example/?v={1}&tag={2}\",\"type\":1,\"type_review\":1}]");
 				OtherState state = null;
@@ -148,7 +190,6 @@ namespace Academy.Tests {
 		[InlineData(1, 0, 6, 0, "XVII 星\n(正位置)", "fortune_bonus_00")]
 		public void TodaysFortuneShowsItsCardAndCloses(int id, int position, int rank, int card, string name, string bonus) {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
-				RoomScene.Cards(folder_.path, card);
 				AppGameData.temporary.daily_fortune = new Academy.GameData.DailyFortuneData {
 					id = id, number = "XVII", arcanaName = "星", position = position, detail = "希望が見える日", rewardRank = rank, poComment = "いい日" };
 				var divination = new Academy.DailyDivination.DailyDivination { create_prefab_ = RoomScene.Divination() };
@@ -253,7 +294,6 @@ namespace Academy.Tests {
 		public void TheRoomMenusFirstPageOpensTheProfile() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
 				var menu = RoomScene.LoadRoom(server, folder_.path).myroom_menu_;
-				SocialScene.AvatarArt(folder_.path);
 				SceneKit.Register(SceneName.Profile, SocialTests.BuildProfile, true);
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(menu.page_num_list, "left_arrow_button_")));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(menu, "profile_button_")));
@@ -265,15 +305,16 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Job 6, rewards: a term's ranking result from login shows the class change and then, with a rank
-		/// present, the rank reward; once shown it is cleared.</summary>
+		/// <summary>Job 6, rewards: a term's ranking result that closed on the server is announced by the next login, which
+		/// shows the class change and then, with a rank present, the rank reward; once shown it is cleared.</summary>
 		[Fact]
 		public void RankingResultShowsClassChangeAndRankReward() {
-			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
-				var ranking = new API.UserRankingLogData { graduatingClass = 3, termRank = 12, termRankPresent = 100, classRankIdPresent = 50,
-					nowClassRankId = 2, classRank = 4, classRankPresent = 30, privateRank = 7, privateRankPresent = 20 };
-				var popup = RoomScene.LoadRoom(server, folder_.path, ranking).reward_popup_;
+			var ranking = new System.Text.Json.Nodes.JsonObject { ["graduatingClass"] = 3, ["termRank"] = 12, ["termRankPresent"] = 100, ["classRankIdPresent"] = 50,
+				["nowClassRankId"] = 2, ["classRank"] = 4, ["classRankPresent"] = 30, ["privateRank"] = 7, ["privateRankPresent"] = 20 };
+			using (GameServer.Server server = RoomScene.Launch(folder_.path, account: player => player.ranking_log = ranking)) {
+				var popup = RoomScene.Settle()?.reward_popup_;
 				Assert.NotNull(popup);
+				Assert.Null(server.PlayerOf(GameConfig.SessionID).ranking_log);
 				Assert.Null(AppGameData.temporary.ranking_log_data);
 				Assert.False(popup.IsOpen());
 				Assert.Equal("12", SceneKit.Get<UILabel>(SceneKit.Get<object>(popup, "reward_ui_class_change_"), "term_rank_").text);
@@ -301,24 +342,60 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Job 7: a hat the user owns is put on from the hat list: the room sends the equipment of every slot in
-		/// the server's order (hat first, an empty slot as 0) and keeps the new avatar.</summary>
+		/// <summary>Job 7: a hat the user owns (login lists it) is put on from the hat list: the room sends the equipment of
+		/// every slot in the server's order (hat first, an empty slot as 0) and keeps the new avatar.</summary>
 		[Fact]
 		public void HatIsPutOnAndTheEquipmentSent() {
-			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
+			using (GameServer.Server server = RoomScene.Launch(folder_.path, account: player => { player.sex = 1; player.equip.Add(10900201); })) {
 				int hat = (int)Academy.CharacterAvatar.EquipCategory.hat;
-				var coordination = RoomScene.LoadRoom(server, folder_.path, equipment: owned => owned.Add(new Academy.Equipment.EquipmentData {
-					equip_id = 10100201, sex = GameSystem.user.parameter.sex, category = hat, id = 2, color = 1, name = "とんがり帽子", description = "" }))
-					.myroom_menu_.myroom_coordination;
+				var coordination = RoomScene.Settle().myroom_menu_.myroom_coordination;
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate[]>(coordination, "coordination_button_list_")[0]));
-				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectsOfType<Academy.MyRoom.ChangeClothesObject>().FirstOrDefault(o => o.equipment_data?.equip_id == 10100201)));
+				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectsOfType<Academy.MyRoom.ChangeClothesObject>().FirstOrDefault(o => o.equipment_data?.equip_id == 10900201)));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(coordination, "select_button_")));
 				Assert.True(Engine.RunUntil(() => server.room_title_set != null, 600));
-				Assert.Equal("[10100201,0,0,0,0,0,0,0]", server.room_title_set["equip"].ToJsonString());
+				Assert.Equal("[10900201,0,0,0,0,0,0,0]", server.room_title_set["equip"].ToJsonString());
 				Assert.True(Engine.RunUntil(() => GameSystem.user.avatar.avatars[hat].avatar_id == 2, 600));
 				Assert.Equal(1, GameSystem.user.avatar.avatars[hat].avatar_color_id);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
+		}
+
+		/// <summary>Job 29, today's print taken again from the room: with every task done, the header's print button opens
+		/// the sheet with its recovery button; with too little amethyst (250 a sheet) it is refused and asks nothing, and a
+		/// later launch with enough pays for it (common/printRecovery) and opens the new sheet.</summary>
+		[Fact]
+		public void TodaysPrintIsTakenAgainFromTheRoomOnceTheAmethystSuffices() {
+			using (GameServer.Server server = RoomScene.Launch(folder_.path, account: player => player.free_amethyst = 100)) {
+				Array.Fill(server.room_print_achieved, 1);
+				Assert.NotNull(RoomScene.Settle());
+				Academy.DailyPrint.DailyPrintObject sheet = OpenPrint();
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(sheet, "recovery_button_")));
+				Academy.Popup.Popup refusal = null;
+				Assert.True(Engine.RunUntil(() => (refusal = UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>()) != null, Host.WaitFrames));
+				Assert.StartsWith("アメジストが足りません", SceneKit.Get<UILabel>(refusal, "text_").text);
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(refusal, "cancel_button_")));
+				Assert.DoesNotContain("common/printRecovery", server.requests);
+				Assert.Equal(0, Engine.ExceptionCount);
+
+				server.AccountOf(GameConfig.SessionID).free_amethyst = 300;
+				RoomScene.Launch(folder_.path, server);
+				Assert.NotNull(RoomScene.Settle());
+				sheet = OpenPrint();
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(sheet, "recovery_button_")));
+				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() is Component offer ? SceneKit.Get<Component>(offer, "ok_button_") : null,
+					() => UnityEngine.Object.FindObjectsOfType<Academy.DailyPrint.DailyPrintObject>().Any(s => s != sheet && !s.is_animation)));
+				Assert.Equal(300 - 250, server.AccountOf(GameConfig.SessionID).free_amethyst);
+				Assert.Equal(new[] { 0, 0, 0 }, server.room_print_achieved);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>Taps the header's print button once the room takes taps: the sheet, opened.</summary>
+		static Academy.DailyPrint.DailyPrintObject OpenPrint() {
+			Academy.DailyPrint.DailyPrintObject sheet = null;
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(GameSystem.header, "print_button_"),
+				() => (sheet = UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>()) != null && !sheet.is_animation));
+			return sheet;
 		}
 
 		/// <summary>Job 7: the muffler button puts the muffler on behind the curtain and sends only the muffler flag.</summary>

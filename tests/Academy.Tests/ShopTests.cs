@@ -17,20 +17,10 @@ namespace Academy.Tests {
 			folder_.Dispose();
 		}
 
-		/// <summary>The amethyst store (GameSystem.store_manager) with the three footer buttons its prefab wires.</summary>
-		static ItemStoreManager Store() {
-			// The store spawns its rows in the scene controller's pool, which each scene's Initialize creates.
-			GameSystem.scene_controller.PoolCreate("Store", GameSystem.scene_controller.gameObject);
-			ItemStoreManager store = GameSystem.store_manager;
-			var buttons = new List<Academy.UI.DecisionButton>();
-			for (int i = 0; i < 3; i++)
-				buttons.Add(SceneKit.Object("store_button" + i, store.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
-			Host.Set(store, "button", buttons);
-			// A row's buy button is a decision button in the row prefab.
-			var row = SceneKit.Get<ShopAmethystList>(store, "store_item_prefab");
-			object param = SceneKit.Get<object>(row, "param_obj_");
-			Host.Set(param, "buy_button_", SceneKit.Object("buy_button", row.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
-			return store;
+		/// <summary>Opens the shop (OpenShop), whose controller's pool the amethyst store (GameSystem.store_manager) spawns its rows in: the store.</summary>
+		ItemStoreManager Store() {
+			OpenShop(folder_.path);
+			return GameSystem.store_manager;
 		}
 
 		static List<ShopAmethystList> Items(ItemStoreManager store) { return SceneKit.Get<List<ShopAmethystList>>(store, "item_list"); }
@@ -99,12 +89,6 @@ namespace Academy.Tests {
 			// The art, and the cards' pictures (downloaded).
 			ShopScene.Art(folder, SummonScene.Art.Concat(server.summon_pool.SelectMany(c => new[] { GameSystem.arcana_manager.GetArcanaUpSpriteName(c.arcanaId), GameSystem.arcana_manager.GetArcanaCardSpriteName(c.arcanaId) })).ToArray());
 			SummonScene.Sounds();
-			// The effect pack the loading scene downloads (with its completion handler set, as the downloader sets it).
-			bool installed = false;
-			GameSystem.binder.installComplete = () => installed = true;
-			GameSystem.instance.StartCoroutine(GameSystem.binder.InstallRequest(GameSystem.instance, GameConfig.CDNServerPath, "SummonEffectAndroid.cpk"));
-			Assert.True(Engine.RunUntil(() => installed, 300));
-			GameSystem.binder.installComplete = null;
 			Academy.Summon.SummonState state = null;
 			SummonScene.Register(s => state = s);
 			GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Gacha);
@@ -144,20 +128,19 @@ namespace Academy.Tests {
 				account.items[2] = 1;
 				server.summon_pool.Add(new GameServer.Server.Card { arcanaId = 2, suitId = 2, number = 2, rank = 1 });
 				var manager = OpenSummon(server, folder_.path);
-				var user = server.ShopUserOf(ShopScene.Session);
 
 				// The normal summon, for the ticket.
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(manager.summon_type_select, "normal_summon_param_"), "summon_button_")));
-				Assert.Equal(new[] { "suit" + user.arcana.Single().suitId }, PlaySummon(manager));
+				Assert.Equal(new[] { "suit" + account.arcana.Values.Single().suit_id }, PlaySummon(manager));
 				Assert.Equal(0, account.items[2]);
 				Assert.Equal(0, GameSystem.user.item_data.summon_ticket);
 
 				// The rare summon (the oracle's banner), one card for amethyst: a card not owned yet (an owned one is mixed).
-				server.summon_pool.RemoveAll(c => c.arcanaId == user.arcana.Single().arcanaId);
+				server.summon_pool.RemoveAll(c => c.arcanaId == account.arcana.Values.Single().arcana_id);
 				Assert.True(SceneKit.Tap(() => RareBanner(manager)));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(manager.summon_marseille_popup, "accounting_one_button_")));
-				Assert.Equal(new[] { "suit" + user.arcana.Last().suitId }, PlaySummon(manager));
-				Assert.Equal(2, user.arcana.Count);
+				Assert.Equal(new[] { "suit" + account.arcana.Values.Last().suit_id }, PlaySummon(manager));
+				Assert.Equal(2, account.arcana.Count);
 				Assert.Equal(1000 + 100 - GameServer.Server.RareSummonCost, account.amethyst + account.free_amethyst);
 				Assert.Equal(account.amethyst + account.free_amethyst, GameSystem.user.item_data.amethyst);
 				Assert.Equal(0, Engine.ExceptionCount);
@@ -230,6 +213,11 @@ namespace Academy.Tests {
 				Assert.Equal(1, server.ShopUserOf(ShopScene.Session).big_arcana_push);
 				Assert.Equal(1, AppGameData.temporary.big_arcana_push_notice_flag_);
 				Assert.Equal(0, AppGameData.temporary.open_answer_push_notice_flag_);
+
+				// A second visit loads the saved options (the font saved as 2 turns its toggle on) and shows them again.
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(state, "option_button_"), () => state.mainState is Academy.Other.OtherState.OptionState && menu.gm_font.value),
+					state.mainState + " " + string.Join("\n", Engine.Log.Where(l => l.StartsWith("Exception")).Take(3)));
+				Assert.True(menu.push_major_arcana.value);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
@@ -269,37 +257,35 @@ namespace Academy.Tests {
 			SceneKit.Click(ok);
 		}
 
+		/// <summary>One shop visit: clothes bought for gold are kept with the equipment and worn at once (the choice that
+		/// follows the purchase); the header's back button then leads to the menu, and a skill item bought for gold shows
+		/// its new quantity.</summary>
 		[Fact]
-		public void ShopSellsASkillItemForGoldAndShowsTheNewQuantity() {
+		public void ShopSellsClothesAndThenASkillItemForGold() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
 				server.AccountOf(ShopScene.Session).gold = 10000;
 				var shop = OpenShop(folder_.path);
 				Assert.Equal(10500200, shop.shop_list_api_data.equip.Single().equipId);
-				// Item shop → the item's card → buy for gold → yes.
-				SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[5]);
-				BuyForGold(shop.shop_manager.coordinate_buy_menu, "item_gold_button_");
-				Assert.True(Engine.RunUntil(() => shop.shop_list_api_data.userSkillItem.Any(i => i.itemId == 6), 300));
+				var menu = shop.shop_manager.coordinate_buy_menu;
+				var main_buttons = SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_");
+				// Clothes shop → clothes → the card → buy for gold → yes → wear it now → OK.
+				SceneKit.Click(main_buttons[1]);
+				SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "coordinate_buy_button_list_")[2]);
+				BuyForGold(menu, "product_gold_button_");
+				Assert.True(Engine.RunUntil(() => AppGameData.temporary.equipment_data_list.Any(e => e.equip_id == 10500200), 300));
+				Assert.Contains(10500200, server.AccountOf(ShopScene.Session).equip);
+				Assert.Equal(10000 - 500, GameSystem.user.item_data.money);
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(menu, "equipment_select_obj_"), "now_button_")));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(menu, "equipment_complete_obj_"), "ok_button_")));
 
+				// Back to the menu → item shop → the item's card → buy for gold → yes.
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(GameSystem.header, "back_button_"), () => main_buttons[5].flag == 1));
+				SceneKit.Click(main_buttons[5]);
+				BuyForGold(menu, "item_gold_button_");
+				Assert.True(Engine.RunUntil(() => shop.shop_list_api_data.userSkillItem.Any(i => i.itemId == 6), 300));
 				Assert.Equal(1, server.ShopUserOf(ShopScene.Session).skill_items[6]);
 				Assert.Equal(1, shop.shop_list_api_data.userSkillItem.Single(i => i.itemId == 6).quantity);
-				Assert.Equal(10000 - 100, GameSystem.user.item_data.money);
-				Assert.Equal(0, Engine.ExceptionCount);
-			}
-		}
-
-		[Fact]
-		public void ShopSellsClothesForGoldAndKeepsThemWithTheEquipment() {
-			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
-				server.AccountOf(ShopScene.Session).gold = 10000;
-				var shop = OpenShop(folder_.path);
-				// Clothes shop → clothes → the card → buy for gold → yes.
-				SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[1]);
-				SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "coordinate_buy_button_list_")[2]);
-				BuyForGold(shop.shop_manager.coordinate_buy_menu, "product_gold_button_");
-				Assert.True(Engine.RunUntil(() => AppGameData.temporary.equipment_data_list.Any(e => e.equip_id == 10500200), 300));
-
-				Assert.Contains(10500200, server.ShopUserOf(ShopScene.Session).equip);
-				Assert.Equal(10000 - 500, GameSystem.user.item_data.money);
+				Assert.Equal(10000 - 500 - 100, GameSystem.user.item_data.money);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
@@ -416,22 +402,8 @@ namespace Academy.Tests {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
 				GoogleIAB.CompleteNextPurchaseForTest(new GoogleSkuInfo { productId = "amethyst_500", title = "500 Amethyst (Academy)", price = "¥980", priceCurrencyCode = "JPY" });
 				ItemStoreManager store = Store();
-				// The age popup's views start hidden, each with its decision button.
 				var age = SceneKit.Get<AccountingAgePopup>(store, "age_popup_");
-				var buttons = new List<Academy.UI.ButtonTemplate>();
-				foreach (string view in new[] { "registration_", "confirmation_" }) {
-					object o = SceneKit.Get<object>(age, view);
-					var view_base = SceneKit.Get<GameObject>(o, "base_obj_");
-					var button = SceneKit.Object("select_button", view_base.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>();
-					Host.Set(o, "select_button_", button);
-					view_base.SetActive(false);
-					buttons.Add(button);
-				}
-				// Its background binder (the prefab names the parchment texture).
-				object binder = SceneKit.Get<object>(age, "binders_");
-				Host.Set(binder, "tag_", "PARCHMENT_00");
-				Host.Set(binder, "binder_", SceneKit.Object("binder", age.transform, typeof(Academy.Common.SetBinderTexture)).GetComponent<Academy.Common.SetBinderTexture>());
-				Host.Set(age, "binders_", binder);
+				var buttons = new[] { "registration_", "confirmation_" }.Select(view => SceneKit.Get<Component>(SceneKit.Get<object>(age, view), "select_button_")).ToList();
 				store.BirthCheckOpen();
 				Assert.True(Engine.RunUntil(() => SceneKit.Get<object>(SceneKit.Get<object>(age, "registration_"), "base_obj_") is GameObject g && g.activeInHierarchy, 300));
 				Assert.Empty(Items(store));

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Academy.Title;
 using UnityEngine;
 using Xunit;
@@ -85,13 +86,12 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>Job 4: a new device goes from Loading into the prologue, whose script calls character making. There the
-		/// player answers the teacher, picks the sex, is refused finishing with no name, names the character on the
-		/// keyboard and enters the birthday; once the character is confirmed the scene signs in again, creates the account
+		/// player answers the teacher, picks the sex (woman), is refused finishing with no name, names the character on the
+		/// keyboard, picks a hair and a face of the woman's and enters the sex and birthday; once the character is confirmed the scene signs in again, creates the account
 		/// (name, sex, birthday), loads the options, registers the push id and the prologue goes on to its end.</summary>
 		[Fact]
 		public void ANewPlayerMakesTheCharacterFromThePrologue() {
 			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
-				StoryScene.WriteLuaRoot(folder_.path);
 				Engine.RegisterScene(Common.SceneName.Story.ToString(), StoryScene.BuildStory);
 				GameConfig.ObjectId = "push-1";
 				TitleScene.StartToLoading();
@@ -102,7 +102,10 @@ namespace Academy.Tests {
 
 				TitleScene.Click(controller.teacher_question, "next_button_");
 				Assert.True(Engine.RunUntil(() => maker.mainState is CharacterMakeing.CharacterMakeingState.CharacterSexSelectState && controller.is_avater_load, Host.WaitFrames));
+				// Man, then woman: the woman's avatar and parts.
 				TitleScene.Click(controller.select_sex, "select_man_button_");
+				TitleScene.Click(controller.select_sex, "select_woman_button_");
+				Assert.Equal(2, GameSystem.user.parameter.sex);
 				TitleScene.Click(controller, "next_button_");
 				Assert.True(Engine.RunUntil(() => maker.mainState is CharacterMakeing.CharacterMakeingState.CharacterPartsTypeSelectState, Host.WaitFrames));
 				// With no name yet, finishing is refused.
@@ -121,9 +124,22 @@ namespace Academy.Tests {
 				TitleScene.Click(controller, "small_next_button_");
 				Assert.True(Engine.RunUntil(() => maker.mainState is CharacterMakeing.CharacterMakeingState.CharacterPartsTypeSelectState, Host.WaitFrames));
 
+				// A hair and a face other than the defaults, each list offering the woman's three of its kind.
+				foreach ((string button, int id) in new[] { ("hair_button_", 20200100), ("face_button_", 20300100) }) {
+					TitleScene.Click(controller.change_of_clothes, button);
+					Assert.True(Engine.RunUntil(() => maker.mainState is CharacterMakeing.CharacterMakeingState.CharacterPartsSelectState, Host.WaitFrames));
+					CharacterMakeing.ChangeOfClothesList list = controller.change_of_clothes.change_of_clothes_list;
+					Assert.Equal(new[] { id - 100, id, id + 100 }, list.item_object_list.Select(i => i.Key.id));
+					var item = list.item_object_list.Single(i => i.Key.id == id).Value.GetComponent<CharacterMakeing.ChangeOfClothesItem>();
+					Assert.True(SceneKit.Tap(() => item, () => !list.is_avater_load));
+					TitleScene.Click(controller, "small_next_button_");
+					Assert.True(Engine.RunUntil(() => maker.mainState is CharacterMakeing.CharacterMakeingState.CharacterPartsTypeSelectState, Host.WaitFrames));
+				}
+
 				TitleScene.Click(controller.change_of_clothes, "sex_and_birthday_button_");
 				Assert.True(Engine.RunUntil(() => maker.mainState is CharacterMakeing.CharacterMakeingState.UserSexAndBirthdaySelectState, Host.WaitFrames));
 				TitleScene.Click(controller.user_sex_and_birthday, "man_button_");
+				TitleScene.Click(controller.user_sex_and_birthday, "woman_button_");
 				TitleScene.Click(controller.user_sex_and_birthday, "ok_button_");
 				Assert.True(Engine.RunUntil(() => maker.mainState is CharacterMakeing.CharacterMakeingState.CharacterPartsTypeSelectState, Host.WaitFrames));
 				TitleScene.Click(controller, "small_next_button_");
@@ -132,7 +148,7 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Story", Host.WaitFrames));
 				GameServer.Server.Player player = server.players[GameConfig.UUID];
 				Assert.Equal(player.user_id.ToString(), GameConfig.UserID);
-				Assert.Equal(("Sara", 1, "1985-04-01", 10200000, 10300000), (player.name, player.sex, player.birthday, player.hair_id, player.face_id));
+				Assert.Equal(("Sara", 2, "1985-04-01", 20200100, 20300100), (player.name, player.sex, player.birthday, player.hair_id, player.face_id));
 				Assert.Equal("push-1", player.ncmb_id);
 				// The prologue starts again as the new account's and is read to its end.
 				Assert.True(Engine.RunUntil(StoryTests.ChoiceOpen, 3000));
@@ -219,33 +235,31 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Boots, logs in a player who has read the first tutorial, and waits at home with the launcher's
-		/// buttons taking taps (as the home scene lets them once it is ready).</summary>
+		/// <summary>Waits at home after RoomScene.Launch (a player who has read the first tutorial logs in), the room
+		/// settled in its main state (its launcher's buttons taking taps): the player.</summary>
 		static GameServer.Server.Player Home(GameServer.Server server) {
-			GameServer.Server.Player player = server.CreatePlayer(GameConfig.UUID);
-			player.stories_read.Add((1, 1));
-			GameConfig.SetUserID(player.user_id.ToString());
-			GameConfig.SaveGameData();
-			TitleScene.StartToLoading();
-			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom" && GameSystem.launcher.isActiveAndEnabled && !GameSystem.fade_controller.IsFade(), Host.WaitFrames));
-			GameSystem.launcher.ActiveButton();
-			return player;
+			Assert.NotNull(RoomScene.Settle());
+			Assert.True(Engine.RunUntil(() => !GameSystem.fade_controller.IsFade(), Host.WaitFrames));
+			return server.players[GameConfig.UUID];
 		}
 
 		/// <summary>Job 5: accepting a launcher's tutorial plays its tutorial story, which returns to the scene
 		/// asked for.</summary>
 		[Fact]
 		public void AcceptingALaunchersTutorialPlaysItsStory() {
-			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
+			using (GameServer.Server server = RoomScene.Launch(folder_.path)) {
 				GameServer.Server.Player player = Home(server);
 				Assert.True(Host.Tap("launcher_shop"));
-				TitleScene.Click(UnityEngine.Object.FindObjectOfType<Popup.Popup>(), "ok_button_");
+				Popup.Popup offer = null;
+				Assert.True(Engine.RunUntil(() => (offer = UnityEngine.Object.FindObjectOfType<Popup.Popup>()) != null, Host.WaitFrames), string.Join("\n", Engine.Log.TakeLast(30)));
+				TitleScene.Click(offer, "ok_button_");
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Story", Host.WaitFrames));
 				Assert.Equal((0, (int)Tutorial.TutorialContrller.TutorialSequence.kShop), (Story.StoryManager.chapter_number, Story.StoryManager.part_number));
 				Assert.True(Story.StoryManager.is_tutorial_book);
 				Assert.Equal((int)Common.SceneName.Shop, Story.StoryManager.return_complete);
 				Assert.Equal(Tutorial.TutorialContrller.TutorialSequence.kShop, GameSystem.tutorial_contrller.previous_sequence);
 				Assert.Empty(player.tutorials);
+				Assert.Equal(0, Engine.ExceptionCount);
 				// The story scene's end (not built here) would set the return scenes back to none.
 				Story.StoryManager.SetReturnScene((Common.SceneName)(-1), (Common.SceneName)(-1));
 			}
@@ -255,7 +269,7 @@ namespace Academy.Tests {
 		/// goes to the summon scene, and the next tap goes straight there.</summary>
 		[Fact]
 		public void DecliningALaunchersTutorialFinishesItAndOpensTheScene() {
-			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
+			using (GameServer.Server server = RoomScene.Launch(folder_.path)) {
 				GameServer.Server.Player player = Home(server);
 				Assert.True(GameSystem.tutorial_contrller.IsTutorial(Tutorial.TutorialContrller.TutorialSequence.kSummon));
 				Assert.True(Host.Tap("launcher_gacha"));
