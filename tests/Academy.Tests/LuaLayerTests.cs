@@ -36,7 +36,7 @@ end";
         [Fact]
         public void StoryThreadDrivesBoundObjectAndEndsWithOne()
         {
-            var window = new GameObject("TextWindow").AddComponent<Academy.Story.TextWindow>();
+            var window = Host.Blank("TextWindow", null, typeof(Academy.Story.TextWindow)).GetComponent<Academy.Story.TextWindow>();
             var thread = NewStoryState().NewThread("story");
             object[] returns;
             var status = thread.Resume(out returns, 1, new NLuaHelper.CSharp.TextWindow(window), Time.deltaTime);
