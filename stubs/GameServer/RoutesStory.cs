@@ -174,16 +174,6 @@ namespace GameServer
 			};
 		}
 
-		/// <summary>The candidates' master rows (arcana 1-3, one suit each (0-2, the suit list's positions), rank 0) and the tables their levels and growth
-		/// come from.</summary>
-		const string ArcanaMaster = "[{\"id\":1,\"suit\":0,\"rank\":0,\"name\":\"arcana1\"},{\"id\":2,\"suit\":1,\"rank\":0,\"name\":\"arcana2\"},{\"id\":3,\"suit\":2,\"rank\":0,\"name\":\"arcana3\"}]";
-		const string SuitMaster = "[{\"id\":0,\"name\":\"suit0\",\"suit\":0,\"number\":0},{\"id\":1,\"name\":\"suit1\",\"suit\":1,\"number\":0},{\"id\":2,\"name\":\"suit2\",\"suit\":2,\"number\":0}]";
-		const string ExpMaster = "{\"tables\":[{\"table\":[{\"difference\":0,\"need\":10,\"total\":0},{\"difference\":10,\"need\":10,\"total\":10}]}]}";
-		const string RankMaster = "[{\"rank\":0,\"get_evp\":1,\"need_evp\":0,\"next_need_evp\":10,\"next_total_evp\":10}]";
-		const string GrowthMaster = "[{\"lebel\":1,\"growth\":[1000,1000,1000,1000,1000]}]";
-		/// <summary>The image list (master data): the arcana book's pictures by tag.</summary>
-		const string ImageList = "[{\"tag_name\":\"ARCANA_BOOK\",\"file_name\":\"arcana_book.png\"},{\"tag_name\":\"ARCANA_LIST_NUMBER\",\"file_name\":\"arcana_list_number.png\"}]";
-
 		/// <summary>The event's resources, listed for download: its settings (setting_data_02.json, plain JSON), the
 		/// archive of its button effect's bundle, and blank pictures (those the settings and the scene name, the image
 		/// list's, each candidate's card).</summary>
@@ -209,7 +199,7 @@ namespace GameServer
 			};
 			foreach (string picture in new[] { "event_title_02.png", "event_bg_02.png", "event_teacher_l.png", "event_teacher_r.png", "event_arcana_01.png",
 				"event_vote_on.png", "event_vote_off.png", "Events_txt_01.png", "Events_txt_02.png", "Events_btn_rank.png", "Events_btn_reset.png",
-				"arcana_book.png", "arcana_list_number.png" }.Concat(vote_candidates_.Select(id => "CardMinorArcana_0" + (id - 1).ToString("D2") + "0000.png")))
+				"arcana_book.png", "arcana_list_number.png" }.Concat(vote_candidates_.Select(MinorCardPicture)))
 				files[picture] = new byte[] { 0 };
 			foreach (var (name, file) in files)
 			{

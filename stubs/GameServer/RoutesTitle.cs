@@ -22,20 +22,20 @@ namespace GameServer
 		static readonly (string name, string json)[] master_data_ =
 		{
 			("game_message_list", GameMessages()),
-			("ArcanaData", ArcanaMaster),
-			("SkillData", "[]"),
+			("ArcanaData", "[]"),	// built at master/getData from the server's state (MasterData.cs)
+			("SkillData", SkillMaster),
 			("UserParameter", UserParameters()),
-			("SuitData", SuitMaster),
-			("ArcanaExpTable", ExpMaster),
-			("ArcanaRankTable", RankMaster),
-			("ArcanaGrowthTable", GrowthMaster),
+			("SuitData", SuitMaster()),
+			("ArcanaExpTable", ExpMaster()),
+			("ArcanaRankTable", RankMaster()),
+			("ArcanaGrowthTable", GrowthMaster()),
 			("PropertyData", "[]"),
 			("story_key", "[]"),
-			("url_list", "[]"),
-			("image_url_list", ImageList),
+			("url_list", UrlList()),
+			("image_url_list", ImageList()),
 			("event_replace_list", EventReplaceList),
-			("sound_list", "[{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm06_Academy_standard\"}," + EventSounds + "]"),
-			("sound_key_list", "[" + EventSoundKeys + "]"),
+			("sound_list", SoundList(false)),
+			("sound_key_list", SoundList(true)),
 			("adx_file_group_list", "[]"),
 			("rule_avatar", ""),
 			("rule_bustup", ""),
@@ -48,17 +48,18 @@ namespace GameServer
 		public const int MaxLevel = 99;
 
 		/// <summary>The level table (UserParameter): row i is level i + 1, with the total exp that reaches it, the exp of
-		/// the step to it and its stats. The client reads the row after an account's level for its next step, so the
-		/// rows run to MaxLevel + 1.</summary>
+		/// the step to it, its stats and the skills it gives (level 1 the plain attack). The client reads the row after an
+		/// account's level for its next step, so the rows run to MaxLevel + 1.</summary>
 		static string UserParameters()
 		{
 			var rows = new JsonArray();
 			for (int level = 1, total = 0; level <= MaxLevel + 1; total += 100 * level++)
-				rows.Add(new JsonObject { ["level"] = level, ["total_exp"] = total, ["exp"] = 100 * (level - 1), ["max_pp"] = 11 + level, ["max_bet"] = 10 });
+				rows.Add(new JsonObject { ["level"] = level, ["total_exp"] = total, ["exp"] = 100 * (level - 1), ["max_pp"] = 11 + level, ["max_mp"] = 10, ["max_bet"] = 10,
+					["skills"] = level == 1 ? new JsonArray(AttackSkill) : new JsonArray() });
 			return rows.ToJsonString();
 		}
 
-		/// <summary>The text bank (game_message_list): the texts the title group's screens look up, by scene and tag.</summary>
+		/// <summary>The text bank (game_message_list): the texts the jobs' screens look up, by scene and tag.</summary>
 		static string GameMessages()
 		{
 			var texts = new JsonArray();
@@ -81,6 +82,7 @@ namespace GameServer
 			Add("CharacterMake", "CHARACTER_MAKE_TEXT_16", "Female");
 			for (int i = 1; i <= 5; i++) Add("Tutorial", string.Format("TUTORIAL_TEXT_{0:00}", i), "Play the tutorial?");
 			foreach (var (tag, text) in EventTexts()) Add("Event", tag, text);
+			foreach (var (scene, tag, text) in ScreenTexts()) Add(scene, tag, text);
 			return texts.ToJsonString();
 		}
 
@@ -144,6 +146,7 @@ namespace GameServer
 			});
 			Route("master/getData", q =>
 			{
+				MasterFile("ArcanaData", ArcanaMaster());
 				var resource = (JsonArray)resource_list_.DeepClone();
 				foreach (JsonNode r in resource) r["version"] = resource_version;
 				return new JsonObject { ["androidResVer"] = resource_version, ["resource"] = resource };
@@ -279,6 +282,14 @@ namespace GameServer
 				["launcher_info"] = new JsonArray(), ["firstLoginFlag"] = first, ["today_fortune"] = fortune, ["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
 				["eventPrintCount"] = p.event_prints,
 			};
+		}
+
+		/// <summary>Puts a master-data file built from the server's state in the CDN, its size in the resource list.</summary>
+		void MasterFile(string name, string json)
+		{
+			byte[] file = EncryptFile(json);
+			cdn_files_[name] = file;
+			foreach (JsonNode r in resource_list_) if ((string)r["file_name"] == name) r["size"] = file.Length;
 		}
 
 		static JsonObject Resource(string name, bool security, long size)
