@@ -8,22 +8,13 @@ namespace Academy.Tests {
 	/// as login leaves it, then a scene's GameSystemInitializer, controller and state machine with their serialised
 	/// fields filled the way host/ fills a prefab's.</summary>
 	public static class ProphecyScene {
-		/// <summary>Boots to the first-launch terms, then sets what title and login leave (game data, session, the
-		/// user), the master data the group's scenes read, and the GameSystem prefab parts they use (launcher
-		/// badges, the header's move curves, the yes/no popup).</summary>
+		/// <summary>Logs in as the program does (SceneKit.Login: the master data the group's scenes read comes with the
+		/// download), then sets the session the group's tests share, the user, and the GameSystem prefab parts they use
+		/// (launcher badges, the header's move curves, the yes/no popup).</summary>
 		public static GameServer.Server Boot(string folder) {
-			// The addresses the code names (a test before may have left its own server's).
-			GameConfig.SetConnectServer(string.Empty, string.Empty, 1);
-			GameServer.Server server = Host.Boot(folder);
-			// The first launch has asked for the server's address and shows the terms.
-			Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Boot.BootState>()?.mainState is Academy.Boot.BootState.UseRuleState, 600);
-			// Master data: the player's level table (read when the user is first built).
-			AppGameData.SetUserData("[{\"level\":1,\"total_exp\":0,\"exp\":100,\"max_pp\":12,\"max_mp\":10},{\"level\":2,\"total_exp\":100,\"exp\":200,\"max_pp\":13,\"max_mp\":11},"
-				+ "{\"level\":3,\"total_exp\":300,\"exp\":300,\"max_pp\":14,\"max_mp\":12}]");
-			// What the title and login scenes leave: game data, the session and its key, the user.
-			GameConfig.CreateGameData();
+			GameServer.Server server = SceneKit.Login(folder);
+			// The session the group's tests share (the server's default account) and the user as they start it.
 			GameConfig.SessionID = "prophecy-test";
-			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);
 			GameSystem.user.user_info = new UserParameter.UserInfoData();
 			GameSystem.user.parameter.level = 1;
 			// The tutorials finished (as /tutorial/finished leaves them), so no tutorial question interrupts.
@@ -53,64 +44,18 @@ namespace Academy.Tests {
 			}
 			// The header's move animations (the back button's) as its prefab holds them.
 			SceneKit.Curves(GameSystem.header, 0.1f);
-			// Master data: suit 1 numbers 1 to 3 (the enemies the server's prophecies name), one rank-1 arcana each, as the
-			// master files hold them: suit, number and rank from 0, a suit row's id its place in the list, an arcana's id by
-			// the client's formula (ArcanaDataManager.GetArcanaId) and its art its own.
-			var suits = new System.Collections.Generic.List<string>();
-			var arcanas = new System.Collections.Generic.List<string>();
-			for (int n = 0; n < 3; n++) {
-				suits.Add("{\"id\":" + n + ",\"name\":\"suit\",\"suit\":0,\"number\":" + n + "}");
-				arcanas.Add("{\"id\":" + (9 * n + 1) + ",\"sprite_id\":" + (9 * n + 1) + ",\"suit\":" + n + ",\"rank\":0}");
-			}
-			AppGameData.SetSuitData("[" + string.Join(",", suits) + "]");
-			AppGameData.SetArcanaData("[" + string.Join(",", arcanas) + "]");
-			// Their card and up art, downloaded game data bound as the loading scene binds it: blank images.
+			// Their card and up art and the atlases the texture list names, downloaded game data bound as the loading scene binds it: blank images.
 			System.IO.Directory.CreateDirectory(CRI.BindModule.installTargetPath);
-			using (var cpk = new System.IO.Compression.ZipArchive(System.IO.File.Create(System.IO.Path.Combine(CRI.BindModule.installTargetPath, "arcana.cpk")), System.IO.Compression.ZipArchiveMode.Create))
+			using (var cpk = new System.IO.Compression.ZipArchive(System.IO.File.Create(System.IO.Path.Combine(CRI.BindModule.installTargetPath, "arcana.cpk")), System.IO.Compression.ZipArchiveMode.Create)) {
 				for (int n = 0; n < 3; n++)
 					foreach (string art in new[] { "CardMinorArcana_0", "UpMinorArcana_0" }) cpk.CreateEntry(art + "0000" + n.ToString("D2") + ".png");
+				foreach (string atlas in new[] { "PROPHECY_LIST", "PROPHECY", "ARCANA_BOOK", "MYROOM", "ANSWER_ON", "MYRECORD" }) cpk.CreateEntry(TextureList.GetFileName(atlas));
+			}
 			bool bound = false;
 			GameSystem.instance.StartCoroutine(ShopScene.Then(GameSystem.binder.BindCpk(GameSystem.instance, CRI.BindModule.installTargetPath, "arcana.cpk"), () => bound = true));
 			Engine.RunUntil(() => bound, 300);
-			// Master data: the rank-1 exp, growth and evolution rows those arcana need.
-			AppGameData.SetExpData("{\"tables\":[{\"table\":[{\"difference\":10,\"need\":10,\"total\":0},{\"difference\":10,\"need\":10,\"total\":10}]}]}");
-			AppGameData.SetGrowData("[{\"lebel\":1,\"growth\":[1000,1000,1000,1000,1000]}]");
-			AppGameData.SetRankData("[{\"rank\":0,\"get_evp\":1,\"need_evp\":10,\"next_need_evp\":10,\"next_total_evp\":10}]");
-			// Master data: the sound tags the scenes play, each its own cue.
-			string[] bgm = ("BGM_PROPHECY_LIST BGM_PROPHECY BGM_ANSWER BGM_MYROOM ANSWER_HIT ANSWER_HIT_BRAVO ANSWER_HIT_FLASH_CHAR ANSWER_HIT_TEXT ANSWER_MISS "
-				+ "ANSWER_MISS_TEXT ANSWER_ROULETTE ANSWER_ROULETTE_END ANSWER_START_CUTIN ANSWER_START_FLASH ANSWER_TRANS_FAILURE PROPHECY_SQUARE_END "
-				+ "ANSWER_BATTLE_LIGHT ANSWER_ENDOUNTER_TRANS_SIREN ANSWER_ODDS_BAR ANSWER_ODDS_MONEY_COUNT ANSWER_ODDS_MONEY_COUNT_END "
-				+ "ANSWER_TRANS_SEARCH_LIRHT ANSWER_TRANS_SHOW_CHAR ANSWER_TRANS_SLIDEIN_CHAR ANSWER_USER_EXP_COUNT ANSWER_USER_LEVEL_UP "
-				+ "PROPHECY_BATTLE_LIGHT PROPHECY_DRUMROLL PROPHECY_SQUARE_EFFECT").Split(' ');
-			CRI.AtomAudioPlayer.SetSoundData("[" + string.Join(",", Array.ConvertAll(bgm, t => "{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"" + t + "\"}")) + "]",
-				"[" + string.Join(",", Array.ConvertAll(bgm, t => "{\"sheet_name\":\"" + t + "\",\"cue_name\":\"" + t + "\"}")) + "]", "[]");
-			// The texture list as master data leaves it: each atlas a blank image file.
-			string blank = System.IO.Path.Combine(folder, "blank.png");
-			System.IO.File.WriteAllBytes(blank, new byte[] { 0 });
-			Academy.TextureList.LoadTexList("[" + string.Join(",", Array.ConvertAll(new[] { "PROPHECY_LIST", "PROPHECY", "ARCANA_BOOK", "MYROOM", "ANSWER_ON", "MYRECORD" },
-				t => "{\"tag_name\":\"" + t + "\",\"file_name\":\"" + blank + "\"}")) + "]");
-			// Master data: the texts the group's scenes read, each "{0}".
-			var texts = new System.Collections.Generic.List<string>();
-			foreach (string scene in new[] { "Prophecy", "ProphecyList", "AnswerOn" })
-				foreach (string tag in ("PROPHECYLIST_TEXT_01 PROPHECYLIST_TEXT_02 PROPHECYLIST_TEXT_03 PROPHECYLIST_TEXT_04 PROPHECYLIST_TEXT_05 "
-					+ "PROPHECYLIST_TEXT_06 PROPHECYLIST_TEXT_07 PROPHECYLIST_PREDICTION_CNT PROPHECYLIST_PREDICTION_CNT_MAX PROPHECYLIST_PREDICTION_CNT_ZERO "
-					+ "PROPHECY_JAN_TEXT_01 PROPHECY_JAN_TEXT_02 PROPHECY_JAN_TEXT_03 PROPHECY_JAN_TEXT_04 PROPHECY_JAN_TEXT_05 PROPHECY_JAN_TEXT_06 "
-					+ "PROPHECY_JAN_TEXT_07 PROPHECY_JAN_TEXT_08 PROPHECY_JAN_TEXT_09 PROPHECY_JAN_TEXT_10 PROPHECY_JAN_TEXT_11 PROPHECY_POP_TEXT_01 "
-					+ "PROPHECY_POP_TEXT_02 PROPHECY_POP_TEXT_03 PROPHECY_POP_TEXT_04 PROPHECY_ANSWER_01 PROPHECY_FRIEND_01 PROPHECY_PREDICTION_POSSIBLE_CNT "
-					+ "FREE_RIDE_TEXT_01 SNS_SHARE_TEXT_01 SNS_HIT_SHARE_TEXT_01 REVIEW_TEXT_01 REVIEW_TEXT_02 ANSWERON_JAN_TEXT_01 ANSWERON_JAN_TEXT_02 "
-					+ "USER_LEVELUP_TEXT_01 USER_LEVELUP_TEXT_02").Split(' '))
-					texts.Add(scene + "/" + tag);
-			foreach (string sns in new[] { "Twitter/TW", "Facebook/FB", "LINE/LINE" })
-				foreach (string tag in new[] { "ANSWER", "ANSWER_HIT", "ANSWER_MISS", "PROPHECY" }) texts.Add(sns + "_" + tag);
-			texts.AddRange(("MyRoom/MAJOR_POP_TEXT_01 ClassRoom/CLASS_ROOM_TEXT_05 Popup/JYAN_NON_WEBVIEW_TEXT_01 MyRecord/MYRECORD_RANK_TEXT_01 MyRecord/MYRECORD_RANK_TEXT_02 "
-				+ "Ranking/RANKING_TEXT_02 Ranking/RANKING_TEXT_03 Ranking/RANKING_TEXT_04 Ranking/RANKING_TEXT_05").Split(' '));
-			for (int i = 1; i <= 10; i++) texts.Add("MyRecord/MY_RECORD_TEXT_" + i.ToString("00"));
-			for (int i = 2; i <= 4; i++) texts.Add("CharacterMake/CHARACTER_MAKE_TEXT_0" + i);
-			GameTextBank.GameTextList.Load("[" + string.Join(",", texts.ConvertAll(t => "{\"scene\":\"" + t.Split('/')[0] + "\",\"tag\":\"" + t.Split('/')[1] + "\",\"text\":\"{0}\"}")) + "]");
 			return server;
 		}
-
-
 
 		/// <summary>Objects the game's prefabs give a component that the code fetches with GetComponent: (owner,
 		/// field, component).</summary>
