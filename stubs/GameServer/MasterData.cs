@@ -39,9 +39,12 @@ namespace GameServer
 		{
 			var rows = new JsonArray();
 			for (int i = 0; i < Suits * Numbers + Majors; i++)
-				rows.Add(new JsonObject { ["id"] = i, ["name"] = "suit" + i, ["suit"] = i < Suits * Numbers ? i / Numbers : Suits, ["number"] = i < Suits * Numbers ? i % Numbers : i - Suits * Numbers });
+				rows.Add(new JsonObject { ["id"] = i, ["name"] = i < Suits * Numbers ? SuitName(i / Numbers + 1, i % Numbers + 1) : "major" + (i - Suits * Numbers), ["suit"] = i < Suits * Numbers ? i / Numbers : Suits, ["number"] = i < Suits * Numbers ? i % Numbers : i - Suits * Numbers });
 			return rows.ToJsonString();
 		}
+
+		/// <summary>The name of a minor card's suit row, by suit and number (from 1, as the server's cards give them).</summary>
+		public static string SuitName(int suit, int number) { return new[] { "wands", "cups", "swords", "pentacles" }[suit - 1] + " " + number; }
 
 		/// <summary>The arcana rows (ArcanaData): each minor card at the id the client computes
 		/// ((suit - 1) * 9 * 14 + 9 * (number - 1) + rank, all from 1), its suit row and rank from 0; then each major card

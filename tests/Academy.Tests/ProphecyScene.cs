@@ -44,13 +44,11 @@ namespace Academy.Tests {
 			}
 			// The header's move animations (the back button's) as its prefab holds them.
 			SceneKit.Curves(GameSystem.header, 0.1f);
-			// Their card and up art and the atlases the texture list names, downloaded game data bound as the loading scene binds it: blank images.
+			// Their card and up art, downloaded game data bound as the loading scene binds it: blank images.
 			System.IO.Directory.CreateDirectory(CRI.BindModule.installTargetPath);
-			using (var cpk = new System.IO.Compression.ZipArchive(System.IO.File.Create(System.IO.Path.Combine(CRI.BindModule.installTargetPath, "arcana.cpk")), System.IO.Compression.ZipArchiveMode.Create)) {
+			using (var cpk = new System.IO.Compression.ZipArchive(System.IO.File.Create(System.IO.Path.Combine(CRI.BindModule.installTargetPath, "arcana.cpk")), System.IO.Compression.ZipArchiveMode.Create))
 				for (int n = 0; n < 3; n++)
 					foreach (string art in new[] { "CardMinorArcana_0", "UpMinorArcana_0" }) cpk.CreateEntry(art + "0000" + n.ToString("D2") + ".png");
-				foreach (string atlas in new[] { "PROPHECY_LIST", "PROPHECY", "ARCANA_BOOK", "MYROOM", "ANSWER_ON", "MYRECORD" }) cpk.CreateEntry(TextureList.GetFileName(atlas));
-			}
 			bool bound = false;
 			GameSystem.instance.StartCoroutine(ShopScene.Then(GameSystem.binder.BindCpk(GameSystem.instance, CRI.BindModule.installTargetPath, "arcana.cpk"), () => bound = true));
 			Engine.RunUntil(() => bound, 300);

@@ -63,7 +63,6 @@ namespace Academy.Tests {
 		[Fact]
 		public void SnsShareIsLoggedToTheServerBeforeTheShareOpens() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
-				URLList.LoadURLList("[{\"key\":\"Twitter_Tweet\",\"url\":\"https://sns.example/share?text={0}\",\"url_review\":\"https://sns.example/share?text={0}\",\"type\":1,\"type_review\":1}]");
 				GameObject log = ShopScene.CsLog(null).gameObject;
 				log.SetActive(true);
 				var sns = SceneKit.Object("sns_button", null, go => Host.Set(go.GetComponent<SNSButton>(), "cs_log_controller_", log.GetComponent<Academy.CsLog.CsLogController>()),
@@ -89,16 +88,8 @@ namespace Academy.Tests {
 			GameSystem.user.item_data.amethyst = account.amethyst + account.free_amethyst;
 			GameSystem.user.item_data.summon_ticket = account.items.GetValueOrDefault(2);
 			GameSystem.user.user_info.bigArcanaHp = 1;
-			// Master data: the cards the server's summon draws, one suit each (a suit's id is its index).
-			AppGameData.SetSuitData("[" + string.Join(",", Enumerable.Range(0, server.summon_pool.Max(c => c.suitId) + 1).Select(i => string.Format("{{\"id\":{0},\"name\":\"suit{0}\",\"suit\":{0},\"number\":{1}}}",
-				i, server.summon_pool.FirstOrDefault(c => c.suitId == i)?.number ?? 0))) + "]");
-			AppGameData.SetArcanaData("[" + string.Join(",", server.summon_pool.Select(c => string.Format("{{\"id\":{0},\"suit\":{1},\"rank\":{2},\"name\":\"arcana{0}\",\"sprite_id\":{0}}}", c.arcanaId, c.suitId, c.rank - 1))) + "]");
-			AppGameData.SetExpData("{\"tables\":[{\"table\":[{\"difference\":10,\"need\":10,\"total\":0},{\"difference\":10,\"need\":10,\"total\":10}]}]}");
-			AppGameData.SetGrowData("[{\"lebel\":1,\"growth\":[1000,1000,1000,1000,1000]}]");
-			AppGameData.SetRankData("[{\"rank\":0,\"get_evp\":1,\"need_evp\":10,\"next_need_evp\":10,\"next_total_evp\":10}]");
 			// The art, and the cards' pictures (downloaded).
 			ShopScene.Art(folder, SummonScene.Art.Concat(server.summon_pool.SelectMany(c => new[] { GameSystem.arcana_manager.GetArcanaUpSpriteName(c.arcanaId), GameSystem.arcana_manager.GetArcanaCardSpriteName(c.arcanaId) })).ToArray());
-			SummonScene.Sounds();
 			// The effect pack the loading scene downloads (with its completion handler set, as the downloader sets it).
 			bool installed = false;
 			GameSystem.binder.installComplete = () => installed = true;
@@ -142,13 +133,13 @@ namespace Academy.Tests {
 				account.amethyst = 1000;
 				account.free_amethyst = 100;
 				account.items[2] = 1;
-				server.summon_pool.Add(new GameServer.Server.Card { arcanaId = 2, suitId = 2, number = 2, rank = 1 });
+				server.summon_pool.Add(new GameServer.Server.Card { arcanaId = 136, suitId = 2, number = 2, rank = 1 });
 				var manager = OpenSummon(server, folder_.path);
 				var user = server.ShopUserOf(ShopScene.Session);
 
 				// The normal summon, for the ticket.
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(manager.summon_type_select, "normal_summon_param_"), "summon_button_")));
-				Assert.Equal(new[] { "suit" + user.arcana.Single().suitId }, PlaySummon(manager));
+				Assert.Equal(new[] { GameServer.Server.SuitName(user.arcana.Single().suitId, user.arcana.Single().number) }, PlaySummon(manager));
 				Assert.Equal(0, account.items[2]);
 				Assert.Equal(0, GameSystem.user.item_data.summon_ticket);
 
@@ -156,7 +147,7 @@ namespace Academy.Tests {
 				server.summon_pool.RemoveAll(c => c.arcanaId == user.arcana.Single().arcanaId);
 				Assert.True(SceneKit.Tap(() => RareBanner(manager)));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(manager.summon_marseille_popup, "accounting_one_button_")));
-				Assert.Equal(new[] { "suit" + user.arcana.Last().suitId }, PlaySummon(manager));
+				Assert.Equal(new[] { GameServer.Server.SuitName(user.arcana.Last().suitId, user.arcana.Last().number) }, PlaySummon(manager));
 				Assert.Equal(2, user.arcana.Count);
 				Assert.Equal(1000 + 100 - GameServer.Server.RareSummonCost, account.amethyst + account.free_amethyst);
 				Assert.Equal(account.amethyst + account.free_amethyst, GameSystem.user.item_data.amethyst);
@@ -350,6 +341,8 @@ namespace Academy.Tests {
 			var account = server.AccountOf(ShopScene.Session);
 			account.pp = GameSystem.user.parameter.pp = 10;
 			GameSystem.user.parameter.max_pp = account.max_pp;
+			// full again in as many recovery steps as PP are missing, not at once
+			GameSystem.user.parameter.pp_recovery_time_ = (int)Academy.Common.TimeUtility.Now() + (account.max_pp - 10) * GameSystem.user.parameter.one_pp_recovery_time_;
 			account.free_amethyst = GameSystem.user.item_data.amethyst = amethyst;
 			AppGameData.temporary.pp_recovery = GameServer.Server.PpRecoveryCost;
 			OpenShop(folder);

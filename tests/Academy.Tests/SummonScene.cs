@@ -11,14 +11,6 @@ namespace Academy.Tests {
 		/// <summary>Art the scene loads from the binder: the atlases, the card list's background and title.</summary>
 		public static readonly string[] Art = { "BATTLE_END", "BATTLE_START", "SUMMON", "ARCANA_BOOK", "BATTLE_COMMON", "SUMMON_LIST", "title_22.png" };
 
-		/// <summary>The sound tables the loading scene reads (tag → cue → sheet) for the summon's music and sounds.</summary>
-		public static void Sounds() {
-			string[] tags = { "BGM_SUMMON", "SUMMON_TAP_WAIT", "SUMMON_START_1_1", "SUMMON_START_1_2", "SUMMON_TICKET_PLAY", "SUMMON_AMETHYST_PLAY", "SUMMON_BALL_POP", "ANSWER_HIT_TEXT" };
-			string sheet(string tag) => tag.StartsWith("BGM") ? "bgm_i_v1" : "se_i_v1";
-			CRI.AtomAudioPlayer.SetSoundData("[" + string.Join(",", tags.Select(t => "{\"sheet_name\":\"" + sheet(t) + "\",\"cue_name\":\"" + t.ToLowerInvariant() + "\"}")) + "]",
-				"[" + string.Join(",", tags.Select(t => "{\"sheet_name\":\"" + t + "\",\"cue_name\":\"" + t.ToLowerInvariant() + "\"}")) + "]", "[ ]");
-		}
-
 		/// <summary>Registers the scene and the effect prefabs its asset bundles hold (SummonEffectAndroid.cpk): each plays on
 		/// its "body"'s animator but the pop bubbles; the tap square carries its collider, depth and button, the other
 		/// squares their depth. Its state machine is handed to got once it is built.</summary>
