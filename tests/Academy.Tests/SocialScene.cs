@@ -10,23 +10,16 @@ namespace Academy.Tests {
 	static class SocialScene {
 		public const int UserId = 77;
 
-		/// <summary>Boots to the title, and sets what login leaves behind: the player and the texts
-		/// the social scenes show.</summary>
+		/// <summary>Logs in as the program does (SceneKit.Login: the texts the social scenes show come with the download),
+		/// and sets the player the social tests share.</summary>
 		public static GameServer.Server Boot(string folder) {
-			GameConfig.SetConnectServer("", "", 1);	// the addresses the code starts with, whatever ran before
-			GameServer.Server server = Host.Boot(folder);
-			Engine.Run(60);
-			// First launch: the terms' yes creates the game data and leaves for the title.
-			if (!Host.Tap("button_yes") || !Engine.RunUntil(() => Engine.LoadedScene == "Title", Host.WaitFrames))
-				throw new InvalidOperationException("the start did not reach the title: " + string.Join("\n", Engine.Log.TakeLast(30)));
+			GameServer.Server server = SceneKit.Login(folder);
+			GameConfig.SessionID = "social-session";	// the server's default account, which the social tests share
 			GameSystem.user.parameter.user_id = UserId;
 			GameSystem.user.parameter.user_name = "Player";
 			GameSystem.user.parameter.friendId = "3000000077";
 			GameSystem.user.personal_info = new API.PersonalInfo();	// no birthday registered yet
 			GameSystem.instance.is_login = true;
-			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);
-			GameTextBank.GameTextList.Load(Texts);
-			CRI.AtomAudioPlayer.SetSoundData(@"[{""sheet_name"":""bgm_i_v1"",""cue_name"":""bgm_myroom""}]", @"[{""sheet_name"":""BGM_MYROOM"",""cue_name"":""bgm_myroom""}]", "[ ]");
 			AvatarArt(folder);
 			return server;
 		}
@@ -49,6 +42,12 @@ namespace Academy.Tests {
 		public static void Complete(GameObject root) {
 			foreach (SetBinderTexture setter in root.GetComponentsInChildren<SetBinderTexture>(true))
 				if (setter.GetComponent<UITexture>() == null) setter.gameObject.AddComponent<UITexture>();
+			// A notice board holds the banner it clones for each banner login brings, and its page icons (as the room's).
+			foreach (Academy.MyRoom.NoticeInfo notice in root.GetComponentsInChildren<Academy.MyRoom.NoticeInfo>(true))
+				if (SceneKit.Get<Transform>(notice, "banner_base_")?.GetComponent<UIDragScrollView>() == null) {
+					Host.Set(notice, "banner_base_", SceneKit.Prefab(RoomScene.Wire, "Banner", null, typeof(UITexture), typeof(UISprite), typeof(BoxCollider), typeof(UIDragScrollView), typeof(Academy.UI.DecisionButton)).transform);
+					RoomScene.Wire(notice.gameObject);
+				}
 			// A part's reference to the part above it (a list's ranking, a schedule's detail) points up the tree, where
 			// the start's filling made a blank child.
 			foreach (MonoBehaviour part in root.GetComponentsInChildren<MonoBehaviour>(true))
@@ -93,39 +92,5 @@ namespace Academy.Tests {
 		static AnimationCurve Curve() {
 			return new AnimationCurve { keys = new[] { new Keyframe { time = 0, value = 0 }, new Keyframe { time = 0.1f, value = 1 } } };
 		}
-
-		/// <summary>The texts of the master data's message list that the social scenes show.</summary>
-		const string Texts = @"[
-			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_02"",""text"":""Lv""},
-			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_03"",""text"":""組""},
-			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_04"",""text"":""pt""},
-			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_05"",""text"":""位""},
-			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_09"",""text"":""に""},
-			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_12"",""text"":""のダメージ""},
-			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_16"",""text"":""データがありません""},
-			{""scene"":""ClassRoom"",""tag"":""CLASS_ROOM_TEXT_17"",""text"":""ログがありません""},
-			{""scene"":""Twitter"",""tag"":""TW_CLASS_ROOM"",""text"":""{0}期生 {1}組""},
-			{""scene"":""Facebook"",""tag"":""FB_CLASS_ROOM"",""text"":""{0}期生 {1}組""},
-			{""scene"":""LINE"",""tag"":""LINE_CLASS_ROOM"",""text"":""{0}期生 {1}組""},
-			{""scene"":""Twitter"",""tag"":""TW_FRIENDROOM"",""text"":""{0} {1}""},
-			{""scene"":""Facebook"",""tag"":""FB_FRIENDROOM"",""text"":""{0} {1}""},
-			{""scene"":""LINE"",""tag"":""LINE_FRIENDROOM"",""text"":""{0} {1}""},
-			{""scene"":""Friend"",""tag"":""FRIEND_TEXT_01"",""text"":""フレンドがいません""},
-			{""scene"":""Friend"",""tag"":""FRIEND_TEXT_02"",""text"":""承認待ちはいません""},
-			{""scene"":""Friend"",""tag"":""FRIEND_TEXT_03"",""text"":""申請中はいません""},
-			{""scene"":""Friend"",""tag"":""FRIEND_TEXT_07"",""text"":""承認しますか？""},
-			{""scene"":""Friend"",""tag"":""FRIEND_TEXT_08"",""text"":""申請を取り消しますか？""},
-			{""scene"":""Friend"",""tag"":""FRIEND_TEXT_17"",""text"":""日前""},
-			{""scene"":""Friend"",""tag"":""FRIEND_TEXT_18"",""text"":""時間前""},
-			{""scene"":""Friend"",""tag"":""FRIEND_TEXT_19"",""text"":""分前""},
-			{""scene"":""Friend"",""tag"":""FRIEND_TEXT_12"",""text"":""にフレンド申請しますか？""},
-			{""scene"":""Friend"",""tag"":""FRIEND_TEXT_15"",""text"":""フレンド申請しました""},
-			{""scene"":""Profile"",""tag"":""PROFILE_TEXT_01"",""text"":""21文字まで""},
-			{""scene"":""CharacterMake"",""tag"":""CHARACTER_MAKE_TEXT_02"",""text"":""年""},
-			{""scene"":""CharacterMake"",""tag"":""CHARACTER_MAKE_TEXT_03"",""text"":""月""},
-			{""scene"":""CharacterMake"",""tag"":""CHARACTER_MAKE_TEXT_04"",""text"":""日""},
-			{""scene"":""CharacterMake"",""tag"":""CHARACTER_MAKE_TEXT_13"",""text"":""よろしいですか？""},
-			{""scene"":""CharacterMake"",""tag"":""CHARACTER_MAKE_TEXT_14"",""text"":""登録しました""}
-		]";
 	}
 }

@@ -197,7 +197,6 @@ namespace Academy.Tests {
 		public void TheClassRoomsShareIsLoggedAndOpened() {
 			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
 				// The share page's address, as the master data's url list gives it.
-				URLList.LoadURLList("[{\"key\":\"Twitter_Tweet\",\"url\":\"https://sns.example/share?text={0}\",\"url_review\":\"https://sns.example/share?text={0}\",\"type\":1,\"type_review\":1}]");
 				EnterClassRoom();
 				var controller = (ClassRoomController)GameSystem.scene_controller;
 				string page = "Application.OpenURL: https://sns.example/share?text=" + WWW.EscapeURL("0期生 " + GameServer.Server.ClassId + "組", System.Text.Encoding.UTF8);
