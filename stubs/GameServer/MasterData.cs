@@ -208,6 +208,9 @@ namespace GameServer
 				// the battle and the event's shortage of contest tickets
 				"Battle BATTLE_EVENT_REWARDS {0}", "Event EVENT_SHORTAGE_CONTEST_TICKET Not enough vote tickets.",
 			};
+			foreach (string part in new[] { "TERM_RANK", "TERM_PRESENT", "CLASS", "CLASS_RANK_ID_PRESENT", "CLASS_RANK", "CLASS_RANK_PRESENT", "PRIVATE_RANK", "PRIVATE_RANK_PRESENT" })
+				texts.AddRange(new[] { "Popup CLASS_CHANGE_" + part + "_TITLE_TEXT {0}", "Popup CLASS_CHANGE_" + part + "_TEXT {0}" });
+			texts.Add("Popup CLASS_CHANGE_CLASS_NAME_TEXT {0}");
 			for (int i = 1; i <= 7; i++) texts.Add("Shop ACCOUNTING_AGE_TEXT_0" + i + " {0}");
 			for (int i = 1; i <= 70; i++) texts.Add("Battle BATTLE_TEXT_" + i.ToString("00") + " {0}");
 			foreach (string scene in new[] { "Prophecy", "ProphecyList", "AnswerOn" })

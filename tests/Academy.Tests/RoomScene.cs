@@ -6,78 +6,12 @@ using UnityEngine;
 
 namespace Academy.Tests {
 	/// <summary>The my-room group's scene objects, built as Unity's scene and prefab loading would: the start's
-	/// GameSystem (Host.Boot), the session key the title scene stores, the text bank and texture list the loading
-	/// scene reads, and serialised fields filled by the start's own filler.</summary>
+	/// GameSystem and a login (SceneKit.Login, which brings the texts, texture list and sound tags), and serialised
+	/// fields filled by the start's own filler.</summary>
 	public static class RoomScene {
-		/// <summary>The texts the room jobs read, in the game_message_list shape the loading scene hands to GameTextList.</summary>
-		const string Texts = "[" +
-			"{\"scene\":\"Other\",\"tag\":\"OTHER_TEXT_02\",\"text\":\"件まで\"}," +
-			"{\"scene\":\"Present\",\"tag\":\"ITEMTYPE_01\",\"text\":\"受取\"}," +
-			"{\"scene\":\"Present\",\"tag\":\"PRESENT_TEXT_03\",\"text\":\"受け取りました\"}," +
-			"{\"scene\":\"ItemType\",\"tag\":\"ITEMTYPE_001\",\"text\":\"紫水晶\"}," +
-			"{\"scene\":\"ItemType\",\"tag\":\"ITEMTYPE_002\",\"text\":\"ゴールド\"}," +
-			"{\"scene\":\"Popup\",\"tag\":\"DEGREE_POP_TEXT_01\",\"text\":\"報酬\"}," +
-			"{\"scene\":\"MyRoom\",\"tag\":\"BACK_TITLE_TEXT\",\"text\":\"タイトルへ戻りますか\"}," +
-			"{\"scene\":\"Common\",\"tag\":\"LOAD_EQUIP_TEXT_01\",\"text\":\"着替え中\"}," +
-			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_TERM_RANK_TITLE_TEXT\",\"text\":\"{0}\"}," +
-			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_TERM_RANK_TEXT\",\"text\":\"{0}\"}," +
-			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_TERM_PRESENT_TITLE_TEXT\",\"text\":\"{0}\"}," +
-			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_TERM_PRESENT_TEXT\",\"text\":\"{0}\"}," +
-			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_CLASS_TITLE_TEXT\",\"text\":\"{0}\"}," +
-			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_CLASS_NAME_TEXT\",\"text\":\"{0}\"}," +
-			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_CLASS_RANK_ID_PRESENT_TITLE_TEXT\",\"text\":\"{0}\"}," +
-			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_CLASS_RANK_ID_PRESENT_TEXT\",\"text\":\"{0}\"}," +
-			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_CLASS_RANK_TITLE_TEXT\",\"text\":\"{0}\"}," +
-			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_CLASS_RANK_TEXT\",\"text\":\"{0}\"}," +
-			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_CLASS_RANK_PRESENT_TITLE_TEXT\",\"text\":\"{0}\"}," +
-			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_CLASS_RANK_PRESENT_TEXT\",\"text\":\"{0}\"}," +
-			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_PRIVATE_RANK_TITLE_TEXT\",\"text\":\"{0}\"}," +
-			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_PRIVATE_RANK_TEXT\",\"text\":\"{0}\"}," +
-			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_PRIVATE_RANK_PRESENT_TITLE_TEXT\",\"text\":\"{0}\"}," +
-			"{\"scene\":\"Popup\",\"tag\":\"CLASS_CHANGE_PRIVATE_RANK_PRESENT_TEXT\",\"text\":\"{0}\"}," +
-			"{\"scene\":\"Print\",\"tag\":\"PRINT_DETAIL_TEXT_01\",\"text\":\"物語\"}," +
-			"{\"scene\":\"Print\",\"tag\":\"PRINT_DETAIL_TEXT_02\",\"text\":\"+{0}{1}\"}," +
-			"{\"scene\":\"Print\",\"tag\":\"PRINT_DETAIL_TEXT_03\",\"text\":\"{0}{1}\"}," +
-			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_02\",\"text\":\"{0}日\"}," +
-			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_03\",\"text\":\"特別\"}," +
-			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_04\",\"text\":\"引き直し\"}," +
-			"{\"scene\":\"Print\",\"tag\":\"PRINT_TEXT_05\",\"text\":\"倍\"}," +
-			// the Other scene's (the room menu's present button): its menu and the tarot campaign's banner
-			"{\"scene\":\"Other\",\"tag\":\"OTHER_TEXT_08\",\"text\":\"通知\"},{\"scene\":\"Campaign\",\"tag\":\"CAMPAIGN_TAROT_MSG\",\"text\":\"占い\"}," +
-			"{\"scene\":\"Campaign\",\"tag\":\"CAMPAIGN_TAROT_HELP\",\"text\":\"説明\"},{\"scene\":\"Campaign\",\"tag\":\"CAMPAIGN_TAROT_MSG_UNAPPROV\",\"text\":\"あと{0}円\"}," +
-			// the profile's (the room menu's profile button): the class's number, points and place
-			"{\"scene\":\"ClassRoom\",\"tag\":\"CLASS_ROOM_TEXT_03\",\"text\":\"組\"},{\"scene\":\"ClassRoom\",\"tag\":\"CLASS_ROOM_TEXT_04\",\"text\":\"pt\"}," +
-			"{\"scene\":\"ClassRoom\",\"tag\":\"CLASS_ROOM_TEXT_05\",\"text\":\"位\"}," +
-			// the record page's (the room's result button), its player detail's birthday labels among them
-			"{\"scene\":\"CharacterMake\",\"tag\":\"CHARACTER_MAKE_TEXT_02\",\"text\":\"年\"},{\"scene\":\"CharacterMake\",\"tag\":\"CHARACTER_MAKE_TEXT_03\",\"text\":\"月\"}," +
-			"{\"scene\":\"CharacterMake\",\"tag\":\"CHARACTER_MAKE_TEXT_04\",\"text\":\"日\"}," +
-			"{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_01\",\"text\":\"記録\"},{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_02\",\"text\":\"特級\"}," +
-			"{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_03\",\"text\":\"優等\"},{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_05\",\"text\":\"現在\"}," +
-			"{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_06\",\"text\":\"報酬\"},{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_07\",\"text\":\"更新\"}," +
-			"{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_08\",\"text\":\"{0}\"},{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_09\",\"text\":\"{0}\"}," +
-			"{\"scene\":\"MyRecord\",\"tag\":\"MY_RECORD_TEXT_10\",\"text\":\"{0}\"},{\"scene\":\"MyRecord\",\"tag\":\"MYRECORD_RANK_TEXT_01\",\"text\":\"{0}\"}," +
-			"{\"scene\":\"MyRecord\",\"tag\":\"MYRECORD_RANK_TEXT_02\",\"text\":\"{0}\"}]";
-
-		/// <summary>The texture list the loading scene reads: tag and file in the bound resources.</summary>
-		const string Textures = "[{\"tag_name\":\"MYROOM\",\"file_name\":\"myroom.png\"},{\"tag_name\":\"ARCANA_BOOK\",\"file_name\":\"arcana_book.png\"}," +
-			"{\"tag_name\":\"ARCANA_LIST_NUMBER\",\"file_name\":\"arcana_list_number.png\"},{\"tag_name\":\"BATTLE_COMMON\",\"file_name\":\"battle_common.png\"}]";
-
-		/// <summary>The sound list and tags the loading scene sets: the room's music and sounds and the Other scene's music
-		/// (cue and sheet, tag and cue).</summary>
-		const string Sounds = "[{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_myroom\"},{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_enemy\"},{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_other\"}," +
-			"{\"sheet_name\":\"se_i_v1\",\"cue_name\":\"myroom_curtain\"},{\"sheet_name\":\"se_i_v1\",\"cue_name\":\"print_stamp\"}]";
-		const string SoundTags = "[{\"sheet_name\":\"BGM_MYROOM\",\"cue_name\":\"bgm_myroom\"},{\"sheet_name\":\"BGM_BATTLE_ENEMY_VIEW\",\"cue_name\":\"bgm_enemy\"},{\"sheet_name\":\"BGM_OTHER\",\"cue_name\":\"bgm_other\"}," +
-			"{\"sheet_name\":\"MYROOM_CURTAIN\",\"cue_name\":\"myroom_curtain\"},{\"sheet_name\":\"PRINT_STAMP\",\"cue_name\":\"print_stamp\"}]";
-
-		/// <summary>The user's master rows the loading scene sets (levels 0 and 1).</summary>
-		const string UserTable = "[{\"level\":0,\"total_exp\":0,\"exp\":0,\"max_pp\":12,\"max_mp\":3},{\"level\":1,\"total_exp\":0,\"exp\":100,\"max_pp\":12,\"max_mp\":3}]";
-
-		/// <summary>What the loading scene leaves for the room after login: the user's master rows and defaults, the
-		/// first-login flags, no term ranking result, the titles, a notice banner, the equipment cache, and the
-		/// archives (Archives). Today's fortune comes only from a login through the loading scene (Launch).</summary>
+		/// <summary>What the loading scene leaves for the room after login: the first-login flags, no term ranking
+		/// result, the titles, a notice banner, the equipment cache, and the archives (Archives). Today's fortune comes only from a login through the loading scene (Launch).</summary>
 		public static void Login(string folder) {
-			AppGameData.SetUserData(UserTable);
-			GameSystem.SetUserData();
 			GameSystem.user.parameter.user_id = 0;	// the server's default account's (a request without a session is its)
 			GameSystem.user.is_first_login = true;
 			AppGameData.temporary.login_flag = true;
@@ -113,16 +47,12 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Boots the start in folder and runs it until GameSystem has loaded its instance, then does what the
-		/// title and loading scenes leave behind for the room: the session key, the texts, texture list and sound tags, the
-		/// scene's pool; and gives the
-		/// GameSystem prefab's header the prefab values it needs (its fade backdrop, default popup and print sheet are the start's).</summary>
+		/// <summary>Logs in as the program does (SceneKit.Login: the texts, texture list and sound tags come with the
+		/// download), shares the server's default account, and gives the room its pool and the GameSystem prefab's
+		/// header the prefab values it needs (its fade backdrop, default popup and print sheet are the start's).</summary>
 		public static GameServer.Server Boot(string folder) {
-			GameConfig.SetConnectServer("", "", 1);	// the addresses the code starts with, whatever ran before
-			GameServer.Server server = Host.Boot(folder);
-			Engine.Run(30);
-			GameConfig.CreateGameData();
-			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);
+			GameServer.Server server = SceneKit.Login(folder);
+			GameConfig.SessionID = "room-session";	// the server's default account, which the room tests share
 			Data();
 			GameSystem.scene_controller.PoolCreate("Room", GameSystem.scene_controller.gameObject);
 			return server;
@@ -155,12 +85,8 @@ namespace Academy.Tests {
 			return server;
 		}
 
-		/// <summary>What the loading scene reads from the downloaded master data for the room (its texts, texture list
-		/// and sound tags), and the prefab values of GameSystem's header (its print sheet is the start's).</summary>
+		/// <summary>The prefab values of GameSystem's header (its print sheet is the start's).</summary>
 		static void Data() {
-			GameTextBank.GameTextList.Load(Texts);
-			TextureList.LoadTexList(Textures);
-			CRI.AtomAudioPlayer.SetSoundData(Sounds, SoundTags, "[ ]");
 			Wire(GameSystem.header.gameObject);
 			// The atlas controller prefab's materials, one for each texture type.
 			Host.Set(GameSystem.atlas_controller, "materials", Enumerable.Range(0, 14).Select(i => new Material((Shader)null)).ToList());
@@ -217,7 +143,7 @@ namespace Academy.Tests {
 		/// order as the scene file does.</summary>
 		public static void RegisterMyRoom(bool data = false) {
 			Engine.RegisterScene(SceneName.MyRoom.ToString(), () => {
-				if (data) Data();	// after the loading scene read the master data
+				if (data) Data();	// after the loading scene set the header up
 				GameObject ui_root = Host.UiRoot();
 
 				GameObject room = SceneKit.Object("MyRoom", null, typeof(Academy.MyRoom.MyRoomController), typeof(Academy.MyRoom.MyRoomState));

@@ -47,8 +47,6 @@ namespace Academy.Tests {
 		public void ContactOpensThePageWithTheUsersTag() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
 				RoomScene.Archives(folder_.path);
-				// The contact page's address, as the master data's url list gives it (opened in the browser).
-				URLList.LoadURLList("[{\"key\":\"Contact\",\"url\":\"https://contact.example/?v={1}&tag={2}\",\"url_review\":\"https://contact.example/?v={1}&tag={2}\",\"type\":1,\"type_review\":1}]");
 				OtherState state = null;
 				SceneKit.Register(SceneName.Other, center => ShopScene.Other(center, go => {
 					state = go.GetComponent<OtherState>();
@@ -70,10 +68,11 @@ namespace Academy.Tests {
 				PresentBox box = RoomScene.OpenPresentBox(server, folder_.path);
 				GameObject go = box.gameObject;
 				var take_all = SceneKit.Get<Academy.UI.ButtonTemplate>(box, "all_get_button_");
+				int amethyst = GameSystem.user.item_data.amethyst;
 				Assert.True(SceneKit.Tap(() => go.GetComponentsInChildren<PresentObject>().FirstOrDefault(p => p.present_data.presentType == 2) is Component gold
 					? SceneKit.Get<Component>(gold, "get_button_") : null));
 				Assert.True(Engine.RunUntil(() => GameSystem.user.item_data.money == 1500, 300));
-				Assert.Equal(0, GameSystem.user.item_data.amethyst);
+				Assert.Equal(amethyst, GameSystem.user.item_data.amethyst);
 				Assert.Equal(new[] { false, true, false }, go.GetComponentsInChildren<PresentObject>().OrderBy(p => p.present_data.presentId).Select(p => p.is_received));
 				Assert.Equal("button_uketoru_00", take_all.ui_sprite.spriteName);
 				Assert.Equal(0, Engine.ExceptionCount);
