@@ -28,12 +28,12 @@ namespace GameServer
 			public string saved_date = "";
 		}
 
-		/// <summary>The player's battle arcanas, by arcana id (the deck's "self").</summary>
+		/// <summary>The player's battle arcanas, by arcana id (the deck's "self"): three cards of suit 1 (numbers 1-3, rank 1).</summary>
 		public readonly Dictionary<int, BattleArcana> battle_arcanas = new Dictionary<int, BattleArcana>
 		{
 			[1] = new BattleArcana { arcana_id = 1, hp = 50, pow = 30, def = 5, beauty = 10, speed = 10 },
-			[2] = new BattleArcana { arcana_id = 2, hp = 50, pow = 30, def = 5, beauty = 10, speed = 9 },
-			[3] = new BattleArcana { arcana_id = 3, hp = 50, pow = 30, def = 5, beauty = 10, speed = 8 },
+			[10] = new BattleArcana { arcana_id = 10, hp = 50, pow = 30, def = 5, beauty = 10, speed = 9 },
+			[19] = new BattleArcana { arcana_id = 19, hp = 50, pow = 30, def = 5, beauty = 10, speed = 8 },
 		};
 		/// <summary>The enemy a new battle sets against the player (an arcana of the master data).</summary>
 		public int battle_enemy_arcana_id = 900;

@@ -48,30 +48,14 @@ function GetSkillShingan(id, damage, difficulty) return false, damage, false, fa
 function GetSkillDamage(id, damage, def, level) local d = damage - def if d < 1 then d = 1 end return d, 0 end",
 		};
 
-		/// <summary>The plain attack the test arcanas know by default: type Normal, one enemy, its power as damage.</summary>
-		public const int AttackSkill = 36;
-		/// <summary>A sure poisoning of one enemy (type Poison, effect only).</summary>
-		public const int PoisonSkill = 50;
+		/// <summary>The plain attack the master data's arcanas know and a sure poisoning (the server's skills).</summary>
+		public const int AttackSkill = GameServer.Server.AttackSkill, PoisonSkill = GameServer.Server.PoisonSkill;
 
-		/// <summary>The master tables the loading scene sets (AppGameData.Set*Data), in their plainest form: one
-		/// plain attack (type Normal, one enemy, its power as damage), level 1 of two per rank with a growth factor of
-		/// 1000, and the arcanas given as {id, hp, pow, def, agi[, skill]} (one suit each, rank 0, open to poison, the skill (the
-		/// attack by default) in all seven slots, their own movies).</summary>
-		public static void Master(params int[][] arcanas) {
-			AppGameData.SetSkillData("[{\"id\":" + AttackSkill + ",\"name\":\"attack\",\"type\":1,\"normal_attack\":true,\"physics_attack\":true,\"target\":1,\"attack_count\":1,\"probability\":100},"
-				+ "{\"id\":" + PoisonSkill + ",\"name\":\"poison\",\"type\":3,\"buff_only\":true,\"target\":1,\"attack_count\":1,\"probability\":100}]");
-			AppGameData.SetExpData("{\"tables\":[{\"table\":[{\"difference\":0,\"need\":10,\"total\":0},{\"difference\":10,\"need\":10,\"total\":10}]},{\"table\":[{\"difference\":0,\"need\":10,\"total\":0},{\"difference\":10,\"need\":10,\"total\":10}]}]}");
-			AppGameData.SetGrowData("[{\"lebel\":1,\"growth\":[1000,1000,1000,1000,1000]}]");
-			AppGameData.SetRankData("[{\"rank\":0,\"get_evp\":1,\"need_evp\":0,\"next_need_evp\":10,\"next_total_evp\":10},{\"rank\":1,\"get_evp\":2,\"need_evp\":10,\"next_need_evp\":20,\"next_total_evp\":30}]");
-			var rows = new List<string>();
-			var suits = new List<string>();
-			foreach (int[] a in arcanas) {
-				suits.Add(string.Format("{{\"id\":{0},\"name\":\"suit{0}\",\"suit\":{0},\"number\":0}}", suits.Count));
-				rows.Add(string.Format("{{\"id\":{0},\"sprite_id\":{0},\"suit\":{6},\"rank\":0,\"name\":\"arcana{0}\",\"hp\":{1},\"pow\":{2},\"def\":{3},\"agi\":{4},\"min_action_count\":1,\"max_action_count\":1,\"max_action_probability\":100,\"min_deathblow\":99,\"max_deathblow\":99,\"physical_attr_endure\":100,\"poison_avoid\":100,\"start_movie\":\"arcana{0}_start.usme\",\"wait_movie\":\"arcana{0}_wait.usme\",\"effect_movie\":\"arcana{0}_effect.usme\",\"skill_data\":[{5},{5},{5},{5},{5},{5},{5}]}}",
-					a[0], a[1], a[2], a[3], a[4], a.Length > 5 ? a[5] : AttackSkill, suits.Count - 1));
-			}
-			AppGameData.SetSuitData("[" + string.Join(",", suits) + "]");
-			AppGameData.SetArcanaData("[" + string.Join(",", rows) + "]");
+		/// <summary>The server's master rows for the arcanas given as {id, hp, pow, def, agi[, skill]} (before the login
+		/// that downloads them).</summary>
+		public static void Rows(GameServer.Server server, params int[][] arcanas) {
+			foreach (int[] a in arcanas)
+				server.arcana_rows[a[0]] = new GameServer.Server.ArcanaRow { hp = a[1], pow = a[2], def = a[3], agi = a[4], skill = a.Length > 5 ? a[5] : AttackSkill };
 		}
 
 		/// <summary>The battle chunks' downloaded files, in the order LuaPreCompileExecute loads them.</summary>
@@ -154,15 +138,6 @@ end";
 			container.arcana_params[4].max_hp_ = enemy.hp;
 			AppGameData.temporary.arcana_battle_container = container;
 			return container;
-		}
-
-		/// <summary>After Host.Boot: the game data made at the first launch and the key native/session hands out, so
-		/// that API calls and the battle's resume file work, and the master data of the arcanas given.</summary>
-		public static void Online(params int[][] arcanas) {
-			Engine.Run(60);
-			GameConfig.CreateGameData();
-			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);
-			Master(arcanas);
 		}
 
 		/// <summary>The battle scene's Animator Controller asset, read from the parameters each state sets: the entry
@@ -265,17 +240,7 @@ end";
 			return state;
 		}
 
-		/// <summary>The sound tags the battle and mixing play.</summary>
-		const string sounds_ = "ANSWER_BATTLE_LIGHT ANSWER_HIT_TEXT ANSWER_ODDS_BAR ANSWER_TRANS_SEARCH_LIRHT BATTLE_ARCANA_ACTION BATTLE_ARCANA_CRITICAL BATTLE_ATACK_MISS BATTLE_AVOID BATTLE_BARRIER_BREAK BATTLE_BARRIER_CONFIRM "
-			+ "BATTLE_BARRIER_CONFIRM_TAP BATTLE_BARRIER_DAMAGE BATTLE_CARE_POP BATTLE_CRITICAL_BEFORE BATTLE_DAMAGE BATTLE_ENEMY_ACTION BATTLE_ENEMY_CRITICAL "
-			+ "BATTLE_ENEMY_MAJOR_DIE BATTLE_ENEMY_MINOR_DIE BATTLE_GUARD_BREAK BATTLE_GUARD_SUCCESS BATTLE_LOSE BATTLE_MAJOR_DISCOVERY BATTLE_MAJOR_ENCOUNTER "
-			+ "BATTLE_MAJOR_START BATTLE_MY_ARCANA_DIE BATTLE_OPEN BATTLE_PROPHECY_COUNT_UP BATTLE_PROPHECY_CUTIN_01 BATTLE_PROPHECY_CUTIN_03 "
-			+ "BATTLE_PROPHECY_END_CUTIN BATTLE_QUICK_ATTACK_CUTIN BATTLE_RINSEN_EFFECT BATTLE_ROULETTE_BEFORE_EFFECT BATTLE_ROULETTE_CAPTURE__ROLL "
-			+ "BATTLE_ROULETTE_END BATTLE_ROULETTE_START BATTLE_SKILL_MAX BATTLE_SUPPORT_CUTIN BATTLE_TARGET_SELECT BATTLE_WIN BGM_BATTLE_CONTINUE_ON "
-			+ "BGM_BATTLE_ENEMY_VIEW BGM_BATTLE_TANPORA_VIEW BGM_MAJOR_BATTLE_START BGM_MINOR_BATTLE_START BGM_MYROOM EVENT_REWARD_POPUP MIXID_ARCANA_EXP_COUNT "
-			+ "MIXID_ARCANA_RANKUP MIXID_BALL_IN MIXID_RANKUP_START MIXID_RANKUP_TEXT MIXID_RESULT";
-
-		/// <summary>The texture list tags the battle and the room load (the loading scene's list), their files in a
+		/// <summary>The texture list tags the battle and the room load (the downloaded list's), their files in a
 		/// downloaded archive of blank images.</summary>
 		static readonly string[] textures_ = { "BATTLE_EFF", "BATTLE_MAIN", "BATTLE_START", "BATTLE_END", "BATTLE_COMMON", "ARCANA_BOOK", "BATTLE_MAJOR", "MYROOM", "ARCANA_LIST_NUMBER" };
 
@@ -451,18 +416,10 @@ end";
 		}
 
 		/// <summary>What the title and loading scenes leave for the battle and the mixing (after RoomScene.Login): the
-		/// battle's Lua chunks and skill scripts, its texts and sounds, the texture list with the atlases, the arcanas' card
-		/// and up images bound from a downloaded archive, their movies and the effect bundles (blank placeholders), and the
-		/// player's skill in the user master rows.</summary>
+		/// battle's Lua chunks and skill scripts, the arcanas' card and up images bound from a downloaded archive with the
+		/// texture list's atlases, their movies and the effect bundles (blank placeholders).</summary>
 		public static void Downloads(string folder) {
 			LuaData();
-			// The battle's texts in the master data (each "{0}"), beside those the bank holds.
-			var battle = new List<GameTextBank.TextTable> { new GameTextBank.TextTable("Battle", "BATTLE_EVENT_REWARDS", "{0}") };
-			for (int i = 1; i <= 70; i++) battle.Add(new GameTextBank.TextTable("Battle", "BATTLE_TEXT_" + i.ToString("00"), "{0}"));
-			GameTextBank.GameTextList.text_bank["Battle"] = battle;
-			// The room's battle menu shows the event battle tickets held.
-			GameTextBank.GameTextList.text_bank["Event"] = new List<GameTextBank.TextTable> { new GameTextBank.TextTable("Event", "EVENT_BATTLE_TICKET_NUM", "{0}") };
-			TextureList.LoadTexList("[" + string.Join(",", Array.ConvertAll(textures_, t => "{\"tag_name\":\"" + t + "\",\"file_name\":\"" + t.ToLower() + ".png\"}")) + "]");
 			var images = new List<string>(Array.ConvertAll(textures_, t => t.ToLower() + ".png"));
 			foreach (BattleArcanaData arcana in AppGameData.temporary.arcana_data) {
 				images.Add(GameSystem.arcana_manager.GetArcanaCardSpriteName(arcana.id));
@@ -470,14 +427,6 @@ end";
 				foreach (string movie in new[] { arcana.start_movie, arcana.wait_movie, arcana.effect_movie })
 					System.IO.File.WriteAllBytes(System.IO.Path.Combine(CRI.BindModule.installTargetPath, movie), new byte[] { 0 });
 			}
-			// The battle's sounds in the sound lists (tag and cue, cue and sheet), beside those already set.
-			var tags = new Dictionary<string, string>(CRI.AtomAudioPlayer.SoundKeyList);
-			foreach (string tag in sounds_.Split(' ')) tags[tag] = tag.ToLower();
-			CRI.AtomAudioPlayer.SetSoundData(
-				"[" + string.Join(",", tags.Select(t => "{\"sheet_name\":\"" + (t.Key.StartsWith("BGM_") ? "bgm_i_v1" : "se_i_v1") + "\",\"cue_name\":\"" + t.Value + "\"}")) + "]",
-				"[" + string.Join(",", tags.Select(t => "{\"sheet_name\":\"" + t.Key + "\",\"cue_name\":\"" + t.Value + "\"}")) + "]", "[ ]");
-			// The player's skills by level in the user master rows: the attack from level 1.
-			AppGameData.temporary.user_data_table[1].skills.Add(AttackSkill);
 			Archive(folder, "battle.cpk", images);
 			// The effect bundles (each a bundle whose prefabs are blank placeholders), which the effect manager binds itself.
 			Archive(folder, "BattleEffectsANDROID.cpk", new[] { "ef_battle_arousal", "ef_battle_skill_selection", "ef_battle_defense", "ef_battle_resuscitation", "ef_battle_lose",
@@ -494,14 +443,10 @@ end";
 					using (var entry = cpk.CreateEntry(file).Open()) entry.WriteByte(0);
 		}
 
-		/// <summary>The arcanas of the server's battles in the master data: its enemy (900) and the player's three.</summary>
-		static readonly int[][] server_arcanas_ = { new[] { 900, 100, 10, 5, 5 }, new[] { 1, 50, 30, 5, 10 }, new[] { 2, 50, 30, 5, 9 }, new[] { 3, 50, 30, 5, 8 } };
-
-		/// <summary>My room after login (RoomScene.LoadRoom), the battle tutorial done, with the master data of the
-		/// server's arcanas and what the title and loading scenes leave for the battle (Downloads), the battle scene
+		/// <summary>My room after login (RoomScene.LoadRoom), the battle tutorial done, with what the title and loading
+		/// scenes leave for the battle (Downloads), the battle scene
 		/// registered; its battle menu opened (the room's battle button): returns the room's manager.</summary>
 		public static MyRoom.MyRoomManager Room(GameServer.Server server, string folder) {
-			Master(server_arcanas_);
 			// The player has done the battle tutorial (the room asks tutorial/finished).
 			server.guest.tutorials.Add((int)Tutorial.TutorialContrller.TutorialSequence.kBattle);
 			MyRoom.MyRoomManager room = RoomScene.LoadRoom(server, folder);

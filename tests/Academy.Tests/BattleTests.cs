@@ -22,15 +22,13 @@ namespace Academy.Tests {
 			folder_.Dispose();
 		}
 
-		void Boot() {
-			server_ = Host.Boot(folder_.path);
-			Engine.Run(60);
+		void Boot(params int[][] arcanas) {
+			server_ = SceneKit.Login(folder_.path, (server, player) => BattleScene.Rows(server, arcanas));
 		}
 
 		[Fact]
 		public void AProphecyBattleStartsFromTheServerAndIsSavedForResume() {
-			Boot();
-			BattleScene.Online(new[] { 900, 100, 10, 5, 1 });
+			Boot(new[] { 900, 100, 10, 5, 1 });
 
 			// ProphecyPopup starts the battle of a prophecy this way, then loads the battle scene.
 			BattleScene.Run(GameSystem.arcana_manager.LoadEnemyData(true, -1, 7));
@@ -60,8 +58,7 @@ namespace Academy.Tests {
 		[InlineData("1.5", 1, 2, 50)]
 		[InlineData("2.05", 2, 3, 5)]
 		public void TheEnemysActionCountReadsAsActionsAndTheChanceOfOneMore(string action_count, int min, int max, int chance) {
-			Boot();
-			BattleScene.Online(new[] { 900, 100, 10, 5, 1 });
+			Boot(new[] { 900, 100, 10, 5, 1 });
 			var data = new API.BattleStartData {
 				arcana = new API.EnemyArcana { arcanaId = 900, id = 1, type = 1, maxHp = 100, skills = new System.Collections.Generic.List<int>(), actionCount = action_count },
 				user_info = new API.UserInfoPpData { pp = 10 },
@@ -102,16 +99,15 @@ namespace Academy.Tests {
 
 		[Fact]
 		public void TheDeckSelectionRefreshesThePlayersArcanasFromTheServer() {
-			Boot();
-			BattleScene.Online(new[] { 900, 100, 10, 5, 1 }, new[] { 1, 40, 20, 5, 10 }, new[] { 2, 40, 20, 5, 9 }, new[] { 3, 40, 20, 5, 8 });
-			server_.battle_arcanas[2].exp = 5;
+			Boot(new[] { 900, 100, 10, 5, 1 }, new[] { 1, 40, 20, 5, 10 }, new[] { 10, 40, 20, 5, 9 }, new[] { 19, 40, 20, 5, 8 });
+			server_.battle_arcanas[10].exp = 5;
 
 			var select = BattleScene.Widget<BattleArcanaSelect>("BattleArcanaSelect");
 			BattleScene.Run(select.UpdateUserArcanaData());
 
 			Assert.Equal(0, select.error_code);
-			BattleArcanaData owned = GameSystem.arcana_manager.GetHasArcanaData(2);
-			Assert.Equal(2, owned.id);
+			BattleArcanaData owned = GameSystem.arcana_manager.GetHasArcanaData(10);
+			Assert.Equal(10, owned.id);
 			Assert.Equal(5, owned.exp);
 			Assert.Equal(50, owned.hp);
 			Assert.Null(GameSystem.arcana_manager.GetHasArcanaData(900));
@@ -119,8 +115,7 @@ namespace Academy.Tests {
 
 		[Fact]
 		public void TheArcanaBookClearsTheNewMarkAndPinsTheViewedRank() {
-			Boot();
-			BattleScene.Online(new[] { 1, 40, 20, 5, 10 });
+			Boot(new[] { 1, 40, 20, 5, 10 });
 			GameSystem.arcana_manager.SetUserArcanaData(1, 0, 0, 1, 1);
 			int suit = GameSystem.arcana_manager.GetSuit(1);
 			BattleScene.SceneController<MyRoom.MyRoomController>("MyRoom");
@@ -157,12 +152,12 @@ namespace Academy.Tests {
 
 			ArcanaBattleContainer container = AppGameData.temporary.arcana_battle_container;
 			int battle_id = container.battle_environment.battle_id;
-			Assert.Equal(new[] { 1, 2, 3 }, container.battle_arcana_entry_list.Take(3).Select(a => a.id));
+			Assert.Equal(new[] { 1, 10, 19 }, container.battle_arcana_entry_list.Take(3).Select(a => a.id));
 			Assert.True(container.battle_environment.is_win);
 			Assert.True(container.battle_environment.battle_round >= 2);
 			Assert.Equal(0, container.arcana_params[4].current_hp);
 			Assert.True(Engine.RunUntil(() => server_.battles[battle_id].hp == 0, 300));
-			Assert.All(new[] { 1, 2, 3 }, id => Assert.Equal(10, server_.battle_arcanas[id].exp));
+			Assert.All(new[] { 1, 10, 19 }, id => Assert.Equal(10, server_.battle_arcanas[id].exp));
 
 			Assert.True(BattleScene.Result(battle));
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom" && UnityEngine.Object.FindObjectOfType<MyRoom.MyRoomController>()?.myroom_manager_ != null, 3000));
@@ -217,8 +212,7 @@ namespace Academy.Tests {
 		[InlineData(10, true)]
 		[InlineData(5, false)]
 		public void MixingRanksUpTheArcanaWhoseEvolveBarFills(int result_evp, bool rank_up) {
-			Boot();
-			BattleScene.Online(new[] { 1, 40, 20, 5, 10 }, new[] { 2, 40, 20, 5, 10 });
+			Boot(new[] { 1, 40, 20, 5, 10 }, new[] { 2, 40, 20, 5, 10 });
 			GameSystem.arcana_manager.SetUserArcanaData(1, 0, 0);
 
 			// ArcanaMixidProduction hands the mixed arcana, as the server now has it, to the evolve-point bar (the
@@ -236,7 +230,6 @@ namespace Academy.Tests {
 		[Fact]
 		public void AnArcanaPresentAlreadyHeldMixesToTheEvolveBarOfTheServersPoints() {
 			server_ = RoomScene.Boot(folder_.path);
-			BattleScene.Master(new[] { 1, 50, 30, 5, 10 });
 			// The player holds arcana 1, on the server and as login leaves it.
 			server_.ShopUserOf(null).arcana.Add(new GameServer.Server.Card { arcanaId = 1 });
 			GameSystem.arcana_manager.SetUserArcanaData(1, 0, 0);
@@ -279,9 +272,8 @@ namespace Academy.Tests {
 		/// <summary>A minor battle set up as the battle states set it up: two allies against the enemy, simulated.</summary>
 		ArcanaBattleController Simulated() {
 			ArcanaBattleController controller = BattleScene.Controller();
-			BattleScene.Master(new[] { 900, 100, 10, 5, 1 }, new[] { 1, 50, 30, 0, 10 }, new[] { 2, 50, 30, 0, 9 });
 			BattleScene.Container((int)BattleType.Minor, GameSystem.arcana_manager.GetEnemyArcanaData(900),
-				GameSystem.arcana_manager.CreateArcanaData(1), GameSystem.arcana_manager.CreateArcanaData(2));
+				GameSystem.arcana_manager.CreateArcanaData(1), GameSystem.arcana_manager.CreateArcanaData(10));
 			controller.simulater.Initialize();
 			controller.simulater.SimulateStart();
 			return controller;
@@ -289,7 +281,7 @@ namespace Academy.Tests {
 
 		[Fact]
 		public void SimulationPlaysTheTurnsWithTheLuaRulesUntilTheEnemyFalls() {
-			Boot();
+			Boot(new[] { 900, 100, 10, 5, 1 }, new[] { 1, 50, 30, 0, 10 }, new[] { 10, 50, 30, 0, 9 });
 			ArcanaBattleController controller = Simulated();
 			BattleTurnStack turn = controller.simulater.GetNextTurnData();
 
@@ -304,9 +296,8 @@ namespace Academy.Tests {
 
 		[Fact]
 		public void APoisonedArcanaLosesHpAtTheTurnsEnd() {
-			Boot();
+			Boot(new[] { 900, 100, 10, 5, 1, BattleScene.PoisonSkill }, new[] { 1, 50, 30, 0, 10 });
 			ArcanaBattleController controller = BattleScene.Controller();
-			BattleScene.Master(new[] { 900, 100, 10, 5, 1, BattleScene.PoisonSkill }, new[] { 1, 50, 30, 0, 10 });
 			BattleScene.Container((int)BattleType.Minor, GameSystem.arcana_manager.GetEnemyArcanaData(900), GameSystem.arcana_manager.CreateArcanaData(1));
 			controller.simulater.Initialize();
 			controller.simulater.SimulateStart();
