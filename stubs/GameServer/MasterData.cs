@@ -82,8 +82,8 @@ namespace GameServer
 			return string.Format("CardMinorArcana_0{0:D2}{1:D2}{2:D2}.png", suit / Numbers, (id - 1) % Ranks, suit % Numbers);
 		}
 
-		/// <summary>The skills (SkillData): the plain attack and the poisoning.</summary>
-		const string SkillMaster = "[{\"id\":36,\"name\":\"attack\",\"type\":1,\"normal_attack\":true,\"physics_attack\":true,\"target\":1,\"attack_count\":1,\"probability\":100,\"color\":0},"
+		/// <summary>The skills (SkillData): the skill item the shop sells (6), the plain attack and the poisoning.</summary>
+		const string SkillMaster = "[{\"id\":6,\"name\":\"item skill\",\"target\":1,\"probability\":100,\"color\":1},{\"id\":36,\"name\":\"attack\",\"type\":1,\"normal_attack\":true,\"physics_attack\":true,\"target\":1,\"attack_count\":1,\"probability\":100,\"color\":0},"
 			+ "{\"id\":50,\"name\":\"poison\",\"type\":3,\"buff_only\":true,\"target\":1,\"attack_count\":1,\"probability\":100,\"color\":1}]";
 
 		/// <summary>The exp tables (ArcanaExpTable), one a rank: a row a level up to the rank's limit (20, 30, ... 100),

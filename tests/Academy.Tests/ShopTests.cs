@@ -228,7 +228,6 @@ namespace Academy.Tests {
 		/// <summary>Opens the shop scene up to its greeting (the daily print's stamp, job 29, comes next).</summary>
 		static Academy.Shop.ShopController OpenShop(string folder) {
 			ShopScene.Art(folder, "MYROOM", "SHOP", "PARCHMENT_00", "PRINT");
-			AppGameData.SetSkillData("[{\"id\":6,\"color\":1},{\"id\":36,\"color\":0}]");
 			GameSystem.user.user_info.bigArcanaHp = 1;
 			GameSystem.user.item_data.money = 10000;
 			// What a login leaves: the worn avatar (one entry per equipment category) and the equipment owned.
