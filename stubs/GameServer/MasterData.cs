@@ -48,7 +48,7 @@ namespace GameServer
 
 		/// <summary>The arcana rows (ArcanaData): each minor card at the id the client computes
 		/// ((suit - 1) * 9 * 14 + 9 * (number - 1) + rank, all from 1), its suit row and rank from 0; then each major card
-		/// the server names, on its own major suit row. Stats from arcana_rows, the player's from battle_arcanas.</summary>
+		/// the server names (its rows and the battle's enemy), on its own major suit row. Stats from arcana_rows, the player's from battle_arcanas.</summary>
 		string ArcanaMaster()
 		{
 			var rows = new JsonArray();
@@ -71,7 +71,7 @@ namespace GameServer
 			}
 			for (int id = 1; id <= Suits * Numbers * Ranks; id++) Add(id, (id - 1) / Ranks, (id - 1) % Ranks);
 			int major = Suits * Numbers;
-			foreach (int id in arcana_rows.Keys.Where(id => id > Suits * Numbers * Ranks).OrderBy(id => id)) Add(id, major++, 0);
+			foreach (int id in arcana_rows.Keys.Append(battle_enemy_arcana_id).Where(id => id > Suits * Numbers * Ranks).Distinct().OrderBy(id => id)) Add(id, major++, 0);
 			return rows.ToJsonString();
 		}
 
