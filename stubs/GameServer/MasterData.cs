@@ -143,7 +143,7 @@ namespace GameServer
 		/// <summary>The sound tags the jobs' screens play, each its own cue (the tag in lower case), in the BGM sheet for
 		/// a BGM_ tag and the SE sheet else.</summary>
 		static readonly string[] sound_tags_ = (
-			"BGM_PROPHECY_LIST BGM_PROPHECY BGM_ANSWER BGM_MYROOM BGM_BATTLE_ENEMY_VIEW BGM_OTHER BGM_SHOP BGM_SUMMON BGM_BOOKSHELF MYROOM_CURTAIN PRINT_STAMP "
+			"BGM_PROPHECY_LIST BGM_PROPHECY BGM_ANSWER BGM_MYROOM BGM_BATTLE_ENEMY_VIEW BGM_OTHER BGM_SHOP BGM_SUMMON BGM_BOOKSHELF MYROOM_CURTAIN "
 			+ "ANSWER_HIT ANSWER_HIT_BRAVO ANSWER_HIT_FLASH_CHAR ANSWER_HIT_TEXT ANSWER_MISS ANSWER_MISS_TEXT ANSWER_ROULETTE ANSWER_ROULETTE_END ANSWER_START_CUTIN "
 			+ "ANSWER_START_FLASH ANSWER_TRANS_FAILURE PROPHECY_SQUARE_END ANSWER_BATTLE_LIGHT ANSWER_ENDOUNTER_TRANS_SIREN ANSWER_ODDS_BAR ANSWER_ODDS_MONEY_COUNT "
 			+ "ANSWER_ODDS_MONEY_COUNT_END ANSWER_TRANS_SEARCH_LIRHT ANSWER_TRANS_SHOW_CHAR ANSWER_TRANS_SLIDEIN_CHAR ANSWER_USER_EXP_COUNT ANSWER_USER_LEVEL_UP "
@@ -185,12 +185,10 @@ namespace GameServer
 		{
 			var texts = new List<string>
 			{
-				// the room and its menus (Other, present box, items, titles, the term's class change popup, print)
+				// the room and its menus (Other, present box, items, titles, the term's class change popup)
 				"Other OTHER_TEXT_02 件まで", "Other OTHER_TEXT_08 通知", "Present ITEMTYPE_01 受取", "Present PRESENT_TEXT_03 受け取りました",
 				"ItemType ITEMTYPE_001 紫水晶", "ItemType ITEMTYPE_002 ゴールド", "Popup DEGREE_POP_TEXT_01 報酬", "MyRoom BACK_TITLE_TEXT タイトルへ戻りますか",
 				"MyRoom MAJOR_POP_TEXT_01 {0}", "Common LOAD_EQUIP_TEXT_01 着替え中", "Common COMMON_TEXT_002 price", "Popup JYAN_NON_WEBVIEW_TEXT_01 {0}",
-				"Print PRINT_DETAIL_TEXT_01 物語", "Print PRINT_DETAIL_TEXT_02 +{0}{1}", "Print PRINT_DETAIL_TEXT_03 {0}{1}", "Print PRINT_TEXT_02 {0}日",
-				"Print PRINT_TEXT_03 特別", "Print PRINT_TEXT_04 引き直し", "Print PRINT_TEXT_05 倍",
 				"Campaign CAMPAIGN_TAROT_MSG 占い", "Campaign CAMPAIGN_TAROT_HELP 説明", "Campaign CAMPAIGN_TAROT_MSG_UNAPPROV {0} yen to go",
 				// the class room, friends and profile
 				"ClassRoom CLASS_ROOM_TEXT_02 Lv", "ClassRoom CLASS_ROOM_TEXT_03 組", "ClassRoom CLASS_ROOM_TEXT_04 pt", "ClassRoom CLASS_ROOM_TEXT_05 位",

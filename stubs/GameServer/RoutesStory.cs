@@ -21,14 +21,14 @@ namespace GameServer
 		static readonly Dictionary<int, string> open_character_ = new Dictionary<int, string> { [1] = "1,2", [2] = "3" };
 		/// <summary>The answer to each written question, by (chapter id, part, question): chapter 1's part 2 asks one.</summary>
 		static readonly Dictionary<(int, int, int), string> answers_ = new Dictionary<(int, int, int), string> { [(2, 2, 1)] = "The Fool" };
-		/// <summary>The arcana the event's vote is between (their ids), the votes per arcana id, the player's own, and
-		/// vote rewards already received.</summary>
+		/// <summary>The arcana the event's vote is between (their ids) and the votes per arcana id of all accounts (each
+		/// account keeps its own and the vote rewards it took, Accounts.cs).</summary>
 		static readonly int[] vote_candidates_ = { 1, 2, 3 };
 		public readonly Dictionary<int, int> votes = vote_candidates_.ToDictionary(id => id, id => 0);
-		int self_votes_;
-		public readonly HashSet<int> vote_rewards_got = new HashSet<int>();
 		/// <summary>Vote totals that give a reward (reward id = index + 1) and the arcana each gives.</summary>
-		static readonly int[] vote_reward_steps_ = { 1, 10 };
+		static readonly (int total, int arcana)[] vote_reward_steps_ = { (1, 3), (10, 2) };
+		/// <summary>The gold the special event's bonus gives (common/eventSpecialBonus).</summary>
+		const int EventBonusGold = 100;
 
 		/// <summary>The introductions' characters (the player's model for each sex, then the others), by their archive
 		/// names.</summary>
@@ -72,7 +72,7 @@ namespace GameServer
 			{
 				["userInfoResponse"] = new JsonObject
 				{
-					["rewardsByVoteTotal"] = VoteRewards(), ["selfVoteTotalNumber"] = self_votes_, ["isEventOpen"] = true,
+					["rewardsByVoteTotal"] = VoteRewards(AccountOf(q)), ["selfVoteTotalNumber"] = AccountOf(q).votes.Values.Sum(), ["isEventOpen"] = true,
 				},
 			});
 			Route("vote/info", q => new JsonObject
@@ -98,7 +98,7 @@ namespace GameServer
 				foreach (var (arcana, count) in mine)
 				{
 					votes[arcana] = votes.GetValueOrDefault(arcana) + count;
-					self_votes_ += count;
+					account.votes[arcana] = account.votes.GetValueOrDefault(arcana) + count;
 				}
 				return new JsonObject
 				{
@@ -110,18 +110,28 @@ namespace GameServer
 						{
 							["arcanaId"] = v.Key, ["voteTotal"] = v.Value, ["thisUserVote"] = mine.GetValueOrDefault(v.Key),
 						})),
-						["rewardsByVoteTotal"] = VoteRewards(),
+						["rewardsByVoteTotal"] = VoteRewards(account),
 					},
 				};
 			});
 			Route("vote/getReward", q =>
 			{
+				// The reward's arcana goes into the account's cards, as a present's does (RoutesRoom.PresentArcana).
+				Player account = AccountOf(q);
 				int reward = (int)q["data"]["rewardId"];
-				bool given = reward >= 1 && reward <= vote_reward_steps_.Length && self_votes_ >= vote_reward_steps_[reward - 1] && vote_rewards_got.Add(reward);
+				bool given = reward >= 1 && reward <= vote_reward_steps_.Length && account.votes.Values.Sum() >= vote_reward_steps_[reward - 1].total
+					&& account.vote_rewards_got.Add(reward);
 				// A reward not reached or already taken: 30003 (exchanged).
-				return given ? new JsonObject { ["presentList"] = new JsonArray(Present(3, reward, 1, "arcana")) } : new JsonObject { ["code"] = 30003 };
+				if (!given) return new JsonObject { ["code"] = 30003 };
+				int arcana = vote_reward_steps_[reward - 1].arcana;
+				PresentArcana(ShopUserOf(q), arcana);
+				return new JsonObject { ["presentList"] = new JsonArray(Present(3, arcana, 1, "arcana" + arcana)) };
 			});
-			Route("common/eventSpecialBonus", q => new JsonObject { ["presentList"] = new JsonArray(Present(1, 0, 100, "gold")) });
+			Route("common/eventSpecialBonus", q =>
+			{
+				AccountOf(q).gold += EventBonusGold;
+				return new JsonObject { ["presentList"] = new JsonArray(Present(1, 0, EventBonusGold, "gold")) };
+			});
 			// The event's battle costs 5 event battle tickets (item 4; useType 1) or 500 amethyst (useType 2), short of
 			// which it is refused (ErrorShortageTicket, ErrorShortageAmethyst); it starts as a battle/start does (the battle routes keep the battle),
 			// against the event's arcana (eventFlag).
@@ -141,28 +151,30 @@ namespace GameServer
 			});
 		}
 
-		/// <summary>The special event offered: number 2, a vote among the candidates, with a battle against candidate 1
-		/// running this week. Its banner (type 2: it opens the event's scene) links the event's page, which the replace
-		/// list (master data) maps to the number.</summary>
-		const string EventPage = "information/event02";
-		const string EventReplaceList = "[{\"src\":\"" + EventPage + "\",\"dst\":\"2\"}]";
+		/// <summary>The special events offered: number 2, a vote among the candidates, with a battle against candidate 1
+		/// running this week; number 4, the special print (spPrintFlag: the day's print taken again, then its bonus). Each
+		/// banner (type 2: it opens the event's scene) links the event's page, which the replace list (master data) maps to
+		/// the number.</summary>
+		const string EventPage = "information/event0";
+		const string EventReplaceList = "[{\"src\":\"" + EventPage + "2\",\"dst\":\"2\"},{\"src\":\"" + EventPage + "4\",\"dst\":\"4\"}]";
 
-		static JsonObject EventBanner()
+		static JsonObject EventBanner(int number)
 		{
 			return new JsonObject
 			{
-				["big"] = "banner/event02.png", ["small"] = "banner/event02_s.png", ["summon"] = "", ["type"] = 2, ["url"] = "https://api.game.example/" + EventPage,
+				["big"] = "banner/event0" + number + ".png", ["small"] = "banner/event0" + number + "_s.png", ["summon"] = "", ["type"] = 2,
+				["url"] = "https://api.game.example/" + EventPage + number,
 			};
 		}
 
-		/// <summary>The event's sounds (sound list: sheet by cue; sound key list: cue by tag).</summary>
+		/// <summary>The event's sounds, the print's stamp among them (sound list: sheet by cue; sound key list: cue by tag).</summary>
 		const string EventSounds = "{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_event\"},{\"sheet_name\":\"se_i_v1\",\"cue_name\":\"event_shine\"}," +
-			"{\"sheet_name\":\"se_i_v1\",\"cue_name\":\"event_reward\"}";
+			"{\"sheet_name\":\"se_i_v1\",\"cue_name\":\"event_reward\"},{\"sheet_name\":\"se_i_v1\",\"cue_name\":\"print_stamp\"}";
 		const string EventSoundKeys = "{\"sheet_name\":\"BGM_SPECIAL_EVENT\",\"cue_name\":\"bgm_event\"},{\"sheet_name\":\"EVENT_BUTTON_SHINE\",\"cue_name\":\"event_shine\"}," +
-			"{\"sheet_name\":\"EVENT_REWARD_POPUP\",\"cue_name\":\"event_reward\"}";
+			"{\"sheet_name\":\"EVENT_REWARD_POPUP\",\"cue_name\":\"event_reward\"},{\"sheet_name\":\"PRINT_STAMP\",\"cue_name\":\"print_stamp\"}";
 
-		/// <summary>The event's texts (text bank, scene "Event", by tag): counts, reward notes, and the teacher's word on a
-		/// battle short of amethyst.</summary>
+		/// <summary>The event's texts (text bank, scene "Event", by tag): counts, reward notes, the teacher's word on a
+		/// battle short of amethyst, the new prints left.</summary>
 		static (string tag, string text)[] EventTexts()
 		{
 			return new[]
@@ -170,13 +182,14 @@ namespace GameServer
 				("EVENT_BATTLE_TICKET_NUM", "Tickets: {0}"), ("EVENT_CONTEST_ITEM_NAME", "Vote tickets"), ("EVENT_CONTEST_ITEM_NUM_FMT", "{0} held, {1} voted"),
 				("EVENT_VOTE_TICKET_NUM2", "{1} of {0} left"), ("EVENT_CONTEST_VOTE_NUM_FMT", "{0} votes"), ("EVENT_GET_SP_REWARD", "You got {0}{1}."),
 				("EVENT_VOTE_ACHIEVED_REWARD_ITEM", "{0} {1}×{2}"), ("EVENT_VOTE_ACHIEVED_REWARD_INFO", "You got {0}."),
-				("EVENT_BATTLE_READY_SHORTAGE_01_R", "Not enough amethyst for the battle."),
+				("EVENT_BATTLE_READY_SHORTAGE_01_R", "Not enough amethyst for the battle."), ("EVENT_REST_SP_PRINT_RECOVERY01", "New prints"),
+				("EVENT_REST_SP_PRINT_RECOVERY02", "left"),
 			};
 		}
 
-		/// <summary>The event's resources, listed for download: its settings (setting_data_02.json, plain JSON), the
-		/// archive of its button effect's bundle, and blank pictures (those the settings and the scene name, the image
-		/// list's, each candidate's card).</summary>
+		/// <summary>The events' resources, listed for download: their settings (setting_data_NN.json, plain JSON; the
+		/// print event's has no battle and no button of its own), the archive of the button effect's bundle, and blank
+		/// pictures (those the settings and the scene name, the image list's, each candidate's card).</summary>
 		void EventResources()
 		{
 			var settings = new JsonObject
@@ -192,9 +205,15 @@ namespace GameServer
 				["spPrintFlag"] = false, ["festivalFlag"] = false,
 				["buttonInfo"] = new JsonObject { ["enable"] = "event_vote_on.png", ["disable"] = "event_vote_off.png", ["function"] = "OnVote", ["position_x"] = 0, ["position_y"] = 0 },
 			};
+			var print_settings = (JsonObject)settings.DeepClone();
+			print_settings["eventNo"] = 4;
+			print_settings["arcanaInfo"] = new JsonArray();
+			print_settings["spPrintFlag"] = true;
+			print_settings["buttonInfo"] = new JsonObject { ["enable"] = "", ["disable"] = "", ["function"] = "", ["position_x"] = 0, ["position_y"] = 0 };
 			var files = new Dictionary<string, byte[]>
 			{
 				["setting_data_02.json"] = System.Text.Encoding.UTF8.GetBytes(settings.ToJsonString()),
+				["setting_data_04.json"] = System.Text.Encoding.UTF8.GetBytes(print_settings.ToJsonString()),
 				["SpecialEventEffect_Android.cpk"] = Cpk(("ef_events_button", "bundle")),
 			};
 			foreach (string picture in new[] { "event_title_02.png", "event_bg_02.png", "event_teacher_l.png", "event_teacher_r.png", "event_arcana_01.png",
@@ -206,8 +225,8 @@ namespace GameServer
 				cdn_files_[name] = file;
 				resource_list_.Add(Resource(name, false, file.Length));
 			}
-			// The banner's pictures, which the home's notice board downloads.
-			foreach (string picture in new[] { "banner/event02.png", "banner/event02_s.png" }) cdn_files_[picture] = new byte[] { 0 };
+			// The banners' pictures, which the home's notice board downloads.
+			foreach (string picture in new[] { "banner/event02.png", "banner/event02_s.png", "banner/event04.png", "banner/event04_s.png" }) cdn_files_[picture] = new byte[] { 0 };
 		}
 
 		/// <summary>A chapter with its parts: read (2), open (1: an introduction, the first part, the next after a read
@@ -236,16 +255,16 @@ namespace GameServer
 
 		/// <summary>The vote-total rewards the player has reached and not yet received, each with its arcana to
 		/// choose from (the entry's id is the reward id vote/getReward takes).</summary>
-		JsonArray VoteRewards()
+		static JsonArray VoteRewards(Player account)
 		{
 			var list = new JsonArray();
 			for (int i = 0; i < vote_reward_steps_.Length; i++)
 			{
-				if (self_votes_ < vote_reward_steps_[i] || vote_rewards_got.Contains(i + 1)) continue;
+				if (account.votes.Values.Sum() < vote_reward_steps_[i].total || account.vote_rewards_got.Contains(i + 1)) continue;
 				list.Add(new JsonObject
 				{
-					["achievedVoteNumber"] = vote_reward_steps_[i],
-					["arcanaList"] = new JsonArray(new JsonObject { ["id"] = i + 1, ["arcanaId"] = i + 1, ["number"] = 1 }),
+					["achievedVoteNumber"] = vote_reward_steps_[i].total,
+					["arcanaList"] = new JsonArray(new JsonObject { ["id"] = i + 1, ["arcanaId"] = vote_reward_steps_[i].arcana, ["number"] = 1 }),
 				});
 			}
 			return list;
