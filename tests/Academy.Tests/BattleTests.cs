@@ -184,7 +184,7 @@ namespace Academy.Tests {
 			Assert.True(SceneKit.Tap(() => no, () => server_.requests.Contains("battle/end")));
 
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom" && UnityEngine.Object.FindObjectOfType<MyRoom.MyRoomController>()?.myroom_manager_ != null, 3000));
-			Assert.All(new[] { 1, 2, 3 }, id => Assert.Equal(0, server_.battle_arcanas[id].exp));
+			Assert.All(new[] { 1, 10, 19 }, id => Assert.Equal(0, server_.battle_arcanas[id].exp));
 			Assert.False(server_.battles[battle_id].captured);
 			Assert.False(server_.battle_arcanas.ContainsKey(900));
 			Assert.Equal(0, Engine.ExceptionCount);
