@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Academy.Common;
 using Academy.SpecialEvent;
 using UnityEngine;
@@ -118,6 +119,23 @@ namespace Academy.Tests {
 				Assert.Equal(new[] { 1 }, server.PlayerOf(GameConfig.SessionID).vote_rewards_got);
 				Assert.Contains(server.ShopUserOf(GameConfig.SessionID).arcana, card => card.arcanaId == 3);
 				Assert.Equal(1, GameSystem.user.item_data.event_queen_contest_ticket);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>The vote without a vote ticket: the main button shows the master data's shortage text and asks for no
+		/// candidates.</summary>
+		[Fact]
+		public void AVoteWithoutATicketShowsTheShortage() {
+			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
+				SpecialEventState state = Open(server, 0, 0);
+				var controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
+				Academy.Popup.Popup popup = null;
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller.main_button, "button_"),
+					() => (popup = GameSystem.popup_manager.GetComponentsInChildren<Academy.Popup.Popup>().FirstOrDefault()) != null));
+				Assert.Equal("Not enough vote tickets.", SceneKit.Get<UILabel>(popup, "text_").text);
+				Assert.True(SceneKit.TapPopup(() => state.mainState.GetType().Name == "MainState"));
+				Assert.DoesNotContain("vote/info", server.requests);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
