@@ -23,8 +23,7 @@ namespace GameServer
 			public int hp = 50, pow = 30, def = 5, agi = 10, beauty = 10, skill = AttackSkill;
 		}
 
-		/// <summary>Rows other than the plain one, by arcana id: the battle's enemy (a major card). The player's battle
-		/// arcanas (battle_arcanas) take their stats from there.</summary>
+		/// <summary>Rows other than the plain one, by arcana id: the battle's enemy (a major card).</summary>
 		public readonly Dictionary<int, ArcanaRow> arcana_rows = new Dictionary<int, ArcanaRow>
 		{
 			[900] = new ArcanaRow { hp = 100, pow = 10, def = 5, agi = 5 },
@@ -48,15 +47,13 @@ namespace GameServer
 
 		/// <summary>The arcana rows (ArcanaData): each minor card at the id the client computes
 		/// ((suit - 1) * 9 * 14 + 9 * (number - 1) + rank, all from 1), its suit row and rank from 0; then each major card
-		/// the server names (its rows and the battle's enemy), on its own major suit row. Stats from arcana_rows, the player's from battle_arcanas.</summary>
+		/// the server names (its rows and the battle's enemy), on its own major suit row. Stats from arcana_rows.</summary>
 		string ArcanaMaster()
 		{
 			var rows = new JsonArray();
 			void Add(int id, int suit, int rank)
 			{
 				ArcanaRow r = arcana_rows.GetValueOrDefault(id) ?? new ArcanaRow();
-				if (!arcana_rows.ContainsKey(id) && battle_arcanas.TryGetValue(id, out BattleArcana b))
-					r = new ArcanaRow { hp = b.hp, pow = b.pow, def = b.def, agi = b.speed, beauty = b.beauty };
 				var skills = new JsonArray();
 				for (int i = 0; i < 7; i++) skills.Add(r.skill);
 				rows.Add(new JsonObject

@@ -124,7 +124,7 @@ namespace GameServer
 				// A reward not reached or already taken: 30003 (exchanged).
 				if (!given) return new JsonObject { ["code"] = 30003 };
 				int arcana = vote_reward_steps_[reward - 1].arcana;
-				PresentArcana(ShopUserOf(q), arcana);
+				PresentArcana(AccountOf(q), arcana);
 				return new JsonObject { ["presentList"] = new JsonArray(Present(3, arcana, 1, "arcana" + arcana)) };
 			});
 			Route("common/eventSpecialBonus", q =>
@@ -187,10 +187,11 @@ namespace GameServer
 			};
 		}
 
-		/// <summary>The events' resources, listed for download: their settings (setting_data_NN.json, plain JSON; the
-		/// print event's has no battle and no button of its own), the archive of the button effect's bundle, and blank
-		/// pictures (those the settings and the scene name, the image list's, each candidate's card).</summary>
-		void EventResources()
+		/// <summary>The events' resources: the archive of the button effect's bundle, listed for download; into files
+		/// (which the client reads by name, see Packs): their settings (setting_data_NN.json, plain JSON; the print event's
+		/// has no battle and no button of its own) and blank pictures (those the settings and the scene name, the image
+		/// list's, each candidate's card).</summary>
+		void EventResources(Dictionary<string, byte[]> files)
 		{
 			var settings = new JsonObject
 			{
@@ -210,21 +211,14 @@ namespace GameServer
 			print_settings["arcanaInfo"] = new JsonArray();
 			print_settings["spPrintFlag"] = true;
 			print_settings["buttonInfo"] = new JsonObject { ["enable"] = "", ["disable"] = "", ["function"] = "", ["position_x"] = 0, ["position_y"] = 0 };
-			var files = new Dictionary<string, byte[]>
-			{
-				["setting_data_02.json"] = System.Text.Encoding.UTF8.GetBytes(settings.ToJsonString()),
-				["setting_data_04.json"] = System.Text.Encoding.UTF8.GetBytes(print_settings.ToJsonString()),
-				["SpecialEventEffect_Android.cpk"] = Cpk(("ef_events_button", "bundle")),
-			};
+			cdn_files_["SpecialEventEffect_Android.cpk"] = Cpk(("ef_events_button", "bundle"));
+			resource_list_.Add(Resource("SpecialEventEffect_Android.cpk", false, cdn_files_["SpecialEventEffect_Android.cpk"].Length));
+			files["setting_data_02.json"] = System.Text.Encoding.UTF8.GetBytes(settings.ToJsonString());
+			files["setting_data_04.json"] = System.Text.Encoding.UTF8.GetBytes(print_settings.ToJsonString());
 			foreach (string picture in new[] { "event_title_02.png", "event_bg_02.png", "event_teacher_l.png", "event_teacher_r.png", "event_arcana_01.png",
 				"event_vote_on.png", "event_vote_off.png", "Events_txt_01.png", "Events_txt_02.png", "Events_btn_rank.png", "Events_btn_reset.png",
 				"arcana_book.png", "arcana_list_number.png" }.Concat(vote_candidates_.Select(MinorCardPicture)))
 				files[picture] = new byte[] { 0 };
-			foreach (var (name, file) in files)
-			{
-				cdn_files_[name] = file;
-				resource_list_.Add(Resource(name, false, file.Length));
-			}
 			// The banners' pictures, which the home's notice board downloads.
 			foreach (string picture in new[] { "banner/event02.png", "banner/event02_s.png", "banner/event04.png", "banner/event04_s.png" }) cdn_files_[picture] = new byte[] { 0 };
 		}

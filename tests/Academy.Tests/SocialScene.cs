@@ -20,17 +20,7 @@ namespace Academy.Tests {
 			GameSystem.user.parameter.friendId = "3000000077";
 			GameSystem.user.personal_info = new API.PersonalInfo();	// no birthday registered yet
 			GameSystem.instance.is_login = true;
-			AvatarArt(folder);
 			return server;
-		}
-
-		/// <summary>The avatar art the download leaves in persistentDataPath (blank placeholders): both sexes, every
-		/// category, the plain items 0 and 1 in colour 0 that the stand-in's players wear.</summary>
-		public static void AvatarArt(string folder) {
-			foreach (int sex in new[] { 1, 2 })
-				for (int category = 0; category < 16; category++)
-					for (int id = 0; id < 2; id++)
-						System.IO.File.WriteAllBytes(System.IO.Path.Combine(folder, string.Format("avatar_{0}{1:00}{2:000}00.png", sex, category, id)), new byte[] { 0 });
 		}
 
 		/// <summary>The log for a failure message: its first exceptions and its last lines.</summary>

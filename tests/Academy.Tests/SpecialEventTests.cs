@@ -30,9 +30,6 @@ namespace Academy.Tests {
 			GameConfig.SaveGameData();
 			TitleScene.StartToLoading();
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom" && !GameSystem.fade_controller.IsFade(), Host.WaitFrames));
-			// The installed resources are read through GameSystem's binder by name (the event's settings and pictures, as
-			// the atlases and the divination's pictures are); nothing in src/ binds them there, so the test does.
-			GameSystem.instance.StartCoroutine(GameSystem.binder.BindDirectory(GameSystem.instance, CRI.BindModule.installTargetPath));
 			AppGameData.temporary.current_event_banner_index_ = GameSystem.user.banner_info.FindIndex(b => b.type == (int)BvsNetworkData.OpenBanner.kOpenBannerTypeSceneChange
 				&& b.url.EndsWith("event0" + event_number));
 			return Enter();
@@ -117,7 +114,7 @@ namespace Academy.Tests {
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller.selectables, "ok_button_"), () => GameSystem.popup_manager.PopupIsActive()));
 				Assert.True(SceneKit.TapPopup(() => state.mainState.GetType().Name == "MainState"));
 				Assert.Equal(new[] { 1 }, server.PlayerOf(GameConfig.SessionID).vote_rewards_got);
-				Assert.Contains(server.ShopUserOf(GameConfig.SessionID).arcana, card => card.arcanaId == 3);
+				Assert.Contains(3, server.PlayerOf(GameConfig.SessionID).arcana.Keys);
 				Assert.Equal(1, GameSystem.user.item_data.event_queen_contest_ticket);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
@@ -174,7 +171,6 @@ namespace Academy.Tests {
 		[Fact]
 		public void TheEventsStoryIsRecordedInTheEventData() {
 			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
-				StoryScene.WriteLuaRoot(folder_.path);
 				Engine.RegisterScene(SceneName.Story.ToString(), StoryScene.BuildStory);
 				Open(server, 0, 0);
 				var controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
