@@ -65,10 +65,11 @@ namespace GameServer
 			}
 		}
 
-		/// <summary>The movies the arcanas play in battle (start, wait, effect), by id as the master rows name them.</summary>
+		/// <summary>The movies the arcanas play in battle (start, wait, effect), by id as the master rows name them: the
+		/// default deck's cards (1, 10, 19) and the enemy (900).</summary>
 		static IEnumerable<string> Movies()
 		{
-			foreach (int id in new[] { 1, 2, 3, 900 })
+			foreach (int id in new[] { 1, 10, 19, 900 })
 				foreach (string movie in new[] { "start", "wait", "effect" })
 					yield return "arcana" + id + "_" + movie + ".usme";
 		}
