@@ -2,8 +2,8 @@
 // loading scene reads from the resource list (RoutesTitle), in the shapes the client's readers take them: the
 // arcana rows (ArcanaData: every minor card by the client's id formula, and the major cards the server sets against
 // the player), their suits, skills and exp, rank and growth tables, the texts of the jobs' screens, the URL list,
-// the sound lists and the image list. The arcana rows are built at master/getData from the server's state (its
-// battle arcanas), so a test sets another value on the server before the login.
+// the sound lists and the image list. The arcana rows are built at master/getData from the server's state
+// (arcana_rows, the battle's enemy), so a test sets another value on the server before the login.
 using System;
 using System.Collections.Generic;
 using System.Linq;
