@@ -206,7 +206,7 @@ namespace GameServer
 				if (ride) account.items[1]--;
 				else account.gold -= amount;
 				account.pp -= cost;
-				return new JsonObject { ["pp"] = account.pp, ["maxPp"] = account.max_pp, ["ppRecoveryTime"] = 0, ["onePpRecoveryTime"] = 300, ["joinPresent"] = new JsonArray() };
+				return new JsonObject { ["pp"] = account.pp, ["maxPp"] = account.max_pp, ["ppRecoveryTime"] = account.PpRecoveryTime(), ["onePpRecoveryTime"] = OnePpRecoveryTime, ["joinPresent"] = new JsonArray() };
 			});
 
 			// The prophecy's tweets, newest first.
@@ -299,7 +299,7 @@ namespace GameServer
 					["correctList"] = new JsonArray(new JsonObject { ["number"] = p.correct, ["predictId"] = p.id }), ["userAnsList"] = user_answers,
 					["head"] = p.head, ["detail"] = p.detail, ["type"] = p.type, ["id"] = p.id, ["janAnswer"] = p.jan_answer,
 					["user_info"] = new JsonObject { ["exp"] = payout > 0 ? 10 : 0, ["level"] = 1, ["maxPp"] = AccountOf(q).max_pp, ["nextExp"] = 100,
-						["onePpRecoveryTime"] = 300, ["ppRecoveryTime"] = 0, ["getAmethyst"] = 0 },
+						["onePpRecoveryTime"] = OnePpRecoveryTime, ["ppRecoveryTime"] = AccountOf(q).PpRecoveryTime(), ["getAmethyst"] = 0 },
 					["giveawayAmount"] = payout, ["totalAmount"] = AccountOf(q).gold + payout, ["friendBonus"] = 0, ["cancelFlag"] = false } };
 			});
 

@@ -91,7 +91,7 @@ namespace GameServer
 		/// master data's); 0 when the table has no row for it.</summary>
 		static int RankCap(int rank)
 		{
-			foreach (JsonNode row in JsonNode.Parse(RankMaster).AsArray())
+			foreach (JsonNode row in JsonNode.Parse(RankMaster()).AsArray())
 				if ((int)row["rank"] == rank - 1) return (int)row["next_total_evp"];
 			return 0;
 		}
@@ -215,7 +215,7 @@ namespace GameServer
 				account.pp += recover;
 				return new JsonObject
 				{
-					["pp"] = account.pp, ["maxPp"] = account.max_pp, ["recoverPp"] = recover, ["ppRecoveryTime"] = 0, ["onePpRecoveryTime"] = 300,
+					["pp"] = account.pp, ["maxPp"] = account.max_pp, ["recoverPp"] = recover, ["ppRecoveryTime"] = account.PpRecoveryTime(), ["onePpRecoveryTime"] = OnePpRecoveryTime,
 					["amethyst"] = account.amethyst, ["freeAmethyst"] = account.free_amethyst,
 				};
 			});

@@ -15,30 +15,14 @@ namespace Academy.Tests {
 	/// and the taps a player makes through the battle; the battle's controller with its Lua chunks and container as the
 	/// battle states leave them.</summary>
 	static class BattleScene {
-		/// <summary>The plain attack the test arcanas know by default: type Normal, one enemy, its power as damage.</summary>
-		public const int AttackSkill = 36;
-		/// <summary>A sure poisoning of one enemy (type Poison, effect only).</summary>
-		public const int PoisonSkill = 50;
+		/// <summary>The plain attack the master data's arcanas know and a sure poisoning (the server's skills).</summary>
+		public const int AttackSkill = GameServer.Server.AttackSkill, PoisonSkill = GameServer.Server.PoisonSkill;
 
-		/// <summary>The master tables the loading scene sets (AppGameData.Set*Data), in their plainest form: one
-		/// plain attack (type Normal, one enemy, its power as damage), level 1 of two per rank with a growth factor of
-		/// 1000, and the arcanas given as {id, hp, pow, def, agi[, skill]} (one suit each, rank 0, open to poison, the skill (the
-		/// attack by default) in all seven slots, their own movies).</summary>
-		public static void Master(params int[][] arcanas) {
-			AppGameData.SetSkillData("[{\"id\":" + AttackSkill + ",\"name\":\"attack\",\"type\":1,\"normal_attack\":true,\"physics_attack\":true,\"target\":1,\"attack_count\":1,\"probability\":100},"
-				+ "{\"id\":" + PoisonSkill + ",\"name\":\"poison\",\"type\":3,\"buff_only\":true,\"target\":1,\"attack_count\":1,\"probability\":100}]");
-			AppGameData.SetExpData("{\"tables\":[{\"table\":[{\"difference\":0,\"need\":10,\"total\":0},{\"difference\":10,\"need\":10,\"total\":10}]},{\"table\":[{\"difference\":0,\"need\":10,\"total\":0},{\"difference\":10,\"need\":10,\"total\":10}]}]}");
-			AppGameData.SetGrowData("[{\"lebel\":1,\"growth\":[1000,1000,1000,1000,1000]}]");
-			AppGameData.SetRankData("[{\"rank\":0,\"get_evp\":1,\"need_evp\":0,\"next_need_evp\":10,\"next_total_evp\":10},{\"rank\":1,\"get_evp\":2,\"need_evp\":10,\"next_need_evp\":20,\"next_total_evp\":30}]");
-			var rows = new List<string>();
-			var suits = new List<string>();
-			foreach (int[] a in arcanas) {
-				suits.Add(string.Format("{{\"id\":{0},\"name\":\"suit{0}\",\"suit\":{0},\"number\":0}}", suits.Count));
-				rows.Add(string.Format("{{\"id\":{0},\"sprite_id\":{0},\"suit\":{6},\"rank\":0,\"name\":\"arcana{0}\",\"hp\":{1},\"pow\":{2},\"def\":{3},\"agi\":{4},\"min_action_count\":1,\"max_action_count\":1,\"max_action_probability\":100,\"min_deathblow\":99,\"max_deathblow\":99,\"physical_attr_endure\":100,\"poison_avoid\":100,\"start_movie\":\"arcana{0}_start.usme\",\"wait_movie\":\"arcana{0}_wait.usme\",\"effect_movie\":\"arcana{0}_effect.usme\",\"skill_data\":[{5},{5},{5},{5},{5},{5},{5}]}}",
-					a[0], a[1], a[2], a[3], a[4], a.Length > 5 ? a[5] : AttackSkill, suits.Count - 1));
-			}
-			AppGameData.SetSuitData("[" + string.Join(",", suits) + "]");
-			AppGameData.SetArcanaData("[" + string.Join(",", rows) + "]");
+		/// <summary>The server's master rows for the arcanas given as {id, hp, pow, def, agi[, skill]} (before the login
+		/// that downloads them).</summary>
+		public static void Rows(GameServer.Server server, params int[][] arcanas) {
+			foreach (int[] a in arcanas)
+				server.arcana_rows[a[0]] = new GameServer.Server.ArcanaRow { hp = a[1], pow = a[2], def = a[3], agi = a[4], skill = a.Length > 5 ? a[5] : AttackSkill };
 		}
 
 		/// <summary>The battle scene's controller with the player command the simulator reads, its Lua chunks (the
@@ -75,15 +59,6 @@ namespace Academy.Tests {
 			container.arcana_params[4].max_hp_ = enemy.hp;
 			AppGameData.temporary.arcana_battle_container = container;
 			return container;
-		}
-
-		/// <summary>After Host.Boot: the game data made at the first launch and the key native/session hands out, so
-		/// that API calls and the battle's resume file work, and the master data of the arcanas given.</summary>
-		public static void Online(params int[][] arcanas) {
-			Engine.Run(60);
-			GameConfig.CreateGameData();
-			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);
-			Master(arcanas);
 		}
 
 		/// <summary>The battle scene's Animator Controller asset, read from the parameters each state sets: the entry
@@ -185,20 +160,6 @@ namespace Academy.Tests {
 			state.isMajor = true;
 			return state;
 		}
-
-		/// <summary>The sound tags the battle and mixing play.</summary>
-		const string sounds_ = "ANSWER_BATTLE_LIGHT ANSWER_HIT_TEXT ANSWER_ODDS_BAR ANSWER_TRANS_SEARCH_LIRHT BATTLE_ARCANA_ACTION BATTLE_ARCANA_CRITICAL BATTLE_ATACK_MISS BATTLE_AVOID BATTLE_BARRIER_BREAK BATTLE_BARRIER_CONFIRM "
-			+ "BATTLE_BARRIER_CONFIRM_TAP BATTLE_BARRIER_DAMAGE BATTLE_CARE_POP BATTLE_CRITICAL_BEFORE BATTLE_DAMAGE BATTLE_ENEMY_ACTION BATTLE_ENEMY_CRITICAL "
-			+ "BATTLE_ENEMY_MAJOR_DIE BATTLE_ENEMY_MINOR_DIE BATTLE_GUARD_BREAK BATTLE_GUARD_SUCCESS BATTLE_LOSE BATTLE_MAJOR_DISCOVERY BATTLE_MAJOR_ENCOUNTER "
-			+ "BATTLE_MAJOR_START BATTLE_MY_ARCANA_DIE BATTLE_OPEN BATTLE_PROPHECY_COUNT_UP BATTLE_PROPHECY_CUTIN_01 BATTLE_PROPHECY_CUTIN_03 "
-			+ "BATTLE_PROPHECY_END_CUTIN BATTLE_QUICK_ATTACK_CUTIN BATTLE_RINSEN_EFFECT BATTLE_ROULETTE_BEFORE_EFFECT BATTLE_ROULETTE_CAPTURE__ROLL "
-			+ "BATTLE_ROULETTE_END BATTLE_ROULETTE_START BATTLE_SKILL_MAX BATTLE_SUPPORT_CUTIN BATTLE_TARGET_SELECT BATTLE_WIN BGM_BATTLE_CONTINUE_ON "
-			+ "BGM_BATTLE_ENEMY_VIEW BGM_BATTLE_TANPORA_VIEW BGM_MAJOR_BATTLE_START BGM_MINOR_BATTLE_START BGM_MYROOM EVENT_REWARD_POPUP MIXID_ARCANA_EXP_COUNT "
-			+ "MIXID_ARCANA_RANKUP MIXID_BALL_IN MIXID_RANKUP_START MIXID_RANKUP_TEXT MIXID_RESULT";
-
-		/// <summary>The texture list tags the battle and the room load (the loading scene's list), their files in the
-		/// downloaded art.</summary>
-		static readonly string[] textures_ = { "BATTLE_EFF", "BATTLE_MAIN", "BATTLE_START", "BATTLE_END", "BATTLE_COMMON", "ARCANA_BOOK", "BATTLE_MAJOR", "MYROOM", "ARCANA_LIST_NUMBER" };
 
 		/// <summary>Registers the ArcanaBattle scene: the UI root with its anchors and camera, the controller with its
 		/// Animator running the scene's controller asset (Graph) and the prefabs its fields name, and the
@@ -387,48 +348,20 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>What the loading scene leaves for the battle and the mixing (after RoomScene.Login): its texts and
-		/// sounds, the texture list, and the player's skill in the user master rows (the Lua chunks and skill scripts, the
-		/// art, movies and effect bundles are the title's download).</summary>
-		public static void Downloads() {
-			// The battle's texts in the master data (each "{0}"), beside those the bank holds.
-			var battle = new List<GameTextBank.TextTable> { new GameTextBank.TextTable("Battle", "BATTLE_EVENT_REWARDS", "{0}") };
-			for (int i = 1; i <= 70; i++) battle.Add(new GameTextBank.TextTable("Battle", "BATTLE_TEXT_" + i.ToString("00"), "{0}"));
-			GameTextBank.GameTextList.text_bank["Battle"] = battle;
-			// The room's battle menu shows the event battle tickets held.
-			GameTextBank.GameTextList.text_bank["Event"] = new List<GameTextBank.TextTable> { new GameTextBank.TextTable("Event", "EVENT_BATTLE_TICKET_NUM", "{0}") };
-			TextureList.LoadTexList("[" + string.Join(",", Array.ConvertAll(textures_, t => "{\"tag_name\":\"" + t + "\",\"file_name\":\"" + t.ToLower() + ".png\"}")) + "]");
-			// The battle's sounds in the sound lists (tag and cue, cue and sheet), beside those already set.
-			var tags = new Dictionary<string, string>(CRI.AtomAudioPlayer.SoundKeyList);
-			foreach (string tag in sounds_.Split(' ')) tags[tag] = tag.ToLower();
-			CRI.AtomAudioPlayer.SetSoundData(
-				"[" + string.Join(",", tags.Select(t => "{\"sheet_name\":\"" + (t.Key.StartsWith("BGM_") ? "bgm_i_v1" : "se_i_v1") + "\",\"cue_name\":\"" + t.Value + "\"}")) + "]",
-				"[" + string.Join(",", tags.Select(t => "{\"sheet_name\":\"" + t.Key + "\",\"cue_name\":\"" + t.Value + "\"}")) + "]", "[ ]");
-			// The player's skills by level in the user master rows: the attack from level 1.
-			AppGameData.temporary.user_data_table[1].skills.Add(AttackSkill);
-		}
-
-		/// <summary>The arcanas of the server's battles in the master data: its enemy (900) and the player's three.</summary>
-		static readonly int[][] server_arcanas_ = { new[] { 900, 100, 10, 5, 5 }, new[] { 1, 50, 30, 5, 10 }, new[] { 2, 50, 30, 5, 9 }, new[] { 3, 50, 30, 5, 8 } };
-
-		/// <summary>The player's three arcanas (server_arcanas_'s) held on the server, by its default account (a request
-		/// without a session is its).</summary>
+		/// <summary>The player's three arcanas held on the server by its default account (a request without a session is
+		/// its): cards 1, 10 and 19 (suit 1, numbers 1-3, rank 1; each its own suit row, as the client holds one card a row).</summary>
 		public static void Held(GameServer.Server server) {
-			foreach (int[] a in server_arcanas_.Skip(1))
-				server.guest.arcana[a[0]] = new GameServer.Server.BattleArcana { arcana_id = a[0], hp = a[1], pow = a[2], def = a[3], beauty = 10, speed = a[4] };
+			foreach (var (id, number, speed) in new[] { (1, 1, 10), (10, 2, 9), (19, 3, 8) })
+				server.guest.arcana[id] = new GameServer.Server.BattleArcana { arcana_id = id, suit_id = 1, number = number, hp = 50, pow = 30, def = 5, beauty = 10, speed = speed };
 		}
 
 		/// <summary>My room after login (RoomScene.LoadRoom), the battle tutorial done, the player's arcanas held (Held),
-		/// with the master data of the server's arcanas and what the title and loading scenes leave for the battle
-		/// (Downloads), the battle scene registered; its battle menu opened (the room's battle button): returns the room's
-		/// manager.</summary>
+		/// the battle scene registered; its battle menu opened (the room's battle button): returns the room's manager.</summary>
 		public static MyRoom.MyRoomManager Room(GameServer.Server server, string folder) {
-			Master(server_arcanas_);
 			// The player has done the battle tutorial (the room asks tutorial/finished).
 			server.guest.tutorials.Add((int)Tutorial.TutorialContrller.TutorialSequence.kBattle);
 			Held(server);
 			MyRoom.MyRoomManager room = RoomScene.LoadRoom(server, folder);
-			Downloads();
 			RegisterArcanaBattle();
 			return Menu(room) ? room : null;
 		}
