@@ -38,6 +38,8 @@ namespace GameServer
 		/// their achieved flags.</summary>
 		static readonly int[] RoomChallenges = { 6, 8, 32 };
 		readonly int[] room_print_ = new int[3];
+		/// <summary>Today's print's rewards paid (the print shown after its challenge was achieved pays it).</summary>
+		readonly bool[] room_print_rewarded_ = new bool[3];
 		/// <summary>Today's print's achieved flags, by challenge (print/clear sets them, a test as the other jobs would).</summary>
 		public int[] room_print_achieved { get { return room_print_; } }
 		/// <summary>PP recovery: its amethyst price and the rate of the missing PP it gives back (login sends both).</summary>
@@ -180,9 +182,19 @@ namespace GameServer
 				}
 				return new JsonObject { ["get_amethyst"] = amethyst, ["get_gold"] = gold, ["get_item"] = item, ["get_arcana"] = arcana };
 			});
-			Route("story/todayPrint", q => new JsonObject
+			Route("story/todayPrint", q =>
 			{
-				["date"] = Today(0), ["print"] = Prints(), ["reward"] = new JsonObject { ["totalAmethyst"] = 0, ["totalGold"] = 0 }, ["story"] = new JsonArray(),
+				// An achieved challenge's reward (100 gold) is paid as the print is shown: this answer still shows it untaken,
+				// so the sheet opens on it, and sends the new balance; later answers show it taken.
+				Player account = AccountOf(q);
+				JsonArray print = Prints();
+				int total_gold = 0;
+				for (int i = 0; i < room_print_.Length; i++)
+					if (room_print_[i] == 1 && !room_print_rewarded_[i]) { room_print_rewarded_[i] = true; total_gold = account.gold += 100; }
+				return new JsonObject
+				{
+					["date"] = Today(0), ["print"] = print, ["reward"] = new JsonObject { ["totalAmethyst"] = 0, ["totalGold"] = total_gold }, ["story"] = new JsonArray(),
+				};
 			});
 			Route("print/clear", q =>
 			{
@@ -203,6 +215,7 @@ namespace GameServer
 				}
 				else if (!Pay(account, 1, 250, 0)) return new JsonObject { ["code"] = ErrorShortageAmethyst };
 				Array.Clear(room_print_);
+				Array.Clear(room_print_rewarded_);
 				return new JsonObject { ["amethyst"] = account.amethyst, ["freeAmethyst"] = account.free_amethyst, ["print_info"] = Prints() };
 			});
 			Route("common/ppRecover", q =>
@@ -237,7 +250,7 @@ namespace GameServer
 			return new JsonArray(room_print_.Select((achieved, i) => (JsonNode)new JsonObject
 			{
 				["id"] = i + 1, ["challengeId"] = RoomChallenges[i], ["note"] = "課題" + (i + 1), ["detail"] = "今日の課題", ["achieved"] = achieved,
-				["rewardType"] = 2, ["rewardQuantity"] = 100, ["rewardAddQuantity"] = 0, ["getRewardFlag"] = 0, ["openStoryFlag"] = 0,
+				["rewardType"] = 2, ["rewardQuantity"] = 100, ["rewardAddQuantity"] = 0, ["getRewardFlag"] = room_print_rewarded_[i] ? 1 : 0, ["openStoryFlag"] = 0,
 				["refillFlag"] = 0, ["type"] = 0, ["specialPrintDay"] = 0,
 			}).ToArray());
 		}

@@ -34,27 +34,26 @@ namespace Academy.Tests {
 				Assert.Equal(1, GameSystem.arcana_manager.arcana_list[suit].isNew);
 				var buttons = SceneKit.Get<Academy.MyRoom.MyRoomButton>(room.myroom_menu_, "myroom_button_script_");
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate[]>(buttons, "button_push_")[2]));
-				// Today's print shows its stamp (the book's challenge cleared) after the book opens and after each card's request.
-				Func<bool> print = () => SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>() is Component sheet ? SceneKit.Get<Component>(sheet, "back_button_") : null);
-				Assert.True(print());
+				// Today's print shows its stamp (the book's challenge cleared) as the book opens, once: the server pays its reward then.
+				int gold = user.gold;
+				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>() is Component sheet ? SceneKit.Get<Component>(sheet, "back_button_") : null));
+				Assert.Equal(gold + 100, user.gold);
 				var minor = room.arcana_book_.arcana_card_list.minor_arcana_list;
 				var cards = SceneKit.Get<System.Collections.Generic.List<Academy.UI.ButtonTemplate>>(minor, "arcana_icon_button_list_");
 				var detail = room.arcana_book_.arcana_detile_view;
 				Component lock_button = SceneKit.Get<Component>(detail, "lock_button_");
 
-				Assert.True(SceneKit.Tap(() => cards.Count > suit ? cards[suit] : null) && print());
+				Assert.True(SceneKit.Tap(() => cards.Count > suit ? cards[suit] : null));
 				Assert.Equal((0, 0, 0, 0), (user.arcana[28].is_new, user.arcana[28].is_evolve, GameSystem.arcana_manager.arcana_list[suit].isNew, GameSystem.arcana_manager.arcana_list[suit].isEvolve));
-				Assert.True(SceneKit.Tap(() => lock_button) && print());
+				Assert.True(SceneKit.Tap(() => lock_button));
 				Assert.Equal((1, 1), (user.arcana[28].disp_rank, GameSystem.arcana_manager.arcana_list[suit].dispRank));
-				Assert.True(SceneKit.Tap(() => lock_button) && print());
+				Assert.True(SceneKit.Tap(() => lock_button));
 				Assert.Equal((0, 0), (user.arcana[28].disp_rank, GameSystem.arcana_manager.arcana_list[suit].dispRank));
-				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(detail, "back_button_")) && print());
-				Assert.True(!detail.gameObject.activeSelf && minor.gameObject.activeInHierarchy);
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(detail, "back_button_"), () => !detail.gameObject.activeSelf && minor.gameObject.activeInHierarchy));
 
 				user.arcana.Remove(1);
 				Assert.True(SceneKit.Tap(() => cards[GameSystem.arcana_manager.GetSuit(1)], () => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null));
-				Assert.True(SceneKit.TapPopup(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() == null) && print());
-				Assert.True(!detail.gameObject.activeSelf && minor.gameObject.activeInHierarchy);
+				Assert.True(SceneKit.TapPopup(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() == null && !detail.gameObject.activeSelf && minor.gameObject.activeInHierarchy));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}

@@ -80,7 +80,7 @@ namespace Academy.Tests {
 				controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller, "get_reward_button_"), () => GameSystem.popup_manager.PopupIsActive()));
 				Assert.True(SceneKit.TapPopup(() => AtStart(state)));
-				Assert.Equal(gold + 100, player.gold);
+				Assert.Equal(gold + 3 * 100 + 100, player.gold);	// the new sheet's three rewards, paid as it was shown, and the bonus
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
