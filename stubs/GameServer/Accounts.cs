@@ -20,7 +20,24 @@ namespace GameServer
 			public string friend_id = "";
 			public string ncmb_id;
 			/// <summary>The wallet: gold, paid and free amethyst, PP.</summary>
-			public int gold = 500, amethyst = 0, free_amethyst = 300, pp = 30, max_pp = 30;
+			public int gold = 500, amethyst = 0, free_amethyst = 300, max_pp = 30;
+			int pp_ = 30;
+			long pp_at_;
+			/// <summary>PP: below max_pp, one comes back every OnePpRecoveryTime seconds, counted from when it fell below.</summary>
+			public int pp
+			{
+				get
+				{
+					long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+					int back = pp_ < max_pp ? (int)((now - pp_at_) / OnePpRecoveryTime) : 0;
+					if (pp_ >= max_pp) pp_at_ = now;
+					else if (back > 0) { pp_ = Math.Min(max_pp, pp_ + back); pp_at_ += back * OnePpRecoveryTime; }
+					return pp_;
+				}
+				set { _ = pp; pp_ = value; }
+			}
+			/// <summary>The time (unix seconds) PP is full again, as the client counts it up (0: full).</summary>
+			public long PpRecoveryTime() { return pp < max_pp ? pp_at_ + (long)(max_pp - pp_) * OnePpRecoveryTime : 0; }
 			/// <summary>The special event's prints left to take again (common/printRecovery with eventFlag 1).</summary>
 			public int event_prints = 1;
 			/// <summary>Items by id (1 ticket, 2 summon ticket, 3 moon shard, 4 event battle ticket, 5 vote ticket): quantity.</summary>
@@ -41,6 +58,9 @@ namespace GameServer
 			/// <summary>Story parts read, as (chapter, part) (story/readEnd).</summary>
 			public HashSet<(int, int)> stories_read = new HashSet<(int, int)>();
 		}
+
+		/// <summary>The seconds one PP takes to come back.</summary>
+		public const int OnePpRecoveryTime = 300;
 
 		/// <summary>Accounts by UUID (the install id the device signs in with); a takeover links a second UUID.</summary>
 		public Dictionary<string, Player> players { get; } = new Dictionary<string, Player>();

@@ -67,7 +67,7 @@ namespace GameServer
 						["pow"] = battle_enemy_pow, ["def"] = battle_enemy_def, ["beauty"] = 10, ["speed"] = 5, ["totalEval"] = 0, ["upsideDownFlag"] = battle_.upside_down,
 						["captureRate"] = battle_.capture_rate, ["skills"] = new JsonArray(), ["actionCount"] = "1", ["lv"] = 1, ["lvMax"] = 15, ["isMasterMode"] = false,
 					},
-					["user_info"] = new JsonObject { ["pp"] = AccountOf(q).pp, ["maxPp"] = AccountOf(q).max_pp, ["ppRecoveryTime"] = 0, ["onePpRecoveryTime"] = 180 },
+					["user_info"] = new JsonObject { ["pp"] = AccountOf(q).pp, ["maxPp"] = AccountOf(q).max_pp, ["ppRecoveryTime"] = AccountOf(q).PpRecoveryTime(), ["onePpRecoveryTime"] = OnePpRecoveryTime },
 					["message"] = "",
 					["barrier"] = new JsonObject { ["id"] = 0, ["name"] = "", ["hp"] = 0, ["maxHp"] = 0 },
 					["majorTurn"] = 0,

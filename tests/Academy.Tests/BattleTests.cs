@@ -22,15 +22,14 @@ namespace Academy.Tests {
 			folder_.Dispose();
 		}
 
-		void Boot() {
-			server_ = TitleScene.BootToTitle(folder_.path);
-			TitleScene.Download();
+		void Boot(params int[][] arcanas) {
+			server_ = SceneKit.Login(folder_.path, (server, player) => BattleScene.Rows(server, arcanas));
+			GameConfig.SessionID = "battle-session";	// the server's default account, which the battle tests share
 		}
 
 		[Fact]
 		public void AProphecyBattleStartsFromTheServerAndIsSavedForResume() {
-			Boot();
-			BattleScene.Online(new[] { 900, 100, 10, 5, 1 });
+			Boot(new[] { 900, 100, 10, 5, 1 });
 
 			// ProphecyPopup starts the battle of a prophecy this way, then loads the battle scene.
 			BattleScene.Run(GameSystem.arcana_manager.LoadEnemyData(true, -1, 7));
@@ -60,8 +59,7 @@ namespace Academy.Tests {
 		[InlineData("1.5", 1, 2, 50)]
 		[InlineData("2.05", 2, 3, 5)]
 		public void TheEnemysActionCountReadsAsActionsAndTheChanceOfOneMore(string action_count, int min, int max, int chance) {
-			Boot();
-			BattleScene.Online(new[] { 900, 100, 10, 5, 1 });
+			Boot(new[] { 900, 100, 10, 5, 1 });
 			var data = new API.BattleStartData {
 				arcana = new API.EnemyArcana { arcanaId = 900, id = 1, type = 1, maxHp = 100, skills = new System.Collections.Generic.List<int>(), actionCount = action_count },
 				user_info = new API.UserInfoPpData { pp = 10 },
@@ -117,18 +115,17 @@ namespace Academy.Tests {
 
 		[Fact]
 		public void TheDeckSelectionRefreshesThePlayersArcanasFromTheServer() {
-			Boot();
-			BattleScene.Online(new[] { 900, 100, 10, 5, 1 }, new[] { 1, 40, 20, 5, 10 }, new[] { 2, 40, 20, 5, 9 }, new[] { 3, 40, 20, 5, 8 });
+			Boot(new[] { 900, 100, 10, 5, 1 }, new[] { 1, 40, 20, 5, 10 }, new[] { 10, 40, 20, 5, 9 }, new[] { 19, 40, 20, 5, 8 });
 			BattleScene.Held(server_);
-			server_.guest.arcana[2].exp = 5;
+			server_.guest.arcana[10].exp = 5;
 
 			var select = BattleScene.Widget<BattleArcanaSelect>("BattleArcanaSelect");
 			select.Preparation(null);	// as the battle scene prepares its widgets
 			BattleScene.Run(select.UpdateUserArcanaData());
 
 			Assert.Equal(0, select.error_code);
-			BattleArcanaData owned = GameSystem.arcana_manager.GetHasArcanaData(2);
-			Assert.Equal(2, owned.id);
+			BattleArcanaData owned = GameSystem.arcana_manager.GetHasArcanaData(10);
+			Assert.Equal(10, owned.id);
 			Assert.Equal(5, owned.exp);
 			Assert.Equal(50, owned.hp);
 			Assert.Null(GameSystem.arcana_manager.GetHasArcanaData(900));
@@ -151,12 +148,12 @@ namespace Academy.Tests {
 
 			ArcanaBattleContainer container = AppGameData.temporary.arcana_battle_container;
 			int battle_id = container.battle_environment.battle_id;
-			Assert.Equal(new[] { 1, 2, 3 }, container.battle_arcana_entry_list.Take(3).Select(a => a.id));
+			Assert.Equal(new[] { 1, 10, 19 }, container.battle_arcana_entry_list.Take(3).Select(a => a.id));
 			Assert.True(container.battle_environment.is_win);
 			Assert.True(container.battle_environment.battle_round >= 2);
 			Assert.Equal(0, container.arcana_params[4].current_hp);
 			Assert.True(Engine.RunUntil(() => server_.battles[battle_id].hp == 0, 300));
-			Assert.All(new[] { 1, 2, 3 }, id => Assert.Equal(10, server_.guest.arcana[id].exp));
+			Assert.All(new[] { 1, 10, 19 }, id => Assert.Equal(10, server_.guest.arcana[id].exp));
 
 			Assert.True(BattleScene.Result(battle));
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
@@ -185,7 +182,7 @@ namespace Academy.Tests {
 
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
 			Assert.NotNull(RoomScene.Settle());
-			Assert.All(new[] { 1, 2, 3 }, id => Assert.Equal(0, server_.guest.arcana[id].exp));
+			Assert.All(new[] { 1, 10, 19 }, id => Assert.Equal(0, server_.guest.arcana[id].exp));
 			Assert.False(server_.battles[battle_id].captured);
 			Assert.False(server_.guest.arcana.ContainsKey(900));
 			Assert.Equal(0, Engine.ExceptionCount);
@@ -268,14 +265,13 @@ namespace Academy.Tests {
 		[InlineData(5, true)]
 		public void AnArcanaPresentAlreadyHeldMixesToTheServersPointsAndRanksUpAtTheCap(int held_evp, bool rank_up) {
 			GameServer.Server.Player user = null;
-			server_ = RoomScene.Launch(folder_.path, account: player => (user = player).arcana[4] = new GameServer.Server.BattleArcana { arcana_id = 4, evp = held_evp });
-			server_.GivePresent(3, 4);
+			server_ = RoomScene.Launch(folder_.path, account: player => (user = player).arcana[28] = new GameServer.Server.BattleArcana { arcana_id = 28, evp = held_evp });
+			server_.GivePresent(3, 28);
 			MyRoom.MyRoomManager room = RoomScene.Settle();
-			int suit = GameSystem.arcana_manager.GetSuit(4);
+			int suit = GameSystem.arcana_manager.GetSuit(28);
 			Assert.Equal(held_evp, GameSystem.arcana_manager.arcana_list[suit].evp);
 
 			Other.PresentBox box = RoomScene.OpenPresentBox(server_, folder_.path, room);
-			BattleScene.Downloads();
 			Assert.True(SceneKit.Tap(() => box.GetComponentsInChildren<Other.PresentObject>().FirstOrDefault(p => p.present_data.presentType == 3) is Component arcana
 				? SceneKit.Get<Component>(arcana, "get_button_") : null));
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(box, "pop_button_")));
@@ -290,7 +286,7 @@ namespace Academy.Tests {
 			Assert.True(Engine.RunUntil(() => SceneKit.Get<bool>(box, "is_mixing_") == false, 300));
 
 			Arcana.ArcanaData mixed = GameSystem.arcana_manager.arcana_list[suit];
-			Assert.Equal(rank_up ? 5 : 4, mixed.id);
+			Assert.Equal(rank_up ? 29 : 28, mixed.id);
 			Assert.Equal(rank_up ? 1 : 0, mixed.rank);
 			Assert.Equal(held_evp + 5, mixed.evp);
 			GameServer.Server.BattleArcana held = Assert.Single(user.arcana.Values);
@@ -319,9 +315,8 @@ namespace Academy.Tests {
 		/// <summary>A minor battle set up as the battle states set it up: two allies against the enemy, simulated.</summary>
 		ArcanaBattleController Simulated() {
 			ArcanaBattleController controller = BattleScene.Controller();
-			BattleScene.Master(new[] { 900, 100, 10, 5, 1 }, new[] { 1, 50, 30, 0, 10 }, new[] { 2, 50, 30, 0, 9 });
 			BattleScene.Container((int)BattleType.Minor, GameSystem.arcana_manager.GetEnemyArcanaData(900),
-				GameSystem.arcana_manager.CreateArcanaData(1), GameSystem.arcana_manager.CreateArcanaData(2));
+				GameSystem.arcana_manager.CreateArcanaData(1), GameSystem.arcana_manager.CreateArcanaData(10));
 			controller.simulater.Initialize();
 			controller.simulater.SimulateStart();
 			return controller;
@@ -329,7 +324,7 @@ namespace Academy.Tests {
 
 		[Fact]
 		public void SimulationPlaysTheTurnsWithTheLuaRulesUntilTheEnemyFalls() {
-			Boot();
+			Boot(new[] { 900, 100, 10, 5, 1 }, new[] { 1, 50, 30, 0, 10 }, new[] { 10, 50, 30, 0, 9 });
 			ArcanaBattleController controller = Simulated();
 			BattleTurnStack turn = controller.simulater.GetNextTurnData();
 
@@ -344,9 +339,8 @@ namespace Academy.Tests {
 
 		[Fact]
 		public void APoisonedArcanaLosesHpAtTheTurnsEnd() {
-			Boot();
+			Boot(new[] { 900, 100, 10, 5, 1, BattleScene.PoisonSkill }, new[] { 1, 50, 30, 0, 10 });
 			ArcanaBattleController controller = BattleScene.Controller();
-			BattleScene.Master(new[] { 900, 100, 10, 5, 1, BattleScene.PoisonSkill }, new[] { 1, 50, 30, 0, 10 });
 			BattleScene.Container((int)BattleType.Minor, GameSystem.arcana_manager.GetEnemyArcanaData(900), GameSystem.arcana_manager.CreateArcanaData(1));
 			controller.simulater.Initialize();
 			controller.simulater.SimulateStart();

@@ -488,11 +488,9 @@ namespace Academy.Tests {
 		/// (common/ppRecover), and the bet set on the drum's arrows (the hundreds up once) is declared with the new PP.</summary>
 		[Fact]
 		public void TooLittlePpIsRecoveredForAmethystAndTheBetIsDeclared() {
-			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
+			// The player logs in with 5 PP and 150 amethyst (the group's requests go to the default account: it holds the same).
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path, (s, player) => (player.pp, player.free_amethyst, s.guest.pp, s.guest.free_amethyst) = (5, 150, 5, 150))) {
 				GameServer.Server.Player account = server.AccountOf(GameConfig.SessionID);
-				(account.pp, account.free_amethyst) = (5, 150);
-				GameSystem.user.item_data.amethyst = 150;
-				AppGameData.temporary.pp_recovery = GameServer.Server.PpRecoveryCost;	// the price login sends
 				var popup = OpenAndTapTheFirstAnswer(5);
 				var gold = SceneKit.Get<Component>(popup, "popup_gold_");
 				var hundreds = SceneKit.Get<Academy.UI.ButtonTemplate[]>(SceneKit.Get<Component>(gold, "drum_roll_"), "up_button_")[2];

@@ -26,35 +26,34 @@ namespace Academy.Tests {
 			GameServer.Server.Player user = null;
 			using (GameServer.Server server = RoomScene.Launch(folder_.path, account: player => {
 				user = player;
-				user.arcana[4] = new GameServer.Server.BattleArcana { arcana_id = 4, is_new = 1, is_evolve = 1 };
+				user.arcana[28] = new GameServer.Server.BattleArcana { arcana_id = 28, is_new = 1, is_evolve = 1 };
 				user.arcana[1] = new GameServer.Server.BattleArcana { arcana_id = 1 };
 			})) {
 				Academy.MyRoom.MyRoomManager room = RoomScene.Settle();
-				int suit = GameSystem.arcana_manager.GetSuit(4);
+				int suit = GameSystem.arcana_manager.GetSuit(28);
 				Assert.Equal(1, GameSystem.arcana_manager.arcana_list[suit].isNew);
 				var buttons = SceneKit.Get<Academy.MyRoom.MyRoomButton>(room.myroom_menu_, "myroom_button_script_");
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate[]>(buttons, "button_push_")[2]));
-				// Today's print shows its stamp (the book's challenge cleared) after the book opens and after each card's request.
-				Func<bool> print = () => SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>() is Component sheet ? SceneKit.Get<Component>(sheet, "back_button_") : null);
-				Assert.True(print());
+				// Today's print shows its stamp (the book's challenge cleared) as the book opens, once: the server pays its reward then.
+				int gold = user.gold;
+				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>() is Component sheet ? SceneKit.Get<Component>(sheet, "back_button_") : null));
+				Assert.Equal(gold + 100, user.gold);
 				var minor = room.arcana_book_.arcana_card_list.minor_arcana_list;
 				var cards = SceneKit.Get<System.Collections.Generic.List<Academy.UI.ButtonTemplate>>(minor, "arcana_icon_button_list_");
 				var detail = room.arcana_book_.arcana_detile_view;
 				Component lock_button = SceneKit.Get<Component>(detail, "lock_button_");
 
-				Assert.True(SceneKit.Tap(() => cards.Count > suit ? cards[suit] : null) && print());
-				Assert.Equal((0, 0, 0, 0), (user.arcana[4].is_new, user.arcana[4].is_evolve, GameSystem.arcana_manager.arcana_list[suit].isNew, GameSystem.arcana_manager.arcana_list[suit].isEvolve));
-				Assert.True(SceneKit.Tap(() => lock_button) && print());
-				Assert.Equal((1, 1), (user.arcana[4].disp_rank, GameSystem.arcana_manager.arcana_list[suit].dispRank));
-				Assert.True(SceneKit.Tap(() => lock_button) && print());
-				Assert.Equal((0, 0), (user.arcana[4].disp_rank, GameSystem.arcana_manager.arcana_list[suit].dispRank));
-				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(detail, "back_button_")) && print());
-				Assert.True(!detail.gameObject.activeSelf && minor.gameObject.activeInHierarchy);
+				Assert.True(SceneKit.Tap(() => cards.Count > suit ? cards[suit] : null));
+				Assert.Equal((0, 0, 0, 0), (user.arcana[28].is_new, user.arcana[28].is_evolve, GameSystem.arcana_manager.arcana_list[suit].isNew, GameSystem.arcana_manager.arcana_list[suit].isEvolve));
+				Assert.True(SceneKit.Tap(() => lock_button));
+				Assert.Equal((1, 1), (user.arcana[28].disp_rank, GameSystem.arcana_manager.arcana_list[suit].dispRank));
+				Assert.True(SceneKit.Tap(() => lock_button));
+				Assert.Equal((0, 0), (user.arcana[28].disp_rank, GameSystem.arcana_manager.arcana_list[suit].dispRank));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(detail, "back_button_"), () => !detail.gameObject.activeSelf && minor.gameObject.activeInHierarchy));
 
 				user.arcana.Remove(1);
 				Assert.True(SceneKit.Tap(() => cards[GameSystem.arcana_manager.GetSuit(1)], () => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null));
-				Assert.True(SceneKit.TapPopup(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() == null) && print());
-				Assert.True(!detail.gameObject.activeSelf && minor.gameObject.activeInHierarchy);
+				Assert.True(SceneKit.TapPopup(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() == null && !detail.gameObject.activeSelf && minor.gameObject.activeInHierarchy));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
@@ -89,8 +88,6 @@ namespace Academy.Tests {
 		[Fact]
 		public void ContactOpensThePageWithTheUsersTag() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
-				// The contact page's address, as the master data's url list gives it (opened in the browser).
-				URLList.LoadURLList("[{\"key\":\"Contact\",\"url\":\"https://contact.example/?v={1}&tag={2}\",\"url_review\":\"https://contact.example/?v={1}&tag={2}\",\"type\":1,\"type_review\":1}]");
 				OtherState state = null;
 				SceneKit.Register(SceneName.Other, center => ShopScene.Other(center, go => {
 					state = go.GetComponent<OtherState>();
@@ -112,10 +109,11 @@ namespace Academy.Tests {
 				PresentBox box = RoomScene.OpenPresentBox(server, folder_.path);
 				GameObject go = box.gameObject;
 				var take_all = SceneKit.Get<Academy.UI.ButtonTemplate>(box, "all_get_button_");
+				int amethyst = GameSystem.user.item_data.amethyst;
 				Assert.True(SceneKit.Tap(() => go.GetComponentsInChildren<PresentObject>().FirstOrDefault(p => p.present_data.presentType == 2) is Component gold
 					? SceneKit.Get<Component>(gold, "get_button_") : null));
 				Assert.True(Engine.RunUntil(() => GameSystem.user.item_data.money == 1500, 300));
-				Assert.Equal(0, GameSystem.user.item_data.amethyst);
+				Assert.Equal(amethyst, GameSystem.user.item_data.amethyst);
 				Assert.Equal(new[] { false, true, false }, go.GetComponentsInChildren<PresentObject>().OrderBy(p => p.present_data.presentId).Select(p => p.is_received));
 				Assert.Equal("button_uketoru_00", take_all.ui_sprite.spriteName);
 				Assert.Equal(0, Engine.ExceptionCount);

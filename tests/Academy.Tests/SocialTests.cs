@@ -202,12 +202,10 @@ namespace Academy.Tests {
 		public void TheClassRoomsShareIsLoggedAndOpened() {
 			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
 				// The share pages' addresses, as the master data's url list gives them.
-				URLList.LoadURLList("[{\"key\":\"Twitter_Tweet\",\"url\":\"https://sns.example/share?text={0}\",\"url_review\":\"https://sns.example/share?text={0}\",\"type\":1,\"type_review\":1},"
-					+ "{\"key\":\"Line\",\"url\":\"https://line.example/msg/text/{0}\",\"url_review\":\"https://line.example/msg/text/{0}\",\"type\":1,\"type_review\":1}]");
 				EnterClassRoom();
 				var controller = (ClassRoomController)GameSystem.scene_controller;
 				string text = "0期生 " + GameServer.Server.ClassId + "組";
-				string line = "Application.OpenURL: " + new Uri("https://line.example/msg/text/" + text).AbsoluteUri;
+				string line = "Application.OpenURL: " + new Uri("https://sns.example/line?text=" + text).AbsoluteUri;
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<SNSButton>(controller.sns, "line_button_"), () => Engine.Log.Contains(line)), SocialScene.Trace());
 				string page = "Application.OpenURL: https://sns.example/share?text=" + WWW.EscapeURL(text, System.Text.Encoding.UTF8);
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<SNSButton>(controller.sns, "twiter_button_"), () => Engine.Log.Contains(page)), SocialScene.Trace());
