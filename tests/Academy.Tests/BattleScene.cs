@@ -349,20 +349,24 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>The player's three arcanas held on the server by its default account (a request without a session is
-		/// its): cards 1, 10 and 19 (suit 1, numbers 1-3, rank 1; each its own suit row, as the client holds one card a row).</summary>
-		public static void Held(GameServer.Server server) {
+		/// <summary>The player's three arcanas held on the server by the account (set before its login): cards 1, 10 and 19
+		/// (suit 1, numbers 1-3, rank 1; each its own suit row, as the client holds one card a row).</summary>
+		public static void Held(GameServer.Server.Player player) {
 			foreach (var (id, number, speed) in new[] { (1, 1, 10), (10, 2, 9), (19, 3, 8) })
-				server.guest.arcana[id] = new GameServer.Server.BattleArcana { arcana_id = id, suit_id = 1, number = number, hp = 50, pow = 30, def = 5, beauty = 10, speed = speed };
+				player.arcana[id] = new GameServer.Server.BattleArcana { arcana_id = id, suit_id = 1, number = number, hp = 50, pow = 30, def = 5, beauty = 10, speed = speed };
 		}
 
-		/// <summary>My room after login (RoomScene.LoadRoom), the battle tutorial done, the player's arcanas held (Held),
-		/// the battle scene registered; its battle menu opened (the room's battle button): returns the room's manager.</summary>
-		public static MyRoom.MyRoomManager Room(GameServer.Server server, string folder) {
-			// The player has done the battle tutorial (the room asks tutorial/finished).
-			server.guest.tutorials.Add((int)Tutorial.TutorialContrller.TutorialSequence.kBattle);
-			Held(server);
-			MyRoom.MyRoomManager room = RoomScene.LoadRoom(server, folder);
+		/// <summary>The account a battle from my room starts from (set before its login): the battle tutorial done (the room
+		/// asks tutorial/finished) and the player's arcanas held (Held).</summary>
+		public static void Account(GameServer.Server server, GameServer.Server.Player player) {
+			player.tutorials.Add((int)Tutorial.TutorialContrller.TutorialSequence.kBattle);
+			Held(player);
+		}
+
+		/// <summary>My room after login (RoomScene.LoadRoom; the account as Account leaves it), the battle scene registered;
+		/// its battle menu opened (the room's battle button): returns the room's manager.</summary>
+		public static MyRoom.MyRoomManager Room() {
+			MyRoom.MyRoomManager room = RoomScene.LoadRoom();
 			RegisterArcanaBattle();
 			return Menu(room) ? room : null;
 		}

@@ -22,9 +22,9 @@ namespace Academy.Tests {
 			folder_.Dispose();
 		}
 
-		void Boot(params int[][] arcanas) {
-			server_ = SceneKit.Login(folder_.path, (server, player) => BattleScene.Rows(server, arcanas));
-			GameConfig.SessionID = "battle-session";	// the server's default account, which the battle tests share
+		void Boot(params int[][] arcanas) { Boot(null, arcanas); }
+		void Boot(Action<GameServer.Server.Player> account, params int[][] arcanas) {
+			server_ = SceneKit.Login(folder_.path, (server, player) => { BattleScene.Rows(server, arcanas); account?.Invoke(player); });
 		}
 
 		[Fact]
@@ -79,8 +79,8 @@ namespace Academy.Tests {
 		/// taps again; one resumed and left again is saved again, the other resumed and escaped is deleted.</summary>
 		[Fact]
 		public void ReservedBattlesAreListedResumedSavedAgainAndDeleted() {
-			server_ = RoomScene.Boot(folder_.path);
-			MyRoom.MyRoomManager room = BattleScene.Room(server_, folder_.path);
+			server_ = RoomScene.Boot(folder_.path, BattleScene.Account);
+			MyRoom.MyRoomManager room = BattleScene.Room();
 			Func<Component> reserve = () => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kReserveBattle);
 			Assert.True(SceneKit.Tap(reserve, () => GameSystem.popup_manager.PopupIsActive()));
 			Assert.True(SceneKit.TapPopup(() => !GameSystem.popup_manager.PopupIsActive()));
@@ -115,9 +115,8 @@ namespace Academy.Tests {
 
 		[Fact]
 		public void TheDeckSelectionRefreshesThePlayersArcanasFromTheServer() {
-			Boot(new[] { 900, 100, 10, 5, 1 }, new[] { 1, 40, 20, 5, 10 }, new[] { 10, 40, 20, 5, 9 }, new[] { 19, 40, 20, 5, 8 });
-			BattleScene.Held(server_);
-			server_.guest.arcana[10].exp = 5;
+			Boot(player => { BattleScene.Held(player); player.arcana[10].exp = 5; },
+				new[] { 900, 100, 10, 5, 1 }, new[] { 1, 40, 20, 5, 10 }, new[] { 10, 40, 20, 5, 9 }, new[] { 19, 40, 20, 5, 8 });
 
 			var select = BattleScene.Widget<BattleArcanaSelect>("BattleArcanaSelect");
 			select.Preparation(null);	// as the battle scene prepares its widgets
@@ -136,8 +135,8 @@ namespace Academy.Tests {
 		/// falls; the end is sent and the server records it; the result screens lead back to my room.</summary>
 		[Fact]
 		public void AWonBattleFromMyRoomPlaysItsTurnsUntilTheEnemyFallsAndEndsOnTheServer() {
-			server_ = RoomScene.Boot(folder_.path);
-			MyRoom.MyRoomManager room = BattleScene.Room(server_, folder_.path);
+			server_ = RoomScene.Boot(folder_.path, BattleScene.Account);
+			MyRoom.MyRoomManager room = BattleScene.Room();
 			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
 
 			ArcanaBattleController battle = BattleScene.SelectWindow();
@@ -153,7 +152,7 @@ namespace Academy.Tests {
 			Assert.True(container.battle_environment.battle_round >= 2);
 			Assert.Equal(0, container.arcana_params[4].current_hp);
 			Assert.True(Engine.RunUntil(() => server_.battles[battle_id].hp == 0, 300));
-			Assert.All(new[] { 1, 10, 19 }, id => Assert.Equal(10, server_.guest.arcana[id].exp));
+			Assert.All(new[] { 1, 10, 19 }, id => Assert.Equal(10, server_.PlayerOf(GameConfig.SessionID).arcana[id].exp));
 
 			Assert.True(BattleScene.Result(battle));
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
@@ -167,8 +166,8 @@ namespace Academy.Tests {
 		/// the battle leaves for my room.</summary>
 		[Fact]
 		public void ALostBattleEndsWithNoExperienceAndNoCapture() {
-			server_ = RoomScene.Boot(folder_.path);
-			MyRoom.MyRoomManager room = BattleScene.Room(server_, folder_.path);
+			server_ = RoomScene.Boot(folder_.path, BattleScene.Account);
+			MyRoom.MyRoomManager room = BattleScene.Room();
 			server_.battle_enemy_pow = 200;
 			server_.battle_enemy_def = 100;
 			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
@@ -182,9 +181,9 @@ namespace Academy.Tests {
 
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
 			Assert.NotNull(RoomScene.Settle());
-			Assert.All(new[] { 1, 10, 19 }, id => Assert.Equal(0, server_.guest.arcana[id].exp));
+			Assert.All(new[] { 1, 10, 19 }, id => Assert.Equal(0, server_.PlayerOf(GameConfig.SessionID).arcana[id].exp));
 			Assert.False(server_.battles[battle_id].captured);
-			Assert.False(server_.guest.arcana.ContainsKey(900));
+			Assert.False(server_.PlayerOf(GameConfig.SessionID).arcana.ContainsKey(900));
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 
@@ -192,8 +191,8 @@ namespace Academy.Tests {
 		/// command selection over) starts nothing, and the battle plays on to its end.</summary>
 		[Fact]
 		public void AWatchTapWhileTheTurnPlaysAfterAProphecyStartsNothing() {
-			server_ = RoomScene.Boot(folder_.path);
-			MyRoom.MyRoomManager room = BattleScene.Room(server_, folder_.path);
+			server_ = RoomScene.Boot(folder_.path, BattleScene.Account);
+			MyRoom.MyRoomManager room = BattleScene.Room();
 			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
 			ArcanaBattleController battle = BattleScene.SelectWindow();
 			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle")));
@@ -265,7 +264,7 @@ namespace Academy.Tests {
 		[InlineData(5, true)]
 		public void AnArcanaPresentAlreadyHeldMixesToTheServersPointsAndRanksUpAtTheCap(int held_evp, bool rank_up) {
 			GameServer.Server.Player user = null;
-			server_ = RoomScene.Launch(folder_.path, account: player => (user = player).arcana[28] = new GameServer.Server.BattleArcana { arcana_id = 28, evp = held_evp });
+			server_ = SceneKit.Login(folder_.path, (_, player) => (user = player).arcana[28] = new GameServer.Server.BattleArcana { arcana_id = 28, evp = held_evp }, room: true);
 			server_.GivePresent(3, 28);
 			MyRoom.MyRoomManager room = RoomScene.Settle();
 			int suit = GameSystem.arcana_manager.GetSuit(28);

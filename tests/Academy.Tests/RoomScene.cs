@@ -9,66 +9,15 @@ namespace Academy.Tests {
 	/// GameSystem and a login (SceneKit.Login, which brings the texts, texture list and sound tags), and serialised
 	/// fields filled by the start's own filler.</summary>
 	public static class RoomScene {
-		/// <summary>What the loading scene leaves for the room after login: the first-login flags, no term ranking
-		/// result, the titles, a notice banner and the equipment cache (the archives are the title's download, see Boot).
-		/// Today's fortune comes only from a login through the loading scene (Launch).</summary>
-		public static void Login(string folder) {
-			GameSystem.user.parameter.user_id = 0;	// the server's default account's (a request without a session is its)
-			GameSystem.user.is_first_login = true;
-			AppGameData.temporary.login_flag = true;
-			AppGameData.temporary.equipment_data_list = new System.Collections.Generic.List<Academy.Equipment.EquipmentData>();
-			AppGameData.temporary.ranking_log_data = null;
-			// The titles login stores: the list the user holds (title 1, page 1, sort 1) and the slots, emptied (-1)
-			// and then filled from the server's (title 1 in slot 1, the main title).
-			AppGameData.temporary.degree_list.Clear();
-			AppGameData.temporary.degree_list.Add(new Academy.GameData.DegreeData { id = 1, name = "見習い", consonant_id = 0, sort_id = 0 });
-			var slots = GameSystem.user.parameter.degree_list.degree_id;
-			for (int i = 0; i < slots.Count; i++) slots[i] = -1;
-			slots[0] = GameSystem.user.parameter.main_degree = 1;
-			GameSystem.user.banner_info = new System.Collections.Generic.List<API.BannerInformationData> {
-				new API.BannerInformationData { big = "banner/notice.png", small = "banner/notice_s.png", summon = "banner/notice_g.png", url = "" } };
-		}
-
 		/// <summary>Logs in as the program does (SceneKit.Login: the texts, texture list and sound tags come with the
-		/// download), shares the server's default account, and gives the room its pool and the GameSystem prefab's
-		/// header the prefab values it needs (its fade backdrop, default popup and print sheet are the start's).</summary>
-		public static GameServer.Server Boot(string folder) {
-			GameServer.Server server = SceneKit.Login(folder);
-			GameConfig.SessionID = "room-session";	// the server's default account, which the room tests share
-			Data();
+		/// download; before sets the account first; the room's own scene when room is set) and gives the room its pool.</summary>
+		public static GameServer.Server Boot(string folder, Action<GameServer.Server, GameServer.Server.Player> before = null, bool room = false) {
+			GameServer.Server server = SceneKit.Login(folder, before, room: room);
 			GameSystem.scene_controller.PoolCreate("Room", GameSystem.scene_controller.gameObject);
 			return server;
 		}
 
-		/// <summary>Launches the game for the account the server holds for this device (its first tutorial story read)
-		/// and logs in as the player does: the first launch takes the terms and makes the account, and its title start
-		/// downloads the resources; a later one (with the running server) starts at the title, and its start has nothing
-		/// to download; the loading scene's login then loads the room (RegisterMyRoom, Settle). A first launch's account is
-		/// as account leaves it.</summary>
-		public static GameServer.Server Launch(string folder, GameServer.Server server = null, Action<GameServer.Server.Player> account = null) {
-			bool first = server == null;
-			if (first) {
-				server = TitleScene.BootToTitle(folder);
-				GameServer.Server.Player player = server.CreatePlayer(GameConfig.UUID);
-				player.stories_read.Add((1, 1));
-				account?.Invoke(player);
-				GameConfig.SetUserID(player.user_id.ToString());
-				GameConfig.SaveGameData();
-			} else {
-				Host.Boot(folder, server);
-				TitleScene.Register();
-				if (!Engine.RunUntil(() => Engine.LoadedScene == "Title" && UnityEngine.Object.FindObjectOfType<Academy.Title.TitleState>()?.mainState != null
-					&& !GameSystem.fade_controller.IsFade(), Host.WaitFrames))
-					throw new InvalidOperationException("the Title scene did not load");
-			}
-			server.cdn_root = System.IO.Path.Combine(folder, "cdn");
-			RegisterMyRoom(true);
-			if (first) TitleScene.StartToLoading();
-			else Host.Tap("title_button");
-			return server;
-		}
-
-		/// <summary>The prefab values of GameSystem's header (its print sheet is the start's).</summary>
+		/// <summary>The prefab values of GameSystem's header (its fade backdrop, default popup and print sheet are the start's).</summary>
 		static void Data() {
 			Wire(GameSystem.header.gameObject);
 			// The atlas controller prefab's materials, one for each texture type.
@@ -148,12 +97,8 @@ namespace Academy.Tests {
 			});
 		}
 
-		/// <summary>Logs in (Login), loads the MyRoom scene as the launcher's room button does and settles it (Settle).</summary>
-		public static Academy.MyRoom.MyRoomManager LoadRoom(GameServer.Server server, string folder) {
-			Login(folder);
-			server.cdn_root = System.IO.Path.Combine(folder, "cdn");
-			System.IO.Directory.CreateDirectory(System.IO.Path.Combine(server.cdn_root, "banner"));
-			System.IO.File.WriteAllBytes(System.IO.Path.Combine(server.cdn_root, "banner", "notice.png"), new byte[] { 1 });
+		/// <summary>Loads the MyRoom scene as the launcher's room button does and settles it (Settle).</summary>
+		public static Academy.MyRoom.MyRoomManager LoadRoom() {
 			RegisterMyRoom();
 			GameSystem.scene_manager.NextScene((int)SceneName.MyRoom);
 			return Settle();
@@ -198,7 +143,7 @@ namespace Academy.Tests {
 		/// (ShopScene.Other, holding the present box prefab) loads and opens the present box; returns the box once it lists
 		/// the server's presents.</summary>
 		public static Academy.Other.PresentBox OpenPresentBox(GameServer.Server server, string folder, Academy.MyRoom.MyRoomManager room = null) {
-			var menu = (room ?? LoadRoom(server, folder)).myroom_menu_;
+			var menu = (room ?? LoadRoom()).myroom_menu_;
 			SceneKit.Register(SceneName.Other, center => ShopScene.Other(center, go => Host.Set(go.GetComponent<Academy.Other.OtherState>(), "present_prefab_", PresentBox())), true);
 			SceneKit.Tap(() => SceneKit.Get<Component>(menu, "present_button_"));
 			Academy.Other.PresentBox box = null;
@@ -325,6 +270,9 @@ namespace Academy.Tests {
 			SceneKit.Get<System.Collections.Generic.List<Transform>>(clothes, "item_status_list_").AddRange(new[] { new GameObject("params").transform, new GameObject("paramsText").transform });
 			// The battle menu's buttons (back, battle, reserved battles).
 			Items<Academy.UI.DecisionButton>(SceneKit.Get<Academy.MyRoom.MyRoomBattleMenu>(script, "myroom_battle_menu_script_"), "battle_button_push_", 3);
+			// Its special event part (login's event banner wakes it): its state machine points back at it, as the prefab wires them.
+			var event_part = SceneKit.Get<Component>(SceneKit.Get<Academy.MyRoom.MyRoomBattleMenu>(script, "myroom_battle_menu_script_"), "spev_Ctrl_");
+			Host.Set(SceneKit.Get<Component>(event_part, "state_"), "scene_controller_", event_part);
 			var buttons = SceneKit.Get<Academy.MyRoom.MyRoomButton>(script, "myroom_button_script_");
 			Items<Academy.UI.DecisionButton>(buttons, "button_push_", 6);
 			Items<BadgeNum>(buttons, "badge_list_", 6);

@@ -24,11 +24,11 @@ namespace Academy.Tests {
 		[Fact]
 		public void TheArcanaBookClearsACardsMarksAndLocksItsRank() {
 			GameServer.Server.Player user = null;
-			using (GameServer.Server server = RoomScene.Launch(folder_.path, account: player => {
+			using (GameServer.Server server = SceneKit.Login(folder_.path, (_, player) => {
 				user = player;
 				user.arcana[28] = new GameServer.Server.BattleArcana { arcana_id = 28, is_new = 1, is_evolve = 1 };
 				user.arcana[1] = new GameServer.Server.BattleArcana { arcana_id = 1 };
-			})) {
+			}, room: true)) {
 				Academy.MyRoom.MyRoomManager room = RoomScene.Settle();
 				int suit = GameSystem.arcana_manager.GetSuit(28);
 				Assert.Equal(1, GameSystem.arcana_manager.arcana_list[suit].isNew);
@@ -212,7 +212,7 @@ namespace Academy.Tests {
 		/// none.</summary>
 		[Fact]
 		public void TodaysFortuneFromLoginIsShownOnceADay() {
-			using (GameServer.Server server = RoomScene.Launch(folder_.path)) {
+			using (GameServer.Server server = SceneKit.Login(folder_.path, room: true)) {
 				System.Text.Json.Nodes.JsonObject drawn = server.TodayFortune(server.PlayerOf(GameConfig.SessionID));
 				int card = ((int)drawn["id"] - (int)drawn["position"] - 1) / 2;
 				Academy.DailyDivination.DailyDivinationObject shown = null;
@@ -224,7 +224,7 @@ namespace Academy.Tests {
 				Assert.True(AppGameData.temporary.daily_fortune.is_check);
 				Assert.Equal(0, Engine.ExceptionCount);
 
-				RoomScene.Launch(folder_.path, server);
+				SceneKit.Login(folder_.path, server: server, room: true);
 				Assert.NotNull(RoomScene.Settle());
 				Assert.False(GameSystem.user.is_first_login);
 				Assert.Null(UnityEngine.Object.FindObjectOfType<Academy.DailyDivination.DailyDivinationObject>());
@@ -240,7 +240,7 @@ namespace Academy.Tests {
 		[Fact]
 		public void MyRoomLoadsAfterLogin() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
-				RoomScene.LoadRoom(server, folder_.path);
+				RoomScene.LoadRoom();
 
 				Assert.Contains("savedBattle/list", server.requests);
 				Assert.Equal(3, GameSystem.user.user_info.presentBadge);
@@ -260,7 +260,7 @@ namespace Academy.Tests {
 				// What the server holds of the player: one of the three introductions read (the other two and chapter 1's
 				// first part open and unread), the four prophecies' results seen, three of them hit, and one reserved
 				// battle (a classmate's friend request waits from the start).
-				server.guest.stories_read.Add((0, 11));
+				server.PlayerOf(GameConfig.SessionID).stories_read.Add((0, 11));
 				GameServer.Server.ProphecyUser prophecy = server.ProphecyUserOf(GameConfig.SessionID);
 				foreach (GameServer.Server.Prophecy p in server.prophecies) {
 					p.correct = 1;
@@ -270,7 +270,7 @@ namespace Academy.Tests {
 				prophecy.answer_count = 4;
 				prophecy.hit_count = 3;
 				server.saved_battles.Add(new GameServer.Server.BattleInPlay { id = 7, arcana_id = 1, hp = 10, max_hp = 50 });
-				var buttons = RoomScene.LoadRoom(server, folder_.path).myroom_menu_.myroom_button_;
+				var buttons = RoomScene.LoadRoom().myroom_menu_.myroom_button_;
 				var badges = SceneKit.Get<Academy.Common.BadgeNum[]>(buttons, "badge_list_");
 				Assert.Equal(("3", true), (SceneKit.Get<UILabel>(badges[0], "badge_num_label_").text, badges[0].gameObject.activeSelf));
 				Assert.Equal(("1", true), (SceneKit.Get<UILabel>(badges[3], "badge_num_label_").text, badges[3].gameObject.activeSelf));
@@ -291,7 +291,7 @@ namespace Academy.Tests {
 		[Fact]
 		public void TheRoomMenusFirstPageOpensTheProfile() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
-				var menu = RoomScene.LoadRoom(server, folder_.path).myroom_menu_;
+				var menu = RoomScene.LoadRoom().myroom_menu_;
 				SceneKit.Register(SceneName.Profile, SocialTests.BuildProfile, true);
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(menu.page_num_list, "left_arrow_button_")));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(menu, "profile_button_")));
@@ -309,7 +309,7 @@ namespace Academy.Tests {
 		public void RankingResultShowsClassChangeAndRankReward() {
 			var ranking = new System.Text.Json.Nodes.JsonObject { ["graduatingClass"] = 3, ["termRank"] = 12, ["termRankPresent"] = 100, ["classRankIdPresent"] = 50,
 				["nowClassRankId"] = 2, ["classRank"] = 4, ["classRankPresent"] = 30, ["privateRank"] = 7, ["privateRankPresent"] = 20 };
-			using (GameServer.Server server = RoomScene.Launch(folder_.path, account: player => player.ranking_log = ranking)) {
+			using (GameServer.Server server = SceneKit.Login(folder_.path, (_, player) => player.ranking_log = ranking, room: true)) {
 				var popup = RoomScene.Settle()?.reward_popup_;
 				Assert.NotNull(popup);
 				Assert.Null(server.PlayerOf(GameConfig.SessionID).ranking_log);
@@ -327,7 +327,7 @@ namespace Academy.Tests {
 		[Fact]
 		public void TitleSlotTakesANewTitle() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
-				var menu = RoomScene.LoadRoom(server, folder_.path).myroom_menu_;
+				var menu = RoomScene.LoadRoom().myroom_menu_;
 				var slots = SceneKit.Get<Academy.UI.ButtonTemplate[]>(menu.myroom_degree, "change_degree_button_list_");
 				Assert.True(SceneKit.Tap(() => slots[1]));
 				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectsOfType<SelectDegreeObject>()
@@ -344,7 +344,7 @@ namespace Academy.Tests {
 		/// every slot in the server's order (hat first, an empty slot as 0) and keeps the new avatar.</summary>
 		[Fact]
 		public void HatIsPutOnAndTheEquipmentSent() {
-			using (GameServer.Server server = RoomScene.Launch(folder_.path, account: player => { player.sex = 1; player.equip.Add(10900201); })) {
+			using (GameServer.Server server = SceneKit.Login(folder_.path, (_, player) => { player.sex = 1; player.equip.Add(10900201); }, room: true)) {
 				int hat = (int)Academy.CharacterAvatar.EquipCategory.hat;
 				var coordination = RoomScene.Settle().myroom_menu_.myroom_coordination;
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate[]>(coordination, "coordination_button_list_")[0]));
@@ -363,7 +363,7 @@ namespace Academy.Tests {
 		/// later launch with enough pays for it (common/printRecovery) and opens the new sheet.</summary>
 		[Fact]
 		public void TodaysPrintIsTakenAgainFromTheRoomOnceTheAmethystSuffices() {
-			using (GameServer.Server server = RoomScene.Launch(folder_.path, account: player => player.free_amethyst = 100)) {
+			using (GameServer.Server server = SceneKit.Login(folder_.path, (_, player) => player.free_amethyst = 100, room: true)) {
 				Array.Fill(server.room_print_achieved, 1);
 				Assert.NotNull(RoomScene.Settle());
 				Academy.DailyPrint.DailyPrintObject sheet = OpenPrint();
@@ -376,7 +376,7 @@ namespace Academy.Tests {
 				Assert.Equal(0, Engine.ExceptionCount);
 
 				server.AccountOf(GameConfig.SessionID).free_amethyst = 300;
-				RoomScene.Launch(folder_.path, server);
+				SceneKit.Login(folder_.path, server: server, room: true);
 				Assert.NotNull(RoomScene.Settle());
 				sheet = OpenPrint();
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(sheet, "recovery_button_")));
@@ -400,7 +400,7 @@ namespace Academy.Tests {
 		[Fact]
 		public void MufflerGoesOnAndIsSent() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
-				var coordination = RoomScene.LoadRoom(server, folder_.path).myroom_menu_.myroom_coordination;
+				var coordination = RoomScene.LoadRoom().myroom_menu_.myroom_coordination;
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(coordination, "muffler_button_")));
 				Assert.True(Engine.RunUntil(() => server.room_title_set != null, 600));
 				Assert.Equal("{\"mufflerFlag\":1}", server.room_title_set.ToJsonString());

@@ -17,19 +17,10 @@ namespace Academy.Tests {
 			folder_.Dispose();
 		}
 
-		/// <summary>Logs in a player holding the tickets (event battle, vote) and, once home, opens an event the server
-		/// offers (the vote's, number 2, unless another is given) as the home's notice board does with its banner; waits for
-		/// the scene to take taps.</summary>
-		SpecialEventState Open(GameServer.Server server, int battle_tickets, int vote_tickets, int event_number = 2) {
+		/// <summary>Once home (SceneKit.Login), opens an event the server offers (the vote's, number 2, unless another is
+		/// given) as the home's notice board does with its banner; waits for the scene to take taps.</summary>
+		static SpecialEventState Open(int event_number = 2) {
 			SpecialEventScene.Register();
-			GameServer.Server.Player player = server.CreatePlayer(GameConfig.UUID);
-			player.stories_read.Add((1, 1));
-			player.items[4] = battle_tickets;
-			player.items[5] = vote_tickets;
-			GameConfig.SetUserID(player.user_id.ToString());
-			GameConfig.SaveGameData();
-			TitleScene.StartToLoading();
-			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom" && !GameSystem.fade_controller.IsFade(), Host.WaitFrames));
 			AppGameData.temporary.current_event_banner_index_ = GameSystem.user.banner_info.FindIndex(b => b.type == (int)BvsNetworkData.OpenBanner.kOpenBannerTypeSceneChange
 				&& b.url.EndsWith("event0" + event_number));
 			return Enter();
@@ -59,9 +50,8 @@ namespace Academy.Tests {
 		/// (as the other jobs clear it), the event's reward button takes its bonus, which the server pays.</summary>
 		[Fact]
 		public void TheSpecialPrintIsTakenAgainAndItsBonusPaid() {
-			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
-				Array.Fill(server.room_print_achieved, 1);
-				SpecialEventState state = Open(server, 0, 0, 4);
+			using (GameServer.Server server = SceneKit.Login(folder_.path, (s, _) => Array.Fill(s.room_print_achieved, 1))) {
+				SpecialEventState state = Open(4);
 				var controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
 				Assert.Equal(4, controller.event_number);
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller, "special_print_button_"), () => server.requests.Contains("common/printRecovery")));
@@ -91,8 +81,8 @@ namespace Academy.Tests {
 		/// the scene is back at its start.</summary>
 		[Fact]
 		public void AVoteIsCastAndItsRewardsTaken() {
-			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
-				SpecialEventState state = Open(server, 0, 3);
+			using (GameServer.Server server = SceneKit.Login(folder_.path, (_, player) => player.items[5] = 3)) {
+				SpecialEventState state = Open();
 				var controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
 				Assert.Equal(2, controller.event_number);
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller.main_button, "button_"), () => Cards().Length == 3));
@@ -124,8 +114,8 @@ namespace Academy.Tests {
 		/// candidates.</summary>
 		[Fact]
 		public void AVoteWithoutATicketShowsTheShortage() {
-			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
-				SpecialEventState state = Open(server, 0, 0);
+			using (GameServer.Server server = SceneKit.Login(folder_.path)) {
+				SpecialEventState state = Open();
 				var controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
 				Academy.Popup.Popup popup = null;
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller.main_button, "button_"),
@@ -144,8 +134,8 @@ namespace Academy.Tests {
 		[InlineData(5)]
 		[InlineData(0)]
 		public void TheEventBattleStartsOnTicketsAndIsRefusedWithout(int tickets) {
-			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
-				SpecialEventState state = Open(server, tickets, 0);
+			using (GameServer.Server server = SceneKit.Login(folder_.path, (_, player) => player.items[4] = tickets)) {
+				SpecialEventState state = Open();
 				var controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
 				var battle = SceneKit.Get<Academy.UI.DecisionButton>(controller, "event_battle_button_");
 				if (tickets == 5) {
@@ -170,9 +160,9 @@ namespace Academy.Tests {
 		/// returns to the event.</summary>
 		[Fact]
 		public void TheEventsStoryIsRecordedInTheEventData() {
-			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
+			using (GameServer.Server server = SceneKit.Login(folder_.path)) {
 				Engine.RegisterScene(SceneName.Story.ToString(), StoryScene.BuildStory);
-				Open(server, 0, 0);
+				Open();
 				var controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller, "event_story_button_"), () => Engine.LoadedScene == SceneName.Story.ToString()));
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.SpecialEvent.ToString()

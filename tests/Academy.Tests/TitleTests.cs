@@ -247,7 +247,7 @@ namespace Academy.Tests {
 		/// asked for.</summary>
 		[Fact]
 		public void AcceptingALaunchersTutorialPlaysItsStory() {
-			using (GameServer.Server server = RoomScene.Launch(folder_.path)) {
+			using (GameServer.Server server = SceneKit.Login(folder_.path, room: true)) {
 				GameServer.Server.Player player = Home(server);
 				Assert.True(Host.Tap("launcher_shop"));
 				Popup.Popup offer = null;
@@ -269,7 +269,7 @@ namespace Academy.Tests {
 		/// goes to the summon scene, and the next tap goes straight there.</summary>
 		[Fact]
 		public void DecliningALaunchersTutorialFinishesItAndOpensTheScene() {
-			using (GameServer.Server server = RoomScene.Launch(folder_.path)) {
+			using (GameServer.Server server = SceneKit.Login(folder_.path, room: true)) {
 				GameServer.Server.Player player = Home(server);
 				Assert.True(GameSystem.tutorial_contrller.IsTutorial(Tutorial.TutorialContrller.TutorialSequence.kSummon));
 				Assert.True(Host.Tap("launcher_gacha"));
