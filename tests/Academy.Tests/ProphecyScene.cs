@@ -9,12 +9,11 @@ namespace Academy.Tests {
 	/// fields filled the way host/ fills a prefab's.</summary>
 	public static class ProphecyScene {
 		/// <summary>Logs in as the program does (SceneKit.Login: the master data the group's scenes read comes with the
-		/// download), then sets the session the group's tests share, the user, and the GameSystem prefab parts they use
+		/// download; before sets the account first), then sets the user and the GameSystem prefab parts the tests use
 		/// (launcher badges, the header's move curves, the yes/no popup).</summary>
 		public static GameServer.Server Boot(string folder, Action<GameServer.Server, GameServer.Server.Player> before = null) {
 			GameServer.Server server = SceneKit.Login(folder, before);
-			// The session the group's tests share (the server's default account) and the user as they start it.
-			GameConfig.SessionID = "prophecy-test";
+			// The user as the group's tests start it.
 			GameSystem.user.user_info = new UserParameter.UserInfoData();
 			GameSystem.user.parameter.level = 1;
 			// The tutorials finished (as /tutorial/finished leaves them), so no tutorial question interrupts.

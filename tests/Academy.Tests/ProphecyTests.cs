@@ -421,8 +421,8 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>From the list, opens prophecy 1 (checking its odds) and taps its first answer, with the PP and gold
-		/// the server keeps (30, or pp, and 500); returns the bet popup.</summary>
-		static Academy.Prophecy.ProphecyPopup OpenAndTapTheFirstAnswer(int pp = 30) {
+		/// login brought; returns the bet popup.</summary>
+		static Academy.Prophecy.ProphecyPopup OpenAndTapTheFirstAnswer() {
 			RegisterProphecyList();
 			RegisterProphecy();
 			GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
@@ -432,8 +432,6 @@ namespace Academy.Tests {
 				&& Rows<Academy.Prophecy.AnswerButton>().Length == 3, 600));
 			Assert.Equal(new[] { 3.3, 1.6, 10.0 }, AppGameData.temporary.select_prophecy_data.detail_data.prophecy_answer_data_list.Select(a => a.odds_rate));
 
-			GameSystem.user.parameter.pp = pp;
-			GameSystem.user.item_data.money = 500;
 			var first = Rows<Academy.Prophecy.AnswerButton>().Single(b => SceneKit.Get<int>(b, "answer_num_") == 0);
 			Assert.True(Engine.RunUntil(() => first.flag == 1 && !GameSystem.fade_controller.IsFade(), 300));
 			first.SendMessage("OnClick");
@@ -488,10 +486,10 @@ namespace Academy.Tests {
 		/// (common/ppRecover), and the bet set on the drum's arrows (the hundreds up once) is declared with the new PP.</summary>
 		[Fact]
 		public void TooLittlePpIsRecoveredForAmethystAndTheBetIsDeclared() {
-			// The player logs in with 5 PP and 150 amethyst (the group's requests go to the default account: it holds the same).
-			using (GameServer.Server server = ProphecyScene.Boot(folder_.path, (s, player) => (player.pp, player.free_amethyst, s.guest.pp, s.guest.free_amethyst) = (5, 150, 5, 150))) {
+			// The player logs in with 5 PP and 150 amethyst.
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path, (_, player) => (player.pp, player.free_amethyst) = (5, 150))) {
 				GameServer.Server.Player account = server.AccountOf(GameConfig.SessionID);
-				var popup = OpenAndTapTheFirstAnswer(5);
+				var popup = OpenAndTapTheFirstAnswer();
 				var gold = SceneKit.Get<Component>(popup, "popup_gold_");
 				var hundreds = SceneKit.Get<Academy.UI.ButtonTemplate[]>(SceneKit.Get<Component>(gold, "drum_roll_"), "up_button_")[2];
 				Assert.True(SceneKit.Tap(() => hundreds, () => SceneKit.Get<Academy.Prophecy.AnswerDrumRoll>(gold, "drum_roll_").GetDrumNum() == 100));
@@ -531,12 +529,10 @@ namespace Academy.Tests {
 		/// the server records as a ride (no gold, no PP).</summary>
 		[Fact]
 		public void ABetRidesOnAFriendsAnswer() {
-			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
+			// One ride ticket, which the server keeps and login brings.
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path, (_, player) => player.items[1] = 1)) {
 				GameServer.Server.SocialPlayer friend = server.classmates[0];
-				server.Social(new System.Text.Json.Nodes.JsonObject()).friends.Add(friend.friend_id);
-				// One ride ticket, as the server keeps it and login leaves it.
-				server.AccountOf(GameConfig.SessionID).items[1] = 1;
-				GameSystem.user.item_data.ticket = 1;
+				server.Social(new System.Text.Json.Nodes.JsonObject { ["sessionId"] = GameConfig.SessionID }).friends.Add(friend.friend_id);
 				var popup = OpenAndTapTheFirstAnswer();
 				Assert.Equal(new[] { "classmate1002:The sky says sun.", "classmate1001:Rain, I am sure of it." },
 					SceneKit.Get<System.Collections.Generic.List<string>>(SceneKit.Get<Academy.UI.TimeLineScroll>(UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyManager>(), "time_line_"), "text_data_"));

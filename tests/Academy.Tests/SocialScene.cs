@@ -8,19 +8,10 @@ namespace Academy.Tests {
 	/// <summary>Scenes of the social jobs (class room, friends, profile), built as the engine's scene files would
 	/// hold them, on top of the start (Host.Boot) with a logged-in player.</summary>
 	static class SocialScene {
-		public const int UserId = 77;
-
-		/// <summary>Logs in as the program does (SceneKit.Login: the texts the social scenes show come with the download),
-		/// and sets the player the social tests share.</summary>
+		/// <summary>Logs in as the program does (SceneKit.Login: the texts the social scenes show come with the download;
+		/// the account named Player, no birthday registered yet).</summary>
 		public static GameServer.Server Boot(string folder) {
-			GameServer.Server server = SceneKit.Login(folder);
-			GameConfig.SessionID = "social-session";	// the server's default account, which the social tests share
-			GameSystem.user.parameter.user_id = UserId;
-			GameSystem.user.parameter.user_name = "Player";
-			GameSystem.user.parameter.friendId = "3000000077";
-			GameSystem.user.personal_info = new API.PersonalInfo();	// no birthday registered yet
-			GameSystem.instance.is_login = true;
-			return server;
+			return SceneKit.Login(folder, (_, player) => player.name = "Player");
 		}
 
 		/// <summary>The log for a failure message: its first exceptions and its last lines.</summary>

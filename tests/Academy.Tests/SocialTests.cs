@@ -94,7 +94,7 @@ namespace Academy.Tests {
 				var friend_button = SceneKit.Get<Academy.UI.DecisionButton>(SceneKit.Get<object>(item, "friend_button_"), "button_");
 				Assert.True(SceneKit.Tap(() => friend_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
 				Assert.True(SceneKit.TapPopup(() => server.requests.Contains("friend/agree") && state.mainState is FriendState.FriendApprovalPendingState), SocialScene.Trace());
-				Assert.Contains(asker.friend_id, server.Social(new System.Text.Json.Nodes.JsonObject()).friends);
+				Assert.Contains(asker.friend_id, server.Social(new System.Text.Json.Nodes.JsonObject { ["sessionId"] = GameConfig.SessionID }).friends);
 				Assert.Equal(1, controller.friend_now_count.GetNum());
 
 				// The search tab finds a player by the friend id typed, and its window's yes asks them.
@@ -115,7 +115,7 @@ namespace Academy.Tests {
 				Assert.True(SceneKit.Tap(() => search.friend_search_window.yes_button, () => opening.enabled));
 				Assert.True(Engine.RunUntil(() => server.requests.Contains("friend/request") && state.mainState is FriendState.FriendSearchState, Host.WaitFrames), SocialScene.Trace());
 				Assert.Equal(found.name, search.friend_search_window.name_label.text);
-				Assert.Contains(found.friend_id, server.Social(new System.Text.Json.Nodes.JsonObject()).sent);
+				Assert.Contains(found.friend_id, server.Social(new System.Text.Json.Nodes.JsonObject { ["sessionId"] = GameConfig.SessionID }).sent);
 				Assert.Equal("1", controller.applying_list_bach.back_count_label.text);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
@@ -125,7 +125,7 @@ namespace Academy.Tests {
 		public void AFriendsEntryOpensTheirDetailAndItsRemoveButtonEndsTheFriendship() {
 			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
 				GameServer.Server.SocialPlayer friend = server.classmates[2];
-				server.Social(new System.Text.Json.Nodes.JsonObject()).friends.Add(friend.friend_id);
+				server.Social(new System.Text.Json.Nodes.JsonObject { ["sessionId"] = GameConfig.SessionID }).friends.Add(friend.friend_id);
 				SceneKit.Register(SceneName.Friend, BuildFriend, true);
 				GameSystem.scene_manager.NextScene((int)SceneName.Friend);
 				FriendState state = null;
@@ -146,7 +146,7 @@ namespace Academy.Tests {
 				var remove_button = SceneKit.Get<Academy.UI.DecisionButton>(SceneKit.Get<object>(item, "denial_button_"), "button_");
 				Assert.True(SceneKit.Tap(() => remove_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
 				Assert.True(SceneKit.TapPopup(() => server.requests.Contains("friend/reject") && state.mainState is FriendState.FriendListState), SocialScene.Trace());
-				Assert.Empty(server.Social(new System.Text.Json.Nodes.JsonObject()).friends);
+				Assert.Empty(server.Social(new System.Text.Json.Nodes.JsonObject { ["sessionId"] = GameConfig.SessionID }).friends);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
@@ -167,7 +167,7 @@ namespace Academy.Tests {
 				ClassRoomState state = EnterClassRoom();
 				Assert.Equal(new[] { "class/info", "class/tweet" }, server.requests.Where(r => r.StartsWith("class/")));
 				var controller = (ClassRoomController)GameSystem.scene_controller;
-				Assert.Equal(server.classmates.Select(p => (uint)p.user_id), controller.member_list.character_icon_object_list.Select(i => i.member_param.userId));
+				Assert.Equal(server.classmates.Select(p => (uint)p.user_id).Append((uint)server.PlayerOf(GameConfig.SessionID).user_id), controller.member_list.character_icon_object_list.Select(i => i.member_param.userId));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
@@ -221,7 +221,6 @@ namespace Academy.Tests {
 			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
 				ClassRoomState state = EnterClassRoom();
 				var controller = (ClassRoomController)GameSystem.scene_controller;
-				server.Social(new System.Text.Json.Nodes.JsonObject()).me.user_id = SocialScene.UserId;	// the account login names
 
 				// The class detail opens the ranking menu; each ranking lists from two rows above the own place.
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(controller.detail, "detail_button"), () => state.mainState is ClassRoomState.ClassDetailState), SocialScene.Trace());
@@ -260,7 +259,7 @@ namespace Academy.Tests {
 				Assert.True(SceneKit.Tap(() => detail.character_detail_avater.friend_request_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
 				Assert.True(SceneKit.TapPopup(() => server.requests.Contains("friend/request")
 					&& detail.GetComponentInChildren<CharacterDetailState>().mainState is CharacterDetailState.IdleState && !GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
-				Assert.Contains(classmate.friend_id, server.Social(new System.Text.Json.Nodes.JsonObject()).sent);
+				Assert.Contains(classmate.friend_id, server.Social(new System.Text.Json.Nodes.JsonObject { ["sessionId"] = GameConfig.SessionID }).sent);
 
 				// Asking again is refused (already asked): the error shows, and closing it returns to the detail.
 				server.requests.Clear();
@@ -289,7 +288,7 @@ namespace Academy.Tests {
 				Assert.True(SceneKit.TapPopup(() => server.requests.Contains("user/updateInfo") && state.mainState is CharacterDetailState.IdleState), SocialScene.Trace());
 				var data = input.sex_and_birthday_data;
 				string birthday = data.year + "-" + data.month.ToString("D2") + "-" + data.day.ToString("D2");
-				GameServer.Server.SocialPlayer me = server.Social(new System.Text.Json.Nodes.JsonObject()).me;
+				GameServer.Server.SocialPlayer me = server.Social(new System.Text.Json.Nodes.JsonObject { ["sessionId"] = GameConfig.SessionID }).me;
 				Assert.Equal((data.sex, birthday), (me.sex, me.birthday));
 				Assert.Equal((data.sex, birthday), (GameSystem.user.personal_info.sex, GameSystem.user.personal_info.birthday));
 				Assert.Equal(0, Engine.ExceptionCount);
@@ -317,7 +316,7 @@ namespace Academy.Tests {
 				keyboard.text = typed;
 				keyboard.active = false;
 				Assert.True(SceneKit.TapPopup(() => detail.character_detail_data.introduction == shown), SocialScene.Trace());
-				Assert.Equal(sent, server.Social(new System.Text.Json.Nodes.JsonObject()).me.introduction);
+				Assert.Equal(sent, server.Social(new System.Text.Json.Nodes.JsonObject { ["sessionId"] = GameConfig.SessionID }).me.introduction);
 				Assert.Equal(shown, window.profile_label);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
