@@ -27,9 +27,8 @@ namespace Academy.Tests {
 
 		[Fact]
 		public void AmethystPurchasePaidByTheStoreIsRecordedByTheServerAndShownInTheHeader() {
-			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
-				server.ShopUserOf(ShopScene.Session).birth_year_month = "1990-04";
-				server.AccountOf(ShopScene.Session).free_amethyst = 100;
+			using (GameServer.Server server = ShopScene.Boot(folder_.path, (_, player) => player.free_amethyst = 100)) {
+				server.ShopUserOf(GameConfig.SessionID).birth_year_month = "1990-04";
 				// The test's own call: the store will complete the next purchase of this product.
 				GoogleIAB.CompleteNextPurchaseForTest(new GoogleSkuInfo { productId = "amethyst_500", title = "500 Amethyst (Academy)", price = "¥980", priceCurrencyCode = "JPY" });
 				ItemStoreManager store = Store();
@@ -44,7 +43,7 @@ namespace Academy.Tests {
 				SceneKit.Click(SceneKit.Get<Academy.UI.DecisionButton>(popup, "buy_ok_button"));
 				Assert.True(Engine.RunUntil(() => server.requests.Contains("buy/amethystAndroidEnd") && GameConfig.game_config_data.purchase_trans_list.Count == 0, 300));
 
-				Assert.Equal(500, server.AccountOf(ShopScene.Session).amethyst);
+				Assert.Equal(500, server.AccountOf(GameConfig.SessionID).amethyst);
 				Assert.Equal(500 + 50 + 100, GameSystem.user.header_data.user_item_.amethyst);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
@@ -65,7 +64,7 @@ namespace Academy.Tests {
 
 				SceneKit.Click(sns);
 				Assert.True(Engine.RunUntil(() => Engine.Log.Exists(l => l.Contains("Application.OpenURL: https://sns.example/share?text=my+fortune")), 300));
-				var sent = server.ShopUserOf(ShopScene.Session).cs_logs.Single();
+				var sent = server.ShopUserOf(GameConfig.SessionID).cs_logs.Single();
 				Assert.Equal(76, (int)sent["csLogType"]);
 				Assert.Equal(12, (int)sent["param"]);
 				Assert.Equal(0, Engine.ExceptionCount);
@@ -74,10 +73,6 @@ namespace Academy.Tests {
 
 		/// <summary>Opens the summon scene up to its top (Marseille's counter), the wallet as a login left it: its manager.</summary>
 		static Academy.Summon.SummonManager OpenSummon(GameServer.Server server, string folder) {
-			var account = server.AccountOf(ShopScene.Session);
-			GameSystem.user.item_data.amethyst = account.amethyst + account.free_amethyst;
-			GameSystem.user.item_data.summon_ticket = account.items.GetValueOrDefault(2);
-			GameSystem.user.user_info.bigArcanaHp = 1;
 			// The art, and the cards' pictures (downloaded).
 			ShopScene.Art(folder, SummonScene.Art.Concat(server.summon_pool.SelectMany(c => new[] { GameSystem.arcana_manager.GetArcanaUpSpriteName(c.arcanaId), GameSystem.arcana_manager.GetArcanaCardSpriteName(c.arcanaId) })).ToArray());
 			Academy.Summon.SummonState state = null;
@@ -112,11 +107,8 @@ namespace Academy.Tests {
 
 		[Fact]
 		public void SummonDrawsTheServersCardsForATicketAndForAmethyst() {
-			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
-				var account = server.AccountOf(ShopScene.Session);
-				account.amethyst = 1000;
-				account.free_amethyst = 100;
-				account.items[2] = 1;
+			using (GameServer.Server server = ShopScene.Boot(folder_.path, (_, player) => (player.amethyst, player.free_amethyst, player.items[2]) = (1000, 100, 1))) {
+				var account = server.AccountOf(GameConfig.SessionID);
 				server.summon_pool.Add(new GameServer.Server.Card { arcanaId = 136, suitId = 2, number = 2, rank = 1 });
 				var manager = OpenSummon(server, folder_.path);
 
@@ -140,8 +132,7 @@ namespace Academy.Tests {
 
 		[Fact]
 		public void RareSummonWithTooLittleAmethystShowsTheShortageAndAsksNothing() {
-			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
-				server.AccountOf(ShopScene.Session).free_amethyst = GameServer.Server.RareSummonCost - 1;
+			using (GameServer.Server server = ShopScene.Boot(folder_.path, (_, player) => player.free_amethyst = GameServer.Server.RareSummonCost - 1)) {
 				var manager = OpenSummon(server, folder_.path);
 				Assert.True(SceneKit.Tap(() => RareBanner(manager)));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(manager.summon_marseille_popup, "accounting_one_button_")));
@@ -150,14 +141,13 @@ namespace Academy.Tests {
 				Assert.True(SceneKit.Get<GameObject>(manager.summon_marseille_popup, "non_amethyst_obj_").activeInHierarchy);
 				Assert.Equal("short", SceneKit.Get<UILabel>(manager.summon_marseille_popup, "chara_popup_label_").text);
 				Assert.DoesNotContain("gacha/rare", server.requests);
-				Assert.Equal(GameServer.Server.RareSummonCost - 1, server.AccountOf(ShopScene.Session).free_amethyst);
+				Assert.Equal(GameServer.Server.RareSummonCost - 1, server.AccountOf(GameConfig.SessionID).free_amethyst);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 
 		/// <summary>Opens the other menu up to its main state, with its option and buy-history buttons (decision buttons).</summary>
 		static Academy.Other.OtherState OpenOther() {
-			GameSystem.user.user_info.bigArcanaHp = 1;
 			Academy.Other.OtherState state = null;
 			SceneKit.Register(Academy.Common.SceneName.Other, center => ShopScene.Other(center, go => {
 				state = go.GetComponent<Academy.Other.OtherState>();
@@ -173,7 +163,7 @@ namespace Academy.Tests {
 		[Fact]
 		public void BuyHistoryShowsWhatIsLeftToChargeForTheTarotCampaign() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
-				server.ShopUserOf(ShopScene.Session).charge_this_month = 980;
+				server.ShopUserOf(GameConfig.SessionID).charge_this_month = 980;
 				var state = OpenOther();
 				SceneKit.Click(SceneKit.Get<Academy.UI.DecisionButton>(state, "buy_history_button_"));
 				Assert.True(Engine.RunUntil(() => state.mainState is Academy.Other.OtherState.BuyHistoryIdleState, 300));
@@ -201,7 +191,7 @@ namespace Academy.Tests {
 				SceneKit.Click(menu.push_major_arcana);
 				SceneKit.Click(SceneKit.Get<Academy.UI.DecisionButton>(GameSystem.header, "back_button_"));
 				Assert.True(Engine.RunUntil(() => state.mainState is Academy.Other.OtherState.MainState && server.requests.Contains("common/optionSave"), 300));
-				Assert.Equal(1, server.ShopUserOf(ShopScene.Session).big_arcana_push);
+				Assert.Equal(1, server.ShopUserOf(GameConfig.SessionID).big_arcana_push);
 				Assert.Equal(1, AppGameData.temporary.big_arcana_push_notice_flag_);
 				Assert.Equal(0, AppGameData.temporary.open_answer_push_notice_flag_);
 
@@ -216,11 +206,6 @@ namespace Academy.Tests {
 		/// <summary>Opens the shop scene up to its greeting (the daily print's stamp, job 29, comes next).</summary>
 		static Academy.Shop.ShopController OpenShop(string folder) {
 			ShopScene.Art(folder, "MYROOM", "SHOP", "PARCHMENT_00", "PRINT");
-			GameSystem.user.user_info.bigArcanaHp = 1;
-			GameSystem.user.item_data.money = 10000;
-			// What a login leaves: the worn avatar (one entry per equipment category) and the equipment owned.
-			GameSystem.user.avatar.avatars = Enumerable.Range(0, 15).Select(i => new Academy.CharacterAvatar.AvatarData { avatar_category_id = i }).ToList();
-			AppGameData.temporary.equipment_data_list = new List<Academy.Equipment.EquipmentData>();
 			Academy.Shop.ShopState state = null;
 			SceneKit.Register(Academy.Common.SceneName.Shop, center => {
 				state = ShopScene.Shop(center);
@@ -252,8 +237,7 @@ namespace Academy.Tests {
 		/// its new quantity.</summary>
 		[Fact]
 		public void ShopSellsClothesAndThenASkillItemForGold() {
-			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
-				server.AccountOf(ShopScene.Session).gold = 10000;
+			using (GameServer.Server server = ShopScene.Boot(folder_.path, (_, player) => player.gold = 10000)) {
 				var shop = OpenShop(folder_.path);
 				Assert.Equal(10500200, shop.shop_list_api_data.equip.Single().equipId);
 				var menu = shop.shop_manager.coordinate_buy_menu;
@@ -263,7 +247,7 @@ namespace Academy.Tests {
 				SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "coordinate_buy_button_list_")[2]);
 				BuyForGold(menu, "product_gold_button_");
 				Assert.True(Engine.RunUntil(() => AppGameData.temporary.equipment_data_list.Any(e => e.equip_id == 10500200), 300));
-				Assert.Contains(10500200, server.AccountOf(ShopScene.Session).equip);
+				Assert.Contains(10500200, server.AccountOf(GameConfig.SessionID).equip);
 				Assert.Equal(10000 - 500, GameSystem.user.item_data.money);
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(menu, "equipment_select_obj_"), "now_button_")));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(menu, "equipment_complete_obj_"), "ok_button_")));
@@ -273,7 +257,7 @@ namespace Academy.Tests {
 				SceneKit.Click(main_buttons[5]);
 				BuyForGold(menu, "item_gold_button_");
 				Assert.True(Engine.RunUntil(() => shop.shop_list_api_data.userSkillItem.Any(i => i.itemId == 6), 300));
-				Assert.Equal(1, server.ShopUserOf(ShopScene.Session).skill_items[6]);
+				Assert.Equal(1, server.ShopUserOf(GameConfig.SessionID).skill_items[6]);
 				Assert.Equal(1, shop.shop_list_api_data.userSkillItem.Single(i => i.itemId == 6).quantity);
 				Assert.Equal(10000 - 500 - 100, GameSystem.user.item_data.money);
 				Assert.Equal(0, Engine.ExceptionCount);
@@ -282,18 +266,17 @@ namespace Academy.Tests {
 
 		[Fact]
 		public void ShopSellsAHairFromItsHairListAndTheAvatarWearsIt() {
-			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
-				server.AccountOf(ShopScene.Session).gold = 10000;
+			using (GameServer.Server server = ShopScene.Boot(folder_.path, (_, player) => player.gold = 10000)) {
 				var shop = OpenShop(folder_.path);
 				// Hair shop → the hair's card → buy for gold → yes.
 				SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[2]);
 				BuyForGold(shop.shop_manager.coordinate_buy_menu, "hair_gold_button_");
-				Assert.True(Engine.RunUntil(() => server.ShopUserOf(ShopScene.Session).hair.Count == 1, 300));
+				Assert.True(Engine.RunUntil(() => server.ShopUserOf(GameConfig.SessionID).hair.Count == 1, 300));
 
-				int hair = server.ShopUserOf(ShopScene.Session).hair.Single();
-				Assert.Equal(hair, server.AccountOf(ShopScene.Session).hair_id);
+				int hair = server.ShopUserOf(GameConfig.SessionID).hair.Single();
+				Assert.Equal(hair, server.AccountOf(GameConfig.SessionID).hair_id);
 				Assert.Equal(hair, GameSystem.user.parameter.hair_id);
-				Assert.Equal(10000 - 300, server.AccountOf(ShopScene.Session).gold);
+				Assert.Equal(10000 - 300, server.AccountOf(GameConfig.SessionID).gold);
 				Assert.Equal(10000 - 300, GameSystem.user.item_data.money);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
@@ -301,9 +284,7 @@ namespace Academy.Tests {
 
 		[Fact]
 		public void ReprintIsTakenFromItsMenuForAmethystAndTheNewSheetOpens() {
-			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
-				server.AccountOf(ShopScene.Session).free_amethyst = 300;
-				GameSystem.user.item_data.amethyst = 300;
+			using (GameServer.Server server = ShopScene.Boot(folder_.path, (_, player) => player.free_amethyst = 300)) {
 				var shop = OpenShop(folder_.path);
 				// Re-print → yes (not every theme is stamped) → yes, for 250 amethyst.
 				SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[3]);
@@ -314,34 +295,29 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => (sheet = UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>()) != null && !sheet.is_animation, 600));
 
 				Assert.Contains("common/printRecovery", server.requests);
-				Assert.Equal(300 - 250, server.AccountOf(ShopScene.Session).free_amethyst);
+				Assert.Equal(300 - 250, server.AccountOf(GameConfig.SessionID).free_amethyst);
 				Assert.Equal(300 - 250, GameSystem.user.item_data.amethyst);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 
-		/// <summary>Opens the shop with the account's PP at 10 of 30 and its free amethyst, as a login left them (with
-		/// the recovery's price), then taps the header's PP button and the recovery popup's OK.</summary>
-		static void RecoverPp(GameServer.Server server, string folder, int amethyst) {
-			var account = server.AccountOf(ShopScene.Session);
-			account.pp = GameSystem.user.parameter.pp = 10;
-			GameSystem.user.parameter.max_pp = account.max_pp;
-			// full again in as many recovery steps as PP are missing, not at once
-			GameSystem.user.parameter.pp_recovery_time_ = (int)Academy.Common.TimeUtility.Now() + (account.max_pp - 10) * GameSystem.user.parameter.one_pp_recovery_time_;
-			account.free_amethyst = GameSystem.user.item_data.amethyst = amethyst;
-			AppGameData.temporary.pp_recovery = GameServer.Server.PpRecoveryCost;
-			OpenShop(folder);
+		/// <summary>Logs in with the account's PP at 10 of 30 and the free amethyst given (login brings them, the PP's
+		/// recovery time and the recovery's price), opens the shop, then taps the header's PP button and the recovery
+		/// popup's OK.</summary>
+		GameServer.Server RecoverPp(int amethyst) {
+			GameServer.Server server = ShopScene.Boot(folder_.path, (_, player) => (player.pp, player.free_amethyst) = (10, amethyst));
+			OpenShop(folder_.path);
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(GameSystem.header, "pp_recovery_button_")));
 			Assert.True(SceneKit.Tap(() => GameSystem.popup_manager.GetComponentsInChildren<Academy.Popup.PpPopup>().Select(p => SceneKit.Get<Component>(p, "ok_button_")).FirstOrDefault()));
+			return server;
 		}
 
 		[Fact]
 		public void PpIsRecoveredFromTheHeaderForAmethyst() {
-			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
-				RecoverPp(server, folder_.path, 150);
+			using (GameServer.Server server = RecoverPp(150)) {
 				Assert.True(Engine.RunUntil(() => GameSystem.user.parameter.pp != 10, 300));
 
-				var account = server.AccountOf(ShopScene.Session);
+				var account = server.AccountOf(GameConfig.SessionID);
 				Assert.Equal(10 + (int)Math.Ceiling((30 - 10) * 1.05), account.pp);
 				Assert.Equal(account.pp, GameSystem.user.parameter.pp);
 				Assert.Equal(150 - GameServer.Server.PpRecoveryCost, account.free_amethyst);
@@ -353,15 +329,14 @@ namespace Academy.Tests {
 
 		[Fact]
 		public void PpRecoveryWithTooLittleAmethystIsRefusedWithTheShortageCode() {
-			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
-				RecoverPp(server, folder_.path, GameServer.Server.PpRecoveryCost - 1);
+			using (GameServer.Server server = RecoverPp(GameServer.Server.PpRecoveryCost - 1)) {
 				Academy.Popup.Popup popup = null;
 				Assert.True(Engine.RunUntil(() => (popup = GameSystem.popup_manager.GetComponentsInChildren<Academy.Popup.Popup>().FirstOrDefault()) != null, 300));
 
 				Assert.Contains(API.ErrorCodeList.ErrorCodeType.ShortageAmethyst.ToString("D"), SceneKit.Get<UILabel>(popup, "text_").text);
-				Assert.Equal(10, server.AccountOf(ShopScene.Session).pp);
+				Assert.Equal(10, server.AccountOf(GameConfig.SessionID).pp);
 				Assert.Equal(10, GameSystem.user.parameter.pp);
-				Assert.Equal(GameServer.Server.PpRecoveryCost - 1, server.AccountOf(ShopScene.Session).free_amethyst);
+				Assert.Equal(GameServer.Server.PpRecoveryCost - 1, server.AccountOf(GameConfig.SessionID).free_amethyst);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
@@ -369,7 +344,7 @@ namespace Academy.Tests {
 			[Fact]
 		public void StoreOpeningEndsAPurchaseLeftPendingAndDropsOneTheServerNoLongerKnows() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
-				var user = server.ShopUserOf(ShopScene.Session);
+				var user = server.ShopUserOf(GameConfig.SessionID);
 				user.birth_year_month = "1990-04";
 				user.open_purchases[1000] = "amethyst_500";
 				// Paid and consumed, but the app stopped before buy/amethystAndroidEnd: both stay in the game data.
@@ -384,7 +359,7 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => Items(store).Count == 1, 600));
 
 				Assert.Empty(GameConfig.game_config_data.purchase_trans_list);
-				Assert.Equal(500, server.AccountOf(ShopScene.Session).amethyst);
+				Assert.Equal(500, server.AccountOf(GameConfig.SessionID).amethyst);
 				Assert.Empty(user.open_purchases);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
@@ -404,7 +379,7 @@ namespace Academy.Tests {
 				SceneKit.Click(buttons[1]);
 				Assert.True(Engine.RunUntil(() => Items(store).Count == 1, 300));
 				// The pull-downs start on April 1985.
-				Assert.Equal("1985-04", server.ShopUserOf(ShopScene.Session).birth_year_month);
+				Assert.Equal("1985-04", server.ShopUserOf(GameConfig.SessionID).birth_year_month);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
