@@ -154,12 +154,11 @@ namespace Academy.Tests {
 		}
 	
 		/// <summary>Daily print, a new sheet: with every challenge achieved the sheet offers a new print; taking it
-		/// (and saying yes) pays 250 amethyst and reopens the sheet on fresh challenges.</summary>
+		/// (and saying yes) pays 250 of the 300 amethyst the account logged in with and reopens the sheet on fresh challenges.</summary>
 		[Fact]
 		public void DailyPrintAllAchievedTakesANewSheet() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
 				var print = GameSystem.daily_print;
-				GameSystem.user.item_data.amethyst = 300;
 				print.StartCoroutine(print.PrintSetData());
 				Engine.RunUntil(() => print.is_end, 300);
 				foreach (int challenge in new[] { 6, 8, 32 }) {
