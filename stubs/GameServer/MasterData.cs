@@ -172,7 +172,7 @@ namespace GameServer
 		{
 			var list = new JsonArray();
 			foreach (string tag in new[] { "PROPHECY_LIST", "PROPHECY", "ARCANA_BOOK", "MYROOM", "ANSWER_ON", "MYRECORD", "ARCANA_LIST_NUMBER", "BATTLE_COMMON", "BOOKSHELF_BG",
-				"BATTLE_EFF", "BATTLE_MAIN", "BATTLE_START", "BATTLE_END", "BATTLE_MAJOR" })
+				"BATTLE_EFF", "BATTLE_MAIN", "BATTLE_START", "BATTLE_END", "BATTLE_MAJOR", "SHOP", "PARCHMENT_00", "PRINT", "SUMMON", "SUMMON_LIST" })
 				list.Add(new JsonObject { ["tag_name"] = tag, ["file_name"] = tag.ToLowerInvariant() + ".png" });
 			return list.ToJsonString();
 		}

@@ -19,7 +19,7 @@ namespace Academy.Tests {
 
 		/// <summary>Opens the shop (OpenShop), whose controller's pool the amethyst store (GameSystem.store_manager) spawns its rows in: the store.</summary>
 		ItemStoreManager Store() {
-			OpenShop(folder_.path);
+			OpenShop();
 			return GameSystem.store_manager;
 		}
 
@@ -72,9 +72,7 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>Opens the summon scene up to its top (Marseille's counter), the wallet as a login left it: its manager.</summary>
-		static Academy.Summon.SummonManager OpenSummon(GameServer.Server server, string folder) {
-			// The art, and the cards' pictures (downloaded).
-			ShopScene.Art(folder, SummonScene.Art.Concat(server.summon_pool.SelectMany(c => new[] { GameSystem.arcana_manager.GetArcanaUpSpriteName(c.arcanaId), GameSystem.arcana_manager.GetArcanaCardSpriteName(c.arcanaId) })).ToArray());
+		static Academy.Summon.SummonManager OpenSummon() {
 			Academy.Summon.SummonState state = null;
 			SummonScene.Register(s => state = s);
 			GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Gacha);
@@ -110,7 +108,7 @@ namespace Academy.Tests {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path, (_, player) => (player.amethyst, player.free_amethyst, player.items[2]) = (1000, 100, 1))) {
 				var account = server.AccountOf(GameConfig.SessionID);
 				server.summon_pool.Add(new GameServer.Server.Card { arcanaId = 136, suitId = 2, number = 2, rank = 1 });
-				var manager = OpenSummon(server, folder_.path);
+				var manager = OpenSummon();
 
 				// The normal summon, for the ticket.
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(manager.summon_type_select, "normal_summon_param_"), "summon_button_")));
@@ -133,7 +131,7 @@ namespace Academy.Tests {
 		[Fact]
 		public void RareSummonWithTooLittleAmethystShowsTheShortageAndAsksNothing() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path, (_, player) => player.free_amethyst = GameServer.Server.RareSummonCost - 1)) {
-				var manager = OpenSummon(server, folder_.path);
+				var manager = OpenSummon();
 				Assert.True(SceneKit.Tap(() => RareBanner(manager)));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(manager.summon_marseille_popup, "accounting_one_button_")));
 				Engine.Run(30);
@@ -204,8 +202,7 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>Opens the shop scene up to its greeting (the daily print's stamp, job 29, comes next).</summary>
-		static Academy.Shop.ShopController OpenShop(string folder) {
-			ShopScene.Art(folder, "MYROOM", "SHOP", "PARCHMENT_00", "PRINT");
+		static Academy.Shop.ShopController OpenShop() {
 			Academy.Shop.ShopState state = null;
 			SceneKit.Register(Academy.Common.SceneName.Shop, center => {
 				state = ShopScene.Shop(center);
@@ -238,7 +235,7 @@ namespace Academy.Tests {
 		[Fact]
 		public void ShopSellsClothesAndThenASkillItemForGold() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path, (_, player) => player.gold = 10000)) {
-				var shop = OpenShop(folder_.path);
+				var shop = OpenShop();
 				Assert.Equal(10500200, shop.shop_list_api_data.equip.Single().equipId);
 				var menu = shop.shop_manager.coordinate_buy_menu;
 				var main_buttons = SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_");
@@ -267,7 +264,7 @@ namespace Academy.Tests {
 		[Fact]
 		public void ShopSellsAHairFromItsHairListAndTheAvatarWearsIt() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path, (_, player) => player.gold = 10000)) {
-				var shop = OpenShop(folder_.path);
+				var shop = OpenShop();
 				// Hair shop → the hair's card → buy for gold → yes.
 				SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[2]);
 				BuyForGold(shop.shop_manager.coordinate_buy_menu, "hair_gold_button_");
@@ -285,7 +282,7 @@ namespace Academy.Tests {
 		[Fact]
 		public void ReprintIsTakenFromItsMenuForAmethystAndTheNewSheetOpens() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path, (_, player) => player.free_amethyst = 300)) {
-				var shop = OpenShop(folder_.path);
+				var shop = OpenShop();
 				// Re-print → yes (not every theme is stamped) → yes, for 250 amethyst.
 				SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[3]);
 				object view = SceneKit.Get<object>(shop.shop_manager.print_again_menu, "print_again_obj_");
@@ -306,7 +303,7 @@ namespace Academy.Tests {
 		/// popup's OK.</summary>
 		GameServer.Server RecoverPp(int amethyst) {
 			GameServer.Server server = ShopScene.Boot(folder_.path, (_, player) => (player.pp, player.free_amethyst) = (10, amethyst));
-			OpenShop(folder_.path);
+			OpenShop();
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(GameSystem.header, "pp_recovery_button_")));
 			Assert.True(SceneKit.Tap(() => GameSystem.popup_manager.GetComponentsInChildren<Academy.Popup.PpPopup>().Select(p => SceneKit.Get<Component>(p, "ok_button_")).FirstOrDefault()));
 			return server;

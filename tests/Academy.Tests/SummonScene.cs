@@ -8,9 +8,6 @@ namespace Academy.Tests {
 	/// materials, and the manager prefab with the prefabs of its parts (type select, Marseille's popup, the effect view,
 	/// the data set, the card list, the mixing), their buttons the decision buttons the prefabs carry.</summary>
 	public static class SummonScene {
-		/// <summary>Art the scene loads from the binder: the atlases, the card list's background and title.</summary>
-		public static readonly string[] Art = { "BATTLE_END", "BATTLE_START", "SUMMON", "ARCANA_BOOK", "BATTLE_COMMON", "SUMMON_LIST", "title_22.png" };
-
 		/// <summary>Registers the scene and the effect prefabs its asset bundles hold (SummonEffectAndroid.cpk): each plays on
 		/// its "body"'s animator but the pop bubbles; the tap square carries its collider, depth and button, the other
 		/// squares their depth. Its state machine is handed to got once it is built.</summary>
