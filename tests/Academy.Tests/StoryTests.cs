@@ -18,54 +18,35 @@ namespace Academy.Tests {
 			folder_.Dispose();
 		}
 
-		/// <summary>The texts the story jobs read, in the game_message_list shape the loading scene hands to GameTextList.</summary>
-		const string Texts = "[{\"scene\":\"Story\",\"tag\":\"INTERRUPTION_STORY_NEW\",\"text\":\"Saved.\"}," +
-			"{\"scene\":\"BookShelf\",\"tag\":\"BOOK_SHELF_TIME_LINE\",\"text\":\"Stories\"}," +
-			"{\"scene\":\"BookShelf\",\"tag\":\"READ_COMPLETE\",\"text\":\"Chapter {0} {1} read: {2}{3}\"}," +
-			"{\"scene\":\"BookShelf\",\"tag\":\"OPEN_CHARACTER\",\"text\":\"{0} can now be introduced.\"}," +
-			"{\"scene\":\"BookShelf\",\"tag\":\"BOOKSHELF_CHAPTER\",\"text\":\"Chapter {0}\"}," +
-			"{\"scene\":\"BookShelf\",\"tag\":\"BOOKSHELF_TITLE\",\"text\":\"{0}\"}," +
-			"{\"scene\":\"BookShelf\",\"tag\":\"BOOKSHELF_BONUS\",\"text\":\"{0}\"}," +
-			"{\"scene\":\"Introduce\",\"tag\":\"CHARACTER_NAME_02\",\"text\":\"Rin\"}," +
-			"{\"scene\":\"ItemType\",\"tag\":\"ITEMTYPE_001\",\"text\":\"Gold\"}]";
-
-		/// <summary>Boots to the title (the first launch's game data: addresses, resource key), lets its start download
-		/// the resources (the Lua roots among them) and sets the session key, the story key list and the sound tables as
-		/// the title and loading scenes leave them.</summary>
-		GameServer.Server Start() {
-			GameServer.Server server = TitleScene.BootToTitle(folder_.path);
-			TitleScene.Download();
-			GameConfig.SetSharedSecurityKey(GameServer.Server.SharedSecurityKey);	// as the title's native/session leaves it
-			StoryManagerBase.SetKeyList(File.ReadAllText(Path.Combine(server.cdn_root, "story_key")));
-			// The sound tables the loading scene reads (tag → cue → sheet) for the bookshelf music.
-			CRI.AtomAudioPlayer.SetSoundData("[{\"sheet_name\":\"bgm_i_v1\",\"cue_name\":\"bgm_bookshelf\"}]",
-				"[{\"sheet_name\":\"BGM_BOOKSHELF\",\"cue_name\":\"bgm_bookshelf\"}]", "[ ]");
-			GameTextBank.GameTextList.Load(Texts);
-			// The texture list as master data leaves it: the shelf's background in the downloaded art.
-			TextureList.LoadTexList("[{\"tag_name\":\"BOOKSHELF_BG\",\"file_name\":\"bookshelf_bg.png\"}]");
-			Engine.RegisterScene(SceneName.Story.ToString(), StoryScene.BuildStory);
-			Engine.RegisterScene(SceneName.Introduce.ToString(), StoryScene.BuildIntroduce);
-			Engine.RegisterScene(SceneName.BookShelf.ToString(), StoryScene.BuildBookShelf);
-			return server;
+		/// <summary>Logs in (SceneKit.Login: the texts, sound tables, texture list and story key list come with the download
+		/// and login; before sets the account first) with the story group's scenes registered.</summary>
+		GameServer.Server Start(Action<GameServer.Server, GameServer.Server.Player> before = null) {
+			return SceneKit.Login(folder_.path, (server, player) => {
+				Engine.RegisterScene(SceneName.Story.ToString(), StoryScene.BuildStory);
+				Engine.RegisterScene(SceneName.Introduce.ToString(), StoryScene.BuildIntroduce);
+				Engine.RegisterScene(SceneName.BookShelf.ToString(), StoryScene.BuildBookShelf);
+				before?.Invoke(server, player);
+			});
 		}
 
 		[Fact]
 		public void StoryPlaysToItsEndAndReportsTheRead() {
-			using (GameServer.Server server = Start()) {
-				StoryManager.SetStoryNumber(1, 1);
-				GameSystem.scene_manager.NextScene((int)SceneName.Story);
+			// The account has not read the first tutorial story: login goes on to it, the prologue.
+			using (GameServer.Server server = Start((_, player) => player.stories_read.Clear())) {
+				Assert.True(StoryManager.is_prologue);
 				// The script asks a question; the second answer is tapped once the menu is open.
 				Assert.True(Engine.RunUntil(ChoiceOpen, 3000));
 				Assert.DoesNotContain("story/readEnd", server.requests);
 				Assert.True(Host.Tap("choice_1"));
-				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString(), 3000));
+				// The prologue ends at home.
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.MyRoom.ToString(), 3000));
 
-				Assert.Contains("story/info", server.requests);
-				Assert.Contains((1, 1), server.guest.stories_read);
+				Assert.Contains((1, 1), server.PlayerOf(GameConfig.SessionID).stories_read);
 				Assert.True(File.Exists(Path.Combine(folder_.path, "story", "event", "01", "story_event_01_01.lua")));
 				Assert.Equal(new[] { 1 }, StoryExternalData.Instance.data.selectList);
 				Assert.Equal(new[] { 1, 2 }, AppGameData.temporary.open_character_introduce_temp_list_);
-				// The shelf announces the characters the read part opened, one popup each, and unlocks them.
+				// The shelf (the launcher's story button) announces the characters the read part opened, one popup each, and unlocks them.
+				GameSystem.scene_manager.NextScene((int)SceneName.BookShelf);
 				Assert.True(SceneKit.TapPopup(() => AppGameData.temporary.open_character_introduce_temp_list_.Count == 0
 					&& !GameSystem.popup_manager.PopupIsActive() && UnityEngine.Object.FindObjectOfType<BookShelf.BookObject>() != null));
 				Assert.Equal(new[] { 1, 2 }, AppGameData.temporary.open_character_introduce_list_);
@@ -81,7 +62,6 @@ namespace Academy.Tests {
 		[Fact]
 		public void IntroductionsOpenByTappingTheUnlockedCharacters() {
 			using (GameServer.Server server = Start()) {
-				server.guest.stories_read.Add((1, 1));
 				GameSystem.scene_manager.NextScene((int)SceneName.BookShelf);
 				BookShelf.BookShelfState shelf = null;
 				Assert.True(Engine.RunUntil(() => (shelf = UnityEngine.Object.FindObjectOfType<BookShelf.BookShelfState>()) != null, Host.WaitFrames));
@@ -90,7 +70,7 @@ namespace Academy.Tests {
 				BookShelf.BookObject book = Array.Find(UnityEngine.Object.FindObjectsOfType<BookShelf.BookObject>(), b => b.data.adv_id == 11);
 				Introduce.IntroduceSceneController scene = null;
 				// Ready once the visit is reported and the line-up can be tapped.
-				Assert.True(SceneKit.Tap(() => book.GetComponent<Academy.UI.DecisionButton>(), () => server.guest.stories_read.Contains((0, 11))
+				Assert.True(SceneKit.Tap(() => book.GetComponent<Academy.UI.DecisionButton>(), () => server.PlayerOf(GameConfig.SessionID).stories_read.Contains((0, 11))
 					&& (scene = UnityEngine.Object.FindObjectOfType<Introduce.IntroduceSceneController>())?.scroll.gameObject.activeSelf == true));
 				Assert.False(scene.background.is_loading);
 
@@ -103,7 +83,7 @@ namespace Academy.Tests {
 					Assert.True(Engine.RunUntil(() => scene.scroll.gameObject.activeSelf, 3000));
 				}
 				Assert.Equal(new[] { "player_female", "rin" }, scene.introduce_manager.character_list.ConvertAll(c => c.name));
-				Assert.Equal(new[] { 1, 2 }, server.ShopUserOf(null).cs_logs.ConvertAll(log => (int)log["param"]));
+				Assert.Equal(new[] { 1, 2 }, server.ShopUserOf(GameConfig.SessionID).cs_logs.ConvertAll(log => (int)log["param"]));
 
 				SceneKit.Click(scene.return_button);
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString(), Host.WaitFrames));
@@ -135,8 +115,10 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => AdvLuaController.GetInstance()?.is_continue_skipping == true, 3000));
 				Assert.True(Engine.RunUntil(ChoiceOpen, 3000));
 				Assert.True(Host.Tap("choice_0"));
-				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString(), 3000));
-				Assert.Contains((1, 1), server.guest.stories_read);
+				// The account's next part is open: the story offers it; no goes to the shelf.
+				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() is Component offer ? SceneKit.Get<Component>(offer, "cancel_button_") : null,
+					() => Engine.LoadedScene == SceneName.BookShelf.ToString()));
+				Assert.Contains((1, 1), server.PlayerOf(GameConfig.SessionID).stories_read);
 				StoryExternalData.Instance.Load(true);
 				Assert.Equal(-1, StoryExternalData.Instance.data.chapter);
 				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<SceneAtlasManager>().is_complete, 3000));	// the shelf's atlases load
@@ -152,7 +134,6 @@ namespace Academy.Tests {
 		[InlineData("The Tower", false, "Think about it again.")]
 		public void WrittenAnswerIsJudgedByTheServerAndTheScriptTakesItsBranch(string typed, bool right, string said) {
 			using (GameServer.Server server = Start()) {
-				server.guest.stories_read.Add((1, 1));
 				StoryManager.SetStoryNumber(1, 2);
 				GameSystem.scene_manager.NextScene((int)SceneName.Story);
 				StoryTextInput input = null;
@@ -170,7 +151,7 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString(), 3000));
 
 				Assert.Contains("story/answer", server.requests);
-				Assert.Contains((1, 2), server.guest.stories_read);
+				Assert.Contains((1, 2), server.PlayerOf(GameConfig.SessionID).stories_read);
 				InputText kept = Assert.Single(StoryExternalData.Instance.data.inputList);
 				Assert.Equal((right, typed), (kept.sucsess, kept.text));
 				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<SceneAtlasManager>().is_complete, 3000));	// the shelf's atlases load
