@@ -89,10 +89,7 @@ namespace Academy.Tests {
 		public void ContactOpensThePageWithTheUsersTag() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
 				OtherState state = null;
-				SceneKit.Register(SceneName.Other, center => ShopScene.Other(center, go => {
-					state = go.GetComponent<OtherState>();
-					Host.Set(state, "contact_button_", SceneKit.Object("contact_button", go.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
-				}), true);
+				SceneKit.Register(SceneName.Other, center => ShopScene.Other(center, go => state = go.GetComponent<OtherState>()), true);
 				GameSystem.scene_manager.NextScene((int)SceneName.Other);
 				Assert.True(Engine.RunUntil(() => state?.mainState is OtherState.MainState, Host.WaitFrames));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(state, "contact_button_")));

@@ -155,15 +155,11 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Opens the other menu up to its main state, with its option and buy-history buttons (decision buttons).</summary>
+		/// <summary>Opens the other menu up to its main state.</summary>
 		static Academy.Other.OtherState OpenOther() {
 			GameSystem.user.user_info.bigArcanaHp = 1;
 			Academy.Other.OtherState state = null;
-			SceneKit.Register(Academy.Common.SceneName.Other, center => ShopScene.Other(center, go => {
-				state = go.GetComponent<Academy.Other.OtherState>();
-				foreach (string button in new[] { "option_button_", "buy_history_button_" })
-					Host.Set(state, button, SceneKit.Object(button.Trim('_'), go.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
-			}), true);
+			SceneKit.Register(Academy.Common.SceneName.Other, center => ShopScene.Other(center, go => state = go.GetComponent<Academy.Other.OtherState>()), true);
 			GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Other);
 			Assert.True(Engine.RunUntil(() => state != null && state.current_state == "MainState", 600));
 			Engine.Run(30);

@@ -69,7 +69,6 @@ namespace Academy.Tests {
 		/// their button fields and the sprites of their number and page widgets.</summary>
 		static void Complete(GameObject go) {
 			SceneKit.Curves(go.transform, 0.1f, true);
-			foreach (var c in go.GetComponentsInChildren<MonoBehaviour>(true).ToList()) ShopScene.Decide(c, 0);
 			RoomScene.Wire(go);
 		}
 	}
