@@ -37,6 +37,7 @@ namespace GameServer
 				"ef_battle_rinsen", "ef_battle_cutin_foretel", "ef_battle_win", "ef_battle_arcana_discovery", "ef_battle_arcana_appearance", "ef_battle_arcana_win",
 				"ef_battle_deathblow_arcana", "ef_battle_arcana_barrier" }),
 			("EquipMixidEffectAndroid.cpk", new[] { "ef_synthetic_item" }),
+			("SummonEffectAndroid.cpk", new[] { "ef_summons", "ef_evolution", "ef_summons_art", "ef_summons_moon", "ef_summons_ss_cutin" }),
 		};
 
 		/// <summary>The cards' art as the client names it (ArcanaDataManager): each minor arcana's card and up picture by suit,

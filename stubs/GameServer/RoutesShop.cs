@@ -105,22 +105,8 @@ namespace GameServer
 			return age < 16 ? 5000 : age < 20 ? 20000 : int.MaxValue;
 		}
 
-		/// <summary>The summon's effect pack (SummonEffectAndroid.cpk, downloaded data): a stand-in CPK (a zip) of the
-		/// asset bundles the summon reads, blank (their prefabs are the scene builder's).</summary>
-		static byte[] SummonEffectPack()
-		{
-			var pack = new System.IO.MemoryStream();
-			using (var zip = new System.IO.Compression.ZipArchive(pack, System.IO.Compression.ZipArchiveMode.Create, true))
-				foreach (string bundle in new[] { "ef_summons", "ef_evolution", "ef_summons_art", "ef_summons_moon", "ef_summons_ss_cutin" })
-					using (var entry = new System.IO.StreamWriter(zip.CreateEntry(bundle).Open())) entry.Write(bundle);
-			return pack.ToArray();
-		}
-
 		void RoutesShop()
 		{
-			cdn_files_["SummonEffectAndroid.cpk"] = SummonEffectPack();
-			resource_list_.Add(Resource("SummonEffectAndroid.cpk", false, cdn_files_["SummonEffectAndroid.cpk"].Length));
-
 			// Summon (job 20)
 			Route("gacha/list", q => new JsonObject
 			{
