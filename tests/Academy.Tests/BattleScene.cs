@@ -210,13 +210,7 @@ namespace Academy.Tests {
 		static GameObject Prefab(string name, params Type[] components) {
 			GameObject go = SceneKit.Object(name, null, components);
 			Parts(go);
-			foreach (var (owner, field, component) in needs_)
-				foreach (MonoBehaviour o in go.GetComponentsInChildren<MonoBehaviour>(true))
-					if (owner.IsInstanceOfType(o)) {
-						object target = field == "" ? o : SceneKit.Get<object>(o, field);
-						GameObject holder = target as GameObject ?? (target as Component)?.gameObject;
-						if (holder != null && holder.GetComponent(component) == null) holder.AddComponent(component);
-					}
+			SceneKit.Needs(go, needs_);
 			SceneKit.Buttons(go);
 			RoomScene.Wire(go);
 			Engine.Prefab(go);

@@ -75,14 +75,7 @@ namespace Academy.Tests {
 			// A binder draws into the texture widget beside it.
 			foreach (Academy.Common.SetBinderTexture binder in root.GetComponentsInChildren<Academy.Common.SetBinderTexture>(true))
 				if (binder.GetComponent<UITexture>() == null) binder.gameObject.AddComponent<UITexture>();
-			foreach ((Type owner, string field, Type component) in needs_) {
-				FieldInfo f = owner.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-				foreach (Component c in Array.FindAll(root.GetComponentsInChildren<Component>(true), x => owner.IsInstanceOfType(x))) {
-					object v = f.GetValue(c);
-					GameObject go = v is GameObject g ? g : (v as Component)?.gameObject;
-					if (go != null && go.GetComponent(component) == null) go.AddComponent(component);
-				}
-			}
+			SceneKit.Needs(root, needs_);
 		}
 
 		/// <summary>Effects are art loaded from asset bundles: blank prefabs (a "body" child with its animator), put in
