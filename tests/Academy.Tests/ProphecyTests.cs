@@ -111,7 +111,7 @@ namespace Academy.Tests {
 					var m = manager.GetComponent<Academy.Prophecy.ProphecyManager>();
 					Host.Set(m, "answer_button_object_", SceneKit.Prefab(ProphecyScene.Ready, "AnswerButton", null, typeof(Academy.Prophecy.AnswerButton)));
 					GameObject question = SceneKit.Prefab(ProphecyScene.Ready, "ProphecyQuestion", null, typeof(Academy.Prophecy.ProphecyQuestion));
-					SceneKit.Binder(question.GetComponent<Academy.Prophecy.ProphecyQuestion>(), "binders_", "PROPHECY");
+					Host.Binder(question.GetComponent<Academy.Prophecy.ProphecyQuestion>(), "binders_", "PROPHECY");
 					Host.Set(m, "prophecy_panel_object_", question);
 					Host.Set(m, "answer_popup_object_", BetPopupPrefab());
 					Host.Set(m, "timeline_object_", SceneKit.Prefab(ProphecyScene.Ready, "TimeLine", null, typeof(Academy.UI.TimeLineScroll)));
@@ -207,7 +207,7 @@ namespace Academy.Tests {
 					var m = manager.GetComponent<Academy.Answer.AnswerManager>();
 					Host.Set(m, "answer_production_trans_", SceneKit.Prefab(ProphecyScene.Ready, "AnswerProduction", null, typeof(Academy.Answer.AnswerProduction)).transform);
 					GameObject panel = SceneKit.Prefab(ProphecyScene.Ready, "AnswerPanel", null, typeof(Academy.Answer.AnswerPanel));
-					SceneKit.Binder(panel.GetComponent<Academy.Answer.AnswerPanel>(), "binders_", "ANSWER_ON");
+					Host.Binder(panel.GetComponent<Academy.Answer.AnswerPanel>(), "binders_", "ANSWER_ON");
 					Host.Set(m, "question_panel_trans_", panel.transform);
 					Host.Set(m, "answer_list_trans_", SceneKit.Prefab(ProphecyScene.Ready, "AnswerList", null, typeof(Academy.Answer.AnswerList)).transform);
 					Host.Set(m, "odds_result_trans_", SceneKit.Prefab(ProphecyScene.Ready, "AnswerOddsResult", null, typeof(Academy.Answer.AnswerOddsResult)).transform);

@@ -132,7 +132,7 @@ namespace Academy.Tests {
 
 				GameObject room = SceneKit.Object("MyRoom", null, typeof(Academy.MyRoom.MyRoomController), typeof(Academy.MyRoom.MyRoomState));
 				var controller = room.GetComponent<Academy.MyRoom.MyRoomController>();
-				SceneKit.Binder(controller, "binder_");
+				Host.Binder(controller, "binder_");
 				foreach (string material in new[] { "material_myroom", "material_arcana_book", "material_arcana_list", "material_battle" })
 					Host.Set(controller, material, new Material((Shader)null));
 				Host.Set(controller, "daily_divination_obj_", Divination());
@@ -210,7 +210,7 @@ namespace Academy.Tests {
 		/// <summary>Today's fortune window: the card drawn through a texture binder.</summary>
 		public static Transform Divination() {
 			Transform prefab = SceneKit.Prefab(Wire, "DailyDivination", null, typeof(Academy.DailyDivination.DailyDivinationObject)).transform;
-			SceneKit.Binder(prefab.GetComponent<Academy.DailyDivination.DailyDivinationObject>(), "binder_texture_");
+			Host.Binder(prefab.GetComponent<Academy.DailyDivination.DailyDivinationObject>(), "binder_texture_");
 			return prefab;
 		}
 
@@ -292,7 +292,7 @@ namespace Academy.Tests {
 			Under(script.degree_pop, "ok_button_", "pop_obj_");
 			Host.Set(script, "notice_info_trans_", notice);
 			Host.Set(script, "reward_popup_object_", SceneKit.Prefab(Wire, "RewardPopup", null, typeof(RewardPopup)).transform);
-			SceneKit.Binder(script, "binders_", "DEGREE");
+			Host.Binder(script, "binders_", "DEGREE");
 			return manager;
 		}
 

@@ -54,7 +54,7 @@ namespace Academy.Tests {
 					var view = list.GetComponent<SummonArcanaListView>();
 					Host.Set(view, "summon_list_trans_", Part("SummonArcanaList", typeof(SummonArcanaList), null, typeof(UISprite), typeof(BoxCollider), typeof(Academy.UI.DecisionButton)));
 					Host.Set(view, "arcana_detile_trans_", Part("ArcanaDetileView", typeof(Academy.ArcanaBook.ArcanaDetileView)));
-					SceneKit.Binder(view, "binders_", "SUMMON_LIST");
+					Host.Binder(view, "binders_", "SUMMON_LIST");
 				}));
 				Host.Set(manager, "arcana_mixid_trans_", Part("ArcanaMixedControl", typeof(Academy.ArcanaMixed.ArcanaMixedControl)));
 			}, typeof(SummonManager)).transform;
