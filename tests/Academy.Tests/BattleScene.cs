@@ -430,14 +430,6 @@ namespace Academy.Tests {
 			done();
 		}
 
-		/// <summary>A scene object of type T as Unity's scene loading leaves it: its empty serialised references
-		/// filled with blank widgets (the host's Fill), then woken.</summary>
-		public static T Widget<T>(string name) where T : MonoBehaviour {
-			GameObject go = SceneKit.Object(name, null, typeof(T));
-			go.SetActive(true);
-			return go.GetComponent<T>();
-		}
-
 		/// <summary>The scene's controller as GameSystem.LoadInstance hands it on, with the object pool its
 		/// Initialize makes.</summary>
 		public static T SceneController<T>(string pool) where T : Common.SceneControllerBase {

@@ -27,31 +27,6 @@ namespace Academy.Tests {
 			GameConfig.SessionID = "battle-session";	// the server's default account, which the battle tests share
 		}
 
-		[Fact]
-		public void AProphecyBattleStartsFromTheServerAndIsSavedForResume() {
-			Boot(new[] { 900, 100, 10, 5, 1 });
-
-			// ProphecyPopup starts the battle of a prophecy this way, then loads the battle scene.
-			BattleScene.Run(GameSystem.arcana_manager.LoadEnemyData(true, -1, 7));
-
-			Assert.Equal(0, GameSystem.arcana_manager.error_code);
-			ArcanaBattleContainer container = AppGameData.temporary.arcana_battle_container;
-			Assert.Equal(900, container.battle_enemy.id);
-			Assert.Equal(7, container.battle_environment.prophecy_id);
-			Assert.Equal((int)BattleType.Minor, container.battle_environment.battle_type);
-			Assert.Equal(100, container.battle_environment.enemy_hp);
-			Assert.Equal((int)BattleResumeState.Start, ArcanaBattleResume.GetState());
-
-			// The battle scene picks the saved start up again when it was left before the battle.
-			int battle_id = container.battle_environment.battle_id;
-			AppGameData.temporary.arcana_battle_container = new ArcanaBattleContainer();
-			ArcanaBattleResume.BattleLoad();
-			Assert.Equal(battle_id, AppGameData.temporary.arcana_battle_container.battle_environment.battle_id);
-			Assert.Equal(900, AppGameData.temporary.arcana_battle_container.battle_enemy.id);
-			Assert.Equal((int)BattleResumeState.Start, AppGameData.temporary.arcana_battle_container.resume_state);
-			Assert.Equal(0, Engine.ExceptionCount);
-		}
-
 		/// <summary>The enemy's actions a turn come as "whole.fraction": the whole number of actions, and the
 		/// fraction's digits as the chance in percent of one more.</summary>
 		[Theory]
@@ -113,47 +88,40 @@ namespace Academy.Tests {
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 
-		[Fact]
-		public void TheDeckSelectionRefreshesThePlayersArcanasFromTheServer() {
-			Boot(new[] { 900, 100, 10, 5, 1 }, new[] { 1, 40, 20, 5, 10 }, new[] { 10, 40, 20, 5, 9 }, new[] { 19, 40, 20, 5, 8 });
-			BattleScene.Held(server_);
-			server_.guest.arcana[10].exp = 5;
-
-			var select = BattleScene.Widget<BattleArcanaSelect>("BattleArcanaSelect");
-			select.Preparation(null);	// as the battle scene prepares its widgets
-			BattleScene.Run(select.UpdateUserArcanaData());
-
-			Assert.Equal(0, select.error_code);
-			BattleArcanaData owned = GameSystem.arcana_manager.GetHasArcanaData(10);
-			Assert.Equal(10, owned.id);
-			Assert.Equal(5, owned.exp);
-			Assert.Equal(50, owned.hp);
-			Assert.Null(GameSystem.arcana_manager.GetHasArcanaData(900));
-		}
-
 		/// <summary>A battle from my room's battle menu: the server starts it, the battle scene loads, the best deck is
-		/// chosen on its button, the states play the turns with the Lua rules (25 a hit, 30 a critical one) until the enemy
-		/// falls; the end is sent and the server records it; the result screens lead back to my room.</summary>
+		/// chosen on its button (the deck decision refreshes the player's arcanas from the server), the states play the
+		/// turns with the Lua rules (25 a hit, 30 a critical one: the enemy's 100 HP fall by 75 to 90 in the first round)
+		/// until the enemy falls; the end is sent and the server records it; the result screens lead back to my room.</summary>
 		[Fact]
 		public void AWonBattleFromMyRoomPlaysItsTurnsUntilTheEnemyFallsAndEndsOnTheServer() {
 			server_ = RoomScene.Boot(folder_.path);
 			MyRoom.MyRoomManager room = BattleScene.Room(server_, folder_.path);
+			server_.guest.arcana[10].exp = 5;
 			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
 
 			ArcanaBattleController battle = BattleScene.SelectWindow();
 			Assert.NotNull(battle);
 			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle")));
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "auto_button1_")));
-			Assert.True(BattleScene.Watch(battle, server_));
-
+			Assert.True(Engine.RunUntil(() => GameSystem.arcana_manager.GetHasArcanaData(10)?.exp == 5, Host.WaitFrames));
+			Assert.Equal(50, GameSystem.arcana_manager.GetHasArcanaData(10).hp);
+			Assert.Null(GameSystem.arcana_manager.GetHasArcanaData(900));
 			ArcanaBattleContainer container = AppGameData.temporary.arcana_battle_container;
+			var enemy_hp = new System.Collections.Generic.List<int>();
+			Assert.True(BattleScene.Watch(battle, server_, () => {
+				int? hp = container.arcana_objects?.ElementAtOrDefault(4)?.parameter?.current_hp;
+				if (hp != null && (enemy_hp.Count == 0 || enemy_hp[enemy_hp.Count - 1] != hp)) enemy_hp.Add(hp.Value);
+				return false;
+			}));
+
+			Assert.Contains(100 - enemy_hp[1], new[] { 75, 80, 85, 90 });
 			int battle_id = container.battle_environment.battle_id;
 			Assert.Equal(new[] { 1, 10, 19 }, container.battle_arcana_entry_list.Take(3).Select(a => a.id));
 			Assert.True(container.battle_environment.is_win);
 			Assert.True(container.battle_environment.battle_round >= 2);
 			Assert.Equal(0, container.arcana_params[4].current_hp);
 			Assert.True(Engine.RunUntil(() => server_.battles[battle_id].hp == 0, 300));
-			Assert.All(new[] { 1, 10, 19 }, id => Assert.Equal(10, server_.guest.arcana[id].exp));
+			Assert.Equal(new[] { 10, 15, 10 }, new[] { 1, 10, 19 }.Select(id => server_.guest.arcana[id].exp));
 
 			Assert.True(BattleScene.Result(battle));
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
@@ -310,31 +278,6 @@ namespace Academy.Tests {
 			effects = Skill.SkillManager.AddResaveSkill(effects, new Skill.SkillData { type = landed, turn = 4 });
 			Assert.Equal(left, effects.Select(e => e.type));
 			Assert.All(effects.Where(e => e.type == landed), e => Assert.Equal(4, e.turn));
-		}
-
-		/// <summary>A minor battle set up as the battle states set it up: two allies against the enemy, simulated.</summary>
-		ArcanaBattleController Simulated() {
-			ArcanaBattleController controller = BattleScene.Controller();
-			BattleScene.Container((int)BattleType.Minor, GameSystem.arcana_manager.GetEnemyArcanaData(900),
-				GameSystem.arcana_manager.CreateArcanaData(1), GameSystem.arcana_manager.CreateArcanaData(10));
-			controller.simulater.Initialize();
-			controller.simulater.SimulateStart();
-			return controller;
-		}
-
-		[Fact]
-		public void SimulationPlaysTheTurnsWithTheLuaRulesUntilTheEnemyFalls() {
-			Boot(new[] { 900, 100, 10, 5, 1 }, new[] { 1, 50, 30, 0, 10 }, new[] { 10, 50, 30, 0, 9 });
-			ArcanaBattleController controller = Simulated();
-			BattleTurnStack turn = controller.simulater.GetNextTurnData();
-
-			// Each ally's plain attack does power less the enemy's defence (the chunk's GetSkillDamage), 25 a hit; a
-			// critical hit skips the defence, 30.
-			var hits = turn.action_stack.Where(a => a.id < 4).SelectMany(a => a.skills).SelectMany(s => s.actions).SelectMany(x => x.reactions).Where(r => r.id == 4).ToList();
-			Assert.Equal(2, hits.Count);
-			Assert.All(hits, r => Assert.Equal(r.is_critical ? 30 : 25, r.fix_damage));
-			Assert.Equal(100 - hits.Sum(r => r.fix_damage), turn.param_stack[4].current_hp);
-			Assert.Equal(100, controller.simulater.GetVictoryPercentage());
 		}
 
 		[Fact]

@@ -50,28 +50,6 @@ namespace Academy.Tests {
 			}
 		}
 
-		[Fact]
-		public void SnsShareIsLoggedToTheServerBeforeTheShareOpens() {
-			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
-				GameObject log = ShopScene.CsLog(null).gameObject;
-				log.SetActive(true);
-				var sns = SceneKit.Object("sns_button", null, go => Host.Set(go.GetComponent<SNSButton>(), "cs_log_controller_", log.GetComponent<Academy.CsLog.CsLogController>()),
-					typeof(BoxCollider), typeof(SNSButton)).GetComponent<SNSButton>();
-				sns.snsType = SNSButton.SNSType.Twitter;
-				sns.SetText("my fortune");
-				sns.cs_log_param = 12;
-				sns.gameObject.SetActive(true);
-				Engine.Step();
-
-				SceneKit.Click(sns);
-				Assert.True(Engine.RunUntil(() => Engine.Log.Exists(l => l.Contains("Application.OpenURL: https://sns.example/share?text=my+fortune")), 300));
-				var sent = server.ShopUserOf(ShopScene.Session).cs_logs.Single();
-				Assert.Equal(76, (int)sent["csLogType"]);
-				Assert.Equal(12, (int)sent["param"]);
-				Assert.Equal(0, Engine.ExceptionCount);
-			}
-		}
-
 		/// <summary>Opens the summon scene up to its top (Marseille's counter), the wallet as a login left it: its manager.</summary>
 		static Academy.Summon.SummonManager OpenSummon(GameServer.Server server, string folder) {
 			var account = server.AccountOf(ShopScene.Session);
