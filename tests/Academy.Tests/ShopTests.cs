@@ -340,7 +340,7 @@ namespace Academy.Tests {
 			}
 		}
 
-			[Fact]
+		[Fact]
 		public void StoreOpeningEndsAPurchaseLeftPendingAndDropsOneTheServerNoLongerKnows() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
 				var user = server.ShopUserOf(ShopScene.Session);
@@ -363,7 +363,7 @@ namespace Academy.Tests {
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
-			[Fact]
+		[Fact]
 		public void StoreAsksTheBirthMonthFirstAndSendsItBeforeOpening() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
 				GoogleIAB.CompleteNextPurchaseForTest(new GoogleSkuInfo { productId = "amethyst_500", title = "500 Amethyst (Academy)", price = "¥980", priceCurrencyCode = "JPY" });
