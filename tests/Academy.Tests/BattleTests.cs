@@ -22,9 +22,9 @@ namespace Academy.Tests {
 			folder_.Dispose();
 		}
 
-		void Boot(params int[][] arcanas) {
-			server_ = SceneKit.Login(folder_.path, (server, player) => BattleScene.Rows(server, arcanas));
-			GameConfig.SessionID = "battle-session";	// the server's default account, which the battle tests share
+		void Boot(params int[][] arcanas) { Boot(null, arcanas); }
+		void Boot(Action<GameServer.Server.Player> account, params int[][] arcanas) {
+			server_ = SceneKit.Login(folder_.path, (server, player) => { BattleScene.Rows(server, arcanas); account?.Invoke(player); });
 		}
 
 		/// <summary>The enemy's actions a turn come as "whole.fraction": the whole number of actions, and the
@@ -54,8 +54,8 @@ namespace Academy.Tests {
 		/// taps again; one resumed and left again is saved again, the other resumed and escaped is deleted.</summary>
 		[Fact]
 		public void ReservedBattlesAreListedResumedSavedAgainAndDeleted() {
-			server_ = RoomScene.Boot(folder_.path);
-			MyRoom.MyRoomManager room = BattleScene.Room(server_, folder_.path);
+			server_ = RoomScene.Boot(folder_.path, BattleScene.Account);
+			MyRoom.MyRoomManager room = BattleScene.Room();
 			Func<Component> reserve = () => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kReserveBattle);
 			Assert.True(SceneKit.Tap(reserve, () => GameSystem.popup_manager.PopupIsActive()));
 			Assert.True(SceneKit.TapPopup(() => !GameSystem.popup_manager.PopupIsActive()));
@@ -94,9 +94,9 @@ namespace Academy.Tests {
 		/// until the enemy falls; the end is sent and the server records it; the result screens lead back to my room.</summary>
 		[Fact]
 		public void AWonBattleFromMyRoomPlaysItsTurnsUntilTheEnemyFallsAndEndsOnTheServer() {
-			server_ = RoomScene.Boot(folder_.path);
-			MyRoom.MyRoomManager room = BattleScene.Room(server_, folder_.path);
-			server_.guest.arcana[10].exp = 5;
+			server_ = RoomScene.Boot(folder_.path, BattleScene.Account);
+			MyRoom.MyRoomManager room = BattleScene.Room();
+			server_.PlayerOf(GameConfig.SessionID).arcana[10].exp = 5;	// after the login: the deck decision brings it
 			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
 
 			ArcanaBattleController battle = BattleScene.SelectWindow();
@@ -121,7 +121,7 @@ namespace Academy.Tests {
 			Assert.True(container.battle_environment.battle_round >= 2);
 			Assert.Equal(0, container.arcana_params[4].current_hp);
 			Assert.True(Engine.RunUntil(() => server_.battles[battle_id].hp == 0, 300));
-			Assert.Equal(new[] { 10, 15, 10 }, new[] { 1, 10, 19 }.Select(id => server_.guest.arcana[id].exp));
+			Assert.Equal(new[] { 10, 15, 10 }, new[] { 1, 10, 19 }.Select(id => server_.PlayerOf(GameConfig.SessionID).arcana[id].exp));
 
 			Assert.True(BattleScene.Result(battle));
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
@@ -135,8 +135,8 @@ namespace Academy.Tests {
 		/// the battle leaves for my room.</summary>
 		[Fact]
 		public void ALostBattleEndsWithNoExperienceAndNoCapture() {
-			server_ = RoomScene.Boot(folder_.path);
-			MyRoom.MyRoomManager room = BattleScene.Room(server_, folder_.path);
+			server_ = RoomScene.Boot(folder_.path, BattleScene.Account);
+			MyRoom.MyRoomManager room = BattleScene.Room();
 			server_.battle_enemy_pow = 200;
 			server_.battle_enemy_def = 100;
 			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
@@ -150,9 +150,9 @@ namespace Academy.Tests {
 
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
 			Assert.NotNull(RoomScene.Settle());
-			Assert.All(new[] { 1, 10, 19 }, id => Assert.Equal(0, server_.guest.arcana[id].exp));
+			Assert.All(new[] { 1, 10, 19 }, id => Assert.Equal(0, server_.PlayerOf(GameConfig.SessionID).arcana[id].exp));
 			Assert.False(server_.battles[battle_id].captured);
-			Assert.False(server_.guest.arcana.ContainsKey(900));
+			Assert.False(server_.PlayerOf(GameConfig.SessionID).arcana.ContainsKey(900));
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 
@@ -160,8 +160,8 @@ namespace Academy.Tests {
 		/// command selection over) starts nothing, and the battle plays on to its end.</summary>
 		[Fact]
 		public void AWatchTapWhileTheTurnPlaysAfterAProphecyStartsNothing() {
-			server_ = RoomScene.Boot(folder_.path);
-			MyRoom.MyRoomManager room = BattleScene.Room(server_, folder_.path);
+			server_ = RoomScene.Boot(folder_.path, BattleScene.Account);
+			MyRoom.MyRoomManager room = BattleScene.Room();
 			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
 			ArcanaBattleController battle = BattleScene.SelectWindow();
 			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle")));
@@ -233,7 +233,7 @@ namespace Academy.Tests {
 		[InlineData(5, true)]
 		public void AnArcanaPresentAlreadyHeldMixesToTheServersPointsAndRanksUpAtTheCap(int held_evp, bool rank_up) {
 			GameServer.Server.Player user = null;
-			server_ = RoomScene.Launch(folder_.path, account: player => (user = player).arcana[28] = new GameServer.Server.BattleArcana { arcana_id = 28, evp = held_evp });
+			server_ = SceneKit.Login(folder_.path, (_, player) => (user = player).arcana[28] = new GameServer.Server.BattleArcana { arcana_id = 28, evp = held_evp }, room: true);
 			server_.GivePresent(3, 28);
 			MyRoom.MyRoomManager room = RoomScene.Settle();
 			int suit = GameSystem.arcana_manager.GetSuit(28);
