@@ -210,13 +210,7 @@ namespace Academy.Tests {
 		static GameObject Prefab(string name, params Type[] components) {
 			GameObject go = SceneKit.Object(name, null, components);
 			Parts(go);
-			foreach (var (owner, field, component) in needs_)
-				foreach (MonoBehaviour o in go.GetComponentsInChildren<MonoBehaviour>(true))
-					if (owner.IsInstanceOfType(o)) {
-						object target = field == "" ? o : SceneKit.Get<object>(o, field);
-						GameObject holder = target as GameObject ?? (target as Component)?.gameObject;
-						if (holder != null && holder.GetComponent(component) == null) holder.AddComponent(component);
-					}
+			SceneKit.Needs(go, needs_);
 			SceneKit.Buttons(go);
 			RoomScene.Wire(go);
 			Engine.Prefab(go);
@@ -438,14 +432,6 @@ namespace Academy.Tests {
 		static IEnumerator Wrap(IEnumerator routine, Action done) {
 			yield return GameSystem.instance.StartCoroutine(routine);
 			done();
-		}
-
-		/// <summary>A scene object of type T as Unity's scene loading leaves it: its empty serialised references
-		/// filled with blank widgets (the host's Fill), then woken.</summary>
-		public static T Widget<T>(string name) where T : MonoBehaviour {
-			GameObject go = SceneKit.Object(name, null, typeof(T));
-			go.SetActive(true);
-			return go.GetComponent<T>();
 		}
 
 		/// <summary>The scene's controller as GameSystem.LoadInstance hands it on, with the object pool its

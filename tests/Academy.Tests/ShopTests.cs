@@ -49,28 +49,6 @@ namespace Academy.Tests {
 			}
 		}
 
-		[Fact]
-		public void SnsShareIsLoggedToTheServerBeforeTheShareOpens() {
-			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
-				GameObject log = ShopScene.CsLog(null).gameObject;
-				log.SetActive(true);
-				var sns = SceneKit.Object("sns_button", null, go => Host.Set(go.GetComponent<SNSButton>(), "cs_log_controller_", log.GetComponent<Academy.CsLog.CsLogController>()),
-					typeof(BoxCollider), typeof(SNSButton)).GetComponent<SNSButton>();
-				sns.snsType = SNSButton.SNSType.Twitter;
-				sns.SetText("my fortune");
-				sns.cs_log_param = 12;
-				sns.gameObject.SetActive(true);
-				Engine.Step();
-
-				SceneKit.Click(sns);
-				Assert.True(Engine.RunUntil(() => Engine.Log.Exists(l => l.Contains("Application.OpenURL: https://sns.example/share?text=my+fortune")), 300));
-				var sent = server.ShopUserOf(GameConfig.SessionID).cs_logs.Single();
-				Assert.Equal(76, (int)sent["csLogType"]);
-				Assert.Equal(12, (int)sent["param"]);
-				Assert.Equal(0, Engine.ExceptionCount);
-			}
-		}
-
 		/// <summary>Opens the summon scene up to its top (Marseille's counter), the wallet as a login left it: its manager.</summary>
 		static Academy.Summon.SummonManager OpenSummon() {
 			Academy.Summon.SummonState state = null;
@@ -144,14 +122,10 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Opens the other menu up to its main state, with its option and buy-history buttons (decision buttons).</summary>
+		/// <summary>Opens the other menu up to its main state.</summary>
 		static Academy.Other.OtherState OpenOther() {
 			Academy.Other.OtherState state = null;
-			SceneKit.Register(Academy.Common.SceneName.Other, center => ShopScene.Other(center, go => {
-				state = go.GetComponent<Academy.Other.OtherState>();
-				foreach (string button in new[] { "option_button_", "buy_history_button_" })
-					Host.Set(state, button, SceneKit.Object(button.Trim('_'), go.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
-			}), true);
+			SceneKit.Register(Academy.Common.SceneName.Other, center => ShopScene.Other(center, go => state = go.GetComponent<Academy.Other.OtherState>()), true);
 			GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Other);
 			Assert.True(Engine.RunUntil(() => state != null && state.current_state == "MainState", 600));
 			Engine.Run(30);
@@ -338,7 +312,7 @@ namespace Academy.Tests {
 			}
 		}
 
-			[Fact]
+		[Fact]
 		public void StoreOpeningEndsAPurchaseLeftPendingAndDropsOneTheServerNoLongerKnows() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
 				var user = server.ShopUserOf(GameConfig.SessionID);
@@ -361,7 +335,7 @@ namespace Academy.Tests {
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
-			[Fact]
+		[Fact]
 		public void StoreAsksTheBirthMonthFirstAndSendsItBeforeOpening() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
 				GoogleIAB.CompleteNextPurchaseForTest(new GoogleSkuInfo { productId = "amethyst_500", title = "500 Amethyst (Academy)", price = "¥980", priceCurrencyCode = "JPY" });

@@ -51,7 +51,7 @@ namespace Academy.Tests {
 					var view = list.GetComponent<SummonArcanaListView>();
 					Host.Set(view, "summon_list_trans_", Part("SummonArcanaList", typeof(SummonArcanaList), null, typeof(UISprite), typeof(BoxCollider), typeof(Academy.UI.DecisionButton)));
 					Host.Set(view, "arcana_detile_trans_", Part("ArcanaDetileView", typeof(Academy.ArcanaBook.ArcanaDetileView)));
-					SceneKit.Binder(view, "binders_", "SUMMON_LIST");
+					Host.Binder(view, "binders_", "SUMMON_LIST");
 				}));
 				Host.Set(manager, "arcana_mixid_trans_", Part("ArcanaMixedControl", typeof(Academy.ArcanaMixed.ArcanaMixedControl)));
 			}, typeof(SummonManager)).transform;
@@ -66,7 +66,6 @@ namespace Academy.Tests {
 		/// their button fields and the sprites of their number and page widgets.</summary>
 		static void Complete(GameObject go) {
 			SceneKit.Curves(go.transform, 0.1f, true);
-			foreach (var c in go.GetComponentsInChildren<MonoBehaviour>(true).ToList()) ShopScene.Decide(c, 0);
 			RoomScene.Wire(go);
 		}
 	}

@@ -235,7 +235,7 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Waits at home after RoomScene.Launch (a player who has read the first tutorial logs in), the room
+		/// <summary>Waits at home after SceneKit.Login (a player who has read the first tutorial logs in), the room
 		/// settled in its main state (its launcher's buttons taking taps): the player.</summary>
 		static GameServer.Server.Player Home(GameServer.Server server) {
 			Assert.NotNull(RoomScene.Settle());
