@@ -9,23 +9,14 @@ namespace Academy.Tests {
 	/// fields filled the way host/ fills a prefab's.</summary>
 	public static class ProphecyScene {
 		/// <summary>Logs in as the program does (SceneKit.Login: the master data the group's scenes read comes with the
-		/// download; before sets the account first), then sets the user and the GameSystem prefab parts the tests use
+		/// download; the account's tutorials finished, before sets the rest first), then the GameSystem prefab parts the tests use
 		/// (launcher badges, the header's move curves, the yes/no popup).</summary>
 		public static GameServer.Server Boot(string folder, Action<GameServer.Server, GameServer.Server.Player> before = null) {
-			GameServer.Server server = SceneKit.Login(folder, before);
-			// The user as the group's tests start it.
-			GameSystem.user.user_info = new UserParameter.UserInfoData();
-			GameSystem.user.parameter.level = 1;
-			// The tutorials finished (as /tutorial/finished leaves them), so no tutorial question interrupts.
-			GameSystem.tutorial_contrller.tutorial_end_sequence_list = new System.Collections.Generic.List<int>(
-				Array.ConvertAll((Academy.Tutorial.TutorialContrller.TutorialSequence[])Enum.GetValues(typeof(Academy.Tutorial.TutorialContrller.TutorialSequence)), t => (int)t));
-			GameSystem.user.user_info.weekly_info.startDate = "2026-12-07";
-			GameSystem.user.user_info.weekly_info.endDate = "2026-12-13";
-			UserParameter.UserInfoData info = GameSystem.user.user_info;
-			info.currentEvents = new System.Collections.Generic.List<int> { 1, 2 }; info.politics = new System.Collections.Generic.List<int> { 0, 1 };
-			info.gourmet = new System.Collections.Generic.List<int> { 0, 0 }; info.non = new System.Collections.Generic.List<int> { 0, 0 };
-			info.hobby = new System.Collections.Generic.List<int> { 0, 0 }; info.sport = new System.Collections.Generic.List<int> { 2, 3 };
-			info.Entertainment = new System.Collections.Generic.List<int> { 0, 0 }; info.anime = new System.Collections.Generic.List<int> { 0, 0 };
+			// The tutorials finished (the server's, which /tutorial/finished brings), so no tutorial question interrupts.
+			GameServer.Server server = SceneKit.Login(folder, (s, player) => {
+				player.tutorials.AddRange(Array.ConvertAll((Academy.Tutorial.TutorialContrller.TutorialSequence[])Enum.GetValues(typeof(Academy.Tutorial.TutorialContrller.TutorialSequence)), t => (int)t));
+				before?.Invoke(s, player);
+			});
 			// The launcher prefab's six scene buttons, each with its badge (what the button's Start finds; the
 			// launcher stays hidden here).
 			for (int i = 0; i < (int)Academy.Launcher.Launcher.LauncherScene.MaxSize; i++) {
