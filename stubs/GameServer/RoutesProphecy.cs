@@ -59,9 +59,10 @@ namespace GameServer
 		public readonly List<Prophecy> prophecies = new List<Prophecy>();
 		readonly Dictionary<Player, ProphecyUser> prophecy_users_ = new Dictionary<Player, ProphecyUser>();
 
-		public ProphecyUser ProphecyUserOf(string session_id)
+		public ProphecyUser ProphecyUserOf(string session_id) { return ProphecyUserOf(AccountOf(session_id)); }
+
+		public ProphecyUser ProphecyUserOf(Player account)
 		{
-			Player account = AccountOf(session_id);
 			if (!prophecy_users_.TryGetValue(account, out ProphecyUser user)) prophecy_users_[account] = user = new ProphecyUser();
 			return user;
 		}

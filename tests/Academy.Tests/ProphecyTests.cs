@@ -251,16 +251,20 @@ namespace Academy.Tests {
 			}, 3000);
 		}
 
+		/// <summary>The account's bet on a prophecy, and the prophecy settled on the correct answer (before the login).</summary>
+		static void Bet(GameServer.Server server, GameServer.Server.Player player, GameServer.Server.ProphecyBet bet, int correct) {
+			server.ProphecyUserOf(player).bets.Add(bet);
+			server.Settle(bet.prediction_id, correct);
+		}
+
 		/// <summary>A settled prophecy the player bet on (nothing, on a wrong answer): the list offers its result, yes
 		/// asks the server for it, the Answer scene marks the bet and the correct answer and reads the editor's
 		/// comment; through the show to its end the result is reported seen, and the server counts it.</summary>
 		[Fact]
 		public void AnswerResultsShowTheBetAndReportItSeen() {
-			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
+			// The player bet on a prophecy settled before the login (which brings the waiting result's badge).
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path, (s, player) => Bet(s, player, new GameServer.Server.ProphecyBet { prediction_id = 1, answer_id = 1, amount = 0, ods = 3.3 }, 2))) {
 				GameServer.Server.ProphecyUser user = server.ProphecyUserOf(GameConfig.SessionID);
-				user.bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 1, answer_id = 1, amount = 0, ods = 3.3 });
-				server.Settle(1, 2);
-				GameSystem.user.user_info.answerWaitBadge = server.AnswerWaitCount(GameConfig.SessionID);
 				RegisterProphecyList();
 				RegisterAnswer();
 				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
@@ -285,11 +289,8 @@ namespace Academy.Tests {
 		/// credits the payout) and the prophecy's enemy is fought.</summary>
 		[Fact]
 		public void AHitPaysOutAndLeadsToTheBattle() {
-			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path, (s, player) => Bet(s, player, new GameServer.Server.ProphecyBet { prediction_id = 1, answer_id = 2, amount = 100, ods = 1.6 }, 2))) {
 				GameServer.Server.ProphecyUser user = server.ProphecyUserOf(GameConfig.SessionID);
-				user.bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 1, answer_id = 2, amount = 100, ods = 1.6 });
-				server.Settle(1, 2);
-				GameSystem.user.user_info.answerWaitBadge = server.AnswerWaitCount(GameConfig.SessionID);
 				RegisterProphecyList();
 				RegisterAnswer();
 				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
@@ -307,10 +308,7 @@ namespace Academy.Tests {
 		/// prophecy's enemy (the one the server's battle/start hands out), and the battle against it follows.</summary>
 		[Fact]
 		public void AMissWithGoldLeadsToTheGroupChangeBattle() {
-			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
-				server.ProphecyUserOf(GameConfig.SessionID).bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 3, answer_id = 1, amount = 100, ods = 3.0 });
-				server.Settle(3, 2);
-				GameSystem.user.user_info.answerWaitBadge = server.AnswerWaitCount(GameConfig.SessionID);
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path, (s, player) => Bet(s, player, new GameServer.Server.ProphecyBet { prediction_id = 3, answer_id = 1, amount = 100, ods = 3.0 }, 2))) {
 				RegisterProphecyList();
 				RegisterAnswer();
 				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
