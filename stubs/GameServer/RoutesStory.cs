@@ -100,12 +100,14 @@ namespace GameServer
 					votes[arcana] = votes.GetValueOrDefault(arcana) + count;
 					account.votes[arcana] = account.votes.GetValueOrDefault(arcana) + count;
 				}
+				// A vote's reward (the client shows it when specialBonusFlag is false): a vote ticket back.
+				account.items[5]++;
 				return new JsonObject
 				{
 					["voteResponse"] = new JsonObject
 					{
 						["specialBonusFlag"] = false,
-						["voteSpRewardBonus"] = new JsonObject { ["presentList"] = new JsonArray(Present(2, 1, 1, "vote ticket")) },
+						["voteSpRewardBonus"] = new JsonObject { ["presentList"] = new JsonArray(Present(4, 5, 1, "vote ticket")) },
 						["votesTotal"] = Listed(votes.Select(v => (JsonNode)new JsonObject
 						{
 							["arcanaId"] = v.Key, ["voteTotal"] = v.Value, ["thisUserVote"] = mine.GetValueOrDefault(v.Key),
@@ -130,7 +132,7 @@ namespace GameServer
 			Route("common/eventSpecialBonus", q =>
 			{
 				AccountOf(q).gold += EventBonusGold;
-				return new JsonObject { ["presentList"] = new JsonArray(Present(1, 0, EventBonusGold, "gold")) };
+				return new JsonObject { ["presentList"] = new JsonArray(Present(2, 0, EventBonusGold, "gold")) };
 			});
 			// The event's battle costs 5 event battle tickets (item 4; useType 1) or 500 amethyst (useType 2), short of
 			// which it is refused (ErrorShortageTicket, ErrorShortageAmethyst); it starts as a battle/start does (the battle routes keep the battle),

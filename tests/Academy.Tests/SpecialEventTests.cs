@@ -94,7 +94,7 @@ namespace Academy.Tests {
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller.selectables, "ok_button_"), () => server.requests.Contains("vote/vote")));
 				Assert.Equal(2, server.votes[1]);
 				Assert.Equal(2, server.PlayerOf(GameConfig.SessionID).votes[1]);
-				Assert.Equal(1, server.PlayerOf(GameConfig.SessionID).items[5]);
+				Assert.Equal(1 + 1, server.PlayerOf(GameConfig.SessionID).items[5]);	// one ticket left, and the vote's reward
 
 				// The vote's own reward (its button shines), then the reward of the first vote total reached.
 				var contest = SceneKit.Get<SpecialEventContestObject>(controller.main_button, "contest_obj_");
