@@ -203,6 +203,8 @@ namespace Academy.Tests {
 			(typeof(ArcanaMixed.ArcanaMixidProduction), "status_flash_obj_", typeof(Common.EffectDepthSet)),
 			(typeof(ArcanaMixed.ArcanaMixidProduction), "arcana_back_eff_obj_", typeof(Common.EffectDepthSet)),
 			(typeof(ArcanaMixed.ArcanaRankUpProduction), "arcana_back_eff_obj_", typeof(Common.EffectDepthSet)),
+			(typeof(PlayerCommand), "chaged_prophecy_effect2_", typeof(TweenAlpha)),
+			(typeof(PlayerCommand), "chaged_prophecy_effect2_", typeof(TweenScale)),
 		};
 
 		/// <summary>A prefab of the battle scene: SceneKit's object, the components its code fetches (needs_), the
