@@ -112,13 +112,11 @@ namespace GameServer
 			}
 			// Every skill's script is the same blank one (its hits' damage shown, then the turn goes on): skill 0's, served
 			// under the names of the master data's skills and of the battle's fixed skills (ArcanaBattleSkill.SkillIDtoLuaFileName).
-			string skill_script = Path.Combine(cdn_root, "ArcanaBattle/skill/skill_000.lua");
-			if (File.Exists(skill_script))
+			if (cdn_files_.TryGetValue("ArcanaBattle/skill/skill_000.lua", out byte[] skill_script))
 				foreach (string skill in new[] { "skill_036", "skill_050", "StatusAdmire", "AutoSelfRecover", "Survival", "SpecialSkill" })
 				{
-					byte[] file = EncryptFile(File.ReadAllText(skill_script));
-					cdn_files_["ArcanaBattle/skill/" + skill + ".lua"] = file;
-					resource_list_.Add(Resource("ArcanaBattle/skill/" + skill + ".lua", true, file.Length));
+					cdn_files_["ArcanaBattle/skill/" + skill + ".lua"] = skill_script;
+					resource_list_.Add(Resource("ArcanaBattle/skill/" + skill + ".lua", true, skill_script.Length));
 				}
 		}
 	}

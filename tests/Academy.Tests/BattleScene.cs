@@ -435,14 +435,5 @@ namespace Academy.Tests {
 			yield return GameSystem.instance.StartCoroutine(routine);
 			done();
 		}
-
-		/// <summary>The scene's controller as GameSystem.LoadInstance hands it on, with the object pool its
-		/// Initialize makes.</summary>
-		public static T SceneController<T>(string pool) where T : Common.SceneControllerBase {
-			T controller = Host.Blank(typeof(T).Name, null, typeof(T)).GetComponent<T>();
-			controller.PoolCreate(pool, controller.gameObject, true);
-			Host.Set(GameSystem.instance, "scene_controller_", controller);
-			return controller;
-		}
 	}
 }
