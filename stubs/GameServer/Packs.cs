@@ -113,7 +113,7 @@ namespace GameServer
 			// Every skill's script is the same blank one (its hits' damage shown, then the turn goes on): skill 0's, served
 			// under the names of the master data's skills and of the battle's fixed skills (ArcanaBattleSkill.SkillIDtoLuaFileName).
 			if (cdn_files_.TryGetValue("ArcanaBattle/skill/skill_000.lua", out byte[] skill_script))
-				foreach (string skill in new[] { "skill_036", "skill_050", "StatusAdmire", "AutoSelfRecover", "Survival", "SpecialSkill" })
+				foreach (string skill in new[] { "skill_036", "skill_040", "skill_050", "StatusAdmire", "AutoSelfRecover", "Survival", "SpecialSkill" })
 				{
 					cdn_files_["ArcanaBattle/skill/" + skill + ".lua"] = skill_script;
 					resource_list_.Add(Resource("ArcanaBattle/skill/" + skill + ".lua", true, skill_script.Length));

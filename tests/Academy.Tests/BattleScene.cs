@@ -15,8 +15,8 @@ namespace Academy.Tests {
 	/// and the taps a player makes through the battle; the battle's controller with its Lua chunks and container as the
 	/// battle states leave them.</summary>
 	static class BattleScene {
-		/// <summary>The plain attack the master data's arcanas know and a sure poisoning (the server's skills).</summary>
-		public const int AttackSkill = GameServer.Server.AttackSkill, PoisonSkill = GameServer.Server.PoisonSkill;
+		/// <summary>The plain attack the master data's arcanas know, a sure poisoning and the player's skill (the server's skills).</summary>
+		public const int AttackSkill = GameServer.Server.AttackSkill, PoisonSkill = GameServer.Server.PoisonSkill, PlayerSkill = GameServer.Server.PlayerSkill;
 
 		/// <summary>The server's master rows for the arcanas given as {id, hp, pow, def, agi[, skill]} (before the login
 		/// that downloads them).</summary>
@@ -199,6 +199,7 @@ namespace Academy.Tests {
 			(typeof(BattleArcanaIcon), "", typeof(TweenPosition)),
 			(typeof(BattleArcanaIcon), "", typeof(TweenScale)),
 			(typeof(ArcanaObject), "effect_arcana", typeof(UITexture)),
+			(typeof(ArcanaBattle.ArcanaCardObject), "arrow", typeof(UISprite)),
 			(typeof(ArcanaMixed.ArcanaEvpUp), "evp_bar_eff_", typeof(Common.EffectDepthSet)),
 			(typeof(ArcanaMixed.ArcanaMixidProduction), "status_flash_obj_", typeof(Common.EffectDepthSet)),
 			(typeof(ArcanaMixed.ArcanaMixidProduction), "arcana_back_eff_obj_", typeof(Common.EffectDepthSet)),
@@ -227,6 +228,8 @@ namespace Academy.Tests {
 			(typeof(SelectArcanaList), "create_prefab_.card", new[] { typeof(UISprite), typeof(BoxCollider), typeof(ArcanaBattleSelectButton) }),
 			(typeof(SelectArcanaList), "create_prefab_.line", new[] { typeof(UIGrid) }),
 			(typeof(BattleReserveList), "reserve_button_obuject_", new[] { typeof(UISprite), typeof(BoxCollider), typeof(MyRoom.ReserveBattleButton) }),
+			(typeof(PlayerCommand), "create_prefabs_.command", new[] { typeof(UISprite), typeof(BoxCollider), typeof(SkillPanel) }),
+			(typeof(PlayerCommand), "create_prefabs_.skill_confirmation", new[] { typeof(UIPanel), typeof(SkillConfirmation) }),
 		};
 
 		/// <summary>Serialised lists the code indexes: (owner, field, entries), each entry a filled new item.</summary>
@@ -246,6 +249,7 @@ namespace Academy.Tests {
 		static readonly (Type owner, string field)[] hidden_ = {
 			(typeof(SkillConfirmation), ""),
 			(typeof(SkillConfirmation), "mp_bar_"),
+			(typeof(PlayerCommand), "command_list_"),
 			(typeof(ArcanaMixed.ArcanaRankUpProduction), "start_eff_obj_"),
 			(typeof(ArcanaMixed.ArcanaRankUpProduction), "evolution_object_"),
 			(typeof(ArcanaMixed.ArcanaRankUpProduction), "rank_up_end_button_"),
@@ -306,6 +310,24 @@ namespace Academy.Tests {
 						pages.Add(data);
 					}
 				}
+				if (o is PlayerCommand command) {
+					// The skill list: its out area, close button, page number and scroll view, whose centring holds the pages
+					// ("page" and the index, as SkillPageOnCenter reads the centred one), a grid each for the skill panels.
+					foreach (string field in new[] { "skill_out_area_", "skill_out_button_", "skill_page_num_", "scroll_view_" })
+						SceneKit.Get<Component>(command, field).transform.parent = SceneKit.Get<GameObject>(command, "command_list_").transform;
+					Transform center = SceneKit.Get<Component>(command, "skill_page_center_").transform;
+					center.parent = SceneKit.Get<Component>(command, "scroll_view_").transform;
+					var pages = SceneKit.Get<System.Collections.IList>(command, "skill_list_obj");
+					for (int i = 0; i < 4; i++) {
+						object page = Activator.CreateInstance(pages.GetType().GetGenericArguments()[0], true);
+						Host.Set(page, "base_trans_", Host.Blank("page" + i, center).transform);
+						Host.Set(page, "skill_list_left", Host.Blank("grid", SceneKit.Get<Transform>(page, "base_trans_"), typeof(UIGrid)).GetComponent<UIGrid>());
+						pages.Add(page);
+					}
+				}
+				if (o is SkillConfirmation confirmation)
+					// The MP cost in its own group, which a skill without a cost hides.
+					SceneKit.Get<Component>(confirmation, "use_mp_").transform.parent = Host.Blank("mp", confirmation.transform).transform;
 				if (o is BattleProphecyObject prophecy)
 					// Its buttons and its confirm panel, each under a parent it shows when the percentage is up.
 					foreach (string[] group in new[] { new[] { "buttons", "finish_button_", "continue_button_" }, new[] { "panel", "confirm_", "not_confirm_" } }) {

@@ -89,9 +89,10 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>A battle from my room's battle menu: the server starts it, the battle scene loads, the best deck is
-		/// chosen on its button (the deck decision refreshes the player's arcanas from the server), the states play the
-		/// turns with the Lua rules (25 a hit, 30 a critical one: the enemy's 100 HP fall by 75 to 90 in the first round)
-		/// until the enemy falls; the end is sent and the server records it; the result screens lead back to my room.</summary>
+		/// chosen on its button (the deck decision refreshes the player's arcanas from the server), the player's skill is
+		/// used from the skill list in the first round, the states play the turns with the Lua rules (25 a hit, 30 a critical
+		/// one: the enemy's 100 HP fall by 75 to 90 in the first round) until the enemy falls; the end is sent and the server
+		/// records it; the result screens put the captured enemy among the player's cards and lead back to my room.</summary>
 		[Fact]
 		public void AWonBattleFromMyRoomPlaysItsTurnsUntilTheEnemyFallsAndEndsOnTheServer() {
 			server_ = RoomScene.Boot(folder_.path, BattleScene.Account);
@@ -107,6 +108,18 @@ namespace Academy.Tests {
 			Assert.Equal(50, GameSystem.arcana_manager.GetHasArcanaData(10).hp);
 			Assert.Null(GameSystem.arcana_manager.GetHasArcanaData(900));
 			ArcanaBattleContainer container = AppGameData.temporary.arcana_battle_container;
+
+			// The skill list: opened on the command button, closed on its out button, opened again; the player's skill (the
+			// level's) aimed at the enemy is the player's action of the turn, and the list closes.
+			PlayerCommand command = battle.player_command;
+			GameObject list = SceneKit.Get<GameObject>(command, "command_list_");
+			Func<Component> open = () => !SceneKit.Get<bool>(command, "is_move") && command.push_skill_open != null ? SceneKit.Get<Component>(command, "command_button_") : null;
+			Assert.True(SceneKit.Tap(open, () => list.activeSelf));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(command, "skill_out_button_"), () => !list.activeSelf));
+			Assert.True(SceneKit.Tap(open, () => list.activeSelf));
+			Assert.True(SceneKit.Tap(() => Assert.Single(command.skill_panel_list_), () => !list.activeSelf));
+			SceneKit.Click(container.arcana_objects[4]);
+			Assert.Equal(BattleScene.PlayerSkill, container.use_player_skill);
 			var enemy_hp = new System.Collections.Generic.List<int>();
 			Assert.True(BattleScene.Watch(battle, server_, () => {
 				int? hp = container.arcana_objects?.ElementAtOrDefault(4)?.parameter?.current_hp;
@@ -115,6 +128,7 @@ namespace Academy.Tests {
 			}));
 
 			Assert.Contains(100 - enemy_hp[1], new[] { 75, 80, 85, 90 });
+			Assert.Equal("5/10", SceneKit.Get<UILabel>(SceneKit.Get<object>(command, "parameter_"), "mp_").text);	// the skill's 5 MP spent
 			int battle_id = container.battle_environment.battle_id;
 			Assert.Equal(new[] { 1, 10, 19 }, container.battle_arcana_entry_list.Take(3).Select(a => a.id));
 			Assert.True(container.battle_environment.is_win);
@@ -124,6 +138,9 @@ namespace Academy.Tests {
 			Assert.Equal(new[] { 10, 15, 10 }, new[] { 1, 10, 19 }.Select(id => server_.PlayerOf(GameConfig.SessionID).arcana[id].exp));
 
 			Assert.True(BattleScene.Result(battle));
+			// The enemy captured (the server's draw for this battle) is among the player's cards as a new one.
+			Assert.True(server_.battles[battle_id].captured);
+			Assert.Equal((900, 1), (GameSystem.arcana_manager.GetHasArcanaData(900)?.id, GameSystem.arcana_manager.GetHasArcanaData(900)?.isNew));
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
 			Assert.NotNull(RoomScene.Settle());
 			Assert.Equal(-1, ArcanaBattleResume.GetState());

@@ -230,6 +230,10 @@ namespace Academy.ArcanaBattle
 			bool capture = api.data != null && api.data.captureResult == 1;
 			if (!capture) {
 				NotCaptureResultOpen();
+			} else {
+				// 捕獲したアルカナ (合成なら合成後) を手持ちへ, as the present box adds a card.
+				API.MixedArcanaData got = api.data.mixedArcanaData ?? api.data.getArcanaData;
+				GameSystem.arcana_manager.SetUserArcanaData(got.id, got.exp, got.evp, is_new_capture ? 1 : -1, -1, -1, got.allDispRank);
 			}
 			if (push_roulette_end != null) {
 				push_roulette_end(capture);
