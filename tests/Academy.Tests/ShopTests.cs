@@ -83,7 +83,7 @@ namespace Academy.Tests {
 
 		[Fact]
 		public void SummonDrawsTheServersCardsForATicketAndForAmethyst() {
-			using (GameServer.Server server = ShopScene.Boot(folder_.path, (_, player) => (player.amethyst, player.free_amethyst, player.items[2]) = (1000, 100, 1))) {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path, (_, player) => (player.amethyst, player.free_amethyst, player.items[2]) = (1000, 100, 2))) {
 				var account = server.AccountOf(GameConfig.SessionID);
 				server.summon_pool.Add(new GameServer.Server.Card { arcanaId = 136, suitId = 2, number = 2, rank = 1 });
 				var manager = OpenSummon();
@@ -91,8 +91,8 @@ namespace Academy.Tests {
 				// The normal summon, for the ticket.
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(manager.summon_type_select, "normal_summon_param_"), "summon_button_")));
 				Assert.Equal(new[] { GameServer.Server.SuitName(account.arcana.Values.Single().suit_id, account.arcana.Values.Single().number) }, PlaySummon(manager));
-				Assert.Equal(0, account.items[2]);
-				Assert.Equal(0, GameSystem.user.item_data.summon_ticket);
+				Assert.Equal(1, account.items[2]);
+				Assert.Equal(1, GameSystem.user.item_data.summon_ticket);
 
 				// The rare summon (the oracle's banner), one card for amethyst: a card not owned yet (an owned one is mixed).
 				server.summon_pool.RemoveAll(c => c.arcanaId == account.arcana.Values.Single().arcana_id);

@@ -392,7 +392,7 @@ namespace Academy.Summon {
 			}
 
 			// 召喚成功
-			GameSystem.user.item_data.summon_ticket = 0;
+			GameSystem.user.item_data.summon_ticket--;
 
 			// 受け取ったデータ等を渡して　演出を行う場所に行かせるスクリプト側にはリストの結果が入る
 			manager_.summon_effect_view.SummonStart(summon_data, Common.GameData.SummonType.Normal);
