@@ -268,6 +268,17 @@ namespace Academy.Tests {
 				Assert.Contains("common/printRecovery", server.requests);
 				Assert.Equal(300 - 250, server.AccountOf(GameConfig.SessionID).free_amethyst);
 				Assert.Equal(300 - 250, GameSystem.user.item_data.amethyst);
+
+				// The sheet closed, a second re-print is short of amethyst: its popup's no leads back to the re-print popup.
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(sheet, "back_button_"), () => sheet == null));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[3]));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(view, "yes_button_")));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(view, "yes_button_")));
+				object shortage = SceneKit.Get<object>(shop.shop_manager.non_amethyst_pop, "param_obj_");
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(shortage, "no_button_"), () => !SceneKit.Get<GameObject>(shortage, "base_object_").activeSelf));
+				Assert.True(SceneKit.Get<GameObject>(view, "base_object_").activeInHierarchy);
+				Assert.Single(server.requests, "common/printRecovery");
+				Assert.Equal(300 - 250, server.AccountOf(GameConfig.SessionID).free_amethyst);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
