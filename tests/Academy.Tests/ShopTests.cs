@@ -17,9 +17,12 @@ namespace Academy.Tests {
 			folder_.Dispose();
 		}
 
-		/// <summary>Opens the shop (OpenShop), whose controller's pool the amethyst store (GameSystem.store_manager) spawns its rows in: the store.</summary>
+		/// <summary>Opens the shop (OpenShop) and taps its amethyst button, which asks the server for the birth month and opens
+		/// the amethyst store (GameSystem.store_manager, its rows spawned in the shop controller's pool) or first the shop's
+		/// age popup: the store.</summary>
 		ItemStoreManager Store() {
-			OpenShop();
+			var shop = OpenShop();
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[0]));
 			return GameSystem.store_manager;
 		}
 
@@ -32,7 +35,6 @@ namespace Academy.Tests {
 				// The test's own call: the store will complete the next purchase of this product.
 				GoogleIAB.CompleteNextPurchaseForTest(new GoogleSkuInfo { productId = "amethyst_500", title = "500 Amethyst (Academy)", price = "¥980", priceCurrencyCode = "JPY" });
 				ItemStoreManager store = Store();
-				store.BirthCheckOpen();
 				Assert.True(Engine.RunUntil(() => Items(store).Count == 1, 300));
 				Assert.Contains("bridge/getBirth", server.requests);
 				Assert.Contains("product/getIdAndroid", server.requests);
@@ -337,7 +339,6 @@ namespace Academy.Tests {
 					});
 				GoogleIAB.CompleteNextPurchaseForTest(new GoogleSkuInfo { productId = "amethyst_500", title = "500 Amethyst (Academy)", price = "¥980", priceCurrencyCode = "JPY" });
 				ItemStoreManager store = Store();
-				store.BirthCheckOpen();
 				Assert.True(Engine.RunUntil(() => Items(store).Count == 1, 600));
 
 				Assert.Empty(GameConfig.game_config_data.purchase_trans_list);
@@ -351,14 +352,11 @@ namespace Academy.Tests {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
 				GoogleIAB.CompleteNextPurchaseForTest(new GoogleSkuInfo { productId = "amethyst_500", title = "500 Amethyst (Academy)", price = "¥980", priceCurrencyCode = "JPY" });
 				ItemStoreManager store = Store();
-				var age = SceneKit.Get<AccountingAgePopup>(store, "age_popup_");
+				var age = SceneKit.Get<AccountingAgePopup>(GameSystem.scene_controller.GetComponent<Academy.Shop.ShopController>().shop_manager.amethyst_menu, "accounting_age_");
 				var buttons = new[] { "registration_", "confirmation_" }.Select(view => SceneKit.Get<Component>(SceneKit.Get<object>(age, view), "select_button_")).ToList();
-				store.BirthCheckOpen();
-				Assert.True(Engine.RunUntil(() => SceneKit.Get<object>(SceneKit.Get<object>(age, "registration_"), "base_obj_") is GameObject g && g.activeInHierarchy, 300));
+				Assert.True(SceneKit.Tap(() => buttons[0]));
 				Assert.Empty(Items(store));
-
-				SceneKit.Click(buttons[0]);
-				SceneKit.Click(buttons[1]);
+				Assert.True(SceneKit.Tap(() => buttons[1]));
 				Assert.True(Engine.RunUntil(() => Items(store).Count == 1, 300));
 				// The pull-downs start on April 1985.
 				Assert.Equal("1985-04", server.ShopUserOf(GameConfig.SessionID).birth_year_month);
