@@ -97,8 +97,8 @@ namespace Academy.Tests {
 		[Fact]
 		public void ReturningMidStoryBookmarksItAndResumingSkipsToThere() {
 			using (GameServer.Server server = Start()) {
-				StoryManager.SetStoryNumber(1, 1);
-				GameSystem.scene_manager.NextScene((int)SceneName.Story);
+				GameSystem.scene_manager.NextScene((int)SceneName.BookShelf);
+				TapBook(1, 1);
 				Assert.True(Engine.RunUntil(ChoiceOpen, 3000));
 				StoryButtonTemplate back = UnityEngine.Object.FindObjectOfType<StoryController>().return_button;
 				Assert.True(Engine.RunUntil(() => back.flag == 1, Host.WaitFrames));
@@ -110,8 +110,9 @@ namespace Academy.Tests {
 				Data saved = StoryExternalData.Instance.data;
 				Assert.Equal((1, 1, 1, false), (saved.chapter, saved.part, saved.currentReadIndex, saved.battleMode));
 
-				StoryManager.SetStoryNumber(1, 1, true);
-				GameSystem.scene_manager.NextScene((int)SceneName.Story);
+				// The bookmarked book asks whether to go on from the bookmark: OK.
+				TapBook(1, 1);
+				Assert.True(SceneKit.TapPopup(() => Engine.LoadedScene == SceneName.Story.ToString()));
 				Assert.True(Engine.RunUntil(() => AdvLuaController.GetInstance()?.is_continue_skipping == true, 3000));
 				Assert.True(Engine.RunUntil(ChoiceOpen, 3000));
 				Assert.True(Host.Tap("choice_0"));
@@ -134,8 +135,8 @@ namespace Academy.Tests {
 		[InlineData("The Tower", false, "Think about it again.")]
 		public void WrittenAnswerIsJudgedByTheServerAndTheScriptTakesItsBranch(string typed, bool right, string said) {
 			using (GameServer.Server server = Start()) {
-				StoryManager.SetStoryNumber(1, 2);
-				GameSystem.scene_manager.NextScene((int)SceneName.Story);
+				GameSystem.scene_manager.NextScene((int)SceneName.BookShelf);
+				TapBook(1, 2);
 				StoryTextInput input = null;
 				Assert.True(Engine.RunUntil(() => AdvLuaController.GetInstance()?.is_playing == true
 					&& (input = UnityEngine.Object.FindObjectOfType<StoryTextInput>()).is_busy, 3000));
@@ -185,6 +186,11 @@ namespace Academy.Tests {
 					Assert.Equal(last, SceneKit.Get<UISprite>(book.GetComponent<BookShelf.BookObject>(), "last_book_").gameObject.activeSelf);
 				}
 			}
+		}
+
+		/// <summary>Taps the shelf's book of a chapter's part once the shelf takes taps.</summary>
+		static void TapBook(int chapter, int part) {
+			Assert.True(SceneKit.Tap(() => Array.Find(UnityEngine.Object.FindObjectsOfType<BookShelf.BookObject>(), b => b.chapter_disp == chapter && b.data.adv_id == part)?.GetComponent<Academy.UI.DecisionButton>()));
 		}
 
 		/// <summary>The chapter list, fetched as the login does.</summary>
