@@ -68,16 +68,14 @@ namespace Academy.Tests {
 			SceneKit.Needs(root, needs_);
 		}
 
-		/// <summary>Effects are art loaded from asset bundles: blank prefabs (a "body" child with its animator), put in
-		/// the effect manager's table as its loader leaves them.</summary>
-		public static System.Collections.Generic.Dictionary<string, GameObject> Effects(MonoBehaviour manager, params string[] names) {
-			var table = SceneKit.Get<System.Collections.Hashtable>(manager, "effect_table");
+		/// <summary>Effects are art in the asset bundles of the effect packs, which the effect managers bind and load
+		/// themselves: blank prefabs (a "body" child with its animator), registered under the bundles' asset names.</summary>
+		public static System.Collections.Generic.Dictionary<string, GameObject> Effects(params string[] names) {
 			var made = new System.Collections.Generic.Dictionary<string, GameObject>();
 			foreach (string name in names) {
 				GameObject go = Host.Blank(name, null);
 				Host.Blank("body", go.transform, typeof(Animator));
-				Engine.Prefab(go);
-				table[name] = go.transform;
+				Engine.RegisterResource(name + ".prefab", go);
 				made[name] = go;
 			}
 			return made;

@@ -104,6 +104,7 @@ namespace Academy.Tests {
 		/// <summary>The Prophecy scene (with the launcher and header): controller and state machine, the manager prefab
 		/// with the prefabs it pools (answer buttons, question panel, bet popup, time line, amethyst and special popups).</summary>
 		static void RegisterProphecy() {
+			ProphecyScene.Effects("ef_answer_flameflash", "ef_answer_flash", "ef_answer_prophecy_00", "ef_answer_prophecy_01");
 			SceneKit.Register(SceneName.Prophecy, center => {
 				SceneKit.Atlases(center, "Common", "Prophecy");
 				GameObject scene = SceneKit.Object("Prophecy", null, go => {
@@ -123,9 +124,7 @@ namespace Academy.Tests {
 					Host.Set(c, "prophecy_manager_object_", manager);
 					foreach (string material in new[] { "material_prophecy_list", "material_prophecy", "material_arcana_book", "material_myroom" })
 						Host.Set(c, material, new Material((Shader)null));
-					var effects = Host.Blank("effect_manager", go.transform, typeof(Academy.Prophecy.ProphecyEffectManager)).GetComponent<Academy.Prophecy.ProphecyEffectManager>();
-					ProphecyScene.Effects(effects, "ef_answer_flameflash", "ef_answer_flash", "ef_answer_prophecy_00", "ef_answer_prophecy_01");
-					Host.Set(c, "effect_manager_", effects);
+					Host.Set(c, "effect_manager_", Host.Blank("effect_manager", go.transform, typeof(Academy.Prophecy.ProphecyEffectManager)).GetComponent<Academy.Prophecy.ProphecyEffectManager>());
 				}, typeof(Academy.Prophecy.ProphecyController), typeof(Academy.Prophecy.ProphecyState));
 				ProphecyScene.Ready(scene);
 				return scene.GetComponent<Academy.Prophecy.ProphecyController>();
@@ -200,6 +199,10 @@ namespace Academy.Tests {
 		/// <summary>The Answer scene: controller and state machine, the answer manager prefab with the parts it pools
 		/// (production, question panel, answer rows, odds result, player result, group change), and the effects.</summary>
 		static void RegisterAnswer() {
+			var art = ProphecyScene.Effects("ef_answer_brackout", "ef_answer_confetti", "ef_answer_confidence", "ef_answer_congratulation", "ef_answer_failure",
+				"ef_answer_flameflash_00", "ef_answer_flameflash_correct_00", "ef_answer_gold_get", "ef_answer_just_01", "ef_answer_levelup",
+				"ef_answer_levelup_flash", "ef_answer_miss", "ef_answer_start", "ef_answer_whiteout", "ef_battle_trance_discovery_00");
+			art["ef_answer_levelup_flash"].AddComponent<Academy.Common.EffectDepthSet>();
 			SceneKit.Register(SceneName.Answer, center => {
 				SceneKit.Atlases(center, "Common", "Prophecy");
 				GameObject scene = SceneKit.Object("Answer", null, go => {
@@ -225,12 +228,7 @@ namespace Academy.Tests {
 					Host.Set(c, "answer_manager_trans_", manager.transform);
 					foreach (string material in new[] { "material_answeron", "material_prophecy_list", "material_prophecy" })
 						Host.Set(c, material, new Material((Shader)null));
-					var effects = Host.Blank("effect_manager", go.transform, typeof(Academy.Answer.AnswerEffectManager)).GetComponent<Academy.Answer.AnswerEffectManager>();
-					var art = ProphecyScene.Effects(effects, "ef_answer_brackout", "ef_answer_confetti", "ef_answer_confidence", "ef_answer_congratulation", "ef_answer_failure",
-						"ef_answer_flameflash_00", "ef_answer_flameflash_correct_00", "ef_answer_gold_get", "ef_answer_just_01", "ef_answer_levelup",
-						"ef_answer_levelup_flash", "ef_answer_miss", "ef_answer_start", "ef_answer_whiteout", "ef_battle_trance_discovery_00");
-					art["ef_answer_levelup_flash"].AddComponent<Academy.Common.EffectDepthSet>();
-					Host.Set(c, "effect_manager_", effects);
+					Host.Set(c, "effect_manager_", Host.Blank("effect_manager", go.transform, typeof(Academy.Answer.AnswerEffectManager)).GetComponent<Academy.Answer.AnswerEffectManager>());
 				}, typeof(Academy.Answer.AnswerController), typeof(Academy.Answer.AnswerState));
 				ProphecyScene.Ready(scene);
 				return scene.GetComponent<Academy.Answer.AnswerController>();
