@@ -9,32 +9,14 @@ namespace Academy.Tests {
 	/// fields filled the way host/ fills a prefab's.</summary>
 	public static class ProphecyScene {
 		/// <summary>Logs in as the program does (SceneKit.Login: the master data the group's scenes read comes with the
-		/// download; the account's tutorials finished, before sets the rest first), then the GameSystem prefab parts the tests use
-		/// (launcher badges, the header's move curves, the yes/no popup).</summary>
+		/// download; the account's tutorials finished, before sets the rest first). The GameSystem prefab (host/Host.cs)
+		/// holds the launcher's buttons with their badges and the header's move curves.</summary>
 		public static GameServer.Server Boot(string folder, Action<GameServer.Server, GameServer.Server.Player> before = null) {
 			// The tutorials finished (the server's, which /tutorial/finished brings), so no tutorial question interrupts.
-			GameServer.Server server = SceneKit.Login(folder, (s, player) => {
+			return SceneKit.Login(folder, (s, player) => {
 				player.tutorials.AddRange(Array.ConvertAll((Academy.Tutorial.TutorialContrller.TutorialSequence[])Enum.GetValues(typeof(Academy.Tutorial.TutorialContrller.TutorialSequence)), t => (int)t));
 				before?.Invoke(s, player);
 			});
-			// The launcher prefab's six scene buttons, each with its badge (what the button's Start finds; the
-			// launcher stays hidden here).
-			for (int i = 0; i < (int)Academy.Launcher.Launcher.LauncherScene.MaxSize; i++) {
-				if (GameSystem.launcher.button_list.Count <= i) {
-					GameObject button = Host.Blank("launcher_button" + i, GameSystem.launcher.transform, typeof(BoxCollider), typeof(Academy.Launcher.LauncherButton));
-					Host.Fill(button.GetComponent<Academy.Launcher.LauncherButton>(), button.transform);
-					GameSystem.launcher.button_list.Add(button.GetComponent<Academy.Launcher.LauncherButton>());
-				}
-				Academy.Launcher.LauncherButton b = GameSystem.launcher.button_list[i];
-				if (b.badg == null) {
-					GameObject badge = Host.Blank("badge", b.transform, typeof(Academy.Common.BadgeNum));
-					Host.Fill(badge.GetComponent<Academy.Common.BadgeNum>(), badge.transform);
-					Host.Set(b, "badg_", badge.GetComponent<Academy.Common.BadgeNum>());
-				}
-			}
-			// The header's move animations (the back button's) as its prefab holds them.
-			SceneKit.Curves(GameSystem.header, 0.1f);
-			return server;
 		}
 
 		/// <summary>Objects the game's prefabs give a component that the code fetches with GetComponent: (owner,
