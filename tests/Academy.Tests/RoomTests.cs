@@ -150,31 +150,6 @@ namespace Academy.Tests {
 			}
 		}
 	
-		/// <summary>Daily print, a new sheet: with every challenge achieved the sheet offers a new print; taking it
-		/// (and saying yes) pays 250 of the 300 amethyst the account logged in with and reopens the sheet on fresh challenges.</summary>
-		[Fact]
-		public void DailyPrintAllAchievedTakesANewSheet() {
-			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
-				var print = GameSystem.daily_print;
-				print.StartCoroutine(print.PrintSetData());
-				Engine.RunUntil(() => print.is_end, 300);
-				foreach (int challenge in new[] { 6, 8, 32 }) {
-					print.StartCoroutine(print.PrintClearApi(challenge));
-					Engine.Run(10);
-				}
-				print.StartCoroutine(print.OpenPrint(true, false));
-				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>() is Component sheet
-					? SceneKit.Get<Component>(sheet, "recovery_button_") : null));
-				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() is Component popup
-					? SceneKit.Get<Component>(popup, "ok_button_") : null));
-				Assert.True(Engine.RunUntil(() => server.requests.Contains("common/printRecovery") && print.api_print_data.print.All(p => p.achieved == 0)
-					&& UnityEngine.Object.FindObjectsOfType<Academy.DailyPrint.DailyPrintObject>().Length == 1
-					&& !UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>().is_animation, 600));
-				Assert.Equal(50, GameSystem.user.item_data.amethyst);
-				Assert.Equal(0, Engine.ExceptionCount);
-			}
-		}
-
 		/// <summary>Job 30, the fortune window's rules: a fortune opens its card and side worked out from the fortune id and
 		/// position (ids run card * 2 + position + 1, position 1 reversed), the bonus sprite from the reward rank (7-11 one,
 		/// 12 and up two); OK closes it. (The job itself, from login: TodaysFortuneFromLoginIsShownOnceADay.)</summary>

@@ -1,3 +1,4 @@
+-- Battle rules (plain, for the server stand-in's CDN): the arcana property values the battle's Lua rules hand back.
 function GetSurvival() return 10, 20, 30 end
 function GetOpeningArousalValue() return 0 end
 function GetArousalValue() return 0, 0 end

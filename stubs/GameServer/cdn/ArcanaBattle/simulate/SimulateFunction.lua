@@ -1,3 +1,4 @@
+-- Battle rules (plain, for the server stand-in's CDN): the damage, arousal and skill-point values of a battle turn.
 function GetDamageSwingRange() return 100, 101, 100, 101 end
 function GetArousalUp() return 50, 100, 100 end
 function GetCondDamagePoint() return 1, 10 end

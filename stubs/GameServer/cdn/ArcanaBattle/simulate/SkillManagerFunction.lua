@@ -1,3 +1,4 @@
+-- Battle rules (plain, for the server stand-in's CDN): the skill manager's guard, turn, poison and buff values.
 function GetWGuard(id) return false end
 function IsResaveDouble(id) return false end
 function GetSkillTurn(t) return 2, 2 end
