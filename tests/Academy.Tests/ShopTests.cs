@@ -13,7 +13,6 @@ namespace Academy.Tests {
 
 		public void Dispose() {
 			Engine.Reset();
-			ShopScene.Leave();
 			folder_.Dispose();
 		}
 
