@@ -47,8 +47,6 @@ namespace Academy.Tests {
 			Assert.Equal(chance, enemy.max_action_probability);
 		}
 
-		/// <summary>A battle left at its select window (reserve): the server keeps it and the local resume file goes;
-		/// back in my room, the reserved battles' list shows it and picking it loads the battle scene on the same battle.</summary>
 		/// <summary>Reserved battles from my room's battle menu: with none the list's notice closes back to the menu; two
 		/// battles left at their select window are saved and listed, the list's back button closes it and the menu takes
 		/// taps again; one resumed and left again is saved again, the other resumed and escaped is deleted.</summary>
