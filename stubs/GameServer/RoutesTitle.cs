@@ -94,14 +94,26 @@ namespace GameServer
 			return texts.ToJsonString();
 		}
 
-		/// <summary>Images the client reads from the install folder: the tutorial's story backgrounds and the avatar parts
-		/// (blank placeholders, served plain; the art read by name is packed, see Packs).</summary>
-		static readonly string[] images_ = new[] { "story/background/story2_bg_01.png" }.Concat(AvatarParts()).ToArray();
+		/// <summary>Images the client reads from the install folder: the tutorial's story backgrounds, and the avatar parts
+		/// (blank placeholders, served plain, see AvatarParts; the art read by name is packed, see Packs).</summary>
+		static readonly string[] images_ = { "story/background/story2_bg_01.png" };
+
+		/// <summary>What character making offers each sex (its prefab's parts lists): category (2 hair, 3 face, 4 eye
+		/// colour) and id, three of each, the first the default. Hairs and faces are equipment ids (sex, category, item,
+		/// colour 0), eye colours their number.</summary>
+		public static IEnumerable<(int category, int id)> MakeParts(int sex)
+		{
+			foreach (int category in new[] { 2, 3, 4 })
+				for (int i = 0; i < 3; i++)
+					yield return (category, category == 4 ? i : sex * 10000000 + category * 100000 + i * 100);
+		}
 
 		/// <summary>The avatar parts of each sex, named as AvatarData names them (sex, category, id, colour): every
-		/// category's items 0 and 1 in colour 0, which character making and the classmates (item 1, see Equipments) wear,
-		/// and the depth maps of the default avatar's (CharacterCoordinator.DefalutAvatar: body, eyes, mouth, head
-		/// accessory and head) and of the classmates' hair and face (the other parts are drawn without one).</summary>
+		/// category's items 0 and 1 in colour 0, which the default avatar and the classmates (item 1, see Equipments) wear;
+		/// what character making offers: its hairs, and its faces in each eye colour (drawn as category 1, the eye colour
+		/// as the colour); the shop's hairs and clothes by their ids; and the depth maps of the default avatar's
+		/// (CharacterCoordinator.DefalutAvatar: body, eyes, mouth, head accessory and head) and of the classmates' hair
+		/// and face (the other parts are drawn without one).</summary>
 		static IEnumerable<string> AvatarParts()
 		{
 			foreach (int sex in new[] { 1, 2 })
@@ -109,9 +121,15 @@ namespace GameServer
 				for (int category = 0; category < 16; category++)
 					for (int id = 0; id < 2; id++)
 						yield return string.Format("avatar_{0}{1:00}{2:000}00.png", sex, category, id);
+				var parts = MakeParts(sex).ToList();
+				foreach (var hair in parts.Where(p => p.category == 2)) yield return string.Format("avatar_{0:D8}.png", hair.id);
+				foreach (var face in parts.Where(p => p.category == 3))
+					foreach (var eye in parts.Where(p => p.category == 4))
+						yield return string.Format("avatar_{0}01{1:000}{2:00}.png", sex, face.id / 100 % 1000, eye.id);
 				foreach (string part in new[] { "0000000", "0100000", "0200000", "0500100", "0800000", "0200100", "0300100" })
 					yield return "avatar_" + sex + part + "_depth.png";
 			}
+			foreach (Ware ware in ShopHairs.Concat(ShopEquips)) yield return string.Format("avatar_{0:D8}.png", ware.id);
 		}
 
 		/// <summary>Version of every resource file and of the resource list.</summary>
@@ -134,7 +152,7 @@ namespace GameServer
 				cdn_files_[name] = file;
 				resource_list_.Add(Resource(name, true, file.Length));
 			}
-			foreach (string name in images_)
+			foreach (string name in images_.Concat(AvatarParts()).Distinct())
 			{
 				cdn_files_[name] = new byte[] { 0 };
 				resource_list_.Add(Resource(name, false, 1));

@@ -146,12 +146,11 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>A character-making parts list (a text asset of the prefab, one per sex): three hairs and three faces of
-		/// that sex (id: sex, category, number, colour) and three eye colours, the first of each the default.</summary>
+		/// that sex and three eye colours, the first of each the default, as the CDN serves their art (Server.MakeParts).</summary>
 		static string AvatarParts(int sex) {
 			var parts = new List<string>();
-			foreach ((string name, int category) in new[] { ("hair", 2), ("face", 3), ("eye", 4) })
-				for (int i = 0; i < 3; i++)
-					parts.Add("{\"name\":\"" + name + i + "\",\"category\":" + category + ",\"id\":" + (category == 4 ? i : sex * 10000000 + category * 100000 + i * 100) + "}");
+			foreach (var (category, id) in GameServer.Server.MakeParts(sex))
+				parts.Add("{\"name\":\"part" + parts.Count + "\",\"category\":" + category + ",\"id\":" + id + "}");
 			return "[" + string.Join(",", parts) + "]";
 		}
 	}

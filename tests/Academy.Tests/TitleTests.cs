@@ -87,7 +87,7 @@ namespace Academy.Tests {
 
 		/// <summary>Job 4: a new device goes from Loading into the prologue, whose script calls character making. There the
 		/// player answers the teacher, picks the sex (woman), is refused finishing with no name, names the character on the
-		/// keyboard, picks a hair and a face of the woman's and enters the sex and birthday; once the character is confirmed the scene signs in again, creates the account
+		/// keyboard, picks a hair, a face and an eye colour of the woman's and enters the sex and birthday; once the character is confirmed the scene signs in again, creates the account
 		/// (name, sex, birthday), loads the options, registers the push id and the prologue goes on to its end.</summary>
 		[Fact]
 		public void ANewPlayerMakesTheCharacterFromThePrologue() {
@@ -124,12 +124,13 @@ namespace Academy.Tests {
 				TitleScene.Click(controller, "small_next_button_");
 				Assert.True(Engine.RunUntil(() => maker.mainState is CharacterMakeing.CharacterMakeingState.CharacterPartsTypeSelectState, Host.WaitFrames));
 
-				// A hair and a face other than the defaults, each list offering the woman's three of its kind.
-				foreach ((string button, int id) in new[] { ("hair_button_", 20200100), ("face_button_", 20300100) }) {
+				// The last hair, face and eye colour, each list offering the woman's three of its kind; each is drawn (its art
+				// served) before the list takes a tap again.
+				foreach ((string button, int id, int step) in new[] { ("hair_button_", 20200200, 100), ("face_button_", 20300200, 100), ("eye_button_", 2, 1) }) {
 					TitleScene.Click(controller.change_of_clothes, button);
 					Assert.True(Engine.RunUntil(() => maker.mainState is CharacterMakeing.CharacterMakeingState.CharacterPartsSelectState, Host.WaitFrames));
 					CharacterMakeing.ChangeOfClothesList list = controller.change_of_clothes.change_of_clothes_list;
-					Assert.Equal(new[] { id - 100, id, id + 100 }, list.item_object_list.Select(i => i.Key.id));
+					Assert.Equal(new[] { id - 2 * step, id - step, id }, list.item_object_list.Select(i => i.Key.id));
 					var item = list.item_object_list.Single(i => i.Key.id == id).Value.GetComponent<CharacterMakeing.ChangeOfClothesItem>();
 					Assert.True(SceneKit.Tap(() => item, () => !list.is_avater_load));
 					TitleScene.Click(controller, "small_next_button_");
@@ -148,7 +149,7 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Story", Host.WaitFrames));
 				GameServer.Server.Player player = server.players[GameConfig.UUID];
 				Assert.Equal(player.user_id.ToString(), GameConfig.UserID);
-				Assert.Equal(("Sara", 2, "1985-04-01", 20200100, 20300100), (player.name, player.sex, player.birthday, player.hair_id, player.face_id));
+				Assert.Equal(("Sara", 2, "1985-04-01", 20200200, 20300202), (player.name, player.sex, player.birthday, player.hair_id, player.face_id));
 				Assert.Equal("push-1", player.ncmb_id);
 				// The prologue starts again as the new account's and is read to its end.
 				Assert.True(Engine.RunUntil(StoryTests.ChoiceOpen, 3000));
