@@ -47,8 +47,9 @@ namespace GameServer
 
 		/// <summary>The arcana rows (ArcanaData): each minor card at the id the client computes
 		/// ((suit - 1) * 9 * 14 + 9 * (number - 1) + rank, all from 1), its suit row and rank from 0; then each major card
-		/// the server names (its rows and the battle's enemy), on its own major suit row. Stats from arcana_rows.</summary>
-		string ArcanaMaster()
+		/// the server names (its rows and the battle's enemy), on its own major suit row. Stats from arcana_rows. The CDN
+		/// serves the art and movies of these rows (CardFiles).</summary>
+		JsonArray ArcanaMaster()
 		{
 			var rows = new JsonArray();
 			void Add(int id, int suit, int rank)
@@ -69,7 +70,7 @@ namespace GameServer
 			for (int id = 1; id <= Suits * Numbers * Ranks; id++) Add(id, (id - 1) / Ranks, (id - 1) % Ranks);
 			int major = Suits * Numbers;
 			foreach (int id in arcana_rows.Keys.Append(battle_enemy_arcana_id).Where(id => id > Suits * Numbers * Ranks).Distinct().OrderBy(id => id)) Add(id, major++, 0);
-			return rows.ToJsonString();
+			return rows;
 		}
 
 		/// <summary>The card picture of a minor card as the client names it (suit, rank and number, two digits each).</summary>

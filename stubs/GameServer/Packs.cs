@@ -4,8 +4,9 @@
 // picture and file the client reads by bare name through GameSystem's binder: the texture list's art, the cards, the
 // players' icons, the special events' settings and pictures), tarotcard.cpk (the divination's cards) and the effect packs (a blank bundle
 // for each effect they name; the prefabs are the scene builders'). Loose files: the Lua roots and the battle's Lua
-// scripts (from the folder cdn/, the battle's encrypted with the master data's key as the client reads them), the
-// battle's movies and the avatar parts (blank placeholders).
+// scripts (from the folder cdn/, the battle's encrypted with the master data's key as the client reads them) and the
+// battle's movies (blank placeholders). The cards' art and the movies follow the master data's arcana rows, so they
+// are put in at master/getData (CardFiles).
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -40,18 +41,19 @@ namespace GameServer
 			("SummonEffectAndroid.cpk", new[] { "ef_summons", "ef_evolution", "ef_summons_art", "ef_summons_moon", "ef_summons_ss_cutin" }),
 		};
 
-		/// <summary>The cards' art as the client names it (ArcanaDataManager): each minor arcana's card and up picture by suit,
-		/// rank and number (suits 0-4, ranks 0-5, numbers 0-13), the major arcana's (504-525) and the enemy's (900) by id.</summary>
-		static IEnumerable<string> CardArt()
+		/// <summary>The cards' art as the client names it (ArcanaDataManager), for each arcana row: the card and up picture
+		/// of a minor card (id below 504) by suit, rank and number, of another by id.</summary>
+		static IEnumerable<string> CardArt(JsonArray rows)
 		{
-			for (int suit = 0; suit < 5; suit++)
-				for (int rank = 0; rank < 6; rank++)
-					for (int number = 0; number < 14; number++)
-						foreach (string art in new[] { "CardMinorArcana_0", "UpMinorArcana_0" })
-							yield return string.Format("{0}{1:D2}{2:D2}{3:D2}.png", art, suit, rank, number);
-			foreach (int id in Enumerable.Range(504, 22).Append(900))
-				foreach (string art in new[] { "CardArcana_", "Arcana_" })
-					yield return string.Format("{0}{1:D5}.png", art, id);
+			foreach (int id in rows.Select(r => (int)r["id"]))
+				if (id < Suits * Numbers * Ranks)
+				{
+					yield return MinorCardPicture(id);
+					yield return MinorCardPicture(id).Replace("CardMinorArcana_", "UpMinorArcana_");
+				}
+				else
+					foreach (string art in new[] { "CardArcana_", "Arcana_" })
+						yield return string.Format("{0}{1:D5}.png", art, id);
 		}
 
 		/// <summary>The players' icons as the client names them: sex and iconSrc (which the class lists leave empty), and
@@ -66,31 +68,46 @@ namespace GameServer
 			}
 		}
 
-		/// <summary>The movies the arcanas play in battle (start, wait, effect), by id as the master rows name them: the
-		/// default deck's cards (1, 10, 19) and the enemy (900).</summary>
-		static IEnumerable<string> Movies()
+		/// <summary>The files of Atlas_Android.cpk but the cards' art (Packs), which CardFiles adds.</summary>
+		Dictionary<string, byte[]> atlas_;
+
+		/// <summary>Puts in the CDN, and lists, at master/getData (the rows follow the server's state): the art of every
+		/// arcana row of the master data (in Atlas_Android.cpk), and the movies that the rows a battle sets against the
+		/// player name (start, wait, effect; loose files): the major rows the server names (its arcana_rows and the
+		/// battle's enemy) and the prophecies' enemies. Only the battle's enemy plays them; the client falls back to its
+		/// own for a minor card's that is not there (ArcanaBattle_State_Initialize.MovieCheck), and the download lists
+		/// every loose file, so the minor cards' other movies are not served.</summary>
+		void CardFiles(JsonArray rows)
 		{
-			foreach (int id in new[] { 1, 10, 19, 900 })
-				foreach (string movie in new[] { "start", "wait", "effect" })
-					yield return "arcana" + id + "_" + movie + ".usme";
+			var atlas = new Dictionary<string, byte[]>(atlas_);
+			foreach (string art in CardArt(rows)) atlas[art] = new byte[] { 0 };
+			var files = new Dictionary<string, byte[]> { ["Atlas_Android.cpk"] = Cpk(atlas.Select(f => (f.Key, System.Text.Encoding.UTF8.GetString(f.Value))).ToArray()) };
+			var enemies = prophecies.Select(p => ProphecyEnemyArcana(p.id)).ToList();
+			foreach (JsonNode row in rows.Where(r => (int)r["suit"] >= Suits * Numbers || enemies.Contains((int)r["id"])))
+				foreach (string movie in new[] { "start_movie", "wait_movie", "effect_movie" }) files[(string)row[movie]] = new byte[] { 0 };
+			foreach (var (name, file) in files)
+			{
+				cdn_files_[name] = file;
+				JsonNode listed = resource_list_.FirstOrDefault(r => (string)r["file_name"] == name);
+				if (listed != null) listed["size"] = file.Length;
+				else resource_list_.Add(Resource(name, false, file.Length));
+			}
 		}
 
 		/// <summary>Makes the packs and lists them, with the loose files, in the resource list; by_name: the files the
 		/// client reads by bare name (beside the art), which go into Atlas_Android.cpk.</summary>
 		void Packs(Dictionary<string, byte[]> by_name)
 		{
-			var atlas = new Dictionary<string, byte[]>(by_name);
-			foreach (string name in atlases_) atlas["atlas/" + name.ToLower()] = new byte[] { 0 };
-			var images = textures_.Select(t => t.ToLower() + ".png").Append("title_22.png").Concat(CardArt()).Concat(Icons());
+			atlas_ = new Dictionary<string, byte[]>(by_name);
+			foreach (string name in atlases_) atlas_["atlas/" + name.ToLower()] = new byte[] { 0 };
+			var images = textures_.Select(t => t.ToLower() + ".png").Append("title_22.png").Concat(Icons());
 			var image_list = JsonNode.Parse(master_data_.First(m => m.name == "image_url_list").json).AsArray();
-			foreach (string image in images.Concat(image_list.Select(i => (string)i["file_name"]))) atlas[image] = new byte[] { 0 };
+			foreach (string image in images.Concat(image_list.Select(i => (string)i["file_name"]))) atlas_[image] = new byte[] { 0 };
 			var files = new Dictionary<string, byte[]>
 			{
-				["Atlas_Android.cpk"] = Cpk(atlas.Select(f => (f.Key, System.Text.Encoding.UTF8.GetString(f.Value))).ToArray()),
 				["tarotcard.cpk"] = Cpk(Enumerable.Range(0, 22).Select(i => "tarotcard_" + i.ToString("D2") + ".png").Append("tarotcard_back.png").Select(f => (f, "\0")).ToArray()),
 			};
 			foreach (var (pack, bundles) in effect_packs_) files[pack] = Cpk(bundles.Select(b => (b, b)).ToArray());
-			foreach (string movie in Movies()) files[movie] = new byte[] { 0 };
 			foreach (var (name, file) in files)
 			{
 				cdn_files_[name] = file;

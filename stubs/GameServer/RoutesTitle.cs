@@ -176,7 +176,9 @@ namespace GameServer
 			});
 			Route("master/getData", q =>
 			{
-				MasterFile("ArcanaData", ArcanaMaster());
+				JsonArray arcana = ArcanaMaster();
+				MasterFile("ArcanaData", arcana.ToJsonString());
+				CardFiles(arcana);
 				var resource = (JsonArray)resource_list_.DeepClone();
 				foreach (JsonNode r in resource) r["version"] = resource_version;
 				return new JsonObject { ["androidResVer"] = resource_version, ["resource"] = resource };

@@ -130,12 +130,12 @@ namespace Academy.Tests {
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 
-		/// <summary>A battle lost: against an enemy too strong for the deck the party falls, the player declines to
-		/// continue, the battle ends as left (battle/end's escapedFlag) and the server gives no experience and no capture;
-		/// the battle leaves for my room.</summary>
+		/// <summary>A battle lost: against an enemy too strong for the deck (a major card the server names, 777, its art and
+		/// movies served with its master row) the party falls, the player declines to continue, the battle ends as left
+		/// (battle/end's escapedFlag) and the server gives no experience and no capture; the battle leaves for my room.</summary>
 		[Fact]
 		public void ALostBattleEndsWithNoExperienceAndNoCapture() {
-			server_ = RoomScene.Boot(folder_.path, BattleScene.Account);
+			server_ = RoomScene.Boot(folder_.path, (server, player) => { BattleScene.Account(server, player); server.battle_enemy_arcana_id = 777; });
 			MyRoom.MyRoomManager room = BattleScene.Room();
 			server_.battle_enemy_pow = 200;
 			server_.battle_enemy_def = 100;
@@ -152,7 +152,7 @@ namespace Academy.Tests {
 			Assert.NotNull(RoomScene.Settle());
 			Assert.All(new[] { 1, 10, 19 }, id => Assert.Equal(0, server_.PlayerOf(GameConfig.SessionID).arcana[id].exp));
 			Assert.False(server_.battles[battle_id].captured);
-			Assert.False(server_.PlayerOf(GameConfig.SessionID).arcana.ContainsKey(900));
+			Assert.False(server_.PlayerOf(GameConfig.SessionID).arcana.ContainsKey(777));
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 
