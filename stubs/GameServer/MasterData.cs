@@ -177,58 +177,120 @@ namespace GameServer
 			return list.ToJsonString();
 		}
 
-		/// <summary>The texts of the jobs' screens (text bank), "scene tag text" each.</summary>
+		/// <summary>The texts of the jobs' screens (text bank), "scene tag text" each: every tag src/ reads, each with the
+		/// {n} its caller's Format fills.</summary>
 		static IEnumerable<(string scene, string tag, string text)> ScreenTexts()
 		{
 			var texts = new List<string>
 			{
-				// the room and its menus (Other, present box, items, titles, the term's class change popup)
-				"Other OTHER_TEXT_02 件まで", "Other OTHER_TEXT_08 通知", "Present ITEMTYPE_01 受取", "Present PRESENT_TEXT_03 受け取りました",
-				"ItemType ITEMTYPE_001 紫水晶", "ItemType ITEMTYPE_002 ゴールド", "Popup DEGREE_POP_TEXT_01 報酬", "MyRoom BACK_TITLE_TEXT タイトルへ戻りますか",
-				"MyRoom MAJOR_POP_TEXT_01 {0}", "Common LOAD_EQUIP_TEXT_01 着替え中", "Common COMMON_TEXT_002 price", "Popup JYAN_NON_WEBVIEW_TEXT_01 {0}",
-				"Campaign CAMPAIGN_TAROT_MSG 占い", "Campaign CAMPAIGN_TAROT_HELP 説明", "Campaign CAMPAIGN_TAROT_MSG_UNAPPROV {0} yen to go",
-				// the class room, friends and profile
-				"ClassRoom CLASS_ROOM_TEXT_02 Lv", "ClassRoom CLASS_ROOM_TEXT_03 組", "ClassRoom CLASS_ROOM_TEXT_04 pt", "ClassRoom CLASS_ROOM_TEXT_05 位",
-				"ClassRoom CLASS_ROOM_TEXT_09 に", "ClassRoom CLASS_ROOM_TEXT_12 のダメージ", "ClassRoom CLASS_ROOM_TEXT_16 データがありません", "ClassRoom CLASS_ROOM_TEXT_17 ログがありません",
-				"Twitter TW_CLASS_ROOM {0}期生 {1}組", "Facebook FB_CLASS_ROOM {0}期生 {1}組", "LINE LINE_CLASS_ROOM {0}期生 {1}組",
-				"Twitter TW_FRIENDROOM {0} {1}", "Facebook FB_FRIENDROOM {0} {1}", "LINE LINE_FRIENDROOM {0} {1}",
-				"Friend FRIEND_TEXT_01 フレンドがいません", "Friend FRIEND_TEXT_02 承認待ちはいません", "Friend FRIEND_TEXT_03 申請中はいません",
-				"Friend FRIEND_TEXT_07 承認しますか？", "Friend FRIEND_TEXT_08 申請を取り消しますか？", "Friend FRIEND_TEXT_12 にフレンド申請しますか？",
-				"Friend FRIEND_TEXT_15 フレンド申請しました", "Friend FRIEND_TEXT_17 日前", "Friend FRIEND_TEXT_18 時間前", "Friend FRIEND_TEXT_19 分前",
-				"Profile PROFILE_TEXT_01 21文字まで", "CharacterMake CHARACTER_MAKE_TEXT_13 よろしいですか？", "CharacterMake CHARACTER_MAKE_TEXT_14 登録しました",
+				// the room and its menus (Other, present box, items, titles, the reserved battles, the term's class change popup)
+				"Other OTHER_TEXT_01 Read this before you go on.", "Other OTHER_TEXT_02  max", "Other OTHER_TEXT_03 There are no notices.",
+				"Other OTHER_TEXT_05 Date", "Other OTHER_TEXT_06 Item", "Other OTHER_TEXT_07 \\", "Other OTHER_TEXT_08 Notifications are off on this device.",
+				"Present ITEMTYPE_01 Received ", "Present PRESENT_TEXT_03 You received:", "ItemType ITEMTYPE_001 Amethyst", "ItemType ITEMTYPE_002 Gold",
+				"Popup DEGREE_POP_TEXT_01 Title reward", "Popup JYAN_NON_WEBVIEW_TEXT_01 This page can't be shown here.",
+				"MyRoom BACK_TITLE_TEXT Go back to the title screen?", "MyRoom MAJOR_POP_TEXT_01 The great arcana {0} {1} {2} has appeared!",
+				"MyRoom NON_DEGREE_NAME No title", "MyRoom EQUIP_TYPE_01 Wand", "MyRoom EQUIP_TYPE_02 Cloak", "MyRoom EQUIP_TYPE_03 Clothes",
+				"MyRoom EQUIP_TYPE_04 Shoes", "MyRoom EQUIP_TYPE_05 Accessory", "MyRoom EQUIP_TYPE_06 Right mascot", "MyRoom EQUIP_TYPE_07 Left mascot",
+				"MyRoom MYROOM_JACK_TEXT_01 Which battle will you fight?", "MyRoom MYROOM_JACK_TEXT_02 Pick a reserved battle.",
+				"MyRoom MYROOM_JACK_TEXT_03 A great arcana has appeared!", "MyRoom MYROOM_JACK_TEXT_04 The great arcana is waiting for you.",
+				"MyRoom MYROOM_JACK_TEXT_05 The great arcana is here. Go!", "MyRoom MYROOM_RESERVE No reserved battles.",
+				"Common LOAD_EQUIP_TEXT_01 Changing clothes...", "Common COMMON_TEXT_001  pcs", "Common COMMON_TEXT_002 Price",
+				"Campaign CAMPAIGN_TAROT_MSG Tarot campaign", "Campaign CAMPAIGN_TAROT_HELP Enter this code on the form.", "Campaign CAMPAIGN_TAROT_MSG_UNAPPROV {0} yen to go",
+				"Popup CLASS_CHANGE_TERM_RANK_TITLE_TEXT Term {0} results", "Popup CLASS_CHANGE_TERM_RANK_TEXT Rank {0}",
+				"Popup CLASS_CHANGE_TERM_PRESENT_TITLE_TEXT Term reward", "Popup CLASS_CHANGE_TERM_PRESENT_TEXT Reward x{0}",
+				"Popup CLASS_CHANGE_CLASS_TITLE_TEXT Term {0} class", "Popup CLASS_CHANGE_CLASS_NAME_TEXT Class {0}",
+				"Popup CLASS_CHANGE_CLASS_RANK_ID_PRESENT_TITLE_TEXT Class reward", "Popup CLASS_CHANGE_CLASS_RANK_ID_PRESENT_TEXT Reward x{0}",
+				"Popup CLASS_CHANGE_CLASS_RANK_TITLE_TEXT Term {0} class ranking", "Popup CLASS_CHANGE_CLASS_RANK_TEXT Rank {0}",
+				"Popup CLASS_CHANGE_CLASS_RANK_PRESENT_TITLE_TEXT Class rank reward", "Popup CLASS_CHANGE_CLASS_RANK_PRESENT_TEXT Reward x{0}",
+				"Popup CLASS_CHANGE_PRIVATE_RANK_TITLE_TEXT Term {0} own ranking", "Popup CLASS_CHANGE_PRIVATE_RANK_TEXT Rank {0}",
+				"Popup CLASS_CHANGE_PRIVATE_RANK_PRESENT_TITLE_TEXT Own rank reward", "Popup CLASS_CHANGE_PRIVATE_RANK_PRESENT_TEXT Reward x{0}",
+				// the class room (a log line: the card's name, then what it did; 10 and 11 colour a big damage), friends and profile
+				"ClassRoom CLASS_ROOM_TEXT_01 Contribution", "ClassRoom CLASS_ROOM_TEXT_02 Lv", "ClassRoom CLASS_ROOM_TEXT_03  class", "ClassRoom CLASS_ROOM_TEXT_04  pt",
+				"ClassRoom CLASS_ROOM_TEXT_05  place", "ClassRoom CLASS_ROOM_TEXT_06 Points", "ClassRoom CLASS_ROOM_TEXT_07 Class points", "ClassRoom CLASS_ROOM_TEXT_08  beat the class",
+				"ClassRoom CLASS_ROOM_TEXT_09  took ", "ClassRoom CLASS_ROOM_TEXT_10 [ff0000]", "ClassRoom CLASS_ROOM_TEXT_11 [-]", "ClassRoom CLASS_ROOM_TEXT_12  damage",
+				"ClassRoom CLASS_ROOM_TEXT_13  was captured", "ClassRoom CLASS_ROOM_TEXT_14 Ranking", "ClassRoom CLASS_ROOM_TEXT_15  escaped",
+				"ClassRoom CLASS_ROOM_TEXT_16 No data yet.", "ClassRoom CLASS_ROOM_TEXT_17 No log yet.",
+				"ClassRoom CLASS_ROOM_RANKING_REWERD The top classes and players get rewards.", "ClassRoom CLASS_ROOM_RANKING_RULE Points count over the term.",
+				"Twitter TW_CLASS_ROOM Term {0}, class {1}", "Facebook FB_CLASS_ROOM Term {0}, class {1}", "LINE LINE_CLASS_ROOM Term {0}, class {1}",
+				"Twitter TW_FRIENDROOM Be my friend: {0} {1}", "Facebook FB_FRIENDROOM Be my friend: {0} {1}", "LINE LINE_FRIENDROOM Be my friend: {0} {1}",
+				"Friend FRIEND_TEXT_01 No friends yet.", "Friend FRIEND_TEXT_02 No requests to answer.", "Friend FRIEND_TEXT_03 No requests sent.",
+				"Friend FRIEND_TEXT_04 That code is too long.", "Friend FRIEND_TEXT_05 That code is too short.", "Friend FRIEND_TEXT_06 Your code was copied.",
+				"Friend FRIEND_TEXT_07 Accept this request?", "Friend FRIEND_TEXT_08 Cancel this request?", "Friend FRIEND_TEXT_09 Release this friend?",
+				"Friend FRIEND_TEXT_10 Reject this request?", "Friend FRIEND_TEXT_11 Withdraw the request you sent?", "Friend FRIEND_TEXT_12 : send a friend request?",
+				"Friend FRIEND_TEXT_13 Your friend list is full.", "Friend FRIEND_TEXT_14 Their friend list is full.", "Friend FRIEND_TEXT_15 Friend request sent.",
+				"Friend FRIEND_TEXT_16 That is your own code.", "Friend FRIEND_TEXT_17  days ago", "Friend FRIEND_TEXT_18  hours ago", "Friend FRIEND_TEXT_19  min ago",
+				"Profile PROFILE_TEXT_01 Up to 21 characters.", "CharacterMake CHARACTER_MAKE_TEXT_13 Save these changes?", "CharacterMake CHARACTER_MAKE_TEXT_14 Saved.",
 				// the record and the rankings
-				"MyRecord MY_RECORD_TEXT_01 記録", "MyRecord MY_RECORD_TEXT_02 特級", "MyRecord MY_RECORD_TEXT_03 優等", "MyRecord MY_RECORD_TEXT_04 {0}",
-				"MyRecord MY_RECORD_TEXT_05 現在", "MyRecord MY_RECORD_TEXT_06 報酬", "MyRecord MY_RECORD_TEXT_07 更新", "MyRecord MY_RECORD_TEXT_08 {0}",
-				"MyRecord MY_RECORD_TEXT_09 {0}", "MyRecord MY_RECORD_TEXT_10 {0}", "MyRecord MYRECORD_RANK_TEXT_01 {0}", "MyRecord MYRECORD_RANK_TEXT_02 {0}",
-				"Ranking RANKING_TEXT_02 {0}", "Ranking RANKING_TEXT_03 {0}", "Ranking RANKING_TEXT_04 {0}", "Ranking RANKING_TEXT_05 {0}",
-				// the shop and the summon
-				"Shop SHOP_BUY_AMETHYST_01 {0}", "Shop SHOP_BUY_AMETHYST_02 {0}+{1}", "Shop SHOP_ACCOUNTING_TEXT_01 failed", "Shop BUY_GOLD_NUMBER_COST_CHECK {0} for {1}G",
-				"Shop BUY_GOLD_COST_CHECK {0}G?", "Shop SHOP_CAITLYN_TEXT_01 wear it now?", "Shop SHOP_CAITLYN_TEXT_03 worn",
-				"Shop SHOP_CAITLYN_TEXT_04 welcome back", "Shop SHOP_CAITLYN_TEXT_07 a new print?", "Shop SHOP_CAITLYN_TEXT_08 {0} amethyst", "Shop SHOP_CAITLYN_TEXT_10 thanks",
-				"Summon SUMMON_MARSEILLE_TEXT_01 tap", "Summon SUMMON_MARSEILLE_TEXT_02 rare", "Summon SUMMON_MARSEILLE_TEXT_03 short", "Summon SUMMON_MARSEILLE_TEXT_04 welcome",
+				"MyRecord MY_RECORD_TEXT_01 Your record", "MyRecord MY_RECORD_TEXT_02 Special class", "MyRecord MY_RECORD_TEXT_03 Honours",
+				"MyRecord MY_RECORD_TEXT_05 Now", "MyRecord MY_RECORD_TEXT_06 Reward", "MyRecord MY_RECORD_TEXT_07 Updated daily", "MyRecord MY_RECORD_TEXT_08 Counted weekly",
+				"MyRecord MY_RECORD_TEXT_09 Hits by category", "MyRecord MY_RECORD_TEXT_10 No ranking yet.", "MyRecord MYRECORD_RANK_TEXT_01 No. {0}", "MyRecord MYRECORD_RANK_TEXT_02 Top {0}%",
+				"Ranking RANKING_TEXT_02 Hits", "Ranking RANKING_TEXT_03 Sure hits", "Ranking RANKING_TEXT_04  times", "Ranking RANKING_TEXT_05 Lv",
+				// the shop (the teacher's balloon and the amethyst list) and the summon
+				"Shop SHOP_BUY_AMETHYST_01 {0} amethyst", "Shop SHOP_BUY_AMETHYST_02 {0} + {1} bonus amethyst", "Shop SHOP_ACCOUNTING_TEXT_01 The purchase failed.",
+				"Shop BUY_AMETHYST_COST_CHECK Buy it for {0} amethyst?", "Shop BUY_AMETHYST_NUMBER_COST_CHECK Buy {0} for {1} amethyst?",
+				"Shop BUY_GOLD_COST_CHECK Buy it for {0} gold?", "Shop BUY_GOLD_NUMBER_COST_CHECK Buy {0} for {1} gold?",
+				"Shop SHOP_CAITLYN_TEXT_01 Wear it now?", "Shop SHOP_CAITLYN_TEXT_02 There, it suits you!", "Shop SHOP_CAITLYN_TEXT_03 You're wearing it now.",
+				"Shop SHOP_CAITLYN_TEXT_04 Welcome back!", "Shop SHOP_CAITLYN_TEXT_05 Not enough amethyst. Buy some?",
+				"Shop SHOP_CAITLYN_TEXT_06 Every stamp is done! A new print for {0} amethyst?", "Shop SHOP_CAITLYN_TEXT_07 Want a new print?",
+				"Shop SHOP_CAITLYN_TEXT_08 A new print for {0} amethyst?", "Shop SHOP_CAITLYN_TEXT_09 What will you buy?", "Shop SHOP_CAITLYN_TEXT_10 Thank you!",
+				"Shop SHOP_CAITLYN_TEXT_11 You can't buy items now.", "Shop SHOP_COORDINATE_PARAM_02 Prophecy +{0}", "Shop SHOP_COORDINATE_PARAM_03 Divine power +{0}",
+				"Shop SHOP_COORDINATE_PARAM_04 MP +{0}", "Shop SHOP_COORDINATE_PARAM_05 Agility +{0}",
+				"Shop ACCOUNTING_AGE_TEXT_01 Enter your birth year and month.", "Shop ACCOUNTING_AGE_TEXT_02 Under 20s have a monthly limit.",
+				"Shop ACCOUNTING_AGE_TEXT_03 Is this right?", "Shop ACCOUNTING_AGE_TEXT_04 It can't be changed later.", "Shop ACCOUNTING_AGE_TEXT_05 Under 16: 5,000 yen a month",
+				"Shop ACCOUNTING_AGE_TEXT_06 16 to 19: 10,000 yen a month", "Shop ACCOUNTING_AGE_TEXT_07 20 and over: no limit",
+				"Summon SUMMON_MARSEILLE_TEXT_01 Tap to summon!", "Summon SUMMON_MARSEILLE_TEXT_02 A rare card for sure!", "Summon SUMMON_MARSEILLE_TEXT_03 Not enough amethyst.",
+				"Summon SUMMON_MARSEILLE_TEXT_04 Welcome! Pick a summon.", "Summon SUMMON_MARSEILLE_TEXT_05 A summon for a short time only!",
+				"Summon ARTEMIS_TEXT_01 Not enough moon shards.", "Summon SUMMON_GACHA_RATE_DISP_ARCANA {1} ({0})", "Summon SUMMON_GACHA_RATE_NOTICE Rates are per card.",
+				"Summon SUMMON_GET_SP_ARCANA You got {0}!", "Summon SUMMON_GET_VOTE_TICKET_INFO_FORMAT You also got {0}.", "Summon SUMMON_VOTE_ITEM_NAME {0} vote tickets",
 				// the story and the book shelf
-				"Story INTERRUPTION_STORY_NEW Saved.", "BookShelf BOOK_SHELF_TIME_LINE Stories", "BookShelf READ_COMPLETE Chapter {0} {1} read: {2}{3}",
-				"BookShelf OPEN_CHARACTER {0} can now be introduced.", "BookShelf BOOKSHELF_CHAPTER Chapter {0}", "BookShelf BOOKSHELF_TITLE {0}",
-				"BookShelf BOOKSHELF_BONUS {0}", "Introduce CHARACTER_NAME_02 Rin",
-				// the battle and the event's shortage of contest tickets
-				"Battle BATTLE_EVENT_REWARDS {0}", "Event EVENT_SHORTAGE_CONTEST_TICKET Not enough vote tickets.",
+				"Story INTERRUPTION_STORY_NEW Saved.", "Story INTERRUPTION_STORY_OVER_WRITE Saved over your last bookmark.", "Story INTERRUPTION_TUTORIAL The tutorial stops here.",
+				"Story CONTINUE_READ Read the next part now?", "Story READ_COMPLETED_BEFORE_BATTLE You read this before. Fight the battle again?",
+				"BookShelf BOOK_SHELF_TIME_LINE Stories", "BookShelf READ_COMPLETE Chapter {0} {1} read: {2}{3}", "BookShelf READ_RECOMPLETE Chapter {0} {1} read again.",
+				"BookShelf OPEN_CHARACTER {0} can now be introduced.", "BookShelf BOOKSHELF_CHAPTER Chapter {0}", "BookShelf BOOKSHELF_TITLE {0}", "BookShelf BOOKSHELF_BONUS Bonus: {0}",
+				"BookShelf BOOKSHELF_LOCK_BOOK This part is locked.", "BookShelf BOOKSHELF_NOT_READABLE_BOOK This part can't be read yet.",
+				"BookShelf BOOKSHELF_EXIST_BOOK Go on from your bookmark?", "BookShelf READ_ALL_OVER_AGAIN Read it again from the start?",
+				"Introduce CHARACTER_NAME_02 Rin", "Introduce CHARACTER_NAME_03 A classmate",
+				// the prophecy, its list and its answer
+				"Prophecy FREE_RIDE_TEXT_01 Ride on a friend's answer!", "Prophecy SNS_SHARE_TEXT_01 Share your prediction", "Prophecy PROPHECY_ANSWER_01 {0} bet, x{1}",
+				"Prophecy PROPHECY_FRIEND_01 and {0} more", "Prophecy PROPHECY_PREDICTION_POSSIBLE_CNT {0} predictions left",
+				"Prophecy PROPHECY_JAN_TEXT_01 You have no tickets.", "Prophecy PROPHECY_JAN_TEXT_02 Pick a friend to ride along with.",
+				"Prophecy PROPHECY_JAN_TEXT_03 Use a ticket to see a friend's answer?", "Prophecy PROPHECY_JAN_TEXT_04 How much will you bet?",
+				"Prophecy PROPHECY_JAN_TEXT_05 Is this your answer?", "Prophecy PROPHECY_JAN_TEXT_06 Share it?", "Prophecy PROPHECY_JAN_TEXT_07 One prediction left.",
+				"Prophecy PROPHECY_JAN_TEXT_08 Get a notice when the answer is out?", "Prophecy PROPHECY_JAN_TEXT_09 Make your predictions!",
+				"Prophecy PROPHECY_JAN_TEXT_10 You already answered.", "Prophecy PROPHECY_JAN_TEXT_11 Answers are closed.",
+				"Prophecy PROPHECY_POP_TEXT_01 You have no tickets.", "Prophecy PROPHECY_POP_TEXT_02 Not for a special prophecy.",
+				"Prophecy PROPHECY_POP_TEXT_03 This prophecy has no choices yet.", "Prophecy PROPHECY_POP_TEXT_04 Few predictions are left here.",
+				"ProphecyList PROPHECYLIST_PREDICTION_CNT {0}/{1} predicted", "ProphecyList PROPHECYLIST_PREDICTION_CNT_MAX {0}/{1} predicted, full",
+				"ProphecyList PROPHECYLIST_PREDICTION_CNT_ZERO {0}/{1} predicted, none yet", "ProphecyList PROPHECYLIST_TEXT_01 Ends in ",
+				"ProphecyList PROPHECYLIST_TEXT_02  min", "ProphecyList PROPHECYLIST_TEXT_03  h", "ProphecyList PROPHECYLIST_TEXT_04  days",
+				"ProphecyList PROPHECYLIST_TEXT_05 Odds fixed in {0} h", "ProphecyList PROPHECYLIST_TEXT_06 Odds fixed in {0} min", "ProphecyList PROPHECYLIST_TEXT_07 Answers are out. See them?",
+				"AnswerOn ANSWERON_JAN_TEXT_01 Let's see the answer!", "AnswerOn ANSWERON_JAN_TEXT_02 Tap to see the result.", "AnswerOn SNS_HIT_SHARE_TEXT_01 Share your hit!",
+				"AnswerOn REVIEW_TEXT_01 Enjoying it? Leave a review!", "AnswerOn REVIEW_TEXT_02 Thank you!", "AnswerOn USER_LEVELUP_TEXT_01 Level up! You got {0} amethyst.",
+				"AnswerOn USER_LEVELUP_TEXT_02 New skill:", "Twitter TW_PROPHECY Prophecy {0}: {1}", "Facebook FB_PROPHECY Prophecy {0}: {1}", "LINE LINE_PROPHECY Prophecy {0}: {1}",
+				// the battle: a line in the info frame is an opener by side (15 enemy, 16 own, 17 plain), the text, then the closer (18)
+				"Battle BATTLE_TEXT_03 Dodged!", "Battle BATTLE_TEXT_04 Continue for {0} amethyst, or go back to before the battle for {1}?",
+				"Battle BATTLE_TEXT_05 This skill can't be used now.", "Battle BATTLE_TEXT_07 {2}{0} uses {1}!{3}", "Battle BATTLE_TEXT_08 {0} attacks!", "Battle BATTLE_TEXT_09 {0} uses {1}!",
+				"Battle BATTLE_TEXT_10 Prophecy", "Battle BATTLE_TEXT_11 {0} uses {1}!", "Battle BATTLE_TEXT_12 Ally", "Battle BATTLE_TEXT_13 Enemy", "Battle BATTLE_TEXT_14 {0}{1}: {2}{3}",
+				"Battle BATTLE_TEXT_15 [ff8080]", "Battle BATTLE_TEXT_16 [80c0ff]", "Battle BATTLE_TEXT_17 [ffff80]", "Battle BATTLE_TEXT_18 [-]", "Battle BATTLE_TEXT_19  is",
+				"Battle BATTLE_TEXT_20  has it charmed!", "Battle BATTLE_TEXT_21  paralysed!", "Battle BATTLE_TEXT_22  asleep!", "Battle BATTLE_TEXT_23  cursed!",
+				"Battle BATTLE_TEXT_24  too scared to move!", "Battle BATTLE_TEXT_25 Poison hurts!", "Battle BATTLE_TEXT_26 Deadly poison hurts!",
+				"Battle BATTLE_TEXT_27 Heal this card for 30 amethyst?", "Battle BATTLE_TEXT_31 {0}'s quick attack!", "Battle BATTLE_TEXT_32 The enemy's quick attack!",
+				"Battle BATTLE_TEXT_34 {0} beginner battles left. Go for it!", "Battle BATTLE_TEXT_35 Choose your cards.", "Battle BATTLE_TEXT_36 Not enough amethyst. Go to the shop?",
+				"Battle BATTLE_TEXT_37 {0}{1} gets {2} MP back.{3}", "Battle BATTLE_TEXT_42 Go back to before this battle?", "Battle BATTLE_TEXT_43 Go back to before the great arcana's battle?",
+				"Battle BATTLE_TEXT_44 Run from this battle.", "Battle BATTLE_TEXT_45 The reserve list is full. Run anyway?", "Battle BATTLE_TEXT_46 You can't run or go back now.",
+				"Battle BATTLE_TEXT_47 The battle is over.", "Battle BATTLE_TEXT_48 Continue for {0} amethyst?", "Battle BATTLE_TEXT_49 Some places have no card. Fight anyway?",
+				"Battle BATTLE_TEXT_50  joins the attack!", "Battle BATTLE_TEXT_51  holds on!", "Battle BATTLE_TEXT_52  is down and can't prophesy.",
+				"Battle BATTLE_TEXT_55 The great arcana withdraws.", "Battle BATTLE_TEXT_56 Beginner battles left: {0}", "Battle BATTLE_TEXT_57 The great arcana has gone.",
+				"Battle BATTLE_TEXT_59 The barrier is broken!", "Battle BATTLE_TEXT_60 You went back once already. The battle is over.",
+				"Battle BATTLE_TEXT_61 The enemy is a little stronger.", "Battle BATTLE_TEXT_62 The enemy is much stronger!", "Battle BATTLE_TEXT_63 The enemy is far too strong!",
+				"Battle BATTLE_TEXT_64 300", "Battle BATTLE_TEXT_65 Round", "Battle BATTLE_TEXT_66 Battle", "Battle BATTLE_TEXT_67  can't be used now.",
+				"Battle BATTLE_TEXT_68 Win within {0} turns!", "Battle BATTLE_EVENT_REWARDS You got {0} {1}!",
+				// the event's shortage of contest tickets
+				"Event EVENT_SHORTAGE_CONTEST_TICKET Not enough vote tickets.",
 			};
-			foreach (string part in new[] { "TERM_RANK", "TERM_PRESENT", "CLASS", "CLASS_RANK_ID_PRESENT", "CLASS_RANK", "CLASS_RANK_PRESENT", "PRIVATE_RANK", "PRIVATE_RANK_PRESENT" })
-				texts.AddRange(new[] { "Popup CLASS_CHANGE_" + part + "_TITLE_TEXT {0}", "Popup CLASS_CHANGE_" + part + "_TEXT {0}" });
-			texts.Add("Popup CLASS_CHANGE_CLASS_NAME_TEXT {0}");
-			for (int i = 1; i <= 7; i++) texts.Add("Shop ACCOUNTING_AGE_TEXT_0" + i + " {0}");
-			for (int i = 1; i <= 70; i++) texts.Add("Battle BATTLE_TEXT_" + i.ToString("00") + " {0}");
-			foreach (string scene in new[] { "Prophecy", "ProphecyList", "AnswerOn" })
-				foreach (string tag in ("PROPHECYLIST_TEXT_01 PROPHECYLIST_TEXT_02 PROPHECYLIST_TEXT_03 PROPHECYLIST_TEXT_04 PROPHECYLIST_TEXT_05 "
-					+ "PROPHECYLIST_TEXT_06 PROPHECYLIST_TEXT_07 PROPHECYLIST_PREDICTION_CNT PROPHECYLIST_PREDICTION_CNT_MAX PROPHECYLIST_PREDICTION_CNT_ZERO "
-					+ "PROPHECY_JAN_TEXT_01 PROPHECY_JAN_TEXT_02 PROPHECY_JAN_TEXT_03 PROPHECY_JAN_TEXT_04 PROPHECY_JAN_TEXT_05 PROPHECY_JAN_TEXT_06 "
-					+ "PROPHECY_JAN_TEXT_07 PROPHECY_JAN_TEXT_08 PROPHECY_JAN_TEXT_09 PROPHECY_JAN_TEXT_10 PROPHECY_JAN_TEXT_11 PROPHECY_POP_TEXT_01 "
-					+ "PROPHECY_POP_TEXT_02 PROPHECY_POP_TEXT_03 PROPHECY_POP_TEXT_04 PROPHECY_ANSWER_01 PROPHECY_FRIEND_01 PROPHECY_PREDICTION_POSSIBLE_CNT "
-					+ "FREE_RIDE_TEXT_01 SNS_SHARE_TEXT_01 SNS_HIT_SHARE_TEXT_01 REVIEW_TEXT_01 REVIEW_TEXT_02 ANSWERON_JAN_TEXT_01 ANSWERON_JAN_TEXT_02 "
-					+ "USER_LEVELUP_TEXT_01 USER_LEVELUP_TEXT_02").Split(' '))
-					texts.Add(scene + " " + tag + " {0}");
+			for (int i = 1; i <= 6; i++) texts.Add("Shop SHOP_AMETHYST_NAME_0" + i + " Amethyst pack " + i);
 			foreach (string sns in new[] { "Twitter TW", "Facebook FB", "LINE LINE" })
-				foreach (string tag in new[] { "ANSWER", "ANSWER_HIT", "ANSWER_MISS", "PROPHECY" }) texts.Add(sns + "_" + tag + " {0}");
+				texts.AddRange(new[] { sns + "_ANSWER Prophecy {0}: I chose {1}, {2}", sns + "_ANSWER_HIT Prophecy {0}: {1}, {2}, came true!", sns + "_ANSWER_MISS Prophecy {0}: {1}, {2}, missed." });
 			foreach (string text in texts)
 			{
 				string[] parts = text.Split(' ', 3);

@@ -115,7 +115,7 @@ namespace Academy.Tests {
 				Engine.Run(30);
 
 				Assert.True(SceneKit.Get<GameObject>(manager.summon_marseille_popup, "non_amethyst_obj_").activeInHierarchy);
-				Assert.Equal("short", SceneKit.Get<UILabel>(manager.summon_marseille_popup, "chara_popup_label_").text);
+				Assert.Equal("Not enough amethyst.", SceneKit.Get<UILabel>(manager.summon_marseille_popup, "chara_popup_label_").text);
 				Assert.DoesNotContain("gacha/rare", server.requests);
 				Assert.Equal(GameServer.Server.RareSummonCost - 1, server.AccountOf(GameConfig.SessionID).free_amethyst);
 				Assert.Equal(0, Engine.ExceptionCount);

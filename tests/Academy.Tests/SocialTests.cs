@@ -186,7 +186,7 @@ namespace Academy.Tests {
 				// One row for each classmate who has fought the week's arcana, latest first, with the damage dealt.
 				var rows = SceneKit.Get<ClassLogRankingList>(controller.log, "log_list_").GetComponentsInChildren<ClassRankingLogItem>();
 				Assert.Equal(server.classmates.Where(p => p.contribution > 0).Select(p => p.name), rows.Select(r => SceneKit.Get<UILabel>(r, "name_label_").text));
-				Assert.EndsWith(server.classmates[0].contribution + "のダメージ[-]", SceneKit.Get<UILabel>(rows[0], "message_label_").text);
+				Assert.EndsWith(server.classmates[0].contribution + " damage[-]", SceneKit.Get<UILabel>(rows[0], "message_label_").text);
 				Assert.False(SceneKit.Get<UILabel>(controller.log, "warning_label_").gameObject.activeSelf);
 
 				// Closing the log returns to the member list, its panels left as they were.
@@ -204,7 +204,7 @@ namespace Academy.Tests {
 				// The share pages' addresses, as the master data's url list gives them.
 				EnterClassRoom();
 				var controller = (ClassRoomController)GameSystem.scene_controller;
-				string text = "0期生 " + GameServer.Server.ClassId + "組";
+				string text = "Term 0, class " + GameServer.Server.ClassId;
 				string line = "Application.OpenURL: " + new Uri("https://sns.example/line?text=" + text).AbsoluteUri;
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<SNSButton>(controller.sns, "line_button_"), () => Engine.Log.Contains(line)), SocialScene.Trace());
 				string page = "Application.OpenURL: https://sns.example/share?text=" + WWW.EscapeURL(text, System.Text.Encoding.UTF8);
