@@ -58,6 +58,7 @@ namespace Academy.Tests {
 			MyRoom.MyRoomManager room = BattleScene.Room();
 			Func<Component> reserve = () => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kReserveBattle);
 			Assert.True(SceneKit.Tap(reserve, () => GameSystem.popup_manager.PopupIsActive()));
+			Assert.Equal("No reserved battles.", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
 			Assert.True(SceneKit.TapPopup(() => !GameSystem.popup_manager.PopupIsActive()));
 
 			// Each battle left at its select window ("other") is saved and my room comes back; a resumed one is saved
@@ -145,6 +146,7 @@ namespace Academy.Tests {
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "auto_button1_")));
 			var no = SceneKit.Get<Component>(SceneKit.Get<object>(battle.battle_continue, "popup_param_"), "no_button_");
 			Assert.False(BattleScene.Watch(battle, server_, () => battle.battle_continue.hide == BattleObjectBase.HideStates.Display));
+			Assert.Equal("Continue for 100 amethyst, or go back to before the battle for 300?", SceneKit.Get<UILabel>(SceneKit.Get<object>(battle.battle_continue, "popup_param_"), "popup_label_").text);
 			int battle_id = AppGameData.temporary.arcana_battle_container.battle_environment.battle_id;
 			Assert.True(SceneKit.Tap(() => no, () => server_.requests.Contains("battle/end")));
 

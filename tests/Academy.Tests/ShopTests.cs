@@ -249,6 +249,7 @@ namespace Academy.Tests {
 				Assert.Equal(hair, GameSystem.user.parameter.hair_id);
 				Assert.Equal(10000 - 300, server.AccountOf(GameConfig.SessionID).gold);
 				Assert.Equal(10000 - 300, GameSystem.user.item_data.money);
+				Assert.Equal("There, it suits you!", SceneKit.Get<UILabel>(shop.shop_manager.shop_teacher.speech_balloon, "message_label_").text);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
@@ -261,6 +262,7 @@ namespace Academy.Tests {
 				SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[3]);
 				object view = SceneKit.Get<object>(shop.shop_manager.print_again_menu, "print_again_obj_");
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(view, "yes_button_")));
+				Assert.Equal("A new print for 250 amethyst?", SceneKit.Get<UILabel>(shop.shop_manager.shop_teacher.speech_balloon, "message_label_").text);
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(view, "yes_button_")));
 				Academy.DailyPrint.DailyPrintObject sheet = null;
 				Assert.True(Engine.RunUntil(() => (sheet = UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>()) != null && !sheet.is_animation, 600));

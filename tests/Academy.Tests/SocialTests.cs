@@ -93,6 +93,7 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => (item = UnityEngine.Object.FindObjectsOfType<FriendItem>().FirstOrDefault(i => SceneKit.Get<FriendData>(i, "item_data_")?.friendId == asker.friend_id)) != null, Host.WaitFrames), SocialScene.Trace());
 				var friend_button = SceneKit.Get<Academy.UI.DecisionButton>(SceneKit.Get<object>(item, "friend_button_"), "button_");
 				Assert.True(SceneKit.Tap(() => friend_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
+				Assert.Equal("Accept this request?", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
 				Assert.True(SceneKit.TapPopup(() => server.requests.Contains("friend/agree") && state.mainState is FriendState.FriendApprovalPendingState), SocialScene.Trace());
 				Assert.Contains(asker.friend_id, server.Social(new System.Text.Json.Nodes.JsonObject { ["sessionId"] = GameConfig.SessionID }).friends);
 				Assert.Equal(1, controller.friend_now_count.GetNum());
@@ -145,6 +146,7 @@ namespace Academy.Tests {
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(GameSystem.header, "back_button_"), () => state.mainState is FriendState.FriendListState), SocialScene.Trace());
 				var remove_button = SceneKit.Get<Academy.UI.DecisionButton>(SceneKit.Get<object>(item, "denial_button_"), "button_");
 				Assert.True(SceneKit.Tap(() => remove_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
+				Assert.Equal("Release this friend?", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
 				Assert.True(SceneKit.TapPopup(() => server.requests.Contains("friend/reject") && state.mainState is FriendState.FriendListState), SocialScene.Trace());
 				Assert.Empty(server.Social(new System.Text.Json.Nodes.JsonObject { ["sessionId"] = GameConfig.SessionID }).friends);
 				Assert.Equal(0, Engine.ExceptionCount);

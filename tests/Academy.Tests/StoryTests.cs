@@ -116,6 +116,8 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(ChoiceOpen, 3000));
 				Assert.True(Host.Tap("choice_0"));
 				// The account's next part is open: the story offers it; no goes to the shelf.
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null, Host.WaitFrames));
+				Assert.Equal("Read the next part now?", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
 				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() is Component offer ? SceneKit.Get<Component>(offer, "cancel_button_") : null,
 					() => Engine.LoadedScene == SceneName.BookShelf.ToString()));
 				Assert.Contains((1, 1), server.PlayerOf(GameConfig.SessionID).stories_read);
