@@ -131,12 +131,12 @@ namespace Academy.Tests {
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 
-		/// <summary>A battle lost: against an enemy too strong for the deck the party falls, the player declines to
-		/// continue, the battle ends as left (battle/end's escapedFlag) and the server gives no experience and no capture;
-		/// the battle leaves for my room.</summary>
+		/// <summary>A battle lost: against an enemy too strong for the deck the party falls, a continue without the
+		/// amethyst for it is refused with the shop's offer, the player declines to continue, the battle ends as left
+		/// (battle/end's escapedFlag) and the server gives no experience and no capture; the battle leaves for my room.</summary>
 		[Fact]
 		public void ALostBattleEndsWithNoExperienceAndNoCapture() {
-			server_ = RoomScene.Boot(folder_.path, BattleScene.Account);
+			server_ = RoomScene.Boot(folder_.path, (server, player) => { BattleScene.Account(server, player); player.free_amethyst = 50; });
 			MyRoom.MyRoomManager room = BattleScene.Room();
 			server_.battle_enemy_pow = 200;
 			server_.battle_enemy_def = 100;
@@ -148,6 +148,9 @@ namespace Academy.Tests {
 			Assert.False(BattleScene.Watch(battle, server_, () => battle.battle_continue.hide == BattleObjectBase.HideStates.Display));
 			Assert.Equal("Continue for 100 amethyst, or go back to before the battle for 300?", SceneKit.Get<UILabel>(SceneKit.Get<object>(battle.battle_continue, "popup_param_"), "popup_label_").text);
 			int battle_id = AppGameData.temporary.arcana_battle_container.battle_environment.battle_id;
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(battle.battle_continue, "popup_param_"), "yse_button_"), () => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null));
+			Assert.Equal("Not enough amethyst. Go to the shop?", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "cancel_button_"), () => !GameSystem.popup_manager.PopupIsActive()));
 			Assert.True(SceneKit.Tap(() => no, () => server_.requests.Contains("battle/end")));
 
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));

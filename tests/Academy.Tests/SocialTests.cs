@@ -105,6 +105,13 @@ namespace Academy.Tests {
 				object input = SceneKit.Get<object>(search, "input_keyboard_");
 				Assert.True(SceneKit.Tap(() => search.input_area_button, () => SceneKit.Get<object>(input, "keyboard_") != null), SocialScene.Trace());
 				var keyboard = SceneKit.Get<TouchScreenKeyboard>(input, "keyboard_");
+				// (a code too short is refused first)
+				keyboard.text = "123";
+				keyboard.active = false;
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null, Host.WaitFrames));
+				Assert.Equal("That code is too short.", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
+				Assert.True(SceneKit.TapPopup(() => !GameSystem.popup_manager.PopupIsActive()));
+				Assert.True(SceneKit.Tap(() => search.input_area_button, () => (keyboard = SceneKit.Get<TouchScreenKeyboard>(input, "keyboard_")) != null && keyboard.active), SocialScene.Trace());
 				keyboard.text = found.friend_id;
 				keyboard.active = false;
 				Assert.True(SceneKit.Tap(() => search.search_button, () => server.requests.Contains("friend/search")), SocialScene.Trace());

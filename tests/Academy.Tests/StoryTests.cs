@@ -92,8 +92,8 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Leaving a story part way saves a bookmark (chapter, part, text reached); reopening it to resume
-		/// skips the text already read, then plays on to the end, and the bookmark is used up.</summary>
+		/// <summary>Leaving a story part way saves a bookmark (chapter, part, text reached); reopening it from the shelf's
+		/// bookmarked book to resume skips the text already read, then plays on to the end, and the bookmark is used up.</summary>
 		[Fact]
 		public void ReturningMidStoryBookmarksItAndResumingSkipsToThere() {
 			using (GameServer.Server server = Start()) {
@@ -110,8 +110,16 @@ namespace Academy.Tests {
 				Data saved = StoryExternalData.Instance.data;
 				Assert.Equal((1, 1, 1, false), (saved.chapter, saved.part, saved.currentReadIndex, saved.battleMode));
 
-				StoryManager.SetStoryNumber(1, 1, true);
-				GameSystem.scene_manager.NextScene((int)SceneName.Story);
+				// On the shelf a locked book says so, and the bookmarked one offers to resume.
+				BookShelf.BookObject book = null;
+				Assert.True(Engine.RunUntil(() => (book = Array.Find(UnityEngine.Object.FindObjectsOfType<BookShelf.BookObject>(), b => b.data.book_category == (int)BookShelf.BookCategory.ADV_LOCK)) != null, Host.WaitFrames));
+				Assert.True(SceneKit.Tap(() => book.GetComponent<Academy.UI.DecisionButton>(), () => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null));
+				Assert.Equal("This part is locked.", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
+				Assert.True(SceneKit.TapPopup(() => !GameSystem.popup_manager.PopupIsActive()));
+				book = Array.Find(UnityEngine.Object.FindObjectsOfType<BookShelf.BookObject>(), b => b.chapter_disp == 1 && b.data.adv_id == 1);
+				Assert.True(SceneKit.Tap(() => book.GetComponent<Academy.UI.DecisionButton>(), () => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null));
+				Assert.Equal("Go on from your bookmark?", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
+				Assert.True(SceneKit.TapPopup(() => Engine.LoadedScene == SceneName.Story.ToString()));
 				Assert.True(Engine.RunUntil(() => AdvLuaController.GetInstance()?.is_continue_skipping == true, 3000));
 				Assert.True(Engine.RunUntil(ChoiceOpen, 3000));
 				Assert.True(Host.Tap("choice_0"));
