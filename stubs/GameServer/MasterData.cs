@@ -285,8 +285,14 @@ namespace GameServer
 				"Battle BATTLE_TEXT_61 The enemy is a little stronger.", "Battle BATTLE_TEXT_62 The enemy is much stronger!", "Battle BATTLE_TEXT_63 The enemy is far too strong!",
 				"Battle BATTLE_TEXT_64 300", "Battle BATTLE_TEXT_65 Round", "Battle BATTLE_TEXT_66 Battle", "Battle BATTLE_TEXT_67  can't be used now.",
 				"Battle BATTLE_TEXT_68 Win within {0} turns!", "Battle BATTLE_EVENT_REWARDS You got {0} {1}!",
-				// the event's shortage of contest tickets
-				"Event EVENT_SHORTAGE_CONTEST_TICKET Not enough vote tickets.",
+				// the event's notices (the other event texts: RoutesStory)
+				"Event EVENT_SHORTAGE_CONTEST_TICKET Not enough vote tickets.", "Event EVENT_SHORTAGE_TICKET Not enough battle tickets.",
+				"Event EVENT_SHORTAGE_AMETHYST Not enough amethyst.", "Event EVENT_OUTSIDE_PERIOD_OF_TIME The event is over.",
+				"Event EVENT_OUTSIDE_ARCANA_TIME The event's arcana is not here now.", "Event EVENT_DATA_EXCEPTION The event's data could not be read.",
+				"Event EVENT_ALREADY_AGAIN_SPECIAL_PRINT You already took a new print today.", "Event EVENT_NOT_YET_GET_SP_PRINT Take the special print first.",
+				"Event EVENT_ALREADY_SP_REWARD_INFO You already got this reward.", "Event EVENT_VOTE_ERROR The vote failed.",
+				"Event EVENT_SP_PRINT_REMIND_INFO The special print is waiting for you.", "Event EVENT_REMIND_INFO The event is on now!",
+				"Event EVENT_NOT_OPEN_VOTE_SYSTEM Voting is not open yet.", "Event EVENT_VOTE_PLEASE_SELECT_SOMEONE Pick someone to vote for.",
 			};
 			for (int i = 1; i <= 6; i++) texts.Add("Shop SHOP_AMETHYST_NAME_0" + i + " Amethyst pack " + i);
 			foreach (string sns in new[] { "Twitter TW", "Facebook FB", "LINE LINE" })
