@@ -56,6 +56,7 @@ namespace Academy.Tests {
 			MyRoom.MyRoomManager room = BattleScene.Room();
 			Func<Component> reserve = () => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kReserveBattle);
 			Assert.True(SceneKit.Tap(reserve, () => GameSystem.popup_manager.PopupIsActive()));
+			Assert.Equal("No reserved battles.", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
 			Assert.True(SceneKit.TapPopup(() => !GameSystem.popup_manager.PopupIsActive()));
 
 			// Each battle left at its select window ("other") is saved and my room comes back; a resumed one is saved
@@ -146,11 +147,12 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>A battle lost: against an enemy too strong for the deck (a major card the server names, 777, its art and
-		/// movies served with its master row) the party falls, the player declines to continue, the battle ends as left
-		/// (battle/end's escapedFlag) and the server gives no experience and no capture; the battle leaves for my room.</summary>
+		/// movies served with its master row) the party falls, a continue without the amethyst for it is refused with the
+		/// shop's offer, the player declines to continue, the battle ends as left (battle/end's escapedFlag) and the server
+		/// gives no experience and no capture; the battle leaves for my room.</summary>
 		[Fact]
 		public void ALostBattleEndsWithNoExperienceAndNoCapture() {
-			server_ = RoomScene.Boot(folder_.path, (server, player) => { BattleScene.Account(server, player); server.battle_enemy_arcana_id = 777; });
+			server_ = RoomScene.Boot(folder_.path, (server, player) => { BattleScene.Account(server, player); server.battle_enemy_arcana_id = 777; player.free_amethyst = 50; });
 			MyRoom.MyRoomManager room = BattleScene.Room();
 			server_.battle_enemy_pow = 200;
 			server_.battle_enemy_def = 100;
@@ -160,7 +162,11 @@ namespace Academy.Tests {
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "auto_button1_")));
 			var no = SceneKit.Get<Component>(SceneKit.Get<object>(battle.battle_continue, "popup_param_"), "no_button_");
 			Assert.False(BattleScene.Watch(battle, server_, () => battle.battle_continue.hide == BattleObjectBase.HideStates.Display));
+			Assert.Equal("Continue for 100 amethyst, or go back to before the battle for 300?", SceneKit.Get<UILabel>(SceneKit.Get<object>(battle.battle_continue, "popup_param_"), "popup_label_").text);
 			int battle_id = AppGameData.temporary.arcana_battle_container.battle_environment.battle_id;
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(battle.battle_continue, "popup_param_"), "yse_button_"), () => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null));
+			Assert.Equal("Not enough amethyst. Go to the shop?", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "cancel_button_"), () => !GameSystem.popup_manager.PopupIsActive()));
 			Assert.True(SceneKit.Tap(() => no, () => server_.requests.Contains("battle/end")));
 
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));

@@ -116,7 +116,7 @@ namespace Academy.Tests {
 				Engine.Run(30);
 
 				Assert.True(SceneKit.Get<GameObject>(manager.summon_marseille_popup, "non_amethyst_obj_").activeInHierarchy);
-				Assert.Equal("short", SceneKit.Get<UILabel>(manager.summon_marseille_popup, "chara_popup_label_").text);
+				Assert.Equal("Not enough amethyst.", SceneKit.Get<UILabel>(manager.summon_marseille_popup, "chara_popup_label_").text);
 				Assert.DoesNotContain("gacha/rare", server.requests);
 				Assert.Equal(GameServer.Server.RareSummonCost - 1, server.AccountOf(GameConfig.SessionID).free_amethyst);
 				Assert.Equal(0, Engine.ExceptionCount);
@@ -250,6 +250,7 @@ namespace Academy.Tests {
 				Assert.Equal(hair, GameSystem.user.parameter.hair_id);
 				Assert.Equal(10000 - 300, server.AccountOf(GameConfig.SessionID).gold);
 				Assert.Equal(10000 - 300, GameSystem.user.item_data.money);
+				Assert.Equal("There, it suits you!", SceneKit.Get<UILabel>(shop.shop_manager.shop_teacher.speech_balloon, "message_label_").text);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
@@ -262,6 +263,7 @@ namespace Academy.Tests {
 				SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[3]);
 				object view = SceneKit.Get<object>(shop.shop_manager.print_again_menu, "print_again_obj_");
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(view, "yes_button_")));
+				Assert.Equal("A new print for 250 amethyst?", SceneKit.Get<UILabel>(shop.shop_manager.shop_teacher.speech_balloon, "message_label_").text);
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(view, "yes_button_")));
 				Academy.DailyPrint.DailyPrintObject sheet = null;
 				Assert.True(Engine.RunUntil(() => (sheet = UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>()) != null && !sheet.is_animation, 600));
