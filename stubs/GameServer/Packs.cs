@@ -19,14 +19,6 @@ namespace GameServer
 		/// <summary>The atlases the scenes list (SceneAtlasManager), each a bundle atlas/name holding its prefab.</summary>
 		static readonly string[] atlases_ = { "Common", "MyRoom", "Prophecy", "Battle", "Shop", "Summon", "Other", "BookShelf", "Social", "SpecialEvent" };
 
-		/// <summary>The art the texture list's tags name (tag in lower case, .png), and the pictures the code names itself.</summary>
-		static readonly string[] textures_ =
-		{
-			"MYROOM", "ARCANA_BOOK", "ARCANA_LIST_NUMBER", "BATTLE_COMMON", "BATTLE_EFF", "BATTLE_MAIN", "BATTLE_START", "BATTLE_END", "BATTLE_MAJOR",
-			"PROPHECY_LIST", "PROPHECY", "ANSWER_ON", "MYRECORD", "SHOP", "PARCHMENT_00", "PRINT", "SUMMON", "SUMMON_LIST", "AMETHYST_BUY", "NUMBER",
-			"HEADER", "DAILYPRINT", "BIRTHDAY", "ARCANA_ATTR", "ARCANA_COMMON", "ARCANA_CARD", "DIVINATION", "NOTICEINFO", "BOOKSHELF_BG",
-		};
-
 		/// <summary>The effect packs: the bundles each holds.</summary>
 		static readonly (string pack, string[] bundles)[] effect_packs_ =
 		{
@@ -100,9 +92,8 @@ namespace GameServer
 		{
 			atlas_ = new Dictionary<string, byte[]>(by_name);
 			foreach (string name in atlases_) atlas_["atlas/" + name.ToLower()] = new byte[] { 0 };
-			var images = textures_.Select(t => t.ToLower() + ".png").Append("title_22.png").Concat(Icons());
 			var image_list = JsonNode.Parse(master_data_.First(m => m.name == "image_url_list").json).AsArray();
-			foreach (string image in images.Concat(image_list.Select(i => (string)i["file_name"]))) atlas_[image] = new byte[] { 0 };
+			foreach (string image in image_list.Select(i => (string)i["file_name"]).Append("title_22.png").Concat(Icons())) atlas_[image] = new byte[] { 0 };
 			var files = new Dictionary<string, byte[]>
 			{
 				["tarotcard.cpk"] = Cpk(Enumerable.Range(0, 22).Select(i => "tarotcard_" + i.ToString("D2") + ".png").Append("tarotcard_back.png").Select(f => (f, "\0")).ToArray()),
