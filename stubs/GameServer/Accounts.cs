@@ -1,7 +1,7 @@
 // Stand-in for the game server's accounts (part of the game-server stand-in, see Server.cs): one account per user,
 // found as the client names itself (the session login/getToken handed out, tied by native/session to the device's
-// UUID), holding what every endpoint shares once: the profile, the wallet (gold, paid and free amethyst, PP) and the
-// items. A request without a known session is the default account's (guest). Each job's own state (bets, battles,
+// UUID), holding what every endpoint shares once: the profile (level and exp, titles and clothes worn), the wallet
+// (gold, paid and free amethyst, PP) and the items. A request without a known session is the default account's (guest). Each job's own state (bets, battles,
 // presents...) stays with its routes.
 using System;
 using System.Collections.Generic;
@@ -16,12 +16,20 @@ namespace GameServer
 		{
 			public uint user_id;
 			public string name = "", birthday = "", introduction = "";
+			/// <summary>hair_id and face_id: the equipment ids chosen at character making (sex, category, item and colour digits).</summary>
 			public int sex, hair_id, face_id, level = 1;
+			/// <summary>The exp into the level (the level table's step to the next level raises it, GainExp).</summary>
+			public int exp;
+			/// <summary>What user/updateTitle set: the title in each slot (0 empty), the equipment ids worn as the client sent
+			/// them (0 none; login puts each on its part, LoginEquipment) and the muffler (1 on).</summary>
+			public List<int> titles = new List<int> { 1 }, worn = new List<int>();
+			public int muffler;
 			public string friend_id = "";
 			public string ncmb_id;
-			/// <summary>The wallet: gold, paid and free amethyst, PP.</summary>
-			public int gold = 500, amethyst = 0, free_amethyst = 300, max_pp = 30;
-			int pp_ = 30;
+			/// <summary>The wallet: gold, paid and free amethyst, PP (its limit the level table's at the account's level).</summary>
+			public int gold = 500, amethyst = 0, free_amethyst = 300;
+			public int max_pp { get { return LevelPp(level); } }
+			int pp_ = LevelPp(1);
 			long pp_at_;
 			/// <summary>PP: below max_pp, one comes back every OnePpRecoveryTime seconds, counted from when it fell below.</summary>
 			public int pp
@@ -38,6 +46,15 @@ namespace GameServer
 			}
 			/// <summary>The time (unix seconds) PP is full again, as the client counts it up (0: full).</summary>
 			public long PpRecoveryTime() { return pp < max_pp ? pp_at_ + (long)(max_pp - pp_) * OnePpRecoveryTime : 0; }
+			/// <summary>The level and the exp into it once gain is added: each step of the level table reached (LevelStep of
+			/// the next level) raises the level, up to MaxLevel.</summary>
+			public (int level, int exp) AfterExp(int gain)
+			{
+				int l = level, e = exp + gain;
+				for (; l < MaxLevel && e >= LevelStep(l + 1); l++) e -= LevelStep(l + 1);
+				return (l, e);
+			}
+			public void GainExp(int gain) { (level, exp) = AfterExp(gain); }
 			/// <summary>The special event's prints left to take again (common/printRecovery with eventFlag 1).</summary>
 			public int event_prints = 1;
 			/// <summary>Items by id (1 ticket, 2 summon ticket, 3 moon shard, 4 event battle ticket, 5 vote ticket): quantity.</summary>

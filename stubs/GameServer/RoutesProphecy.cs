@@ -57,6 +57,8 @@ namespace GameServer
 		}
 
 		public readonly List<Prophecy> prophecies = new List<Prophecy>();
+		/// <summary>The exp a prophecy hit gives the account.</summary>
+		public const int HitExp = 10;
 		readonly Dictionary<Player, ProphecyUser> prophecy_users_ = new Dictionary<Player, ProphecyUser>();
 
 		public ProphecyUser ProphecyUserOf(string session_id) { return ProphecyUserOf(AccountOf(session_id)); }
@@ -290,6 +292,7 @@ namespace GameServer
 					answers.Add(new JsonObject { ["id"] = i + 1, ["number"] = i + 1, ["odsDefault"] = ods[i], ["predictId"] = p.id, ["text"] = p.answers[i] });
 				var user_answers = new JsonArray();
 				int payout = 0;
+				Player account = AccountOf(q);
 				foreach (ProphecyBet bet in user.bets.Where(b => b.prediction_id == p.id))
 				{
 					user_answers.Add(new JsonObject { ["bet"] = bet.amount, ["freeRideTo"] = bet.friend_id, ["number"] = bet.answer_id, ["ods"] = bet.ods,
@@ -299,12 +302,13 @@ namespace GameServer
 				return new JsonObject { ["prediction"] = new JsonObject { ["answerList"] = answers,
 					["correctList"] = new JsonArray(new JsonObject { ["number"] = p.correct, ["predictId"] = p.id }), ["userAnsList"] = user_answers,
 					["head"] = p.head, ["detail"] = p.detail, ["type"] = p.type, ["id"] = p.id, ["janAnswer"] = p.jan_answer,
-					["user_info"] = new JsonObject { ["exp"] = payout > 0 ? 10 : 0, ["level"] = 1, ["maxPp"] = AccountOf(q).max_pp, ["nextExp"] = 100,
-						["onePpRecoveryTime"] = OnePpRecoveryTime, ["ppRecoveryTime"] = AccountOf(q).PpRecoveryTime(), ["getAmethyst"] = 0 },
-					["giveawayAmount"] = payout, ["totalAmount"] = AccountOf(q).gold + payout, ["friendBonus"] = 0, ["cancelFlag"] = false } };
+					// The exp a hit gives (HitExp) and the level the account reaches with it (answerDone adds it).
+					["user_info"] = new JsonObject { ["exp"] = payout > 0 ? HitExp : 0, ["level"] = account.AfterExp(payout > 0 ? HitExp : 0).level, ["maxPp"] = account.max_pp,
+						["nextExp"] = LevelStep(account.AfterExp(payout > 0 ? HitExp : 0).level + 1), ["onePpRecoveryTime"] = OnePpRecoveryTime, ["ppRecoveryTime"] = account.PpRecoveryTime(), ["getAmethyst"] = 0 },
+					["giveawayAmount"] = payout, ["totalAmount"] = account.gold + payout, ["friendBonus"] = 0, ["cancelFlag"] = false } };
 			});
 
-			// The user has seen the result: the payout is credited and the record counts it.
+			// The user has seen the result: the payout and a hit's exp are credited and the record counts it.
 			Route("prediction/answerDone", q =>
 			{
 				ProphecyUser user = ProphecyUserOf(q);
@@ -318,6 +322,7 @@ namespace GameServer
 				if (hit != null)
 				{
 					AccountOf(q).gold += (int)(hit.amount * hit.ods);
+					if (hit.amount * hit.ods >= 1) AccountOf(q).GainExp(HitExp);
 					user.hit_count++;
 					if (hit.confident == 1) user.confidence_hit_count++;
 				}

@@ -1,6 +1,6 @@
 // Stand-in for the game server's my-room endpoints (room info and badges, titles, presents, the daily print, the
-// header's PP recovery): plain answers in the shapes of the client's response classes, with a little state for the
-// one user of a run (titles, presents, print challenges); presents, a new print and PP recovery are paid into and
+// header's PP recovery): plain answers in the shapes of the client's response classes, with a little state (titles
+// released, each account's presents, print challenges; the titles and clothes an account sets are its own, Accounts.cs); presents, a new print and PP recovery are paid into and
 // from the account's wallet and items (Accounts.cs); the room's badges and records are counted from what the other
 // parts keep.
 using System;
@@ -32,8 +32,6 @@ namespace GameServer
 		{
 			new RoomTitle { id = 2, page = 1, sort = 2, name = "占い好き" },
 		};
-		/// <summary>What /user/updateTitle last received (title slots, equipment, muffler flag).</summary>
-		public JsonObject room_title_set { get; private set; }
 		/// <summary>Today's print: three of the client's challenge ids (6 summon, 8 arcana book, 32 prophecy) and
 		/// their achieved flags.</summary>
 		static readonly int[] RoomChallenges = { 6, 8, 32 };
@@ -151,7 +149,11 @@ namespace GameServer
 			});
 			Route("user/updateTitle", q =>
 			{
-				room_title_set = q["data"] as JsonObject ?? new JsonObject();
+				// The account's: the title slots, the equipment worn and the muffler, each when sent (an unchanged muffler: -1).
+				Player account = AccountOf(q);
+				if (q["data"]?["title"] is JsonArray titles) account.titles = titles.Select(t => (int)t).ToList();
+				if (q["data"]?["equip"] is JsonArray equip) account.worn = equip.Select(e => (int)e).ToList();
+				if ((int?)q["data"]?["mufflerFlag"] is int muffler && muffler >= 0) account.muffler = muffler;
 				return new JsonObject();
 			});
 			Route("present/list", q => new JsonObject

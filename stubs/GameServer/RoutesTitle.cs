@@ -53,11 +53,15 @@ namespace GameServer
 		static string UserParameters()
 		{
 			var rows = new JsonArray();
-			for (int level = 1, total = 0; level <= MaxLevel + 1; total += 100 * level++)
-				rows.Add(new JsonObject { ["level"] = level, ["total_exp"] = total, ["exp"] = 100 * (level - 1), ["max_pp"] = 11 + level, ["max_mp"] = 10, ["max_bet"] = 10,
+			for (int level = 1, total = 0; level <= MaxLevel + 1; total += LevelStep(++level))
+				rows.Add(new JsonObject { ["level"] = level, ["total_exp"] = total, ["exp"] = LevelStep(level), ["max_pp"] = LevelPp(level), ["max_mp"] = 10, ["max_bet"] = 10,
 					["skills"] = level == 1 ? new JsonArray(AttackSkill) : new JsonArray() });
 			return rows.ToJsonString();
 		}
+
+		/// <summary>A level's row of the level table: the exp of the step to it, and its PP limit.</summary>
+		static int LevelStep(int level) { return 100 * (level - 1); }
+		static int LevelPp(int level) { return 11 + level; }
 
 		/// <summary>The text bank (game_message_list): the texts the jobs' screens look up, by scene and tag.</summary>
 		static string GameMessages()
@@ -268,22 +272,24 @@ namespace GameServer
 			}
 		}
 
-		/// <summary>What login/user and user/create answer (LoginUserData): the account with its wallet (amethyst paid and
-		/// free together, as the client shows it) and items (1 and 2, the tickets, always listed), the clothes owned with no
-		/// part worn, the arcanas held with their points, the class ranking closed since the last login, the notice,
-		/// whether this is the day's first login, and today's fortune.</summary>
-		static JsonObject LoginUserData(Player p, bool first, JsonObject fortune)
+		/// <summary>What login/user and user/create answer (LoginUserData): the account with its level and exp, wallet
+		/// (amethyst paid and free together, as the client shows it) and items (1 and 2, the tickets, always listed), the
+		/// clothes owned and worn, the titles held (RoutesRoom) and set, the arcanas held with their points, the class
+		/// ranking closed since the last login, the notice, whether this is the day's first login, and today's fortune.</summary>
+		JsonObject LoginUserData(Player p, bool first, JsonObject fortune)
 		{
 			var items = new JsonArray();
 			foreach (int id in new SortedSet<int>(p.items.Keys) { 1, 2 }) items.Add(new JsonObject { ["itemId"] = id, ["type"] = "item", ["quantity"] = p.items.GetValueOrDefault(id) });
 			var user_info = new JsonObject
 			{
-				["name"] = p.name, ["introduction"] = p.introduction, ["sex"] = p.sex, ["className"] = "", ["level"] = p.level, ["exp"] = 0, ["nextExp"] = 100,
+				["name"] = p.name, ["introduction"] = p.introduction, ["sex"] = p.sex, ["className"] = "", ["level"] = p.level, ["exp"] = p.exp, ["nextExp"] = LevelStep(p.level + 1),
 				["pp"] = p.pp, ["maxPp"] = p.max_pp, ["onePpRecoveryTime"] = OnePpRecoveryTime, ["ppRecoveryTime"] = p.PpRecoveryTime(), ["gold"] = p.gold, ["amethyst"] = p.amethyst + p.free_amethyst,
-				["userId"] = p.user_id, ["friendId"] = p.friend_id, ["mufflerFlag"] = 0,
-				["degree"] = new JsonArray(new JsonObject { ["id"] = 1, ["degreeId"] = 1, ["degreeName"] = "", ["page"] = 1, ["sort"] = 1, ["explanation"] = "" }),
-				["degreeList"] = new JsonArray(new JsonObject { ["id"] = 1, ["degreeId"] = 1, ["degreeName"] = "", ["page"] = 1, ["sort"] = 1, ["explanation"] = "" }),
-				["myItemList"] = items, ["equipment"] = new JsonObject(),
+				["userId"] = p.user_id, ["friendId"] = p.friend_id, ["mufflerFlag"] = p.muffler,
+				// The titles set, each as its slot (id, from 1) and title; the titles held.
+				["degree"] = new JsonArray(p.titles.Select((id, slot) => (id, slot)).Where(t => t.id > 0).Select(t => (JsonNode)new JsonObject
+					{ ["id"] = t.slot + 1, ["degreeId"] = t.id, ["degreeName"] = room_titles_.Find(r => r.id == t.id)?.name ?? "" }).ToArray()),
+				["degreeList"] = Titles(room_titles_, false),
+				["myItemList"] = items, ["equipment"] = LoginEquipment(p),
 				["myEquipLists"] = new JsonArray(p.equip.Select(id => (JsonNode)new JsonObject
 				{
 					["equipId"] = id, ["name"] = "equip " + id, ["description"] = "", ["agility"] = 1, ["mp"] = 1, ["growthType"] = 1, ["barrierBreak"] = 0,
@@ -303,6 +309,22 @@ namespace GameServer
 			if (p.ranking_log != null) answer["user_ranking_log"] = p.ranking_log;
 			p.ranking_log = null;
 			return answer;
+		}
+
+		/// <summary>The parts worn, as login's equipment names them by the category digits of their ids: the hair and face
+		/// of character making, then what user/updateTitle sent (a hair in it is worn over the first); the two mascots share
+		/// a category, the room sending the left one last (ChangeClothes.DecisionAvater's order).</summary>
+		static JsonObject LoginEquipment(Player p)
+		{
+			var parts = new Dictionary<int, string> { [10] = "wand", [9] = "hat", [5] = "wear", [6] = "overcoat", [8] = "shoes", [11] = "accessory", [2] = "hair", [3] = "face" };
+			var equipment = new JsonObject();
+			foreach (var (id, i) in new[] { p.hair_id, p.face_id }.Concat(p.worn).Select((id, i) => (id, i - 2)))
+			{
+				int category = id / 100000 % 100;
+				string part = category == 12 ? (i == 7 ? "mascotL" : "mascotR") : parts.GetValueOrDefault(category);
+				if (id >= 10000000 && part != null) equipment[part] = new JsonObject { ["equipId"] = id, ["equipName"] = "equip " + id };
+			}
+			return equipment;
 		}
 
 		/// <summary>Puts a master-data file built from the server's state in the CDN, its size in the resource list.</summary>

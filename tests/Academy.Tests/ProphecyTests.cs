@@ -285,19 +285,27 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>A hit: the show pays out, the player gains the result's exp, the result is reported (the server
-		/// credits the payout) and the prophecy's enemy is fought.</summary>
+		/// <summary>A hit: the show pays out, the player gains the result's exp (5 short of level 2 before: a level up, on
+		/// the server as here), the result is reported (the server credits the payout) and the prophecy's enemy is fought.</summary>
 		[Fact]
 		public void AHitPaysOutAndLeadsToTheBattle() {
-			using (GameServer.Server server = ProphecyScene.Boot(folder_.path, (s, player) => Bet(s, player, new GameServer.Server.ProphecyBet { prediction_id = 1, answer_id = 2, amount = 100, ods = 1.6 }, 2))) {
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path, (s, player) => {
+				player.exp = 95;
+				Bet(s, player, new GameServer.Server.ProphecyBet { prediction_id = 1, answer_id = 2, amount = 100, ods = 1.6 }, 2);
+			})) {
 				GameServer.Server.ProphecyUser user = server.ProphecyUserOf(GameConfig.SessionID);
 				RegisterProphecyList();
 				RegisterAnswer();
 				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
 				Assert.True(SceneKit.TapPopup(() => Engine.LoadedScene == SceneName.Answer.ToString()));
+				// The level up's popup, closed.
+				Assert.True(TapThroughAnswer(() => UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is Academy.Answer.AnswerState.AnswerPlayerLevelUpState));
+				Assert.True(SceneKit.TapPopup(() => UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is not Academy.Answer.AnswerState.AnswerPlayerLevelUpState));
 				Assert.True(TapThroughAnswer(() => Engine.LoadedScene == SceneName.ArcanaBattle.ToString()));
-				Assert.Equal(10, GameSystem.user.parameter.exp);
-				Assert.Equal((1, 1, 500 + 160), (user.answer_count, user.hit_count, server.AccountOf(GameConfig.SessionID).gold));
+				Assert.Equal((2, 95 + 10), (GameSystem.user.parameter.level, GameSystem.user.parameter.exp));
+				GameServer.Server.Player account = server.AccountOf(GameConfig.SessionID);
+				Assert.Equal((2, 95 + 10 - 100, 13), (account.level, account.exp, account.max_pp));
+				Assert.Equal((1, 1, 500 + 160), (user.answer_count, user.hit_count, account.gold));
 				Assert.Contains("battle/start", server.requests);
 				Assert.Null(AppGameData.temporary.prediction_answer_data);
 				Assert.Equal(0, Engine.ExceptionCount);
@@ -459,7 +467,8 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyState>().mainState is Academy.Prophecy.ProphecyState.End, 600));
 				GameServer.Server.ProphecyBet bet = server.ProphecyUserOf(GameConfig.SessionID).bets.Single();
 				Assert.Equal((1, 1, 100, 3.3), (bet.prediction_id, bet.answer_id, bet.amount, bet.ods));
-				Assert.Equal((20, 400), (server.AccountOf(GameConfig.SessionID).pp, server.AccountOf(GameConfig.SessionID).gold));
+				GameServer.Server.Player account = server.AccountOf(GameConfig.SessionID);
+				Assert.Equal((account.max_pp - 10, 400), (account.pp, account.gold));
 				var answered = AppGameData.temporary.select_prophecy_data;
 				Assert.True(answered.already_stamp);
 				Assert.Equal(new[] { 100, -1, -1 }, answered.detail_data.prophecy_answer_data_list.Select(a => a.bet_price));
@@ -547,7 +556,7 @@ namespace Academy.Tests {
 				GameServer.Server.ProphecyBet bet = server.ProphecyUserOf(GameConfig.SessionID).bets.Single();
 				Assert.Equal((1, 1, 200, friend.user_id), (bet.prediction_id, bet.answer_id, bet.amount, bet.friend_id));
 				GameServer.Server.Player account = server.AccountOf(GameConfig.SessionID);
-				Assert.Equal((0, 500, 30), (account.items[1], account.gold, account.pp));
+				Assert.Equal((0, 500, account.max_pp), (account.items[1], account.gold, account.pp));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}

@@ -319,7 +319,7 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>Job 8: a title slot takes a newly released title: the room sends every slot (an empty one as 0) and
-		/// keeps the choice.</summary>
+		/// keeps the choice; a later launch's login gives the slots back.</summary>
 		[Fact]
 		public void TitleSlotTakesANewTitle() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
@@ -329,27 +329,41 @@ namespace Academy.Tests {
 				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectsOfType<SelectDegreeObject>()
 					.FirstOrDefault(o => SceneKit.Get<UILabel>(o, "name_").text == "占い好き")));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(menu.myroom_degree, "degree_select_button_")));
-				Assert.True(Engine.RunUntil(() => server.room_title_set != null, 300));
-				Assert.Equal("[1,2,0,0,0]", server.room_title_set["title"].ToJsonString());
+				GameServer.Server.Player account = server.PlayerOf(GameConfig.SessionID);
+				Assert.True(Engine.RunUntil(() => account.titles.Count == 5, 300));
+				Assert.Equal(new[] { 1, 2, 0, 0, 0 }, account.titles);
 				Assert.Equal(new[] { 1, 2, -1, -1, -1 }, GameSystem.user.parameter.degree_list.degree_id);
+				Assert.Equal(0, Engine.ExceptionCount);
+
+				SceneKit.Login(folder_.path, server: server);
+				Assert.Equal(new[] { 1, 2, -1, -1, -1 }, GameSystem.user.parameter.degree_list.degree_id);
+				Assert.Equal((1, "占い好き"), (GameSystem.user.parameter.main_degree, AppGameData.temporary.degree_list.Single(d => d.id == 2).name));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 
 		/// <summary>Job 7: a hat the user owns (login lists it) is put on from the hat list: the room sends the equipment of
-		/// every slot in the server's order (hat first, an empty slot as 0) and keeps the new avatar.</summary>
+		/// every slot in the server's order (hat first, an empty slot as 0) and keeps the new avatar; a later launch's login
+		/// puts it on again, with the hair chosen at character making.</summary>
 		[Fact]
 		public void HatIsPutOnAndTheEquipmentSent() {
-			using (GameServer.Server server = SceneKit.Login(folder_.path, (_, player) => { player.sex = 1; player.equip.Add(10900201); }, room: true)) {
+			using (GameServer.Server server = SceneKit.Login(folder_.path, (_, player) => { (player.sex, player.hair_id, player.face_id) = (1, 10200100, 10300100); player.equip.Add(10900201); }, room: true)) {
 				int hat = (int)Academy.CharacterAvatar.EquipCategory.hat;
 				var coordination = RoomScene.Settle().myroom_menu_.myroom_coordination;
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate[]>(coordination, "coordination_button_list_")[0]));
 				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectsOfType<Academy.MyRoom.ChangeClothesObject>().FirstOrDefault(o => o.equipment_data?.equip_id == 10900201)));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(coordination, "select_button_")));
-				Assert.True(Engine.RunUntil(() => server.room_title_set != null, 600));
-				Assert.Equal("[10900201,0,0,0,0,0,0,0]", server.room_title_set["equip"].ToJsonString());
+				GameServer.Server.Player account = server.PlayerOf(GameConfig.SessionID);
+				Assert.True(Engine.RunUntil(() => account.worn.Count > 0, 600));
+				Assert.Equal(new[] { 10900201, 0, 0, 0, 0, 0, 0, 0 }, account.worn);
 				Assert.True(Engine.RunUntil(() => GameSystem.user.avatar.avatars[hat].avatar_id == 2, 600));
 				Assert.Equal(1, GameSystem.user.avatar.avatars[hat].avatar_color_id);
+				Assert.Equal(0, Engine.ExceptionCount);
+
+				SceneKit.Login(folder_.path, server: server, room: true);
+				Assert.NotNull(RoomScene.Settle());
+				var avatars = GameSystem.user.avatar.avatars;
+				Assert.Equal((2, 1, 1), (avatars[hat].avatar_id, avatars[hat].avatar_color_id, avatars[(int)Academy.CharacterAvatar.EquipCategory.hair].avatar_id));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
@@ -398,8 +412,8 @@ namespace Academy.Tests {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
 				var coordination = RoomScene.LoadRoom().myroom_menu_.myroom_coordination;
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(coordination, "muffler_button_")));
-				Assert.True(Engine.RunUntil(() => server.room_title_set != null, 600));
-				Assert.Equal("{\"mufflerFlag\":1}", server.room_title_set.ToJsonString());
+				Assert.True(Engine.RunUntil(() => server.PlayerOf(GameConfig.SessionID).muffler == 1, 600));
+				Assert.Empty(server.PlayerOf(GameConfig.SessionID).worn);
 				Assert.True(GameSystem.user.avatar.muffler);
 				Assert.True(SceneKit.Get<GameObject>(coordination, "muffler_obj_").activeSelf);
 				Assert.Equal(0, Engine.ExceptionCount);

@@ -289,7 +289,7 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => GameSystem.user.parameter.pp != 10, 300));
 
 				var account = server.AccountOf(GameConfig.SessionID);
-				Assert.Equal(10 + (int)Math.Ceiling((30 - 10) * 1.05), account.pp);
+				Assert.Equal(10 + (int)Math.Ceiling((account.max_pp - 10) * 1.05), account.pp);
 				Assert.Equal(account.pp, GameSystem.user.parameter.pp);
 				Assert.Equal(150 - GameServer.Server.PpRecoveryCost, account.free_amethyst);
 				Assert.Equal(account.free_amethyst, GameSystem.user.header_data.user_item_.amethyst);
