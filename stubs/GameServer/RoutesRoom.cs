@@ -17,12 +17,24 @@ namespace GameServer
 		/// <summary>A title: its id, and its page and sort, 1-based as the server sends them.</summary>
 		sealed class RoomTitle { public int id, page, sort; public string name; }
 
-		readonly List<RoomPresent> room_presents_ = new List<RoomPresent>
+		/// <summary>Each account's present box: the operators' welcome presents, then what they send (GivePresent) and the
+		/// rewards the client only names (ToPresentBox).</summary>
+		readonly Dictionary<Player, List<RoomPresent>> room_presents_ = new Dictionary<Player, List<RoomPresent>>();
+
+		List<RoomPresent> Presents(Player account)
 		{
-			new RoomPresent { id = 1, type = 1, quantity = 50 },
-			new RoomPresent { id = 2, type = 2, quantity = 1000 },
-			new RoomPresent { id = 3, type = 5, type_id = 1, quantity = 1 },
-		};
+			lock (room_presents_)
+			{
+				if (!room_presents_.TryGetValue(account, out List<RoomPresent> box))
+					room_presents_[account] = box = new List<RoomPresent>
+					{
+						new RoomPresent { id = 1, type = 1, quantity = 50 },
+						new RoomPresent { id = 2, type = 2, quantity = 1000 },
+						new RoomPresent { id = 3, type = 5, type_id = 1, quantity = 1 },
+					};
+				return box;
+			}
+		}
 		readonly List<RoomTitle> room_titles_ = new List<RoomTitle>
 		{
 			new RoomTitle { id = 1, page = 1, sort = 1, name = "見習い" },
@@ -44,10 +56,17 @@ namespace GameServer
 		public const int PpRecoveryCost = 100;
 		const string PpRecoveryRate = "1.05";
 
-		/// <summary>A present the game's operators send (tests call it in place of their tools).</summary>
+		/// <summary>A present the game's operators send to every account (tests call it in place of their tools).</summary>
 		public void GivePresent(int type, int type_id, int quantity = 1)
 		{
-			room_presents_.Add(new RoomPresent { id = room_presents_.Max(p => p.id) + 1, type = type, type_id = type_id, quantity = quantity });
+			foreach (Player account in players.Values.Append(guest).Distinct().ToList()) ToPresentBox(account, type, type_id, quantity);
+		}
+
+		/// <summary>A present into the account's box, where the client takes it (present/getPresent).</summary>
+		void ToPresentBox(Player account, int type, int type_id, int quantity)
+		{
+			List<RoomPresent> box = Presents(account);
+			box.Add(new RoomPresent { id = box.Select(p => p.id).DefaultIfEmpty().Max() + 1, type = type, type_id = type_id, quantity = quantity });
 		}
 
 		/// <summary>An arcana given into the user's cards: as got, and, when the user held it already, as it is after the
@@ -126,7 +145,7 @@ namespace GameServer
 				{
 					["battleBadge"] = saved_battles.Count, ["friendBadge"] = social.received.Count, ["storyBadge"] = stories, ["newPredictionBadge"] = 0,
 					["answerWaitBadge"] = AnswerWaitCount((string)q["sessionId"]),
-					["presentBadge"] = room_presents_.Count(p => !p.received), ["classBadge"] = false, ["shopBadge"] = false,
+					["presentBadge"] = Presents(AccountOf(q)).Count(p => !p.received), ["classBadge"] = false, ["shopBadge"] = false,
 					["bannerSec"] = 5, ["BannerUrl"] = new JsonArray(),
 					["currentEvents"] = genre(0), ["hobby"] = genre(1), ["politics"] = genre(2), ["anime"] = genre(3), ["Entertainment"] = genre(4),
 					["sport"] = genre(5), ["gourmet"] = genre(6), ["non"] = genre(7), ["news"] = new JsonArray(),
@@ -158,7 +177,7 @@ namespace GameServer
 			});
 			Route("present/list", q => new JsonObject
 			{
-				["present_list"] = new JsonArray(room_presents_.Select(p => (JsonNode)new JsonObject
+				["present_list"] = new JsonArray(Presents(AccountOf(q)).Select(p => (JsonNode)new JsonObject
 				{
 					["presentId"] = p.id, ["presentType"] = p.type, ["presentTypeId"] = p.type_id, ["presentQuantity"] = p.quantity,
 					["presentDate"] = Today(-p.id), ["presentEndDate"] = Today(30), ["title"] = "運営より", ["message"] = "プレゼントです",
@@ -168,9 +187,9 @@ namespace GameServer
 			Route("present/getPresent", q =>
 			{
 				int id = (int?)q["data"]?["presentId"] ?? 0, all = (int?)q["data"]?["allGetFlag"] ?? 0;
-				var got = room_presents_.Where(p => !p.received && (all == 1 || p.id == id)).ToList();
-				if (got.Count == 0) return new JsonObject { ["code"] = 20075 };
 				Player account = AccountOf(q);
+				var got = Presents(account).Where(p => !p.received && (all == 1 || p.id == id)).ToList();
+				if (got.Count == 0) return new JsonObject { ["code"] = 20075 };
 				JsonArray amethyst = new JsonArray(), gold = new JsonArray(), item = new JsonArray(), arcana = new JsonArray();
 				foreach (RoomPresent p in got)
 				{

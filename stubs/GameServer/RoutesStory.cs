@@ -48,10 +48,12 @@ namespace GameServer
 			});
 			Route("story/readEnd", q =>
 			{
-				// Reads are kept as (number shown, part).
+				// Reads are kept as (number shown, part). A first read's reward, which the client only names, goes into the
+				// present box.
 				int chapter = (int)q["data"]["chapter"];
 				int disp = chapters_.FirstOrDefault(c => c.id == chapter).disp;
 				bool first = AccountOf(q).stories_read.Add((disp, (int)q["data"]["story"]));
+				if (first) ToPresentBox(AccountOf(q), 2, 0, 100);
 				var answer = new JsonObject
 				{
 					["rewardType"] = 1, ["rewardId"] = 0, ["rewardQuantity"] = first ? 100 : 0,
@@ -100,8 +102,8 @@ namespace GameServer
 					votes[arcana] = votes.GetValueOrDefault(arcana) + count;
 					account.votes[arcana] = account.votes.GetValueOrDefault(arcana) + count;
 				}
-				// A vote's reward (the client shows it when specialBonusFlag is false): a vote ticket back.
-				account.items[5]++;
+				// A vote's reward (the client names it when specialBonusFlag is false): a vote ticket, into the present box.
+				ToPresentBox(account, 5, 5, 1);
 				return new JsonObject
 				{
 					["voteResponse"] = new JsonObject
@@ -118,7 +120,7 @@ namespace GameServer
 			});
 			Route("vote/getReward", q =>
 			{
-				// The reward's arcana goes into the account's cards, as a present's does (RoutesRoom.PresentArcana).
+				// The reward's arcana, which the client only names, goes into the present box.
 				Player account = AccountOf(q);
 				int reward = (int)q["data"]["rewardId"];
 				bool given = reward >= 1 && reward <= vote_reward_steps_.Length && account.votes.Values.Sum() >= vote_reward_steps_[reward - 1].total
@@ -126,12 +128,13 @@ namespace GameServer
 				// A reward not reached or already taken: 30003 (exchanged).
 				if (!given) return new JsonObject { ["code"] = 30003 };
 				int arcana = vote_reward_steps_[reward - 1].arcana;
-				PresentArcana(AccountOf(q), arcana);
+				ToPresentBox(account, 3, arcana, 1);
 				return new JsonObject { ["presentList"] = new JsonArray(Present(3, arcana, 1, "arcana" + arcana)) };
 			});
 			Route("common/eventSpecialBonus", q =>
 			{
-				AccountOf(q).gold += EventBonusGold;
+				// Named by the client, paid through the present box.
+				ToPresentBox(AccountOf(q), 2, 0, EventBonusGold);
 				return new JsonObject { ["presentList"] = new JsonArray(Present(2, 0, EventBonusGold, "gold")) };
 			});
 			// The event's battle costs 5 event battle tickets (item 4; useType 1) or 500 amethyst (useType 2), short of

@@ -47,7 +47,8 @@ namespace Academy.Tests {
 
 		/// <summary>The special print: with the day's print done (the server's, before the login) the print event's button
 		/// takes the print again (common/printRecovery, the one login granted: a new sheet); once the new sheet is done too
-		/// (as the other jobs clear it), the event's reward button takes its bonus, which the server pays.</summary>
+		/// (as the other jobs clear it), the event's reward button takes its bonus, which the client only names: the server
+		/// puts it in the present box, whose badge home shows.</summary>
 		[Fact]
 		public void TheSpecialPrintIsTakenAgainAndItsBonusPaid() {
 			using (GameServer.Server server = SceneKit.Login(folder_.path, (s, _) => Array.Fill(s.room_print_achieved, 1))) {
@@ -70,18 +71,23 @@ namespace Academy.Tests {
 				controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller, "get_reward_button_"), () => GameSystem.popup_manager.PopupIsActive()));
 				Assert.True(SceneKit.TapPopup(() => AtStart(state)));
-				Assert.Equal(gold + 3 * 100 + 100, player.gold);	// the new sheet's three rewards, paid as it was shown, and the bonus
+				Assert.Equal(gold + 3 * 100, player.gold);	// the new sheet's three rewards, paid as it was shown
+				int asked = server.requests.Count(r => r == "myroom/info");
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(GameSystem.header, "back_button_"), () => Engine.LoadedScene == "MyRoom"
+					&& server.requests.Count(r => r == "myroom/info") > asked));
+				Assert.True(Engine.RunUntil(() => GameSystem.user.user_info.presentBadge == 3 + 1, Host.WaitFrames));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 
 		/// <summary>The vote: the main button opens the book of candidates (vote/info), each tap on a card spends a
 		/// ticket on it, the decision is confirmed and sent (vote/vote); the vote's reward button and then the reward for
-		/// the votes cast so far (a card of those offered, vote/getReward, which goes into the player's cards) are taken, and
-		/// the scene is back at its start.</summary>
+		/// the votes cast so far (a card of those offered, vote/getReward) are taken, and the scene is back at its start.
+		/// Both rewards, which the client only names, wait in the present box: taken from home, the sides agree.</summary>
 		[Fact]
 		public void AVoteIsCastAndItsRewardsTaken() {
-			using (GameServer.Server server = SceneKit.Login(folder_.path, (_, player) => player.items[5] = 3)) {
+			using (GameServer.Server server = SceneKit.Login(folder_.path, (_, player) => player.items[5] = 3, room: true)) {
+				Assert.NotNull(RoomScene.Settle());
 				SpecialEventState state = Open();
 				var controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
 				Assert.Equal(2, controller.event_number);
@@ -94,7 +100,8 @@ namespace Academy.Tests {
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller.selectables, "ok_button_"), () => server.requests.Contains("vote/vote")));
 				Assert.Equal(2, server.votes[1]);
 				Assert.Equal(2, server.PlayerOf(GameConfig.SessionID).votes[1]);
-				Assert.Equal(1 + 1, server.PlayerOf(GameConfig.SessionID).items[5]);	// one ticket left, and the vote's reward
+				GameServer.Server.Player account = server.PlayerOf(GameConfig.SessionID);
+				Assert.Equal(1, account.items[5]);
 
 				// The vote's own reward (its button shines), then the reward of the first vote total reached.
 				var contest = SceneKit.Get<SpecialEventContestObject>(controller.main_button, "contest_obj_");
@@ -103,9 +110,16 @@ namespace Academy.Tests {
 				Assert.True(SceneKit.Tap(() => Cards()[0].GetComponent<Academy.UI.DecisionButton>(), () => controller.selectables.is_busy));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller.selectables, "ok_button_"), () => GameSystem.popup_manager.PopupIsActive()));
 				Assert.True(SceneKit.TapPopup(() => state.mainState.GetType().Name == "MainState"));
-				Assert.Equal(new[] { 1 }, server.PlayerOf(GameConfig.SessionID).vote_rewards_got);
-				Assert.Contains(3, server.PlayerOf(GameConfig.SessionID).arcana.Keys);
-				Assert.Equal(1, GameSystem.user.item_data.event_queen_contest_ticket);
+				Assert.Equal(new[] { 1 }, account.vote_rewards_got);
+				Assert.Equal(0, Engine.ExceptionCount);
+
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(GameSystem.header, "back_button_"), () => Engine.LoadedScene == "MyRoom"
+					&& UnityEngine.Object.FindObjectOfType<SpecialEventState>() == null));
+				Other.PresentBox box = RoomScene.OpenPresentBox(server, folder_.path, RoomScene.Settle());
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(box, "all_get_button_"), () => GameSystem.user.item_data.event_queen_contest_ticket == 2));
+				Assert.Equal(2, account.items[5]);
+				Assert.Contains(3, account.arcana.Keys);
+				Assert.NotNull(GameSystem.arcana_manager.GetHasArcanaData(3));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}

@@ -42,6 +42,8 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.MyRoom.ToString(), 3000));
 
 				Assert.Contains((1, 1), server.PlayerOf(GameConfig.SessionID).stories_read);
+				// The read's reward, which the client only names, waits in the present box with the three welcome presents.
+				Assert.True(Engine.RunUntil(() => GameSystem.user.user_info.presentBadge == 3 + 1, Host.WaitFrames));
 				Assert.True(File.Exists(Path.Combine(folder_.path, "story", "event", "01", "story_event_01_01.lua")));
 				Assert.Equal(new[] { 1 }, StoryExternalData.Instance.data.selectList);
 				Assert.Equal(new[] { 1, 2 }, AppGameData.temporary.open_character_introduce_temp_list_);
