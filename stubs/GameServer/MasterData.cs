@@ -66,10 +66,24 @@ namespace GameServer
 					["skill_data"] = skills,
 				});
 			}
-			for (int id = 1; id <= Suits * Numbers * Ranks; id++) Add(id, (id - 1) / Ranks, (id - 1) % Ranks);
-			int major = Suits * Numbers;
-			foreach (int id in arcana_rows.Keys.Append(battle_enemy_arcana_id).Where(id => id > Suits * Numbers * Ranks).Distinct().OrderBy(id => id)) Add(id, major++, 0);
+			foreach (int id in Enumerable.Range(1, Suits * Numbers * Ranks).Concat(MajorIds()))
+			{
+				var (suit, number, rank) = CardOf(id);
+				Add(id, (suit - 1) * Numbers + number - 1, rank - 1);
+			}
 			return rows.ToJsonString();
+		}
+
+		/// <summary>The major cards the server names (its rows and the battle's enemy), in their rows' order.</summary>
+		List<int> MajorIds() { return arcana_rows.Keys.Append(battle_enemy_arcana_id).Where(id => id > Suits * Numbers * Ranks).Distinct().OrderBy(id => id).ToList(); }
+
+		/// <summary>A card's suit, number and rank by its id, from 1 as the server's cards give them, as its arcana row has
+		/// them: a minor card's from (id - 1) / Ranks (its suit row) and (id - 1) % Ranks; a major card's suit after the
+		/// minor ones, numbered in the major rows' order, rank 1.</summary>
+		public (int suit, int number, int rank) CardOf(int id)
+		{
+			if (id <= Suits * Numbers * Ranks) return ((id - 1) / Ranks / Numbers + 1, (id - 1) / Ranks % Numbers + 1, (id - 1) % Ranks + 1);
+			return (Suits + 1, MajorIds().IndexOf(id) + 1, 1);
 		}
 
 		/// <summary>The card picture of a minor card as the client names it (suit, rank and number, two digits each).</summary>

@@ -25,7 +25,7 @@ namespace GameServer
 		/// <summary>A battle started or reserved: its id, the enemy and what is left of it.</summary>
 		public class BattleInPlay
 		{
-			public int id, arcana_id, type, hp, max_hp, capture_rate, upside_down;
+			public int id, arcana_id, type, hp, max_hp, pow, def, capture_rate, upside_down;
 			/// <summary>At its end: whether the enemy was captured, and whether the player already had it (a mix).</summary>
 			public bool captured, mixed;
 			public string saved_date = "";
@@ -33,7 +33,7 @@ namespace GameServer
 
 		/// <summary>The enemy a new battle sets against the player (an arcana of the master data).</summary>
 		public int battle_enemy_arcana_id = 900;
-		/// <summary>The power and defence of a new battle's enemy.</summary>
+		/// <summary>The power and defence of a new battle's enemy (its HP is its master row's, arcana_rows).</summary>
 		public int battle_enemy_pow = 10, battle_enemy_def = 5;
 		/// <summary>The reserved battles, in the order they were saved.</summary>
 		public readonly List<BattleInPlay> saved_battles = new List<BattleInPlay>();
@@ -56,7 +56,8 @@ namespace GameServer
 				if (battle_ == null)
 				{
 					// A prophecy's battle (predictId) is against its enemy.
-					battle_ = new BattleInPlay { id = next_battle_id_++, arcana_id = ProphecyEnemyArcana(BattleInt(d, "predictId")) ?? battle_enemy_arcana_id, type = d.ContainsKey("storyId") ? 4 : 1, hp = 100, max_hp = 100, capture_rate = 30 };
+					int enemy = ProphecyEnemyArcana(BattleInt(d, "predictId")) ?? battle_enemy_arcana_id, hp = (arcana_rows.GetValueOrDefault(enemy) ?? new ArcanaRow()).hp;
+					battle_ = new BattleInPlay { id = next_battle_id_++, arcana_id = enemy, type = d.ContainsKey("storyId") ? 4 : 1, hp = hp, max_hp = hp, pow = battle_enemy_pow, def = battle_enemy_def, capture_rate = 30 };
 					battles[battle_.id] = battle_;
 				}
 				return new JsonObject
@@ -64,7 +65,7 @@ namespace GameServer
 					["arcana"] = new JsonObject
 					{
 						["arcanaId"] = battle_.arcana_id, ["id"] = battle_.id, ["type"] = battle_.type, ["hp"] = battle_.hp, ["maxHp"] = battle_.max_hp,
-						["pow"] = battle_enemy_pow, ["def"] = battle_enemy_def, ["beauty"] = 10, ["speed"] = 5, ["totalEval"] = 0, ["upsideDownFlag"] = battle_.upside_down,
+						["pow"] = battle_.pow, ["def"] = battle_.def, ["beauty"] = 10, ["speed"] = 5, ["totalEval"] = 0, ["upsideDownFlag"] = battle_.upside_down,
 						["captureRate"] = battle_.capture_rate, ["skills"] = new JsonArray(), ["actionCount"] = "1", ["lv"] = 1, ["lvMax"] = 15, ["isMasterMode"] = false,
 					},
 					["user_info"] = new JsonObject { ["pp"] = AccountOf(q).pp, ["maxPp"] = AccountOf(q).max_pp, ["ppRecoveryTime"] = AccountOf(q).PpRecoveryTime(), ["onePpRecoveryTime"] = OnePpRecoveryTime },
@@ -126,8 +127,10 @@ namespace GameServer
 					if (captured)
 					{
 						battle_.mixed = battle_arcanas.ContainsKey(battle_.arcana_id);
+						var (suit, number, rank) = CardOf(battle_.arcana_id);
 						if (!battle_.mixed)
-							battle_arcanas[battle_.arcana_id] = new BattleArcana { arcana_id = battle_.arcana_id, hp = battle_.max_hp, pow = 10, def = 5, beauty = 10, speed = 5, is_new = 1 };
+							battle_arcanas[battle_.arcana_id] = new BattleArcana { arcana_id = battle_.arcana_id, suit_id = suit, number = number, rank = rank, hp = battle_.max_hp, pow = battle_.pow,
+								def = battle_.def, beauty = 10, speed = 5, is_new = 1 };
 						answer["arcana"] = ArcanaJson(battle_arcanas[battle_.arcana_id]);
 					}
 					answer["winFlag"] = captured ? 1 : 0;
@@ -143,7 +146,8 @@ namespace GameServer
 				if (battle.captured)
 				{
 					BattleArcana a = AccountOf(q).arcana[battle.arcana_id];
-					var got = new JsonObject { ["id"] = a.arcana_id, ["exp"] = a.exp, ["evp"] = a.evp, ["rank"] = 0, ["suitId"] = 0, ["number"] = 0, ["lv"] = 1, ["isEvolve"] = a.is_evolve, ["allDispRank"] = "" };
+					var (suit, number, rank) = CardOf(a.arcana_id);
+					var got = new JsonObject { ["id"] = a.arcana_id, ["exp"] = a.exp, ["evp"] = a.evp, ["rank"] = rank, ["suitId"] = suit, ["number"] = number, ["lv"] = 1, ["isEvolve"] = a.is_evolve, ["allDispRank"] = "" };
 					answer["getArcanaData"] = got;
 					if (battle.mixed) answer["mixedArcanaData"] = got.DeepClone();
 				}
@@ -166,7 +170,8 @@ namespace GameServer
 			{
 				var list = new JsonArray();
 				foreach (BattleInPlay b in saved_battles)
-					list.Add(new JsonObject { ["arcanaId"] = b.arcana_id, ["hp"] = b.hp, ["id"] = b.id, ["number"] = 0, ["rank"] = 0, ["suit"] = 0, ["captureRate"] = b.capture_rate, ["savedDate"] = b.saved_date, ["upsideDownFlag"] = b.upside_down });
+					list.Add(new JsonObject { ["arcanaId"] = b.arcana_id, ["hp"] = b.hp, ["id"] = b.id, ["number"] = CardOf(b.arcana_id).number, ["rank"] = CardOf(b.arcana_id).rank,
+						["suit"] = CardOf(b.arcana_id).suit, ["captureRate"] = b.capture_rate, ["savedDate"] = b.saved_date, ["upsideDownFlag"] = b.upside_down });
 				// None reserved: no list at all, as the client reads it (ReserveBattle.OpenList shows its notice).
 				return list.Count == 0 ? new JsonObject() : new JsonObject { ["savedBattle"] = list };
 			});
@@ -213,11 +218,13 @@ namespace GameServer
 			return new JsonObject { ["smallArcanas"] = small };
 		}
 
-		static JsonObject ArcanaJson(BattleArcana a)
+		/// <summary>A held arcana as the answers send it, its suit, number and rank by its id (CardOf).</summary>
+		JsonObject ArcanaJson(BattleArcana a)
 		{
+			var (suit, number, rank) = CardOf(a.arcana_id);
 			return new JsonObject
 			{
-				["arcanaId"] = a.arcana_id, ["rank"] = a.rank, ["level"] = 1, ["exp"] = a.exp, ["evp"] = a.evp, ["suitId"] = a.suit_id, ["number"] = a.number, ["newFlag"] = a.is_new,
+				["arcanaId"] = a.arcana_id, ["rank"] = rank, ["level"] = 1, ["exp"] = a.exp, ["evp"] = a.evp, ["suitId"] = suit, ["number"] = number, ["newFlag"] = a.is_new,
 				["isNew"] = a.is_new, ["isEvolve"] = a.is_evolve, ["dispRank"] = a.disp_rank, ["allDispRank"] = "",
 				["hp"] = a.hp, ["pow"] = a.pow, ["def"] = a.def, ["beauty"] = a.beauty, ["speed"] = a.speed, ["evalPoint"] = 0, ["restTime"] = 0, ["restFlag"] = 0, ["restRecoverTime"] = 0, ["totalEval"] = 0, ["weekFlag"] = 0,
 			};

@@ -73,11 +73,12 @@ namespace GameServer
 		/// mix (Give).</summary>
 		JsonObject PresentArcana(Player user, int arcana_id)
 		{
-			BattleArcana held = Give(user, arcana_id, 0, 0, 1);
+			var (suit, number, rank) = CardOf(arcana_id);
+			BattleArcana held = Give(user, arcana_id, suit, number, rank);
 			var got = new JsonObject
 			{
-				["arcanaId"] = arcana_id, ["suitId"] = 0, ["number"] = 0, ["rank"] = held?.rank ?? 1, ["exp"] = 0, ["evp"] = 0, ["level"] = 1,
-				["allDispRank"] = (held?.rank ?? 1).ToString(),
+				["arcanaId"] = arcana_id, ["suitId"] = suit, ["number"] = number, ["rank"] = rank, ["exp"] = 0, ["evp"] = 0, ["level"] = 1,
+				["allDispRank"] = rank.ToString(),
 			};
 			if (held == null) return new JsonObject { ["get_arcana"] = got };
 			return new JsonObject { ["get_arcana"] = got, ["user_arcana"] = Mixed(held) };
@@ -116,7 +117,7 @@ namespace GameServer
 		}
 
 		/// <summary>A held arcana as a mix answers it (user_arcana): its rank, points, the cards mixed in and the evolve flag.</summary>
-		static JsonObject Mixed(BattleArcana a)
+		JsonObject Mixed(BattleArcana a)
 		{
 			JsonObject o = ArcanaJson(a);
 			o["allDispRank"] = a.rank.ToString();

@@ -54,7 +54,7 @@ namespace Academy.Tests {
 		/// taps again; one resumed and left again is saved again, the other resumed and escaped is deleted.</summary>
 		[Fact]
 		public void ReservedBattlesAreListedResumedSavedAgainAndDeleted() {
-			server_ = RoomScene.Boot(folder_.path, BattleScene.Account);
+			server_ = RoomScene.Boot(folder_.path, (server, player) => { BattleScene.Account(server, player); server.arcana_rows[900].hp = 120; });
 			MyRoom.MyRoomManager room = BattleScene.Room();
 			Func<Component> reserve = () => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kReserveBattle);
 			Assert.True(SceneKit.Tap(reserve, () => GameSystem.popup_manager.PopupIsActive()));
@@ -75,6 +75,9 @@ namespace Academy.Tests {
 			Assert.Equal(2, saved.Distinct().Count());
 
 			Assert.True(SceneKit.Tap(reserve, () => listed(1) != null));
+			// Each with its enemy's HP from the master row, and its card (a major one) by its id.
+			Assert.All(SceneKit.Get<API.SavedBattle>(UnityEngine.Object.FindObjectOfType<MyRoom.ReserveBattle>(), "saved_battle_data_").savedBattle,
+				b => Assert.Equal((120, 5, 1, 1), (b.hp, b.suit, b.number, b.rank)));
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(UnityEngine.Object.FindObjectOfType<MyRoom.ReserveBattle>(), "back_button_"), () => listed(0) == null));
 			Assert.True(SceneKit.Tap(reserve, () => listed(1) != null));
 			Leave(listed(0), "other");
@@ -97,6 +100,7 @@ namespace Academy.Tests {
 			server_ = RoomScene.Boot(folder_.path, BattleScene.Account);
 			MyRoom.MyRoomManager room = BattleScene.Room();
 			server_.PlayerOf(GameConfig.SessionID).arcana[10].exp = 5;	// after the login: the deck decision brings it
+			server_.battle_enemy_pow = 12;
 			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
 
 			ArcanaBattleController battle = BattleScene.SelectWindow();
@@ -124,6 +128,11 @@ namespace Academy.Tests {
 			Assert.Equal(new[] { 10, 15, 10 }, new[] { 1, 10, 19 }.Select(id => server_.PlayerOf(GameConfig.SessionID).arcana[id].exp));
 
 			Assert.True(BattleScene.Result(battle));
+			// Captured (the first battle's draw is under its rate): the card by its id, with the battle's figures.
+			API.MixedArcanaData got = container.battle_environment.roulette_result.getArcanaData;
+			Assert.Equal((900, 5, 1, 1), (got.id, got.suitId, got.number, got.rank));
+			GameServer.Server.BattleArcana captured = server_.PlayerOf(GameConfig.SessionID).arcana[900];
+			Assert.Equal((100, 12, 5), (captured.hp, captured.pow, captured.def));
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
 			Assert.NotNull(RoomScene.Settle());
 			Assert.Equal(-1, ArcanaBattleResume.GetState());
