@@ -406,7 +406,8 @@ namespace Academy.Tests {
 			return sheet;
 		}
 
-		/// <summary>Job 7: the muffler button puts the muffler on behind the curtain and sends only the muffler flag.</summary>
+		/// <summary>Job 7: the muffler button puts the muffler on behind the curtain and sends only the muffler flag; a later
+		/// launch's login puts it on again.</summary>
 		[Fact]
 		public void MufflerGoesOnAndIsSent() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
@@ -416,6 +417,10 @@ namespace Academy.Tests {
 				Assert.Empty(server.PlayerOf(GameConfig.SessionID).worn);
 				Assert.True(GameSystem.user.avatar.muffler);
 				Assert.True(SceneKit.Get<GameObject>(coordination, "muffler_obj_").activeSelf);
+				Assert.Equal(0, Engine.ExceptionCount);
+
+				SceneKit.Login(folder_.path, server: server);
+				Assert.True(GameSystem.user.avatar.muffler);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
