@@ -47,8 +47,6 @@ namespace Academy.Tests {
 			Assert.Equal(chance, enemy.max_action_probability);
 		}
 
-		/// <summary>A battle left at its select window (reserve): the server keeps it and the local resume file goes;
-		/// back in my room, the reserved battles' list shows it and picking it loads the battle scene on the same battle.</summary>
 		/// <summary>Reserved battles from my room's battle menu: with none the list's notice closes back to the menu; two
 		/// battles left at their select window are saved and listed, the list's back button closes it and the menu takes
 		/// taps again; one resumed and left again is saved again, the other resumed and escaped is deleted.</summary>
@@ -58,6 +56,7 @@ namespace Academy.Tests {
 			MyRoom.MyRoomManager room = BattleScene.Room();
 			Func<Component> reserve = () => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kReserveBattle);
 			Assert.True(SceneKit.Tap(reserve, () => GameSystem.popup_manager.PopupIsActive()));
+			Assert.Equal("No reserved battles.", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
 			Assert.True(SceneKit.TapPopup(() => !GameSystem.popup_manager.PopupIsActive()));
 
 			// Each battle left at its select window ("other") is saved and my room comes back; a resumed one is saved
@@ -92,9 +91,10 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>A battle from my room's battle menu: the server starts it, the battle scene loads, the best deck is
-		/// chosen on its button (the deck decision refreshes the player's arcanas from the server), the states play the
-		/// turns with the Lua rules (25 a hit, 30 a critical one: the enemy's 100 HP fall by 75 to 90 in the first round)
-		/// until the enemy falls; the end is sent and the server records it; the result screens lead back to my room.</summary>
+		/// chosen on its button (the deck decision refreshes the player's arcanas from the server), the player's skill is
+		/// used from the skill list in the first round, the states play the turns with the Lua rules (25 a hit, 30 a critical
+		/// one: the enemy's 100 HP fall by 75 to 90 in the first round) until the enemy falls; the end is sent and the server
+		/// records it; the result screens put the captured enemy among the player's cards and lead back to my room.</summary>
 		[Fact]
 		public void AWonBattleFromMyRoomPlaysItsTurnsUntilTheEnemyFallsAndEndsOnTheServer() {
 			server_ = RoomScene.Boot(folder_.path, BattleScene.Account);
@@ -111,6 +111,18 @@ namespace Academy.Tests {
 			Assert.Equal(50, GameSystem.arcana_manager.GetHasArcanaData(10).hp);
 			Assert.Null(GameSystem.arcana_manager.GetHasArcanaData(900));
 			ArcanaBattleContainer container = AppGameData.temporary.arcana_battle_container;
+
+			// The skill list: opened on the command button, closed on its out button, opened again; the player's skill (the
+			// level's) aimed at the enemy is the player's action of the turn, and the list closes.
+			PlayerCommand command = battle.player_command;
+			GameObject list = SceneKit.Get<GameObject>(command, "command_list_");
+			Func<Component> open = () => !SceneKit.Get<bool>(command, "is_move") && command.push_skill_open != null ? SceneKit.Get<Component>(command, "command_button_") : null;
+			Assert.True(SceneKit.Tap(open, () => list.activeSelf));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(command, "skill_out_button_"), () => !list.activeSelf));
+			Assert.True(SceneKit.Tap(open, () => list.activeSelf));
+			Assert.True(SceneKit.Tap(() => Assert.Single(command.skill_panel_list_), () => !list.activeSelf));
+			SceneKit.Click(container.arcana_objects[4]);
+			Assert.Equal(BattleScene.PlayerSkill, container.use_player_skill);
 			var enemy_hp = new System.Collections.Generic.List<int>();
 			Assert.True(BattleScene.Watch(battle, server_, () => {
 				int? hp = container.arcana_objects?.ElementAtOrDefault(4)?.parameter?.current_hp;
@@ -119,6 +131,7 @@ namespace Academy.Tests {
 			}));
 
 			Assert.Contains(100 - enemy_hp[1], new[] { 75, 80, 85, 90 });
+			Assert.Equal("5/10", SceneKit.Get<UILabel>(SceneKit.Get<object>(command, "parameter_"), "mp_").text);	// the skill's 5 MP spent
 			int battle_id = container.battle_environment.battle_id;
 			Assert.Equal(new[] { 1, 10, 19 }, container.battle_arcana_entry_list.Take(3).Select(a => a.id));
 			Assert.True(container.battle_environment.is_win);
@@ -128,6 +141,9 @@ namespace Academy.Tests {
 			Assert.Equal(new[] { 10, 15, 10 }, new[] { 1, 10, 19 }.Select(id => server_.PlayerOf(GameConfig.SessionID).arcana[id].exp));
 
 			Assert.True(BattleScene.Result(battle));
+			// The enemy captured (the server's draw for this battle) is among the player's cards as a new one.
+			Assert.True(server_.battles[battle_id].captured);
+			Assert.Equal((900, 1), (GameSystem.arcana_manager.GetHasArcanaData(900)?.id, GameSystem.arcana_manager.GetHasArcanaData(900)?.isNew));
 			// Captured (the first battle's draw is under its rate): the card by its id, with the battle's figures.
 			API.MixedArcanaData got = container.battle_environment.roulette_result.getArcanaData;
 			Assert.Equal((900, 5, 1, 1), (got.id, got.suitId, got.number, got.rank));
@@ -139,12 +155,13 @@ namespace Academy.Tests {
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 
-		/// <summary>A battle lost: against an enemy too strong for the deck the party falls, the player declines to
-		/// continue, the battle ends as left (battle/end's escapedFlag) and the server gives no experience and no capture;
-		/// the battle leaves for my room.</summary>
+		/// <summary>A battle lost: against an enemy too strong for the deck (a major card the server names, 777, its art and
+		/// movies served with its master row) the party falls, a continue without the amethyst for it is refused with the
+		/// shop's offer, the player declines to continue, the battle ends as left (battle/end's escapedFlag) and the server
+		/// gives no experience and no capture; the battle leaves for my room.</summary>
 		[Fact]
 		public void ALostBattleEndsWithNoExperienceAndNoCapture() {
-			server_ = RoomScene.Boot(folder_.path, BattleScene.Account);
+			server_ = RoomScene.Boot(folder_.path, (server, player) => { BattleScene.Account(server, player); server.battle_enemy_arcana_id = 777; player.free_amethyst = 50; });
 			MyRoom.MyRoomManager room = BattleScene.Room();
 			server_.battle_enemy_pow = 200;
 			server_.battle_enemy_def = 100;
@@ -154,14 +171,18 @@ namespace Academy.Tests {
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "auto_button1_")));
 			var no = SceneKit.Get<Component>(SceneKit.Get<object>(battle.battle_continue, "popup_param_"), "no_button_");
 			Assert.False(BattleScene.Watch(battle, server_, () => battle.battle_continue.hide == BattleObjectBase.HideStates.Display));
+			Assert.Equal("Continue for 100 amethyst, or go back to before the battle for 300?", SceneKit.Get<UILabel>(SceneKit.Get<object>(battle.battle_continue, "popup_param_"), "popup_label_").text);
 			int battle_id = AppGameData.temporary.arcana_battle_container.battle_environment.battle_id;
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(battle.battle_continue, "popup_param_"), "yse_button_"), () => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null));
+			Assert.Equal("Not enough amethyst. Go to the shop?", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "cancel_button_"), () => !GameSystem.popup_manager.PopupIsActive()));
 			Assert.True(SceneKit.Tap(() => no, () => server_.requests.Contains("battle/end")));
 
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
 			Assert.NotNull(RoomScene.Settle());
 			Assert.All(new[] { 1, 10, 19 }, id => Assert.Equal(0, server_.PlayerOf(GameConfig.SessionID).arcana[id].exp));
 			Assert.False(server_.battles[battle_id].captured);
-			Assert.False(server_.PlayerOf(GameConfig.SessionID).arcana.ContainsKey(900));
+			Assert.False(server_.PlayerOf(GameConfig.SessionID).arcana.ContainsKey(777));
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 

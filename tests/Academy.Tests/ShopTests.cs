@@ -13,13 +13,15 @@ namespace Academy.Tests {
 
 		public void Dispose() {
 			Engine.Reset();
-			ShopScene.Leave();
 			folder_.Dispose();
 		}
 
-		/// <summary>Opens the shop (OpenShop), whose controller's pool the amethyst store (GameSystem.store_manager) spawns its rows in: the store.</summary>
+		/// <summary>Opens the shop (OpenShop) and taps its amethyst button, which asks the server for the birth month and opens
+		/// the amethyst store (GameSystem.store_manager, its rows spawned in the shop controller's pool) or first the shop's
+		/// age popup: the store.</summary>
 		ItemStoreManager Store() {
-			OpenShop();
+			var shop = OpenShop();
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[0]));
 			return GameSystem.store_manager;
 		}
 
@@ -32,7 +34,6 @@ namespace Academy.Tests {
 				// The test's own call: the store will complete the next purchase of this product.
 				GoogleIAB.CompleteNextPurchaseForTest(new GoogleSkuInfo { productId = "amethyst_500", title = "500 Amethyst (Academy)", price = "¥980", priceCurrencyCode = "JPY" });
 				ItemStoreManager store = Store();
-				store.BirthCheckOpen();
 				Assert.True(Engine.RunUntil(() => Items(store).Count == 1, 300));
 				Assert.Contains("bridge/getBirth", server.requests);
 				Assert.Contains("product/getIdAndroid", server.requests);
@@ -83,7 +84,7 @@ namespace Academy.Tests {
 
 		[Fact]
 		public void SummonDrawsTheServersCardsForATicketAndForAmethyst() {
-			using (GameServer.Server server = ShopScene.Boot(folder_.path, (_, player) => (player.amethyst, player.free_amethyst, player.items[2]) = (1000, 100, 1))) {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path, (_, player) => (player.amethyst, player.free_amethyst, player.items[2]) = (1000, 100, 2))) {
 				var account = server.AccountOf(GameConfig.SessionID);
 				server.summon_pool.Add(new GameServer.Server.Card { arcanaId = 136, suitId = 2, number = 2, rank = 1 });
 				var manager = OpenSummon();
@@ -91,8 +92,8 @@ namespace Academy.Tests {
 				// The normal summon, for the ticket.
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(manager.summon_type_select, "normal_summon_param_"), "summon_button_")));
 				Assert.Equal(new[] { GameServer.Server.SuitName(account.arcana.Values.Single().suit_id, account.arcana.Values.Single().number) }, PlaySummon(manager));
-				Assert.Equal(0, account.items[2]);
-				Assert.Equal(0, GameSystem.user.item_data.summon_ticket);
+				Assert.Equal(1, account.items[2]);
+				Assert.Equal(1, GameSystem.user.item_data.summon_ticket);
 
 				// The rare summon (the oracle's banner), one card for amethyst: a card not owned yet (an owned one is mixed).
 				server.summon_pool.RemoveAll(c => c.arcanaId == account.arcana.Values.Single().arcana_id);
@@ -115,7 +116,7 @@ namespace Academy.Tests {
 				Engine.Run(30);
 
 				Assert.True(SceneKit.Get<GameObject>(manager.summon_marseille_popup, "non_amethyst_obj_").activeInHierarchy);
-				Assert.Equal("short", SceneKit.Get<UILabel>(manager.summon_marseille_popup, "chara_popup_label_").text);
+				Assert.Equal("Not enough amethyst.", SceneKit.Get<UILabel>(manager.summon_marseille_popup, "chara_popup_label_").text);
 				Assert.DoesNotContain("gacha/rare", server.requests);
 				Assert.Equal(GameServer.Server.RareSummonCost - 1, server.AccountOf(GameConfig.SessionID).free_amethyst);
 				Assert.Equal(0, Engine.ExceptionCount);
@@ -249,6 +250,7 @@ namespace Academy.Tests {
 				Assert.Equal(hair, GameSystem.user.parameter.hair_id);
 				Assert.Equal(10000 - 300, server.AccountOf(GameConfig.SessionID).gold);
 				Assert.Equal(10000 - 300, GameSystem.user.item_data.money);
+				Assert.Equal("There, it suits you!", SceneKit.Get<UILabel>(shop.shop_manager.shop_teacher.speech_balloon, "message_label_").text);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
@@ -261,6 +263,7 @@ namespace Academy.Tests {
 				SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[3]);
 				object view = SceneKit.Get<object>(shop.shop_manager.print_again_menu, "print_again_obj_");
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(view, "yes_button_")));
+				Assert.Equal("A new print for 250 amethyst?", SceneKit.Get<UILabel>(shop.shop_manager.shop_teacher.speech_balloon, "message_label_").text);
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(view, "yes_button_")));
 				Academy.DailyPrint.DailyPrintObject sheet = null;
 				Assert.True(Engine.RunUntil(() => (sheet = UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>()) != null && !sheet.is_animation, 600));
@@ -268,6 +271,17 @@ namespace Academy.Tests {
 				Assert.Contains("common/printRecovery", server.requests);
 				Assert.Equal(300 - 250, server.AccountOf(GameConfig.SessionID).free_amethyst);
 				Assert.Equal(300 - 250, GameSystem.user.item_data.amethyst);
+
+				// The sheet closed, a second re-print is short of amethyst: its popup's no leads back to the re-print popup.
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(sheet, "back_button_"), () => sheet == null));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[3]));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(view, "yes_button_")));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(view, "yes_button_")));
+				object shortage = SceneKit.Get<object>(shop.shop_manager.non_amethyst_pop, "param_obj_");
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(shortage, "no_button_"), () => !SceneKit.Get<GameObject>(shortage, "base_object_").activeSelf));
+				Assert.True(SceneKit.Get<GameObject>(view, "base_object_").activeInHierarchy);
+				Assert.Single(server.requests, "common/printRecovery");
+				Assert.Equal(300 - 250, server.AccountOf(GameConfig.SessionID).free_amethyst);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
@@ -326,7 +340,6 @@ namespace Academy.Tests {
 					});
 				GoogleIAB.CompleteNextPurchaseForTest(new GoogleSkuInfo { productId = "amethyst_500", title = "500 Amethyst (Academy)", price = "¥980", priceCurrencyCode = "JPY" });
 				ItemStoreManager store = Store();
-				store.BirthCheckOpen();
 				Assert.True(Engine.RunUntil(() => Items(store).Count == 1, 600));
 
 				Assert.Empty(GameConfig.game_config_data.purchase_trans_list);
@@ -340,14 +353,11 @@ namespace Academy.Tests {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
 				GoogleIAB.CompleteNextPurchaseForTest(new GoogleSkuInfo { productId = "amethyst_500", title = "500 Amethyst (Academy)", price = "¥980", priceCurrencyCode = "JPY" });
 				ItemStoreManager store = Store();
-				var age = SceneKit.Get<AccountingAgePopup>(store, "age_popup_");
+				var age = SceneKit.Get<AccountingAgePopup>(GameSystem.scene_controller.GetComponent<Academy.Shop.ShopController>().shop_manager.amethyst_menu, "accounting_age_");
 				var buttons = new[] { "registration_", "confirmation_" }.Select(view => SceneKit.Get<Component>(SceneKit.Get<object>(age, view), "select_button_")).ToList();
-				store.BirthCheckOpen();
-				Assert.True(Engine.RunUntil(() => SceneKit.Get<object>(SceneKit.Get<object>(age, "registration_"), "base_obj_") is GameObject g && g.activeInHierarchy, 300));
+				Assert.True(SceneKit.Tap(() => buttons[0]));
 				Assert.Empty(Items(store));
-
-				SceneKit.Click(buttons[0]);
-				SceneKit.Click(buttons[1]);
+				Assert.True(SceneKit.Tap(() => buttons[1]));
 				Assert.True(Engine.RunUntil(() => Items(store).Count == 1, 300));
 				// The pull-downs start on April 1985.
 				Assert.Equal("1985-04", server.ShopUserOf(GameConfig.SessionID).birth_year_month);

@@ -93,6 +93,7 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => (item = UnityEngine.Object.FindObjectsOfType<FriendItem>().FirstOrDefault(i => SceneKit.Get<FriendData>(i, "item_data_")?.friendId == asker.friend_id)) != null, Host.WaitFrames), SocialScene.Trace());
 				var friend_button = SceneKit.Get<Academy.UI.DecisionButton>(SceneKit.Get<object>(item, "friend_button_"), "button_");
 				Assert.True(SceneKit.Tap(() => friend_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
+				Assert.Equal("Accept this request?", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
 				Assert.True(SceneKit.TapPopup(() => server.requests.Contains("friend/agree") && state.mainState is FriendState.FriendApprovalPendingState), SocialScene.Trace());
 				Assert.Contains(asker.friend_id, server.Social(new System.Text.Json.Nodes.JsonObject { ["sessionId"] = GameConfig.SessionID }).friends);
 				Assert.Equal(1, controller.friend_now_count.GetNum());
@@ -104,6 +105,13 @@ namespace Academy.Tests {
 				object input = SceneKit.Get<object>(search, "input_keyboard_");
 				Assert.True(SceneKit.Tap(() => search.input_area_button, () => SceneKit.Get<object>(input, "keyboard_") != null), SocialScene.Trace());
 				var keyboard = SceneKit.Get<TouchScreenKeyboard>(input, "keyboard_");
+				// (a code too short is refused first)
+				keyboard.text = "123";
+				keyboard.active = false;
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null, Host.WaitFrames));
+				Assert.Equal("That code is too short.", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
+				Assert.True(SceneKit.TapPopup(() => !GameSystem.popup_manager.PopupIsActive()));
+				Assert.True(SceneKit.Tap(() => search.input_area_button, () => (keyboard = SceneKit.Get<TouchScreenKeyboard>(input, "keyboard_")) != null && keyboard.active), SocialScene.Trace());
 				keyboard.text = found.friend_id;
 				keyboard.active = false;
 				Assert.True(SceneKit.Tap(() => search.search_button, () => server.requests.Contains("friend/search")), SocialScene.Trace());
@@ -145,6 +153,7 @@ namespace Academy.Tests {
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(GameSystem.header, "back_button_"), () => state.mainState is FriendState.FriendListState), SocialScene.Trace());
 				var remove_button = SceneKit.Get<Academy.UI.DecisionButton>(SceneKit.Get<object>(item, "denial_button_"), "button_");
 				Assert.True(SceneKit.Tap(() => remove_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
+				Assert.Equal("Release this friend?", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
 				Assert.True(SceneKit.TapPopup(() => server.requests.Contains("friend/reject") && state.mainState is FriendState.FriendListState), SocialScene.Trace());
 				Assert.Empty(server.Social(new System.Text.Json.Nodes.JsonObject { ["sessionId"] = GameConfig.SessionID }).friends);
 				Assert.Equal(0, Engine.ExceptionCount);
@@ -186,7 +195,7 @@ namespace Academy.Tests {
 				// One row for each classmate who has fought the week's arcana, latest first, with the damage dealt.
 				var rows = SceneKit.Get<ClassLogRankingList>(controller.log, "log_list_").GetComponentsInChildren<ClassRankingLogItem>();
 				Assert.Equal(server.classmates.Where(p => p.contribution > 0).Select(p => p.name), rows.Select(r => SceneKit.Get<UILabel>(r, "name_label_").text));
-				Assert.EndsWith(server.classmates[0].contribution + "のダメージ[-]", SceneKit.Get<UILabel>(rows[0], "message_label_").text);
+				Assert.EndsWith(server.classmates[0].contribution + " damage[-]", SceneKit.Get<UILabel>(rows[0], "message_label_").text);
 				Assert.False(SceneKit.Get<UILabel>(controller.log, "warning_label_").gameObject.activeSelf);
 
 				// Closing the log returns to the member list, its panels left as they were.
@@ -204,7 +213,7 @@ namespace Academy.Tests {
 				// The share pages' addresses, as the master data's url list gives them.
 				EnterClassRoom();
 				var controller = (ClassRoomController)GameSystem.scene_controller;
-				string text = "0期生 " + GameServer.Server.ClassId + "組";
+				string text = "Term 0, class " + GameServer.Server.ClassId;
 				string line = "Application.OpenURL: " + new Uri("https://sns.example/line?text=" + text).AbsoluteUri;
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<SNSButton>(controller.sns, "line_button_"), () => Engine.Log.Contains(line)), SocialScene.Trace());
 				string page = "Application.OpenURL: https://sns.example/share?text=" + WWW.EscapeURL(text, System.Text.Encoding.UTF8);

@@ -94,13 +94,13 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Leaving a story part way saves a bookmark (chapter, part, text reached); reopening it to resume
-		/// skips the text already read, then plays on to the end, and the bookmark is used up.</summary>
+		/// <summary>Leaving a story part way saves a bookmark (chapter, part, text reached); reopening it from the shelf's
+		/// bookmarked book to resume skips the text already read, then plays on to the end, and the bookmark is used up.</summary>
 		[Fact]
 		public void ReturningMidStoryBookmarksItAndResumingSkipsToThere() {
 			using (GameServer.Server server = Start()) {
-				StoryManager.SetStoryNumber(1, 1);
-				GameSystem.scene_manager.NextScene((int)SceneName.Story);
+				GameSystem.scene_manager.NextScene((int)SceneName.BookShelf);
+				TapBook(1, 1);
 				Assert.True(Engine.RunUntil(ChoiceOpen, 3000));
 				StoryButtonTemplate back = UnityEngine.Object.FindObjectOfType<StoryController>().return_button;
 				Assert.True(Engine.RunUntil(() => back.flag == 1, Host.WaitFrames));
@@ -112,12 +112,22 @@ namespace Academy.Tests {
 				Data saved = StoryExternalData.Instance.data;
 				Assert.Equal((1, 1, 1, false), (saved.chapter, saved.part, saved.currentReadIndex, saved.battleMode));
 
-				StoryManager.SetStoryNumber(1, 1, true);
-				GameSystem.scene_manager.NextScene((int)SceneName.Story);
+				// On the shelf a locked book says so; the bookmarked book asks whether to go on from the bookmark: OK.
+				BookShelf.BookObject locked = null;
+				Assert.True(Engine.RunUntil(() => (locked = Array.Find(UnityEngine.Object.FindObjectsOfType<BookShelf.BookObject>(), b => b.data.book_category == (int)BookShelf.BookCategory.ADV_LOCK)) != null, Host.WaitFrames));
+				Assert.True(SceneKit.Tap(() => locked.GetComponent<Academy.UI.DecisionButton>(), () => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null));
+				Assert.Equal("This part is locked.", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
+				Assert.True(SceneKit.TapPopup(() => !GameSystem.popup_manager.PopupIsActive()));
+				TapBook(1, 1);
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null, Host.WaitFrames));
+				Assert.Equal("Go on from your bookmark?", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
+				Assert.True(SceneKit.TapPopup(() => Engine.LoadedScene == SceneName.Story.ToString()));
 				Assert.True(Engine.RunUntil(() => AdvLuaController.GetInstance()?.is_continue_skipping == true, 3000));
 				Assert.True(Engine.RunUntil(ChoiceOpen, 3000));
 				Assert.True(Host.Tap("choice_0"));
 				// The account's next part is open: the story offers it; no goes to the shelf.
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null, Host.WaitFrames));
+				Assert.Equal("Read the next part now?", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
 				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() is Component offer ? SceneKit.Get<Component>(offer, "cancel_button_") : null,
 					() => Engine.LoadedScene == SceneName.BookShelf.ToString()));
 				Assert.Contains((1, 1), server.PlayerOf(GameConfig.SessionID).stories_read);
@@ -136,8 +146,8 @@ namespace Academy.Tests {
 		[InlineData("The Tower", false, "Think about it again.")]
 		public void WrittenAnswerIsJudgedByTheServerAndTheScriptTakesItsBranch(string typed, bool right, string said) {
 			using (GameServer.Server server = Start()) {
-				StoryManager.SetStoryNumber(1, 2);
-				GameSystem.scene_manager.NextScene((int)SceneName.Story);
+				GameSystem.scene_manager.NextScene((int)SceneName.BookShelf);
+				TapBook(1, 2);
 				StoryTextInput input = null;
 				Assert.True(Engine.RunUntil(() => AdvLuaController.GetInstance()?.is_playing == true
 					&& (input = UnityEngine.Object.FindObjectOfType<StoryTextInput>()).is_busy, 3000));
@@ -187,6 +197,11 @@ namespace Academy.Tests {
 					Assert.Equal(last, SceneKit.Get<UISprite>(book.GetComponent<BookShelf.BookObject>(), "last_book_").gameObject.activeSelf);
 				}
 			}
+		}
+
+		/// <summary>Taps the shelf's book of a chapter's part once the shelf takes taps.</summary>
+		static void TapBook(int chapter, int part) {
+			Assert.True(SceneKit.Tap(() => Array.Find(UnityEngine.Object.FindObjectsOfType<BookShelf.BookObject>(), b => b.chapter_disp == chapter && b.data.adv_id == part)?.GetComponent<Academy.UI.DecisionButton>()));
 		}
 
 		/// <summary>The chapter list, fetched as the login does.</summary>
