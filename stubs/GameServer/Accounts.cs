@@ -1,8 +1,8 @@
 // Stand-in for the game server's accounts (part of the game-server stand-in, see Server.cs): one account per user,
 // found as the client names itself (the session login/getToken handed out, tied by native/session to the device's
 // UUID), holding what every endpoint shares once: the profile (level and exp, titles and clothes worn), the wallet
-// (gold, paid and free amethyst, PP) and the items. A request without a known session is the default account's (guest). Each job's own state (bets, battles,
-// presents...) stays with its routes.
+// (gold, paid and free amethyst, PP) and the items. A request without a known session is the default account's
+// (guest). Each job's own state (bets, battles, presents...) stays with its routes.
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
