@@ -53,7 +53,7 @@ namespace Academy.Tests {
 			GameObject gold = Host.Blank("popup_gold", go.transform, typeof(Academy.Prophecy.AnswerPopupGold));
 			GameObject gold_base = Host.Blank("gold_base", gold.transform);
 			foreach (string button in new[] { "ok_button_", "no_button_", "bet_max_button_", "bet_clear_button_" })
-				Host.Set(gold.GetComponent<Academy.Prophecy.AnswerPopupGold>(), button, Host.Blank(button, gold_base.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
+				Host.Button(button, gold_base.transform, gold.GetComponent<Academy.Prophecy.AnswerPopupGold>());
 			Host.Set(gold.GetComponent<Academy.Prophecy.AnswerPopupGold>(), "gold_base_object_", gold_base);
 			GameObject drum = Host.Blank("drum_roll", gold_base.transform, typeof(Academy.Prophecy.AnswerDrumRoll));
 			Host.Set(drum.GetComponent<Academy.Prophecy.AnswerDrumRoll>(), "drum_roll_num_", Enumerable.Range(0, 5).Select(i => {
@@ -66,7 +66,7 @@ namespace Academy.Tests {
 			// Each reel's up and down arrows (decision buttons).
 			foreach (string arrow in new[] { "up_button_", "down_button_" })
 				Host.Set(drum.GetComponent<Academy.Prophecy.AnswerDrumRoll>(), arrow, Enumerable.Range(0, 5).Select(i =>
-					(Academy.UI.ButtonTemplate)Host.Blank(arrow + i, drum.transform, typeof(UISprite), typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>()).ToArray());
+					(Academy.UI.ButtonTemplate)Host.Button(arrow + i, drum.transform)).ToArray());
 			Host.Fill(drum.GetComponent<Academy.Prophecy.AnswerDrumRoll>(), drum.transform);
 			Host.Set(gold.GetComponent<Academy.Prophecy.AnswerPopupGold>(), "drum_roll_", drum.GetComponent<Academy.Prophecy.AnswerDrumRoll>());
 			Host.Fill(gold.GetComponent<Academy.Prophecy.AnswerPopupGold>(), gold.transform);
@@ -74,10 +74,10 @@ namespace Academy.Tests {
 			GameObject choices = Host.Blank("popup_button", go.transform, typeof(Academy.Prophecy.AnswerPopupChoices));
 			GameObject end_base = Host.Blank("prophecy_end_base", choices.transform);
 			foreach (string button in new[] { "cancel_button_", "finish_button_" })
-				Host.Set(choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>(), button, Host.Blank(button, end_base.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
+				Host.Button(button, end_base.transform, choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>());
 			Host.Set(choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>(), "prophecy_end_base_", end_base);
 			GameObject sns_base = Host.Blank("sns_share_base", choices.transform);
-			Host.Set(choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>(), "next_button_", Host.Blank("next_button_", sns_base.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
+			Host.Button("next_button_", sns_base.transform, choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>());
 			Host.Set(choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>(), "sns_share_base_", sns_base);
 			Host.Fill(choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>(), choices.transform);
 			Host.Set(popup, "popup_button_", choices.GetComponent<Academy.Prophecy.AnswerPopupChoices>());
@@ -85,7 +85,7 @@ namespace Academy.Tests {
 			object push = SceneKit.Get<object>(popup, "push_state_param_");
 			GameObject push_obj = Host.Blank("push_obj", go.transform);
 			Host.Set(push, "push_obj_", push_obj);
-			Host.Set(push, "push_button_", Host.Blank("push_button_", push_obj.transform, typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>());
+			Host.Button("push_button_", push_obj.transform, push);
 			// The friend list and its row prefab (a friend's bet on the answer, a button).
 			GameObject friends = Host.Blank("friend_list", go.transform, typeof(Academy.Prophecy.ProphecyFriendList));
 			Host.Set(friends.GetComponent<Academy.Prophecy.ProphecyFriendList>(), "friend_list_trans_",
@@ -450,7 +450,7 @@ namespace Academy.Tests {
 			Assert.True(Engine.RunUntil(() => SceneKit.Get<Component>(gold, "bet_max_button_").gameObject.activeInHierarchy, 60));
 			foreach (Component button in new[] { SceneKit.Get<Component>(gold, "bet_max_button_"), SceneKit.Get<Component>(gold, "ok_button_"), SceneKit.Get<Component>(SceneKit.Get<Component>(popup, "popup_button_"), "finish_button_") }) {
 				Engine.Run(5);
-				if (button.name == "finish_button_") before_declaring?.Invoke();
+				if (button.name == "finish_button") before_declaring?.Invoke();
 				button.SendMessage("OnClick");
 			}
 		}

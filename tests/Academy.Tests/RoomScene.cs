@@ -39,15 +39,6 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>A decision button (the concrete button the prefabs carry) put in the ButtonTemplate field.</summary>
-		public static Academy.UI.DecisionButton Button(Component owner, string field, GameObject parent = null) {
-			GameObject go = Host.Blank(field.Trim('_'), (parent ?? owner.gameObject).transform, typeof(UISprite), typeof(BoxCollider), typeof(Academy.UI.DecisionButton));
-			var button = go.GetComponent<Academy.UI.DecisionButton>();
-			Host.Fill(button, go.transform);
-			Host.Set(owner, field, button);
-			return button;
-		}
-
 	
 		/// <summary>Puts the object of owner's field under the window object of its other field, the window hidden as
 		/// the prefab saves it (its buttons wake when the window opens).</summary>
@@ -169,7 +160,7 @@ namespace Academy.Tests {
 				Host.Set(reserve, "reserve_button_obuject_", SceneKit.Prefab(Wire, "ReserveBattleButton", null, typeof(UISprite), typeof(BoxCollider), typeof(Academy.MyRoom.ReserveBattleButton)));
 				GameObject list = Host.Blank("list_base", go.transform);
 				Host.Set(reserve, "list_base_", list.transform);
-				Button(reserve, "back_button_", list);
+				Host.Button("back_button_", list.transform, reserve);
 				list.SetActive(false);
 			}, typeof(Academy.MyRoom.ReserveBattle)));
 			// The avatar view carries the room's avatar coordinator (the one the room's state finds), drawing into a texture.
@@ -220,7 +211,7 @@ namespace Academy.Tests {
 			var ranks = Enumerable.Range(0, 9).Select(i => Host.Blank(i.ToString(), pages, typeof(UITexture))).ToArray();
 			Host.Set(detail, "arcana_rank_trans_", ranks.Select(r => r.transform).ToArray());
 			Host.Set(detail, "ui_tex_", ranks.Select(r => r.GetComponent<UITexture>()).ToArray());
-			Host.Set(detail, "zoom_button_list_", ranks.Select(r => (Academy.UI.ButtonTemplate)Host.Blank("zoom_button", r.transform, typeof(UISprite), typeof(BoxCollider), typeof(Academy.UI.DecisionButton)).GetComponent<Academy.UI.DecisionButton>()).ToList());
+			Host.Set(detail, "zoom_button_list_", ranks.Select(r => (Academy.UI.ButtonTemplate)Host.Button("zoom_button", r.transform)).ToList());
 			Host.Set(detail, "description_label_", ranks.Select(r => Host.Blank("description", r.transform, typeof(UILabel)).GetComponent<UILabel>()).ToArray());
 			detail.gameObject.SetActive(false);
 			Part("major_arcana_detile_view_", book.transform, typeof(UIPanel), typeof(Academy.ArcanaBook.MajorArcanaDetileView)).gameObject.SetActive(false);
@@ -246,8 +237,8 @@ namespace Academy.Tests {
 			var script = menu.GetComponent<Academy.MyRoom.MyRoomMenu>();
 			Host.Set(script, "scroll_count_obj_", SceneKit.Prefab(Wire, "PageNumList", null, typeof(PageNumList)).transform);
 			Host.Set(script, "page_count_", 2);
-			Button(script, "present_button_");
-			Button(script, "profile_button_");
+			Host.Button("present_button_", menu, script);
+			Host.Button("profile_button_", menu, script);
 			// The two pages' colliders: page 1 (the battle menu's) in the middle, page 0 (the room's, with the profile
 			// button) a page width (400) to its left.
 			Items<BoxCollider>(script, "scroll_collider_", 2)[1].transform.localPosition = new Vector3(-400, 0, 0);
@@ -255,7 +246,7 @@ namespace Academy.Tests {
 			var degree = SceneKit.Get<Academy.MyRoom.MyRoomDegree>(script, "myroom_degree_");
 			Items<Academy.UI.DecisionButton>(degree, "change_degree_button_list_", 4);
 			var titles = SceneKit.Get<Academy.MyRoom.MyRoomChangeDegreeSet>(degree, "change_degree_");
-			Host.Set(titles, "decision_button_", Button(degree, "degree_select_button_"));
+			Host.Set(titles, "decision_button_", Host.Button("degree_select_button_", degree.transform, degree));
 			Host.Set(titles, "degree_onject_prefab_", SceneKit.Prefab(Wire, "SelectDegree", null, typeof(UISprite), typeof(BoxCollider), typeof(SelectDegreeObject)).transform);
 			// The coordination panel's curtain.
 			var coordination = SceneKit.Get<Academy.MyRoom.MyRoomCoordination>(script, "myroom_coordination_");
@@ -264,7 +255,7 @@ namespace Academy.Tests {
 			// the changer's rows and its two status pages.
 			Items<Academy.UI.DecisionButton>(coordination, "coordination_button_list_", 7);
 			var clothes = SceneKit.Get<Academy.MyRoom.ChangeClothes>(coordination, "change_clothes_");
-			Host.Set(clothes, "desicion_button_", Button(coordination, "select_button_"));
+			Host.Set(clothes, "desicion_button_", Host.Button("select_button_", coordination.transform, coordination));
 			Under(coordination, "select_button_", "change_clothes_obj_");
 			Host.Set(clothes, "create_prefab_", SceneKit.Prefab(Wire, "ClothesRow", null, typeof(UISprite), typeof(BoxCollider), typeof(Academy.MyRoom.ChangeClothesObject)).transform);
 			SceneKit.Get<System.Collections.Generic.List<Transform>>(clothes, "item_status_list_").AddRange(new[] { new GameObject("params").transform, new GameObject("paramsText").transform });

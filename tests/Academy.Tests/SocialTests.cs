@@ -61,9 +61,9 @@ namespace Academy.Tests {
 			// The four tabs (list, waiting for approval, applying, search), each with its sprites.
 			var tabs = new List<FriendController.TabData>();
 			foreach (FriendTabButton.TabType type in Enum.GetValues(typeof(FriendTabButton.TabType))) {
-				GameObject tab = Host.Blank("tab_" + type, go.transform, typeof(UISprite), typeof(BoxCollider), typeof(FriendTabButton));
-				Host.Set(tab.GetComponent<FriendTabButton>(), "tab_type_", type);
-				tabs.Add(new FriendController.TabData { sprite_ = tab.GetComponent<UISprite>(), button_ = tab.GetComponent<FriendTabButton>(), collider_ = tab.GetComponent<BoxCollider>() });
+				var tab = Host.Button<FriendTabButton>("tab_" + type, go.transform);
+				Host.Set(tab, "tab_type_", type);
+				tabs.Add(new FriendController.TabData { sprite_ = tab.GetComponent<UISprite>(), button_ = tab, collider_ = tab.GetComponent<BoxCollider>() });
 			}
 			Host.Set(controller, "tab_list_", tabs);
 			Host.Set(controller, "active_tab_list_", tabs.Select(t => Host.Blank("active", t.button_.transform, typeof(UITexture)).GetComponent<UITexture>()).ToList());

@@ -4,7 +4,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Reflection;
 using Academy.Common;
-using Academy.UI;
 using UnityEngine;
 
 namespace Academy.Tests {
@@ -99,7 +98,7 @@ namespace Academy.Tests {
 			for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly)) {
 					if (f.FieldType == typeof(UI.ButtonTemplate) && f.GetValue(c) == null)
-						f.SetValue(c, Host.Blank(f.Name.Trim('_'), parent, typeof(BoxCollider), typeof(DecisionButton)).GetComponent<DecisionButton>());
+						f.SetValue(c, Host.Button(f.Name, parent));
 					if (f.Name.EndsWith("_prefab_") && typeof(Component).IsAssignableFrom(f.FieldType) && f.GetValue(c) == null) {
 						GameObject prefab = Host.Blank(f.Name.Trim('_'), null, f.FieldType);
 						Fill(prefab.GetComponent(f.FieldType), prefab.transform);
