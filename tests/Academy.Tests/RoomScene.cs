@@ -39,7 +39,11 @@ namespace Academy.Tests {
 			}
 		}
 
-	
+		/// <summary>The banner prefab a notice board clones for each banner login brings.</summary>
+		public static Transform Banner() {
+			return SceneKit.Prefab(Wire, "Banner", null, typeof(UITexture), typeof(UISprite), typeof(BoxCollider), typeof(UIDragScrollView), typeof(Academy.UI.DecisionButton)).transform;
+		}
+
 		/// <summary>Puts the object of owner's field under the window object of its other field, the window hidden as
 		/// the prefab saves it (its buttons wake when the window opens).</summary>
 		public static void Under(Component owner, string field, string window) {
@@ -222,8 +226,7 @@ namespace Academy.Tests {
 			Host.Set(script, "arcana_book_object_", book.transform);
 			Host.Set(script, "zoom_avater_trans_", SceneKit.Prefab(Wire, "ZoomAvater", null, typeof(Academy.MyRoom.MyRoomZoomAvater)).transform);
 			Transform notice = SceneKit.Prefab(Wire, "NoticeInfo", null, typeof(Academy.MyRoom.NoticeInfo)).transform;
-			Transform banner = SceneKit.Prefab(Wire, "Banner", null, typeof(UITexture), typeof(UISprite), typeof(BoxCollider), typeof(UIDragScrollView), typeof(Academy.UI.DecisionButton)).transform;
-			Host.Set(notice.GetComponent<Academy.MyRoom.NoticeInfo>(), "banner_base_", banner);
+			Host.Set(notice.GetComponent<Academy.MyRoom.NoticeInfo>(), "banner_base_", Banner());
 			Under(notice.GetComponent<Academy.MyRoom.NoticeInfo>(), "ok_button_", "ui_base_obj_");
 			Under(script.degree_pop, "ok_button_", "pop_obj_");
 			Host.Set(script, "notice_info_trans_", notice);

@@ -26,22 +26,17 @@ namespace Academy.Tests {
 			// A notice board holds the banner it clones for each banner login brings, and its page icons (as the room's).
 			foreach (Academy.MyRoom.NoticeInfo notice in root.GetComponentsInChildren<Academy.MyRoom.NoticeInfo>(true))
 				if (SceneKit.Get<Transform>(notice, "banner_base_")?.GetComponent<UIDragScrollView>() == null) {
-					Host.Set(notice, "banner_base_", SceneKit.Prefab(RoomScene.Wire, "Banner", null, typeof(UITexture), typeof(UISprite), typeof(BoxCollider), typeof(UIDragScrollView), typeof(Academy.UI.DecisionButton)).transform);
+					Host.Set(notice, "banner_base_", RoomScene.Banner());
 					RoomScene.Wire(notice.gameObject);
 				}
+			// A button a prefab wires is one that decides (the base class does nothing on a click).
+			SceneKit.Buttons(root);
 			// A part's reference to the part above it (a list's ranking, a schedule's detail) points up the tree, where
 			// the start's filling made a blank child.
 			foreach (MonoBehaviour part in root.GetComponentsInChildren<MonoBehaviour>(true))
 				for (Type t = part.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 						if (!(f.GetValue(part) is Component blank) || blank == null || blank.transform.parent != part.transform || blank.name != f.Name.Trim('_')) continue;
-						// A button a prefab wires is one that decides (the base class does nothing on a click).
-						if (blank.GetType() == typeof(Academy.UI.ButtonTemplate)) {
-							GameObject holder = blank.gameObject;
-							UnityEngine.Object.DestroyImmediate(blank);
-							f.SetValue(part, holder.AddComponent<Academy.UI.DecisionButton>());
-							continue;
-						}
 						// The CS log is a scene object of its own that the SNS buttons find when they need it.
 						if (blank is Academy.CsLog.CsLogController) { f.SetValue(part, null); UnityEngine.Object.DestroyImmediate(blank.gameObject); continue; }
 						if (!typeof(MonoBehaviour).IsAssignableFrom(f.FieldType)) continue;
@@ -66,12 +61,8 @@ namespace Academy.Tests {
 				var list = SceneKit.Get<System.Collections.Generic.List<ScaleCurveAnimation.ScaleCurveData>>(scale, "scale_curve_data_list_");
 				if (list.Count == 0)
 					foreach (float size in new[] { 0f, 1f })
-						list.Add(new ScaleCurveAnimation.ScaleCurveData { animation_ = Curve(), scale_point_ = Vector3.one * size });
+						list.Add(new ScaleCurveAnimation.ScaleCurveData { animation_ = Host.Curve(0.1f), scale_point_ = Vector3.one * size });
 			}
-		}
-		/// <summary>An animation curve from 0 to 1 in a tenth of a second.</summary>
-		static AnimationCurve Curve() {
-			return new AnimationCurve { keys = new[] { new Keyframe { time = 0, value = 0 }, new Keyframe { time = 0.1f, value = 1 } } };
 		}
 	}
 }

@@ -129,7 +129,7 @@ namespace Academy.Tests {
 			// The avatar's zoom, shrunk (0) and enlarged (1), over 0.3 s,
 			if (c is CharacterMakeing.CharacterMakeingController maker)
 				Host.Set(maker.avater_data.scale_animation_, "scale_curve_data_list_", new List<float> { 1f, 1.5f }.ConvertAll(scale => new Common.ScaleCurveAnimation.ScaleCurveData {
-					animation_ = new AnimationCurve { keys = new[] { new Keyframe { time = 0f, value = 0f }, new Keyframe { time = 0.3f, value = 1f } } }, scale_point_ = Vector3.one * scale }));
+					animation_ = Host.Curve(0.3f), scale_point_ = Vector3.one * scale }));
 			// and the parts window that slides in and out, its list pointing back at it.
 			if (c is CharacterMakeing.ChangeOfClothes clothes) {
 				Host.Set(clothes, "clothes_move_list_", new List<Common.MoveCurveAnimation> { Host.Blank("clothes_window", clothes.transform, typeof(Common.MoveCurveAnimation)).GetComponent<Common.MoveCurveAnimation>() });
@@ -140,7 +140,7 @@ namespace Academy.Tests {
 		/// <summary>A move animation as the prefabs author it: a 0.3 s curve and a point for each position the
 		/// screens ask for (0-4).</summary>
 		static void Curve(Common.MoveCurveAnimation m) {
-			Host.Set(m, "animation_", new AnimationCurve { keys = new[] { new Keyframe { time = 0f, value = 0f }, new Keyframe { time = 0.3f, value = 1f } } });
+			Host.Set(m, "animation_", Host.Curve(0.3f));
 			Host.Set(m, "point_list_", new List<Vector3> { Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero });
 		}
 
