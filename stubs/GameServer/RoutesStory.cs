@@ -175,8 +175,9 @@ namespace GameServer
 		const string EventSoundKeys = "{\"sheet_name\":\"BGM_SPECIAL_EVENT\",\"cue_name\":\"bgm_event\"},{\"sheet_name\":\"EVENT_BUTTON_SHINE\",\"cue_name\":\"event_shine\"}," +
 			"{\"sheet_name\":\"EVENT_REWARD_POPUP\",\"cue_name\":\"event_reward\"},{\"sheet_name\":\"PRINT_STAMP\",\"cue_name\":\"print_stamp\"}";
 
-		/// <summary>The event's texts (text bank, scene "Event", by tag): counts, reward notes, the teacher's word on a
-		/// battle short of amethyst, the new prints left.</summary>
+		/// <summary>The event's texts (text bank, scene "Event", by tag): counts, reward notes, the new prints left; the
+		/// teachers' talks, one balloon page a tag (base_NN_L or _R, the left or right teacher; the page after the last is
+		/// missing), whose first page the room's battle menu reads as well; and the vote totals' rewards by total.</summary>
 		static (string tag, string text)[] EventTexts()
 		{
 			return new[]
@@ -184,9 +185,18 @@ namespace GameServer
 				("EVENT_BATTLE_TICKET_NUM", "Tickets: {0}"), ("EVENT_CONTEST_ITEM_NAME", "Vote tickets"), ("EVENT_CONTEST_ITEM_NUM_FMT", "{0} held, {1} voted"),
 				("EVENT_VOTE_TICKET_NUM2", "{1} of {0} left"), ("EVENT_CONTEST_VOTE_NUM_FMT", "{0} votes"), ("EVENT_GET_SP_REWARD", "You got {0}{1}."),
 				("EVENT_VOTE_ACHIEVED_REWARD_ITEM", "{0} {1}×{2}"), ("EVENT_VOTE_ACHIEVED_REWARD_INFO", "You got {0}."),
-				("EVENT_BATTLE_READY_SHORTAGE_01_R", "Not enough amethyst for the battle."), ("EVENT_REST_SP_PRINT_RECOVERY01", "New prints"),
-				("EVENT_REST_SP_PRINT_RECOVERY02", "left"),
-			};
+				("EVENT_REST_SP_PRINT_RECOVERY01", "New prints"), ("EVENT_REST_SP_PRINT_RECOVERY02", "left"),
+				("EVENT_AGAIN_PRINT_01_L", "Here is a new print. Do your best!"), ("EVENT_COMPLETE_PRINT_01_L", "You finished the special print! Here is your bonus."),
+				("EVENT_BATTLE_READY_ISUSETICKET_01_R", "Use 5 battle tickets for the event battle?"),
+				("EVENT_BATTLE_READY_AMETHYST_01_R", "You need 5 battle tickets. Use 500 amethyst instead?"),
+				("EVENT_BATTLE_READY_ISUSEAMETHYST_01_R", "Use 500 amethyst instead of the tickets?"),
+				("EVENT_BATTLE_READY_RE_AMETHYST_01_R", "500 amethyst will be used. Are you sure?"),
+				("EVENT_BATTLE_READY_SHORTAGE_01_R", "Not enough amethyst for the battle."), ("EVENT_BATTLE_READY_01_R", "Off to the battle. Good luck!"),
+				("EVENT_CONTEST_ATTENTION_01_L", "Vote for the cards you like best!"), ("EVENT_CONTEST_ATTENTION_02_R", "Each ticket is one vote."),
+				("EVENT_CONTEST_VOTE_01_L", "Cast these votes?"), ("EVENT_CONTEST_VOTE_SP_REWARD_01_L", "Thanks for voting! Tap the shining button for your reward."),
+				("EVENT_CONTEST_VOTE_COMPLETE_01_L", "Thanks for voting!"), ("EVENT_VOTE_ACHIEVED_REWARD_PRESENT_01_L", "Votes have reached {0}! Your reward: {1}."),
+				("EVENT_VOTE_ACHIEVED_CONFIRM_01_L", "Take this card?"),
+			}.Concat(vote_reward_steps_.Select(step => ("EVENT_VOTE_ACHIEVED_REWARD_TYPE_" + step.total.ToString("D3"), "a card of your choice"))).ToArray();
 		}
 
 		/// <summary>The events' resources: the archive of the button effect's bundle, listed for download; into files

@@ -55,6 +55,7 @@ namespace Academy.Tests {
 				var controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
 				Assert.Equal(4, controller.event_number);
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller, "special_print_button_"), () => server.requests.Contains("common/printRecovery")));
+				TapBalloon(controller, "Here is a new print. Do your best!");
 				Assert.True(AtStart(state));
 				GameServer.Server.Player player = server.PlayerOf(GameConfig.SessionID);
 				Assert.Equal(0, player.event_prints);
@@ -68,7 +69,9 @@ namespace Academy.Tests {
 				int gold = player.gold;
 				state = Enter();
 				controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
-				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller, "get_reward_button_"), () => GameSystem.popup_manager.PopupIsActive()));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller, "get_reward_button_")));
+				TapBalloon(controller, "You finished the special print! Here is your bonus.");
+				Assert.True(Engine.RunUntil(() => GameSystem.popup_manager.PopupIsActive(), Host.WaitFrames));
 				Assert.True(SceneKit.TapPopup(() => AtStart(state)));
 				Assert.Equal(gold + 3 * 100 + 100, player.gold);	// the new sheet's three rewards, paid as it was shown, and the bonus
 				Assert.Equal(0, Engine.ExceptionCount);
@@ -85,12 +88,16 @@ namespace Academy.Tests {
 				SpecialEventState state = Open();
 				var controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
 				Assert.Equal(2, controller.event_number);
-				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller.main_button, "button_"), () => Cards().Length == 3));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller.main_button, "button_")));
+				TapBalloon(controller, "Vote for the cards you like best!");
+				TapBalloon(controller, "Each ticket is one vote.");
+				Assert.True(Engine.RunUntil(() => Cards().Length == 3, Host.WaitFrames));
 				ArcanaBook.ArcanaIcon first = Array.Find(Cards(), c => SceneKit.Get<Arcana.ArcanaData>(c, "arcana_data_").id == 1);
 				for (int vote = 0; vote < 2; vote++) Assert.True(SceneKit.Tap(() => first.GetComponent<Academy.UI.DecisionButton>()));
 				VoteArcanaList book = controller.main_button.vote_arcana_book;
 				Assert.Equal(1, book.rest_ticket_num);
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(book, "decision_button_"), () => controller.selectables.is_busy));
+				Assert.Equal("Cast these votes?", Said(controller));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller.selectables, "ok_button_"), () => server.requests.Contains("vote/vote")));
 				Assert.Equal(2, server.votes[1]);
 				Assert.Equal(2, server.PlayerOf(GameConfig.SessionID).votes[1]);
@@ -99,8 +106,12 @@ namespace Academy.Tests {
 				// The vote's own reward (its button shines), then the reward of the first vote total reached.
 				var contest = SceneKit.Get<SpecialEventContestObject>(controller.main_button, "contest_obj_");
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(contest, "vote_reward_button_"), () => GameSystem.popup_manager.PopupIsActive()));
-				Assert.True(SceneKit.TapPopup(() => Cards().Length == 1));
+				Assert.Equal("Thanks for voting! Tap the shining button for your reward.", Said(controller));
+				Assert.True(SceneKit.TapPopup(() => SceneKit.Ready(Balloon(controller))));
+				TapBalloon(controller, "Votes have reached 1! Your reward: a card of your choice.");
+				Assert.True(Engine.RunUntil(() => Cards().Length == 1, Host.WaitFrames));
 				Assert.True(SceneKit.Tap(() => Cards()[0].GetComponent<Academy.UI.DecisionButton>(), () => controller.selectables.is_busy));
+				Assert.Equal("Take this card?", Said(controller));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller.selectables, "ok_button_"), () => GameSystem.popup_manager.PopupIsActive()));
 				Assert.True(SceneKit.TapPopup(() => state.mainState.GetType().Name == "MainState"));
 				Assert.Equal(new[] { 1 }, server.PlayerOf(GameConfig.SessionID).vote_rewards_got);
@@ -140,14 +151,18 @@ namespace Academy.Tests {
 				var battle = SceneKit.Get<Academy.UI.DecisionButton>(controller, "event_battle_button_");
 				if (tickets == 5) {
 					Assert.True(SceneKit.Tap(() => battle, () => controller.yesnotables.is_busy));
-					Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller.yesnotables, "ok_button_"), () => Engine.LoadedScene == SceneName.ArcanaBattle.ToString()));
+					Assert.Equal("Use 5 battle tickets for the event battle?", Said(controller));
+					Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller.yesnotables, "ok_button_")));
+					TapBalloon(controller, "Off to the battle. Good luck!");
+					Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.ArcanaBattle.ToString(), Host.WaitFrames));
 					Assert.Equal(0, server.PlayerOf(GameConfig.SessionID).items[4]);
 					Assert.Equal(1, AppGameData.temporary.arcana_battle_container.battle_enemy.id);
 				}
 				else {
 					Assert.True(SceneKit.Tap(() => battle, () => controller.selectables.is_busy));
+					Assert.Equal("You need 5 battle tickets. Use 500 amethyst instead?", Said(controller));
 					Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller.selectables, "ok_button_"), () => controller.selectables.is_busy
-						&& SceneKit.Get<UILabel>(controller.balloon_obj, "balloon_label_").text == "Not enough amethyst for the battle."));
+						&& Said(controller) == "Not enough amethyst for the battle."));
 					Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller.selectables, "cancel_button_"), () => state.mainState.GetType().Name == "MainState"));
 					Assert.DoesNotContain("battle/eventBattleStart", server.requests);
 				}
@@ -174,6 +189,19 @@ namespace Academy.Tests {
 				Assert.True(SpecialEventExternalData.Instance.IsReadEventStory(2));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
+		}
+
+		/// <summary>The teachers' balloon's button: a tap turns to the balloon's next page.</summary>
+		static Component Balloon(SpecialEventController controller) { return SceneKit.Get<Academy.UI.DecisionButton>(controller.balloon_obj, "balloon_button_"); }
+
+		/// <summary>What the teachers' balloon says.</summary>
+		static string Said(SpecialEventController controller) { return SceneKit.Get<UILabel>(controller.balloon_obj, "balloon_label_").text; }
+
+		/// <summary>Waits for the teachers' balloon to take a tap, finds it saying the page given and taps on.</summary>
+		static void TapBalloon(SpecialEventController controller, string page) {
+			Assert.True(Engine.RunUntil(() => SceneKit.Ready(Balloon(controller)), Host.WaitFrames));
+			Assert.Equal(page, Said(controller));
+			SceneKit.Click(Balloon(controller));
 		}
 
 		/// <summary>The cards the event's book shows.</summary>
