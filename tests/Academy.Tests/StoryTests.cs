@@ -176,39 +176,20 @@ namespace Academy.Tests {
 		[Fact]
 		public void BookOfAChaptersLastPartIsMarkedLast() {
 			using (GameServer.Server server = Start()) {
-				FetchChapters();
-				// The bookshelf scene's controller and its object pool (the books' numbers come from it).
-				BookShelf.BookShelfController shelf = null;
-				SceneKit.Build(root => {
-					shelf = Host.Blank("BookShelf", root, typeof(BookShelf.BookShelfController)).GetComponent<BookShelf.BookShelfController>();
-					StoryScene.FillScene(root);
-					return shelf;
-				});
-				Engine.Step();
-				shelf.PoolCreate(shelf.GetType().ToString(), shelf.gameObject);
+				GameSystem.scene_manager.NextScene((int)SceneName.BookShelf);
+				BookShelf.BookObject[] books = null;
+				Assert.True(Engine.RunUntil(() => (books = Array.FindAll(UnityEngine.Object.FindObjectsOfType<BookShelf.BookObject>(), b => b.chapter_disp == 1)).Length > 1, Host.WaitFrames));
 				API.Chapter chapter = AppGameData.temporary.story_chapter_info_list_.Find(c => c.chapterDisp == 1);
-				foreach (API.Episode part in chapter.storys) {
-					GameObject book = Host.Blank("book", null, typeof(UISprite), typeof(BoxCollider), typeof(Academy.UI.DecisionButton), typeof(BookShelf.BookObject));
-					StoryScene.FillScene(book.transform);
-					book.SetActive(true);
-					book.GetComponent<BookShelf.BookObject>().Initialize(chapter.id, chapter.chapterDisp,
-						new BookShelf.BookData { adv_id = part.id, status = (BookShelf.BookStatus)part.status });
-					bool last = part == chapter.storys[chapter.storys.Count - 1];
-					Assert.Equal(last, SceneKit.Get<UISprite>(book.GetComponent<BookShelf.BookObject>(), "last_book_").gameObject.activeSelf);
-				}
+				Assert.Equal(chapter.storys.Count, books.Length);
+				foreach (BookShelf.BookObject book in books)
+					Assert.Equal(book.data.adv_id == chapter.storys[chapter.storys.Count - 1].id, SceneKit.Get<UISprite>(book, "last_book_").gameObject.activeSelf);
+				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 
 		/// <summary>Taps the shelf's book of a chapter's part once the shelf takes taps.</summary>
 		static void TapBook(int chapter, int part) {
 			Assert.True(SceneKit.Tap(() => Array.Find(UnityEngine.Object.FindObjectsOfType<BookShelf.BookObject>(), b => b.chapter_disp == chapter && b.data.adv_id == part)?.GetComponent<Academy.UI.DecisionButton>()));
-		}
-
-		/// <summary>The chapter list, fetched as the login does.</summary>
-		static void FetchChapters() {
-			var info = new API.StoryInfoAPI(GameSystem.instance);
-			GameSystem.instance.StartCoroutine(info.RequestToPost());
-			Assert.True(Engine.RunUntil(() => AppGameData.temporary.story_chapter_info_list_.Count > 0, Host.WaitFrames));
 		}
 
 		/// <summary>The story's question is open: the script is playing and waits on the menu, whose buttons can be
