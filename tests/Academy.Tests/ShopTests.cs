@@ -189,18 +189,20 @@ namespace Academy.Tests {
 			return state.GetComponent<Academy.Shop.ShopController>();
 		}
 
-		/// <summary>The list's one card, then its gold button, then yes on the cost check.</summary>
-		static void BuyForGold(Academy.Shop.ShopCoordinateBuyMenu menu, string gold_button) {
+		/// <summary>The list's one card, then its gold or amethyst button, then yes on the cost check (once the teacher's
+		/// balloon asks the question given).</summary>
+		static void Buy(Academy.Shop.ShopCoordinateBuyMenu menu, string buy_button, string asked = null) {
 			Assert.True(Engine.RunUntil(() => SceneKit.Get<List<Academy.UI.ButtonTemplate>>(menu, "item_button_list_").Count == 1, 300));
 			Engine.Run(10);
 			SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(menu, "item_button_list_")[0]);
 			Engine.Run(10);
-			var gold = SceneKit.Get<Academy.UI.ButtonTemplate>(SceneKit.Get<object>(menu, "select_product_data_obj_"), gold_button);
+			var buy = SceneKit.Get<Academy.UI.ButtonTemplate>(SceneKit.Get<object>(menu, "select_product_data_obj_"), buy_button);
 			// The button can be pressed once the card's view (and a try-on curtain) has settled.
-			Assert.True(Engine.RunUntil(() => gold.flag == 1 && gold.gameObject.activeInHierarchy, 300));
-			SceneKit.Click(gold);
+			Assert.True(Engine.RunUntil(() => buy.flag == 1 && buy.gameObject.activeInHierarchy, 300));
+			SceneKit.Click(buy);
 			var ok = SceneKit.Get<Academy.UI.ButtonTemplate>(SceneKit.Get<object>(menu, "cost_check_obj_"), "ok_button_");
-			Assert.True(Engine.RunUntil(() => ok.flag == 1 && ok.gameObject.activeInHierarchy, 300));
+			var balloon = SceneKit.Get<UILabel>(GameSystem.scene_controller.GetComponent<Academy.Shop.ShopController>().shop_manager.shop_teacher.speech_balloon, "message_label_");
+			Assert.True(Engine.RunUntil(() => ok.flag == 1 && ok.gameObject.activeInHierarchy && (asked == null || balloon.text == asked), 300), balloon.text);
 			SceneKit.Click(ok);
 		}
 
@@ -217,7 +219,7 @@ namespace Academy.Tests {
 				// Clothes shop → clothes → the card → buy for gold → yes → wear it now → OK.
 				SceneKit.Click(main_buttons[1]);
 				SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "coordinate_buy_button_list_")[2]);
-				BuyForGold(menu, "product_gold_button_");
+				Buy(menu, "product_gold_button_");
 				Assert.True(Engine.RunUntil(() => AppGameData.temporary.equipment_data_list.Any(e => e.equip_id == 10500200), 300));
 				Assert.Contains(10500200, server.AccountOf(GameConfig.SessionID).equip);
 				Assert.Equal(10000 - 500, GameSystem.user.item_data.money);
@@ -227,7 +229,7 @@ namespace Academy.Tests {
 				// Back to the menu → item shop → the item's card → buy for gold → yes.
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(GameSystem.header, "back_button_"), () => main_buttons[5].flag == 1));
 				SceneKit.Click(main_buttons[5]);
-				BuyForGold(menu, "item_gold_button_");
+				Buy(menu, "item_gold_button_");
 				Assert.True(Engine.RunUntil(() => shop.shop_list_api_data.userSkillItem.Any(i => i.itemId == 6), 300));
 				Assert.Equal(1, server.ShopUserOf(GameConfig.SessionID).skill_items[6]);
 				Assert.Equal(1, shop.shop_list_api_data.userSkillItem.Single(i => i.itemId == 6).quantity);
@@ -242,7 +244,7 @@ namespace Academy.Tests {
 				var shop = OpenShop();
 				// Hair shop → the hair's card → buy for gold → yes.
 				SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[2]);
-				BuyForGold(shop.shop_manager.coordinate_buy_menu, "hair_gold_button_");
+				Buy(shop.shop_manager.coordinate_buy_menu, "hair_gold_button_");
 				Assert.True(Engine.RunUntil(() => server.ShopUserOf(GameConfig.SessionID).hair.Count == 1, 300));
 
 				int hair = server.ShopUserOf(GameConfig.SessionID).hair.Single();
@@ -255,27 +257,48 @@ namespace Academy.Tests {
 			}
 		}
 
+		/// <summary>Gold short of the hair's price: its gold button is out of reach, and its amethyst button buys it.</summary>
+		[Fact]
+		public void AHairIsBoughtForAmethystWhenTheGoldFallsShort() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path, (_, player) => (player.gold, player.free_amethyst) = (100, 50))) {
+				var shop = OpenShop();
+				SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[2]);
+				Buy(shop.shop_manager.coordinate_buy_menu, "hair_amethyst_button_", "Buy it for 20 amethyst?");
+				Assert.Equal(0, SceneKit.Get<Academy.UI.ButtonTemplate>(SceneKit.Get<object>(shop.shop_manager.coordinate_buy_menu, "select_product_data_obj_"), "hair_gold_button_").flag);
+				Assert.True(Engine.RunUntil(() => server.ShopUserOf(GameConfig.SessionID).hair.Count == 1, 300));
+
+				Assert.Equal(50 - 20, server.AccountOf(GameConfig.SessionID).free_amethyst);
+				Assert.Equal(50 - 20, GameSystem.user.item_data.amethyst);
+				Assert.Equal(100, server.AccountOf(GameConfig.SessionID).gold);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
 		[Fact]
 		public void ReprintIsTakenFromItsMenuForAmethystAndTheNewSheetOpens() {
-			using (GameServer.Server server = ShopScene.Boot(folder_.path, (_, player) => player.free_amethyst = 300)) {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path, (s, player) => { player.free_amethyst = 300; Array.Fill(s.room_print_achieved, 1); })) {
 				var shop = OpenShop();
-				// Re-print → yes (not every theme is stamped) → yes, for 250 amethyst.
-				SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[3]);
+				// Every theme stamped: the shop shows the print first; closed, re-print → yes, for 250 amethyst.
+				Academy.DailyPrint.DailyPrintObject sheet = null;
+				Assert.True(Engine.RunUntil(() => (sheet = UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>()) != null && !sheet.is_animation, 600));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(sheet, "back_button_"), () => sheet == null));
+				var balloon = SceneKit.Get<UILabel>(shop.shop_manager.shop_teacher.speech_balloon, "message_label_");
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[3],
+					() => balloon.text == "Every stamp is done! A new print for 250 amethyst?"), balloon.text);
 				object view = SceneKit.Get<object>(shop.shop_manager.print_again_menu, "print_again_obj_");
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(view, "yes_button_")));
-				Assert.Equal("A new print for 250 amethyst?", SceneKit.Get<UILabel>(shop.shop_manager.shop_teacher.speech_balloon, "message_label_").text);
-				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(view, "yes_button_")));
-				Academy.DailyPrint.DailyPrintObject sheet = null;
 				Assert.True(Engine.RunUntil(() => (sheet = UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>()) != null && !sheet.is_animation, 600));
 
 				Assert.Contains("common/printRecovery", server.requests);
 				Assert.Equal(300 - 250, server.AccountOf(GameConfig.SessionID).free_amethyst);
 				Assert.Equal(300 - 250, GameSystem.user.item_data.amethyst);
 
-				// The sheet closed, a second re-print is short of amethyst: its popup's no leads back to the re-print popup.
+				// The sheet closed, a second re-print (yes: not every theme is stamped now, yes) is short of amethyst: its
+				// popup's no leads back to the re-print popup.
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(sheet, "back_button_"), () => sheet == null));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_")[3]));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(view, "yes_button_")));
+				Assert.Equal("A new print for 250 amethyst?", balloon.text);
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(view, "yes_button_")));
 				object shortage = SceneKit.Get<object>(shop.shop_manager.non_amethyst_pop, "param_obj_");
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(shortage, "no_button_"), () => !SceneKit.Get<GameObject>(shortage, "base_object_").activeSelf));

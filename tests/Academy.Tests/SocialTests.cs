@@ -85,16 +85,21 @@ namespace Academy.Tests {
 				Assert.Equal(GameServer.Server.MaxFriendCount, controller.friend_max_count.GetNum());
 				Assert.Equal("1", controller.approval_pending_bach.back_count_label.text);
 
-				// The waiting tab lists who asked; approving one makes a friend of them.
+				// The waiting tab lists who asked; its reject asks first (no keeps the request), approving makes a friend of them.
 				GameServer.Server.SocialPlayer asker = server.classmates.Last();
 				var tabs = SceneKit.Get<List<FriendController.TabData>>(controller, "tab_list_");
 				Assert.True(SceneKit.Tap(() => tabs[(int)FriendTabButton.TabType.kWait].button_, () => state.mainState is FriendState.FriendApprovalPendingState), SocialScene.Trace());
 				FriendItem item = null;
 				Assert.True(Engine.RunUntil(() => (item = UnityEngine.Object.FindObjectsOfType<FriendItem>().FirstOrDefault(i => SceneKit.Get<FriendData>(i, "item_data_")?.friendId == asker.friend_id)) != null, Host.WaitFrames), SocialScene.Trace());
+				var reject_button = SceneKit.Get<Academy.UI.DecisionButton>(SceneKit.Get<object>(item, "denial_button_"), "button_");
+				Assert.True(SceneKit.Tap(() => reject_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
+				Assert.Equal("Reject this request?", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "cancel_button_"), () => !GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
 				var friend_button = SceneKit.Get<Academy.UI.DecisionButton>(SceneKit.Get<object>(item, "friend_button_"), "button_");
 				Assert.True(SceneKit.Tap(() => friend_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
 				Assert.Equal("Accept this request?", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
 				Assert.True(SceneKit.TapPopup(() => server.requests.Contains("friend/agree") && state.mainState is FriendState.FriendApprovalPendingState), SocialScene.Trace());
+				Assert.DoesNotContain("friend/reject", server.requests);
 				Assert.Contains(asker.friend_id, server.Social(new System.Text.Json.Nodes.JsonObject { ["sessionId"] = GameConfig.SessionID }).friends);
 				Assert.Equal(1, controller.friend_now_count.GetNum());
 
@@ -105,12 +110,19 @@ namespace Academy.Tests {
 				object input = SceneKit.Get<object>(search, "input_keyboard_");
 				Assert.True(SceneKit.Tap(() => search.input_area_button, () => SceneKit.Get<object>(input, "keyboard_") != null), SocialScene.Trace());
 				var keyboard = SceneKit.Get<TouchScreenKeyboard>(input, "keyboard_");
-				// (a code too short is refused first)
+				// (a code too short is refused first, and the player's own code is not searched)
 				keyboard.text = "123";
 				keyboard.active = false;
 				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null, Host.WaitFrames));
 				Assert.Equal("That code is too short.", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
 				Assert.True(SceneKit.TapPopup(() => !GameSystem.popup_manager.PopupIsActive()));
+				Assert.True(SceneKit.Tap(() => search.input_area_button, () => (keyboard = SceneKit.Get<TouchScreenKeyboard>(input, "keyboard_")) != null && keyboard.active), SocialScene.Trace());
+				keyboard.text = server.Social(new System.Text.Json.Nodes.JsonObject { ["sessionId"] = GameConfig.SessionID }).me.friend_id;
+				keyboard.active = false;
+				Assert.True(SceneKit.Tap(() => search.search_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
+				Assert.Equal("That is your own code.", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
+				Assert.True(SceneKit.TapPopup(() => !GameSystem.popup_manager.PopupIsActive()));
+				Assert.DoesNotContain("friend/search", server.requests);
 				Assert.True(SceneKit.Tap(() => search.input_area_button, () => (keyboard = SceneKit.Get<TouchScreenKeyboard>(input, "keyboard_")) != null && keyboard.active), SocialScene.Trace());
 				keyboard.text = found.friend_id;
 				keyboard.active = false;
