@@ -184,12 +184,14 @@ namespace GameServer
 			return list.ToJsonString();
 		}
 
-		/// <summary>The image list (image_url_list): the screens' atlases by tag, each a picture named after its tag.</summary>
+		/// <summary>The image list (image_url_list): the screens' atlases by tag, then the shared ones AtlasController reads
+		/// as the loading scene starts, each a picture named after its tag.</summary>
 		static string ImageList()
 		{
 			var list = new JsonArray();
 			foreach (string tag in new[] { "PROPHECY_LIST", "PROPHECY", "ARCANA_BOOK", "MYROOM", "ANSWER_ON", "MYRECORD", "ARCANA_LIST_NUMBER", "BATTLE_COMMON", "BOOKSHELF_BG",
-				"BATTLE_EFF", "BATTLE_MAIN", "BATTLE_START", "BATTLE_END", "BATTLE_MAJOR", "SHOP", "PARCHMENT_00", "PRINT", "SUMMON", "SUMMON_LIST" })
+				"BATTLE_EFF", "BATTLE_MAIN", "BATTLE_START", "BATTLE_END", "BATTLE_MAJOR", "SHOP", "PARCHMENT_00", "PRINT", "SUMMON", "SUMMON_LIST",
+				"AMETHYST_BUY", "NUMBER", "HEADER", "DAILYPRINT", "BIRTHDAY", "ARCANA_ATTR", "ARCANA_COMMON", "ARCANA_CARD", "DIVINATION", "NOTICEINFO" })
 				list.Add(new JsonObject { ["tag_name"] = tag, ["file_name"] = tag.ToLowerInvariant() + ".png" });
 			return list.ToJsonString();
 		}

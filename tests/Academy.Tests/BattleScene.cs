@@ -167,7 +167,7 @@ namespace Academy.Tests {
 		/// GameSystemInitializer, woken in that order as the scene file does.</summary>
 		public static void RegisterArcanaBattle() {
 			Engine.RegisterScene(Common.SceneName.ArcanaBattle.ToString(), () => {
-				GameObject ui_root = Host.UiRoot();
+				GameObject ui_root = Host.UiRoot(typeof(UIPanel));
 				SceneKit.Atlases(ui_root.transform, "Common", "Battle");
 				GameObject camera = Host.Blank("Camera", ui_root.transform, typeof(Camera), typeof(UnityStandardAssets.ImageEffects.Blur),
 					typeof(UnityStandardAssets.ImageEffects.Vortex), typeof(UnityStandardAssets.ImageEffects.MotionBlur), typeof(CustomShader.MonoToneEffect));

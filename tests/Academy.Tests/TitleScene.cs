@@ -37,13 +37,16 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>Takes the title's start, lets the resource download run and taps the screen: the Loading scene
-		/// loads.</summary>
+		/// loads, with its atlases.</summary>
 		public static void StartToLoading() {
 			Download();
 			Engine.TapScreen();
-			if (!Engine.RunUntil(() => Engine.LoadedScene == "Loading", Host.WaitFrames))
+			if (!Engine.RunUntil(Loaded, Host.WaitFrames))
 				throw new InvalidOperationException("the Loading scene did not load");
 		}
+
+		/// <summary>The Loading scene is in and its atlases are loaded.</summary>
+		public static bool Loaded() { return Engine.LoadedScene == "Loading" && UnityEngine.Object.FindObjectOfType<SceneAtlasManager>()?.is_complete == true; }
 
 		/// <summary>Takes the title's start and lets the resource download run (the title then waits for a tap).</summary>
 		public static void Download() {
@@ -66,7 +69,9 @@ namespace Academy.Tests {
 				Host.Blank("DownloadManager", null, typeof(DownloadManager)).SetActive(true);
 				Build("Title", typeof(Title.TitleController), typeof(Title.TitleState));
 			});
-			Engine.RegisterScene(SceneName.Loading.ToString(), () => Build("Loading", typeof(Loading.LoadingController), typeof(Loading.LoadingState)));
+			// The loading scene lists the common atlas: loading it binds Atlas_Android.cpk, which holds the pictures the
+			// master data's load reads by bare name (AtlasController's).
+			Engine.RegisterScene(SceneName.Loading.ToString(), () => { Build("Loading", typeof(Loading.LoadingController), typeof(Loading.LoadingState)); SceneKit.Atlases(null, "Common"); });
 			// The home scene's own objects belong to the room group; here it is the scene that shows the launcher.
 			Engine.RegisterScene(SceneName.MyRoom.ToString(), () => Build("MyRoom", true, typeof(SceneControllerBase)));
 			Engine.RegisterScene(SceneName.CharacterMakeing.ToString(), () => Build("CharacterMakeing", typeof(CharacterMakeing.CharacterMakeingController), typeof(CharacterMakeing.CharacterMakeingState)));

@@ -31,7 +31,7 @@ namespace Academy.Tests {
 				Assert.True(File.Exists(Path.Combine(folder_.path, "ArcanaData")));
 
 				Engine.TapScreen();
-				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Loading", Host.WaitFrames));
+				Assert.True(Engine.RunUntil(TitleScene.Loaded, Host.WaitFrames));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
@@ -61,6 +61,9 @@ namespace Academy.Tests {
 				Assert.Equal((1234, 50, 4), (user.item_data.money, user.item_data.amethyst, user.item_data.ticket));
 				// Its level's row of the level table: the total exp that reached it, the next step and the PP limit.
 				Assert.Equal((1000, 500, 16), (user.parameter.exp, user.parameter.next_exp, user.parameter.max_pp));
+				// The shared atlases' pictures (AtlasController's, the card's one for both cards), each read from the file the image list names.
+				Assert.Equal(new[] { "amethyst_buy.png", "number.png", "header.png", "dailyprint.png", "birthday.png", "arcana_attr.png", "arcana_common.png", "arcana_card.png", "arcana_card.png", "divination.png", "noticeinfo.png" },
+					SceneKit.Get<System.Collections.Generic.List<Material>>(GameSystem.atlas_controller, "materials").Take((int)AtlasController.TextureType.Battle).Select(m => m.mainTexture?.name));
 				Assert.Equal(new[] { "login/user", "user/ncmbIdRegist", "common/optionLoad", "tutorial/finished", "story/info" },
 					server.requests.FindAll(r => r is "login/user" or "user/ncmbIdRegist" or "common/optionLoad" or "tutorial/finished" or "story/info"));
 				Assert.Equal("push-1", player.ncmb_id);
