@@ -14,12 +14,12 @@ namespace GameServer
 {
 	public partial class Server
 	{
-		/// <summary>An arcana of the player (the account's cards, Player.arcana) or an enemy: its master id, its suit,
-		/// number and rank (1-based, as the server sends it), the stats the server sends, and the cards mixed into it.</summary>
+		/// <summary>An arcana of the player (the account's cards, Player.arcana) or an enemy: its master id, its rank
+		/// (1-based, as the server sends it), the stats the server sends, and the cards mixed into it.</summary>
 		public class BattleArcana
 		{
 			public int arcana_id, exp, evp, hp, pow, def, beauty, speed, disp_rank, is_new, is_evolve, big_new;
-			public int suit_id, number, rank = 1, mixed;
+			public int rank = 1, mixed;
 		}
 
 		/// <summary>A battle started or reserved: its id, the enemy and what is left of it.</summary>
@@ -28,13 +28,13 @@ namespace GameServer
 			public int id, arcana_id, type, hp, max_hp, pow, def, capture_rate, upside_down;
 			/// <summary>At its end: whether the enemy was captured, and whether the player already had it (a mix).</summary>
 			public bool captured, mixed;
+			/// <summary>The player's card the capture went into (Give).</summary>
+			public BattleArcana got;
 			public string saved_date = "";
 		}
 
 		/// <summary>The enemy a new battle sets against the player (an arcana of the master data).</summary>
 		public int battle_enemy_arcana_id = 900;
-		/// <summary>The power and defence of a new battle's enemy (its HP is its master row's, arcana_rows).</summary>
-		public int battle_enemy_pow = 10, battle_enemy_def = 5;
 		/// <summary>The reserved battles, in the order they were saved.</summary>
 		public readonly List<BattleInPlay> saved_battles = new List<BattleInPlay>();
 
@@ -55,9 +55,10 @@ namespace GameServer
 				if (saved > 0 && battle_ == null) return new JsonObject { ["code"] = 30002 };
 				if (battle_ == null)
 				{
-					// A prophecy's battle (predictId) is against its enemy.
-					int enemy = ProphecyEnemyArcana(BattleInt(d, "predictId")) ?? battle_enemy_arcana_id, hp = (arcana_rows.GetValueOrDefault(enemy) ?? new ArcanaRow()).hp;
-					battle_ = new BattleInPlay { id = next_battle_id_++, arcana_id = enemy, type = d.ContainsKey("storyId") ? 4 : 1, hp = hp, max_hp = hp, pow = battle_enemy_pow, def = battle_enemy_def, capture_rate = 30 };
+					// A prophecy's battle (predictId) is against its enemy, with its master row's HP, power and defence.
+					int enemy = ProphecyEnemyArcana(BattleInt(d, "predictId")) ?? battle_enemy_arcana_id;
+					ArcanaRow row = arcana_rows.GetValueOrDefault(enemy) ?? new ArcanaRow();
+					battle_ = new BattleInPlay { id = next_battle_id_++, arcana_id = enemy, type = d.ContainsKey("storyId") ? 4 : 1, hp = row.hp, max_hp = row.hp, pow = row.pow, def = row.def, capture_rate = 30 };
 					battles[battle_.id] = battle_;
 				}
 				return new JsonObject
@@ -126,12 +127,11 @@ namespace GameServer
 					bool captured = battle_.captured = new Random(battle_.id).Next(100) < battle_.capture_rate;
 					if (captured)
 					{
-						battle_.mixed = battle_arcanas.ContainsKey(battle_.arcana_id);
-						var (suit, number, rank) = CardOf(battle_.arcana_id);
-						if (!battle_.mixed)
-							battle_arcanas[battle_.arcana_id] = new BattleArcana { arcana_id = battle_.arcana_id, suit_id = suit, number = number, rank = rank, hp = battle_.max_hp, pow = battle_.pow,
-								def = battle_.def, beauty = 10, speed = 5, is_new = 1 };
-						answer["arcana"] = ArcanaJson(battle_arcanas[battle_.arcana_id]);
+						// A card held already is mixed into it, as a summoned or presented one is (Give).
+						BattleArcana held = Give(AccountOf(q), battle_.arcana_id), got = battle_.got = held ?? battle_arcanas[battle_.arcana_id];
+						battle_.mixed = held != null;
+						if (held == null) { got.hp = battle_.max_hp; got.pow = battle_.pow; got.def = battle_.def; got.beauty = 10; got.speed = 5; }
+						answer["arcana"] = ArcanaJson(got);
 					}
 					answer["winFlag"] = captured ? 1 : 0;
 					saved_battles.RemoveAll(b => b.id == battle_.id);
@@ -145,7 +145,7 @@ namespace GameServer
 				var answer = new JsonObject { ["captureResult"] = battle.captured ? 1 : 0 };
 				if (battle.captured)
 				{
-					BattleArcana a = AccountOf(q).arcana[battle.arcana_id];
+					BattleArcana a = battle.got;
 					var (suit, number, rank) = CardOf(a.arcana_id);
 					var got = new JsonObject { ["id"] = a.arcana_id, ["exp"] = a.exp, ["evp"] = a.evp, ["rank"] = rank, ["suitId"] = suit, ["number"] = number, ["lv"] = 1, ["isEvolve"] = a.is_evolve, ["allDispRank"] = "" };
 					answer["getArcanaData"] = got;

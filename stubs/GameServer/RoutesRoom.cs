@@ -74,7 +74,7 @@ namespace GameServer
 		JsonObject PresentArcana(Player user, int arcana_id)
 		{
 			var (suit, number, rank) = CardOf(arcana_id);
-			BattleArcana held = Give(user, arcana_id, suit, number, rank);
+			BattleArcana held = Give(user, arcana_id);
 			var got = new JsonObject
 			{
 				["arcanaId"] = arcana_id, ["suitId"] = suit, ["number"] = number, ["rank"] = rank, ["exp"] = 0, ["evp"] = 0, ["level"] = 1,
@@ -84,14 +84,14 @@ namespace GameServer
 			return new JsonObject { ["get_arcana"] = got, ["user_arcana"] = Mixed(held) };
 		}
 
-		/// <summary>An arcana got into the user's cards: a new one (null), or mixed into the one held (returned): 5 evolve
+		/// <summary>An arcana got into the user's cards: a new one (null; its rank by its id), or mixed into the one held (returned): 5 evolve
 		/// points a card, and, at its rank's cap, the next rank, the next arcana id (the next rank of its suit, as the
 		/// client's RankUp takes it) and the evolve flag.</summary>
-		static BattleArcana Give(Player user, int arcana_id, int suit_id, int number, int rank)
+		BattleArcana Give(Player user, int arcana_id)
 		{
 			if (!user.arcana.TryGetValue(arcana_id, out BattleArcana held))
 			{
-				user.arcana[arcana_id] = new BattleArcana { arcana_id = arcana_id, suit_id = suit_id, number = number, rank = rank, is_new = 1 };
+				user.arcana[arcana_id] = new BattleArcana { arcana_id = arcana_id, rank = CardOf(arcana_id).rank, is_new = 1 };
 				return null;
 			}
 			held.mixed++;

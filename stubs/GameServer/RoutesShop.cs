@@ -85,8 +85,8 @@ namespace GameServer
 			for (int i = 0; i < Math.Max(1, cnt); i++)
 			{
 				Card c = summon_pool[rnd.Next(summon_pool.Count)];
-				bool is_new = Give(user, c.arcanaId, c.suitId, c.number, c.rank) == null;
-				JsonObject card = ArcanaJson(new BattleArcana { arcana_id = c.arcanaId, suit_id = c.suitId, number = c.number, rank = c.rank, is_new = is_new ? 1 : 0 });
+				bool is_new = Give(user, c.arcanaId) == null;
+				JsonObject card = ArcanaJson(new BattleArcana { arcana_id = c.arcanaId, is_new = is_new ? 1 : 0 });
 				card["dispRank"] = c.rank;
 				card["allDispRank"] = c.rank.ToString();
 				got.Add(card);

@@ -370,8 +370,8 @@ namespace Academy.Tests {
 		/// <summary>The player's three arcanas held on the server by the account (set before its login): cards 1, 10 and 19
 		/// (suit 1, numbers 1-3, rank 1; each its own suit row, as the client holds one card a row).</summary>
 		public static void Held(GameServer.Server.Player player) {
-			foreach (var (id, number, speed) in new[] { (1, 1, 10), (10, 2, 9), (19, 3, 8) })
-				player.arcana[id] = new GameServer.Server.BattleArcana { arcana_id = id, suit_id = 1, number = number, hp = 50, pow = 30, def = 5, beauty = 10, speed = speed };
+			foreach (var (id, speed) in new[] { (1, 10), (10, 9), (19, 8) })
+				player.arcana[id] = new GameServer.Server.BattleArcana { arcana_id = id, hp = 50, pow = 30, def = 5, beauty = 10, speed = speed };
 		}
 
 		/// <summary>The account a battle from my room starts from (set before its login): the battle tutorial done (the room

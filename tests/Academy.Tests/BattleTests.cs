@@ -94,13 +94,16 @@ namespace Academy.Tests {
 		/// chosen on its button (the deck decision refreshes the player's arcanas from the server), the player's skill is
 		/// used from the skill list in the first round, the states play the turns with the Lua rules (25 a hit, 30 a critical
 		/// one: the enemy's 100 HP fall by 75 to 90 in the first round) until the enemy falls; the end is sent and the server
-		/// records it; the result screens put the captured enemy among the player's cards and lead back to my room.</summary>
+		/// records it; the result screens mix the captured enemy into the player's card of it and lead back to my room.</summary>
 		[Fact]
 		public void AWonBattleFromMyRoomPlaysItsTurnsUntilTheEnemyFallsAndEndsOnTheServer() {
-			server_ = RoomScene.Boot(folder_.path, BattleScene.Account);
+			server_ = RoomScene.Boot(folder_.path, (server, player) => {
+				BattleScene.Account(server, player);
+				server.arcana_rows[900].pow = 12;
+				player.arcana[900] = new GameServer.Server.BattleArcana { arcana_id = 900, evp = 3 };
+			});
 			MyRoom.MyRoomManager room = BattleScene.Room();
 			server_.PlayerOf(GameConfig.SessionID).arcana[10].exp = 5;	// after the login: the deck decision brings it
-			server_.battle_enemy_pow = 12;
 			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
 
 			ArcanaBattleController battle = BattleScene.SelectWindow();
@@ -109,7 +112,7 @@ namespace Academy.Tests {
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "auto_button1_")));
 			Assert.True(Engine.RunUntil(() => GameSystem.arcana_manager.GetHasArcanaData(10)?.exp == 5, Host.WaitFrames));
 			Assert.Equal(50, GameSystem.arcana_manager.GetHasArcanaData(10).hp);
-			Assert.Null(GameSystem.arcana_manager.GetHasArcanaData(900));
+			Assert.Equal(3, GameSystem.arcana_manager.GetHasArcanaData(900).evp);
 			ArcanaBattleContainer container = AppGameData.temporary.arcana_battle_container;
 
 			// The skill list: opened on the command button, closed on its out button, opened again; the player's skill (the
@@ -138,17 +141,19 @@ namespace Academy.Tests {
 			Assert.True(container.battle_environment.battle_round >= 2);
 			Assert.Equal(0, container.arcana_params[4].current_hp);
 			Assert.True(Engine.RunUntil(() => server_.battles[battle_id].hp == 0, 300));
+			// The enemy's HP, power and defence are its master row's, on the server as on the client.
+			GameServer.Server.BattleInPlay fought = server_.battles[battle_id];
+			BattleArcanaData enemy = container.battle_enemy, row = GameSystem.arcana_manager.GetEnemyArcanaData(900);
+			Assert.All(new[] { (fought.max_hp, fought.pow, fought.def), (enemy.hp, enemy.pow, enemy.def), (row.hp, row.pow, row.def) }, f => Assert.Equal((100, 12, 5), f));
 			Assert.Equal(new[] { 10, 15, 10 }, new[] { 1, 10, 19 }.Select(id => server_.PlayerOf(GameConfig.SessionID).arcana[id].exp));
 
 			Assert.True(BattleScene.Result(battle));
-			// The enemy captured (the server's draw for this battle) is among the player's cards as a new one.
+			// Captured (the first battle's draw is under its rate): the card by its id, mixed into the one held, 5 evolve points
+			// more on the server as on the client.
 			Assert.True(server_.battles[battle_id].captured);
-			Assert.Equal((900, 1), (GameSystem.arcana_manager.GetHasArcanaData(900)?.id, GameSystem.arcana_manager.GetHasArcanaData(900)?.isNew));
-			// Captured (the first battle's draw is under its rate): the card by its id, with the battle's figures.
 			API.MixedArcanaData got = container.battle_environment.roulette_result.getArcanaData;
 			Assert.Equal((900, 5, 1, 1), (got.id, got.suitId, got.number, got.rank));
-			GameServer.Server.BattleArcana captured = server_.PlayerOf(GameConfig.SessionID).arcana[900];
-			Assert.Equal((100, 12, 5), (captured.hp, captured.pow, captured.def));
+			Assert.Equal((8, 8), (server_.PlayerOf(GameConfig.SessionID).arcana[900].evp, GameSystem.arcana_manager.GetHasArcanaData(900).evp));
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
 			Assert.NotNull(RoomScene.Settle());
 			Assert.Equal(-1, ArcanaBattleResume.GetState());
@@ -161,10 +166,8 @@ namespace Academy.Tests {
 		/// gives no experience and no capture; the battle leaves for my room.</summary>
 		[Fact]
 		public void ALostBattleEndsWithNoExperienceAndNoCapture() {
-			server_ = RoomScene.Boot(folder_.path, (server, player) => { BattleScene.Account(server, player); server.battle_enemy_arcana_id = 777; player.free_amethyst = 50; });
+			server_ = RoomScene.Boot(folder_.path, (server, player) => { BattleScene.Account(server, player); server.battle_enemy_arcana_id = 777; server.arcana_rows[777] = new GameServer.Server.ArcanaRow { pow = 200, def = 100 }; player.free_amethyst = 50; });
 			MyRoom.MyRoomManager room = BattleScene.Room();
-			server_.battle_enemy_pow = 200;
-			server_.battle_enemy_def = 100;
 			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
 			ArcanaBattleController battle = BattleScene.SelectWindow();
 			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle")));
@@ -205,6 +208,9 @@ namespace Academy.Tests {
 			Assert.True(BattleScene.Watch(battle, server_));
 			Assert.True(AppGameData.temporary.arcana_battle_container.battle_environment.is_win);
 			Assert.True(BattleScene.Result(battle));
+			// The enemy captured is a new card of the player's, with its master row's figures on the server.
+			GameServer.Server.BattleArcana captured = server_.PlayerOf(GameConfig.SessionID).arcana[900];
+			Assert.Equal((1, 100, 10, 5), (GameSystem.arcana_manager.GetHasArcanaData(900).isNew, captured.hp, captured.pow, captured.def));
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
 			Assert.NotNull(RoomScene.Settle());
 			Assert.Equal(0, Engine.ExceptionCount);

@@ -88,10 +88,11 @@ namespace Academy.Tests {
 				var account = server.AccountOf(GameConfig.SessionID);
 				server.summon_pool.Add(new GameServer.Server.Card { arcanaId = 136, suitId = 2, number = 2, rank = 1 });
 				var manager = OpenSummon();
+				Func<GameServer.Server.BattleArcana, string> name = a => GameServer.Server.SuitName(server.CardOf(a.arcana_id).suit, server.CardOf(a.arcana_id).number);
 
 				// The normal summon, for the ticket.
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(manager.summon_type_select, "normal_summon_param_"), "summon_button_")));
-				Assert.Equal(new[] { GameServer.Server.SuitName(account.arcana.Values.Single().suit_id, account.arcana.Values.Single().number) }, PlaySummon(manager));
+				Assert.Equal(new[] { name(account.arcana.Values.Single()) }, PlaySummon(manager));
 				Assert.Equal(1, account.items[2]);
 				Assert.Equal(1, GameSystem.user.item_data.summon_ticket);
 
@@ -99,7 +100,7 @@ namespace Academy.Tests {
 				server.summon_pool.RemoveAll(c => c.arcanaId == account.arcana.Values.Single().arcana_id);
 				Assert.True(SceneKit.Tap(() => RareBanner(manager)));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(manager.summon_marseille_popup, "accounting_one_button_")));
-				Assert.Equal(new[] { GameServer.Server.SuitName(account.arcana.Values.Last().suit_id, account.arcana.Values.Last().number) }, PlaySummon(manager));
+				Assert.Equal(new[] { name(account.arcana.Values.Last()) }, PlaySummon(manager));
 				Assert.Equal(2, account.arcana.Count);
 				Assert.Equal(1000 + 100 - GameServer.Server.RareSummonCost, account.amethyst + account.free_amethyst);
 				Assert.Equal(account.amethyst + account.free_amethyst, GameSystem.user.item_data.amethyst);
