@@ -194,6 +194,16 @@ namespace GameServer
 			return list.ToJsonString();
 		}
 
+		/// <summary>The items' names, by item id (Accounts.cs).</summary>
+		static readonly string[] item_names_ = { "", "Ticket", "Summon ticket", "Moon shards", "Event battle tickets", "Vote tickets" };
+
+		/// <summary>What a reward or present is called: amethyst and gold (types 1, 2) by their kind's text (ItemType), an
+		/// item (type 5) by its name.</summary>
+		static string RewardName(int type, int id)
+		{
+			return type == 5 ? item_names_[id] : ScreenTexts().First(t => t.tag == "ITEMTYPE_" + type.ToString("D3")).text;
+		}
+
 		/// <summary>The texts of the jobs' screens (text bank), "scene tag text" each: every tag src/ reads, each with the
 		/// {n} its caller's Format fills.</summary>
 		static IEnumerable<(string scene, string tag, string text)> ScreenTexts()
@@ -262,7 +272,7 @@ namespace GameServer
 				// the story and the book shelf
 				"Story INTERRUPTION_STORY_NEW Saved.", "Story INTERRUPTION_STORY_OVER_WRITE Saved over your last bookmark.", "Story INTERRUPTION_TUTORIAL The tutorial stops here.",
 				"Story CONTINUE_READ Read the next part now?", "Story READ_COMPLETED_BEFORE_BATTLE You read this before. Fight the battle again?",
-				"BookShelf BOOK_SHELF_TIME_LINE Stories", "BookShelf READ_COMPLETE Chapter {0} {1} read: {2}{3}", "BookShelf READ_RECOMPLETE Chapter {0} {1} read again.",
+				"BookShelf BOOK_SHELF_TIME_LINE Stories", "BookShelf READ_COMPLETE Chapter {0} \"{1}\" read. Reward: {2}{3}", "BookShelf READ_RECOMPLETE Chapter {0} \"{1}\" read again.",
 				"BookShelf OPEN_CHARACTER {0} can now be introduced.", "BookShelf BOOKSHELF_CHAPTER Chapter {0}", "BookShelf BOOKSHELF_TITLE {0}", "BookShelf BOOKSHELF_BONUS Bonus: {0}",
 				"BookShelf BOOKSHELF_LOCK_BOOK This part is locked.", "BookShelf BOOKSHELF_NOT_READABLE_BOOK This part can't be read yet.",
 				"BookShelf BOOKSHELF_EXIST_BOOK Go on from your bookmark?", "BookShelf READ_ALL_OVER_AGAIN Read it again from the start?",

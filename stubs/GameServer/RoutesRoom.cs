@@ -199,7 +199,7 @@ namespace GameServer
 					if (p.type == 1) amethyst.Add(new JsonObject { ["amethyst"] = account.amethyst + (account.free_amethyst += p.quantity), ["addAmethyst"] = p.quantity });
 					else if (p.type == 2) gold.Add(new JsonObject { ["gold"] = account.gold += p.quantity, ["addGold"] = p.quantity });
 					else if (p.type == 3) arcana.Add(PresentArcana(account, p.type_id));
-					else item.Add(new JsonObject { ["itemId"] = p.type_id, ["itemName"] = "チケット", ["quantity"] = p.quantity, ["addQuantity"] = p.quantity,
+					else item.Add(new JsonObject { ["itemId"] = p.type_id, ["itemName"] = RewardName(p.type, p.type_id), ["quantity"] = p.quantity, ["addQuantity"] = p.quantity,
 						["totalQuantity"] = account.items[p.type_id] = account.items.GetValueOrDefault(p.type_id) + p.quantity });
 				}
 				return new JsonObject { ["get_amethyst"] = amethyst, ["get_gold"] = gold, ["get_item"] = item, ["get_arcana"] = arcana };

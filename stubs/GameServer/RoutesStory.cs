@@ -14,9 +14,12 @@ namespace GameServer
 {
 	public partial class Server
 	{
-		/// <summary>The chapters (id, number shown, parts): the tutorial book holds the character introductions (part id =
+		/// <summary>The chapters (id, number shown, title, parts): the tutorial book holds the character introductions (part id =
 		/// category + 10); chapter 1's first part is the prologue.</summary>
-		static readonly (int id, int disp, int[] parts)[] chapters_ = { (1, 0, new[] { 11, 12, 13 }), (2, 1, new[] { 1, 2, 3 }) };
+		static readonly (int id, int disp, string title, int[] parts)[] chapters_ = { (1, 0, "Tutorial", new[] { 11, 12, 13 }), (2, 1, "The Fool Sets Out", new[] { 1, 2, 3 }) };
+		/// <summary>A part's first read's reward, as the chapter names it and the present box pays it: its kind (2 gold),
+		/// id and amount.</summary>
+		static readonly (int type, int id, int quantity) story_reward_ = (2, 0, 100);
 		/// <summary>The characters each part opens for the introductions.</summary>
 		static readonly Dictionary<int, string> open_character_ = new Dictionary<int, string> { [1] = "1,2", [2] = "3" };
 		/// <summary>The answer to each written question, by (chapter id, part, question): chapter 1's part 2 asks one.</summary>
@@ -53,11 +56,11 @@ namespace GameServer
 				int chapter = (int)q["data"]["chapter"];
 				int disp = chapters_.FirstOrDefault(c => c.id == chapter).disp;
 				bool first = AccountOf(q).stories_read.Add((disp, (int)q["data"]["story"]));
-				if (first) ToPresentBox(AccountOf(q), 2, 0, 100);
+				if (first) ToPresentBox(AccountOf(q), story_reward_.type, story_reward_.id, story_reward_.quantity);
 				var answer = new JsonObject
 				{
-					["rewardType"] = 1, ["rewardId"] = 0, ["rewardQuantity"] = first ? 100 : 0,
-					["rewardName"] = first ? "gold" : "",
+					["rewardType"] = story_reward_.type, ["rewardId"] = story_reward_.id, ["rewardQuantity"] = first ? story_reward_.quantity : 0,
+					["rewardName"] = first ? RewardName(story_reward_.type, story_reward_.id) + " ×" + story_reward_.quantity : "",
 				};
 				// A reply with "response" set means the part had been read before.
 				if (!first) answer["response"] = 1;
@@ -259,8 +262,9 @@ namespace GameServer
 			}
 			return new JsonObject
 			{
-				["id"] = chapter_id, ["chapterDisp"] = disp, ["chapterTitle"] = disp == 0 ? "Tutorial" : "Chapter " + disp,
-				["rewardType"] = 1, ["rewardId"] = 0, ["rewardQuantity"] = 100, ["rewardName"] = "gold", ["storys"] = storys,
+				["id"] = chapter_id, ["chapterDisp"] = disp, ["chapterTitle"] = chapters_.First(c => c.id == chapter_id).title,
+				["rewardType"] = story_reward_.type, ["rewardId"] = story_reward_.id, ["rewardQuantity"] = story_reward_.quantity,
+				["rewardName"] = RewardName(story_reward_.type, story_reward_.id), ["storys"] = storys,
 			};
 		}
 

@@ -59,23 +59,24 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>Job 28: the room's present button opens the Other scene on its present box, which lists the presents,
-		/// unclaimed first; "take all" claims them: the user's amethyst, gold and tickets become the server's totals and
-		/// the badge drops to 0.</summary>
+		/// unclaimed first; "take all" claims them: the user's amethyst, gold and items become the server's totals, the
+		/// popup names each item, and the badge drops to 0.</summary>
 		[Fact]
 		public void PresentBoxListsAndTakesAll() {
-			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
+			using (GameServer.Server server = RoomScene.Boot(folder_.path, (server, _) => server.GivePresent(5, 3, 2))) {
 				PresentBox box = RoomScene.OpenPresentBox(server, folder_.path);
 				Assert.IsType<OtherState.PresentState>(UnityEngine.Object.FindObjectOfType<OtherState>().mainState);
 				GameObject go = box.gameObject;
 				var take_all = SceneKit.Get<Academy.UI.ButtonTemplate>(box, "all_get_button_");
 
-				Assert.True(Engine.RunUntil(() => GameSystem.user.user_info.presentBadge == 3, 300));
-				Assert.Equal(3, go.GetComponentsInChildren<PresentObject>().Count(p => !p.is_received));
+				Assert.True(Engine.RunUntil(() => GameSystem.user.user_info.presentBadge == 4, 300));
+				Assert.Equal(4, go.GetComponentsInChildren<PresentObject>().Count(p => !p.is_received));
 
 				Assert.True(SceneKit.Tap(() => take_all));
 				Assert.True(Engine.RunUntil(() => server.requests.Contains("present/getPresent") && GameSystem.user.item_data.money == 1500, 300));
 				Assert.Equal(350, GameSystem.user.item_data.amethyst);
-				Assert.Equal(1, GameSystem.user.item_data.ticket);
+				Assert.Equal((1, 2), (GameSystem.user.item_data.ticket, GameSystem.user.item_data.moon_shard));
+				Assert.Equal("Amethyst ×50\nGold ×1000\nTicket×1\nMoon shards×2\n", SceneKit.Get<UILabel>(box, "pop_get_item_").text);
 				Assert.All(go.GetComponentsInChildren<PresentObject>(), p => Assert.True(p.is_received));
 				SceneKit.Click(SceneKit.Get<Component>(box, "pop_button_"));
 				Assert.True(Engine.RunUntil(() => GameSystem.user.user_info.presentBadge == 0, 300));

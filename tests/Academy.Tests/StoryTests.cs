@@ -47,11 +47,22 @@ namespace Academy.Tests {
 				Assert.True(File.Exists(Path.Combine(folder_.path, "story", "event", "01", "story_event_01_01.lua")));
 				Assert.Equal(new[] { 1 }, StoryExternalData.Instance.data.selectList);
 				Assert.Equal(new[] { 1, 2 }, AppGameData.temporary.open_character_introduce_temp_list_);
-				// The shelf (the launcher's story button) announces the characters the read part opened, one popup each, and unlocks them.
+				// The shelf (the launcher's story button) first tells the read's reward, the chapter's bonus its shelf shows, then
+				// announces the characters the read part opened, one popup each, and unlocks them.
 				GameSystem.scene_manager.NextScene((int)SceneName.BookShelf);
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null, Host.WaitFrames));
+				Assert.Equal("Chapter 1 \"The Fool Sets Out\" read. Reward: Gold ×100", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
 				Assert.True(SceneKit.TapPopup(() => AppGameData.temporary.open_character_introduce_temp_list_.Count == 0
 					&& !GameSystem.popup_manager.PopupIsActive() && UnityEngine.Object.FindObjectOfType<BookShelf.BookObject>() != null));
 				Assert.Equal(new[] { 1, 2 }, AppGameData.temporary.open_character_introduce_list_);
+				BookShelf.BookShelfObject shelf = Array.Find(UnityEngine.Object.FindObjectsOfType<BookShelf.BookShelfObject>(), s => s.bool_shelf_data.chapterDisp == 1);
+				Assert.Equal(("Chapter 1", "The Fool Sets Out", "Bonus: Gold", "100こ"), (SceneKit.Get<UILabel>(shelf, "chapter_label_").text, SceneKit.Get<UILabel>(shelf, "title_label_").text,
+					SceneKit.Get<UILabel>(shelf, "bonus_label_").text, SceneKit.Get<UILabel>(shelf, "quantity_label_").text));
+				// The present box pays it: taking all shows it beside the welcome presents.
+				Academy.Other.PresentBox box = RoomScene.OpenPresentBox(server, folder_.path);
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(box, "all_get_button_"), () => SceneKit.Get<GameObject>(box, "pop_obj_").activeSelf));
+				Assert.Equal("Amethyst ×50\nGold ×1000\nGold ×100\nTicket×1\n", SceneKit.Get<UILabel>(box, "pop_get_item_").text);
+				Assert.Equal(500 + 1000 + 100, GameSystem.user.item_data.money);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
