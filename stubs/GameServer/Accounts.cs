@@ -66,6 +66,8 @@ namespace GameServer
 			/// <summary>The result of a class ranking that has closed, in login's user_ranking_log shape (classId, the ranks and
 			/// presents); the next login announces it once. Null: none has closed since the last login.</summary>
 			public JsonObject ranking_log;
+			/// <summary>The term the account is in (its class is the server's one, ClassId): login names the class, class/info the term.</summary>
+			public int term = 1;
 			/// <summary>The special event's votes this account cast, by arcana id (vote/vote), and the vote-total rewards it took
 			/// (vote/getReward, by reward id).</summary>
 			public Dictionary<int, int> votes = new Dictionary<int, int>();

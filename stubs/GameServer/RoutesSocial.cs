@@ -130,7 +130,7 @@ namespace GameServer
 				{
 					["classId"] = ClassId, ["colorId"] = 1, ["classRankId"] = 1, ["rank"] = ClassId, ["privateRank"] = private_rank,
 					["dispClassRank"] = ClassId, ["dispPrivateRank"] = private_rank, ["contribution"] = s.me.contribution, ["classTotal"] = ClassTotal,
-					["bigArcanaPoint"] = classmates.Sum(p => p.contribution) + s.me.contribution, ["users"] = users, ["graduatingClass"] = 0,
+					["bigArcanaPoint"] = classmates.Sum(p => p.contribution) + s.me.contribution, ["users"] = users, ["graduatingClass"] = AccountOf(q).term,
 					["schedules"] = new JsonArray(new JsonObject { ["startTime"] = now, ["endTime"] = now + 7 * 86400, ["blurTime"] = now, ["nowBattle"] = false, ["nowTime"] = now, ["koUserId"] = -1, ["foundUserId"] = -1 }),
 				};
 			});

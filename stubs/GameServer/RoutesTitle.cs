@@ -302,7 +302,7 @@ namespace GameServer
 			foreach (int id in new SortedSet<int>(p.items.Keys) { 1, 2 }) items.Add(new JsonObject { ["itemId"] = id, ["type"] = "item", ["quantity"] = p.items.GetValueOrDefault(id) });
 			var user_info = new JsonObject
 			{
-				["name"] = p.name, ["introduction"] = p.introduction, ["sex"] = p.sex, ["className"] = "", ["level"] = p.level, ["exp"] = p.exp, ["nextExp"] = LevelStep(p.level + 1),
+				["name"] = p.name, ["introduction"] = p.introduction, ["sex"] = p.sex, ["className"] = ClassId + "組", ["level"] = p.level, ["exp"] = p.exp, ["nextExp"] = LevelStep(p.level + 1),
 				["pp"] = p.pp, ["maxPp"] = p.max_pp, ["onePpRecoveryTime"] = OnePpRecoveryTime, ["ppRecoveryTime"] = p.PpRecoveryTime(), ["gold"] = p.gold, ["amethyst"] = p.amethyst + p.free_amethyst,
 				["userId"] = p.user_id, ["friendId"] = p.friend_id, ["mufflerFlag"] = p.muffler,
 				// The titles set, each as its slot (id, from 1) and title; the titles held.

@@ -288,6 +288,7 @@ namespace Academy.Tests {
 				Assert.Null(AppGameData.temporary.ranking_log_data);
 				Assert.False(popup.IsOpen());
 				Assert.Equal("Rank 12", SceneKit.Get<UILabel>(SceneKit.Get<object>(popup, "reward_ui_class_change_"), "term_rank_").text);
+				Assert.Equal("Class " + GameServer.Server.ClassId, SceneKit.Get<UILabel>(SceneKit.Get<object>(popup, "reward_ui_class_change_"), "class_name_").text);
 				Assert.Equal("classroom_rankIcon01", SceneKit.Get<UISprite>(SceneKit.Get<object>(popup, "reward_ui_class_change_"), "class_icon_").spriteName);
 				Assert.Equal("Reward x20", SceneKit.Get<UILabel>(SceneKit.Get<object>(popup, "reward_ui_rank_"), "private_rank_present_").text);
 				Assert.Equal(0, Engine.ExceptionCount);

@@ -9,9 +9,9 @@ namespace Academy.Tests {
 	/// hold them, on top of the start (Host.Boot) with a logged-in player.</summary>
 	static class SocialScene {
 		/// <summary>Logs in as the program does (SceneKit.Login: the texts the social scenes show come with the download;
-		/// the account named Player, no birthday registered yet).</summary>
-		public static GameServer.Server Boot(string folder) {
-			return SceneKit.Login(folder, (_, player) => player.name = "Player");
+		/// the account named Player, no birthday registered yet; before sets more of it).</summary>
+		public static GameServer.Server Boot(string folder, Action<GameServer.Server.Player> before = null) {
+			return SceneKit.Login(folder, (_, player) => { player.name = "Player"; before?.Invoke(player); });
 		}
 
 		/// <summary>The log for a failure message: its first exceptions and its last lines.</summary>

@@ -218,14 +218,15 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>The class room's share: its Line button has the share logged with the server (CS log 78), then
-		/// opens Line's page with the class's text; its tweet button logs 76 and opens the tweet page.</summary>
+		/// opens Line's page with the class's text (the account's term and class); its tweet button logs 76 and opens the
+		/// tweet page.</summary>
 		[Fact]
 		public void TheClassRoomsShareIsLoggedAndOpened() {
-			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
+			using (GameServer.Server server = SocialScene.Boot(folder_.path, player => player.term = 3)) {
 				// The share pages' addresses, as the master data's url list gives them.
 				EnterClassRoom();
 				var controller = (ClassRoomController)GameSystem.scene_controller;
-				string text = "Term 0, class " + GameServer.Server.ClassId;
+				string text = "Term 3, class " + GameServer.Server.ClassId;
 				string line = "Application.OpenURL: " + new Uri("https://sns.example/line?text=" + text).AbsoluteUri;
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<SNSButton>(controller.sns, "line_button_"), () => Engine.Log.Contains(line)), SocialScene.Trace());
 				string page = "Application.OpenURL: https://sns.example/share?text=" + WWW.EscapeURL(text, System.Text.Encoding.UTF8);
