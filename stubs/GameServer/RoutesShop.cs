@@ -95,14 +95,15 @@ namespace GameServer
 			return new JsonObject { ["get_arcana"] = List(got), ["user_arcana"] = List(owned) };
 		}
 
-		/// <summary>Monthly charge limit by age (under 16, 16 to 19; none from 20).</summary>
+		/// <summary>Monthly charge limit by age (under 16, 16 to 19; none from 20), as the age texts tell it (MasterData).</summary>
+		public const int ChargeLimitUnder16 = 5000, ChargeLimitUnder20 = 10000;
 		static int ChargeLimit(string birth_year_month)
 		{
 			if (string.IsNullOrEmpty(birth_year_month)) return 0;
 			var born = DateTime.ParseExact(birth_year_month, "yyyy-MM", null);
 			DateTime now = DateTime.Now;
 			int age = now.Year - born.Year - (now.Month < born.Month ? 1 : 0);
-			return age < 16 ? 5000 : age < 20 ? 20000 : int.MaxValue;
+			return age < 16 ? ChargeLimitUnder16 : age < 20 ? ChargeLimitUnder20 : int.MaxValue;
 		}
 
 		void RoutesShop()

@@ -387,5 +387,33 @@ namespace Academy.Tests {
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
+
+		/// <summary>The age limit: the store's information tells a 17-year-old the limit for 16 to 19 and this month's
+		/// charge; a pack that would take the month past that limit is refused with the limit's message, and nothing is
+		/// charged.</summary>
+		[Fact]
+		public void ASeventeenYearOldIsToldTheLimitAndHeldToIt() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
+				var user = server.ShopUserOf(GameConfig.SessionID);
+				user.birth_year_month = DateTime.Now.AddYears(-17).ToString("yyyy-MM");
+				user.charge_this_month = 9100;
+				GoogleIAB.CompleteNextPurchaseForTest(new GoogleSkuInfo { productId = "amethyst_500", title = "500 Amethyst (Academy)", price = "¥980", priceCurrencyCode = "JPY" });
+				ItemStoreManager store = Store();
+				Assert.True(Engine.RunUntil(() => Items(store).Count == 1, 300));
+				var age = SceneKit.Get<AccountingAgePopup>(store, "age_popup_");
+				object info = SceneKit.Get<object>(age, "infomation_");
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<List<Academy.UI.DecisionButton>>(store, "button")[2], () => SceneKit.Get<GameObject>(info, "base_obj_").activeInHierarchy));
+				Assert.Equal(("16 to 19: 10,000 yen a month", "9,100 円"), (SceneKit.Get<UILabel>(age, "limit_money_text2_").text, SceneKit.Get<UILabel>(info, "money_text_").text));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(info, "select_button_"), () => !SceneKit.Get<GameObject>(info, "base_obj_").activeInHierarchy));
+
+				SceneKit.Click(SceneKit.Get<Component>(SceneKit.Get<object>(Items(store)[0], "param_obj_"), "buy_button_"));
+				SceneKit.Click(SceneKit.Get<Academy.UI.DecisionButton>(SceneKit.Get<BuyPopObject>(store, "popup"), "buy_ok_button"));
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null, 300));
+				Assert.Equal("今月の課金額が\n年齢制限の上限に達しました。", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
+				Assert.Equal((9100, 0), (user.charge_this_month, server.AccountOf(GameConfig.SessionID).amethyst));
+				Assert.Empty(GameConfig.game_config_data.purchase_trans_list);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
 	}
 }
