@@ -194,6 +194,16 @@ namespace GameServer
 			return list.ToJsonString();
 		}
 
+		/// <summary>The items' names, by item id (Accounts.cs).</summary>
+		static readonly string[] item_names_ = { "", "Ticket", "Summon ticket", "Moon shards", "Event battle tickets", "Vote tickets" };
+
+		/// <summary>What a reward or present is called: amethyst and gold (types 1, 2) by their kind's text (ItemType), an
+		/// item (type 5) by its name.</summary>
+		static string RewardName(int type, int id)
+		{
+			return type == 5 ? item_names_[id] : ScreenTexts().First(t => t.tag == "ITEMTYPE_" + type.ToString("D3")).text;
+		}
+
 		/// <summary>The texts of the jobs' screens (text bank), "scene tag text" each: every tag src/ reads, each with the
 		/// {n} its caller's Format fills.</summary>
 		static IEnumerable<(string scene, string tag, string text)> ScreenTexts()
@@ -253,8 +263,8 @@ namespace GameServer
 				"Shop SHOP_CAITLYN_TEXT_11 You can't buy items now.", "Shop SHOP_COORDINATE_PARAM_02 Prophecy +{0}", "Shop SHOP_COORDINATE_PARAM_03 Divine power +{0}",
 				"Shop SHOP_COORDINATE_PARAM_04 MP +{0}", "Shop SHOP_COORDINATE_PARAM_05 Agility +{0}",
 				"Shop ACCOUNTING_AGE_TEXT_01 Enter your birth year and month.", "Shop ACCOUNTING_AGE_TEXT_02 Under 20s have a monthly limit.",
-				"Shop ACCOUNTING_AGE_TEXT_03 Is this right?", "Shop ACCOUNTING_AGE_TEXT_04 It can't be changed later.", "Shop ACCOUNTING_AGE_TEXT_05 Under 16: 5,000 yen a month",
-				"Shop ACCOUNTING_AGE_TEXT_06 16 to 19: 10,000 yen a month", "Shop ACCOUNTING_AGE_TEXT_07 20 and over: no limit",
+				"Shop ACCOUNTING_AGE_TEXT_03 Is this right?", "Shop ACCOUNTING_AGE_TEXT_04 It can't be changed later.", "Shop ACCOUNTING_AGE_TEXT_05 Under 16: " + ChargeLimitUnder16.ToString("N0", System.Globalization.CultureInfo.InvariantCulture) + " yen a month",
+				"Shop ACCOUNTING_AGE_TEXT_06 16 to 19: " + ChargeLimitUnder20.ToString("N0", System.Globalization.CultureInfo.InvariantCulture) + " yen a month", "Shop ACCOUNTING_AGE_TEXT_07 20 and over: no limit",
 				"Summon SUMMON_MARSEILLE_TEXT_01 Tap to summon!", "Summon SUMMON_MARSEILLE_TEXT_02 A rare card for sure!", "Summon SUMMON_MARSEILLE_TEXT_03 Not enough amethyst.",
 				"Summon SUMMON_MARSEILLE_TEXT_04 Welcome! Pick a summon.", "Summon SUMMON_MARSEILLE_TEXT_05 A summon for a short time only!",
 				"Summon ARTEMIS_TEXT_01 Not enough moon shards.", "Summon SUMMON_GACHA_RATE_DISP_ARCANA {1} ({0})", "Summon SUMMON_GACHA_RATE_NOTICE Rates are per card.",
@@ -262,7 +272,7 @@ namespace GameServer
 				// the story and the book shelf
 				"Story INTERRUPTION_STORY_NEW Saved.", "Story INTERRUPTION_STORY_OVER_WRITE Saved over your last bookmark.", "Story INTERRUPTION_TUTORIAL The tutorial stops here.",
 				"Story CONTINUE_READ Read the next part now?", "Story READ_COMPLETED_BEFORE_BATTLE You read this before. Fight the battle again?",
-				"BookShelf BOOK_SHELF_TIME_LINE Stories", "BookShelf READ_COMPLETE Chapter {0} {1} read: {2}{3}", "BookShelf READ_RECOMPLETE Chapter {0} {1} read again.",
+				"BookShelf BOOK_SHELF_TIME_LINE Stories", "BookShelf READ_COMPLETE Chapter {0} \"{1}\" read. Reward: {2}{3}", "BookShelf READ_RECOMPLETE Chapter {0} \"{1}\" read again.",
 				"BookShelf OPEN_CHARACTER {0} can now be introduced.", "BookShelf BOOKSHELF_CHAPTER Chapter {0}", "BookShelf BOOKSHELF_TITLE {0}", "BookShelf BOOKSHELF_BONUS Bonus: {0}",
 				"BookShelf BOOKSHELF_LOCK_BOOK This part is locked.", "BookShelf BOOKSHELF_NOT_READABLE_BOOK This part can't be read yet.",
 				"BookShelf BOOKSHELF_EXIST_BOOK Go on from your bookmark?", "BookShelf READ_ALL_OVER_AGAIN Read it again from the start?",
