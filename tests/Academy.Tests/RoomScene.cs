@@ -245,21 +245,24 @@ namespace Academy.Tests {
 			// The two pages' colliders: page 1 (the battle menu's) in the middle, page 0 (the room's, with the profile
 			// button) a page width (400) to its left.
 			Items<BoxCollider>(script, "scroll_collider_", 2)[1].transform.localPosition = new Vector3(-400, 0, 0);
-			// The title panel: four slot buttons, and one decision button both the panel and its title list drive.
+			// The title panel: four slot buttons, and one decision button both the panel and its title list drive; the
+			// list's cancel in the list's window.
 			var degree = SceneKit.Get<Academy.MyRoom.MyRoomDegree>(script, "myroom_degree_");
 			Items<Academy.UI.DecisionButton>(degree, "change_degree_button_list_", 4);
 			var titles = SceneKit.Get<Academy.MyRoom.MyRoomChangeDegreeSet>(degree, "change_degree_");
 			Host.Set(titles, "decision_button_", Host.Button("degree_select_button_", degree.transform, degree));
 			Host.Set(titles, "degree_onject_prefab_", SceneKit.Prefab(Wire, "SelectDegree", null, typeof(UISprite), typeof(BoxCollider), typeof(SelectDegreeObject)).transform);
+			Under(degree, "degree_cancel_button_", "now_degree_object_");
 			// The coordination panel's curtain.
 			var coordination = SceneKit.Get<Academy.MyRoom.MyRoomCoordination>(script, "myroom_coordination_");
 			Host.Set(coordination, "curtain_trans_", SceneKit.Prefab(Wire, "Curtain", null, typeof(Curtain)).transform);
 			// The coordination panel: seven category buttons, and one decision button both it and its changer drive;
-			// the changer's rows and its two status pages.
+			// its close button in the changer's window; the changer's rows and its two status pages.
 			Items<Academy.UI.DecisionButton>(coordination, "coordination_button_list_", 7);
 			var clothes = SceneKit.Get<Academy.MyRoom.ChangeClothes>(coordination, "change_clothes_");
 			Host.Set(clothes, "desicion_button_", Host.Button("select_button_", coordination.transform, coordination));
 			Under(coordination, "select_button_", "change_clothes_obj_");
+			Under(coordination, "close_button_", "change_clothes_obj_");
 			Host.Set(clothes, "create_prefab_", SceneKit.Prefab(Wire, "ClothesRow", null, typeof(UISprite), typeof(BoxCollider), typeof(Academy.MyRoom.ChangeClothesObject)).transform);
 			SceneKit.Get<System.Collections.Generic.List<Transform>>(clothes, "item_status_list_").AddRange(new[] { new GameObject("params").transform, new GameObject("paramsText").transform });
 			// The battle menu's buttons (back, battle, reserved battles).

@@ -293,16 +293,26 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Job 8: a title slot takes a newly released title: the room sends every slot (an empty one as 0) and
-		/// keeps the choice; a later launch's login gives the slots back.</summary>
+		/// <summary>Job 8: a title slot takes a newly released title (picked once and cancelled first): the room sends
+		/// every slot (an empty one as 0) and keeps the choice; a later launch's login gives the slots back.</summary>
 		[Fact]
 		public void TitleSlotTakesANewTitle() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
 				var menu = RoomScene.LoadRoom().myroom_menu_;
 				var slots = SceneKit.Get<Academy.UI.ButtonTemplate[]>(menu.myroom_degree, "change_degree_button_list_");
-				Assert.True(SceneKit.Tap(() => slots[1]));
-				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectsOfType<SelectDegreeObject>()
-					.FirstOrDefault(o => SceneKit.Get<UILabel>(o, "name_").text == "占い好き")));
+				void Pick() {
+					Assert.True(SceneKit.Tap(() => slots[1]));
+					Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectsOfType<SelectDegreeObject>()
+						.FirstOrDefault(o => SceneKit.Get<UILabel>(o, "name_").text == "占い好き")));
+				}
+				int[] before = GameSystem.user.parameter.degree_list.degree_id.ToArray();
+				Pick();
+				// Cancel: the list closes, the slot keeps its title and nothing is sent.
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(menu.myroom_degree, "degree_cancel_button_"),
+					() => !SceneKit.Get<GameObject>(menu.myroom_degree, "now_degree_object_").activeSelf));
+				Assert.DoesNotContain("user/updateTitle", server.requests);
+				Assert.Equal(before, GameSystem.user.parameter.degree_list.degree_id);
+				Pick();
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(menu.myroom_degree, "degree_select_button_")));
 				GameServer.Server.Player account = server.PlayerOf(GameConfig.SessionID);
 				Assert.True(Engine.RunUntil(() => account.titles.Count == 5, 300));
@@ -317,16 +327,24 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Job 7: a hat the user owns (login lists it) is put on from the hat list: the room sends the equipment of
-		/// every slot in the server's order (hat first, an empty slot as 0) and keeps the new avatar; a later launch's login
-		/// puts it on again, with the hair chosen at character making.</summary>
+		/// <summary>Job 7: a hat the user owns (login lists it) is put on from the hat list (picked once and closed first):
+		/// the room sends the equipment of every slot in the server's order (hat first, an empty slot as 0) and keeps the
+		/// new avatar; a later launch's login puts it on again, with the hair chosen at character making.</summary>
 		[Fact]
 		public void HatIsPutOnAndTheEquipmentSent() {
 			using (GameServer.Server server = SceneKit.Login(folder_.path, (_, player) => { (player.sex, player.hair_id, player.face_id) = (1, 10200100, 10300100); player.equip.Add(10900201); }, room: true)) {
 				int hat = (int)Academy.CharacterAvatar.EquipCategory.hat;
 				var coordination = RoomScene.Settle().myroom_menu_.myroom_coordination;
-				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate[]>(coordination, "coordination_button_list_")[0]));
-				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectsOfType<Academy.MyRoom.ChangeClothesObject>().FirstOrDefault(o => o.equipment_data?.equip_id == 10900201)));
+				void Pick() {
+					Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate[]>(coordination, "coordination_button_list_")[0]));
+					Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectsOfType<Academy.MyRoom.ChangeClothesObject>().FirstOrDefault(o => o.equipment_data?.equip_id == 10900201)));
+				}
+				Pick();
+				// Close: the list closes and nothing is sent.
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(coordination, "close_button_"),
+					() => !SceneKit.Get<GameObject>(coordination, "change_clothes_obj_").activeSelf));
+				Assert.DoesNotContain("user/updateTitle", server.requests);
+				Pick();
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(coordination, "select_button_")));
 				GameServer.Server.Player account = server.PlayerOf(GameConfig.SessionID);
 				Assert.True(Engine.RunUntil(() => account.worn.Count > 0, 600));
