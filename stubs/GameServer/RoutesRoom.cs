@@ -1,8 +1,8 @@
 // Stand-in for the game server's my-room endpoints (room info and badges, titles, presents, the daily print, the
 // header's PP recovery): plain answers in the shapes of the client's response classes, with a little state (titles
-// released, each account's presents, print challenges; the titles and clothes an account sets are its own, Accounts.cs); presents, a new print and PP recovery are paid into and
-// from the account's wallet and items (Accounts.cs); the room's badges and records are counted from what the other
-// parts keep.
+// released, each account's presents, print challenges; the titles and clothes an account sets are its own,
+// Accounts.cs); presents, a new print and PP recovery are paid into and from the account's wallet and items
+// (Accounts.cs); the room's badges and records are counted from what the other parts keep.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -169,7 +169,8 @@ namespace GameServer
 			});
 			Route("user/updateTitle", q =>
 			{
-				// The account's: the title slots, the equipment worn and the muffler, each when sent (an unchanged muffler: -1).
+				// The account's: the title slots, the equipment worn and the muffler, each when sent (the title list sends the
+				// muffler as -1, unchanged: MyRoomDegree.SetDegreeApi's TitleData keeps its default).
 				Player account = AccountOf(q);
 				if (q["data"]?["title"] is JsonArray titles) account.titles = titles.Select(t => (int)t).ToList();
 				if (q["data"]?["equip"] is JsonArray equip) account.worn = equip.Select(e => (int)e).ToList();

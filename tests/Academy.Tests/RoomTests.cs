@@ -399,15 +399,15 @@ namespace Academy.Tests {
 			return sheet;
 		}
 
-		/// <summary>Job 7: the muffler button puts the muffler on behind the curtain and sends only the muffler flag; a later
-		/// launch's login puts it on again.</summary>
+		/// <summary>Job 7: the muffler button puts the muffler on behind the curtain and sends only the muffler flag (the hat
+		/// worn stays as the server had it); a later launch's login puts it on again.</summary>
 		[Fact]
 		public void MufflerGoesOnAndIsSent() {
-			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
+			using (GameServer.Server server = RoomScene.Boot(folder_.path, (_, player) => { player.equip.Add(10900201); player.worn.Add(10900201); })) {
 				var coordination = RoomScene.LoadRoom().myroom_menu_.myroom_coordination;
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(coordination, "muffler_button_")));
 				Assert.True(Engine.RunUntil(() => server.PlayerOf(GameConfig.SessionID).muffler == 1, 600));
-				Assert.Empty(server.PlayerOf(GameConfig.SessionID).worn);
+				Assert.Equal(new[] { 10900201 }, server.PlayerOf(GameConfig.SessionID).worn);
 				Assert.True(GameSystem.user.avatar.muffler);
 				Assert.True(SceneKit.Get<GameObject>(coordination, "muffler_obj_").activeSelf);
 				Assert.Equal(0, Engine.ExceptionCount);
