@@ -29,6 +29,9 @@ namespace GameServer
 			[900] = new ArcanaRow { hp = 100, pow = 10, def = 5, agi = 5 },
 		};
 
+		/// <summary>An arcana's row: its own in arcana_rows, else the plain one.</summary>
+		ArcanaRow ArcanaRowOf(int id) { return arcana_rows.GetValueOrDefault(id) ?? new ArcanaRow(); }
+
 		/// <summary>Minor cards: 4 suits of 14 numbers, 9 ranks each.</summary>
 		const int Suits = 4, Numbers = 14, Ranks = 9, Majors = 22;
 
@@ -54,7 +57,7 @@ namespace GameServer
 			var rows = new JsonArray();
 			void Add(int id, int suit, int rank)
 			{
-				ArcanaRow r = arcana_rows.GetValueOrDefault(id) ?? new ArcanaRow();
+				ArcanaRow r = ArcanaRowOf(id);
 				var skills = new JsonArray();
 				for (int i = 0; i < 7; i++) skills.Add(r.skill);
 				rows.Add(new JsonObject

@@ -77,13 +77,7 @@ namespace GameServer
 			var enemies = prophecies.Select(p => ProphecyEnemyArcana(p.id)).ToList();
 			foreach (JsonNode row in rows.Where(r => (int)r["suit"] >= Suits * Numbers || enemies.Contains((int)r["id"])))
 				foreach (string movie in new[] { "start_movie", "wait_movie", "effect_movie" }) files[(string)row[movie]] = new byte[] { 0 };
-			foreach (var (name, file) in files)
-			{
-				cdn_files_[name] = file;
-				JsonNode listed = resource_list_.FirstOrDefault(r => (string)r["file_name"] == name);
-				if (listed != null) listed["size"] = file.Length;
-				else resource_list_.Add(Resource(name, false, file.Length));
-			}
+			foreach (var (name, file) in files) CdnFile(name, file, false);
 		}
 
 		/// <summary>Makes the packs and lists them, with the loose files, in the resource list; by_name: the files the
@@ -121,11 +115,8 @@ namespace GameServer
 			// Every skill's script is the same blank one (its hits' damage shown, then the turn goes on): skill 0's, served
 			// under the names of the master data's skills and of the battle's fixed skills (ArcanaBattleSkill.SkillIDtoLuaFileName).
 			if (cdn_files_.TryGetValue("ArcanaBattle/skill/skill_000.lua", out byte[] skill_script))
-				foreach (string skill in new[] { "skill_036", "skill_040", "skill_050", "StatusAdmire", "AutoSelfRecover", "Survival", "SpecialSkill" })
-				{
-					cdn_files_["ArcanaBattle/skill/" + skill + ".lua"] = skill_script;
-					resource_list_.Add(Resource("ArcanaBattle/skill/" + skill + ".lua", true, skill_script.Length));
-				}
+				foreach (string skill in new[] { AttackSkill, PlayerSkill, PoisonSkill }.Select(id => "skill_" + id.ToString("D3")).Concat(new[] { "StatusAdmire", "AutoSelfRecover", "Survival", "SpecialSkill" }))
+					CdnFile("ArcanaBattle/skill/" + skill + ".lua", skill_script, true);
 		}
 	}
 }

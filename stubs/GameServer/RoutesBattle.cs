@@ -56,7 +56,7 @@ namespace GameServer
 				if (battle_ == null)
 				{
 					// A prophecy's battle (predictId) is against its enemy.
-					int enemy = ProphecyEnemyArcana(BattleInt(d, "predictId")) ?? battle_enemy_arcana_id, hp = (arcana_rows.GetValueOrDefault(enemy) ?? new ArcanaRow()).hp;
+					int enemy = ProphecyEnemyArcana(BattleInt(d, "predictId")) ?? battle_enemy_arcana_id, hp = ArcanaRowOf(enemy).hp;
 					battle_ = new BattleInPlay { id = next_battle_id_++, arcana_id = enemy, type = d.ContainsKey("storyId") ? 4 : 1, hp = hp, max_hp = hp, pow = battle_enemy_pow, def = battle_enemy_def, capture_rate = 30 };
 					battles[battle_.id] = battle_;
 				}
@@ -170,8 +170,11 @@ namespace GameServer
 			{
 				var list = new JsonArray();
 				foreach (BattleInPlay b in saved_battles)
-					list.Add(new JsonObject { ["arcanaId"] = b.arcana_id, ["hp"] = b.hp, ["id"] = b.id, ["number"] = CardOf(b.arcana_id).number, ["rank"] = CardOf(b.arcana_id).rank,
-						["suit"] = CardOf(b.arcana_id).suit, ["captureRate"] = b.capture_rate, ["savedDate"] = b.saved_date, ["upsideDownFlag"] = b.upside_down });
+				{
+					var (suit, number, rank) = CardOf(b.arcana_id);
+					list.Add(new JsonObject { ["arcanaId"] = b.arcana_id, ["hp"] = b.hp, ["id"] = b.id, ["number"] = number, ["rank"] = rank,
+						["suit"] = suit, ["captureRate"] = b.capture_rate, ["savedDate"] = b.saved_date, ["upsideDownFlag"] = b.upside_down });
+				}
 				// None reserved: no list at all, as the client reads it (ReserveBattle.OpenList shows its notice).
 				return list.Count == 0 ? new JsonObject() : new JsonObject { ["savedBattle"] = list };
 			});

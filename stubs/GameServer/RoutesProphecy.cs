@@ -299,12 +299,13 @@ namespace GameServer
 						["predictId"] = p.id, ["userId"] = 1, ["confidenceFlag"] = bet.confident, ["cntFreeRidden"] = 0 });
 					if (bet.answer_id == p.correct) payout += (int)(bet.amount * bet.ods);
 				}
+				int exp = payout > 0 ? HitExp : 0, level = account.AfterExp(exp).level;
 				return new JsonObject { ["prediction"] = new JsonObject { ["answerList"] = answers,
 					["correctList"] = new JsonArray(new JsonObject { ["number"] = p.correct, ["predictId"] = p.id }), ["userAnsList"] = user_answers,
 					["head"] = p.head, ["detail"] = p.detail, ["type"] = p.type, ["id"] = p.id, ["janAnswer"] = p.jan_answer,
 					// The exp a hit gives (HitExp) and the level the account reaches with it (answerDone adds it).
-					["user_info"] = new JsonObject { ["exp"] = payout > 0 ? HitExp : 0, ["level"] = account.AfterExp(payout > 0 ? HitExp : 0).level, ["maxPp"] = account.max_pp,
-						["nextExp"] = LevelStep(account.AfterExp(payout > 0 ? HitExp : 0).level + 1), ["onePpRecoveryTime"] = OnePpRecoveryTime, ["ppRecoveryTime"] = account.PpRecoveryTime(), ["getAmethyst"] = 0 },
+					["user_info"] = new JsonObject { ["exp"] = exp, ["level"] = level, ["maxPp"] = account.max_pp,
+						["nextExp"] = LevelStep(level + 1), ["onePpRecoveryTime"] = OnePpRecoveryTime, ["ppRecoveryTime"] = account.PpRecoveryTime(), ["getAmethyst"] = 0 },
 					["giveawayAmount"] = payout, ["totalAmount"] = account.gold + payout, ["friendBonus"] = 0, ["cancelFlag"] = false } };
 			});
 

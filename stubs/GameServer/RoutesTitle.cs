@@ -350,9 +350,16 @@ namespace GameServer
 		/// <summary>Puts a master-data file built from the server's state in the CDN, its size in the resource list.</summary>
 		void MasterFile(string name, string json)
 		{
-			byte[] file = EncryptFile(json);
+			CdnFile(name, EncryptFile(json), true);
+		}
+
+		/// <summary>Puts a file in the CDN and lists it in the resource list, or sets its size where it is listed.</summary>
+		void CdnFile(string name, byte[] file, bool security)
+		{
 			cdn_files_[name] = file;
-			foreach (JsonNode r in resource_list_) if ((string)r["file_name"] == name) r["size"] = file.Length;
+			JsonNode listed = resource_list_.FirstOrDefault(r => (string)r["file_name"] == name);
+			if (listed != null) listed["size"] = file.Length;
+			else resource_list_.Add(Resource(name, security, file.Length));
 		}
 
 		static JsonObject Resource(string name, bool security, long size)

@@ -56,7 +56,7 @@ namespace Academy.Tests {
 			MyRoom.MyRoomManager room = BattleScene.Room();
 			Func<Component> reserve = () => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kReserveBattle);
 			Assert.True(SceneKit.Tap(reserve, () => GameSystem.popup_manager.PopupIsActive()));
-			Assert.Equal("No reserved battles.", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
+			Assert.Equal("No reserved battles.", SceneKit.PopupText());
 			Assert.True(SceneKit.TapPopup(() => !GameSystem.popup_manager.PopupIsActive()));
 
 			// Each battle left at its select window ("other") is saved and my room comes back; a resumed one is saved
@@ -174,7 +174,7 @@ namespace Academy.Tests {
 			Assert.Equal("Continue for 100 amethyst, or go back to before the battle for 300?", SceneKit.Get<UILabel>(SceneKit.Get<object>(battle.battle_continue, "popup_param_"), "popup_label_").text);
 			int battle_id = AppGameData.temporary.arcana_battle_container.battle_environment.battle_id;
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(battle.battle_continue, "popup_param_"), "yse_button_"), () => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null));
-			Assert.Equal("Not enough amethyst. Go to the shop?", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
+			Assert.Equal("Not enough amethyst. Go to the shop?", SceneKit.PopupText());
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "cancel_button_"), () => !GameSystem.popup_manager.PopupIsActive()));
 			Assert.True(SceneKit.Tap(() => no, () => server_.requests.Contains("battle/end")));
 

@@ -93,11 +93,11 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => (item = UnityEngine.Object.FindObjectsOfType<FriendItem>().FirstOrDefault(i => SceneKit.Get<FriendData>(i, "item_data_")?.friendId == asker.friend_id)) != null, Host.WaitFrames), SocialScene.Trace());
 				var reject_button = SceneKit.Get<Academy.UI.DecisionButton>(SceneKit.Get<object>(item, "denial_button_"), "button_");
 				Assert.True(SceneKit.Tap(() => reject_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
-				Assert.Equal("Reject this request?", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
+				Assert.Equal("Reject this request?", SceneKit.PopupText());
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "cancel_button_"), () => !GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
 				var friend_button = SceneKit.Get<Academy.UI.DecisionButton>(SceneKit.Get<object>(item, "friend_button_"), "button_");
 				Assert.True(SceneKit.Tap(() => friend_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
-				Assert.Equal("Accept this request?", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
+				Assert.Equal("Accept this request?", SceneKit.PopupText());
 				Assert.True(SceneKit.TapPopup(() => server.requests.Contains("friend/agree") && state.mainState is FriendState.FriendApprovalPendingState), SocialScene.Trace());
 				Assert.DoesNotContain("friend/reject", server.requests);
 				Assert.Contains(asker.friend_id, server.Social(new System.Text.Json.Nodes.JsonObject { ["sessionId"] = GameConfig.SessionID }).friends);
@@ -114,13 +114,13 @@ namespace Academy.Tests {
 				keyboard.text = "123";
 				keyboard.active = false;
 				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null, Host.WaitFrames));
-				Assert.Equal("That code is too short.", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
+				Assert.Equal("That code is too short.", SceneKit.PopupText());
 				Assert.True(SceneKit.TapPopup(() => !GameSystem.popup_manager.PopupIsActive()));
 				Assert.True(SceneKit.Tap(() => search.input_area_button, () => (keyboard = SceneKit.Get<TouchScreenKeyboard>(input, "keyboard_")) != null && keyboard.active), SocialScene.Trace());
 				keyboard.text = server.Social(new System.Text.Json.Nodes.JsonObject { ["sessionId"] = GameConfig.SessionID }).me.friend_id;
 				keyboard.active = false;
 				Assert.True(SceneKit.Tap(() => search.search_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
-				Assert.Equal("That is your own code.", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
+				Assert.Equal("That is your own code.", SceneKit.PopupText());
 				Assert.True(SceneKit.TapPopup(() => !GameSystem.popup_manager.PopupIsActive()));
 				Assert.DoesNotContain("friend/search", server.requests);
 				Assert.True(SceneKit.Tap(() => search.input_area_button, () => (keyboard = SceneKit.Get<TouchScreenKeyboard>(input, "keyboard_")) != null && keyboard.active), SocialScene.Trace());
@@ -165,7 +165,7 @@ namespace Academy.Tests {
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(GameSystem.header, "back_button_"), () => state.mainState is FriendState.FriendListState), SocialScene.Trace());
 				var remove_button = SceneKit.Get<Academy.UI.DecisionButton>(SceneKit.Get<object>(item, "denial_button_"), "button_");
 				Assert.True(SceneKit.Tap(() => remove_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
-				Assert.Equal("Release this friend?", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
+				Assert.Equal("Release this friend?", SceneKit.PopupText());
 				Assert.True(SceneKit.TapPopup(() => server.requests.Contains("friend/reject") && state.mainState is FriendState.FriendListState), SocialScene.Trace());
 				Assert.Empty(server.Social(new System.Text.Json.Nodes.JsonObject { ["sessionId"] = GameConfig.SessionID }).friends);
 				Assert.Equal(0, Engine.ExceptionCount);

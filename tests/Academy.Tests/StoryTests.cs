@@ -116,18 +116,18 @@ namespace Academy.Tests {
 				BookShelf.BookObject locked = null;
 				Assert.True(Engine.RunUntil(() => (locked = Array.Find(UnityEngine.Object.FindObjectsOfType<BookShelf.BookObject>(), b => b.data.book_category == (int)BookShelf.BookCategory.ADV_LOCK)) != null, Host.WaitFrames));
 				Assert.True(SceneKit.Tap(() => locked.GetComponent<Academy.UI.DecisionButton>(), () => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null));
-				Assert.Equal("This part is locked.", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
+				Assert.Equal("This part is locked.", SceneKit.PopupText());
 				Assert.True(SceneKit.TapPopup(() => !GameSystem.popup_manager.PopupIsActive()));
 				TapBook(1, 1);
 				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null, Host.WaitFrames));
-				Assert.Equal("Go on from your bookmark?", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
+				Assert.Equal("Go on from your bookmark?", SceneKit.PopupText());
 				Assert.True(SceneKit.TapPopup(() => Engine.LoadedScene == SceneName.Story.ToString()));
 				Assert.True(Engine.RunUntil(() => AdvLuaController.GetInstance()?.is_continue_skipping == true, 3000));
 				Assert.True(Engine.RunUntil(ChoiceOpen, 3000));
 				Assert.True(Host.Tap("choice_0"));
 				// The account's next part is open: the story offers it; no goes to the shelf.
 				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null, Host.WaitFrames));
-				Assert.Equal("Read the next part now?", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
+				Assert.Equal("Read the next part now?", SceneKit.PopupText());
 				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() is Component offer ? SceneKit.Get<Component>(offer, "cancel_button_") : null,
 					() => Engine.LoadedScene == SceneName.BookShelf.ToString()));
 				Assert.Contains((1, 1), server.PlayerOf(GameConfig.SessionID).stories_read);
