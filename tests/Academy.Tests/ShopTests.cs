@@ -410,7 +410,7 @@ namespace Academy.Tests {
 				SceneKit.Click(SceneKit.Get<Component>(SceneKit.Get<object>(Items(store)[0], "param_obj_"), "buy_button_"));
 				SceneKit.Click(SceneKit.Get<Academy.UI.DecisionButton>(SceneKit.Get<BuyPopObject>(store, "popup"), "buy_ok_button"));
 				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null, 300));
-				Assert.Equal("今月の課金額が\n年齢制限の上限に達しました。", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
+				Assert.Equal("今月の課金額が\n年齢制限の上限に達しました。", SceneKit.PopupText());
 				Assert.Equal((9100, 0), (user.charge_this_month, server.AccountOf(GameConfig.SessionID).amethyst));
 				Assert.Empty(GameConfig.game_config_data.purchase_trans_list);
 				Assert.Equal(0, Engine.ExceptionCount);
