@@ -230,6 +230,7 @@ namespace Academy.Tests {
 			(typeof(BattleReserveList), "reserve_button_obuject_", new[] { typeof(UISprite), typeof(BoxCollider), typeof(MyRoom.ReserveBattleButton) }),
 			(typeof(PlayerCommand), "create_prefabs_.command", new[] { typeof(UISprite), typeof(BoxCollider), typeof(SkillPanel) }),
 			(typeof(PlayerCommand), "create_prefabs_.skill_confirmation", new[] { typeof(UIPanel), typeof(SkillConfirmation) }),
+			(typeof(Arcana.ResultArcana), "levelup_pop_", new[] { typeof(UISprite), typeof(UI.LevelUpPop) }),
 		};
 
 		/// <summary>Serialised lists the code indexes: (owner, field, entries), each entry a filled new item.</summary>
@@ -338,12 +339,19 @@ namespace Academy.Tests {
 							(part as GameObject ?? ((Component)part).gameObject).transform.parent = parent.transform;
 						}
 					}
-				if (o is ResultObject panels)
-					// Each panel's buttons under it.
+				if (o is ResultObject panels) {
+					// Each panel's buttons under it; the exp panel's arcanas, one a party card.
 					foreach (string[] pair in new[] { new[] { "exp_button_", "exp_panel_" }, new[] { "roulette_stop_button_", "roulette_panel_" },
 						new[] { "capture_button_", "capture_panel_" }, new[] { "not_capture_button_", "not_capture_panel_" }, new[] { "mix_button_", "mix_panel_" },
 						new[] { "friend_yes_button_", "friend_panel_" }, new[] { "friend_no_button_", "friend_panel_" }, new[] { "trans_button_", "trans_panel_" } })
 						SceneKit.Get<Component>(panels, pair[0]).transform.parent = SceneKit.Get<GameObject>(panels, pair[1]).transform;
+					var slots = new Arcana.ResultArcana[BattleConst.PartyCount];
+					for (int i = 0; i < slots.Length; i++) {
+						slots[i] = SceneKit.Object("arcana" + i, SceneKit.Get<GameObject>(panels, "exp_panel_").transform, typeof(Arcana.ResultArcana)).GetComponent<Arcana.ResultArcana>();
+						Parts(slots[i].gameObject);
+					}
+					Host.Set(panels, "result_arcana_", slots);
+				}
 				if (o is BattleSelectObject window)
 					// Each layout's buttons under its own object.
 					foreach (string layout in new[] { "major_", "minor_", "trans_" }) {
@@ -361,7 +369,11 @@ namespace Academy.Tests {
 					SceneKit.Get<UISprite>(param, "rank_label").transform.parent = Host.Blank("page0", result.transform).transform;
 					Transform row = Host.Blank("row", Host.Blank("page1", result.transform).transform).transform;
 					foreach (string list in new[] { "up_level_label", "up_pow_label", "up_def_label", "up_hp_label", "up_agi_label", "up_beauty_label" })
-						for (int i = 0; i < 2; i++) SceneKit.Get<List<UILabel>>(param, list).Add(Host.Blank(list + i, row, typeof(UILabel)).GetComponent<UILabel>());
+						for (int i = 0; i < 2; i++) {
+							GameObject label = Host.Blank(list + i, row, typeof(UILabel));
+							label.SetActive(i == 0);	// the after value shows only when it changes
+							SceneKit.Get<List<UILabel>>(param, list).Add(label.GetComponent<UILabel>());
+						}
 				}
 				if (o is UITexture texture && texture.material == null) texture.material = new Material(Shader.Find("Unlit/Transparent Colored"));
 			}
@@ -429,8 +441,8 @@ namespace Academy.Tests {
 			return false;
 		}
 
-		/// <summary>The result screens: stops the capture roulette, closes the capture result, the mix and the
-		/// experience; the battle then leaves for the scene it came from.</summary>
+		/// <summary>The result screens: stops the capture roulette, closes the capture result and the mix, skips the
+		/// experience's gauges and closes it once they have run; the battle then leaves for the scene it came from.</summary>
 		public static bool Result(ArcanaBattleController battle) {
 			ResultObject result = battle.result;
 			return SceneKit.Tap(() => SceneKit.Get<Component>(result, "roulette_stop_button_"))
@@ -438,7 +450,8 @@ namespace Academy.Tests {
 					: SceneKit.Get<GameObject>(result, "not_capture_panel_").activeSelf ? SceneKit.Get<Component>(result, "not_capture_button_") : null)
 				&& (!Engine.RunUntil(() => SceneKit.Get<GameObject>(result, "mix_panel_").activeSelf || SceneKit.Get<GameObject>(result, "exp_panel_").activeSelf, 300)
 					|| !SceneKit.Get<GameObject>(result, "mix_panel_").activeSelf || SceneKit.Tap(() => SceneKit.Get<Component>(result, "mix_button_")))
-				&& SceneKit.Tap(() => SceneKit.Get<Component>(result, "exp_button_"));
+				&& SceneKit.Tap(() => SceneKit.Get<Component>(result, "exp_button_"))
+				&& SceneKit.Tap(() => result.is_all_level_up ? SceneKit.Get<Component>(result, "exp_button_") : null);
 		}
 
 		/// <summary>The mixing prefab (ArcanaMixedControl with its productions) the present box and the summon spawn.</summary>

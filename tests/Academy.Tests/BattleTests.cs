@@ -141,6 +141,10 @@ namespace Academy.Tests {
 			Assert.Equal(new[] { 10, 15, 10 }, new[] { 1, 10, 19 }.Select(id => server_.PlayerOf(GameConfig.SessionID).arcana[id].exp));
 
 			Assert.True(BattleScene.Result(battle));
+			// The exp panel's gauges bring the client's cards to the server's exp, each card a level up showing its new level.
+			Assert.Equal(new[] { 1, 10, 19 }.Select(id => server_.PlayerOf(GameConfig.SessionID).arcana[id].exp), new[] { 1, 10, 19 }.Select(id => GameSystem.arcana_manager.GetHasArcanaData(id).exp));
+			Assert.Equal(new[] { "[00FFFF]2[-]", "[00FFFF]2[-]", "[00FFFF]2[-]", null }, SceneKit.Get<ResultArcana[]>(battle.result, "result_arcana_")
+				.Select(r => SceneKit.Get<System.Collections.Generic.List<UILabel>>(SceneKit.Get<object>(r, "param_obj_"), "up_level_label")[1]).Select(l => l.gameObject.activeSelf ? l.text : null));
 			// The enemy captured (the server's draw for this battle) is among the player's cards as a new one.
 			Assert.True(server_.battles[battle_id].captured);
 			Assert.Equal((900, 1), (GameSystem.arcana_manager.GetHasArcanaData(900)?.id, GameSystem.arcana_manager.GetHasArcanaData(900)?.isNew));

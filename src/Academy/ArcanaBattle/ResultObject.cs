@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 using Academy.UI;
+using Academy.Arcana;
 
 namespace Academy.ArcanaBattle
 {
@@ -20,6 +21,7 @@ namespace Academy.ArcanaBattle
 		[SerializeField] GameObject mix_panel_ = null;				// 合成
 		[SerializeField] GameObject friend_panel_ = null;			// フレンド申請
 		[SerializeField] GameObject trans_panel_ = null;			// 移籍
+		[SerializeField] ResultArcana[] result_arcana_ = null;	// 経験値パネルのアルカナ (パーティの並び)
 
 		[SerializeField] ButtonTemplate exp_button_ = null;
 		[SerializeField] ButtonTemplate roulette_stop_button_ = null;
@@ -92,10 +94,30 @@ namespace Academy.ArcanaBattle
 			roulette_probability = 0;
 		}
 
+		/// <summary>
+		/// 経験値: each party card's gauge runs from the client's card to the exp its battle/end row gives (a card
+		/// without a row, the friend's, shows none).
+		/// </summary>
 		public void ExpResultStart()
 		{
 			is_all_level_up = false;
 			OpenPanel(exp_panel_);
+			var container = AppGameData.temporary.arcana_battle_container;
+			var rows = container.battle_environment.battle_end_data_list_;
+			ResultArcana.max_arcana = 0;
+			ResultArcana.end_arcana = 0;
+			for (int i = 0; i < result_arcana_.Length; i++) {
+				BattleArcanaData entry = container.battle_arcana_entry_list[i];
+				API.BattleEndData row = entry == null ? null : rows.Find(r => r.arcanaId == entry.id);
+				result_arcana_[i].gameObject.SetActive(row != null);
+				if (row == null) {
+					continue;
+				}
+				ResultArcana.max_arcana++;
+				BattleArcanaData card = GameSystem.arcana_manager.GetHasArcanaData(row.arcanaId);
+				result_arcana_[i].SetParameter(card);
+				result_arcana_[i].AddExp(row.exp - card.exp);
+			}
 		}
 
 		public void ArcanaMixStart()
@@ -181,6 +203,9 @@ namespace Academy.ArcanaBattle
 
 		void Update()
 		{
+			if (exp_panel_.activeSelf && !is_all_level_up) {
+				is_all_level_up = Array.TrueForAll(result_arcana_, r => !r.gameObject.activeSelf || r.is_animeend);
+			}
 			if (roulette_meter_rest_ > 0.0f) {
 				roulette_meter_rest_ -= Time.deltaTime;
 				if (roulette_meter_rest_ <= 0.0f && roulette_probability >= 100) {
@@ -240,9 +265,19 @@ namespace Academy.ArcanaBattle
 			}
 		}
 
+		/// <summary>
+		/// While the gauges run the button skips them; once every gauge has run it ends the panel.
+		/// </summary>
 		void PushExp(int flag)
 		{
-			is_all_level_up = true;
+			if (!is_all_level_up) {
+				foreach (ResultArcana r in result_arcana_) {
+					if (r.gameObject.activeSelf) {
+						r.SkipLevelUp();
+					}
+				}
+				return;
+			}
 			OpenPanel(null);
 			if (push_level_up_end != null) {
 				push_level_up_end();
