@@ -1,8 +1,8 @@
 // Stand-in for the game server's accounts (part of the game-server stand-in, see Server.cs): one account per user,
 // found as the client names itself (the session login/getToken handed out, tied by native/session to the device's
-// UUID), holding what every endpoint shares once: the profile (level and exp, titles and clothes worn), the wallet
-// (gold, paid and free amethyst, PP) and the items. A request without a known session is the default account's
-// (guest). Each job's own state (bets, battles, presents...) stays with its routes.
+// UUID), holding what every endpoint shares once: the profile (level and exp, titles held and worn, clothes worn), the
+// wallet (gold, paid and free amethyst, PP), the items, today's print and the battles. A request without a known session
+// is the default account's (guest). Each job's own state (bets, presents...) stays with its routes.
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
@@ -74,6 +74,19 @@ namespace GameServer
 			public List<int> tutorials = new List<int>();
 			/// <summary>Story parts read, as (chapter, part) (story/readEnd).</summary>
 			public HashSet<(int, int)> stories_read = new HashSet<(int, int)>();
+			/// <summary>The titles held (login lists them) and those released by play and not yet announced (user/releaseTitle
+			/// announces them once), by id (RoutesRoom's titles).</summary>
+			public List<int> titles_held = new List<int> { 1 }, titles_released = new List<int> { 2 };
+			/// <summary>Today's print: its challenges' achieved flags (print/clear sets them, a test as the other jobs would)
+			/// and their rewards paid (RoutesRoom).</summary>
+			public int[] print = new int[3];
+			public bool[] print_rewarded = new bool[3];
+			/// <summary>The reserved battles, in the order they were saved; every battle started, by id (a battle left for
+			/// another, the reserve list, can still be saved); the battle in play and the deck decided (RoutesBattle).</summary>
+			public List<BattleInPlay> saved_battles = new List<BattleInPlay>();
+			public Dictionary<int, BattleInPlay> battles = new Dictionary<int, BattleInPlay>();
+			public BattleInPlay battle;
+			public List<int> deck = new List<int>();
 		}
 
 		/// <summary>The seconds one PP takes to come back.</summary>

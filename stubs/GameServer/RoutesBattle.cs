@@ -1,5 +1,5 @@
 // Stand-in for the game server's battle endpoints (battle/*, deck/*, savedBattle/*, arcana/*): it plays with the
-// account's arcanas (Player.arcana, Accounts.cs), keeps the battle in play and the reserved (saved) battles,
+// account's arcanas (Player.arcana, Accounts.cs) and keeps its battle in play and reserved (saved) battles there,
 // and answers in the shapes of the client's response classes (src/API/BattleStart.cs, DeckSelectAPI.cs,
 // DeckDecision.cs, BattleTurn.cs, FriendInformation.cs).
 // Minor battles are fought by the client's own simulation; the server only keeps score: the deck, the enemy's HP
@@ -35,38 +35,32 @@ namespace GameServer
 		public int battle_enemy_arcana_id = 900;
 		/// <summary>The power and defence of a new battle's enemy (its HP is its master row's, arcana_rows).</summary>
 		public int battle_enemy_pow = 10, battle_enemy_def = 5;
-		/// <summary>The reserved battles, in the order they were saved.</summary>
-		public readonly List<BattleInPlay> saved_battles = new List<BattleInPlay>();
-
-		BattleInPlay battle_;
-		/// <summary>Every battle started, by id: a battle left for another (the reserve list) can still be saved.</summary>
-		public readonly Dictionary<int, BattleInPlay> battles = new Dictionary<int, BattleInPlay>();
 		int next_battle_id_ = 1;
-		readonly List<int> deck_ = new List<int>();
 
 		void RoutesBattle()
 		{
 			Route("battle/start", q =>
 			{
 				JsonObject d = Data(q);
+				Player account = AccountOf(q);
 				// A reserved battle (savedBattleId) or a battle fought again (battleId) comes back as it was left.
 				int saved = BattleInt(d, "savedBattleId"), again = BattleInt(d, "battleId");
-				battle_ = saved > 0 ? saved_battles.FirstOrDefault(b => b.id == saved) : again > 0 && battles.ContainsKey(again) ? battles[again] : null;
-				if (saved > 0 && battle_ == null) return new JsonObject { ["code"] = 30002 };
-				if (battle_ == null)
+				BattleInPlay battle = account.battle = saved > 0 ? account.saved_battles.FirstOrDefault(b => b.id == saved) : account.battles.GetValueOrDefault(again);
+				if (saved > 0 && battle == null) return new JsonObject { ["code"] = 30002 };
+				if (battle == null)
 				{
 					// A prophecy's battle (predictId) is against its enemy.
 					int enemy = ProphecyEnemyArcana(BattleInt(d, "predictId")) ?? battle_enemy_arcana_id, hp = (arcana_rows.GetValueOrDefault(enemy) ?? new ArcanaRow()).hp;
-					battle_ = new BattleInPlay { id = next_battle_id_++, arcana_id = enemy, type = d.ContainsKey("storyId") ? 4 : 1, hp = hp, max_hp = hp, pow = battle_enemy_pow, def = battle_enemy_def, capture_rate = 30 };
-					battles[battle_.id] = battle_;
+					battle = account.battle = new BattleInPlay { id = next_battle_id_++, arcana_id = enemy, type = d.ContainsKey("storyId") ? 4 : 1, hp = hp, max_hp = hp, pow = battle_enemy_pow, def = battle_enemy_def, capture_rate = 30 };
+					account.battles[battle.id] = battle;
 				}
 				return new JsonObject
 				{
 					["arcana"] = new JsonObject
 					{
-						["arcanaId"] = battle_.arcana_id, ["id"] = battle_.id, ["type"] = battle_.type, ["hp"] = battle_.hp, ["maxHp"] = battle_.max_hp,
-						["pow"] = battle_.pow, ["def"] = battle_.def, ["beauty"] = 10, ["speed"] = 5, ["totalEval"] = 0, ["upsideDownFlag"] = battle_.upside_down,
-						["captureRate"] = battle_.capture_rate, ["skills"] = new JsonArray(), ["actionCount"] = "1", ["lv"] = 1, ["lvMax"] = 15, ["isMasterMode"] = false,
+						["arcanaId"] = battle.arcana_id, ["id"] = battle.id, ["type"] = battle.type, ["hp"] = battle.hp, ["maxHp"] = battle.max_hp,
+						["pow"] = battle.pow, ["def"] = battle.def, ["beauty"] = 10, ["speed"] = 5, ["totalEval"] = 0, ["upsideDownFlag"] = battle.upside_down,
+						["captureRate"] = battle.capture_rate, ["skills"] = new JsonArray(), ["actionCount"] = "1", ["lv"] = 1, ["lvMax"] = 15, ["isMasterMode"] = false,
 					},
 					["user_info"] = new JsonObject { ["pp"] = AccountOf(q).pp, ["maxPp"] = AccountOf(q).max_pp, ["ppRecoveryTime"] = AccountOf(q).PpRecoveryTime(), ["onePpRecoveryTime"] = OnePpRecoveryTime },
 					["message"] = "",
@@ -75,7 +69,7 @@ namespace GameServer
 					["token"] = "",
 					["playerSkills"] = new JsonArray(),
 					["discovery"] = 0,
-					["isOverSavedBattleMaxNum"] = saved_battles.Count >= 10 ? 1 : 0,
+					["isOverSavedBattleMaxNum"] = account.saved_battles.Count >= 10 ? 1 : 0,
 					["skillItem"] = new JsonArray(),
 				};
 			});
@@ -99,49 +93,52 @@ namespace GameServer
 			});
 			Route("deck/decide", q =>
 			{
-				deck_.Clear();
-				if (Data(q)["arcanaId"] is JsonArray ids) foreach (JsonNode id in ids) deck_.Add((int)id);
-				if (deck_.Count == 0 || deck_.Exists(id => !AccountOf(q).arcana.ContainsKey(id))) return new JsonObject { ["code"] = 30003 };
+				List<int> deck = AccountOf(q).deck;
+				deck.Clear();
+				if (Data(q)["arcanaId"] is JsonArray ids) foreach (JsonNode id in ids) deck.Add((int)id);
+				if (deck.Count == 0 || deck.Exists(id => !AccountOf(q).arcana.ContainsKey(id))) return new JsonObject { ["code"] = 30003 };
 				return new JsonObject { ["deck"] = new JsonObject(), ["battlePlayerCount"] = 1 };
 			});
 			Route("battle/end", q =>
 			{
 				JsonObject d = Data(q);
-				if (battle_ == null) return new JsonObject { ["code"] = 30002 };
+				Player account = AccountOf(q);
+				BattleInPlay battle = account.battle;
+				if (battle == null) return new JsonObject { ["code"] = 30002 };
 				int damage = BattleInt(d, "damage");
-				battle_.hp = Math.Max(0, battle_.hp - Math.Max(0, damage));
-				Dictionary<int, BattleArcana> battle_arcanas = AccountOf(q).arcana;
+				battle.hp = Math.Max(0, battle.hp - Math.Max(0, damage));
+				Dictionary<int, BattleArcana> battle_arcanas = account.arcana;
 				var answer = new JsonObject { ["token"] = "", ["classmate"] = "", ["classmateDamage"] = 0, ["winFlag"] = 0, ["timeBonus"] = 0, ["gold"] = 0, ["returnGold"] = 0 };
 				// A battle left (escapedFlag, also after the party fell) or lost (winFlag 0) ends with nothing won; a won one
 				// sends winFlag 1, or none (a minor battle's -1).
 				bool won = BattleInt(d, "escapedFlag") == 0 && (d["winFlag"] == null || BattleInt(d, "winFlag") > 0);
-				if (BattleInt(d, "endFlag") > 0 && !won) saved_battles.RemoveAll(b => b.id == battle_.id);
+				if (BattleInt(d, "endFlag") > 0 && !won) account.saved_battles.RemoveAll(b => b.id == battle.id);
 				else if (BattleInt(d, "endFlag") > 0)
 				{
 					// The battle is over: the deck gains experience, the enemy is captured at its capture rate, and a
 					// reserved copy of it is gone.
 					var result = new JsonArray();
-					foreach (int id in deck_) { battle_arcanas[id].exp += 10; result.Add(new JsonObject { ["arcanaId"] = id, ["exp"] = battle_arcanas[id].exp }); }
+					foreach (int id in account.deck) { battle_arcanas[id].exp += 10; result.Add(new JsonObject { ["arcanaId"] = id, ["exp"] = battle_arcanas[id].exp }); }
 					answer["battleResult"] = result;
-					bool captured = battle_.captured = new Random(battle_.id).Next(100) < battle_.capture_rate;
+					bool captured = battle.captured = new Random(battle.id).Next(100) < battle.capture_rate;
 					if (captured)
 					{
-						battle_.mixed = battle_arcanas.ContainsKey(battle_.arcana_id);
-						var (suit, number, rank) = CardOf(battle_.arcana_id);
-						if (!battle_.mixed)
-							battle_arcanas[battle_.arcana_id] = new BattleArcana { arcana_id = battle_.arcana_id, suit_id = suit, number = number, rank = rank, hp = battle_.max_hp, pow = battle_.pow,
-								def = battle_.def, beauty = 10, speed = 5, is_new = 1 };
-						answer["arcana"] = ArcanaJson(battle_arcanas[battle_.arcana_id]);
+						battle.mixed = battle_arcanas.ContainsKey(battle.arcana_id);
+						var (suit, number, rank) = CardOf(battle.arcana_id);
+						if (!battle.mixed)
+							battle_arcanas[battle.arcana_id] = new BattleArcana { arcana_id = battle.arcana_id, suit_id = suit, number = number, rank = rank, hp = battle.max_hp, pow = battle.pow,
+								def = battle.def, beauty = 10, speed = 5, is_new = 1 };
+						answer["arcana"] = ArcanaJson(battle_arcanas[battle.arcana_id]);
 					}
 					answer["winFlag"] = captured ? 1 : 0;
-					saved_battles.RemoveAll(b => b.id == battle_.id);
+					account.saved_battles.RemoveAll(b => b.id == battle.id);
 				}
 				return answer;
 			});
 			Route("battle/arcanaGetRoulette", q =>
 			{
 				// The capture roulette stops on what the battle's end decided: the enemy got, mixed into the one owned.
-				if (!battles.TryGetValue(BattleInt(Data(q), "battleId"), out BattleInPlay battle)) return new JsonObject { ["code"] = 30002 };
+				if (!AccountOf(q).battles.TryGetValue(BattleInt(Data(q), "battleId"), out BattleInPlay battle)) return new JsonObject { ["code"] = 30002 };
 				var answer = new JsonObject { ["captureResult"] = battle.captured ? 1 : 0 };
 				if (battle.captured)
 				{
@@ -169,7 +166,7 @@ namespace GameServer
 			Route("savedBattle/list", q =>
 			{
 				var list = new JsonArray();
-				foreach (BattleInPlay b in saved_battles)
+				foreach (BattleInPlay b in AccountOf(q).saved_battles)
 					list.Add(new JsonObject { ["arcanaId"] = b.arcana_id, ["hp"] = b.hp, ["id"] = b.id, ["number"] = CardOf(b.arcana_id).number, ["rank"] = CardOf(b.arcana_id).rank,
 						["suit"] = CardOf(b.arcana_id).suit, ["captureRate"] = b.capture_rate, ["savedDate"] = b.saved_date, ["upsideDownFlag"] = b.upside_down });
 				// None reserved: no list at all, as the client reads it (ReserveBattle.OpenList shows its notice).
@@ -178,25 +175,26 @@ namespace GameServer
 			Route("savedBattle/save", q =>
 			{
 				int id = BattleInt(Data(q), "id");
-				if (!battles.TryGetValue(id, out BattleInPlay battle)) return new JsonObject { ["code"] = 30002 };
+				Player account = AccountOf(q);
+				if (!account.battles.TryGetValue(id, out BattleInPlay battle)) return new JsonObject { ["code"] = 30002 };
 				// A resumed battle left again is saved again: it keeps its place in the list, with the new date.
 				battle.saved_date = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-				if (!saved_battles.Contains(battle)) saved_battles.Add(battle);
-				return new JsonObject { ["savedBattle"] = SmallArcanas() };
+				if (!account.saved_battles.Contains(battle)) account.saved_battles.Add(battle);
+				return new JsonObject { ["savedBattle"] = SmallArcanas(account) };
 			});
 			Route("savedBattle/delete", q =>
 			{
-				saved_battles.RemoveAll(b => b.id == BattleInt(Data(q), "id"));
+				AccountOf(q).saved_battles.RemoveAll(b => b.id == BattleInt(Data(q), "id"));
 				return new JsonObject();
 			});
 			Route("savedBattle/saveAllDead", q =>
 			{
 				int id = BattleInt(Data(q), "id");
-				if (!battles.TryGetValue(id, out BattleInPlay battle)) return new JsonObject { ["code"] = 30002 };
 				Player account = AccountOf(q);
+				if (!account.battles.TryGetValue(id, out BattleInPlay battle)) return new JsonObject { ["code"] = 30002 };
 				if (!Pay(account, 1, 300, 0)) return new JsonObject { ["code"] = 30000 };
-				if (!saved_battles.Exists(b => b.id == id)) saved_battles.Add(battle);
-				return new JsonObject { ["savedBattle"] = SmallArcanas(), ["battleSaveAllDeadResponse"] = new JsonObject { ["amethyst"] = account.amethyst + account.free_amethyst }, ["skillItem"] = new JsonArray() };
+				if (!account.saved_battles.Exists(b => b.id == id)) account.saved_battles.Add(battle);
+				return new JsonObject { ["savedBattle"] = SmallArcanas(account), ["battleSaveAllDeadResponse"] = new JsonObject { ["amethyst"] = account.amethyst + account.free_amethyst }, ["skillItem"] = new JsonArray() };
 			});
 			Route("arcana/dispLock", q => ArcanaFlag(q, a => a.disp_rank = BattleInt(Data(q), "dispRank")));
 			Route("arcana/clearNewEvolve", q => ArcanaFlag(q, a => { a.is_new = 0; a.is_evolve = 0; }));
@@ -211,10 +209,10 @@ namespace GameServer
 			return new JsonObject { ["ret"] = true };
 		}
 
-		JsonObject SmallArcanas()
+		static JsonObject SmallArcanas(Player account)
 		{
 			var small = new JsonArray();
-			foreach (BattleInPlay b in saved_battles) small.Add(new JsonObject { ["iconId"] = b.arcana_id, ["capturePercent"] = b.capture_rate, ["savedAt"] = 0 });
+			foreach (BattleInPlay b in account.saved_battles) small.Add(new JsonObject { ["iconId"] = b.arcana_id, ["capturePercent"] = b.capture_rate, ["savedAt"] = 0 });
 			return new JsonObject { ["smallArcanas"] = small };
 		}
 

@@ -1,6 +1,6 @@
 // Stand-in for the game server's my-room endpoints (room info and badges, titles, presents, the daily print, the
-// header's PP recovery): plain answers in the shapes of the client's response classes, with a little state (titles
-// released, each account's presents, print challenges; the titles and clothes an account sets are its own, Accounts.cs); presents, a new print and PP recovery are paid into and
+// header's PP recovery): plain answers in the shapes of the client's response classes, with a little state (each
+// account's presents; the titles an account holds, is yet to be told of and sets, its clothes and today's print are its own, Accounts.cs); presents, a new print and PP recovery are paid into and
 // from the account's wallet and items (Accounts.cs); the room's badges and records are counted from what the other
 // parts keep.
 using System;
@@ -35,23 +35,15 @@ namespace GameServer
 				return box;
 			}
 		}
+		/// <summary>The titles there are (an account holds and is told of them by id, Player.titles_held).</summary>
 		readonly List<RoomTitle> room_titles_ = new List<RoomTitle>
 		{
 			new RoomTitle { id = 1, page = 1, sort = 1, name = "見習い" },
-		};
-		/// <summary>Titles released by play and not yet announced (announced once by user/releaseTitle).</summary>
-		readonly List<RoomTitle> room_new_titles_ = new List<RoomTitle>
-		{
 			new RoomTitle { id = 2, page = 1, sort = 2, name = "占い好き" },
 		};
-		/// <summary>Today's print: three of the client's challenge ids (6 summon, 8 arcana book, 32 prophecy) and
-		/// their achieved flags.</summary>
+		/// <summary>Today's print: three of the client's challenge ids (6 summon, 8 arcana book, 32 prophecy); each
+		/// account's achieved flags and rewards paid (the print shown after its challenge was achieved pays it) are its own (Player.print).</summary>
 		static readonly int[] RoomChallenges = { 6, 8, 32 };
-		readonly int[] room_print_ = new int[3];
-		/// <summary>Today's print's rewards paid (the print shown after its challenge was achieved pays it).</summary>
-		readonly bool[] room_print_rewarded_ = new bool[3];
-		/// <summary>Today's print's achieved flags, by challenge (print/clear sets them, a test as the other jobs would).</summary>
-		public int[] room_print_achieved { get { return room_print_; } }
 		/// <summary>PP recovery: its amethyst price and the rate of the missing PP it gives back (login sends both).</summary>
 		public const int PpRecoveryCost = 100;
 		const string PpRecoveryRate = "1.05";
@@ -144,7 +136,7 @@ namespace GameServer
 				};
 				return new JsonObject
 				{
-					["battleBadge"] = saved_battles.Count, ["friendBadge"] = social.received.Count, ["storyBadge"] = stories, ["newPredictionBadge"] = 0,
+					["battleBadge"] = AccountOf(q).saved_battles.Count, ["friendBadge"] = social.received.Count, ["storyBadge"] = stories, ["newPredictionBadge"] = 0,
 					["answerWaitBadge"] = AnswerWaitCount((string)q["sessionId"]),
 					["presentBadge"] = Presents(AccountOf(q)).Count(p => !p.received), ["classBadge"] = false, ["shopBadge"] = false,
 					["bannerSec"] = 5, ["BannerUrl"] = new JsonArray(),
@@ -162,10 +154,11 @@ namespace GameServer
 			});
 			Route("user/releaseTitle", q =>
 			{
-				var released = Titles(room_new_titles_, true);
-				room_titles_.AddRange(room_new_titles_);
-				room_new_titles_.Clear();
-				return new JsonObject { ["releaseTitle"] = released, ["userTitle"] = Titles(room_titles_, false) };
+				Player account = AccountOf(q);
+				var released = Titles(account.titles_released, true);
+				account.titles_held.AddRange(account.titles_released);
+				account.titles_released.Clear();
+				return new JsonObject { ["releaseTitle"] = released, ["userTitle"] = Titles(account.titles_held, false) };
 			});
 			Route("user/updateTitle", q =>
 			{
@@ -209,10 +202,10 @@ namespace GameServer
 				// An achieved challenge's reward (100 gold) is paid as the print is shown: this answer still shows it untaken,
 				// so the sheet opens on it, and sends the new balance; later answers show it taken.
 				Player account = AccountOf(q);
-				JsonArray print = Prints();
+				JsonArray print = Prints(account);
 				int total_gold = 0;
-				for (int i = 0; i < room_print_.Length; i++)
-					if (room_print_[i] == 1 && !room_print_rewarded_[i]) { room_print_rewarded_[i] = true; total_gold = account.gold += 100; }
+				for (int i = 0; i < account.print.Length; i++)
+					if (account.print[i] == 1 && !account.print_rewarded[i]) { account.print_rewarded[i] = true; total_gold = account.gold += 100; }
 				return new JsonObject
 				{
 					["date"] = Today(0), ["print"] = print, ["reward"] = new JsonObject { ["totalAmethyst"] = 0, ["totalGold"] = total_gold }, ["story"] = new JsonArray(),
@@ -222,7 +215,7 @@ namespace GameServer
 			{
 				int i = Array.IndexOf(RoomChallenges, (int?)q["data"]?["challengeId"] ?? 0);
 				if (i < 0) return new JsonObject { ["code"] = 50001 };
-				room_print_[i] = 1;
+				AccountOf(q).print[i] = 1;
 				return new JsonObject { ["printClear"] = true };
 			});
 			Route("common/printRecovery", q =>
@@ -236,9 +229,9 @@ namespace GameServer
 					account.event_prints--;
 				}
 				else if (!Pay(account, 1, 250, 0)) return new JsonObject { ["code"] = ErrorShortageAmethyst };
-				Array.Clear(room_print_);
-				Array.Clear(room_print_rewarded_);
-				return new JsonObject { ["amethyst"] = account.amethyst, ["freeAmethyst"] = account.free_amethyst, ["print_info"] = Prints() };
+				Array.Clear(account.print);
+				Array.Clear(account.print_rewarded);
+				return new JsonObject { ["amethyst"] = account.amethyst, ["freeAmethyst"] = account.free_amethyst, ["print_info"] = Prints(account) };
 			});
 			Route("common/ppRecover", q =>
 			{
@@ -258,21 +251,22 @@ namespace GameServer
 
 		static string Today(int days) { return DateTime.Today.AddDays(days).ToString("yyyy-MM-dd"); }
 
-		static JsonArray Titles(List<RoomTitle> titles, bool reward)
+		/// <summary>The titles of these ids, as the answers list them.</summary>
+		JsonArray Titles(List<int> ids, bool reward)
 		{
-			return new JsonArray(titles.Select(t => (JsonNode)new JsonObject
+			return new JsonArray(ids.Select(id => room_titles_.Find(t => t.id == id)).Select(t => (JsonNode)new JsonObject
 			{
 				["id"] = t.id, ["degreeName"] = t.name, ["degreeId"] = t.id, ["page"] = t.page, ["sort"] = t.sort,
 				["explanation"] = t.name + "の称号", ["reward"] = reward,
 			}).ToArray());
 		}
 
-		JsonArray Prints()
+		static JsonArray Prints(Player account)
 		{
-			return new JsonArray(room_print_.Select((achieved, i) => (JsonNode)new JsonObject
+			return new JsonArray(account.print.Select((achieved, i) => (JsonNode)new JsonObject
 			{
 				["id"] = i + 1, ["challengeId"] = RoomChallenges[i], ["note"] = "課題" + (i + 1), ["detail"] = "今日の課題", ["achieved"] = achieved,
-				["rewardType"] = 2, ["rewardQuantity"] = 100, ["rewardAddQuantity"] = 0, ["getRewardFlag"] = room_print_rewarded_[i] ? 1 : 0, ["openStoryFlag"] = 0,
+				["rewardType"] = 2, ["rewardQuantity"] = 100, ["rewardAddQuantity"] = 0, ["getRewardFlag"] = account.print_rewarded[i] ? 1 : 0, ["openStoryFlag"] = 0,
 				["refillFlag"] = 0, ["type"] = 0, ["specialPrintDay"] = 0,
 			}).ToArray());
 		}

@@ -150,9 +150,9 @@ namespace GameServer
 				}
 				else if (!Pay(account, 1, 500, 0)) return new JsonObject { ["code"] = ErrorShortageAmethyst };
 				JsonObject answer = routes_["battle/start"](q);
-				answer["arcana"]["arcanaId"] = battle_.arcana_id = (int)q["data"]["eventFlag"];
-				answer["arcana"]["hp"] = battle_.hp = battle_.max_hp = (arcana_rows.GetValueOrDefault(battle_.arcana_id) ?? new ArcanaRow()).hp;
-				answer["arcana"]["maxHp"] = battle_.max_hp;
+				answer["arcana"]["arcanaId"] = account.battle.arcana_id = (int)q["data"]["eventFlag"];
+				answer["arcana"]["hp"] = account.battle.hp = account.battle.max_hp = (arcana_rows.GetValueOrDefault(account.battle.arcana_id) ?? new ArcanaRow()).hp;
+				answer["arcana"]["maxHp"] = account.battle.max_hp;
 				answer["amethyst"] = account.amethyst + account.free_amethyst;
 				return answer;
 			});

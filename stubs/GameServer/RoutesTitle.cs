@@ -308,7 +308,7 @@ namespace GameServer
 				// The titles set, each as its slot (id, from 1) and title; the titles held.
 				["degree"] = new JsonArray(p.titles.Select((id, slot) => (id, slot)).Where(t => t.id > 0).Select(t => (JsonNode)new JsonObject
 					{ ["id"] = t.slot + 1, ["degreeId"] = t.id, ["degreeName"] = room_titles_.Find(r => r.id == t.id)?.name ?? "" }).ToArray()),
-				["degreeList"] = Titles(room_titles_, false),
+				["degreeList"] = Titles(p.titles_held, false),
 				["myItemList"] = items, ["equipment"] = LoginEquipment(p),
 				["myEquipLists"] = new JsonArray(p.equip.Select(id => (JsonNode)new JsonObject
 				{

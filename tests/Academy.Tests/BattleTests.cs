@@ -70,7 +70,7 @@ namespace Academy.Tests {
 			Func<int, Component> listed = i => UnityEngine.Object.FindObjectsOfType<MyRoom.ReserveBattleButton>().SingleOrDefault(b => b.return_flag == i);
 			Leave(BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle), "other");
 			Leave(BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle), "other");
-			int[] saved = server_.saved_battles.Select(b => b.id).ToArray();
+			int[] saved = server_.PlayerOf(GameConfig.SessionID).saved_battles.Select(b => b.id).ToArray();
 			Assert.Equal(2, saved.Distinct().Count());
 
 			Assert.True(SceneKit.Tap(reserve, () => listed(1) != null));
@@ -80,13 +80,20 @@ namespace Academy.Tests {
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(UnityEngine.Object.FindObjectOfType<MyRoom.ReserveBattle>(), "back_button_"), () => listed(0) == null));
 			Assert.True(SceneKit.Tap(reserve, () => listed(1) != null));
 			Leave(listed(0), "other");
-			Assert.Equal(saved, server_.saved_battles.Select(b => b.id));
+			Assert.Equal(saved, server_.PlayerOf(GameConfig.SessionID).saved_battles.Select(b => b.id));
 			Assert.Equal(-1, ArcanaBattleResume.GetState());
 
 			Assert.True(SceneKit.Tap(reserve, () => listed(1) != null));
 			Leave(listed(1), "escape");
-			Assert.Equal(saved[0], Assert.Single(server_.saved_battles).id);
+			Assert.Equal(saved[0], Assert.Single(server_.PlayerOf(GameConfig.SessionID).saved_battles).id);
 			Assert.False(GameSystem.popup_manager.PopupIsActive());
+			Assert.Equal(0, Engine.ExceptionCount);
+
+			// Another account (another device on the server) has none of them reserved.
+			RoomScene.Boot(System.IO.Path.Combine(folder_.path, "second"), BattleScene.Account, server: server_);
+			room = BattleScene.Room();
+			Assert.True(SceneKit.Tap(reserve, () => GameSystem.popup_manager.PopupIsActive()));
+			Assert.Equal("No reserved battles.", SceneKit.Get<UILabel>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "text_").text);
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 
@@ -137,12 +144,12 @@ namespace Academy.Tests {
 			Assert.True(container.battle_environment.is_win);
 			Assert.True(container.battle_environment.battle_round >= 2);
 			Assert.Equal(0, container.arcana_params[4].current_hp);
-			Assert.True(Engine.RunUntil(() => server_.battles[battle_id].hp == 0, 300));
+			Assert.True(Engine.RunUntil(() => server_.PlayerOf(GameConfig.SessionID).battles[battle_id].hp == 0, 300));
 			Assert.Equal(new[] { 10, 15, 10 }, new[] { 1, 10, 19 }.Select(id => server_.PlayerOf(GameConfig.SessionID).arcana[id].exp));
 
 			Assert.True(BattleScene.Result(battle));
 			// The enemy captured (the server's draw for this battle) is among the player's cards as a new one.
-			Assert.True(server_.battles[battle_id].captured);
+			Assert.True(server_.PlayerOf(GameConfig.SessionID).battles[battle_id].captured);
 			Assert.Equal((900, 1), (GameSystem.arcana_manager.GetHasArcanaData(900)?.id, GameSystem.arcana_manager.GetHasArcanaData(900)?.isNew));
 			// Captured (the first battle's draw is under its rate): the card by its id, with the battle's figures.
 			API.MixedArcanaData got = container.battle_environment.roulette_result.getArcanaData;
@@ -181,7 +188,7 @@ namespace Academy.Tests {
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
 			Assert.NotNull(RoomScene.Settle());
 			Assert.All(new[] { 1, 10, 19 }, id => Assert.Equal(0, server_.PlayerOf(GameConfig.SessionID).arcana[id].exp));
-			Assert.False(server_.battles[battle_id].captured);
+			Assert.False(server_.PlayerOf(GameConfig.SessionID).battles[battle_id].captured);
 			Assert.False(server_.PlayerOf(GameConfig.SessionID).arcana.ContainsKey(777));
 			Assert.Equal(0, Engine.ExceptionCount);
 		}

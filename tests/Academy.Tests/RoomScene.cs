@@ -10,9 +10,10 @@ namespace Academy.Tests {
 	/// fields filled by the start's own filler.</summary>
 	public static class RoomScene {
 		/// <summary>Logs in as the program does (SceneKit.Login: the texts, texture list and sound tags come with the
-		/// download; before sets the account first; the room's own scene when room is set) and gives the room its pool.</summary>
-		public static GameServer.Server Boot(string folder, Action<GameServer.Server, GameServer.Server.Player> before = null, bool room = false) {
-			GameServer.Server server = SceneKit.Login(folder, before, room: room);
+		/// download; before sets the account first; the room's own scene when room is set; another device on the running server
+		/// when given one) and gives the room its pool.</summary>
+		public static GameServer.Server Boot(string folder, Action<GameServer.Server, GameServer.Server.Player> before = null, bool room = false, GameServer.Server server = null) {
+			server = SceneKit.Login(folder, before, server, room);
 			GameSystem.scene_controller.PoolCreate("Room", GameSystem.scene_controller.gameObject);
 			return server;
 		}

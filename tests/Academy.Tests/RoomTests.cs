@@ -240,7 +240,7 @@ namespace Academy.Tests {
 				}
 				prophecy.answer_count = 4;
 				prophecy.hit_count = 3;
-				server.saved_battles.Add(new GameServer.Server.BattleInPlay { id = 7, arcana_id = 1, hp = 10, max_hp = 50 });
+				server.PlayerOf(GameConfig.SessionID).saved_battles.Add(new GameServer.Server.BattleInPlay { id = 7, arcana_id = 1, hp = 10, max_hp = 50 });
 				var buttons = RoomScene.LoadRoom().myroom_menu_.myroom_button_;
 				var badges = SceneKit.Get<Academy.Common.BadgeNum[]>(buttons, "badge_list_");
 				Assert.Equal(("3", true), (SceneKit.Get<UILabel>(badges[0], "badge_num_label_").text, badges[0].gameObject.activeSelf));
@@ -314,6 +314,12 @@ namespace Academy.Tests {
 				Assert.Equal(new[] { 1, 2, -1, -1, -1 }, GameSystem.user.parameter.degree_list.degree_id);
 				Assert.Equal((1, "占い好き"), (GameSystem.user.parameter.main_degree, AppGameData.temporary.degree_list.Single(d => d.id == 2).name));
 				Assert.Equal(0, Engine.ExceptionCount);
+
+				// Another account (another device on the server) is told of its own new title, and has none of the first's set.
+				SceneKit.Login(System.IO.Path.Combine(folder_.path, "second"), server: server, room: true);
+				Assert.Equal("[b][i]占い好き[/i][/b]", SceneKit.Get<UILabel>(RoomScene.Settle().degree_pop, "degree_label_").text);
+				Assert.Equal(new[] { 1, -1, -1, -1, -1 }, GameSystem.user.parameter.degree_list.degree_id);
+				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 
@@ -349,7 +355,7 @@ namespace Academy.Tests {
 		[Fact]
 		public void TodaysPrintIsTakenAgainFromTheRoomOnceTheAmethystSuffices() {
 			using (GameServer.Server server = SceneKit.Login(folder_.path, (_, player) => player.free_amethyst = 100, room: true)) {
-				Array.Fill(server.room_print_achieved, 1);
+				Array.Fill(server.PlayerOf(GameConfig.SessionID).print, 1);
 				Assert.NotNull(RoomScene.Settle());
 				Academy.DailyPrint.DailyPrintObject sheet = OpenPrint();
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(sheet, "recovery_button_")));
@@ -359,8 +365,19 @@ namespace Academy.Tests {
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(refusal, "cancel_button_")));
 				Assert.DoesNotContain("common/printRecovery", server.requests);
 				Assert.Equal(0, Engine.ExceptionCount);
-
 				server.AccountOf(GameConfig.SessionID).free_amethyst = 300;
+
+				// Another account (another device on the server) has its own print: two tasks done, their rewards paid to it
+				// as the print is shown, no recovery.
+				GameServer.Server.Player other = null;
+				SceneKit.Login(System.IO.Path.Combine(folder_.path, "second"), (_, player) => { other = player; other.gold = 0; other.print[0] = other.print[1] = 1; }, server, true);
+				Assert.NotNull(RoomScene.Settle());
+				Assert.Equal(200, other.gold);
+				sheet = OpenPrint();
+				Assert.Equal(new[] { 1, 1, 0 }, GameSystem.daily_print.api_print_data.print.Select(p => p.achieved));
+				Assert.False(SceneKit.Get<Component>(sheet, "recovery_button_").gameObject.activeSelf);
+				Assert.Equal(0, Engine.ExceptionCount);
+
 				SceneKit.Login(folder_.path, server: server, room: true);
 				Assert.NotNull(RoomScene.Settle());
 				sheet = OpenPrint();
@@ -368,7 +385,7 @@ namespace Academy.Tests {
 				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() is Component offer ? SceneKit.Get<Component>(offer, "ok_button_") : null,
 					() => UnityEngine.Object.FindObjectsOfType<Academy.DailyPrint.DailyPrintObject>().Any(s => s != sheet && !s.is_animation)));
 				Assert.Equal(300 - 250, server.AccountOf(GameConfig.SessionID).free_amethyst);
-				Assert.Equal(new[] { 0, 0, 0 }, server.room_print_achieved);
+				Assert.Equal(new[] { 0, 0, 0 }, server.AccountOf(GameConfig.SessionID).print);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}

@@ -276,7 +276,7 @@ namespace Academy.Tests {
 
 		[Fact]
 		public void ReprintIsTakenFromItsMenuForAmethystAndTheNewSheetOpens() {
-			using (GameServer.Server server = ShopScene.Boot(folder_.path, (s, player) => { player.free_amethyst = 300; Array.Fill(s.room_print_achieved, 1); })) {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path, (_, player) => { player.free_amethyst = 300; Array.Fill(player.print, 1); })) {
 				var shop = OpenShop();
 				// Every theme stamped: the shop shows the print first; closed, re-print → yes, for 250 amethyst.
 				Academy.DailyPrint.DailyPrintObject sheet = null;

@@ -51,7 +51,7 @@ namespace Academy.Tests {
 		/// puts it in the present box, whose badge home shows.</summary>
 		[Fact]
 		public void TheSpecialPrintIsTakenAgainAndItsBonusPaid() {
-			using (GameServer.Server server = SceneKit.Login(folder_.path, (s, _) => Array.Fill(s.room_print_achieved, 1))) {
+			using (GameServer.Server server = SceneKit.Login(folder_.path, (_, player) => Array.Fill(player.print, 1))) {
 				SpecialEventState state = Open(4);
 				var controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
 				Assert.Equal(4, controller.event_number);
@@ -60,13 +60,13 @@ namespace Academy.Tests {
 				Assert.True(AtStart(state));
 				GameServer.Server.Player player = server.PlayerOf(GameConfig.SessionID);
 				Assert.Equal(0, player.event_prints);
-				Assert.Equal(new[] { 0, 0, 0 }, server.room_print_achieved);
+				Assert.Equal(new[] { 0, 0, 0 }, player.print);
 				Assert.True(controller.savedata.IsGotTodaySpecialPrint(4));
 
 				// Home (the header's back button) and into the event again, its new print done as well (as the other jobs clear it).
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(GameSystem.header, "back_button_"), () => Engine.LoadedScene == "MyRoom"
 					&& UnityEngine.Object.FindObjectOfType<SpecialEventState>() == null));
-				Array.Fill(server.room_print_achieved, 1);
+				Array.Fill(player.print, 1);
 				int gold = player.gold;
 				state = Enter();
 				controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();

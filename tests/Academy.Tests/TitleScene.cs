@@ -11,11 +11,11 @@ namespace Academy.Tests {
 	/// root with its anchors, the scene's controller and state machine with the serialised fields their path touches
 	/// (empty references filled by the host's rules), and the GameSystemInitializer, woken after the fields are set.</summary>
 	static class TitleScene {
-		/// <summary>Boots on a fresh folder, registers the group's scenes, and takes the first-launch terms' yes so
-		/// that the Title scene loads.</summary>
-		public static GameServer.Server BootToTitle(string folder) {
+		/// <summary>Boots on a fresh folder (against a new server, or the running one given), registers the group's scenes,
+		/// and takes the first-launch terms' yes so that the Title scene loads.</summary>
+		public static GameServer.Server BootToTitle(string folder, GameServer.Server running = null) {
 			StreamingAssets(folder);
-			GameServer.Server server = Host.Boot(folder);
+			GameServer.Server server = Host.Boot(folder, running);
 			Register();
 			Engine.Run(30);
 			if (!Host.Tap("button_yes") || !Engine.RunUntil(() => Engine.LoadedScene == "Title" && UnityEngine.Object.FindObjectOfType<Title.TitleState>()?.mainState != null
