@@ -325,8 +325,14 @@ namespace GameServer
 				["launcher_info"] = new JsonArray(), ["firstLoginFlag"] = first, ["today_fortune"] = fortune, ["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
 				["eventPrintCount"] = p.event_prints,
 			};
-			// A class ranking closed since the last login is announced once; none: no user_ranking_log, no class change.
-			if (p.ranking_log != null) answer["user_ranking_log"] = p.ranking_log;
+			// A class ranking closed since the last login is announced once, its rewards (amethyst, as the popup's texts name
+			// them) put into the present box; none: no user_ranking_log, no class change.
+			if (p.ranking_log != null)
+			{
+				answer["user_ranking_log"] = p.ranking_log;
+				foreach (string reward in new[] { "termRankPresent", "classRankIdPresent", "classRankPresent", "privateRankPresent" })
+					if ((int?)p.ranking_log[reward] is int quantity && quantity > 0) ToPresentBox(p, 1, 0, quantity);
+			}
 			p.ranking_log = null;
 			return answer;
 		}
