@@ -271,6 +271,10 @@ namespace Academy.Tests {
 			// Its special event part (login's event banner wakes it): its state machine points back at it, as the prefab wires them.
 			var event_part = SceneKit.Get<Component>(SceneKit.Get<Academy.MyRoom.MyRoomBattleMenu>(script, "myroom_battle_menu_script_"), "spev_Ctrl_");
 			Host.Set(SceneKit.Get<Component>(event_part, "state_"), "scene_controller_", event_part);
+			// The page's notice board: login's banners, small, shown as the menu starts; an event's banner opens its scene.
+			Host.Set(script.notice_info, "banner_base_", Banner());
+			Host.Set(script.notice_info, "notice_type_", Academy.MyRoom.NoticeInfo.NoticeType.Banner);
+			Host.Set(script.notice_info, "on_start_", true);
 			var buttons = SceneKit.Get<Academy.MyRoom.MyRoomButton>(script, "myroom_button_script_");
 			Items<Academy.UI.DecisionButton>(buttons, "button_push_", 6);
 			Items<BadgeNum>(buttons, "badge_list_", 6);

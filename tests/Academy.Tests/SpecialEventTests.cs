@@ -17,31 +17,27 @@ namespace Academy.Tests {
 			folder_.Dispose();
 		}
 
-		/// <summary>Once home (SceneKit.Login), opens an event the server offers (the vote's, number 2, unless another is
-		/// given) as the home's notice board does with its banner; waits for the scene to take taps.</summary>
-		static SpecialEventState Open(int event_number = 2) {
+		/// <summary>In the room (just logged in with room: its login windows closed first, RoomScene.Settle; else back Home),
+		/// taps the room's notice board's banner of an event the server offers (by its picture; the vote's, number 2, unless
+		/// another is given) as a player does; waits for the event's scene to take taps.</summary>
+		static SpecialEventState Open(int event_number = 2, bool login = true) {
 			SpecialEventScene.Register();
-			AppGameData.temporary.current_event_banner_index_ = GameSystem.user.banner_info.FindIndex(b => b.type == (int)BvsNetworkData.OpenBanner.kOpenBannerTypeSceneChange
-				&& b.url.EndsWith("event0" + event_number));
-			return Enter();
-		}
-
-		/// <summary>Loads the event's scene (the banner chosen) and runs it until it takes taps, closing the day's print
-		/// each time the scene shows it.</summary>
-		static SpecialEventState Enter() {
-			GameSystem.scene_manager.NextScene((int)SceneName.SpecialEvent);
+			if (login) Assert.NotNull(RoomScene.Settle());
+			Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.MyRoom.MyRoomMenu>()?.notice_info.GetComponentsInChildren<Academy.UI.ButtonTemplate>()
+				.FirstOrDefault(b => b.GetComponent<UITexture>()?.mainTexture?.name == "event0" + event_number + "_s.png")));
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.SpecialEvent.ToString() && UnityEngine.Object.FindObjectOfType<SpecialEventState>() != null, 3000));
 			SpecialEventState state = UnityEngine.Object.FindObjectOfType<SpecialEventState>();
-			Assert.True(AtStart(state));
+			Assert.True(AtStart(() => state.mainState));
 			return state;
 		}
 
-		/// <summary>Runs the scene until it is back at its start, closing the day's print each time it is shown.</summary>
-		static bool AtStart(SpecialEventState state) {
+		/// <summary>Runs a scene until its state machine (main gives its state) is back at its start (MainState), closing the
+		/// day's print each time it is shown.</summary>
+		static bool AtStart(Func<object> main) {
 			return Engine.RunUntil(() => {
 				if (UnityEngine.Object.FindObjectOfType<DailyPrint.DailyPrintObject>() is Component sheet && SceneKit.Ready(SceneKit.Get<Component>(sheet, "back_button_")))
 					SceneKit.Click(SceneKit.Get<Component>(sheet, "back_button_"));
-				return state.mainState?.GetType().Name == "MainState";
+				return main()?.GetType().Name == "MainState";
 			}, 3000);
 		}
 
@@ -51,34 +47,33 @@ namespace Academy.Tests {
 		/// puts it in the present box, whose badge home shows.</summary>
 		[Fact]
 		public void TheSpecialPrintIsTakenAgainAndItsBonusPaid() {
-			using (GameServer.Server server = SceneKit.Login(folder_.path, (_, player) => Array.Fill(player.print, 1))) {
+			using (GameServer.Server server = SceneKit.Login(folder_.path, (_, player) => Array.Fill(player.print, 1), room: true)) {
 				SpecialEventState state = Open(4);
 				var controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
 				Assert.Equal(4, controller.event_number);
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller, "special_print_button_"), () => server.requests.Contains("common/printRecovery")));
 				TapBalloon(controller, "Here is a new print. Do your best!");
-				Assert.True(AtStart(state));
+				Assert.True(AtStart(() => state.mainState));
 				GameServer.Server.Player player = server.PlayerOf(GameConfig.SessionID);
 				Assert.Equal(0, player.event_prints);
 				Assert.Equal(new[] { 0, 0, 0 }, player.print);
 				Assert.True(controller.savedata.IsGotTodaySpecialPrint(4));
 
-				// Home (the header's back button) and into the event again, its new print done as well (as the other jobs clear it).
-				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(GameSystem.header, "back_button_"), () => Engine.LoadedScene == "MyRoom"
-					&& UnityEngine.Object.FindObjectOfType<SpecialEventState>() == null));
+				// Home and into the event again, its new print done as well (as the other jobs clear it).
+				Home();
 				Array.Fill(player.print, 1);
 				int gold = player.gold;
-				state = Enter();
+				state = Open(4, false);
 				controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller, "get_reward_button_")));
 				TapBalloon(controller, "You finished the special print! Here is your bonus.");
 				Assert.True(Engine.RunUntil(() => GameSystem.popup_manager.PopupIsActive(), Host.WaitFrames));
-				Assert.True(SceneKit.TapPopup(() => AtStart(state)));
+				Assert.True(SceneKit.TapPopup(() => AtStart(() => state.mainState)));
 				Assert.Equal(gold + 3 * 100, player.gold);	// the new sheet's three rewards, paid as it was shown
 				int asked = server.requests.Count(r => r == "myroom/info");
-				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(GameSystem.header, "back_button_"), () => Engine.LoadedScene == "MyRoom"
-					&& server.requests.Count(r => r == "myroom/info") > asked));
-				Assert.True(Engine.RunUntil(() => GameSystem.user.user_info.presentBadge == 3 + 1, Host.WaitFrames));
+				Home();
+				Assert.True(server.requests.Count(r => r == "myroom/info") > asked);
+				Assert.Equal(3 + 1, GameSystem.user.user_info.presentBadge);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
@@ -90,7 +85,6 @@ namespace Academy.Tests {
 		[Fact]
 		public void AVoteIsCastAndItsRewardsTaken() {
 			using (GameServer.Server server = SceneKit.Login(folder_.path, (_, player) => player.items[5] = 3, room: true)) {
-				Assert.NotNull(RoomScene.Settle());
 				SpecialEventState state = Open();
 				var controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
 				Assert.Equal(2, controller.event_number);
@@ -124,9 +118,7 @@ namespace Academy.Tests {
 				Assert.Equal(new[] { 1 }, account.vote_rewards_got);
 				Assert.Equal(0, Engine.ExceptionCount);
 
-				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(GameSystem.header, "back_button_"), () => Engine.LoadedScene == "MyRoom"
-					&& UnityEngine.Object.FindObjectOfType<SpecialEventState>() == null));
-				Other.PresentBox box = RoomScene.OpenPresentBox(server, folder_.path, RoomScene.Settle());
+				Other.PresentBox box = RoomScene.OpenPresentBox(server, folder_.path, Home());
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(box, "all_get_button_"), () => GameSystem.user.item_data.event_queen_contest_ticket == 2));
 				Assert.Equal(2, account.items[5]);
 				Assert.Contains(3, account.arcana.Keys);
@@ -139,7 +131,7 @@ namespace Academy.Tests {
 		/// candidates.</summary>
 		[Fact]
 		public void AVoteWithoutATicketShowsTheShortage() {
-			using (GameServer.Server server = SceneKit.Login(folder_.path)) {
+			using (GameServer.Server server = SceneKit.Login(folder_.path, room: true)) {
 				SpecialEventState state = Open();
 				var controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
 				Academy.Popup.Popup popup = null;
@@ -159,7 +151,7 @@ namespace Academy.Tests {
 		[InlineData(5)]
 		[InlineData(0)]
 		public void TheEventBattleStartsOnTicketsAndIsRefusedWithout(int tickets) {
-			using (GameServer.Server server = SceneKit.Login(folder_.path, (_, player) => player.items[4] = tickets)) {
+			using (GameServer.Server server = SceneKit.Login(folder_.path, (_, player) => player.items[4] = tickets, room: true)) {
 				SpecialEventState state = Open();
 				var controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
 				var battle = SceneKit.Get<Academy.UI.DecisionButton>(controller, "event_battle_button_");
@@ -189,7 +181,7 @@ namespace Academy.Tests {
 		/// returns to the event.</summary>
 		[Fact]
 		public void TheEventsStoryIsRecordedInTheEventData() {
-			using (GameServer.Server server = SceneKit.Login(folder_.path)) {
+			using (GameServer.Server server = SceneKit.Login(folder_.path, room: true)) {
 				Engine.RegisterScene(SceneName.Story.ToString(), StoryScene.BuildStory);
 				Open();
 				var controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
@@ -203,6 +195,15 @@ namespace Academy.Tests {
 				Assert.True(SpecialEventExternalData.Instance.IsReadEventStory(2));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
+		}
+
+		/// <summary>Home from the event (the header's back button): the room loads and reaches its main state (AtStart);
+		/// returns the room's manager.</summary>
+		static Academy.MyRoom.MyRoomManager Home() {
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(GameSystem.header, "back_button_"), () => Engine.LoadedScene == "MyRoom"
+				&& UnityEngine.Object.FindObjectOfType<SpecialEventState>() == null));
+			Assert.True(AtStart(() => UnityEngine.Object.FindObjectOfType<Academy.MyRoom.MyRoomState>()?.mainState));
+			return UnityEngine.Object.FindObjectOfType<Academy.MyRoom.MyRoomController>().myroom_manager_;
 		}
 
 		/// <summary>The teachers' balloon's button: a tap turns to the balloon's next page.</summary>
