@@ -21,6 +21,9 @@ namespace GameServer
 		public class ArcanaRow
 		{
 			public int hp = 50, pow = 30, def = 5, agi = 10, beauty = 10, skill = AttackSkill;
+			/// <summary>As an enemy, its actions a turn as battle/start sends them: "whole.fraction", the fraction's digits
+			/// the chance in percent of one more.</summary>
+			public string action_count = "1";
 		}
 
 		/// <summary>Rows other than the plain one, by arcana id: the battle's enemy (a major card).</summary>

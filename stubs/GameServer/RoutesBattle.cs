@@ -61,7 +61,7 @@ namespace GameServer
 					{
 						["arcanaId"] = battle.arcana_id, ["id"] = battle.id, ["type"] = battle.type, ["hp"] = battle.hp, ["maxHp"] = battle.max_hp,
 						["pow"] = battle.pow, ["def"] = battle.def, ["beauty"] = 10, ["speed"] = 5, ["totalEval"] = 0, ["upsideDownFlag"] = battle.upside_down,
-						["captureRate"] = battle.capture_rate, ["skills"] = new JsonArray(), ["actionCount"] = "1", ["lv"] = 1, ["lvMax"] = 15, ["isMasterMode"] = false,
+						["captureRate"] = battle.capture_rate, ["skills"] = new JsonArray(), ["actionCount"] = ArcanaRowOf(battle.arcana_id).action_count, ["lv"] = 1, ["lvMax"] = 15, ["isMasterMode"] = false,
 					},
 					["user_info"] = new JsonObject { ["pp"] = AccountOf(q).pp, ["maxPp"] = AccountOf(q).max_pp, ["ppRecoveryTime"] = AccountOf(q).PpRecoveryTime(), ["onePpRecoveryTime"] = OnePpRecoveryTime },
 					["message"] = "",

@@ -271,14 +271,15 @@ namespace GameServer
 		readonly Random fortune_random_ = new Random();
 
 		/// <summary>The account's fortune for today (TodayFortune), drawn on the day's first asking: a major arcana card
-		/// upright (position 0) or reversed (1), its id card * 2 + position + 1, and a reward rank of 1-15.</summary>
-		public JsonObject TodayFortune(Player p)
+		/// upright (position 0) or reversed (1), its id card * 2 + position + 1, and a reward rank of 1-15; or the one a
+		/// test draws for it (drawn).</summary>
+		public JsonObject TodayFortune(Player p, (int card, int position, int rank)? drawn = null)
 		{
 			lock (fortunes_)
 			{
-				if (!fortunes_.TryGetValue((p, DateTime.Today), out JsonObject fortune))
+				if (drawn != null || !fortunes_.TryGetValue((p, DateTime.Today), out JsonObject fortune))
 				{
-					int card = fortune_random_.Next(MajorArcana.Length), position = fortune_random_.Next(2), rank = fortune_random_.Next(1, 16);
+					(int card, int position, int rank) = drawn ?? (fortune_random_.Next(MajorArcana.Length), fortune_random_.Next(2), fortune_random_.Next(1, 16));
 					string side = position == 0 ? "正位置" : "逆位置";
 					fortune = new JsonObject
 					{

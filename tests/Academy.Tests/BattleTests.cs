@@ -27,26 +27,6 @@ namespace Academy.Tests {
 			server_ = SceneKit.Login(folder_.path, (server, player) => { BattleScene.Rows(server, arcanas); account?.Invoke(player); });
 		}
 
-		/// <summary>The enemy's actions a turn come as "whole.fraction": the whole number of actions, and the
-		/// fraction's digits as the chance in percent of one more.</summary>
-		[Theory]
-		[InlineData("1", 1, 1, 100)]
-		[InlineData("1.5", 1, 2, 50)]
-		[InlineData("2.05", 2, 3, 5)]
-		public void TheEnemysActionCountReadsAsActionsAndTheChanceOfOneMore(string action_count, int min, int max, int chance) {
-			Boot(new[] { 900, 100, 10, 5, 1 });
-			var data = new API.BattleStartData {
-				arcana = new API.EnemyArcana { arcanaId = 900, id = 1, type = 1, maxHp = 100, skills = new System.Collections.Generic.List<int>(), actionCount = action_count },
-				user_info = new API.UserInfoPpData { pp = 10 },
-			};
-			API.BattleStartAPI.OnAPICompleteBattleSetting(data, null);
-
-			BattleArcanaData enemy = AppGameData.temporary.arcana_battle_container.battle_enemy;
-			Assert.Equal(min, enemy.min_action_count);
-			Assert.Equal(max, enemy.max_action_count);
-			Assert.Equal(chance, enemy.max_action_probability);
-		}
-
 		/// <summary>Reserved battles from my room's battle menu: with none the list's notice closes back to the menu; two
 		/// battles left at their select window are saved and listed, the list's back button closes it and the menu takes
 		/// taps again; one resumed and left again is saved again, the other resumed and escaped is deleted.</summary>
@@ -152,6 +132,8 @@ namespace Academy.Tests {
 			GameServer.Server.BattleInPlay fought = server_.PlayerOf(GameConfig.SessionID).battles[battle_id];
 			BattleArcanaData enemy = container.battle_enemy, row = GameSystem.arcana_manager.GetEnemyArcanaData(900);
 			Assert.All(new[] { (fought.max_hp, fought.pow, fought.def), (enemy.hp, enemy.pow, enemy.def), (row.hp, row.pow, row.def) }, f => Assert.Equal((100, 12, 5), f));
+			// Its actions a turn as the row's "1" reads: one, never more.
+			Assert.Equal((1, 1, 100), (enemy.min_action_count, enemy.max_action_count, enemy.max_action_probability));
 			Assert.Equal(new[] { 10, 15, 10 }, new[] { 1, 10, 19 }.Select(id => server_.PlayerOf(GameConfig.SessionID).arcana[id].exp));
 
 			Assert.True(BattleScene.Result(battle));
@@ -177,10 +159,13 @@ namespace Academy.Tests {
 		/// gives no experience and no capture; the battle leaves for my room.</summary>
 		[Fact]
 		public void ALostBattleEndsWithNoExperienceAndNoCapture() {
-			server_ = RoomScene.Boot(folder_.path, (server, player) => { BattleScene.Account(server, player); server.battle_enemy_arcana_id = 777; server.arcana_rows[777] = new GameServer.Server.ArcanaRow { pow = 200, def = 100 }; player.free_amethyst = 50; });
+			server_ = RoomScene.Boot(folder_.path, (server, player) => { BattleScene.Account(server, player); server.battle_enemy_arcana_id = 777; server.arcana_rows[777] = new GameServer.Server.ArcanaRow { pow = 200, def = 100, action_count = "2.05" }; player.free_amethyst = 50; });
 			MyRoom.MyRoomManager room = BattleScene.Room();
 			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
 			ArcanaBattleController battle = BattleScene.SelectWindow();
+			// Its actions a turn as its row's "2.05" reads: two, and a 5 % chance of a third.
+			BattleArcanaData enemy = AppGameData.temporary.arcana_battle_container.battle_enemy;
+			Assert.Equal((2, 3, 5), (enemy.min_action_count, enemy.max_action_count, enemy.max_action_probability));
 			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle")));
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "auto_button1_")));
 			var no = SceneKit.Get<Component>(SceneKit.Get<object>(battle.battle_continue, "popup_param_"), "no_button_");

@@ -151,48 +151,25 @@ namespace Academy.Tests {
 			}
 		}
 	
-		/// <summary>Job 30, the fortune window's rules: a fortune opens its card and side worked out from the fortune id and
-		/// position (ids run card * 2 + position + 1, position 1 reversed), the bonus sprite from the reward rank (7-11 one,
-		/// 12 and up two); OK closes it. (The job itself, from login: TodaysFortuneFromLoginIsShownOnceADay.)</summary>
-		[Theory]
-		[InlineData(35, 0, 7, 17, "XVII 星\n(正位置)", "fortune_bonus_01")]
-		[InlineData(36, 1, 12, 17, "XVII 星\n(逆位置)", "fortune_bonus_02")]
-		[InlineData(1, 0, 6, 0, "XVII 星\n(正位置)", "fortune_bonus_00")]
-		public void TodaysFortuneShowsItsCardAndCloses(int id, int position, int rank, int card, string name, string bonus) {
-			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
-				AppGameData.temporary.daily_fortune = new Academy.GameData.DailyFortuneData {
-					id = id, number = "XVII", arcanaName = "星", position = position, detail = "希望が見える日", rewardRank = rank, poComment = "いい日" };
-				var divination = new Academy.DailyDivination.DailyDivination { create_prefab_ = RoomScene.Divination() };
-				divination.Open();
-				Academy.DailyDivination.DailyDivinationObject shown = null;
-				Assert.True(Engine.RunUntil(() => (shown = UnityEngine.Object.FindObjectOfType<Academy.DailyDivination.DailyDivinationObject>()) != null
-					&& SceneKit.Get<Component>(shown, "ok_button_").gameObject.activeSelf, 600));
-				Assert.Equal(card, SceneKit.Get<int>(shown, "card_id_"));
-				Assert.Equal(position == 1, SceneKit.Get<bool>(shown, "reverse_"));
-				Assert.Equal(name, SceneKit.Get<UILabel>(shown, "name_").text);
-				Assert.Equal(bonus, SceneKit.Get<UISprite>(shown, "bonus_").spriteName);
-				Assert.False(divination.is_finish);
-
-				SceneKit.Click(SceneKit.Get<Component>(shown, "ok_button_"));
-				Assert.True(divination.is_finish);
-				Assert.Equal(0, Engine.ExceptionCount);
-			}
-		}
-
 		/// <summary>Job 6, today's fortune: the day's first login brings the fortune the server drew for the account and
-		/// day, and the room shows its card once; a later launch that day logs in again, gets the same fortune and shows
-		/// none.</summary>
-		[Fact]
-		public void TodaysFortuneFromLoginIsShownOnceADay() {
-			using (GameServer.Server server = SceneKit.Login(folder_.path, room: true)) {
-				System.Text.Json.Nodes.JsonObject drawn = server.TodayFortune(server.PlayerOf(GameConfig.SessionID));
-				int card = ((int)drawn["id"] - (int)drawn["position"] - 1) / 2;
+		/// day, and the room shows its card once: the card and side from the fortune id and position (ids run card * 2 +
+		/// position + 1, position 1 reversed), the bonus sprite from the reward rank (7-11 one, 12 and up two), OK closes it;
+		/// a later launch that day logs in again, gets the same fortune and shows none.</summary>
+		[Theory]
+		[InlineData(17, 0, 7, "XVII 星\n(正位置)", "fortune_bonus_01")]
+		[InlineData(17, 1, 12, "XVII 星\n(逆位置)", "fortune_bonus_02")]
+		[InlineData(0, 0, 6, "0 愚者\n(正位置)", "fortune_bonus_00")]
+		public void TodaysFortuneFromLoginIsShownOnceADay(int card, int position, int rank, string name, string bonus) {
+			using (GameServer.Server server = SceneKit.Login(folder_.path, (s, player) => s.TodayFortune(player, (card, position, rank)), room: true)) {
 				Academy.DailyDivination.DailyDivinationObject shown = null;
 				Assert.True(Engine.RunUntil(() => (shown = UnityEngine.Object.FindObjectOfType<Academy.DailyDivination.DailyDivinationObject>()) != null
 					&& SceneKit.Get<Component>(shown, "ok_button_").gameObject.activeSelf, Host.WaitFrames));
 				Assert.Equal(card, SceneKit.Get<int>(shown, "card_id_"));
-				Assert.StartsWith((string)drawn["number"] + " " + (string)drawn["arcanaName"] + "\n", SceneKit.Get<UILabel>(shown, "name_").text);
+				Assert.Equal(position == 1, SceneKit.Get<bool>(shown, "reverse_"));
+				Assert.Equal(name, SceneKit.Get<UILabel>(shown, "name_").text);
+				Assert.Equal(bonus, SceneKit.Get<UISprite>(shown, "bonus_").spriteName);
 				Assert.NotNull(RoomScene.Settle());
+				Assert.Null(UnityEngine.Object.FindObjectOfType<Academy.DailyDivination.DailyDivinationObject>());
 				Assert.True(AppGameData.temporary.daily_fortune.is_check);
 				Assert.Equal(0, Engine.ExceptionCount);
 
@@ -200,7 +177,7 @@ namespace Academy.Tests {
 				Assert.NotNull(RoomScene.Settle());
 				Assert.False(GameSystem.user.is_first_login);
 				Assert.Null(UnityEngine.Object.FindObjectOfType<Academy.DailyDivination.DailyDivinationObject>());
-				Assert.Equal((int)drawn["id"], AppGameData.temporary.daily_fortune.id);
+				Assert.Equal(card * 2 + position + 1, AppGameData.temporary.daily_fortune.id);
 				Assert.False(AppGameData.temporary.daily_fortune.is_check);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
