@@ -20,7 +20,8 @@ namespace Academy.Tests {
 		/// (no protection or major arcana: the type select skips to the minor list). A card opens its detail, which clears
 		/// its new and evolved marks on the server and here; its lock button pins the viewed rank, and again unpins it; its
 		/// back button returns to the list. A card the server no longer holds answers 30003: the error's button leaves the
-		/// detail for the list.</summary>
+		/// detail for the list. Job 29 on the way: the book reports its challenge (on today's print, open) once, and the
+		/// sheet it opens is today's; the header's stamps follow the server's sheet.</summary>
 		[Fact]
 		public void TheArcanaBookClearsACardsMarksAndLocksItsRank() {
 			GameServer.Server.Player user = null;
@@ -36,8 +37,11 @@ namespace Academy.Tests {
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate[]>(buttons, "button_push_")[2]));
 				// Today's print shows its stamp (the book's challenge cleared) as the book opens, once: the server pays its reward then.
 				int gold = user.gold;
-				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>() is Component sheet ? SceneKit.Get<Component>(sheet, "back_button_") : null));
+				Academy.DailyPrint.DailyPrintObject sheet = null;
+				Assert.True(SceneKit.Tap(() => (sheet = UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>()) != null ? SceneKit.Get<Component>(sheet, "back_button_") : null));
+				Assert.StartsWith(DateTime.Today.ToString("yyyy/MM/dd"), SceneKit.Get<UILabel>(sheet, "print_time_label_").text);
 				Assert.Equal(gold + 100, user.gold);
+				Assert.Equal(new[] { false, true, false }, SceneKit.Get<System.Collections.Generic.List<GameObject>>(GameSystem.header, "print_stamps_").Select(s => s.activeSelf));
 				var minor = room.arcana_book_.arcana_card_list.minor_arcana_list;
 				var cards = SceneKit.Get<System.Collections.Generic.List<Academy.UI.ButtonTemplate>>(minor, "arcana_icon_button_list_");
 				var detail = room.arcana_book_.arcana_detile_view;
@@ -54,6 +58,9 @@ namespace Academy.Tests {
 				user.arcana.Remove(1);
 				Assert.True(SceneKit.Tap(() => cards[GameSystem.arcana_manager.GetSuit(1)], () => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null));
 				Assert.True(SceneKit.TapPopup(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() == null && !detail.gameObject.activeSelf && minor.gameObject.activeInHierarchy));
+				// Only the book's challenge was reported: the lock's (30) is not on today's print, the list's again (8) was achieved.
+				Assert.Single(server.requests, "print/clear");
+				Assert.Equal(new[] { 0, 1, 0 }, user.print);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
@@ -118,39 +125,6 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Job 29: the daily print opens on today's sheet; a challenge is reported to the server only while
-		/// it is on today's print and not yet achieved, and the header stamps follow the server's sheet.</summary>
-		[Fact]
-		public void DailyPrintOpensAndReportsOnlyOpenChallenges() {
-			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
-				var print = GameSystem.daily_print;
-
-				print.StartCoroutine(print.OpenPrint(true, false));
-				Academy.DailyPrint.DailyPrintObject sheet = null;
-				Assert.True(Engine.RunUntil(() => (sheet = UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>()) != null && !sheet.is_animation, 300));
-				Assert.StartsWith(DateTime.Today.ToString("yyyy/MM/dd"), SceneKit.Get<UILabel>(sheet, "print_time_label_").text);
-				SceneKit.Click(SceneKit.Get<Component>(sheet, "back_button_"));
-				Assert.True(Engine.RunUntil(() => print.is_end, 300));
-
-				print.StartCoroutine(print.PrintClearApi(19));
-				Engine.Run(10);
-				Assert.DoesNotContain("print/clear", server.requests);
-				print.StartCoroutine(print.PrintClearApi(8));
-				Assert.True(Engine.RunUntil(() => server.requests.Contains("print/clear"), 300));
-				Assert.Equal(0, print.clear_api_code);
-
-				print.StartCoroutine(print.ResetPrintAgain());
-				Assert.True(Engine.RunUntil(() => server.requests.Count(r => r == "story/todayPrint") == 2, 300));
-				Engine.Run(5);
-				Assert.Equal(new[] { 0, 1, 0 }, print.api_print_data.print.Select(p => p.achieved));
-				Assert.False(print.StampAllCrear());
-				print.StartCoroutine(print.PrintClearApi(8));
-				Engine.Run(10);
-				Assert.Single(server.requests, "print/clear");
-				Assert.Equal(0, Engine.ExceptionCount);
-			}
-		}
-	
 		/// <summary>Job 30, the fortune window's rules: a fortune opens its card and side worked out from the fortune id and
 		/// position (ids run card * 2 + position + 1, position 1 reversed), the bonus sprite from the reward rank (7-11 one,
 		/// 12 and up two); OK closes it. (The job itself, from login: TodaysFortuneFromLoginIsShownOnceADay.)</summary>
