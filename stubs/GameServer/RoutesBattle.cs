@@ -60,7 +60,7 @@ namespace GameServer
 					["arcana"] = new JsonObject
 					{
 						["arcanaId"] = battle.arcana_id, ["id"] = battle.id, ["type"] = battle.type, ["hp"] = battle.hp, ["maxHp"] = battle.max_hp,
-						["pow"] = battle.pow, ["def"] = battle.def, ["beauty"] = 10, ["speed"] = 5, ["totalEval"] = 0, ["upsideDownFlag"] = battle.upside_down,
+						["pow"] = battle.pow, ["def"] = battle.def, ["beauty"] = ArcanaRowOf(battle.arcana_id).beauty, ["speed"] = ArcanaRowOf(battle.arcana_id).agi, ["totalEval"] = 0, ["upsideDownFlag"] = battle.upside_down,
 						["captureRate"] = battle.capture_rate, ["skills"] = new JsonArray(), ["actionCount"] = ArcanaRowOf(battle.arcana_id).action_count, ["lv"] = 1, ["lvMax"] = 15, ["isMasterMode"] = false,
 					},
 					["user_info"] = new JsonObject { ["pp"] = AccountOf(q).pp, ["maxPp"] = AccountOf(q).max_pp, ["ppRecoveryTime"] = AccountOf(q).PpRecoveryTime(), ["onePpRecoveryTime"] = OnePpRecoveryTime },
@@ -124,10 +124,9 @@ namespace GameServer
 					bool captured = battle.captured = new Random(battle.id).Next(100) < battle.capture_rate;
 					if (captured)
 					{
-						// A card held already is mixed into it, as a summoned or presented one is (Give).
+						// A new card (with its master row's stats) or one held already mixed into it, as a summoned or presented one is (Give).
 						BattleArcana held = Give(account, battle.arcana_id), got = battle.got = held ?? battle_arcanas[battle.arcana_id];
 						battle.mixed = held != null;
-						if (held == null) { got.hp = battle.max_hp; got.pow = battle.pow; got.def = battle.def; got.beauty = 10; got.speed = 5; }
 						answer["arcana"] = ArcanaJson(got);
 					}
 					answer["winFlag"] = captured ? 1 : 0;

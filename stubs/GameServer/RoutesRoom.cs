@@ -76,14 +76,15 @@ namespace GameServer
 			return new JsonObject { ["get_arcana"] = got, ["user_arcana"] = Mixed(held) };
 		}
 
-		/// <summary>An arcana got into the user's cards: a new one (null; its rank by its id), or mixed into the one held (returned): 5 evolve
+		/// <summary>An arcana got into the user's cards: a new one (null; its rank by its id, its stats its master row's), or mixed into the one held (returned): 5 evolve
 		/// points a card, and, at its rank's cap, the next rank, the next arcana id (the next rank of its suit, as the
 		/// client's RankUp takes it) and the evolve flag.</summary>
 		BattleArcana Give(Player user, int arcana_id)
 		{
 			if (!user.arcana.TryGetValue(arcana_id, out BattleArcana held))
 			{
-				user.arcana[arcana_id] = new BattleArcana { arcana_id = arcana_id, rank = CardOf(arcana_id).rank, is_new = 1 };
+				ArcanaRow row = ArcanaRowOf(arcana_id);
+				user.arcana[arcana_id] = new BattleArcana { arcana_id = arcana_id, rank = CardOf(arcana_id).rank, is_new = 1, hp = row.hp, pow = row.pow, def = row.def, beauty = row.beauty, speed = row.agi };
 				return null;
 			}
 			held.mixed++;

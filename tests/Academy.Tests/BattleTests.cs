@@ -186,13 +186,15 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>After a prophecy the command bar shows again while the turn plays: a "watch" tap on it then (its
-		/// command selection over) starts nothing, and the battle plays on to its end.</summary>
+		/// command selection over) starts nothing, and the battle plays on to its end. The enemy's beauty and speed, and the
+		/// captured card's stats, are its master row's.</summary>
 		[Fact]
 		public void AWatchTapWhileTheTurnPlaysAfterAProphecyStartsNothing() {
-			server_ = RoomScene.Boot(folder_.path, BattleScene.Account);
+			server_ = RoomScene.Boot(folder_.path, (server, player) => { BattleScene.Account(server, player); (server.arcana_rows[900].beauty, server.arcana_rows[900].agi) = (12, 7); });
 			MyRoom.MyRoomManager room = BattleScene.Room();
 			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
 			ArcanaBattleController battle = BattleScene.SelectWindow();
+			Assert.Equal((12, 7), (AppGameData.temporary.arcana_battle_container.battle_enemy.beauty, AppGameData.temporary.arcana_battle_container.battle_enemy.agi));
 			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle")));
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "auto_button1_")));
 
@@ -206,7 +208,7 @@ namespace Academy.Tests {
 			Assert.True(BattleScene.Result(battle));
 			// The enemy captured is a new card of the player's, with its master row's figures on the server.
 			GameServer.Server.BattleArcana captured = server_.PlayerOf(GameConfig.SessionID).arcana[900];
-			Assert.Equal((1, 100, 10, 5), (GameSystem.arcana_manager.GetHasArcanaData(900).isNew, captured.hp, captured.pow, captured.def));
+			Assert.Equal((1, 100, 10, 5, 12, 7), (GameSystem.arcana_manager.GetHasArcanaData(900).isNew, captured.hp, captured.pow, captured.def, captured.beauty, captured.speed));
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
 			Assert.NotNull(RoomScene.Settle());
 			Assert.Equal(0, Engine.ExceptionCount);
