@@ -1,66 +1,18 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Academy.Arcana;
 using Academy.ArcanaBattle;
 using Academy.GameData;
-using Academy.Skill;
 using UnityEngine;
 
 namespace Academy.Tests {
 	/// <summary>Shared set-up of the Battle group's tests: the start with the server stand-in; the ArcanaBattle scene's
 	/// builder (its Animator Controller asset, its controller and the prefabs it spawns), the battle's downloaded data,
-	/// and the taps a player makes through the battle; the battle's controller with its Lua chunks and container as the
-	/// battle states leave them.</summary>
+	/// and the taps a player makes through the battle.</summary>
 	static class BattleScene {
 		/// <summary>The plain attack the master data's arcanas know, a sure poisoning and the player's skill (the server's skills).</summary>
 		public const int AttackSkill = GameServer.Server.AttackSkill, PoisonSkill = GameServer.Server.PoisonSkill, PlayerSkill = GameServer.Server.PlayerSkill;
-
-		/// <summary>The server's master rows for the arcanas given as {id, hp, pow, def, agi[, skill]} (before the login
-		/// that downloads them).</summary>
-		public static void Rows(GameServer.Server server, params int[][] arcanas) {
-			foreach (int[] a in arcanas)
-				server.arcana_rows[a[0]] = new GameServer.Server.ArcanaRow { hp = a[1], pow = a[2], def = a[3], agi = a[4], skill = a.Length > 5 ? a[5] : AttackSkill };
-		}
-
-		/// <summary>The battle scene's controller with the player command the simulator reads, its Lua chunks (the
-		/// title's download) loaded the way LuaPreCompileExecute loads them, and the (empty) atlas list the scene holds.</summary>
-		public static ArcanaBattleController Controller() {
-			var controller = new GameObject("ArcanaBattleController").AddComponent<ArcanaBattleController>();
-			Host.Set(controller, "atlas_list_", new System.Collections.Generic.List<GameObject>());
-			Host.Set(controller, "<player_command>k__BackingField", Host.Blank("PlayerCommand", null, typeof(PlayerCommand)).GetComponent<PlayerCommand>());
-			ArcanaProperty.Controller_ = controller;
-			SkillManager.Controller_ = controller;
-			controller.simulater.Controller_ = controller;
-			Run(Chunk(controller, "ArcanaPropertyLuaPreCompile"));
-			Run(Chunk(controller, "SkillManagerLuaPreCompile"));
-			Run(controller.SimulateLuaPreCompile());
-			return controller;
-		}
-
-		static IEnumerator Chunk(ArcanaBattleController controller, string loader) {
-			return (IEnumerator)typeof(ArcanaBattleController).GetMethod(loader, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(controller, null);
-		}
-
-		/// <summary>The container as ArcanaBattle_State_BattlePhase_BattleStart leaves it: the party then the enemy in
-		/// the entry list, one parameter each carrying its battle id, the enemy's max HP from the environment.</summary>
-		public static ArcanaBattleContainer Container(int battle_type, BattleArcanaData enemy, params BattleArcanaData[] party) {
-			var container = new ArcanaBattleContainer();
-			container.battle_environment = new ArcanaBattleContainer.BattleEnvironment { battle_type = battle_type, enemy_hp = enemy.hp, enemy_max_hp = enemy.hp };
-			container.SetEnemyArcana(enemy);
-			container.battle_arcana_entry_list = new List<BattleArcanaData>();
-			for (int i = 0; i < 4; i++) container.battle_arcana_entry_list.Add(i < party.Length ? party[i] : null);
-			container.battle_arcana_entry_list.Add(enemy);
-			for (int i = 0; i < container.battle_arcana_entry_list.Count; i++) {
-				container.AddArcanaParameter(i);
-				container.arcana_params[i].battle_id = i;
-			}
-			container.arcana_params[4].max_hp_ = enemy.hp;
-			AppGameData.temporary.arcana_battle_container = container;
-			return container;
-		}
 
 		/// <summary>The battle scene's Animator Controller asset, read from the parameters each state sets: the entry
 		/// (Initialize: Entry, or NextState to resume), the enemy's appearance (minor or major on ArcanaType), the battle
@@ -459,16 +411,5 @@ namespace Academy.Tests {
 			return Prefab("ArcanaMixedControl", typeof(ArcanaMixed.ArcanaMixedControl)).transform;
 		}
 
-		/// <summary>Runs a coroutine of the program on the GameSystem object until it ends.</summary>
-		public static void Run(IEnumerator routine) {
-			bool done = false;
-			GameSystem.instance.StartCoroutine(Wrap(routine, () => done = true));
-			if (!Engine.RunUntil(() => done, 600)) throw new TimeoutException("coroutine did not end");
-		}
-
-		static IEnumerator Wrap(IEnumerator routine, Action done) {
-			yield return GameSystem.instance.StartCoroutine(routine);
-			done();
-		}
 	}
 }

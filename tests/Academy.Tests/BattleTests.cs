@@ -22,11 +22,6 @@ namespace Academy.Tests {
 			folder_.Dispose();
 		}
 
-		void Boot(params int[][] arcanas) { Boot(null, arcanas); }
-		void Boot(Action<GameServer.Server.Player> account, params int[][] arcanas) {
-			server_ = SceneKit.Login(folder_.path, (server, player) => { BattleScene.Rows(server, arcanas); account?.Invoke(player); });
-		}
-
 		/// <summary>Reserved battles from my room's battle menu: with none the list's notice closes back to the menu; two
 		/// battles left at their select window are saved and listed, the list's back button closes it and the menu takes
 		/// taps again; one resumed and left again is saved again, the other resumed and escaped is deleted.</summary>
@@ -187,10 +182,14 @@ namespace Academy.Tests {
 
 		/// <summary>After a prophecy the command bar shows again while the turn plays: a "watch" tap on it then (its
 		/// command selection over) starts nothing, and the battle plays on to its end. The enemy's beauty and speed, and the
-		/// captured card's stats, are its master row's.</summary>
+		/// captured card's stats, are its master row's; its skill, a sure poisoning, takes 1 HP of the ally it lands on at
+		/// the turn's end (the chunk's GetPoisonDamage).</summary>
 		[Fact]
 		public void AWatchTapWhileTheTurnPlaysAfterAProphecyStartsNothing() {
-			server_ = RoomScene.Boot(folder_.path, (server, player) => { BattleScene.Account(server, player); (server.arcana_rows[900].beauty, server.arcana_rows[900].agi) = (12, 7); });
+			server_ = RoomScene.Boot(folder_.path, (server, player) => {
+				BattleScene.Account(server, player);
+				(server.arcana_rows[900].beauty, server.arcana_rows[900].agi, server.arcana_rows[900].skill) = (12, 7, BattleScene.PoisonSkill);
+			});
 			MyRoom.MyRoomManager room = BattleScene.Room();
 			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
 			ArcanaBattleController battle = BattleScene.SelectWindow();
@@ -205,6 +204,8 @@ namespace Academy.Tests {
 			Assert.True(SceneKit.Tap(() => still() ? SceneKit.Get<Component>(command, "see_button_") : null));
 			Assert.True(BattleScene.Watch(battle, server_));
 			Assert.True(AppGameData.temporary.arcana_battle_container.battle_environment.is_win);
+			Assert.Equal(new[] { (50, false), (50, false), (49, true) }, AppGameData.temporary.arcana_battle_container.arcana_params.Take(3)
+				.Select(p => (p.current_hp, p.t_receive_skills.Exists(k => k.type == (int)Skill.SkillType.Poison))).OrderByDescending(p => p.current_hp));
 			Assert.True(BattleScene.Result(battle));
 			// The enemy captured is a new card of the player's, with its master row's figures on the server.
 			GameServer.Server.BattleArcana captured = server_.PlayerOf(GameConfig.SessionID).arcana[900];
@@ -229,7 +230,7 @@ namespace Academy.Tests {
 				{""action_stack"":[{""id"":4,""receive_skill_type"":[ ],""is_rollback"":1,""skills"":[ ]}]},
 				{""end_stack"":[ ]}]}";
 			var server = LitJson.JsonMapper.ToObject<API.BattleResponseV2>(rv2);
-			Boot();
+			server_ = SceneKit.Login(folder_.path);
 			AppGameData.temporary.arcana_battle_container = new ArcanaBattleContainer { battle_environment = new ArcanaBattleContainer.BattleEnvironment() };
 			var stacks = new APIresponseToStack().ToStack(server);
 
@@ -312,25 +313,6 @@ namespace Academy.Tests {
 			effects = Skill.SkillManager.AddResaveSkill(effects, new Skill.SkillData { type = landed, turn = 4 });
 			Assert.Equal(left, effects.Select(e => e.type));
 			Assert.All(effects.Where(e => e.type == landed), e => Assert.Equal(4, e.turn));
-		}
-
-		[Fact]
-		public void APoisonedArcanaLosesHpAtTheTurnsEnd() {
-			Boot(new[] { 900, 100, 10, 5, 1, BattleScene.PoisonSkill }, new[] { 1, 50, 30, 0, 10 });
-			ArcanaBattleController controller = BattleScene.Controller();
-			BattleScene.Container((int)BattleType.Minor, GameSystem.arcana_manager.GetEnemyArcanaData(900), GameSystem.arcana_manager.CreateArcanaData(1));
-			controller.simulater.Initialize();
-			controller.simulater.SimulateStart();
-			BattleTurnStack turn = controller.simulater.GetNextTurnData();
-
-			// The enemy's poison lands on the ally; at the turn's end the poison (the chunk's GetPoisonDamage, 1) bites.
-			BattleReactionStack poisoned = turn.action_stack.Single(a => a.id == 4).skills[0].actions[0].reactions.Single();
-			Assert.Equal(0, poisoned.id);
-			Assert.Contains((int)Skill.SkillType.Poison, poisoned.receive_skill_type);
-			BattleEndStack end = turn.end_stack.Single(e => e.id == 0);
-			Assert.Equal(1, end.poison_damage);
-			Assert.Equal((int)Skill.SkillType.Poison, end.poison_type);
-			Assert.Equal(49, turn.param_stack[0].current_hp);
 		}
 	}
 }
