@@ -12,8 +12,8 @@ namespace GameServer
 {
 	public partial class Server
 	{
-		/// <summary>A present: type 1 amethyst, 2 gold, 3 arcana, 5 item (presentTypeId is the arcana or item id).</summary>
-		sealed class RoomPresent { public int id, type, type_id, quantity; public bool received; }
+		/// <summary>A present: type 1 amethyst, 2 gold, 3 arcana, 5 item (presentTypeId is the arcana or item id), and the day it was given.</summary>
+		sealed class RoomPresent { public int id, type, type_id, quantity; public bool received; public DateTime date = DateTime.Today; }
 		/// <summary>A title: its id, and its page and sort, 1-based as the server sends them.</summary>
 		sealed class RoomTitle { public int id, page, sort; public string name; }
 
@@ -176,7 +176,7 @@ namespace GameServer
 				["present_list"] = new JsonArray(Presents(AccountOf(q)).Select(p => (JsonNode)new JsonObject
 				{
 					["presentId"] = p.id, ["presentType"] = p.type, ["presentTypeId"] = p.type_id, ["presentQuantity"] = p.quantity,
-					["presentDate"] = Today(-p.id), ["presentEndDate"] = Today(30), ["title"] = "運営より", ["message"] = "プレゼントです",
+					["presentDate"] = p.date.ToString("yyyy-MM-dd"), ["presentEndDate"] = Today(30), ["title"] = "運営より", ["message"] = "プレゼントです",
 					["received"] = p.received ? 1 : 0,
 				}).ToArray()),
 			});

@@ -242,10 +242,11 @@ namespace Academy.Tests {
 				Assert.Equal("Class " + GameServer.Server.ClassId, SceneKit.Get<UILabel>(SceneKit.Get<object>(popup, "reward_ui_class_change_"), "class_name_").text);
 				Assert.Equal("classroom_rankIcon01", SceneKit.Get<UISprite>(SceneKit.Get<object>(popup, "reward_ui_class_change_"), "class_icon_").spriteName);
 				Assert.Equal("Amethyst x20", SceneKit.Get<UILabel>(SceneKit.Get<object>(popup, "reward_ui_rank_"), "private_rank_present_").text);
-				// The rewards it names wait in the present box, after the welcome amethyst.
+				// The rewards it names wait in the present box, after the welcome amethyst, each dated the day it was given.
 				Academy.Other.PresentBox box = RoomScene.OpenPresentBox(server, folder_.path, RoomScene.Settle());
 				Assert.Equal(new[] { 50, 100, 50, 30, 20 }, box.GetComponentsInChildren<PresentObject>().Where(o => o.present_data.presentType == 1)
 					.OrderBy(o => o.present_data.presentId).Select(o => o.present_data.presentQuantity));
+				Assert.All(box.GetComponentsInChildren<PresentObject>(), o => Assert.EndsWith(DateTime.Today.ToString("yyyy/M/d"), SceneKit.Get<UILabel>(o, "time_").text));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
