@@ -112,7 +112,7 @@ namespace GameServer
 					["voteResponse"] = new JsonObject
 					{
 						["specialBonusFlag"] = false,
-						["voteSpRewardBonus"] = new JsonObject { ["presentList"] = new JsonArray(Present(4, 5, 1, "vote ticket")) },
+						["voteSpRewardBonus"] = new JsonObject { ["presentList"] = new JsonArray(Present(5, 5, 1, RewardName(5, 5) + " ×1")) },
 						["votesTotal"] = Listed(votes.Select(v => (JsonNode)new JsonObject
 						{
 							["arcanaId"] = v.Key, ["voteTotal"] = v.Value, ["thisUserVote"] = mine.GetValueOrDefault(v.Key),
@@ -138,7 +138,7 @@ namespace GameServer
 			{
 				// Named by the client, paid through the present box.
 				ToPresentBox(AccountOf(q), 2, 0, EventBonusGold);
-				return new JsonObject { ["presentList"] = new JsonArray(Present(2, 0, EventBonusGold, "gold")) };
+				return new JsonObject { ["presentList"] = new JsonArray(Present(2, 0, EventBonusGold, RewardName(2, 0) + " ×" + EventBonusGold)) };
 			});
 			// The event's battle costs 5 event battle tickets (item 4; useType 1) or 500 amethyst (useType 2), short of
 			// which it is refused (ErrorShortageTicket, ErrorShortageAmethyst); it starts as a battle/start does (the battle routes keep the battle),

@@ -68,6 +68,7 @@ namespace Academy.Tests {
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller, "get_reward_button_")));
 				TapBalloon(controller, "You finished the special print! Here is your bonus.");
 				Assert.True(Engine.RunUntil(() => GameSystem.popup_manager.PopupIsActive(), Host.WaitFrames));
+				Assert.Equal("You got Gold ×100.", SceneKit.PopupText());
 				Assert.True(SceneKit.TapPopup(() => AtStart(() => state.mainState)));
 				Assert.Equal(gold + 3 * 100, player.gold);	// the new sheet's three rewards, paid as it was shown
 				int asked = server.requests.Count(r => r == "myroom/info");
@@ -108,6 +109,7 @@ namespace Academy.Tests {
 				var contest = SceneKit.Get<SpecialEventContestObject>(controller.main_button, "contest_obj_");
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(contest, "vote_reward_button_"), () => GameSystem.popup_manager.PopupIsActive()));
 				Assert.Equal("Thanks for voting! Tap the shining button for your reward.", Said(controller));
+				Assert.Equal("You got Vote tickets ×1.", SceneKit.PopupText());
 				Assert.True(SceneKit.TapPopup(() => SceneKit.Ready(Balloon(controller))));
 				TapBalloon(controller, "Votes have reached 1! Your reward: a card of your choice.");
 				Assert.True(Engine.RunUntil(() => Cards().Length == 1, Host.WaitFrames));
