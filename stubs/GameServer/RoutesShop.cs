@@ -121,7 +121,8 @@ namespace GameServer
 					})),
 					["gachaRateDetail"] = List(summon_pool.Select(c => (JsonNode)new JsonObject
 					{
-						["arcanaId"] = c.arcanaId, ["rank"] = c.rank, ["suitId"] = c.suitId, ["number"] = c.number, ["name"] = "",
+						// The card's name as its arcana row (MasterData) gives it.
+						["arcanaId"] = c.arcanaId, ["rank"] = c.rank, ["suitId"] = c.suitId, ["number"] = c.number, ["name"] = "arcana" + c.arcanaId,
 						["rate"] = (100.0 / summon_pool.Count).ToString("0.00"), ["correction"] = 0, ["attributeId"] = 0,
 					})),
 				}),

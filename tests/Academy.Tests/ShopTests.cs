@@ -99,6 +99,12 @@ namespace Academy.Tests {
 				// The rare summon (the oracle's banner), one card for amethyst: a card not owned yet (an owned one is mixed).
 				server.summon_pool.RemoveAll(c => c.arcanaId == account.arcana.Values.Single().arcana_id);
 				Assert.True(SceneKit.Tap(() => RareBanner(manager)));
+				// Its rates (the probability button; the header's back closes them) name the two cards listed as the scene opened, by
+				// their arcana rows' and suits' names, at 50 % each.
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(manager.summon_marseille_popup, "probability_button_")));
+				Assert.Equal(new[] { "arcana1 (wands 1) 50.00", "arcana136 (cups 2) 50.00" }, UnityEngine.Object.FindObjectsOfType<Academy.Summon.SummonGachaRateDetailItem>()
+					.Select(r => SceneKit.Get<UILabel>(r, "arcana_name_label_").text + " " + SceneKit.Get<UILabel>(r, "rate_label_").text).OrderBy(r => r));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(GameSystem.header, "back_button_"), () => manager.summon_marseille_popup.gameObject.activeSelf));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(manager.summon_marseille_popup, "accounting_one_button_")));
 				Assert.Equal(new[] { name(account.arcana.Values.Last()) }, PlaySummon(manager));
 				Assert.Equal(2, account.arcana.Count);

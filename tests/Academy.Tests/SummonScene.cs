@@ -40,7 +40,9 @@ namespace Academy.Tests {
 			return SceneKit.Prefab(Complete, "SummonManager", m => {
 				var manager = m.GetComponent<SummonManager>();
 				Host.Set(manager, "summon_type_select_trans_", Part("SummonTypeSelect", typeof(SummonTypeSelect)));
-				Host.Set(manager, "summon_maeseille_popup_trasn_", Part("SummonMarseillePopup", typeof(SummonMarseillePopup)));
+				// Marseille's popup with its rates popup's prefab.
+				Host.Set(manager, "summon_maeseille_popup_trasn_", Part("SummonMarseillePopup", typeof(SummonMarseillePopup), popup => Host.Set(popup.GetComponent<SummonMarseillePopup>(),
+					"gacha_rate_popup_prefab_", Part("SummonGachaRatePopup", typeof(SummonGachaRatePopup)).GetComponent<SummonGachaRatePopup>())));
 				// The effect view's skip button is saved hidden (the effect shows it once it can be skipped).
 				Transform effect = Part("SummonEffectView", typeof(Academy.Summon.SummonEffectView));
 				SceneKit.Get<Component>(effect.GetComponent<Academy.Summon.SummonEffectView>(), "skip_button_").gameObject.SetActive(false);
