@@ -156,7 +156,8 @@ namespace GameServer
 				return new JsonObject
 				{
 					["isCampaignOngoing"] = ongoing ? 1 : 0, ["mustEntryMoney"] = must_entry, ["chargeMoneyInWorld"] = user.charge_this_month,
-					["uniqueCode"] = user.charge_this_month >= must_entry ? "TAROT-" + Math.Abs(((string)q["sessionId"] ?? "").GetHashCode()) : "",
+					// The account's code (by its user id), the same at every login.
+					["uniqueCode"] = user.charge_this_month >= must_entry ? "TAROT-" + AccountOf(q).user_id : "",
 				};
 			});
 

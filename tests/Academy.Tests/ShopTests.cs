@@ -140,18 +140,36 @@ namespace Academy.Tests {
 			return state;
 		}
 
+		/// <summary>Opens the other menu's buy history: its tarot campaign part.</summary>
+		static TarotCampaign BuyHistory() {
+			var state = OpenOther();
+			SceneKit.Click(SceneKit.Get<Academy.UI.DecisionButton>(state, "buy_history_button_"));
+			Assert.True(Engine.RunUntil(() => state.mainState is Academy.Other.OtherState.BuyHistoryIdleState, 300));
+			return SceneKit.Get<TarotCampaign>(state.GetComponent<Academy.Other.OtherController>().buy_history_object, "tarot_campaign_");
+		}
+
+		/// <summary>Short of the campaign's entry charge, the buy history tells what is left; once it is charged, the account's
+		/// code to enter on the form, the same at a later launch.</summary>
 		[Fact]
 		public void BuyHistoryShowsWhatIsLeftToChargeForTheTarotCampaign() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
 				server.ShopUserOf(GameConfig.SessionID).charge_this_month = 980;
-				var state = OpenOther();
-				SceneKit.Click(SceneKit.Get<Academy.UI.DecisionButton>(state, "buy_history_button_"));
-				Assert.True(Engine.RunUntil(() => state.mainState is Academy.Other.OtherState.BuyHistoryIdleState, 300));
-
-				var campaign = SceneKit.Get<TarotCampaign>(state.GetComponent<Academy.Other.OtherController>().buy_history_object, "tarot_campaign_");
+				var campaign = BuyHistory();
 				Assert.Equal("2020 yen to go", SceneKit.Get<UILabel>(campaign, "unapprov_msg_").text);
 				Assert.False(SceneKit.Get<GameObject>(campaign, "approv_group_").activeSelf);
 				Assert.True(Campaign.campaign_status(Campaign.CampaignType.tarot));
+				Assert.Equal(0, Engine.ExceptionCount);
+
+				server.ShopUserOf(GameConfig.SessionID).charge_this_month = 3000;
+				var codes = new List<string>();
+				for (int launch = 0; launch < 2; launch++) {
+					SceneKit.Login(folder_.path, server: server);
+					campaign = BuyHistory();
+					Assert.True(SceneKit.Get<GameObject>(campaign, "approv_group_").activeSelf);
+					codes.Add(SceneKit.Get<UILabel>(campaign, "unique_code_").text);
+				}
+				Assert.Matches("^\\[3D2206FF\\]TAROT-.+\\[-\\]$", codes[0]);
+				Assert.Equal(codes[0], codes[1]);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
