@@ -99,6 +99,12 @@ namespace Academy.Tests {
 				// The rare summon (the oracle's banner), one card for amethyst: a card not owned yet (an owned one is mixed).
 				server.summon_pool.RemoveAll(c => c.arcanaId == account.arcana.Values.Single().arcana_id);
 				Assert.True(SceneKit.Tap(() => RareBanner(manager)));
+				// Its rates (the probability button; the header's back closes them) name the two cards listed as the scene opened, by
+				// their arcana rows' and suits' names, at 50 % each.
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(manager.summon_marseille_popup, "probability_button_")));
+				Assert.Equal(new[] { "arcana1 (wands 1) 50.00", "arcana136 (cups 2) 50.00" }, UnityEngine.Object.FindObjectsOfType<Academy.Summon.SummonGachaRateDetailItem>()
+					.Select(r => SceneKit.Get<UILabel>(r, "arcana_name_label_").text + " " + SceneKit.Get<UILabel>(r, "rate_label_").text).OrderBy(r => r));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(GameSystem.header, "back_button_"), () => manager.summon_marseille_popup.gameObject.activeSelf));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(manager.summon_marseille_popup, "accounting_one_button_")));
 				Assert.Equal(new[] { name(account.arcana.Values.Last()) }, PlaySummon(manager));
 				Assert.Equal(2, account.arcana.Count);
@@ -134,18 +140,36 @@ namespace Academy.Tests {
 			return state;
 		}
 
+		/// <summary>Opens the other menu's buy history: its tarot campaign part.</summary>
+		static TarotCampaign BuyHistory() {
+			var state = OpenOther();
+			SceneKit.Click(SceneKit.Get<Academy.UI.DecisionButton>(state, "buy_history_button_"));
+			Assert.True(Engine.RunUntil(() => state.mainState is Academy.Other.OtherState.BuyHistoryIdleState, 300));
+			return SceneKit.Get<TarotCampaign>(state.GetComponent<Academy.Other.OtherController>().buy_history_object, "tarot_campaign_");
+		}
+
+		/// <summary>Short of the campaign's entry charge, the buy history tells what is left; once it is charged, the account's
+		/// code to enter on the form, the same at a later launch.</summary>
 		[Fact]
 		public void BuyHistoryShowsWhatIsLeftToChargeForTheTarotCampaign() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path)) {
 				server.ShopUserOf(GameConfig.SessionID).charge_this_month = 980;
-				var state = OpenOther();
-				SceneKit.Click(SceneKit.Get<Academy.UI.DecisionButton>(state, "buy_history_button_"));
-				Assert.True(Engine.RunUntil(() => state.mainState is Academy.Other.OtherState.BuyHistoryIdleState, 300));
-
-				var campaign = SceneKit.Get<TarotCampaign>(state.GetComponent<Academy.Other.OtherController>().buy_history_object, "tarot_campaign_");
+				var campaign = BuyHistory();
 				Assert.Equal("2020 yen to go", SceneKit.Get<UILabel>(campaign, "unapprov_msg_").text);
 				Assert.False(SceneKit.Get<GameObject>(campaign, "approv_group_").activeSelf);
 				Assert.True(Campaign.campaign_status(Campaign.CampaignType.tarot));
+				Assert.Equal(0, Engine.ExceptionCount);
+
+				server.ShopUserOf(GameConfig.SessionID).charge_this_month = 3000;
+				var codes = new List<string>();
+				for (int launch = 0; launch < 2; launch++) {
+					SceneKit.Login(folder_.path, server: server);
+					campaign = BuyHistory();
+					Assert.True(SceneKit.Get<GameObject>(campaign, "approv_group_").activeSelf);
+					codes.Add(SceneKit.Get<UILabel>(campaign, "unique_code_").text);
+				}
+				Assert.Matches("^\\[3D2206FF\\]TAROT-.+\\[-\\]$", codes[0]);
+				Assert.Equal(codes[0], codes[1]);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
