@@ -335,7 +335,7 @@ namespace GameServer
 				ProphecyUser user = ProphecyUserOf(q);
 				List<JsonObject> ranks = ProphecyRanking(q);
 				int index = ranks.FindIndex(r => (bool)r["isMy"]);
-				return new JsonObject { ["id"] = index + 1, ["userId"] = 1, ["ranking"] = (int)ranks[index]["ranking"], ["rankingIndex"] = index,
+				return new JsonObject { ["id"] = index + 1, ["userId"] = ranks[index]["userId"].GetValue<int>(), ["ranking"] = (int)ranks[index]["ranking"], ["rankingIndex"] = index,
 					["upperPositionPercent"] = Math.Round(100.0 * (index + 1) / ranks.Count, 1), ["hitCount"] = user.hit_count,
 					["confidenceHitCount"] = user.confidence_hit_count, ["answerCount"] = user.answer_count, ["userTotal"] = ranks.Count };
 			});
@@ -353,23 +353,21 @@ namespace GameServer
 
 		}
 
-		/// <summary>The hit ranking: the user among a few classmates, by hit rate then hits; rank 1 first, each row's id
-		/// its rank.</summary>
+		/// <summary>The hit ranking: the user among the classmates (RoutesSocial.cs, their records), by hit rate then hits;
+		/// rank 1 first, each row's id its rank.</summary>
 		List<JsonObject> ProphecyRanking(JsonObject q)
 		{
 			ProphecyUser user = ProphecyUserOf(q);
-			var rows = new List<(string name, int user_id, int hits, int confident, int answers, bool my)>
-			{
-				("Ayame", 2, 6, 2, 10, false), ("Botan", 3, 4, 1, 10, false), ("Chidori", 4, 2, 0, 8, false), ("Daria", 5, 1, 0, 5, false),
-				("You", 1, user.hit_count, user.confidence_hit_count, user.answer_count, true),
-			};
+			SocialState social = Social(q);
+			var rows = classmates.Select(c => (player: c, hits: c.hits, confident: c.confident_hits, answers: c.results))
+				.Append((player: social.me, hits: user.hit_count, confident: user.confidence_hit_count, answers: user.answer_count)).ToList();
 			double Rate(int hits, int answers) { return answers == 0 ? 0 : Math.Round((double)hits / answers, 3); }
 			rows.Sort((a, b) => Rate(b.hits, b.answers) != Rate(a.hits, a.answers) ? Rate(b.hits, b.answers).CompareTo(Rate(a.hits, a.answers)) : b.hits.CompareTo(a.hits));
 			var list = new List<JsonObject>();
 			for (int i = 0; i < rows.Count; i++)
-				list.Add(new JsonObject { ["userId"] = rows[i].user_id, ["id"] = i + 1, ["userName"] = rows[i].name, ["level"] = 1, ["ranking"] = i + 1,
-					["rankingIndex"] = i, ["hitaverage"] = Rate(rows[i].hits, rows[i].answers), ["hitCount"] = rows[i].hits,
-					["confidenceHitCount"] = rows[i].confident, ["isMy"] = rows[i].my, ["isFriend"] = false });
+				list.Add(new JsonObject { ["userId"] = rows[i].player.user_id, ["id"] = i + 1, ["userName"] = rows[i].player.name, ["level"] = rows[i].player.level,
+					["ranking"] = i + 1, ["rankingIndex"] = i, ["hitaverage"] = Rate(rows[i].hits, rows[i].answers), ["hitCount"] = rows[i].hits,
+					["confidenceHitCount"] = rows[i].confident, ["isMy"] = rows[i].player == social.me, ["isFriend"] = social.friends.Contains(rows[i].player.friend_id) });
 			return list;
 		}
 	}

@@ -22,8 +22,8 @@ namespace GameServer
 			public int contribution;
 			public string introduction = "";
 			public string birthday = "";
-			/// <summary>The player's prophecy record: results seen, and hits among them.</summary>
-			public int results, hits;
+			/// <summary>The player's prophecy record: results seen, hits among them, and confident hits among those.</summary>
+			public int results, hits, confident_hits;
 		}
 
 		/// <summary>What the social endpoints keep for one account's player.</summary>
@@ -44,7 +44,7 @@ namespace GameServer
 		public readonly List<SocialPlayer> classmates = Enumerable.Range(1, 5).Select(i => new SocialPlayer
 		{
 			user_id = 1000 + i, name = "Classmate " + i, friend_id = (2000000000 + 1000 + i).ToString(), sex = 1 + i % 2,
-			level = 10 - i, contribution = 600 - 100 * i, introduction = "Hello from classmate " + i, results = 8 + 2 * i, hits = 6 - i,
+			level = 10 - i, contribution = 600 - 100 * i, introduction = "Hello from classmate " + i, results = 8 + 2 * i, hits = 6 - i, confident_hits = (6 - i) / 2,
 		}).ToList();
 
 		readonly Dictionary<Player, SocialState> social_ = new Dictionary<Player, SocialState>();

@@ -171,27 +171,36 @@ namespace Academy.Tests {
 			});
 		}
 
-		/// <summary>Records: the ranking button asks the player's rank first, then the ranking from two ranks above it,
-		/// and its rows show the server's ranking.</summary>
+		/// <summary>Records: the ranking button asks the player's rank first, then the ranking from two ranks above it;
+		/// its rows show the server's ranking of the player (by name and level) among the classmates, and a classmate's
+		/// row opens their detail.</summary>
 		[Fact]
 		public void RecordsShowTheRankingAroundThePlayer() {
-			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path, (_, player) => (player.name, player.level) = ("Player", 3))) {
 				RegisterMyRecord();
 				GameSystem.scene_manager.NextScene((int)SceneName.MyRecord);
 				var state = (Academy.MyRecord.MyRecordState)null;
 				Assert.True(Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<Academy.MyRecord.MyRecordState>())?.mainState is Academy.MyRecord.MyRecordState.IdleState
 					&& GameSystem.daily_print.is_end, 600));
 				var manager = ((Academy.MyRecord.MyRecordController)GameSystem.scene_controller).myrecord_manager_;
-				Engine.Run(5);
-				manager.my_record_rank.ranking_button.SendMessage("OnClick");
-				Assert.True(Engine.RunUntil(() => state.mainState is Academy.MyRecord.MyRecordState.RankingState, 600));
-				Assert.Equal(5, manager.ranking_obj.my_recode_data.id);
-				Assert.Equal(3, manager.ranking_obj.begin_rank);
+				Assert.True(SceneKit.Tap(() => manager.my_record_rank.ranking_button, () => state.mainState is Academy.MyRecord.MyRecordState.RankingState));
+				// No result seen yet: the player is last, below every classmate.
+				int own = server.classmates.Count + 1;
+				Assert.Equal(own, manager.ranking_obj.my_recode_data.id);
+				Assert.Equal(own - 2, manager.ranking_obj.begin_rank);
 				var rows = Rows<Academy.MyRecord.RecodeRankingItem>().Where(r => r.gameObject.activeInHierarchy)
-					.Select(r => SceneKit.Get<global::API.RecodeRankingData.RecodeData>(r, "item_data_"))
-					.OrderBy(d => d.ranking).ToList();
-				Assert.Equal(new[] { 3, 4, 5 }, rows.Select(d => d.ranking));
-				Assert.True(rows.Last().isMy);
+					.OrderBy(r => SceneKit.Get<global::API.RecodeRankingData.RecodeData>(r, "item_data_").ranking).ToList();
+				Assert.Equal(new[] { own - 2, own - 1, own }, rows.Select(r => SceneKit.Get<global::API.RecodeRankingData.RecodeData>(r, "item_data_").ranking));
+				Assert.True(SceneKit.Get<global::API.RecodeRankingData.RecodeData>(rows.Last(), "item_data_").isMy);
+				Assert.Equal(("Player", "Lv3"), (SceneKit.Get<UILabel>(rows.Last(), "name_label_").text, SceneKit.Get<UILabel>(rows.Last(), "level_label_").text));
+
+				// The row above the player's is the classmate with the lowest hit rate: it opens their detail.
+				GameServer.Server.SocialPlayer last = server.classmates.Last();
+				Assert.Equal(last.name, SceneKit.Get<UILabel>(rows[1], "name_label_").text);
+				var detail = ((Academy.MyRecord.MyRecordController)GameSystem.scene_controller).character_detail_controller;
+				Assert.True(SceneKit.Tap(() => rows[1], () => detail.GetComponentInChildren<Academy.CharacterDetail.CharacterDetailState>().mainState is Academy.CharacterDetail.CharacterDetailState.IdleState
+					&& detail.friend_profile.gameObject.activeSelf), SocialScene.Trace());
+				Assert.Equal(last.name, detail.user_name_label.text);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
