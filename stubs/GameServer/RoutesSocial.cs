@@ -188,14 +188,17 @@ namespace GameServer
 				SocialPlayer p = classmates.Find(c => c.user_id == user_id) ?? s.me;
 				if (p == s.me) s.me.user_id = user_id;
 				int private_rank = PrivateOrder(s).IndexOf(p) + 1;
+				// The player wears the account's hair, face and clothes (as login gives them) and muffler.
+				JsonObject equipments = Equipments(p.sex);
+				if (p == s.me) foreach (var part in LoginEquipment(AccountOf(q))) equipments[part.Key] = part.Value.DeepClone();
 				return new JsonObject
 				{
 					["userId"] = p.user_id, ["userName"] = p.name, ["privateRank"] = private_rank, ["contribution"] = p.contribution,
 					["degreeOfContribution"] = p.contribution.ToString(), ["isFriend"] = s.friends.Contains(p.friend_id), ["friendId"] = p.friend_id,
 					["classRankId"] = 1, ["rank"] = ClassId, ["bigArcanaPoint"] = classmates.Sum(c => c.contribution) + s.me.contribution,
 					["colorId"] = 1, ["classId"] = ClassId, ["introduction"] = p.introduction,
-					["degrees"] = new JsonArray(new JsonObject { ["degreeId"] = 1, ["degreeName"] = "" }), ["equipments"] = Equipments(p.sex),
-					["mufflerFlag"] = 0, ["sex"] = p.sex, ["maxPrivateRank"] = private_rank, ["maxClassRank"] = ClassId,
+					["degrees"] = new JsonArray(new JsonObject { ["degreeId"] = 1, ["degreeName"] = "" }), ["equipments"] = equipments,
+					["mufflerFlag"] = p == s.me ? AccountOf(q).muffler : 0, ["sex"] = p.sex, ["maxPrivateRank"] = private_rank, ["maxClassRank"] = ClassId,
 					["dispPrivateRank"] = private_rank, ["dispClassRank"] = ClassId,
 				};
 			});

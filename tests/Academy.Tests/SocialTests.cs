@@ -293,15 +293,23 @@ namespace Academy.Tests {
 			}
 		}
 
+		/// <summary>The own profile shows the player as the account has them (character making's hair, a hat worn, the
+		/// muffler on); with no birthday yet, its button registers the birthday and sex.</summary>
 		[Fact]
 		public void ProfileRegistersTheBirthdayAndSex() {
-			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
+			using (GameServer.Server server = SocialScene.Boot(folder_.path, player => {
+				(player.hair_id, player.face_id, player.muffler) = (10200200, 10300102, 1);
+				player.worn.Add(10900100);
+			})) {
 				SceneKit.Register(SceneName.Profile, BuildProfile, true);
 				GameSystem.scene_manager.NextScene((int)SceneName.Profile);
 				CharacterDetailController detail = null;
 				Assert.True(Engine.RunUntil(() => (detail = UnityEngine.Object.FindObjectOfType<ProfileContrller>()?.character_detail_contrller) != null
 					&& detail.user_profile.gameObject.activeSelf, Host.WaitFrames), SocialScene.Trace());
 				var state = detail.GetComponentInChildren<CharacterDetailState>();
+				var avatar = SceneKit.Get<List<Academy.CharacterAvatar.AvatarData>>(SceneKit.Get<CharacterCoordinator>(detail.character_detail_avater, "coordinator_"), "avatar_data_list");
+				Assert.Equal(new[] { (2, 0), (1, 0), (1, 0) }, new[] { Academy.CharacterAvatar.AvatarCategory.hair, Academy.CharacterAvatar.AvatarCategory.hat,
+					Academy.CharacterAvatar.AvatarCategory.muffler }.Select(c => avatar.Where(a => a.avatar_category_id == (int)c).Select(a => (a.avatar_id, a.avatar_color_id)).Single()));
 
 				// No birthday yet: its button opens the sex and birthday input; OK asks to confirm, then sends both.
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(detail.user_profile, "birthday_button_"), () => state.mainState is CharacterDetailState.UserBirthdayInputState), SocialScene.Trace());
