@@ -134,14 +134,17 @@ namespace GameServer
 					["schedules"] = new JsonArray(new JsonObject { ["startTime"] = now, ["endTime"] = now + 7 * 86400, ["blurTime"] = now, ["nowBattle"] = false, ["nowTime"] = now, ["koUserId"] = -1, ["foundUserId"] = -1 }),
 				};
 			});
-			// Class ranking: class k has the k-th most points; the player's class is ClassId.
+			// Class ranking: class k has the k-th most points; the player's class is ClassId, its points its members'
+			// contributions (as class/info gives them).
 			Route("class/classRanking", q =>
 			{
+				SocialState s = Social(q);
 				JsonObject d = Data(q);
 				int begin = Math.Max(1, d["beginRanking"]?.GetValue<int>() ?? 1), count = d["rankingCount"]?.GetValue<int>() ?? 30;
 				var ranks = new JsonArray(Enumerable.Range(begin, Math.Max(0, Math.Min(count, ClassTotal - begin + 1))).Select(k => (JsonNode)new JsonObject
 				{
-					["rank"] = k, ["classRankId"] = 1, ["classId"] = k, ["colorId"] = 1 + k % 5, ["bigArcanaPoint"] = (ClassTotal + 1 - k) * 100,
+					["rank"] = k, ["classRankId"] = 1, ["classId"] = k, ["colorId"] = 1 + (k - 1) % 5,
+					["bigArcanaPoint"] = k == ClassId ? classmates.Sum(p => p.contribution) + s.me.contribution : (ClassTotal + 1 - k) * 100,
 					["isMyClass"] = k == ClassId, ["dispRank"] = k,
 				}).ToArray());
 				return new JsonObject { ["ranks"] = ranks, ["summaryTime"] = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss"), ["maxRank"] = ClassTotal };

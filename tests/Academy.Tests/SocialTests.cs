@@ -256,7 +256,11 @@ namespace Academy.Tests {
 					Assert.True(rows.Single(r => r.rank == own).is_self);
 				} else {
 					Assert.Equal(Enumerable.Range(1, GameServer.Server.ClassTotal), rows.Select(r => r.rank));
-					Assert.Equal(GameServer.Server.ClassId, rows.Single(r => r.applicable).classId);
+					// The class's row shows the points and colour the class detail shows.
+					var mine = rows.Single(r => r.applicable);
+					Assert.Equal(GameServer.Server.ClassId, mine.classId);
+					Assert.StartsWith(mine.point.ToString("#,0") + "\r", SceneKit.Get<UILabel>(controller.detail, "arcana_point_").text);
+					Assert.Equal("classcolor_" + mine.class_color.ToString("D3"), SceneKit.Get<UISprite>(SceneKit.Get<object>(controller.detail, "class_color_icon_data_"), "color_").spriteName);
 				}
 				Assert.True(Engine.ExceptionCount == 0, SocialScene.Trace());
 			}
