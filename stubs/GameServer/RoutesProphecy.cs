@@ -109,7 +109,7 @@ namespace GameServer
 		}
 
 		/// <summary>The player's friends who bet on a prophecy: their bets on it, how many rode on each, and their hit rates
-		/// (in percent, over the settled prophecies they bet on: all, and those of this prophecy's type).</summary>
+		/// (in percent: all, their record's; and over the settled prophecies of this prophecy's type they bet on).</summary>
 		JsonArray ProphecyFriends(JsonObject q, Prophecy p)
 		{
 			var list = new JsonArray();
@@ -126,7 +126,7 @@ namespace GameServer
 					return settled.Count == 0 ? 0 : 100.0 * settled.Count(x => x.others.Any(b => b.user_id == f.user_id && b.answer_id == x.correct)) / settled.Count;
 				}
 				list.Add(new JsonObject { ["friendId"] = f.user_id, ["friendName"] = f.name, ["friendLevel"] = f.level, ["iconSrc"] = "",
-					["friendAllPercent"] = Rate(x => true), ["friendJanePercent"] = Rate(x => x.type == p.type), ["friendAnswers"] = answers });
+					["friendAllPercent"] = f.results == 0 ? 0 : 100.0 * f.hits / f.results, ["friendJanePercent"] = Rate(x => x.type == p.type), ["friendAnswers"] = answers });
 			}
 			return list;
 		}

@@ -555,6 +555,8 @@ namespace Academy.Tests {
 				Component row = null;
 				Assert.True(Engine.RunUntil(() => (row = Rows<Academy.Prophecy.ProphecyFriend>().FirstOrDefault(r => r.transform.parent == SceneKit.Get<Transform>(list, "list_parent_trans_"))) != null, 60));
 				Assert.Equal(friend.name, SceneKit.Get<UILabel>(SceneKit.Get<object>(row, "param_obj_"), "name_label_").text);
+				// Their hit rate is their record's, as the friend list shows it.
+				Assert.Equal(friend.hits * 100 / friend.results, SceneKit.Get<Academy.Common.SpriteNumber>(SceneKit.Get<object>(row, "param_obj_"), "all_hit_sprite_").GetNum());
 				foreach (Component button in new[] { row, SceneKit.Get<Component>(list, "friend_select_button_"), SceneKit.Get<Component>(SceneKit.Get<Component>(popup, "popup_button_"), "finish_button_") }) {
 					Engine.Run(10);
 					SceneKit.Click(button);
