@@ -118,12 +118,13 @@ namespace GameServer
 			{
 				SocialState s = Social(q);
 				int private_rank = PrivateOrder(s).IndexOf(s.me) + 1;
-				// The player sits among the classmates once the server knows their id.
+				// The player sits among the classmates once the server knows their id, under the title in their first slot.
+				int title = AccountOf(q).titles.FirstOrDefault();
 				var users = new JsonArray(classmates.Concat(s.me.user_id != 0 ? new[] { s.me } : new SocialPlayer[0]).Select(p => (JsonNode)new JsonObject
 				{
 					["userId"] = p.user_id, ["sex"] = p.sex, ["iconSrc"] = "", ["userName"] = p.name, ["level"] = p.level,
-					["degreeOfContribution"] = p.contribution.ToString(), ["degreeId"] = 0, ["degreeName"] = "", ["introduction"] = p.introduction,
-					["isFriend"] = s.friends.Contains(p.friend_id),
+					["degreeOfContribution"] = p.contribution.ToString(), ["degreeId"] = p == s.me ? title : 0,
+					["degreeName"] = p == s.me ? room_titles_.Find(t => t.id == title)?.name ?? "" : "", ["introduction"] = p.introduction, ["isFriend"] = s.friends.Contains(p.friend_id),
 				}).ToArray());
 				long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 				return new JsonObject

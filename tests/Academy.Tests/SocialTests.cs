@@ -184,11 +184,13 @@ namespace Academy.Tests {
 
 		[Fact]
 		public void ClassRoomShowsTheClassmatesAndTheirTweets() {
-			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
+			using (GameServer.Server server = SocialScene.Boot(folder_.path, player => { player.titles_held.Add(2); player.titles = new List<int> { 2, 1 }; })) {
 				ClassRoomState state = EnterClassRoom();
 				Assert.Equal(new[] { "class/info", "class/tweet" }, server.requests.Where(r => r.StartsWith("class/")));
 				var controller = (ClassRoomController)GameSystem.scene_controller;
 				Assert.Equal(server.classmates.Select(p => (uint)p.user_id).Append((uint)server.PlayerOf(GameConfig.SessionID).user_id), controller.member_list.character_icon_object_list.Select(i => i.member_param.userId));
+				// The player's card shows the title they set (the second title, in the first slot).
+				Assert.Equal("占い好き", SceneKit.Get<UILabel>(controller.member_list.character_icon_object_list.Last(), "degree_").text);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
