@@ -134,6 +134,8 @@ namespace GameServer
 					List<Prophecy> seen = prophecies.Where(p => p.type == category && prophecy.seen.Contains(p.id)).ToList();
 					return new JsonArray(seen.Count(p => prophecy.bets.Any(b => b.prediction_id == p.id && b.answer_id == p.correct)), seen.Count);
 				};
+				// The week's record is the player's row of the hit ranking (RoutesProphecy.cs), counted weekly.
+				JsonObject week = ProphecyRanking(q).Find(r => (bool)r["isMy"]);
 				return new JsonObject
 				{
 					["battleBadge"] = AccountOf(q).saved_battles.Count, ["friendBadge"] = social.received.Count, ["storyBadge"] = stories, ["newPredictionBadge"] = 0,
@@ -148,7 +150,8 @@ namespace GameServer
 					["classPoint"] = classmates.Sum(p => p.contribution) + social.me.contribution, ["privatePoint"] = social.me.contribution,
 					["classMaxRanking"] = 0, ["maxRanking"] = 0, ["bestRecordRanking"] = 0,
 					["bestHitMagnification"] = 0.0, ["loginCnt"] = 1, ["bigArcanaFound"] = false, ["information"] = "",
-					["weekly_info"] = new JsonObject { ["startDate"] = Today(0), ["endDate"] = Today(6), ["hitrate"] = 0, ["successtimes"] = 0, ["nowRecord"] = 0 },
+					["weekly_info"] = new JsonObject { ["startDate"] = Today(0), ["endDate"] = Today(6), ["hitrate"] = (int)(100 * (double)week["hitaverage"]), ["successtimes"] = 0,
+						["nowRecord"] = (int)week["ranking"] },
 					["moonFragmentArtemisGacha"] = 0, ["amethystRareGacha"] = 0, ["ticketNormalGacha"] = 0, ["rareGachaCnt"] = 0,
 				};
 			});

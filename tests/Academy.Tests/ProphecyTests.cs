@@ -131,9 +131,9 @@ namespace Academy.Tests {
 			}, true);
 		}
 
-		/// <summary>The MyRecord scene: controller and state machine, the record manager (paging, rank, chart, sheet,
-		/// ranking list, the record table with its ten heads and the label it places on each) and the page counter and
-		/// ranking row prefabs.</summary>
+		/// <summary>The MyRecord scene: controller and state machine, the record manager (paging, the week's page with its
+		/// two figures, chart, sheet, ranking list, the record table with its ten heads and the label it places on each) and
+		/// the page counter and ranking row prefabs.</summary>
 		internal static void RegisterMyRecord() {
 			SceneKit.Register(SceneName.MyRecord, center => {
 				SceneKit.Atlases(center, "Common", "Prophecy");
@@ -151,6 +151,8 @@ namespace Academy.Tests {
 					Host.Set(m, "ranking_obj_", ranking.GetComponent<Academy.MyRecord.RecodeRanking>());
 					Host.Set(m, "ranking_object_", ranking);
 					Host.Fill(m, manager.transform);
+					// The week's page: its hit rate and success count labels.
+					Host.Set(m.my_record_rank, "num_label", SceneKit.Labels(m.my_record_rank.transform, 2).ToArray());
 					var table = Host.Blank("record_table", manager.transform, typeof(Academy.MyRecord.MyRecordTableManager)).GetComponent<Academy.MyRecord.MyRecordTableManager>();
 					Host.Set(table, "record_head", Enumerable.Range(0, 10).Select(i => Host.Blank("record_head" + i, table.transform)).ToArray());
 					Host.Set(table, "label_obj", SceneKit.Object("record_label", table.transform, typeof(Academy.MyRecord.MyRecordLabel)));
@@ -171,36 +173,40 @@ namespace Academy.Tests {
 			});
 		}
 
-		/// <summary>Records: the ranking button asks the player's rank first, then the ranking from two ranks above it;
-		/// its rows show the server's ranking of the player (by name and level) among the classmates, and a classmate's
-		/// row opens their detail.</summary>
+		/// <summary>Records: the week's page shows the player's hit rate and place; the ranking button asks the player's
+		/// rank first, then the ranking from two ranks above it; its rows show the server's ranking of the player (by name
+		/// and level) among the classmates, and a classmate's row opens their detail.</summary>
 		[Fact]
 		public void RecordsShowTheRankingAroundThePlayer() {
-			using (GameServer.Server server = ProphecyScene.Boot(folder_.path, (_, player) => (player.name, player.level) = ("Player", 3))) {
+			// One hit in ten results: 10 %, between the fourth classmate (2 in 16) and the fifth (1 in 18).
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path, (s, player) => {
+				(player.name, player.level) = ("Player", 3);
+				(s.ProphecyUserOf(player).answer_count, s.ProphecyUserOf(player).hit_count) = (10, 1);
+			})) {
 				RegisterMyRecord();
 				GameSystem.scene_manager.NextScene((int)SceneName.MyRecord);
 				var state = (Academy.MyRecord.MyRecordState)null;
 				Assert.True(Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<Academy.MyRecord.MyRecordState>())?.mainState is Academy.MyRecord.MyRecordState.IdleState
 					&& GameSystem.daily_print.is_end, 600));
 				var manager = ((Academy.MyRecord.MyRecordController)GameSystem.scene_controller).myrecord_manager_;
+				const int own = 5;
+				Assert.Equal(("10", "No. " + own), (SceneKit.Get<UILabel[]>(manager.my_record_rank, "num_label")[0].text, SceneKit.Get<UILabel>(manager.my_record_rank, "current_text").text));
 				Assert.True(SceneKit.Tap(() => manager.my_record_rank.ranking_button, () => state.mainState is Academy.MyRecord.MyRecordState.RankingState));
-				// No result seen yet: the player is last, below every classmate.
-				int own = server.classmates.Count + 1;
 				Assert.Equal(own, manager.ranking_obj.my_recode_data.id);
 				Assert.Equal(own - 2, manager.ranking_obj.begin_rank);
 				var rows = Rows<Academy.MyRecord.RecodeRankingItem>().Where(r => r.gameObject.activeInHierarchy)
 					.OrderBy(r => SceneKit.Get<global::API.RecodeRankingData.RecodeData>(r, "item_data_").ranking).ToList();
-				Assert.Equal(new[] { own - 2, own - 1, own }, rows.Select(r => SceneKit.Get<global::API.RecodeRankingData.RecodeData>(r, "item_data_").ranking));
-				Assert.True(SceneKit.Get<global::API.RecodeRankingData.RecodeData>(rows.Last(), "item_data_").isMy);
-				Assert.Equal(("Player", "Lv3"), (SceneKit.Get<UILabel>(rows.Last(), "name_label_").text, SceneKit.Get<UILabel>(rows.Last(), "level_label_").text));
+				Assert.Equal(new[] { own - 2, own - 1, own, own + 1 }, rows.Select(r => SceneKit.Get<global::API.RecodeRankingData.RecodeData>(r, "item_data_").ranking));
+				Assert.True(SceneKit.Get<global::API.RecodeRankingData.RecodeData>(rows[2], "item_data_").isMy);
+				Assert.Equal(("Player", "Lv3"), (SceneKit.Get<UILabel>(rows[2], "name_label_").text, SceneKit.Get<UILabel>(rows[2], "level_label_").text));
 
-				// The row above the player's is the classmate with the lowest hit rate: it opens their detail.
-				GameServer.Server.SocialPlayer last = server.classmates.Last();
-				Assert.Equal(last.name, SceneKit.Get<UILabel>(rows[1], "name_label_").text);
+				// The row above the player's is the fourth classmate's: it opens their detail.
+				GameServer.Server.SocialPlayer above = server.classmates[3];
+				Assert.Equal(above.name, SceneKit.Get<UILabel>(rows[1], "name_label_").text);
 				var detail = ((Academy.MyRecord.MyRecordController)GameSystem.scene_controller).character_detail_controller;
 				Assert.True(SceneKit.Tap(() => rows[1], () => detail.GetComponentInChildren<Academy.CharacterDetail.CharacterDetailState>().mainState is Academy.CharacterDetail.CharacterDetailState.IdleState
 					&& detail.friend_profile.gameObject.activeSelf), SocialScene.Trace());
-				Assert.Equal(last.name, detail.user_name_label.text);
+				Assert.Equal(above.name, detail.user_name_label.text);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
