@@ -85,8 +85,8 @@ namespace GameServer
 
 		static JsonObject Equipments(int sex)
 		{
-			// Equipment ids: sex, category (2 digits), item (3), colour (2).
-			Func<int, JsonObject> part = category => new JsonObject { ["equipId"] = sex * 10000000 + category * 100000 + 100, ["equipName"] = "" };
+			// Equipment ids: sex, category (2 digits), item (3), colour (2); named as login names the clothes.
+			JsonObject part(int category) { int id = sex * 10000000 + category * 100000 + 100; return new JsonObject { ["equipId"] = id, ["equipName"] = "equip " + id }; }
 			return new JsonObject { ["face"] = part(3), ["hair"] = part(2), ["wear"] = part(5) };
 		}
 

@@ -160,6 +160,8 @@ namespace Academy.Tests {
 					&& detail.GetComponentInChildren<CharacterDetailState>().mainState is CharacterDetailState.IdleState && detail.friend_profile.gameObject.activeSelf), SocialScene.Trace());
 				Assert.Equal(friend.name, detail.user_name_label.text);
 				Assert.True(detail.character_detail_data.isFriend);
+				// Their profile names the clothes they wear.
+				Assert.Equal("equip " + detail.character_detail_data.equipments.wear.equipId, SceneKit.Get<List<UILabel>>(detail.friend_profile, "equipment_label_list_")[2].text);
 
 				// Back on the list, its remove button (after the confirmation) ends the friendship.
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(GameSystem.header, "back_button_"), () => state.mainState is FriendState.FriendListState), SocialScene.Trace());
