@@ -191,6 +191,9 @@ namespace Academy.Tests {
 				Assert.Equal(new[] { "class/info", "class/tweet" }, server.requests.Where(r => r.StartsWith("class/")));
 				var controller = (ClassRoomController)GameSystem.scene_controller;
 				Assert.Equal(server.classmates.Select(p => (uint)p.user_id).Append((uint)server.PlayerOf(GameConfig.SessionID).user_id), controller.member_list.character_icon_object_list.Select(i => i.member_param.userId));
+				// The class's tweets run on the share panel's time line.
+				Assert.Equal(server.classmates.Take(2).Select(p => p.name + ":" + p.introduction),
+					SceneKit.Get<List<string>>(controller.sns.time_line, "text_data_"));
 				// The player's card shows the title they set (the second title, in the first slot).
 				Assert.Equal("占い好き", SceneKit.Get<UILabel>(controller.member_list.character_icon_object_list.Last(), "degree_").text);
 				Assert.Equal(0, Engine.ExceptionCount);
