@@ -14,8 +14,9 @@ namespace GameServer
 	public partial class Server
 	{
 		/// <summary>The plain attack every card knows (type Normal, one enemy, its power as damage), a sure
-		/// poisoning of one enemy (type Poison, effect only) and the player's skill (a magic attack on one enemy).</summary>
-		public const int AttackSkill = 36, PoisonSkill = 50, PlayerSkill = 40;
+		/// poisoning of one enemy (type Poison, effect only), the player's skill (a magic attack on one enemy) and the skill
+		/// of the shop's skill item (a player item: the battle takes ids from 10001 as items).</summary>
+		public const int AttackSkill = 36, PoisonSkill = 50, PlayerSkill = 40, ItemSkill = 10001;
 
 		/// <summary>A card's row in the master data: its base stats and the skill in its seven slots.</summary>
 		public class ArcanaRow
@@ -100,9 +101,9 @@ namespace GameServer
 			return string.Format("CardMinorArcana_0{0:D2}{1:D2}{2:D2}.png", suit / Numbers, (id - 1) % Ranks, suit % Numbers);
 		}
 
-		/// <summary>The skills (SkillData): the skill item the shop sells (6), the plain attack, the poisoning and the player's
+		/// <summary>The skills (SkillData): the skill item the shop sells (ItemSkill), the plain attack, the poisoning and the player's
 		/// magic attack (5 MP).</summary>
-		const string SkillMaster = "[{\"id\":6,\"name\":\"item skill\",\"target\":1,\"probability\":100,\"color\":1},{\"id\":36,\"name\":\"attack\",\"type\":1,\"normal_attack\":true,\"physics_attack\":true,\"target\":1,\"attack_count\":1,\"probability\":100,\"color\":0},"
+		const string SkillMaster = "[{\"id\":10001,\"name\":\"item skill\",\"target\":1,\"probability\":100,\"color\":1},{\"id\":36,\"name\":\"attack\",\"type\":1,\"normal_attack\":true,\"physics_attack\":true,\"target\":1,\"attack_count\":1,\"probability\":100,\"color\":0},"
 			+ "{\"id\":50,\"name\":\"poison\",\"type\":3,\"buff_only\":true,\"target\":1,\"attack_count\":1,\"probability\":100,\"color\":1},"
 			+ "{\"id\":40,\"name\":\"magic\",\"type\":1,\"magic_attack\":true,\"mp\":5,\"target\":1,\"attack_count\":1,\"probability\":100,\"color\":2}]";
 

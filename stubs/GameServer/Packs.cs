@@ -115,7 +115,7 @@ namespace GameServer
 			// Every skill's script is the same blank one (its hits' damage shown, then the turn goes on): skill 0's, served
 			// under the names of the master data's skills and of the battle's fixed skills (ArcanaBattleSkill.SkillIDtoLuaFileName).
 			if (cdn_files_.TryGetValue("ArcanaBattle/skill/skill_000.lua", out byte[] skill_script))
-				foreach (string skill in new[] { AttackSkill, PlayerSkill, PoisonSkill }.Select(id => "skill_" + id.ToString("D3")).Concat(new[] { "StatusAdmire", "AutoSelfRecover", "Survival", "SpecialSkill" }))
+				foreach (string skill in new[] { AttackSkill, PlayerSkill, PoisonSkill, ItemSkill }.Select(id => "skill_" + id.ToString("D3")).Concat(new[] { "StatusAdmire", "AutoSelfRecover", "Survival", "SpecialSkill" }))
 					CdnFile("ArcanaBattle/skill/" + skill + ".lua", skill_script, true);
 		}
 	}

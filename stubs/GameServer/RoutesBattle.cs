@@ -4,7 +4,8 @@
 // DeckDecision.cs, BattleTurn.cs, FriendInformation.cs).
 // Minor battles are fought by the client's own simulation; the server only keeps score: the deck, the enemy's HP
 // and capture rate, experience for the deck and the captured arcana at the end (which the capture roulette shows).
-// Continues and all-dead saves are paid from the account's wallet (Accounts.cs).
+// Continues and all-dead saves are paid from the account's wallet (Accounts.cs). The answers list the skill items the
+// account bought (RoutesShop.cs); battle/end and an all-dead save take off those they report used.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -71,7 +72,7 @@ namespace GameServer
 					["playerSkills"] = new JsonArray(),
 					["discovery"] = 0,
 					["isOverSavedBattleMaxNum"] = account.saved_battles.Count >= 10 ? 1 : 0,
-					["skillItem"] = new JsonArray(),
+					["skillItem"] = SkillItems(q),
 				};
 			});
 			Route("deck/selection", q =>
@@ -106,6 +107,7 @@ namespace GameServer
 				Player account = AccountOf(q);
 				BattleInPlay battle = account.battle;
 				if (battle == null) return new JsonObject { ["code"] = 30002 };
+				SkillItems(q);	// the skill items it reports used are taken off
 				int damage = BattleInt(d, "damage");
 				battle.hp = Math.Max(0, battle.hp - Math.Max(0, damage));
 				Dictionary<int, BattleArcana> battle_arcanas = account.arcana;
@@ -154,7 +156,7 @@ namespace GameServer
 				// A continue costs 100 amethyst; the client keeps the amethyst it is sent as its whole (paid and free).
 				Player account = AccountOf(q);
 				if (!Pay(account, 1, 100, 0)) return new JsonObject { ["code"] = 30000 };
-				return new JsonObject { ["battleResponse"] = new JsonObject { ["amethyst"] = account.amethyst + account.free_amethyst, ["freeAmethyst"] = 0, ["gold"] = account.gold }, ["skillItem"] = new JsonArray() };
+				return new JsonObject { ["battleResponse"] = new JsonObject { ["amethyst"] = account.amethyst + account.free_amethyst, ["freeAmethyst"] = 0, ["gold"] = account.gold }, ["skillItem"] = SkillItems(q) };
 			});
 			Route("arcana/restRecover", q =>
 			{
@@ -196,7 +198,7 @@ namespace GameServer
 				if (!account.battles.TryGetValue(id, out BattleInPlay battle)) return new JsonObject { ["code"] = 30002 };
 				if (!Pay(account, 1, 300, 0)) return new JsonObject { ["code"] = 30000 };
 				if (!account.saved_battles.Exists(b => b.id == id)) account.saved_battles.Add(battle);
-				return new JsonObject { ["savedBattle"] = SmallArcanas(account), ["battleSaveAllDeadResponse"] = new JsonObject { ["amethyst"] = account.amethyst + account.free_amethyst }, ["skillItem"] = new JsonArray() };
+				return new JsonObject { ["savedBattle"] = SmallArcanas(account), ["battleSaveAllDeadResponse"] = new JsonObject { ["amethyst"] = account.amethyst + account.free_amethyst }, ["skillItem"] = SkillItems(q) };
 			});
 			Route("arcana/dispLock", q => ArcanaFlag(q, a => a.disp_rank = BattleInt(Data(q), "dispRank")));
 			Route("arcana/clearNewEvolve", q => ArcanaFlag(q, a => { a.is_new = 0; a.is_evolve = 0; }));
@@ -216,6 +218,19 @@ namespace GameServer
 			var small = new JsonArray();
 			foreach (BattleInPlay b in account.saved_battles) small.Add(new JsonObject { ["iconId"] = b.arcana_id, ["capturePercent"] = b.capture_rate, ["savedAt"] = 0 });
 			return new JsonObject { ["smallArcanas"] = small };
+		}
+
+		/// <summary>The account's skill items as the battle's answers send them (the shop's item and its skill), less those the
+		/// request reports used (skillItemData: id, use).</summary>
+		JsonArray SkillItems(JsonObject q)
+		{
+			Dictionary<int, int> held = ShopUserOf(q).skill_items;
+			foreach (JsonNode used in Data(q)["skillItemData"] as JsonArray ?? new JsonArray())
+			{
+				int id = BattleInt(used.AsObject(), "id");
+				if (held.ContainsKey(id)) held[id] = Math.Max(0, held[id] - BattleInt(used.AsObject(), "use"));
+			}
+			return List(held.Select(p => (JsonNode)new JsonObject { ["itemId"] = p.Key, ["quantity"] = p.Value, ["skillId"] = ShopSkills.First(s => s.id == p.Key).skill }));
 		}
 
 		/// <summary>A held arcana as the answers send it, its suit, number and rank by its id (CardOf).</summary>

@@ -56,9 +56,11 @@ namespace GameServer
 		uint next_trans_id_ = 1000;
 
 		/// <summary>The shop's part of the account a request comes from (by its sessionId).</summary>
-		public ShopUser ShopUserOf(string session_id)
+		public ShopUser ShopUserOf(string session_id) { return ShopUserOf(AccountOf(session_id)); }
+
+		/// <summary>The shop's part of an account.</summary>
+		public ShopUser ShopUserOf(Player account)
 		{
-			Player account = AccountOf(session_id);
 			lock (shop_users_)
 			{
 				if (!shop_users_.TryGetValue(account, out var user)) shop_users_[account] = user = new ShopUser();
@@ -181,7 +183,7 @@ namespace GameServer
 					["skill"] = List(ShopSkills.Select(s => (JsonNode)new JsonObject
 					{
 						["buyAmethyst"] = s.amethyst, ["buyGold"] = s.gold, ["id"] = s.id, ["name"] = "item " + s.id, ["newFlag"] = 0,
-						["description"] = "", ["skillId"] = s.id,
+						["description"] = "", ["skillId"] = s.skill,
 					})),
 					["userSkillItem"] = List(user.skill_items.Select(p => (JsonNode)new JsonObject { ["itemId"] = p.Key, ["quantity"] = p.Value })),
 				};
@@ -334,14 +336,15 @@ namespace GameServer
 		/// <summary>The code for a price the wallet does not hold, by buy type (1 amethyst, else gold).</summary>
 		static int Shortage(int buy_type) { return buy_type == 1 ? ErrorShortageAmethyst : ErrorShortOfMoney; }
 
-		/// <summary>What the shop sells: id, amethyst price, gold price. Equipment and hair ids are eight digits, as the
-		/// client reads them: sex, category (two digits: 05 clothes, 02 hair), id (three) and colour (two).</summary>
+		/// <summary>What the shop sells: id, amethyst price, gold price (a skill item also its skill). Equipment and hair ids
+		/// are eight digits, as the client reads them: sex, category (two digits: 05 clothes, 02 hair), id (three) and colour
+		/// (two).</summary>
 		class Ware
 		{
-			public int id, amethyst, gold;
+			public int id, amethyst, gold, skill;
 		}
 		static readonly Ware[] ShopEquips = { new Ware { id = 10500200, amethyst = 30, gold = 500 } };
 		static readonly Ware[] ShopHairs = { new Ware { id = 10200101, amethyst = 20, gold = 300 } };
-		static readonly Ware[] ShopSkills = { new Ware { id = 6, amethyst = 10, gold = 100 } };
+		static readonly Ware[] ShopSkills = { new Ware { id = 6, amethyst = 10, gold = 100, skill = ItemSkill } };
 	}
 }

@@ -11,8 +11,10 @@ namespace Academy.Tests {
 	/// builder (its Animator Controller asset, its controller and the prefabs it spawns), the battle's downloaded data,
 	/// and the taps a player makes through the battle.</summary>
 	static class BattleScene {
-		/// <summary>The plain attack the master data's arcanas know, a sure poisoning and the player's skill (the server's skills).</summary>
-		public const int AttackSkill = GameServer.Server.AttackSkill, PoisonSkill = GameServer.Server.PoisonSkill, PlayerSkill = GameServer.Server.PlayerSkill;
+		/// <summary>The plain attack the master data's arcanas know, a sure poisoning, the player's skill and the shop's skill
+		/// item's (the server's skills).</summary>
+		public const int AttackSkill = GameServer.Server.AttackSkill, PoisonSkill = GameServer.Server.PoisonSkill, PlayerSkill = GameServer.Server.PlayerSkill,
+			ItemSkill = GameServer.Server.ItemSkill;
 
 		/// <summary>The battle scene's Animator Controller asset, read from the parameters each state sets: the entry
 		/// (Initialize: Entry, or NextState to resume), the enemy's appearance (minor or major on ArcanaType), the battle

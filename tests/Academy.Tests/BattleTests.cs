@@ -180,15 +180,16 @@ namespace Academy.Tests {
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 
-		/// <summary>After a prophecy the command bar shows again while the turn plays: a "watch" tap on it then (its
-		/// command selection over) starts nothing, and the battle plays on to its end. The enemy's beauty and speed, and the
-		/// captured card's stats, are its master row's; its skill, a sure poisoning, takes 1 HP of the ally it lands on at
-		/// the turn's end (the chunk's GetPoisonDamage).</summary>
+		/// <summary>After a skill item (of two held) and a prophecy the command bar shows again while the turn plays: a "watch"
+		/// tap on it then (its command selection over) starts nothing, and the battle plays on to its end, where the server
+		/// takes off the item used. The enemy's beauty and speed, and the captured card's stats, are its master row's; its
+		/// skill, a sure poisoning, takes 1 HP of the ally it lands on at the turn's end (the chunk's GetPoisonDamage).</summary>
 		[Fact]
 		public void AWatchTapWhileTheTurnPlaysAfterAProphecyStartsNothing() {
 			server_ = RoomScene.Boot(folder_.path, (server, player) => {
 				BattleScene.Account(server, player);
 				(server.arcana_rows[900].beauty, server.arcana_rows[900].agi, server.arcana_rows[900].skill) = (12, 7, BattleScene.PoisonSkill);
+				server.ShopUserOf(player).skill_items[6] = 2;
 			});
 			MyRoom.MyRoomManager room = BattleScene.Room();
 			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
@@ -199,11 +200,19 @@ namespace Academy.Tests {
 
 			var command = battle.player_command;
 			Func<bool> still = () => !SceneKit.Get<bool>(command, "is_move");
+			// The two skill items held are listed with their count; one is used on the enemy.
+			GameObject list = SceneKit.Get<GameObject>(command, "command_list_");
+			Assert.True(SceneKit.Tap(() => still() && command.push_skill_open != null ? SceneKit.Get<Component>(command, "command_button_") : null, () => list.activeSelf));
+			SkillPanel item = command.skill_panel_list_.Single(p => p.skill_data_.id == BattleScene.ItemSkill);
+			Assert.Equal(("item skill", "x2"), (SceneKit.Get<UILabel>(item, "text_").text, SceneKit.Get<UILabel>(item, "use_mp_").text));
+			Assert.True(SceneKit.Tap(() => item, () => !list.activeSelf));
+			SceneKit.Click(AppGameData.temporary.arcana_battle_container.arcana_objects[4]);
 			Assert.True(SceneKit.Tap(() => still() && command.push_prophecy != null ? SceneKit.Get<Component>(command, "prophecy_button_") : null));
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.battle_Prophecy, "finish_button_")));
 			Assert.True(SceneKit.Tap(() => still() ? SceneKit.Get<Component>(command, "see_button_") : null));
 			Assert.True(BattleScene.Watch(battle, server_));
 			Assert.True(AppGameData.temporary.arcana_battle_container.battle_environment.is_win);
+			Assert.True(Engine.RunUntil(() => server_.ShopUserOf(GameConfig.SessionID).skill_items[6] == 1, 300));
 			Assert.Equal(new[] { (50, false), (50, false), (49, true) }, AppGameData.temporary.arcana_battle_container.arcana_params.Take(3)
 				.Select(p => (p.current_hp, p.t_receive_skills.Exists(k => k.type == (int)Skill.SkillType.Poison))).OrderByDescending(p => p.current_hp));
 			Assert.True(BattleScene.Result(battle));
