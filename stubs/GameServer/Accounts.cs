@@ -18,6 +18,8 @@ namespace GameServer
 			public string name = "", birthday = "", introduction = "";
 			/// <summary>hair_id and face_id: the equipment ids chosen at character making (sex, category, item and colour digits).</summary>
 			public int sex, hair_id, face_id, level = 1;
+			/// <summary>The sex the player entered with the birthday (login's personal_info; 0 none), apart from the avatar's (sex).</summary>
+			public int personal_sex;
 			/// <summary>The exp into the level (the level table's step to the next level raises it, GainExp).</summary>
 			public int exp;
 			/// <summary>What user/updateTitle set: the title in each slot (0 empty), the equipment ids worn as the client sent

@@ -256,7 +256,7 @@ namespace GameServer
 			{
 				JsonObject d = Data(q);
 				Player account = AccountOf(q);
-				if (d["userSex"] != null) account.sex = d["userSex"].GetValue<int>();
+				if (d["userSex"] != null) account.personal_sex = d["userSex"].GetValue<int>();
 				if (d["userBirthday"] != null) account.birthday = d["userBirthday"].GetValue<string>();
 				if (d["introduction"] != null) account.introduction = d["introduction"].GetValue<string>();
 				SocialState s = Social(q);

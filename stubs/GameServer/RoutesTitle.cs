@@ -210,7 +210,8 @@ namespace GameServer
 				JsonObject chara = JsonNode.Parse((string)data["charaMakeData"] ?? "{}") as JsonObject ?? new JsonObject();
 				Player p = CreatePlayer(uuid);
 				p.name = (string)data["name"] ?? "";
-				p.sex = (int?)q["userSex"] ?? (int?)chara["sex"] ?? 1;
+				p.sex = (int?)chara["sex"] ?? 1;
+				p.personal_sex = (int?)q["userSex"] ?? 0;
 				p.birthday = (string)q["userBirthday"] ?? "";
 				p.hair_id = (int?)chara["hairId"] ?? 0;
 				p.face_id = (int?)chara["faceId"] ?? 0;
@@ -321,7 +322,7 @@ namespace GameServer
 			var answer = new JsonObject
 			{
 				["sendFreeGachaTicket"] = 0, ["sendFreeRideTicket"] = 0, ["user_info"] = user_info,
-				["banner_info"] = new JsonArray(new JsonObject { ["big"] = Notice.big, ["small"] = Notice.small, ["summon"] = Notice.summon, ["type"] = 0, ["url"] = "" }, EventBanner(2), EventBanner(4)), ["personal_info"] = new JsonObject { ["sex"] = p.sex, ["birthday"] = p.birthday == "" ? null : p.birthday },	// none yet: null, as the profile reads it
+				["banner_info"] = new JsonArray(new JsonObject { ["big"] = Notice.big, ["small"] = Notice.small, ["summon"] = Notice.summon, ["type"] = 0, ["url"] = "" }, EventBanner(2), EventBanner(4)), ["personal_info"] = new JsonObject { ["sex"] = p.personal_sex, ["birthday"] = p.birthday == "" ? null : p.birthday },	// none yet: null, as the profile reads it
 				["user_arcana"] = new JsonArray(p.arcana.Values.Select(a => (JsonNode)ArcanaJson(a)).ToArray()), ["user_big_arcana"] = new JsonArray(),
 				["launcher_info"] = new JsonArray(), ["firstLoginFlag"] = first, ["today_fortune"] = fortune, ["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
 				["eventPrintCount"] = p.event_prints,

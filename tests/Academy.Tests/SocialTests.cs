@@ -311,7 +311,7 @@ namespace Academy.Tests {
 				var data = input.sex_and_birthday_data;
 				string birthday = data.year + "-" + data.month.ToString("D2") + "-" + data.day.ToString("D2");
 				GameServer.Server.SocialPlayer me = server.Social(new System.Text.Json.Nodes.JsonObject { ["sessionId"] = GameConfig.SessionID }).me;
-				Assert.Equal((data.sex, birthday), (me.sex, me.birthday));
+				Assert.Equal((data.sex, birthday), (server.AccountOf(GameConfig.SessionID).personal_sex, me.birthday));
 				Assert.Equal((data.sex, birthday), (GameSystem.user.personal_info.sex, GameSystem.user.personal_info.birthday));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}

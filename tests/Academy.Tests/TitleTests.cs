@@ -90,7 +90,7 @@ namespace Academy.Tests {
 
 		/// <summary>Job 4: a new device goes from Loading into the prologue, whose script calls character making. There the
 		/// player answers the teacher, picks the sex (woman), is refused finishing with no name, names the character on the
-		/// keyboard, picks a hair, a face and an eye colour of the woman's and enters the sex and birthday; once the character is confirmed the scene signs in again, creates the account
+		/// keyboard, picks a hair, a face and an eye colour of the woman's and enters the sex (a man: the avatar stays a woman) and birthday; once the character is confirmed the scene signs in again, creates the account
 		/// (name, sex, birthday), loads the options, registers the push id and the prologue goes on to its end.</summary>
 		[Fact]
 		public void ANewPlayerMakesTheCharacterFromThePrologue() {
@@ -142,8 +142,9 @@ namespace Academy.Tests {
 
 				TitleScene.Click(controller.change_of_clothes, "sex_and_birthday_button_");
 				Assert.True(Engine.RunUntil(() => maker.mainState is CharacterMakeing.CharacterMakeingState.UserSexAndBirthdaySelectState, Host.WaitFrames));
-				TitleScene.Click(controller.user_sex_and_birthday, "man_button_");
+				// The player's own sex (man) is not the avatar's.
 				TitleScene.Click(controller.user_sex_and_birthday, "woman_button_");
+				TitleScene.Click(controller.user_sex_and_birthday, "man_button_");
 				TitleScene.Click(controller.user_sex_and_birthday, "ok_button_");
 				Assert.True(Engine.RunUntil(() => maker.mainState is CharacterMakeing.CharacterMakeingState.CharacterPartsTypeSelectState, Host.WaitFrames));
 				TitleScene.Click(controller, "small_next_button_");
@@ -152,7 +153,8 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Story", Host.WaitFrames));
 				GameServer.Server.Player player = server.players[GameConfig.UUID];
 				Assert.Equal(player.user_id.ToString(), GameConfig.UserID);
-				Assert.Equal(("Sara", 2, "1985-04-01", 20200200, 20300202), (player.name, player.sex, player.birthday, player.hair_id, player.face_id));
+				Assert.Equal(2, GameSystem.user.parameter.sex);
+				Assert.Equal(("Sara", 2, 1, "1985-04-01", 20200200, 20300202), (player.name, player.sex, player.personal_sex, player.birthday, player.hair_id, player.face_id));
 				Assert.Equal("push-1", player.ncmb_id);
 				// The prologue starts again as the new account's and is read to its end.
 				Assert.True(Engine.RunUntil(StoryTests.ChoiceOpen, 3000));
