@@ -303,12 +303,12 @@ namespace GameServer
 			Route("bridge/peopleGet", q =>
 			{
 				ShopUser user = ShopUserOf(q);
-				int native_user_id = Math.Abs(((string)q["sessionId"] ?? "").GetHashCode() % 10000000);
+				int native_user_id = (int)AccountOf(q).user_id;
 				return new JsonObject
 				{
 					["data"] = new JsonObject
 					{
-						// The platform's tag for the user (the contact page is opened with it).
+						// The platform's id and tag for the account (the contact page is opened with it), the same each launch.
 						["nativeUserId"] = native_user_id, ["nativeTagName"] = "u" + native_user_id, ["deviceType"] = 2, ["nickName"] = "",
 						["bridgeBirthYearMonth"] = user.birth_year_month ?? "", ["chargeMoneyThisMonth"] = user.charge_this_month,
 					},

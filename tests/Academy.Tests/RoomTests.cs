@@ -92,7 +92,7 @@ namespace Academy.Tests {
 		}
 	
 		/// <summary>Options, contact: the Other scene's contact button asks the platform for the user (bridge/peopleGet)
-		/// and opens the contact page with the user's tag.</summary>
+		/// and opens the contact page with the account's tag.</summary>
 		[Fact]
 		public void ContactOpensThePageWithTheUsersTag() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
@@ -102,7 +102,7 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => state?.mainState is OtherState.MainState, Host.WaitFrames));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(state, "contact_button_")));
 				Assert.True(Engine.RunUntil(() => server.requests.Contains("bridge/peopleGet") && state.mainState is OtherState.MainState, Host.WaitFrames));
-				Assert.Matches("^Application.OpenURL: https://contact.example/\\?v=80&tag=u[0-9]+$", Engine.Log.Single(l => l.StartsWith("Application.OpenURL")));
+				Assert.Equal("Application.OpenURL: https://contact.example/?v=80&tag=u" + server.players[GameConfig.UUID].user_id, Engine.Log.Single(l => l.StartsWith("Application.OpenURL")));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
