@@ -174,6 +174,11 @@ namespace Academy.Tests {
 					state.mainState + " " + string.Join("\n", Engine.Log.Where(l => l.StartsWith("Exception")).Take(3)));
 				Assert.True(menu.push_major_arcana.value);
 				Assert.Equal(0, Engine.ExceptionCount);
+
+				// The next launch's login loads them again.
+				SceneKit.Login(folder_.path, server: server);
+				Assert.Equal((1, 0), (AppGameData.temporary.big_arcana_push_notice_flag_, AppGameData.temporary.open_answer_push_notice_flag_));
+				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 
