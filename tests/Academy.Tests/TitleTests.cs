@@ -266,8 +266,6 @@ namespace Academy.Tests {
 				Assert.Equal(Tutorial.TutorialContrller.TutorialSequence.kShop, GameSystem.tutorial_contrller.previous_sequence);
 				Assert.Empty(player.tutorials);
 				Assert.Equal(0, Engine.ExceptionCount);
-				// The story scene's end (not built here) would set the return scenes back to none.
-				Story.StoryManager.SetReturnScene((Common.SceneName)(-1), (Common.SceneName)(-1));
 			}
 		}
 
