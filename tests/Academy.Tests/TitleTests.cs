@@ -270,7 +270,7 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>Job 5: the launcher's summon button offers its tutorial once; declining records it as finished and
-		/// goes to the summon scene, and the next tap goes straight there.</summary>
+		/// goes to the summon scene, and after the next launch's login the tap goes straight there.</summary>
 		[Fact]
 		public void DecliningALaunchersTutorialFinishesItAndOpensTheScene() {
 			using (GameServer.Server server = SceneKit.Login(folder_.path, room: true)) {
@@ -280,7 +280,13 @@ namespace Academy.Tests {
 				TitleScene.Click(UnityEngine.Object.FindObjectOfType<Popup.Popup>(), "cancel_button_");
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Gacha", Host.WaitFrames));
 				Assert.Equal(new[] { (int)Tutorial.TutorialContrller.TutorialSequence.kSummon }, player.tutorials);
-				Assert.False(GameSystem.tutorial_contrller.IsTutorial(Tutorial.TutorialContrller.TutorialSequence.kSummon));
+				Assert.Equal(0, Engine.ExceptionCount);
+
+				// The next launch's login gives it back as finished: the button goes straight there.
+				SceneKit.Login(folder_.path, server: server, room: true);
+				Home(server);
+				Assert.True(Host.Tap("launcher_gacha"));
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Gacha", Host.WaitFrames));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
