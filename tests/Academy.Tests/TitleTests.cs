@@ -85,6 +85,7 @@ namespace Academy.Tests {
 				Assert.DoesNotContain("common/optionLoad", server.requests);
 				Assert.False(GameSystem.instance.is_login);
 				Assert.True(Story.StoryManager.is_prologue);
+				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 
@@ -182,6 +183,7 @@ namespace Academy.Tests {
 				TitleScene.Click(popup, "ok_button_");
 				Assert.True(Engine.RunUntil(() => Title().mainState is TitleState.DownloadState && GameConfig.game_config_data.resVer == 1, Host.WaitFrames));
 				Assert.Equal(new[] { "login/getToken", "native/session", "master/getData" }, again.requests.GetRange(0, 3));
+				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 
