@@ -121,7 +121,8 @@ namespace GameServer
 					})),
 					["gachaRateDetail"] = List(summon_pool.Select(c => (JsonNode)new JsonObject
 					{
-						["arcanaId"] = c.arcanaId, ["rank"] = c.rank, ["suitId"] = c.suitId, ["number"] = c.number, ["name"] = "",
+						// The card's name as its arcana row (MasterData) gives it.
+						["arcanaId"] = c.arcanaId, ["rank"] = c.rank, ["suitId"] = c.suitId, ["number"] = c.number, ["name"] = "arcana" + c.arcanaId,
 						["rate"] = (100.0 / summon_pool.Count).ToString("0.00"), ["correction"] = 0, ["attributeId"] = 0,
 					})),
 				}),
@@ -155,7 +156,8 @@ namespace GameServer
 				return new JsonObject
 				{
 					["isCampaignOngoing"] = ongoing ? 1 : 0, ["mustEntryMoney"] = must_entry, ["chargeMoneyInWorld"] = user.charge_this_month,
-					["uniqueCode"] = user.charge_this_month >= must_entry ? "TAROT-" + Math.Abs(((string)q["sessionId"] ?? "").GetHashCode()) : "",
+					// The account's code (by its user id), the same at every login.
+					["uniqueCode"] = user.charge_this_month >= must_entry ? "TAROT-" + AccountOf(q).user_id : "",
 				};
 			});
 
