@@ -30,6 +30,7 @@ namespace Academy.Tests {
 				Assert.True(Host.Tap("button_yes"));
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Title", Host.WaitFrames));
 				Assert.True(File.Exists(Path.Combine(folder_.path, "game_data")));
+				Assert.DoesNotContain(GameConfig.UUID, File.ReadAllText(Path.Combine(folder_.path, "game_data")));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}

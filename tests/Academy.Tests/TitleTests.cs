@@ -19,6 +19,13 @@ namespace Academy.Tests {
 
 		static TitleState Title() { return UnityEngine.Object.FindObjectOfType<TitleState>(); }
 
+		/// <summary>Takes the title's start (the resources downloaded) and comes back to the title.</summary>
+		static void DownloadAndBackToTitle() {
+			TitleScene.StartToLoading();
+			GameSystem.scene_manager.NextScene((int)Common.SceneName.Title);
+			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Title" && Title()?.mainState is TitleState.MainState && !GameSystem.fade_controller.IsFade(), Host.WaitFrames));
+		}
+
 		[Fact]
 		public void TitleStartSignsInDownloadsTheResourcesAndGoesToLoading() {
 			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
@@ -67,6 +74,8 @@ namespace Academy.Tests {
 				Assert.Equal(new[] { "login/user", "user/ncmbIdRegist", "common/optionLoad", "tutorial/finished", "story/info" },
 					server.requests.FindAll(r => r is "login/user" or "user/ncmbIdRegist" or "common/optionLoad" or "tutorial/finished" or "story/info"));
 				Assert.Equal("push-1", player.ncmb_id);
+				// The account's friend code (the server's ten digits), as the friend screens show it.
+				Assert.Equal(("3000100001", "300,010,0001"), (player.friend_id, GameConfig.game_config_data.frend_code));
 				if (!first_tutorial_read) Assert.True(Story.StoryManager.is_prologue);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
@@ -192,9 +201,7 @@ namespace Academy.Tests {
 		[Fact]
 		public void DataClearDeletesTheResourcesAndTheNextStartDownloadsThemAgain() {
 			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
-				TitleScene.StartToLoading();
-				GameSystem.scene_manager.NextScene((int)Common.SceneName.Title);
-				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Title" && Title()?.mainState is TitleState.MainState && !GameSystem.fade_controller.IsFade(), Host.WaitFrames));
+				DownloadAndBackToTitle();
 				Assert.True(Host.Tap("inheriting_button"));
 				Assert.IsType<TitleState.DataState>(Title().mainState);
 				Assert.True(Host.Tap("gamedata_clear_button"));
@@ -211,8 +218,9 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Job 2, data transfer: after two confirmations the game data is made anew, the restore page opens
-		/// and, once closed, /user/takeover gives the account the page linked; the next start logs into it.</summary>
+		/// <summary>Job 2, data transfer: after two confirmations the game data is made anew (the resources downloaded
+		/// deleted), the restore page opens and, once closed, /user/takeover gives the account the page linked; the next
+		/// start downloads the resources again and logs into it.</summary>
 		[Fact]
 		public void DataTransferTakesOverTheLinkedAccount() {
 			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
@@ -220,6 +228,7 @@ namespace Academy.Tests {
 				player.name = "Sara";
 				player.stories_read.Add((1, 1));
 				server.takeover_user_id = player.user_id;
+				DownloadAndBackToTitle();
 				string uuid = GameConfig.UUID;
 
 				Assert.True(Host.Tap("inheriting_button"));
@@ -235,8 +244,13 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => Title().mainState is TitleState.MainState, Host.WaitFrames));
 				Assert.NotEqual(uuid, GameConfig.UUID);
 				Assert.Equal(player.user_id.ToString(), GameConfig.UserID);
+				// The game data made anew deleted the resources downloaded: the next start downloads them again.
+				Assert.False(File.Exists(Path.Combine(folder_.path, "ArcanaData")));
+				Assert.False(File.Exists(Path.Combine(folder_.path, "resource_list")));
 
+				int downloads = server.requests.FindAll(r => r == "cdn/ArcanaData").Count;
 				TitleScene.StartToLoading();
+				Assert.Equal(downloads + 1, server.requests.FindAll(r => r == "cdn/ArcanaData").Count);
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", Host.WaitFrames));
 				Assert.Equal("Sara", GameSystem.user.parameter.user_name);
 				Assert.Equal(0, Engine.ExceptionCount);
