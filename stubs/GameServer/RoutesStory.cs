@@ -14,9 +14,10 @@ namespace GameServer
 {
 	public partial class Server
 	{
-		/// <summary>The chapters (id, number shown, title, parts): the tutorial book holds the character introductions (part id =
-		/// category + 10); chapter 1's first part is the prologue.</summary>
-		static readonly (int id, int disp, string title, int[] parts)[] chapters_ = { (1, 0, "Tutorial", new[] { 11, 12, 13 }), (2, 1, "The Fool Sets Out", new[] { 1, 2, 3 }) };
+		/// <summary>The chapters (id, number shown, title, parts): the tutorial book holds the launcher's tutorials (part =
+		/// TutorialSequence, RoutesTitle.TutorialStories) and the character introductions (part id = category + 10); chapter
+		/// 1's first part is the prologue.</summary>
+		static readonly (int id, int disp, string title, int[] parts)[] chapters_ = { (1, 0, "Tutorial", new[] { 1, 2, 3, 4, 5, 11, 12, 13 }), (2, 1, "The Fool Sets Out", new[] { 1, 2, 3 }) };
 		/// <summary>A part's first read's reward, as the chapter names it and the present box pays it: its kind (2 gold),
 		/// id and amount.</summary>
 		static readonly (int type, int id, int quantity) story_reward_ = (2, 0, 100);

@@ -150,9 +150,9 @@ namespace GameServer
 		{
 			foreach (var (name, json) in master_data_)
 			{
-				// The story key list is the story files' list in the CDN folder, when it has one.
+				// The story key list is the story files' list in the CDN folder, when it has one, and the tutorial stories'.
 				string story_key = System.IO.Path.Combine(cdn_root, "story_key");
-				byte[] file = EncryptFile(name == "story_key" && System.IO.File.Exists(story_key) ? System.IO.File.ReadAllText(story_key) : json);
+				byte[] file = EncryptFile(name == "story_key" ? TutorialStories(System.IO.File.Exists(story_key) ? System.IO.File.ReadAllText(story_key) : json) : json);
 				cdn_files_[name] = file;
 				resource_list_.Add(Resource(name, true, file.Length));
 			}
@@ -231,6 +231,26 @@ namespace GameServer
 				p.tutorials.Add(id);
 				return new JsonObject();
 			});
+		}
+
+		/// <summary>The launcher's tutorial stories, the tutorial book's (chapter 0) parts 1-5 by TutorialSequence, put in the
+		/// CDN: each part's file list and its script, which tells its tutorial and ends. Returns the story key list given with
+		/// their lists added.</summary>
+		string TutorialStories(string story_key)
+		{
+			var keys = (JsonArray)JsonNode.Parse(story_key);
+			string[] names = { "prophecy", "battle", "summon", "shop", "class room" };
+			for (int part = 1; part <= names.Length; part++)
+			{
+				string lua = string.Format("story/event/00/story_event_00_{0:00}.lua", part), list = string.Format("story_00-{0:00}", part);
+				cdn_files_[lua] = Encoding.UTF8.GetBytes("return coroutine.create(function(dt)\n  local adv = CSharp.AdvLuaController.GetController()\n"
+					+ "  local tw = adv:GetTextWindow()\n  adv:FadeIn({r = 0, g = 0, b = 0, a = 1}, 0.5)\n  repeat dt = coroutine.yield() until not adv:IsFade()\n"
+					+ "  tw:AddText(\"This is the " + names[part - 1] + ".\", false)\n  repeat dt = coroutine.yield() until tw:IsDrawingText()\n"
+					+ "  repeat dt = coroutine.yield() until not tw:IsDrawingText()\n  return 1\nend)\n");
+				cdn_files_[list] = Encoding.Unicode.GetBytes(new JsonArray(Resource(lua, false, cdn_files_[lua].Length)).ToJsonString());
+				keys.Add(Resource(list, false, cdn_files_[list].Length));
+			}
+			return keys.ToJsonString();
 		}
 
 		/// <summary>A JSON list of ints.</summary>

@@ -265,12 +265,13 @@ namespace Academy.Tests {
 			return server.players[GameConfig.UUID];
 		}
 
-		/// <summary>Job 5: accepting a launcher's tutorial plays its tutorial story, which returns to the scene
-		/// asked for.</summary>
+		/// <summary>Job 5: accepting a launcher's tutorial plays its tutorial story (the tutorial book's part of that
+		/// tutorial), which records the tutorial as finished and, read to its end, returns to the scene asked for.</summary>
 		[Fact]
 		public void AcceptingALaunchersTutorialPlaysItsStory() {
 			using (GameServer.Server server = SceneKit.Login(folder_.path, room: true)) {
 				GameServer.Server.Player player = Home(server);
+				Engine.RegisterScene(Common.SceneName.Story.ToString(), StoryScene.BuildStory);
 				Assert.True(Host.Tap("launcher_shop"));
 				Popup.Popup offer = null;
 				Assert.True(Engine.RunUntil(() => (offer = UnityEngine.Object.FindObjectOfType<Popup.Popup>()) != null, Host.WaitFrames), string.Join("\n", Engine.Log.TakeLast(30)));
@@ -280,7 +281,11 @@ namespace Academy.Tests {
 				Assert.True(Story.StoryManager.is_tutorial_book);
 				Assert.Equal((int)Common.SceneName.Shop, Story.StoryManager.return_complete);
 				Assert.Equal(Tutorial.TutorialContrller.TutorialSequence.kShop, GameSystem.tutorial_contrller.previous_sequence);
-				Assert.Empty(player.tutorials);
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Shop", 3000), string.Join("\n", Engine.Log.TakeLast(20)));
+				Assert.Equal(new[] { (int)Tutorial.TutorialContrller.TutorialSequence.kShop }, player.tutorials);
+				Assert.Contains("cdn/story/event/00/story_event_00_04.lua", server.requests);
+				Assert.Contains((0, (int)Tutorial.TutorialContrller.TutorialSequence.kShop), player.stories_read);
+				Assert.False(GameSystem.tutorial_contrller.IsTutorial(Tutorial.TutorialContrller.TutorialSequence.kShop));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
