@@ -12,8 +12,8 @@ namespace GameServer
 {
 	public partial class Server
 	{
-		/// <summary>A present: type 1 amethyst, 2 gold, 3 arcana, 5 item (presentTypeId is the arcana or item id).</summary>
-		sealed class RoomPresent { public int id, type, type_id, quantity; public bool received; }
+		/// <summary>A present: type 1 amethyst, 2 gold, 3 arcana, 5 item (presentTypeId is the arcana or item id), and the day it was given.</summary>
+		sealed class RoomPresent { public int id, type, type_id, quantity; public bool received; public DateTime date = DateTime.Today; }
 		/// <summary>A title: its id, and its page and sort, 1-based as the server sends them.</summary>
 		sealed class RoomTitle { public int id, page, sort; public string name; }
 
@@ -76,14 +76,15 @@ namespace GameServer
 			return new JsonObject { ["get_arcana"] = got, ["user_arcana"] = Mixed(held) };
 		}
 
-		/// <summary>An arcana got into the user's cards: a new one (null; its rank by its id), or mixed into the one held (returned): 5 evolve
+		/// <summary>An arcana got into the user's cards: a new one (null; its rank by its id, its stats its master row's), or mixed into the one held (returned): 5 evolve
 		/// points a card, and, at its rank's cap, the next rank, the next arcana id (the next rank of its suit, as the
 		/// client's RankUp takes it) and the evolve flag.</summary>
 		BattleArcana Give(Player user, int arcana_id)
 		{
 			if (!user.arcana.TryGetValue(arcana_id, out BattleArcana held))
 			{
-				user.arcana[arcana_id] = new BattleArcana { arcana_id = arcana_id, rank = CardOf(arcana_id).rank, is_new = 1 };
+				ArcanaRow row = ArcanaRowOf(arcana_id);
+				user.arcana[arcana_id] = new BattleArcana { arcana_id = arcana_id, rank = CardOf(arcana_id).rank, is_new = 1, hp = row.hp, pow = row.pow, def = row.def, beauty = row.beauty, speed = row.agi };
 				return null;
 			}
 			held.mixed++;
@@ -134,6 +135,8 @@ namespace GameServer
 					List<Prophecy> seen = prophecies.Where(p => p.type == category && prophecy.seen.Contains(p.id)).ToList();
 					return new JsonArray(seen.Count(p => prophecy.bets.Any(b => b.prediction_id == p.id && b.answer_id == p.correct)), seen.Count);
 				};
+				// The week's record is the player's row of the hit ranking (RoutesProphecy.cs), counted weekly.
+				JsonObject week = ProphecyRanking(q).Find(r => (bool)r["isMy"]);
 				return new JsonObject
 				{
 					["battleBadge"] = AccountOf(q).saved_battles.Count, ["friendBadge"] = social.received.Count, ["storyBadge"] = stories, ["newPredictionBadge"] = 0,
@@ -148,7 +151,8 @@ namespace GameServer
 					["classPoint"] = classmates.Sum(p => p.contribution) + social.me.contribution, ["privatePoint"] = social.me.contribution,
 					["classMaxRanking"] = 0, ["maxRanking"] = 0, ["bestRecordRanking"] = 0,
 					["bestHitMagnification"] = 0.0, ["loginCnt"] = 1, ["bigArcanaFound"] = false, ["information"] = "",
-					["weekly_info"] = new JsonObject { ["startDate"] = Today(0), ["endDate"] = Today(6), ["hitrate"] = 0, ["successtimes"] = 0, ["nowRecord"] = 0 },
+					["weekly_info"] = new JsonObject { ["startDate"] = Today(0), ["endDate"] = Today(6), ["hitrate"] = (int)(100 * (double)week["hitaverage"]), ["successtimes"] = 0,
+						["nowRecord"] = (int)week["ranking"] },
 					["moonFragmentArtemisGacha"] = 0, ["amethystRareGacha"] = 0, ["ticketNormalGacha"] = 0, ["rareGachaCnt"] = 0,
 				};
 			});
@@ -175,7 +179,7 @@ namespace GameServer
 				["present_list"] = new JsonArray(Presents(AccountOf(q)).Select(p => (JsonNode)new JsonObject
 				{
 					["presentId"] = p.id, ["presentType"] = p.type, ["presentTypeId"] = p.type_id, ["presentQuantity"] = p.quantity,
-					["presentDate"] = Today(-p.id), ["presentEndDate"] = Today(30), ["title"] = "運営より", ["message"] = "プレゼントです",
+					["presentDate"] = p.date.ToString("yyyy-MM-dd"), ["presentEndDate"] = Today(30), ["title"] = "運営より", ["message"] = "プレゼントです",
 					["received"] = p.received ? 1 : 0,
 				}).ToArray()),
 			});

@@ -22,8 +22,8 @@ namespace GameServer
 			public int contribution;
 			public string introduction = "";
 			public string birthday = "";
-			/// <summary>The player's prophecy record: results seen, and hits among them.</summary>
-			public int results, hits;
+			/// <summary>The player's prophecy record: results seen, hits among them, and confident hits among those.</summary>
+			public int results, hits, confident_hits;
 		}
 
 		/// <summary>What the social endpoints keep for one account's player.</summary>
@@ -44,7 +44,7 @@ namespace GameServer
 		public readonly List<SocialPlayer> classmates = Enumerable.Range(1, 5).Select(i => new SocialPlayer
 		{
 			user_id = 1000 + i, name = "Classmate " + i, friend_id = (2000000000 + 1000 + i).ToString(), sex = 1 + i % 2,
-			level = 10 - i, contribution = 600 - 100 * i, introduction = "Hello from classmate " + i, results = 8 + 2 * i, hits = 6 - i,
+			level = 10 - i, contribution = 600 - 100 * i, introduction = "Hello from classmate " + i, results = 8 + 2 * i, hits = 6 - i, confident_hits = (6 - i) / 2,
 		}).ToList();
 
 		readonly Dictionary<Player, SocialState> social_ = new Dictionary<Player, SocialState>();
@@ -85,8 +85,8 @@ namespace GameServer
 
 		static JsonObject Equipments(int sex)
 		{
-			// Equipment ids: sex, category (2 digits), item (3), colour (2).
-			Func<int, JsonObject> part = category => new JsonObject { ["equipId"] = sex * 10000000 + category * 100000 + 100, ["equipName"] = "" };
+			// Equipment ids: sex, category (2 digits), item (3), colour (2); named as login names the clothes.
+			JsonObject part(int category) { int id = sex * 10000000 + category * 100000 + 100; return new JsonObject { ["equipId"] = id, ["equipName"] = "equip " + id }; }
 			return new JsonObject { ["face"] = part(3), ["hair"] = part(2), ["wear"] = part(5) };
 		}
 
@@ -118,12 +118,13 @@ namespace GameServer
 			{
 				SocialState s = Social(q);
 				int private_rank = PrivateOrder(s).IndexOf(s.me) + 1;
-				// The player sits among the classmates once the server knows their id.
+				// The player sits among the classmates once the server knows their id, under the title in their first slot.
+				int title = AccountOf(q).titles.FirstOrDefault();
 				var users = new JsonArray(classmates.Concat(s.me.user_id != 0 ? new[] { s.me } : new SocialPlayer[0]).Select(p => (JsonNode)new JsonObject
 				{
 					["userId"] = p.user_id, ["sex"] = p.sex, ["iconSrc"] = "", ["userName"] = p.name, ["level"] = p.level,
-					["degreeOfContribution"] = p.contribution.ToString(), ["degreeId"] = 0, ["degreeName"] = "", ["introduction"] = p.introduction,
-					["isFriend"] = s.friends.Contains(p.friend_id),
+					["degreeOfContribution"] = p.contribution.ToString(), ["degreeId"] = p == s.me ? title : 0,
+					["degreeName"] = p == s.me ? room_titles_.Find(t => t.id == title)?.name ?? "" : "", ["introduction"] = p.introduction, ["isFriend"] = s.friends.Contains(p.friend_id),
 				}).ToArray());
 				long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 				return new JsonObject
@@ -134,14 +135,17 @@ namespace GameServer
 					["schedules"] = new JsonArray(new JsonObject { ["startTime"] = now, ["endTime"] = now + 7 * 86400, ["blurTime"] = now, ["nowBattle"] = false, ["nowTime"] = now, ["koUserId"] = -1, ["foundUserId"] = -1 }),
 				};
 			});
-			// Class ranking: class k has the k-th most points; the player's class is ClassId.
+			// Class ranking: class k has the k-th most points; the player's class is ClassId, its points its members'
+			// contributions (as class/info gives them).
 			Route("class/classRanking", q =>
 			{
+				SocialState s = Social(q);
 				JsonObject d = Data(q);
 				int begin = Math.Max(1, d["beginRanking"]?.GetValue<int>() ?? 1), count = d["rankingCount"]?.GetValue<int>() ?? 30;
 				var ranks = new JsonArray(Enumerable.Range(begin, Math.Max(0, Math.Min(count, ClassTotal - begin + 1))).Select(k => (JsonNode)new JsonObject
 				{
-					["rank"] = k, ["classRankId"] = 1, ["classId"] = k, ["colorId"] = 1 + k % 5, ["bigArcanaPoint"] = (ClassTotal + 1 - k) * 100,
+					["rank"] = k, ["classRankId"] = 1, ["classId"] = k, ["colorId"] = 1 + (k - 1) % 5,
+					["bigArcanaPoint"] = k == ClassId ? classmates.Sum(p => p.contribution) + s.me.contribution : (ClassTotal + 1 - k) * 100,
 					["isMyClass"] = k == ClassId, ["dispRank"] = k,
 				}).ToArray());
 				return new JsonObject { ["ranks"] = ranks, ["summaryTime"] = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss"), ["maxRank"] = ClassTotal };
@@ -188,14 +192,17 @@ namespace GameServer
 				SocialPlayer p = classmates.Find(c => c.user_id == user_id) ?? s.me;
 				if (p == s.me) s.me.user_id = user_id;
 				int private_rank = PrivateOrder(s).IndexOf(p) + 1;
+				// The player wears the account's hair, face and clothes (as login gives them) and muffler.
+				JsonObject equipments = Equipments(p.sex);
+				if (p == s.me) foreach (var part in LoginEquipment(AccountOf(q))) equipments[part.Key] = part.Value.DeepClone();
 				return new JsonObject
 				{
 					["userId"] = p.user_id, ["userName"] = p.name, ["privateRank"] = private_rank, ["contribution"] = p.contribution,
 					["degreeOfContribution"] = p.contribution.ToString(), ["isFriend"] = s.friends.Contains(p.friend_id), ["friendId"] = p.friend_id,
 					["classRankId"] = 1, ["rank"] = ClassId, ["bigArcanaPoint"] = classmates.Sum(c => c.contribution) + s.me.contribution,
 					["colorId"] = 1, ["classId"] = ClassId, ["introduction"] = p.introduction,
-					["degrees"] = new JsonArray(new JsonObject { ["degreeId"] = 1, ["degreeName"] = "" }), ["equipments"] = Equipments(p.sex),
-					["mufflerFlag"] = 0, ["sex"] = p.sex, ["maxPrivateRank"] = private_rank, ["maxClassRank"] = ClassId,
+					["degrees"] = new JsonArray(new JsonObject { ["degreeId"] = 1, ["degreeName"] = "" }), ["equipments"] = equipments,
+					["mufflerFlag"] = p == s.me ? AccountOf(q).muffler : 0, ["sex"] = p.sex, ["maxPrivateRank"] = private_rank, ["maxClassRank"] = ClassId,
 					["dispPrivateRank"] = private_rank, ["dispClassRank"] = ClassId,
 				};
 			});

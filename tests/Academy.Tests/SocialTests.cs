@@ -160,6 +160,8 @@ namespace Academy.Tests {
 					&& detail.GetComponentInChildren<CharacterDetailState>().mainState is CharacterDetailState.IdleState && detail.friend_profile.gameObject.activeSelf), SocialScene.Trace());
 				Assert.Equal(friend.name, detail.user_name_label.text);
 				Assert.True(detail.character_detail_data.isFriend);
+				// Their profile names the clothes they wear.
+				Assert.Equal("equip " + detail.character_detail_data.equipments.wear.equipId, SceneKit.Get<List<UILabel>>(detail.friend_profile, "equipment_label_list_")[2].text);
 
 				// Back on the list, its remove button (after the confirmation) ends the friendship.
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(GameSystem.header, "back_button_"), () => state.mainState is FriendState.FriendListState), SocialScene.Trace());
@@ -184,11 +186,16 @@ namespace Academy.Tests {
 
 		[Fact]
 		public void ClassRoomShowsTheClassmatesAndTheirTweets() {
-			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
+			using (GameServer.Server server = SocialScene.Boot(folder_.path, player => { player.titles_held.Add(2); player.titles = new List<int> { 2, 1 }; })) {
 				ClassRoomState state = EnterClassRoom();
 				Assert.Equal(new[] { "class/info", "class/tweet" }, server.requests.Where(r => r.StartsWith("class/")));
 				var controller = (ClassRoomController)GameSystem.scene_controller;
 				Assert.Equal(server.classmates.Select(p => (uint)p.user_id).Append((uint)server.PlayerOf(GameConfig.SessionID).user_id), controller.member_list.character_icon_object_list.Select(i => i.member_param.userId));
+				// The class's tweets run on the share panel's time line.
+				Assert.Equal(server.classmates.Take(2).Select(p => p.name + ":" + p.introduction),
+					SceneKit.Get<List<string>>(controller.sns.time_line, "text_data_"));
+				// The player's card shows the title they set (the second title, in the first slot).
+				Assert.Equal("占い好き", SceneKit.Get<UILabel>(controller.member_list.character_icon_object_list.Last(), "degree_").text);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
@@ -256,7 +263,11 @@ namespace Academy.Tests {
 					Assert.True(rows.Single(r => r.rank == own).is_self);
 				} else {
 					Assert.Equal(Enumerable.Range(1, GameServer.Server.ClassTotal), rows.Select(r => r.rank));
-					Assert.Equal(GameServer.Server.ClassId, rows.Single(r => r.applicable).classId);
+					// The class's row shows the points and colour the class detail shows.
+					var mine = rows.Single(r => r.applicable);
+					Assert.Equal(GameServer.Server.ClassId, mine.classId);
+					Assert.StartsWith(mine.point.ToString("#,0") + "\r", SceneKit.Get<UILabel>(controller.detail, "arcana_point_").text);
+					Assert.Equal("classcolor_" + mine.class_color.ToString("D3"), SceneKit.Get<UISprite>(SceneKit.Get<object>(controller.detail, "class_color_icon_data_"), "color_").spriteName);
 				}
 				Assert.True(Engine.ExceptionCount == 0, SocialScene.Trace());
 			}
@@ -293,15 +304,23 @@ namespace Academy.Tests {
 			}
 		}
 
+		/// <summary>The own profile shows the player as the account has them (character making's hair, a hat worn, the
+		/// muffler on); with no birthday yet, its button registers the birthday and sex.</summary>
 		[Fact]
 		public void ProfileRegistersTheBirthdayAndSex() {
-			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
+			using (GameServer.Server server = SocialScene.Boot(folder_.path, player => {
+				(player.hair_id, player.face_id, player.muffler) = (10200200, 10300102, 1);
+				player.worn.Add(10900100);
+			})) {
 				SceneKit.Register(SceneName.Profile, BuildProfile, true);
 				GameSystem.scene_manager.NextScene((int)SceneName.Profile);
 				CharacterDetailController detail = null;
 				Assert.True(Engine.RunUntil(() => (detail = UnityEngine.Object.FindObjectOfType<ProfileContrller>()?.character_detail_contrller) != null
 					&& detail.user_profile.gameObject.activeSelf, Host.WaitFrames), SocialScene.Trace());
 				var state = detail.GetComponentInChildren<CharacterDetailState>();
+				var avatar = SceneKit.Get<List<Academy.CharacterAvatar.AvatarData>>(SceneKit.Get<CharacterCoordinator>(detail.character_detail_avater, "coordinator_"), "avatar_data_list");
+				Assert.Equal(new[] { (2, 0), (1, 0), (1, 0) }, new[] { Academy.CharacterAvatar.AvatarCategory.hair, Academy.CharacterAvatar.AvatarCategory.hat,
+					Academy.CharacterAvatar.AvatarCategory.muffler }.Select(c => avatar.Where(a => a.avatar_category_id == (int)c).Select(a => (a.avatar_id, a.avatar_color_id)).Single()));
 
 				// No birthday yet: its button opens the sex and birthday input; OK asks to confirm, then sends both.
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(detail.user_profile, "birthday_button_"), () => state.mainState is CharacterDetailState.UserBirthdayInputState), SocialScene.Trace());
