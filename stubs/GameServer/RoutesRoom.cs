@@ -129,7 +129,8 @@ namespace GameServer
 			{
 				ProphecyUser prophecy = ProphecyUserOf(q);
 				SocialState social = Social(q);
-				int stories = chapters_.Sum(c => Chapter(AccountOf(q), c.id, c.disp, c.parts)["storys"].AsArray().Count(p => (int)p["status"] == 1));
+				// New stories: the parts open and unread, but the tutorial book's tutorials (parts up to 10), which the launcher offers.
+				int stories = chapters_.Sum(c => Chapter(AccountOf(q), c.id, c.disp, c.parts)["storys"].AsArray().Count(p => (int)p["status"] == 1 && (c.disp != 0 || (int)p["id"] > 10)));
 				Func<int, JsonArray> genre = category =>
 				{
 					List<Prophecy> seen = prophecies.Where(p => p.type == category && prophecy.seen.Contains(p.id)).ToList();
