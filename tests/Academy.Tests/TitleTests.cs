@@ -19,6 +19,13 @@ namespace Academy.Tests {
 
 		static TitleState Title() { return UnityEngine.Object.FindObjectOfType<TitleState>(); }
 
+		/// <summary>Takes the title's start (the resources downloaded) and comes back to the title.</summary>
+		static void DownloadAndBackToTitle() {
+			TitleScene.StartToLoading();
+			GameSystem.scene_manager.NextScene((int)Common.SceneName.Title);
+			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Title" && Title()?.mainState is TitleState.MainState && !GameSystem.fade_controller.IsFade(), Host.WaitFrames));
+		}
+
 		[Fact]
 		public void TitleStartSignsInDownloadsTheResourcesAndGoesToLoading() {
 			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
@@ -67,6 +74,8 @@ namespace Academy.Tests {
 				Assert.Equal(new[] { "login/user", "user/ncmbIdRegist", "common/optionLoad", "tutorial/finished", "story/info" },
 					server.requests.FindAll(r => r is "login/user" or "user/ncmbIdRegist" or "common/optionLoad" or "tutorial/finished" or "story/info"));
 				Assert.Equal("push-1", player.ncmb_id);
+				// The account's friend code (the server's ten digits), as the friend screens show it.
+				Assert.Equal(("3000100001", "300,010,0001"), (player.friend_id, GameConfig.game_config_data.frend_code));
 				if (!first_tutorial_read) Assert.True(Story.StoryManager.is_prologue);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
@@ -85,12 +94,13 @@ namespace Academy.Tests {
 				Assert.DoesNotContain("common/optionLoad", server.requests);
 				Assert.False(GameSystem.instance.is_login);
 				Assert.True(Story.StoryManager.is_prologue);
+				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 
 		/// <summary>Job 4: a new device goes from Loading into the prologue, whose script calls character making. There the
 		/// player answers the teacher, picks the sex (woman), is refused finishing with no name, names the character on the
-		/// keyboard, picks a hair, a face and an eye colour of the woman's and enters the sex and birthday; once the character is confirmed the scene signs in again, creates the account
+		/// keyboard, picks a hair, a face and an eye colour of the woman's and enters the sex (a man: the avatar stays a woman) and birthday; once the character is confirmed the scene signs in again, creates the account
 		/// (name, sex, birthday), loads the options, registers the push id and the prologue goes on to its end.</summary>
 		[Fact]
 		public void ANewPlayerMakesTheCharacterFromThePrologue() {
@@ -142,8 +152,9 @@ namespace Academy.Tests {
 
 				TitleScene.Click(controller.change_of_clothes, "sex_and_birthday_button_");
 				Assert.True(Engine.RunUntil(() => maker.mainState is CharacterMakeing.CharacterMakeingState.UserSexAndBirthdaySelectState, Host.WaitFrames));
-				TitleScene.Click(controller.user_sex_and_birthday, "man_button_");
+				// The player's own sex (man) is not the avatar's.
 				TitleScene.Click(controller.user_sex_and_birthday, "woman_button_");
+				TitleScene.Click(controller.user_sex_and_birthday, "man_button_");
 				TitleScene.Click(controller.user_sex_and_birthday, "ok_button_");
 				Assert.True(Engine.RunUntil(() => maker.mainState is CharacterMakeing.CharacterMakeingState.CharacterPartsTypeSelectState, Host.WaitFrames));
 				TitleScene.Click(controller, "small_next_button_");
@@ -152,7 +163,8 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Story", Host.WaitFrames));
 				GameServer.Server.Player player = server.players[GameConfig.UUID];
 				Assert.Equal(player.user_id.ToString(), GameConfig.UserID);
-				Assert.Equal(("Sara", 2, "1985-04-01", 20200200, 20300202), (player.name, player.sex, player.birthday, player.hair_id, player.face_id));
+				Assert.Equal(2, GameSystem.user.parameter.sex);
+				Assert.Equal(("Sara", 2, 1, "1985-04-01", 20200200, 20300202), (player.name, player.sex, player.personal_sex, player.birthday, player.hair_id, player.face_id));
 				Assert.Equal("push-1", player.ncmb_id);
 				// The prologue starts again as the new account's and is read to its end.
 				Assert.True(Engine.RunUntil(StoryTests.ChoiceOpen, 3000));
@@ -180,6 +192,7 @@ namespace Academy.Tests {
 				TitleScene.Click(popup, "ok_button_");
 				Assert.True(Engine.RunUntil(() => Title().mainState is TitleState.DownloadState && GameConfig.game_config_data.resVer == 1, Host.WaitFrames));
 				Assert.Equal(new[] { "login/getToken", "native/session", "master/getData" }, again.requests.GetRange(0, 3));
+				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 
@@ -188,9 +201,7 @@ namespace Academy.Tests {
 		[Fact]
 		public void DataClearDeletesTheResourcesAndTheNextStartDownloadsThemAgain() {
 			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
-				TitleScene.StartToLoading();
-				GameSystem.scene_manager.NextScene((int)Common.SceneName.Title);
-				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Title" && Title()?.mainState is TitleState.MainState && !GameSystem.fade_controller.IsFade(), Host.WaitFrames));
+				DownloadAndBackToTitle();
 				Assert.True(Host.Tap("inheriting_button"));
 				Assert.IsType<TitleState.DataState>(Title().mainState);
 				Assert.True(Host.Tap("gamedata_clear_button"));
@@ -207,8 +218,9 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Job 2, data transfer: after two confirmations the game data is made anew, the restore page opens
-		/// and, once closed, /user/takeover gives the account the page linked; the next start logs into it.</summary>
+		/// <summary>Job 2, data transfer: after two confirmations the game data is made anew (the resources downloaded
+		/// deleted), the restore page opens and, once closed, /user/takeover gives the account the page linked; the next
+		/// start downloads the resources again and logs into it.</summary>
 		[Fact]
 		public void DataTransferTakesOverTheLinkedAccount() {
 			using (GameServer.Server server = TitleScene.BootToTitle(folder_.path)) {
@@ -216,6 +228,7 @@ namespace Academy.Tests {
 				player.name = "Sara";
 				player.stories_read.Add((1, 1));
 				server.takeover_user_id = player.user_id;
+				DownloadAndBackToTitle();
 				string uuid = GameConfig.UUID;
 
 				Assert.True(Host.Tap("inheriting_button"));
@@ -231,8 +244,13 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => Title().mainState is TitleState.MainState, Host.WaitFrames));
 				Assert.NotEqual(uuid, GameConfig.UUID);
 				Assert.Equal(player.user_id.ToString(), GameConfig.UserID);
+				// The game data made anew deleted the resources downloaded: the next start downloads them again.
+				Assert.False(File.Exists(Path.Combine(folder_.path, "ArcanaData")));
+				Assert.False(File.Exists(Path.Combine(folder_.path, "resource_list")));
 
+				int downloads = server.requests.FindAll(r => r == "cdn/ArcanaData").Count;
 				TitleScene.StartToLoading();
+				Assert.Equal(downloads + 1, server.requests.FindAll(r => r == "cdn/ArcanaData").Count);
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", Host.WaitFrames));
 				Assert.Equal("Sara", GameSystem.user.parameter.user_name);
 				Assert.Equal(0, Engine.ExceptionCount);
@@ -247,12 +265,13 @@ namespace Academy.Tests {
 			return server.players[GameConfig.UUID];
 		}
 
-		/// <summary>Job 5: accepting a launcher's tutorial plays its tutorial story, which returns to the scene
-		/// asked for.</summary>
+		/// <summary>Job 5: accepting a launcher's tutorial plays its tutorial story (the tutorial book's part of that
+		/// tutorial), which records the tutorial as finished and, read to its end, returns to the scene asked for.</summary>
 		[Fact]
 		public void AcceptingALaunchersTutorialPlaysItsStory() {
 			using (GameServer.Server server = SceneKit.Login(folder_.path, room: true)) {
 				GameServer.Server.Player player = Home(server);
+				Engine.RegisterScene(Common.SceneName.Story.ToString(), StoryScene.BuildStory);
 				Assert.True(Host.Tap("launcher_shop"));
 				Popup.Popup offer = null;
 				Assert.True(Engine.RunUntil(() => (offer = UnityEngine.Object.FindObjectOfType<Popup.Popup>()) != null, Host.WaitFrames), string.Join("\n", Engine.Log.TakeLast(30)));
@@ -262,15 +281,17 @@ namespace Academy.Tests {
 				Assert.True(Story.StoryManager.is_tutorial_book);
 				Assert.Equal((int)Common.SceneName.Shop, Story.StoryManager.return_complete);
 				Assert.Equal(Tutorial.TutorialContrller.TutorialSequence.kShop, GameSystem.tutorial_contrller.previous_sequence);
-				Assert.Empty(player.tutorials);
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Shop", 3000), string.Join("\n", Engine.Log.TakeLast(20)));
+				Assert.Equal(new[] { (int)Tutorial.TutorialContrller.TutorialSequence.kShop }, player.tutorials);
+				Assert.Contains("cdn/story/event/00/story_event_00_04.lua", server.requests);
+				Assert.Contains((0, (int)Tutorial.TutorialContrller.TutorialSequence.kShop), player.stories_read);
+				Assert.False(GameSystem.tutorial_contrller.IsTutorial(Tutorial.TutorialContrller.TutorialSequence.kShop));
 				Assert.Equal(0, Engine.ExceptionCount);
-				// The story scene's end (not built here) would set the return scenes back to none.
-				Story.StoryManager.SetReturnScene((Common.SceneName)(-1), (Common.SceneName)(-1));
 			}
 		}
 
 		/// <summary>Job 5: the launcher's summon button offers its tutorial once; declining records it as finished and
-		/// goes to the summon scene, and the next tap goes straight there.</summary>
+		/// goes to the summon scene, and after the next launch's login the tap goes straight there.</summary>
 		[Fact]
 		public void DecliningALaunchersTutorialFinishesItAndOpensTheScene() {
 			using (GameServer.Server server = SceneKit.Login(folder_.path, room: true)) {
@@ -280,7 +301,13 @@ namespace Academy.Tests {
 				TitleScene.Click(UnityEngine.Object.FindObjectOfType<Popup.Popup>(), "cancel_button_");
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Gacha", Host.WaitFrames));
 				Assert.Equal(new[] { (int)Tutorial.TutorialContrller.TutorialSequence.kSummon }, player.tutorials);
-				Assert.False(GameSystem.tutorial_contrller.IsTutorial(Tutorial.TutorialContrller.TutorialSequence.kSummon));
+				Assert.Equal(0, Engine.ExceptionCount);
+
+				// The next launch's login gives it back as finished: the button goes straight there.
+				SceneKit.Login(folder_.path, server: server, room: true);
+				Home(server);
+				Assert.True(Host.Tap("launcher_gacha"));
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "Gacha", Host.WaitFrames));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
