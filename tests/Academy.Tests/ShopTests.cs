@@ -255,6 +255,7 @@ namespace Academy.Tests {
 				Assert.Equal(10000 - 500, GameSystem.user.item_data.money);
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(menu, "equipment_select_obj_"), "now_button_")));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(menu, "equipment_complete_obj_"), "ok_button_")));
+				Assert.Contains(10500200, server.AccountOf(GameConfig.SessionID).worn);
 
 				// Back to the menu → item shop → the item's card → buy for gold → yes.
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(GameSystem.header, "back_button_"), () => main_buttons[5].flag == 1));

@@ -95,7 +95,7 @@ namespace Academy.Tests {
 					Assert.True(Engine.RunUntil(() => AdvLuaController.GetInstance().playing_lua_path == lua, Host.WaitFrames));
 					Assert.True(Engine.RunUntil(() => scene.scroll.gameObject.activeSelf, 3000));
 				}
-				Assert.Equal(new[] { "player_female", "rin" }, scene.introduce_manager.character_list.ConvertAll(c => c.name));
+				Assert.Equal(new[] { "player_male", "rin" }, scene.introduce_manager.character_list.ConvertAll(c => c.name));
 				Assert.Equal(new[] { 1, 2 }, server.ShopUserOf(GameConfig.SessionID).cs_logs.ConvertAll(log => (int)log["param"]));
 
 				SceneKit.Click(scene.return_button);

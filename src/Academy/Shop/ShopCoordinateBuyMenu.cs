@@ -1485,7 +1485,6 @@ public class ShopCoordinateBuyMenu : MonoBehaviour
       (int)EquipCategory.cloth,
       (int)EquipCategory.accessory,
       (int)EquipCategory.Shoes,
-      (int)EquipCategory.Item,
       (int)EquipCategory.hair
     };
     UpdateTitleAPI update_api = new UpdateTitleAPI(this);
