@@ -56,13 +56,14 @@ namespace GameServer
 					battle = account.battle = new BattleInPlay { id = next_battle_id_++, arcana_id = enemy, type = d.ContainsKey("storyId") ? 4 : 1, hp = row.hp, max_hp = row.hp, pow = row.pow, def = row.def, capture_rate = 30 };
 					account.battles[battle.id] = battle;
 				}
+				ArcanaRow enemy_row = ArcanaRowOf(battle.arcana_id);
 				return new JsonObject
 				{
 					["arcana"] = new JsonObject
 					{
 						["arcanaId"] = battle.arcana_id, ["id"] = battle.id, ["type"] = battle.type, ["hp"] = battle.hp, ["maxHp"] = battle.max_hp,
-						["pow"] = battle.pow, ["def"] = battle.def, ["beauty"] = ArcanaRowOf(battle.arcana_id).beauty, ["speed"] = ArcanaRowOf(battle.arcana_id).agi, ["totalEval"] = 0, ["upsideDownFlag"] = battle.upside_down,
-						["captureRate"] = battle.capture_rate, ["skills"] = new JsonArray(), ["actionCount"] = ArcanaRowOf(battle.arcana_id).action_count, ["lv"] = 1, ["lvMax"] = 15, ["isMasterMode"] = false,
+						["pow"] = battle.pow, ["def"] = battle.def, ["beauty"] = enemy_row.beauty, ["speed"] = enemy_row.agi, ["totalEval"] = 0, ["upsideDownFlag"] = battle.upside_down,
+						["captureRate"] = battle.capture_rate, ["skills"] = new JsonArray(), ["actionCount"] = enemy_row.action_count, ["lv"] = 1, ["lvMax"] = 15, ["isMasterMode"] = false,
 					},
 					["user_info"] = new JsonObject { ["pp"] = AccountOf(q).pp, ["maxPp"] = AccountOf(q).max_pp, ["ppRecoveryTime"] = AccountOf(q).PpRecoveryTime(), ["onePpRecoveryTime"] = OnePpRecoveryTime },
 					["message"] = "",

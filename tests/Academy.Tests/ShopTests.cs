@@ -88,7 +88,7 @@ namespace Academy.Tests {
 				var account = server.AccountOf(GameConfig.SessionID);
 				server.summon_pool.Add(new GameServer.Server.Card { arcanaId = 136, suitId = 2, number = 2, rank = 1 });
 				var manager = OpenSummon();
-				Func<GameServer.Server.BattleArcana, string> name = a => GameServer.Server.SuitName(server.CardOf(a.arcana_id).suit, server.CardOf(a.arcana_id).number);
+				Func<GameServer.Server.BattleArcana, string> name = a => { var card = server.CardOf(a.arcana_id); return GameServer.Server.SuitName(card.suit, card.number); };
 
 				// The normal summon, for the ticket.
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(manager.summon_type_select, "normal_summon_param_"), "summon_button_")));
