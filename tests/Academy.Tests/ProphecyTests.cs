@@ -16,7 +16,7 @@ namespace Academy.Tests {
 			folder_.Dispose();
 		}
 
-		/// <summary>The ProphecyList scene: controller and state machine, the list manager prefab with its three pages
+		/// <summary>The ProphecyList scene (with the launcher and header): controller and state machine, the list manager prefab with its three pages
 		/// and the row prefabs of each page.</summary>
 		static void RegisterProphecyList() {
 			SceneKit.Register(SceneName.ProphecyList, center => {
@@ -42,7 +42,7 @@ namespace Academy.Tests {
 				}, typeof(ProphecyListController), typeof(ProphecyListState));
 				ProphecyScene.Ready(scene);
 				return scene.GetComponent<ProphecyListController>();
-			});
+			}, true);
 		}
 
 		/// <summary>The bet popup: the gold choice (its buttons under its base, hidden until shown; five digit reels of
@@ -131,7 +131,7 @@ namespace Academy.Tests {
 			}, true);
 		}
 
-		/// <summary>The MyRecord scene: controller and state machine, the record manager (paging, the week's page with its
+		/// <summary>The MyRecord scene (with the launcher and header): controller and state machine, the record manager (paging, the week's page with its
 		/// two figures, chart, sheet, ranking list, the record table with its ten heads and the label it places on each) and
 		/// the page counter and ranking row prefabs.</summary>
 		internal static void RegisterMyRecord() {
@@ -170,12 +170,13 @@ namespace Academy.Tests {
 				}, typeof(Academy.MyRecord.MyRecordController), typeof(Academy.MyRecord.MyRecordState));
 				ProphecyScene.Ready(scene);
 				return scene.GetComponent<Academy.MyRecord.MyRecordController>();
-			});
+			}, true);
 		}
 
 		/// <summary>Records: the week's page shows the player's hit rate and place; the ranking button asks the player's
 		/// rank first, then the ranking from two ranks above it; its rows show the server's ranking of the player (by name
-		/// and level) among the classmates, and a classmate's row opens their detail.</summary>
+		/// and level) among the classmates, and a classmate's row opens their detail; the header's back buttons lead from the
+		/// detail to the ranking, to the records and to my room.</summary>
 		[Fact]
 		public void RecordsShowTheRankingAroundThePlayer() {
 			// One hit in ten results: 10 %, between the fourth classmate (2 in 16) and the fifth (1 in 18).
@@ -207,6 +208,14 @@ namespace Academy.Tests {
 				Assert.True(SceneKit.Tap(() => rows[1], () => detail.GetComponentInChildren<Academy.CharacterDetail.CharacterDetailState>().mainState is Academy.CharacterDetail.CharacterDetailState.IdleState
 					&& detail.friend_profile.gameObject.activeSelf), SocialScene.Trace());
 				Assert.Equal(above.name, detail.user_name_label.text);
+
+				// Back (the header's): to the ranking, to the records, to my room.
+				Func<Component> back = () => SceneKit.Get<Component>(GameSystem.header, "back_button_");
+				Assert.True(SceneKit.Tap(back, () => state.mainState is Academy.MyRecord.MyRecordState.RankingState));
+				Assert.True(SceneKit.Tap(back, () => state.mainState is Academy.MyRecord.MyRecordState.IdleState));
+				RoomScene.RegisterMyRoom();
+				Assert.True(SceneKit.Tap(back, () => Engine.LoadedScene == "MyRoom"));
+				Assert.NotNull(RoomScene.Settle());
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
@@ -345,13 +354,10 @@ namespace Academy.Tests {
 		/// asked, and the correct answer's button shows its hit.</summary>
 		[Fact]
 		public void APastProphecyOpensWithItsCorrectAnswer() {
-			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
-				server.ProphecyUserOf(GameConfig.SessionID).bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 1, answer_id = 2, amount = 30, ods = 1.6 });
-				server.Settle(1, 2);
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path, (s, player) => Bet(s, player, new GameServer.Server.ProphecyBet { prediction_id = 1, answer_id = 2, amount = 30, ods = 1.6 }, 2))) {
 				RegisterProphecyList();
 				RegisterProphecy();
-				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
-				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ProphecyListState>()?.mainState is ProphecyListState.Wait, 600));
+				OpenListDecliningTheResult();
 				Rows<Academy.ProphecyList.ProphecyOldListButton>().Single().SendMessage("OnClick");
 				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyState>()?.mainState is Academy.Prophecy.ProphecyState.ListView
 					&& Rows<Academy.Prophecy.AnswerButton>().Length == 3, 600));
@@ -382,6 +388,13 @@ namespace Academy.Tests {
 
 		static T[] Rows<T>() where T : Component { return UnityEngine.Object.FindObjectsOfType<T>(); }
 
+		/// <summary>Opens the prophecy list: it first asks whether to see the result waiting (settled before the login), no.</summary>
+		static void OpenListDecliningTheResult() {
+			GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
+			Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() is Component popup ? SceneKit.Get<Component>(popup, "cancel_button_") : null,
+				() => UnityEngine.Object.FindObjectOfType<ProphecyListState>()?.mainState is ProphecyListState.Wait));
+		}
+
 		static GameData.ProphecyData RowData(Component row) {
 			return SceneKit.Get<GameData.ProphecyData>(row, "prophecy_data_");
 		}
@@ -391,14 +404,12 @@ namespace Academy.Tests {
 		/// old list.</summary>
 		[Fact]
 		public void ProphecyListShowsOpenWaitingAndOldProphecies() {
-			using (GameServer.Server server = ProphecyScene.Boot(folder_.path)) {
-				GameServer.Server.ProphecyUser user = server.ProphecyUserOf(GameConfig.SessionID);
-				user.bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 2, answer_id = 1, amount = 50, ods = 2.0 });
-				user.bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 1, answer_id = 2, amount = 30, ods = 1.6 });
-				server.Settle(1, 2);
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path, (s, player) => {
+				s.ProphecyUserOf(player).bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 2, answer_id = 1, amount = 50, ods = 2.0 });
+				Bet(s, player, new GameServer.Server.ProphecyBet { prediction_id = 1, answer_id = 2, amount = 30, ods = 1.6 }, 2);
+			})) {
 				RegisterProphecyList();
-				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
-				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ProphecyListState>()?.mainState is ProphecyListState.Wait, 600));
+				OpenListDecliningTheResult();
 
 				var open = AppGameData.temporary.current_prediction_prophecy_data_list;
 				Assert.Equal(new[] { 3, 4, 2 }, open.Select(p => p.index));
