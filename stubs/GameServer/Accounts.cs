@@ -74,6 +74,8 @@ namespace GameServer
 			/// (vote/getReward, by reward id).</summary>
 			public Dictionary<int, int> votes = new Dictionary<int, int>();
 			public HashSet<int> vote_rewards_got = new HashSet<int>();
+			/// <summary>The logins (login/user, user/create) and the cards summoned for amethyst (gacha/rare).</summary>
+			public int logins, rare_summons;
 			/// <summary>Tutorial ids finished (tutorial/finish).</summary>
 			public List<int> tutorials = new List<int>();
 			/// <summary>Story parts read, as (chapter, part) (story/readEnd).</summary>

@@ -54,6 +54,9 @@ namespace GameServer
 			/// <summary>Settled prophecies the user has seen.</summary>
 			public readonly List<int> seen = new List<int>();
 			public int hit_count, confidence_hit_count, answer_count;
+			/// <summary>The hits in a row up to the last result seen, and the best odds of a hit.</summary>
+			public int run;
+			public double best_ods;
 		}
 
 		public readonly List<Prophecy> prophecies = new List<Prophecy>();
@@ -326,7 +329,9 @@ namespace GameServer
 					if (hit.amount * hit.ods >= 1) AccountOf(q).GainExp(HitExp);
 					user.hit_count++;
 					if (hit.confident == 1) user.confidence_hit_count++;
+					user.best_ods = Math.Max(user.best_ods, hit.ods);
 				}
+				user.run = hit != null ? user.run + 1 : 0;
 				return new JsonObject();
 			});
 

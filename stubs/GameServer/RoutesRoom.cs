@@ -122,9 +122,10 @@ namespace GameServer
 		void RoutesRoom()
 		{
 			// The badges and records count what the other parts keep: story parts open and unread (RoutesStory), friend
-			// requests waiting (RoutesSocial), reserved battles (RoutesBattle), prophecy results seen and hit
-			// (RoutesProphecy; the hit rate in per cent; per genre, [hits, results] of the prophecies of that category),
-			// and the class's and the player's place and points in the class.
+			// requests waiting (RoutesSocial), reserved battles (RoutesBattle), prophecy results seen, hit and missed, the hits
+			// in a row and the best odds hit (RoutesProphecy; the hit rate in per cent; per genre, [hits, results] of the
+			// prophecies of that category), battles started and enemies captured (RoutesBattle), logins (RoutesTitle), rare
+			// summons (RoutesShop), and the class's and the player's place and points in the class.
 			Route("myroom/info", q =>
 			{
 				ProphecyUser prophecy = ProphecyUserOf(q);
@@ -147,14 +148,14 @@ namespace GameServer
 					["currentEvents"] = genre(0), ["hobby"] = genre(1), ["politics"] = genre(2), ["anime"] = genre(3), ["Entertainment"] = genre(4),
 					["sport"] = genre(5), ["gourmet"] = genre(6), ["non"] = genre(7), ["news"] = new JsonArray(),
 					["totalPrediction"] = prophecy.answer_count, ["hitrate"] = prophecy.answer_count == 0 ? 0.0 : 100.0 * prophecy.hit_count / prophecy.answer_count,
-					["hittimes"] = prophecy.hit_count, ["continuation"] = 0, ["subdualtimes"] = 0, ["successtimes"] = 0,
-					["successHitRate"] = 0.0, ["totalBattle"] = 0, ["arcanaCaptureCnt"] = 0, ["classRanking"] = ClassId, ["privateRanking"] = PrivateOrder(social).IndexOf(social.me) + 1,
+					["hittimes"] = prophecy.hit_count, ["continuation"] = prophecy.run, ["subdualtimes"] = prophecy.answer_count - prophecy.hit_count, ["successtimes"] = 0,
+					["successHitRate"] = 0.0, ["totalBattle"] = AccountOf(q).battles.Count, ["arcanaCaptureCnt"] = AccountOf(q).battles.Values.Count(b => b.captured), ["classRanking"] = ClassId, ["privateRanking"] = PrivateOrder(social).IndexOf(social.me) + 1,
 					["classPoint"] = classmates.Sum(p => p.contribution) + social.me.contribution, ["privatePoint"] = social.me.contribution,
 					["classMaxRanking"] = 0, ["maxRanking"] = 0, ["bestRecordRanking"] = 0,
-					["bestHitMagnification"] = 0.0, ["loginCnt"] = 1, ["bigArcanaFound"] = false, ["information"] = "",
-					["weekly_info"] = new JsonObject { ["startDate"] = Today(0), ["endDate"] = Today(6), ["hitrate"] = (int)(100 * (double)week["hitaverage"]), ["successtimes"] = 0,
+					["bestHitMagnification"] = prophecy.best_ods, ["loginCnt"] = AccountOf(q).logins, ["bigArcanaFound"] = false, ["information"] = "",
+					["weekly_info"] = new JsonObject { ["startDate"] = Today(0), ["endDate"] = Today(6), ["hitrate"] = (int)Math.Round(100 * (double)week["hitaverage"]), ["successtimes"] = 0,
 						["nowRecord"] = (int)week["ranking"] },
-					["moonFragmentArtemisGacha"] = 0, ["amethystRareGacha"] = 0, ["ticketNormalGacha"] = 0, ["rareGachaCnt"] = 0,
+					["moonFragmentArtemisGacha"] = 0, ["amethystRareGacha"] = 0, ["ticketNormalGacha"] = 0, ["rareGachaCnt"] = AccountOf(q).rare_summons,
 				};
 			});
 			Route("user/releaseTitle", q =>

@@ -142,6 +142,7 @@ namespace GameServer
 				Player account = AccountOf(q);
 				int cnt = Math.Max(1, Int(Data(q), "cnt"));
 				if (!Pay(account, 1, RareSummonCost * cnt, 0)) return new JsonObject { ["code"] = ErrorShortageAmethyst };
+				account.rare_summons += cnt;
 				JsonObject answer = Draw(account, cnt);
 				answer["amethyst"] = account.amethyst;
 				answer["freeAmethyst"] = account.free_amethyst;

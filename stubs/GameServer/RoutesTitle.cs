@@ -268,11 +268,12 @@ namespace GameServer
 		readonly Dictionary<Player, DateTime> last_login_ = new Dictionary<Player, DateTime>();
 
 		/// <summary>Whether this is the account's first login of the day (the client then shows today's fortune,
-		/// the notices and today's print), and records it.</summary>
+		/// the notices and today's print), and records it (and counts the login).</summary>
 		bool FirstLoginToday(Player p)
 		{
 			lock (last_login_)
 			{
+				p.logins++;
 				bool first = !last_login_.TryGetValue(p, out DateTime day) || day != DateTime.Today;
 				last_login_[p] = DateTime.Today;
 				return first;

@@ -173,16 +173,18 @@ namespace Academy.Tests {
 			}, true);
 		}
 
-		/// <summary>Records: the week's page shows the player's hit rate and place; the ranking button asks the player's
-		/// rank first, then the ranking from two ranks above it; its rows show the server's ranking of the player (by name
-		/// and level) among the classmates, and a classmate's row opens their detail; the header's back buttons lead from the
-		/// detail to the ranking, to the records and to my room.</summary>
+		/// <summary>Records: the week's page shows the player's hit rate and place, the record table the account's counts;
+		/// the ranking button asks the player's rank first, then the ranking from two ranks above it; its rows show the
+		/// server's ranking of the player (by name and level) among the classmates, and a classmate's row opens their
+		/// detail; the header's back buttons lead from the detail to the ranking, to the records and to my room.</summary>
 		[Fact]
 		public void RecordsShowTheRankingAroundThePlayer() {
-			// One hit in ten results: 10 %, between the fourth classmate (2 in 16) and the fifth (1 in 18).
+			// Logged in once before; one hit (at odds 2.5) then twelve misses: 7.7 %, between the fourth classmate (2 in 16)
+			// and the fifth (1 in 18); a battle fought and its enemy captured; a card summoned for amethyst.
 			using (GameServer.Server server = ProphecyScene.Boot(folder_.path, (s, player) => {
-				(player.name, player.level) = ("Player", 3);
-				(s.ProphecyUserOf(player).answer_count, s.ProphecyUserOf(player).hit_count) = (10, 1);
+				(player.name, player.level, player.logins, player.rare_summons) = ("Player", 3, 1, 1);
+				player.battles[1] = new GameServer.Server.BattleInPlay { id = 1, captured = true };
+				(s.ProphecyUserOf(player).answer_count, s.ProphecyUserOf(player).hit_count, s.ProphecyUserOf(player).best_ods) = (13, 1, 2.5);
 			})) {
 				RegisterMyRecord();
 				GameSystem.scene_manager.NextScene((int)SceneName.MyRecord);
@@ -191,7 +193,12 @@ namespace Academy.Tests {
 					&& GameSystem.daily_print.is_end, 600));
 				var manager = ((Academy.MyRecord.MyRecordController)GameSystem.scene_controller).myrecord_manager_;
 				const int own = 5;
-				Assert.Equal(("10", "No. " + own), (SceneKit.Get<UILabel[]>(manager.my_record_rank, "num_label")[0].text, SceneKit.Get<UILabel>(manager.my_record_rank, "current_text").text));
+				Assert.Equal(("8", "No. " + own), (SceneKit.Get<UILabel[]>(manager.my_record_rank, "num_label")[0].text, SceneKit.Get<UILabel>(manager.my_record_rank, "current_text").text));
+				// The table: logins, results, hits, hit rate, successes and their rate (not counted), battles, captures, misses,
+				// rare summons; and the best odds hit.
+				Assert.Equal(new[] { "2", "13", "1", "7.69", "0", "0.00", "1", "1", "12", "1" }, Enumerable.Range(0, 10)
+					.Select(i => GameObject.Find("record_head" + i + "_label").GetComponent<UILabel>().text));
+				Assert.Equal("[000000]2.50[-]", SceneKit.Get<UILabel>(manager.GetComponentInChildren<Academy.MyRecord.MyRecordTableManager>(), "best_hit_rate_").text);
 				Assert.True(SceneKit.Tap(() => manager.my_record_rank.ranking_button, () => state.mainState is Academy.MyRecord.MyRecordState.RankingState));
 				Assert.Equal(own, manager.ranking_obj.my_recode_data.id);
 				Assert.Equal(own - 2, manager.ranking_obj.begin_rank);
@@ -281,11 +288,15 @@ namespace Academy.Tests {
 
 		/// <summary>A settled prophecy the player bet on (nothing, on a wrong answer): the list offers its result, yes
 		/// asks the server for it, the Answer scene marks the bet and the correct answer and reads the editor's
-		/// comment; through the show to its end the result is reported seen, and the server counts it.</summary>
+		/// comment; through the show to its end the result is reported seen, and the server counts it (a miss: the run
+		/// of hits ends).</summary>
 		[Fact]
 		public void AnswerResultsShowTheBetAndReportItSeen() {
-			// The player bet on a prophecy settled before the login (which brings the waiting result's badge).
-			using (GameServer.Server server = ProphecyScene.Boot(folder_.path, (s, player) => Bet(s, player, new GameServer.Server.ProphecyBet { prediction_id = 1, answer_id = 1, amount = 0, ods = 3.3 }, 2))) {
+			// The player bet on a prophecy settled before the login (which brings the waiting result's badge), after a hit.
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path, (s, player) => {
+				(s.ProphecyUserOf(player).answer_count, s.ProphecyUserOf(player).hit_count, s.ProphecyUserOf(player).run) = (1, 1, 1);
+				Bet(s, player, new GameServer.Server.ProphecyBet { prediction_id = 1, answer_id = 1, amount = 0, ods = 3.3 }, 2);
+			})) {
 				GameServer.Server.ProphecyUser user = server.ProphecyUserOf(GameConfig.SessionID);
 				RegisterProphecyList();
 				RegisterAnswer();
@@ -302,17 +313,19 @@ namespace Academy.Tests {
 				Assert.True(TapThroughAnswer(() => server.requests.Contains("prediction/answerDone")
 					&& !(UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is Academy.Answer.AnswerState.AnswerDoneConnectionState)));
 				Assert.Equal(new[] { 1 }, user.seen);
-				Assert.Equal((1, 0), (user.answer_count, user.hit_count));
+				Assert.Equal((2, 1, 0), (user.answer_count, user.hit_count, user.run));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
 
 		/// <summary>A hit: the show pays out, the player gains the result's exp (5 short of level 2 before: a level up, on
-		/// the server as here), the result is reported (the server credits the payout) and the prophecy's enemy is fought.</summary>
+		/// the server as here), the result is reported (the server credits the payout and counts the hit: a run of two
+		/// after an earlier hit, at better odds than its) and the prophecy's enemy is fought.</summary>
 		[Fact]
 		public void AHitPaysOutAndLeadsToTheBattle() {
 			using (GameServer.Server server = ProphecyScene.Boot(folder_.path, (s, player) => {
 				player.exp = 95;
+				(s.ProphecyUserOf(player).answer_count, s.ProphecyUserOf(player).hit_count, s.ProphecyUserOf(player).run, s.ProphecyUserOf(player).best_ods) = (1, 1, 1, 1.2);
 				Bet(s, player, new GameServer.Server.ProphecyBet { prediction_id = 1, answer_id = 2, amount = 100, ods = 1.6 }, 2);
 			})) {
 				GameServer.Server.ProphecyUser user = server.ProphecyUserOf(GameConfig.SessionID);
@@ -327,7 +340,8 @@ namespace Academy.Tests {
 				Assert.Equal((2, 95 + 10), (GameSystem.user.parameter.level, GameSystem.user.parameter.exp));
 				GameServer.Server.Player account = server.AccountOf(GameConfig.SessionID);
 				Assert.Equal((2, 95 + 10 - 100, 13), (account.level, account.exp, account.max_pp));
-				Assert.Equal((1, 1, 500 + 160), (user.answer_count, user.hit_count, account.gold));
+				Assert.Equal((2, 2, 500 + 160), (user.answer_count, user.hit_count, account.gold));
+				Assert.Equal((2, 1.6), (user.run, user.best_ods));
 				Assert.Contains("battle/start", server.requests);
 				Assert.Null(AppGameData.temporary.prediction_answer_data);
 				Assert.Equal(0, Engine.ExceptionCount);
