@@ -191,14 +191,16 @@ namespace GameServer
 			return list.ToJsonString();
 		}
 
-		/// <summary>The image list (image_url_list): the screens' atlases by tag, then the shared ones AtlasController reads
-		/// as the loading scene starts, each a picture named after its tag.</summary>
+		/// <summary>The image list (image_url_list): the screens' atlases and pictures by tag, then the shared ones
+		/// AtlasController reads as the loading scene starts, each a picture named after its tag.</summary>
 		static string ImageList()
 		{
 			var list = new JsonArray();
 			foreach (string tag in new[] { "PROPHECY_LIST", "PROPHECY", "ARCANA_BOOK", "MYROOM", "ANSWER_ON", "MYRECORD", "ARCANA_LIST_NUMBER", "BATTLE_COMMON", "BOOKSHELF_BG",
 				"BATTLE_EFF", "BATTLE_MAIN", "BATTLE_START", "BATTLE_END", "BATTLE_MAJOR", "SHOP", "PARCHMENT_00", "PRINT", "SUMMON", "SUMMON_LIST",
-				"AMETHYST_BUY", "NUMBER", "HEADER", "DAILYPRINT", "BIRTHDAY", "ARCANA_ATTR", "ARCANA_COMMON", "ARCANA_CARD", "DIVINATION", "NOTICEINFO" })
+				"AMETHYST_BUY", "NUMBER", "HEADER", "DAILYPRINT", "BIRTHDAY", "ARCANA_ATTR", "ARCANA_COMMON", "ARCANA_CARD", "DIVINATION", "NOTICEINFO",
+				"MY_ROOM_BG", "DEGREE", "CLASS_BG", "CLASS_MATE_ROOM_BG", "PARCHMENT_02", "PARCHMENT_06", "PARCHMENT_07", "PARCHMENT_08", "PAPER_FOR_STORY",
+				"BATTLE_SPOTLIGHT_BG", "EVENT_WELCOME_BG", "EVENT_WELCOME_TITLE", "TEACHER_CAITLYN", "TEACHER_JACKMAN", "TEACHER_JEAN", "TEACHER_MARSEILLE" })
 				list.Add(new JsonObject { ["tag_name"] = tag, ["file_name"] = tag.ToLowerInvariant() + ".png" });
 			return list.ToJsonString();
 		}

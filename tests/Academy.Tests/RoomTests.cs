@@ -170,6 +170,7 @@ namespace Academy.Tests {
 				Assert.Equal(new[] { (1, 0, 0), (2, 0, 1) }, AppGameData.temporary.degree_list.Select(d => (d.id, d.consonant_id, d.sort_id)));
 				Assert.False(AppGameData.temporary.login_flag);
 				Assert.True(GameSystem.daily_print.is_title);
+				Assert.DoesNotContain(Engine.Log, l => l.Contains("file not found"));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
@@ -222,6 +223,7 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => (detail = UnityEngine.Object.FindObjectOfType<Academy.Profile.ProfileContrller>()?.character_detail_contrller) != null
 					&& detail.user_profile.gameObject.activeSelf, Host.WaitFrames));
 				Assert.Contains("class/classmate", server.requests);
+				Assert.DoesNotContain(Engine.Log, l => l.Contains("file not found"));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
