@@ -21,7 +21,7 @@ namespace Academy.ArcanaBattle
 		[SerializeField] GameObject mix_panel_ = null;				// 合成
 		[SerializeField] GameObject friend_panel_ = null;			// フレンド申請
 		[SerializeField] GameObject trans_panel_ = null;			// 移籍
-		[SerializeField] ResultArcana[] result_arcana_ = null;	// 経験値パネルのアルカナ (パーティの並び)
+		[SerializeField] ResultArcana[] result_arcana_ = null;		// 経験値パネルのアルカナ (パーティの並び)
 
 		[SerializeField] ButtonTemplate exp_button_ = null;
 		[SerializeField] ButtonTemplate roulette_stop_button_ = null;
