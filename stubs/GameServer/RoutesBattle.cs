@@ -50,8 +50,9 @@ namespace GameServer
 				if (saved > 0 && battle == null) return new JsonObject { ["code"] = 30002 };
 				if (battle == null)
 				{
-					// A prophecy's battle (predictId) is against its enemy, with its master row's HP, power and defence.
-					int enemy = ProphecyEnemyArcana(BattleInt(d, "predictId")) ?? battle_enemy_arcana_id;
+					// A prophecy's battle (predictId) is against its enemy, the event's (eventFlag, battle/eventBattleStart) against
+					// its arcana, with its master row's HP, power and defence.
+					int enemy = ProphecyEnemyArcana(BattleInt(d, "predictId")) ?? (BattleInt(d, "eventFlag") is int e && e > 0 ? e : battle_enemy_arcana_id);
 					ArcanaRow row = ArcanaRowOf(enemy);
 					battle = account.battle = new BattleInPlay { id = next_battle_id_++, arcana_id = enemy, type = d.ContainsKey("storyId") ? 4 : 1, hp = row.hp, max_hp = row.hp, pow = row.pow, def = row.def, capture_rate = 30 };
 					account.battles[battle.id] = battle;

@@ -154,9 +154,6 @@ namespace GameServer
 				}
 				else if (!Pay(account, 1, 500, 0)) return new JsonObject { ["code"] = ErrorShortageAmethyst };
 				JsonObject answer = routes_["battle/start"](q);
-				answer["arcana"]["arcanaId"] = account.battle.arcana_id = (int)q["data"]["eventFlag"];
-				answer["arcana"]["hp"] = account.battle.hp = account.battle.max_hp = ArcanaRowOf(account.battle.arcana_id).hp;
-				answer["arcana"]["maxHp"] = account.battle.max_hp;
 				answer["amethyst"] = account.amethyst + account.free_amethyst;
 				return answer;
 			});

@@ -147,14 +147,20 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>The event battle: with five event battle tickets the player agrees to use them and the battle starts
-		/// (battle/eventBattleStart, against the event's arcana; the tickets are spent); with none, the scene offers
-		/// amethyst instead, finds the player short of it (its own check) and the battle is not asked for.</summary>
+		/// (battle/eventBattleStart, against the event's arcana with its master row's figures; the tickets are spent), and
+		/// keeps them when left at its select window and resumed from the room's reserved battles; with none, the scene
+		/// offers amethyst instead, finds the player short of it (its own check) and the battle is not asked for.</summary>
 		[Theory]
 		[InlineData(5)]
 		[InlineData(0)]
 		public void TheEventBattleStartsOnTicketsAndIsRefusedWithout(int tickets) {
-			using (GameServer.Server server = SceneKit.Login(folder_.path, (_, player) => player.items[4] = tickets, room: true)) {
+			using (GameServer.Server server = SceneKit.Login(folder_.path, (s, player) => {
+				player.items[4] = tickets;
+				BattleScene.Account(s, player);
+				s.arcana_rows[1] = new GameServer.Server.ArcanaRow { hp = 80, pow = 14, def = 7 };
+			}, room: true)) {
 				SpecialEventState state = Open();
+				BattleScene.RegisterArcanaBattle();
 				var controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
 				var battle = SceneKit.Get<Academy.UI.DecisionButton>(controller, "event_battle_button_");
 				if (tickets == 5) {
@@ -165,6 +171,22 @@ namespace Academy.Tests {
 					Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.ArcanaBattle.ToString(), Host.WaitFrames));
 					Assert.Equal(0, server.PlayerOf(GameConfig.SessionID).items[4]);
 					Assert.Equal(1, AppGameData.temporary.arcana_battle_container.battle_enemy.id);
+					// The enemy's HP, power and defence are the event card's master row's, on the server as on the client, also
+					// once the battle is left at its select window (saved) and resumed from the room's reserved battles.
+					void Figures() {
+						GameServer.Server.BattleInPlay fought = server.PlayerOf(GameConfig.SessionID).battle;
+						Academy.Arcana.BattleArcanaData enemy = AppGameData.temporary.arcana_battle_container.battle_enemy;
+						Assert.All(new[] { (fought.arcana_id, fought.max_hp, fought.pow, fought.def), (enemy.id, enemy.hp, enemy.pow, enemy.def) }, f => Assert.Equal((1, 80, 14, 7), f));
+					}
+					Figures();
+					Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(BattleScene.SelectWindow(), "other")));
+					Assert.True(AtStart(() => UnityEngine.Object.FindObjectOfType<SpecialEventState>()?.mainState));
+					Academy.MyRoom.MyRoomManager room = Home();
+					Assert.True(BattleScene.Menu(room));
+					Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, Academy.MyRoom.MyRoomBattleMenu.BattleButtonType.kReserveBattle)));
+					Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.MyRoom.ReserveBattleButton>()));
+					Assert.NotNull(BattleScene.SelectWindow());
+					Figures();
 				}
 				else {
 					Assert.True(SceneKit.Tap(() => battle, () => controller.selectables.is_busy));
