@@ -18,8 +18,8 @@ namespace GameServer
 		/// TutorialSequence, RoutesTitle.TutorialStories) and the character introductions (part id = category + 10); chapter
 		/// 1's first part is the prologue.</summary>
 		static readonly (int id, int disp, string title, int[] parts)[] chapters_ = { (1, 0, "Tutorial", new[] { 1, 2, 3, 4, 5, 11, 12, 13 }), (2, 1, "The Fool Sets Out", new[] { 1, 2, 3 }) };
-		/// <summary>A part's first read's reward, as the chapter names it and the present box pays it: its kind (2 gold),
-		/// id and amount.</summary>
+		/// <summary>A chapter's reward for the first read of its last part, as the chapter names it and the present box pays
+		/// it (the tutorial book has none): its kind (2 gold), id and amount.</summary>
 		static readonly (int type, int id, int quantity) story_reward_ = (2, 0, 100);
 		/// <summary>The characters each part opens for the introductions.</summary>
 		static readonly Dictionary<int, string> open_character_ = new Dictionary<int, string> { [1] = "1,2", [2] = "3" };
@@ -52,16 +52,17 @@ namespace GameServer
 			});
 			Route("story/readEnd", q =>
 			{
-				// Reads are kept as (number shown, part). A first read's reward, which the client only names, goes into the
-				// present box.
-				int chapter = (int)q["data"]["chapter"];
-				int disp = chapters_.FirstOrDefault(c => c.id == chapter).disp;
-				bool first = AccountOf(q).stories_read.Add((disp, (int)q["data"]["story"]));
-				if (first) ToPresentBox(AccountOf(q), story_reward_.type, story_reward_.id, story_reward_.quantity);
+				// Reads are kept as (number shown, part). The chapter's reward, which the client only names, goes into the
+				// present box on the first read of its last part (none for the tutorial book).
+				int chapter = (int)q["data"]["chapter"], story = (int)q["data"]["story"];
+				var (_, disp, _, parts) = chapters_.FirstOrDefault(c => c.id == chapter);
+				bool first = AccountOf(q).stories_read.Add((disp, story));
+				bool paid = first && disp != 0 && parts[^1] == story;
+				if (paid) ToPresentBox(AccountOf(q), story_reward_.type, story_reward_.id, story_reward_.quantity);
 				var answer = new JsonObject
 				{
-					["rewardType"] = story_reward_.type, ["rewardId"] = story_reward_.id, ["rewardQuantity"] = first ? story_reward_.quantity : 0,
-					["rewardName"] = first ? RewardName(story_reward_.type, story_reward_.id) + " ×" + story_reward_.quantity : "",
+					["rewardType"] = story_reward_.type, ["rewardId"] = story_reward_.id, ["rewardQuantity"] = paid ? story_reward_.quantity : 0,
+					["rewardName"] = paid ? RewardName(story_reward_.type, story_reward_.id) + " ×" + story_reward_.quantity : "",
 				};
 				// A reply with "response" set means the part had been read before.
 				if (!first) answer["response"] = 1;

@@ -29,10 +29,14 @@ namespace Academy.Tests {
 			});
 		}
 
+		/// <summary>The prologue (chapter 1's first part) plays to its end and its read is reported; only the first read of
+		/// a chapter's last part, from the shelf, names and pays the chapter's reward, a read of it again is announced and pays
+		/// nothing.</summary>
 		[Fact]
 		public void StoryPlaysToItsEndAndReportsTheRead() {
-			// The account has not read the first tutorial story: login goes on to it, the prologue.
-			using (GameServer.Server server = Start((_, player) => player.stories_read.Clear())) {
+			// The account has not read the first tutorial story: login goes on to it, the prologue. It has read chapter 1's
+			// second part, so the last part is open.
+			using (GameServer.Server server = Start((_, player) => { player.stories_read.Clear(); player.stories_read.Add((1, 2)); })) {
 				Assert.True(StoryManager.is_prologue);
 				// The script asks a question; the second answer is tapped once the menu is open.
 				Assert.True(Engine.RunUntil(ChoiceOpen, 3000));
@@ -42,23 +46,29 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.MyRoom.ToString(), 3000));
 
 				Assert.Contains((1, 1), server.PlayerOf(GameConfig.SessionID).stories_read);
-				// The read's reward, which the client only names, waits in the present box with the three welcome presents.
-				Assert.True(Engine.RunUntil(() => GameSystem.user.user_info.presentBadge == 3 + 1, Host.WaitFrames));
 				Assert.True(File.Exists(Path.Combine(folder_.path, "story", "event", "01", "story_event_01_01.lua")));
 				Assert.Equal(new[] { 1 }, StoryExternalData.Instance.data.selectList);
 				Assert.Equal(new[] { 1, 2 }, AppGameData.temporary.open_character_introduce_temp_list_);
-				// The shelf (the launcher's story button) first tells the read's reward, the chapter's bonus its shelf shows, then
-				// announces the characters the read part opened, one popup each, and unlocks them.
+				// The shelf (the launcher's story button) names no reward for the first part: it announces the characters the
+				// read part opened, one popup each, and unlocks them with the second part's.
 				GameSystem.scene_manager.NextScene((int)SceneName.BookShelf);
 				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null, Host.WaitFrames));
-				Assert.Equal("Chapter 1 \"The Fool Sets Out\" read. Reward: Gold ×100", SceneKit.PopupText());
+				Assert.EndsWith("can now be introduced.", SceneKit.PopupText());
 				Assert.True(SceneKit.TapPopup(() => AppGameData.temporary.open_character_introduce_temp_list_.Count == 0
 					&& !GameSystem.popup_manager.PopupIsActive() && UnityEngine.Object.FindObjectOfType<BookShelf.BookObject>() != null));
-				Assert.Equal(new[] { 1, 2 }, AppGameData.temporary.open_character_introduce_list_);
+				Assert.Equal(new[] { 1, 2, 3 }, AppGameData.temporary.open_character_introduce_list_);
 				BookShelf.BookShelfObject shelf = Array.Find(UnityEngine.Object.FindObjectsOfType<BookShelf.BookShelfObject>(), s => s.bool_shelf_data.chapterDisp == 1);
 				Assert.Equal(("Chapter 1", "The Fool Sets Out", "Bonus: Gold", "100こ"), (SceneKit.Get<UILabel>(shelf, "chapter_label_").text, SceneKit.Get<UILabel>(shelf, "title_label_").text,
 					SceneKit.Get<UILabel>(shelf, "bonus_label_").text, SceneKit.Get<UILabel>(shelf, "quantity_label_").text));
-				// The present box pays it: taking all shows it beside the welcome presents.
+				// The last part read from the shelf: back on it, the chapter's reward, the bonus its shelf shows, is named; read
+				// again, the chapter is announced read again.
+				foreach (string said in new[] { "Chapter 1 \"The Fool Sets Out\" read. Reward: Gold ×100", "Chapter 1 \"The Fool Sets Out\" read again." }) {
+					TapBook(1, 3);
+					Assert.True(Engine.RunUntil(() => Engine.LoadedScene == SceneName.BookShelf.ToString() && UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null, 3000));
+					Assert.Equal(said, SceneKit.PopupText());
+					Assert.True(SceneKit.TapPopup(() => !GameSystem.popup_manager.PopupIsActive()));
+				}
+				// The present box pays it once: taking all shows it beside the welcome presents.
 				Academy.Other.PresentBox box = RoomScene.OpenPresentBox(server, folder_.path);
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(box, "all_get_button_"), () => SceneKit.Get<GameObject>(box, "pop_obj_").activeSelf));
 				Assert.Equal("Amethyst ×50\nGold ×1000\nGold ×100\nTicket×1\n", SceneKit.Get<UILabel>(box, "pop_get_item_").text);
