@@ -345,6 +345,6 @@ namespace GameServer
 		}
 		static readonly Ware[] ShopEquips = { new Ware { id = 10500200, amethyst = 30, gold = 500 } };
 		static readonly Ware[] ShopHairs = { new Ware { id = 10200101, amethyst = 20, gold = 300 } };
-		static readonly Ware[] ShopSkills = { new Ware { id = 6, amethyst = 10, gold = 100, skill = ItemSkill } };
+		static readonly Ware[] ShopSkills = { new Ware { id = 6, amethyst = 10, gold = 100, skill = ItemSkill }, new Ware { id = 7, amethyst = 15, gold = -1, skill = ItemSkill } };
 	}
 }

@@ -219,13 +219,10 @@ namespace Academy.Tests {
 			return state.GetComponent<Academy.Shop.ShopController>();
 		}
 
-		/// <summary>The list's one card, then its gold or amethyst button, then yes on the cost check (once the teacher's
-		/// balloon asks the question given).</summary>
-		static void Buy(Academy.Shop.ShopCoordinateBuyMenu menu, string buy_button, string asked = null) {
-			Assert.True(Engine.RunUntil(() => SceneKit.Get<List<Academy.UI.ButtonTemplate>>(menu, "item_button_list_").Count == 1, 300));
-			Engine.Run(10);
-			SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(menu, "item_button_list_")[0]);
-			Engine.Run(10);
+		/// <summary>The list's card (the first unless told), then its gold or amethyst button, then yes on the cost check (once
+		/// the teacher's balloon asks the question given).</summary>
+		static void Buy(Academy.Shop.ShopCoordinateBuyMenu menu, string buy_button, string asked = null, int card = 0) {
+			Card(menu, card);
 			var buy = SceneKit.Get<Academy.UI.ButtonTemplate>(SceneKit.Get<object>(menu, "select_product_data_obj_"), buy_button);
 			// The button can be pressed once the card's view (and a try-on curtain) has settled.
 			Assert.True(Engine.RunUntil(() => buy.flag == 1 && buy.gameObject.activeInHierarchy, 300));
@@ -236,12 +233,21 @@ namespace Academy.Tests {
 			SceneKit.Click(ok);
 		}
 
+		/// <summary>Taps the list's card (the first unless told), once the list holds it.</summary>
+		static void Card(Academy.Shop.ShopCoordinateBuyMenu menu, int card = 0) {
+			Assert.True(Engine.RunUntil(() => SceneKit.Get<List<Academy.UI.ButtonTemplate>>(menu, "item_button_list_").Count > card, 300));
+			Engine.Run(10);
+			SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(menu, "item_button_list_")[card]);
+			Engine.Run(10);
+		}
+
 		/// <summary>One shop visit: clothes bought for gold are kept with the equipment and worn at once (the choice that
 		/// follows the purchase); the header's back button then leads to the menu, and a skill item bought for gold shows
-		/// its new quantity.</summary>
+		/// its new quantity; from its done panel back to the list, an amethyst-only item is bought twice, and a third is
+		/// out of reach of the amethyst left.</summary>
 		[Fact]
-		public void ShopSellsClothesAndThenASkillItemForGold() {
-			using (GameServer.Server server = ShopScene.Boot(folder_.path, (_, player) => player.gold = 10000)) {
+		public void ShopSellsClothesAndThenSkillItemsForGoldAndAmethyst() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path, (_, player) => (player.gold, player.free_amethyst) = (10000, 35))) {
 				var shop = OpenShop();
 				Assert.Equal(10500200, shop.shop_list_api_data.equip.Single().equipId);
 				var menu = shop.shop_manager.coordinate_buy_menu;
@@ -265,6 +271,32 @@ namespace Academy.Tests {
 				Assert.Equal(1, server.ShopUserOf(GameConfig.SessionID).skill_items[6]);
 				Assert.Equal(1, shop.shop_list_api_data.userSkillItem.Single(i => i.itemId == 6).quantity);
 				Assert.Equal(10000 - 500 - 100, GameSystem.user.item_data.money);
+
+				// The done panel's OK → the list → the amethyst-only item's card → buy one → yes; twice in the visit.
+				var complete_ok = SceneKit.Get<Component>(SceneKit.Get<object>(menu, "equipment_complete_obj_"), "ok_button_");
+				for (int held = 1; held <= 2; held++) {
+					Assert.True(SceneKit.Tap(() => complete_ok));
+					Buy(menu, "item_amethyst_button_", "Buy 1 for 15 amethyst?", 1);
+					Assert.True(Engine.RunUntil(() => server.ShopUserOf(GameConfig.SessionID).skill_items.GetValueOrDefault(7) == held, 300));
+				}
+				Assert.Equal(35 - 2 * 15, server.AccountOf(GameConfig.SessionID).free_amethyst);
+				// A third, with 5 amethyst left: the card shows the 2 held, its drum stops at 0 and its button sends nothing;
+				// the card's cancel goes back to the list.
+				Assert.True(SceneKit.Tap(() => complete_ok));
+				var data = SceneKit.Get<object>(menu, "select_product_data_obj_");
+				var cancel = SceneKit.Get<Component>(data, "item_cancel_button_");
+				int sent = server.requests.Count;
+				Card(menu, 1);
+				Assert.True(Engine.RunUntil(() => SceneKit.Ready(cancel), 300));
+				Assert.Equal("2こ", SceneKit.Get<UILabel>(data, "item_possesion_number_").text);
+				Assert.Equal(0, SceneKit.Get<Academy.Shop.ShopDrumRoll>(data, "item_drum_roll_").GetDrumNum());
+				var amethyst = SceneKit.Get<Academy.UI.ButtonTemplate>(data, "item_amethyst_button_");
+				Assert.Equal(0, amethyst.flag);
+				SceneKit.Click(amethyst);
+				Assert.True(SceneKit.Tap(() => cancel, () => SceneKit.Get<GameObject>(SceneKit.Get<object>(menu, "item_buy_list_obj_"), "base_object_").activeInHierarchy
+					&& !SceneKit.Get<GameObject>(data, "base_object_").activeSelf));
+				Assert.Equal(sent, server.requests.Count);
+				Assert.Equal(2, server.ShopUserOf(GameConfig.SessionID).skill_items[7]);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
