@@ -80,7 +80,7 @@ namespace Academy.Tests {
 				Host.Binder(controller, "binder_");
 				foreach (string material in new[] { "material_myroom", "material_arcana_book", "material_arcana_list", "material_battle" })
 					Host.Set(controller, material, new Material((Shader)null));
-				Host.Set(controller, "daily_divination_obj_", Divination());
+				Host.Set(controller, "daily_divination_obj_", SceneKit.Divination());
 				Host.Set(controller, "manager_object_", MyRoomManager().gameObject);
 
 
@@ -146,13 +146,6 @@ namespace Academy.Tests {
 			Engine.RunUntil(() => (box = UnityEngine.Object.FindObjectOfType<Academy.Other.PresentBox>()) != null && server.requests.Contains("present/list")
 				&& box.GetComponentsInChildren<Academy.Other.PresentObject>().Length > 0, Host.WaitFrames);
 			return box;
-		}
-
-		/// <summary>Today's fortune window: the card drawn through a texture binder.</summary>
-		public static Transform Divination() {
-			Transform prefab = SceneKit.Prefab(Wire, "DailyDivination", null, typeof(Academy.DailyDivination.DailyDivinationObject)).transform;
-			Host.Binder(prefab.GetComponent<Academy.DailyDivination.DailyDivinationObject>(), "binder_texture_");
-			return prefab;
 		}
 
 		static Transform MyRoomManager() {

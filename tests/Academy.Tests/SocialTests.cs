@@ -337,12 +337,13 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>The own profile's edit button opens the keyboard; what is typed is sent and shown in rows of seven.
-		/// Over 21 characters, a warning comes first and only the first 21 are kept.</summary>
+		/// Over 21 characters, a warning comes first and only the first 21 are kept. With the birthday registered, its
+		/// today's fortune button shows the fortune the server drew for the day, and OK closes it.</summary>
 		[Theory]
 		[InlineData("Tarot every morning", "Tarot every morning", "Tarot e\nvery mo\nrning")]
 		[InlineData("Tarot every single morning!", "Tarot every single mo", "Tarot e\nvery si\nngle mo")]
 		public void ProfileEditSendsTheIntroductionAndShowsIt(string typed, string sent, string shown) {
-			using (GameServer.Server server = SocialScene.Boot(folder_.path)) {
+			using (GameServer.Server server = SocialScene.Boot(folder_.path, player => (player.personal_sex, player.birthday) = (2, "2001-02-03"))) {
 				SceneKit.Register(SceneName.Profile, BuildProfile, true);
 				GameSystem.scene_manager.NextScene((int)SceneName.Profile);
 				CharacterDetailController detail = null;
@@ -359,6 +360,15 @@ namespace Academy.Tests {
 				Assert.True(SceneKit.TapPopup(() => detail.character_detail_data.introduction == shown), SocialScene.Trace());
 				Assert.Equal(sent, server.Social(new System.Text.Json.Nodes.JsonObject { ["sessionId"] = GameConfig.SessionID }).me.introduction);
 				Assert.Equal(shown, window.profile_label);
+
+				var fortune = server.TodayFortune(server.AccountOf(GameConfig.SessionID));
+				Academy.DailyDivination.DailyDivinationObject card = null;
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(detail.user_profile, "today_fortune_button_"),
+					() => (card = UnityEngine.Object.FindObjectOfType<Academy.DailyDivination.DailyDivinationObject>()) != null && SceneKit.Get<Component>(card, "ok_button_").gameObject.activeSelf), SocialScene.Trace());
+				Assert.Equal(((int)fortune["id"] - 1) / 2, SceneKit.Get<int>(card, "card_id_"));
+				Assert.Equal(fortune["number"] + " " + fortune["arcanaName"] + ((int)fortune["position"] == 1 ? "\n(逆位置)" : "\n(正位置)"), SceneKit.Get<UILabel>(card, "name_").text);
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(card, "ok_button_"), () => detail.user_profile.daily_divination.is_finish
+					&& UnityEngine.Object.FindObjectOfType<Academy.DailyDivination.DailyDivinationObject>() == null), SocialScene.Trace());
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
