@@ -96,12 +96,15 @@ namespace GameServer
 			return new JsonObject { ["sex"] = sex, ["headId"] = 0, ["hairId"] = sex * 10000000 + 2 * 100000 + 100, ["hairColorId"] = 0, ["faceId"] = sex * 10000000 + 3 * 100000 + 100, ["eyeId"] = 0 };
 		}
 
+		/// <summary>A title's name from the titles there are (RoutesRoom); a classmate's title is title 1, which every account holds.</summary>
+		string TitleName(int id) { return room_titles_.Find(t => t.id == id)?.name ?? ""; }
+
 		JsonObject FriendEntry(SocialPlayer p)
 		{
 			return new JsonObject
 			{
 				["name"] = p.name, ["level"] = p.level, ["lastLoginDate"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), ["friendRegistDate"] = 0, ["friendId"] = p.friend_id,
-				["friendInfo"] = new JsonObject { ["userId"] = p.user_id, ["degreeName"] = "", ["contribution"] = p.contribution, ["point"] = 0, ["hittimes"] = p.hits, ["totalPrediction"] = p.results },
+				["friendInfo"] = new JsonObject { ["userId"] = p.user_id, ["degreeName"] = TitleName(1), ["contribution"] = p.contribution, ["point"] = 0, ["hittimes"] = p.hits, ["totalPrediction"] = p.results },
 				["charaMakeData"] = CharaMakeData(p.sex),
 				["equipment"] = new JsonObject { ["caneId"] = 0, ["hatId"] = 0, ["clothesId"] = 0, ["cloakId"] = 0, ["shoesId"] = 0, ["accessoryId"] = 0 },
 			};
@@ -118,13 +121,13 @@ namespace GameServer
 			{
 				SocialState s = Social(q);
 				int private_rank = PrivateOrder(s).IndexOf(s.me) + 1;
-				// The player sits among the classmates once the server knows their id, under the title in their first slot.
+				// The player sits among the classmates once the server knows their id, under the title in their first slot (a classmate under title 1).
 				int title = AccountOf(q).titles.FirstOrDefault();
 				var users = new JsonArray(classmates.Concat(s.me.user_id != 0 ? new[] { s.me } : new SocialPlayer[0]).Select(p => (JsonNode)new JsonObject
 				{
 					["userId"] = p.user_id, ["sex"] = p.sex, ["iconSrc"] = "", ["userName"] = p.name, ["level"] = p.level,
-					["degreeOfContribution"] = p.contribution.ToString(), ["degreeId"] = p == s.me ? title : 0,
-					["degreeName"] = p == s.me ? room_titles_.Find(t => t.id == title)?.name ?? "" : "", ["introduction"] = p.introduction, ["isFriend"] = s.friends.Contains(p.friend_id),
+					["degreeOfContribution"] = p.contribution.ToString(), ["degreeId"] = p == s.me ? title : 1,
+					["degreeName"] = TitleName(p == s.me ? title : 1), ["introduction"] = p.introduction, ["isFriend"] = s.friends.Contains(p.friend_id),
 				}).ToArray());
 				long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 				return new JsonObject
@@ -192,7 +195,7 @@ namespace GameServer
 				SocialPlayer p = classmates.Find(c => c.user_id == user_id) ?? s.me;
 				if (p == s.me) s.me.user_id = user_id;
 				int private_rank = PrivateOrder(s).IndexOf(p) + 1;
-				// The player wears the account's hair, face and clothes (as login gives them) and muffler.
+				// The player wears the account's hair, face and clothes (as login gives them) and muffler, and shows the titles set.
 				JsonObject equipments = Equipments(p.sex);
 				if (p == s.me) foreach (var part in LoginEquipment(AccountOf(q))) equipments[part.Key] = part.Value.DeepClone();
 				return new JsonObject
@@ -201,7 +204,7 @@ namespace GameServer
 					["degreeOfContribution"] = p.contribution.ToString(), ["isFriend"] = s.friends.Contains(p.friend_id), ["friendId"] = p.friend_id,
 					["classRankId"] = 1, ["rank"] = ClassId, ["bigArcanaPoint"] = classmates.Sum(c => c.contribution) + s.me.contribution,
 					["colorId"] = 1, ["classId"] = ClassId, ["introduction"] = p.introduction,
-					["degrees"] = new JsonArray(new JsonObject { ["degreeId"] = 1, ["degreeName"] = "" }), ["equipments"] = equipments,
+					["degrees"] = new JsonArray((p == s.me ? AccountOf(q).titles.Where(id => id > 0) : new[] { 1 }).Select(id => (JsonNode)new JsonObject { ["degreeId"] = id, ["degreeName"] = TitleName(id) }).ToArray()), ["equipments"] = equipments,
 					["mufflerFlag"] = p == s.me ? AccountOf(q).muffler : 0, ["sex"] = p.sex, ["maxPrivateRank"] = private_rank, ["maxClassRank"] = ClassId,
 					["dispPrivateRank"] = private_rank, ["dispClassRank"] = ClassId,
 				};
@@ -223,7 +226,7 @@ namespace GameServer
 				return new JsonObject
 				{
 					["name"] = p.name, ["level"] = p.level, ["lastLoginDate"] = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss"), ["friendId"] = p.friend_id,
-					["friendInfo"] = new JsonObject { ["userId"] = p.user_id, ["introduction"] = p.introduction, ["pp"] = 0, ["degreeName"] = "", ["hittimes"] = p.hits, ["totalPrediction"] = p.results, ["constellationId"] = 1 },
+					["friendInfo"] = new JsonObject { ["userId"] = p.user_id, ["introduction"] = p.introduction, ["pp"] = 0, ["degreeName"] = TitleName(1), ["hittimes"] = p.hits, ["totalPrediction"] = p.results, ["constellationId"] = 1 },
 					["charaMakeData"] = CharaMakeData(p.sex),
 				};
 			});

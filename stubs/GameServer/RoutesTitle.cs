@@ -329,7 +329,7 @@ namespace GameServer
 				["userId"] = p.user_id, ["friendId"] = p.friend_id, ["mufflerFlag"] = p.muffler,
 				// The titles set, each as its slot (id, from 1) and title; the titles held.
 				["degree"] = new JsonArray(p.titles.Select((id, slot) => (id, slot)).Where(t => t.id > 0).Select(t => (JsonNode)new JsonObject
-					{ ["id"] = t.slot + 1, ["degreeId"] = t.id, ["degreeName"] = room_titles_.Find(r => r.id == t.id)?.name ?? "" }).ToArray()),
+					{ ["id"] = t.slot + 1, ["degreeId"] = t.id, ["degreeName"] = TitleName(t.id) }).ToArray()),
 				["degreeList"] = Titles(p.titles_held, false),
 				["myItemList"] = items, ["equipment"] = LoginEquipment(p),
 				["myEquipLists"] = new JsonArray(p.equip.Select(id => (JsonNode)new JsonObject

@@ -135,6 +135,7 @@ namespace Academy.Tests {
 				Assert.True(SceneKit.Tap(() => search.friend_search_window.yes_button, () => opening.enabled));
 				Assert.True(Engine.RunUntil(() => server.requests.Contains("friend/request") && state.mainState is FriendState.FriendSearchState, Host.WaitFrames), SocialScene.Trace());
 				Assert.Equal(found.name, search.friend_search_window.name_label.text);
+				Assert.Equal("見習い", search.friend_search_window.main_degree_label.text);
 				Assert.Contains(found.friend_id, server.Social(new System.Text.Json.Nodes.JsonObject { ["sessionId"] = GameConfig.SessionID }).sent);
 				Assert.Equal("1", controller.applying_list_bach.back_count_label.text);
 				Assert.Equal(0, Engine.ExceptionCount);
@@ -152,6 +153,8 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<FriendState>())?.mainState is FriendState.FriendListState, Host.WaitFrames), SocialScene.Trace());
 				var controller = (FriendController)GameSystem.scene_controller;
 				FriendItem item = UnityEngine.Object.FindObjectsOfType<FriendItem>().Single(i => SceneKit.Get<FriendData>(i, "item_data_")?.friendId == friend.friend_id);
+				// The entry shows their title (title 1, which every account holds).
+				Assert.Equal("見習い", SceneKit.Get<UILabel>(item, "degree_name_label_").text);
 
 				// The entry's detail button opens the friend's detail, read from the server by their user id.
 				CharacterDetailController detail = controller.character_detail_controller;
@@ -160,8 +163,9 @@ namespace Academy.Tests {
 					&& detail.GetComponentInChildren<CharacterDetailState>().mainState is CharacterDetailState.IdleState && detail.friend_profile.gameObject.activeSelf), SocialScene.Trace());
 				Assert.Equal(friend.name, detail.user_name_label.text);
 				Assert.True(detail.character_detail_data.isFriend);
-				// Their profile names the clothes they wear.
+				// Their profile names the clothes they wear and their title.
 				Assert.Equal("equip " + detail.character_detail_data.equipments.wear.equipId, SceneKit.Get<List<UILabel>>(detail.friend_profile, "equipment_label_list_")[2].text);
+				Assert.Equal(new[] { "見習い", "", "", "" }, SceneKit.Get<List<UILabel>>(detail.friend_profile, "degree_label_list_").Select(l => l.text));
 
 				// Back on the list, its remove button (after the confirmation) ends the friendship.
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(GameSystem.header, "back_button_"), () => state.mainState is FriendState.FriendListState), SocialScene.Trace());
@@ -194,8 +198,14 @@ namespace Academy.Tests {
 				// The class's tweets run on the share panel's time line.
 				Assert.Equal(server.classmates.Take(2).Select(p => p.name + ":" + p.introduction),
 					SceneKit.Get<List<string>>(controller.sns.time_line, "text_data_"));
-				// The player's card shows the title they set (the second title, in the first slot).
+				// The player's card shows the title they set (the second title, in the first slot), a classmate's title 1.
 				Assert.Equal("占い好き", SceneKit.Get<UILabel>(controller.member_list.character_icon_object_list.Last(), "degree_").text);
+				Assert.Equal("見習い", SceneKit.Get<UILabel>(controller.member_list.character_icon_object_list[0], "degree_").text);
+				// The player's own icon opens their detail, which holds the two titles set.
+				CharacterDetailController detail = controller.character_detail_controller;
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(controller.member_list.character_icon_object_list.Last(), "button_"),
+					() => detail.GetComponentInChildren<CharacterDetailState>()?.mainState is CharacterDetailState.IdleState && detail.user_profile.gameObject.activeSelf), SocialScene.Trace());
+				Assert.Equal(new[] { "占い好き", "見習い" }, detail.character_detail_data.degrees.Select(d => d.degreeName));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
@@ -287,6 +297,7 @@ namespace Academy.Tests {
 				Assert.True(Engine.RunUntil(() => detail.GetComponentInChildren<CharacterDetailState>().mainState is CharacterDetailState.IdleState && detail.friend_profile.gameObject.activeSelf, Host.WaitFrames), SocialScene.Trace());
 				Assert.Equal(classmate.name, detail.user_name_label.text);
 				Assert.Equal(classmate.friend_id, detail.character_detail_data.friendId);
+				Assert.Equal(new[] { "見習い", "", "", "" }, SceneKit.Get<List<UILabel>>(detail.friend_profile, "degree_label_list_").Select(l => l.text));
 
 				// Its friend request button asks to confirm, then sends the request.
 				Assert.True(SceneKit.Tap(() => detail.character_detail_avater.friend_request_button, () => GameSystem.popup_manager.PopupIsActive()), SocialScene.Trace());
