@@ -107,7 +107,7 @@ namespace Academy.Tests {
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(GameSystem.header, "back_button_"), () => manager.summon_marseille_popup.gameObject.activeSelf));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(manager.summon_marseille_popup, "accounting_one_button_")));
 				Assert.Equal(new[] { name(account.arcana.Values.Last()) }, PlaySummon(manager));
-				Assert.Equal(2, account.arcana.Count);
+				Assert.Equal((2, 1), (account.arcana.Count, account.rare_summons));
 				Assert.Equal(1000 + 100 - GameServer.Server.RareSummonCost, account.amethyst + account.free_amethyst);
 				Assert.Equal(account.amethyst + account.free_amethyst, GameSystem.user.item_data.amethyst);
 				Assert.Equal(0, Engine.ExceptionCount);
