@@ -183,6 +183,10 @@ namespace GameServer
 				JsonArray arcana = ArcanaMaster();
 				MasterFile("ArcanaData", arcana.ToJsonString());
 				CardFiles(arcana);
+				// The pictures, with their depth maps, of the clothes the accounts hold or wear (0: an empty slot).
+				lock (players)
+					foreach (int id in players.Values.SelectMany(p => p.equip.Concat(p.worn)).Where(id => id != 0).Distinct().ToList())
+						foreach (string name in new[] { "", "_depth" }) CdnFile(string.Format("avatar_{0:D8}{1}.png", id, name), new byte[] { 0 }, false);
 				var resource = (JsonArray)resource_list_.DeepClone();
 				foreach (JsonNode r in resource) r["version"] = resource_version;
 				return new JsonObject { ["androidResVer"] = resource_version, ["resource"] = resource };

@@ -317,6 +317,8 @@ namespace Academy.Tests {
 				Assert.Equal(new[] { 10900201, 0, 0, 0, 0, 0, 0, 0 }, account.worn);
 				Assert.True(Engine.RunUntil(() => GameSystem.user.avatar.avatars[hat].avatar_id == 2, 600));
 				Assert.Equal(1, GameSystem.user.avatar.avatars[hat].avatar_color_id);
+				// The hat's picture came with the login's downloads, so the avatar is drawn with it.
+				Assert.DoesNotContain(Engine.Log, l => l.Contains("Not found : avatar_"));
 				Assert.Equal(0, Engine.ExceptionCount);
 
 				SceneKit.Login(folder_.path, server: server, room: true);
