@@ -74,9 +74,10 @@ namespace Academy.Tests {
 
 		/// <summary>A battle from my room's battle menu: the server starts it, the battle scene loads, the best deck is
 		/// chosen on its button (the deck decision refreshes the player's arcanas from the server), the player's skill is
-		/// used from the skill list in the first round, the states play the turns with the Lua rules (25 a hit, 30 a critical
-		/// one: the enemy's 100 HP fall by 75 to 90 in the first round) until the enemy falls; the end is sent and the server
-		/// records it; the result screens mix the captured enemy into the player's card of it and lead back to my room.</summary>
+		/// used from the skill list in the first round (its MP given back by the next round's watch, skill 1), the states play
+		/// the turns with the Lua rules (25 a hit, 30 a critical one: the enemy's 100 HP fall by 75 to 90 in the first round)
+		/// until the enemy falls; the end is sent and the server records it; the result screens mix the captured enemy into
+		/// the player's card of it and lead back to my room.</summary>
 		[Fact]
 		public void AWonBattleFromMyRoomPlaysItsTurnsUntilTheEnemyFallsAndEndsOnTheServer() {
 			server_ = RoomScene.Boot(folder_.path, (server, player) => {
@@ -109,14 +110,21 @@ namespace Academy.Tests {
 			SceneKit.Click(container.arcana_objects[4]);
 			Assert.Equal(BattleScene.PlayerSkill, container.use_player_skill);
 			var enemy_hp = new System.Collections.Generic.List<int>();
+			var mps = new System.Collections.Generic.List<string>();
+			var infos = new System.Collections.Generic.HashSet<string>();
 			Assert.True(BattleScene.Watch(battle, server_, () => {
 				int? hp = container.arcana_objects?.ElementAtOrDefault(4)?.parameter?.current_hp;
 				if (hp != null && (enemy_hp.Count == 0 || enemy_hp[enemy_hp.Count - 1] != hp)) enemy_hp.Add(hp.Value);
+				string mp = SceneKit.Get<UILabel>(SceneKit.Get<object>(command, "parameter_"), "mp_").text;
+				if (mps.LastOrDefault() != mp) mps.Add(mp);
+				infos.Add(SceneKit.Get<UILabel>(battle.battle_info, "skill_info_label_").text);
 				return false;
 			}));
 
 			Assert.Contains(100 - enemy_hp[1], new[] { 75, 80, 85, 90 });
-			Assert.Equal("5/10", SceneKit.Get<UILabel>(SceneKit.Get<object>(command, "parameter_"), "mp_").text);	// the skill's 5 MP spent
+			// The skill's 5 MP spent, then the next round's watch gives back its skill's (1) 5 MP, as the info line says.
+			Assert.Equal(new[] { "10/10", "5/10", "10/10" }, mps);
+			Assert.Contains(infos, i => i.EndsWith(" gets 5 MP back.[-]"));
 			int battle_id = container.battle_environment.battle_id;
 			Assert.Equal(new[] { 1, 10, 19 }, container.battle_arcana_entry_list.Take(3).Select(a => a.id));
 			Assert.True(container.battle_environment.is_win);
