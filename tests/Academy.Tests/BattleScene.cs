@@ -116,7 +116,7 @@ namespace Academy.Tests {
 			return state;
 		}
 
-		/// <summary>Registers the ArcanaBattle scene: the UI root with its anchors and camera, the controller with its
+		/// <summary>Registers the ArcanaBattle scene: the UI root with its anchors and camera, the screen mask, the controller with its
 		/// Animator running the scene's controller asset (Graph) and the prefabs its fields name, and the
 		/// GameSystemInitializer, woken in that order as the scene file does.</summary>
 		public static void RegisterArcanaBattle() {
@@ -126,6 +126,10 @@ namespace Academy.Tests {
 				GameObject camera = Host.Blank("Camera", ui_root.transform, typeof(Camera), typeof(UnityStandardAssets.ImageEffects.Blur),
 					typeof(UnityStandardAssets.ImageEffects.Vortex), typeof(UnityStandardAssets.ImageEffects.MotionBlur), typeof(CustomShader.MonoToneEffect));
 				camera.tag = "MainCamera";
+				// The screen mask's UI root (1136 x 640), which the controller finds by name to put the last blow's flash under.
+				UIRoot screen_mask = Host.Blank("ScreenMask", null, typeof(UIRoot), typeof(UIPanel)).GetComponent<UIRoot>();
+				(screen_mask.manualWidth, screen_mask.manualHeight) = (1136, 640);
+				screen_mask.gameObject.SetActive(true);
 
 				GameObject go = Host.Blank("ArcanaBattle", null, typeof(ArcanaBattleController), typeof(Animator));
 				var controller = go.GetComponent<ArcanaBattleController>();

@@ -125,6 +125,8 @@ namespace Academy.Tests {
 			// The skill's 5 MP spent, then the next round's watch gives back its skill's (1) 5 MP, as the info line says.
 			Assert.Equal(new[] { "10/10", "5/10", "10/10" }, mps);
 			Assert.Contains(infos, i => i.EndsWith(" gets 5 MP back.[-]"));
+			// The last blow flashed the screen: its mask, under the scene's screen mask, shown.
+			Assert.Equal(("ScreenMask", true), (battle.LastShotMask.transform.parent.name, battle.LastShotMask.activeSelf));
 			int battle_id = container.battle_environment.battle_id;
 			Assert.Equal(new[] { 1, 10, 19 }, container.battle_arcana_entry_list.Take(3).Select(a => a.id));
 			Assert.True(container.battle_environment.is_win);
