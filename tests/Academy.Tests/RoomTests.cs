@@ -153,6 +153,8 @@ namespace Academy.Tests {
 				Assert.Null(UnityEngine.Object.FindObjectOfType<Academy.DailyDivination.DailyDivinationObject>());
 				Assert.Equal(card * 2 + position + 1, AppGameData.temporary.daily_fortune.id);
 				Assert.False(AppGameData.temporary.daily_fortune.is_check);
+				// The later launch binds the app's sound bank again: the ACF and the cue sheets, my room's BGM among them, are found.
+				Assert.DoesNotContain(Engine.Log, l => l.Contains("[CRIWARE]") || l.Contains("Not Cue Info"));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}

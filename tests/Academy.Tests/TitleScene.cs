@@ -14,7 +14,7 @@ namespace Academy.Tests {
 		/// <summary>Boots on a fresh folder (against a new server, or the running one given), registers the group's scenes,
 		/// and takes the first-launch terms' yes so that the Title scene loads.</summary>
 		public static GameServer.Server BootToTitle(string folder, GameServer.Server running = null) {
-			StreamingAssets(folder);
+			StreamingAssets();
 			GameServer.Server server = Host.Boot(folder, running);
 			Register();
 			Engine.Run(30);
@@ -24,12 +24,14 @@ namespace Academy.Tests {
 			return server;
 		}
 
-		/// <summary>The app's own sound bank (StreamingAssets/i_v1.cpk, an engine asset): the BGM and SE cue sheets,
-		/// each listing the cues the title group plays.</summary>
-		static void StreamingAssets(string folder) {
-			string path = Path.Combine(folder, "StreamingAssets");
+		/// <summary>The app's own sound bank (StreamingAssets/i_v1.cpk, an engine asset shipped beside the player, not in
+		/// persistentDataPath, which the first launch empties): the ACF (blank) and the BGM and SE cue sheets, each listing
+		/// the cues the title group plays.</summary>
+		static void StreamingAssets() {
+			string path = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 			Directory.CreateDirectory(path);
-			using (ZipArchive cpk = ZipFile.Open(Path.Combine(path, "i_v1.cpk"), ZipArchiveMode.Create)) {
+			using (ZipArchive cpk = new ZipArchive(File.Create(Path.Combine(path, "i_v1.cpk")), ZipArchiveMode.Create)) {
+				cpk.CreateEntry("SoundConfig.acf");
 				using (var w = new StreamWriter(cpk.CreateEntry("bgm_i_v1.acb").Open())) w.Write("bgm00_sarah\nbgm06_Academy_standard\n");
 				using (var w = new StreamWriter(cpk.CreateEntry("se_i_v1.acb").Open())) w.Write("common_select\ncommon_decide\ncommon_cansel\n");
 			}
