@@ -93,6 +93,9 @@ namespace GameServer
 				["tarotcard.cpk"] = Cpk(Enumerable.Range(0, 22).Select(i => "tarotcard_" + i.ToString("D2") + ".png").Append("tarotcard_back.png").Select(f => (f, "\0")).ToArray()),
 			};
 			foreach (var (pack, bundles) in effect_packs_) files[pack] = Cpk(bundles.Select(b => (b, b)).ToArray());
+			// The battle's own movies, which it plays from the download folder: a minor battle's start (leaf.usme), a major's
+			// attack, and those it takes where a row's are not there (ArcanaBattle_State_Initialize.MovieCheck).
+			foreach (string movie in new[] { "leaf.usme", "leaf_B.usme", "16_emergence.usme", "16_BG.usme", "16_attack.usme" }) files[movie] = new byte[] { 0 };
 			foreach (var (name, file) in files)
 			{
 				cdn_files_[name] = file;

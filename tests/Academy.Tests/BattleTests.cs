@@ -145,6 +145,7 @@ namespace Academy.Tests {
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
 			Assert.NotNull(RoomScene.Settle());
 			Assert.Equal(-1, ArcanaBattleResume.GetState());
+			Assert.DoesNotContain(Engine.Log, l => l.Contains("movie not found"));	// the battle's own movies are downloaded too
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 
