@@ -40,9 +40,10 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>The banner prefab a notice board clones for each banner login brings.</summary>
+		/// <summary>The banner prefab a notice board clones for each banner login brings, with its loading icon (shown
+		/// until the banner's picture is in).</summary>
 		public static Transform Banner() {
-			return SceneKit.Prefab(Wire, "Banner", null, typeof(UITexture), typeof(UISprite), typeof(BoxCollider), typeof(UIDragScrollView), typeof(Academy.UI.DecisionButton)).transform;
+			return SceneKit.Prefab(Wire, "Banner", go => Host.Blank("LoadIcon", go.transform, typeof(UISprite)), typeof(UITexture), typeof(UISprite), typeof(BoxCollider), typeof(UIDragScrollView), typeof(Academy.UI.DecisionButton)).transform;
 		}
 
 		/// <summary>Puts the object of owner's field under the window object of its other field, the window hidden as

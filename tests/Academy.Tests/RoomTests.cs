@@ -163,7 +163,11 @@ namespace Academy.Tests {
 		[Fact]
 		public void MyRoomLoadsAfterLogin() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
-				RoomScene.LoadRoom();
+				Academy.MyRoom.NoticeInfo notices = RoomScene.LoadRoom().myroom_menu_.notice_info;
+				// The notice board's banners (login's three) hide their loading icons once their pictures are in.
+				var banners = SceneKit.Get<System.Collections.Generic.List<Transform>>(notices, "banner_trans_list_");
+				Assert.Equal(3, banners.Count);
+				Assert.True(Engine.RunUntil(() => banners.All(b => b.GetComponent<UITexture>().mainTexture != null && !b.Find("LoadIcon").gameObject.activeSelf), Host.WaitFrames));
 
 				Assert.Contains("savedBattle/list", server.requests);
 				Assert.Equal(3, GameSystem.user.user_info.presentBadge);
