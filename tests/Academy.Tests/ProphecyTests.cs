@@ -29,7 +29,13 @@ namespace Academy.Tests {
 					Host.Set(m, "prophecy_object_prefab_", SceneKit.Prefab(ProphecyScene.Ready, "ProphecyListButton", null, typeof(ProphecyListButton)).transform);
 					Host.Set(m, "prophecy_wait_obj_prefab_", SceneKit.Prefab(ProphecyScene.Ready, "ProphecyWaitListButton", null, typeof(ProphecyWaitListButton)).transform);
 					Host.Set(m, "prophecy_old_obj_prefab_", SceneKit.Prefab(ProphecyScene.Ready, "ProphecyOldListButton", null, typeof(ProphecyOldListButton)).transform);
-					Host.Set(m, "scrolll_bar_prefab_", SceneKit.Prefab(ProphecyScene.Ready, "ScrollBar", null, typeof(UIProgressBar)).transform);
+					// The scroll bar: its background and foreground (its thumb) are sprites.
+					Host.Set(m, "scrolll_bar_prefab_", SceneKit.Prefab(ProphecyScene.Ready, "ScrollBar", bar => {
+						var progress = bar.GetComponent<UIProgressBar>();
+						progress.backgroundWidget = Host.Blank("background", bar.transform, typeof(UISprite)).GetComponent<UISprite>();
+						progress.foregroundWidget = Host.Blank("foreground", bar.transform, typeof(UISprite)).GetComponent<UISprite>();
+						progress.thumb = progress.foregroundWidget.transform;
+					}, typeof(UIProgressBar)).transform);
 					ProphecyScene.Elements(m, "prediction_params_", 3, manager.transform);
 					Host.Set(m, "page_num_list_", ProphecyScene.PageNumList(manager.transform));
 					Host.Fill(m, manager.transform);
@@ -434,6 +440,9 @@ namespace Academy.Tests {
 				Assert.Equal(new[] { 2 }, Rows<Academy.ProphecyList.ProphecyWaitListButton>().Select(r => RowData(r).index));
 				Assert.Equal(new[] { 1 }, Rows<Academy.ProphecyList.ProphecyOldListButton>().Select(r => RowData(r).index));
 				Assert.All(NoProphecyTexts(), t => Assert.False(t.activeSelf));
+				// Each page's scroll bar is set up to take drags: its foreground and background sprites get their listeners.
+				Assert.All(SceneKit.Get<Array>(UnityEngine.Object.FindObjectOfType<ProphecyListManager>(), "prediction_params_").Cast<object>().Select(p => SceneKit.Get<UIProgressBar>(p, "progress_bar_")),
+					bar => Assert.True(bar.thumb.GetComponent<UIEventListener>() != null && bar.backgroundWidget.GetComponent<UIEventListener>() != null));
 
 				// The sort button turns to oldest first: the special one stays on top, the rows follow, the choice is kept.
 				SceneKit.Get<Component>(UnityEngine.Object.FindObjectOfType<ProphecyListManager>(), "sort_button_").SendMessage("OnClick");
@@ -597,6 +606,8 @@ namespace Academy.Tests {
 				Assert.Equal((1, 1, 200, friend.user_id), (bet.prediction_id, bet.answer_id, bet.amount, bet.friend_id));
 				GameServer.Server.Player account = server.AccountOf(GameConfig.SessionID);
 				Assert.Equal((0, 500, account.max_pp), (account.items[1], account.gold, account.pp));
+				// The friend's icon is one the CDN serves.
+				Assert.DoesNotContain(Engine.Log, l => l.Contains("file not found"));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
