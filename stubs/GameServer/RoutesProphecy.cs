@@ -128,7 +128,8 @@ namespace GameServer
 					var settled = prophecies.Where(x => x.correct != 0 && which(x) && x.others.Any(b => b.user_id == f.user_id)).ToList();
 					return settled.Count == 0 ? 0 : 100.0 * settled.Count(x => x.others.Any(b => b.user_id == f.user_id && b.answer_id == x.correct)) / settled.Count;
 				}
-				list.Add(new JsonObject { ["friendId"] = f.user_id, ["friendName"] = f.name, ["friendLevel"] = f.level, ["iconSrc"] = "",
+				// The client reads this iconSrc as the whole icon name: the one the class lists give as sex and their (empty) iconSrc.
+				list.Add(new JsonObject { ["friendId"] = f.user_id, ["friendName"] = f.name, ["friendLevel"] = f.level, ["iconSrc"] = f.sex.ToString(),
 					["friendAllPercent"] = f.results == 0 ? 0 : 100.0 * f.hits / f.results, ["friendJanePercent"] = Rate(x => x.type == p.type), ["friendAnswers"] = answers });
 			}
 			return list;
