@@ -122,10 +122,11 @@ namespace GameServer
 		void RoutesRoom()
 		{
 			// The badges and records count what the other parts keep: story parts open and unread (RoutesStory), friend
-			// requests waiting (RoutesSocial), reserved battles (RoutesBattle), prophecy results seen, hit and missed, the hits
-			// in a row and the best odds hit (RoutesProphecy; the hit rate in per cent; per genre, [hits, results] of the
-			// prophecies of that category), battles started and enemies captured (RoutesBattle), logins (RoutesTitle), rare
-			// summons (RoutesShop), and the class's and the player's place and points in the class.
+			// requests waiting (RoutesSocial), reserved battles (RoutesBattle), the new prophecies (open and not bet on, as
+			// prediction/list flags them), prophecy results seen, hit and missed, the hits in a row and the best odds hit
+			// (RoutesProphecy; the hit rate in per cent; per genre, [hits, results] of the prophecies of that category),
+			// battles started and enemies captured (RoutesBattle), logins (RoutesTitle), rare summons (RoutesShop), and the
+			// class's and the player's place and points in the class.
 			Route("myroom/info", q =>
 			{
 				ProphecyUser prophecy = ProphecyUserOf(q);
@@ -141,7 +142,8 @@ namespace GameServer
 				JsonObject week = ProphecyRanking(q).Find(r => (bool)r["isMy"]);
 				return new JsonObject
 				{
-					["battleBadge"] = AccountOf(q).saved_battles.Count, ["friendBadge"] = social.received.Count, ["storyBadge"] = stories, ["newPredictionBadge"] = 0,
+					["battleBadge"] = AccountOf(q).saved_battles.Count, ["friendBadge"] = social.received.Count, ["storyBadge"] = stories,
+					["newPredictionBadge"] = prophecies.Count(p => p.correct == 0 && !prophecy.bets.Any(b => b.prediction_id == p.id)),
 					["answerWaitBadge"] = AnswerWaitCount((string)q["sessionId"]),
 					["presentBadge"] = Presents(AccountOf(q)).Count(p => !p.received), ["classBadge"] = false, ["shopBadge"] = false,
 					["bannerSec"] = 5, ["BannerUrl"] = new JsonArray(),
