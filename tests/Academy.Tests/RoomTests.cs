@@ -164,8 +164,8 @@ namespace Academy.Tests {
 		/// prophecy badge counts the open prophecies not yet bet on, and the room settles in its main state.</summary>
 		[Fact]
 		public void MyRoomLoadsAfterLogin() {
-			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
-				server.ProphecyUserOf(GameConfig.SessionID).bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 2, answer_id = 1, amount = 10, ods = 1 });
+			using (GameServer.Server server = RoomScene.Boot(folder_.path, (s, player) =>
+				s.ProphecyUserOf(player).bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 2, answer_id = 1, amount = 10, ods = 1 }))) {
 				Academy.MyRoom.NoticeInfo notices = RoomScene.LoadRoom().myroom_menu_.notice_info;
 				BadgeNum prophecy = GameSystem.launcher.button_list[(int)Academy.Launcher.Launcher.LauncherScene.ProphecyTest].badg;
 				Assert.True(Engine.RunUntil(() => SceneKit.Get<UILabel>(prophecy, "badge_num_label_").text == "3" && prophecy.gameObject.activeSelf, Host.WaitFrames));
