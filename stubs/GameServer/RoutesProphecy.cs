@@ -137,6 +137,9 @@ namespace GameServer
 
 		static long Unix(DateTime t) { return new DateTimeOffset(t).ToUnixTimeSeconds(); }
 
+		/// <summary>What a hit bet pays: its gold at its odds, twice the odds when declared confident (as the result shows them).</summary>
+		static int Payout(ProphecyBet bet) { return (int)(bet.amount * bet.ods * (bet.confident == 1 ? 2 : 1)); }
+
 		void RoutesProphecy()
 		{
 			DateTime now = DateTime.UtcNow;
@@ -301,7 +304,7 @@ namespace GameServer
 				{
 					user_answers.Add(new JsonObject { ["bet"] = bet.amount, ["freeRideTo"] = bet.friend_id, ["number"] = bet.answer_id, ["ods"] = bet.ods,
 						["predictId"] = p.id, ["userId"] = 1, ["confidenceFlag"] = bet.confident, ["cntFreeRidden"] = 0 });
-					if (bet.answer_id == p.correct) payout += (int)(bet.amount * bet.ods);
+					if (bet.answer_id == p.correct) payout += Payout(bet);
 				}
 				int exp = payout > 0 ? HitExp : 0, level = account.AfterExp(exp).level;
 				return new JsonObject { ["prediction"] = new JsonObject { ["answerList"] = answers,
@@ -326,8 +329,8 @@ namespace GameServer
 				ProphecyBet hit = user.bets.FirstOrDefault(b => b.prediction_id == id && b.answer_id == p.correct);
 				if (hit != null)
 				{
-					AccountOf(q).gold += (int)(hit.amount * hit.ods);
-					if (hit.amount * hit.ods >= 1) AccountOf(q).GainExp(HitExp);
+					AccountOf(q).gold += Payout(hit);
+					if (Payout(hit) > 0) AccountOf(q).GainExp(HitExp);
 					user.hit_count++;
 					if (hit.confident == 1) user.confidence_hit_count++;
 					user.best_ods = Math.Max(user.best_ods, hit.ods);

@@ -324,29 +324,32 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>A hit: the show pays out, the player gains the result's exp (5 short of level 2 before: a level up, on
-		/// the server as here), the result is reported (the server credits the payout and counts the hit: a run of two
-		/// after an earlier hit, at better odds than its) and the prophecy's enemy is fought.</summary>
+		/// <summary>A confident hit: the show pays out at twice the odds (as it shows them), the player gains the result's exp
+		/// (5 short of level 2 before: a level up, on the server as here), the result is reported (the server credits the
+		/// payout and counts the hit: a run of two after an earlier hit, at better odds than its) and the prophecy's enemy is fought.</summary>
 		[Fact]
 		public void AHitPaysOutAndLeadsToTheBattle() {
 			using (GameServer.Server server = ProphecyScene.Boot(folder_.path, (s, player) => {
 				player.exp = 95;
 				(s.ProphecyUserOf(player).answer_count, s.ProphecyUserOf(player).hit_count, s.ProphecyUserOf(player).run, s.ProphecyUserOf(player).best_ods) = (1, 1, 1, 1.2);
-				Bet(s, player, new GameServer.Server.ProphecyBet { prediction_id = 1, answer_id = 2, amount = 100, ods = 1.6 }, 2);
+				Bet(s, player, new GameServer.Server.ProphecyBet { prediction_id = 1, answer_id = 2, amount = 100, ods = 1.6, confident = 1 }, 2);
 			})) {
 				GameServer.Server.ProphecyUser user = server.ProphecyUserOf(GameConfig.SessionID);
 				RegisterProphecyList();
 				RegisterAnswer();
 				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
 				Assert.True(SceneKit.TapPopup(() => Engine.LoadedScene == SceneName.Answer.ToString()));
-				// The level up's popup, closed.
+				// The level up's popup, closed; the odds result showed 3.2 and paid 100 at it.
 				Assert.True(TapThroughAnswer(() => UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is Academy.Answer.AnswerState.AnswerPlayerLevelUpState));
+				var odds = ((Academy.Answer.AnswerController)GameSystem.scene_controller).answer_manager.odds_result;
+				Assert.Equal((3, 2, 320), (SceneKit.Get<Academy.Common.SpriteNumber>(odds, "big_odds_number_").GetNum(), SceneKit.Get<Academy.Common.SpriteNumber>(odds, "min_odds_number_").GetNum(),
+					SceneKit.Get<Academy.Common.SpriteNumber>(odds, "get_number_").GetNum()));
 				Assert.True(SceneKit.TapPopup(() => UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is not Academy.Answer.AnswerState.AnswerPlayerLevelUpState));
 				Assert.True(TapThroughAnswer(() => Engine.LoadedScene == SceneName.ArcanaBattle.ToString()));
 				Assert.Equal((2, 95 + 10), (GameSystem.user.parameter.level, GameSystem.user.parameter.exp));
 				GameServer.Server.Player account = server.AccountOf(GameConfig.SessionID);
 				Assert.Equal((2, 95 + 10 - 100, 13), (account.level, account.exp, account.max_pp));
-				Assert.Equal((2, 2, 500 + 160), (user.answer_count, user.hit_count, account.gold));
+				Assert.Equal((2, 2, 500 + 320), (user.answer_count, user.hit_count, account.gold));
 				Assert.Equal((2, 1.6), (user.run, user.best_ods));
 				Assert.Contains("battle/start", server.requests);
 				Assert.Null(AppGameData.temporary.prediction_answer_data);
