@@ -79,22 +79,24 @@ namespace GameServer
 		}
 
 		/// <summary>Draws cnt cards into the user's arcana (a card held already is mixed into it, RoutesRoom.Give): the
-		/// drawn cards and the user's arcana afterwards.</summary>
+		/// drawn cards and, in the order drawn, the held cards they were mixed into (the summon plays each mix in turn).</summary>
 		JsonObject Draw(Player user, int cnt)
 		{
 			var got = new List<JsonNode>();
+			var mixed = new List<JsonNode>();
 			var rnd = new Random();
 			for (int i = 0; i < Math.Max(1, cnt); i++)
 			{
 				Card c = summon_pool[rnd.Next(summon_pool.Count)];
-				bool is_new = Give(user, c.arcanaId) == null;
+				BattleArcana held = Give(user, c.arcanaId);
+				bool is_new = held == null;
+				if (!is_new) mixed.Add(Mixed(held));
 				JsonObject card = ArcanaJson(new BattleArcana { arcana_id = c.arcanaId, is_new = is_new ? 1 : 0 });
 				card["dispRank"] = c.rank;
 				card["allDispRank"] = c.rank.ToString();
 				got.Add(card);
 			}
-			var owned = user.arcana.Values.Select(a => (JsonNode)Mixed(a));
-			return new JsonObject { ["get_arcana"] = List(got), ["user_arcana"] = List(owned) };
+			return new JsonObject { ["get_arcana"] = List(got), ["user_arcana"] = List(mixed) };
 		}
 
 		/// <summary>Monthly charge limit by age (under 16, 16 to 19; none from 20), as the age texts tell it (MasterData).</summary>

@@ -59,16 +59,24 @@ namespace Academy.Tests {
 			return ((Academy.Summon.SummonController)GameSystem.scene_controller).manager;
 		}
 
-		/// <summary>Plays a summon's effect from the tap on the square, skips it, steps through the cards and leaves the
-		/// list of the drawn cards by its next button: the suit names the list showed.</summary>
-		static List<string> PlaySummon(Academy.Summon.SummonManager manager) {
+		/// <summary>Plays a summon's effect from the tap on the square, skips it, steps through the cards (a card mixed into
+		/// one held: through its mixing, whose evolve points it adds to mixes) and leaves the list of the drawn cards by its
+		/// next button: the suit names the list showed.</summary>
+		static List<string> PlaySummon(Academy.Summon.SummonManager manager, List<string> mixes = null) {
 			var view = manager.summon_effect_view;
 			object effects = SceneKit.Get<object>(view, "effect_data_");
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Collider>(effects, "square_collider_").enabled ? SceneKit.Get<Component>(effects, "square_button_") : null));
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(view, "skip_button_")));
 			var list = manager.summon_list_view;
-			for (int i = 0; i < 20 && !SceneKit.Get<GameObject>(list, "list_object_").activeInHierarchy; i++)
+			Func<bool> listed = () => SceneKit.Get<GameObject>(list, "list_object_").activeInHierarchy;
+			for (int i = 0; i < 20 && !listed(); i++) {
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(view, "all_tap_button_")));
+				var mix = SceneKit.Get<Academy.ArcanaMixed.ArcanaMixidProduction>(manager.arcana_mixid, "mixid_production_");
+				if (SceneKit.Get<object>(mix, "state_").ToString() == "Wait") continue;
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(mix, "next_button_")));
+				mixes?.Add(SceneKit.Get<UILabel>(SceneKit.Get<object>(manager.arcana_mixid.arcana_evp_up, "param_obj_"), "evp_label_").text);
+				Assert.True(Engine.RunUntil(() => listed() || SceneKit.Ready(SceneKit.Get<Component>(view, "all_tap_button_")), 600));
+			}
 			var shown = SceneKit.Get<List<Transform>>(list, "summon_list_").Where(row => row.gameObject.activeSelf)
 				.Select(row => SceneKit.Get<UILabel>(row.GetComponent<Academy.Summon.SummonArcanaList>(), "arcana_suit_label_").text).ToList();
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(list, "next_button_")));
@@ -110,6 +118,16 @@ namespace Academy.Tests {
 				Assert.Equal((2, 1), (account.arcana.Count, account.rare_summons));
 				Assert.Equal(1000 + 100 - GameServer.Server.RareSummonCost, account.amethyst + account.free_amethyst);
 				Assert.Equal(account.amethyst + account.free_amethyst, GameSystem.user.item_data.amethyst);
+
+				// The last ticket draws that card again: the server mixes it into the one held (5 evolve points), and the
+				// summon plays that mix (the drawn cards' mixes, the answer's user_arcana) though another card is held too.
+				GameServer.Server.BattleArcana again = account.arcana.Values.Last();
+				server.summon_pool.RemoveAll(c => c.arcanaId != again.arcana_id);
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(manager.summon_type_select, "normal_summon_param_"), "summon_button_")));
+				var mixes = new List<string>();
+				Assert.Equal(new[] { name(again) }, PlaySummon(manager, mixes));
+				Assert.Equal((2, 5), (account.arcana.Count, again.evp));
+				Assert.Equal(new[] { "5/10" }, mixes);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}

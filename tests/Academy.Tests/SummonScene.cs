@@ -55,7 +55,7 @@ namespace Academy.Tests {
 					Host.Set(view, "arcana_detile_trans_", Part("ArcanaDetileView", typeof(Academy.ArcanaBook.ArcanaDetileView)));
 					Host.Binder(view, "binders_", "SUMMON_LIST");
 				}));
-				Host.Set(manager, "arcana_mixid_trans_", Part("ArcanaMixedControl", typeof(Academy.ArcanaMixed.ArcanaMixedControl)));
+				Host.Set(manager, "arcana_mixid_trans_", BattleScene.Mixing());
 			}, typeof(SummonManager)).transform;
 		}
 
