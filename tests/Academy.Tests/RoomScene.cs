@@ -48,7 +48,7 @@ namespace Academy.Tests {
 
 		/// <summary>Puts the object of owner's field under the window object of its other field, the window hidden as
 		/// the prefab saves it (its buttons wake when the window opens).</summary>
-		public static void Under(Component owner, string field, string window) {
+		public static void Under(object owner, string field, string window) {
 			GameObject go = SceneKit.Get<GameObject>(owner, window);
 			SceneKit.Get<Component>(owner, field).transform.parent = go.transform;
 			go.SetActive(false);
@@ -216,6 +216,8 @@ namespace Academy.Tests {
 			Part("major_arcana_detile_view_", book.transform, typeof(UIPanel), typeof(Academy.ArcanaBook.MajorArcanaDetileView)).gameObject.SetActive(false);
 			foreach (MonoBehaviour part in book.GetComponentsInChildren<MonoBehaviour>(true))
 				if (part.GetType().Namespace?.StartsWith("Academy") == true) Host.Fill(part, part.transform, 0, 0, shared);
+			// The detail's zoom window, saved hidden, holds its close button.
+			Under(SceneKit.Get<object>(detail, "zoom_obj_"), "zoom_close_button_", "zoom_base_obj_");
 			Wire(book);
 			Engine.Prefab(book);
 			Host.Set(script, "arcana_book_object_", book.transform);

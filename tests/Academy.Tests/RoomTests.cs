@@ -20,7 +20,7 @@ namespace Academy.Tests {
 		/// (no protection or major arcana: the type select skips to the minor list). A card opens its detail, which clears
 		/// its new and evolved marks on the server and here; its lock button pins the viewed rank, and again unpins it; its
 		/// back button returns to the list. A card the server no longer holds answers 30003: the error's button leaves the
-		/// detail for the list. Job 29 on the way: the book reports its challenge (on today's print, open) once, and the
+		/// detail for the list; its picture enlarges and closes again. Job 29 on the way: the book reports its challenge (on today's print, open) once, and the
 		/// sheet it opens is today's; the header's stamps follow the server's sheet.</summary>
 		[Fact]
 		public void TheArcanaBookClearsACardsMarksAndLocksItsRank() {
@@ -53,6 +53,13 @@ namespace Academy.Tests {
 				Assert.Equal((1, 1), (user.arcana[28].disp_rank, GameSystem.arcana_manager.arcana_list[suit].dispRank));
 				Assert.True(SceneKit.Tap(() => lock_button));
 				Assert.Equal((0, 0), (user.arcana[28].disp_rank, GameSystem.arcana_manager.arcana_list[suit].dispRank));
+				// The page's picture enlarges in the zoom window, whose close button shrinks it back.
+				var pictures = SceneKit.Get<UITexture[]>(detail, "ui_tex_");
+				object zoom = SceneKit.Get<object>(detail, "zoom_obj_");
+				Assert.True(SceneKit.Tap(() => pictures[0].mainTexture != null ? SceneKit.Get<System.Collections.Generic.List<Academy.UI.ButtonTemplate>>(detail, "zoom_button_list_")[0] : null,
+					() => SceneKit.Get<GameObject>(zoom, "zoom_base_obj_").activeSelf));
+				Assert.Same(pictures[0].mainTexture, SceneKit.Get<UITexture>(zoom, "zoom_texture_").mainTexture);
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(zoom, "zoom_close_button_"), () => !SceneKit.Get<GameObject>(zoom, "zoom_base_obj_").activeSelf && pictures[0].gameObject.activeSelf));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(detail, "back_button_"), () => !detail.gameObject.activeSelf && minor.gameObject.activeInHierarchy));
 
 				user.arcana.Remove(1);
