@@ -221,7 +221,10 @@ namespace Academy.Tests {
 			Wire(book);
 			Engine.Prefab(book);
 			Host.Set(script, "arcana_book_object_", book.transform);
-			Host.Set(script, "zoom_avater_trans_", SceneKit.Prefab(Wire, "ZoomAvater", null, typeof(Academy.MyRoom.MyRoomZoomAvater)).transform);
+			// The avatar's zoom window, saved hidden, holds its close button (the enlarged avatar).
+			Transform zoom = SceneKit.Prefab(Wire, "ZoomAvater", null, typeof(Academy.MyRoom.MyRoomZoomAvater)).transform;
+			Under(zoom.GetComponent<Academy.MyRoom.MyRoomZoomAvater>(), "avater_button_", "zoom_avater_obj_");
+			Host.Set(script, "zoom_avater_trans_", zoom);
 			Transform notice = SceneKit.Prefab(Wire, "NoticeInfo", null, typeof(Academy.MyRoom.NoticeInfo)).transform;
 			Host.Set(notice.GetComponent<Academy.MyRoom.NoticeInfo>(), "banner_base_", Banner());
 			Under(notice.GetComponent<Academy.MyRoom.NoticeInfo>(), "ok_button_", "ui_base_obj_");
@@ -239,6 +242,8 @@ namespace Academy.Tests {
 			Host.Set(script, "page_count_", 2);
 			Host.Button("present_button_", menu, script);
 			Host.Button("profile_button_", menu, script);
+			// The avatar on each page: a button that enlarges it.
+			Items<Academy.UI.DecisionButton>(script, "scroll_button_", 2);
 			// The two pages' colliders: page 1 (the battle menu's) in the middle, page 0 (the room's, with the profile
 			// button) a page width (400) to its left.
 			Items<BoxCollider>(script, "scroll_collider_", 2)[1].transform.localPosition = new Vector3(-400, 0, 0);

@@ -226,12 +226,17 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Job 6, the profile: the room menu opens on its second page; its left arrow centres the first, whose
-		/// profile button opens the player's profile.</summary>
+		/// <summary>Job 6, the profile: the room menu opens on its second page, whose avatar enlarges in the zoom window
+		/// and a tap closes it; its left arrow centres the first, whose profile button opens the player's profile.</summary>
 		[Fact]
 		public void TheRoomMenusFirstPageOpensTheProfile() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
-				var menu = RoomScene.LoadRoom().myroom_menu_;
+				var room = RoomScene.LoadRoom();
+				var menu = room.myroom_menu_;
+				GameObject zoomed = SceneKit.Get<GameObject>(room.zoom_avater_, "zoom_avater_obj_");
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate[]>(menu, "scroll_button_")[1], () => zoomed.activeSelf));
+				Assert.Equal(new Vector3(1.3f, 1.3f, 1.3f), zoomed.transform.localScale);
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(room.zoom_avater_, "avater_button_"), () => !zoomed.activeSelf));
 				SceneKit.Register(SceneName.Profile, SocialTests.BuildProfile, true);
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(menu.page_num_list, "left_arrow_button_")));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(menu, "profile_button_")));
