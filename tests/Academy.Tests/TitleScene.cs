@@ -129,6 +129,13 @@ namespace Academy.Tests {
 			if (c is CharacterMakeing.UserSexAndBirthday b) {
 				Host.Set(b, "birthday_text_list_", SceneKit.Labels(b.transform, 3));
 				Host.Set(SceneKit.Get<CharacterMakeing.SelectSexButton>(b, "woman_button_"), "select_sex_type_", CharacterMakeing.CharacterMakeingController.SexType.kWoman);
+				// Its pull-downs' clip and softness heights, opening (0) and closing (1), and their backgrounds' scale curves.
+				foreach (Birthday.PullDownAnimation pull in b.GetComponentsInChildren<Birthday.PullDownAnimation>(true)) {
+					foreach (string heights in new[] { "clip_height_list_", "softness_height_list_" })
+						SceneKit.Get<List<Birthday.PullDownAnimation.AnimationData>>(pull, heights).AddRange(new[] { new Birthday.PullDownAnimation.AnimationData { scale_ = 40, height_ = 200 }, new Birthday.PullDownAnimation.AnimationData { scale_ = 240, height_ = -200 } });
+					Host.Set(SceneKit.Get<Common.ScaleCurveAnimation>(pull, "back_ground_scale_move_"), "scale_curve_data_list_", new List<float> { 0f, 1f }.ConvertAll(scale => new Common.ScaleCurveAnimation.ScaleCurveData {
+						animation_ = Host.Curve(0.3f), scale_point_ = Vector3.one * scale }));
+				}
 			}
 			// The woman buttons pick woman.
 			if (c is CharacterMakeing.SelectSex sex)

@@ -100,7 +100,7 @@ namespace Academy.Tests {
 
 		/// <summary>Job 4: a new device goes from Loading into the prologue, whose script calls character making. There the
 		/// player answers the teacher, picks the sex (woman), is refused finishing with no name, names the character on the
-		/// keyboard, picks a hair, a face and an eye colour of the woman's and enters the sex (a man: the avatar stays a woman) and birthday; once the character is confirmed the scene signs in again, creates the account
+		/// keyboard, picks a hair, a face and an eye colour of the woman's and enters the sex (a man: the avatar stays a woman) and birthday (the year's pull-down opens); once the character is confirmed the scene signs in again, creates the account
 		/// (name, sex, birthday), loads the options, registers the push id and the prologue goes on to its end.</summary>
 		[Fact]
 		public void ANewPlayerMakesTheCharacterFromThePrologue() {
@@ -152,6 +152,10 @@ namespace Academy.Tests {
 
 				TitleScene.Click(controller.change_of_clothes, "sex_and_birthday_button_");
 				Assert.True(Engine.RunUntil(() => maker.mainState is CharacterMakeing.CharacterMakeingState.UserSexAndBirthdaySelectState, Host.WaitFrames));
+				// The year's pull-down opens from its button (and closes itself when left).
+				var year = SceneKit.Get<Birthday.PullDownController>(controller.user_sex_and_birthday.birthday_input, "year_pull_down_");
+				Assert.True(SceneKit.Tap(() => year.button, () => !year.pull_down_animation.is_close));
+				Assert.True(Engine.RunUntil(() => year.pull_down_animation.is_close, Host.WaitFrames));
 				// The player's own sex (man) is not the avatar's.
 				TitleScene.Click(controller.user_sex_and_birthday, "woman_button_");
 				TitleScene.Click(controller.user_sex_and_birthday, "man_button_");
