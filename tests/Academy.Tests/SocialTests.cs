@@ -58,6 +58,10 @@ namespace Academy.Tests {
 					p => { if (p.GetComponent<FriendListObject>() != null) Host.Set(p.GetComponent<FriendListObject>(), "no_friend_list_text_", new List<string> { "", "", "" }); },
 					typeof(UIPanel), part.type).GetComponent(part.type));
 			Host.Set(controller, "character_detail_controller_prefab_", SceneKit.CharacterDetailPrefab(SocialScene.Complete).GetComponent<CharacterDetailController>());
+			// The search prefab's share buttons each name their network; the scene's CS log is what they find.
+			SceneKit.Get<SNSButton>(SceneKit.Get<FriendSearchObject>(controller, "friend_search_object_prefab_"), "line_button_").snsType = SNSButton.SNSType.Line;
+			SceneKit.Get<SNSButton>(SceneKit.Get<FriendSearchObject>(controller, "friend_search_object_prefab_"), "face_book_button_").snsType = SNSButton.SNSType.Facebook;
+			ShopScene.CsLog(go.transform);
 			// The four tabs (list, waiting for approval, applying, search), each with its sprites.
 			var tabs = new List<FriendController.TabData>();
 			foreach (FriendTabButton.TabType type in Enum.GetValues(typeof(FriendTabButton.TabType))) {
@@ -138,6 +142,12 @@ namespace Academy.Tests {
 				Assert.Equal("見習い", search.friend_search_window.main_degree_label.text);
 				Assert.Contains(found.friend_id, server.Social(new System.Text.Json.Nodes.JsonObject { ["sessionId"] = GameConfig.SessionID }).sent);
 				Assert.Equal("1", controller.applying_list_bach.back_count_label.text);
+
+				// The search's Line button has the share logged (CS log 78), then opens Line's page with the player's code.
+				string me = server.Social(new System.Text.Json.Nodes.JsonObject { ["sessionId"] = GameConfig.SessionID }).me.friend_id;
+				string line = "Application.OpenURL: " + new Uri("https://sns.example/line?text=Be my friend: Player " + me).AbsoluteUri;
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<SNSButton>(search, "line_button_"), () => Engine.Log.Contains(line)), SocialScene.Trace());
+				Assert.Equal(new[] { 78 }, server.ShopUserOf(GameConfig.SessionID).cs_logs.Select(l => (int)l["csLogType"]));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
