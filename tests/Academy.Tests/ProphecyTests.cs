@@ -245,7 +245,11 @@ namespace Academy.Tests {
 				GameObject scene = SceneKit.Object("Answer", null, go => {
 					GameObject manager = Host.Blank("AnswerManager", null, typeof(Academy.Answer.AnswerManager));
 					var m = manager.GetComponent<Academy.Answer.AnswerManager>();
-					Host.Set(m, "answer_production_trans_", SceneKit.Prefab(ProphecyScene.Ready, "AnswerProduction", null, typeof(Academy.Answer.AnswerProduction)).transform);
+					var production = SceneKit.Prefab(ProphecyScene.Ready, "AnswerProduction", null, typeof(Academy.Answer.AnswerProduction)).GetComponent<Academy.Answer.AnswerProduction>();
+					// Its share buttons each name their network.
+					SceneKit.Get<Academy.SNSButton>(production, "line_button_").snsType = Academy.SNSButton.SNSType.Line;
+					SceneKit.Get<Academy.SNSButton>(production, "face_book_button_").snsType = Academy.SNSButton.SNSType.Facebook;
+					Host.Set(m, "answer_production_trans_", production.transform);
 					GameObject panel = SceneKit.Prefab(ProphecyScene.Ready, "AnswerPanel", null, typeof(Academy.Answer.AnswerPanel));
 					Host.Binder(panel.GetComponent<Academy.Answer.AnswerPanel>(), "binders_", "ANSWER_ON");
 					Host.Set(m, "question_panel_trans_", panel.transform);
@@ -345,6 +349,12 @@ namespace Academy.Tests {
 				Assert.Equal((3, 2, 320), (SceneKit.Get<Academy.Common.SpriteNumber>(odds, "big_odds_number_").GetNum(), SceneKit.Get<Academy.Common.SpriteNumber>(odds, "min_odds_number_").GetNum(),
 					SceneKit.Get<Academy.Common.SpriteNumber>(odds, "get_number_").GetNum()));
 				Assert.True(SceneKit.TapPopup(() => UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is not Academy.Answer.AnswerState.AnswerPlayerLevelUpState));
+				// The hit's share: its Line button logs the share (CS log 78) and opens Line's page with the hit's text.
+				Assert.True(TapThroughAnswer(() => UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is Academy.Answer.AnswerState.ReviewState));
+				string line = "Application.OpenURL: " + new Uri("https://sns.example/line?text=Prophecy 1: 2, Sun, came true!").AbsoluteUri;
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(((Academy.Answer.AnswerController)GameSystem.scene_controller).answer_manager.answer_production, "line_button_"),
+					() => Engine.Log.Contains(line)), string.Join("\n", Engine.Log.TakeLast(20)));
+				Assert.Contains(78, server.ShopUserOf(GameConfig.SessionID).cs_logs.Select(l => (int)l["csLogType"]));
 				Assert.True(TapThroughAnswer(() => Engine.LoadedScene == SceneName.ArcanaBattle.ToString()));
 				Assert.Equal((2, 95 + 10), (GameSystem.user.parameter.level, GameSystem.user.parameter.exp));
 				GameServer.Server.Player account = server.AccountOf(GameConfig.SessionID);
