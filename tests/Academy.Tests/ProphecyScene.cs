@@ -48,6 +48,10 @@ namespace Academy.Tests {
 			foreach (Academy.Common.SetBinderTexture binder in root.GetComponentsInChildren<Academy.Common.SetBinderTexture>(true))
 				if (binder.GetComponent<UITexture>() == null) binder.gameObject.AddComponent<UITexture>();
 			SceneKit.Needs(root, needs_);
+			// A share button names its network (Twitter unless the prefab says otherwise).
+			foreach (MonoBehaviour part in root.GetComponentsInChildren<MonoBehaviour>(true))
+				foreach (var (field, type) in new[] { ("line_button_", Academy.SNSButton.SNSType.Line), ("face_book_button_", Academy.SNSButton.SNSType.Facebook) })
+					if (part.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(part) is Academy.SNSButton button) button.snsType = type;
 		}
 
 		/// <summary>Effects are art in the asset bundles of the effect packs, which the effect managers bind and load

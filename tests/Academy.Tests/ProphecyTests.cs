@@ -245,11 +245,7 @@ namespace Academy.Tests {
 				GameObject scene = SceneKit.Object("Answer", null, go => {
 					GameObject manager = Host.Blank("AnswerManager", null, typeof(Academy.Answer.AnswerManager));
 					var m = manager.GetComponent<Academy.Answer.AnswerManager>();
-					var production = SceneKit.Prefab(ProphecyScene.Ready, "AnswerProduction", null, typeof(Academy.Answer.AnswerProduction)).GetComponent<Academy.Answer.AnswerProduction>();
-					// Its share buttons each name their network.
-					SceneKit.Get<Academy.SNSButton>(production, "line_button_").snsType = Academy.SNSButton.SNSType.Line;
-					SceneKit.Get<Academy.SNSButton>(production, "face_book_button_").snsType = Academy.SNSButton.SNSType.Facebook;
-					Host.Set(m, "answer_production_trans_", production.transform);
+					Host.Set(m, "answer_production_trans_", SceneKit.Prefab(ProphecyScene.Ready, "AnswerProduction", null, typeof(Academy.Answer.AnswerProduction)).transform);
 					GameObject panel = SceneKit.Prefab(ProphecyScene.Ready, "AnswerPanel", null, typeof(Academy.Answer.AnswerPanel));
 					Host.Binder(panel.GetComponent<Academy.Answer.AnswerPanel>(), "binders_", "ANSWER_ON");
 					Host.Set(m, "question_panel_trans_", panel.transform);
@@ -587,6 +583,11 @@ namespace Academy.Tests {
 				Assert.False(answer.already_stamp);
 				Assert.All(answer.detail_data.prophecy_answer_data_list, a => Assert.Equal(-1, a.bet_price));
 				Assert.IsType<Academy.Prophecy.ProphecyState.ListView>(UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyState>().mainState);
+				// The question's Line button logs the share (CS log 78) and opens Line's page with the question.
+				string line = "Application.OpenURL: " + new Uri("https://sns.example/line?text=Prophecy 1: Will it rain tomorrow?").AbsoluteUri;
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyQuestion>(), "line_button_"),
+					() => Engine.Log.Contains(line)), string.Join("\n", Engine.Log.TakeLast(20)));
+				Assert.Contains(78, server.ShopUserOf(GameConfig.SessionID).cs_logs.Select(l => (int)l["csLogType"]));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
