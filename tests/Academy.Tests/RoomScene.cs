@@ -124,7 +124,7 @@ namespace Academy.Tests {
 
 		/// <summary>The present box prefab the Other scene spawns: rows from the present prefab, the mixing prefab
 		/// (BattleScene.Mixing), its result window hidden with its OK button inside.</summary>
-		static Transform PresentBox() {
+		internal static Transform PresentBox() {
 			GameObject go = SceneKit.Object("PresentBox", null, typeof(Academy.Other.PresentBox));
 			var box = go.GetComponent<Academy.Other.PresentBox>();
 			Host.Set(SceneKit.Get<object>(box, "create_prefabs_"), "present", SceneKit.Prefab(Wire, "PresentObject", null, typeof(Academy.Other.PresentObject)).transform);
@@ -137,11 +137,11 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>Loads the room (LoadRoom; or takes the room loaded) and taps its present button: the Other scene
-		/// (ShopScene.Other, holding the present box prefab) loads and opens the present box; returns the box once it lists
+		/// (ShopScene.Other) loads and opens the present box; returns the box once it lists
 		/// the server's presents.</summary>
 		public static Academy.Other.PresentBox OpenPresentBox(GameServer.Server server, string folder, Academy.MyRoom.MyRoomManager room = null) {
 			var menu = (room ?? LoadRoom()).myroom_menu_;
-			SceneKit.Register(SceneName.Other, center => ShopScene.Other(center, go => Host.Set(go.GetComponent<Academy.Other.OtherState>(), "present_prefab_", PresentBox())), true);
+			SceneKit.Register(SceneName.Other, center => ShopScene.Other(center), true);
 			SceneKit.Tap(() => SceneKit.Get<Component>(menu, "present_button_"));
 			Academy.Other.PresentBox box = null;
 			Engine.RunUntil(() => (box = UnityEngine.Object.FindObjectOfType<Academy.Other.PresentBox>()) != null && server.requests.Contains("present/list")
@@ -220,14 +220,19 @@ namespace Academy.Tests {
 			Engine.Prefab(book);
 			Host.Set(script, "arcana_book_object_", book.transform);
 			Host.Set(script, "zoom_avater_trans_", SceneKit.Prefab(Wire, "ZoomAvater", null, typeof(Academy.MyRoom.MyRoomZoomAvater)).transform);
-			Transform notice = SceneKit.Prefab(Wire, "NoticeInfo", null, typeof(Academy.MyRoom.NoticeInfo)).transform;
-			Host.Set(notice.GetComponent<Academy.MyRoom.NoticeInfo>(), "banner_base_", Banner());
-			Under(notice.GetComponent<Academy.MyRoom.NoticeInfo>(), "ok_button_", "ui_base_obj_");
 			Under(script.degree_pop, "ok_button_", "pop_obj_");
-			Host.Set(script, "notice_info_trans_", notice);
+			Host.Set(script, "notice_info_trans_", Notice());
 			Host.Set(script, "reward_popup_object_", SceneKit.Prefab(Wire, "RewardPopup", null, typeof(RewardPopup)).transform);
 			Host.Binder(script, "binders_", "DEGREE");
 			return manager;
+		}
+
+		/// <summary>The notice board prefab (my room's and the Other scene's): the banner prefab, its OK button inside its base.</summary>
+		internal static Transform Notice() {
+			Transform notice = SceneKit.Prefab(Wire, "NoticeInfo", null, typeof(Academy.MyRoom.NoticeInfo)).transform;
+			Host.Set(notice.GetComponent<Academy.MyRoom.NoticeInfo>(), "banner_base_", Banner());
+			Under(notice.GetComponent<Academy.MyRoom.NoticeInfo>(), "ok_button_", "ui_base_obj_");
+			return notice;
 		}
 
 		static Transform MyRoomMenu() {

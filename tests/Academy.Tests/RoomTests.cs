@@ -91,15 +91,19 @@ namespace Academy.Tests {
 			}
 		}
 	
-		/// <summary>Options, contact: the Other scene's contact button asks the platform for the user (bridge/peopleGet)
-		/// and opens the contact page with the account's tag.</summary>
+		/// <summary>Options, notices and contact: the Other scene's notice button shows login's notices (OK closes them); its
+		/// contact button asks the platform for the user (bridge/peopleGet) and opens the contact page with the account's tag.</summary>
 		[Fact]
-		public void ContactOpensThePageWithTheUsersTag() {
+		public void NoticesShowAndContactOpensThePageWithTheUsersTag() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
 				OtherState state = null;
 				SceneKit.Register(SceneName.Other, center => ShopScene.Other(center, go => state = go.GetComponent<OtherState>()), true);
 				GameSystem.scene_manager.NextScene((int)SceneName.Other);
 				Assert.True(Engine.RunUntil(() => state?.mainState is OtherState.MainState, Host.WaitFrames));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(state, "notice_button_"), () => state.mainState is OtherState.NoticeState));
+				Academy.MyRoom.NoticeInfo notices = UnityEngine.Object.FindObjectOfType<Academy.MyRoom.NoticeInfo>();
+				Assert.Equal(3, SceneKit.Get<System.Collections.Generic.List<Transform>>(notices, "banner_trans_list_").Count);
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(notices, "ok_button_"), () => state.mainState is OtherState.MainState));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(state, "contact_button_")));
 				Assert.True(Engine.RunUntil(() => server.requests.Contains("bridge/peopleGet") && state.mainState is OtherState.MainState, Host.WaitFrames));
 				Assert.Equal("Application.OpenURL: https://contact.example/?v=80&tag=u" + server.players[GameConfig.UUID].user_id, Engine.Log.Single(l => l.StartsWith("Application.OpenURL")));
