@@ -317,10 +317,22 @@ namespace Academy.Tests {
 						foreach (string button in new[] { "battle", "escape", "other" })
 							SceneKit.Get<Component>(buttons, button).transform.parent = SceneKit.Get<GameObject>(buttons, "main_obj").transform;
 					}
-				if (o is BattleArcanaSelect select)
+				if (o is BattleArcanaSelect select && building_.Add(typeof(BattleArcanaSelect))) {
 					// The two auto-select buttons (the just deck, the best deck), each in its own group.
 					foreach (string button in new[] { "auto_button0_", "auto_button1_" })
 						SceneKit.Get<Component>(select, button).transform.parent = Host.Blank(button.Trim('_') + "_group", select.transform).transform;
+					// The deck's slots: the cards picked, each on its own panel in the grid, and the row shown on the screen before.
+					for (int i = 0; i < BattleConst.PartyCount; i++) {
+						GameObject panel = Host.Blank("slot" + i, SceneKit.Get<UIGrid>(select, "select_grid_").transform, typeof(UIPanel));
+						SceneKit.Get<List<UIPanel>>(select, "button_panels_").Add(panel.GetComponent<UIPanel>());
+						foreach (var (list, parent) in new[] { ("select_arcana_list_", panel.transform), ("self_arcana_list_", SceneKit.Get<GameObject>(select, "select_parent_").transform) }) {
+							GameObject card = SceneKit.Object("card" + i, parent, typeof(UISprite), typeof(BoxCollider), typeof(ArcanaBattleSelectButton));
+							Parts(card);
+							SceneKit.Get<List<ArcanaBattleSelectButton>>(select, list).Add(card.GetComponent<ArcanaBattleSelectButton>());
+						}
+					}
+					building_.Remove(typeof(BattleArcanaSelect));
+				}
 				if (o is Arcana.ResultArcana result) {
 					// Its two pages: the rank on the first, the before/after rows of the stats on the second.
 					object param = SceneKit.Get<object>(result, "param_obj_");

@@ -160,8 +160,8 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>A battle lost: against an enemy too strong for the deck (a major card the server names, 777, its art and
-		/// movies served with its master row) the party falls, a continue without the amethyst for it is refused with the
-		/// shop's offer, the player declines to continue, the battle ends as left (battle/end's escapedFlag) and the server
+		/// movies served with its master row; the deck picked by hand, a slot left empty) the party falls, a continue without
+		/// the amethyst for it is refused with the shop's offer, the player declines to continue, the battle ends as left (battle/end's escapedFlag) and the server
 		/// gives no experience and no capture; the battle leaves for my room.</summary>
 		[Fact]
 		public void ALostBattleEndsWithNoExperienceAndNoCapture() {
@@ -173,7 +173,16 @@ namespace Academy.Tests {
 			BattleArcanaData enemy = AppGameData.temporary.arcana_battle_container.battle_enemy;
 			Assert.Equal((2, 3, 5), (enemy.min_action_count, enemy.max_action_count, enemy.max_action_probability));
 			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle")));
-			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "auto_button1_")));
+			// The deck picked by hand: the list opened on the select button, the three cards tapped into the slots, the
+			// decision with a slot left empty confirmed on the character's popup.
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "select_button_")));
+			foreach (int id in new[] { 19, 1, 10 })
+				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectsOfType<ArcanaBattleSelectButton>().FirstOrDefault(c => c.arcana_data?.id == id && !c.is_auto && c.list_ist_obj)));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "ok_button_"), () => battle.chara_popup.hide == BattleObjectBase.HideStates.Display && !battle.chara_popup.is_anime));
+			Assert.Equal("Some places have no card. Fight anyway?", SceneKit.Get<UILabel>(battle.chara_popup, "text_").text);
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.chara_popup, "yes_button_"), () => server_.requests.Contains("deck/decide")));
+			Assert.True(Engine.RunUntil(() => AppGameData.temporary.arcana_battle_container.battle_arcana_entry_list?.Count > 2, Host.WaitFrames));
+			Assert.Equal(new[] { 19, 1, 10 }, AppGameData.temporary.arcana_battle_container.battle_arcana_entry_list.Take(3).Select(a => a.id));
 			var no = SceneKit.Get<Component>(SceneKit.Get<object>(battle.battle_continue, "popup_param_"), "no_button_");
 			Assert.False(BattleScene.Watch(battle, server_, () => battle.battle_continue.hide == BattleObjectBase.HideStates.Display));
 			Assert.Equal("Continue for 100 amethyst, or go back to before the battle for 300?", SceneKit.Get<UILabel>(SceneKit.Get<object>(battle.battle_continue, "popup_param_"), "popup_label_").text);
