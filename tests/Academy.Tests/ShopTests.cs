@@ -270,9 +270,20 @@ namespace Academy.Tests {
 				Assert.Equal(10500200, shop.shop_list_api_data.equip.Single().equipId);
 				var menu = shop.shop_manager.coordinate_buy_menu;
 				var main_buttons = SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "main_button_list_");
-				// Clothes shop → clothes → the card → buy for gold → yes → wear it now → OK.
+				// Clothes shop → wands → the list's cloak tab (none for sale) → its page's right arrow: clothes.
 				SceneKit.Click(main_buttons[1]);
-				SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "coordinate_buy_button_list_")[2]);
+				SceneKit.Click(SceneKit.Get<List<Academy.UI.ButtonTemplate>>(shop.shop_manager.shop_main_menu, "coordinate_buy_button_list_")[0]);
+				var list = SceneKit.Get<object>(menu, "coordinate_buy_list_obj_");
+				var none = SceneKit.Get<UILabel>(list, "non_item_label_").gameObject;
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<List<Academy.UI.ButtonTemplate>>(list, "select_type_button_list_")[1],
+					() => SceneKit.Get<List<UISprite>>(list, "select_type_object_list_")[1].spriteName == "shop_tag_s_01" && none.activeSelf));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(list, "page_num_list_"), "right_arrow_button_"),
+					() => SceneKit.Get<List<Academy.UI.ButtonTemplate>>(menu, "item_button_list_").Count == 1 && !none.activeSelf));
+				// The card → its avatar zoomed and closed → buy for gold → yes → wear it now → OK.
+				Card(menu);
+				var zoom = SceneKit.Get<GameObject>(SceneKit.Get<object>(menu, "zoom_avater_"), "zoom_avater_obj_");
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(menu, "avater_zoom_button_"), () => zoom.activeSelf));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(menu, "zoom_avater_"), "avater_button_"), () => !zoom.activeSelf));
 				Buy(menu, "product_gold_button_");
 				Assert.True(Engine.RunUntil(() => AppGameData.temporary.equipment_data_list.Any(e => e.equip_id == 10500200), 300));
 				Assert.Contains(10500200, server.AccountOf(GameConfig.SessionID).equip);
