@@ -205,13 +205,7 @@ namespace Academy.Tests {
 			Host.Set(minor, "arcana_number_", SceneKit.Prefab(Wire, "ArcanaNumber", null, typeof(UISprite)).transform);
 			foreach (string grid in new[] { "arcana_", "number_" }) Host.Set(minor, grid, Host.Blank(grid.Trim('_'), minor.transform, typeof(UIGrid)).transform);
 			var detail = (Academy.ArcanaBook.ArcanaDetileView)Part("arcana_detile_view_", book.transform, typeof(UIPanel), typeof(Academy.ArcanaBook.ArcanaDetileView));
-			Transform pages = Host.Blank("grid", detail.transform, typeof(UIGrid)).transform;
-			Host.Set(detail, "grid_", pages.GetComponent<UIGrid>());
-			var ranks = Enumerable.Range(0, 9).Select(i => Host.Blank(i.ToString(), pages, typeof(UITexture))).ToArray();
-			Host.Set(detail, "arcana_rank_trans_", ranks.Select(r => r.transform).ToArray());
-			Host.Set(detail, "ui_tex_", ranks.Select(r => r.GetComponent<UITexture>()).ToArray());
-			Host.Set(detail, "zoom_button_list_", ranks.Select(r => (Academy.UI.ButtonTemplate)Host.Button("zoom_button", r.transform)).ToList());
-			Host.Set(detail, "description_label_", ranks.Select(r => Host.Blank("description", r.transform, typeof(UILabel)).GetComponent<UILabel>()).ToArray());
+			SceneKit.ArcanaPages(detail.gameObject);
 			detail.gameObject.SetActive(false);
 			Part("major_arcana_detile_view_", book.transform, typeof(UIPanel), typeof(Academy.ArcanaBook.MajorArcanaDetileView)).gameObject.SetActive(false);
 			foreach (MonoBehaviour part in book.GetComponentsInChildren<MonoBehaviour>(true))

@@ -59,12 +59,14 @@ namespace Academy.Tests {
 			return ((Academy.Summon.SummonController)GameSystem.scene_controller).manager;
 		}
 
-		/// <summary>Plays a summon's effect from the tap on the square, skips it, steps through the cards (a card mixed into
-		/// one held: through its mixing, whose evolve points it adds to mixes) and leaves the list of the drawn cards by its
-		/// next button: the suit names the list showed.</summary>
+		/// <summary>Plays a summon's effect from the tap on the square (once Marseille's balloon has grown), skips it, steps
+		/// through the cards (a card mixed into one held: through its mixing, whose evolve points it adds to mixes), opens the
+		/// first drawn card's detail (its picture shown) and closes it, and leaves the list of the drawn cards by its next
+		/// button: the suit names the list showed.</summary>
 		static List<string> PlaySummon(Academy.Summon.SummonManager manager, List<string> mixes = null) {
 			var view = manager.summon_effect_view;
 			object effects = SceneKit.Get<object>(view, "effect_data_");
+			Assert.True(Engine.RunUntil(() => SceneKit.Get<GameObject>(SceneKit.Get<object>(view, "marseille_param_"), "balloon_obj_").transform.localScale.x == 1f, 300));
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Collider>(effects, "square_collider_").enabled ? SceneKit.Get<Component>(effects, "square_button_") : null));
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(view, "skip_button_")));
 			var list = manager.summon_list_view;
@@ -79,6 +81,10 @@ namespace Academy.Tests {
 			}
 			var shown = SceneKit.Get<List<Transform>>(list, "summon_list_").Where(row => row.gameObject.activeSelf)
 				.Select(row => SceneKit.Get<UILabel>(row.GetComponent<Academy.Summon.SummonArcanaList>(), "arcana_suit_label_").text).ToList();
+			var detail = SceneKit.Get<Academy.ArcanaBook.ArcanaDetileView>(list, "arcana_detile_");
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<List<Academy.UI.ButtonTemplate>>(list, "arcana_button_list_")[0],
+				() => detail.gameObject.activeInHierarchy && SceneKit.Get<UITexture[]>(detail, "ui_tex_")[0].mainTexture != null));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(detail, "back_button_"), () => !detail.gameObject.activeInHierarchy));
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(list, "next_button_")));
 			return shown;
 		}

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Academy.Summon;
@@ -46,13 +47,18 @@ namespace Academy.Tests {
 				// The effect view's skip button is saved hidden (the effect shows it once it can be skipped).
 				Transform effect = Part("SummonEffectView", typeof(Academy.Summon.SummonEffectView));
 				SceneKit.Get<Component>(effect.GetComponent<Academy.Summon.SummonEffectView>(), "skip_button_").gameObject.SetActive(false);
+				// Marseille's balloon carries the scale curve that grows it to full size.
+				object marseille = SceneKit.Get<object>(effect.GetComponent<Academy.Summon.SummonEffectView>(), "marseille_param_");
+				var grow = SceneKit.Get<GameObject>(marseille, "balloon_obj_").AddComponent<Academy.Common.ScaleCurveAnimation>();
+				Host.Set(grow, "scale_curve_data_list_", new List<Academy.Common.ScaleCurveAnimation.ScaleCurveData> { new Academy.Common.ScaleCurveAnimation.ScaleCurveData { animation_ = Host.Curve(0.1f), scale_point_ = Vector3.one } });
+				Host.Set(marseille, "curve_scale_", grow);
 				Host.Set(manager, "summon_effect_trans_", effect);
 				Host.Set(manager, "summon_arcana_data_trans_", Part("SummonArcanaDataSet", typeof(SummonArcanaDataSet)));
 				Host.Set(manager, "summon_list_view_trans_", Part("SummonArcanaListView", typeof(SummonArcanaListView), list => {
-					// A row of the drawn cards is a decision button; the detail view a card opens; the list's background binder.
+					// A row of the drawn cards is a decision button; the detail view a card opens (its rank pages); the list's background binder.
 					var view = list.GetComponent<SummonArcanaListView>();
 					Host.Set(view, "summon_list_trans_", Part("SummonArcanaList", typeof(SummonArcanaList), null, typeof(UISprite), typeof(BoxCollider), typeof(Academy.UI.DecisionButton)));
-					Host.Set(view, "arcana_detile_trans_", Part("ArcanaDetileView", typeof(Academy.ArcanaBook.ArcanaDetileView)));
+					Host.Set(view, "arcana_detile_trans_", Part("ArcanaDetileView", typeof(Academy.ArcanaBook.ArcanaDetileView), SceneKit.ArcanaPages));
 					Host.Binder(view, "binders_", "SUMMON_LIST");
 				}));
 				Host.Set(manager, "arcana_mixid_trans_", BattleScene.Mixing());
