@@ -345,6 +345,12 @@ namespace Academy.Tests {
 				Assert.Equal((3, 2, 320), (SceneKit.Get<Academy.Common.SpriteNumber>(odds, "big_odds_number_").GetNum(), SceneKit.Get<Academy.Common.SpriteNumber>(odds, "min_odds_number_").GetNum(),
 					SceneKit.Get<Academy.Common.SpriteNumber>(odds, "get_number_").GetNum()));
 				Assert.True(SceneKit.TapPopup(() => UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is not Academy.Answer.AnswerState.AnswerPlayerLevelUpState));
+				// The hit's share: its Line button logs the share (CS log 78) and opens Line's page with the hit's text.
+				Assert.True(TapThroughAnswer(() => UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is Academy.Answer.AnswerState.ReviewState));
+				string line = "Application.OpenURL: " + new Uri("https://sns.example/line?text=Prophecy 1: 2, Sun, came true!").AbsoluteUri;
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(((Academy.Answer.AnswerController)GameSystem.scene_controller).answer_manager.answer_production, "line_button_"),
+					() => Engine.Log.Contains(line)), string.Join("\n", Engine.Log.TakeLast(20)));
+				Assert.Contains(78, server.ShopUserOf(GameConfig.SessionID).cs_logs.Select(l => (int)l["csLogType"]));
 				Assert.True(TapThroughAnswer(() => Engine.LoadedScene == SceneName.ArcanaBattle.ToString()));
 				Assert.Equal((2, 95 + 10), (GameSystem.user.parameter.level, GameSystem.user.parameter.exp));
 				GameServer.Server.Player account = server.AccountOf(GameConfig.SessionID);
@@ -577,6 +583,11 @@ namespace Academy.Tests {
 				Assert.False(answer.already_stamp);
 				Assert.All(answer.detail_data.prophecy_answer_data_list, a => Assert.Equal(-1, a.bet_price));
 				Assert.IsType<Academy.Prophecy.ProphecyState.ListView>(UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyState>().mainState);
+				// The question's Line button logs the share (CS log 78) and opens Line's page with the question.
+				string line = "Application.OpenURL: " + new Uri("https://sns.example/line?text=Prophecy 1: Will it rain tomorrow?").AbsoluteUri;
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(UnityEngine.Object.FindObjectOfType<Academy.Prophecy.ProphecyQuestion>(), "line_button_"),
+					() => Engine.Log.Contains(line)), string.Join("\n", Engine.Log.TakeLast(20)));
+				Assert.Contains(78, server.ShopUserOf(GameConfig.SessionID).cs_logs.Select(l => (int)l["csLogType"]));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
