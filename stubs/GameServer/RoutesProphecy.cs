@@ -329,8 +329,9 @@ namespace GameServer
 				ProphecyBet hit = user.bets.FirstOrDefault(b => b.prediction_id == id && b.answer_id == p.correct);
 				if (hit != null)
 				{
-					AccountOf(q).gold += Payout(hit);
-					if (Payout(hit) > 0) AccountOf(q).GainExp(HitExp);
+					int paid = Payout(hit);
+					AccountOf(q).gold += paid;
+					if (paid > 0) AccountOf(q).GainExp(HitExp);
 					user.hit_count++;
 					if (hit.confident == 1) user.confidence_hit_count++;
 					user.best_ods = Math.Max(user.best_ods, hit.ods);
