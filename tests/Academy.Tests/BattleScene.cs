@@ -43,7 +43,6 @@ namespace Academy.Tests {
 				.State("BattlePhase/CommandSelect/Command")
 				.State("BattlePhase/Prophecy", S<ArcanaBattle_State_BattlePhase_Prophecy>())
 				.State("BattlePhase/Action", S<ArcanaBattle_State_BattlePhase_Action>())
-				.State("Lose", S<ArcanaBattle_State_Lose>())
 				.Machine("Result", S<ArcanaBattle_State_Result>())
 				.State("Result/Win")
 				.State("Result/Capture", S<ArcanaBattle_State_Result_Capture>())
@@ -83,14 +82,12 @@ namespace Academy.Tests {
 				.Transition("BattlePhase/Simulate", "BattlePhase/Action", "NextState")
 				.Transition("BattlePhase/CommandSelect", "Result", "NextState", "BattleStatus==1")
 				.Transition("BattlePhase/CommandSelect", "BattlePhase/Prophecy", "NextState")
-				.Transition("BattlePhase/CommandSelect", "Lose", "Escape")
+				.Transition("BattlePhase/CommandSelect", "Finalize", "Escape")
 				.Transition("BattlePhase/Prophecy", "BattlePhase/Action", "NextState")
 				.Transition("BattlePhase/Action", "Result", "NextState", "BattleStatus==1")
 				.Transition("BattlePhase/Action", "BattlePhase/Simulate", "NextState")
 				.Transition("BattlePhase/Action", "Finalize", "Escape")
 				.Transition("BattlePhase/Action", "Finalize", "Exit")
-				.Transition("Lose", "BattlePhase/CommandSelect", "NextState", "BattleStatus==0")
-				.Transition("Lose", "Finalize", "Escape")
 				.Transition("Result/Win", "Result/MajorResult", "NextState", "BattleStatus==3")
 				.Transition("Result/Win", "Result/Capture", "NextState")
 				.Transition("Result/Capture", "Result/ArcanaMix", "NextState")
@@ -409,6 +406,12 @@ namespace Academy.Tests {
 				else if (!server.requests.Contains("battle/end")) SceneKit.Click(ready("Command", see) ? see : finish);
 				else return true;
 			return false;
+		}
+
+		/// <summary>The victory meter's button while it takes taps: at a command selection, the meter still.</summary>
+		public static Component Meter(ArcanaBattleController battle) {
+			return battle.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash == Animator.StringToHash("Command") && !SceneKit.Get<bool>(battle.meter, "is_move")
+				? SceneKit.Get<Component>(battle.meter, "victoty_meter_button_") : null;
 		}
 
 		/// <summary>The result screens: stops the capture roulette, closes the capture result and the mix, skips the

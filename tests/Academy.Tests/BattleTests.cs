@@ -159,6 +159,37 @@ namespace Academy.Tests {
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 
+		/// <summary>The victory meter tapped at the first command selection: under 100 % (an enemy of power 200 and defence
+		/// 100 that the simulated rounds leave standing) its button escapes: the battle is left with no battle/end sent, as
+		/// the game's code sends none on this path; at 100 % it plays the battle out to a win, ended on the server, and the
+		/// result screens. Either way the player is back in my room, the scene the battle started from.</summary>
+		[Theory]
+		[InlineData(200, 100, false)]
+		[InlineData(30, 5, true)]
+		public void TheVictoryMeterLeavesTheBattleUnderAHundredPercentAndPlaysItOutToAWinAtAHundred(int pow, int def, bool sure) {
+			server_ = RoomScene.Boot(folder_.path, (server, player) => { BattleScene.Account(server, player); (server.arcana_rows[900].pow, server.arcana_rows[900].def) = (pow, def); });
+			MyRoom.MyRoomManager room = BattleScene.Room();
+			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
+			ArcanaBattleController battle = BattleScene.SelectWindow();
+			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle")));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "auto_button1_")));
+			Component meter = null;
+			Assert.True(Engine.RunUntil(() => SceneKit.Ready(meter = BattleScene.Meter(battle)), Host.WaitFrames));
+			Assert.Equal(sure, battle.simulater.GetVictoryPercentage() == 100);
+			int battle_id = AppGameData.temporary.arcana_battle_container.battle_environment.battle_id;
+			SceneKit.Click(meter);
+			if (sure) {
+				Assert.True(Engine.RunUntil(() => server_.PlayerOf(GameConfig.SessionID).battles[battle_id].hp == 0, 3000));
+				Assert.True(AppGameData.temporary.arcana_battle_container.battle_environment.is_win);
+				Assert.True(BattleScene.Result(battle));
+			}
+			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
+			Assert.NotNull(RoomScene.Settle());
+			Assert.Equal(sure, server_.requests.Contains("battle/end"));
+			Assert.Equal(-1, ArcanaBattleResume.GetState());
+			Assert.Equal(0, Engine.ExceptionCount);
+		}
+
 		/// <summary>A battle lost: against an enemy too strong for the deck (a major card the server names, 777, its art and
 		/// movies served with its master row; the deck picked by hand, a slot left empty) the party falls, a continue without
 		/// the amethyst for it is refused with the shop's offer, the player declines to continue, the battle ends as left (battle/end's escapedFlag) and the server
