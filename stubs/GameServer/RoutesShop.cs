@@ -40,7 +40,8 @@ namespace GameServer
 			public List<JsonObject> cs_logs = new List<JsonObject>();
 		}
 
-		/// <summary>The cards gacha/normal and gacha/rare draw from.</summary>
+		/// <summary>The cards gacha/normal and gacha/rare draw from, in turn: a summon of n cards draws the first n (from the
+		/// first again past the last).</summary>
 		public List<Card> summon_pool { get; } = new List<Card> { new Card { arcanaId = 1, suitId = 1, number = 1, rank = 1 } };
 		public List<Product> products { get; } = new List<Product>
 		{
@@ -84,10 +85,9 @@ namespace GameServer
 		{
 			var got = new List<JsonNode>();
 			var mixed = new List<JsonNode>();
-			var rnd = new Random();
 			for (int i = 0; i < Math.Max(1, cnt); i++)
 			{
-				Card c = summon_pool[rnd.Next(summon_pool.Count)];
+				Card c = summon_pool[i % summon_pool.Count];
 				BattleArcana held = Give(user, c.arcanaId);
 				bool is_new = held == null;
 				if (!is_new) mixed.Add(Mixed(held));

@@ -60,9 +60,9 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>Plays a summon's effect from the tap on the square (once Marseille's balloon has grown), skips it, steps
-		/// through the cards (a card mixed into one held: through its mixing, whose evolve points it adds to mixes), opens the
-		/// first drawn card's detail (its picture shown) and closes it, and leaves the list of the drawn cards by its next
-		/// button: the suit names the list showed.</summary>
+		/// through the cards (a card mixed into one held: through its mixing, whose evolve points it adds to mixes, and the
+		/// rank-up a mix to the rank's cap plays, left by its end button), opens the first drawn card's detail (its picture
+		/// shown) and closes it, and leaves the list of the drawn cards by its next button: the suit names the list showed.</summary>
 		static List<string> PlaySummon(Academy.Summon.SummonManager manager, List<string> mixes = null) {
 			var view = manager.summon_effect_view;
 			object effects = SceneKit.Get<object>(view, "effect_data_");
@@ -77,6 +77,7 @@ namespace Academy.Tests {
 				if (SceneKit.Get<object>(mix, "state_").ToString() == "Wait") continue;
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(mix, "next_button_")));
 				mixes?.Add(SceneKit.Get<UILabel>(SceneKit.Get<object>(manager.arcana_mixid.arcana_evp_up, "param_obj_"), "evp_label_").text);
+				if (manager.arcana_mixid.ArcanaMixidEndCheck()) Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(manager.arcana_mixid, "rankup_production_"), "rank_up_end_button_")));
 				Assert.True(Engine.RunUntil(() => listed() || SceneKit.Ready(SceneKit.Get<Component>(view, "all_tap_button_")), 600));
 			}
 			var shown = SceneKit.Get<List<Transform>>(list, "summon_list_").Where(row => row.gameObject.activeSelf)
@@ -85,7 +86,7 @@ namespace Academy.Tests {
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<List<Academy.UI.ButtonTemplate>>(list, "arcana_button_list_")[0],
 				() => detail.gameObject.activeInHierarchy && SceneKit.Get<UITexture[]>(detail, "ui_tex_")[0].mainTexture != null));
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(detail, "back_button_"), () => !detail.gameObject.activeInHierarchy));
-			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(list, "next_button_")));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(list, "next_button_"), () => !listed()));
 			return shown;
 		}
 
@@ -98,7 +99,7 @@ namespace Academy.Tests {
 
 		[Fact]
 		public void SummonDrawsTheServersCardsForATicketAndForAmethyst() {
-			using (GameServer.Server server = ShopScene.Boot(folder_.path, (_, player) => (player.amethyst, player.free_amethyst, player.items[2]) = (1000, 100, 2))) {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path, (_, player) => (player.amethyst, player.free_amethyst, player.items[2]) = (5500, 100, 2))) {
 				var account = server.AccountOf(GameConfig.SessionID);
 				server.summon_pool.Add(new GameServer.Server.Card { arcanaId = 136, suitId = 2, number = 2, rank = 1 });
 				var manager = OpenSummon();
@@ -122,7 +123,7 @@ namespace Academy.Tests {
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(manager.summon_marseille_popup, "accounting_one_button_")));
 				Assert.Equal(new[] { name(account.arcana.Values.Last()) }, PlaySummon(manager));
 				Assert.Equal((2, 1), (account.arcana.Count, account.rare_summons));
-				Assert.Equal(1000 + 100 - GameServer.Server.RareSummonCost, account.amethyst + account.free_amethyst);
+				Assert.Equal(5500 + 100 - GameServer.Server.RareSummonCost, account.amethyst + account.free_amethyst);
 				Assert.Equal(account.amethyst + account.free_amethyst, GameSystem.user.item_data.amethyst);
 
 				// The last ticket draws that card again: the server mixes it into the one held (5 evolve points), and the
@@ -134,6 +135,23 @@ namespace Academy.Tests {
 				Assert.Equal(new[] { name(again) }, PlaySummon(manager, mixes));
 				Assert.Equal((2, 5), (account.arcana.Count, again.evp));
 				Assert.Equal(new[] { "5/10" }, mixes);
+
+				// Ten cards for amethyst, the two held drawn again first, one after the other: the first mix adds its 5 evolve
+				// points, the second fills the other card's rank (10) and ranks it up; eight new cards follow.
+				server.summon_pool.Clear();
+				foreach (int id in new[] { 1, again.arcana_id, 19, 28, 37, 46, 55, 64, 73, 82 }) {
+					var (suit, number, rank) = server.CardOf(id);
+					server.summon_pool.Add(new GameServer.Server.Card { arcanaId = id, suitId = suit, number = number, rank = rank });
+				}
+				Assert.True(SceneKit.Tap(() => RareBanner(manager)));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(manager.summon_marseille_popup, "accounting_multi_button_")));
+				mixes.Clear();
+				Assert.Equal(10, PlaySummon(manager, mixes).Count);
+				Assert.Equal(new[] { "5/10", "10/10" }, mixes);
+				Assert.Equal((5, 10, 2), (account.arcana[1].evp, again.evp, again.rank));
+				Assert.Equal(new[] { 5, 10 }, new[] { 1, again.arcana_id }.Select(id => GameSystem.arcana_manager.arcana_list[GameSystem.arcana_manager.GetSuit(id)].evp));
+				Assert.Equal((10, 100), (account.arcana.Count, account.amethyst + account.free_amethyst));
+				Assert.Equal(100, GameSystem.user.item_data.amethyst);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
