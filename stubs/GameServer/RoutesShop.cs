@@ -40,9 +40,9 @@ namespace GameServer
 			public List<JsonObject> cs_logs = new List<JsonObject>();
 		}
 
-		/// <summary>The cards gacha/normal and gacha/rare draw from, in turn: a summon of n cards draws the first n (from the
-		/// first again past the last).</summary>
+		/// <summary>The cards gacha/normal and gacha/rare draw from, each draw one at random (summon_random).</summary>
 		public List<Card> summon_pool { get; } = new List<Card> { new Card { arcanaId = 1, suitId = 1, number = 1, rank = 1 } };
+		public Random summon_random { get; set; } = new Random();
 		public List<Product> products { get; } = new List<Product>
 		{
 			new Product { productId = "amethyst_050", amethyst = 50, bonus = 0, yen = 120 },
@@ -87,7 +87,7 @@ namespace GameServer
 			var mixed = new List<JsonNode>();
 			for (int i = 0; i < Math.Max(1, cnt); i++)
 			{
-				Card c = summon_pool[i % summon_pool.Count];
+				Card c = summon_pool[summon_random.Next(summon_pool.Count)];
 				BattleArcana held = Give(user, c.arcanaId);
 				bool is_new = held == null;
 				if (!is_new) mixed.Add(Mixed(held));

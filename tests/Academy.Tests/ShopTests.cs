@@ -97,6 +97,12 @@ namespace Academy.Tests {
 			return SceneKit.Get<Component>(banner, "button_");
 		}
 
+		/// <summary>The server's draws taken in turn (the pool's first card, then the next, ...), for a summon whose order matters.</summary>
+		class InTurn : System.Random {
+			int next_;
+			public override int Next(int count) { return next_++ % count; }
+		}
+
 		[Fact]
 		public void SummonDrawsTheServersCardsForATicketAndForAmethyst() {
 			using (GameServer.Server server = ShopScene.Boot(folder_.path, (_, player) => (player.amethyst, player.free_amethyst, player.items[2]) = (5500, 100, 2))) {
@@ -139,7 +145,9 @@ namespace Academy.Tests {
 				// Ten cards for amethyst, the two held drawn again first, one after the other: the first mix adds its 5 evolve
 				// points, the second fills the other card's rank (10) and ranks it up; eight new cards follow.
 				server.summon_pool.Clear();
-				foreach (int id in new[] { 1, again.arcana_id, 19, 28, 37, 46, 55, 64, 73, 82 }) {
+				server.summon_random = new InTurn();
+				int other = account.arcana.Keys.Single(id => id != again.arcana_id);
+				foreach (int id in new[] { other, again.arcana_id, 19, 28, 37, 46, 55, 64, 73, 82 }) {
 					var (suit, number, rank) = server.CardOf(id);
 					server.summon_pool.Add(new GameServer.Server.Card { arcanaId = id, suitId = suit, number = number, rank = rank });
 				}
@@ -148,8 +156,8 @@ namespace Academy.Tests {
 				mixes.Clear();
 				Assert.Equal(10, PlaySummon(manager, mixes).Count);
 				Assert.Equal(new[] { "5/10", "10/10" }, mixes);
-				Assert.Equal((5, 10, 2), (account.arcana[1].evp, again.evp, again.rank));
-				Assert.Equal(new[] { 5, 10 }, new[] { 1, again.arcana_id }.Select(id => GameSystem.arcana_manager.arcana_list[GameSystem.arcana_manager.GetSuit(id)].evp));
+				Assert.Equal((5, 10, 2), (account.arcana[other].evp, again.evp, again.rank));
+				Assert.Equal(new[] { 5, 10 }, new[] { other, again.arcana_id }.Select(id => GameSystem.arcana_manager.arcana_list[GameSystem.arcana_manager.GetSuit(id)].evp));
 				Assert.Equal((10, 100), (account.arcana.Count, account.amethyst + account.free_amethyst));
 				Assert.Equal(100, GameSystem.user.item_data.amethyst);
 				Assert.Equal(0, Engine.ExceptionCount);
