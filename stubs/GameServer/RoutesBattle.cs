@@ -32,6 +32,8 @@ namespace GameServer
 			/// <summary>The player's card the capture went into (Give).</summary>
 			public BattleArcana got;
 			public string saved_date = "";
+			/// <summary>Saved by an all-dead save (savedBattle/saveAllDead): the battle/end that follows it leaves it saved.</summary>
+			public bool all_dead_saved;
 		}
 
 		/// <summary>The enemy a new battle sets against the player (an arcana of the master data).</summary>
@@ -114,10 +116,11 @@ namespace GameServer
 				battle.hp = Math.Max(0, battle.hp - Math.Max(0, damage));
 				Dictionary<int, BattleArcana> battle_arcanas = account.arcana;
 				var answer = new JsonObject { ["token"] = "", ["classmate"] = "", ["classmateDamage"] = 0, ["winFlag"] = 0, ["timeBonus"] = 0, ["gold"] = 0, ["returnGold"] = 0 };
-				// A battle left (escapedFlag, also after the party fell) or lost (winFlag 0) ends with nothing won; a won one
-				// sends winFlag 1, or none (a minor battle's -1).
-				bool won = BattleInt(d, "escapedFlag") == 0 && (d["winFlag"] == null || BattleInt(d, "winFlag") > 0);
-				if (BattleInt(d, "endFlag") > 0 && !won) account.saved_battles.RemoveAll(b => b.id == battle.id);
+				// A battle left (escapedFlag, also after the party fell) or lost (winFlag 0) ends with nothing won, and its saved
+				// copy is gone unless an all-dead save was just paid for; a won one sends winFlag 1, or none (a minor battle's -1).
+				bool won = BattleInt(d, "escapedFlag") == 0 && (d["winFlag"] == null || BattleInt(d, "winFlag") > 0), all_dead_saved = battle.all_dead_saved;
+				battle.all_dead_saved = false;
+				if (BattleInt(d, "endFlag") > 0 && !won) account.saved_battles.RemoveAll(b => b.id == battle.id && !all_dead_saved);
 				else if (BattleInt(d, "endFlag") > 0)
 				{
 					// The battle is over: the deck gains experience, the enemy is captured at its capture rate, and a
@@ -200,6 +203,9 @@ namespace GameServer
 				if (!account.battles.TryGetValue(id, out BattleInPlay battle)) return new JsonObject { ["code"] = 30002 };
 				if (!Pay(account, 1, 300, 0)) return new JsonObject { ["code"] = 30000 };
 				if (!account.saved_battles.Exists(b => b.id == id)) account.saved_battles.Add(battle);
+				// Listed with its date as savedBattle/save lists one (the list's button reads it), and kept through the battle/end that follows.
+				battle.saved_date = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+				battle.all_dead_saved = true;
 				return new JsonObject { ["savedBattle"] = SmallArcanas(account), ["battleSaveAllDeadResponse"] = new JsonObject { ["amethyst"] = account.amethyst + account.free_amethyst }, ["skillItem"] = SkillItems(q) };
 			});
 			Route("arcana/dispLock", q => ArcanaFlag(q, a => a.disp_rank = BattleInt(Data(q), "dispRank")));
