@@ -25,7 +25,8 @@ namespace Academy.Tests {
 		/// <summary>Reserved battles from my room's battle menu: with none the list's notice closes back to the menu; two
 		/// battles left at their select window are saved and listed, the list's back button closes it and the menu takes
 		/// taps again; one resumed and left again is saved again; one the party falls in, taken back to before it for 300
-		/// amethyst on the continue panel, ends and is listed, and resumed starts again; resumed ones escaped are deleted.</summary>
+		/// amethyst on the continue panel, ends and is listed, and resumed starts again, and is deleted when lost; the other
+		/// resumed and escaped is deleted.</summary>
 		[Fact]
 		public void ReservedBattlesAreListedResumedSavedAgainAndDeleted() {
 			server_ = RoomScene.Boot(folder_.path, (server, player) => { BattleScene.Account(server, player); server.arcana_rows[900] = new GameServer.Server.ArcanaRow { hp = 120, pow = 200, def = 100 }; player.free_amethyst = 300; });
@@ -60,7 +61,7 @@ namespace Academy.Tests {
 			Assert.Equal(-1, ArcanaBattleResume.GetState());
 
 			// The party falls: "back to before the battle" on the continue panel costs 300 amethyst, its closing message ends
-			// the battle, and the battle is listed; resumed from the list it starts again.
+			// the battle, and the battle is listed.
 			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
 			ArcanaBattleController battle = BattleScene.SelectWindow();
 			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle")));
@@ -74,9 +75,19 @@ namespace Academy.Tests {
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
 			Assert.True(BattleScene.Menu(room = RoomScene.Settle()));
 			Assert.Equal(saved.Append(lost), server_.PlayerOf(GameConfig.SessionID).saved_battles.Select(b => b.id));
+			// Resumed from the list it starts again; the party falls again and the player declines: left so, it is gone.
 			Assert.True(SceneKit.Tap(reserve, () => listed(2) != null));
-			Leave(listed(2), "escape");
+			Assert.True(SceneKit.Tap(() => listed(2)));
+			battle = BattleScene.SelectWindow();
+			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle")));
 			Assert.Equal(lost, server_.PlayerOf(GameConfig.SessionID).battle.id);
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "auto_button1_")));
+			server_.requests.Clear();
+			Assert.False(BattleScene.Watch(battle, server_, () => battle.battle_continue.hide == BattleObjectBase.HideStates.Display));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(battle.battle_continue, "popup_param_"), "no_button_"), () => server_.requests.Contains("battle/end")));
+			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
+			Assert.True(BattleScene.Menu(room = RoomScene.Settle()));
+			Assert.Equal(saved, server_.PlayerOf(GameConfig.SessionID).saved_battles.Select(b => b.id));
 
 			Assert.True(SceneKit.Tap(reserve, () => listed(1) != null));
 			Leave(listed(1), "escape");
