@@ -265,18 +265,20 @@ namespace Academy.Tests {
 		/// <summary>After a skill item (of two held) and a prophecy the command bar shows again while the turn plays: a "watch"
 		/// tap on it then (its command selection over) starts nothing, and the battle plays on to its end, where the server
 		/// takes off the item used. The enemy's beauty and speed, and the captured card's stats, are its master row's; its
-		/// skill, a sure poisoning, takes 1 HP of the ally it lands on at the turn's end (the chunk's GetPoisonDamage).</summary>
+		/// skill, a sure poisoning, takes 1 HP of the ally it lands on at the turn's end (the chunk's GetPoisonDamage). Its
+		/// speed (4) has it act after the party's (8-10) whatever the speed draws; the battle's draw of a first strike may
+		/// give it a turn of its own before the first, or the party one, after which it falls before it acts.</summary>
 		[Fact]
 		public void AWatchTapWhileTheTurnPlaysAfterAProphecyStartsNothing() {
 			server_ = RoomScene.Boot(folder_.path, (server, player) => {
 				BattleScene.Account(server, player);
-				(server.arcana_rows[900].beauty, server.arcana_rows[900].agi, server.arcana_rows[900].skill) = (12, 7, BattleScene.PoisonSkill);
+				(server.arcana_rows[900].beauty, server.arcana_rows[900].agi, server.arcana_rows[900].skill) = (12, 4, BattleScene.PoisonSkill);
 				server.ShopUserOf(player).skill_items[6] = 2;
 			});
 			MyRoom.MyRoomManager room = BattleScene.Room();
 			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
 			ArcanaBattleController battle = BattleScene.SelectWindow();
-			Assert.Equal((12, 7), (AppGameData.temporary.arcana_battle_container.battle_enemy.beauty, AppGameData.temporary.arcana_battle_container.battle_enemy.agi));
+			Assert.Equal((12, 4), (AppGameData.temporary.arcana_battle_container.battle_enemy.beauty, AppGameData.temporary.arcana_battle_container.battle_enemy.agi));
 			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle")));
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "auto_button1_")));
 
@@ -285,6 +287,7 @@ namespace Academy.Tests {
 			// The two skill items held are listed with their count; one is used on the enemy.
 			GameObject list = SceneKit.Get<GameObject>(command, "command_list_");
 			Assert.True(SceneKit.Tap(() => still() && command.push_skill_open != null ? SceneKit.Get<Component>(command, "command_button_") : null, () => list.activeSelf));
+			int first = battle.simulater.GetNextTurnData().preemptiveAttack;	// the first strike drawn: 0 none, 1 the party's, 2 the enemy's
 			SkillPanel item = command.skill_panel_list_.Single(p => p.skill_data_.id == BattleScene.ItemSkill);
 			Assert.Equal(("item skill", "x2"), (SceneKit.Get<UILabel>(item, "text_").text, SceneKit.Get<UILabel>(item, "use_mp_").text));
 			Assert.True(SceneKit.Tap(() => item, () => !list.activeSelf));
@@ -295,12 +298,15 @@ namespace Academy.Tests {
 			Assert.True(BattleScene.Watch(battle, server_));
 			Assert.True(AppGameData.temporary.arcana_battle_container.battle_environment.is_win);
 			Assert.True(Engine.RunUntil(() => server_.ShopUserOf(GameConfig.SessionID).skill_items[6] == 1, 300));
-			Assert.Equal(new[] { (50, false), (50, false), (49, true) }, AppGameData.temporary.arcana_battle_container.arcana_params.Take(3)
-				.Select(p => (p.current_hp, p.t_receive_skills.Exists(k => k.type == (int)Skill.SkillType.Poison))).OrderByDescending(p => p.current_hp));
+			// A poisoning each turn the enemy acts in (one, none after the party's first strike, two with its own), the ally
+			// it last landed on shown poisoned and down.
+			var allies = AppGameData.temporary.arcana_battle_container.arcana_params.Take(3).Select(p => (hp: p.current_hp, poisoned: p.t_receive_skills.Exists(k => k.type == (int)Skill.SkillType.Poison))).ToArray();
+			Assert.Equal((150 - new[] { 1, 0, 2 }[first], first == 1 ? 0 : 1), (allies.Sum(a => a.hp), allies.Count(a => a.poisoned)));
+			Assert.All(allies.Where(a => a.poisoned), a => Assert.True(a.hp < 50));
 			Assert.True(BattleScene.Result(battle));
 			// The enemy captured is a new card of the player's, with its master row's figures on the server.
 			GameServer.Server.BattleArcana captured = server_.PlayerOf(GameConfig.SessionID).arcana[900];
-			Assert.Equal((1, 100, 10, 5, 12, 7), (GameSystem.arcana_manager.GetHasArcanaData(900).isNew, captured.hp, captured.pow, captured.def, captured.beauty, captured.speed));
+			Assert.Equal((1, 100, 10, 5, 12, 4), (GameSystem.arcana_manager.GetHasArcanaData(900).isNew, captured.hp, captured.pow, captured.def, captured.beauty, captured.speed));
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
 			Assert.NotNull(RoomScene.Settle());
 			Assert.Equal(0, Engine.ExceptionCount);
