@@ -345,6 +345,9 @@ namespace Academy.Tests {
 							SceneKit.Get<List<UILabel>>(param, list).Add(label.GetComponent<UILabel>());
 						}
 				}
+				if (o is Popup.AmethystBuyMenuPop menu)
+					// The continue panel's amethyst menu asks the age with the shop's age popup.
+					ShopScene.AgePopup(SceneKit.Get<Shop.AccountingAgePopup>(menu, "accounting_age_"));
 				if (o is UITexture texture && texture.material == null) texture.material = new Material(Shader.Find("Unlit/Transparent Colored"));
 			}
 		}

@@ -251,7 +251,25 @@ namespace Academy.Tests {
 			int battle_id = AppGameData.temporary.arcana_battle_container.battle_environment.battle_id;
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(battle.battle_continue, "popup_param_"), "yse_button_"), () => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null));
 			Assert.Equal("Not enough amethyst. Go to the shop?", SceneKit.PopupText());
-			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "cancel_button_"), () => !GameSystem.popup_manager.PopupIsActive()));
+			// The shop offer taken: the continue panel's amethyst menu asks the age (none on record), a pack is paid (the test's
+			// own call), the store is closed; the continue then goes through for 100 (server and client agree), the battle plays
+			// on and the party falls again.
+			GoogleIAB.CompleteNextPurchaseForTest(new GoogleSkuInfo { productId = "amethyst_500", title = "500 Amethyst (Academy)", price = "¥980", priceCurrencyCode = "JPY" });
+			Func<Academy.Popup.AmethystBuyMenuPop> menu = () => SceneKit.Get<Academy.Popup.AmethystBuyMenuPop>(battle.battle_continue, "amethyst_menu");
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "ok_button_"), () => menu() != null));
+			foreach (string view in new[] { "registration_", "confirmation_" })
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(SceneKit.Get<Academy.Shop.AccountingAgePopup>(menu(), "accounting_age_"), view), "select_button_")));
+			Academy.Shop.ItemStoreManager store = GameSystem.store_manager;
+			var rows = SceneKit.Get<System.Collections.Generic.List<Academy.Shop.ShopAmethystList>>(store, "item_list");
+			Assert.True(SceneKit.Tap(() => rows.Count == 1 ? SceneKit.Get<Component>(SceneKit.Get<object>(rows[0], "param_obj_"), "buy_button_") : null));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<Academy.Shop.BuyPopObject>(store, "popup"), "buy_ok_button"),
+				() => server_.requests.Contains("buy/amethystAndroidEnd") && GameConfig.game_config_data.purchase_trans_list.Count == 0));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(store, "close_button")));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(battle.battle_continue, "popup_param_"), "yse_button_"),
+				() => battle.battle_continue.hide == BattleObjectBase.HideStates.Hide));
+			GameServer.Server.Player account = server_.AccountOf(GameConfig.SessionID);
+			Assert.Equal((50 + 500 + 50 - 100, 50 + 500 + 50 - 100), (account.amethyst + account.free_amethyst, GameSystem.user.item_data.amethyst));
+			Assert.False(BattleScene.Watch(battle, server_, () => battle.battle_continue.hide == BattleObjectBase.HideStates.Display));
 			Assert.True(SceneKit.Tap(() => no, () => server_.requests.Contains("battle/end")));
 
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
