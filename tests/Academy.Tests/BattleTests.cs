@@ -223,7 +223,8 @@ namespace Academy.Tests {
 
 		/// <summary>A battle lost: against an enemy too strong for the deck (a major card the server names, 777, its art and
 		/// movies served with its master row; the deck picked by hand, a slot left empty) the party falls, a continue without
-		/// the amethyst for it is refused with the shop's offer, the player declines to continue, the battle ends as left (battle/end's escapedFlag) and the server
+		/// the amethyst for it is refused with the shop's offer; the offer taken, a pack bought, the continue goes through; the
+		/// party falls again, the player declines to continue, the battle ends as left (battle/end's escapedFlag) and the server
 		/// gives no experience and no capture; the battle leaves for my room.</summary>
 		[Fact]
 		public void ALostBattleEndsWithNoExperienceAndNoCapture() {
@@ -257,14 +258,8 @@ namespace Academy.Tests {
 			GoogleIAB.CompleteNextPurchaseForTest(new GoogleSkuInfo { productId = "amethyst_500", title = "500 Amethyst (Academy)", price = "¥980", priceCurrencyCode = "JPY" });
 			Func<Academy.Popup.AmethystBuyMenuPop> menu = () => SceneKit.Get<Academy.Popup.AmethystBuyMenuPop>(battle.battle_continue, "amethyst_menu");
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "ok_button_"), () => menu() != null));
-			foreach (string view in new[] { "registration_", "confirmation_" })
-				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(SceneKit.Get<Academy.Shop.AccountingAgePopup>(menu(), "accounting_age_"), view), "select_button_")));
-			Academy.Shop.ItemStoreManager store = GameSystem.store_manager;
-			var rows = SceneKit.Get<System.Collections.Generic.List<Academy.Shop.ShopAmethystList>>(store, "item_list");
-			Assert.True(SceneKit.Tap(() => rows.Count == 1 ? SceneKit.Get<Component>(SceneKit.Get<object>(rows[0], "param_obj_"), "buy_button_") : null));
-			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<Academy.Shop.BuyPopObject>(store, "popup"), "buy_ok_button"),
-				() => server_.requests.Contains("buy/amethystAndroidEnd") && GameConfig.game_config_data.purchase_trans_list.Count == 0));
-			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(store, "close_button")));
+			Assert.True(ShopScene.BuyPack(server_, SceneKit.Get<Academy.Shop.AccountingAgePopup>(menu(), "accounting_age_")));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(GameSystem.store_manager, "close_button")));
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(battle.battle_continue, "popup_param_"), "yse_button_"),
 				() => battle.battle_continue.hide == BattleObjectBase.HideStates.Hide));
 			GameServer.Server.Player account = server_.AccountOf(GameConfig.SessionID);

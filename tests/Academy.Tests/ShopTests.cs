@@ -181,14 +181,7 @@ namespace Academy.Tests {
 				// age entered, a pack paid (the test's own call) as in the shop.
 				GoogleIAB.CompleteNextPurchaseForTest(new GoogleSkuInfo { productId = "amethyst_500", title = "500 Amethyst (Academy)", price = "¥980", priceCurrencyCode = "JPY" });
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(GameSystem.header, "amethyst_buy_button_")));
-				var age = SceneKit.Get<AccountingAgePopup>(SceneKit.Get<object>(GameSystem.header, "amethyst_buy_menu_"), "accounting_age_");
-				foreach (string view in new[] { "registration_", "confirmation_" })
-					Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(age, view), "select_button_")));
-				ItemStoreManager store = GameSystem.store_manager;
-				Assert.True(Engine.RunUntil(() => Items(store).Count == 1, 300));
-				SceneKit.Click(SceneKit.Get<Component>(SceneKit.Get<object>(Items(store)[0], "param_obj_"), "buy_button_"));
-				SceneKit.Click(SceneKit.Get<Academy.UI.DecisionButton>(SceneKit.Get<BuyPopObject>(store, "popup"), "buy_ok_button"));
-				Assert.True(Engine.RunUntil(() => server.requests.Contains("buy/amethystAndroidEnd") && GameConfig.game_config_data.purchase_trans_list.Count == 0, 300));
+				Assert.True(ShopScene.BuyPack(server, SceneKit.Get<AccountingAgePopup>(SceneKit.Get<object>(GameSystem.header, "amethyst_buy_menu_"), "accounting_age_")));
 				Assert.Equal("1985-04", server.ShopUserOf(GameConfig.SessionID).birth_year_month);
 				Assert.Equal(500, server.AccountOf(GameConfig.SessionID).amethyst);
 				Assert.Equal(500 + 50 + GameServer.Server.RareSummonCost - 1, GameSystem.user.header_data.user_item_.amethyst);
