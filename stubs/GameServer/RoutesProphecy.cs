@@ -24,6 +24,8 @@ namespace GameServer
 			public DateTime release, deadline;
 			/// <summary>The correct choice (1-based) once settled, else 0.</summary>
 			public int correct;
+			/// <summary>Called off (Cancel): settled with no correct choice, each bet's gold given back.</summary>
+			public bool cancelled;
 			/// <summary>The other players' bets (by their user id), part of the pool.</summary>
 			public readonly List<ProphecyBet> others = new List<ProphecyBet>();
 			/// <summary>What the players tweeted about it, oldest first.</summary>
@@ -94,6 +96,24 @@ namespace GameServer
 			foreach (ProphecyUser user in prophecy_users_.Values)
 				if (user.bets.Any(b => b.prediction_id == prediction_id)) user.unseen.Add(prediction_id);
 		}
+
+		/// <summary>Calls a prophecy off: settled with no correct choice (-1), cancelled; answerDone gives the bets' gold back.</summary>
+		public void Cancel(int prediction_id)
+		{
+			prophecies.First(x => x.id == prediction_id).cancelled = true;
+			Settle(prediction_id, -1);
+		}
+
+		/// <summary>The bets that ride on this player's bet (its choice, the player's user id as friend): the other
+		/// players' and the other accounts'.</summary>
+		int Riders(Player account, ProphecyBet bet)
+		{
+			return prophecy_users_.Values.SelectMany(u => u.bets).Concat(prophecies.First(x => x.id == bet.prediction_id).others)
+				.Count(r => r.prediction_id == bet.prediction_id && r.friend_id == (int)account.user_id && r.answer_id == bet.answer_id);
+		}
+
+		/// <summary>A hit's rider bonus, as the result shows it (x1.N for N riders): a tenth of the payout a rider.</summary>
+		int RiderBonus(Player account, ProphecyBet bet) { return Payout(bet) * Riders(account, bet) / 10; }
 
 		/// <summary>The number of results waiting for the user (the home badge).</summary>
 		public int AnswerWaitCount(string session_id) { return ProphecyUserOf(session_id).unseen.Count; }
@@ -298,13 +318,13 @@ namespace GameServer
 				for (int i = 0; i < p.answers.Length; i++)
 					answers.Add(new JsonObject { ["id"] = i + 1, ["number"] = i + 1, ["odsDefault"] = ods[i], ["predictId"] = p.id, ["text"] = p.answers[i] });
 				var user_answers = new JsonArray();
-				int payout = 0;
+				int payout = 0, bonus = 0;
 				Player account = AccountOf(q);
 				foreach (ProphecyBet bet in user.bets.Where(b => b.prediction_id == p.id))
 				{
 					user_answers.Add(new JsonObject { ["bet"] = bet.amount, ["freeRideTo"] = bet.friend_id, ["number"] = bet.answer_id, ["ods"] = bet.ods,
-						["predictId"] = p.id, ["userId"] = 1, ["confidenceFlag"] = bet.confident, ["cntFreeRidden"] = 0 });
-					if (bet.answer_id == p.correct) payout += Payout(bet);
+						["predictId"] = p.id, ["userId"] = 1, ["confidenceFlag"] = bet.confident, ["cntFreeRidden"] = Riders(account, bet) });
+					if (bet.answer_id == p.correct) { payout += Payout(bet) + RiderBonus(account, bet); bonus += RiderBonus(account, bet); }
 				}
 				int exp = payout > 0 ? HitExp : 0, level = account.AfterExp(exp).level;
 				return new JsonObject { ["prediction"] = new JsonObject { ["answerList"] = answers,
@@ -312,8 +332,8 @@ namespace GameServer
 					["head"] = p.head, ["detail"] = p.detail, ["type"] = p.type, ["id"] = p.id, ["janAnswer"] = p.jan_answer,
 					// The exp a hit gives (HitExp) and the level the account reaches with it (answerDone adds it).
 					["user_info"] = new JsonObject { ["exp"] = exp, ["level"] = level, ["maxPp"] = account.max_pp,
-						["nextExp"] = LevelStep(level + 1), ["onePpRecoveryTime"] = OnePpRecoveryTime, ["ppRecoveryTime"] = account.PpRecoveryTime(), ["getAmethyst"] = 0 },
-					["giveawayAmount"] = payout, ["totalAmount"] = account.gold + payout, ["friendBonus"] = 0, ["cancelFlag"] = false } };
+						["nextExp"] = LevelStep(level + 1), ["onePpRecoveryTime"] = OnePpRecoveryTime, ["ppRecoveryTime"] = account.PpRecoveryTime(), ["getAmethyst"] = LevelAmethyst(account.level, level) },
+					["giveawayAmount"] = payout, ["totalAmount"] = account.gold + payout, ["friendBonus"] = bonus, ["cancelFlag"] = p.cancelled } };
 			});
 
 			// The user has seen the result: the payout and a hit's exp are credited and the record counts it.
@@ -324,14 +344,21 @@ namespace GameServer
 				if (!user.unseen.Remove(id)) return new JsonObject();
 				Prophecy p = prophecies.First(x => x.id == id);
 				user.seen.Add(id);
+				// A cancelled prophecy gives the gold bet back (rides were paid with a ticket) and is no result.
+				if (p.cancelled)
+				{
+					AccountOf(q).gold += user.bets.Where(b => b.prediction_id == id && b.friend_id == 0).Sum(b => b.amount);
+					return new JsonObject();
+				}
 				user.answer_count++;
 				// A prophecy counts one hit when a bet was on the correct choice (a confident hit when that bet was).
 				ProphecyBet hit = user.bets.FirstOrDefault(b => b.prediction_id == id && b.answer_id == p.correct);
 				if (hit != null)
 				{
-					int paid = Payout(hit);
+					int paid = Payout(hit) + RiderBonus(AccountOf(q), hit), from = AccountOf(q).level;
 					AccountOf(q).gold += paid;
 					if (paid > 0) AccountOf(q).GainExp(HitExp);
+					AccountOf(q).free_amethyst += LevelAmethyst(from, AccountOf(q).level);
 					user.hit_count++;
 					if (hit.confident == 1) user.confidence_hit_count++;
 					user.best_ods = Math.Max(user.best_ods, hit.ods);

@@ -55,13 +55,15 @@ namespace GameServer
 			var rows = new JsonArray();
 			for (int level = 1, total = 0; level <= MaxLevel + 1; total += LevelStep(++level))
 				rows.Add(new JsonObject { ["level"] = level, ["total_exp"] = total, ["exp"] = LevelStep(level), ["max_pp"] = LevelPp(level), ["max_mp"] = 10, ["max_bet"] = 10,
-					["skills"] = level == 1 ? new JsonArray(PlayerSkill) : new JsonArray() });
+					["amethest"] = LevelAmethyst(level - 1, level), ["skills"] = level == 1 ? new JsonArray(PlayerSkill) : new JsonArray() });
 			return rows.ToJsonString();
 		}
 
 		/// <summary>A level's row of the level table: the exp of the step to it, and its PP limit.</summary>
 		static int LevelStep(int level) { return 100 * (level - 1); }
 		static int LevelPp(int level) { return 11 + level; }
+		/// <summary>The amethyst the levels after from up to to give (the level table's column; 5 each, none at level 1).</summary>
+		static int LevelAmethyst(int from, int to) { return 5 * (Math.Max(1, to) - Math.Max(1, from)); }
 
 		/// <summary>The text bank (game_message_list): the texts the jobs' screens look up, by scene and tag.</summary>
 		static string GameMessages()

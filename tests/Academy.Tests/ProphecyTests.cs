@@ -324,14 +324,18 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>A confident hit: the show pays out at twice the odds (as it shows them), the player gains the result's exp
-		/// (5 short of level 2 before: a level up, on the server as here), the result is reported (the server credits the
-		/// payout and counts the hit: a run of two after an earlier hit, at better odds than its) and the prophecy's enemy is fought.</summary>
+		/// <summary>A confident hit that two classmates rode on: the show pays out at twice the odds (as it shows them) and
+		/// the riders' bonus (x1.2 for two), the player gains the result's exp (5 short of level 2 before: a level up, on the
+		/// server as here, its popup telling the level table's amethyst, which the server pays), the result is reported (the
+		/// server credits the payout and counts the hit: a run of two after an earlier hit, at better odds than its) and the
+		/// prophecy's enemy is fought.</summary>
 		[Fact]
 		public void AHitPaysOutAndLeadsToTheBattle() {
 			using (GameServer.Server server = ProphecyScene.Boot(folder_.path, (s, player) => {
 				player.exp = 95;
 				(s.ProphecyUserOf(player).answer_count, s.ProphecyUserOf(player).hit_count, s.ProphecyUserOf(player).run, s.ProphecyUserOf(player).best_ods) = (1, 1, 1, 1.2);
+				foreach (int rider in new[] { 1000, 1001 })
+					s.prophecies[0].others.Add(new GameServer.Server.ProphecyBet { prediction_id = 1, user_id = rider, answer_id = 2, amount = 100, friend_id = (int)player.user_id });
 				Bet(s, player, new GameServer.Server.ProphecyBet { prediction_id = 1, answer_id = 2, amount = 100, ods = 1.6, confident = 1 }, 2);
 			})) {
 				GameServer.Server.ProphecyUser user = server.ProphecyUserOf(GameConfig.SessionID);
@@ -339,11 +343,14 @@ namespace Academy.Tests {
 				RegisterAnswer();
 				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
 				Assert.True(SceneKit.TapPopup(() => Engine.LoadedScene == SceneName.Answer.ToString()));
-				// The level up's popup, closed; the odds result showed 3.2 and paid 100 at it.
+				// The level up's popup, closed; the odds result showed 3.2 and the two riders' x1.2, and paid 100 at them.
 				Assert.True(TapThroughAnswer(() => UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is Academy.Answer.AnswerState.AnswerPlayerLevelUpState));
+				Assert.Contains("You got 5 amethyst.", SceneKit.PopupText());
 				var odds = ((Academy.Answer.AnswerController)GameSystem.scene_controller).answer_manager.odds_result;
-				Assert.Equal((3, 2, 320), (SceneKit.Get<Academy.Common.SpriteNumber>(odds, "big_odds_number_").GetNum(), SceneKit.Get<Academy.Common.SpriteNumber>(odds, "min_odds_number_").GetNum(),
+				Assert.Equal((3, 2, 384), (SceneKit.Get<Academy.Common.SpriteNumber>(odds, "big_odds_number_").GetNum(), SceneKit.Get<Academy.Common.SpriteNumber>(odds, "min_odds_number_").GetNum(),
 					SceneKit.Get<Academy.Common.SpriteNumber>(odds, "get_number_").GetNum()));
+				Assert.Equal((2, 1, 2), (SceneKit.Get<Academy.Common.SpriteNumber>(odds, "free_ride_num_").GetNum(), SceneKit.Get<Academy.Common.SpriteNumber>(odds, "free_big_num_").GetNum(),
+					SceneKit.Get<Academy.Common.SpriteNumber>(odds, "free_min_num_").GetNum()));
 				Assert.True(SceneKit.TapPopup(() => UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is not Academy.Answer.AnswerState.AnswerPlayerLevelUpState));
 				// The hit's share: its Line button logs the share (CS log 78) and opens Line's page with the hit's text.
 				Assert.True(TapThroughAnswer(() => UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is Academy.Answer.AnswerState.ReviewState));
@@ -355,10 +362,34 @@ namespace Academy.Tests {
 				Assert.Equal((2, 95 + 10), (GameSystem.user.parameter.level, GameSystem.user.parameter.exp));
 				GameServer.Server.Player account = server.AccountOf(GameConfig.SessionID);
 				Assert.Equal((2, 95 + 10 - 100, 13), (account.level, account.exp, account.max_pp));
-				Assert.Equal((2, 2, 500 + 320), (user.answer_count, user.hit_count, account.gold));
+				Assert.Equal((2, 2, 500 + 384, 300 + 5), (user.answer_count, user.hit_count, account.gold, account.free_amethyst));
 				Assert.Equal((2, 1.6), (user.run, user.best_ods));
 				Assert.Contains("battle/start", server.requests);
 				Assert.Null(AppGameData.temporary.prediction_answer_data);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>A cancelled prophecy: its result goes to the cancel's screen, no roulette, no battle, and once reported
+		/// seen the server gives both bets' gold back and counts no result.</summary>
+		[Fact]
+		public void ACancelledProphecyGivesTheBetsBack() {
+			using (GameServer.Server server = ProphecyScene.Boot(folder_.path, (s, player) => {
+				s.ProphecyUserOf(player).bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 2, answer_id = 1, amount = 100, ods = 2.0 });
+				s.ProphecyUserOf(player).bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 2, answer_id = 2, amount = 50, ods = 2.0 });
+				s.Cancel(2);
+			})) {
+				GameServer.Server.ProphecyUser user = server.ProphecyUserOf(GameConfig.SessionID);
+				RegisterProphecyList();
+				RegisterAnswer();
+				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
+				Assert.True(SceneKit.TapPopup(() => Engine.LoadedScene == SceneName.Answer.ToString()));
+				Assert.True(TapThroughAnswer(() => UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is Academy.Answer.AnswerState.AnswerCancelState));
+				Assert.True(TapThroughAnswer(() => server.requests.Contains("prediction/answerDone")
+					&& !(UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is Academy.Answer.AnswerState.AnswerDoneConnectionState)));
+				Assert.Equal((500 + 150, 0), (server.AccountOf(GameConfig.SessionID).gold, user.answer_count));
+				Assert.Equal(new[] { 2 }, user.seen);
+				Assert.DoesNotContain("battle/start", server.requests);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
