@@ -93,6 +93,12 @@ namespace GameServer
 			public Dictionary<int, BattleInPlay> battles = new Dictionary<int, BattleInPlay>();
 			public BattleInPlay battle;
 			public List<int> deck = new List<int>();
+			/// <summary>Today's print's day (specialPrintDay): 0 the special day, whose sheet adds as much again to each reward
+			/// (its x2), else the plain day's number; the story part each challenge opens once its reward is paid, as (chapter
+			/// shown, part; (0, 0) none), and the parts so opened, which story/info holds open.</summary>
+			public int print_day = 1;
+			public (int, int)[] print_story = new (int, int)[3];
+			public HashSet<(int, int)> stories_opened = new HashSet<(int, int)>();
 		}
 
 		/// <summary>The seconds one PP takes to come back.</summary>

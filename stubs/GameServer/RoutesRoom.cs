@@ -208,13 +208,19 @@ namespace GameServer
 			});
 			Route("story/todayPrint", q =>
 			{
-				// An achieved challenge's reward (100 gold) is paid as the print is shown: this answer still shows it untaken,
-				// so the sheet opens on it, and sends the new balance; later answers show it taken.
+				// An achieved challenge's reward (100 gold, and as much again on the special day) is paid and the story part it
+				// opens opened as the print is shown: this answer still shows it untaken, so the sheet opens on it, and sends the
+				// new balance; later answers show it taken.
 				Player account = AccountOf(q);
 				JsonArray print = Prints(account);
 				int total_gold = 0;
 				for (int i = 0; i < account.print.Length; i++)
-					if (account.print[i] == 1 && !account.print_rewarded[i]) { account.print_rewarded[i] = true; total_gold = account.gold += 100; }
+					if (account.print[i] == 1 && !account.print_rewarded[i])
+					{
+						account.print_rewarded[i] = true;
+						total_gold = account.gold += 100 + PrintBonus(account);
+						if (account.print_story[i] != default) account.stories_opened.Add(account.print_story[i]);
+					}
 				return new JsonObject
 				{
 					["date"] = Today(0), ["print"] = print, ["reward"] = new JsonObject { ["totalAmethyst"] = 0, ["totalGold"] = total_gold }, ["story"] = new JsonArray(),
@@ -270,13 +276,16 @@ namespace GameServer
 			}).ToArray());
 		}
 
+		/// <summary>What the print's day adds to each reward: as much again on the special day (its sheet's x2), else nothing.</summary>
+		static int PrintBonus(Player account) { return account.print_day == 0 ? 100 : 0; }
+
 		static JsonArray Prints(Player account)
 		{
 			return new JsonArray(account.print.Select((achieved, i) => (JsonNode)new JsonObject
 			{
 				["id"] = i + 1, ["challengeId"] = RoomChallenges[i], ["note"] = "課題" + (i + 1), ["detail"] = "今日の課題", ["achieved"] = achieved,
-				["rewardType"] = 2, ["rewardQuantity"] = 100, ["rewardAddQuantity"] = 0, ["getRewardFlag"] = account.print_rewarded[i] ? 1 : 0, ["openStoryFlag"] = 0,
-				["refillFlag"] = 0, ["type"] = 0, ["specialPrintDay"] = 0,
+				["rewardType"] = 2, ["rewardQuantity"] = 100, ["rewardAddQuantity"] = PrintBonus(account), ["getRewardFlag"] = account.print_rewarded[i] ? 1 : 0,
+				["openStoryFlag"] = account.print_story[i] != default ? 1 : 0, ["refillFlag"] = 0, ["type"] = 0, ["specialPrintDay"] = account.print_day,
 			}).ToArray());
 		}
 	}

@@ -3,8 +3,8 @@
 // (story/answer), the special event's votes, vote rewards and bonus (vote/*, common/eventSpecialBonus) and its
 // battle's start (battle/eventBattleStart).
 // Two chapters: the tutorial book (id 1, shown as 0) with the character introductions, and chapter 1 (id 2, shown
-// as 1) whose parts open one after another as they are read; a vote count per arcana. The introductions' character
-// archives (CPKs) are made in memory and served from the CDN.
+// as 1) whose parts open one after another as they are read (or as a print's challenge opens them, Accounts.cs); a
+// vote count per arcana. The introductions' character archives (CPKs) are made in memory and served from the CDN.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -251,7 +251,7 @@ namespace GameServer
 			for (int i = 0; i < parts.Length; i++)
 			{
 				int id = parts[i];
-				bool open = disp == 0 || i == 0 || read.Contains(parts[i - 1]);
+				bool open = disp == 0 || i == 0 || read.Contains(parts[i - 1]) || p.stories_opened.Contains((disp, id));
 				storys.Add(new JsonObject
 				{
 					["id"] = id, ["status"] = read.Contains(id) ? 2 : open ? 1 : 0, ["battleFlag"] = 0, ["arcanaId"] = 0,

@@ -355,14 +355,16 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>Job 29, today's print taken again from the room: with every task done, the header's print button opens
-		/// the sheet with its recovery button; with too little amethyst (250 a sheet) it is refused and asks nothing, and a
-		/// later launch with enough pays for it (common/printRecovery) and opens the new sheet.</summary>
+		/// the sheet (a plain day's, its day named) with its recovery button; with too little amethyst (250 a sheet) it is
+		/// refused and asks nothing, and a later launch with enough pays for it (common/printRecovery) and opens the new
+		/// sheet. Another account's print on the special day shows the special sheet and pays its x2.</summary>
 		[Fact]
 		public void TodaysPrintIsTakenAgainFromTheRoomOnceTheAmethystSuffices() {
 			using (GameServer.Server server = SceneKit.Login(folder_.path, (_, player) => player.free_amethyst = 100, room: true)) {
 				Array.Fill(server.PlayerOf(GameConfig.SessionID).print, 1);
 				Assert.NotNull(RoomScene.Settle());
 				Academy.DailyPrint.DailyPrintObject sheet = OpenPrint();
+				Assert.Equal("Day 1", SceneKit.Get<UILabel>(sheet, "special_day_label_").text);
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(sheet, "recovery_button_")));
 				Academy.Popup.Popup refusal = null;
 				Assert.True(Engine.RunUntil(() => (refusal = UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>()) != null, Host.WaitFrames));
@@ -372,13 +374,14 @@ namespace Academy.Tests {
 				Assert.Equal(0, Engine.ExceptionCount);
 				server.AccountOf(GameConfig.SessionID).free_amethyst = 300;
 
-				// Another account (another device on the server) has its own print: two tasks done, their rewards paid to it
-				// as the print is shown, no recovery.
+				// Another account (another device on the server) has its own print, on the special day: two tasks done, their
+				// rewards paid twice over to it as the print is shown, no recovery.
 				GameServer.Server.Player other = null;
-				SceneKit.Login(System.IO.Path.Combine(folder_.path, "second"), (_, player) => { other = player; other.gold = 0; other.print[0] = other.print[1] = 1; }, server, true);
+				SceneKit.Login(System.IO.Path.Combine(folder_.path, "second"), (_, player) => { other = player; other.gold = 0; other.print[0] = other.print[1] = 1; other.print_day = 0; }, server, true);
 				Assert.NotNull(RoomScene.Settle());
-				Assert.Equal(200, other.gold);
+				Assert.Equal(2 * 200, other.gold);
 				sheet = OpenPrint();
+				Assert.Equal("Special", SceneKit.Get<UILabel>(sheet, "special_day_label_").text);
 				Assert.Equal(new[] { 1, 1, 0 }, GameSystem.daily_print.api_print_data.print.Select(p => p.achieved));
 				Assert.False(SceneKit.Get<Component>(sheet, "recovery_button_").gameObject.activeSelf);
 				Assert.Equal(0, Engine.ExceptionCount);
@@ -391,6 +394,28 @@ namespace Academy.Tests {
 					() => UnityEngine.Object.FindObjectsOfType<Academy.DailyPrint.DailyPrintObject>().Any(s => s != sheet && !s.is_animation)));
 				Assert.Equal(300 - 250, server.AccountOf(GameConfig.SessionID).free_amethyst);
 				Assert.Equal(new[] { 0, 0, 0 }, server.AccountOf(GameConfig.SessionID).print);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>Today's print, its first task done before (paid as the room shows it) and its second, the arcana book's,
+		/// opening chapter 1's last part: the book's button reports the task, the sheet stamps it and asks to read the story
+		/// it opened; yes goes to the bookshelf, where the server holds the part open (its previous part unread).</summary>
+		[Fact]
+		public void APrintTaskOpensAStoryReadFromTheShelf() {
+			using (GameServer.Server server = SceneKit.Login(folder_.path, (_, player) => {
+				player.print[0] = 1;
+				player.print_story[1] = (1, 3);
+				Engine.RegisterScene(SceneName.BookShelf.ToString(), StoryScene.BuildBookShelf);
+			}, room: true)) {
+				var buttons = SceneKit.Get<Academy.MyRoom.MyRoomButton>(RoomScene.Settle().myroom_menu_, "myroom_button_script_");
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate[]>(buttons, "button_push_")[2],
+					() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() is Component && SceneKit.PopupText() == "Read the story it opened?"));
+				Assert.True(SceneKit.TapPopup(() => Engine.LoadedScene == SceneName.BookShelf.ToString()));
+				BookShelf.BookObject book = null;
+				Assert.True(Engine.RunUntil(() => (book = Array.Find(UnityEngine.Object.FindObjectsOfType<BookShelf.BookObject>(), b => b.chapter_disp == 1 && b.data.adv_id == 3)) != null, Host.WaitFrames));
+				Assert.Equal(BookShelf.BookStatus.Open, book.data.status);
+				Assert.DoesNotContain((1, 2), server.PlayerOf(GameConfig.SessionID).stories_read);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
