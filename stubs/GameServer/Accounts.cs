@@ -99,6 +99,9 @@ namespace GameServer
 			public int print_day = 1;
 			public (int, int)[] print_story = new (int, int)[3];
 			public HashSet<(int, int)> stories_opened = new HashSet<(int, int)>();
+			/// <summary>The records' best class, private and hit-ranking places seen (myroom/info keeps the best; 0 none yet),
+			/// and the battles won (battle/end).</summary>
+			public int best_class_rank, best_private_rank, best_record_rank, battles_won;
 		}
 
 		/// <summary>The seconds one PP takes to come back.</summary>

@@ -125,6 +125,7 @@ namespace GameServer
 				{
 					// The battle is over: the deck gains experience, the enemy is captured at its capture rate, and a
 					// reserved copy of it is gone.
+					account.battles_won++;
 					var result = new JsonArray();
 					foreach (int id in account.deck) { battle_arcanas[id].exp += 10; result.Add(new JsonObject { ["arcanaId"] = id, ["exp"] = battle_arcanas[id].exp }); }
 					answer["battleResult"] = result;

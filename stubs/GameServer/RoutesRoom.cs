@@ -123,10 +123,10 @@ namespace GameServer
 		{
 			// The badges and records count what the other parts keep: story parts open and unread (RoutesStory), friend
 			// requests waiting (RoutesSocial), reserved battles (RoutesBattle), the new prophecies (open and not bet on, as
-			// prediction/list flags them), prophecy results seen, hit and missed, the hits in a row and the best odds hit
-			// (RoutesProphecy; the hit rate in per cent; per genre, [hits, results] of the prophecies of that category),
-			// battles started and enemies captured (RoutesBattle), logins (RoutesTitle), rare summons (RoutesShop), and the
-			// class's and the player's place and points in the class.
+			// prediction/list flags them), prophecy results seen, hit and hit confidently, the hits in a row and the best odds
+			// hit (RoutesProphecy; the rates in per cent; per genre, [hits, results] of the prophecies of that category),
+			// battles started, won and enemies captured (RoutesBattle), logins (RoutesTitle), rare summons (RoutesShop), the
+			// class's and the player's place and points in the class, and the best places seen (kept on the account).
 			Route("myroom/info", q =>
 			{
 				ProphecyUser prophecy = ProphecyUserOf(q);
@@ -140,6 +140,11 @@ namespace GameServer
 				};
 				// The week's record is the player's row of the hit ranking (RoutesProphecy.cs), counted weekly.
 				JsonObject week = ProphecyRanking(q).Find(r => (bool)r["isMy"]);
+				Player account = AccountOf(q);
+				int Best(int best, int now) { return best <= 0 || now < best ? now : best; }
+				account.best_class_rank = Best(account.best_class_rank, ClassId);
+				account.best_private_rank = Best(account.best_private_rank, PrivateOrder(social).IndexOf(social.me) + 1);
+				account.best_record_rank = Best(account.best_record_rank, (int)week["ranking"]);
 				return new JsonObject
 				{
 					["battleBadge"] = AccountOf(q).saved_battles.Count, ["friendBadge"] = social.received.Count, ["storyBadge"] = stories,
@@ -150,12 +155,12 @@ namespace GameServer
 					["currentEvents"] = genre(0), ["hobby"] = genre(1), ["politics"] = genre(2), ["anime"] = genre(3), ["Entertainment"] = genre(4),
 					["sport"] = genre(5), ["gourmet"] = genre(6), ["non"] = genre(7), ["news"] = new JsonArray(),
 					["totalPrediction"] = prophecy.answer_count, ["hitrate"] = prophecy.answer_count == 0 ? 0.0 : 100.0 * prophecy.hit_count / prophecy.answer_count,
-					["hittimes"] = prophecy.hit_count, ["continuation"] = prophecy.run, ["subdualtimes"] = prophecy.answer_count - prophecy.hit_count, ["successtimes"] = 0,
-					["successHitRate"] = 0.0, ["totalBattle"] = AccountOf(q).battles.Count, ["arcanaCaptureCnt"] = AccountOf(q).battles.Values.Count(b => b.captured), ["classRanking"] = ClassId, ["privateRanking"] = PrivateOrder(social).IndexOf(social.me) + 1,
+					["hittimes"] = prophecy.hit_count, ["continuation"] = prophecy.run, ["subdualtimes"] = account.battles_won, ["successtimes"] = prophecy.confidence_hit_count,
+					["successHitRate"] = prophecy.answer_count == 0 ? 0.0 : 100.0 * prophecy.confidence_hit_count / prophecy.answer_count, ["totalBattle"] = AccountOf(q).battles.Count, ["arcanaCaptureCnt"] = AccountOf(q).battles.Values.Count(b => b.captured), ["classRanking"] = ClassId, ["privateRanking"] = PrivateOrder(social).IndexOf(social.me) + 1,
 					["classPoint"] = classmates.Sum(p => p.contribution) + social.me.contribution, ["privatePoint"] = social.me.contribution,
-					["classMaxRanking"] = 0, ["maxRanking"] = 0, ["bestRecordRanking"] = 0,
+					["classMaxRanking"] = account.best_class_rank, ["maxRanking"] = account.best_private_rank, ["bestRecordRanking"] = account.best_record_rank,
 					["bestHitMagnification"] = prophecy.best_ods, ["loginCnt"] = AccountOf(q).logins, ["bigArcanaFound"] = false, ["information"] = "",
-					["weekly_info"] = new JsonObject { ["startDate"] = Today(0), ["endDate"] = Today(6), ["hitrate"] = (int)Math.Round(100 * (double)week["hitaverage"]), ["successtimes"] = 0,
+					["weekly_info"] = new JsonObject { ["startDate"] = Today(0), ["endDate"] = Today(6), ["hitrate"] = (int)Math.Round(100 * (double)week["hitaverage"]), ["successtimes"] = (int)week["confidenceHitCount"],
 						["nowRecord"] = (int)week["ranking"] },
 					["moonFragmentArtemisGacha"] = 0, ["amethystRareGacha"] = 0, ["ticketNormalGacha"] = 0, ["rareGachaCnt"] = AccountOf(q).rare_summons,
 				};

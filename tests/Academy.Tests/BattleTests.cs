@@ -180,6 +180,7 @@ namespace Academy.Tests {
 			// Captured (the first battle's draw is under its rate): the card by its id, mixed into the one held, 5 evolve points
 			// more on the server as on the client.
 			Assert.True(server_.PlayerOf(GameConfig.SessionID).battles[battle_id].captured);
+			Assert.Equal(1, server_.PlayerOf(GameConfig.SessionID).battles_won);	// the records' battles won
 			API.MixedArcanaData got = container.battle_environment.roulette_result.getArcanaData;
 			Assert.Equal((900, 5, 1, 1), (got.id, got.suitId, got.number, got.rank));
 			Assert.Equal((8, 8), (server_.PlayerOf(GameConfig.SessionID).arcana[900].evp, GameSystem.arcana_manager.GetHasArcanaData(900).evp));
@@ -271,6 +272,7 @@ namespace Academy.Tests {
 			Assert.NotNull(RoomScene.Settle());
 			Assert.All(new[] { 1, 10, 19 }, id => Assert.Equal(0, server_.PlayerOf(GameConfig.SessionID).arcana[id].exp));
 			Assert.False(server_.PlayerOf(GameConfig.SessionID).battles[battle_id].captured);
+			Assert.Equal(0, server_.PlayerOf(GameConfig.SessionID).battles_won);
 			Assert.False(server_.PlayerOf(GameConfig.SessionID).arcana.ContainsKey(777));
 			Assert.Equal(0, Engine.ExceptionCount);
 		}

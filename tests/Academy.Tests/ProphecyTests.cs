@@ -185,12 +185,15 @@ namespace Academy.Tests {
 		/// detail; the header's back buttons lead from the detail to the ranking, to the records and to my room.</summary>
 		[Fact]
 		public void RecordsShowTheRankingAroundThePlayer() {
-			// Logged in once before; one hit (at odds 2.5) then twelve misses: 7.7 %, between the fourth classmate (2 in 16)
-			// and the fifth (1 in 18); a battle fought and its enemy captured; a card summoned for amethyst.
+			// Logged in once before; one hit (confident, at odds 2.5) then twelve misses: 7.7 %, between the fourth classmate
+			// (2 in 16) and the fifth (1 in 18); three battles fought, two won, one enemy captured; a card summoned for amethyst;
+			// second in the class once (the class is first now), no hit-ranking place seen yet.
 			using (GameServer.Server server = ProphecyScene.Boot(folder_.path, (s, player) => {
-				(player.name, player.level, player.logins, player.rare_summons) = ("Player", 3, 1, 1);
+				(player.name, player.level, player.logins, player.rare_summons, player.battles_won, player.best_private_rank) = ("Player", 3, 1, 1, 2, 2);
 				player.battles[1] = new GameServer.Server.BattleInPlay { id = 1, captured = true };
-				(s.ProphecyUserOf(player).answer_count, s.ProphecyUserOf(player).hit_count, s.ProphecyUserOf(player).best_ods) = (13, 1, 2.5);
+				player.battles[2] = new GameServer.Server.BattleInPlay { id = 2 };
+				player.battles[3] = new GameServer.Server.BattleInPlay { id = 3 };
+				(s.ProphecyUserOf(player).answer_count, s.ProphecyUserOf(player).hit_count, s.ProphecyUserOf(player).confidence_hit_count, s.ProphecyUserOf(player).best_ods) = (13, 1, 1, 2.5);
 			})) {
 				RegisterMyRecord();
 				GameSystem.scene_manager.NextScene((int)SceneName.MyRecord);
@@ -199,12 +202,18 @@ namespace Academy.Tests {
 					&& GameSystem.daily_print.is_end, 600));
 				var manager = ((Academy.MyRecord.MyRecordController)GameSystem.scene_controller).myrecord_manager_;
 				const int own = 5;
-				Assert.Equal(("8", "No. " + own), (SceneKit.Get<UILabel[]>(manager.my_record_rank, "num_label")[0].text, SceneKit.Get<UILabel>(manager.my_record_rank, "current_text").text));
-				// The table: logins, results, hits, hit rate, successes and their rate (not counted), battles, captures, misses,
-				// rare summons; and the best odds hit.
-				Assert.Equal(new[] { "2", "13", "1", "7.69", "0", "0.00", "1", "1", "12", "1" }, Enumerable.Range(0, 10)
+				Assert.Equal(("8", "1", "No. " + own), (SceneKit.Get<UILabel[]>(manager.my_record_rank, "num_label")[0].text, SceneKit.Get<UILabel[]>(manager.my_record_rank, "num_label")[1].text,
+					SceneKit.Get<UILabel>(manager.my_record_rank, "current_text").text));
+				// The table: logins, results, hits, hit rate, confident hits and their rate, battles, captures, battles won,
+				// rare summons; the best odds hit and the best hit-ranking place (today's).
+				Assert.Equal(new[] { "2", "13", "1", "7.69", "1", "7.69", "3", "1", "2", "1" }, Enumerable.Range(0, 10)
 					.Select(i => GameObject.Find("record_head" + i + "_label").GetComponent<UILabel>().text));
-				Assert.Equal("[000000]2.50[-]", SceneKit.Get<UILabel>(manager.GetComponentInChildren<Academy.MyRecord.MyRecordTableManager>(), "best_hit_rate_").text);
+				var table = manager.GetComponentInChildren<Academy.MyRecord.MyRecordTableManager>();
+				Assert.Equal(("[000000]2.50[-]", "[000000]" + own + "[-]"), (SceneKit.Get<UILabel>(table, "best_hit_rate_").text, SceneKit.Get<UILabel>(table, "best_record_max_rank_").text));
+				// The sheet's best places: the class's (first now) and the player's (second once, lower now).
+				var sheet = SceneKit.Get<Academy.MyRecord.MyRecordSheet1>(manager, "my_record_sheet1_");
+				Assert.Equal(("[000000]1[-]", "[000000]2[-]"), (SceneKit.Get<UILabel>(sheet, "best_class_ranking_label_").text, SceneKit.Get<UILabel>(sheet, "best_private_ranking_label_").text));
+				Assert.NotEqual("[000000]2[-]", SceneKit.Get<UILabel>(sheet, "private_ranking_label_").text);
 				Assert.True(SceneKit.Tap(() => manager.my_record_rank.ranking_button, () => state.mainState is Academy.MyRecord.MyRecordState.RankingState));
 				Assert.Equal(own, manager.ranking_obj.my_recode_data.id);
 				Assert.Equal(own - 2, manager.ranking_obj.begin_rank);
