@@ -102,6 +102,8 @@ namespace GameServer
 			/// <summary>The records' best class, private and hit-ranking places seen (myroom/info keeps the best; 0 none yet),
 			/// and the battles won (battle/end).</summary>
 			public int best_class_rank, best_private_rank, best_record_rank, battles_won;
+			/// <summary>The launcher's class-room and shop badges (myroom/info; none today).</summary>
+			public bool class_badge, shop_badge;
 		}
 
 		/// <summary>The seconds one PP takes to come back.</summary>

@@ -150,7 +150,7 @@ namespace GameServer
 					["battleBadge"] = AccountOf(q).saved_battles.Count, ["friendBadge"] = social.received.Count, ["storyBadge"] = stories,
 					["newPredictionBadge"] = prophecies.Count(p => p.correct == 0 && !prophecy.bets.Any(b => b.prediction_id == p.id)),
 					["answerWaitBadge"] = AnswerWaitCount((string)q["sessionId"]),
-					["presentBadge"] = Presents(AccountOf(q)).Count(p => !p.received), ["classBadge"] = false, ["shopBadge"] = false,
+					["presentBadge"] = Presents(AccountOf(q)).Count(p => !p.received), ["classBadge"] = account.class_badge, ["shopBadge"] = account.shop_badge,
 					["bannerSec"] = 5, ["BannerUrl"] = new JsonArray(),
 					["currentEvents"] = genre(0), ["hobby"] = genre(1), ["politics"] = genre(2), ["anime"] = genre(3), ["Entertainment"] = genre(4),
 					["sport"] = genre(5), ["gourmet"] = genre(6), ["non"] = genre(7), ["news"] = new JsonArray(),

@@ -176,16 +176,16 @@ namespace GameServer
 					{
 						["agility"] = 1, ["arcanaCaptureUp"] = 0, ["barrierBreak"] = 0, ["buyAmethyst"] = e.amethyst, ["buyGold"] = e.gold,
 						["description"] = "", ["equipId"] = e.id, ["godPower"] = 1, ["growthType"] = 1, ["level"] = 1, ["mp"] = 1, ["name"] = "equip " + e.id,
-						["predictionPower"] = 1, ["rank"] = 1, ["takeOffAmount"] = 0, ["soldout"] = AccountOf(q).equip.Contains(e.id) ? 1 : 0, ["newFlag"] = 0,
+						["predictionPower"] = 1, ["rank"] = 1, ["takeOffAmount"] = 0, ["soldout"] = AccountOf(q).equip.Contains(e.id) ? 1 : 0, ["newFlag"] = shop_new.Contains(e.id) ? 1 : 0,
 					})),
 					["hair"] = List(ShopHairs.Select(h => (JsonNode)new JsonObject
 					{
-						["buyAmethyst"] = h.amethyst, ["buyGold"] = h.gold, ["id"] = h.id, ["name"] = "hair " + h.id, ["newFlag"] = 0,
+						["buyAmethyst"] = h.amethyst, ["buyGold"] = h.gold, ["id"] = h.id, ["name"] = "hair " + h.id, ["newFlag"] = shop_new.Contains(h.id) ? 1 : 0,
 						["sellTime"] = "2000-01-01 00:00:00", ["description"] = "",
 					})),
 					["skill"] = List(ShopSkills.Select(s => (JsonNode)new JsonObject
 					{
-						["buyAmethyst"] = s.amethyst, ["buyGold"] = s.gold, ["id"] = s.id, ["name"] = "item " + s.id, ["newFlag"] = 0,
+						["buyAmethyst"] = s.amethyst, ["buyGold"] = s.gold, ["id"] = s.id, ["name"] = "item " + s.id, ["newFlag"] = shop_new.Contains(s.id) ? 1 : 0,
 						["description"] = "", ["skillId"] = s.skill,
 					})),
 					["userSkillItem"] = List(user.skill_items.Select(p => (JsonNode)new JsonObject { ["itemId"] = p.Key, ["quantity"] = p.Value })),
@@ -349,5 +349,7 @@ namespace GameServer
 		static readonly Ware[] ShopEquips = { new Ware { id = 10500200, amethyst = 30, gold = 500 } };
 		static readonly Ware[] ShopHairs = { new Ware { id = 10200101, amethyst = 20, gold = 300 } };
 		static readonly Ware[] ShopSkills = { new Ware { id = 6, amethyst = 10, gold = 100, skill = ItemSkill }, new Ware { id = 7, amethyst = 15, gold = -1, skill = ItemSkill } };
+		/// <summary>The wares the shop marks NEW (newFlag), by id (none today).</summary>
+		public readonly HashSet<int> shop_new = new HashSet<int>();
 	}
 }

@@ -29,6 +29,8 @@ namespace GameServer
 		/// account keeps its own and the vote rewards it took, Accounts.cs).</summary>
 		static readonly int[] vote_candidates_ = { 1, 2, 3 };
 		public readonly Dictionary<int, int> votes = vote_candidates_.ToDictionary(id => id, id => 0);
+		/// <summary>Whether the event's voting is open (vote/userInfo; open today).</summary>
+		public bool vote_open = true;
 		/// <summary>Vote totals that give a reward (reward id = index + 1) and the arcana each gives.</summary>
 		static readonly (int total, int arcana)[] vote_reward_steps_ = { (1, 3), (10, 2) };
 		/// <summary>The gold the special event's bonus gives (common/eventSpecialBonus).</summary>
@@ -79,7 +81,7 @@ namespace GameServer
 			{
 				["userInfoResponse"] = new JsonObject
 				{
-					["rewardsByVoteTotal"] = VoteRewards(AccountOf(q)), ["selfVoteTotalNumber"] = AccountOf(q).votes.Values.Sum(), ["isEventOpen"] = true,
+					["rewardsByVoteTotal"] = VoteRewards(AccountOf(q)), ["selfVoteTotalNumber"] = AccountOf(q).votes.Values.Sum(), ["isEventOpen"] = vote_open,
 				},
 			});
 			Route("vote/info", q => new JsonObject

@@ -44,6 +44,10 @@ namespace GameServer
 			("rule_texture", ""),
 		};
 
+		/// <summary>The launcher's news login sends (launcher_info): the pages (the launcher's page numbers) each shows on,
+		/// its text and priority (none today).</summary>
+		public readonly List<(int[] pages, string message, int priority)> launcher_news = new List<(int[] pages, string message, int priority)>();
+
 		/// <summary>The highest level an account reaches.</summary>
 		public const int MaxLevel = 99;
 
@@ -351,7 +355,8 @@ namespace GameServer
 				["sendFreeGachaTicket"] = 0, ["sendFreeRideTicket"] = 0, ["user_info"] = user_info,
 				["banner_info"] = new JsonArray(new JsonObject { ["big"] = Notice.big, ["small"] = Notice.small, ["summon"] = Notice.summon, ["type"] = 0, ["url"] = "" }, EventBanner(2), EventBanner(4)), ["personal_info"] = new JsonObject { ["sex"] = p.personal_sex, ["birthday"] = p.birthday == "" ? null : p.birthday },	// none yet: null, as the profile reads it
 				["user_arcana"] = new JsonArray(p.arcana.Values.Select(a => (JsonNode)ArcanaJson(a)).ToArray()), ["user_big_arcana"] = new JsonArray(),
-				["launcher_info"] = new JsonArray(), ["firstLoginFlag"] = first, ["today_fortune"] = fortune, ["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
+				["launcher_info"] = new JsonArray(launcher_news.Select((n, i) => (JsonNode)new JsonObject { ["index"] = i + 1, ["bigarcanaFlag"] = false, ["priority"] = n.priority,
+					["message"] = n.message, ["type"] = 0, ["page"] = new JsonArray(n.pages.Select(page => (JsonNode)page).ToArray()) }).ToArray()), ["firstLoginFlag"] = first, ["today_fortune"] = fortune, ["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
 				["eventPrintCount"] = p.event_prints,
 			};
 			// A class ranking closed since the last login is announced once, its rewards (amethyst, as the popup's texts name

@@ -172,14 +172,23 @@ namespace Academy.Tests {
 
 		/// <summary>Job 6: after login the room loads: the new title is announced and the title list rebuilt from the
 		/// server's (page and sort 0-based), today's print is shown once, the saved battles are read, the launcher's
-		/// prophecy badge counts the open prophecies not yet bet on, and the room settles in its main state.</summary>
+		/// prophecy badge counts the open prophecies not yet bet on, its class-room and shop badges show the account's, its
+		/// news line runs login's news for the room, by priority, and the room settles in its main state.</summary>
 		[Fact]
 		public void MyRoomLoadsAfterLogin() {
-			using (GameServer.Server server = RoomScene.Boot(folder_.path, (s, player) =>
-				s.ProphecyUserOf(player).bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 2, answer_id = 1, amount = 10, ods = 1 }))) {
+			using (GameServer.Server server = RoomScene.Boot(folder_.path, (s, player) => {
+				s.ProphecyUserOf(player).bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 2, answer_id = 1, amount = 10, ods = 1 });
+				(player.class_badge, player.shop_badge) = (true, true);
+				s.launcher_news.Add((new[] { 1 }, "Welcome back.", 1));
+				s.launcher_news.Add((new[] { 9, 1 }, "A new term begins.", 5));
+				s.launcher_news.Add((new[] { 9 }, "Make friends!", 3));
+			})) {
 				Academy.MyRoom.NoticeInfo notices = RoomScene.LoadRoom().myroom_menu_.notice_info;
 				BadgeNum prophecy = GameSystem.launcher.button_list[(int)Academy.Launcher.Launcher.LauncherScene.ProphecyTest].badg;
 				Assert.True(Engine.RunUntil(() => SceneKit.Get<UILabel>(prophecy, "badge_num_label_").text == "3" && prophecy.gameObject.activeSelf, Host.WaitFrames));
+				Assert.All(new[] { Academy.Launcher.Launcher.LauncherScene.ClassRoom, Academy.Launcher.Launcher.LauncherScene.Shop },
+					scene => Assert.True(GameSystem.launcher.button_list[(int)scene].badg.gameObject.activeSelf));
+				Assert.Equal(new[] { "A new term begins.", "Welcome back." }, SceneKit.Get<System.Collections.Generic.List<string>>(GameSystem.launcher.time_line, "text_data_"));
 				// The notice board's banners (login's three) hide their loading icons once their pictures are in.
 				var banners = SceneKit.Get<System.Collections.Generic.List<Transform>>(notices, "banner_trans_list_");
 				Assert.Equal(3, banners.Count);

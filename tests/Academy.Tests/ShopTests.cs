@@ -300,13 +300,13 @@ namespace Academy.Tests {
 			Engine.Run(10);
 		}
 
-		/// <summary>One shop visit: clothes bought for gold are kept with the equipment and worn at once (the choice that
-		/// follows the purchase); the header's back button then leads to the menu, and a skill item bought for gold shows
+		/// <summary>One shop visit: clothes the shop marks new show their NEW mark; bought for gold they are kept with the
+		/// equipment and worn at once (the choice that follows the purchase); the header's back button then leads to the menu, and a skill item bought for gold shows
 		/// its new quantity; from its done panel back to the list, an amethyst-only item is bought twice, and a third is
 		/// out of reach of the amethyst left.</summary>
 		[Fact]
 		public void ShopSellsClothesAndThenSkillItemsForGoldAndAmethyst() {
-			using (GameServer.Server server = ShopScene.Boot(folder_.path, (_, player) => (player.gold, player.free_amethyst) = (10000, 35))) {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path, (s, player) => { (player.gold, player.free_amethyst) = (10000, 35); s.shop_new.Add(10500200); })) {
 				var shop = OpenShop();
 				Assert.Equal(10500200, shop.shop_list_api_data.equip.Single().equipId);
 				var menu = shop.shop_manager.coordinate_buy_menu;
@@ -320,6 +320,7 @@ namespace Academy.Tests {
 					() => SceneKit.Get<List<UISprite>>(list, "select_type_object_list_")[1].spriteName == "shop_tag_s_01" && none.activeSelf));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(list, "page_num_list_"), "right_arrow_button_"),
 					() => SceneKit.Get<List<Academy.UI.ButtonTemplate>>(menu, "item_button_list_").Count == 1 && !none.activeSelf));
+				Assert.True(SceneKit.Get<GameObject>(SceneKit.Get<object>(SceneKit.Get<List<Academy.Shop.ShopCoordinateList>>(menu, "coordinate_buy_list_").Single(), "param_obj_"), "new_icon_object_").activeSelf);
 				// The card → its avatar zoomed and closed → buy for gold → yes → wear it now → OK.
 				Card(menu);
 				var zoom = SceneKit.Get<GameObject>(SceneKit.Get<object>(menu, "zoom_avater_"), "zoom_avater_obj_");

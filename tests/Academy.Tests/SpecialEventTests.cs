@@ -129,17 +129,19 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>The vote without a vote ticket: the main button shows the master data's shortage text and asks for no
-		/// candidates.</summary>
-		[Fact]
-		public void AVoteWithoutATicketShowsTheShortage() {
-			using (GameServer.Server server = SceneKit.Login(folder_.path, room: true)) {
+		/// <summary>The vote without a vote ticket, or with tickets while voting is not open (the server's vote/userInfo):
+		/// the main button shows the master data's shortage or not-open text and asks for no candidates.</summary>
+		[Theory]
+		[InlineData(0, true, "Not enough vote tickets.")]
+		[InlineData(3, false, "Voting is not open yet.")]
+		public void AVoteWithoutATicketOrWhileClosedShowsWhy(int tickets, bool open, string said) {
+			using (GameServer.Server server = SceneKit.Login(folder_.path, (s, player) => (player.items[5], s.vote_open) = (tickets, open), room: true)) {
 				SpecialEventState state = Open();
 				var controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
 				Academy.Popup.Popup popup = null;
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.DecisionButton>(controller.main_button, "button_"),
 					() => (popup = GameSystem.popup_manager.GetComponentsInChildren<Academy.Popup.Popup>().FirstOrDefault()) != null));
-				Assert.Equal("Not enough vote tickets.", SceneKit.Get<UILabel>(popup, "text_").text);
+				Assert.Equal(said, SceneKit.Get<UILabel>(popup, "text_").text);
 				Assert.True(SceneKit.TapPopup(() => state.mainState.GetType().Name == "MainState"));
 				Assert.DoesNotContain("vote/info", server.requests);
 				Assert.Equal(0, Engine.ExceptionCount);
