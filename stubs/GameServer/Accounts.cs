@@ -56,7 +56,8 @@ namespace GameServer
 				for (; l < MaxLevel && e >= LevelStep(l + 1); l++) e -= LevelStep(l + 1);
 				return (l, e);
 			}
-			public void GainExp(int gain) { (level, exp) = AfterExp(gain); }
+			/// <summary>Adds exp; each level reached pays its amethyst (the level table's, free amethyst).</summary>
+			public void GainExp(int gain) { int from = level; (level, exp) = AfterExp(gain); free_amethyst += LevelAmethyst(from, level); }
 			/// <summary>The special event's prints left to take again (common/printRecovery with eventFlag 1).</summary>
 			public int event_prints = 1;
 			/// <summary>Items by id (1 ticket, 2 summon ticket, 3 moon shard, 4 event battle ticket, 5 vote ticket): quantity.</summary>

@@ -355,10 +355,9 @@ namespace GameServer
 				ProphecyBet hit = user.bets.FirstOrDefault(b => b.prediction_id == id && b.answer_id == p.correct);
 				if (hit != null)
 				{
-					int paid = Payout(hit) + RiderBonus(AccountOf(q), hit), from = AccountOf(q).level;
+					int paid = Payout(hit) + RiderBonus(AccountOf(q), hit);
 					AccountOf(q).gold += paid;
 					if (paid > 0) AccountOf(q).GainExp(HitExp);
-					AccountOf(q).free_amethyst += LevelAmethyst(from, AccountOf(q).level);
 					user.hit_count++;
 					if (hit.confident == 1) user.confidence_hit_count++;
 					user.best_ods = Math.Max(user.best_ods, hit.ods);
