@@ -12,7 +12,7 @@ namespace GameServer
 {
 	public partial class Server
 	{
-		/// <summary>A present: type 1 amethyst, 2 gold, 3 arcana, 5 item (presentTypeId is the arcana or item id), and the day it was given.</summary>
+		/// <summary>A present: type 1 amethyst, 2 gold, 3 arcana, 4 clothes, 5 item (presentTypeId is the arcana, equipment or item id), and the day it was given.</summary>
 		sealed class RoomPresent { public int id, type, type_id, quantity; public bool received; public DateTime date = DateTime.Today; }
 		/// <summary>A title: its id, and its page and sort, 1-based as the server sends them.</summary>
 		sealed class RoomTitle { public int id, page, sort; public string name; }
@@ -74,6 +74,19 @@ namespace GameServer
 			};
 			if (held == null) return new JsonObject { ["get_arcana"] = got };
 			return new JsonObject { ["get_arcana"] = got, ["user_arcana"] = Mixed(held) };
+		}
+
+		/// <summary>Clothes given into the user's clothes: as got, and, when the user held them already, as held (before and
+		/// after: the stand-in keeps no clothes' levels).</summary>
+		static JsonObject PresentEquip(Player user, int equip_id)
+		{
+			var got = new JsonObject
+			{
+				["equipId"] = equip_id, ["name"] = "equip " + equip_id, ["description"] = "", ["agility"] = 1, ["mp"] = 1, ["growthType"] = 1, ["level"] = 1,
+				["godPower"] = 1, ["predictionPower"] = 1, ["arcanaCaptureUp"] = 0, ["barrierBreak"] = 0,
+			};
+			if (!user.equip.Contains(equip_id)) { user.equip.Add(equip_id); return new JsonObject { ["get_equip"] = got }; }
+			return new JsonObject { ["get_equip"] = got, ["user_equip"] = got.DeepClone(), ["old_equip"] = got.DeepClone() };
 		}
 
 		/// <summary>An arcana got into the user's cards: a new one (null; its rank by its id, its stats its master row's), or mixed into the one held (returned): 5 evolve
@@ -157,7 +170,7 @@ namespace GameServer
 					["bestHitMagnification"] = prophecy.best_ods, ["loginCnt"] = AccountOf(q).logins, ["bigArcanaFound"] = false, ["information"] = "",
 					["weekly_info"] = new JsonObject { ["startDate"] = Today(0), ["endDate"] = Today(6), ["hitrate"] = (int)Math.Round(100 * (double)week["hitaverage"]), ["successtimes"] = 0,
 						["nowRecord"] = (int)week["ranking"] },
-					["moonFragmentArtemisGacha"] = 0, ["amethystRareGacha"] = 0, ["ticketNormalGacha"] = 0, ["rareGachaCnt"] = AccountOf(q).rare_summons,
+					["moonFragmentArtemisGacha"] = ArtemisSummonCost, ["amethystRareGacha"] = RareSummonCost, ["ticketNormalGacha"] = NormalSummonCost, ["rareGachaCnt"] = AccountOf(q).rare_summons,
 				};
 			});
 			Route("user/releaseTitle", q =>
@@ -193,7 +206,7 @@ namespace GameServer
 				Player account = AccountOf(q);
 				var got = Presents(account).Where(p => !p.received && (all == 1 || p.id == id)).ToList();
 				if (got.Count == 0) return new JsonObject { ["code"] = 20075 };
-				JsonArray amethyst = new JsonArray(), gold = new JsonArray(), item = new JsonArray(), arcana = new JsonArray();
+				JsonArray amethyst = new JsonArray(), gold = new JsonArray(), item = new JsonArray(), arcana = new JsonArray(), equip = new JsonArray();
 				foreach (RoomPresent p in got)
 				{
 					p.received = true;
@@ -201,10 +214,11 @@ namespace GameServer
 					if (p.type == 1) amethyst.Add(new JsonObject { ["amethyst"] = account.amethyst + (account.free_amethyst += p.quantity), ["addAmethyst"] = p.quantity });
 					else if (p.type == 2) gold.Add(new JsonObject { ["gold"] = account.gold += p.quantity, ["addGold"] = p.quantity });
 					else if (p.type == 3) arcana.Add(PresentArcana(account, p.type_id));
+					else if (p.type == 4) equip.Add(PresentEquip(account, p.type_id));
 					else item.Add(new JsonObject { ["itemId"] = p.type_id, ["itemName"] = RewardName(p.type, p.type_id), ["quantity"] = p.quantity, ["addQuantity"] = p.quantity,
 						["totalQuantity"] = account.items[p.type_id] = account.items.GetValueOrDefault(p.type_id) + p.quantity });
 				}
-				return new JsonObject { ["get_amethyst"] = amethyst, ["get_gold"] = gold, ["get_item"] = item, ["get_arcana"] = arcana };
+				return new JsonObject { ["get_amethyst"] = amethyst, ["get_gold"] = gold, ["get_item"] = item, ["get_arcana"] = arcana, ["get_equip"] = equip };
 			});
 			Route("story/todayPrint", q =>
 			{

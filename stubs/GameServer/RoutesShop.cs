@@ -50,6 +50,19 @@ namespace GameServer
 		};
 		/// <summary>Amethyst a rare summon costs per card.</summary>
 		public const int RareSummonCost = 500;
+		/// <summary>A summon gacha/list offers: its id (a rare or limited one's is the type gacha/rare is sent), name and kinds
+		/// (1: it is one); a limited one has its banner at login (LimitedSummonBanner).</summary>
+		public class Summon
+		{
+			public int id, normal, rare, limited;
+			public string name;
+		}
+		public List<Summon> summons { get; } = new List<Summon> { new Summon { id = 1, name = "Summon", normal = 1, rare = 1 } };
+		/// <summary>The costs the summon screen names: a normal summon's summon tickets, a moon-shard (Artemis: gacha/rare
+		/// type 7) summon's moon shards (SummonTypeSelect).</summary>
+		public const int NormalSummonCost = 1, ArtemisSummonCost = 12, ArtemisSummonType = 7;
+		/// <summary>The vote event's: the vote tickets (item 5) a rare summon gives while it runs (0: none).</summary>
+		public int summon_vote_tickets { get; set; }
 		/// <summary>Campaign id → whether it runs.</summary>
 		public Dictionary<int, bool> campaigns { get; } = new Dictionary<int, bool> { { 1, true } };
 
@@ -99,6 +112,18 @@ namespace GameServer
 			return new JsonObject { ["get_arcana"] = List(got), ["user_arcana"] = List(mixed) };
 		}
 
+		/// <summary>A limited summon's login banner (type 5, a summon's; its address names the summon), its pictures blank in the CDN.</summary>
+		JsonObject LimitedSummonBanner(Summon summon)
+		{
+			string picture = "banner/summon" + summon.id;
+			foreach (string size in new[] { "", "_s", "_g" }) cdn_files_[picture + size + ".png"] = new byte[] { 0 };
+			return new JsonObject
+			{
+				["big"] = picture + ".png", ["small"] = picture + "_s.png", ["summon"] = picture + "_g.png", ["type"] = 5,
+				["url"] = "https://api.game.example/information/summon?summon_id=" + summon.id,
+			};
+		}
+
 		/// <summary>Monthly charge limit by age (under 16, 16 to 19; none from 20), as the age texts tell it (MasterData).</summary>
 		public const int ChargeLimitUnder16 = 5000, ChargeLimitUnder20 = 10000;
 		static int ChargeLimit(string birth_year_month)
@@ -115,9 +140,9 @@ namespace GameServer
 			// Summon (job 20)
 			Route("gacha/list", q => new JsonObject
 			{
-				["gachaList"] = new JsonArray(new JsonObject
+				["gachaList"] = List(summons.Select(s => (JsonNode)new JsonObject
 				{
-					["id"] = 1, ["name"] = "Summon", ["normalGacha"] = 1, ["rareGacha"] = 1, ["artemisGacha"] = 0, ["limitedGacha"] = 0,
+					["id"] = s.id, ["name"] = s.name, ["normalGacha"] = s.normal, ["rareGacha"] = s.rare, ["artemisGacha"] = 0, ["limitedGacha"] = s.limited,
 					["banner"] = "", ["startDate"] = "2000-01-01 00:00:00", ["endDate"] = "2099-12-31 23:59:59",
 					["gachaRate"] = List(summon_pool.GroupBy(c => c.rank).Select((g, i) => (JsonNode)new JsonObject
 					{
@@ -129,7 +154,7 @@ namespace GameServer
 						["arcanaId"] = c.arcanaId, ["rank"] = c.rank, ["suitId"] = c.suitId, ["number"] = c.number, ["name"] = "arcana" + c.arcanaId,
 						["rate"] = (100.0 / summon_pool.Count).ToString("0.00"), ["correction"] = 0, ["attributeId"] = 0,
 					})),
-				}),
+				})),
 			});
 			Route("gacha/normal", q =>
 			{
@@ -143,14 +168,24 @@ namespace GameServer
 			{
 				Player account = AccountOf(q);
 				int cnt = Math.Max(1, Int(Data(q), "cnt"));
-				if (!Pay(account, 1, RareSummonCost * cnt, 0)) return new JsonObject { ["code"] = ErrorShortageAmethyst };
-				account.rare_summons += cnt;
+				// The moon-shard summon (type 7) takes the shards (item 3) and no amethyst; the others (type: the summon's id)
+				// amethyst, and give the vote event's tickets.
+				bool artemis = Int(Data(q), "type") == ArtemisSummonType;
+				if (artemis)
+				{
+					if (account.items.GetValueOrDefault(3) < ArtemisSummonCost * cnt) return new JsonObject { ["code"] = ErrorShortageTicket };
+					account.items[3] -= ArtemisSummonCost * cnt;
+				}
+				else if (!Pay(account, 1, RareSummonCost * cnt, 0)) return new JsonObject { ["code"] = ErrorShortageAmethyst };
+				else account.rare_summons += cnt;
+				int vote_tickets = artemis ? 0 : summon_vote_tickets;
+				if (vote_tickets > 0) account.items[5] = account.items.GetValueOrDefault(5) + vote_tickets;
 				JsonObject answer = Draw(account, cnt);
 				answer["amethyst"] = account.amethyst;
 				answer["freeAmethyst"] = account.free_amethyst;
 				// Item 3: the moon shards.
 				answer["moonFragment"] = account.items.GetValueOrDefault(3);
-				answer["voteTicket"] = 0;
+				answer["voteTicket"] = vote_tickets;
 				return answer;
 			});
 			Route("campaign/info", q =>

@@ -352,6 +352,8 @@ namespace GameServer
 				["launcher_info"] = new JsonArray(), ["firstLoginFlag"] = first, ["today_fortune"] = fortune, ["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
 				["eventPrintCount"] = p.event_prints,
 			};
+			// Each limited summon's banner (RoutesShop), which its summon screen shows.
+			foreach (Summon summon in summons.Where(s => s.limited == 1)) answer["banner_info"].AsArray().Add(LimitedSummonBanner(summon));
 			// A class ranking closed since the last login is announced once, its rewards (amethyst, as the popup's texts name
 			// them) put into the present box; none: no user_ranking_log, no class change.
 			if (p.ranking_log != null)

@@ -74,23 +74,25 @@ namespace Academy.Tests {
 
 		/// <summary>Job 28: the room's present button opens the Other scene on its present box, which lists the presents,
 		/// unclaimed first; "take all" claims them: the user's amethyst, gold and items become the server's totals, the
-		/// popup names each item, and the badge drops to 0.</summary>
+		/// popup names each item, the clothes are the account's and the user's, and the badge drops to 0.</summary>
 		[Fact]
 		public void PresentBoxListsAndTakesAll() {
-			using (GameServer.Server server = RoomScene.Boot(folder_.path, (server, _) => server.GivePresent(5, 3, 2))) {
+			using (GameServer.Server server = RoomScene.Boot(folder_.path, (server, _) => { server.GivePresent(5, 3, 2); server.GivePresent(4, 10500301); })) {
 				PresentBox box = RoomScene.OpenPresentBox(server, folder_.path);
 				Assert.IsType<OtherState.PresentState>(UnityEngine.Object.FindObjectOfType<OtherState>().mainState);
 				GameObject go = box.gameObject;
 				var take_all = SceneKit.Get<Academy.UI.ButtonTemplate>(box, "all_get_button_");
 
-				Assert.True(Engine.RunUntil(() => GameSystem.user.user_info.presentBadge == 4, 300));
-				Assert.Equal(4, go.GetComponentsInChildren<PresentObject>().Count(p => !p.is_received));
+				Assert.True(Engine.RunUntil(() => GameSystem.user.user_info.presentBadge == 5, 300));
+				Assert.Equal(5, go.GetComponentsInChildren<PresentObject>().Count(p => !p.is_received));
 
 				Assert.True(SceneKit.Tap(() => take_all));
 				Assert.True(Engine.RunUntil(() => server.requests.Contains("present/getPresent") && GameSystem.user.item_data.money == 1500, 300));
 				Assert.Equal(350, GameSystem.user.item_data.amethyst);
 				Assert.Equal((1, 2), (GameSystem.user.item_data.ticket, GameSystem.user.item_data.moon_shard));
-				Assert.Equal("Amethyst ×50\nGold ×1000\nTicket×1\nMoon shards×2\n", SceneKit.Get<UILabel>(box, "pop_get_item_").text);
+				Assert.Equal("Amethyst ×50\nGold ×1000\nTicket×1\nMoon shards×2\nequip 10500301×1\n", SceneKit.Get<UILabel>(box, "pop_get_item_").text);
+				Assert.Contains(10500301, server.AccountOf(GameConfig.SessionID).equip);
+				Assert.Contains(AppGameData.temporary.equipment_data_list, e => (e.equip_id, e.category, e.id) == (10500301, 5, 3));
 				Assert.All(go.GetComponentsInChildren<PresentObject>(), p => Assert.True(p.is_received));
 				SceneKit.Click(SceneKit.Get<Component>(box, "pop_button_"));
 				Assert.True(Engine.RunUntil(() => GameSystem.user.user_info.presentBadge == 0, 300));
@@ -172,14 +174,19 @@ namespace Academy.Tests {
 
 		/// <summary>Job 6: after login the room loads: the new title is announced and the title list rebuilt from the
 		/// server's (page and sort 0-based), today's print is shown once, the saved battles are read, the launcher's
-		/// prophecy badge counts the open prophecies not yet bet on, and the room settles in its main state.</summary>
+		/// prophecy badge counts the open prophecies not yet bet on, its summon badge shows the moon shards held are enough
+		/// for a moon-shard summon and no summon ticket, and the room settles in its main state.</summary>
 		[Fact]
 		public void MyRoomLoadsAfterLogin() {
-			using (GameServer.Server server = RoomScene.Boot(folder_.path, (s, player) =>
-				s.ProphecyUserOf(player).bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 2, answer_id = 1, amount = 10, ods = 1 }))) {
+			using (GameServer.Server server = RoomScene.Boot(folder_.path, (s, player) => {
+				s.ProphecyUserOf(player).bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 2, answer_id = 1, amount = 10, ods = 1 });
+				player.items[3] = GameServer.Server.ArtemisSummonCost;
+			})) {
 				Academy.MyRoom.NoticeInfo notices = RoomScene.LoadRoom().myroom_menu_.notice_info;
 				BadgeNum prophecy = GameSystem.launcher.button_list[(int)Academy.Launcher.Launcher.LauncherScene.ProphecyTest].badg;
 				Assert.True(Engine.RunUntil(() => SceneKit.Get<UILabel>(prophecy, "badge_num_label_").text == "3" && prophecy.gameObject.activeSelf, Host.WaitFrames));
+				var summon = SceneKit.Get<Academy.Launcher.SummonLauncherButton>(GameSystem.launcher, "summon_launcher_");
+				Assert.Equal((false, true), (SceneKit.Get<GameObject>(summon, "ticket_badge_obj_").activeSelf, SceneKit.Get<GameObject>(summon, "moon_badge_obj_").activeSelf));
 				// The notice board's banners (login's three) hide their loading icons once their pictures are in.
 				var banners = SceneKit.Get<System.Collections.Generic.List<Transform>>(notices, "banner_trans_list_");
 				Assert.Equal(3, banners.Count);
