@@ -112,14 +112,15 @@ namespace GameServer
 			return new JsonObject { ["get_arcana"] = List(got), ["user_arcana"] = List(mixed) };
 		}
 
-		/// <summary>A limited summon's login banner (type 5, a summon's; its address names the summon), its pictures blank in the CDN.</summary>
+		/// <summary>A limited summon's login banner (type 5, a summon's; its address names the summon), its pictures blank in the
+		/// CDN; the summon screen's picture is named from the CDN's root, as the summon screen reads it.</summary>
 		JsonObject LimitedSummonBanner(Summon summon)
 		{
 			string picture = "banner/summon" + summon.id;
 			foreach (string size in new[] { "", "_s", "_g" }) cdn_files_[picture + size + ".png"] = new byte[] { 0 };
 			return new JsonObject
 			{
-				["big"] = picture + ".png", ["small"] = picture + "_s.png", ["summon"] = picture + "_g.png", ["type"] = 5,
+				["big"] = picture + ".png", ["small"] = picture + "_s.png", ["summon"] = "/" + picture + "_g.png", ["type"] = 5,
 				["url"] = "https://api.game.example/information/summon?summon_id=" + summon.id,
 			};
 		}

@@ -90,10 +90,10 @@ namespace Academy.Tests {
 			return shown;
 		}
 
-		/// <summary>The button of the rare summon's banner (the oracle's) on the type select.</summary>
-		static Component RareBanner(Academy.Summon.SummonManager manager) {
+		/// <summary>The button of a special summon's banner on the type select: the rare summon's (the oracle's) unless another is named.</summary>
+		static Component RareBanner(Academy.Summon.SummonManager manager, Academy.Summon.SummonSpBanner.SummonBannerType type = Academy.Summon.SummonSpBanner.SummonBannerType.kSummonKindOracle) {
 			var banner = SceneKit.Get<List<Academy.Summon.SummonSpBanner>>(SceneKit.Get<object>(manager.summon_type_select, "special_summon_param_"), "banner_list_")
-				.Single(b => b.summon_type == Academy.Summon.SummonSpBanner.SummonBannerType.kSummonKindOracle);
+				.Single(b => b.summon_type == type);
 			return SceneKit.Get<Component>(banner, "button_");
 		}
 
@@ -160,6 +160,36 @@ namespace Academy.Tests {
 				Assert.Equal(new[] { 5, 10 }, new[] { other, again.arcana_id }.Select(id => GameSystem.arcana_manager.arcana_list[GameSystem.arcana_manager.GetSuit(id)].evp));
 				Assert.Equal((10, 100), (account.arcana.Count, account.amethyst + account.free_amethyst));
 				Assert.Equal(100, GameSystem.user.item_data.amethyst);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>Job 20, the special summons: with the moon shards for two, the moon-shard (Artemis) banner summons a card for
+		/// 12 of them and no amethyst; the limited summon the server lists has its banner (login's summon banner naming it),
+		/// which Marseille names and which summons for amethyst, and during the vote event it gives the event's vote tickets,
+		/// which a popup names after the drawn cards.</summary>
+		[Fact]
+		public void MoonShardAndLimitedSummonsTakeTheirCostsAndTheLimitedGivesVoteTickets() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path, (s, player) => {
+				(player.amethyst, player.items[3], player.items[5]) = (1000, 2 * GameServer.Server.ArtemisSummonCost + 1, 2);
+				s.summons.Add(new GameServer.Server.Summon { id = 3, name = "Limited", limited = 1 });
+				s.summon_vote_tickets = 3;
+			})) {
+				var account = server.AccountOf(GameConfig.SessionID);
+				var manager = OpenSummon();
+				Assert.True(SceneKit.Tap(() => RareBanner(manager, Academy.Summon.SummonSpBanner.SummonBannerType.kSummonKindArtemis)));
+				Assert.Single(PlaySummon(manager));
+				Assert.Equal((13, 1300), (account.items[3], account.amethyst + account.free_amethyst));
+				Assert.Equal((13, 1300), (GameSystem.user.item_data.moon_shard, GameSystem.user.item_data.amethyst));
+
+				Assert.True(SceneKit.Tap(() => RareBanner(manager, Academy.Summon.SummonSpBanner.SummonBannerType.kSummonKindLimited)));
+				Assert.Equal("A summon for a short time only!", SceneKit.Get<UILabel>(manager.summon_marseille_popup, "chara_popup_label_").text);
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(manager.summon_marseille_popup, "accounting_one_button_")));
+				Assert.Single(PlaySummon(manager));
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null, 600));
+				Assert.Equal("You also got 3 vote tickets.", SceneKit.PopupText());
+				Assert.True(SceneKit.TapPopup(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() == null));
+				Assert.Equal((5, 1300 - GameServer.Server.RareSummonCost), (account.items[5], account.amethyst + account.free_amethyst));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
