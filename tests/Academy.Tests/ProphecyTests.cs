@@ -388,11 +388,11 @@ namespace Academy.Tests {
 				s.ProphecyUserOf(player).bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 2, answer_id = 2, amount = 50, ods = 2.0 });
 				s.Cancel(2);
 			})) {
-				GameServer.Server.ProphecyUser user = server.ProphecyUserOf(GameConfig.SessionID);
 				RegisterProphecyList();
 				RegisterAnswer();
 				GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
 				Assert.True(SceneKit.TapPopup(() => Engine.LoadedScene == SceneName.Answer.ToString()));
+				GameServer.Server.ProphecyUser user = server.ProphecyUserOf(GameConfig.SessionID);
 				Assert.True(TapThroughAnswer(() => UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is Academy.Answer.AnswerState.AnswerCancelState));
 				Assert.True(TapThroughAnswer(() => server.requests.Contains("prediction/answerDone")
 					&& !(UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is Academy.Answer.AnswerState.AnswerDoneConnectionState)));
