@@ -21,6 +21,8 @@ namespace GameServer
 		{
 			public int arcana_id, exp, evp, hp, pow, def, beauty, speed, disp_rank, is_new, is_evolve, big_new;
 			public int rank = 1, mixed;
+			/// <summary>When its rest ends (the deck selection sends the seconds left; arcana/restRecover ends it).</summary>
+			public DateTime rest_end;
 		}
 
 		/// <summary>A battle started or reserved: its id, the enemy and what is left of it.</summary>
@@ -36,8 +38,15 @@ namespace GameServer
 			public bool all_dead_saved;
 		}
 
-		/// <summary>The enemy a new battle sets against the player (an arcana of the master data).</summary>
-		public int battle_enemy_arcana_id = 900;
+		/// <summary>The enemy a new battle sets against the player (an arcana of the master data): a plain battle's is a minor
+		/// card ("通常 (小アルカナ)", BattleType.Minor), wands 4 rank 1 unless set.</summary>
+		public int battle_enemy_arcana_id = 28;
+		/// <summary>The next enemy's capture rate (100 or more: a sure capture) and its reversed flag (1: reversed).</summary>
+		public int battle_enemy_capture_rate = 30, battle_enemy_upside_down;
+		/// <summary>The PP a new battle from my room costs (MyRoomBattleMenu's Arcana_Search_PP_); short of it battle/start answers 30014.</summary>
+		public const int BattlePp = 8;
+		/// <summary>The amethyst a resting card's heal costs (BATTLE_TEXT_27); short of it arcana/restRecover answers 20006.</summary>
+		public const int RestRecoverCost = 30;
 		int next_battle_id_ = 1;
 
 		void RoutesBattle()
@@ -50,13 +59,23 @@ namespace GameServer
 				int saved = BattleInt(d, "savedBattleId"), again = BattleInt(d, "battleId");
 				BattleInPlay battle = account.battle = saved > 0 ? account.saved_battles.FirstOrDefault(b => b.id == saved) : account.battles.GetValueOrDefault(again);
 				if (saved > 0 && battle == null) return new JsonObject { ["code"] = 30002 };
+				// One taken from the reserved list is a battle of the list ("バトルリスト", BattleType.Free).
+				if (saved > 0) battle.type = 3;
 				if (battle == null)
 				{
 					// A prophecy's battle (predictId) is against its enemy, the event's (eventFlag, battle/eventBattleStart) against
-					// its arcana, with its master row's HP, power and defence.
-					int enemy = ProphecyEnemyArcana(BattleInt(d, "predictId")) ?? (BattleInt(d, "eventFlag") is int e && e > 0 ? e : battle_enemy_arcana_id);
+					// its arcana, with its master row's HP, power and defence; the next enemy's capture rate and reversed flag.
+					int? prophecy_enemy = ProphecyEnemyArcana(BattleInt(d, "predictId")), event_enemy = BattleInt(d, "eventFlag") is int e && e > 0 ? e : null;
+					int enemy = prophecy_enemy ?? event_enemy ?? battle_enemy_arcana_id;
+					// A plain battle from my room (no prophecy, event or story) costs its PP.
+					if (prophecy_enemy == null && event_enemy == null && !d.ContainsKey("storyId"))
+					{
+						if (account.pp < BattlePp) return new JsonObject { ["code"] = 30014 };
+						account.pp -= BattlePp;
+					}
 					ArcanaRow row = ArcanaRowOf(enemy);
-					battle = account.battle = new BattleInPlay { id = next_battle_id_++, arcana_id = enemy, type = d.ContainsKey("storyId") ? 4 : 1, hp = row.hp, max_hp = row.hp, pow = row.pow, def = row.def, capture_rate = 30 };
+					battle = account.battle = new BattleInPlay { id = next_battle_id_++, arcana_id = enemy, type = d.ContainsKey("storyId") ? 4 : 1, hp = row.hp, max_hp = row.hp, pow = row.pow, def = row.def,
+						capture_rate = battle_enemy_capture_rate, upside_down = battle_enemy_upside_down };
 					account.battles[battle.id] = battle;
 				}
 				ArcanaRow enemy_row = ArcanaRowOf(battle.arcana_id);
@@ -165,8 +184,11 @@ namespace GameServer
 			});
 			Route("arcana/restRecover", q =>
 			{
+				// A resting card healed for amethyst: its rest ends.
 				int id = BattleInt(Data(q), "arcanaId");
 				if (!AccountOf(q).arcana.TryGetValue(id, out BattleArcana a)) return new JsonObject { ["code"] = 30003 };
+				if (!Pay(AccountOf(q), 1, RestRecoverCost, 0)) return new JsonObject { ["code"] = 20006 };
+				a.rest_end = default;
 				return new JsonObject { ["arcanaRest"] = ArcanaJson(a) };
 			});
 			Route("savedBattle/list", q =>
@@ -249,7 +271,7 @@ namespace GameServer
 			{
 				["arcanaId"] = a.arcana_id, ["rank"] = rank, ["level"] = 1, ["exp"] = a.exp, ["evp"] = a.evp, ["suitId"] = suit, ["number"] = number, ["newFlag"] = a.is_new,
 				["isNew"] = a.is_new, ["isEvolve"] = a.is_evolve, ["dispRank"] = a.disp_rank, ["allDispRank"] = "",
-				["hp"] = a.hp, ["pow"] = a.pow, ["def"] = a.def, ["beauty"] = a.beauty, ["speed"] = a.speed, ["evalPoint"] = 0, ["restTime"] = 0, ["restFlag"] = 0, ["restRecoverTime"] = 0, ["totalEval"] = 0, ["weekFlag"] = 0,
+				["hp"] = a.hp, ["pow"] = a.pow, ["def"] = a.def, ["beauty"] = a.beauty, ["speed"] = a.speed, ["evalPoint"] = 0, ["restTime"] = (int)Math.Max(0, Math.Ceiling((a.rest_end - DateTime.Now).TotalSeconds)), ["restFlag"] = 0, ["restRecoverTime"] = 0, ["totalEval"] = 0, ["weekFlag"] = 0,
 			};
 		}
 

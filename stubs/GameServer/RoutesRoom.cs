@@ -78,10 +78,13 @@ namespace GameServer
 
 		/// <summary>An arcana got into the user's cards: a new one (null; its rank by its id, its stats its master row's), or mixed into the one held (returned): 5 evolve
 		/// points a card, and, at its rank's cap, the next rank, the next arcana id (the next rank of its suit, as the
-		/// client's RankUp takes it) and the evolve flag.</summary>
+		/// client's RankUp takes it) and the evolve flag. The user holds one card a suit row, whatever its rank (as the
+		/// client keeps them, ArcanaDataManager.GetSuit): a card of a row held mixes into the held one.</summary>
 		BattleArcana Give(Player user, int arcana_id)
 		{
-			if (!user.arcana.TryGetValue(arcana_id, out BattleArcana held))
+			var (suit, number, _) = CardOf(arcana_id);
+			BattleArcana held = user.arcana.Values.FirstOrDefault(a => CardOf(a.arcana_id) is var (s, n, _) && (s, n) == (suit, number));
+			if (held == null)
 			{
 				ArcanaRow row = ArcanaRowOf(arcana_id);
 				user.arcana[arcana_id] = new BattleArcana { arcana_id = arcana_id, rank = CardOf(arcana_id).rank, is_new = 1, hp = row.hp, pow = row.pow, def = row.def, beauty = row.beauty, speed = row.agi };

@@ -29,7 +29,11 @@ namespace Academy.Tests {
 		/// resumed and escaped is deleted.</summary>
 		[Fact]
 		public void ReservedBattlesAreListedResumedSavedAgainAndDeleted() {
-			server_ = RoomScene.Boot(folder_.path, (server, player) => { BattleScene.Account(server, player); server.arcana_rows[900] = new GameServer.Server.ArcanaRow { hp = 120, pow = 200, def = 100 }; player.free_amethyst = 300; });
+			server_ = RoomScene.Boot(folder_.path, (server, player) => {
+				BattleScene.Account(server, player);
+				(server.battle_enemy_arcana_id, server.arcana_rows[900]) = (900, new GameServer.Server.ArcanaRow { hp = 120, pow = 200, def = 100 });
+				(player.free_amethyst, player.pp) = (300, 3 * GameServer.Server.BattlePp);	// three new battles
+			});
 			MyRoom.MyRoomManager room = BattleScene.Room();
 			Func<Component> reserve = () => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kReserveBattle);
 			Assert.True(SceneKit.Tap(reserve, () => GameSystem.popup_manager.PopupIsActive()));
@@ -79,6 +83,8 @@ namespace Academy.Tests {
 			Assert.True(SceneKit.Tap(reserve, () => listed(2) != null));
 			Assert.True(SceneKit.Tap(() => listed(2)));
 			battle = BattleScene.SelectWindow();
+			// A battle of the list ("バトルリスト", type 3).
+			Assert.Equal((int)GameData.BattleType.Free, AppGameData.temporary.arcana_battle_container.battle_environment.battle_type);
 			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle")));
 			Assert.Equal(lost, server_.PlayerOf(GameConfig.SessionID).battle.id);
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "auto_button1_")));
@@ -113,7 +119,7 @@ namespace Academy.Tests {
 		public void AWonBattleFromMyRoomPlaysItsTurnsUntilTheEnemyFallsAndEndsOnTheServer() {
 			server_ = RoomScene.Boot(folder_.path, (server, player) => {
 				BattleScene.Account(server, player);
-				server.arcana_rows[900].pow = 12;
+				(server.battle_enemy_arcana_id, server.arcana_rows[900].pow) = (900, 12);
 				player.arcana[900] = new GameServer.Server.BattleArcana { arcana_id = 900, evp = 3 };
 			});
 			MyRoom.MyRoomManager room = BattleScene.Room();
@@ -122,6 +128,9 @@ namespace Academy.Tests {
 
 			ArcanaBattleController battle = BattleScene.SelectWindow();
 			Assert.NotNull(battle);
+			// The battle took its 8 PP, on the server as on the client.
+			GameServer.Server.Player account = server_.PlayerOf(GameConfig.SessionID);
+			Assert.Equal((account.max_pp - 8, account.max_pp - 8), (account.pp, GameSystem.user.parameter.pp));
 			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle")));
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "auto_button1_")));
 			Assert.True(Engine.RunUntil(() => GameSystem.arcana_manager.GetHasArcanaData(10)?.exp == 5, Host.WaitFrames));
@@ -198,7 +207,7 @@ namespace Academy.Tests {
 		[InlineData(200, 100, false)]
 		[InlineData(30, 5, true)]
 		public void TheVictoryMeterLeavesTheBattleUnderAHundredPercentAndPlaysItOutToAWinAtAHundred(int pow, int def, bool sure) {
-			server_ = RoomScene.Boot(folder_.path, (server, player) => { BattleScene.Account(server, player); (server.arcana_rows[900].pow, server.arcana_rows[900].def) = (pow, def); });
+			server_ = RoomScene.Boot(folder_.path, (server, player) => { BattleScene.Account(server, player); (server.battle_enemy_arcana_id, server.arcana_rows[900].pow, server.arcana_rows[900].def) = (900, pow, def); });
 			MyRoom.MyRoomManager room = BattleScene.Room();
 			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
 			ArcanaBattleController battle = BattleScene.SelectWindow();
