@@ -27,7 +27,7 @@ namespace GameServer
 			public string action_count = "1";
 		}
 
-		/// <summary>Rows other than the plain one, by arcana id: the battle's enemy (a major card).</summary>
+		/// <summary>Rows other than the plain one, by arcana id: a major card a battle may be set against (battle_enemy_arcana_id).</summary>
 		public readonly Dictionary<int, ArcanaRow> arcana_rows = new Dictionary<int, ArcanaRow>
 		{
 			[900] = new ArcanaRow { hp = 100, pow = 10, def = 5, agi = 5 },

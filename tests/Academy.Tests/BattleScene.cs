@@ -420,11 +420,12 @@ namespace Academy.Tests {
 				? SceneKit.Get<Component>(battle.meter, "victoty_meter_button_") : null;
 		}
 
-		/// <summary>The result screens: stops the capture roulette, closes the capture result and the mix, skips the
-		/// experience's gauges and closes it once they have run; the battle then leaves for the scene it came from.</summary>
+		/// <summary>The result screens: stops the capture roulette (a sure capture's stops by itself), closes the capture
+		/// result and the mix, skips the experience's gauges and closes it once they have run; the battle then leaves for the
+		/// scene it came from.</summary>
 		public static bool Result(ArcanaBattleController battle) {
 			ResultObject result = battle.result;
-			return SceneKit.Tap(() => SceneKit.Get<Component>(result, "roulette_stop_button_"))
+			return (AppGameData.temporary.arcana_battle_container.battle_environment.capture >= 100 || SceneKit.Tap(() => SceneKit.Get<Component>(result, "roulette_stop_button_")))
 				&& SceneKit.Tap(() => SceneKit.Get<GameObject>(result, "capture_panel_").activeSelf ? SceneKit.Get<Component>(result, "capture_button_")
 					: SceneKit.Get<GameObject>(result, "not_capture_panel_").activeSelf ? SceneKit.Get<Component>(result, "not_capture_button_") : null)
 				&& (!Engine.RunUntil(() => SceneKit.Get<GameObject>(result, "mix_panel_").activeSelf || SceneKit.Get<GameObject>(result, "exp_panel_").activeSelf, 300)

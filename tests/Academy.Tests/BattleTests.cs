@@ -25,8 +25,8 @@ namespace Academy.Tests {
 		/// <summary>Reserved battles from my room's battle menu: with none the list's notice closes back to the menu; two
 		/// battles left at their select window are saved and listed, the list's back button closes it and the menu takes
 		/// taps again; one resumed and left again is saved again; one the party falls in, taken back to before it for 300
-		/// amethyst on the continue panel, ends and is listed, and resumed starts again, and is deleted when lost; the other
-		/// resumed and escaped is deleted.</summary>
+		/// amethyst on the continue panel, ends and is listed, and resumed starts again as a battle of the list (type 3), and
+		/// is deleted when lost; the other resumed and escaped is deleted.</summary>
 		[Fact]
 		public void ReservedBattlesAreListedResumedSavedAgainAndDeleted() {
 			server_ = RoomScene.Boot(folder_.path, (server, player) => {
@@ -109,7 +109,7 @@ namespace Academy.Tests {
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 
-		/// <summary>A battle from my room's battle menu: the server starts it, the battle scene loads, the best deck is
+		/// <summary>A battle from my room's battle menu: the server starts it for 8 PP, the battle scene loads, the best deck is
 		/// chosen on its button (the deck decision refreshes the player's arcanas from the server), the player's skill is
 		/// used from the skill list in the first round (its MP given back by the next round's watch, skill 1), the states play
 		/// the turns with the Lua rules (25 a hit, 30 a critical one: the enemy's 100 HP fall by 75 to 90 in the first round)
@@ -199,6 +199,27 @@ namespace Academy.Tests {
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 
+		/// <summary>A battle from my room with less PP than it costs (8): the server refuses it (30014) and the battle menu opens
+		/// the header's PP recovery ("PP short"); its OK recovers the PP for amethyst and loads the battle, which takes its
+		/// 8 PP from the recovered PP, on the server as on the client.</summary>
+		[Fact]
+		public void ABattleShortOfPpOffersThePpRecoveryAndItsOkLoadsTheBattle() {
+			server_ = RoomScene.Boot(folder_.path, (server, player) => { BattleScene.Account(server, player); (player.pp, player.free_amethyst) = (GameServer.Server.BattlePp - 1, 150); });
+			MyRoom.MyRoomManager room = BattleScene.Room();
+			Academy.Popup.PpPopup popup = null;
+			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle),
+				() => (popup = GameSystem.popup_manager.GetComponentsInChildren<Academy.Popup.PpPopup>().FirstOrDefault()) != null));
+			Assert.StartsWith("予知力が足りません。", SceneKit.Get<UILabel>(popup, "text_").text);
+			Assert.Equal("MyRoom", Engine.LoadedScene);
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(popup, "ok_button_")));
+			Assert.NotNull(BattleScene.SelectWindow());
+			Assert.Equal(new[] { "battle/start", "common/ppRecover", "battle/start" }, server_.requests.FindAll(r => r is "battle/start" or "common/ppRecover"));
+			GameServer.Server.Player account = server_.PlayerOf(GameConfig.SessionID);
+			int recovered = 7 + (int)Math.Ceiling((account.max_pp - 7) * 1.05);
+			Assert.Equal((recovered - 8, recovered - 8, 150 - GameServer.Server.PpRecoveryCost), (account.pp, GameSystem.user.parameter.pp, account.free_amethyst));
+			Assert.Equal(0, Engine.ExceptionCount);
+		}
+
 		/// <summary>The victory meter tapped at the first command selection: under 100 % (an enemy of power 200 and defence
 		/// 100 that the simulated rounds leave standing) its button escapes: the battle is left with no battle/end sent, as
 		/// the game's code sends none on this path; at 100 % it plays the battle out to a win, ended on the server, and the
@@ -231,13 +252,16 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>A battle lost: against an enemy too strong for the deck (a major card the server names, 777, its art and
-		/// movies served with its master row; the deck picked by hand, a slot left empty) the party falls, a continue without
+		/// movies served with its master row; the deck picked by hand, a slot left empty, a resting card in it healed for 30
+		/// amethyst, another too short of amethyst for it) the party falls, a continue without
 		/// the amethyst for it is refused with the shop's offer; the offer taken, a pack bought, the continue goes through; the
 		/// party falls again, the player declines to continue, the battle ends as left (battle/end's escapedFlag) and the server
 		/// gives no experience and no capture; the battle leaves for my room.</summary>
 		[Fact]
 		public void ALostBattleEndsWithNoExperienceAndNoCapture() {
-			server_ = RoomScene.Boot(folder_.path, (server, player) => { BattleScene.Account(server, player); server.battle_enemy_arcana_id = 777; server.arcana_rows[777] = new GameServer.Server.ArcanaRow { pow = 200, def = 100, action_count = "2.05" }; player.free_amethyst = 50; });
+			server_ = RoomScene.Boot(folder_.path, (server, player) => { BattleScene.Account(server, player); server.battle_enemy_arcana_id = 777; server.arcana_rows[777] = new GameServer.Server.ArcanaRow { pow = 200, def = 100, action_count = "2.05" };
+				(player.free_amethyst, player.arcana[19].rest_end, player.arcana[1].rest_end) = (20 + GameServer.Server.RestRecoverCost, DateTime.Now.AddMinutes(10), DateTime.Now.AddMinutes(10));
+			});
 			MyRoom.MyRoomManager room = BattleScene.Room();
 			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
 			ArcanaBattleController battle = BattleScene.SelectWindow();
@@ -248,8 +272,23 @@ namespace Academy.Tests {
 			// The deck picked by hand: the list opened on the select button, the three cards tapped into the slots, the
 			// decision with a slot left empty confirmed on the character's popup.
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "select_button_")));
-			foreach (int id in new[] { 19, 1, 10 })
-				Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectsOfType<ArcanaBattleSelectButton>().FirstOrDefault(c => c.arcana_data?.id == id && !c.is_auto && c.list_ist_obj)));
+			Func<int, ArcanaBattleSelectButton> card = id => UnityEngine.Object.FindObjectsOfType<ArcanaBattleSelectButton>().FirstOrDefault(c => c.arcana_data?.id == id && !c.is_auto && c.list_ist_obj);
+			// Card 19 rests (10 minutes left, its timer shown): its tap asks to heal it, yes pays the 30 amethyst on the server
+			// and the client, ends its rest and puts it in the deck.
+			Assert.True(Engine.RunUntil(() => SceneKit.Ready(card(19)), Host.WaitFrames));
+			Assert.Matches(@"^(10:00|09:5\d)$", SceneKit.Get<UILabel>(card(19), "rest_timer_").text);
+			Assert.True(SceneKit.Tap(() => card(19), () => battle.chara_popup.hide == BattleObjectBase.HideStates.Display && !battle.chara_popup.is_anime));
+			Assert.Equal("Heal this card for 30 amethyst?", SceneKit.Get<UILabel>(battle.chara_popup, "text_").text);
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.chara_popup, "yes_button_"), () => !GameSystem.arcana_manager.IsRest(19)));
+			GameServer.Server.Player account = server_.AccountOf(GameConfig.SessionID);
+			Assert.Equal((20, 20, true), (account.free_amethyst, GameSystem.user.item_data.amethyst, account.arcana[19].rest_end <= DateTime.Now));
+			// Card 1 rests too: with 20 amethyst left its heal is refused (20006) with the shortage popup, declined; it rests on.
+			Assert.True(SceneKit.Tap(() => card(1), () => battle.chara_popup.hide == BattleObjectBase.HideStates.Display && !battle.chara_popup.is_anime));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.chara_popup, "yes_button_"), () => GameSystem.popup_manager.PopupIsActive()));
+			Assert.Equal("Not enough amethyst. Go to the shop?", SceneKit.PopupText());
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "cancel_button_"), () => !GameSystem.popup_manager.PopupIsActive()));
+			Assert.Equal((20, 20, true, true), (account.free_amethyst, GameSystem.user.item_data.amethyst, account.arcana[1].rest_end > DateTime.Now, GameSystem.arcana_manager.IsRest(1)));
+			Assert.True(SceneKit.Tap(() => card(10)));
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "ok_button_"), () => battle.chara_popup.hide == BattleObjectBase.HideStates.Display && !battle.chara_popup.is_anime));
 			Assert.Equal("Some places have no card. Fight anyway?", SceneKit.Get<UILabel>(battle.chara_popup, "text_").text);
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.chara_popup, "yes_button_"), () => server_.requests.Contains("deck/decide")));
@@ -271,8 +310,7 @@ namespace Academy.Tests {
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(GameSystem.store_manager, "close_button")));
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(battle.battle_continue, "popup_param_"), "yse_button_"),
 				() => battle.battle_continue.hide == BattleObjectBase.HideStates.Hide));
-			GameServer.Server.Player account = server_.AccountOf(GameConfig.SessionID);
-			Assert.Equal((50 + 500 + 50 - 100, 50 + 500 + 50 - 100), (account.amethyst + account.free_amethyst, GameSystem.user.item_data.amethyst));
+			Assert.Equal((20 + 500 + 50 - 100, 20 + 500 + 50 - 100), (account.amethyst + account.free_amethyst, GameSystem.user.item_data.amethyst));
 			Assert.False(BattleScene.Watch(battle, server_, () => battle.battle_continue.hide == BattleObjectBase.HideStates.Display));
 			Assert.True(SceneKit.Tap(() => no, () => server_.requests.Contains("battle/end")));
 
@@ -289,18 +327,27 @@ namespace Academy.Tests {
 		/// takes off the item used. The enemy's beauty and speed, and the captured card's stats, are its master row's; its
 		/// skill, a sure poisoning, takes 1 HP of the ally it lands on at the turn's end (the chunk's GetPoisonDamage). Its
 		/// speed (4) has it act after the party's (8-10) whatever the speed draws; the battle's draw of a first strike may
-		/// give it a turn of its own before the first, or the party one, after which it falls before it acts.</summary>
+		/// give it a turn of its own before the first, or the party one, after which it falls before it acts. The enemy is
+		/// the plain battle's own, a minor card, reversed and sure to be captured as the server sets the next enemy: it
+		/// comes in reversed (the reversed banner), and the capture roulette stops by itself.</summary>
 		[Fact]
 		public void AWatchTapWhileTheTurnPlaysAfterAProphecyStartsNothing() {
+			int enemy_id = 0;
 			server_ = RoomScene.Boot(folder_.path, (server, player) => {
 				BattleScene.Account(server, player);
-				(server.arcana_rows[900].beauty, server.arcana_rows[900].agi, server.arcana_rows[900].skill) = (12, 4, BattleScene.PoisonSkill);
+				enemy_id = server.battle_enemy_arcana_id;
+				server.arcana_rows[enemy_id] = new GameServer.Server.ArcanaRow { hp = 100, pow = 10, def = 5, beauty = 12, agi = 4, skill = BattleScene.PoisonSkill };
+				(server.battle_enemy_upside_down, server.battle_enemy_capture_rate) = (1, 100);
 				server.ShopUserOf(player).skill_items[6] = 2;
 			});
 			MyRoom.MyRoomManager room = BattleScene.Room();
 			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
 			ArcanaBattleController battle = BattleScene.SelectWindow();
 			Assert.Equal((12, 4), (AppGameData.temporary.arcana_battle_container.battle_enemy.beauty, AppGameData.temporary.arcana_battle_container.battle_enemy.agi));
+			// A minor card (wands 4), come in reversed: the enemy's reversed banner shown.
+			Assert.Equal((1, 4, 1), server_.CardOf(AppGameData.temporary.arcana_battle_container.battle_enemy.id));
+			Assert.True(AppGameData.temporary.arcana_battle_container.battle_environment.reverse);
+			Assert.True(SceneKit.Get<GameObject>(SceneKit.Get<object>(battle.enemy_info, "minor_"), "reverse_obj").activeSelf);
 			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle")));
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "auto_button1_")));
 
@@ -325,10 +372,15 @@ namespace Academy.Tests {
 			var allies = AppGameData.temporary.arcana_battle_container.arcana_params.Take(3).Select(p => (hp: p.current_hp, poisoned: p.t_receive_skills.Exists(k => k.type == (int)Skill.SkillType.Poison))).ToArray();
 			Assert.Equal((150 - new[] { 1, 0, 2 }[first], first == 1 ? 0 : 1), (allies.Sum(a => a.hp), allies.Count(a => a.poisoned)));
 			Assert.All(allies.Where(a => a.poisoned), a => Assert.True(a.hp < 50));
+			// Sure to be captured (rate 100): the roulette shows no stop button and stops by itself on the capture.
+			ResultObject result = battle.result;
+			Assert.True(Engine.RunUntil(() => SceneKit.Get<GameObject>(result, "roulette_panel_").activeSelf, 3000));
+			Assert.False(SceneKit.Get<Component>(result, "roulette_stop_button_").gameObject.activeSelf);
+			Assert.True(Engine.RunUntil(() => SceneKit.Get<GameObject>(result, "capture_panel_").activeSelf, 3000));
 			Assert.True(BattleScene.Result(battle));
 			// The enemy captured is a new card of the player's, with its master row's figures on the server.
-			GameServer.Server.BattleArcana captured = server_.PlayerOf(GameConfig.SessionID).arcana[900];
-			Assert.Equal((1, 100, 10, 5, 12, 4), (GameSystem.arcana_manager.GetHasArcanaData(900).isNew, captured.hp, captured.pow, captured.def, captured.beauty, captured.speed));
+			GameServer.Server.BattleArcana captured = server_.PlayerOf(GameConfig.SessionID).arcana[enemy_id];
+			Assert.Equal((1, 100, 10, 5, 12, 4), (GameSystem.arcana_manager.GetHasArcanaData(enemy_id).isNew, captured.hp, captured.pow, captured.def, captured.beauty, captured.speed));
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
 			Assert.NotNull(RoomScene.Settle());
 			Assert.Equal(0, Engine.ExceptionCount);
@@ -377,8 +429,8 @@ namespace Academy.Tests {
 			Assert.True(stacks[1].is_rollback);
 		}
 
-		/// <summary>An arcana given as a present that the player holds already (with the points login brought) is mixed
-		/// into it: the present box (from my room's present button) plays the mix (the card's image from the downloaded
+		/// <summary>An arcana given as a present whose suit row the player holds already (the present a rank above the card
+		/// held, with the points login brought) is mixed into the held card, the one card of its row: the present box (from my room's present button) plays the mix (the card's image from the downloaded
 		/// art) to the evolve-point bar, filled to the points the server gave (5 a card). Short of the rank's cap its next
 		/// button ends the mix; at the cap (10/10) the rank-up plays to its end button, and the arcana stands a rank up,
 		/// the next arcana of its suit, on the client as on the server.</summary>
@@ -388,7 +440,7 @@ namespace Academy.Tests {
 		public void AnArcanaPresentAlreadyHeldMixesToTheServersPointsAndRanksUpAtTheCap(int held_evp, bool rank_up) {
 			GameServer.Server.Player user = null;
 			server_ = SceneKit.Login(folder_.path, (_, player) => (user = player).arcana[28] = new GameServer.Server.BattleArcana { arcana_id = 28, evp = held_evp }, room: true);
-			server_.GivePresent(3, 28);
+			server_.GivePresent(3, 29);
 			MyRoom.MyRoomManager room = RoomScene.Settle();
 			int suit = GameSystem.arcana_manager.GetSuit(28);
 			Assert.Equal(held_evp, GameSystem.arcana_manager.arcana_list[suit].evp);
