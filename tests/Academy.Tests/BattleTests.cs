@@ -23,7 +23,8 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>Reserved battles from my room's battle menu: with none the list's notice closes back to the menu; two
-		/// battles left at their select window are saved and listed, the list's back button closes it and the menu takes
+		/// battles left at their select window are saved and listed (reversed and sure to be captured, as the server set
+		/// their enemy), the list's back button closes it and the menu takes
 		/// taps again; one resumed and left again is saved again; one the party falls in, taken back to before it for 300
 		/// amethyst on the continue panel, ends and is listed, and resumed starts again as a battle of the list (type 3), and
 		/// is deleted when lost; the other resumed and escaped is deleted.</summary>
@@ -32,6 +33,7 @@ namespace Academy.Tests {
 			server_ = RoomScene.Boot(folder_.path, (server, player) => {
 				BattleScene.Account(server, player);
 				(server.battle_enemy_arcana_id, server.arcana_rows[900]) = (900, new GameServer.Server.ArcanaRow { hp = 120, pow = 200, def = 100 });
+				(server.battle_enemy_capture_rate, server.battle_enemy_upside_down) = (100, 1);
 				(player.free_amethyst, player.pp) = (300, 3 * GameServer.Server.BattlePp);	// three new battles
 			});
 			MyRoom.MyRoomManager room = BattleScene.Room();
@@ -58,6 +60,9 @@ namespace Academy.Tests {
 			// Each with its enemy's HP from the master row, and its card (a major one) by its id.
 			Assert.All(SceneKit.Get<API.SavedBattle>(UnityEngine.Object.FindObjectOfType<MyRoom.ReserveBattle>(), "saved_battle_data_").savedBattle,
 				b => Assert.Equal((120, 5, 1, 1), (b.hp, b.suit, b.number, b.rank)));
+			// Each reversed and sure to be captured (rate 100) as the server set its enemy: its button shows the reversed icon and the MAX badge.
+			Assert.All(new[] { 0, 1 }.Select(i => SceneKit.Get<object>(listed(i), "param_obj_")),
+				p => Assert.Equal((true, true, false), (SceneKit.Get<GameObject>(p, "reverse_icon").activeSelf, SceneKit.Get<GameObject>(p, "max_capture").activeSelf, SceneKit.Get<UILabel>(p, "capture").gameObject.activeSelf)));
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(UnityEngine.Object.FindObjectOfType<MyRoom.ReserveBattle>(), "back_button_"), () => listed(0) == null));
 			Assert.True(SceneKit.Tap(reserve, () => listed(1) != null));
 			Leave(listed(0), "other");
