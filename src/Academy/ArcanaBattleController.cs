@@ -2376,9 +2376,6 @@ namespace Academy
 				atlas_list_.Clear();
 				atlas_list_ = null;
 
-				// Nulled here so that Initialize creates a fresh container next time.
-				AppGameData.temporary.arcana_battle_container = null;
-
 				texture_main = null;
 				texture_eff = null;
 				texture_major = null;

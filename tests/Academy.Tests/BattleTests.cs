@@ -43,14 +43,18 @@ namespace Academy.Tests {
 			Assert.True(SceneKit.TapPopup(() => !GameSystem.popup_manager.PopupIsActive()));
 
 			// Each battle left at its select window ("other") is saved and my room comes back; a resumed one is saved
-			// again, and an escaped one deleted.
+			// again, and an escaped one deleted. After a battle of the list ("バトルリスト", type 3) my room reopens the list.
+			Func<int, Component> listed = i => UnityEngine.Object.FindObjectsOfType<MyRoom.ReserveBattleButton>().SingleOrDefault(b => b.return_flag == i);
+			Func<Component> list_back = () => SceneKit.Get<Component>(UnityEngine.Object.FindObjectOfType<MyRoom.ReserveBattle>(), "back_button_");
 			void Leave(Component button, string window_button) {
 				Assert.True(SceneKit.Tap(() => button));
 				Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(BattleScene.SelectWindow(), window_button)));
+				bool of_list = AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == (int)GameData.BattleType.Free;
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
-				Assert.True(BattleScene.Menu(room = RoomScene.Settle()));
+				room = RoomScene.Settle();
+				if (of_list) Assert.True(Engine.RunUntil(() => listed(0) != null, 3000) && SceneKit.Tap(list_back, () => listed(0) == null));
+				Assert.True(BattleScene.Menu(room));
 			}
-			Func<int, Component> listed = i => UnityEngine.Object.FindObjectsOfType<MyRoom.ReserveBattleButton>().SingleOrDefault(b => b.return_flag == i);
 			Leave(BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle), "other");
 			Leave(BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle), "other");
 			int[] saved = server_.PlayerOf(GameConfig.SessionID).saved_battles.Select(b => b.id).ToArray();
@@ -63,7 +67,7 @@ namespace Academy.Tests {
 			// Each reversed and sure to be captured (rate 100) as the server set its enemy: its button shows the reversed icon and the MAX badge.
 			Assert.All(new[] { 0, 1 }.Select(i => SceneKit.Get<object>(listed(i), "param_obj_")),
 				p => Assert.Equal((true, true, false), (SceneKit.Get<GameObject>(p, "reverse_icon").activeSelf, SceneKit.Get<GameObject>(p, "max_capture").activeSelf, SceneKit.Get<UILabel>(p, "capture").gameObject.activeSelf)));
-			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(UnityEngine.Object.FindObjectOfType<MyRoom.ReserveBattle>(), "back_button_"), () => listed(0) == null));
+			Assert.True(SceneKit.Tap(list_back, () => listed(0) == null));
 			Assert.True(SceneKit.Tap(reserve, () => listed(1) != null));
 			Leave(listed(0), "other");
 			Assert.Equal(saved, server_.PlayerOf(GameConfig.SessionID).saved_battles.Select(b => b.id));
@@ -97,10 +101,10 @@ namespace Academy.Tests {
 			Assert.False(BattleScene.Watch(battle, server_, () => battle.battle_continue.hide == BattleObjectBase.HideStates.Display));
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(battle.battle_continue, "popup_param_"), "no_button_"), () => server_.requests.Contains("battle/end")));
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
-			Assert.True(BattleScene.Menu(room = RoomScene.Settle()));
+			room = RoomScene.Settle();
+			// My room reopens the list after a battle of the list.
+			Assert.True(Engine.RunUntil(() => listed(1) != null, 3000));
 			Assert.Equal(saved, server_.PlayerOf(GameConfig.SessionID).saved_battles.Select(b => b.id));
-
-			Assert.True(SceneKit.Tap(reserve, () => listed(1) != null));
 			Leave(listed(1), "escape");
 			Assert.Equal(saved[0], Assert.Single(server_.PlayerOf(GameConfig.SessionID).saved_battles).id);
 			Assert.False(GameSystem.popup_manager.PopupIsActive());

@@ -204,13 +204,13 @@ namespace Academy.MyRoom
 				option_load_api_ = null;
 
 				MyRoomController l_my_room = (MyRoomController)GameSystem.scene_controller;
-				l_my_room.myroom_manager_.myroom_menu_.OpenBattleList();
 				GameSystem.fade_controller.BackOff(UI.FadeController.BackType.kBlack);
 				yield return state_machine.StartCoroutine( state_machine.owner.my_room.ReserveBattleApi() );
 				//取得できるまで待つ
 				while( state_machine.owner.my_room.GetResaveBattleApiErrorCode() == -1 ){
 					yield return null;
 				}
+				l_my_room.myroom_manager_.myroom_menu_.OpenBattleList();
 
 
 				l_my_room.myroom_manager_.myroom_menu_.drag_check_flag = true;
