@@ -94,6 +94,8 @@ namespace GameServer
 			public Dictionary<int, BattleInPlay> battles = new Dictionary<int, BattleInPlay>();
 			public BattleInPlay battle;
 			public List<int> deck = new List<int>();
+			/// <summary>The beginner battles left (the deck selection's restBeginnerCnt).</summary>
+			public int rest_beginner_cnt;
 			/// <summary>Today's print's day (specialPrintDay): 0 the special day, whose sheet adds as much again to each reward
 			/// (its x2), else the plain day's number; the story part each challenge opens once its reward is paid, as (chapter
 			/// shown, part; (0, 0) none), and the parts so opened, which story/info holds open.</summary>

@@ -23,6 +23,8 @@ namespace GameServer
 			public int rank = 1, mixed;
 			/// <summary>When its rest ends (the deck selection sends the seconds left; arcana/restRecover ends it).</summary>
 			public DateTime rest_end;
+			/// <summary>1: this week's evolution is on it (the deck selection marks it).</summary>
+			public int week_flag;
 		}
 
 		/// <summary>A battle started or reserved: its id, the enemy and what is left of it.</summary>
@@ -84,7 +86,7 @@ namespace GameServer
 					["arcana"] = new JsonObject
 					{
 						["arcanaId"] = battle.arcana_id, ["id"] = battle.id, ["type"] = battle.type, ["hp"] = battle.hp, ["maxHp"] = battle.max_hp,
-						["pow"] = battle.pow, ["def"] = battle.def, ["beauty"] = enemy_row.beauty, ["speed"] = enemy_row.agi, ["totalEval"] = 0, ["upsideDownFlag"] = battle.upside_down,
+						["pow"] = battle.pow, ["def"] = battle.def, ["beauty"] = enemy_row.beauty, ["speed"] = enemy_row.agi, ["totalEval"] = EnemyEval(battle), ["upsideDownFlag"] = battle.upside_down,
 						["captureRate"] = battle.capture_rate, ["skills"] = new JsonArray(), ["actionCount"] = enemy_row.action_count, ["lv"] = 1, ["lvMax"] = 15, ["isMasterMode"] = false,
 					},
 					["user_info"] = new JsonObject { ["pp"] = AccountOf(q).pp, ["maxPp"] = AccountOf(q).max_pp, ["ppRecoveryTime"] = AccountOf(q).PpRecoveryTime(), ["onePpRecoveryTime"] = OnePpRecoveryTime },
@@ -102,18 +104,18 @@ namespace GameServer
 			{
 				var self = new JsonArray();
 				foreach (BattleArcana a in AccountOf(q).arcana.Values) self.Add(ArcanaJson(a));
-				// The best deck (also the one recommended): the four strongest arcanas by their summed stats.
+				// The best deck: the four strongest arcanas by their rating (Eval); the just one (recommended) the four whose
+				// total rating is the least that reaches the enemy's, the best where none does.
 				var best = new JsonArray();
 				var recommend = new JsonArray();
-				foreach (BattleArcana a in AccountOf(q).arcana.Values.OrderByDescending(a => a.hp + a.pow + a.def + a.beauty + a.speed).Take(4))
-				{
-					best.Add(ArcanaJson(a));
-					recommend.Add(ArcanaJson(a));
-				}
+				List<BattleArcana> strongest = AccountOf(q).arcana.Values.OrderByDescending(Eval).Take(4).ToList();
+				foreach (BattleArcana a in strongest) best.Add(ArcanaJson(a));
+				BattleInPlay battle = AccountOf(q).battle;
+				foreach (BattleArcana a in (battle == null ? null : JustDeck(AccountOf(q).arcana.Values.ToList(), EnemyEval(battle))) ?? strongest) recommend.Add(ArcanaJson(a));
 				return new JsonObject
 				{
 					["deck"] = new JsonObject { ["best"] = best, ["help"] = new JsonArray(), ["recommend"] = recommend, ["self"] = self },
-					["restBeginnerCnt"] = 0,
+					["restBeginnerCnt"] = AccountOf(q).rest_beginner_cnt,
 				};
 			});
 			Route("deck/decide", q =>
@@ -272,8 +274,37 @@ namespace GameServer
 			{
 				["arcanaId"] = a.arcana_id, ["rank"] = rank, ["level"] = 1, ["exp"] = a.exp, ["evp"] = a.evp, ["suitId"] = suit, ["number"] = number, ["newFlag"] = a.is_new,
 				["isNew"] = a.is_new, ["isEvolve"] = a.is_evolve, ["dispRank"] = a.disp_rank, ["allDispRank"] = "",
-				["hp"] = a.hp, ["pow"] = a.pow, ["def"] = a.def, ["beauty"] = a.beauty, ["speed"] = a.speed, ["evalPoint"] = 0, ["restTime"] = (int)Math.Max(0, Math.Ceiling((a.rest_end - DateTime.Now).TotalSeconds)), ["restFlag"] = 0, ["restRecoverTime"] = 0, ["totalEval"] = 0, ["weekFlag"] = 0,
+				["hp"] = a.hp, ["pow"] = a.pow, ["def"] = a.def, ["beauty"] = a.beauty, ["speed"] = a.speed, ["evalPoint"] = Eval(a), ["restTime"] = (int)Math.Max(0, Math.Ceiling((a.rest_end - DateTime.Now).TotalSeconds)), ["restFlag"] = 0, ["restRecoverTime"] = 0, ["totalEval"] = Eval(a), ["weekFlag"] = a.week_flag,
 			};
+		}
+
+		/// <summary>A card's rating (evalPoint): its summed stats; an enemy's (totalEval) that of the stats battle/start sends.</summary>
+		static int Eval(BattleArcana a) { return a.hp + a.pow + a.def + a.beauty + a.speed; }
+		int EnemyEval(BattleInPlay b) { ArcanaRow row = ArcanaRowOf(b.arcana_id); return b.max_hp + b.pow + b.def + row.beauty + row.agi; }
+
+		/// <summary>The just deck: of the sets of four held arcanas (all of them, fewer held), the one whose total rating is the
+		/// least that still reaches eval; null where none does.</summary>
+		static List<BattleArcana> JustDeck(List<BattleArcana> held, int eval)
+		{
+			List<BattleArcana> just = null;
+			int just_eval = int.MaxValue;
+			var set = new List<BattleArcana>();
+			void Pick(int from, int sum)
+			{
+				if (set.Count == Math.Min(4, held.Count))
+				{
+					if (sum >= eval && sum < just_eval) (just, just_eval) = (set.ToList(), sum);
+					return;
+				}
+				for (int i = from; i < held.Count; i++)
+				{
+					set.Add(held[i]);
+					Pick(i + 1, sum + Eval(held[i]));
+					set.RemoveAt(set.Count - 1);
+				}
+			}
+			Pick(0, 0);
+			return just;
 		}
 
 		static int BattleInt(JsonObject d, string key) { return d[key] is JsonValue v && v.TryGetValue(out int i) ? i : 0; }

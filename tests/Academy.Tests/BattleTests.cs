@@ -130,6 +130,7 @@ namespace Academy.Tests {
 				BattleScene.Account(server, player);
 				(server.battle_enemy_arcana_id, server.arcana_rows[900].pow) = (900, 12);
 				player.arcana[900] = new GameServer.Server.BattleArcana { arcana_id = 900, evp = 3 };
+				foreach (int id in new[] { 37, 46 }) player.arcana[id] = new GameServer.Server.BattleArcana { arcana_id = id };
 			});
 			MyRoom.MyRoomManager room = BattleScene.Room();
 			server_.PlayerOf(GameConfig.SessionID).arcana[10].exp = 5;	// after the login: the deck decision brings it
@@ -141,6 +142,11 @@ namespace Academy.Tests {
 			GameServer.Server.Player account = server_.PlayerOf(GameConfig.SessionID);
 			Assert.Equal((account.max_pp - 8, account.max_pp - 8), (account.pp, GameSystem.user.parameter.pp));
 			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle")));
+			// The just deck's button shows beside the best deck's: the four whose ratings (105, 104, 103 and none for the
+			// others) add up to the least that reaches the enemy's 132 (100 + 12 + 5 + 10 + 5).
+			var just = SceneKit.Get<ArcanaAutoSelectButton>(battle.arcana_select, "auto_button0_");
+			Assert.True(Engine.RunUntil(() => SceneKit.Ready(just), Host.WaitFrames));
+			Assert.Equal(new[] { 10, 19, 900, 37 }, SceneKit.Get<System.Collections.Generic.List<ArcanaBattleSelectButton>>(just, "arcanas_").Select(c => c.arcana_data.id));
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "auto_button1_")));
 			Assert.True(Engine.RunUntil(() => GameSystem.arcana_manager.GetHasArcanaData(10)?.exp == 5, Host.WaitFrames));
 			Assert.Equal(50, GameSystem.arcana_manager.GetHasArcanaData(10).hp);
@@ -271,6 +277,7 @@ namespace Academy.Tests {
 		public void ALostBattleEndsWithNoExperienceAndNoCapture() {
 			server_ = RoomScene.Boot(folder_.path, (server, player) => { BattleScene.Account(server, player); server.battle_enemy_arcana_id = 777; server.arcana_rows[777] = new GameServer.Server.ArcanaRow { pow = 200, def = 100, action_count = "2.05" };
 				(player.free_amethyst, player.arcana[19].rest_end, player.arcana[1].rest_end) = (20 + GameServer.Server.RestRecoverCost, DateTime.Now.AddMinutes(10), DateTime.Now.AddMinutes(10));
+				(player.rest_beginner_cnt, player.arcana[10].week_flag) = (2, 1);
 			});
 			MyRoom.MyRoomManager room = BattleScene.Room();
 			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
@@ -286,6 +293,13 @@ namespace Academy.Tests {
 			// Card 19 rests (10 minutes left, its timer shown): its tap asks to heal it, yes pays the 30 amethyst on the server
 			// and the client, ends its rest and puts it in the deck.
 			Assert.True(Engine.RunUntil(() => SceneKit.Ready(card(19)), Host.WaitFrames));
+			// The deck selection's figures: each card's rating (its summed stats), the enemy's (50 + 200 + 100 + 10 + 10) and the
+			// warning it brings against the best deck's 312; the beginner battles left; card 10's weekly evolution mark.
+			BattleArcanaSelect select = battle.arcana_select;
+			Assert.Equal(new[] { "105", "104", "103" }, new[] { 1, 10, 19 }.Select(id => SceneKit.Get<UILabel>(card(id), "eval_point").text));
+			Assert.Equal(("ENEMY: 370", "The enemy is a little stronger."), (SceneKit.Get<UILabel>(select, "enemy_eval_").text, SceneKit.Get<UILabel>(select, "jack_label_").text));
+			Assert.Equal(("Beginner battles left: 2", true), (SceneKit.Get<UILabel>(select, "biginer_label_").text, SceneKit.Get<GameObject>(select, "biginer_obj_").activeSelf));
+			Assert.Equal(new[] { false, true, false }, new[] { 1, 10, 19 }.Select(id => SceneKit.Get<GameObject>(card(id), "week_effect_").activeSelf));
 			Assert.Matches(@"^(10:00|09:5\d)$", SceneKit.Get<UILabel>(card(19), "rest_timer_").text);
 			Assert.True(SceneKit.Tap(() => card(19), () => battle.chara_popup.hide == BattleObjectBase.HideStates.Display && !battle.chara_popup.is_anime));
 			Assert.Equal("Heal this card for 30 amethyst?", SceneKit.Get<UILabel>(battle.chara_popup, "text_").text);
