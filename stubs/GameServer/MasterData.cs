@@ -104,7 +104,7 @@ namespace GameServer
 		/// <summary>The skills (SkillData): the skill item the shop sells (ItemSkill), the plain attack, the poisoning, the player's
 		/// magic attack (5 MP) and skill 1, the player's watch (no skill: the MP it gives back, min_value to max_value).</summary>
 		const string SkillMaster = "[{\"id\":1,\"name\":\"watch\",\"min_value\":5,\"max_value\":5,\"target\":1,\"probability\":100,\"color\":0},{\"id\":10001,\"name\":\"item skill\",\"target\":1,\"probability\":100,\"color\":1},{\"id\":36,\"name\":\"attack\",\"type\":1,\"normal_attack\":true,\"physics_attack\":true,\"target\":1,\"attack_count\":1,\"probability\":100,\"color\":0},"
-			+ "{\"id\":50,\"name\":\"poison\",\"type\":3,\"buff_only\":true,\"target\":1,\"attack_count\":1,\"probability\":100,\"color\":1},"
+			+ "{\"id\":50,\"name\":\"poison\",\"description\":\"Poisons one enemy.\",\"type\":3,\"buff_only\":true,\"target\":1,\"attack_count\":1,\"probability\":100,\"color\":1},"
 			+ "{\"id\":40,\"name\":\"magic\",\"type\":1,\"magic_attack\":true,\"mp\":5,\"target\":1,\"attack_count\":1,\"probability\":100,\"color\":2}]";
 
 		/// <summary>The exp tables (ArcanaExpTable), one a rank: a row a level up to the rank's limit (20, 30, ... 100),

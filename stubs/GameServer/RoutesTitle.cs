@@ -52,14 +52,14 @@ namespace GameServer
 		public const int MaxLevel = 99;
 
 		/// <summary>The level table (UserParameter): row i is level i + 1, with the total exp that reaches it, the exp of
-		/// the step to it, its stats and the skills it gives (level 1 the player's magic attack). The client reads the row after an
+		/// the step to it, its stats and the skills it gives (level 1 the player's magic attack, level 2 the poisoning). The client reads the row after an
 		/// account's level for its next step, so the rows run to MaxLevel + 1.</summary>
 		static string UserParameters()
 		{
 			var rows = new JsonArray();
 			for (int level = 1, total = 0; level <= MaxLevel + 1; total += LevelStep(++level))
 				rows.Add(new JsonObject { ["level"] = level, ["total_exp"] = total, ["exp"] = LevelStep(level), ["max_pp"] = LevelPp(level), ["max_mp"] = 10, ["max_bet"] = 10,
-					["amethest"] = LevelAmethyst(level - 1, level), ["skills"] = level == 1 ? new JsonArray(PlayerSkill) : new JsonArray() });
+					["amethest"] = LevelAmethyst(level - 1, level), ["skills"] = level == 1 ? new JsonArray(PlayerSkill) : level == 2 ? new JsonArray(PoisonSkill) : new JsonArray() });
 			return rows.ToJsonString();
 		}
 

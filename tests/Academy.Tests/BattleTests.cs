@@ -364,6 +364,7 @@ namespace Academy.Tests {
 				server.arcana_rows[enemy_id] = new GameServer.Server.ArcanaRow { hp = 100, pow = 10, def = 5, beauty = 12, agi = 4, skill = BattleScene.PoisonSkill };
 				(server.battle_enemy_upside_down, server.battle_enemy_capture_rate) = (1, 100);
 				server.ShopUserOf(player).skill_items[6] = 2;
+				player.level = 2;
 			});
 			MyRoom.MyRoomManager room = BattleScene.Room();
 			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
@@ -382,6 +383,8 @@ namespace Academy.Tests {
 			GameObject list = SceneKit.Get<GameObject>(command, "command_list_");
 			Assert.True(SceneKit.Tap(() => still() && command.push_skill_open != null ? SceneKit.Get<Component>(command, "command_button_") : null, () => list.activeSelf));
 			int first = battle.simulater.GetNextTurnData().preemptiveAttack;	// the first strike drawn: 0 none, 1 the party's, 2 the enemy's
+			// The player's skills of levels 1 and 2 (the level table's), and the items.
+			Assert.Equal(new[] { BattleScene.PlayerSkill, BattleScene.PoisonSkill, BattleScene.ItemSkill }, command.skill_panel_list_.Select(p => p.skill_data_.id));
 			SkillPanel item = command.skill_panel_list_.Single(p => p.skill_data_.id == BattleScene.ItemSkill);
 			Assert.Equal(("item skill", "x2"), (SceneKit.Get<UILabel>(item, "text_").text, SceneKit.Get<UILabel>(item, "use_mp_").text));
 			Assert.True(SceneKit.Tap(() => item, () => !list.activeSelf));

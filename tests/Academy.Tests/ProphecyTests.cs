@@ -360,7 +360,11 @@ namespace Academy.Tests {
 					SceneKit.Get<Academy.Common.SpriteNumber>(odds, "get_number_").GetNum()));
 				Assert.Equal((2, 1, 2), (SceneKit.Get<Academy.Common.SpriteNumber>(odds, "free_ride_num_").GetNum(), SceneKit.Get<Academy.Common.SpriteNumber>(odds, "free_big_num_").GetNum(),
 					SceneKit.Get<Academy.Common.SpriteNumber>(odds, "free_min_num_").GetNum()));
-				Assert.True(SceneKit.TapPopup(() => UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is not Academy.Answer.AnswerState.AnswerPlayerLevelUpState));
+				// Closed, it leads to the skill level 2 brings (the one its row of the level table names), shown on its own popup.
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>(), "ok_button_"),
+					() => UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is Academy.Answer.AnswerState.AnswerPlayerNewSkillState));
+				Assert.Equal("New skill:\n\n\n[0000ff]poison[-]\n\n[000000]Poisons one enemy.[-]", SceneKit.PopupText());
+				Assert.True(SceneKit.TapPopup(() => UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is not Academy.Answer.AnswerState.AnswerPlayerNewSkillState));
 				// The hit's share: its Line button logs the share (CS log 78) and opens Line's page with the hit's text.
 				Assert.True(TapThroughAnswer(() => UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is Academy.Answer.AnswerState.ReviewState));
 				string line = "Application.OpenURL: " + new Uri("https://sns.example/line?text=Prophecy 1: 2, Sun, came true!").AbsoluteUri;
