@@ -93,6 +93,12 @@ namespace GameServer
 			public Dictionary<int, BattleInPlay> battles = new Dictionary<int, BattleInPlay>();
 			public BattleInPlay battle;
 			public List<int> deck = new List<int>();
+			/// <summary>The battle's helper (deck/decide): the classmate (by friend code, "" none) whose card, an arcana id of
+			/// theirs, comes to help. The event battle a won battle leads to (battle/end): its enemy's arcana id (0 none) and the
+			/// rewards its win puts in the present box, each as a present's type, id and quantity (RoutesRoom).</summary>
+			public string helper_friend_id = "";
+			public int helper_arcana_id, event_battle_arcana_id;
+			public List<(int type, int id, int quantity)> event_battle_rewards = new List<(int type, int id, int quantity)>();
 		}
 
 		/// <summary>The seconds one PP takes to come back.</summary>

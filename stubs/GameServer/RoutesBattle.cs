@@ -103,13 +103,22 @@ namespace GameServer
 				deck.Clear();
 				if (Data(q)["arcanaId"] is JsonArray ids) foreach (JsonNode id in ids) deck.Add((int)id);
 				if (deck.Count == 0 || deck.Exists(id => !AccountOf(q).arcana.ContainsKey(id))) return new JsonObject { ["code"] = 30003 };
-				return new JsonObject { ["deck"] = new JsonObject(), ["battlePlayerCount"] = 1 };
+				// The account's helper: the classmate's card, with the classmate as the social routes show them (their title the
+				// first slot's, a friend of the player's or not).
+				var help = new JsonObject();
+				if (Classmate(AccountOf(q).helper_friend_id) is SocialPlayer friend)
+				{
+					help["help"] = new JsonObject { ["arcanaId"] = AccountOf(q).helper_arcana_id, ["exp"] = 0 };
+					help["friendData"] = new JsonObject { ["friendId"] = friend.friend_id, ["name"] = friend.name, ["degree"] = TitleName(1), ["level"] = friend.level,
+						["connection"] = Social(q).friends.Contains(friend.friend_id) ? 1 : 0, ["sex"] = friend.sex, ["iconSrc"] = "" };
+				}
+				return new JsonObject { ["deck"] = help, ["battlePlayerCount"] = 1 };
 			});
 			Route("battle/end", q =>
 			{
 				JsonObject d = Data(q);
 				Player account = AccountOf(q);
-				BattleInPlay battle = account.battle;
+				BattleInPlay battle = account.battles.GetValueOrDefault(BattleInt(d, "id"));
 				if (battle == null) return new JsonObject { ["code"] = 30002 };
 				SkillItems(q);	// the skill items it reports used are taken off
 				int damage = BattleInt(d, "damage");
@@ -128,6 +137,14 @@ namespace GameServer
 					var result = new JsonArray();
 					foreach (int id in account.deck) { battle_arcanas[id].exp += 10; result.Add(new JsonObject { ["arcanaId"] = id, ["exp"] = battle_arcanas[id].exp }); }
 					answer["battleResult"] = result;
+					if (battle.type == 5)
+					{
+						// The event battle won: no capture; its rewards go into the present box, listed as the client names them.
+						foreach (var (type, id, quantity) in account.event_battle_rewards) ToPresentBox(account, type, id, quantity);
+						answer["presentList"] = List(account.event_battle_rewards.Select(r => (JsonNode)Present(r.type, r.id, r.quantity, RewardName(r.type, r.id) + " ×" + r.quantity)));
+						return answer;
+					}
+					if (account.event_battle_arcana_id > 0) answer["eventBattle"] = EventBattle(account);
 					bool captured = battle.captured = new Random(battle.id).Next(100) < battle.capture_rate;
 					if (captured)
 					{
@@ -211,6 +228,26 @@ namespace GameServer
 			Route("arcana/dispLock", q => ArcanaFlag(q, a => a.disp_rank = BattleInt(Data(q), "dispRank")));
 			Route("arcana/clearNewEvolve", q => ArcanaFlag(q, a => { a.is_new = 0; a.is_evolve = 0; }));
 			Route("arcana/clearBigNew", q => ArcanaFlag(q, a => a.big_new = 0));
+		}
+
+		/// <summary>The event battle a won battle leads to (the account's event_battle_arcana_id), started as battle/start starts
+		/// one (type 5, its enemy's master row's figures), as battle/end's eventBattle sends it.</summary>
+		JsonObject EventBattle(Player account)
+		{
+			ArcanaRow row = ArcanaRowOf(account.event_battle_arcana_id);
+			var battle = new BattleInPlay { id = next_battle_id_++, arcana_id = account.event_battle_arcana_id, type = 5, hp = row.hp, max_hp = row.hp, pow = row.pow, def = row.def };
+			account.battles[battle.id] = battle;
+			var (suit, number, rank) = CardOf(battle.arcana_id);
+			return new JsonObject
+			{
+				["arcana"] = new JsonObject
+				{
+					["id"] = battle.id, ["arcanaId"] = battle.arcana_id, ["suit"] = suit, ["number"] = number, ["rank"] = rank, ["type"] = battle.type, ["name"] = "", ["upsideDownFlag"] = 0,
+					["captureRate"] = 0, ["maxHp"] = battle.max_hp, ["pow"] = battle.pow, ["def"] = battle.def, ["speed"] = row.agi, ["beauty"] = row.beauty,
+					["actionCount"] = row.action_count, ["skills"] = new JsonArray(), ["totalEval"] = 0,
+				},
+				["user_info"] = new JsonObject { ["pp"] = account.pp, ["maxPp"] = account.max_pp, ["ppRecoveryTime"] = account.PpRecoveryTime(), ["onePpRecoveryTime"] = OnePpRecoveryTime },
+			};
 		}
 
 		JsonObject ArcanaFlag(JsonObject q, Action<BattleArcana> change)

@@ -54,10 +54,13 @@ namespace GameServer
 		{
 			var rows = new JsonArray();
 			for (int level = 1, total = 0; level <= MaxLevel + 1; total += LevelStep(++level))
-				rows.Add(new JsonObject { ["level"] = level, ["total_exp"] = total, ["exp"] = LevelStep(level), ["max_pp"] = LevelPp(level), ["max_mp"] = 10, ["max_bet"] = 10,
+				rows.Add(new JsonObject { ["level"] = level, ["total_exp"] = total, ["exp"] = LevelStep(level), ["max_pp"] = LevelPp(level), ["max_mp"] = 10, ["max_bet"] = 10, ["protection"] = LevelProtection,
 					["skills"] = level == 1 ? new JsonArray(PlayerSkill) : new JsonArray() });
 			return rows.ToJsonString();
 		}
+
+		/// <summary>The protection every row of the level table gives (the battle's helper comes at 25 % plus 0.05 % of it).</summary>
+		public const int LevelProtection = 10;
 
 		/// <summary>A level's row of the level table: the exp of the step to it, and its PP limit.</summary>
 		static int LevelStep(int level) { return 100 * (level - 1); }

@@ -120,6 +120,9 @@ namespace Academy.Tests {
 		/// Animator running the scene's controller asset (Graph) and the prefabs its fields name, and the
 		/// GameSystemInitializer, woken in that order as the scene file does.</summary>
 		public static void RegisterArcanaBattle() {
+			// The prefab assets the controller's fields name, loaded with the scene's first load and kept (an event battle's
+			// restart loads the scene again with no battle container until the controller loads its save).
+			var prefabs = new Dictionary<string, Component>();
 			Engine.RegisterScene(Common.SceneName.ArcanaBattle.ToString(), () => {
 				GameObject ui_root = Host.UiRoot(typeof(UIPanel));
 				SceneKit.Atlases(ui_root.transform, "Common", "Battle");
@@ -136,7 +139,8 @@ namespace Academy.Tests {
 				go.GetComponent<Animator>().runtimeAnimatorController = Graph();
 				foreach (var f in typeof(ArcanaBattleController).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
 					if (f.Name.EndsWith("_prefab_") && typeof(BattleObjectBase).IsAssignableFrom(f.FieldType))
-						Host.Set(controller, f.Name, Prefab(f.FieldType.Name, typeof(UIPanel), f.FieldType).GetComponent(f.FieldType));
+						Host.Set(controller, f.Name, prefabs.TryGetValue(f.Name, out Component prefab) ? prefab
+							: prefabs[f.Name] = Prefab(f.FieldType.Name, typeof(UIPanel), f.FieldType).GetComponent(f.FieldType));
 				Host.Set(controller, "movie_player_prefab_", SceneKit.Prefab(RoomScene.Wire, "MoviePlayer", null, typeof(MoviePlayer)).GetComponent<MoviePlayer>());
 				Host.Set(controller, "screen_button_prefab_", SceneKit.Prefab(RoomScene.Wire, "ScreenButton", null, typeof(UISprite), typeof(BoxCollider), typeof(UI.DecisionButton)));
 				foreach (string material in new[] { "material_main", "material_eff", "material_eff_gray", "material_major", "material_start", "material_end", "material_common", "material_arcana_book" })
@@ -344,6 +348,16 @@ namespace Academy.Tests {
 							label.SetActive(i == 0);	// the after value shows only when it changes
 							SceneKit.Get<List<UILabel>>(param, list).Add(label.GetComponent<UILabel>());
 						}
+				}
+				if (o is BattleSupportObject support) {
+					// The offer's yes and no on its confirmation, the selection's cancel on the selection (saved hidden); the cut-in
+					// effect turns itself off when its particles have ended.
+					object relief = SceneKit.Get<object>(support, "relief_");
+					foreach (var (button, parent) in new[] { ("support_select_ok", "support_obj"), ("support_select_cancel", "support_obj"), ("arcana_select_cancel", "support_select_obj") })
+						SceneKit.Get<Component>(relief, button).transform.parent = SceneKit.Get<GameObject>(relief, parent).transform;
+					SceneKit.Get<GameObject>(relief, "support_select_obj").SetActive(false);
+					GameObject effect = SceneKit.Get<GameObject>(relief, "support_effect");
+					Host.Set(effect.AddComponent<Common.ParticleEndFalse>(), "particle_", effect.AddComponent<ParticleSystem>());
 				}
 				if (o is Popup.AmethystBuyMenuPop menu)
 					// The continue panel's amethyst menu asks the age with the shop's age popup.

@@ -325,6 +325,76 @@ namespace Academy.Tests {
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 
+		/// <summary>A battle from my room with a classmate's card as its helper (deck/decide, the account's state): when a party
+		/// card falls, the client's own draw (25 % and the level table's protection; the engine's random seeded) brings the
+		/// offer, after its cut-in, with the classmate's name, title, that they are no friend yet, and their icon; yes and the
+		/// fallen card tapped swap the helper in, and it wins the battle. After the result the friend request panel shows.
+		/// The won battle's end leads to the event battle (the server's state): the scene restarts as a type 5 battle against
+		/// its enemy with the spotlight entrance; won, its end (by its own id) captures nothing and puts its two rewards in the
+		/// present box, which the popup names, and my room follows.</summary>
+		[Fact]
+		public void AClassmatesCardHelpsWhenACardFallsAndTheWonBattleLeadsToTheEventBattleAndItsRewards() {
+			GameServer.Server.SocialPlayer helper = null;
+			server_ = RoomScene.Boot(folder_.path, (server, player) => {
+				BattleScene.Account(server, player);
+				(server.arcana_rows[900].hp, server.arcana_rows[900].pow) = (300, 200);
+				server.arcana_rows[28] = new GameServer.Server.ArcanaRow { hp = 500, pow = 400, agi = 20 };
+				server.arcana_rows[901] = new GameServer.Server.ArcanaRow { hp = 60, pow = 10, def = 5, agi = 5 };
+				helper = server.classmates[1];
+				(player.helper_friend_id, player.helper_arcana_id, player.event_battle_arcana_id) = (helper.friend_id, 28, 901);
+				player.event_battle_rewards.AddRange(new[] { (2, 0, 300), (5, 1, 2) });
+			});
+			MyRoom.MyRoomManager room = BattleScene.Room();
+			UnityEngine.Random.seed = 8;	// a draw that brings the offer when the first card falls
+			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
+			ArcanaBattleController battle = BattleScene.SelectWindow();
+			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle")));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "auto_button1_")));
+			object relief = SceneKit.Get<object>(battle.battle_support, "relief_"), friend = SceneKit.Get<object>(battle.battle_support, "friend_ui_");
+			Component yes = SceneKit.Get<Component>(relief, "support_select_ok");
+			Assert.False(BattleScene.Watch(battle, server_, () => battle.battle_support.push_support_select != null && SceneKit.Ready(yes)));
+			Assert.Equal((helper.name, "見習い", "btl_hlp_00"), (SceneKit.Get<UILabel>(friend, "name").text, SceneKit.Get<UILabel>(friend, "degree").text, SceneKit.Get<UISprite>(friend, "message").spriteName));
+			Assert.NotNull(SceneKit.Get<UITexture>(battle.battle_support, "icon_texture_").mainTexture);
+			Assert.True(SceneKit.Tap(() => yes));
+			ArcanaBattle.ArcanaCardObject fallen = Assert.Single(battle.player_party.card_list, c => c.arcana != null && c.parameter.GetTempHp() <= 0);
+			SceneKit.Click(fallen);
+			Assert.Equal(28, fallen.arcana.id);
+			Assert.True(BattleScene.Watch(battle, server_));
+			Assert.True(AppGameData.temporary.arcana_battle_container.battle_environment.is_win);
+			int first = AppGameData.temporary.arcana_battle_container.battle_environment.battle_id;
+			Assert.True(BattleScene.Result(battle));
+			ResultObject result = battle.result;
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(result, "friend_yes_button_")));
+
+			// The event battle: the scene again, its enemy brought in by the spotlight (its search light's sound).
+			Engine.Log.Clear();
+			Assert.True(Engine.RunUntil(() => battle == null, 3000));
+			battle = BattleScene.SelectWindow();
+			ArcanaBattleContainer container = AppGameData.temporary.arcana_battle_container;
+			Assert.Equal((901, 5, true), (container.battle_enemy.id, container.battle_environment.battle_type, container.is_event_battle));
+			Assert.Contains(Engine.Log, l => l.Contains("CueName:answer_trans_search_lirht"));
+			int second = container.battle_environment.battle_id;
+			Assert.NotEqual(first, second);
+			server_.requests.Clear();
+			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle"), () => battle.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash == Animator.StringToHash("ArcanaSelect")));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "auto_button1_")));
+			Assert.True(BattleScene.Watch(battle, server_));
+			Assert.True(Engine.RunUntil(() => server_.PlayerOf(GameConfig.SessionID).battles[second].hp == 0, 300));
+			Assert.False(server_.PlayerOf(GameConfig.SessionID).battles[second].captured);
+			// No roulette (type 5): the experience, the friend request, then the rewards' popup.
+			result = battle.result;
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(result, "exp_button_")));
+			Assert.True(SceneKit.Tap(() => result.is_all_level_up ? SceneKit.Get<Component>(result, "exp_button_") : null));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(result, "friend_no_button_"), () => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null));
+			Assert.Equal("You got Gold ×300 Ticket ×2!", SceneKit.PopupText());
+			Assert.True(SceneKit.TapPopup(() => Engine.LoadedScene == "MyRoom"));
+			// The present box holds them after the operators' three.
+			Other.PresentBox box = RoomScene.OpenPresentBox(server_, folder_.path, RoomScene.Settle());
+			Assert.Equal(new[] { (2, 300), (5, 2) }, box.GetComponentsInChildren<Other.PresentObject>().Where(p => p.present_data.presentId > 3)
+				.OrderBy(p => p.present_data.presentId).Select(p => (p.present_data.presentType, p.present_data.presentQuantity)));
+			Assert.Equal(0, Engine.ExceptionCount);
+		}
+
 		[Fact]
 		public void TheServersStacksBecomeTheTurnsTheBattlePlays() {
 			// A major battle's rv2 (deck/decide, battle/end), read as APIBase reads it: a party attack with a
