@@ -3,7 +3,9 @@
 // and answers in the shapes of the client's response classes (src/API/BattleStart.cs, DeckSelectAPI.cs,
 // DeckDecision.cs, BattleTurn.cs, FriendInformation.cs).
 // Minor battles are fought by the client's own simulation; the server only keeps score: the deck, the enemy's HP
-// and capture rate, experience for the deck and the captured arcana at the end (which the capture roulette shows).
+// and capture rate, experience for the deck and the captured arcana at the end (which the capture roulette shows). The
+// deck decision brings the account's helper (a classmate's card); a won battle's end the account's event battle (type 5),
+// whose own won end pays its rewards into the present box (RoutesRoom.cs).
 // Continues and all-dead saves are paid from the account's wallet (Accounts.cs). The answers list the skill items the
 // account bought (RoutesShop.cs); battle/end and an all-dead save take off those they report used.
 using System;

@@ -331,9 +331,12 @@ namespace Academy.Tests {
 		/// fallen card tapped swap the helper in, and it wins the battle. After the result the friend request panel shows.
 		/// The won battle's end leads to the event battle (the server's state): the scene restarts as a type 5 battle against
 		/// its enemy with the spotlight entrance; won, its end (by its own id) captures nothing and puts its two rewards in the
-		/// present box, which the popup names, and my room follows.</summary>
-		[Fact]
-		public void AClassmatesCardHelpsWhenACardFallsAndTheWonBattleLeadsToTheEventBattleAndItsRewards() {
+		/// present box, which the popup names, and my room follows. Declined, the offer closes and the battle goes on with the
+		/// party's own cards until they fall.</summary>
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void AClassmatesCardHelpsWhenACardFallsAndTheWonBattleLeadsToTheEventBattleAndItsRewards(bool take) {
 			GameServer.Server.SocialPlayer helper = null;
 			server_ = RoomScene.Boot(folder_.path, (server, player) => {
 				BattleScene.Account(server, player);
@@ -352,9 +355,20 @@ namespace Academy.Tests {
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "auto_button1_")));
 			object relief = SceneKit.Get<object>(battle.battle_support, "relief_"), friend = SceneKit.Get<object>(battle.battle_support, "friend_ui_");
 			Component yes = SceneKit.Get<Component>(relief, "support_select_ok");
+			UITexture icon = SceneKit.Get<UITexture>(battle.battle_support, "icon_texture_");
+			Assert.Null(icon.mainTexture);
 			Assert.False(BattleScene.Watch(battle, server_, () => battle.battle_support.push_support_select != null && SceneKit.Ready(yes)));
 			Assert.Equal((helper.name, "見習い", "btl_hlp_00"), (SceneKit.Get<UILabel>(friend, "name").text, SceneKit.Get<UILabel>(friend, "degree").text, SceneKit.Get<UISprite>(friend, "message").spriteName));
-			Assert.NotNull(SceneKit.Get<UITexture>(battle.battle_support, "icon_texture_").mainTexture);
+			Assert.NotNull(icon.mainTexture);
+			if (!take) {
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(relief, "support_select_cancel"), () => !battle.relief_select));
+				Assert.False(BattleScene.Watch(battle, server_, () => battle.battle_continue.hide == BattleObjectBase.HideStates.Display));
+				Assert.Equal(new[] { 1, 10, 19 }, battle.player_party.card_list.Where(c => c.arcana != null).Select(c => c.arcana.id));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(battle.battle_continue, "popup_param_"), "no_button_"), () => Engine.LoadedScene == "MyRoom"));
+				Assert.NotNull(RoomScene.Settle());
+				Assert.Equal(0, Engine.ExceptionCount);
+				return;
+			}
 			Assert.True(SceneKit.Tap(() => yes));
 			ArcanaBattle.ArcanaCardObject fallen = Assert.Single(battle.player_party.card_list, c => c.arcana != null && c.parameter.GetTempHp() <= 0);
 			SceneKit.Click(fallen);
