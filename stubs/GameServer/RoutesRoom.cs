@@ -136,10 +136,10 @@ namespace GameServer
 		{
 			// The badges and records count what the other parts keep: story parts open and unread (RoutesStory), friend
 			// requests waiting (RoutesSocial), reserved battles (RoutesBattle), the new prophecies (open and not bet on, as
-			// prediction/list flags them), prophecy results seen, hit and missed, the hits in a row and the best odds hit
-			// (RoutesProphecy; the hit rate in per cent; per genre, [hits, results] of the prophecies of that category),
-			// battles started and enemies captured (RoutesBattle), logins (RoutesTitle), rare summons (RoutesShop), and the
-			// class's and the player's place and points in the class.
+			// prediction/list flags them), prophecy results seen, hit and hit confidently, the hits in a row and the best odds
+			// hit (RoutesProphecy; the rates in per cent; per genre, [hits, results] of the prophecies of that category),
+			// battles started, won and enemies captured (RoutesBattle), logins (RoutesTitle), rare summons (RoutesShop), the
+			// class's and the player's place and points in the class, and the best places seen (kept on the account).
 			Route("myroom/info", q =>
 			{
 				ProphecyUser prophecy = ProphecyUserOf(q);
@@ -153,22 +153,27 @@ namespace GameServer
 				};
 				// The week's record is the player's row of the hit ranking (RoutesProphecy.cs), counted weekly.
 				JsonObject week = ProphecyRanking(q).Find(r => (bool)r["isMy"]);
+				Player account = AccountOf(q);
+				int Best(int best, int now) { return best <= 0 || now < best ? now : best; }
+				account.best_class_rank = Best(account.best_class_rank, ClassId);
+				account.best_private_rank = Best(account.best_private_rank, PrivateOrder(social).IndexOf(social.me) + 1);
+				account.best_record_rank = Best(account.best_record_rank, (int)week["ranking"]);
 				return new JsonObject
 				{
 					["battleBadge"] = AccountOf(q).saved_battles.Count, ["friendBadge"] = social.received.Count, ["storyBadge"] = stories,
 					["newPredictionBadge"] = prophecies.Count(p => p.correct == 0 && !prophecy.bets.Any(b => b.prediction_id == p.id)),
 					["answerWaitBadge"] = AnswerWaitCount((string)q["sessionId"]),
-					["presentBadge"] = Presents(AccountOf(q)).Count(p => !p.received), ["classBadge"] = false, ["shopBadge"] = false,
+					["presentBadge"] = Presents(AccountOf(q)).Count(p => !p.received), ["classBadge"] = account.class_badge, ["shopBadge"] = account.shop_badge,
 					["bannerSec"] = 5, ["BannerUrl"] = new JsonArray(),
 					["currentEvents"] = genre(0), ["hobby"] = genre(1), ["politics"] = genre(2), ["anime"] = genre(3), ["Entertainment"] = genre(4),
 					["sport"] = genre(5), ["gourmet"] = genre(6), ["non"] = genre(7), ["news"] = new JsonArray(),
 					["totalPrediction"] = prophecy.answer_count, ["hitrate"] = prophecy.answer_count == 0 ? 0.0 : 100.0 * prophecy.hit_count / prophecy.answer_count,
-					["hittimes"] = prophecy.hit_count, ["continuation"] = prophecy.run, ["subdualtimes"] = prophecy.answer_count - prophecy.hit_count, ["successtimes"] = 0,
-					["successHitRate"] = 0.0, ["totalBattle"] = AccountOf(q).battles.Count, ["arcanaCaptureCnt"] = AccountOf(q).battles.Values.Count(b => b.captured), ["classRanking"] = ClassId, ["privateRanking"] = PrivateOrder(social).IndexOf(social.me) + 1,
+					["hittimes"] = prophecy.hit_count, ["continuation"] = prophecy.run, ["subdualtimes"] = account.battles_won, ["successtimes"] = prophecy.confidence_hit_count,
+					["successHitRate"] = prophecy.answer_count == 0 ? 0.0 : 100.0 * prophecy.confidence_hit_count / prophecy.answer_count, ["totalBattle"] = AccountOf(q).battles.Count, ["arcanaCaptureCnt"] = AccountOf(q).battles.Values.Count(b => b.captured), ["classRanking"] = ClassId, ["privateRanking"] = PrivateOrder(social).IndexOf(social.me) + 1,
 					["classPoint"] = classmates.Sum(p => p.contribution) + social.me.contribution, ["privatePoint"] = social.me.contribution,
-					["classMaxRanking"] = 0, ["maxRanking"] = 0, ["bestRecordRanking"] = 0,
+					["classMaxRanking"] = account.best_class_rank, ["maxRanking"] = account.best_private_rank, ["bestRecordRanking"] = account.best_record_rank,
 					["bestHitMagnification"] = prophecy.best_ods, ["loginCnt"] = AccountOf(q).logins, ["bigArcanaFound"] = false, ["information"] = "",
-					["weekly_info"] = new JsonObject { ["startDate"] = Today(0), ["endDate"] = Today(6), ["hitrate"] = (int)Math.Round(100 * (double)week["hitaverage"]), ["successtimes"] = 0,
+					["weekly_info"] = new JsonObject { ["startDate"] = Today(0), ["endDate"] = Today(6), ["hitrate"] = (int)Math.Round(100 * (double)week["hitaverage"]), ["successtimes"] = (int)week["confidenceHitCount"],
 						["nowRecord"] = (int)week["ranking"] },
 					["moonFragmentArtemisGacha"] = ArtemisSummonCost, ["amethystRareGacha"] = RareSummonCost, ["ticketNormalGacha"] = NormalSummonCost, ["rareGachaCnt"] = AccountOf(q).rare_summons,
 				};
@@ -222,13 +227,19 @@ namespace GameServer
 			});
 			Route("story/todayPrint", q =>
 			{
-				// An achieved challenge's reward (100 gold) is paid as the print is shown: this answer still shows it untaken,
-				// so the sheet opens on it, and sends the new balance; later answers show it taken.
+				// An achieved challenge's reward (100 gold, and as much again on the special day) is paid and the story part it
+				// opens opened as the print is shown: this answer still shows it untaken, so the sheet opens on it, and sends the
+				// new balance; later answers show it taken.
 				Player account = AccountOf(q);
 				JsonArray print = Prints(account);
 				int total_gold = 0;
 				for (int i = 0; i < account.print.Length; i++)
-					if (account.print[i] == 1 && !account.print_rewarded[i]) { account.print_rewarded[i] = true; total_gold = account.gold += 100; }
+					if (account.print[i] == 1 && !account.print_rewarded[i])
+					{
+						account.print_rewarded[i] = true;
+						total_gold = account.gold += 100 + PrintBonus(account);
+						if (account.print_story[i] != default) account.stories_opened.Add(account.print_story[i]);
+					}
 				return new JsonObject
 				{
 					["date"] = Today(0), ["print"] = print, ["reward"] = new JsonObject { ["totalAmethyst"] = 0, ["totalGold"] = total_gold }, ["story"] = new JsonArray(),
@@ -284,13 +295,16 @@ namespace GameServer
 			}).ToArray());
 		}
 
+		/// <summary>What the print's day adds to each reward: as much again on the special day (its sheet's x2), else nothing.</summary>
+		static int PrintBonus(Player account) { return account.print_day == 0 ? 100 : 0; }
+
 		static JsonArray Prints(Player account)
 		{
 			return new JsonArray(account.print.Select((achieved, i) => (JsonNode)new JsonObject
 			{
 				["id"] = i + 1, ["challengeId"] = RoomChallenges[i], ["note"] = "課題" + (i + 1), ["detail"] = "今日の課題", ["achieved"] = achieved,
-				["rewardType"] = 2, ["rewardQuantity"] = 100, ["rewardAddQuantity"] = 0, ["getRewardFlag"] = account.print_rewarded[i] ? 1 : 0, ["openStoryFlag"] = 0,
-				["refillFlag"] = 0, ["type"] = 0, ["specialPrintDay"] = 0,
+				["rewardType"] = 2, ["rewardQuantity"] = 100, ["rewardAddQuantity"] = PrintBonus(account), ["getRewardFlag"] = account.print_rewarded[i] ? 1 : 0,
+				["openStoryFlag"] = account.print_story[i] != default ? 1 : 0, ["refillFlag"] = 0, ["type"] = 0, ["specialPrintDay"] = account.print_day,
 			}).ToArray());
 		}
 	}

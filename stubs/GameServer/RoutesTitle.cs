@@ -44,6 +44,10 @@ namespace GameServer
 			("rule_texture", ""),
 		};
 
+		/// <summary>The launcher's news login sends (launcher_info): the pages (the launcher's page numbers) each shows on,
+		/// its text and priority (none today).</summary>
+		public readonly List<(int[] pages, string message, int priority)> launcher_news = new List<(int[] pages, string message, int priority)>();
+
 		/// <summary>The highest level an account reaches.</summary>
 		public const int MaxLevel = 99;
 
@@ -54,8 +58,8 @@ namespace GameServer
 		{
 			var rows = new JsonArray();
 			for (int level = 1, total = 0; level <= MaxLevel + 1; total += LevelStep(++level))
-				rows.Add(new JsonObject { ["level"] = level, ["total_exp"] = total, ["exp"] = LevelStep(level), ["max_pp"] = LevelPp(level), ["max_mp"] = 10, ["max_bet"] = 10, ["protection"] = LevelProtection,
-					["skills"] = level == 1 ? new JsonArray(PlayerSkill) : new JsonArray() });
+				rows.Add(new JsonObject { ["level"] = level, ["total_exp"] = total, ["exp"] = LevelStep(level), ["max_pp"] = LevelPp(level), ["max_mp"] = 10, ["max_bet"] = 10,
+					["amethest"] = LevelAmethyst(level - 1, level), ["protection"] = LevelProtection, ["skills"] = level == 1 ? new JsonArray(PlayerSkill) : new JsonArray() });
 			return rows.ToJsonString();
 		}
 
@@ -65,6 +69,8 @@ namespace GameServer
 		/// <summary>A level's row of the level table: the exp of the step to it, and its PP limit.</summary>
 		static int LevelStep(int level) { return 100 * (level - 1); }
 		static int LevelPp(int level) { return 11 + level; }
+		/// <summary>The amethyst the levels after from up to to give (the level table's column; 5 each, none at level 1).</summary>
+		static int LevelAmethyst(int from, int to) { return 5 * (Math.Max(1, to) - Math.Max(1, from)); }
 
 		/// <summary>The text bank (game_message_list): the texts the jobs' screens look up, by scene and tag.</summary>
 		static string GameMessages()
@@ -352,7 +358,8 @@ namespace GameServer
 				["sendFreeGachaTicket"] = 0, ["sendFreeRideTicket"] = 0, ["user_info"] = user_info,
 				["banner_info"] = new JsonArray(new JsonObject { ["big"] = Notice.big, ["small"] = Notice.small, ["summon"] = Notice.summon, ["type"] = 0, ["url"] = "" }, EventBanner(2), EventBanner(4)), ["personal_info"] = new JsonObject { ["sex"] = p.personal_sex, ["birthday"] = p.birthday == "" ? null : p.birthday },	// none yet: null, as the profile reads it
 				["user_arcana"] = new JsonArray(p.arcana.Values.Select(a => (JsonNode)ArcanaJson(a)).ToArray()), ["user_big_arcana"] = new JsonArray(),
-				["launcher_info"] = new JsonArray(), ["firstLoginFlag"] = first, ["today_fortune"] = fortune, ["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
+				["launcher_info"] = new JsonArray(launcher_news.Select((n, i) => (JsonNode)new JsonObject { ["index"] = i + 1, ["bigarcanaFlag"] = false, ["priority"] = n.priority,
+					["message"] = n.message, ["type"] = 0, ["page"] = new JsonArray(n.pages.Select(page => (JsonNode)page).ToArray()) }).ToArray()), ["firstLoginFlag"] = first, ["today_fortune"] = fortune, ["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
 				["eventPrintCount"] = p.event_prints,
 			};
 			// Each limited summon's banner (RoutesShop), which its summon screen shows.
