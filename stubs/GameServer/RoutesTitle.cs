@@ -24,7 +24,7 @@ namespace GameServer
 			("game_message_list", GameMessages()),
 			("ArcanaData", "[]"),	// built at master/getData from the server's state (MasterData.cs)
 			("SkillData", SkillMaster),
-			("UserParameter", UserParameters()),
+			("UserParameter", "[]"),	// built at master/getData from the server's state (level_protection)
 			("SuitData", SuitMaster()),
 			("ArcanaExpTable", ExpMaster()),
 			("ArcanaRankTable", RankMaster()),
@@ -52,19 +52,19 @@ namespace GameServer
 		public const int MaxLevel = 99;
 
 		/// <summary>The level table (UserParameter): row i is level i + 1, with the total exp that reaches it, the exp of
-		/// the step to it, its stats and the skills it gives (level 1 the player's magic attack). The client reads the row after an
-		/// account's level for its next step, so the rows run to MaxLevel + 1.</summary>
-		static string UserParameters()
+		/// the step to it, its stats (the protection the server's level_protection) and the skills it gives (level 1 the player's
+		/// magic attack). The client reads the row after an account's level for its next step, so the rows run to MaxLevel + 1.</summary>
+		static string UserParameters(int protection)
 		{
 			var rows = new JsonArray();
 			for (int level = 1, total = 0; level <= MaxLevel + 1; total += LevelStep(++level))
 				rows.Add(new JsonObject { ["level"] = level, ["total_exp"] = total, ["exp"] = LevelStep(level), ["max_pp"] = LevelPp(level), ["max_mp"] = 10, ["max_bet"] = 10,
-					["amethest"] = LevelAmethyst(level - 1, level), ["protection"] = LevelProtection, ["skills"] = level == 1 ? new JsonArray(PlayerSkill) : new JsonArray() });
+					["amethest"] = LevelAmethyst(level - 1, level), ["protection"] = protection, ["skills"] = level == 1 ? new JsonArray(PlayerSkill) : new JsonArray() });
 			return rows.ToJsonString();
 		}
 
 		/// <summary>The protection every row of the level table gives (the battle's helper comes at 25 % plus 0.05 % of it).</summary>
-		public const int LevelProtection = 10;
+		public int level_protection = 10;
 
 		/// <summary>A level's row of the level table: the exp of the step to it, and its PP limit.</summary>
 		static int LevelStep(int level) { return 100 * (level - 1); }
@@ -191,6 +191,7 @@ namespace GameServer
 			{
 				JsonArray arcana = ArcanaMaster();
 				MasterFile("ArcanaData", arcana.ToJsonString());
+				MasterFile("UserParameter", UserParameters(level_protection));
 				CardFiles(arcana);
 				// The pictures, with their depth maps, of the clothes the accounts hold or wear (0: an empty slot).
 				lock (players)

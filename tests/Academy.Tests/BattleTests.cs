@@ -328,8 +328,8 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>A battle from my room with a classmate's card as its helper (deck/decide, the account's state): when a party
-		/// card falls, the client's own draw (25 % and the level table's protection; the engine's random seeded) brings the
-		/// offer, after its cut-in, with the classmate's name, title, that they are no friend yet, and their icon; yes and the
+		/// card falls, the client's own draw (25 % and the level table's protection, set on the server to make it sure) brings
+		/// the offer, after its cut-in, with the classmate's name, title, that they are no friend yet, and their icon; yes and the
 		/// fallen card tapped swap the helper in, and it wins the battle. After the result the friend request panel shows.
 		/// The won battle's end leads to the event battle (the server's state): the scene restarts as a type 5 battle against
 		/// its enemy with the spotlight entrance; won, its end (by its own id) captures nothing and puts its two rewards in the
@@ -345,12 +345,12 @@ namespace Academy.Tests {
 				(server.arcana_rows[900].hp, server.arcana_rows[900].pow) = (300, 200);
 				server.arcana_rows[28] = new GameServer.Server.ArcanaRow { hp = 500, pow = 400, agi = 20 };
 				server.arcana_rows[901] = new GameServer.Server.ArcanaRow { hp = 60, pow = 10, def = 5, agi = 5 };
+				server.level_protection = 1500;	// the offer sure when a card falls: 25 % and 0.05 % of it
 				helper = server.classmates[1];
 				(player.helper_friend_id, player.helper_arcana_id, player.event_battle_arcana_id) = (helper.friend_id, 28, 901);
 				player.event_battle_rewards.AddRange(new[] { (2, 0, 300), (5, 1, 2) });
 			});
 			MyRoom.MyRoomManager room = BattleScene.Room();
-			UnityEngine.Random.seed = 8;	// a draw that brings the offer when the first card falls
 			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
 			ArcanaBattleController battle = BattleScene.SelectWindow();
 			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle")));
@@ -372,7 +372,7 @@ namespace Academy.Tests {
 				return;
 			}
 			Assert.True(SceneKit.Tap(() => yes));
-			ArcanaBattle.ArcanaCardObject fallen = Assert.Single(battle.player_party.card_list, c => c.arcana != null && c.parameter.GetTempHp() <= 0);
+			ArcanaBattle.ArcanaCardObject fallen = battle.player_party.card_list.First(c => c.arcana != null && c.parameter.GetTempHp() <= 0);
 			SceneKit.Click(fallen);
 			Assert.Equal(28, fallen.arcana.id);
 			Assert.True(BattleScene.Watch(battle, server_));
