@@ -120,9 +120,6 @@ namespace Academy.Tests {
 		/// Animator running the scene's controller asset (Graph) and the prefabs its fields name, and the
 		/// GameSystemInitializer, woken in that order as the scene file does.</summary>
 		public static void RegisterArcanaBattle() {
-			// The prefab assets the controller's fields name, loaded with the scene's first load and kept (an event battle's
-			// restart loads the scene again with no battle container until the controller loads its save).
-			var prefabs = new Dictionary<string, Component>();
 			Engine.RegisterScene(Common.SceneName.ArcanaBattle.ToString(), () => {
 				GameObject ui_root = Host.UiRoot(typeof(UIPanel));
 				SceneKit.Atlases(ui_root.transform, "Common", "Battle");
@@ -139,8 +136,7 @@ namespace Academy.Tests {
 				go.GetComponent<Animator>().runtimeAnimatorController = Graph();
 				foreach (var f in typeof(ArcanaBattleController).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
 					if (f.Name.EndsWith("_prefab_") && typeof(BattleObjectBase).IsAssignableFrom(f.FieldType))
-						Host.Set(controller, f.Name, prefabs.TryGetValue(f.Name, out Component prefab) ? prefab
-							: prefabs[f.Name] = Prefab(f.FieldType.Name, typeof(UIPanel), f.FieldType).GetComponent(f.FieldType));
+						Host.Set(controller, f.Name, Prefab(f.FieldType.Name, typeof(UIPanel), f.FieldType).GetComponent(f.FieldType));
 				Host.Set(controller, "movie_player_prefab_", SceneKit.Prefab(RoomScene.Wire, "MoviePlayer", null, typeof(MoviePlayer)).GetComponent<MoviePlayer>());
 				Host.Set(controller, "screen_button_prefab_", SceneKit.Prefab(RoomScene.Wire, "ScreenButton", null, typeof(UISprite), typeof(BoxCollider), typeof(UI.DecisionButton)));
 				foreach (string material in new[] { "material_main", "material_eff", "material_eff_gray", "material_major", "material_start", "material_end", "material_common", "material_arcana_book" })
@@ -434,11 +430,12 @@ namespace Academy.Tests {
 				? SceneKit.Get<Component>(battle.meter, "victoty_meter_button_") : null;
 		}
 
-		/// <summary>The result screens: stops the capture roulette, closes the capture result and the mix, skips the
-		/// experience's gauges and closes it once they have run; the battle then leaves for the scene it came from.</summary>
+		/// <summary>The result screens: stops the capture roulette (a sure capture's stops by itself), closes the capture
+		/// result and the mix, skips the experience's gauges and closes it once they have run; the battle then leaves for the
+		/// scene it came from.</summary>
 		public static bool Result(ArcanaBattleController battle) {
 			ResultObject result = battle.result;
-			return SceneKit.Tap(() => SceneKit.Get<Component>(result, "roulette_stop_button_"))
+			return (AppGameData.temporary.arcana_battle_container.battle_environment.capture >= 100 || SceneKit.Tap(() => SceneKit.Get<Component>(result, "roulette_stop_button_")))
 				&& SceneKit.Tap(() => SceneKit.Get<GameObject>(result, "capture_panel_").activeSelf ? SceneKit.Get<Component>(result, "capture_button_")
 					: SceneKit.Get<GameObject>(result, "not_capture_panel_").activeSelf ? SceneKit.Get<Component>(result, "not_capture_button_") : null)
 				&& (!Engine.RunUntil(() => SceneKit.Get<GameObject>(result, "mix_panel_").activeSelf || SceneKit.Get<GameObject>(result, "exp_panel_").activeSelf, 300)
