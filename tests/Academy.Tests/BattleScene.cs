@@ -345,6 +345,16 @@ namespace Academy.Tests {
 							SceneKit.Get<List<UILabel>>(param, list).Add(label.GetComponent<UILabel>());
 						}
 				}
+				if (o is BattleSupportObject support) {
+					// The offer's yes and no on its confirmation, the selection's cancel on the selection (saved hidden); the cut-in
+					// effect turns itself off when its particles have ended.
+					object relief = SceneKit.Get<object>(support, "relief_");
+					foreach (var (button, parent) in new[] { ("support_select_ok", "support_obj"), ("support_select_cancel", "support_obj"), ("arcana_select_cancel", "support_select_obj") })
+						SceneKit.Get<Component>(relief, button).transform.parent = SceneKit.Get<GameObject>(relief, parent).transform;
+					SceneKit.Get<GameObject>(relief, "support_select_obj").SetActive(false);
+					GameObject effect = SceneKit.Get<GameObject>(relief, "support_effect");
+					Host.Set(effect.AddComponent<Common.ParticleEndFalse>(), "particle_", effect.AddComponent<ParticleSystem>());
+				}
 				if (o is Popup.AmethystBuyMenuPop menu)
 					// The continue panel's amethyst menu asks the age with the shop's age popup.
 					ShopScene.AgePopup(SceneKit.Get<Shop.AccountingAgePopup>(menu, "accounting_age_"));
