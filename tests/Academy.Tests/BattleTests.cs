@@ -118,8 +118,8 @@ namespace Academy.Tests {
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 
-		/// <summary>A battle from my room's battle menu: the server starts it for 8 PP, the battle scene loads, the best deck is
-		/// chosen on its button (the deck decision refreshes the player's arcanas from the server), the player's skill is
+		/// <summary>A battle from my room's battle menu: the server starts it for 8 PP, the battle scene loads, the just deck's
+		/// button shows beside the best deck's, the best deck is chosen on its button (the deck decision refreshes the player's arcanas from the server), the player's skill is
 		/// used from the skill list in the first round (its MP given back by the next round's watch, skill 1), the states play
 		/// the turns with the Lua rules (25 a hit, 30 a critical one: the enemy's 100 HP fall by 75 to 90 in the first round)
 		/// until the enemy falls; the end is sent and the server records it; the result screens mix the captured enemy into
@@ -268,7 +268,7 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>A battle lost: against an enemy too strong for the deck (a major card the server names, 777, its art and
-		/// movies served with its master row; the deck picked by hand, a slot left empty, a resting card in it healed for 30
+		/// movies served with its master row; the deck selection's ratings, warning, beginner battles and weekly mark; the deck picked by hand, a slot left empty, a resting card in it healed for 30
 		/// amethyst, another too short of amethyst for it) the party falls, a continue without
 		/// the amethyst for it is refused with the shop's offer; the offer taken, a pack bought, the continue goes through; the
 		/// party falls again, the player declines to continue, the battle ends as left (battle/end's escapedFlag) and the server
@@ -347,7 +347,7 @@ namespace Academy.Tests {
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 
-		/// <summary>After a skill item (of two held) and a prophecy the command bar shows again while the turn plays: a "watch"
+		/// <summary>A level-2 player's skill list holds both levels' skills. After a skill item (of two held) and a prophecy the command bar shows again while the turn plays: a "watch"
 		/// tap on it then (its command selection over) starts nothing, and the battle plays on to its end, where the server
 		/// takes off the item used. The enemy's beauty and speed, and the captured card's stats, are its master row's; its
 		/// skill, a sure poisoning, takes 1 HP of the ally it lands on at the turn's end (the chunk's GetPoisonDamage). Its

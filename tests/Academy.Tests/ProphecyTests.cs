@@ -335,7 +335,7 @@ namespace Academy.Tests {
 
 		/// <summary>A confident hit that two classmates rode on: the show pays out at twice the odds (as it shows them) and
 		/// the riders' bonus (x1.2 for two), the player gains the result's exp (5 short of level 2 before: a level up, on the
-		/// server as here, its popup telling the level table's amethyst, which the server pays), the result is reported (the
+		/// server as here, its popup telling the level table's amethyst, which the server pays, then the skill level 2 brings), the result is reported (the
 		/// server credits the payout and counts the hit: a run of two after an earlier hit, at better odds than its) and the
 		/// prophecy's enemy is fought.</summary>
 		[Fact]
