@@ -451,6 +451,8 @@ namespace Academy.Tests {
 			Assert.True(BattleScene.Result(battle));
 			ResultObject result = battle.result;
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(result, "friend_yes_button_")));
+			// Its yes asks the helper's classmate to be a friend.
+			Assert.True(Engine.RunUntil(() => server_.Social(new System.Text.Json.Nodes.JsonObject { ["sessionId"] = GameConfig.SessionID }).sent.Contains(helper.friend_id), 300));
 
 			// The event battle: the scene again, its enemy brought in by the spotlight (its search light's sound).
 			Engine.Log.Clear();

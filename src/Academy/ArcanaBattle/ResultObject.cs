@@ -309,6 +309,10 @@ namespace Academy.ArcanaBattle
 		void PushFriendYes(int flag)
 		{
 			OpenPanel(null);
+			// The request goes to the battle's friend as the class room sends one (friend/request); the flow goes on meanwhile.
+			API.FriendRequestAPI api = new API.FriendRequestAPI(this);
+			api.SetPostParam(new API.FriendRequestAPI.PostData { targetFriendId = AppGameData.temporary.arcana_battle_container.friend_data.friendId });
+			StartCoroutine(api.RequestToPost());
 			if (push_friend != null) {
 				push_friend(true);
 			}
