@@ -274,6 +274,7 @@ namespace Academy
 					GameSystem.user.user_info.opend_major_info = true;
 					ok_button_.SetDelegate(PushOkButton);
 					ok_button_.gameObject.SetActive(true);
+					ok_button_.ResetLayer();
 					gameObject.SetActive(true);
 					ActiveBattleButton(false);
 					jack_label_.text = GameTextBank.GameTextList.GetTable(manager_.TextBankSceneName, "MYROOM_JACK_TEXT_03").text;

@@ -83,7 +83,7 @@ namespace GameServer
 		}
 
 		/// <summary>The major cards the server names (its rows and the battle's enemy), in their rows' order.</summary>
-		List<int> MajorIds() { return arcana_rows.Keys.Append(battle_enemy_arcana_id).Where(id => id > Suits * Numbers * Ranks).Distinct().OrderBy(id => id).ToList(); }
+		List<int> MajorIds() { return arcana_rows.Keys.Append(battle_enemy_arcana_id).Append(great_arcana?.arcana_id ?? 0).Where(id => id > Suits * Numbers * Ranks).Distinct().OrderBy(id => id).ToList(); }
 
 		/// <summary>A card's suit, number and rank by its id, from 1 as the server's cards give them, as its arcana row has
 		/// them: a minor card's from (id - 1) / Ranks (its suit row) and (id - 1) % Ranks; a major card's suit after the

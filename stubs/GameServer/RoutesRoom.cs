@@ -154,7 +154,7 @@ namespace GameServer
 					["successHitRate"] = 0.0, ["totalBattle"] = AccountOf(q).battles.Count, ["arcanaCaptureCnt"] = AccountOf(q).battles.Values.Count(b => b.captured), ["classRanking"] = ClassId, ["privateRanking"] = PrivateOrder(social).IndexOf(social.me) + 1,
 					["classPoint"] = classmates.Sum(p => p.contribution) + social.me.contribution, ["privatePoint"] = social.me.contribution,
 					["classMaxRanking"] = 0, ["maxRanking"] = 0, ["bestRecordRanking"] = 0,
-					["bestHitMagnification"] = prophecy.best_ods, ["loginCnt"] = AccountOf(q).logins, ["bigArcanaFound"] = false, ["information"] = "",
+					["bestHitMagnification"] = prophecy.best_ods, ["loginCnt"] = AccountOf(q).logins, ["bigArcanaFound"] = great_arcana != null, ["bigArcana"] = GreatArcanaInfo(), ["information"] = "",
 					["weekly_info"] = new JsonObject { ["startDate"] = Today(0), ["endDate"] = Today(6), ["hitrate"] = (int)Math.Round(100 * (double)week["hitaverage"]), ["successtimes"] = 0,
 						["nowRecord"] = (int)week["ranking"] },
 					["moonFragmentArtemisGacha"] = 0, ["amethystRareGacha"] = 0, ["ticketNormalGacha"] = 0, ["rareGachaCnt"] = AccountOf(q).rare_summons,

@@ -130,12 +130,14 @@ namespace GameServer
 					["degreeName"] = TitleName(p == s.me ? title : 1), ["introduction"] = p.introduction, ["isFriend"] = s.friends.Contains(p.friend_id),
 				}).ToArray());
 				long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+				var schedule = new JsonObject { ["startTime"] = now, ["endTime"] = now + 7 * 86400, ["blurTime"] = now, ["nowBattle"] = false, ["nowTime"] = now, ["koUserId"] = -1, ["foundUserId"] = -1 };
+				GreatArcanaSchedule(schedule);
 				return new JsonObject
 				{
 					["classId"] = ClassId, ["colorId"] = 1, ["classRankId"] = 1, ["rank"] = ClassId, ["privateRank"] = private_rank,
 					["dispClassRank"] = ClassId, ["dispPrivateRank"] = private_rank, ["contribution"] = s.me.contribution, ["classTotal"] = ClassTotal,
 					["bigArcanaPoint"] = classmates.Sum(p => p.contribution) + s.me.contribution, ["users"] = users, ["graduatingClass"] = AccountOf(q).term,
-					["schedules"] = new JsonArray(new JsonObject { ["startTime"] = now, ["endTime"] = now + 7 * 86400, ["blurTime"] = now, ["nowBattle"] = false, ["nowTime"] = now, ["koUserId"] = -1, ["foundUserId"] = -1 }),
+					["schedules"] = new JsonArray(schedule),
 				};
 			});
 			// Class ranking: class k has the k-th most points; the player's class is ClassId, its points its members'
@@ -167,17 +169,18 @@ namespace GameServer
 				}).ToArray());
 				return new JsonObject { ["ranks"] = ranks, ["summaryTime"] = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss"), ["maxRank"] = order.Count };
 			});
-			// The class's battles against the week's major arcana, latest first: each member who has contributed attacked it
-			// (result type 2), dealing their contribution in damage; another class's log is empty.
+			// The class's battles against the week's major arcana, latest first: the great arcana's battles (GreatArcanaLogs),
+			// then each member who has contributed attacked it (result type 2), dealing their contribution in damage; another
+			// class's log is empty.
 			Route("class/classRankingLog", q =>
 			{
 				bool mine = (Data(q)["classId"]?.GetValue<int>() ?? ClassId) == ClassId;
 				string arcana = MajorArcana[DateTime.Today.DayOfYear / 7 % MajorArcana.Length].name;
-				var logs = new JsonArray(PrivateOrder(Social(q)).Where(p => mine && p.contribution > 0).Select((p, i) => (JsonNode)new JsonObject
+				var logs = new JsonArray((mine ? GreatArcanaLogs() : new JsonNode[0]).Concat(PrivateOrder(Social(q)).Where(p => mine && p.contribution > 0).Select((p, i) => (JsonNode)new JsonObject
 				{
 					["userName"] = p.name, ["arcanaName"] = arcana, ["level"] = p.level, ["result"] = new JsonObject { ["type"] = 2, ["damage"] = p.contribution },
 					["actionTime"] = DateTime.Now.AddHours(-i - 1).ToString("yyyy-MM-dd HH:mm"), ["userId"] = p.user_id,
-				}).ToArray());
+				})).ToArray());
 				return new JsonObject { ["classRankingLogs"] = logs };
 			});
 			Route("class/tweet", q => new JsonObject

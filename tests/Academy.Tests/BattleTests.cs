@@ -325,6 +325,34 @@ namespace Academy.Tests {
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 
+		/// <summary>The great arcana (battle type 2), the class's on the server (its master row, HP and turn limit; found by a
+		/// classmate): my room's battle menu shows its appearance (the jack's text and OK button, the alarm), the class's
+		/// schedule shows it invading.</summary>
+		[Fact]
+		public void TheGreatArcanaAppearsInMyRoomAndTheClass() {
+			server_ = RoomScene.Boot(folder_.path, (server, player) => {
+				BattleScene.Account(server, player);
+				server.arcana_rows[901] = new GameServer.Server.ArcanaRow { hp = 120, pow = 40, def = 10, agi = 5 };
+				server.great_arcana = new GameServer.Server.GreatArcana { arcana_id = 901, hp = 80, max_hp = 120, turns = 3, found_by = server.classmates[0].user_id };
+			});
+			var shown = new System.Collections.Generic.List<string>();
+			MyRoom.MyRoomManager room = RoomScene.LoadRoom(shown.Add);
+			Assert.Equal(new[] { "A great arcana has appeared!" }, shown);
+			MyRoom.MyRoomBattleMenu menu = room.myroom_menu_.myroom_battle_menu;
+			Assert.Equal("The great arcana is waiting for you.", menu.jack_label.text);
+			Assert.NotNull(SceneKit.Get<Transform>(menu, "alarm_trans_"));
+			Assert.Equal((80, 901, true), (GameSystem.user.user_info.bigArcanaHp, GameSystem.user.user_info.bigArcanaId, GameSystem.user.user_info.bigArcanaFound));
+
+			// The class's schedule: the great arcana found (by the classmate) and invading.
+			SocialTests.EnterClassRoom();
+			var controller = (ClassRoom.ClassRoomController)GameSystem.scene_controller;
+			ClassRoom.ClassScheduleList schedule = controller.detail.class_schedule_list;
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<UI.ButtonTemplate>(controller.detail, "schedule_button_"), () => SceneKit.Get<Common.ScaleCurveAnimation>(schedule, "scale_animation_").enabled));
+			ClassRoom.ScheduleItem slot = SceneKit.Get<System.Collections.Generic.List<ClassRoom.ScheduleItem>>(schedule, "schedule_item_list_")[0];
+			Assert.Equal("classroom_invation", SceneKit.Get<UISprite>(slot, "status_sprite_").spriteName);
+			Assert.Equal(0, Engine.ExceptionCount);
+		}
+
 		[Fact]
 		public void TheServersStacksBecomeTheTurnsTheBattlePlays() {
 			// A major battle's rv2 (deck/decide, battle/end), read as APIBase reads it: a party attack with a

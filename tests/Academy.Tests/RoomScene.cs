@@ -95,16 +95,16 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>Loads the MyRoom scene as the launcher's room button does and settles it (Settle).</summary>
-		public static Academy.MyRoom.MyRoomManager LoadRoom() {
+		public static Academy.MyRoom.MyRoomManager LoadRoom(Action<string> major = null) {
 			RegisterMyRoom();
 			GameSystem.scene_manager.NextScene((int)SceneName.MyRoom);
-			return Settle();
+			return Settle(major);
 		}
 
 		/// <summary>Runs the room loading and taps through its login windows (today's fortune when login brought one,
-		/// notice, the term's ranking result when login brought one, released title, today's print); returns the room's
-		/// manager once the room is in its main state.</summary>
-		public static Academy.MyRoom.MyRoomManager Settle() {
+		/// notice, the term's ranking result when login brought one, released title, today's print, the great arcana's
+		/// windows); returns the room's manager once the room is in its main state.</summary>
+		public static Academy.MyRoom.MyRoomManager Settle(Action<string> major = null) {
 			Academy.MyRoom.MyRoomState state = null;
 			Academy.MyRoom.MyRoomManager manager = null;
 			if (!Engine.RunUntil(() => (state = UnityEngine.Object.FindObjectOfType<Academy.MyRoom.MyRoomState>()) != null
@@ -119,7 +119,17 @@ namespace Academy.Tests {
 			}
 			SceneKit.Tap(() => SceneKit.Get<Component>(manager.degree_pop, "ok_button_"));
 			SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<Academy.DailyPrint.DailyPrintObject>() is Component sheet ? SceneKit.Get<Component>(sheet, "back_button_") : null);
-			return Engine.RunUntil(() => state.mainState is Academy.MyRoom.MyRoomState.MainState, 3000) ? manager : null;
+			// A great arcana's appearance, or its defeat (its popup first), holds the room on the battle menu's jack until its
+			// OK button is tapped: major gets each text shown before the tap.
+			Component ok = SceneKit.Get<Component>(manager.myroom_menu_.myroom_battle_menu, "ok_button_");
+			Func<Academy.Popup.Popup> popup = () => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>();
+			while (Engine.RunUntil(() => state.mainState is Academy.MyRoom.MyRoomState.MainState || SceneKit.Ready(ok) || popup() != null, 3000)
+				&& !(state.mainState is Academy.MyRoom.MyRoomState.MainState)) {
+				major?.Invoke(popup() != null ? SceneKit.PopupText() : manager.myroom_menu_.myroom_battle_menu.jack_label.text);
+				if (popup() != null) SceneKit.TapPopup(() => popup() == null);
+				else SceneKit.Tap(() => ok, () => !ok.gameObject.activeInHierarchy);
+			}
+			return state.mainState is Academy.MyRoom.MyRoomState.MainState ? manager : null;
 		}
 
 		/// <summary>The present box prefab the Other scene spawns: rows from the present prefab, the mixing prefab
@@ -268,6 +278,9 @@ namespace Academy.Tests {
 			SceneKit.Get<System.Collections.Generic.List<Transform>>(clothes, "item_status_list_").AddRange(new[] { new GameObject("params").transform, new GameObject("paramsText").transform });
 			// The battle menu's buttons (back, battle, reserved battles).
 			Items<Academy.UI.DecisionButton>(SceneKit.Get<Academy.MyRoom.MyRoomBattleMenu>(script, "myroom_battle_menu_script_"), "battle_button_push_", 3);
+			// The great arcana's alarm effect it spawns, its sorting order set on it.
+			Host.Set(SceneKit.Get<Academy.MyRoom.MyRoomBattleMenu>(script, "myroom_battle_menu_script_"), "major_arcana_alarm_trans_",
+				SceneKit.Prefab(Wire, "MajorArcanaAlarm", null, typeof(Academy.Common.EffectDepthSet)).transform);
 			// Its special event part (login's event banner wakes it): its state machine points back at it, as the prefab wires them.
 			var event_part = SceneKit.Get<Component>(SceneKit.Get<Academy.MyRoom.MyRoomBattleMenu>(script, "myroom_battle_menu_script_"), "spev_Ctrl_");
 			Host.Set(SceneKit.Get<Component>(event_part, "state_"), "scene_controller_", event_part);

@@ -42,6 +42,9 @@ namespace Academy.Tests {
 			SceneKit.Get<SNSButton>(SceneKit.Get<ClassSNS>(controller, "sns_prefab_"), "facebook_button_").snsType = SNSButton.SNSType.Facebook;
 			Host.Set(controller, "character_detail_controller_prefab_", SceneKit.CharacterDetailPrefab(SocialScene.Complete).GetComponent<CharacterDetailController>());
 			ShopScene.CsLog(go.transform);	// the scene's CS log, which its share buttons find
+			// The detail's schedule window holds a slot for the week's battle.
+			ClassScheduleList schedules = SceneKit.Get<ClassScheduleList>(SceneKit.Get<ClassDetail>(controller, "detail_prefab_"), "class_schedule_list_");
+			SceneKit.Get<List<ScheduleItem>>(schedules, "schedule_item_list_").Add(SceneKit.Object("schedule0", schedules.transform, typeof(ScheduleItem)).GetComponent<ScheduleItem>());
 			Host.Fill(controller, go.transform);
 			SocialScene.Complete(go);
 			return controller;
@@ -189,7 +192,7 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>Opens the class room and waits for its member list, whose taps are wired once its print check ends.</summary>
-		static ClassRoomState EnterClassRoom() {
+		internal static ClassRoomState EnterClassRoom() {
 			SceneKit.Register(SceneName.ClassRoom, BuildClassRoom, true);
 			GameSystem.scene_manager.NextScene((int)SceneName.ClassRoom);
 			ClassRoomState state = null;
