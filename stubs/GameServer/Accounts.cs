@@ -93,6 +93,8 @@ namespace GameServer
 			public Dictionary<int, BattleInPlay> battles = new Dictionary<int, BattleInPlay>();
 			public BattleInPlay battle;
 			public List<int> deck = new List<int>();
+			/// <summary>The great arcanas captured, by arcana id (login's user_big_arcana; their cards among arcana, RoutesGreatArcana).</summary>
+			public List<int> big_arcana = new List<int>();
 		}
 
 		/// <summary>The seconds one PP takes to come back.</summary>

@@ -66,7 +66,7 @@ namespace GameServer
 		/// <summary>Puts in the CDN, and lists, at master/getData (the rows follow the server's state): the art of every
 		/// arcana row of the master data (in Atlas_Android.cpk), and the movies that the rows a battle sets against the
 		/// player name (start, wait, effect; loose files): the major rows the server names (its arcana_rows and the
-		/// battle's enemy) and the prophecies' enemies. Only the battle's enemy plays them; the client falls back to its
+		/// battle's enemy) and the prophecies' enemies, and their name plates. Only the battle's enemy plays them; the client falls back to its
 		/// own for a minor card's that is not there (ArcanaBattle_State_Initialize.MovieCheck), and the download lists
 		/// every loose file, so the minor cards' other movies are not served.</summary>
 		void CardFiles(JsonArray rows)
@@ -74,6 +74,9 @@ namespace GameServer
 			var atlas = new Dictionary<string, byte[]>(atlas_);
 			foreach (string art in CardArt(rows)) atlas[art] = new byte[] { 0 };
 			var files = new Dictionary<string, byte[]> { ["Atlas_Android.cpk"] = Cpk(atlas.Select(f => (f.Key, System.Text.Encoding.UTF8.GetString(f.Value))).ToArray()) };
+			// The major rows' name plates, which a great arcana's battle shows by its id (majorname.cpk).
+			files["majorname.cpk"] = Cpk(rows.Where(r => (int)r["suit"] >= Suits * Numbers)
+				.SelectMany(r => new[] { "Arcananame_", "ArcanaNickname_", "ArcanaCardname_" }.Select(n => (n + ((int)r["id"]).ToString("D5") + ".png", "\0"))).ToArray());
 			var enemies = prophecies.Select(p => ProphecyEnemyArcana(p.id)).ToList();
 			foreach (JsonNode row in rows.Where(r => (int)r["suit"] >= Suits * Numbers || enemies.Contains((int)r["id"])))
 				foreach (string movie in new[] { "start_movie", "wait_movie", "effect_movie" }) files[(string)row[movie]] = new byte[] { 0 };
@@ -118,7 +121,7 @@ namespace GameServer
 			// Every skill's script is the same blank one (its hits' damage shown, then the turn goes on): skill 0's, served
 			// under the names of the master data's skills and of the battle's fixed skills (ArcanaBattleSkill.SkillIDtoLuaFileName).
 			if (cdn_files_.TryGetValue("ArcanaBattle/skill/skill_000.lua", out byte[] skill_script))
-				foreach (string skill in new[] { AttackSkill, PlayerSkill, PoisonSkill, ItemSkill }.Select(id => "skill_" + id.ToString("D3")).Concat(new[] { "StatusAdmire", "AutoSelfRecover", "Survival", "SpecialSkill" }))
+				foreach (string skill in new[] { AttackSkill, PlayerSkill, PoisonSkill, ItemSkill }.Select(id => "skill_" + id.ToString("D3")).Concat(new[] { "StatusAdmire", "AutoSelfRecover", "Survival", "SpecialSkill", "ClassmateAttack" }))
 					CdnFile("ArcanaBattle/skill/" + skill + ".lua", skill_script, true);
 		}
 	}

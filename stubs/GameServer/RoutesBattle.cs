@@ -55,8 +55,12 @@ namespace GameServer
 					// A prophecy's battle (predictId) is against its enemy, the event's (eventFlag, battle/eventBattleStart) against
 					// its arcana, with its master row's HP, power and defence.
 					int enemy = ProphecyEnemyArcana(BattleInt(d, "predictId")) ?? (BattleInt(d, "eventFlag") is int e && e > 0 ? e : battle_enemy_arcana_id);
+					// The class's great arcana standing, a plain battle is against it (type 2), with the HP it has left.
+					bool great = GreatArcanaFaced(d);
+					enemy = great ? great_arcana.arcana_id : enemy;
 					ArcanaRow row = ArcanaRowOf(enemy);
 					battle = account.battle = new BattleInPlay { id = next_battle_id_++, arcana_id = enemy, type = d.ContainsKey("storyId") ? 4 : 1, hp = row.hp, max_hp = row.hp, pow = row.pow, def = row.def, capture_rate = 30 };
+					if (great) (battle.type, battle.hp, battle.max_hp) = (2, great_arcana.hp, great_arcana.max_hp);
 					account.battles[battle.id] = battle;
 				}
 				ArcanaRow enemy_row = ArcanaRowOf(battle.arcana_id);
@@ -71,7 +75,7 @@ namespace GameServer
 					["user_info"] = new JsonObject { ["pp"] = AccountOf(q).pp, ["maxPp"] = AccountOf(q).max_pp, ["ppRecoveryTime"] = AccountOf(q).PpRecoveryTime(), ["onePpRecoveryTime"] = OnePpRecoveryTime },
 					["message"] = "",
 					["barrier"] = new JsonObject { ["id"] = 0, ["name"] = "", ["hp"] = 0, ["maxHp"] = 0 },
-					["majorTurn"] = 0,
+					["majorTurn"] = battle.type == 2 ? great_arcana.turns : 0,
 					["token"] = "",
 					["playerSkills"] = new JsonArray(),
 					["discovery"] = 0,
@@ -103,7 +107,7 @@ namespace GameServer
 				deck.Clear();
 				if (Data(q)["arcanaId"] is JsonArray ids) foreach (JsonNode id in ids) deck.Add((int)id);
 				if (deck.Count == 0 || deck.Exists(id => !AccountOf(q).arcana.ContainsKey(id))) return new JsonObject { ["code"] = 30003 };
-				return new JsonObject { ["deck"] = new JsonObject(), ["battlePlayerCount"] = 1 };
+				return new JsonObject { ["deck"] = new JsonObject(), ["battlePlayerCount"] = 1, ["rv2"] = GreatArcanaDeck(AccountOf(q)) };
 			});
 			Route("battle/end", q =>
 			{
@@ -111,6 +115,7 @@ namespace GameServer
 				Player account = AccountOf(q);
 				BattleInPlay battle = account.battle;
 				if (battle == null) return new JsonObject { ["code"] = 30002 };
+				if (GreatArcanaRound(q, account) is JsonObject round) return round;
 				SkillItems(q);	// the skill items it reports used are taken off
 				int damage = BattleInt(d, "damage");
 				battle.hp = Math.Max(0, battle.hp - Math.Max(0, damage));

@@ -35,6 +35,152 @@ namespace GameServer
 		/// <summary>The class log's lines about the great arcana, latest last.</summary>
 		public readonly List<GreatArcanaLog> great_arcana_log = new List<GreatArcanaLog>();
 
+		/// <summary>The draws of the great arcana's battles: which of the party it strikes.</summary>
+		public Random great_arcana_random = new Random();
+
+		/// <summary>A battle against the great arcana: the rounds played, and those worked out ahead (the next is played at the
+		/// next battle/end, the two after it are its prophecy), each with the HP it leaves.</summary>
+		sealed class GreatArcanaFight
+		{
+			public int played, damage;
+			public List<(JsonObject stack, int enemy_hp, int[] party_hp)> ahead = new List<(JsonObject, int, int[])>();
+			public int enemy_hp;
+			public int[] party_hp;
+		}
+
+		readonly Dictionary<BattleInPlay, GreatArcanaFight> great_fights_ = new Dictionary<BattleInPlay, GreatArcanaFight>();
+
+		/// <summary>Whether battle/start faces the great arcana: it stands, and a plain battle is asked (no prophecy's, story's,
+		/// event's or reserved one).</summary>
+		bool GreatArcanaFaced(JsonObject d)
+		{
+			return great_arcana != null && great_arcana.hp > 0 && !new[] { "predictId", "storyId", "eventFlag", "savedBattleId", "battleId" }.Any(k => BattleInt(d, k) > 0 || (k == "storyId" && d.ContainsKey(k)));
+		}
+
+		/// <summary>The rounds worked out ahead until count are: each round every one standing acts in the order of speed (the
+		/// party first on a tie), the party's cards striking the great arcana, the great arcana one of the party it draws, each
+		/// hit its power less the defence, at least 1 (the CDN's SimulateFunction.lua); the round ends when a side falls.</summary>
+		void GreatArcanaAhead(Player account, BattleInPlay battle, GreatArcanaFight fight, int count)
+		{
+			ArcanaRow row = ArcanaRowOf(battle.arcana_id);
+			List<BattleArcana> party = account.deck.Select(id => account.arcana[id]).ToList();
+			while (fight.ahead.Count < count)
+			{
+				int enemy_hp = fight.ahead.Count > 0 ? fight.ahead[fight.ahead.Count - 1].enemy_hp : fight.enemy_hp;
+				int[] hp = (int[])(fight.ahead.Count > 0 ? fight.ahead[fight.ahead.Count - 1].party_hp : fight.party_hp).Clone();
+				var actions = new JsonArray();
+				JsonObject Hit(int actor, int target, int damage) => new JsonObject
+				{
+					["id"] = actor, ["receive_skill_type"] = new JsonArray(), ["is_rollback"] = 0,
+					["skills"] = new JsonArray(new JsonObject { ["id"] = actor, ["use_special_skill"] = 0, ["actions"] = new JsonArray(new JsonObject { ["skill_id"] = AttackSkill,
+						["reactions"] = new JsonArray(new JsonObject { ["id"] = target, ["fix_damage"] = damage, ["buff_only_hit"] = 0, ["avoid"] = 0, ["critical"] = 0, ["add_skill_point"] = 0,
+							["r_receive_skills"] = new JsonArray(), ["guard_atatus"] = 0, ["barrier_damage"] = 0, ["barriar_hp"] = 0 }) }) }),
+				};
+				var order = Enumerable.Range(0, party.Count).Select(i => (id: i, speed: party[i].speed)).Append((id: Enemy, speed: row.agi)).OrderByDescending(a => a.speed).Select(a => a.id);
+				foreach (int actor in order)
+				{
+					if (enemy_hp == 0 || hp.All(h => h == 0)) break;
+					if (actor == Enemy)
+					{
+						int[] standing = Enumerable.Range(0, hp.Length).Where(i => hp[i] > 0).ToArray();
+						int target = standing[great_arcana_random.Next(standing.Length)], damage = Math.Max(1, row.pow - party[target].def);
+						hp[target] = Math.Max(0, hp[target] - damage);
+						actions.Add(Hit(Enemy, target, damage));
+					}
+					else if (hp[actor] > 0)
+					{
+						int damage = Math.Max(1, party[actor].pow - row.def);
+						enemy_hp = Math.Max(0, enemy_hp - damage);
+						actions.Add(Hit(actor, Enemy, damage));
+					}
+				}
+				var param = new JsonArray(Enumerable.Range(0, hp.Length).Select(i => (JsonNode)new JsonObject { ["battle_id"] = i, ["current_hp"] = hp[i], ["temp_hp_"] = hp[i], ["max_hp_"] = party[i].hp })
+					.Append(new JsonObject { ["battle_id"] = Enemy, ["current_hp"] = enemy_hp, ["temp_hp_"] = enemy_hp, ["max_hp_"] = battle.max_hp }).ToArray());
+				fight.ahead.Add((new JsonObject { ["action_stack"] = actions, ["end_stack"] = new JsonArray(), ["param_stack"] = param }, enemy_hp, hp));
+			}
+		}
+
+		/// <summary>The enemy's battle id in the rounds (the party's are 0 to 3).</summary>
+		const int Enemy = 4;
+
+		/// <summary>The rounds as rv2 sends them (BattleResponseV2): the first count worked out ahead.</summary>
+		static JsonObject GreatArcanaRv2(GreatArcanaFight fight, int count)
+		{
+			return new JsonObject
+			{
+				["add_mp"] = 0, ["all_stack"] = new JsonArray(fight.ahead.Take(count).Select(t => t.stack.DeepClone()).ToArray()), ["autoProphecy"] = 0, ["autoProphecyProbability"] = 0,
+				["startArousal"] = 0, ["preemptiveAttack"] = 0, ["prophecyCount"] = 0, ["isUseSkill"] = false, ["battlePlayerCount"] = 1,
+			};
+		}
+
+		/// <summary>deck/decide against the great arcana: its fight starts from the party's and its HP, and its rv2 holds the
+		/// first two rounds (the prophecy). Null for another battle.</summary>
+		JsonObject GreatArcanaDeck(Player account)
+		{
+			BattleInPlay battle = account.battle;
+			if (battle == null || battle.type != 2) return null;
+			var fight = great_fights_[battle] = new GreatArcanaFight { enemy_hp = battle.hp, party_hp = account.deck.Select(id => account.arcana[id].hp).ToArray() };
+			GreatArcanaAhead(account, battle, fight, 2);
+			return GreatArcanaRv2(fight, 2);
+		}
+
+		/// <summary>battle/end's round against the great arcana (a v2 post, pv2): the next round worked out is played (its HP
+		/// kept, the class's great arcana's too) and sent with the two after it, with the HP it leaves (arcana). The server decides the end in that answer:
+		/// won when its HP reaches 0 (winFlag 1, giveaway, the deck's experience, the great arcana held among the account's
+		/// major arcana), lost when the party falls, withdrawn at the turn limit (giveaway with its HP left); the class log
+		/// records it. Null for another battle.</summary>
+		JsonObject GreatArcanaRound(JsonObject q, Player account)
+		{
+			BattleInPlay battle = account.battle;
+			if (battle == null || battle.type != 2 || !(Data(q)["pv2"] is JsonObject) || !great_fights_.TryGetValue(battle, out GreatArcanaFight fight)) return null;
+			var answer = new JsonObject { ["token"] = "", ["classmate"] = "", ["classmateDamage"] = 0, ["winFlag"] = 0, ["timeBonus"] = 0, ["skillItem"] = SkillItems(q) };
+			if (fight.played > 0 && (fight.enemy_hp == 0 || fight.party_hp.All(h => h == 0) || fight.played >= great_arcana.turns)) return answer;
+			GreatArcanaAhead(account, battle, fight, 3);
+			answer["rv2"] = GreatArcanaRv2(fight, 3);
+			var round = fight.ahead[0];
+			fight.ahead.RemoveAt(0);
+			fight.damage += fight.enemy_hp - round.enemy_hp;
+			fight.played++;
+			(fight.enemy_hp, fight.party_hp) = (round.enemy_hp, round.party_hp);
+			battle.hp = great_arcana.hp = round.enemy_hp;
+			answer["arcana"] = new JsonObject { ["arcanaId"] = battle.arcana_id, ["hp"] = round.enemy_hp, ["maxHp"] = battle.max_hp };
+			bool won = round.enemy_hp == 0, lost = !won && round.party_hp.All(h => h == 0), withdrawn = !won && !lost && fight.played >= great_arcana.turns;
+			if (!won && !lost && !withdrawn) return answer;
+			great_arcana_log.Add(new GreatArcanaLog { user_id = (int)account.user_id, name = account.name, level = account.level, type = won ? 3 : lost ? 1 : 4, damage = fight.damage });
+			answer["giveaway"] = new JsonObject { ["amethyst"] = 0, ["totalDamage"] = fight.damage, ["contributionRate"] = 0, ["discoveryPoint"] = 0, ["subjugationPoint"] = 0, ["activebattleBonus"] = 0 };
+			if (won)
+			{
+				answer["winFlag"] = 1;
+				great_arcana.ko_by = (int)account.user_id;
+				// Captured: a card of the account's (a new one, or mixed into the one held, as Give does), its new mark set.
+				Give(account, battle.arcana_id);
+				account.arcana[battle.arcana_id].big_new = 1;
+				account.big_arcana.Add(battle.arcana_id);
+				var result = new JsonArray();
+				foreach (int id in account.deck) { account.arcana[id].exp += 10; result.Add(new JsonObject { ["arcanaId"] = id, ["exp"] = account.arcana[id].exp }); }
+				answer["battleResult"] = result;
+			}
+			return answer;
+		}
+
+		void RoutesGreatArcana()
+		{
+			// The prophecy the client asks for (its command changed): the next two rounds worked out, none played.
+			Route("battle/getProphecy", q =>
+			{
+				Player account = AccountOf(q);
+				if (account.battle == null || !great_fights_.TryGetValue(account.battle, out GreatArcanaFight fight)) return new JsonObject { ["code"] = 30002 };
+				GreatArcanaAhead(account, account.battle, fight, 2);
+				return new JsonObject { ["token"] = "", ["rv2"] = GreatArcanaRv2(fight, 2), ["skillItem"] = SkillItems(q) };
+			});
+		}
+
+		/// <summary>login's user_big_arcana: the great arcanas the account captured, with their new mark.</summary>
+		JsonArray BigArcanaHeld(Player account)
+		{
+			return new JsonArray(account.big_arcana.Select(id => (JsonNode)new JsonObject { ["arcanaId"] = id, ["isNew"] = account.arcana[id].big_new }).ToArray());
+		}
+
 		/// <summary>myroom/info's bigArcana: the great arcana's name, id, HP left (0: beaten) and the end of its appearance.</summary>
 		JsonNode GreatArcanaInfo()
 		{

@@ -120,6 +120,8 @@ namespace Academy.Tests {
 		/// Animator running the scene's controller asset (Graph) and the prefabs its fields name, and the
 		/// GameSystemInitializer, woken in that order as the scene file does.</summary>
 		public static void RegisterArcanaBattle() {
+			// The great arcana's intro effect (its effect pack's bundle): its body plays the intro.
+			ProphecyScene.Effects("ef_battle_arcana_appearance_moji");
 			Engine.RegisterScene(Common.SceneName.ArcanaBattle.ToString(), () => {
 				GameObject ui_root = Host.UiRoot(typeof(UIPanel));
 				SceneKit.Atlases(ui_root.transform, "Common", "Battle");
@@ -386,15 +388,16 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>The battle scene's controller once its select window takes taps (the minor layout's battle button).</summary>
-		public static ArcanaBattleController SelectWindow(int frames = 3000) {
+		public static ArcanaBattleController SelectWindow(int frames = 3000, string layout = "minor_") {
 			ArcanaBattleController battle = null;
 			return Engine.RunUntil(() => (battle = UnityEngine.Object.FindObjectOfType<ArcanaBattleController>()) != null && battle.battle_select != null
-				&& SceneKit.Ready(WindowButton(battle, "battle")), frames) ? battle : null;
+				&& SceneKit.Ready(WindowButton(battle, "battle", layout)), frames) ? battle : null;
 		}
 
-		/// <summary>A button of the select window's minor layout: battle, escape, other (reserve).</summary>
-		public static Component WindowButton(ArcanaBattleController battle, string button) {
-			return SceneKit.Get<Component>(SceneKit.Get<object>(battle.battle_select, "minor_"), button);
+		/// <summary>A button of the select window's layout (minor_; major_ for the great arcana): battle, escape, other
+		/// (reserve; the great arcana's avoid).</summary>
+		public static Component WindowButton(ArcanaBattleController battle, string button, string layout = "minor_") {
+			return SceneKit.Get<Component>(SceneKit.Get<object>(battle.battle_select, layout), button);
 		}
 
 		/// <summary>Taps "watch" at each command selection until the battle is over (battle/end asked), or until the

@@ -351,6 +351,32 @@ namespace Academy.Tests {
 			ClassRoom.ScheduleItem slot = SceneKit.Get<System.Collections.Generic.List<ClassRoom.ScheduleItem>>(schedule, "schedule_item_list_")[0];
 			Assert.Equal("classroom_invation", SceneKit.Get<UISprite>(slot, "status_sprite_").spriteName);
 			Assert.Equal(0, Engine.ExceptionCount);
+
+			// Its battle from my room's battle button: the select window's major layout, the deck's turn limit.
+			room = BattleScene.Room();
+			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
+			ArcanaBattleController battle = BattleScene.SelectWindow(layout: "major_");
+			Assert.True(battle != null, Engine.LoadedScene + " " + SocialScene.Trace());
+			ArcanaBattleContainer container = AppGameData.temporary.arcana_battle_container;
+			Assert.Equal((2, 80, 120, 3), (container.battle_environment.battle_type, container.battle_environment.enemy_hp, container.battle_environment.enemy_max_hp, container.battle_environment.major_turn));
+			// The great arcana's capture meter plays on behind the window: its roulette ends (and the meter closes 1.5 s later)
+			// before the battle is taken up.
+			Assert.True(Engine.RunUntil(() => Engine.Log.Any(l => l.EndsWith("CueName:battle_roulette_end")), 3000));
+			Engine.Run(60);
+			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle", "major_")));
+			Assert.True(Engine.RunUntil(() => SceneKit.Get<UILabel>(battle.arcana_select, "jack_label_")?.text == "Win within 3 turns!", 3000), SceneKit.Get<UILabel>(battle.arcana_select, "jack_label_")?.text);
+			Assert.True(Engine.RunUntil(() => battle.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash == Animator.StringToHash("ArcanaSelect"), 3000));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "auto_button1_")));
+			// Each round "watch" is tapped and the server's round plays, until the server ends the battle.
+			var enemy_hp = new System.Collections.Generic.List<int>();
+			for (int round = 0; round < 4 && !container.battle_environment.is_get_result; round++) {
+				server_.requests.Clear();
+				Assert.True(BattleScene.Watch(battle, server_), new[] { "ArcanaSelect", "BattleStart", "PreemptiAttack", "ArousalAttack", "Simulate", "Command", "Prophecy", "Action", "Lose", "Win", "MajorResult", "Finalize", "BattleSelect", "SelectWindow" }.FirstOrDefault(n => battle.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash == Animator.StringToHash(n)) + SceneKit.Get<bool>(battle.arcana_select, "is_card_loading_") + SceneKit.Get<bool>(battle.arcana_select, "is_push") + battle.GetComponent<Animator>().GetInteger("BattleStatus") + GameSystem.fade_controller.IsFade() + string.Join("\n", Engine.Log.TakeLast(3)));
+				Assert.True(Engine.RunUntil(() => container.arcana_params[4].current_hp == server_.great_arcana.hp, 3000), SocialScene.Trace());
+				enemy_hp.Add(container.arcana_params[4].current_hp);
+			}
+			Assert.Equal(new[] { 20, 0 }, enemy_hp);
+			Assert.True(Engine.ExceptionCount == 0, string.Join("\n", Engine.Log.Where(l => l.Contains("==========>") || l.StartsWith("Exception") || l.Contains("/battle/") || l.Contains("RouletteEnd"))));
 		}
 
 		[Fact]
