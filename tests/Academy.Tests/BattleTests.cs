@@ -376,6 +376,34 @@ namespace Academy.Tests {
 				enemy_hp.Add(container.arcana_params[4].current_hp);
 			}
 			Assert.Equal(new[] { 20, 0 }, enemy_hp);
+			Assert.True(container.battle_environment.is_win);
+
+			// Won: the capture, the mix panel, the exp panel (the deck's exp from the server), my room.
+			Func<string> state = () => new[] { "Result", "Win", "Capture", "ArcanaMix", "ArcanaResult", "FriendRequest", "MajorResult", "TransRequest", "Finalize" }
+				.FirstOrDefault(n => battle.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash == Animator.StringToHash(n));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<GameObject>(battle.result, "mix_panel_").activeSelf ? SceneKit.Get<Component>(battle.result, "mix_button_") : null), state() + SocialScene.Trace());
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.result, "exp_button_")), state());
+			Assert.True(SceneKit.Tap(() => battle.result.is_all_level_up ? SceneKit.Get<Component>(battle.result, "exp_button_") : null), state());
+			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000), SocialScene.Trace());
+			// Back in my room: the beaten great arcana's popup, then the jack's text; the server holds it beaten by the player,
+			// captured among the account's major arcana.
+			shown.Clear();
+			Assert.NotNull(RoomScene.Settle(shown.Add));
+			Assert.Equal(new[] { "The great arcana major1  arcana901 has appeared!", "The great arcana is here. Go!" }, shown);
+			GameServer.Server.Player account = server_.PlayerOf(GameConfig.SessionID);
+			Assert.Equal((0, (int)account.user_id, 1), (server_.great_arcana.hp, server_.great_arcana.ko_by, account.arcana[901].big_new));
+			Assert.Equal(new[] { 10, 10, 10 }, new[] { 1, 10, 19 }.Select(id => account.arcana[id].exp));
+
+			// The class: its schedule shows it beaten, its log the player's capture with the damage dealt.
+			SocialTests.EnterClassRoom();
+			controller = (ClassRoom.ClassRoomController)GameSystem.scene_controller;
+			schedule = controller.detail.class_schedule_list;
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<UI.ButtonTemplate>(controller.detail, "schedule_button_"), () => SceneKit.Get<Common.ScaleCurveAnimation>(schedule, "scale_animation_").enabled));
+			Assert.Equal("classroom_snbjugationsuccess", SceneKit.Get<UISprite>(SceneKit.Get<System.Collections.Generic.List<ClassRoom.ScheduleItem>>(schedule, "schedule_item_list_")[0], "status_sprite_").spriteName);
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<UI.ButtonTemplate>(schedule, "ranking_log_button_"), () => SceneKit.Get<ClassRoom.ClassLogRankingList>(controller.log, "log_list_").GetComponentsInChildren<ClassRoom.ClassRankingLogItem>().Length > 0));
+			ClassRoom.ClassRankingLogItem row = SceneKit.Get<ClassRoom.ClassLogRankingList>(controller.log, "log_list_").GetComponentsInChildren<ClassRoom.ClassRankingLogItem>()[0];
+			Assert.Equal("[0000FF]arcana901 was captured[-]", SceneKit.Get<UILabel>(row, "message_label_").text);
+			Assert.Equal(0, Engine.ExceptionCount);
 			Assert.True(Engine.ExceptionCount == 0, string.Join("\n", Engine.Log.Where(l => l.Contains("==========>") || l.StartsWith("Exception") || l.Contains("/battle/") || l.Contains("RouletteEnd"))));
 		}
 
