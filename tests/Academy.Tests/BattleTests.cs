@@ -325,15 +325,22 @@ namespace Academy.Tests {
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 
-		/// <summary>The great arcana (battle type 2), the class's on the server (its master row, HP and turn limit; found by a
-		/// classmate): my room's battle menu shows its appearance (the jack's text and OK button, the alarm), the class's
-		/// schedule shows it invading.</summary>
-		[Fact]
-		public void TheGreatArcanaAppearsInMyRoomAndTheClass() {
+		/// <summary>The great arcana (battle type 2), the class's on the server (its master row: power 40, defence 10; 80 of
+		/// its 120 HP left; found by a classmate): my room's battle menu shows its appearance (the jack's text, its OK button,
+		/// the alarm), the class's schedule shows it invading. The battle button starts its battle: the select window's major
+		/// layout, the deck's turn limit; each "watch" plays the server's round (the party's three cards hit it for 30 - 10 =
+		/// 20 each, in speed order). Within 3 turns it falls in the second round: the capture, mix and exp panels lead back to
+		/// my room, which shows its defeat (popup, jack), and the class shows it beaten and captured in its log. With a limit
+		/// of 1 turn it withdraws after the first round with its HP left (the battle's message), my room still shows it
+		/// waiting and the class's log shows it escaped.</summary>
+		[Theory]
+		[InlineData(3, true)]
+		[InlineData(1, false)]
+		public void TheGreatArcanaAppearsInMyRoomAndItsBattleFromThereEndsOnTheServer(int turns, bool won) {
 			server_ = RoomScene.Boot(folder_.path, (server, player) => {
 				BattleScene.Account(server, player);
 				server.arcana_rows[901] = new GameServer.Server.ArcanaRow { hp = 120, pow = 40, def = 10, agi = 5 };
-				server.great_arcana = new GameServer.Server.GreatArcana { arcana_id = 901, hp = 80, max_hp = 120, turns = 3, found_by = server.classmates[0].user_id };
+				server.great_arcana = new GameServer.Server.GreatArcana { arcana_id = 901, hp = 80, max_hp = 120, turns = turns, found_by = server.classmates[0].user_id };
 			});
 			var shown = new System.Collections.Generic.List<string>();
 			MyRoom.MyRoomManager room = RoomScene.LoadRoom(shown.Add);
@@ -344,67 +351,74 @@ namespace Academy.Tests {
 			Assert.Equal((80, 901, true), (GameSystem.user.user_info.bigArcanaHp, GameSystem.user.user_info.bigArcanaId, GameSystem.user.user_info.bigArcanaFound));
 
 			// The class's schedule: the great arcana found (by the classmate) and invading.
-			SocialTests.EnterClassRoom();
-			var controller = (ClassRoom.ClassRoomController)GameSystem.scene_controller;
-			ClassRoom.ClassScheduleList schedule = controller.detail.class_schedule_list;
-			Assert.True(SceneKit.Tap(() => SceneKit.Get<UI.ButtonTemplate>(controller.detail, "schedule_button_"), () => SceneKit.Get<Common.ScaleCurveAnimation>(schedule, "scale_animation_").enabled));
-			ClassRoom.ScheduleItem slot = SceneKit.Get<System.Collections.Generic.List<ClassRoom.ScheduleItem>>(schedule, "schedule_item_list_")[0];
-			Assert.Equal("classroom_invation", SceneKit.Get<UISprite>(slot, "status_sprite_").spriteName);
+			Func<ClassRoom.ClassRoomController> schedule = () => {
+				SocialTests.EnterClassRoom();
+				var controller = (ClassRoom.ClassRoomController)GameSystem.scene_controller;
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<UI.ButtonTemplate>(controller.detail, "schedule_button_"),
+					() => SceneKit.Get<Common.ScaleCurveAnimation>(controller.detail.class_schedule_list, "scale_animation_").enabled));
+				return controller;
+			};
+			Func<ClassRoom.ClassRoomController, string> status = controller =>
+				SceneKit.Get<UISprite>(SceneKit.Get<System.Collections.Generic.List<ClassRoom.ScheduleItem>>(controller.detail.class_schedule_list, "schedule_item_list_")[0], "status_sprite_").spriteName;
+			Assert.Equal("classroom_invation", status(schedule()));
 			Assert.Equal(0, Engine.ExceptionCount);
 
 			// Its battle from my room's battle button: the select window's major layout, the deck's turn limit.
 			room = BattleScene.Room();
 			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
 			ArcanaBattleController battle = BattleScene.SelectWindow(layout: "major_");
-			Assert.True(battle != null, Engine.LoadedScene + " " + SocialScene.Trace());
+			Assert.NotNull(battle);
+			Func<string, bool> at = state => battle.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash == Animator.StringToHash(state);
 			ArcanaBattleContainer container = AppGameData.temporary.arcana_battle_container;
-			Assert.Equal((2, 80, 120, 3), (container.battle_environment.battle_type, container.battle_environment.enemy_hp, container.battle_environment.enemy_max_hp, container.battle_environment.major_turn));
+			Assert.Equal((2, 80, 120, turns), (container.battle_environment.battle_type, container.battle_environment.enemy_hp, container.battle_environment.enemy_max_hp, container.battle_environment.major_turn));
 			// The great arcana's capture meter plays on behind the window: its roulette ends (and the meter closes 1.5 s later)
 			// before the battle is taken up.
 			Assert.True(Engine.RunUntil(() => Engine.Log.Any(l => l.EndsWith("CueName:battle_roulette_end")), 3000));
 			Engine.Run(60);
 			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle", "major_")));
-			Assert.True(Engine.RunUntil(() => SceneKit.Get<UILabel>(battle.arcana_select, "jack_label_")?.text == "Win within 3 turns!", 3000), SceneKit.Get<UILabel>(battle.arcana_select, "jack_label_")?.text);
-			Assert.True(Engine.RunUntil(() => battle.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash == Animator.StringToHash("ArcanaSelect"), 3000));
+			Assert.True(Engine.RunUntil(() => at("ArcanaSelect"), 3000));
+			Assert.Equal("Win within " + turns + " turns!", SceneKit.Get<UILabel>(battle.arcana_select, "jack_label_").text);
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "auto_button1_")));
 			// Each round "watch" is tapped and the server's round plays, until the server ends the battle.
 			var enemy_hp = new System.Collections.Generic.List<int>();
 			for (int round = 0; round < 4 && !container.battle_environment.is_get_result; round++) {
 				server_.requests.Clear();
-				Assert.True(BattleScene.Watch(battle, server_), new[] { "ArcanaSelect", "BattleStart", "PreemptiAttack", "ArousalAttack", "Simulate", "Command", "Prophecy", "Action", "Lose", "Win", "MajorResult", "Finalize", "BattleSelect", "SelectWindow" }.FirstOrDefault(n => battle.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash == Animator.StringToHash(n)) + SceneKit.Get<bool>(battle.arcana_select, "is_card_loading_") + SceneKit.Get<bool>(battle.arcana_select, "is_push") + battle.GetComponent<Animator>().GetInteger("BattleStatus") + GameSystem.fade_controller.IsFade() + string.Join("\n", Engine.Log.TakeLast(3)));
-				Assert.True(Engine.RunUntil(() => container.arcana_params[4].current_hp == server_.great_arcana.hp, 3000), SocialScene.Trace());
+				Assert.True(BattleScene.Watch(battle, server_));
+				Assert.True(Engine.RunUntil(() => container.arcana_params[4].current_hp == server_.great_arcana.hp, 3000));
 				enemy_hp.Add(container.arcana_params[4].current_hp);
 			}
-			Assert.Equal(new[] { 20, 0 }, enemy_hp);
-			Assert.True(container.battle_environment.is_win);
+			Assert.Equal(won ? new[] { 20, 0 } : new[] { 20 }, enemy_hp);
+			Assert.Equal(won, container.battle_environment.is_win);
+			if (!won)
+				Assert.True(Engine.RunUntil(() => SceneKit.Get<UILabel>(battle.battle_info, "skill_info_label_").text.Contains("The great arcana withdraws."), 300));
 
-			// Won: the capture, the mix panel, the exp panel (the deck's exp from the server), my room.
-			Func<string> state = () => new[] { "Result", "Win", "Capture", "ArcanaMix", "ArcanaResult", "FriendRequest", "MajorResult", "TransRequest", "Finalize" }
-				.FirstOrDefault(n => battle.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash == Animator.StringToHash(n));
-			Assert.True(SceneKit.Tap(() => SceneKit.Get<GameObject>(battle.result, "mix_panel_").activeSelf ? SceneKit.Get<Component>(battle.result, "mix_button_") : null), state() + SocialScene.Trace());
-			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.result, "exp_button_")), state());
-			Assert.True(SceneKit.Tap(() => battle.result.is_all_level_up ? SceneKit.Get<Component>(battle.result, "exp_button_") : null), state());
-			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000), SocialScene.Trace());
-			// Back in my room: the beaten great arcana's popup, then the jack's text; the server holds it beaten by the player,
-			// captured among the account's major arcana.
+			// Its end: the capture, the mix panel, the exp panel (won: the deck's exp from the server), my room.
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<GameObject>(battle.result, "mix_panel_").activeSelf ? SceneKit.Get<Component>(battle.result, "mix_button_") : null));
+			if (won) Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.result, "exp_button_")));
+			Assert.True(SceneKit.Tap(() => battle.result.is_all_level_up ? SceneKit.Get<Component>(battle.result, "exp_button_") : null));
+			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
+			// Back in my room: beaten, its popup, then the jack's text; the server holds it beaten by the player, captured among
+			// the account's major arcana. Withdrawn, the room shows it waiting still.
 			shown.Clear();
 			Assert.NotNull(RoomScene.Settle(shown.Add));
-			Assert.Equal(new[] { "The great arcana major1  arcana901 has appeared!", "The great arcana is here. Go!" }, shown);
 			GameServer.Server.Player account = server_.PlayerOf(GameConfig.SessionID);
-			Assert.Equal((0, (int)account.user_id, 1), (server_.great_arcana.hp, server_.great_arcana.ko_by, account.arcana[901].big_new));
-			Assert.Equal(new[] { 10, 10, 10 }, new[] { 1, 10, 19 }.Select(id => account.arcana[id].exp));
+			if (won) {
+				Assert.Equal(new[] { "The great arcana major1  arcana901 has appeared!", "The great arcana is here. Go!" }, shown);
+				Assert.Equal((0, (int)account.user_id, 1), (server_.great_arcana.hp, server_.great_arcana.ko_by, account.arcana[901].big_new));
+			} else {
+				Assert.Empty(shown);
+				Assert.Equal("The great arcana is waiting for you.", RoomScene.Settle().myroom_menu_.myroom_battle_menu.jack_label.text);
+				Assert.Equal((20, 0, false), (server_.great_arcana.hp, server_.great_arcana.ko_by, account.arcana.ContainsKey(901)));
+			}
+			Assert.Equal(new[] { 1, 10, 19 }.Select(_ => won ? 10 : 0), new[] { 1, 10, 19 }.Select(id => account.arcana[id].exp));
 
-			// The class: its schedule shows it beaten, its log the player's capture with the damage dealt.
-			SocialTests.EnterClassRoom();
-			controller = (ClassRoom.ClassRoomController)GameSystem.scene_controller;
-			schedule = controller.detail.class_schedule_list;
-			Assert.True(SceneKit.Tap(() => SceneKit.Get<UI.ButtonTemplate>(controller.detail, "schedule_button_"), () => SceneKit.Get<Common.ScaleCurveAnimation>(schedule, "scale_animation_").enabled));
-			Assert.Equal("classroom_snbjugationsuccess", SceneKit.Get<UISprite>(SceneKit.Get<System.Collections.Generic.List<ClassRoom.ScheduleItem>>(schedule, "schedule_item_list_")[0], "status_sprite_").spriteName);
-			Assert.True(SceneKit.Tap(() => SceneKit.Get<UI.ButtonTemplate>(schedule, "ranking_log_button_"), () => SceneKit.Get<ClassRoom.ClassLogRankingList>(controller.log, "log_list_").GetComponentsInChildren<ClassRoom.ClassRankingLogItem>().Length > 0));
-			ClassRoom.ClassRankingLogItem row = SceneKit.Get<ClassRoom.ClassLogRankingList>(controller.log, "log_list_").GetComponentsInChildren<ClassRoom.ClassRankingLogItem>()[0];
-			Assert.Equal("[0000FF]arcana901 was captured[-]", SceneKit.Get<UILabel>(row, "message_label_").text);
+			// The class: its schedule shows it beaten or invading still, its log the player's capture or its escape.
+			ClassRoom.ClassRoomController room_controller = schedule();
+			Assert.Equal(won ? "classroom_snbjugationsuccess" : "classroom_invation", status(room_controller));
+			Func<ClassRoom.ClassRankingLogItem[]> rows = () => SceneKit.Get<ClassRoom.ClassLogRankingList>(room_controller.log, "log_list_").GetComponentsInChildren<ClassRoom.ClassRankingLogItem>();
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<UI.ButtonTemplate>(room_controller.detail.class_schedule_list, "ranking_log_button_"), () => rows().Length > 0));
+			Assert.Equal("[0000FF]arcana901" + (won ? " was captured" : " escaped") + "[-]", SceneKit.Get<UILabel>(rows()[0], "message_label_").text);
 			Assert.Equal(0, Engine.ExceptionCount);
-			Assert.True(Engine.ExceptionCount == 0, string.Join("\n", Engine.Log.Where(l => l.Contains("==========>") || l.StartsWith("Exception") || l.Contains("/battle/") || l.Contains("RouletteEnd"))));
 		}
 
 		[Fact]
