@@ -332,7 +332,8 @@ namespace Academy.Tests {
 		/// 20 each, in speed order). Within 3 turns it falls in the second round: the capture, mix and exp panels lead back to
 		/// my room, which shows its defeat (popup, jack), and the class shows it beaten and captured in its log. With a limit
 		/// of 1 turn it withdraws after the first round with its HP left (the battle's message), my room still shows it
-		/// waiting and the class's log shows it escaped.</summary>
+		/// waiting and the class's log shows it escaped. Captured, the next launch's login brings it to the arcana book's
+		/// major arcana shelf, whose card's detail clears its new mark on the server.</summary>
 		[Theory]
 		[InlineData(3, true)]
 		[InlineData(1, false)]
@@ -418,6 +419,22 @@ namespace Academy.Tests {
 			Func<ClassRoom.ClassRankingLogItem[]> rows = () => SceneKit.Get<ClassRoom.ClassLogRankingList>(room_controller.log, "log_list_").GetComponentsInChildren<ClassRoom.ClassRankingLogItem>();
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<UI.ButtonTemplate>(room_controller.detail.class_schedule_list, "ranking_log_button_"), () => rows().Length > 0));
 			Assert.Equal("[0000FF]arcana901" + (won ? " was captured" : " escaped") + "[-]", SceneKit.Get<UILabel>(rows()[0], "message_label_").text);
+			Assert.Equal(0, Engine.ExceptionCount);
+			if (!won) return;
+
+			// The major arcana shelf: the next launch's login brings the great arcana captured; the arcana book's type select
+			// shows its Major Arcana button, the shelf its card, whose detail clears its new mark on the server.
+			RoomScene.Boot(folder_.path, server: server_);
+			room = RoomScene.LoadRoom();
+			Assert.Equal((901, 1), (AppGameData.temporary.major_arcana_list.Single(a => a.arcanaId != -1).arcanaId, AppGameData.temporary.major_arcana_list.Single(a => a.arcanaId != -1).isNew));
+			var buttons = SceneKit.Get<MyRoom.MyRoomButton>(room.myroom_menu_, "myroom_button_script_");
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<UI.ButtonTemplate[]>(buttons, "button_push_")[2]));
+			// Today's print shows the book's challenge cleared as the book opens; its back button closes it.
+			Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<DailyPrint.DailyPrintObject>() is Component sheet ? SceneKit.Get<Component>(sheet, "back_button_") : null));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<UI.ButtonTemplate>(room.arcana_book_.list_select, "big_arcana_button_")), SocialScene.Trace());
+			Assert.True(SceneKit.Tap(() => room.arcana_book_.arcana_card_list.major_arcana_list.GetComponentsInChildren<UI.ButtonTemplate>().FirstOrDefault(b => b.return_flag == 901)), SocialScene.Trace());
+			Assert.True(Engine.RunUntil(() => account.arcana[901].big_new == 0, 300));
+			Assert.True(room.arcana_book_.major_arcana_detile_view.gameObject.activeSelf);
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 

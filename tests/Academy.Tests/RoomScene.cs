@@ -218,6 +218,11 @@ namespace Academy.Tests {
 			SceneKit.ArcanaPages(detail.gameObject);
 			detail.gameObject.SetActive(false);
 			Part("major_arcana_detile_view_", book.transform, typeof(UIPanel), typeof(Academy.ArcanaBook.MajorArcanaDetileView)).gameObject.SetActive(false);
+			// The major list, hidden, with its card icon prefab (a button with its picture).
+			var major = Host.Blank("major_arcana_list", cards.transform, typeof(UIPanel), typeof(UIScrollView), typeof(Academy.ArcanaBook.MajorArcanaList)).GetComponent<Academy.ArcanaBook.MajorArcanaList>();
+			Host.Set(cards, "major_arcana_list_", major);
+			major.gameObject.SetActive(false);
+			Host.Set(major, "arcana_icon_", SceneKit.Prefab(Wire, "MajorArcanaIcon", null, typeof(UITexture), typeof(BoxCollider), typeof(Academy.UI.DecisionButton), typeof(Academy.ArcanaBook.MajorArcanaIcon)).transform);
 			foreach (MonoBehaviour part in book.GetComponentsInChildren<MonoBehaviour>(true))
 				if (part.GetType().Namespace?.StartsWith("Academy") == true) Host.Fill(part, part.transform, 0, 0, shared);
 			// The detail's zoom window, saved hidden, holds its close button.
