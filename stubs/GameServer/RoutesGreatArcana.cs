@@ -54,7 +54,7 @@ namespace GameServer
 		/// event's or reserved one).</summary>
 		bool GreatArcanaFaced(JsonObject d)
 		{
-			return great_arcana != null && great_arcana.hp > 0 && !new[] { "predictId", "storyId", "eventFlag", "savedBattleId", "battleId" }.Any(k => BattleInt(d, k) > 0 || (k == "storyId" && d.ContainsKey(k)));
+			return great_arcana != null && great_arcana.hp > 0 && !d.ContainsKey("storyId") && new[] { "predictId", "eventFlag", "savedBattleId", "battleId" }.All(k => BattleInt(d, k) <= 0);
 		}
 
 		/// <summary>The rounds worked out ahead until count are: each round every one standing acts in the order of speed (the
