@@ -56,7 +56,8 @@ namespace GameServer
 				for (; l < MaxLevel && e >= LevelStep(l + 1); l++) e -= LevelStep(l + 1);
 				return (l, e);
 			}
-			public void GainExp(int gain) { (level, exp) = AfterExp(gain); }
+			/// <summary>Adds exp; each level reached pays its amethyst (the level table's, free amethyst).</summary>
+			public void GainExp(int gain) { int from = level; (level, exp) = AfterExp(gain); free_amethyst += LevelAmethyst(from, level); }
 			/// <summary>The special event's prints left to take again (common/printRecovery with eventFlag 1).</summary>
 			public int event_prints = 1;
 			/// <summary>Items by id (1 ticket, 2 summon ticket, 3 moon shard, 4 event battle ticket, 5 vote ticket): quantity.</summary>
@@ -93,6 +94,17 @@ namespace GameServer
 			public Dictionary<int, BattleInPlay> battles = new Dictionary<int, BattleInPlay>();
 			public BattleInPlay battle;
 			public List<int> deck = new List<int>();
+			/// <summary>Today's print's day (specialPrintDay): 0 the special day, whose sheet adds as much again to each reward
+			/// (its x2), else the plain day's number; the story part each challenge opens once its reward is paid, as (chapter
+			/// shown, part; (0, 0) none), and the parts so opened, which story/info holds open.</summary>
+			public int print_day = 1;
+			public (int, int)[] print_story = new (int, int)[3];
+			public HashSet<(int, int)> stories_opened = new HashSet<(int, int)>();
+			/// <summary>The records' best class, private and hit-ranking places seen (myroom/info keeps the best; 0 none yet),
+			/// and the battles won (battle/end).</summary>
+			public int best_class_rank, best_private_rank, best_record_rank, battles_won;
+			/// <summary>The launcher's class-room and shop badges (myroom/info; none today).</summary>
+			public bool class_badge, shop_badge;
 			/// <summary>The great arcanas captured, by arcana id (login's user_big_arcana; their cards among arcana, RoutesGreatArcana).</summary>
 			public List<int> big_arcana = new List<int>();
 		}

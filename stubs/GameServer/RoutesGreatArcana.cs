@@ -152,6 +152,8 @@ namespace GameServer
 			{
 				answer["winFlag"] = 1;
 				great_arcana.ko_by = (int)account.user_id;
+				account.battles_won++;
+				battle.captured = true;
 				// Captured: a card of the account's (a new one, or mixed into the one held, as Give does), its new mark set.
 				Give(account, battle.arcana_id);
 				account.arcana[battle.arcana_id].big_new = 1;

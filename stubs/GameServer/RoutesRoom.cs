@@ -12,7 +12,7 @@ namespace GameServer
 {
 	public partial class Server
 	{
-		/// <summary>A present: type 1 amethyst, 2 gold, 3 arcana, 5 item (presentTypeId is the arcana or item id), and the day it was given.</summary>
+		/// <summary>A present: type 1 amethyst, 2 gold, 3 arcana, 4 clothes, 5 item (presentTypeId is the arcana, equipment or item id), and the day it was given.</summary>
 		sealed class RoomPresent { public int id, type, type_id, quantity; public bool received; public DateTime date = DateTime.Today; }
 		/// <summary>A title: its id, and its page and sort, 1-based as the server sends them.</summary>
 		sealed class RoomTitle { public int id, page, sort; public string name; }
@@ -76,12 +76,28 @@ namespace GameServer
 			return new JsonObject { ["get_arcana"] = got, ["user_arcana"] = Mixed(held) };
 		}
 
+		/// <summary>Clothes given into the user's clothes: as got, and, when the user held them already, as held (before and
+		/// after: the stand-in keeps no clothes' levels).</summary>
+		static JsonObject PresentEquip(Player user, int equip_id)
+		{
+			var got = new JsonObject
+			{
+				["equipId"] = equip_id, ["name"] = "equip " + equip_id, ["description"] = "", ["agility"] = 1, ["mp"] = 1, ["growthType"] = 1, ["level"] = 1,
+				["godPower"] = 1, ["predictionPower"] = 1, ["arcanaCaptureUp"] = 0, ["barrierBreak"] = 0,
+			};
+			if (!user.equip.Contains(equip_id)) { user.equip.Add(equip_id); return new JsonObject { ["get_equip"] = got }; }
+			return new JsonObject { ["get_equip"] = got, ["user_equip"] = got.DeepClone(), ["old_equip"] = got.DeepClone() };
+		}
+
 		/// <summary>An arcana got into the user's cards: a new one (null; its rank by its id, its stats its master row's), or mixed into the one held (returned): 5 evolve
 		/// points a card, and, at its rank's cap, the next rank, the next arcana id (the next rank of its suit, as the
-		/// client's RankUp takes it) and the evolve flag.</summary>
+		/// client's RankUp takes it) and the evolve flag. The user holds one card a suit row, whatever its rank (as the
+		/// client keeps them, ArcanaDataManager.GetSuit): a card of a row held mixes into the held one.</summary>
 		BattleArcana Give(Player user, int arcana_id)
 		{
-			if (!user.arcana.TryGetValue(arcana_id, out BattleArcana held))
+			var (suit, number, _) = CardOf(arcana_id);
+			BattleArcana held = user.arcana.Values.FirstOrDefault(a => CardOf(a.arcana_id) is var (s, n, _) && (s, n) == (suit, number));
+			if (held == null)
 			{
 				ArcanaRow row = ArcanaRowOf(arcana_id);
 				user.arcana[arcana_id] = new BattleArcana { arcana_id = arcana_id, rank = CardOf(arcana_id).rank, is_new = 1, hp = row.hp, pow = row.pow, def = row.def, beauty = row.beauty, speed = row.agi };
@@ -123,10 +139,10 @@ namespace GameServer
 		{
 			// The badges and records count what the other parts keep: story parts open and unread (RoutesStory), friend
 			// requests waiting (RoutesSocial), reserved battles (RoutesBattle), the new prophecies (open and not bet on, as
-			// prediction/list flags them), prophecy results seen, hit and missed, the hits in a row and the best odds hit
-			// (RoutesProphecy; the hit rate in per cent; per genre, [hits, results] of the prophecies of that category),
-			// battles started and enemies captured (RoutesBattle), logins (RoutesTitle), rare summons (RoutesShop), and the
-			// class's and the player's place and points in the class.
+			// prediction/list flags them), prophecy results seen, hit and hit confidently, the hits in a row and the best odds
+			// hit (RoutesProphecy; the rates in per cent; per genre, [hits, results] of the prophecies of that category),
+			// battles started, won and enemies captured (RoutesBattle), logins (RoutesTitle), rare summons (RoutesShop), the
+			// class's and the player's place and points in the class, and the best places seen (kept on the account).
 			Route("myroom/info", q =>
 			{
 				ProphecyUser prophecy = ProphecyUserOf(q);
@@ -140,24 +156,29 @@ namespace GameServer
 				};
 				// The week's record is the player's row of the hit ranking (RoutesProphecy.cs), counted weekly.
 				JsonObject week = ProphecyRanking(q).Find(r => (bool)r["isMy"]);
+				Player account = AccountOf(q);
+				int Best(int best, int now) { return best <= 0 || now < best ? now : best; }
+				account.best_class_rank = Best(account.best_class_rank, ClassId);
+				account.best_private_rank = Best(account.best_private_rank, PrivateOrder(social).IndexOf(social.me) + 1);
+				account.best_record_rank = Best(account.best_record_rank, (int)week["ranking"]);
 				return new JsonObject
 				{
 					["battleBadge"] = AccountOf(q).saved_battles.Count, ["friendBadge"] = social.received.Count, ["storyBadge"] = stories,
 					["newPredictionBadge"] = prophecies.Count(p => p.correct == 0 && !prophecy.bets.Any(b => b.prediction_id == p.id)),
 					["answerWaitBadge"] = AnswerWaitCount((string)q["sessionId"]),
-					["presentBadge"] = Presents(AccountOf(q)).Count(p => !p.received), ["classBadge"] = false, ["shopBadge"] = false,
+					["presentBadge"] = Presents(AccountOf(q)).Count(p => !p.received), ["classBadge"] = account.class_badge, ["shopBadge"] = account.shop_badge,
 					["bannerSec"] = 5, ["BannerUrl"] = new JsonArray(),
 					["currentEvents"] = genre(0), ["hobby"] = genre(1), ["politics"] = genre(2), ["anime"] = genre(3), ["Entertainment"] = genre(4),
 					["sport"] = genre(5), ["gourmet"] = genre(6), ["non"] = genre(7), ["news"] = new JsonArray(),
 					["totalPrediction"] = prophecy.answer_count, ["hitrate"] = prophecy.answer_count == 0 ? 0.0 : 100.0 * prophecy.hit_count / prophecy.answer_count,
-					["hittimes"] = prophecy.hit_count, ["continuation"] = prophecy.run, ["subdualtimes"] = prophecy.answer_count - prophecy.hit_count, ["successtimes"] = 0,
-					["successHitRate"] = 0.0, ["totalBattle"] = AccountOf(q).battles.Count, ["arcanaCaptureCnt"] = AccountOf(q).battles.Values.Count(b => b.captured), ["classRanking"] = ClassId, ["privateRanking"] = PrivateOrder(social).IndexOf(social.me) + 1,
+					["hittimes"] = prophecy.hit_count, ["continuation"] = prophecy.run, ["subdualtimes"] = account.battles_won, ["successtimes"] = prophecy.confidence_hit_count,
+					["successHitRate"] = prophecy.answer_count == 0 ? 0.0 : 100.0 * prophecy.confidence_hit_count / prophecy.answer_count, ["totalBattle"] = AccountOf(q).battles.Count, ["arcanaCaptureCnt"] = AccountOf(q).battles.Values.Count(b => b.captured), ["classRanking"] = ClassId, ["privateRanking"] = PrivateOrder(social).IndexOf(social.me) + 1,
 					["classPoint"] = classmates.Sum(p => p.contribution) + social.me.contribution, ["privatePoint"] = social.me.contribution,
-					["classMaxRanking"] = 0, ["maxRanking"] = 0, ["bestRecordRanking"] = 0,
+					["classMaxRanking"] = account.best_class_rank, ["maxRanking"] = account.best_private_rank, ["bestRecordRanking"] = account.best_record_rank,
 					["bestHitMagnification"] = prophecy.best_ods, ["loginCnt"] = AccountOf(q).logins, ["bigArcanaFound"] = great_arcana != null, ["bigArcana"] = GreatArcanaInfo(), ["information"] = "",
-					["weekly_info"] = new JsonObject { ["startDate"] = Today(0), ["endDate"] = Today(6), ["hitrate"] = (int)Math.Round(100 * (double)week["hitaverage"]), ["successtimes"] = 0,
+					["weekly_info"] = new JsonObject { ["startDate"] = Today(0), ["endDate"] = Today(6), ["hitrate"] = (int)Math.Round(100 * (double)week["hitaverage"]), ["successtimes"] = (int)week["confidenceHitCount"],
 						["nowRecord"] = (int)week["ranking"] },
-					["moonFragmentArtemisGacha"] = 0, ["amethystRareGacha"] = 0, ["ticketNormalGacha"] = 0, ["rareGachaCnt"] = AccountOf(q).rare_summons,
+					["moonFragmentArtemisGacha"] = ArtemisSummonCost, ["amethystRareGacha"] = RareSummonCost, ["ticketNormalGacha"] = NormalSummonCost, ["rareGachaCnt"] = AccountOf(q).rare_summons,
 				};
 			});
 			Route("user/releaseTitle", q =>
@@ -193,7 +214,7 @@ namespace GameServer
 				Player account = AccountOf(q);
 				var got = Presents(account).Where(p => !p.received && (all == 1 || p.id == id)).ToList();
 				if (got.Count == 0) return new JsonObject { ["code"] = 20075 };
-				JsonArray amethyst = new JsonArray(), gold = new JsonArray(), item = new JsonArray(), arcana = new JsonArray();
+				JsonArray amethyst = new JsonArray(), gold = new JsonArray(), item = new JsonArray(), arcana = new JsonArray(), equip = new JsonArray();
 				foreach (RoomPresent p in got)
 				{
 					p.received = true;
@@ -201,20 +222,27 @@ namespace GameServer
 					if (p.type == 1) amethyst.Add(new JsonObject { ["amethyst"] = account.amethyst + (account.free_amethyst += p.quantity), ["addAmethyst"] = p.quantity });
 					else if (p.type == 2) gold.Add(new JsonObject { ["gold"] = account.gold += p.quantity, ["addGold"] = p.quantity });
 					else if (p.type == 3) arcana.Add(PresentArcana(account, p.type_id));
+					else if (p.type == 4) equip.Add(PresentEquip(account, p.type_id));
 					else item.Add(new JsonObject { ["itemId"] = p.type_id, ["itemName"] = RewardName(p.type, p.type_id), ["quantity"] = p.quantity, ["addQuantity"] = p.quantity,
 						["totalQuantity"] = account.items[p.type_id] = account.items.GetValueOrDefault(p.type_id) + p.quantity });
 				}
-				return new JsonObject { ["get_amethyst"] = amethyst, ["get_gold"] = gold, ["get_item"] = item, ["get_arcana"] = arcana };
+				return new JsonObject { ["get_amethyst"] = amethyst, ["get_gold"] = gold, ["get_item"] = item, ["get_arcana"] = arcana, ["get_equip"] = equip };
 			});
 			Route("story/todayPrint", q =>
 			{
-				// An achieved challenge's reward (100 gold) is paid as the print is shown: this answer still shows it untaken,
-				// so the sheet opens on it, and sends the new balance; later answers show it taken.
+				// An achieved challenge's reward (100 gold, and as much again on the special day) is paid and the story part it
+				// opens opened as the print is shown: this answer still shows it untaken, so the sheet opens on it, and sends the
+				// new balance; later answers show it taken.
 				Player account = AccountOf(q);
 				JsonArray print = Prints(account);
 				int total_gold = 0;
 				for (int i = 0; i < account.print.Length; i++)
-					if (account.print[i] == 1 && !account.print_rewarded[i]) { account.print_rewarded[i] = true; total_gold = account.gold += 100; }
+					if (account.print[i] == 1 && !account.print_rewarded[i])
+					{
+						account.print_rewarded[i] = true;
+						total_gold = account.gold += 100 + PrintBonus(account);
+						if (account.print_story[i] != default) account.stories_opened.Add(account.print_story[i]);
+					}
 				return new JsonObject
 				{
 					["date"] = Today(0), ["print"] = print, ["reward"] = new JsonObject { ["totalAmethyst"] = 0, ["totalGold"] = total_gold }, ["story"] = new JsonArray(),
@@ -270,13 +298,16 @@ namespace GameServer
 			}).ToArray());
 		}
 
+		/// <summary>What the print's day adds to each reward: as much again on the special day (its sheet's x2), else nothing.</summary>
+		static int PrintBonus(Player account) { return account.print_day == 0 ? 100 : 0; }
+
 		static JsonArray Prints(Player account)
 		{
 			return new JsonArray(account.print.Select((achieved, i) => (JsonNode)new JsonObject
 			{
 				["id"] = i + 1, ["challengeId"] = RoomChallenges[i], ["note"] = "課題" + (i + 1), ["detail"] = "今日の課題", ["achieved"] = achieved,
-				["rewardType"] = 2, ["rewardQuantity"] = 100, ["rewardAddQuantity"] = 0, ["getRewardFlag"] = account.print_rewarded[i] ? 1 : 0, ["openStoryFlag"] = 0,
-				["refillFlag"] = 0, ["type"] = 0, ["specialPrintDay"] = 0,
+				["rewardType"] = 2, ["rewardQuantity"] = 100, ["rewardAddQuantity"] = PrintBonus(account), ["getRewardFlag"] = account.print_rewarded[i] ? 1 : 0,
+				["openStoryFlag"] = account.print_story[i] != default ? 1 : 0, ["refillFlag"] = 0, ["type"] = 0, ["specialPrintDay"] = account.print_day,
 			}).ToArray());
 		}
 	}

@@ -74,23 +74,25 @@ namespace Academy.Tests {
 
 		/// <summary>Job 28: the room's present button opens the Other scene on its present box, which lists the presents,
 		/// unclaimed first; "take all" claims them: the user's amethyst, gold and items become the server's totals, the
-		/// popup names each item, and the badge drops to 0.</summary>
+		/// popup names each item, the clothes are the account's and the user's, and the badge drops to 0.</summary>
 		[Fact]
 		public void PresentBoxListsAndTakesAll() {
-			using (GameServer.Server server = RoomScene.Boot(folder_.path, (server, _) => server.GivePresent(5, 3, 2))) {
+			using (GameServer.Server server = RoomScene.Boot(folder_.path, (server, _) => { server.GivePresent(5, 3, 2); server.GivePresent(4, 10500301); })) {
 				PresentBox box = RoomScene.OpenPresentBox(server, folder_.path);
 				Assert.IsType<OtherState.PresentState>(UnityEngine.Object.FindObjectOfType<OtherState>().mainState);
 				GameObject go = box.gameObject;
 				var take_all = SceneKit.Get<Academy.UI.ButtonTemplate>(box, "all_get_button_");
 
-				Assert.True(Engine.RunUntil(() => GameSystem.user.user_info.presentBadge == 4, 300));
-				Assert.Equal(4, go.GetComponentsInChildren<PresentObject>().Count(p => !p.is_received));
+				Assert.True(Engine.RunUntil(() => GameSystem.user.user_info.presentBadge == 5, 300));
+				Assert.Equal(5, go.GetComponentsInChildren<PresentObject>().Count(p => !p.is_received));
 
 				Assert.True(SceneKit.Tap(() => take_all));
 				Assert.True(Engine.RunUntil(() => server.requests.Contains("present/getPresent") && GameSystem.user.item_data.money == 1500, 300));
 				Assert.Equal(350, GameSystem.user.item_data.amethyst);
 				Assert.Equal((1, 2), (GameSystem.user.item_data.ticket, GameSystem.user.item_data.moon_shard));
-				Assert.Equal("Amethyst ×50\nGold ×1000\nTicket×1\nMoon shards×2\n", SceneKit.Get<UILabel>(box, "pop_get_item_").text);
+				Assert.Equal("Amethyst ×50\nGold ×1000\nTicket×1\nMoon shards×2\nequip 10500301×1\n", SceneKit.Get<UILabel>(box, "pop_get_item_").text);
+				Assert.Contains(10500301, server.AccountOf(GameConfig.SessionID).equip);
+				Assert.Contains(AppGameData.temporary.equipment_data_list, e => (e.equip_id, e.category, e.id) == (10500301, 5, 3));
 				Assert.All(go.GetComponentsInChildren<PresentObject>(), p => Assert.True(p.is_received));
 				SceneKit.Click(SceneKit.Get<Component>(box, "pop_button_"));
 				Assert.True(Engine.RunUntil(() => GameSystem.user.user_info.presentBadge == 0, 300));
@@ -172,14 +174,27 @@ namespace Academy.Tests {
 
 		/// <summary>Job 6: after login the room loads: the new title is announced and the title list rebuilt from the
 		/// server's (page and sort 0-based), today's print is shown once, the saved battles are read, the launcher's
-		/// prophecy badge counts the open prophecies not yet bet on, and the room settles in its main state.</summary>
+		/// prophecy badge counts the open prophecies not yet bet on, its summon badge shows the moon shards held are enough
+		/// for a moon-shard summon and no summon ticket, its class-room and shop badges show the account's, its news line
+		/// runs login's news for the room, by priority, and the room settles in its main state.</summary>
 		[Fact]
 		public void MyRoomLoadsAfterLogin() {
-			using (GameServer.Server server = RoomScene.Boot(folder_.path, (s, player) =>
-				s.ProphecyUserOf(player).bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 2, answer_id = 1, amount = 10, ods = 1 }))) {
+			using (GameServer.Server server = RoomScene.Boot(folder_.path, (s, player) => {
+				s.ProphecyUserOf(player).bets.Add(new GameServer.Server.ProphecyBet { prediction_id = 2, answer_id = 1, amount = 10, ods = 1 });
+				player.items[3] = GameServer.Server.ArtemisSummonCost;
+				(player.class_badge, player.shop_badge) = (true, true);
+				s.launcher_news.Add((new[] { 1 }, "Welcome back.", 1));
+				s.launcher_news.Add((new[] { 9, 1 }, "A new term begins.", 5));
+				s.launcher_news.Add((new[] { 9 }, "Make friends!", 3));
+			})) {
 				Academy.MyRoom.NoticeInfo notices = RoomScene.LoadRoom().myroom_menu_.notice_info;
 				BadgeNum prophecy = GameSystem.launcher.button_list[(int)Academy.Launcher.Launcher.LauncherScene.ProphecyTest].badg;
 				Assert.True(Engine.RunUntil(() => SceneKit.Get<UILabel>(prophecy, "badge_num_label_").text == "3" && prophecy.gameObject.activeSelf, Host.WaitFrames));
+				var summon = SceneKit.Get<Academy.Launcher.SummonLauncherButton>(GameSystem.launcher, "summon_launcher_");
+				Assert.Equal((false, true), (SceneKit.Get<GameObject>(summon, "ticket_badge_obj_").activeSelf, SceneKit.Get<GameObject>(summon, "moon_badge_obj_").activeSelf));
+				Assert.All(new[] { Academy.Launcher.Launcher.LauncherScene.ClassRoom, Academy.Launcher.Launcher.LauncherScene.Shop },
+					scene => Assert.True(GameSystem.launcher.button_list[(int)scene].badg.gameObject.activeSelf));
+				Assert.Equal(new[] { "A new term begins.", "Welcome back." }, SceneKit.Get<System.Collections.Generic.List<string>>(GameSystem.launcher.time_line, "text_data_"));
 				// The notice board's banners (login's three) hide their loading icons once their pictures are in.
 				var banners = SceneKit.Get<System.Collections.Generic.List<Transform>>(notices, "banner_trans_list_");
 				Assert.Equal(3, banners.Count);
@@ -355,14 +370,16 @@ namespace Academy.Tests {
 		}
 
 		/// <summary>Job 29, today's print taken again from the room: with every task done, the header's print button opens
-		/// the sheet with its recovery button; with too little amethyst (250 a sheet) it is refused and asks nothing, and a
-		/// later launch with enough pays for it (common/printRecovery) and opens the new sheet.</summary>
+		/// the sheet (a plain day's, its day named) with its recovery button; with too little amethyst (250 a sheet) it is
+		/// refused and asks nothing, and a later launch with enough pays for it (common/printRecovery) and opens the new
+		/// sheet. Another account's print on the special day shows the special sheet and pays its x2.</summary>
 		[Fact]
 		public void TodaysPrintIsTakenAgainFromTheRoomOnceTheAmethystSuffices() {
 			using (GameServer.Server server = SceneKit.Login(folder_.path, (_, player) => player.free_amethyst = 100, room: true)) {
 				Array.Fill(server.PlayerOf(GameConfig.SessionID).print, 1);
 				Assert.NotNull(RoomScene.Settle());
 				Academy.DailyPrint.DailyPrintObject sheet = OpenPrint();
+				Assert.Equal("Day 1", SceneKit.Get<UILabel>(sheet, "special_day_label_").text);
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(sheet, "recovery_button_")));
 				Academy.Popup.Popup refusal = null;
 				Assert.True(Engine.RunUntil(() => (refusal = UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>()) != null, Host.WaitFrames));
@@ -372,13 +389,14 @@ namespace Academy.Tests {
 				Assert.Equal(0, Engine.ExceptionCount);
 				server.AccountOf(GameConfig.SessionID).free_amethyst = 300;
 
-				// Another account (another device on the server) has its own print: two tasks done, their rewards paid to it
-				// as the print is shown, no recovery.
+				// Another account (another device on the server) has its own print, on the special day: two tasks done, their
+				// rewards paid twice over to it as the print is shown, no recovery.
 				GameServer.Server.Player other = null;
-				SceneKit.Login(System.IO.Path.Combine(folder_.path, "second"), (_, player) => { other = player; other.gold = 0; other.print[0] = other.print[1] = 1; }, server, true);
+				SceneKit.Login(System.IO.Path.Combine(folder_.path, "second"), (_, player) => { other = player; other.gold = 0; other.print[0] = other.print[1] = 1; other.print_day = 0; }, server, true);
 				Assert.NotNull(RoomScene.Settle());
-				Assert.Equal(200, other.gold);
+				Assert.Equal(2 * 200, other.gold);
 				sheet = OpenPrint();
+				Assert.Equal("Special", SceneKit.Get<UILabel>(sheet, "special_day_label_").text);
 				Assert.Equal(new[] { 1, 1, 0 }, GameSystem.daily_print.api_print_data.print.Select(p => p.achieved));
 				Assert.False(SceneKit.Get<Component>(sheet, "recovery_button_").gameObject.activeSelf);
 				Assert.Equal(0, Engine.ExceptionCount);
@@ -391,6 +409,28 @@ namespace Academy.Tests {
 					() => UnityEngine.Object.FindObjectsOfType<Academy.DailyPrint.DailyPrintObject>().Any(s => s != sheet && !s.is_animation)));
 				Assert.Equal(300 - 250, server.AccountOf(GameConfig.SessionID).free_amethyst);
 				Assert.Equal(new[] { 0, 0, 0 }, server.AccountOf(GameConfig.SessionID).print);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>Today's print, its first task done before (paid as the room shows it) and its second, the arcana book's,
+		/// opening chapter 1's last part: the book's button reports the task, the sheet stamps it and asks to read the story
+		/// it opened; yes goes to the bookshelf, where the server holds the part open (its previous part unread).</summary>
+		[Fact]
+		public void APrintTaskOpensAStoryReadFromTheShelf() {
+			using (GameServer.Server server = SceneKit.Login(folder_.path, (_, player) => {
+				player.print[0] = 1;
+				player.print_story[1] = (1, 3);
+				Engine.RegisterScene(SceneName.BookShelf.ToString(), StoryScene.BuildBookShelf);
+			}, room: true)) {
+				var buttons = SceneKit.Get<Academy.MyRoom.MyRoomButton>(RoomScene.Settle().myroom_menu_, "myroom_button_script_");
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate[]>(buttons, "button_push_")[2],
+					() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() is Component && SceneKit.PopupText() == "Read the story it opened?"));
+				Assert.True(SceneKit.TapPopup(() => Engine.LoadedScene == SceneName.BookShelf.ToString()));
+				BookShelf.BookObject book = null;
+				Assert.True(Engine.RunUntil(() => (book = Array.Find(UnityEngine.Object.FindObjectsOfType<BookShelf.BookObject>(), b => b.chapter_disp == 1 && b.data.adv_id == 3)) != null, Host.WaitFrames));
+				Assert.Equal(BookShelf.BookStatus.Open, book.data.status);
+				Assert.DoesNotContain((1, 2), server.PlayerOf(GameConfig.SessionID).stories_read);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}

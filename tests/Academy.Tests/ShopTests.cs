@@ -90,10 +90,10 @@ namespace Academy.Tests {
 			return shown;
 		}
 
-		/// <summary>The button of the rare summon's banner (the oracle's) on the type select.</summary>
-		static Component RareBanner(Academy.Summon.SummonManager manager) {
+		/// <summary>The button of a special summon's banner on the type select: the rare summon's (the oracle's) unless another is named.</summary>
+		static Component RareBanner(Academy.Summon.SummonManager manager, Academy.Summon.SummonSpBanner.SummonBannerType type = Academy.Summon.SummonSpBanner.SummonBannerType.kSummonKindOracle) {
 			var banner = SceneKit.Get<List<Academy.Summon.SummonSpBanner>>(SceneKit.Get<object>(manager.summon_type_select, "special_summon_param_"), "banner_list_")
-				.Single(b => b.summon_type == Academy.Summon.SummonSpBanner.SummonBannerType.kSummonKindOracle);
+				.Single(b => b.summon_type == type);
 			return SceneKit.Get<Component>(banner, "button_");
 		}
 
@@ -160,6 +160,36 @@ namespace Academy.Tests {
 				Assert.Equal(new[] { 5, 10 }, new[] { other, again.arcana_id }.Select(id => GameSystem.arcana_manager.arcana_list[GameSystem.arcana_manager.GetSuit(id)].evp));
 				Assert.Equal((10, 100), (account.arcana.Count, account.amethyst + account.free_amethyst));
 				Assert.Equal(100, GameSystem.user.item_data.amethyst);
+				Assert.Equal(0, Engine.ExceptionCount);
+			}
+		}
+
+		/// <summary>Job 20, the special summons: with the moon shards for two, the moon-shard (Artemis) banner summons a card for
+		/// 12 of them and no amethyst; the limited summon the server lists has its banner (login's summon banner naming it),
+		/// which Marseille names and which summons for amethyst, and during the vote event it gives the event's vote tickets,
+		/// which a popup names after the drawn cards.</summary>
+		[Fact]
+		public void MoonShardAndLimitedSummonsTakeTheirCostsAndTheLimitedGivesVoteTickets() {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path, (s, player) => {
+				(player.amethyst, player.items[3], player.items[5]) = (1000, 2 * GameServer.Server.ArtemisSummonCost + 1, 2);
+				s.summons.Add(new GameServer.Server.Summon { id = 3, name = "Limited", limited = 1 });
+				s.summon_vote_tickets = 3;
+			})) {
+				var account = server.AccountOf(GameConfig.SessionID);
+				var manager = OpenSummon();
+				Assert.True(SceneKit.Tap(() => RareBanner(manager, Academy.Summon.SummonSpBanner.SummonBannerType.kSummonKindArtemis)));
+				Assert.Single(PlaySummon(manager));
+				Assert.Equal((13, 1300), (account.items[3], account.amethyst + account.free_amethyst));
+				Assert.Equal((13, 1300), (GameSystem.user.item_data.moon_shard, GameSystem.user.item_data.amethyst));
+
+				Assert.True(SceneKit.Tap(() => RareBanner(manager, Academy.Summon.SummonSpBanner.SummonBannerType.kSummonKindLimited)));
+				Assert.Equal("A summon for a short time only!", SceneKit.Get<UILabel>(manager.summon_marseille_popup, "chara_popup_label_").text);
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(manager.summon_marseille_popup, "accounting_one_button_")));
+				Assert.Single(PlaySummon(manager));
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null, 600));
+				Assert.Equal("You also got 3 vote tickets.", SceneKit.PopupText());
+				Assert.True(SceneKit.TapPopup(() => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() == null));
+				Assert.Equal((5, 1300 - GameServer.Server.RareSummonCost), (account.items[5], account.amethyst + account.free_amethyst));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
@@ -300,13 +330,13 @@ namespace Academy.Tests {
 			Engine.Run(10);
 		}
 
-		/// <summary>One shop visit: clothes bought for gold are kept with the equipment and worn at once (the choice that
-		/// follows the purchase); the header's back button then leads to the menu, and a skill item bought for gold shows
+		/// <summary>One shop visit: clothes the shop marks new show their NEW mark; bought for gold they are kept with the
+		/// equipment and worn at once (the choice that follows the purchase); the header's back button then leads to the menu, and a skill item bought for gold shows
 		/// its new quantity; from its done panel back to the list, an amethyst-only item is bought twice, and a third is
 		/// out of reach of the amethyst left.</summary>
 		[Fact]
 		public void ShopSellsClothesAndThenSkillItemsForGoldAndAmethyst() {
-			using (GameServer.Server server = ShopScene.Boot(folder_.path, (_, player) => (player.gold, player.free_amethyst) = (10000, 35))) {
+			using (GameServer.Server server = ShopScene.Boot(folder_.path, (s, player) => { (player.gold, player.free_amethyst) = (10000, 35); s.shop_new.Add(10500200); })) {
 				var shop = OpenShop();
 				Assert.Equal(10500200, shop.shop_list_api_data.equip.Single().equipId);
 				var menu = shop.shop_manager.coordinate_buy_menu;
@@ -320,6 +350,7 @@ namespace Academy.Tests {
 					() => SceneKit.Get<List<UISprite>>(list, "select_type_object_list_")[1].spriteName == "shop_tag_s_01" && none.activeSelf));
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(SceneKit.Get<object>(list, "page_num_list_"), "right_arrow_button_"),
 					() => SceneKit.Get<List<Academy.UI.ButtonTemplate>>(menu, "item_button_list_").Count == 1 && !none.activeSelf));
+				Assert.True(SceneKit.Get<GameObject>(SceneKit.Get<object>(SceneKit.Get<List<Academy.Shop.ShopCoordinateList>>(menu, "coordinate_buy_list_").Single(), "param_obj_"), "new_icon_object_").activeSelf);
 				// The card → its avatar zoomed and closed → buy for gold → yes → wear it now → OK.
 				Card(menu);
 				var zoom = SceneKit.Get<GameObject>(SceneKit.Get<object>(menu, "zoom_avater_"), "zoom_avater_obj_");
