@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
+using static System.Math;
 
 namespace GameServer
 {
@@ -83,14 +84,14 @@ namespace GameServer
 					if (actor == Enemy)
 					{
 						int[] standing = Enumerable.Range(0, hp.Length).Where(i => hp[i] > 0).ToArray();
-						int target = standing[great_arcana_random.Next(standing.Length)], damage = Math.Max(1, row.pow - party[target].def);
-						hp[target] = Math.Max(0, hp[target] - damage);
+						int target = standing[great_arcana_random.Next(standing.Length)], damage = Max(1, row.pow - party[target].def);
+						hp[target] = Max(0, hp[target] - damage);
 						actions.Add(Hit(Enemy, target, damage));
 					}
 					else if (hp[actor] > 0)
 					{
-						int damage = Math.Max(1, party[actor].pow - row.def);
-						enemy_hp = Math.Max(0, enemy_hp - damage);
+						int damage = Max(1, party[actor].pow - row.def);
+						enemy_hp = Max(0, enemy_hp - damage);
 						actions.Add(Hit(actor, Enemy, damage));
 					}
 				}
