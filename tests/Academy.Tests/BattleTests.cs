@@ -401,7 +401,7 @@ namespace Academy.Tests {
 		/// its 120 HP left; found by a classmate): my room's battle menu shows its appearance (the jack's text, its OK button,
 		/// the alarm), the class's schedule shows it invading. The battle button starts its battle: the select window's major
 		/// layout, the deck's turn limit; each "watch" plays the server's round (the party's three cards hit it for 30 - 10 =
-		/// 20 each, in speed order). Within 3 turns it falls in the second round: the capture, mix and exp panels lead back to
+		/// 20 each, in speed order); the window's avoid button leaves it for my room. Within 3 turns it falls in the second round: the capture, mix and exp panels lead back to
 		/// my room, which shows its defeat (popup, jack), and the class shows it beaten and captured in its log. With a limit
 		/// of 1 turn it withdraws after the first round with its HP left (the battle's message), my room still shows it
 		/// waiting and the class's log shows it escaped. Captured, the next launch's login brings it to the arcana book's
@@ -414,6 +414,7 @@ namespace Academy.Tests {
 				BattleScene.Account(server, player);
 				server.arcana_rows[901] = new GameServer.Server.ArcanaRow { hp = 120, pow = 40, def = 10, agi = 5 };
 				server.great_arcana = new GameServer.Server.GreatArcana { arcana_id = 901, hp = 80, max_hp = 120, turns = turns, found_by = server.classmates[0].user_id };
+				(player.level, player.pp) = (5, 16);	// PP for two battles (8 each)
 			});
 			var shown = new System.Collections.Generic.List<string>();
 			MyRoom.MyRoomManager room = RoomScene.LoadRoom(shown.Add);
@@ -446,8 +447,24 @@ namespace Academy.Tests {
 			Assert.Equal((2, 80, 120, turns), (container.battle_environment.battle_type, container.battle_environment.enemy_hp, container.battle_environment.enemy_max_hp, container.battle_environment.major_turn));
 			// The great arcana's capture meter plays on behind the window: its roulette ends (and the meter closes 1.5 s later)
 			// before the battle is taken up.
-			Assert.True(Engine.RunUntil(() => Engine.Log.Any(l => l.EndsWith("CueName:battle_roulette_end")), 3000));
-			Engine.Run(60);
+			bool Meter(int n) {
+				bool ended = Engine.RunUntil(() => Engine.Log.Count(l => l.EndsWith("CueName:battle_roulette_end")) == n, 3000);
+				Engine.Run(60);
+				return ended;
+			}
+			Assert.True(Meter(1));
+			if (!won) {
+				// Avoided from the window (its major layout's third button): my room again, the great arcana waiting; its
+				// battle button starts it again.
+				Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "other", "major_")));
+				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
+				Assert.True(BattleScene.Menu(room = RoomScene.Settle()));
+				Assert.Equal("The great arcana is waiting for you.", room.myroom_menu_.myroom_battle_menu.jack_label.text);
+				Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
+				battle = BattleScene.SelectWindow(layout: "major_");
+				container = AppGameData.temporary.arcana_battle_container;
+				Assert.True(Meter(2));
+			}
 			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle", "major_")));
 			Assert.True(Engine.RunUntil(() => at("ArcanaSelect"), 3000));
 			Assert.Equal("Win within " + turns + " turns!", SceneKit.Get<UILabel>(battle.arcana_select, "jack_label_").text);
