@@ -125,14 +125,14 @@ namespace GameServer
 			return GreatArcanaRv2(fight, 2);
 		}
 
-		/// <summary>battle/end's round against the great arcana (a v2 post, pv2): the next round worked out is played (its HP
+		/// <summary>battle/end's round against the great arcana (a v2 post, pv2, naming its battle as bigArcanaBattleId): the next round worked out is played (its HP
 		/// kept, the class's great arcana's too) and sent with the two after it, with the HP it leaves (arcana). The server decides the end in that answer:
 		/// won when its HP reaches 0 (winFlag 1, giveaway, the deck's experience, the great arcana held among the account's
 		/// major arcana), lost when the party falls, withdrawn at the turn limit (giveaway with its HP left); the class log
 		/// records it. Null for another battle.</summary>
 		JsonObject GreatArcanaRound(JsonObject q, Player account)
 		{
-			BattleInPlay battle = account.battle;
+			BattleInPlay battle = account.battles.GetValueOrDefault(BattleInt(Data(q), "bigArcanaBattleId"));
 			if (battle == null || battle.type != 2 || !(Data(q)["pv2"] is JsonObject) || !great_fights_.TryGetValue(battle, out GreatArcanaFight fight)) return null;
 			var answer = new JsonObject { ["token"] = "", ["classmate"] = "", ["classmateDamage"] = 0, ["winFlag"] = 0, ["timeBonus"] = 0, ["skillItem"] = SkillItems(q) };
 			if (fight.played > 0 && (fight.enemy_hp == 0 || fight.party_hp.All(h => h == 0) || fight.played >= great_arcana.turns)) return answer;
@@ -172,8 +172,9 @@ namespace GameServer
 			Route("battle/getProphecy", q =>
 			{
 				Player account = AccountOf(q);
-				if (account.battle == null || !great_fights_.TryGetValue(account.battle, out GreatArcanaFight fight)) return new JsonObject { ["code"] = 30002 };
-				GreatArcanaAhead(account, account.battle, fight, 2);
+				BattleInPlay battle = account.battles.GetValueOrDefault(BattleInt(Data(q), "bigArcanaBattleId"));
+				if (battle == null || !great_fights_.TryGetValue(battle, out GreatArcanaFight fight)) return new JsonObject { ["code"] = 30002 };
+				GreatArcanaAhead(account, battle, fight, 2);
 				return new JsonObject { ["token"] = "", ["rv2"] = GreatArcanaRv2(fight, 2), ["skillItem"] = SkillItems(q) };
 			});
 		}
