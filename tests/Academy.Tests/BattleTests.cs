@@ -520,8 +520,8 @@ namespace Academy.Tests {
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<UI.ButtonTemplate[]>(buttons, "button_push_")[2]));
 			// Today's print shows the book's challenge cleared as the book opens; its back button closes it.
 			Assert.True(SceneKit.Tap(() => UnityEngine.Object.FindObjectOfType<DailyPrint.DailyPrintObject>() is Component sheet ? SceneKit.Get<Component>(sheet, "back_button_") : null));
-			Assert.True(SceneKit.Tap(() => SceneKit.Get<UI.ButtonTemplate>(room.arcana_book_.list_select, "big_arcana_button_")), SocialScene.Trace());
-			Assert.True(SceneKit.Tap(() => room.arcana_book_.arcana_card_list.major_arcana_list.GetComponentsInChildren<UI.ButtonTemplate>().FirstOrDefault(b => b.return_flag == 901)), SocialScene.Trace());
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<UI.ButtonTemplate>(room.arcana_book_.list_select, "big_arcana_button_")));
+			Assert.True(SceneKit.Tap(() => room.arcana_book_.arcana_card_list.major_arcana_list.GetComponentsInChildren<UI.ButtonTemplate>().FirstOrDefault(b => b.return_flag == 901)));
 			Assert.True(Engine.RunUntil(() => account.arcana[901].big_new == 0, 300));
 			Assert.True(room.arcana_book_.major_arcana_detile_view.gameObject.activeSelf);
 			Assert.Equal(0, Engine.ExceptionCount);
