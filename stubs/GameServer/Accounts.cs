@@ -113,6 +113,8 @@ namespace GameServer
 			public string helper_friend_id = "";
 			public int helper_arcana_id, event_battle_arcana_id;
 			public List<(int type, int id, int quantity)> event_battle_rewards = new List<(int type, int id, int quantity)>();
+			/// <summary>The great arcanas captured, by arcana id (login's user_big_arcana; their cards among arcana, RoutesGreatArcana).</summary>
+			public List<int> big_arcana = new List<int>();
 		}
 
 		/// <summary>The seconds one PP takes to come back.</summary>

@@ -77,9 +77,13 @@ namespace GameServer
 						if (account.pp < BattlePp) return new JsonObject { ["code"] = 30014 };
 						account.pp -= BattlePp;
 					}
+					// The class's great arcana standing, a plain battle is against it (type 2), with the HP it has left.
+					bool great = GreatArcanaFaced(d);
+					enemy = great ? great_arcana.arcana_id : enemy;
 					ArcanaRow row = ArcanaRowOf(enemy);
 					battle = account.battle = new BattleInPlay { id = next_battle_id_++, arcana_id = enemy, type = d.ContainsKey("storyId") ? 4 : 1, hp = row.hp, max_hp = row.hp, pow = row.pow, def = row.def,
 						capture_rate = battle_enemy_capture_rate, upside_down = battle_enemy_upside_down };
+					if (great) (battle.type, battle.hp, battle.max_hp) = (2, great_arcana.hp, great_arcana.max_hp);
 					account.battles[battle.id] = battle;
 				}
 				ArcanaRow enemy_row = ArcanaRowOf(battle.arcana_id);
@@ -94,7 +98,7 @@ namespace GameServer
 					["user_info"] = new JsonObject { ["pp"] = AccountOf(q).pp, ["maxPp"] = AccountOf(q).max_pp, ["ppRecoveryTime"] = AccountOf(q).PpRecoveryTime(), ["onePpRecoveryTime"] = OnePpRecoveryTime },
 					["message"] = "",
 					["barrier"] = new JsonObject { ["id"] = 0, ["name"] = "", ["hp"] = 0, ["maxHp"] = 0 },
-					["majorTurn"] = 0,
+					["majorTurn"] = battle.type == 2 ? great_arcana.turns : 0,
 					["token"] = "",
 					["playerSkills"] = new JsonArray(),
 					["discovery"] = 0,
@@ -135,12 +139,13 @@ namespace GameServer
 					help["friendData"] = new JsonObject { ["friendId"] = friend.friend_id, ["name"] = friend.name, ["degree"] = TitleName(1), ["level"] = friend.level,
 						["connection"] = Social(q).friends.Contains(friend.friend_id) ? 1 : 0, ["sex"] = friend.sex, ["iconSrc"] = "" };
 				}
-				return new JsonObject { ["deck"] = help, ["battlePlayerCount"] = 1 };
+				return new JsonObject { ["deck"] = help, ["battlePlayerCount"] = 1, ["rv2"] = GreatArcanaDeck(AccountOf(q)) };
 			});
 			Route("battle/end", q =>
 			{
 				JsonObject d = Data(q);
 				Player account = AccountOf(q);
+				if (GreatArcanaRound(q, account) is JsonObject round) return round;
 				BattleInPlay battle = account.battles.GetValueOrDefault(BattleInt(d, "id"));
 				if (battle == null) return new JsonObject { ["code"] = 30002 };
 				SkillItems(q);	// the skill items it reports used are taken off

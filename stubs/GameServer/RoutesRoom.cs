@@ -175,7 +175,7 @@ namespace GameServer
 					["successHitRate"] = prophecy.answer_count == 0 ? 0.0 : 100.0 * prophecy.confidence_hit_count / prophecy.answer_count, ["totalBattle"] = AccountOf(q).battles.Count, ["arcanaCaptureCnt"] = AccountOf(q).battles.Values.Count(b => b.captured), ["classRanking"] = ClassId, ["privateRanking"] = PrivateOrder(social).IndexOf(social.me) + 1,
 					["classPoint"] = classmates.Sum(p => p.contribution) + social.me.contribution, ["privatePoint"] = social.me.contribution,
 					["classMaxRanking"] = account.best_class_rank, ["maxRanking"] = account.best_private_rank, ["bestRecordRanking"] = account.best_record_rank,
-					["bestHitMagnification"] = prophecy.best_ods, ["loginCnt"] = AccountOf(q).logins, ["bigArcanaFound"] = false, ["information"] = "",
+					["bestHitMagnification"] = prophecy.best_ods, ["loginCnt"] = AccountOf(q).logins, ["bigArcanaFound"] = great_arcana != null, ["bigArcana"] = GreatArcanaInfo(), ["information"] = "",
 					["weekly_info"] = new JsonObject { ["startDate"] = Today(0), ["endDate"] = Today(6), ["hitrate"] = (int)Math.Round(100 * (double)week["hitaverage"]), ["successtimes"] = (int)week["confidenceHitCount"],
 						["nowRecord"] = (int)week["ranking"] },
 					["moonFragmentArtemisGacha"] = ArtemisSummonCost, ["amethystRareGacha"] = RareSummonCost, ["ticketNormalGacha"] = NormalSummonCost, ["rareGachaCnt"] = AccountOf(q).rare_summons,
