@@ -39,11 +39,14 @@ namespace GameServer
 		/// <summary>The draws of the great arcana's battles: which of the party it strikes.</summary>
 		public Random great_arcana_random = new Random();
 
-		/// <summary>A battle against the great arcana: the rounds played, and those worked out ahead (the next is played at the
-		/// next battle/end, the two after it are its prophecy), each with the HP it leaves.</summary>
+		/// <summary>A battle against the great arcana: the party's cards (the deck's, a helper swapped in), the rounds played
+		/// (the last as it was sent), and those worked out ahead (the next is played at the next battle/end, the two after it
+		/// are its prophecy), each with the HP it leaves.</summary>
 		sealed class GreatArcanaFight
 		{
 			public int played, damage;
+			public List<BattleArcana> party;
+			public JsonObject last;
 			public List<(JsonObject stack, int enemy_hp, int[] party_hp)> ahead = new List<(JsonObject, int, int[])>();
 			public int enemy_hp;
 			public int[] party_hp;
@@ -64,7 +67,7 @@ namespace GameServer
 		void GreatArcanaAhead(Player account, BattleInPlay battle, GreatArcanaFight fight, int count)
 		{
 			ArcanaRow row = ArcanaRowOf(battle.arcana_id);
-			List<BattleArcana> party = account.deck.Select(id => account.arcana[id]).ToList();
+			List<BattleArcana> party = fight.party;
 			while (fight.ahead.Count < count)
 			{
 				int enemy_hp = fight.ahead.Count > 0 ? fight.ahead[fight.ahead.Count - 1].enemy_hp : fight.enemy_hp;
@@ -104,12 +107,12 @@ namespace GameServer
 		/// <summary>The enemy's battle id in the rounds (the party's are 0 to 3).</summary>
 		const int Enemy = 4;
 
-		/// <summary>The rounds as rv2 sends them (BattleResponseV2): the first count worked out ahead.</summary>
-		static JsonObject GreatArcanaRv2(GreatArcanaFight fight, int count)
+		/// <summary>The rounds as rv2 sends them (BattleResponseV2).</summary>
+		static JsonObject GreatArcanaRv2(IEnumerable<JsonObject> rounds)
 		{
 			return new JsonObject
 			{
-				["add_mp"] = 0, ["all_stack"] = new JsonArray(fight.ahead.Take(count).Select(t => t.stack.DeepClone()).ToArray()), ["autoProphecy"] = 0, ["autoProphecyProbability"] = 0,
+				["add_mp"] = 0, ["all_stack"] = new JsonArray(rounds.Select(r => r.DeepClone()).ToArray()), ["autoProphecy"] = 0, ["autoProphecyProbability"] = 0,
 				["startArousal"] = 0, ["preemptiveAttack"] = 0, ["prophecyCount"] = 0, ["isUseSkill"] = false, ["battlePlayerCount"] = 1,
 			};
 		}
@@ -120,9 +123,10 @@ namespace GameServer
 		{
 			BattleInPlay battle = account.battle;
 			if (battle == null || battle.type != 2) return null;
-			var fight = great_fights_[battle] = new GreatArcanaFight { enemy_hp = battle.hp, party_hp = account.deck.Select(id => account.arcana[id].hp).ToArray() };
+			List<BattleArcana> party = account.deck.Select(id => account.arcana[id]).ToList();
+			var fight = great_fights_[battle] = new GreatArcanaFight { enemy_hp = battle.hp, party = party, party_hp = party.Select(a => a.hp).ToArray() };
 			GreatArcanaAhead(account, battle, fight, 2);
-			return GreatArcanaRv2(fight, 2);
+			return GreatArcanaRv2(fight.ahead.Take(2).Select(t => t.stack));
 		}
 
 		/// <summary>battle/end's round against the great arcana (a v2 post, pv2, naming its battle as bigArcanaBattleId): the next round worked out is played (its HP
@@ -137,9 +141,10 @@ namespace GameServer
 			var answer = new JsonObject { ["token"] = "", ["classmate"] = "", ["classmateDamage"] = 0, ["winFlag"] = 0, ["timeBonus"] = 0, ["skillItem"] = SkillItems(q) };
 			if (fight.played > 0 && (fight.enemy_hp == 0 || fight.party_hp.All(h => h == 0) || fight.played >= great_arcana.turns)) return answer;
 			GreatArcanaAhead(account, battle, fight, 3);
-			answer["rv2"] = GreatArcanaRv2(fight, 3);
+			answer["rv2"] = GreatArcanaRv2(fight.ahead.Take(3).Select(t => t.stack));
 			var round = fight.ahead[0];
 			fight.ahead.RemoveAt(0);
+			fight.last = round.stack;
 			fight.damage += fight.enemy_hp - round.enemy_hp;
 			fight.played++;
 			(fight.enemy_hp, fight.party_hp) = (round.enemy_hp, round.party_hp);
@@ -168,14 +173,25 @@ namespace GameServer
 
 		void RoutesGreatArcana()
 		{
-			// The prophecy the client asks for (its command changed): the next two rounds worked out, none played.
+			// The prophecy the client asks for when the helper is swapped in (pv2's helpArcanaDeckPos, the slot it takes): the
+			// account's helper card (its master row's stats, as the client makes it) stands in that slot at full HP, and the
+			// rounds ahead are worked out again from there; sent as battle/end sends them, the round played first, then the two
+			// to come (its prophecy), none played.
 			Route("battle/getProphecy", q =>
 			{
 				Player account = AccountOf(q);
 				BattleInPlay battle = account.battles.GetValueOrDefault(BattleInt(Data(q), "bigArcanaBattleId"));
 				if (battle == null || !great_fights_.TryGetValue(battle, out GreatArcanaFight fight)) return new JsonObject { ["code"] = 30002 };
+				if (Data(q)["pv2"] is JsonObject pv2 && pv2["helpArcanaDeckPos"] is JsonValue v && v.TryGetValue(out int slot) && slot >= 0 && slot < fight.party.Count)
+				{
+					ArcanaRow row = ArcanaRowOf(account.helper_arcana_id);
+					fight.party[slot] = new BattleArcana { arcana_id = account.helper_arcana_id, hp = row.hp, pow = row.pow, def = row.def, beauty = row.beauty, speed = row.agi };
+					fight.party_hp[slot] = row.hp;
+					fight.ahead.Clear();
+				}
 				GreatArcanaAhead(account, battle, fight, 2);
-				return new JsonObject { ["token"] = "", ["rv2"] = GreatArcanaRv2(fight, 2), ["skillItem"] = SkillItems(q) };
+				var rounds = fight.ahead.Take(2).Select(t => t.stack);
+				return new JsonObject { ["token"] = "", ["rv2"] = GreatArcanaRv2(fight.last == null ? rounds : rounds.Prepend(fight.last)), ["skillItem"] = SkillItems(q) };
 			});
 		}
 

@@ -414,11 +414,14 @@ namespace Academy.Tests {
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 
-		/// <summary>The great arcana (battle type 2), the class's on the server (its master row: power 40, defence 10; 80 of
+		/// <summary>The great arcana (battle type 2), the class's on the server (its master row: power 60, defence 10; 80 of
 		/// its 120 HP left; found by a classmate): my room's battle menu shows its appearance (the jack's text, its OK button,
 		/// the alarm), the class's schedule shows it invading. The battle button starts its battle: the select window's major
-		/// layout, the deck's turn limit; each "watch" plays the server's round (the party's three cards hit it for 30 - 10 =
-		/// 20 each, in speed order); the window's avoid button leaves it for my room. Within 3 turns it falls in the second round: the capture, mix and exp panels lead back to
+		/// layout, whose escape (or avoid) button leaves it for my room, the great arcana standing; started again, the deck's
+		/// turn limit; each "watch" plays the server's round (the party's three cards hit it for 30 - 10 = 20 each, in speed
+		/// order, and it fells one card last). Within 3 turns, with a classmate's card as the helper, its offer swaps the card in
+		/// for the fallen one, the server's prophecy (battle/getProphecy) and next round take it in at full HP; the great
+		/// arcana falls in the second round: the capture, mix and exp panels and the friend request lead back to
 		/// my room, which shows its defeat (popup, jack), and the class shows it beaten and captured in its log. With a limit
 		/// of 1 turn it withdraws after the first round with its HP left (the battle's message), my room still shows it
 		/// waiting and the class's log shows it escaped. Captured, the next launch's login brings it to the arcana book's
@@ -429,9 +432,11 @@ namespace Academy.Tests {
 		public void TheGreatArcanaAppearsInMyRoomAndItsBattleFromThereEndsOnTheServer(int turns, bool won) {
 			server_ = RoomScene.Boot(folder_.path, (server, player) => {
 				BattleScene.Account(server, player);
-				server.arcana_rows[901] = new GameServer.Server.ArcanaRow { hp = 120, pow = 40, def = 10, agi = 5 };
+				server.arcana_rows[901] = new GameServer.Server.ArcanaRow { hp = 120, pow = 60, def = 10, agi = 5 };
 				server.great_arcana = new GameServer.Server.GreatArcana { arcana_id = 901, hp = 80, max_hp = 120, turns = turns, found_by = server.classmates[0].user_id };
 				(player.level, player.pp) = (5, 16);	// PP for two battles (8 each)
+				server.arcana_rows[28] = new GameServer.Server.ArcanaRow { hp = 70, pow = 40, def = 5, agi = 20 };
+				if (won) (player.helper_friend_id, player.helper_arcana_id) = (server.classmates[1].friend_id, 28);
 			});
 			var shown = new System.Collections.Generic.List<string>();
 			MyRoom.MyRoomManager room = RoomScene.LoadRoom(shown.Add);
@@ -470,31 +475,41 @@ namespace Academy.Tests {
 				return ended;
 			}
 			Assert.True(Meter(1));
-			if (!won) {
-				// Avoided from the window (its major layout's third button): my room again, the great arcana waiting; its
-				// battle button starts it again.
-				Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "other", "major_")));
-				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
-				Assert.True(BattleScene.Menu(room = RoomScene.Settle()));
-				Assert.Equal("The great arcana is waiting for you.", room.myroom_menu_.myroom_battle_menu.jack_label.text);
-				Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
-				battle = BattleScene.SelectWindow(layout: "major_");
-				container = AppGameData.temporary.arcana_battle_container;
-				Assert.True(Meter(2));
-			}
+			// Escaped (won case) or avoided (its major layout's third button) from the window: my room again, the great arcana
+			// waiting on the server; its battle button starts it again.
+			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, won ? "escape" : "other", "major_")));
+			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
+			Assert.True(BattleScene.Menu(room = RoomScene.Settle()));
+			Assert.Equal(("The great arcana is waiting for you.", 80), (room.myroom_menu_.myroom_battle_menu.jack_label.text, server_.great_arcana.hp));
+			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
+			battle = BattleScene.SelectWindow(layout: "major_");
+			container = AppGameData.temporary.arcana_battle_container;
+			Assert.True(Meter(2));
 			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle", "major_")));
 			Assert.True(Engine.RunUntil(() => at("ArcanaSelect"), 3000));
 			Assert.Equal("Win within " + turns + " turns!", SceneKit.Get<UILabel>(battle.arcana_select, "jack_label_").text);
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "auto_button1_")));
 			// Each round "watch" is tapped and the server's round plays, until the server ends the battle.
+			// The great arcana strikes last (60 - 5 = 55): a card falls in the first round.
 			var enemy_hp = new System.Collections.Generic.List<int>();
+			ArcanaBattle.ArcanaCardObject fallen = null;
 			for (int round = 0; round < 4 && !container.battle_environment.is_get_result; round++) {
 				server_.requests.Clear();
 				Assert.True(BattleScene.Watch(battle, server_));
+				if (won && round == 0) {
+					// With a classmate's card as the helper (won case) its offer comes: yes and the fallen card tapped swap it in
+					// at full HP, and the client asks the server's prophecy for its slot (battle/getProphecy).
+					Component yes = SceneKit.Get<Component>(SceneKit.Get<object>(battle.battle_support, "relief_"), "support_select_ok");
+					Assert.True(SceneKit.Tap(() => battle.battle_support.push_support_select != null ? yes : null));
+					SceneKit.Click(fallen = battle.player_party.card_list.First(c => c.arcana != null && c.parameter.GetTempHp() <= 0));
+					Assert.True(Engine.RunUntil(() => server_.requests.Contains("battle/getProphecy"), 300));
+				}
 				Assert.True(Engine.RunUntil(() => container.arcana_params[4].current_hp == server_.great_arcana.hp, 3000));
 				enemy_hp.Add(container.arcana_params[4].current_hp);
 			}
 			Assert.Equal(won ? new[] { 20, 0 } : new[] { 20 }, enemy_hp);
+			// The server's rounds from the swap on have the helper (its master row: 70 HP) in that slot, standing.
+			if (won) Assert.Equal((28, 70, 70), (fallen.arcana.id, fallen.parameter.current_hp, fallen.parameter.GetMaxHp()));
 			Assert.Equal(won, container.battle_environment.is_win);
 			if (!won)
 				Assert.True(Engine.RunUntil(() => SceneKit.Get<UILabel>(battle.battle_info, "skill_info_label_").text.Contains("The great arcana withdraws."), 300));
@@ -503,6 +518,8 @@ namespace Academy.Tests {
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<GameObject>(battle.result, "mix_panel_").activeSelf ? SceneKit.Get<Component>(battle.result, "mix_button_") : null));
 			if (won) Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.result, "exp_button_")));
 			Assert.True(SceneKit.Tap(() => battle.result.is_all_level_up ? SceneKit.Get<Component>(battle.result, "exp_button_") : null));
+			// Won with the classmate's card: its friend request, declined.
+			if (won) Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.result, "friend_no_button_")));
 			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
 			// Back in my room: beaten, its popup, then the jack's text; the server holds it beaten by the player, captured among
 			// the account's major arcana. Withdrawn, the room shows it waiting still.
