@@ -267,7 +267,7 @@ namespace GameServer
 		JsonObject EventBattle(Player account)
 		{
 			ArcanaRow row = ArcanaRowOf(account.event_battle_arcana_id);
-			var battle = new BattleInPlay { id = next_battle_id_++, arcana_id = account.event_battle_arcana_id, type = 5, hp = row.hp, max_hp = row.hp, pow = row.pow, def = row.def };
+			var battle = account.battle = new BattleInPlay { id = next_battle_id_++, arcana_id = account.event_battle_arcana_id, type = 5, hp = row.hp, max_hp = row.hp, pow = row.pow, def = row.def };
 			account.battles[battle.id] = battle;
 			var (suit, number, rank) = CardOf(battle.arcana_id);
 			return new JsonObject
@@ -276,7 +276,7 @@ namespace GameServer
 				{
 					["id"] = battle.id, ["arcanaId"] = battle.arcana_id, ["suit"] = suit, ["number"] = number, ["rank"] = rank, ["type"] = battle.type, ["name"] = "", ["upsideDownFlag"] = 0,
 					["captureRate"] = 0, ["maxHp"] = battle.max_hp, ["pow"] = battle.pow, ["def"] = battle.def, ["speed"] = row.agi, ["beauty"] = row.beauty,
-					["actionCount"] = row.action_count, ["skills"] = new JsonArray(), ["totalEval"] = 0,
+					["actionCount"] = row.action_count, ["skills"] = new JsonArray(), ["totalEval"] = EnemyEval(battle),
 				},
 				["user_info"] = new JsonObject { ["pp"] = account.pp, ["maxPp"] = account.max_pp, ["ppRecoveryTime"] = account.PpRecoveryTime(), ["onePpRecoveryTime"] = OnePpRecoveryTime },
 			};

@@ -629,6 +629,8 @@ namespace Academy.Tests {
 			Assert.NotEqual(first, second);
 			server_.requests.Clear();
 			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle"), () => battle.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash == Animator.StringToHash("ArcanaSelect")));
+			// The deck selection rates it as the server does (60 + 10 + 5 + 10 + 5).
+			Assert.True(Engine.RunUntil(() => SceneKit.Get<UILabel>(battle.arcana_select, "enemy_eval_").text == "ENEMY: 90", 300));
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "auto_button1_")));
 			Assert.True(BattleScene.Watch(battle, server_));
 			Assert.True(Engine.RunUntil(() => server_.PlayerOf(GameConfig.SessionID).battles[second].hp == 0, 300));
