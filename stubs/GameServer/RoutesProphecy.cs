@@ -324,7 +324,7 @@ namespace GameServer
 				{
 					user_answers.Add(new JsonObject { ["bet"] = bet.amount, ["freeRideTo"] = bet.friend_id, ["number"] = bet.answer_id, ["ods"] = bet.ods,
 						["predictId"] = p.id, ["userId"] = 1, ["confidenceFlag"] = bet.confident, ["cntFreeRidden"] = Riders(account, bet) });
-					if (bet.answer_id == p.correct) { payout += Payout(bet) + RiderBonus(account, bet); bonus += RiderBonus(account, bet); }
+					if (bet.answer_id == p.correct) { int rider = RiderBonus(account, bet); payout += Payout(bet) + rider; bonus += rider; }
 				}
 				int exp = payout > 0 ? HitExp : 0, level = account.AfterExp(exp).level;
 				return new JsonObject { ["prediction"] = new JsonObject { ["answerList"] = answers,
