@@ -36,15 +36,16 @@ namespace GameServer
 		/// <summary>The class log's lines about the great arcana, latest last.</summary>
 		public readonly List<GreatArcanaLog> great_arcana_log = new List<GreatArcanaLog>();
 
-		/// <summary>The draws of the great arcana's battles: which of the party it strikes.</summary>
+		/// <summary>The draws of the great arcana's battles: the first strike, which of the party it strikes.</summary>
 		public Random great_arcana_random = new Random();
 
 		/// <summary>A battle against the great arcana: the party's cards (the deck's, a helper swapped in), the rounds played
 		/// (the last as it was sent), and those worked out ahead (the next is played at the next battle/end, the two after it
-		/// are its prophecy), each with the HP it leaves.</summary>
+		/// are its prophecy), each with the HP it leaves; the first strike drawn (0 none, 1 the party's, 2 the great arcana's:
+		/// the first round, which is no turn of its limit, has only that side act).</summary>
 		sealed class GreatArcanaFight
 		{
-			public int played, damage;
+			public int played, damage, prior;
 			public List<BattleArcana> party;
 			public JsonObject last;
 			public List<(JsonObject stack, int enemy_hp, int[] party_hp)> ahead = new List<(JsonObject, int, int[])>();
@@ -63,7 +64,8 @@ namespace GameServer
 
 		/// <summary>The rounds worked out ahead until count are: each round every one standing acts in the order of speed (the
 		/// party first on a tie), the party's cards striking the great arcana, the great arcana one of the party it draws, each
-		/// hit its power less the defence, at least 1 (the CDN's SimulateFunction.lua); the round ends when a side falls.</summary>
+		/// hit its power less the defence, at least 1 (the CDN's SimulateFunction.lua); the round ends when a side falls. A first
+		/// strike is the first round, of its side alone.</summary>
 		void GreatArcanaAhead(Player account, BattleInPlay battle, GreatArcanaFight fight, int count)
 		{
 			ArcanaRow row = ArcanaRowOf(battle.arcana_id);
@@ -80,7 +82,9 @@ namespace GameServer
 						["reactions"] = new JsonArray(new JsonObject { ["id"] = target, ["fix_damage"] = damage, ["buff_only_hit"] = 0, ["avoid"] = 0, ["critical"] = 0, ["add_skill_point"] = 0,
 							["r_receive_skills"] = new JsonArray(), ["guard_atatus"] = 0, ["barrier_damage"] = 0, ["barriar_hp"] = 0 }) }) }),
 				};
-				var order = Enumerable.Range(0, party.Count).Select(i => (id: i, speed: party[i].speed)).Append((id: Enemy, speed: row.agi)).OrderByDescending(a => a.speed).Select(a => a.id);
+				int first = fight.played + fight.ahead.Count == 0 ? fight.prior : 0;
+				var order = Enumerable.Range(0, party.Count).Select(i => (id: i, speed: party[i].speed)).Append((id: Enemy, speed: row.agi)).OrderByDescending(a => a.speed).Select(a => a.id)
+					.Where(id => first == 0 || (id == Enemy) == (first == 2));
 				foreach (int actor in order)
 				{
 					if (enemy_hp == 0 || hp.All(h => h == 0)) break;
@@ -108,25 +112,29 @@ namespace GameServer
 		const int Enemy = 4;
 
 		/// <summary>The rounds as rv2 sends them (BattleResponseV2).</summary>
-		static JsonObject GreatArcanaRv2(IEnumerable<JsonObject> rounds)
+		static JsonObject GreatArcanaRv2(IEnumerable<JsonObject> rounds, int prior = 0)
 		{
 			return new JsonObject
 			{
 				["add_mp"] = 0, ["all_stack"] = new JsonArray(rounds.Select(r => r.DeepClone()).ToArray()), ["autoProphecy"] = 0, ["autoProphecyProbability"] = 0,
-				["startArousal"] = 0, ["preemptiveAttack"] = 0, ["prophecyCount"] = 0, ["isUseSkill"] = false, ["battlePlayerCount"] = 1,
+				["startArousal"] = 0, ["preemptiveAttack"] = prior, ["prophecyCount"] = 0, ["isUseSkill"] = false, ["battlePlayerCount"] = 1,
 			};
 		}
 
-		/// <summary>deck/decide against the great arcana: its fight starts from the party's and its HP, and its rv2 holds the
-		/// first two rounds (the prophecy). Null for another battle.</summary>
+		/// <summary>deck/decide against the great arcana: its fight starts from the party's and its HP, a first strike drawn by
+		/// the client's rule for the other battles (BattleSimulate.SetPrior: the party's at (200 + 4 x the level table's
+		/// protection) in 10000, the great arcana's at 200 in 10000, none when both come), and its rv2 holds the first two
+		/// rounds (the prophecy) and the first strike. Null for another battle.</summary>
 		JsonObject GreatArcanaDeck(Player account)
 		{
 			BattleInPlay battle = account.battle;
 			if (battle == null || battle.type != 2) return null;
 			List<BattleArcana> party = account.deck.Select(id => account.arcana[id]).ToList();
-			var fight = great_fights_[battle] = new GreatArcanaFight { enemy_hp = battle.hp, party = party, party_hp = party.Select(a => a.hp).ToArray() };
+			bool party_first = 200 + level_protection * 4 > great_arcana_random.Next(10000), its_first = 200 > great_arcana_random.Next(10000);
+			var fight = great_fights_[battle] = new GreatArcanaFight { enemy_hp = battle.hp, party = party, party_hp = party.Select(a => a.hp).ToArray(),
+				prior = party_first == its_first ? 0 : party_first ? 1 : 2 };
 			GreatArcanaAhead(account, battle, fight, 2);
-			return GreatArcanaRv2(fight.ahead.Take(2).Select(t => t.stack));
+			return GreatArcanaRv2(fight.ahead.Take(2).Select(t => t.stack), fight.prior);
 		}
 
 		/// <summary>battle/end's round against the great arcana (a v2 post, pv2, naming its battle as bigArcanaBattleId): the next round worked out is played (its HP
@@ -139,7 +147,8 @@ namespace GameServer
 			BattleInPlay battle = account.battles.GetValueOrDefault(BattleInt(Data(q), "bigArcanaBattleId"));
 			if (battle == null || battle.type != 2 || !(Data(q)["pv2"] is JsonObject) || !great_fights_.TryGetValue(battle, out GreatArcanaFight fight)) return null;
 			var answer = new JsonObject { ["token"] = "", ["classmate"] = "", ["classmateDamage"] = 0, ["winFlag"] = 0, ["timeBonus"] = 0, ["skillItem"] = SkillItems(q) };
-			if (fight.played > 0 && (fight.enemy_hp == 0 || fight.party_hp.All(h => h == 0) || fight.played >= great_arcana.turns)) return answer;
+			int limit = great_arcana.turns + (fight.prior > 0 ? 1 : 0);
+			if (fight.played > 0 && (fight.enemy_hp == 0 || fight.party_hp.All(h => h == 0) || fight.played >= limit)) return answer;
 			GreatArcanaAhead(account, battle, fight, 3);
 			answer["rv2"] = GreatArcanaRv2(fight.ahead.Take(3).Select(t => t.stack));
 			var round = fight.ahead[0];
@@ -150,7 +159,7 @@ namespace GameServer
 			(fight.enemy_hp, fight.party_hp) = (round.enemy_hp, round.party_hp);
 			battle.hp = great_arcana.hp = round.enemy_hp;
 			answer["arcana"] = new JsonObject { ["arcanaId"] = battle.arcana_id, ["hp"] = round.enemy_hp, ["maxHp"] = battle.max_hp };
-			bool won = round.enemy_hp == 0, lost = !won && round.party_hp.All(h => h == 0), withdrawn = !won && !lost && fight.played >= great_arcana.turns;
+			bool won = round.enemy_hp == 0, lost = !won && round.party_hp.All(h => h == 0), withdrawn = !won && !lost && fight.played >= limit;
 			if (!won && !lost && !withdrawn) return answer;
 			great_arcana_log.Add(new GreatArcanaLog { user_id = (int)account.user_id, name = account.name, level = account.level, type = won ? 3 : lost ? 1 : 4, damage = fight.damage });
 			answer["giveaway"] = new JsonObject { ["amethyst"] = 0, ["totalDamage"] = fight.damage, ["contributionRate"] = 0, ["discoveryPoint"] = 0, ["subjugationPoint"] = 0, ["activebattleBonus"] = 0 };

@@ -437,6 +437,7 @@ namespace Academy.Tests {
 				(player.level, player.pp) = (5, 16);	// PP for two battles (8 each)
 				server.arcana_rows[28] = new GameServer.Server.ArcanaRow { hp = 70, pow = 40, def = 5, agi = 20 };
 				if (won) (player.helper_friend_id, player.helper_arcana_id) = (server.classmates[1].friend_id, 28);
+				server.great_arcana_random = new Drawn(9999, 9999);	// no first strike
 			});
 			var shown = new System.Collections.Generic.List<string>();
 			MyRoom.MyRoomManager room = RoomScene.LoadRoom(shown.Add);
@@ -558,6 +559,47 @@ namespace Academy.Tests {
 			Assert.True(SceneKit.Tap(() => room.arcana_book_.arcana_card_list.major_arcana_list.GetComponentsInChildren<UI.ButtonTemplate>().FirstOrDefault(b => b.return_flag == 901)));
 			Assert.True(Engine.RunUntil(() => account.arcana[901].big_new == 0, 300));
 			Assert.True(room.arcana_book_.major_arcana_detile_view.gameObject.activeSelf);
+			Assert.Equal(0, Engine.ExceptionCount);
+		}
+
+		/// <summary>The great arcana's draws: the values given, then random ones.</summary>
+		class Drawn : System.Random {
+			readonly System.Collections.Generic.Queue<int> values_;
+			public Drawn(params int[] values) { values_ = new System.Collections.Generic.Queue<int>(values); }
+			public override int Next(int count) { return values_.Count > 0 ? values_.Dequeue() : base.Next(count); }
+		}
+
+		/// <summary>The great arcana with 30 HP left and the party's first strike drawn (deck/decide's preemptiveAttack, by the
+		/// client's odds for the other battles): the first strike's round (the three cards' hits of 20) fells it before any
+		/// turn; its answer brings the result, and the battle goes to the great arcana's tally (BattleStatus 3): its rows the
+		/// server's giveaway (total damage 30), the screen's tap closes it, the transfer panel's OK leads to my room, and the
+		/// server holds it beaten by the player.</summary>
+		[Fact]
+		public void AGreatArcanaFelledByTheFirstStrikeShowsItsTally() {
+			server_ = RoomScene.Boot(folder_.path, (server, player) => {
+				BattleScene.Account(server, player);
+				server.arcana_rows[901] = new GameServer.Server.ArcanaRow { hp = 120, pow = 60, def = 10, agi = 5 };
+				server.great_arcana = new GameServer.Server.GreatArcana { arcana_id = 901, hp = 30, max_hp = 120 };
+				server.great_arcana_random = new Drawn(0, 9999);	// the party's first strike, not the great arcana's
+				(player.level, player.pp) = (5, 16);
+			});
+			MyRoom.MyRoomManager room = BattleScene.Room();
+			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
+			ArcanaBattleController battle = BattleScene.SelectWindow(layout: "major_");
+			Assert.True(Engine.RunUntil(() => Engine.Log.Any(l => l.EndsWith("CueName:battle_roulette_end")), 3000));
+			Engine.Run(60);
+			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle", "major_")));
+			Func<string, bool> at = state => battle.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash == Animator.StringToHash(state);
+			Assert.True(Engine.RunUntil(() => at("ArcanaSelect"), 3000));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "auto_button1_")));
+			Assert.True(Engine.RunUntil(() => at("MajorResult"), 3000));
+			Assert.Equal((0, 1), (AppGameData.temporary.arcana_battle_container.arcana_params[4].current_hp, AppGameData.temporary.arcana_battle_container.prior));
+			Assert.Equal(30, SceneKit.Get<Common.SpriteNumber>(SceneKit.Get<object>(battle.major_result, "total_damage_"), "number").GetNum());
+			Assert.True(SceneKit.Tap(() => battle.screen_button.gameObject.activeSelf ? battle.screen_button : null));
+			Assert.True(SceneKit.Tap(() => SceneKit.Get<GameObject>(battle.result, "trans_panel_").activeSelf ? SceneKit.Get<Component>(battle.result, "trans_button_") : null));
+			Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MyRoom", 3000));
+			Assert.NotNull(RoomScene.Settle());
+			Assert.Equal((0, (int)server_.PlayerOf(GameConfig.SessionID).user_id), (server_.great_arcana.hp, server_.great_arcana.ko_by));
 			Assert.Equal(0, Engine.ExceptionCount);
 		}
 
