@@ -427,6 +427,14 @@ namespace Academy.Tests {
 			return false;
 		}
 
+		/// <summary>The great arcana's capture meter, which plays on behind the select window: waits for its n-th roulette to
+		/// end, and the meter to close 1.5 s later, before the battle is taken up.</summary>
+		public static bool MajorMeter(int n) {
+			bool ended = Engine.RunUntil(() => Engine.Log.Count(l => l.EndsWith("CueName:battle_roulette_end")) == n, 3000);
+			Engine.Run(60);
+			return ended;
+		}
+
 		/// <summary>The victory meter's button while it takes taps: at a command selection, the meter still.</summary>
 		public static Component Meter(ArcanaBattleController battle) {
 			return battle.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash == Animator.StringToHash("Command") && !SceneKit.Get<bool>(battle.meter, "is_move")

@@ -468,14 +468,7 @@ namespace Academy.Tests {
 			Func<string, bool> at = state => battle.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash == Animator.StringToHash(state);
 			ArcanaBattleContainer container = AppGameData.temporary.arcana_battle_container;
 			Assert.Equal((2, 80, 120, turns), (container.battle_environment.battle_type, container.battle_environment.enemy_hp, container.battle_environment.enemy_max_hp, container.battle_environment.major_turn));
-			// The great arcana's capture meter plays on behind the window: its roulette ends (and the meter closes 1.5 s later)
-			// before the battle is taken up.
-			bool Meter(int n) {
-				bool ended = Engine.RunUntil(() => Engine.Log.Count(l => l.EndsWith("CueName:battle_roulette_end")) == n, 3000);
-				Engine.Run(60);
-				return ended;
-			}
-			Assert.True(Meter(1));
+			Assert.True(BattleScene.MajorMeter(1));
 			// Escaped (won case) or avoided (its major layout's third button) from the window: my room again, the great arcana
 			// waiting on the server; its battle button starts it again.
 			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, won ? "escape" : "other", "major_")));
@@ -485,7 +478,7 @@ namespace Academy.Tests {
 			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
 			battle = BattleScene.SelectWindow(layout: "major_");
 			container = AppGameData.temporary.arcana_battle_container;
-			Assert.True(Meter(2));
+			Assert.True(BattleScene.MajorMeter(2));
 			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle", "major_")));
 			Assert.True(Engine.RunUntil(() => at("ArcanaSelect"), 3000));
 			Assert.Equal("Win within " + turns + " turns!", SceneKit.Get<UILabel>(battle.arcana_select, "jack_label_").text);
@@ -586,8 +579,7 @@ namespace Academy.Tests {
 			MyRoom.MyRoomManager room = BattleScene.Room();
 			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
 			ArcanaBattleController battle = BattleScene.SelectWindow(layout: "major_");
-			Assert.True(Engine.RunUntil(() => Engine.Log.Any(l => l.EndsWith("CueName:battle_roulette_end")), 3000));
-			Engine.Run(60);
+			Assert.True(BattleScene.MajorMeter(1));
 			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle", "major_")));
 			Func<string, bool> at = state => battle.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash == Animator.StringToHash(state);
 			Assert.True(Engine.RunUntil(() => at("ArcanaSelect"), 3000));
