@@ -195,6 +195,10 @@ namespace Academy.Tests {
 				Assert.All(new[] { Academy.Launcher.Launcher.LauncherScene.ClassRoom, Academy.Launcher.Launcher.LauncherScene.Shop },
 					scene => Assert.True(GameSystem.launcher.button_list[(int)scene].badg.gameObject.activeSelf));
 				Assert.Equal(new[] { "A new term begins.", "Welcome back." }, SceneKit.Get<System.Collections.Generic.List<string>>(GameSystem.launcher.time_line, "text_data_"));
+				// The news line slides its first label in to where it stops.
+				var labels = SceneKit.Get<System.Collections.Generic.List<UILabel>>(GameSystem.launcher.time_line, "text_list_");
+				Assert.True(Engine.RunUntil(() => labels.Count > 0 && labels[0].transform.localPosition.x <= SceneKit.Get<float>(GameSystem.launcher.time_line, "stop_pos_"), Host.WaitFrames));
+				Assert.Equal("[ffffff]A new term begins.[-]", labels[0].text);
 				// The notice board's banners (login's three) hide their loading icons once their pictures are in.
 				var banners = SceneKit.Get<System.Collections.Generic.List<Transform>>(notices, "banner_trans_list_");
 				Assert.Equal(3, banners.Count);
