@@ -69,7 +69,7 @@ namespace GameServer
 			BattleArcana held = Give(user, arcana_id);
 			var got = new JsonObject
 			{
-				["arcanaId"] = arcana_id, ["suitId"] = suit, ["number"] = number, ["rank"] = rank, ["exp"] = 0, ["evp"] = 0, ["level"] = 1,
+				["arcanaId"] = arcana_id, ["suitId"] = suit, ["number"] = number, ["rank"] = rank, ["exp"] = 0, ["evp"] = RankCap(rank - 1), ["level"] = 1,
 				["allDispRank"] = rank.ToString(),
 			};
 			if (held == null) return new JsonObject { ["get_arcana"] = got };
@@ -89,18 +89,19 @@ namespace GameServer
 			return new JsonObject { ["get_equip"] = got, ["user_equip"] = got.DeepClone(), ["old_equip"] = got.DeepClone() };
 		}
 
-		/// <summary>An arcana got into the user's cards: a new one (null; its rank by its id, its stats its master row's), or mixed into the one held (returned): 5 evolve
+		/// <summary>An arcana got into the user's cards: a new one (null; its rank by its id, its evolve points the total that
+		/// reached that rank (the cap of the rank below, as the client starts a card), its stats its master row's), or mixed into the one held (returned): 5 evolve
 		/// points a card, and, at its rank's cap, the next rank, the next arcana id (the next rank of its suit, as the
 		/// client's RankUp takes it) and the evolve flag. The user holds one card a suit row, whatever its rank (as the
 		/// client keeps them, ArcanaDataManager.GetSuit): a card of a row held mixes into the held one.</summary>
 		BattleArcana Give(Player user, int arcana_id)
 		{
-			var (suit, number, _) = CardOf(arcana_id);
+			var (suit, number, rank) = CardOf(arcana_id);
 			BattleArcana held = user.arcana.Values.FirstOrDefault(a => CardOf(a.arcana_id) is var (s, n, _) && (s, n) == (suit, number));
 			if (held == null)
 			{
 				ArcanaRow row = ArcanaRowOf(arcana_id);
-				user.arcana[arcana_id] = new BattleArcana { arcana_id = arcana_id, rank = CardOf(arcana_id).rank, is_new = 1, hp = row.hp, pow = row.pow, def = row.def, beauty = row.beauty, speed = row.agi };
+				user.arcana[arcana_id] = new BattleArcana { arcana_id = arcana_id, rank = rank, evp = RankCap(rank - 1), is_new = 1, hp = row.hp, pow = row.pow, def = row.def, beauty = row.beauty, speed = row.agi };
 				return null;
 			}
 			held.mixed++;

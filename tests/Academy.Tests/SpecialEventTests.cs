@@ -124,7 +124,8 @@ namespace Academy.Tests {
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(box, "all_get_button_"), () => GameSystem.user.item_data.event_queen_contest_ticket == 2));
 				Assert.Equal(2, account.items[5]);
 				Assert.Contains(3, account.arcana.Keys);
-				Assert.NotNull(GameSystem.arcana_manager.GetHasArcanaData(3));
+				// A new rank-3 card starts at the total that reached its rank (the rank table's: 20), on both sides.
+				Assert.Equal((20, 20), (account.arcana[3].evp, GameSystem.arcana_manager.GetHasArcanaData(3).evp));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
