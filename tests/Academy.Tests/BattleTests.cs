@@ -300,7 +300,13 @@ namespace Academy.Tests {
 			Assert.Equal(("ENEMY: 370", "The enemy is a little stronger."), (SceneKit.Get<UILabel>(select, "enemy_eval_").text, SceneKit.Get<UILabel>(select, "jack_label_").text));
 			Assert.Equal(("Beginner battles left: 2", true), (SceneKit.Get<UILabel>(select, "biginer_label_").text, SceneKit.Get<GameObject>(select, "biginer_obj_").activeSelf));
 			Assert.Equal(new[] { false, true, false }, new[] { 1, 10, 19 }.Select(id => SceneKit.Get<GameObject>(card(id), "week_effect_").activeSelf));
-			Assert.Matches(@"^(10:00|09:5\d)$", SceneKit.Get<UILabel>(card(19), "rest_timer_").text);
+			string rest = SceneKit.Get<UILabel>(card(19), "rest_timer_").text;
+			Assert.Matches(@"^(10:00|09:5\d)$", rest);
+			// Three seconds of frames later its timer has counted down towards the end of the rest, never up.
+			Engine.Run(90);
+			string later = SceneKit.Get<UILabel>(card(19), "rest_timer_").text;
+			Assert.Matches(@"^(10:00|09:\d\d)$", later);
+			Assert.True(string.CompareOrdinal(later, rest) <= 0, later + " after " + rest);
 			Assert.True(SceneKit.Tap(() => card(19), () => battle.chara_popup.hide == BattleObjectBase.HideStates.Display && !battle.chara_popup.is_anime));
 			Assert.Equal("Heal this card for 30 amethyst?", SceneKit.Get<UILabel>(battle.chara_popup, "text_").text);
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.chara_popup, "yes_button_"), () => !GameSystem.arcana_manager.IsRest(19)));
