@@ -1110,11 +1110,10 @@ public partial class BattleArcanaSelect : BattleObjectBase {
 				if (rest_time > 0) 
 				{
 					RestData reat = new RestData();
-					// The recovery end time is the local clock plus the remaining seconds from the
-					// server, and the same seconds are kept as both the current and the starting
-					// time.
+					// recover_time is the local clock when the server's remaining seconds are read;
+					// those seconds are kept as both the current and the starting time, counted
+					// down from recover_time by RestTimeUpdate.
 					DateTime date_time = DateTime.Now;
-					date_time	= date_time.AddSeconds(rest_time);
 					reat.time	= rest_time;
 					reat.default_time = rest_time;
 					reat.id		= id;
