@@ -521,7 +521,7 @@ namespace Academy.Tests {
 			Assert.NotNull(RoomScene.Settle(shown.Add));
 			GameServer.Server.Player account = server_.PlayerOf(GameConfig.SessionID);
 			if (won) {
-				Assert.Equal(new[] { "The great arcana major1  arcana901 has appeared!", "The great arcana is here. Go!" }, shown);
+				Assert.Equal(new[] { "The great arcana major1  arcana901 has been defeated!", "You beat the great arcana. Well done!" }, shown);
 				Assert.Equal((0, (int)account.user_id, 1), (server_.great_arcana.hp, server_.great_arcana.ko_by, account.arcana[901].big_new));
 			} else {
 				Assert.Empty(shown);
