@@ -126,11 +126,12 @@ namespace Academy.ArcanaBattle
 		}
 
 		/// <summary>
-		/// フレンド申請. Without a friend in the battle there is nothing to ask, so it is skipped.
+		/// フレンド申請. Without a helper in the battle, or with one already the player's friend (connection not 0, 知人),
+		/// there is nothing to ask, so it is skipped.
 		/// </summary>
 		public void FriendRequestStart()
 		{
-			if (AppGameData.temporary.arcana_battle_container.friend_data == null) {
+			if (AppGameData.temporary.arcana_battle_container.friend_data == null || AppGameData.temporary.arcana_battle_container.friend_data.connection != 0) {
 				PushSkip(0);
 				return;
 			}
