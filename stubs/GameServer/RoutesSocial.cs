@@ -50,9 +50,11 @@ namespace GameServer
 		readonly Dictionary<Player, SocialState> social_ = new Dictionary<Player, SocialState>();
 
 		/// <summary>The state of the account that asks (by its sessionId), its player as the account describes it.</summary>
-		public SocialState Social(JsonObject q)
+		public SocialState Social(JsonObject q) { return Social(AccountOf(q)); }
+
+		/// <summary>The state of an account (a test's before its login), its player as the account describes it.</summary>
+		public SocialState Social(Player account)
 		{
-			Player account = AccountOf(q);
 			lock (social_)
 			{
 				if (!social_.TryGetValue(account, out var s))

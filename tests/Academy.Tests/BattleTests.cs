@@ -597,16 +597,18 @@ namespace Academy.Tests {
 
 		/// <summary>A battle from my room with a classmate's card as its helper (deck/decide, the account's state): when a party
 		/// card falls, the client's own draw (25 % and the level table's protection, set on the server to make it sure) brings
-		/// the offer, after its cut-in, with the classmate's name, title, that they are no friend yet, and their icon; yes and the
-		/// fallen card tapped swap the helper in, and it wins the battle. After the result the friend request panel shows.
+		/// the offer, after its cut-in, with the classmate's name, title, whether they are the player's friend, and their icon; yes
+		/// and the fallen card tapped swap the helper in, and it wins the battle. After the result the friend request panel shows,
+		/// unless the helper is a friend already (the server's friends, set before the login): then no panel and no request.
 		/// The won battle's end leads to the event battle (the server's state): the scene restarts as a type 5 battle against
 		/// its enemy with the spotlight entrance; won, its end (by its own id) captures nothing and puts its two rewards in the
 		/// present box, which the popup names, and my room follows. Declined, the offer closes and the battle goes on with the
 		/// party's own cards until they fall.</summary>
 		[Theory]
-		[InlineData(true)]
-		[InlineData(false)]
-		public void AClassmatesCardHelpsWhenACardFallsAndTheWonBattleLeadsToTheEventBattleAndItsRewards(bool take) {
+		[InlineData(true, false)]
+		[InlineData(true, true)]
+		[InlineData(false, false)]
+		public void AClassmatesCardHelpsWhenACardFallsAndTheWonBattleLeadsToTheEventBattleAndItsRewards(bool take, bool friend) {
 			GameServer.Server.SocialPlayer helper = null;
 			server_ = RoomScene.Boot(folder_.path, (server, player) => {
 				BattleScene.Account(server, player);
@@ -617,18 +619,19 @@ namespace Academy.Tests {
 				helper = server.classmates[1];
 				(player.helper_friend_id, player.helper_arcana_id, player.event_battle_arcana_id) = (helper.friend_id, 28, 901);
 				player.event_battle_rewards.AddRange(new[] { (2, 0, 300), (5, 1, 2) });
+				if (friend) server.Social(player).friends.Add(helper.friend_id);
 			});
 			MyRoom.MyRoomManager room = BattleScene.Room();
 			Assert.True(SceneKit.Tap(() => BattleScene.MenuButton(room, MyRoom.MyRoomBattleMenu.BattleButtonType.kBattle)));
 			ArcanaBattleController battle = BattleScene.SelectWindow();
 			Assert.True(SceneKit.Tap(() => BattleScene.WindowButton(battle, "battle")));
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(battle.arcana_select, "auto_button1_")));
-			object relief = SceneKit.Get<object>(battle.battle_support, "relief_"), friend = SceneKit.Get<object>(battle.battle_support, "friend_ui_");
+			object relief = SceneKit.Get<object>(battle.battle_support, "relief_"), friend_ui = SceneKit.Get<object>(battle.battle_support, "friend_ui_");
 			Component yes = SceneKit.Get<Component>(relief, "support_select_ok");
 			UITexture icon = SceneKit.Get<UITexture>(battle.battle_support, "icon_texture_");
 			Assert.Null(icon.mainTexture);
 			Assert.False(BattleScene.Watch(battle, server_, () => battle.battle_support.push_support_select != null && SceneKit.Ready(yes)));
-			Assert.Equal((helper.name, "見習い", "btl_hlp_00"), (SceneKit.Get<UILabel>(friend, "name").text, SceneKit.Get<UILabel>(friend, "degree").text, SceneKit.Get<UISprite>(friend, "message").spriteName));
+			Assert.Equal((helper.name, "見習い", friend ? "btl_hlp_01" : "btl_hlp_00"), (SceneKit.Get<UILabel>(friend_ui, "name").text, SceneKit.Get<UILabel>(friend_ui, "degree").text, SceneKit.Get<UISprite>(friend_ui, "message").spriteName));
 			Assert.NotNull(icon.mainTexture);
 			if (!take) {
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(relief, "support_select_cancel"), () => !battle.relief_select));
@@ -648,13 +651,14 @@ namespace Academy.Tests {
 			int first = AppGameData.temporary.arcana_battle_container.battle_environment.battle_id;
 			Assert.True(BattleScene.Result(battle));
 			ResultObject result = battle.result;
-			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(result, "friend_yes_button_")));
 			// Its yes asks the helper's classmate to be a friend.
-			Assert.True(Engine.RunUntil(() => server_.Social(new System.Text.Json.Nodes.JsonObject { ["sessionId"] = GameConfig.SessionID }).sent.Contains(helper.friend_id), 300));
+			Assert.True(friend || SceneKit.Tap(() => SceneKit.Get<Component>(result, "friend_yes_button_")));
+			Assert.True(friend || Engine.RunUntil(() => server_.Social(new System.Text.Json.Nodes.JsonObject { ["sessionId"] = GameConfig.SessionID }).sent.Contains(helper.friend_id), 300));
 
 			// The event battle: the scene again, its enemy brought in by the spotlight (its search light's sound).
 			Engine.Log.Clear();
-			Assert.True(Engine.RunUntil(() => battle == null, 3000));
+			Assert.True(Engine.RunUntil(() => battle == null || SceneKit.Get<GameObject>(result, "friend_panel_").activeSelf, 3000));
+			Assert.Equal((true, !friend), (battle == null, server_.requests.Contains("friend/request")));
 			battle = BattleScene.SelectWindow();
 			ArcanaBattleContainer container = AppGameData.temporary.arcana_battle_container;
 			Assert.Equal((901, 5, true), (container.battle_enemy.id, container.battle_environment.battle_type, container.is_event_battle));
@@ -669,11 +673,12 @@ namespace Academy.Tests {
 			Assert.True(BattleScene.Watch(battle, server_));
 			Assert.True(Engine.RunUntil(() => server_.PlayerOf(GameConfig.SessionID).battles[second].hp == 0, 300));
 			Assert.False(server_.PlayerOf(GameConfig.SessionID).battles[second].captured);
-			// No roulette (type 5): the experience, the friend request, then the rewards' popup.
+			// No roulette (type 5): the experience, the friend request (none for a friend), then the rewards' popup.
 			result = battle.result;
 			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(result, "exp_button_")));
 			Assert.True(SceneKit.Tap(() => result.is_all_level_up ? SceneKit.Get<Component>(result, "exp_button_") : null));
-			Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(result, "friend_no_button_"), () => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null));
+			Func<bool> popup = () => UnityEngine.Object.FindObjectOfType<Academy.Popup.Popup>() != null;
+			Assert.True(friend ? Engine.RunUntil(popup, 300) : SceneKit.Tap(() => SceneKit.Get<Component>(result, "friend_no_button_"), popup));
 			Assert.Equal("You got Gold ×300 Ticket ×2!", SceneKit.PopupText());
 			Assert.True(SceneKit.TapPopup(() => Engine.LoadedScene == "MyRoom"));
 			// The present box holds them after the operators' three.
