@@ -78,6 +78,7 @@ namespace API
         //==============================================================================
         protected override void OnError(ErrorData in_error_data)
         {
+            base.OnError(in_error_data);
         }
     }
 
