@@ -129,11 +129,12 @@ namespace API
         }
 
         /// <summary>
-        /// This override has an empty body and does not call base.OnError. The base error handling
-        /// therefore never runs for this request.
+        /// This override passes the error on to base.OnError. The base error handling
+        /// therefore runs for this request.
         /// </summary>
         protected override void OnError(ErrorData in_error_data)
         {
+            base.OnError(in_error_data);
         }
     }
 
