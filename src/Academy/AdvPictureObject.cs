@@ -180,6 +180,7 @@ namespace Academy
 				{
 					// While skipping, the final alpha is applied at once and the fade is marked
 					// complete, so nothing waits on a tween.
+					iTween.Stop(this.gameobject_);
 					OnFade(to_alpha);
 					OnCompleteFade();
 				}
