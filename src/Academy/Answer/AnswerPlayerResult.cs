@@ -382,7 +382,7 @@ namespace Academy.Answer
                 levelup_text_eff_.gameObject.SetActive(true);
                 levelup_flash_eff_.gameObject.SetActive(true);
             }
-            if (current_exp_ >= GetUserDataTableExp(current_level_))
+            if (!IsMaxLevel(current_level_) && current_exp_ >= GetUserDataTableExp(current_level_))
             {
                 // The overflow past the requirement goes back into the pool, so it counts toward
                 // the next level rather than being lost.
