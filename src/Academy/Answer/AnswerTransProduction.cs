@@ -446,6 +446,7 @@ namespace Academy.Answer
 			base_object_.SetActive( true );
 
 			skip_button_.DelegateClear();
+			trans_view_flag_ = false;
 			TransBattleStartButton ();
 			// The siren is only playing while the effect object is active, so it is only stopped
 			// in that state.
