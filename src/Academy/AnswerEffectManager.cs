@@ -119,7 +119,9 @@ namespace Academy
 			public Transform Create(string name) {
 				// The name must already be in effect_table. An unknown name passes null into the
 				// pool.
-				return GameSystem.scene_controller.PoolObjectCreate((Transform)effect_table[name]);
+				Transform obj = GameSystem.scene_controller.PoolObjectCreate((Transform)effect_table[name]);
+				effects.Add(obj);
+				return obj;
 			}
 
 			public Transform CreateSetDepht(string name, int depth, int sort_order = 0)
@@ -137,6 +139,7 @@ namespace Academy
 			}
 
 			public void Despawn(Transform effect) {
+				effects.Remove(effect);
 				GameSystem.scene_controller.PoolDespown(effect);
 			}
 
@@ -212,10 +215,10 @@ namespace Academy
 				}
 				if ( names.Count > 0 ) {
 					yield return GameSystem.scene_controller.StartCoroutine( binder_.LoadFile( GameSystem.scene_controller, data.BundleURL ) );
-					// If the file did not load, this returns before loading_count is lowered, so
-					// is_loading stays true afterwards.
+					// If the file did not load, loading_count is lowered before returning.
 					if ( !binder_.load_files.ContainsKey( data.BundleURL ) ) {
 						Debug.LogErrorFormat("Failed to load file({0})",data.BundleURL);
+						--loading_count;
 						yield break;
 					}
 					var bytes = binder_.load_files[data.BundleURL];
