@@ -101,13 +101,16 @@ namespace Academy.Arcana
 
         void CreateArcanaLine()
         {
-            // Once all rows exist, reopening only shows them again. The buttons from the first
-            // build are kept and never refilled.
+            // Once all rows exist, reopening shows them again. The previous buttons are returned
+            // to the pool and the rows are refilled for the current type.
             if (line_list_.Count == max_line_)
             {
+                AllDespawn();
                 for (int i = 0; i < max_line_; i++)
                 {
                     line_list_[i].gameObject.SetActive(true);
+                    line_list_[i].GetComponent<UIGrid>().enabled = true;
+                    CreateArcanaList(line_list_[i].transform, i);
                 }
                 return;
             }
@@ -154,7 +157,7 @@ namespace Academy.Arcana
         }
 
         /// <summary>
-        /// Returns the buttons to the pool but leaves arcana_list_ filled.
+        /// Returns the buttons to the pool and empties arcana_list_.
         /// </summary>
         public void AllDespawn()
         {
@@ -162,6 +165,7 @@ namespace Academy.Arcana
             {
                 scene_controller_.PoolDespown(arcana.transform);
             }
+            arcana_list_.Clear();
         }
 
         Transform CreateObj(Transform create_obj, Transform parent_obj = null)
