@@ -116,6 +116,7 @@ namespace Academy.ArcanaBattle
 				save_file.event_battle = battle_container.event_battle;
 				save_file.event_present_list = battle_container.event_present_list;
 				save_file.skillItem = battle_container.skillItem;
+				save_file.used_skill_id_list = battle_container.used_skill_id_list;
 			}
 			save_file.friend_data				= battle_container.friend_data;
 			save_file.battle_environment		= battle_container.battle_environment;
@@ -206,8 +207,7 @@ namespace Academy.ArcanaBattle
                 //イベントバトルのデータ
 				battle_container.event_battle				= load_file.event_battle;
 				battle_container.event_present_list			= load_file.event_present_list;
-				// BattleSave never writes used_skill_id_list, so this gets whatever the loaded
-				// file holds.
+				// Restored from the used_skill_id_list that BattleSave wrote for this snapshot.
 				battle_container.used_skill_id_list			= load_file.used_skill_id_list;
                 battle_container.skillItem                  = load_file.skillItem;				
 			}
@@ -262,8 +262,8 @@ namespace Academy.ArcanaBattle
 
 		/// <summary>
 		/// Returns a file only if it exists, decrypts, has battle_state at least Start and matches
-		/// the current app version. A version mismatch deletes the resume file, even when the
-		/// mismatched file was found under a different path.
+		/// the current app version. A version mismatch deletes the resume file only when the
+		/// mismatched file was found under the resume path.
 		/// </summary>
 		static private bool IsSaveData( out ArcanaBattleSaveData save_data, string path )
 		{
@@ -286,7 +286,10 @@ namespace Academy.ArcanaBattle
 				{
 					Debug.LogWarning("disagreement \"app_version\".");
 					save_data = null;
-					DeleteSave();
+					if( path == file_path )
+					{
+						DeleteSave();
+					}
 					return(false);
 				}
 				return(true);
