@@ -32,6 +32,7 @@ namespace Academy.ArcanaBattle
 			controller_.production_meter.Hide(Academy.ArcanaBattle.BattleObjectBase.HideStates.Display);
 			
 			is_nextstate = false;
+			isProductionFinish = false;
 
 			// Created but not started here. Minor or Major starts it, either after the reverse
 			// fade ends or after the plain lead-in.
