@@ -169,10 +169,9 @@ namespace Academy.ArcanaBattle
             if (ReConnect)
             {
                 // -1 clears any earlier 30022 so the retried request's outcome decides the flow.
-                // Note that the retry is started without being awaited, so PreAttackV2 continues
-                // as soon as this coroutine ends.
+                // The retry is awaited, so PreAttackV2 continues only once it has finished.
                 AppGameData.temporary.arcana_battle_container.ResponseCode = -1;
-                ReconnectedRetry(target_type);
+                yield return ReconnectedRetry(target_type);
                 yield break;
             }
 
@@ -202,6 +201,7 @@ namespace Academy.ArcanaBattle
             if (error_code == -1)
             {
                 API.ErrorCodeList.ErrorCodePopup(20000, 100, null, AbnormalEnd);
+                yield break;
             }
 
             if (error_code == 0)
@@ -289,9 +289,9 @@ namespace Academy.ArcanaBattle
             }
         }
 
-        void ReconnectedRetry(TargetType target_type)
+        Coroutine ReconnectedRetry(TargetType target_type)
         {
-            controller_.StartCoroutine(GetPreAttackMajor(target_type));
+            return controller_.StartCoroutine(GetPreAttackMajor(target_type));
         }
 
         /// <summary>
