@@ -240,9 +240,9 @@ namespace Academy.ArcanaBattle {
 
 					float _time = 0;
 					while( !skip && _time < 4.0f ) {
-						// Time.deltaTime is only one frame's time, while each loop waits 0.1 s.
-						// The 4-second limit therefore counts frame time, not wall time.
-						_time += Time.deltaTime;
+						// Each loop waits 0.1 s and adds that wait to the elapsed time.
+						// The 4-second limit therefore counts the time spent waiting.
+						_time += 0.1f;
 						yield return new WaitForSeconds( 0.1f );
 					}
 
