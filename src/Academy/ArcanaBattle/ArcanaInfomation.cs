@@ -76,6 +76,7 @@ namespace Academy.ArcanaBattle
 			{
 				label_.text = texts_[0];
 				texts_.RemoveAt( 0 );
+				view_flag_ = true;
 				if( pop_sprite_ != null )
 				{
 					pop_sprite_.width = 90;
