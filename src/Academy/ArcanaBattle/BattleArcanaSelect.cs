@@ -233,6 +233,7 @@ public partial class BattleArcanaSelect : BattleObjectBase {
 
 			Debug.Log("リトライ...");
 			AppGameData.temporary.arcana_battle_container.ResponseCode = -1;
+			GameSystem.button_controller.BackLayer();
 			ReconnectedRetry();
 
 			yield break;
@@ -261,7 +262,7 @@ public partial class BattleArcanaSelect : BattleObjectBase {
 
 		// A -999 code ends the decision quietly: the loading icon is turned off and no popup is
 		// shown.
-		if (api.data.code == -999)
+		if (api.data != null && api.data.code == -999)
 		{
 			GameSystem.scene_manager.ActiveLoadingIcon(false);
 
@@ -396,6 +397,7 @@ public partial class BattleArcanaSelect : BattleObjectBase {
 			GameSystem.scene_manager.ActiveLoadingIcon(false);
 
 			SelectButtonLock(false);
+			is_push = false;
 			if (battle_.chara_popup.hide != HideStates.Hide) 
 			{
 				PushCancel();
@@ -544,7 +546,6 @@ public partial class BattleArcanaSelect : BattleObjectBase {
 		// Waits one frame before despawning the buy menu.
 		yield return true;
 		BuyAmethystEndPush(0);
-		battle_.PoolDespown( amethyst_buy_.transform );
 		amethyst_buy_ = null;
 	}
 	void BuyAmethystEndPush(int flag)
