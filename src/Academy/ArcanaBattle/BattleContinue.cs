@@ -56,8 +56,8 @@ namespace Academy.ArcanaBattle
 		{
 			base.Preparation( in_controller );
 
-			// PopupTextSet runs before the cost is parsed, so the label formats with the initial
-			// 300, not the BATTLE_TEXT_64 value.
+			// PopupTextSet runs before the cost is parsed, and runs again once the BATTLE_TEXT_64
+			// value is known.
 			PopupTextSet();
 
 			popup_param_.no_button_.SetDelegate( ContinueNoButton );
@@ -73,6 +73,8 @@ namespace Academy.ArcanaBattle
 			{
 				BattleEndResaveCost = 300;
 			}
+
+			PopupTextSet();
 
 			popup_param_.resave_button_.SetDelegate( ResaveBattleButton );
 
