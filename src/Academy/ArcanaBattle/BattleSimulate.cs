@@ -443,7 +443,7 @@ namespace Academy.ArcanaBattle
                         reaction.id = j;
                         if (j == i)
                         {
-                            reaction.fix_damage = hpup_;    //ヤル気が発動する魔道具の時だけ増加値を登録
+                            reaction.fix_damage = -hpup_;    //ヤル気が発動する魔道具の時だけ増加値を登録
                             reaction.r_receive_skills.Add(arousal_skill);
                             reaction.receive_skill_type.Add(arousal_skill.type);
                             reaction.buff_only_hit = true;
