@@ -251,8 +251,8 @@ namespace Academy.ArcanaBattle
     /// </summary>
     public bool ActivePossessionEffect(bool active)
     {
-      // Only a true request is re-evaluated. The result depends solely on whether arcana_list has
-      // an entry for the enemy's suit, because it overwrites the battle_type 4/5 check above.
+      // Only a true request is re-evaluated. For battle_type 4 or 5 the result is false; otherwise
+      // it depends on whether arcana_list has an entry for the enemy's suit.
       if (active == true)
       {
         // 大アルカナと皇帝は無効
@@ -261,7 +261,7 @@ namespace Academy.ArcanaBattle
           active = false;
         }
 
-        if (GameSystem.arcana_manager.arcana_list[AppGameData.temporary.arcana_battle_container.battle_enemy.suit] == null)
+        else if (GameSystem.arcana_manager.arcana_list[AppGameData.temporary.arcana_battle_container.battle_enemy.suit] == null)
         {// 未所持の場合
           active = true;
         }
