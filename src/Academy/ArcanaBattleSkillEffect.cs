@@ -462,6 +462,7 @@ namespace Academy
 				{
 					return;
 				}
+				in_parent.gameObject.layer = layer;
 				for(int i = 0; i < in_parent.childCount; i++)
 				{
 					Transform child_ = in_parent.GetChild(i);
