@@ -147,8 +147,8 @@ namespace Academy
           controller.chara_popup.AllDelegateClear();
         }
 
-        // Unlike OnStateEnter, player_party itself is not null-checked here.
-        if (controller_.player_party.card_list != null)
+        // Like OnStateEnter, player_party itself is null-checked here.
+        if (controller_.player_party != null && controller_.player_party.card_list != null)
         {
           foreach (var player in controller_.player_party.card_list)
           {
