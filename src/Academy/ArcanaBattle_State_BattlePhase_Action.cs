@@ -749,7 +749,7 @@ namespace Academy {
 				//勝ち判定（体力０を見る）
 				if (AppGameData.temporary.arcana_battle_container.battle_stack[0].param_stack != null) {
 					ArcanaObject.Parameter enemy_param = new ArcanaObject.Parameter();
-					enemy_param = AppGameData.temporary.arcana_battle_container.battle_stack[0].param_stack.Where(a => a.battle_id == 4).ToList()[0];
+					enemy_param = AppGameData.temporary.arcana_battle_container.battle_stack[0].param_stack.FirstOrDefault(a => a.battle_id == 4);
 
 					if (enemy_param != null && enemy_param.current_hp <= 0 && enemy_param.GetTempHp() <= 0) {
 						major_arcana_win = true;
@@ -804,6 +804,7 @@ namespace Academy {
 				else if (controller_.battle_finish) {
 					CRI.AtomAudioPlayer.StopBGM();
 					controller_.StartCoroutine(MajorEnd());
+					yield break;
 				}
 
 				yield return controller_.StartCoroutine(MajorRoundActionEnd(data));
