@@ -470,8 +470,8 @@ namespace Academy.ArcanaBook
 			}
 			else
 			{
-				// Without allDispRank, the left arrow stops at rank 0, not at arcana_min_rank_.
-				return Mathf.Max(view_rank - 1, 0);
+				// Without allDispRank, the left arrow stops at arcana_min_rank_.
+				return Mathf.Max(view_rank - 1, arcana_min_rank_);
 			}
 		}
 
@@ -488,9 +488,9 @@ namespace Academy.ArcanaBook
 			}
 			else
 			{
-				// Without allDispRank, the right arrow is capped at view_max_no_ (8), not at the
-				// unlocked rank.
-				return Mathf.Min(view_rank + 1, view_max_no_);
+				// Without allDispRank, the right arrow is capped at the unlocked rank and at
+				// view_max_no_ (8).
+				return Mathf.Min(view_rank + 1, arcana_data.rank, view_max_no_);
 			}
 		}
 
