@@ -36,6 +36,7 @@ namespace Academy.ArcanaBook
 		private int	disp_lock_rank_;
 
 		private float	fill_width_ = 10f;
+		private float?	lv_base_x_;
 
 		private bool active_collider_ = true;
 
@@ -99,9 +100,13 @@ namespace Academy.ArcanaBook
 				// Lv の文字数
 				int lv_wordcount = arcana_data_.level.ToString().Length - 1;
 				lv_number_.SetNum( arcana_data_.level );
-				// The shift is relative to the current position, so each call moves the label
-				// again.
-				lv_trans_.localPosition = new Vector3( lv_trans_.localPosition.x - (lv_wordcount * fill_width_), lv_trans_.localPosition.y, lv_trans_.localPosition.z );
+				// The shift is measured from the label's original position, so repeated calls
+				// place it the same way.
+				if( !lv_base_x_.HasValue )
+				{
+					lv_base_x_ = lv_trans_.localPosition.x;
+				}
+				lv_trans_.localPosition = new Vector3( lv_base_x_.Value - (lv_wordcount * fill_width_), lv_trans_.localPosition.y, lv_trans_.localPosition.z );
 			}
 
 			SetActiveWeekEffect( have_arcana_data_ != null );
