@@ -87,8 +87,8 @@ namespace Academy.ArcanaBook
                 ui_panel_ = transform.GetComponent<UIPanel>();
             }
 
-            // Creation is skipped while icons exist, and DespownArcanaList does not clear the icon
-            // list, so despawning does not allow a rebuild.
+            // Creation is skipped while icons exist; DespownArcanaList clears the icon list, so
+            // despawning allows a rebuild.
             if (arcana_icon_list_.Count == 0)
             {
                 //アルカナリスト作成
@@ -150,6 +150,9 @@ namespace Academy.ArcanaBook
             line_trans_list_.Clear();
             arcana_trans_list_.Clear();
             arcana_num_list_.Clear();
+            arcana_icon_list_.Clear();
+            arcana_icon_button_list_.Clear();
+            arcana_grid_list_.Clear();
         }
 
         //リスト作成
