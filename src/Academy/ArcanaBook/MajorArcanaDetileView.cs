@@ -28,6 +28,7 @@ namespace Academy.ArcanaBook
 		private Academy.Arcana.ArcanaData arcana_data_;
 		private ListSelect.SelectArcanaType arcana_type_;
 		private Texture2D load_texture_;
+		private bool movie_layer_popped_;
 
 		/// <summary>
 		/// 初期化.
@@ -44,6 +45,7 @@ namespace Academy.ArcanaBook
 
 			arcana_book_ = arcana_book;
 			arcana_type_ = arcana_type;
+			movie_layer_popped_ = false;
 
 			arcana_data_ = GameSystem.arcana_manager.GetMajorArcanaData(arcana_id);
 
@@ -192,6 +194,7 @@ namespace Academy.ArcanaBook
 
 			movie_panel_.alpha = 1.0f;
 			movie_panel_.gameObject.transform.localPosition = Vector3.zero;
+			movie_layer_popped_ = true;
 			GameSystem.button_controller.BackLayer();
 
 		}
@@ -343,6 +346,10 @@ namespace Academy.ArcanaBook
 		{
 			GameSystem.button_controller.BackLayer();
 			GameSystem.button_controller.BackLayer();
+			if (movie_layer_popped_ == false) {
+				movie_layer_popped_ = true;
+				GameSystem.button_controller.BackLayer();
+			}
 
 			GameSystem.header.HeaderActiveNonDisable(true);
 			GameSystem.launcher.LauncherActiveNonDisable(true);
