@@ -67,6 +67,7 @@ namespace Academy.ArcanaBook
 			yield return GameSystem.scene_controller.StartCoroutine(GameSystem.binder.LoadFile(this, bind_name));
 
 			string name = GameSystem.arcana_manager.GetArcanaCardSpriteName(arcana_id);
+			DestroyTexture();
 			load_texture_ = new Texture2D(0, 0, TextureFormat.ARGB32, false);
 			load_texture_.name = "ArcanaBookCard " + name;
 
