@@ -39,6 +39,10 @@ namespace Academy {
 			
 			protected Texture2D load_texture_ = null;
 
+			private float? lv_base_x_ = null;
+
+			private int load_request_ = 0;
+
 			public void PossessionArcanaCard(int arcana_id) {
 				
 				// Looks up the suit's base entry in arcana_list, so the frame and badges reflect
@@ -191,10 +195,13 @@ namespace Academy {
 					lv_number_.SetNum(arcana_data.level);
 					int ketai = arcana_data.level.ToString().Length - 1;
 					Vector3 vector = lv_obj_.transform.localPosition;
+					if(lv_base_x_ == null) {
+						lv_base_x_ = vector.x;
+					}
 					// Shifts the level badge left 10 units per extra digit, e.g. level 123 has 3
-					// digits, so x moves by -20. The shift adds to the current position, so each
-					// repeated call moves it further.
-					vector.x = lv_obj_.transform.localPosition.x - (ketai * 10);
+					// digits, so x moves by -20. The shift is measured from the badge's original
+					// position, so repeated calls give the same result.
+					vector.x = lv_base_x_.Value - (ketai * 10);
 					lv_obj_.transform.localPosition = vector;
 				}
 			}
@@ -204,6 +211,7 @@ namespace Academy {
 
 				string name = GameSystem.arcana_manager.GetArcanaCardSpriteName(arcana_data.id);
 				string sprite_name = "ArcanaBookCard " + name;
+				int request = ++load_request_;
 
 				//テスクチャ未ロードまたは違うテクスチャのとき
 				if(load_texture_ == null || !string.Equals(load_texture_.name, sprite_name)) {
@@ -220,6 +228,16 @@ namespace Academy {
 
 					if(!GameSystem.binder.load_files.ContainsKey(name)) {
 						Debug.LogError(string.Format("Failed to load file({0})", name));
+						yield break;
+					}
+
+					// A newer load takes over and removes its own file, which may be this one. A card
+					// destroyed meanwhile shows nothing, and its file is removed here.
+					if(request != load_request_) {
+						yield break;
+					}
+					if(arcana_tex_ == null) {
+						GameSystem.binder.RemoveFile(name);
 						yield break;
 					}
 
