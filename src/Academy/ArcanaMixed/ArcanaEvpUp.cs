@@ -312,6 +312,13 @@ namespace Academy.ArcanaMixed
                     need_evp_ = GameSystem.arcana_manager.GetArcanaNeedEvp(base_arcana_data_.rank);
                     mixid_now_evp_ = base_arcana_data_.evp;
                 }
+                else
+                {
+                    base_arcana_data_.evp = mixid_total_evp_;
+                    bar_anima_flag_ = false;
+                    evp_up_flag_ = true;
+                    return;
+                }
 
                 bar_anima_flag_ = false;
             }
