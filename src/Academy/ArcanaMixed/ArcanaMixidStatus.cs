@@ -121,12 +121,13 @@ namespace Academy.ArcanaMixed
 		public void StatusFadeIn( EventDelegate delegate_method )
 		{
 			status_object_.SetActive( true );
-			// The callback is added to the tween's onFinished list, so each call adds one more
-			// delegate to that tween.
+			// The callback replaces any earlier one in the tween's onFinished list, so the tween
+			// holds one delegate at a time.
 			base_alpha_tween_		= TweenAlpha.Begin( param_obj_.list_base_sprite_.gameObject, 0.5f, 1f );
 			base_alpha_tween_.from	= 0f;
 			base_alpha_tween_.to	= 1f;
 			base_alpha_tween_.animationCurve	= base_alpha_curve_;
+			base_alpha_tween_.onFinished.Clear();
 			base_alpha_tween_.onFinished.Add( delegate_method );
 		}
 
