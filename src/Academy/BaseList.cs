@@ -132,8 +132,8 @@ namespace Academy
 			item_list_.AddRange( in_list );
 			ResetParameter( item_list_ );
 			
-			// Checks only the new items' height, not the whole list, before turning scrolling on.
-			if( IsListScroll( in_list.Count ) == true )
+			// Checks the whole list's height before turning scrolling on.
+			if( IsListScroll( item_list_.Count ) == true )
 			{
 				ScrollActive( true );
 			}
@@ -144,7 +144,7 @@ namespace Academy
 			item_list_.InsertRange( in_insert_index, in_list );
 			ResetParameter( item_list_ );
 
-			if( IsListScroll( in_list.Count ) == true )
+			if( IsListScroll( item_list_.Count ) == true )
 			{
 				ScrollActive( true );
 			}
