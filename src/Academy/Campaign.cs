@@ -44,8 +44,8 @@ namespace Academy
 				status_.Add ((int)in_type, in_status);
 			}
 			CampaignActivity activity = null;
-			// The status is stored even before an activity registers, but that later activity is
-			// not shown or hidden until the status is set again.
+			// The status is stored even before an activity registers, and that later activity is
+			// shown or hidden by it when it registers.
 			if (activity_.TryGetValue ((int)in_type, out activity)) 
 			{
 				activity.gameObject.SetActive (in_status);
@@ -71,6 +71,11 @@ namespace Academy
 			else 
 			{
 				activity_.Add ((int)in_type, in_activity);
+			}
+			bool status;
+			if (status_.TryGetValue ((int)in_type, out status)) 
+			{
+				in_activity.gameObject.SetActive (status);
 			}
 		}
 	}
