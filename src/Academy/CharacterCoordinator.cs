@@ -228,6 +228,8 @@ public partial class CharacterCoordinator : MonoBehaviour
       }
     }
 
+    tex.Apply();
+
     //読み込みが終わったらメモリを削除
     GC.Collect();
     Resources.UnloadUnusedAssets();
