@@ -144,7 +144,10 @@ public class CharacterDetailState : StateMachine<CharacterDetailState>
 					// A code of -1 from the error popup re-enters this state, which sends the
 					// request again; any other code fades the screen out.
 					case -1: state_machine.SetState<CharacterDetailConnectionState>(); break;
-					default: state_machine.SetState<FadeOutState>(); break;
+					default:
+						state_machine.owner.controller_.end_call = state_machine.owner.controller_.push_back_button;
+						state_machine.SetState<FadeOutState>();
+						break;
 					}
 				},
 				100);
