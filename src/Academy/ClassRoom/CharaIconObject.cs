@@ -142,7 +142,7 @@ namespace Academy.ClassRoom {
 			this.enabled = false;
 		}
 		/// 破棄
-		void OnDestory()
+		void OnDestroy()
 		{
 			name_					= null;
 			degree_					= null;
