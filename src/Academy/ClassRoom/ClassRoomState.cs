@@ -776,9 +776,10 @@ namespace Academy.ClassRoom {
 			private void CloseErrorPopup( int in_code ) {
 				GameSystem.fade_controller.FadeOff();
 
-				// -1 retries the request. On any other code the layer pushed in OnEnter is popped
+				// -1 retries the request. On either code the layer pushed in OnEnter is popped
 				// here, because RequestFailure does not pop it on this path.
 				if( in_code == -1 ) {
+					GameSystem.button_controller.BackLayer();
 					this.state_machine.SetState< ClassRankingConnectionState >();
 				}
 				else {
@@ -1418,8 +1419,8 @@ namespace Academy.ClassRoom {
 				string url = l_url.GetURL();
 
 				// Rules marked for the web view open inside the app and return to the class detail
-				// on close. Any other type opens the external browser, and the state stays here
-				// with the layer pushed above.
+				// on close. Any other type opens the external browser and returns to the class
+				// detail at once.
 				if( (int)l_url.GetViewType() == ( int )URL.ViewType.Webview ) {
 					this.state_machine.owner.CreateWebview( url, () => {
 						this.state_machine.owner.DeleteWebview();
@@ -1429,6 +1430,8 @@ namespace Academy.ClassRoom {
 				}
 				else {
 					Application.OpenURL( url );
+					GameSystem.button_controller.BackLayer();
+					this.state_machine.SetState< ClassDetailState>();
 				}
 				
 			}
@@ -1526,11 +1529,11 @@ namespace Academy.ClassRoom {
 				
 				API.ErrorCodeList.ErrorCodePopup( in_response.code, 550, null,
 					( int in_code ) => {
-						// Switches on the failed response's code, not the popup's in_code, so the
-						// choice is fixed when the request fails: -1 retries the tweet fetch and
+						// Switches on the popup's in_code: -1 retries the tweet fetch and
 						// any other code leaves the class room for scene 4.
-						switch( in_response.code ) {
+						switch( in_code ) {
 							case -1:
+								GameSystem.button_controller.BackLayer();
 								this.state_machine.SetState<ClassRoomState.TweetsDataConnection>();
 								break;
 							default:
