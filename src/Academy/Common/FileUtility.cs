@@ -225,7 +225,7 @@ namespace Academy.Common
 			// delete stops the loop, leaving earlier deletions done.
 			foreach (var file in System.IO.Directory.GetFiles(dir_path))
 			{
-				if (file_name_list.Contains(System.IO.Path.GetFileName(file)))
+				if (file_name_list != null && file_name_list.Contains(System.IO.Path.GetFileName(file)))
 				{
 					continue;
 				}
