@@ -62,6 +62,11 @@ namespace Academy.Common {
 		private Coroutine visible_coroutine_;
 		private Coroutine info_coroutine_;
 
+		//  カード生成待機中の背景表示状態
+		private bool card_background_hidden_;
+		private bool last_background_f_;
+		private bool last_background_b_;
+
 		public float progress_value {
 			get { return progress_bar_.value; }
 			set { progress_bar_.value = value; }
@@ -101,11 +106,17 @@ namespace Academy.Common {
 				mono.StopCoroutine( visible_coroutine_ );
 				visible_coroutine_ = null;
 			}
+			if ( card_background_hidden_ ) {
+				card_background_f_.enabled = last_background_f_;
+				card_background_b_.enabled = last_background_b_;
+				card_background_hidden_ = false;
+			}
 
 			TouchEffectController.SetActive( !visible );
 			visible_coroutine_ = mono.StartCoroutine( VisibleCoroutine( visible ) );
 
 			if ( info_coroutine_ != null ) {
+				mono.StopCoroutine( info_coroutine_ );
 				info_coroutine_ = null;
 			}
 			if ( visible ) {
@@ -125,10 +136,11 @@ namespace Academy.Common {
 				gameObject.SetActive( true );
 
 				//  生成中のちらつき防止
-				bool last_f = card_background_f_.enabled;
-				bool last_b = card_background_b_.enabled;
+				last_background_f_ = card_background_f_.enabled;
+				last_background_b_ = card_background_b_.enabled;
 				card_background_f_.enabled = false;
 				card_background_b_.enabled = false;
+				card_background_hidden_ = true;
 				yield return 0;
 
 				while ( !card_tex_manager_.is_complete ) {
@@ -136,8 +148,9 @@ namespace Academy.Common {
 				}
 
 				//  生成後のちらつき防止
-				card_background_f_.enabled = last_f;
-				card_background_b_.enabled = last_b;
+				card_background_f_.enabled = last_background_f_;
+				card_background_b_.enabled = last_background_b_;
+				card_background_hidden_ = false;
 
 				card_complete_ = true;
 				yield return 0;
