@@ -126,10 +126,11 @@ namespace Academy.Common {
 				transform.localPosition = from_position_ + Vector3.Scale( to_position_ - from_position_, new Vector3( bunshi_, bunshi_ ) );
 
 
-				if( animation_end_ != null ){
-					animation_end_();
-				}
+				var end = animation_end_;
 				enabled = false;
+				if( end != null ){
+					end();
+				}
 				return;
 			}
 			transform.localPosition = from_position_ + Vector3.Scale( to_position_ - from_position_, new Vector3( bunshi_, bunshi_ ) );
