@@ -127,7 +127,8 @@ namespace Academy.Common
 						UISprite sprite = num_sprite_[num_index];
 						num_sprite_.Remove( sprite );
 						sprite_list_.Remove( sprite );
-						GameSystem.scene_controller.PoolDespown( sprite.transform );
+						if( system_obj_ ){ GameSystem.system_pool_manager.PoolDespown( sprite.transform ); }
+						else{ GameSystem.scene_controller.PoolDespown( sprite.transform ); }
 						// The removal shifts the list, so i is stepped back to look at the same
 						// position again.
 						--i;
