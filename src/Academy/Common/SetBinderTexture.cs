@@ -73,7 +73,7 @@ namespace Academy.Common
                 // シーンコントローラーからコルチンを動かす
                 _mono = GameSystem.scene_controller;
                 // The coroutine runs on the scene controller rather than on this object.
-                _mono.StartCoroutine(LoadTexture(_file_name, (p) => { p.Apply(); }));
+                _mono.StartCoroutine(LoadTexture(_file_name, (p) => { p.Apply(); }, _mono));
             }
         }
 
@@ -82,7 +82,7 @@ namespace Academy.Common
             if (loadOnEnable && Status != LoadStatus.Loading)
             {
                 _mono = GameSystem.scene_controller;
-                _mono.StartCoroutine(LoadTexture(_file_name, (p) => { p.Apply(); }));
+                _mono.StartCoroutine(LoadTexture(_file_name, (p) => { p.Apply(); }, _mono));
             }
         }
 
