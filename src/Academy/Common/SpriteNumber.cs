@@ -111,7 +111,7 @@ namespace Academy.Common
                 int len = num_sprite_.Count - i - 1;
 
                 // 指定の桁数より少なく、桁数固定が設定されていたら
-                if (num_str.Length < num_sprite_.Count - i && limit_digit_ > 0)
+                if (num_str.Length < num_sprite_.Count && limit_digit_ > 0)
                 {
                     // Each leading zero is prepended to num_str so that num_str[i] stays aligned
                     // with the position counted from the left.
@@ -319,6 +319,7 @@ namespace Academy.Common
                 else
                     sprite_obj = GameSystem.system_pool_manager.PoolObjectCreate(sprite_obj_);
 
+                sprite_obj.gameObject.layer = gameObject.layer;
                 sprite_obj.parent = transform;
                 sprite_obj.localScale = Vector3.one;
 
