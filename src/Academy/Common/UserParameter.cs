@@ -93,10 +93,15 @@ namespace Academy.Common
 		{
 			// Counts the rows whose total_exp is already reached. Totals 0, 100, 300 with exp 150
 			// give level 2.
+			if ( AppGameData.temporary.user_data_table == null )
+			{
+				return parameter.level;
+			} // if
+
 			int level = 0;
-			// With no bound check, exp at or above the last row's total_exp runs past the table
-			// end and throws.
-			while ( parameter.exp >= AppGameData.temporary.user_data_table[ level ].total_exp )
+			// Stops at the table end, so exp at or above the last row's total_exp gives the
+			// highest level.
+			while ( level < AppGameData.temporary.user_data_table.Count() && parameter.exp >= AppGameData.temporary.user_data_table[ level ].total_exp )
 			{
 				level++;
 			} // while
