@@ -65,9 +65,9 @@ namespace Academy.CustomShader
                 material.SetFloat("_SepiaToneVolume", 0f); // シェーダーの情報を送る
             }
 
-			// Copies the source without the material, so the values set above do not change this
+			// Copies the source through the material, so the values set above change this
 			// image.
-			Graphics.Blit( source, destination );
+			Graphics.Blit( source, destination, material );
 		}
 	}
 }
