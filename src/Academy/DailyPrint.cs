@@ -201,11 +201,22 @@ namespace Academy
 						break;
 					}
 
+					if( error_code_ == -1 )
+					{
+						// エラーポップ
+						ErrorCodeList.ErrorCodePopup( error_code_, 100, null, PushErrorRetryPrintSetData );
+					}
+
 					while( !is_end_ )
 					{
 						yield return 0;
 					}
 				}
+			}
+
+			void PushErrorRetryPrintSetData( int flag )
+			{
+				is_end_ = true;
 			}
 
 			/// <summary>
@@ -436,7 +447,7 @@ namespace Academy
 			public bool StampAllCrear()
 			{
 				// An empty list counts as not all cleared, rather than being vacuously true.
-				if( print_api_data_.print.Count == 0 )
+				if( print_api_data_ == null || print_api_data_.print.Count == 0 )
 				{
 					return false;
 				}
