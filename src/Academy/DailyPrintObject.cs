@@ -772,10 +772,13 @@ namespace Academy
 				
 				// 閉じる.
 				table.Add("y", 0.02f);
-				// Both scale tweens call Close when they finish, and a non-recovery close also
-				// invokes Close, but the first call destroys the object.
+				// On a non-recovery close both scale tweens call Close when they finish, and Close
+				// is also invoked, but the first call destroys the object.
 				table.Add("time", 0.1f);
-				table.Add("oncomplete", "Close");
+				if (flag != 1)
+				{
+					table.Add("oncomplete", "Close");
+				}
 				table.Add("easetype", iTween.EaseType.easeOutQuint);
 				iTween.ScaleTo(scaling_obj_, table);
 
@@ -787,7 +790,10 @@ namespace Academy
 				table.Add("delay", close_delay);
 				table.Add("time", 0.2f);
 				table.Add("easetype", iTween.EaseType.easeOutQuint);
-				table.Add("oncomplete", "Close");
+				if (flag != 1)
+				{
+					table.Add("oncomplete", "Close");
+				}
 				iTween.ScaleTo(scaling_obj_, table);
 
 				// 移動.
