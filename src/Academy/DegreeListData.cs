@@ -39,9 +39,8 @@ namespace Academy
 			/// <param name="sort_id">ソート番号</param>
 			public List<GameData.DegreeData> SetSortDegreeDataList(int sort_id)
 			{
-				// The bound is the list count, not the largest sort_id, so a sort number at or
-				// above the title count returns null even when titles with it exist.
-				if (sort_id < 0 || sort_id >= degree_data_list.Count )
+				// A negative sort number returns null.
+				if (sort_id < 0 )
 				{
 					return null ;
 				}
