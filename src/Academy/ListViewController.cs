@@ -56,7 +56,7 @@ namespace Academy {
 			// after type and object name, so that pairing must be unique.
 			if ( scene_controller_ != null ) {
 				scene_controller_.PrefabPoolCreate( prefab_pool );
-			} else {
+			} else if ( spawn_pool_ == null ) {
 				spawn_pool_ = PoolManager.Pools.Create( this.GetType().Name + "_" + gameObject.name, gameObject );
 				spawn_pool_.matchPoolScale = true;
 				spawn_pool_.CreatePrefabPool( prefab_pool );
