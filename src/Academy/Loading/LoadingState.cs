@@ -138,8 +138,9 @@ namespace Academy.Loading {
                     api.SetPostParam( post );
 
                     yield return state_machine.StartCoroutine( api.RequestToPost() );
-                    // api.data is read without a null check, so a transport failure with no data
-                    // throws here. The state then moves to options whatever the result.
+                    // api.data is checked only when a response came back; a transport failure
+                    // with no data skips the check. The state then moves to options whatever the result.
+                    if ( api.data != null )
                     switch (api.data.code)
                     {
                         case 0:
