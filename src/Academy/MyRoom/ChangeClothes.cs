@@ -231,6 +231,7 @@ namespace Academy.MyRoom
 				data.avatar_color_id = GameSystem.user.avatar.avatars [i].avatar_color_id;
 				avatar_list_.Add(data);
 			}
+			SetCurrentSelect();
 
 			//表示タグの設定
 			current_tag_ = category;
@@ -839,6 +840,10 @@ namespace Academy.MyRoom
 				CheckSameMascot();
 				//テクスチャー再描き
 				yield return StartCoroutine(LoadTxture(current_type_, avatar_list_[(int)current_type_].avatar_id, avatar_list_[(int)current_type_].avatar_color_id));
+				if (AvatarUtil.IsMascotCategory(current_type_)) {
+					int other = OtherMascotType();
+					yield return StartCoroutine(LoadTxture(other, avatar_list_[other].avatar_id, avatar_list_[other].avatar_color_id));
+				}
 				yield return true;
 				//パラメーターを更新
 				GameSystem.user.avatar.avatars = avatar_list_;
@@ -923,6 +928,24 @@ namespace Academy.MyRoom
 			return false;
 		}
 
+		//装着中の選択を作り直す
+		private void SetCurrentSelect()
+		{
+			current_select_.Clear();
+			for (int i = 0; i < avatar_list_.Count; i++) {
+				var equips = equipment_data_list_.Where(da => da.id == avatar_list_[i].avatar_id).Where(da => da.category == AvatarUtil.GetAvatarCategory(avatar_list_[i].avatar_category_id)).Where(da => da.sex == GameSystem.user.parameter.sex).Where(da => da.color == avatar_list_[i].avatar_color_id).ToList();
+				AvatarData avater_data = new AvatarData();
+				avater_data.avatar_id = -1;
+				if (equips.Count > 0) {
+					avater_data.avatar_sex = equips [0].sex;
+					avater_data.avatar_category_id = equips [0].category;
+					avater_data.avatar_id = equips [0].id;
+					avater_data.avatar_color_id = equips [0].color;
+				}
+				current_select_.Add(avater_data);
+			}
+		}
+
 		private void Start()
 		{
 			LoadData();
@@ -938,18 +961,7 @@ namespace Academy.MyRoom
 				data.avatar_color_id = GameSystem.user.avatar.avatars [i].avatar_color_id;
 				avatar_list_.Add(data);
 			}
-			for (int i = 0; i < avatar_list_.Count; i++) {
-				var equips = equipment_data_list_.Where(da => da.id == avatar_list_[i].avatar_id).Where(da => da.category == AvatarUtil.GetAvatarCategory(avatar_list_[i].avatar_category_id)).Where(da => da.sex == GameSystem.user.parameter.sex).Where(da => da.color == avatar_list_[i].avatar_color_id).ToList();
-				AvatarData avater_data = new AvatarData();
-				avater_data.avatar_id = -1;
-				if (equips.Count > 0) {
-					avater_data.avatar_sex = equips [0].sex;
-					avater_data.avatar_category_id = equips [0].category;
-					avater_data.avatar_id = equips [0].id;
-					avater_data.avatar_color_id = equips [0].color;
-				}
-				current_select_.Add(avater_data);
-			}
+			SetCurrentSelect();
 
 			// Two pages, one for the stats and one for the description text, which match
 			// item_status_list_[0] and [1].
