@@ -50,12 +50,13 @@ namespace Academy.MyRoom
 			pop_obj_.SetActive(false);
 			ok_button_.DelegateClear();
 			is_active_ = false;
-			// end_delegate_ is cleared after the call, so a popup opened from the callback keeps
+			// end_delegate_ is cleared before the call, so a popup opened from the callback keeps
 			// the callback passed to it.
-			if(end_delegate_ != null) {
-				end_delegate_(0);
-			}
+			ButtonTemplate.DelegateFlag end_delegate = end_delegate_;
 			end_delegate_ = null;
+			if(end_delegate != null) {
+				end_delegate(0);
+			}
 		}
 	}
 }
