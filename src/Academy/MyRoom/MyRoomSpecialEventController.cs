@@ -380,8 +380,8 @@ namespace Academy.MyRoom
 		//ポップアップ呼び出し
 		public void SetPopup(string text)
 		{
-			// Backdrop at depth 1000, below the popup at 400.
-			GameSystem.fade_controller.BackOn(FadeController.BackType.kBlack, 0, 1000, 0.7f, (int)FadeController.ColorPattern.kColorGray);
+			// Backdrop at depth 399, below the popup at 400.
+			GameSystem.fade_controller.BackOn(FadeController.BackType.kBlack, 0, 400 - 1, 0.7f, (int)FadeController.ColorPattern.kColorGray);
 			
 			GameSystem.popup_manager.SetPopup((int)Academy.Popup.PopupManager.PopupID.Default, new Vector2(600, 350), true, false, text, null, null, null, true,
 			                                  400, this.OnClosePopup, default(Color), default(Vector3));
