@@ -1384,10 +1384,10 @@ namespace Academy.MyRoom
                         case API.ErrorCodeList.ErrorCodeType.ArcanaArgumentFindException:
                         case API.ErrorCodeList.ErrorCodeType.ArcanaEndTimer:
                         case API.ErrorCodeList.ErrorCodeType.ArcanaFinish:
-                            // These event-ended codes show a popup but set no flag. OnProc then
-                            // has nothing to act on, and the state stays here after the popup
-                            // closes.
+                            // These event-ended codes show a popup and return to the reset after
+                            // the popup closes.
                             state_machine.owner.ShowPopup(in_response.code);
+                            enabled_popup_goto_reset_ = true;
                             break;
                         // その他のAPIエラー
                         default:
