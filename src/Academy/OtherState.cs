@@ -362,8 +362,7 @@ namespace Academy
 
                             state_machine.owner.DeleteWebview();
                             // BackLayer undoes the NextLayer from the menu button before
-                            // returning; the browser branch below changes no state and does not
-                            // restore the layer.
+                            // returning; the browser branch below does the same.
                             GameSystem.button_controller.BackLayer();
                             state_machine.SetState<MainState>();
 
@@ -372,6 +371,8 @@ namespace Academy
                     } else {
 
                         Application.OpenURL(url_string);
+                        GameSystem.button_controller.BackLayer();
+                        state_machine.SetState<MainState>();
                     }
                 }
 
