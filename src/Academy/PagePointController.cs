@@ -32,10 +32,11 @@ namespace Academy {
                 point.localScale = Vector3.one;
                 list_.Add(point.GetComponent<UISprite>());
             }
-            // default_index must be below in_point_value, or ChangePoint indexes past the list.
-            current_page = default_index;
-            prev_page = default_index;
-            ChangePoint(default_index);
+            // default_index is limited to the last point, so ChangePoint stays within the list.
+            var start_index = Mathf.Min(default_index, in_point_value - 1);
+            current_page = start_index;
+            prev_page = start_index;
+            ChangePoint(start_index);
         }
 
         private void ChangePoint(int in_index) {
