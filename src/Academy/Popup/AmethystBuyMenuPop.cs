@@ -49,6 +49,7 @@ namespace Academy.Popup
             GameSystem.button_controller.NextLayer();
             yield return StartCoroutine(api.RequestToPost());
             GameSystem.button_controller.BackLayer();
+            GameSystem.scene_manager.ActiveLoadingIcon(false);
 
             // Zero means success; -1 stands for no usable response at all, and any other value is
             // a server error code.
