@@ -100,6 +100,11 @@ namespace Academy.Prophecy
             }
             badge_num_ = ride_data.num;
 
+            // Start each setup from the answer view.
+            view_bet_odds_ = false;
+            toglle_timer_ = 0.0f;
+            fade_out_flag_ = false;
+
             // The first manager passed in is kept; later calls do not replace it.
             if (manager_ == null)
             {
@@ -281,6 +286,7 @@ namespace Academy.Prophecy
             // ベットつきの予言なら
             if (answer_data_.bet_price >= 0)
             {
+                arcana_icon_.SetActive(true);
                 //アルカナアイコン表示状態をセット
                 if (answer_data_.confidence_flag == 1)
                 {
