@@ -179,9 +179,9 @@ namespace Academy.Prophecy
             foreach(BundlePathData data in path_datas) {
                 foreach(string name in data.AssetNames) {
                     try {
-                        // effect_table stores Transforms, so this cast to GameObject throws, and
-                        // the catch only logs the error.
-                        Destroy( (GameObject)effect_table[name]);
+                        // effect_table stores Transforms, so the GameObject is taken from the
+                        // Transform; the catch only logs the error.
+                        Destroy( ((Transform)effect_table[name]).gameObject);
                     }catch {
                         Debug.LogError("none effect");
                     }
