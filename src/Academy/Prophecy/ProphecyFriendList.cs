@@ -246,6 +246,8 @@ namespace Academy.Prophecy
             jyan_panel_.depth = 10;
             prophecy_popup_.jyan_popup.SetBasePanelDepth(4);
 
+            GameSystem.button_controller.BackLayer();
+
             // FreeRideNext runs only once the close animation finishes, through
             // CloseBalloonComplete.
             CloseBalloonPopAnima(() => {
