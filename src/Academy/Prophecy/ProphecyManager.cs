@@ -150,8 +150,7 @@ namespace Academy.Prophecy
         {
             //1つでも0ベットがあるか調べる
             bool Check = false;
-            // The condition is bet_price >= 0, so Check is true whenever any answer exists,
-            // whether or not a bet has been placed.
+            // Check is true when any answer already has a bet placed; bet_price -1 means none.
             for (int i = 0; i < answer_data_.Count; i++)
             {
                 if (answer_data_[i].bet_price >= 0)
@@ -337,10 +336,9 @@ namespace Academy.Prophecy
             {
                 for (int i = 0; i < tweet_api_data_.tweets.Count; i++)
                 {
-                    // The account and text are joined into one string before string.Format sees
-                    // them. Any braces in a tweet are treated as format items and can throw a
-                    // FormatException.
-                    var str = string.Format(tweet_api_data_.tweets[i].account + ":" + tweet_api_data_.tweets[i].text);
+                    // The account and text are passed as format arguments, so braces in a tweet
+                    // are kept as plain text.
+                    var str = string.Format("{0}:{1}", tweet_api_data_.tweets[i].account, tweet_api_data_.tweets[i].text);
                     str_list.Add(str);
                 }
             }
