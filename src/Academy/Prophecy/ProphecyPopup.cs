@@ -319,9 +319,9 @@ namespace Academy.Prophecy
 			//暗転
 			GameSystem.fade_controller.BackOn(FadeController.BackType.kBlack, -2, 3, 0.7f);
 
-			// Positive skips the push opt-in, and neutral shows the SNS screen with the push
-			// checkbox row.
-			if (AppGameData.temporary.open_answer_push_notice_flag_ == (int)GlobalConstants.OpenAnswerPushNoticeFlag.kPositive)
+			// Any flag other than neutral skips the push opt-in, and neutral shows the SNS screen
+			// with the push checkbox row.
+			if (AppGameData.temporary.open_answer_push_notice_flag_ != (int)GlobalConstants.OpenAnswerPushNoticeFlag.kNeutral)
 			{
 				//SNS選択
 				state_ = ProphecyState.SNS_SELECT;
