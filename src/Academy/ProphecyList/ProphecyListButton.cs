@@ -99,6 +99,7 @@ namespace Academy.ProphecyList
 				}
 			}
 				
+			already_stamp_.gameObject.SetActive( already_answer_flag );
 			new_prophecy_.gameObject.SetActive( prophecy_data_.new_prohecy );
 			add_information_.gameObject.SetActive( false );
 			
