@@ -570,7 +570,7 @@ namespace Academy.ProphecyList
 			}
 
 			//15分間のフェイルセーフ
-			if (error_code == 0)
+			if (error_code == 0 && prediction_wait_api.data.prediction != null)
 			{
 				WaitCreateList();
 				prophecy_list_manager_.NonProphecyTextActive(ProphecyListType.Wait, false);
@@ -630,7 +630,7 @@ namespace Academy.ProphecyList
 
 			// The past list follows the same rules as the wait list: only an unhandled code with a
 			// list present becomes the reported error.
-			if (error_code == 0)
+			if (error_code == 0 && prophecy_old_api.data.prediction != null)
 			{ 
 				OldCreateList();
 				prophecy_list_manager_.NonProphecyTextActive(ProphecyListType.Old, false);
