@@ -393,13 +393,14 @@ namespace Academy.ProphecyList
 		public void ProphecySortData(List<ProphecyData> in_data, List<FriendProphecyDataList> friend_data)
 		{
 			select_count_ = 0;
-			// The transform list is cleared but nothing is despawned. Calling
-			// DespownProphecyListPrefab after a sort therefore leaves these rows out.
+			// The transform list is rebuilt from the reused rows, so
+			// DespownProphecyListPrefab still covers them after a sort.
 			prophecy_trans_list_.Clear();
 			foreach (var item in in_data)
 			{
 				prophecy_object_list_[select_count_].SetProphecyData(item, select_count_, friend_data[select_count_].friend_prophecy_list);
 				prophecy_object_list_[select_count_].Reload();
+				prophecy_trans_list_.Add(prophecy_object_list_[select_count_].transform);
 				++select_count_;
 
 			}
@@ -418,6 +419,7 @@ namespace Academy.ProphecyList
 			{
 				prophecy_wait_object_list_[select_count_].SetProphecyData(item, select_count_);
 				prophecy_wait_object_list_[select_count_].Reload();
+				prophecy_wait_trans_list_.Add(prophecy_wait_object_list_[select_count_].transform);
 
 				++select_count_;
 			}
@@ -432,6 +434,7 @@ namespace Academy.ProphecyList
 			{
 				prophecy_old_object_list_[select_count_].SetProphecyData(item, select_count_);
 				prophecy_old_object_list_[select_count_].Reload();
+				prophecy_old_trans_list_.Add(prophecy_old_object_list_[select_count_].transform);
 
 				++select_count_;
 			}
