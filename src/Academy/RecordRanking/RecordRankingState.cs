@@ -121,6 +121,7 @@ namespace Academy.RecordRanking
                 self.begin_rank = 1;
                 // First page: 30 entries from rank 1.
                 self.rank_count = 30;
+                state_machine.SetState<RecordRankingState.RankingConnectionState>();
             }
 
             /// <summary>
@@ -146,6 +147,7 @@ namespace Academy.RecordRanking
 
                 // A smaller page of 20 entries around the player's rank.
                 self.rank_count = 20;
+                state_machine.SetState<RecordRankingState.RankingConnectionState>();
             }
         }
 
