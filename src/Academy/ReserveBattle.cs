@@ -75,7 +75,8 @@ namespace Academy
                 {
                     for (int i = 0; i < list_button_.Length; ++i)
                     {
-                        list_button_[i].DelegateClear();
+                        if (list_button_[i] != null)
+                            list_button_[i].DelegateClear();
                         list_button_[i] = null;
                     }
                 }
