@@ -107,7 +107,9 @@ namespace Academy {
                 foreach (string key in new List<string>(this.asset_bundle_list_.Keys)) {
                     // Unload(true) also destroys assets already loaded from the bundle, so sprites
                     // must be detached first.
-                    this.asset_bundle_list_[key].Unload(true);
+                    if (this.asset_bundle_list_[key] != null) {
+                        this.asset_bundle_list_[key].Unload(true);
+                    }
                     this.asset_bundle_list_[key] = null;
                 }
                 this.asset_bundle_list_.Clear();
