@@ -129,6 +129,17 @@ namespace Academy
 				{
 					GameObject.Destroy(data.gameObject);
 				}
+				arcana_list_.Clear();
+				select_arcana_list_.Clear();
+
+				foreach (var page_data in pages_)
+				{
+					foreach (var line in page_data.line_list_)
+					{
+						GameObject.Destroy(line.gameObject);
+					}
+					page_data.line_list_.Clear();
+				}
 			}
 
 			public void AllSelectButtonLock(bool is_lock)
