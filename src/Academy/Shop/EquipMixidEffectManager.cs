@@ -157,6 +157,7 @@ namespace Academy.Shop
             // effect_table holds the loaded prefab, and the pool spawns a copy from it; the name
             // must have been loaded by LoadEffectAll first.
             Transform effect = GameSystem.scene_controller.PoolObjectCreate((Transform)effect_table[name]);
+            effects.Add(effect);
             return effect;
         }
 
@@ -192,6 +193,7 @@ namespace Academy.Shop
         /// <param name="effect"></param>
         public void Despawn(Transform effect)
         {
+            effects.Remove(effect);
             GameSystem.scene_controller.PoolDespown(effect);
         }
 
@@ -224,7 +226,7 @@ namespace Academy.Shop
                 {
                     try
                     {
-                        Destroy((GameObject)effect_table[name]); // Destroy effect object
+                        Destroy(((Transform)effect_table[name]).gameObject); // Destroy effect object
                     }
                     catch
                     {
