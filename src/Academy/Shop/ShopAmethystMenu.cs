@@ -159,6 +159,7 @@ namespace Academy.Shop
 		private void ErrorPopButton(int flag)
 		{
 			//もう一度通信する
+			GameSystem.button_controller.BackLayer();
 			StartCoroutine(GetBirthApi());
 		}
 		
