@@ -272,10 +272,8 @@ public class ShopCoordinateBuyMenu : MonoBehaviour
 
   public void Initialize(ShopManager manager)
   {
-    // The flag is set to true straight after being cleared, so it reads as true from Initialize
-    // on.
+    // The flag is cleared here and only set once TeacherTextureLoad has finished.
     load_texture_flag_ = false;
-    load_texture_flag_ = true;
     manager_ = manager;
     zoom_avater_.Initialize();
 
@@ -345,6 +343,8 @@ public class ShopCoordinateBuyMenu : MonoBehaviour
     item_buy_list_obj_.base_object_.SetActive(false);
     select_product_data_obj_.base_object_.SetActive(false);
     select_product_data_obj_.item_pop_object_.SetActive(false);
+
+    GameSystem.button_controller.ResetButtonFlagAll();
 
     load_texture_flag_ = true;
 
@@ -990,6 +990,7 @@ public class ShopCoordinateBuyMenu : MonoBehaviour
     else
     {
       select_product_data_obj_.product_gold_sprite_.spriteName = "shop_buybtn_02";
+      select_product_data_obj_.product_gold_button_.ResetLayer();
     }
 
     SetID(select_num);
