@@ -49,9 +49,9 @@ namespace Academy.Sound
 	        source.clip = clip;
 	        source.volume = volume;
 	        source.Play ();
-	        // Lifetime is scaled by timeScale; at a timeScale of 0 the object is destroyed right
-	        // away, before the clip is heard.
-	        Destroy (obj, clip.length * Time.timeScale);
+	        // Lifetime is scaled by timeScale, with a small floor so a timeScale of 0 does not
+	        // destroy the object before the clip is heard.
+	        Destroy (obj, clip.length * (Time.timeScale < 0.01f ? 0.01f : Time.timeScale));
         }
 
         public static GameObject PlayClipAtPointLoop(AudioClip clip, Vector3 position, [UnityEngine.Internal.DefaultValue("1.0F")] float volume) {
@@ -134,6 +134,8 @@ namespace Academy.Sound
         public void FadeOut(float in_speed = 1f) {
             fade_speed_ = in_speed;
             is_fade_ = true;
+            is_volume_fade_ = false;
+            is_reset_volume_ = false;
             // Clearing the index lets PlayBGM start the same track again after a fade, but leaves
             // the faded source still playing at volume 0.
             play_index_ = -1;
@@ -143,6 +145,8 @@ namespace Academy.Sound
             bgm_source_.Stop();
             play_index_ = -1;
             is_fade_ = false;
+            is_volume_fade_ = false;
+            is_reset_volume_ = false;
             fade_speed_ = 1f;
         }
 
