@@ -74,7 +74,7 @@ namespace Academy.SpecialEvent {
 
         public void SetVote(int arcana_id, int num) {
             // Votes are matched by card id; ids not in the current list are ignored.
-            int index = arcana_data_list_.FindIndex(p => p.id == arcana_id);
+            int index = arcana_data_list_.FindIndex(p => p != null && p.id == arcana_id);
             if (index > -1) {
                 arcana_icon_list_[index].SetVoteNum(num);
             }
@@ -90,7 +90,7 @@ namespace Academy.SpecialEvent {
             for (int i = 0; i < arcana_icon_button_list_.Count; ++i) {
                 // Button flags are rewritten from the data list by index, which needs the button
                 // and data lists to be the same length.
-                arcana_icon_button_list_[i].return_flag = arcana_data_list_[i].id;
+                arcana_icon_button_list_[i].return_flag = (arcana_data_list_[i] != null) ? arcana_data_list_[i].id : -1;
                 arcana_icon_button_list_[i].SetDelegate(mathod);
             }
         }
