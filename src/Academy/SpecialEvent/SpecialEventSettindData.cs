@@ -180,11 +180,11 @@ namespace Academy.SpecialEvent
         public System.DateTime GetStartDate()
         {
             // Expects "yyyy-MM-dd HH:mm:ss", e.g. "2024-03-05 12:00:00". Any other form throws.
-            return System.DateTime.ParseExact(this.startDate, "yyyy-MM-dd HH:mm:ss", null);
+            return System.DateTime.ParseExact(this.startDate, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
         }
         public System.DateTime GetEndDate()
         {
-            return System.DateTime.ParseExact(this.endDate, "yyyy-MM-dd HH:mm:ss", null);
+            return System.DateTime.ParseExact(this.endDate, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 
