@@ -2053,7 +2053,7 @@ namespace Academy.SpecialEvent
                 owner.vote_result_data_ = res.voteResponse;
                 // This replaces the pending threshold rewards with the list from the vote
                 // response; it may be null, which ResultVotedState then turns into an empty list.
-                owner.rewards_vote_total_list_ = owner.vote_result_data_.rewardsByVoteTotal;
+                owner.rewards_vote_total_list_ = (null != owner.vote_result_data_) ? owner.vote_result_data_.rewardsByVoteTotal : null;
                 state_machine.owner.SetState<ResultVotedState>();
             }
 
