@@ -49,7 +49,7 @@ namespace Academy.SpecialEvent {
             get 
             {
                 // True until every binder has loaded; an empty binders_ list also gives true.
-                return binders_.TrueForAll(p => p.binder_.Status != SetBinderTexture.LoadStatus.End);
+                return binders_.Count == 0 || binders_.Exists(p => p.binder_.Status != SetBinderTexture.LoadStatus.End);
             }
         }
 
