@@ -297,10 +297,10 @@ namespace Academy.Story
             } else
             {
                 new_pose_data.pose_.pattern = default_pattern_.Substring(0, 2);
-                // These -1 values are written to pose_data_, not new_pose_data; new_pose_data was
-                // copied earlier and keeps its old ids.
-                pose_data_.hair_id_ = -1;
-                pose_data_.eye_color_id_ = -1;
+                // These -1 values mark ids that SetPoseData fills from the face table or keeps
+                // from the current pose.
+                new_pose_data.hair_id_ = -1;
+                new_pose_data.eye_color_id_ = -1;
             }
 
      
