@@ -455,12 +455,15 @@ namespace Academy.Story.BaseClass
 							else
 							{
 								loading_animation_.progress_value = progress;
+								check_time = Time.realtimeSinceStartup;
 							}
 						}
 					}
 					//	完了したので進捗を強制的に100にする
 					loading_animation_.progress_value = 1.0f;
 				}
+				while (!completed)
+					yield return 0;
 				// This gives one more frame after completion before the resource map is rebuilt.
 				yield return 0;
 
