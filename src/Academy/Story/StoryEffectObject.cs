@@ -31,6 +31,7 @@ namespace Academy.Story
 		/// <summary>エフェクトを読み込む</summary>
 		public void LoadEffect(string filename, Transform target)
 		{
+			gameObject.SetActive(true);
 			StartCoroutine(LoadTextureCoroutine(filename, target));
 		}
 
