@@ -28,7 +28,10 @@ namespace Academy.Story
 		/// </summary>
 		private void OnDisable()
 		{
-			OnEndAnimation();
+			if (playing_)
+			{
+				OnEndAnimation();
+			}
 		}
 
 		private IEnumerator SetupStateTimerCoroutine()
