@@ -69,6 +69,10 @@ namespace Academy.Story
 
 		public void ShakeFinish()
 		{
+			if(is_shake)
+			{
+				trans_.localPosition = last_position_;
+			}
 			ShakeStart(ShakeType.kShakeTypeNone, 0f, 0f);
 		}
 		
