@@ -371,8 +371,9 @@ namespace Academy.Story
 					float float_g = float.Parse(sp_g) * (sp_g.Length == 1 ? 1.0f : 0.1f);
 					float float_b = float.Parse(sp_b) * (sp_b.Length == 1 ? 1.0f : 0.1f);
 					// Keyed by the tag's position, which becomes the index of the next character
-					// once the tag is removed.
-					change_color_indexes_[str_i] = new Color(float_r, float_g, float_b);
+					// once the tag is removed and each earlier literal backslash-n becomes one character.
+					string head_text = text.Substring(0, str_i);
+					change_color_indexes_[str_i - (head_text.Length - head_text.Replace("\\n", string.Empty).Length) / 2] = new Color(float_r, float_g, float_b);
 
 					// The tag is removed from the text, so the colour tag takes up no characters.
 					sp_t = string.Empty;
