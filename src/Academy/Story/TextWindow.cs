@@ -191,9 +191,10 @@ namespace Academy.Story
 				is_touchable_ = false;
 				busy_add_text_ = true;
 
-				// Passing -1 means this does nothing unless input is currently possible, or unless
-				// a tap wait is pending.
-				OnTouchShow(-1);
+				// A stored look-around position brings the hidden window back. Otherwise passing -1
+				// means this does nothing unless input is currently possible, or unless a tap wait
+				// is pending.
+				OnTouchShow((last_scroll_target_id_ != -1 || last_scroll_target_x_ != 2000f)? 1 : -1);
 
 				if(back_log_ != null)
 				{
