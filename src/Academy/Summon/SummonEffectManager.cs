@@ -170,7 +170,7 @@ namespace Academy.Summon
 				{
 					try
 					{
-						Destroy((GameObject)effect_table[name]);
+						Destroy(((Transform)effect_table[name]).gameObject);
 					}
 					catch {
 						Debug.LogError("none effect");
