@@ -1124,6 +1124,10 @@ namespace Academy
  			{
 				state_=SummonState.SsRareWait;
  				yield return new WaitForSeconds(0.5f);
+				if(state_!=SummonState.SsRareWait)
+				{
+					yield break;
+				}
  				AtomAudioPlayer.Play("SUMMON_GET_SS_RARE",false,false);
  				effect_data_.ss_get_eff_obj_.SetActive(true);
  				effect_data_.ss_get_eff_anima_.transform.localScale=Vector3.zero;
