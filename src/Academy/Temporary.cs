@@ -155,10 +155,10 @@ namespace Academy
 		/// Private with a getter only: callers can change the contents but cannot replace the list.
 		/// Unity's serializer skips private fields like this one.
 		/// </summary>
-		private List<UserCardData> user_card_list_;
+		private List<UserCardData> user_card_list_ = new List<UserCardData>();
 		public List<UserCardData> user_card_list{get{return user_card_list_;}}
 
-		private List<UserCardData> battle_party_list_;
+		private List<UserCardData> battle_party_list_ = new List<UserCardData>();
 		public List<UserCardData> battle_party_list{get{return battle_party_list_;}}
 
 	}
