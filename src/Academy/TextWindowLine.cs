@@ -306,6 +306,8 @@ namespace Academy
 				//--------------------------------------------------
 				if (drawing)
 				{
+					drawing_count_ = 0;
+
 					// 完了していない文字の数を取得し、
 					// 現在許容されている文字数から引いて動作完了語の文章の長さを求める。
 					line_index_ = line_.Count - (line_.FindAll((UILabel s) => {return s.alpha != 1;}).Count);
@@ -315,7 +317,8 @@ namespace Academy
 					// disabled partway through.
 					if (line_index_ < line_.Count)
 					{
-						while (line_[line_index_].text != string.Empty)
+						text_ = text_.Substring(0, line_index_);
+						while (line_index_ < line_.Count && line_[line_index_].text != string.Empty)
 						{
 							AddText(line_[line_index_].text, line_[line_index_].color, interval_);
 						}
