@@ -741,6 +741,8 @@ namespace Academy.Title
 
             private long resVer;
 
+            private bool layer_pushed_;
+
             /// <summary>
             /// Entry for the resource check. If a bundle install is already running, it only keeps
             /// the screen awake and lets OnProc track progress, without a new request or a new
@@ -762,6 +764,7 @@ namespace Academy.Title
                 }
 
                 GameSystem.button_controller.NextLayer();
+                layer_pushed_ = true;
 
                 state_machine.owner.song_artist_.gameObject.SetActive(false);
                 state_machine.owner.progress_bar_.gameObject.SetActive(true);
@@ -830,7 +833,11 @@ namespace Academy.Title
                 }
 
                 UnityEngine.Screen.sleepTimeout = UnityEngine.SleepTimeout.SystemSetting;
-                GameSystem.button_controller.BackLayer();
+                if (layer_pushed_)
+                {
+                    GameSystem.button_controller.BackLayer();
+                    layer_pushed_ = false;
+                }
             }
 
             protected override void RequestSuccess(BaseAPIResponse in_response)
