@@ -14,6 +14,7 @@ namespace Academy.UI
 			foreach(BoxColliderAddition str in ColliderController.collider_list_)
 			{
 				str.flag = 1;
+				str.collider_.enabled = true;
 			}
 		}
 
