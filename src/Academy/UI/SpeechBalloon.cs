@@ -17,6 +17,8 @@ namespace Academy.UI
 		//本文
 		[SerializeField]
 		private UILabel message_label_;
+		//本文が設定済みか
+		private bool has_message_;
 		
 		/*！
         初期化関数。
@@ -26,6 +28,7 @@ namespace Academy.UI
 		public void Open(string in_message, int in_from_width, int in_from_height, System.Action in_end = null)
 		{
 			message_label_.text = in_message;
+			has_message_ = true;
 			// Tip sprite is resized to its source pixels while the body takes the given size.
 			balloon_name_.MakePixelPerfect();
 			balloon_base_.SetDimensions( in_from_width ,in_from_height );
@@ -75,8 +78,11 @@ namespace Academy.UI
 		
 		private void Start()
 		{
-			// Start clears the text, so text set by Open before the first Start is erased.
-			Initialize();
+			// Start clears the text unless Open has already set a message.
+			if (!has_message_)
+			{
+				Initialize();
+			}
 		}
 	}
 }
