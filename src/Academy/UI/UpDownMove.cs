@@ -51,9 +51,9 @@ public class UpDownMove : MonoBehaviour {
     }
 
     Hashtable hash = new Hashtable();
-    // Without is_default_pos_ or debug_, default_pos_ is never set, so the target is move_ above y
-    // 0 rather than above the current y.
-    float vec_y = default_pos_.y + move_;
+    // Without is_default_pos_ or debug_, default_pos_ is never set, so the target is move_ above
+    // the current y.
+    float vec_y = ( is_default_pos_ || debug_ ? default_pos_.y : transform.localPosition.y ) + move_;
     hash.Add( "y", vec_y );
     hash.Add( "time", time_ );
     hash.Add( "delay", delay_ );
