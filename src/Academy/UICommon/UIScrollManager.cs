@@ -90,10 +90,10 @@ namespace Academy.UICommon
 		public void SetVerticalScrollBar( UIProgressBar in_scroll_bar, float in_scroll_bar_width_size )
 		{
 			// Places the bar at the panel's right edge: for a clip region with x 0 and width 400
-			// and a bar width of 20, local x is 400/2 - 0 - 20 = 180.
+			// and a bar width of 20, local x is 0 + 400/2 - 20 = 180.
 			in_scroll_bar.transform.localPosition
 				= new Vector3(
-						( ui_panel_.finalClipRegion.z / 2.0f ) - ui_panel_.finalClipRegion.x - in_scroll_bar_width_size,
+						ui_panel_.finalClipRegion.x + ( ui_panel_.finalClipRegion.z / 2.0f ) - in_scroll_bar_width_size,
 						ui_panel_.finalClipRegion.y,
 						0.0f
 					);
