@@ -97,14 +97,14 @@ namespace Academy {
 					GameSystem.button_controller.NextLayer();
 				} else {
 					GameSystem.button_controller.BackLayer();
-					if(close_call_back_ != null) {
-						// The callback is cleared before it is invoked so a reopen inside it
-						// cannot be undone and it runs only once per close.
-						var tmp = close_call_back_;
-						close_call_back = null;
-						tmp();
-					}
 				}
+			}
+			if(!isActive && close_call_back_ != null) {
+				// The callback is cleared before it is invoked so a reopen inside it
+				// cannot be undone and it runs only once per close.
+				var tmp = close_call_back_;
+				close_call_back = null;
+				tmp();
 			}
 			close.ResetLayer();
 			update.ResetLayer();
