@@ -38,6 +38,7 @@ public class AtomAudioSample : MonoBehaviour {
         {
             var acb = CRI.AtomAudioPlayer.GetAcb("se");
             // Pressing the button before LoadAtomData finishes gives a null acb here.
+            if (acb == null) return;
             foreach (var p in acb.GetCueInfoList())
             {
                 Debug.Log(p.name);
