@@ -236,9 +236,11 @@ namespace CRI
         protected virtual IEnumerator PlayCheck()
         {
             isPlaying = PlayStatus.Playing;
+            yield return null;//Start後の状態を待つ
             // Polls once a frame. A looping cue never reaches PlayEnd, so its slot stays busy
             // until CompelStop or OnDisable.
-            while (player_.GetStatus() != CriAtomExPlayer.Status.PlayEnd)
+            while (player_.GetStatus() == CriAtomExPlayer.Status.Prep
+                || player_.GetStatus() == CriAtomExPlayer.Status.Playing)
             {
                 yield return null;//次フレームまで待つ
             }

@@ -207,6 +207,7 @@ public class CriAtomExPlayer : IDisposable
 	public enum Status
 	{
 		Stop,
+		Prep,
 		Playing,
 		PlayEnd,
 	}
