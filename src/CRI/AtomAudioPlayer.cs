@@ -90,12 +90,14 @@ namespace CRI
         public static void _unregisterAcf()
         {
             // Only the effect slots are destroyed one by one; destroying the GameObject also
-            // removes the BGM slot and the CriAtom component. The lists and isInit are not reset.
+            // removes the BGM slot and the CriAtom component. The mixer list is emptied; the other
+            // lists and isInit are not reset.
             foreach (var mixer in mixer_list)
             {
                 //単純に破棄するだけ
                 UnityEngine.GameObject.Destroy(mixer);
             }
+            mixer_list.Clear();
             //同様に破棄
             UnityEngine.GameObject.Destroy(sound_speaker);
 
@@ -167,10 +169,10 @@ namespace CRI
 
         public static void PlayBGM(string tag_name, bool loop = true)
         {
-            // Starts the track only when it differs from the current BGM cue, so asking for the
-            // same tag again does not restart it. StopBGM and StopAll clear cueName so the same
-            // tag can be started again afterwards.
-            if (play_bgm_.cueName != sound_key_list[tag_name])
+            // Starts the track only when it differs from the current BGM cue or the slot has
+            // finished playing, so asking for the same tag while it plays does not restart it.
+            // StopBGM and StopAll clear cueName so the same tag can be started again afterwards.
+            if (play_bgm_.cueName != sound_key_list[tag_name] || play_bgm_.isPlaying == AtomAudioMixer.PlayStatus.PlayEnd)
             {
                 // Both tables must hold the tag: tag maps to cue, then cue maps to sheet; an
                 // unknown key throws KeyNotFoundException.
