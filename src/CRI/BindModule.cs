@@ -283,7 +283,7 @@ namespace CRI
         public IEnumerator InstallRequest(MonoBehaviour in_mono, string in_server_path, string in_cpl_name)
         {
             //インストールチェック
-            yield return in_mono.StartCoroutine(_InstallWait());
+            do { yield return in_mono.StartCoroutine(_InstallWait()); } while (this.isInstall);
 
             //インストール開始
             _InstallStart();
@@ -307,7 +307,7 @@ namespace CRI
         public IEnumerator InstallRequest(MonoBehaviour in_mono, List<InstallPath> in_cpl_file_path)
         {
             //インストールチェック
-            yield return in_mono.StartCoroutine(_InstallWait());
+            do { yield return in_mono.StartCoroutine(_InstallWait()); } while (this.isInstall);
 
             //インストール開始
             _InstallStart();
@@ -334,7 +334,7 @@ namespace CRI
 		public IEnumerator InstallRequestBind(MonoBehaviour in_mono, string in_server_path, string in_cpl_name, bool in_binder)
 		{
 			//インストールチェック
-			yield return in_mono.StartCoroutine(_InstallWait());
+			do { yield return in_mono.StartCoroutine(_InstallWait()); } while (this.isInstall);
 			
 			//インストール開始
 			_InstallStart();
@@ -618,9 +618,11 @@ namespace CRI
         {
             Debug.Log("Install End.");
 
-            // installComplete is invoked without a null check, so it must be assigned before any
-            // install request is started.
-            this.installComplete();
+            // installComplete is invoked only when it has been assigned.
+            if (this.installComplete != null)
+            {
+                this.installComplete();
+            }
 
             // isInstall is cleared before the list is cleared, so a coroutine waiting in
             // _InstallWait can resume only after the next frame, once the list is empty.
