@@ -39,6 +39,7 @@ namespace Encryption
         }
         public string GetText(Encoding encode)
         {
+            if (load_data == null) { return null; }
             return encode.GetString(load_data);
         }
 
@@ -80,7 +81,7 @@ namespace Encryption
             {
                 result = JsonMapper.ToObject<T>(json);
             }
-            catch (UnityEngine.UnityException)
+            catch (Exception)
             {
                 result = null;
             }
@@ -139,7 +140,7 @@ namespace Encryption
                     }
                 }
             }
-            catch (UnityEngine.UnityException e)
+            catch (Exception e)
             {
                 Debug.LogException(e);
             }
@@ -166,7 +167,7 @@ namespace Encryption
 
                 return true; // セーブ成功
             }
-            catch( UnityEngine.UnityException e )
+            catch( Exception e )
             {
                 Debug.LogException(e);
                 return false;
