@@ -107,7 +107,7 @@ namespace FSM
 							// message, so failure handlers never see a null error.
 							in_response.error = new ErrorData();
 							in_response.error.code = -1;
-							in_response.messages = new string[] { "***** RequestCallBack in_response.error null create! code -1 *****" };
+							in_response.error.messages = new string[] { "***** RequestCallBack in_response.error null create! code -1 *****" };
 						}
 					}
 					else
