@@ -187,10 +187,14 @@ public class LuaScriptBehaviour : LuaScriptControllerBase
             // A failing hook is only logged. Per-frame hooks therefore keep running on later
             // frames after an error.
             Debug.LogError(lua_state_.ToString(-1));
+            if (numResults == 0)
+            {
+                lua_state_.Pop(1);
+            }
         }
 
-        // Removes only the handler. Results, or the error message, stay on the stack for the typed
-        // wrappers to read.
+        // Removes only the handler. Results, or the error message when a result is expected, stay
+        // on the stack for the typed wrappers to read.
         lua_state_.Remove(basefunc);//return stack clear
     }
 
