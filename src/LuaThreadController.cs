@@ -21,6 +21,7 @@ public class LuaThreadController : LuaScriptControllerBase
 
     private bool playing_ = false; //bool
     private bool pause_ = false; //bool
+    private int running_ = 0; //count of running coroutines
 
     /// <summary>
     /// lua script player
@@ -93,6 +94,7 @@ public class LuaThreadController : LuaScriptControllerBase
     private IEnumerator ThreadCoroutine(string lua_path, ILuaState lua_thread)
     {
         Debug.Log(lua_path + " : start!");
+        running_++;
 
         ThreadStatus status = ThreadStatus.LUA_OK;
         string error_message = null;
@@ -138,7 +140,7 @@ public class LuaThreadController : LuaScriptControllerBase
         Debug.Log(lua_path + " : end!");
 
         // Reached only on success. Clearing the flag here allows the next DoPlayThread to start.
-        playing_ = false;
+        if (--running_ <= 0) playing_ = false;
         lua_thread = null;
 
         OnEndThread();
@@ -168,6 +170,7 @@ public class LuaThreadController : LuaScriptControllerBase
         }
         catch (Exception e)
         {
+            status = ThreadStatus.LUA_ERRRUN;
             return e.Message;
         }
 

@@ -20,6 +20,7 @@ namespace NLua
     {
         LUA_OK = 0,
         LUA_YIELD = 1,
+        LUA_ERRRUN = 2,
     }
 
     /// <summary>
