@@ -159,11 +159,10 @@ using NLuaHelper;
             {
                 return lua.L_Error( "SetLumpDrawText() is not static." );
             }
-            // The stack is empty when this returns 1, so the count promises one result while
-            // nothing has been pushed after clearing.
+            // The stack is empty when this returns, so the count promises no results.
             lua.SetTop(0);
             self.SetLumpDrawText();
-            return 1;
+            return 0;
         }
     
                 static int SetSealViewMode(ILuaState lua)
@@ -177,8 +176,8 @@ using NLuaHelper;
             IsEnable = lua.ToBoolean(2);
             lua.SetTop(0);
             self.SetSealViewMode(IsEnable);
-            // Returns a count of 1 on an empty stack, the same as SetLumpDrawText.
-            return 1;
+            // Returns no results on an empty stack, the same as SetLumpDrawText.
+            return 0;
         }
     
                 static int SetSealStoryRate(ILuaState lua)
@@ -192,8 +191,8 @@ using NLuaHelper;
             IsEnable = lua.ToBoolean(2);
             lua.SetTop(0);
             self.SetSealStoryRate(IsEnable);
-            // Returns a count of 1 on an empty stack, the same as SetLumpDrawText.
-            return 1;
+            // Returns no results on an empty stack, the same as SetLumpDrawText.
+            return 0;
         }
     
                 static int IsVisible(ILuaState lua)
