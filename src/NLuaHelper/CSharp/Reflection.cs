@@ -94,7 +94,7 @@ public static int Set(ILuaState lua) {
   var key = lua.ToString(2);
   var field_info = this_.type_.GetField(key);
   if (field_info != null) {
-    field_info.SetValue(this_.object_, Utility.ToObject(lua, 3));
+    field_info.SetValue(this_.object_, Utility.ToParameter(lua, 3, field_info.FieldType));
   }
   lua.SetTop(0);
   return 0;
