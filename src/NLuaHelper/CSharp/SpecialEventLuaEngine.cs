@@ -40,7 +40,7 @@ public void Destroy() {
 /// Called before _SetTable, functions_ is null.
 /// </summary>
 public void CallLuaFunction(string func_name) {
-  if (functions_.Contains(func_name)) {
+  if (functions_ != null && functions_.Contains(func_name)) {
     object[] _;
     var error_message = callback_table_.CallFunction(func_name, out _, 0);
     if (!string.IsNullOrEmpty(error_message)) {
@@ -50,7 +50,7 @@ public void CallLuaFunction(string func_name) {
 }
 
 public void CallLuaFunction(string func_name, params object[] arguments) {
-  if (functions_.Contains(func_name)) {
+  if (functions_ != null && functions_.Contains(func_name)) {
     object[] _;
     var error_message = callback_table_.CallFunction(func_name, out _, 0,
         arguments);
@@ -66,7 +66,7 @@ public void CallLuaFunction(string func_name, params object[] arguments) {
 /// </summary>
 public void CallLuaFunction(string func_name, ref object[] returns,
     params object[] arguments) {
-  if (functions_.Contains(func_name)) {
+  if (functions_ != null && functions_.Contains(func_name)) {
     var error_message = callback_table_.CallFunction(func_name, out returns,
         returns.Length, arguments);
     if (!string.IsNullOrEmpty(error_message)) {
