@@ -39,10 +39,12 @@ public bool DoBuffer(byte[] bytes, params object[] arguments) {
 /// discarded.
 /// </summary>
 private bool Do(Func<bool> func, object[] arguments) {
+  var top = lua_state_.GetTop();
   if (func()) {
     LuaFunction.PushArguments(lua_state_, arguments);
     object[] _;
     var error_message = LuaFunction.CallFromStack(lua_state_, out _, 0, arguments.Length);
+    lua_state_.SetTop(top);
     if (error_message != null) {
       if (error_callback_ != null) {
         error_callback_(error_message);
