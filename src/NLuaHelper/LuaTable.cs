@@ -25,7 +25,7 @@ public class LuaTable : LuaReference {
       // The reference is pushed first so that the path lookup below walks down from this table
       // rather than from the globals.
       PushReference();
-      GetValueFromGlobal(this.lua, path);
+      GetValueFromTable(this.lua, path);
       if (lua.IsTable(-1)) {
         ret = new LuaTable();
         // This takes the table off the top of the stack. When the value is not a table, SetTop
