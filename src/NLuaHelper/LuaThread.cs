@@ -62,8 +62,9 @@ public class LuaThread {
       // The flag is set before anything runs. If Resume is never called, later SetFunction calls
       // are ignored.
       this.is_running_ = true;
-      // The function, or nil when the path does not resolve, is pushed onto this thread's stack to
-      // be resumed by the first Resume call.
+      // The results of the previous function are dropped, then the function, or nil when the path
+      // does not resolve, is pushed onto this thread's stack to be resumed by the first Resume call.
+      this.lua_state_.SetTop(0);
       NLuaHelper.LuaTable.GetValueFromGlobal(lua_state_, path);
     }
   }
