@@ -38,12 +38,13 @@ public static class Vector2 {
     float x = 0.0f, y = 0.0f;
     if (lua.IsTable(index)) {
       // Each GetField grows the stack, so a negative index would point somewhere else on the
-      // second read. Use a positive index.
+      // second read. Pop each value before the next read.
       lua.GetField(index, "x");
       x = (float)lua.ToNumber(-1);
+      lua.Pop(1);
       lua.GetField(index, "y");
       y = (float)lua.ToNumber(-1);
-      lua.Pop(2);
+      lua.Pop(1);
     } else {
       UnityEngine.Debug.LogError("NLuaHelper.UnityClasses.Vector2.Get() not table.");
     }
