@@ -194,7 +194,7 @@ public class GameObject {
       instance = new UnityEngine.GameObject(name);
     }
 
-    Utility.PushInstance(lua, typeof(GameObject), instance);
+    Utility.PushInstance(lua, typeof(GameObject), new GameObject(instance));
     return 1;
   }
 
