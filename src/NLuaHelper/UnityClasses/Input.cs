@@ -39,7 +39,7 @@ namespace NLuaHelper.UnityClasses
 		public static int GetKey(NLua.ILuaState lua)
 		{
 			bool ret = false;
-			if (lua.IsString(1))
+			if (lua.Type(1) == NLua.LuaType.LUA_TSTRING)
 			{
 				ret = UnityEngine.Input.GetKey(lua.ToString(1));
 			}
@@ -58,7 +58,7 @@ namespace NLuaHelper.UnityClasses
 		public static int GetKeyDown(NLua.ILuaState lua)
 		{
 			bool ret = false;
-			if (lua.IsString(1))
+			if (lua.Type(1) == NLua.LuaType.LUA_TSTRING)
 			{
 				ret = UnityEngine.Input.GetKeyDown(lua.ToString(1));
 			}
@@ -75,7 +75,7 @@ namespace NLuaHelper.UnityClasses
 		public static int GetKeyUp(NLua.ILuaState lua)
 		{
 			bool ret = false;
-			if (lua.IsString(1))
+			if (lua.Type(1) == NLua.LuaType.LUA_TSTRING)
 			{
 				ret = UnityEngine.Input.GetKeyUp(lua.ToString(1));
 			}
