@@ -181,9 +181,9 @@ public class StructConverter
             // and decodes as empty.
             if (index > -1 && index < list.Count - 2) 
             {
-                // Keeps the last non-zero byte's character plus one more 2-byte unit. For a last
+                // Keeps bytes up to the end of the last non-zero byte's character. For a last
                 // non-zero byte at index 4, this keeps bytes 0 to 5.
-                index = (index % 2 == 1)? index+3 : index+2;
+                index = (index % 2 == 1)? index+1 : index+2;
                 list.RemoveRange (index, list.Count - index);
                 return Encoding.Unicode.GetString (list.ToArray ());
             } 
