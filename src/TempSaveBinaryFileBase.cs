@@ -6,7 +6,7 @@ using System.IO;
 public class TempSaveBinaryFileBase
 {
 	/// <summary>
-	/// Saves are always written to new_path, but reads prefer old_path whenever that file exists.
+	/// Saves are always written to new_path, and reads prefer new_path whenever that file exists.
 	/// </summary>
 	public string filename_ { get; private set; }
 	public bool first_loadded { get; private set; }
@@ -23,10 +23,10 @@ public class TempSaveBinaryFileBase
 	
 	public int fileSize {
 		get {
-			if (File.Exists (this.old_path)) {
-				return File.ReadAllBytes (this.old_path).Length;
-			} else if (File.Exists (this.new_path)) {
+			if (File.Exists (this.new_path)) {
 				return File.ReadAllBytes (this.new_path).Length;
+			} else if (File.Exists (this.old_path)) {
+				return File.ReadAllBytes (this.old_path).Length;
 			} else {
 				return 0;
 			}
@@ -70,10 +70,10 @@ public class TempSaveBinaryFileBase
 	{
 		if (this.canLoadData) {
 			this.first_loadded = true;
-			if (File.Exists (this.old_path)) {
-				this.SetDataBytes (File.ReadAllBytes (this.old_path));
-			} else {
+			if (File.Exists (this.new_path)) {
 				this.SetDataBytes (File.ReadAllBytes (this.new_path));
+			} else {
+				this.SetDataBytes (File.ReadAllBytes (this.old_path));
 			}
 		} else {
 			this.Initialize ();
