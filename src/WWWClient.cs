@@ -179,16 +179,18 @@ public class WWWClient : IDisposable
 				
 				var res = req.GetResponse();
 				using ( Stream stream = res.GetResponseStream() )
-				using ( StreamReader sr = new StreamReader(stream, Encoding.UTF8) )
+				using ( MemoryStream ms = new MemoryStream() )
 				{
                     //執行成功時のストリーム
-                    text = sr.ReadToEnd();
-					// Re-encoding the text as ASCII means the bytes do not match the raw body when
-					// the response contains non-ASCII characters.
-					bytes = System.Text.Encoding.ASCII.GetBytes(text);
+					stream.CopyTo(ms);
+					// The bytes hold the raw body; the text is decoded from them as UTF-8.
+					bytes = ms.ToArray();
+					using ( StreamReader sr = new StreamReader(new MemoryStream(bytes), Encoding.UTF8) )
+					{
+						text = sr.ReadToEnd();
+					}
 
                     res.Close();
-					sr.Close();
 					stream.Close();
 				}
             }
@@ -201,6 +203,7 @@ public class WWWClient : IDisposable
 					this.error = string.Format("{0}:{1}", res.StatusCode, res.StatusDescription );
 					Debug.LogError(res.ResponseUri);
 					Debug.LogError(error);
+					res.Close();
 				}else{
 					this.error = exc.Message;
 					Debug.LogError(error);
