@@ -155,7 +155,7 @@ namespace Academy.ClassRoom {
 			pushschedule();
 		}
 		/// 破棄
-		void OnDestory()
+		void OnDestroy()
 		{
 			push_detail = null;
 			pushschedule = null;
