@@ -41,17 +41,19 @@ public class Color {
   public static UnityEngine.Color Get(NLua.ILuaState lua, int index) {
     float r = 0.0f, g = 0.0f, b = 0.0f, a = 0.0f;
     if (lua.IsTable(index)) {
-      // Each GetField pushes one value, so a negative index would shift as fields are pushed. Pass
-      // a positive index.
+      // Each value is popped before the next read, so a negative index keeps pointing at the table.
       lua.GetField(index, "r");
       r = (float)lua.ToNumber(-1);
+      lua.Pop(1);
       lua.GetField(index, "g");
       g = (float)lua.ToNumber(-1);
+      lua.Pop(1);
       lua.GetField(index, "b");
       b = (float)lua.ToNumber(-1);
+      lua.Pop(1);
       lua.GetField(index, "a");
       a = (float)lua.ToNumber(-1);
-      lua.Pop(4);
+      lua.Pop(1);
     } else {
       UnityEngine.Debug.LogError("NLuaHelper.UnityClasses.Color.Pull() not table.");
     }

@@ -42,16 +42,19 @@ public static class Quaternion {
   public static UnityEngine.Quaternion Get(NLua.ILuaState lua, int index) {
     float x = 0.0f, y = 0.0f, z = 0.0f, w = 0.0f;
     if (lua.IsTable(index)) {
+      // Each value is popped before the next read, so a negative index keeps pointing at the table.
       lua.GetField(index, "x");
       x = (float)lua.ToNumber(-1);
+      lua.Pop(1);
       lua.GetField(index, "y");
       y = (float)lua.ToNumber(-1);
+      lua.Pop(1);
       lua.GetField(index, "z");
       z = (float)lua.ToNumber(-1);
+      lua.Pop(1);
       lua.GetField(index, "w");
       w = (float)lua.ToNumber(-1);
-      // This pops the four values pushed by GetField, so the stack height is restored.
-      lua.Pop(4);
+      lua.Pop(1);
     } else {
       UnityEngine.Debug.LogError("NLuaHelper.UnityClasses.Quaternion.Get() not table.");
     }

@@ -37,14 +37,16 @@ public static class Vector3 {
   public static UnityEngine.Vector3 Get(NLua.ILuaState lua, int index) {
     float x = 0.0f, y = 0.0f, z = 0.0f;
     if (lua.IsTable(index)) {
+      // Each value is popped before the next read, so a negative index keeps pointing at the table.
       lua.GetField(index, "x");
       x = (float)lua.ToNumber(-1);
+      lua.Pop(1);
       lua.GetField(index, "y");
       y = (float)lua.ToNumber(-1);
+      lua.Pop(1);
       lua.GetField(index, "z");
       z = (float)lua.ToNumber(-1);
-      // This drops the three pushed field values and restores the stack.
-      lua.Pop(3);
+      lua.Pop(1);
     } else {
       UnityEngine.Debug.LogError("NLuaHelper.UnityClasses.Vector3.Get() not table.");
     }
