@@ -101,7 +101,8 @@ namespace Academy.Tests {
 		}
 	
 		/// <summary>Options, notices and contact: the Other scene's notice button shows login's notices (OK closes them); its
-		/// contact button asks the platform for the user (bridge/peopleGet) and opens the contact page with the account's tag.</summary>
+		/// contact button asks the platform for the user (bridge/peopleGet) and opens the contact page with the account's tag;
+		/// its terms of use open in the browser and leave the menu taking taps.</summary>
 		[Fact]
 		public void NoticesShowAndContactOpensThePageWithTheUsersTag() {
 			using (GameServer.Server server = RoomScene.Boot(folder_.path)) {
@@ -116,6 +117,11 @@ namespace Academy.Tests {
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(state, "contact_button_")));
 				Assert.True(Engine.RunUntil(() => server.requests.Contains("bridge/peopleGet") && state.mainState is OtherState.MainState, Host.WaitFrames));
 				Assert.Equal("Application.OpenURL: https://contact.example/?v=80&tag=u" + server.players[GameConfig.UUID].user_id, Engine.Log.Single(l => l.StartsWith("Application.OpenURL")));
+				// The terms of use, which the URL list opens in the browser: the menu is back and takes taps again.
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(state, "acceptable_use_policy_button_"),
+					() => Engine.Log.Contains("Application.OpenURL: https://www.game.example/rule") && state.mainState is OtherState.MainState));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(state, "notice_button_"), () => state.mainState is OtherState.NoticeState));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(UnityEngine.Object.FindObjectOfType<Academy.MyRoom.NoticeInfo>(), "ok_button_"), () => state.mainState is OtherState.MainState));
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}
