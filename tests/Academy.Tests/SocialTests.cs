@@ -276,6 +276,9 @@ namespace Academy.Tests {
 
 				// The class detail opens the ranking menu; each ranking lists from two rows above the own place.
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(controller.detail, "detail_button"), () => state.mainState is ClassRoomState.ClassDetailState), SocialScene.Trace());
+				// Its rule opens in the browser (the URL list's type), and the menu is back for the ranking.
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(controller.event_menu, "ranking_rule_button_"),
+					() => Engine.Log.Contains("Application.OpenURL: https://www.game.example/big_arcana_rule") && state.mainState is ClassRoomState.ClassDetailState), SocialScene.Trace());
 				bool solo = button == "solo_ranking_button_";
 				Assert.True(SceneKit.Tap(() => SceneKit.Get<Academy.UI.ButtonTemplate>(controller.event_menu, button),
 					() => solo ? state.mainState is ClassRoomState.PrivateRankingState : state.mainState is ClassRoomState.ClassRankingState), SocialScene.Trace());
