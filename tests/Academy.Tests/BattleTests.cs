@@ -122,8 +122,8 @@ namespace Academy.Tests {
 		/// button shows beside the best deck's, the best deck is chosen on its button (the deck decision refreshes the player's arcanas from the server), the player's skill is
 		/// used from the skill list in the first round (its MP given back by the next round's watch, skill 1), the states play
 		/// the turns with the Lua rules (25 a hit, 30 a critical one: the enemy's 100 HP fall by 75 to 90 in the first round)
-		/// until the enemy falls; the end is sent and the server records it; the result screens mix the captured enemy into
-		/// the player's card of it and lead back to my room.</summary>
+		/// until the enemy falls; the end is sent and the server records it; the win's effect plays its 4 seconds; the result
+		/// screens mix the captured enemy into the player's card of it and lead back to my room.</summary>
 		[Fact]
 		public void AWonBattleFromMyRoomPlaysItsTurnsUntilTheEnemyFallsAndEndsOnTheServer() {
 			server_ = RoomScene.Boot(folder_.path, (server, player) => {
@@ -196,6 +196,12 @@ namespace Academy.Tests {
 			Assert.Equal((1, 1, 100), (enemy.min_action_count, enemy.max_action_count, enemy.max_action_probability));
 			Assert.Equal(new[] { 10, 15, 10 }, new[] { 1, 10, 19 }.Select(id => server_.PlayerOf(GameConfig.SessionID).arcana[id].exp));
 
+			// Untapped, the win's effect plays its 4 seconds (30 frames a second), then the result follows.
+			Func<bool> win = () => UnityEngine.Object.FindObjectsOfType<Transform>().Any(t => t.name.StartsWith("ef_battle_win") && t.gameObject.activeInHierarchy);
+			int shown = 0;
+			Assert.True(Engine.RunUntil(win, 300));
+			Assert.True(Engine.RunUntil(() => { ++shown; return !win(); }, 300));
+			Assert.InRange(shown, 4 * 30, 4 * 30 + 10);
 			Assert.True(BattleScene.Result(battle));
 			// The exp panel's gauges bring the client's cards to the server's exp, each card a level up showing its new level.
 			Assert.Equal(new[] { 1, 10, 19 }.Select(id => server_.PlayerOf(GameConfig.SessionID).arcana[id].exp), new[] { 1, 10, 19 }.Select(id => GameSystem.arcana_manager.GetHasArcanaData(id).exp));
