@@ -163,7 +163,7 @@ namespace Academy
 				foreach (var data in path_datas) {
 					foreach (var asset_name in data.AssetNames) {
 						try{
-							Destroy((GameObject)effect_table[asset_name]);
+							Destroy(((Transform)effect_table[asset_name]).gameObject);
 						}
 						catch{
 							Debug.LogError("none effect");
