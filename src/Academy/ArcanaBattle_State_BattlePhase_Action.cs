@@ -422,7 +422,7 @@ namespace Academy {
 
 				for(float i=6.0f;i>0.0f;i-= Time.deltaTime){}
 
-				GameSystem.scene_manager.NextScene(4);
+				GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.MyRoom);
 			}
 
 			/// <summary>

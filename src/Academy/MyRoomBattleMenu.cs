@@ -420,7 +420,7 @@ namespace Academy
 					GameSystem.button_controller.OutButtonFlagAll();
 					GameSystem.launcher.Setup();
 					// Scene 12 is loaded only when the enemy data loaded without error.
-					GameSystem.scene_manager.NextScene(12);
+					GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.ArcanaBattle);
 				}
 				else if (GameSystem.arcana_manager.error_code != 0)
 				{

@@ -231,7 +231,7 @@ namespace Academy
                 AppGameData.temporary.last_select_book_data_ = new BookShelf.TemporaryLastBookData(0, 1);
                 AppGameData.temporary.fix_book_shelf_scroll_ = true;
 
-                GameSystem.scene_manager.NextScene(13);
+                GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.BookShelf);
             }
 
             /// <summary>
@@ -1342,7 +1342,7 @@ namespace Academy
                     GameSystem.button_controller.NextLayer();
 
                     GameSystem.sound_manager.FadeOut(1f);
-                    GameSystem.scene_manager.NextScene(3, true, false);
+                    GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Title, true, false);
                 }
 
                 public override void OnExit()

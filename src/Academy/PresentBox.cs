@@ -294,7 +294,7 @@ namespace Academy{
                 {
                     // When opened from my room, leaving loads a scene and skips the despawn and
                     // push_end callback used by the other path.
-                    GameSystem.scene_manager.NextScene(4);
+                    GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.MyRoom);
                 }
                 else
                 {

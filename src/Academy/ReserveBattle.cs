@@ -222,7 +222,7 @@ namespace Academy
 
             private IEnumerator NextScene()
             {
-                GameSystem.scene_manager.NextScene(12);
+                GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.ArcanaBattle);
 
                 // The black fade is lifted one second after the scene change starts.
                 yield return new WaitForSeconds(1f);

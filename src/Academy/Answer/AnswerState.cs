@@ -161,7 +161,7 @@ namespace Academy.Answer
 				AppGameData.temporary.prediction_answer_data = prediction_answer_list;
 
 				// With a pending prediction, the scene id is set to 11 and loading starts in
-				// place. Without one, NextScene(11) leaves for the list.
+				// place. Without one, it leaves for the prophecy list.
 				if( AppGameData.temporary.prediction_answer_data.prediction != null )
 				{
 					GameSystem.scene_manager.current_scene_id = 11;
@@ -169,7 +169,7 @@ namespace Academy.Answer
 				}
 				else
 				{
-					GameSystem.scene_manager.NextScene(11);
+					GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.ProphecyList);
 				}
 			}
 
@@ -186,7 +186,7 @@ namespace Academy.Answer
 					}
 					else
 					{
-						GameSystem.scene_manager.NextScene(11);
+						GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.ProphecyList);
 					}
 					
 				};
@@ -315,7 +315,7 @@ namespace Academy.Answer
 								break;
 							case 1:
 								AppGameData.temporary.is_answer_matching_block_ = true;
-								GameSystem.scene_manager.NextScene(11);
+								GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.ProphecyList);
 								break;
 							default:
 								Debug.LogError( "in_flag : " + in_flag );
@@ -331,7 +331,7 @@ namespace Academy.Answer
 				}
 				else
 				{
-					GameSystem.scene_manager.NextScene(11);
+					GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.ProphecyList);
 				}	
 			}
 			
@@ -354,7 +354,7 @@ namespace Academy.Answer
 						}
 						else
 						{
-							GameSystem.scene_manager.NextScene(11);
+							GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.ProphecyList);
 						}
 					} 
 				);
@@ -1241,7 +1241,7 @@ namespace Academy.Answer
 				state_machine.owner.answer.answer_manager.answer_production.AvaterDestory();
 
 				//大アルｂ予兆ファイルをロードして、戦闘予告に行く
-				GameSystem.scene_manager.NextScene(12);
+				GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.ArcanaBattle);
 				state_machine.owner.answer.next_state = EventFlag.WAIT;
 			}
 

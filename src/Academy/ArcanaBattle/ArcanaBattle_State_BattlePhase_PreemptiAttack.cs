@@ -311,7 +311,7 @@ namespace Academy.ArcanaBattle
             {
                 TestTime -= Time.deltaTime;
             }
-            GameSystem.scene_manager.NextScene(4);
+            GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.MyRoom);
         }
 
         /// <summary>

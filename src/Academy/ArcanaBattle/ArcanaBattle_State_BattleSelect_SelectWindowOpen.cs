@@ -252,7 +252,7 @@ namespace Academy.ArcanaBattle
 			if(error_code == 0) {
 				// Both saved flags are cleared after the scene change is requested, so the next
 				// battle starts unsaved.
-				GameSystem.scene_manager.NextScene(12);
+				GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.ArcanaBattle);
 				AppGameData.temporary.arcana_battle_container.battle_environment.saved = false;
 				AppGameData.temporary.arcana_battle_container.battle_environment.battole_to_saved = false;
 			} else {

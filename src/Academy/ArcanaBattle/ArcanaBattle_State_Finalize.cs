@@ -86,12 +86,12 @@ namespace Academy.ArcanaBattle
             // scene, then loss goes to scene 13.
             if(l_battle_type == 4){
                 if(l_is_tutorial){
-                    GameSystem.scene_manager.NextScene(9, enabled_fade);
+                    GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Prophecy, enabled_fade);
                 } else {
                     if(l_is_win){
                         GameSystem.scene_manager.NextScene(GameSystem.scene_manager.before_scene_id, enabled_fade);
                     } else {
-                        GameSystem.scene_manager.NextScene(13, enabled_fade);
+                        GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.BookShelf, enabled_fade);
                     }
                 }
                 yield break;
@@ -100,11 +100,11 @@ namespace Academy.ArcanaBattle
             // Return point 7 has priority over the tutorial flag.
             if(l_return_point == 7)
             {
-                GameSystem.scene_manager.NextScene(11, enabled_fade);
+                GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.ProphecyList, enabled_fade);
             }
             else if(l_is_tutorial || l_return_point == 3)
             {
-                GameSystem.scene_manager.NextScene(9, enabled_fade);
+                GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Prophecy, enabled_fade);
             }
             else
             {

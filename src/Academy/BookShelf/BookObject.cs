@@ -265,7 +265,7 @@ namespace Academy.BookShelf
                         int intro_id = book_data.adv_id - 10;
                         IntroduceManager.SetId(intro_id);
 
-                        GameSystem.scene_manager.NextScene(17);
+                        GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Introduce);
                     }
                     else
                     {

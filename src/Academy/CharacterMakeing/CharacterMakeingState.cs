@@ -895,7 +895,7 @@ namespace Academy.CharacterMakeing
 				l_controller.sound_manager.StopBGM(0);
 				
                 Academy.Story.StoryManager.SetTutorialMode();
-                GameSystem.scene_manager.NextScene(14);
+                GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.Story);
 			}
 			
 			public override void OnExit ()

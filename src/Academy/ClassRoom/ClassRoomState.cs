@@ -1537,9 +1537,7 @@ namespace Academy.ClassRoom {
 								this.state_machine.SetState<ClassRoomState.TweetsDataConnection>();
 								break;
 							default:
-								// Scene 4 is passed as a raw number here, while other scene
-								// changes in this class use SceneName.
-								GameSystem.scene_manager.NextScene( 4 );
+								GameSystem.scene_manager.NextScene( (int)Academy.Common.SceneName.MyRoom );
 								break;
 						}
 					}, 100 );

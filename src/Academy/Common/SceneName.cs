@@ -4,7 +4,7 @@ namespace Academy.Common
 	/// シーン名 (ビルド順)
 	/// The names are the Unity scene names and the values their build indexes: SceneManager.Awake
 	/// reads the first 21 with ToString(), and NextScene(int) takes the value.
-	/// Fixed by the numeric ids in src: 3 Title, 4 MyRoom, 7 Shop, 11 ProphecyList, 12 ArcanaBattle,
+	/// Fixed by the numeric ids that src first gave: 3 Title, 4 MyRoom, 7 Shop, 11 ProphecyList, 12 ArcanaBattle,
 	/// 13 BookShelf, 14 Story, 17 Introduce, 18 Friend.
 	/// Inferred:
 	///  0 Boot          the first scene Unity loads.

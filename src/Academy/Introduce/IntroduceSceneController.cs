@@ -161,7 +161,7 @@ namespace Academy.Introduce
         }
 
         ///<summary> 次のシーンへ遷移 </summary>
-        public override void GotoNextScene() { GameSystem.scene_manager.NextScene( 13 ); }
+        public override void GotoNextScene() { GameSystem.scene_manager.NextScene( (int)Academy.Common.SceneName.BookShelf ); }
 
 		private IEnumerator StoreReadCompleteAPI()
 		{

@@ -183,7 +183,7 @@ namespace Academy.Loading {
 
             private void PushErrorEnd( int flag )
             {
-                GameSystem.scene_manager.NextScene( 3 );
+                GameSystem.scene_manager.NextScene( (int)Academy.Common.SceneName.Title );
             }
 
             protected override void RequestSuccess(BaseAPIResponse in_response)

@@ -142,7 +142,7 @@ namespace Academy.MyRoom
 			GameSystem.tutorial_contrller.previous_sequence = TutorialContrller.TutorialSequence.kBattle;
 			StoryManager.SetReturnScene(SceneName.MyRoom, SceneName.MyRoom);
 			StoryManager.SetStoryNumber(0, 2);
-			GameSystem.scene_manager.NextScene(14);
+			GameSystem.scene_manager.NextScene((int)SceneName.Story);
 		}
 
 		private void PushTutorialQuestionNo(int in_flag)
@@ -168,7 +168,7 @@ namespace Academy.MyRoom
 			// 新シーン遷移を行った場合は、
 			// header、launcherのボタンを非表示にしません！
 			// 次のシーンのStart実行時に表示を開始します！
-			GameSystem.scene_manager.NextScene(13);	// ストーリー選択画面へ	
+			GameSystem.scene_manager.NextScene((int)SceneName.BookShelf);	// ストーリー選択画面へ	
 		}
 
 		public void ButtonMenuPush()
@@ -267,7 +267,7 @@ namespace Academy.MyRoom
 			// 新シーン遷移を行った場合は、
 			// header、launcherのボタンを非表示にしません！
 			// 次のシーンのStart実行時に表示を開始します！
-			GameSystem.scene_manager.NextScene(18);		// フレンド画面へ
+			GameSystem.scene_manager.NextScene((int)SceneName.Friend);		// フレンド画面へ
 		}
 
 		private void ButtonResultPush()
@@ -275,7 +275,7 @@ namespace Academy.MyRoom
 			// 新シーン遷移を行った場合は、
 			// header、launcherのボタンを非表示にしません！
 			// 次のシーンのStart実行時に表示を開始します！
-			GameSystem.scene_manager.NextScene(16);		// リザルト画面へ
+			GameSystem.scene_manager.NextScene((int)SceneName.MyRecord);		// リザルト画面へ
 		}
 
 		#endregion

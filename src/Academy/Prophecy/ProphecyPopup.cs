@@ -913,7 +913,7 @@ namespace Academy.Prophecy
 		void PopupAmethystBuy(int flag)
 		{
 			GameSystem.fade_controller.BackOff(FadeController.BackType.kBlack);
-			GameSystem.scene_manager.NextScene(7);
+			GameSystem.scene_manager.NextScene((int)SceneName.Shop);
 		}
 
 		//================================
@@ -1164,7 +1164,7 @@ namespace Academy.Prophecy
 				// Keeps the effect object alive across the battle scene load.
 				DontDestroyOnLoad(manager_.scene_controller_.prophecy_effect_object);
 
-				GameSystem.scene_manager.NextScene(12);
+				GameSystem.scene_manager.NextScene((int)SceneName.ArcanaBattle);
 			}
 		}
 
@@ -1202,7 +1202,7 @@ namespace Academy.Prophecy
 
 			loop_se_.Stop();
 
-			GameSystem.scene_manager.NextScene(14);
+			GameSystem.scene_manager.NextScene((int)SceneName.Story);
 		}
 
 		private void PushTutorialNoButton(int in_flag)
@@ -1221,7 +1221,7 @@ namespace Academy.Prophecy
 					DontDestroyOnLoad(manager_.scene_controller_.prophecy_effect_object);
 
 					loop_se_.Stop();
-					GameSystem.scene_manager.NextScene(12);
+					GameSystem.scene_manager.NextScene((int)SceneName.ArcanaBattle);
 				}, in_retry_method, TutorialContrller.TutorialSequence.kBattle));
 		}
 
@@ -1393,7 +1393,7 @@ namespace Academy.Prophecy
 			GameSystem.fade_controller.BackOff(FadeController.BackType.kBlack);
 
 			AppGameData.temporary.select_prophecy_data = null;
-			GameSystem.scene_manager.NextScene(11);
+			GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
 		}
 		
 		//======================================

@@ -710,7 +710,7 @@ namespace Academy.Prophecy
 
 		private void ErrorPopButton(int flag)
 		{
-			GameSystem.scene_manager.NextScene(11);
+			GameSystem.scene_manager.NextScene((int)SceneName.ProphecyList);
 		}
 
 		private void CodeErrorPopButton(int flag)

@@ -532,7 +532,7 @@ namespace Academy.ProphecyList
 
 		private void ErrorPopButton(int flag)
 		{
-			GameSystem.scene_manager.NextScene(4);
+			GameSystem.scene_manager.NextScene((int)SceneName.MyRoom);
 		}
 
 		private void CodeErrorPopButton(int flag)
