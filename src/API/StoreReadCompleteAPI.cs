@@ -56,7 +56,7 @@ namespace API
 
 			// Rewards and character unlocks are only queued while scene 14 is current; on any
 			// other scene the response is used for nothing beyond the code check.
-			if ( GameSystem.scene_manager.current_scene_id != 14 )
+			if ( GameSystem.scene_manager.current_scene_id != (int)Academy.Common.SceneName.Story )
 				return ;
 			
 			var chapters = AppGameData.temporary.story_chapter_info_list_;

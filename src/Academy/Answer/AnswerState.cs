@@ -160,11 +160,11 @@ namespace Academy.Answer
 				API.PredictionAnswerList prediction_answer_list = in_response as API.PredictionAnswerList;
 				AppGameData.temporary.prediction_answer_data = prediction_answer_list;
 
-				// With a pending prediction, the scene id is set to 11 and loading starts in
-				// place. Without one, it leaves for the prophecy list.
+				// With a pending prediction, the scene id is set to the prophecy list's and loading
+				// starts in place. Without one, it leaves for the prophecy list.
 				if( AppGameData.temporary.prediction_answer_data.prediction != null )
 				{
-					GameSystem.scene_manager.current_scene_id = 11;
+					GameSystem.scene_manager.current_scene_id = (int)Academy.Common.SceneName.ProphecyList;
 					state_machine.SetState<LoadResourceState>();
 				}
 				else
@@ -310,7 +310,7 @@ namespace Academy.Answer
 							switch( in_flag )
 							{
 							case 0:
-								GameSystem.scene_manager.current_scene_id = 11;
+								GameSystem.scene_manager.current_scene_id = (int)Academy.Common.SceneName.ProphecyList;
 								state_machine.SetState<PredictionAnswerConnectionState>();
 								break;
 							case 1:

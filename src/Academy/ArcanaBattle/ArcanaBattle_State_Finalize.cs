@@ -110,7 +110,7 @@ namespace Academy.ArcanaBattle
             {
                 int l_next_scene = GameSystem.scene_manager.before_scene_id;
                 // When the previous scene is 10, the flow goes on to 11 and does not return to 10.
-                if(GameSystem.scene_manager.before_scene_id == 10)
+                if(GameSystem.scene_manager.before_scene_id == (int)Academy.Common.SceneName.Answer)
                 {
                     l_next_scene = 11;
                 }

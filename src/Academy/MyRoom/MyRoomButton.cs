@@ -249,7 +249,7 @@ namespace Academy.MyRoom
 		private void ArcanaBookActiveBack(int flag)
 		{
 			GameSystem.header.BackButtonAnimation(false, BackButtonAnimationEnd);
-			GameSystem.scene_manager.current_scene_id = 4;
+			GameSystem.scene_manager.current_scene_id = (int)SceneName.MyRoom;
 			GameSystem.button_controller.BackLayer();
 			GameSystem.launcher.ActiveButton();
 			manager_.ArcanaBookActive(false);

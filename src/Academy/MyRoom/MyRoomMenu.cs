@@ -217,7 +217,7 @@ namespace Academy.MyRoom
 		{
 		
 			// Only returning from scene 12 with a stored battle container reopens the list.
-			if(GameSystem.scene_manager.before_scene_id != 12 || AppGameData.temporary.arcana_battle_container == null)	return;	//	前回シーンが戦闘シーンか
+			if(GameSystem.scene_manager.before_scene_id != (int)Academy.Common.SceneName.ArcanaBattle || AppGameData.temporary.arcana_battle_container == null)	return;	//	前回シーンが戦闘シーンか
 		
 			// Only a battle of type 3 reopens the battle list.
 			if(AppGameData.temporary.arcana_battle_container.battle_environment.battle_type == 3)

@@ -154,9 +154,9 @@ namespace Academy.UI
 
 			int scene_id = GameSystem.scene_manager.current_scene_id;
 			
-			// A ButtonTemplate is added only in scene id 7; other scenes get just the collider and
-			// listener.
-			if( scene_id != 7 )
+			// A ButtonTemplate is added only in the Shop scene; other scenes get just the collider
+			// and listener.
+			if( scene_id != (int)Academy.Common.SceneName.Shop )
 			{
 				return true;
 			}

@@ -730,16 +730,16 @@ namespace Academy.Story.BaseClass
 		{
 			// 現在フェード中かどうか
 			bool no_fade = GameSystem.fade_controller.FadeAlpha() == 0.0f;
-			// This remaps the previous scene id to the screen to return to: 15 goes to 3 and 12
-			// goes to 13. Ids 14 and 17 mean there is no return and nothing happens. Other ids
-			// return to the previous scene as they are.
+			// This remaps the previous scene id to the screen to return to: CharacterMakeing goes
+			// to Title and ArcanaBattle to BookShelf. Story and Introduce mean there is no return
+			// and nothing happens. Other ids return to the previous scene as they are.
 			int scene_id = GameSystem.scene_manager.before_scene_id;
 			switch (scene_id)
 			{
-				case 15: scene_id = 3; break;
-				case 12: scene_id = 13; break;
-				case 14: scene_id = -1; break;
-				case 17: scene_id = -1; break;
+				case (int)SceneName.CharacterMakeing: scene_id = (int)SceneName.Title; break;
+				case (int)SceneName.ArcanaBattle: scene_id = (int)SceneName.BookShelf; break;
+				case (int)SceneName.Story: scene_id = -1; break;
+				case (int)SceneName.Introduce: scene_id = -1; break;
 			}
 			// 戻る先がある場合
 			if (scene_id != -1)
