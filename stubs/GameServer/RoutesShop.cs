@@ -1,5 +1,5 @@
 // Stand-in for the game server's summon, shop, amethyst purchase, option, campaign and CS-log endpoints
-// (the client's jobs 20, 21, 22, 27, 31). Plain: each account (Accounts.cs) pays from its wallet, keeps there the
+// Plain: each account (Accounts.cs) pays from its wallet, keeps there the
 // clothes bought and the arcana drawn, and keeps here the skill items bought, the birth month, the month's
 // charges, the push options and the CS log entries it sent. buy/amethystAndroidEnd records the purchase the client reports; it
 // does not verify a store signature (it stands in for the game's server, not for a store).
@@ -138,7 +138,7 @@ namespace GameServer
 
 		void RoutesShop()
 		{
-			// Summon (job 20)
+			// Summon
 			Route("gacha/list", q => new JsonObject
 			{
 				["gachaList"] = List(summons.Select(s => (JsonNode)new JsonObject
@@ -202,7 +202,7 @@ namespace GameServer
 				};
 			});
 
-			// Shop (job 21)
+			// Shop
 			Route("shop/getItem", q =>
 			{
 				ShopUser user = ShopUserOf(q);
@@ -274,7 +274,7 @@ namespace GameServer
 				return answer;
 			});
 
-			// Amethyst purchase and age limits (job 22)
+			// Amethyst purchase and age limits
 			Route("product/getIdAndroid", q => new JsonObject
 			{
 				["products"] = List(products.Select(p => (JsonNode)new JsonObject { ["amethyst"] = p.amethyst, ["bonus"] = p.bonus, ["productId"] = p.productId })),
@@ -330,7 +330,7 @@ namespace GameServer
 				};
 			});
 
-			// Options / other menu (job 27)
+			// Options / other menu
 			Route("common/optionLoad", q =>
 			{
 				ShopUser user = ShopUserOf(q);
@@ -358,7 +358,7 @@ namespace GameServer
 				};
 			});
 
-			// CS log (job 31)
+			// CS log
 			Route("cslog/set", q =>
 			{
 				ShopUser user = ShopUserOf(q);

@@ -20,7 +20,7 @@ namespace Academy.Tests {
 		/// (no protection or major arcana: the type select skips to the minor list). A card opens its detail, which clears
 		/// its new and evolved marks on the server and here; its lock button pins the viewed rank, and again unpins it; its
 		/// back button returns to the list. A card the server no longer holds answers 30003: the error's button leaves the
-		/// detail for the list; its picture enlarges and closes again. Job 29 on the way: the book reports its challenge (on today's print, open) once, and the
+		/// detail for the list; its picture enlarges and closes again. On the way, the book reports its challenge (on today's print, open) once, and the
 		/// sheet it opens is today's; the header's stamps follow the server's sheet.</summary>
 		[Fact]
 		public void TheArcanaBookClearsACardsMarksAndLocksItsRank() {
@@ -72,7 +72,7 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Job 28: the room's present button opens the Other scene on its present box, which lists the presents,
+		/// <summary>The room's present button opens the Other scene on its present box, which lists the presents,
 		/// unclaimed first; "take all" claims them: the user's amethyst, gold and items become the server's totals, the
 		/// popup names each item, the clothes are the account's and the user's, and the badge drops to 0.</summary>
 		[Fact]
@@ -144,7 +144,7 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Job 6, today's fortune: the day's first login brings the fortune the server drew for the account and
+		/// <summary>Today's fortune: the day's first login brings the fortune the server drew for the account and
 		/// day, and the room shows its card once: the card and side from the fortune id and position (ids run card * 2 +
 		/// position + 1, position 1 reversed), the bonus sprite from the reward rank (7-11 one, 12 and up two), OK closes it;
 		/// a later launch that day logs in again, gets the same fortune and shows none.</summary>
@@ -178,7 +178,7 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Job 6: after login the room loads: the new title is announced and the title list rebuilt from the
+		/// <summary>After login the room loads: the new title is announced and the title list rebuilt from the
 		/// server's (page and sort 0-based), today's print is shown once, the saved battles are read, the launcher's
 		/// prophecy badge counts the open prophecies not yet bet on, its summon badge shows the moon shards held are enough
 		/// for a moon-shard summon and no summon ticket, its class-room and shop badges show the account's, its news line
@@ -220,7 +220,7 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Job 6, badges and records: the room's story and friend badges, and the record page its result button
+		/// <summary>Badges and records: the room's story and friend badges, and the record page its result button
 		/// opens, show what the server counts: story parts open and unread, friend requests waiting, reserved battles,
 		/// prophecy results seen and hit.</summary>
 		[Fact]
@@ -255,7 +255,7 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Job 6, the profile: the room menu opens on its second page, whose avatar enlarges in the zoom window
+		/// <summary>The profile: the room menu opens on its second page, whose avatar enlarges in the zoom window
 		/// and a tap closes it; its left arrow centres the first, whose profile button opens the player's profile.</summary>
 		[Fact]
 		public void TheRoomMenusFirstPageOpensTheProfile() {
@@ -278,7 +278,7 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Job 6, rewards: a term's ranking result that closed on the server is announced by the next login, which
+		/// <summary>Rewards: a term's ranking result that closed on the server is announced by the next login, which
 		/// shows the class change and then, with a rank present, the rank reward; once shown it is cleared.</summary>
 		[Fact]
 		public void RankingResultShowsClassChangeAndRankReward() {
@@ -303,7 +303,7 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Job 8: a title slot takes a newly released title (picked once and cancelled first): the room sends
+		/// <summary>A title slot takes a newly released title (picked once and cancelled first): the room sends
 		/// every slot (an empty one as 0) and keeps the choice; a later launch's login gives the slots back.</summary>
 		[Fact]
 		public void TitleSlotTakesANewTitle() {
@@ -343,7 +343,7 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Job 7: a hat the user owns (login lists it) is put on from the hat list (picked once and closed first):
+		/// <summary>A hat the user owns (login lists it) is put on from the hat list (picked once and closed first):
 		/// the room sends the equipment of every slot in the server's order (hat first, an empty slot as 0) and keeps the
 		/// new avatar; a later launch's login puts it on again, with the hair chosen at character making.</summary>
 		[Fact]
@@ -379,7 +379,7 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Job 29, today's print taken again from the room: with every task done, the header's print button opens
+		/// <summary>Today's print taken again from the room: with every task done, the header's print button opens
 		/// the sheet (a plain day's, its day named) with its recovery button; with too little amethyst (250 a sheet) it is
 		/// refused and asks nothing, and a later launch with enough pays for it (common/printRecovery) and opens the new
 		/// sheet. Another account's print on the special day shows the special sheet and pays its x2.</summary>
@@ -453,7 +453,7 @@ namespace Academy.Tests {
 			return sheet;
 		}
 
-		/// <summary>Job 7: the muffler button puts the muffler on behind the curtain and sends only the muffler flag (the hat
+		/// <summary>The muffler button puts the muffler on behind the curtain and sends only the muffler flag (the hat
 		/// worn stays as the server had it); a later launch's login puts it on again.</summary>
 		[Fact]
 		public void MufflerGoesOnAndIsSent() {

@@ -164,7 +164,7 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Job 20, the special summons: with the moon shards for two, the moon-shard (Artemis) banner summons a card for
+		/// <summary>The special summons: with the moon shards for two, the moon-shard (Artemis) banner summons a card for
 		/// 12 of them and no amethyst; the limited summon the server lists has its banner (login's summon banner naming it),
 		/// which Marseille names and which summons for amethyst, and during the vote event it gives the event's vote tickets,
 		/// which a popup names after the drawn cards.</summary>
@@ -295,7 +295,7 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Opens the shop scene up to its greeting (the daily print's stamp, job 29, comes next).</summary>
+		/// <summary>Opens the shop scene up to its greeting (the daily print's stamp comes next).</summary>
 		static Academy.Shop.ShopController OpenShop() {
 			Academy.Shop.ShopState state = null;
 			SceneKit.Register(Academy.Common.SceneName.Shop, center => {

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 namespace Academy.Tests {
-	/// <summary>Jobs 2-5: the title (start, data menu, resource download), login and master-data load, new account
+	/// <summary>The title (start, data menu, resource download), login and master-data load, new account
 	/// and character making, tutorials.</summary>
 	[Collection("Engine")]
 	public sealed class TitleTests : IDisposable {
@@ -43,7 +43,7 @@ namespace Academy.Tests {
 			}
 		}
 	
-		/// <summary>Job 3: Loading reads the master data, logs in (login/user, push id, options, finished tutorials,
+		/// <summary>Loading reads the master data, logs in (login/user, push id, options, finished tutorials,
 		/// story info) an account past the first levels with its profile and wallet, and goes home once the first
 		/// tutorial story is read, else to that story.</summary>
 		[Theory]
@@ -81,7 +81,7 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Job 3: a user id the server does not know (login/user answers 20007) starts new-user creation:
+		/// <summary>A user id the server does not know (login/user answers 20007) starts new-user creation:
 		/// the tutorial story, with no login.</summary>
 		[Fact]
 		public void LoginOfAnUnknownAccountStartsNewUserCreation() {
@@ -98,7 +98,7 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Job 4: a new device goes from Loading into the prologue, whose script calls character making. There the
+		/// <summary>A new device goes from Loading into the prologue, whose script calls character making. There the
 		/// player answers the teacher, picks the sex (woman), is refused finishing with no name, names the character on the
 		/// keyboard, picks a hair, a face and an eye colour of the woman's and enters the sex (a man: the avatar stays a woman) and birthday (the year's pull-down opens); once the character is confirmed the scene signs in again, creates the account
 		/// (name, sex, birthday), loads the options, registers the push id and the prologue goes on to its end.</summary>
@@ -179,7 +179,7 @@ namespace Academy.Tests {
 			}
 		}
 	
-		/// <summary>Job 2, error path: a sign-in that finds no server shows the retry popup (code -1); its button
+		/// <summary>Error path: a sign-in that finds no server shows the retry popup (code -1); its button
 		/// signs in again, and with the server back the start goes on to the download.</summary>
 		[Fact]
 		public void AFailedSignInIsRetriedFromItsErrorPopup() {
@@ -200,7 +200,7 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Job 2, data clear: from the title's data menu, the repair deletes the downloaded resources and
+		/// <summary>Data clear: from the title's data menu, the repair deletes the downloaded resources and
 		/// their list, and the next start downloads them all again.</summary>
 		[Fact]
 		public void DataClearDeletesTheResourcesAndTheNextStartDownloadsThemAgain() {
@@ -222,7 +222,7 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Job 2, data transfer: after two confirmations the game data is made anew (the resources downloaded
+		/// <summary>Data transfer: after two confirmations the game data is made anew (the resources downloaded
 		/// deleted), the restore page opens and, once closed, /user/takeover gives the account the page linked; the next
 		/// start downloads the resources again and logs into it.</summary>
 		[Fact]
@@ -269,7 +269,7 @@ namespace Academy.Tests {
 			return server.players[GameConfig.UUID];
 		}
 
-		/// <summary>Job 5: accepting a launcher's tutorial plays its tutorial story (the tutorial book's part of that
+		/// <summary>Accepting a launcher's tutorial plays its tutorial story (the tutorial book's part of that
 		/// tutorial), which records the tutorial as finished and, read to its end, returns to the scene asked for.</summary>
 		[Fact]
 		public void AcceptingALaunchersTutorialPlaysItsStory() {
@@ -294,7 +294,7 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>Job 5: the launcher's summon button offers its tutorial once; declining records it as finished and
+		/// <summary>The launcher's summon button offers its tutorial once; declining records it as finished and
 		/// goes to the summon scene, and after the next launch's login the tap goes straight there.</summary>
 		[Fact]
 		public void DecliningALaunchersTutorialFinishesItAndOpensTheScene() {
