@@ -183,12 +183,12 @@ namespace Academy.Answer
             {
                 // Converts the two anchor points to screen pixels so the web view lines up with
                 // the pop-up frame.
-                var right_top = scene_controller_.main_camera.WorldToScreenPoint(web_view_point_[0].position);
-                var left_buttom = scene_controller_.main_camera.WorldToScreenPoint(web_view_point_[1].position);
+                var left_top = scene_controller_.main_camera.WorldToScreenPoint(web_view_point_[0].position);
+                var right_bottom = scene_controller_.main_camera.WorldToScreenPoint(web_view_point_[1].position);
                 web_view_controller_.Init(false);
                 // Margins are left, top, right, bottom in screen pixels; screen y grows upward, so
-                // the top margin is the screen height minus the top-right y.
-                web_view_controller_.SetMargins((int)right_top.x, Screen.height - (int)right_top.y, Screen.width - (int)left_buttom.x, (int)left_buttom.y);
+                // the top margin is the screen height minus the top-left y.
+                web_view_controller_.SetMargins((int)left_top.x, Screen.height - (int)left_top.y, Screen.width - (int)right_bottom.x, (int)right_bottom.y);
                 web_view_controller_.LoadURL(text);
                 web_view_controller_.Draw(true);
             }
