@@ -74,7 +74,6 @@ namespace Academy.Popup
 
             if (error_code == 0)
             {
-                GameSystem.scene_manager.ActiveLoadingIcon(false);
                 // A success with no birthYearMonth means the birth month is unregistered, so the
                 // age popup opens one depth above the menu and opens the store through
                 // SetBirthFinish.
