@@ -326,7 +326,7 @@ namespace Academy.Prophecy
 				//SNS選択
 				state_ = ProphecyState.SNS_SELECT;
 			}
-			else if (AppGameData.temporary.open_answer_push_notice_flag_ == (int)GlobalConstants.OpenAnswerPushNoticeFlag.kNeutral)
+			else
 			{
 				//Push通知確認
 				state_ = ProphecyState.PUSH_CHECK;
