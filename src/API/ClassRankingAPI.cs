@@ -6,9 +6,9 @@ namespace API
 {
 	/// <summary>
 	/// Calls the same endpoint as ClassClassRankingAPI but without paging fields, parsed as
-	/// ClassRoomInformationData.
+	/// its ranking reply (ClassClassRnakingData).
 	/// </summary>
-	public class ClassRankingAPI : APIBase<BaseAPIRequest, ClassRoomInformationData>
+	public class ClassRankingAPI : APIBase<BaseAPIRequest, ClassClassRnakingData>
 	{
 		public const string RequestPoint = "/class/classRanking";
 		

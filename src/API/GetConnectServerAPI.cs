@@ -36,7 +36,7 @@ namespace API
 		//==============================================================================
 		//	コンストラクタ (イベント)
 		//==============================================================================
-		public GetConnectServerAPI(MonoBehaviour in_mono, IAPIErrorListener listener) : base(in_mono)
+		public GetConnectServerAPI(MonoBehaviour in_mono, IAPIErrorListener listener) : base(in_mono, listener)
 		{
 			//	リクエストポイントを設定
 			SetAPIPath(RequestPoint);
@@ -50,7 +50,7 @@ namespace API
 
 			//バージョンチェック
 			isAppVerChk = false;
-			// The second constructor sets up the same state as the first one above.
+			// The second constructor sets up the same state as the first one above, and hands its listener the error codes.
 			isResVerChk	= false;
 		}
 

@@ -45,14 +45,14 @@ namespace API
 		{
 			base.OnComplete(_response);
 			
-			// On an error code, OnError runs but execution continues, so the list below is still
-			// assigned.
+			// On an error code, OnError runs and the list the controller holds is kept.
 			if ( data.code != ErrorCodeList.code0 )
 			{
 				OnError(new ErrorData() { 
 					code = data.code,
 					messages = data.messages
 				});
+				return;
 			}
 			
 			// This may assign null when the response has no list.

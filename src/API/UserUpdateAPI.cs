@@ -48,15 +48,15 @@ namespace API
 				{
 					data["userSex"] = userSex;
 				}
-				// If a birthday is set, only sex and birthday are sent. Otherwise name and
-				// introduction are sent instead, so the two updates never go out together.
+				// If a birthday is set, only sex and birthday are sent. Otherwise the user's own name
+				// and the introduction are sent instead, so the two updates never go out together.
 				if (userBirthday != string.Empty)
 				{
 					data["userBirthday"] = userBirthday;
 				}
 				else
 				{
-					data["name"] = "DEBUG";
+					data["name"] = GameSystem.user.parameter.user_name;
 					data["introduction"] = introduction;
 				}
 				p["data"] = data;

@@ -13,9 +13,8 @@ namespace Academy {
 
             // レベル計算
             int current_lv = GetCurrentLevel(GameSystem.user.parameter.exp);
-            // Stats are taken from the stored level, not from current_lv, so they lag until level
-            // itself is updated.
-            var params_id = user.parameter.level - 1;
+            // Stats are taken from the level the exp reaches.
+            var params_id = current_lv - 1;
             
             //必要exp
             user.parameter.max_exp = GetNextExp(current_lv);
@@ -79,14 +78,15 @@ namespace Academy {
             current_skills = current_skills.Where(u => u.skills.Exists(sk => sk > 0) == true).ToList();
 
             for (var i = 0; i < current_skills.Count; i++) {
-                if (current_skills[i].skills.Exists(x => x == 1)) {
-                    // This removes skill 1 from the table row itself, so later calls and
-                    // GetAllSkills no longer see it. Only the first occurrence is removed.
-                    current_skills[i].skills.Remove(1);
+                var row_skills = new List<int>(current_skills[i].skills);
+                if (row_skills.Exists(x => x == 1)) {
+                    // Skill 1 is left out of a copy of the row, so the table keeps it. Only the
+                    // first occurrence is removed.
+                    row_skills.Remove(1);
                 }
 
-                for (var j = 0; j < current_skills[i].skills.Count; j++) {
-                    var skill = current_skills[i].skills[j];
+                for (var j = 0; j < row_skills.Count; j++) {
+                    var skill = row_skills[j];
                     skill_list.Add(skill);
                 }
             }

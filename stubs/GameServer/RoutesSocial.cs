@@ -265,8 +265,8 @@ namespace GameServer
 				return new JsonObject();
 			});
 
-			// UserUpdateAPI sends {userSex?,userBirthday} or {name,introduction} (its name is a fixed placeholder, so
-			// the name stays as it was); GetUserInfoAPI sends {}. Both response shapes go out together.
+			// UserUpdateAPI sends {userSex?,userBirthday} or {name,introduction} (the user's own name); GetUserInfoAPI
+			// sends {}. Both response shapes go out together.
 			Route("user/updateInfo", q =>
 			{
 				JsonObject d = Data(q);
@@ -274,6 +274,7 @@ namespace GameServer
 				if (d["userSex"] != null) account.personal_sex = d["userSex"].GetValue<int>();
 				if (d["userBirthday"] != null) account.birthday = d["userBirthday"].GetValue<string>();
 				if (d["introduction"] != null) account.introduction = d["introduction"].GetValue<string>();
+				if (d["name"] != null) account.name = d["name"].GetValue<string>();
 				SocialState s = Social(q);
 				return new JsonObject
 				{

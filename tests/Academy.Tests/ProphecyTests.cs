@@ -304,13 +304,14 @@ namespace Academy.Tests {
 		/// <summary>A settled prophecy the player bet on (nothing, on a wrong answer): the list offers its result, yes
 		/// asks the server for it, the Answer scene marks the bet and the correct answer and reads the editor's
 		/// comment; through the show to its end the result is reported seen, and the server counts it (a miss: the run
-		/// of hits ends).</summary>
+		/// of hits ends). With another result waiting, yes to the next shows it on the buttons as the first.</summary>
 		[Fact]
 		public void AnswerResultsShowTheBetAndReportItSeen() {
-			// The player bet on a prophecy settled before the login (which brings the waiting result's badge), after a hit.
+			// The player bet on two prophecies settled before the login (which brings the waiting results' badge), after a hit.
 			using (GameServer.Server server = ProphecyScene.Boot(folder_.path, (s, player) => {
 				(s.ProphecyUserOf(player).answer_count, s.ProphecyUserOf(player).hit_count, s.ProphecyUserOf(player).run) = (1, 1, 1);
 				Bet(s, player, new GameServer.Server.ProphecyBet { prediction_id = 1, answer_id = 1, amount = 0, ods = 3.3 }, 2);
+				Bet(s, player, new GameServer.Server.ProphecyBet { prediction_id = 3, answer_id = 1, amount = 0, ods = 3.0 }, 2);
 			})) {
 				GameServer.Server.ProphecyUser user = server.ProphecyUserOf(GameConfig.SessionID);
 				RegisterProphecyList();
@@ -329,6 +330,13 @@ namespace Academy.Tests {
 					&& !(UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is Academy.Answer.AnswerState.AnswerDoneConnectionState)));
 				Assert.Equal(new[] { 1 }, user.seen);
 				Assert.Equal((2, 1, 0), (user.answer_count, user.hit_count, user.run));
+				Assert.True(SceneKit.TapPopup(() => AppGameData.temporary.prediction_answer_data?.prediction?.id == 3));
+				Assert.True(TapThroughAnswer(() => UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is Academy.Answer.AnswerState.AnswerListRouletteState));
+				Assert.True(SceneKit.Tap(() => SceneKit.Get<Component>(((Academy.Answer.AnswerController)GameSystem.scene_controller).answer_manager, "all_skip_buttin_"),
+					() => !(UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is Academy.Answer.AnswerState.AnswerListRouletteState)));
+				Assert.True(TapThroughAnswer(() => user.seen.Count == 2
+					&& !(UnityEngine.Object.FindObjectOfType<Academy.Answer.AnswerState>()?.mainState is Academy.Answer.AnswerState.AnswerDoneConnectionState)));
+				Assert.Equal(new[] { 1, 3 }, user.seen);
 				Assert.Equal(0, Engine.ExceptionCount);
 			}
 		}

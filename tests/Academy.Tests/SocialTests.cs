@@ -363,7 +363,7 @@ namespace Academy.Tests {
 			}
 		}
 
-		/// <summary>The own profile's edit button opens the keyboard; what is typed is sent and shown in rows of seven.
+		/// <summary>The own profile's edit button opens the keyboard; what is typed is sent (the name kept) and shown in rows of seven.
 		/// Over 21 characters, a warning comes first and only the first 21 are kept. With the birthday registered, its
 		/// today's fortune button shows the fortune the server drew for the day, and OK closes it.</summary>
 		[Theory]
@@ -386,6 +386,7 @@ namespace Academy.Tests {
 				keyboard.active = false;
 				Assert.True(SceneKit.TapPopup(() => detail.character_detail_data.introduction == shown), SocialScene.Trace());
 				Assert.Equal(sent, server.Social(new System.Text.Json.Nodes.JsonObject { ["sessionId"] = GameConfig.SessionID }).me.introduction);
+				Assert.Equal("Player", server.AccountOf(GameConfig.SessionID).name);
 				Assert.Equal(shown, window.profile_label);
 
 				var fortune = server.TodayFortune(server.AccountOf(GameConfig.SessionID));

@@ -257,7 +257,8 @@ namespace Academy.Answer
 			public override void OnEnter()
 			{
 				// NextLayer is paired with a BackLayer call in both RequestSuccess and
-				// RequestFailure. Any new exit path must also call BackLayer.
+				// RequestFailure. Any new exit path must also call BackLayer; a popup lowers its own
+				// layer when it closes.
 				GameSystem.button_controller.NextLayer();
 				GameSystem.scene_manager.ActiveLoadingIcon(true);
 				
@@ -301,9 +302,6 @@ namespace Academy.Answer
 						( int in_flag ) =>
 						{
 							GameSystem.fade_controller.BackOff( UI.FadeController.BackType.kBlack );
-							// This balances the NextLayer call in OnEnter. The success path has
-							// already called BackLayer once before the popup opened.
-							GameSystem.button_controller.BackLayer();
 							// Popup code 0 reloads this scene with the next prediction. Code 1
 							// goes to the list and sets is_answer_matching_block_, which
 							// PredictionAnswerConnectionState clears again on its next entry.

@@ -124,7 +124,7 @@ namespace Academy.ClassRoom
       }
       else // 4位～最大
       {
-        ranking_label_.text = ranking_data_.rank + GameTextList.GetTable("ClassRoom", "CLASS_ROOM_TEXT_03").text;
+        ranking_label_.text = ranking_data_.rank + GameTextList.GetTable("ClassRoom", "CLASS_ROOM_TEXT_05").text;
         ranking_sprite_.gameObject.SetActive(false);
         ranking_label_.gameObject.SetActive(true);
       }

@@ -122,7 +122,7 @@ namespace Academy.Introduce {
             name_list = name_list.ConvertAll(s => s.Replace("story/character/", string.Empty).Replace(".cpk", string.Empty));
 
             // The entry for the other sex is removed, so only the player's own sex appears.
-            if(GameSystem.user.parameter.sex == 1) { // 0:male 1:female
+            if(GameSystem.user.parameter.sex == 1) { // 1:male 2:female
                 name_list.Remove("player_female");
             }else {
                 name_list.Remove("player_male");

@@ -81,7 +81,8 @@ namespace Academy.Story
             }
 
             auto_button_.SetState(0);
-            // The auto button is shown and usable only in the look-around state.
+            // The index is still the one before the tap: entering the look-around state (0) hides the
+            // auto button, and leaving it (1) shows it again.
             if (sprite_state_index_ == 0)
             {
                 auto_button_.enabled_button = false;
