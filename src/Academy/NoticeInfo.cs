@@ -202,9 +202,8 @@ namespace Academy
 				// ノーティスタイプに準じたウィンドウサイズを設定する.
 				int create_count = 0;
 
-				// The index of each created banner matches its index in banner_info only while no
-				// entry is skipped. LoadTexture and BannerButton index banner_info by that same
-				// number.
+				// select_banner_list_ holds the banner_info entry of each created banner at its index,
+				// which LoadTexture and BannerButton read by that same number.
 				foreach(var banner in GameSystem.user.banner_info)
 				{
 					// 表示条件が問題あれば処理しない.
@@ -222,10 +221,11 @@ namespace Academy
 						// 背景外は抜ける.
 						if(banner.type != (int)Academy.BvsNetworkData.OpenBanner.kOpenBannerTypeInWebView)
 							continue;
-
-						// プラスタイプのみを格納.
-						select_banner_list_.Add(banner);
 					}
+
+					// プラスタイプのみを格納.
+					// Every banner created is stored; for BigArcana only those of the plus type come here.
+					select_banner_list_.Add(banner);
 
 					// オブジェクト生成.
 					Transform trans = GameSystem.scene_controller.PoolObjectCreate( banner_base_ );
@@ -347,15 +347,15 @@ namespace Academy
 					switch(notice_type_)
 					{
 					case NoticeType.Info:
-						path = GameSystem.user.banner_info[i].big; break;
+						path = select_banner_list_[i].big; break;
 					case NoticeType.Banner:
-						path = GameSystem.user.banner_info[i].small; break;
+						path = select_banner_list_[i].small; break;
 					case NoticeType.Summon:
-						path = GameSystem.user.banner_info[i].summon; break;
+						path = select_banner_list_[i].summon; break;
 					case NoticeType.BigArcana:
 						path = select_banner_list_[i].big; break;
 					default:
-						path = GameSystem.user.banner_info[i].big; break;
+						path = select_banner_list_[i].big; break;
 					}
 
 					// バナー画像が在るときだけ処理する.
@@ -443,8 +443,8 @@ namespace Academy
 				GameSystem.button_controller.NextLayer();
 
 				// タイプに対応したURLを取得.
-				string url = GameSystem.user.banner_info[flag].url;
-				int type = GameSystem.user.banner_info[flag].type;
+				string url = select_banner_list_[flag].url;
+				int type = select_banner_list_[flag].type;
 
 
 				//バナーの実装タイプがイベントチラシ（画面遷移）の場合
@@ -452,7 +452,7 @@ namespace Academy
 					// Scene-change banners pop the layer pushed above before leaving, because no
 					// web view will follow.
 					GameSystem.button_controller.BackLayer();					//レイヤを戻す
-					AppGameData.temporary.current_event_banner_index_ = flag;	//現在のバナーインデックスを記憶する
+					AppGameData.temporary.current_event_banner_index_ = GameSystem.user.banner_info.IndexOf(select_banner_list_[flag]);	//現在のバナーインデックスを記憶する
 					GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.SpecialEvent);	//チャプターイベント画面へ遷移
 					return;
 				}
@@ -460,8 +460,7 @@ namespace Academy
 				// ビッグアルカナの場合はセレクト分から取る.
 				if( notice_type_ == NoticeType.BigArcana )
 				{
-					// For BigArcana the flag indexes select_banner_list_. The banner_info lookup
-					// above is replaced by it.
+					// For BigArcana, too, the flag indexes select_banner_list_.
 					url = select_banner_list_[flag].url;
 					type = select_banner_list_[flag].type;
 				}

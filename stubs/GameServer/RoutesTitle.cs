@@ -170,7 +170,7 @@ namespace GameServer
 				cdn_files_[name] = new byte[] { 0 };
 				resource_list_.Add(Resource(name, false, 1));
 			}
-			foreach (string image in new[] { Notice.big, Notice.small, Notice.summon }) cdn_files_[image] = new byte[] { 0 };
+			foreach (string image in new[] { notice.big, notice.small, notice.summon }) cdn_files_[image] = new byte[] { 0 };
 			var by_name = new Dictionary<string, byte[]>();
 			EventResources(by_name);
 			Packs(by_name);
@@ -275,8 +275,9 @@ namespace GameServer
 			return a;
 		}
 
-		/// <summary>The notice login lists (banner_info): its banner images in three sizes, blank, served by the CDN.</summary>
-		static readonly (string big, string small, string summon) Notice = ("banner/notice.png", "banner/notice_s.png", "banner/notice_g.png");
+		/// <summary>The notice login lists first (banner_info): its banner images in three sizes, blank, served by the CDN; a
+		/// size set to "?" hides it where that size is shown.</summary>
+		public (string big, string small, string summon) notice = ("banner/notice.png", "banner/notice_s.png", "banner/notice_g.png");
 
 		/// <summary>The day each account last logged in (login/user, user/create).</summary>
 		readonly Dictionary<Player, DateTime> last_login_ = new Dictionary<Player, DateTime>();
@@ -357,7 +358,7 @@ namespace GameServer
 			var answer = new JsonObject
 			{
 				["sendFreeGachaTicket"] = 0, ["sendFreeRideTicket"] = 0, ["user_info"] = user_info,
-				["banner_info"] = new JsonArray(new JsonObject { ["big"] = Notice.big, ["small"] = Notice.small, ["summon"] = Notice.summon, ["type"] = 0, ["url"] = "" }, EventBanner(2), EventBanner(4)), ["personal_info"] = new JsonObject { ["sex"] = p.personal_sex, ["birthday"] = p.birthday == "" ? null : p.birthday },	// none yet: null, as the profile reads it
+				["banner_info"] = new JsonArray(new JsonObject { ["big"] = notice.big, ["small"] = notice.small, ["summon"] = notice.summon, ["type"] = 0, ["url"] = "" }, EventBanner(2), EventBanner(4)), ["personal_info"] = new JsonObject { ["sex"] = p.personal_sex, ["birthday"] = p.birthday == "" ? null : p.birthday },	// none yet: null, as the profile reads it
 				["user_arcana"] = new JsonArray(p.arcana.Values.Select(a => (JsonNode)ArcanaJson(a)).ToArray()), ["user_big_arcana"] = BigArcanaHeld(p),
 				["launcher_info"] = new JsonArray(launcher_news.Select((n, i) => (JsonNode)new JsonObject { ["index"] = i + 1, ["bigarcanaFlag"] = false, ["priority"] = n.priority,
 					["message"] = n.message, ["type"] = 0, ["page"] = new JsonArray(n.pages.Select(page => (JsonNode)page).ToArray()) }).ToArray()), ["firstLoginFlag"] = first, ["today_fortune"] = fortune, ["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),

@@ -41,13 +41,13 @@ namespace Academy.Tests {
 			}, 3000);
 		}
 
-		/// <summary>The special print: with the day's print done (the server's, before the login) the print event's button
+		/// <summary>The special print (its banner second on the room's board, the notice before it hidden there): with the day's print done (the server's, before the login) the print event's button
 		/// takes the print again (common/printRecovery, the one login granted: a new sheet); once the new sheet is done too
 		/// (as the other jobs clear it), the event's reward button takes its bonus, which the client only names: the server
 		/// puts it in the present box, whose badge home shows.</summary>
 		[Fact]
 		public void TheSpecialPrintIsTakenAgainAndItsBonusPaid() {
-			using (GameServer.Server server = SceneKit.Login(folder_.path, (_, player) => Array.Fill(player.print, 1), room: true)) {
+			using (GameServer.Server server = SceneKit.Login(folder_.path, (s, player) => { Array.Fill(player.print, 1); s.notice.small = "?"; }, room: true)) {
 				SpecialEventState state = Open(4);
 				var controller = UnityEngine.Object.FindObjectOfType<SpecialEventController>();
 				Assert.Equal(4, controller.event_number);
