@@ -122,6 +122,8 @@ public class LuaThread {
       if (this.error_callback_ != null) {
         this.error_callback_(this.error_message_);
       }
+      // A Lua thread that failed is dead; a new one (kept on the dead one's stack) takes the next function.
+      this.lua_state_ = this.lua_state_.NewThread();
     }
     // The coroutine only counts as running while suspended at a yield. Both LUA_OK and an error
     // end it, which lets SetFunction accept a new function.

@@ -67,6 +67,9 @@ end";
             Assert.Contains("IsVisible() is not static.", thread.error_message);
             Assert.Equal(thread.error_message, reported);
             Assert.False(thread.is_running);
+            // A new function runs on the thread after the failure.
+            thread.SetFunction("static_call");
+            Assert.Equal(ThreadStatus.LUA_YIELD, thread.Resume());
         }
     }
 }

@@ -273,10 +273,17 @@ namespace Academy.Common
             {
                 // システムのResouceにあるかを調べる
                 if (system_obj_)
-                    GameSystem.system_pool_manager.PoolObjectCreate(sprite_list_[i].transform);
+                    GameSystem.system_pool_manager.PoolDespown(sprite_list_[i].transform);
                 else
-                    GameSystem.scene_controller.PoolObjectCreate(sprite_list_[i].transform);
+                    GameSystem.scene_controller.PoolDespown(sprite_list_[i].transform);
             }
+
+            // The next SetNum takes new sprites from the pool and lays them out again.
+            sprite_list_.Clear();
+            num_sprite_.Clear();
+            comma_sprite_.Clear();
+            num_ = string.Empty;
+            before_digit_ = 0;
         }
 
         #endregion ラップメソッド.
