@@ -442,7 +442,7 @@ namespace Academy
 			{
 				GameSystem.button_controller.NextLayer();
 
-				// タイプに対応したURLを取得.
+				// タイプに対応したURLを取得 (BigArcana too: select_banner_list_ holds every created banner's entry).
 				string url = select_banner_list_[flag].url;
 				int type = select_banner_list_[flag].type;
 
@@ -455,14 +455,6 @@ namespace Academy
 					AppGameData.temporary.current_event_banner_index_ = GameSystem.user.banner_info.IndexOf(select_banner_list_[flag]);	//現在のバナーインデックスを記憶する
 					GameSystem.scene_manager.NextScene((int)Academy.Common.SceneName.SpecialEvent);	//チャプターイベント画面へ遷移
 					return;
-				}
-
-				// ビッグアルカナの場合はセレクト分から取る.
-				if( notice_type_ == NoticeType.BigArcana )
-				{
-					// For BigArcana, too, the flag indexes select_banner_list_.
-					url = select_banner_list_[flag].url;
-					type = select_banner_list_[flag].type;
 				}
 
 
